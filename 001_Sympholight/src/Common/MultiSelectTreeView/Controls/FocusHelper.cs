@@ -1,0 +1,23 @@
+using System.Windows;
+
+namespace Sympholight.Common.MultiSelectTreeView.Controls
+{
+    public static class FocusHelper
+    {
+        public static void Focus(EditTextBox element)
+        {
+        }
+
+        public static void Focus(MultiSelectTreeViewItem element, bool bringIntoView = false)
+        {
+        }
+
+        public static void Focus(MultiSelectTreeView element)
+        {
+        }
+
+        private static void Focus(FrameworkElement element)
+        {
+        }
+    }
+}

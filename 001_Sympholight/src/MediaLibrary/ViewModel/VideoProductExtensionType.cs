@@ -1,0 +1,15 @@
+namespace Sympholight.MediaLibrary.ViewModel
+{
+    /// <summary>
+    /// Member names are upper case, so parsing a lower-case extension by name needs ignoreCase.
+    /// </summary>
+    public enum VideoProductExtensionType
+    {
+        AVI,
+        MOV,
+        MPG,
+        WMV,
+        MP4,
+        MKV,
+    }
+}

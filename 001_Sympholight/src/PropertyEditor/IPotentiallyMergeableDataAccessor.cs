@@ -1,0 +1,10 @@
+namespace Sympholight.PropertyEditor
+{
+    /// <summary>
+    /// Accessor that may be merged; RequestMerge only asks and returns nothing.
+    /// </summary>
+    public interface IPotentiallyMergeableDataAccessor
+    {
+        void RequestMerge();
+    }
+}

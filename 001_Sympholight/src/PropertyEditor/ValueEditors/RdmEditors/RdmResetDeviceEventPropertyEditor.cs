@@ -1,0 +1,41 @@
+using ActiproSoftware.Windows.Controls.PropertyGrid.Editors;
+using Sympholight.PropertyEditor.RdmModel;
+using System.Windows;
+
+
+namespace Sympholight.PropertyEditor.ValueEditors.RdmEditors
+{
+    /// <summary>
+    /// The class name says Event, but the editor targets RdmResetDeviceParameterVM and uses the
+    /// "RdmResetDeviceParameter" resource.
+    /// </summary>
+    public class RdmResetDeviceEventPropertyEditor : PropertyEditor
+    {
+        private static ComponentResourceKey _dataTemplateKey;
+        
+        public RdmResetDeviceEventPropertyEditor()
+		{
+			base.PropertyType = typeof(RdmResetDeviceParameterVM);
+		}
+        
+        /// <summary>
+        /// The key is cached statically after first use and scoped to this editor type.
+        /// </summary>
+        public override object ValueTemplateKey => _dataTemplateKey ?? (_dataTemplateKey = new ComponentResourceKey(typeof(RdmResetDeviceEventPropertyEditor), "RdmResetDeviceParameter"));
+        
+        /// <summary>
+        /// Null getters and empty setters leave the keyed template as the only display source.
+        /// </summary>
+        public override DataTemplate ValueTemplate
+        {
+            get { return null; }
+            set { }
+        }
+        
+        public override System.Windows.Controls.DataTemplateSelector ValueTemplateSelector
+        {
+            get { return null; }
+            set { }
+        }
+    }
+}

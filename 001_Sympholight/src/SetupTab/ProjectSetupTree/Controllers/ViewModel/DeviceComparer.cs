@@ -1,0 +1,37 @@
+using System.Collections;
+using Sympholight.Resources;
+using Torverex.Base.Utils;
+
+namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
+{
+  /// <summary>
+  /// A simple comparer for ENet-Devices which compares only using
+  /// DisplayName
+  /// </summary>
+  public class DeviceComparer
+    : IComparer
+  {
+    public DeviceComparer() { }
+
+    public int Compare(object x, object y)
+    { 
+      // SelectController always sorts first; when both sides are SelectController, -1 is returned
+      // either way.
+      if (x is SelectController)
+      {
+        return -1;
+      }
+      else if (y is SelectController)
+      {
+        return 1;
+      }
+
+      // Names are compared logically, so "Ctrl2" sorts before "Ctrl10"; non-device items pass
+      // null.
+      return StringLogicalComparer.Compare(
+        (x as NetworkDeviceViewModel)?.DisplayName
+        , (y as NetworkDeviceViewModel)?.DisplayName
+      );
+    }
+  }
+}

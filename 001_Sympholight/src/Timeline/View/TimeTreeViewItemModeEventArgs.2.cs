@@ -1,0 +1,9 @@
+using Sympholight.Timeline.Modes.TimeRuler;
+
+namespace Sympholight.Timeline.View
+{
+    /// <summary>
+    /// Handler type for events that carry TimeTreeViewItemModeEventArgs.
+    /// </summary>
+    public delegate void TimeTreeViewItemModeEventHandler(object sender, TimeTreeViewItemModeEventArgs args);
+}

@@ -1,0 +1,37 @@
+using ActiproSoftware.Windows.Controls.Ribbon;
+using Sympholight.Commands;
+using Sympholight.Workflow.Blocks.Endpoints.View;
+using Sympholight.Workflow.ViewModel;
+using System.Windows;
+
+using SympholightCore.Workflow.Blocks.Endpoints.Model;
+using SympholightCore.Workflow.Model;
+namespace Sympholight.Workflow.View
+{
+  /// <summary>
+  /// Interaction logic for DialogConfigurationT6.xaml
+  /// </summary>
+  public partial class DialogConfigurationT6 : RibbonWindow
+  {
+    public DialogConfigurationT6(SympholightWpfFrontend frontend, CommandManager undoRedoManager,
+                               IDesignTimeBlock block)
+    {
+      // The cast requires a GlassTouchDesignTimeBlock, so any other block type throws
+      // InvalidCastException. DataContext is set before InitializeComponent so the XAML bindings
+      // resolve against the view model from the start.
+      this.DataContext = new GlassTouchT6BlockViewModel((GlassTouchDesignTimeBlock) block, block.Owner, undoRedoManager, frontend.FocusWorkflowDesigner);
+      this.InitializeComponent();
+    }
+    private void OnClickOk(object sender, RoutedEventArgs e)
+    {
+      ((GlassTouchT6BlockViewModel)this.DataContext).UpdateBlock();
+      this.DialogResult = true;
+      this.Close();
+    }
+    private void OnClickCancel(object sender, RoutedEventArgs e)
+    {
+      this.DialogResult = false;
+      this.Close();
+    }
+  }
+}

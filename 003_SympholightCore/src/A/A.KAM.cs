@@ -1,0 +1,37 @@
+using System;
+using SympholightCore.Workflow.Blocks.Udp.Model;
+using SympholightCore.Workflow.Model;
+
+namespace A
+{
+    /// <summary>
+    /// Singleton factory for UDP sender blocks.
+    /// </summary>
+    internal sealed class UdpSenderBlockFactory : DesignTimeBlockFactory
+    {
+        private UdpSenderBlockFactory()
+            : base(UdpSenderBlockDefinition.Type, hierarchyElement)
+        {
+        }
+        /// <summary>
+        /// Declared before Instance so the base constructor gets a non-null element.
+        /// </summary>
+        private static readonly HierarchyElement hierarchyElement = new HierarchyElement(OPS.K(71954), OPS.K(102865), 110, 6, string.Empty, OPS.K(102882), true, true, false);
+        public static UdpSenderBlockFactory Instance = new UdpSenderBlockFactory();
+
+        public override bool CreatesInstanceBasedBlocks
+        {
+            get
+            {
+                return false;
+            }
+        }
+        /// <summary>
+        /// typeName is ignored; every call makes a sender block.
+        /// </summary>
+        internal override IDesignTimeBlock K(IDesignTimeWorkflowModel model, string typeName, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleMode, Guid instanceId)
+        {
+            return new UdpSenderDesignTimeBlock(model, x, y, id, parentId, scheduleMode, instanceId);
+        }
+    }
+}

@@ -1,0 +1,143 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+using log4net;
+using SympholightCore.Workflow.Model;
+using SympholightCore.Scripting.Model;
+
+namespace A
+{
+    internal sealed class MLM : DesignTimeBlockFactory, IDisposable
+    {
+        private static readonly HierarchyElement HierarchyElement = new HierarchyElement(OPS.K(87246), OPS.K(84544), 110, 12, string.Empty, OPS.K(87265), true, false, false);
+
+        private readonly IDesignTimeWorkflowModel workflowModel;
+
+        private readonly ScriptModel scriptsModel;
+
+        private readonly ILog logger = LogManager.GetLogger(OPS.K(4360), OPS.K(87246));
+
+        public MLM(IDesignTimeWorkflowModel workflowModel, ScriptModel scriptsModel) : base(YLM.abf, A.MLM.HierarchyElement)
+        {
+            if (workflowModel == null)
+            {
+                throw new ArgumentNullException(OPS.K(71448));
+            }
+            this.workflowModel = workflowModel;
+            this.scriptsModel = scriptsModel;
+            this.scriptsModel.ShowScriptsAssemblyChanged += this.OnShowScriptsAssemblyChanged;
+        }
+
+        public void Dispose()
+        {
+            if (this.scriptsModel != null)
+            {
+                this.scriptsModel.ShowScriptsAssemblyChanged -= this.OnShowScriptsAssemblyChanged;
+            }
+        }
+
+        public override bool CreatesInstanceBasedBlocks
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        internal override IDesignTimeBlock K(IDesignTimeWorkflowModel workflowModel, string name, double x, double y, Guid id, Guid hyperlinkBlockId, WorkflowScheduleModes scheduleMode, Guid semanticBlockId)
+        {
+            return new DLM(workflowModel, name, x, y, id, hyperlinkBlockId, this.scriptsModel, scheduleMode, semanticBlockId);
+        }
+
+        private void OnShowScriptsAssemblyChanged(object sender, EventArgs e)
+        {
+            if (this.scriptsModel.ShowScriptsAssembly != null && this.scriptsModel.ShowScriptIdPerClass != null)
+            {
+                List<TargetInstance> allInstances;
+                if (!this.workflowModel.AvailableTargetInstances.TryGetValue(YLM.abf, out allInstances))
+                {
+                    allInstances = new List<TargetInstance>();
+                }
+                else
+                {
+                    allInstances = new List<TargetInstance>(allInstances);
+                }
+                HashSet<Type> hashSet = new HashSet<Type>();
+                Type[] array;
+                try
+                {
+                    array = this.scriptsModel.ShowScriptsAssembly.GetTypes();
+                }
+                catch (Exception)
+                {
+                    array = new Type[0];
+                }
+                for (int i = 0; i < array.Length; i++)
+                {
+                    Type type = array[i];
+                    if (type.IsPublic)
+                    {
+                        try
+                        {
+                            MethodInfo[] methods = type.GetMethods();
+                            for (int j = 0; j < methods.Length; j++)
+                            {
+                                MethodInfo methodInfo = methods[j];
+                                if (methodInfo.IsPublic && methodInfo.IsStatic)
+                                {
+                                    hashSet.Add(type);
+                                }
+                            }
+                        }
+                        catch (AmbiguousMatchException)
+                        {
+                            this.logger.Error(OPS.K(87114) + type.Name + OPS.K(87129));
+                        }
+                    }
+                }
+                foreach (Type current in hashSet)
+                {
+                    bool flag = false;
+                    int k = 0;
+                    while (k < allInstances.Count)
+                    {
+                        TargetInstance targetInstance = allInstances[k];
+                        if (targetInstance.Id == current.Name)
+                        {
+                            HierarchyElement treeHierarchy = new HierarchyElement(targetInstance.TreeHierarchy)
+                            {
+                                DisplayName = current.Name
+                            };
+                            targetInstance.TreeHierarchy = treeHierarchy;
+                            targetInstance.DisplayName = current.Name;
+                            allInstances.RemoveAt(k);
+                            flag = true;
+                            break;
+                        }
+                        else
+                        {
+                            k++;
+                        }
+                    }
+                    if (!flag)
+                    {
+                        HierarchyElement treeHierarchy2 = new HierarchyElement(VisualHierarchy)
+                        {
+                            DisplayName = current.Name
+                        };
+                        this.workflowModel.AddTargetInstance(YLM.abf, new TargetInstance(current.Name, current.Name, null, YLM.abf, treeHierarchy2, default(Guid)));
+                    }
+                }
+                for (int l = 0; l < allInstances.Count; l++)
+                {
+                    this.workflowModel.RemoveTargetInstance(YLM.abf, allInstances[l].DisplayName);
+                }
+            }
+            else
+            {
+                this.workflowModel.ClearAllTargetInstances(YLM.abf);
+            }
+        }
+    }
+}

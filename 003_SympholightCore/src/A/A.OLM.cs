@@ -1,0 +1,84 @@
+using System;
+
+using Torverex.Base.Net;
+using Torverex.Base.Utils;
+using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Persistence;
+
+namespace A
+{
+	internal sealed class OLM : FNM
+	{
+		internal static readonly byte[] DefaultEncryptionKey = new byte[32];
+
+		internal static readonly byte[] DefaultIV = new byte[16];
+
+		internal static readonly byte[] ValidationSequence = new byte[16];
+
+		public OLM(IDesignTimeWorkflowModel workflowModel, double x, double y, Guid id, Guid hyperlinkBlockId, WorkflowScheduleModes scheduleMode, Guid semanticBlockId) : base(workflowModel, SLM.Type, x, y, id, hyperlinkBlockId, scheduleMode, semanticBlockId, OPS.K(51997))
+		{
+			this.SetPropertyValue<bool, bool>(JNM.hi, true);
+		}
+
+		public override void OverrideSavedPropertyValue(IDesignTimeBlockProperty property, ref string savedValue)
+		{
+			base.OverrideSavedPropertyValue(property, ref savedValue);
+			if (SLM.EmailPasswordProperty == property.Descriptor)
+			{
+				KVM passwordProperty = (KVM)property;
+				if (passwordProperty.Value != null)
+				{
+					byte[] inputBuffer = Security.EncryptNew(Security.ConvertToUnsecureString(passwordProperty.Value), OLM.DefaultIV, OLM.ValidationSequence);
+					savedValue = Convert.ToBase64String(inputBuffer);
+				}
+			}
+		}
+
+		protected override void OnPropertyLoaded(IDesignTimeBlockProperty property, IPersistentWorkflowProperty persistentProperty)
+		{
+			base.OnPropertyLoaded(property, persistentProperty);
+			if (SLM.EmailPasswordProperty == property.Descriptor && persistentProperty.Value != null)
+			{
+				KVM passwordProperty = (KVM)property;
+				string password = Security.DecryptNew(Convert.FromBase64String(persistentProperty.Value), OLM.DefaultIV, OLM.ValidationSequence);
+				passwordProperty.Value = Security.ConvertToSecureString(password);
+			}
+		}
+
+		protected override void OnPropertyChanged(IDesignTimeBlockProperty property)
+		{
+			if (SLM.EmailServerEncryptionProperty == property.Descriptor)
+			{
+				IDesignTimeBlockProperty<long> property2 = base.GetProperty<long, long>(SLM.EmailServerPortProperty);
+				SendMailEncryption sendMailEncryption = (SendMailEncryption)property.Value;
+				int num = (int)property2.Value;
+				switch (sendMailEncryption)
+				{
+				case SendMailEncryption.None:
+					if (num == 465 || num == 587)
+					{
+						property2.Value = 25L;
+					}
+					break;
+				case SendMailEncryption.Ssl:
+					if (num == 25 || num == 587)
+					{
+						property2.Value = 465L;
+					}
+					break;
+				case SendMailEncryption.StartSsl:
+					if (num == 465 || num == 25)
+					{
+						property2.Value = 587L;
+					}
+					break;
+				}
+			}
+			else if (property.Descriptor == SLM.EmailToAddressProperty)
+			{
+				TargetDisplayName = OPS.K(88289) + this.GetPropertyValue<string, string>(SLM.EmailToAddressProperty);
+			}
+			base.OnPropertyChanged(property);
+		}
+	}
+}

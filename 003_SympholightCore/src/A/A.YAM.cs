@@ -1,0 +1,143 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Model.DataTypes;
+using SympholightCore.Workflow.Model.Descriptors;
+
+namespace A
+{
+    internal static partial class ValueBlockDefinition
+    {
+        /// <summary>
+        /// Five data types: the three QVM/VVM/GVM/EVM entries plus the double property type.
+        /// </summary>
+        public static readonly IBlockDataType[] SupportedDataTypes;
+        public static readonly IBlockType Type;
+        public static string Text1 = OPS.K(104748);
+        public static string Text2 = OPS.K(104769);
+        public static string Text3 = OPS.K(104784);
+        public static string Text4 = OPS.K(104813);
+        private static string Text5 = OPS.K(104856);
+        private static string Text6 = OPS.K(104893);
+        public static string Text7 = OPS.K(104964);
+        private static string Text8 = OPS.K(104989);
+        public static readonly BoolBlockPropertyDescriptor FirstBoolProperty;
+        public static readonly BoolBlockPropertyDescriptor SecondBoolProperty;
+        /// <summary>
+        /// These event inputs are set by field initialisers, which run before the static
+        /// constructor body.
+        /// </summary>
+        internal static readonly EventInPortDescriptor FirstEventInPort = new EventInPortDescriptor(OPS.K(104060), OPS.K(104095), OPS.K(65921));
+        internal static readonly EventInPortDescriptor SecondEventInPort = new EventInPortDescriptor(OPS.K(104126), OPS.K(104147), OPS.K(65921));
+        internal static readonly EventInPortDescriptor ThirdEventInPort = new EventInPortDescriptor(OPS.K(104190), OPS.K(104229), OPS.K(65921));
+        internal static readonly EventInPortDescriptor FourthEventInPort = new EventInPortDescriptor(OPS.K(104274), OPS.K(104305), OPS.K(65921));
+        /// <summary>
+        /// Builds ten ports, an input and an output per value kind, but only the double pair goes
+        /// into the block type.
+        /// </summary>
+        static ValueBlockDefinition()
+        {
+            SupportedDataTypes = new IBlockDataType[]
+			{
+                QVM.K,
+				DoubleBlockProperty.Type,
+                VVM.K,
+                GVM.K,
+                EVM.K
+			};
+            // Inputs accept both port modes and take at most one connection.
+            agd = new DoublePortDescriptor(OPS.K(103080), OPS.K(61700), PortDirection.In, AllowedPortModes.Both, OPS.K(61705), 1, 1);
+            age = new Int64PortDescriptor(OPS.K(103107), OPS.K(61700), PortDirection.In, AllowedPortModes.Both, OPS.K(61705), 1, 1);
+            agf = new BoolPortDescriptor(OPS.K(103132), OPS.K(61700), PortDirection.In, AllowedPortModes.Both, OPS.K(61705), 1, 1);
+            agg = new StringPortDescriptor(OPS.K(103155), OPS.K(61700), PortDirection.In, AllowedPortModes.Both, OPS.K(61705), 1, 1);
+            agh = new ObjectPortDescriptor(OPS.K(103182), OPS.K(61700), PortDirection.In, AllowedPortModes.Both, OPS.K(61705), 1, 1);
+            // Outputs mirror the inputs one for one, double through object.
+            agi = new DoublePortDescriptor(OPS.K(103209), OPS.K(61847), PortDirection.Out, AllowedPortModes.Both, OPS.K(61854), 1, 1);
+            agj = new Int64PortDescriptor(OPS.K(103232), OPS.K(61847), PortDirection.Out, AllowedPortModes.Both, OPS.K(61854), 1, 1);
+            agk = new BoolPortDescriptor(OPS.K(103253), OPS.K(61847), PortDirection.Out, AllowedPortModes.Both, OPS.K(61854), 1, 1);
+            agl = new StringPortDescriptor(OPS.K(103272), OPS.K(61847), PortDirection.Out, AllowedPortModes.Both, OPS.K(61854), 1, 1);
+            agm = new ObjectPortDescriptor(OPS.K(103295), OPS.K(61847), PortDirection.Out, AllowedPortModes.Both, OPS.K(61854), 1, 1);
+            FirstBoolProperty = new BoolBlockPropertyDescriptor(OPS.K(103318), OPS.K(103357), false, global::SympholightCore.Workflow.Model.WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(103396), OPS.K(65921), Array.Empty<IBlockDataType>());
+            SecondBoolProperty = new BoolBlockPropertyDescriptor(OPS.K(103638), OPS.K(103683), false, global::SympholightCore.Workflow.Model.WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(103732), OPS.K(65921), Array.Empty<IBlockDataType>());
+            // Every input and output is marked unqueued, so an input holds only its current value
+            // instead of a queue.
+            agd.AddAttributes(new IPortAttribute[]
+            {
+                new PortInputValuesUnqueuedAttribute()
+            });
+            age.AddAttributes(new IPortAttribute[]
+            {
+                new PortInputValuesUnqueuedAttribute()
+            });
+            agf.AddAttributes(new IPortAttribute[]
+            {
+                new PortInputValuesUnqueuedAttribute()
+            });
+            agg.AddAttributes(new IPortAttribute[]
+            {
+                new PortInputValuesUnqueuedAttribute()
+            });
+            agh.AddAttributes(new IPortAttribute[]
+            {
+                new PortInputValuesUnqueuedAttribute()
+            });
+            agi.AddAttributes(new IPortAttribute[]
+            {
+                new PortInputValuesUnqueuedAttribute()
+            });
+            agj.AddAttributes(new IPortAttribute[]
+            {
+                new PortInputValuesUnqueuedAttribute()
+            });
+            agk.AddAttributes(new IPortAttribute[]
+            {
+                new PortInputValuesUnqueuedAttribute()
+            });
+            agl.AddAttributes(new IPortAttribute[]
+            {
+                new PortInputValuesUnqueuedAttribute()
+            });
+            agm.AddAttributes(new IPortAttribute[]
+            {
+                new PortInputValuesUnqueuedAttribute()
+            });
+            // Only outputs get a resume-after-pause rule: on resume the block is scheduled again
+            // to re-emit its value.
+            agi.AddAttributes(new IPortAttribute[]
+            {
+                new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock)
+            });
+            agj.AddAttributes(new IPortAttribute[]
+            {
+                new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock)
+            });
+            agk.AddAttributes(new IPortAttribute[]
+            {
+                new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock)
+            });
+            agl.AddAttributes(new IPortAttribute[]
+            {
+                new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock)
+            });
+            agm.AddAttributes(new IPortAttribute[]
+            {
+                new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock)
+            });
+            // Only the double input and output are listed; the other eight descriptors are built
+            // but not attached here.
+            var descriptors = new IPortDescriptor[]
+              {
+                ValueBlockDefinition.agd, ValueBlockDefinition.agi
+            };
+            // FirstBoolProperty is the only property listed; SecondBoolProperty is built but not
+            // used.
+            var propertyDescriptors = new BlockPropertyDescriptor[]
+                {
+                    ValueBlockDefinition.FirstBoolProperty
+                };
+            // The type is built with RNM, not BlockType as in the other definitions.
+            Type = new RNM(OPS.K(104342), OPS.K(23394), false, (IList<IPortDescriptor>)descriptors, (IList<BlockPropertyDescriptor>)propertyDescriptors, (IList<InterchangeableInputDescriptor>)null);
+        }
+    }
+}

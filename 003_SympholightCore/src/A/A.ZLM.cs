@@ -1,0 +1,30 @@
+using System;
+
+using SympholightCore.Workflow.Model;
+
+namespace A
+{
+	internal sealed class ZLM : DesignTimeBlockFactory
+	{
+		private static readonly HierarchyElement HierarchyElement = new HierarchyElement(OPS.K(71954), OPS.K(88266), 110, 2, string.Empty, OPS.K(88298), true, true, false);
+
+		public static ZLM Instance = new ZLM();
+
+		private ZLM() : base(SLM.Type, ZLM.HierarchyElement)
+		{
+		}
+
+		public override bool CreatesInstanceBasedBlocks
+		{
+			get
+			{
+				return false;
+			}
+		}
+
+		internal override IDesignTimeBlock K(IDesignTimeWorkflowModel workflowModel, string name, double x, double y, Guid id, Guid hyperlinkBlockId, WorkflowScheduleModes scheduleMode, Guid semanticBlockId)
+		{
+			return new OLM(workflowModel, x, y, id, hyperlinkBlockId, scheduleMode, semanticBlockId);
+		}
+	}
+}

@@ -1,0 +1,73 @@
+using Torverex.Content.ActionPad.Controls.ContentModel;
+using Torverex.Content.Model;
+using Torverex.Devices.Interfaces;
+using SympholightCore.Workflow.Blocks.Content.Model;
+using SympholightCore.Workflow.Engine;
+using SympholightCore.Workflow.Model;
+using System;
+
+namespace A
+{
+    /// <summary>
+    /// Factory for the action pad iframe block.
+    /// </summary>
+    internal sealed class ActionPadIFrameBlockFactory : KJS
+    {
+        /// <summary>
+        /// Shared by every instance. The static constructor sets it before any instance constructor
+        /// runs, so the base call always receives it.
+        /// </summary>
+        private static readonly HierarchyElement hierarchyElementClass;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="ActionPadIFrameBlockFactory"/> class.
+        /// </summary>
+        /// <param name="designTimeContent">The design time content.</param>
+        /// <param name="workflowModel">The workflow model.</param>
+        public ActionPadIFrameBlockFactory(DesignTimeContent designTimeContent, IDesignTimeWorkflowModel workflowModel)
+            : base(ORS.BlockType, ApIFrame.Class, designTimeContent, workflowModel, hierarchyElementClass)
+        {
+        }
+
+        /// <summary>
+        /// The defined hierarchy element class.
+        /// </summary>
+        static ActionPadIFrameBlockFactory()
+        {
+            // Built once per application domain. The display name "Local Content" is close to the
+            // content factory's "Local Content 2", so keep the two distinct when renaming. The
+            // fourth argument, 12, differs from the other action pad factories.
+            hierarchyElementClass = new HierarchyElement(
+                      Consts.Actionpad,
+                      "Local Content",
+                      20,
+                      12,
+                      string.Empty,
+                      Resources.ApIFrameBlockDescription,
+                      true,
+                      true,
+                      false);
+        }
+
+        /// <summary>
+        /// Creates the x design time block.
+        /// </summary>
+        /// <param name="workflowModel">The workflow model.</param>
+        /// <param name="xamlTag">The xaml tag.</param>
+        /// <param name="left">The left position.</param>
+        /// <param name="top">The top position.</param>
+        /// <param name="blockId">The block identifier.</param>
+        /// <param name="previousBlockId">The previous block identifier.</param>
+        /// <param name="scheduleMode">Indicates how this sub-workflow defined by this block will be spawned.</param>
+        /// <param name="spawnId">A unique value used to associate all blocks of a spawned workflow together.</param>
+        /// <returns>
+        /// The Block
+        /// </returns>
+        internal override IDesignTimeBlock CreateXDesignTimeBlock(IDesignTimeWorkflowModel workflowModel, String xamlTag, Double left, Double top, Guid blockId, Guid previousBlockId, WorkflowScheduleModes scheduleMode, Guid spawnId)
+        {
+            // A new block on every call. The factory adds only its ManufacturedType to the
+            // caller's arguments.
+            return new ZRS(workflowModel, ManufacturedType, xamlTag, left, top, blockId, previousBlockId, scheduleMode, spawnId);
+        }
+    }
+}

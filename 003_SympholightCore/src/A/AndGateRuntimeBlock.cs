@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using SympholightCore.Workflow.Engine;
+
+namespace A
+{
+    /// <summary>
+    /// AND gate over every boolean input port and every boolean property other than UHM.wd and
+    /// UHM.wc, with an optional inverted result.
+    /// </summary>
+    internal sealed class AndGateRuntimeBlock : RuntimeBlock
+    {
+        protected override bool RunInternal(object initiator, object initiatorDescriptor, RuntimePort remoteInitiator, out List<RuntimeBlock> waitingForBlocks, ref bool blockRequestedReschedule)
+        {
+            waitingForBlocks = null;
+            bool flag = true;
+            for (int i = 0; i < base.Ports.Count; i++)
+            {
+                RuntimeDataPort<bool> runtimeDataPort = base.Ports[i] as RuntimeDataPort<bool>;
+                if (runtimeDataPort != null)
+                {
+                    if (runtimeDataPort != this.resultPort)
+                    {
+                        List<RuntimeBlock> list;
+                        bool value;
+                        runtimeDataPort.GetValue(runtimeDataPort, out value, out list);
+                        // A non-null list means the input is not ready yet; its blocks are
+                        // collected and that input takes no part in the AND.
+                        if (list == null)
+                        {
+                            flag &= value;
+                        }
+                        else
+                        {
+                            if (waitingForBlocks == null)
+                            {
+                                waitingForBlocks = new List<RuntimeBlock>();
+                            }
+                            waitingForBlocks.AddRange(list);
+                        }
+                    }
+                }
+            }
+            for (int j = 0; j < base.Properties.Count; j++)
+            {
+                REM rem = base.Properties[j] as REM;
+                if (rem != null && rem.Descriptor != UHM.wd && rem.Descriptor != UHM.wc)
+                {
+                    flag = (flag && rem.Value);
+                }
+            }
+            // The result is written only when no input is waiting; otherwise the previous output
+            // value is kept.
+            if (waitingForBlocks == null)
+            {
+                if (this.isInverted)
+                {
+                    flag = !flag;
+                }
+                this.resultPort.SetValueFromOwner(this, flag);
+            }
+            return true;
+        }
+
+        protected override void OnPropertyChanged(RuntimeBlockProperty property)
+        {
+            if (UHM.wd == property.Descriptor)
+            {
+                // Changing the invert flag only stores it and does not reschedule, so the output
+                // flips on the next run.
+                this.isInverted = (bool)property.Value;
+                return;
+            }
+            base.Owner.ScheduleBlock(this);
+        }
+
+        private readonly RuntimeDataPort<bool> resultPort;
+
+        private bool isInverted;
+    }
+}

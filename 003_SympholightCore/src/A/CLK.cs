@@ -1,0 +1,12 @@
+namespace A
+{
+    /// <summary>
+    /// Result that marks the response as already handled, so no page is rendered.
+    /// </summary>
+    internal class CLK : ALK
+    {
+        public CLK()
+        {
+        }
+    }
+}

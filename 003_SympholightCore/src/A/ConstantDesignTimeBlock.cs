@@ -1,0 +1,313 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using log4net;
+using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Model.DataTypes;
+using SympholightCore.Workflow.Model.Descriptors;
+using SympholightCore.Workflow.Persistence;
+
+namespace A
+{
+    /// <summary>
+    /// Design-time constant block: the current data type of the "Value" property decides which
+    /// typed input/output port pair the block carries.
+    /// </summary>
+    internal sealed class ConstantDesignTimeBlock : FNM
+    {
+        public ConstantDesignTimeBlock(IDesignTimeWorkflowModel workflowModel, double positionX, double positionY, Guid initialSize, Guid relativePosition, WorkflowScheduleModes scheduling, Guid id)
+            : base(workflowModel, YAM.agb, positionX, positionY, initialSize, relativePosition, scheduling, id, null)
+        {
+            this.inputPort = (IDesignTimeDataPort)this.GetPort(YAM.agd);
+            this.outputPort = (IDesignTimeDataPort)this.GetPort(YAM.agi);
+            // The value descriptor lists every data type from YAM.K except GVM.K, so the user can
+            // switch the constant's type among those only.
+            StringBlockPropertyDescriptor blockPropertyDescriptor = new StringBlockPropertyDescriptor("Value", "$LocText.Strings.ConstantValue.Value.Name", string.Empty, WorkflowPropertyAccess.DesignTimeRuntimeReadable, "$LocText.Strings.ConstantValue.Value.Description", "$LocText.Strings.ConstantValue.Value.Help", (from dataType in YAM.K
+                                                                                                                                                                                                                                                                                                                                                    where dataType != GVM.K
+                                                                                                                                                                                                                                                                                                                                                    select dataType).ToArray<IBlockDataType>());
+            this.valuePropertyDescriptor = blockPropertyDescriptor;
+            // Runs after the ports are fetched, because UpdateValueProperty reads outputPort's
+            // current data type.
+            this.UpdateValueProperty();
+        }
+
+        protected override bool OnOverridePropertyLoading(IPersistentWorkflowProperty source, IDesignTimeBlockProperty target, out bool success)
+        {
+            // The saved "Value" is held back instead of loaded now, since its data type is known
+            // only once the ports are loaded; UpdateValueProperty applies it from OnPortsLoaded.
+            if (target.Descriptor.Identifier == "Value")
+            {
+                this.pendingPersistentValue = source;
+                success = true;
+                return true;
+            }
+            return base.OnOverridePropertyLoading(source, target, out success);
+        }
+
+        protected override void OnPortsLoaded(IList<IPersistentWorkflowPort> persistentPorts)
+        {
+            // Ports are loaded at this point, so the output port's data type is final and the
+            // pending persisted value can be parsed against it.
+            this.UpdateValueProperty();
+        }
+
+        protected override void OnPropertyChanged(IDesignTimeBlockProperty property)
+        {
+            if (property.Descriptor == YAM.agn)
+            {
+                XFM xfm = (XFM)property;
+                if (xfm.Value)
+                {
+                    // A true flag adds property YAM.ago and four ports; a false flag removes the
+                    // same set by identifier.
+                    this.AddOptionalElements();
+                }
+                else
+                {
+                    this.RemoveOptionalElements();
+                }
+            }
+            else if (property.Descriptor.Identifier == "Value")
+            {
+                base.TargetDisplayName = string.Format("\"{0}\"", property.Value);
+            }
+            base.OnPropertyChanged(property);
+        }
+
+        private void AddOptionalElements()
+        {
+            List<IDesignTimeBlockProperty> list = new List<IDesignTimeBlockProperty>();
+            list.AddRange(base.CreateDesignTimeProperties(new BlockPropertyDescriptor[]
+            {
+                YAM.ago
+            }));
+            base.AddProperties(list);
+            List<IPortDescriptor> ports = new List<IPortDescriptor>
+            {
+                YAM.agp,
+                YAM.agq,
+                YAM.agr,
+                YAM.ags
+            };
+            List<IDesignTimePort> list2 = base.CreateDesignTimePorts(ports);
+            // The optional ports go just before port JNM.hj when it exists, so they keep a fixed
+            // place in the port order; otherwise they are appended.
+            IDesignTimePort port = base.GetPort(JNM.hj);
+            int num = -1;
+            if (port != null)
+            {
+                num = base.Ports.IndexOf(port);
+            }
+            if (num > -1)
+            {
+                base.InsertPorts(num, list2);
+                return;
+            }
+            base.AddPorts(list2);
+        }
+
+        private void RemoveOptionalElements()
+        {
+            List<IDesignTimePort> list = new List<IDesignTimePort>();
+            // Ports are gathered first and removed afterwards, so base.Ports is not changed while
+            // it is being enumerated.
+            foreach (IDesignTimePort designTimePort in base.Ports)
+            {
+                if (designTimePort.Identifier == YAM.agp.Identifier || designTimePort.Identifier == YAM.agq.Identifier || designTimePort.Identifier == YAM.agr.Identifier || designTimePort.Identifier == YAM.ags.Identifier)
+                {
+                    list.Add(designTimePort);
+                }
+            }
+            base.RemovePorts(list);
+            List<IDesignTimeBlockProperty> list2 = new List<IDesignTimeBlockProperty>();
+            foreach (IDesignTimeBlockProperty designTimeBlockProperty in base.Properties)
+            {
+                if (designTimeBlockProperty.Identifier == YAM.ago.Identifier)
+                {
+                    list2.Add(designTimeBlockProperty);
+                }
+            }
+            base.RemoveProperties(list2);
+        }
+
+        protected override void OnPropertyDataTypeChanged(IDesignTimeBlockProperty property)
+        {
+            // The base handler runs first, then the old port pair is swapped for the pair matching
+            // the new data type.
+            base.OnPropertyDataTypeChanged(property);
+            if (property.Descriptor.Identifier == "Value")
+            {
+                base.RemovePorts(new List<IDesignTimePort>
+                {
+                    this.inputPort,
+                    this.outputPort
+                });
+                List<IDesignTimePort> list;
+                if (property.CurrentDataType == BBM.kn)
+                {
+                    list = base.CreateDesignTimePorts(new List<IPortDescriptor>
+                    {
+                        YAM.agd,
+                        YAM.agi
+                    });
+                }
+                else if (property.CurrentDataType == HBM.kq)
+                {
+                    list = base.CreateDesignTimePorts(new List<IPortDescriptor>
+                    {
+                        YAM.age,
+                        YAM.agj
+                    });
+                }
+                else if (property.CurrentDataType == JBM.kg)
+                {
+                    list = base.CreateDesignTimePorts(new List<IPortDescriptor>
+                    {
+                        YAM.agf,
+                        YAM.agk
+                    });
+                }
+                else if (property.CurrentDataType == GBM.ky)
+                {
+                    list = base.CreateDesignTimePorts(new List<IPortDescriptor>
+                    {
+                        YAM.agg,
+                        YAM.agl
+                    });
+                }
+                else
+                {
+                    // Any data type outside the five handled here throws, so adding a type to the
+                    // descriptor's allowed list needs a matching port pair here too.
+                    if (!(property.CurrentDataType == NBM.kl))
+                    {
+                        throw new InvalidOperationException(string.Format("Invalid data type encountered: {0}", property.CurrentDataType));
+                    }
+                    list = base.CreateDesignTimePorts(new List<IPortDescriptor>
+                    {
+                        YAM.agh,
+                        YAM.agm
+                    });
+                }
+                if (list != null)
+                {
+                    // Each list is created as input then output, so index 0 is the input port and
+                    // index 1 is the output port.
+                    this.inputPort = (IDesignTimeDataPort)list[0];
+                    this.outputPort = (IDesignTimeDataPort)list[1];
+                    base.AddPorts(list);
+                }
+                base.TargetDisplayName = string.Format("\"{0}\"", property.Value);
+            }
+        }
+
+        private void UpdateValueProperty()
+        {
+            // When the output port reports PBM.ku, the value property falls back to NBM.kl's
+            // descriptor; otherwise the port type must be a TBM to cast.
+            BlockPropertyDescriptor blockPropertyDescriptor = (this.outputPort.CurrentDataType == PBM.ku) ? NBM.kl.S(this.valuePropertyDescriptor) : ((TBM)this.outputPort.CurrentDataType).S(this.valuePropertyDescriptor);
+            int num4;
+            int num5;
+            IDesignTimeBlockProperty designTimeBlockProperty = this.FindPropertyByIdentifier("Value", out num4, out num5);
+            // Index -1 means there is no "Value" property yet (first call from the constructor),
+            // so one is added; otherwise it is replaced in place at the same index.
+            if (num4 == -1)
+            {
+                base.AddProperties(base.CreateDesignTimeProperties(new BlockPropertyDescriptor[]
+                {
+                    blockPropertyDescriptor
+                }));
+            }
+            else
+            {
+                IDesignTimeBlockProperty designTimeBlockProperty4 = base.CreateDesignTimeProperties(new BlockPropertyDescriptor[]
+                {
+                    blockPropertyDescriptor
+                })[0];
+
+                if (this.pendingPersistentValue != null)
+                {
+                    // Non-empty values of type BBM.kn have the current culture's currency decimal
+                    // separator changed to the invariant one before parsing, e.g. "1,5" becomes
+                    // "1.5" when the current culture uses a comma.
+                    if (!string.IsNullOrEmpty(this.pendingPersistentValue.Value) && designTimeBlockProperty4.CurrentDataType == BBM.kn)
+                    {
+                        this.pendingPersistentValue.Value = ((NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator == NumberFormatInfo.InvariantInfo.CurrencyDecimalSeparator) ? this.pendingPersistentValue.Value : this.pendingPersistentValue.Value.Replace(NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator, NumberFormatInfo.InvariantInfo.CurrencyDecimalSeparator));
+                    }
+                    // If the persisted text does not parse, the property falls back to its initial
+                    // value and a warning is logged; loading carries on.
+                    if (!designTimeBlockProperty4.LoadPersistentValue(this.pendingPersistentValue))
+                    {
+                        designTimeBlockProperty4.ResetToInitialValue();
+                        string text = (base.DisplayName != null) ? (" '" + base.DisplayName + "'") : string.Empty;
+                        this.log.Warn("Failed to parse persistent value. Found '" + this.pendingPersistentValue.Value + "', expected '" + designTimeBlockProperty4.CurrentDataType.Name + "'. Initial value will be used. Block:" + text);
+                    }
+                    // Cleared so the persisted value is applied only once; later calls convert the
+                    // live value instead.
+                    this.pendingPersistentValue = null;
+                }
+                else if (designTimeBlockProperty.Value != null)
+                {
+                    object convertValue = designTimeBlockProperty.Value;
+                    // Going from GBM.ky to BBM.kn: text typed with the local decimal separator is
+                    // normalised to the invariant one before conversion.
+                    if (designTimeBlockProperty.CurrentDataType == GBM.ky && designTimeBlockProperty4.CurrentDataType == BBM.kn && NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator != NumberFormatInfo.InvariantInfo.CurrencyDecimalSeparator)
+                    {
+                        convertValue = convertValue.ToString().Replace(NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator, NumberFormatInfo.InvariantInfo.CurrencyDecimalSeparator);
+                    }
+                    try
+                    {
+                        // Going from BBM.kn to GBM.ky converts with the current culture, so the
+                        // resulting text shows the local decimal separator; every other pair uses
+                        // the invariant culture.
+                        if (designTimeBlockProperty4.CurrentDataType == GBM.ky && designTimeBlockProperty.CurrentDataType == BBM.kn)
+                        {
+                            designTimeBlockProperty4.Value = Convert.ChangeType(convertValue, designTimeBlockProperty4.CurrentDataType.DesignTimeValueType, NumberFormatInfo.CurrentInfo);
+                        }
+                        else
+                        {
+                            designTimeBlockProperty4.Value = Convert.ChangeType(convertValue, designTimeBlockProperty4.CurrentDataType.DesignTimeValueType, NumberFormatInfo.InvariantInfo);
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        // A failed conversion leaves the new property at its default value; the
+                        // warning is skipped while the block is loading.
+                        if (!base.IsLoading)
+                        {
+                            string text2 = (base.DisplayName != null) ? string.Format("{0} (ID: {1})", base.DisplayName, base.Id) : string.Empty;
+                            this.log.Warn(string.Concat(new string[]
+                            {
+                                "Failed to convert persistent value controlling data type ",
+                                designTimeBlockProperty.CurrentDataType.Name,
+                                " to ",
+                                designTimeBlockProperty4.CurrentDataType.Name,
+                                ". Default value will be used. Block: ",
+                                text2
+                            }));
+                        }
+                    }
+                }
+                List<IDesignTimeBlockProperty> list = new List<IDesignTimeBlockProperty>(base.Properties);
+                // The property list is copied and replaced as a whole so the new property keeps
+                // the old one's position.
+                list[num4] = designTimeBlockProperty4;
+                base.SetProperties(list);
+            }
+            // Looked up again because the property list may have just been replaced.
+            IDesignTimeBlockProperty designTimeBlockProperty5 = this.FindPropertyByIdentifier("Value", out num4, out num5);
+            base.TargetDisplayName = string.Format("\"{0}\"", (designTimeBlockProperty5 != null) ? designTimeBlockProperty5.Value : null);
+        }
+
+        private readonly ILog log = LogManager.GetLogger(typeof(ConstantDesignTimeBlock));
+
+        private readonly BlockPropertyDescriptor valuePropertyDescriptor;
+
+        private IDesignTimeDataPort inputPort;
+
+        private IDesignTimeDataPort outputPort;
+
+        private IPersistentWorkflowProperty pendingPersistentValue;
+    }
+}

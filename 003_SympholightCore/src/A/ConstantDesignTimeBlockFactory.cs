@@ -1,0 +1,37 @@
+using System;
+using SympholightCore.Workflow.Model;
+
+namespace A
+{
+    /// <summary>
+    /// Singleton factory for the constant block; instances are created only through the static
+    /// Instance.
+    /// </summary>
+    internal sealed class ConstantDesignTimeBlockFactory : DesignTimeBlockFactory
+    {
+        private ConstantDesignTimeBlockFactory() : base(YAM.agb, hierarchyElement)
+        {
+        }
+
+        public override bool CreatesInstanceBasedBlocks
+        {
+            get
+            {
+                return false;
+            }
+        }
+
+        internal override IDesignTimeBlock K(IDesignTimeWorkflowModel workflowModel, string typeIdentifier, double positionX, double positionY, Guid initialSize, Guid relativePosition, WorkflowScheduleModes scheduling, Guid id)
+        {
+            return new ConstantDesignTimeBlock(workflowModel, positionX, positionY, initialSize, relativePosition, scheduling, id);
+        }
+
+        /// <summary>
+        /// Palette entry for the block; its name and tooltip text here are shown as is, not
+        /// localised.
+        /// </summary>
+        private static readonly HierarchyElement hierarchyElement = new HierarchyElement("Constant", "Constant", 30, 2, string.Empty, "Provides a constant value", true, true, false);
+
+        public static ConstantDesignTimeBlockFactory Instance = new ConstantDesignTimeBlockFactory();
+    }
+}

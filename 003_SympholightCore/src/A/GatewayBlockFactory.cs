@@ -1,0 +1,50 @@
+using SympholightCore.Workflow.Engine;
+
+using System;
+
+
+namespace A
+{
+  /// <summary>
+  /// Passes a trigger through. It fires the output only when the block is initialized, enabled, and
+  /// run from the EXM.xr descriptor.
+  /// </summary>
+  internal sealed class GatewayBlock : RuntimeBlock
+  {
+    public GatewayBlock(RuntimeWorkflowModel model, INotifyInitialized initializedNotifier, SympholightCore.Workflow.Model.IBlockType blockType, Guid id, object data, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid instanceId, string name = null)
+      : base(model, initializedNotifier, blockType, id, data, scheduleMode, instanceId, name)
+    {
+    }
+
+    protected override bool RunInternal(object initiator, object initiatorDescriptor, RuntimePort remoteInitiator, out System.Collections.Generic.List<RuntimeBlock> waitingForBlocks, ref bool blockRequestedReschedule)
+    {
+      // Always returns an empty list rather than null.
+      waitingForBlocks = new System.Collections.Generic.List<RuntimeBlock>();
+
+      // The descriptor is compared by reference, not by value.
+      if (this.Initialized && this.Enabled && initiatorDescriptor == (object)EXM.xr)
+      {
+        IEM outputPort = this.GetPort(EXM.xq) as IEM;
+        // Does nothing if the port is missing or is not an IEM.
+        outputPort?.K();
+      }
+
+      return true;
+    }
+  }
+
+  internal sealed class GatewayBlockFactory : RuntimeBlockFactory
+  {
+    public GatewayBlockFactory()
+      : base(EXM.K)
+    {
+    }
+
+    public static GatewayBlockFactory Instance = new GatewayBlockFactory();
+
+    internal override RuntimeBlock K(RuntimeWorkflowModel model, INotifyInitialized initializedNotifier, Guid id, object data, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid instanceId)
+    {
+      return new GatewayBlock(model, initializedNotifier, EXM.K, id, data, scheduleMode, instanceId, null);
+    }
+  }
+}

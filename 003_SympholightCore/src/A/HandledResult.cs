@@ -1,0 +1,6 @@
+namespace A {
+	/// <summary>
+	/// Marks a request whose response was already written and closed by the handler.
+	/// </summary>
+	internal class HandledResult : YDB { }
+}

@@ -1,0 +1,358 @@
+namespace A
+{
+using System.CodeDom.Compiler;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using System.Runtime.Versioning;
+using System.Text;
+
+/// <summary>
+/// Class to produce the template output
+/// </summary>
+[GeneratedCode("Microsoft.VisualStudio.TextTemplating", "16.0.0.0")]
+internal class RLK : YLK
+{
+    private bool toggleState;
+
+    private readonly string failureMessage;
+
+    private readonly string successMessage;
+
+    private readonly bool artNetEnabled;
+
+    private readonly bool artNetSync;
+
+    private readonly bool artNetUseOptimizedTiming;
+
+    public RLK(string failureMessage, string successMessage, bool artnetEnabled, bool artNetsync, bool artnetOptimizedTiming)
+    {
+        this.failureMessage = failureMessage;
+        this.successMessage = successMessage;
+        this.artNetEnabled = artnetEnabled;
+        this.artNetSync = artNetsync;
+        this.artNetUseOptimizedTiming = artnetOptimizedTiming;
+    }
+
+    public virtual string E()
+    {
+        if (!string.IsNullOrEmpty(FailureMessage))
+        {
+            J(UPJ.E(175896));
+            J(this.ToStringHelper.E(FailureMessage));
+            J(UPJ.E(175941));
+        }
+
+        J(UPJ.E(139784));
+        if (!string.IsNullOrEmpty(SuccessMessage))
+        {
+            J(UPJ.E(175974));
+            J(this.ToStringHelper.E(SuccessMessage));
+            J(UPJ.E(175941));
+        }
+
+        J(UPJ.E(176023));
+        J(this.ToStringHelper.E(this.K()));
+        J(UPJ.E(176327));
+        J(this.ToStringHelper.E(ArtNetEnabled ? UPJ.E(176707) : ""));
+        J(UPJ.E(176724));
+        J(this.ToStringHelper.E(this.K()));
+        J(UPJ.E(177046));
+        J(this.ToStringHelper.E(ArtNetSync ? UPJ.E(176707) : ""));
+        J(UPJ.E(177424));
+        J(this.ToStringHelper.E(this.K()));
+        J(UPJ.E(178020));
+        J(this.ToStringHelper.E(ArtNetUseOptimizedTiming ? UPJ.E(176707) : ""));
+        J(UPJ.E(178468));
+
+        return this.GenerationEnvironment.ToString();
+    }
+
+    public string FailureMessage { get { return this.failureMessage; }  } 
+
+    public string SuccessMessage { get { return this.successMessage; }  } 
+
+    public bool ArtNetEnabled { get { return this.artNetEnabled; }  } 
+
+    public bool ArtNetSync { get { return this.artNetSync; }  } 
+
+    public bool ArtNetUseOptimizedTiming { get { return this.artNetUseOptimizedTiming; }  } 
+
+    public string K()
+    {
+        var result = this.toggleState ? A.UPJ.E(179471) : A.UPJ.E(179464);
+        this.toggleState = !this.toggleState;
+        return result;
+    }
+}
+
+/// <summary>
+/// Base class for this transformation
+/// </summary>
+[GeneratedCode("Microsoft.VisualStudio.TextTemplating", "16.0.0.0")]
+internal class YLK
+{
+    private global::System.Text.StringBuilder generationEnvironment;
+
+    private global::System.CodeDom.Compiler.CompilerErrorCollection errors;
+
+    private global::System.Collections.Generic.List<int> indentLengths;
+
+    private bool endsWithNewline;
+
+    private global::System.Collections.Generic.IDictionary<string, object> session;
+
+    private global::A.YLK.HLK toStringHelper = new global::A.YLK.HLK();
+
+    private string currentIndent = "";
+
+    public YLK()
+    {
+    }
+    
+    /// <summary>
+    /// The string builder that generation-time code is using to assemble generated output
+    /// </summary>
+    protected System.Text.StringBuilder GenerationEnvironment
+    {
+        get
+        {
+            if ((this.generationEnvironment == null))
+            {
+                this.generationEnvironment = new System.Text.StringBuilder();
+            }
+            return this.generationEnvironment;
+        }
+        set
+        {
+            this.generationEnvironment = value;
+        }
+    }
+    
+    /// <summary>
+    /// The error collection for the generation process
+    /// </summary>
+    public System.CodeDom.Compiler.CompilerErrorCollection Errors
+    {
+        get
+        {
+            if ((this.errors == null))
+            {
+                this.errors = new System.CodeDom.Compiler.CompilerErrorCollection();
+            }
+            return this.errors;
+        }
+    }
+    
+    private System.Collections.Generic.List<int> IndentLengths
+    {
+        get
+        {
+            if ((this.indentLengths == null))
+            {
+                this.indentLengths = new System.Collections.Generic.List<int>();
+            }
+            return this.indentLengths;
+        }
+    }
+    
+    /// <summary>
+    /// The current indent level of the generation-time code
+    /// </summary>
+    public string CurrentIndent
+    {
+        get
+        {
+            return this.currentIndent;
+        }
+    }
+    
+    /// <summary>
+    /// A dictionary of arbitrary values generation-time code can use to pass data around
+    /// </summary>
+    public virtual System.Collections.Generic.IDictionary<string, object> M
+    {
+        get
+        {
+            return this.session;
+        }
+        set
+        {
+            this.session = value;
+        }
+    }
+
+    public void J(string textToAppend)
+    {
+        if (string.IsNullOrEmpty(textToAppend))
+        {
+            return;
+        }
+        if (((this.GenerationEnvironment.Length == 0) 
+                    || this.endsWithNewline))
+        {
+            this.GenerationEnvironment.Append(this.currentIndent);
+            this.endsWithNewline = false;
+        }
+        if (textToAppend.EndsWith(global::System.Environment.NewLine, global::System.StringComparison.CurrentCulture))
+        {
+            this.endsWithNewline = true;
+        }
+        if ((this.currentIndent.Length == 0))
+        {
+            this.GenerationEnvironment.Append(textToAppend);
+            return;
+        }
+        textToAppend = textToAppend.Replace(global::System.Environment.NewLine, (global::System.Environment.NewLine + this.currentIndent));
+        if (this.endsWithNewline)
+        {
+            this.GenerationEnvironment.Append(textToAppend, 0, (textToAppend.Length - this.currentIndent.Length));
+            return;
+        }
+        this.GenerationEnvironment.Append(textToAppend);
+    }
+    
+    /// <summary>
+    /// Write text directly into the generated output
+    /// </summary>
+    public void U(string textToAppend)
+    {
+        this.J(textToAppend);
+        this.GenerationEnvironment.AppendLine();
+        this.endsWithNewline = true;
+    }
+    
+    /// <summary>
+    /// Write formatted text directly into the generated output
+    /// </summary>
+    public void K(string format, params object[] textToAppend)
+    {
+        this.J(string.Format(global::System.Globalization.CultureInfo.CurrentCulture, format, textToAppend));
+    }
+    
+    /// <summary>
+    /// Write formatted text directly into the generated output
+    /// </summary>
+    public void J(string format, params object[] textToAppend)
+    {
+        this.U(string.Format(global::System.Globalization.CultureInfo.CurrentCulture, format, textToAppend));
+    }
+    
+    /// <summary>
+    /// Raise an error
+    /// </summary>
+    public void P(string message)
+    {
+        global::System.CodeDom.Compiler.CompilerError error = new global::System.CodeDom.Compiler.CompilerError();
+        error.ErrorText = message;
+        this.Errors.Add(error);
+    }
+    
+    /// <summary>
+    /// Raise a warning
+    /// </summary>
+    public void D(string message)
+    {
+        global::System.CodeDom.Compiler.CompilerError error = new global::System.CodeDom.Compiler.CompilerError();
+        error.ErrorText = message;
+        error.IsWarning = true;
+        this.Errors.Add(error);
+    }
+    
+    /// <summary>
+    /// Increase the indent level
+    /// </summary>
+    public void F(string indent)
+    {
+        if ((indent == null))
+        {
+            throw new global::System.ArgumentNullException(UPJ.E(179480));
+        }
+        this.currentIndent = (this.currentIndent + indent);
+        this.IndentLengths.Add(indent.Length);
+    }
+    
+    /// <summary>
+    /// Remove the last indent that was added
+    /// </summary>
+    public string J()
+    {
+        string lastIndent = "";
+        if ((this.IndentLengths.Count > 0))
+        {
+            int indentLength = this.IndentLengths[(this.IndentLengths.Count - 1)];
+            this.IndentLengths.RemoveAt((this.IndentLengths.Count - 1));
+            if ((indentLength > 0))
+            {
+                lastIndent = this.currentIndent.Substring((this.currentIndent.Length - indentLength));
+                this.currentIndent = this.currentIndent.Remove((this.currentIndent.Length - indentLength));
+            }
+        }
+        return lastIndent;
+    }
+    
+    /// <summary>
+    /// Clear the indent
+    /// </summary>
+    public void K()
+    {
+        this.IndentLengths.Clear();
+        this.currentIndent = "";
+    }
+    
+    /// <summary>
+    /// Utility class to produce culture-oriented representation of an object as a string.
+    /// </summary>
+    public HLK ToStringHelper
+    {
+        get
+        {
+            return this.toStringHelper;
+        }
+    }
+    
+    public class HLK
+    {
+        private global::System.IFormatProvider formatProvider = global::System.Globalization.CultureInfo.InvariantCulture;
+
+        public HLK()
+        {
+        }
+
+        public System.IFormatProvider FormatProvider
+        {
+            get
+            {
+                return this.formatProvider;
+            }
+            set
+            {
+                if ((value != null))
+                {
+                    this.formatProvider = value;
+                }
+            }
+        }
+        
+        public string E(object value)
+        {
+            if ((value == null))
+            {
+                throw new System.ArgumentNullException(UPJ.E(351664));
+            }
+            System.Type type = value.GetType();
+            System.Reflection.MethodInfo method = type.GetMethod(UPJ.E(351695), new System.Type[] {
+                        typeof(System.IFormatProvider)});
+            if ((method == null))
+            {
+                return value.ToString();
+            }
+            else
+            {
+                return ((string)(method.Invoke(value, new object[] {
+                            this.formatProvider})));
+            }
+        }
+    }
+}
+}

@@ -1,0 +1,9 @@
+namespace A;
+
+/// <summary>
+/// Holds the shared data type used by 64-bit integer properties.
+/// </summary>
+internal static class Int64BlockProperty
+{
+    public static readonly ZEM<long> DataType = HBM.kq;
+}

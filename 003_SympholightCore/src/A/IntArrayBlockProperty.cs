@@ -1,0 +1,9 @@
+namespace A;
+
+/// <summary>
+/// Holds the shared data type used by int array properties.
+/// </summary>
+internal static class IntArrayBlockProperty
+{
+    public static readonly ZEM<int[]> DataType = XBM.kr;
+}

@@ -1,0 +1,18 @@
+using Torverex.Base.Data;
+using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Model.Descriptors;
+
+namespace A
+{
+	/// <summary>
+	/// Design-time property for value-description pairs. The class is not sealed, so it can be
+	/// specialised per pair type.
+	/// </summary>
+	internal class JNX<TPair> : DesignTimeBlockProperty<TPair> where TPair : ValueDescriptionPair
+	{
+		public JNX(BlockPropertyDescriptor descriptor, IDesignTimeBlock owner, TPair initialValue)
+			: base(descriptor, owner, initialValue)
+		{
+		}
+	}
+}

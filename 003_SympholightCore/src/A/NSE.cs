@@ -1,0 +1,41 @@
+using SympholightCore.Workflow.Model;
+using System;
+
+#pragma warning disable CS0114 // Member hides inherited member; missing override keyword
+
+namespace A
+{
+    internal sealed class NSE : DesignTimeBlockFactory
+    {
+        private NSE()
+            : base(VSE.H, Hierarchy)
+        {
+        }
+
+        /// <summary>
+        /// Static initialisers run in textual order, so this must stay above aco. Otherwise the
+        /// base constructor would receive a null hierarchy.
+        /// </summary>
+        private static readonly HierarchyElement Hierarchy =
+            new HierarchyElement(@"Events", @"Time Delay", 70, 10, @"", @"Misc", true, true, false);
+
+        /// <summary>
+        /// A single shared factory, because the constructor is private.
+        /// </summary>
+        public static NSE aco = new NSE();
+
+        public override bool CreatesInstanceBasedBlocks
+        {
+            get { return false; }
+        }
+
+        internal override IDesignTimeBlock H(IDesignTimeWorkflowModel V,
+            string Name, double Left, double Top, Guid TypeMajorVersion, Guid TypeId,
+            WorkflowScheduleModes
+                ScheduleMode, Guid
+                BlockId)
+        {
+            return new SSE(V, Left, Top, TypeMajorVersion, TypeId, ScheduleMode, BlockId);
+        }
+    }
+}

@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SympholightCore.Workflow.Engine;
+using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Model.DataTypes;
+using SympholightCore.Workflow.Model.Descriptors;
+using Torverex.Base.Data;
+namespace A
+{
+    /// <summary>
+    /// Block data type for optional doubles, accepting long, int and float as inputs.
+    /// </summary>
+    internal sealed class NullableDoubleBlockDataType : ZEM<double?>
+    {
+        private NullableDoubleBlockDataType() : base(OPS.K(11949), true, Torverex.Base.Data.Serialization.NullableDoubleSerializer.Instance)
+        {
+        }
+
+        public static NullableDoubleBlockDataType Instance = new NullableDoubleBlockDataType();
+        public override IDesignTimePort CreateDesignTimeInstance(IDesignTimeBlock owner, IPortDescriptor description)
+        {
+            return new MVM((DataPortDescriptor)description, owner);
+        }
+
+        public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, BlockPropertyDescriptor description)
+        {
+            global::SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor<double?, double?> typedDescription = (global::SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor<double?, double?>)description;
+            return new QNM(typedDescription, owner, typedDescription.InitialValue);
+        }
+
+        /// <summary>
+        /// Conversions from long, int and float widen to double. Large long values can lose
+        /// precision.
+        /// </summary>
+        protected override bool K(Type type)
+        {
+            return type == typeof(long) || type == typeof(int) || type == typeof(float);
+        }
+
+        protected override double? D<TValue>(TValue value)
+        {
+            // The result is never null, because a successful conversion always yields a value.
+            return new double?(Convert.ToDouble((object)value));
+        }
+
+        public override RuntimePort M(RuntimeBlock block, IPortDescriptor descriptor, IPortAttribute[] attributes)
+        {
+            return new RuntimeDataPort<double?>(block, (DataPortDescriptor)descriptor, this, attributes);
+        }
+
+        public override RuntimeBlockProperty M(RuntimeBlock block, BlockPropertyDescriptor descriptor)
+        {
+            var typedDescriptor = (global::SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor<double?, double?>)descriptor;
+            return new XEM(block, typedDescriptor, typedDescriptor.InitialValue);
+        }
+
+        public override BlockPropertyDescriptor S(BlockPropertyDescriptor description)
+        {
+            var dataTypes = description.DataTypes != null ? new HashSet<IBlockDataType>(description.DataTypes) : new HashSet<IBlockDataType>();
+            dataTypes.Remove(Instance);
+            dataTypes.Add(description.Type);
+            // The initial value starts at 0 rather than null, so rebuilt descriptors always hold a
+            // number.
+            double initialValue = 0d;
+            var range = (BlockPropertyValueRangeAttribute)description.GetAttribute(BlockPropertyValueRangeAttribute.AttributeID);
+            if (range != null) {
+                // The default is passed to E with the range bounds, so a range such as [5,10] can
+                // move it off zero.
+                initialValue = ZBM<double?, double?>.E(initialValue, (double)range.Min, (double)range.Max);
+            }
+            var result = new NullableDoubleBlockPropertyDescriptor(description.Identifier, description.DisplayName, initialValue, description.Access, description.Description, description.Category, dataTypes.ToArray());
+            result.M(description.GetAttributes());
+            return result;
+        }
+    } // class
+} // ns

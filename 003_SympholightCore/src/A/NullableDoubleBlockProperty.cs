@@ -1,0 +1,9 @@
+namespace A;
+
+/// <summary>
+/// Holds the shared data type used by nullable double properties.
+/// </summary>
+internal static class NullableDoubleBlockProperty
+{
+    public static readonly ZEM<double?> DataType = LBM.kt;
+}

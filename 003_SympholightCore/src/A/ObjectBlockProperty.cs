@@ -1,0 +1,9 @@
+namespace A;
+
+/// <summary>
+/// Holds the shared data type used by object properties.
+/// </summary>
+internal static class ObjectBlockProperty
+{
+    public static readonly ZEM<object> DataType = PBM.ku;
+}

@@ -1,0 +1,11 @@
+using Torverex.Scripting.Compatibility;
+
+namespace A;
+
+/// <summary>
+/// Holds the shared data type used by ProPhotoColor properties.
+/// </summary>
+internal static class ProPhotoColorBlockProperty
+{
+    public static readonly ZEM<ProPhotoColor> DataType = ABM.kv;
+}

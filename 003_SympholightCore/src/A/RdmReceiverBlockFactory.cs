@@ -1,0 +1,44 @@
+using Torverex.Base.Threading;
+using Torverex.Devices.Interfaces.Rdm;
+using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Model.Design;
+using System;
+
+namespace A
+{
+  internal sealed class RdmReceiverBlockFactory : DesignTimeBlockFactory
+  {
+    /// <summary>
+    /// Places the receiver in the same RDM group, with sort value 12, so it comes after the sender.
+    /// </summary>
+    private static readonly HierarchyElement Hierarchy = new HierarchyElement("RDM", "Receiver", 95, 12, string.Empty, "Receiver", true, true, false);
+    private readonly SympholightRdmManager rdmManager;
+    private readonly XAB systemModelProvider;
+    private readonly ISynchronizationTarget synchronizationTarget;
+
+    public RdmReceiverBlockFactory(SympholightRdmManager rdmManager, XAB systemModelProvider, ISynchronizationTarget synchronizationTarget)
+      : base(TOE.we, RdmReceiverBlockFactory.Hierarchy)
+    {
+      this.rdmManager = rdmManager;
+      this.systemModelProvider = systemModelProvider;
+      this.synchronizationTarget = synchronizationTarget;
+    }
+
+    public override bool CreatesInstanceBasedBlocks => false;
+
+    internal override IDesignTimeBlock H(
+      IDesignTimeWorkflowModel workflowModel,
+      string name,
+      double x,
+      double y,
+      Guid id,
+      Guid parentId,
+      WorkflowScheduleModes scheduleMode,
+      Guid groupId)
+    {
+      // The name argument is not used. Every receiver gets the same manager, provider and
+      // synchronization target, which keeps the shared controller cache consistent across blocks.
+      return new RdmReceiverDesignTimeBlock(workflowModel, x, y, id, parentId, scheduleMode, groupId, this.rdmManager, this.systemModelProvider, this.synchronizationTarget);
+    }
+  }
+}

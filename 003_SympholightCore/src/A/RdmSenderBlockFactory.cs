@@ -1,0 +1,40 @@
+using Torverex.Contracts.Internal.RdmCommand;
+using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Model.Design;
+using System;
+
+namespace A
+{
+  internal sealed class RdmSenderBlockFactory : DesignTimeBlockFactory
+  {
+    /// <summary>
+    /// Places this block in the RDM group of the block hierarchy, with sort values 95 and 0.
+    /// </summary>
+    private static readonly HierarchyElement Hierarchy = new HierarchyElement("RDM", "General", 95, 0, string.Empty, "SenderBlock", true, true, false);
+    private readonly IRdmCommandTemplateLibraryManager templateLibraryManager;
+
+    public RdmSenderBlockFactory(IRdmCommandTemplateLibraryManager templateLibraryManager)
+      : base(UOE.wa, RdmSenderBlockFactory.Hierarchy)
+    {
+      this.templateLibraryManager = templateLibraryManager;
+    }
+
+    /// <summary>
+    /// Blocks created here do not depend on a particular instance.
+    /// </summary>
+    public override bool CreatesInstanceBasedBlocks => false;
+
+    internal override IDesignTimeBlock H(
+      IDesignTimeWorkflowModel workflowModel,
+      string name,
+      double x,
+      double y,
+      Guid id,
+      Guid parentId,
+      WorkflowScheduleModes scheduleMode,
+      Guid groupId)
+    {
+      return new DOE(workflowModel, x, y, id, parentId, scheduleMode, groupId, this.templateLibraryManager);
+    }
+  }
+}

@@ -1,0 +1,208 @@
+namespace A {
+    using SympholightCore.Workflow.Model;
+    using SympholightCore.Workflow.Model.DataTypes;
+    using SympholightCore.Workflow.Model.Descriptors;
+    using System;
+
+    internal static partial class VRS {
+
+        public static readonly IBlockType Definition;
+
+        public static readonly InterchangeableInputDescriptor TextInput;
+
+        public static readonly InterchangeableInputDescriptor EnableInput;
+
+        static VRS() {
+            // The port and the property share the same name and label keys, so the input can
+            // switch between the two forms. It starts as a port, and when used as a property it
+            // defaults to an empty string.
+            VRS.TextInput = new InterchangeableInputDescriptor(new StringPortDescriptor(OPS.K(142236), OPS.K(145127), PortDirection.In, AllowedPortModes.Both), new StringBlockPropertyDescriptor(OPS.K(142236), OPS.K(145127), "", WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
+            VRS.bjh = new StringPortDescriptor(OPS.K(145142), OPS.K(145157), PortDirection.Out, AllowedPortModes.Both, null);
+            // Enable defaults to true, so an unconnected block stays active. The same keys and
+            // default are repeated in HRS and LRS, so a change here should be made there too.
+            VRS.EnableInput = new InterchangeableInputDescriptor(new BoolPortDescriptor(OPS.K(142504), OPS.K(142523), PortDirection.In, AllowedPortModes.Both), new BoolBlockPropertyDescriptor(OPS.K(142504), OPS.K(142523), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
+            VRS.bji = new BoolPortDescriptor(OPS.K(142538), OPS.K(142563), PortDirection.Out, AllowedPortModes.Both, null);
+            IPortDescriptor[] ports = new IPortDescriptor[] {VRS.bjh, VRS.bji};
+            InterchangeableInputDescriptor[] interchangeableInputs = new InterchangeableInputDescriptor[] {VRS.TextInput, VRS.EnableInput};
+            // The attributes are added after the arrays are filled. This works because the arrays
+            // hold references to the same descriptor objects, not copies taken at that point.
+            VRS.TextInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            VRS.EnableInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            // Only the two outputs get ScheduleBlock on resume. The inputs are left with whatever
+            // default the framework applies.
+            VRS.bjh.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
+            VRS.bji.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
+            // Definition is built last so the BlockType receives descriptors that already carry
+            // every attribute added above. Moving this line earlier would hand it ports that have
+            // not been tagged yet.
+            VRS.Definition = new BlockType(OPS.K(145174), OPS.K(145199), true, ports, null, interchangeableInputs);
+        }
+    }
+
+    /// <summary>
+    /// This is the design-time block that places this kind of block on the editing surface. It adds
+    /// nothing to TargetBasedDesignTimeBlock beyond the fixed constant.
+    /// </summary>
+    internal class BRS : TargetBasedDesignTimeBlock {
+
+        /// <summary>
+        /// Every design-time block in this file passes the same constant 80.0 to the base. Change
+        /// them together if they are meant to match.
+        /// </summary>
+        public BRS(IDesignTimeWorkflowModel model, IBlockType blockType, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleModes, Guid targetId)
+            : 
+                base(model, blockType, name, x, y, id, parentId, scheduleModes, targetId, 80.0) {
+        }
+    }
+
+    internal static class CRS {
+
+        public static readonly IBlockType Definition;
+
+        public static readonly EventInPortDescriptor FirstEventInput;
+
+        public static readonly EventInPortDescriptor SecondEventInput;
+
+        public static readonly EventInPortDescriptor ThirdEventInput;
+
+        public static readonly EventInPortDescriptor FourthEventInput;
+
+        internal static readonly InterchangeableInputDescriptor TextInput;
+
+        static CRS() {
+            CRS.FirstEventInput = new EventInPortDescriptor(OPS.K(145592), OPS.K(145611), null);
+            CRS.SecondEventInput = new EventInPortDescriptor(OPS.K(145632), OPS.K(145657), null);
+            CRS.ThirdEventInput = new EventInPortDescriptor(OPS.K(145684), OPS.K(145701), null);
+            CRS.FourthEventInput = new EventInPortDescriptor(OPS.K(145720), OPS.K(145737), null);
+            // Unlike the other blocks, this text input starts in Property mode and its port is
+            // Passive only. Its value therefore comes from the setting unless the user switches it
+            // to a port.
+            CRS.TextInput = new InterchangeableInputDescriptor(new StringPortDescriptor(OPS.K(145756), OPS.K(145769), PortDirection.In, AllowedPortModes.Passive, null), new StringBlockPropertyDescriptor(OPS.K(145756), OPS.K(145769), "", WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(145800)), InterchangeableInputType.Property);
+            // The four event inputs are listed in declaration order. This array order is the order
+            // the block type receives them.
+            IPortDescriptor[] ports = new IPortDescriptor[] {CRS.FirstEventInput, CRS.SecondEventInput, CRS.ThirdEventInput, CRS.FourthEventInput};
+            // An empty array is passed here, where VRS passes null for the properties. Keep
+            // whichever form BlockType expects for a block with no settings.
+            BlockPropertyDescriptor[] properties = new BlockPropertyDescriptor[0];
+            InterchangeableInputDescriptor[] interchangeableInputs = new InterchangeableInputDescriptor[] {CRS.TextInput};
+            CRS.TextInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            CRS.Definition = new BlockType(OPS.K(145885), OPS.K(145914), true, ports, properties, interchangeableInputs);
+        }
+    }
+
+    internal class URS : TargetBasedDesignTimeBlock {
+        public URS(IDesignTimeWorkflowModel model, IBlockType blockType, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleModes, Guid targetId)
+            : 
+                base(model, blockType, name, x, y, id, parentId, scheduleModes, targetId, 80.0) {
+        }
+    }
+
+    internal static partial class HRS {
+
+        public static readonly IBlockType Definition;
+
+        public static readonly BoolBlockPropertyDescriptor FirstFlagProperty;
+
+        public static readonly BoolBlockPropertyDescriptor SecondFlagProperty;
+
+        public static readonly InterchangeableInputDescriptor EnableInput;
+
+        static HRS() {
+            // This dynamic port accepts either a double or the QVM.K type. The matching output
+            // below takes the same two types.
+            HRS.bjn = new DynamicPortDescriptor(OPS.K(146375), OPS.K(146396), PortDirection.In, AllowedPortModes.Passive, null, new IBlockDataType[] {DoubleBlockProperty.Type, QVM.K});
+            // The output is Active-only, while the input above is Passive-only.
+            HRS.D = new DynamicPortDescriptor(OPS.K(146419), OPS.K(146436), PortDirection.Out, AllowedPortModes.Active, null, new IBlockDataType[] {DoubleBlockProperty.Type, QVM.K});
+            // Both flag settings default to true. The third key passed to each is an extra text
+            // key, separate from the name and label.
+            HRS.FirstFlagProperty = new BoolBlockPropertyDescriptor(OPS.K(142584), OPS.K(142651), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(142706));
+            HRS.SecondFlagProperty = new BoolBlockPropertyDescriptor(OPS.K(142920), OPS.K(142971), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(143026));
+            HRS.EnableInput = new InterchangeableInputDescriptor(new BoolPortDescriptor(OPS.K(142504), OPS.K(142523), PortDirection.In, AllowedPortModes.Both), new BoolBlockPropertyDescriptor(OPS.K(142504), OPS.K(142523), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
+            HRS.bjr = new BoolPortDescriptor(OPS.K(142538), OPS.K(142563), PortDirection.Out, AllowedPortModes.Both, null);
+            IPortDescriptor[] ports = new IPortDescriptor[] {HRS.bjn, HRS.D, HRS.bjr};
+            BlockPropertyDescriptor[] properties = new BlockPropertyDescriptor[] {HRS.FirstFlagProperty, HRS.SecondFlagProperty};
+            InterchangeableInputDescriptor[] interchangeableInputs = new InterchangeableInputDescriptor[] {HRS.EnableInput};
+            HRS.EnableInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            // Here the plain ports are also marked unqueued, not just the interchangeable input.
+            HRS.bjn.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            HRS.D.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            HRS.bjr.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            // Of the two outputs, only D and bjr get the resume attribute. The input bjn does not.
+            HRS.D.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
+            HRS.bjr.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
+            HRS.Definition = new BlockType(OPS.K(146461), OPS.K(146488), true, ports, properties, interchangeableInputs);
+        }
+    }
+
+    internal class XRS : TargetBasedDesignTimeBlock {
+
+        public XRS(IDesignTimeWorkflowModel model, IBlockType blockType, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleModes, Guid targetId)
+            : 
+                base(model, blockType, name, x, y, id, parentId, scheduleModes, targetId, 80.0) {
+        }
+    }
+
+    internal static partial class LRS {
+
+        public static readonly IBlockType Definition;
+
+        public static readonly InterchangeableInputDescriptor FirstTextInput;
+
+        public static readonly InterchangeableInputDescriptor SecondTextInput;
+
+        public static readonly InterchangeableInputDescriptor ThirdTextInput;
+
+        public static readonly EventOutPortDescriptor FirstEventOutput;
+
+        public static readonly EventOutPortDescriptor SecondEventOutput;
+
+        public static readonly InterchangeableInputDescriptor ConditionInput;
+
+        public static readonly InterchangeableInputDescriptor EnableInput;
+
+        public static readonly BoolBlockPropertyDescriptor FirstFlagProperty;
+
+        public static readonly BoolBlockPropertyDescriptor SecondFlagProperty;
+
+        static LRS() {
+            LRS.FirstTextInput = new InterchangeableInputDescriptor(new StringPortDescriptor(OPS.K(142215), OPS.K(142236), PortDirection.In, AllowedPortModes.Both), new StringBlockPropertyDescriptor(OPS.K(142215), OPS.K(142236), "", WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
+            LRS.SecondTextInput = new InterchangeableInputDescriptor(new StringPortDescriptor(OPS.K(142245), OPS.K(142278), PortDirection.In, AllowedPortModes.Both), new StringBlockPropertyDescriptor(OPS.K(142245), OPS.K(142278), "", WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
+            LRS.ThirdTextInput = new InterchangeableInputDescriptor(new StringPortDescriptor(OPS.K(142309), OPS.K(142332), PortDirection.In, AllowedPortModes.Both), new StringBlockPropertyDescriptor(OPS.K(142309), OPS.K(142332), "", WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
+            LRS.FirstEventOutput = new EventOutPortDescriptor(OPS.K(146807), OPS.K(146838), null);
+            LRS.SecondEventOutput = new EventOutPortDescriptor(OPS.K(146859), OPS.K(146888), null);
+            // The condition defaults to true, the same as Enable.
+            LRS.ConditionInput = new InterchangeableInputDescriptor(new BoolPortDescriptor(OPS.K(142453), OPS.K(142468), PortDirection.In, AllowedPortModes.Both), new BoolBlockPropertyDescriptor(OPS.K(142453), OPS.K(142468), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
+            // The label key 122697 lies outside the range used by the surrounding descriptors.
+            LRS.bjw = new BoolPortDescriptor(OPS.K(142479), OPS.K(122697), PortDirection.Out, AllowedPortModes.Both, null);
+            LRS.EnableInput = new InterchangeableInputDescriptor(new BoolPortDescriptor(OPS.K(142504), OPS.K(142523), PortDirection.In, AllowedPortModes.Both), new BoolBlockPropertyDescriptor(OPS.K(142504), OPS.K(142523), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
+            LRS.bjx = new BoolPortDescriptor(OPS.K(142538), OPS.K(142563), PortDirection.Out, AllowedPortModes.Both, null);
+            // This shares its name and label keys with HRS.FirstFlagProperty but uses a different
+            // extra key (143645 instead of 142706). SecondFlagProperty keeps the same extra key in
+            // both blocks.
+            LRS.FirstFlagProperty = new BoolBlockPropertyDescriptor(OPS.K(142584), OPS.K(142651), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(143645));
+            LRS.SecondFlagProperty = new BoolBlockPropertyDescriptor(OPS.K(142920), OPS.K(142971), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(143026));
+            // Port order here is bjw, then SecondEventOutput before FirstEventOutput, then bjx.
+            // This is not declaration order, and whatever reads this array sees this order.
+            IPortDescriptor[] ports = new IPortDescriptor[] {LRS.bjw, LRS.SecondEventOutput, LRS.FirstEventOutput, LRS.bjx};
+            BlockPropertyDescriptor[] properties = new BlockPropertyDescriptor[] {LRS.FirstFlagProperty, LRS.SecondFlagProperty};
+            // ConditionInput is listed first, ahead of the three text inputs and Enable.
+            InterchangeableInputDescriptor[] interchangeableInputs = new InterchangeableInputDescriptor[] {LRS.ConditionInput, LRS.FirstTextInput, LRS.SecondTextInput, LRS.ThirdTextInput, LRS.EnableInput};
+            LRS.ConditionInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            LRS.FirstTextInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            LRS.SecondTextInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            LRS.ThirdTextInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            LRS.EnableInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            LRS.bjx.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
+            LRS.bjw.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
+            LRS.Definition = new BlockType(OPS.K(146907), OPS.K(146946), true, ports, properties, interchangeableInputs);
+        }
+    }
+
+    internal class PRS : TargetBasedDesignTimeBlock {
+
+        public PRS(IDesignTimeWorkflowModel model, IBlockType blockType, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleModes, Guid targetId)
+            : 
+                base(model, blockType, name, x, y, id, parentId, scheduleModes, targetId, 80.0) {
+        }
+    }
+}

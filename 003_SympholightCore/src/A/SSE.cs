@@ -1,0 +1,17 @@
+using SympholightCore.Workflow.Model;
+using System;
+
+namespace A
+{
+    internal sealed class SSE : DesignTimeBlock
+    {
+        /// <summary>
+        /// A design-time instance of the Time Delay block type.
+        /// </summary>
+        public SSE(IDesignTimeWorkflowModel V,
+            double Left, double Top, Guid TypeMajorVersion, Guid TypeId, WorkflowScheduleModes ScheduleMode, Guid BlockId)
+            : base(V, VSE.H, Left, Top, TypeMajorVersion, TypeId, ScheduleMode, BlockId)
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace A
+{
+	/// <summary>
+	/// Shared access point to the object data type.
+	/// </summary>
+	internal static class TNX
+	{
+		public static readonly UEK<object> E = HBX.kj;
+	}
+}

@@ -1,0 +1,11 @@
+using SympholightCore.Workflow.Model.DataTypes;
+
+namespace A;
+
+/// <summary>
+/// Holds the shared data type used by TimeValuePair array properties.
+/// </summary>
+internal static class TimeValuePairArrayBlockProperty
+{
+    public static readonly ZEM<TimeValuePair[]> DataType = YEM.la;
+}

@@ -1,0 +1,13 @@
+using System.ComponentModel;
+
+namespace SympholightCore.ActionPad.Controls.ContentModel
+{
+    /// <summary>
+    /// Outline shapes offered for a colour picker.
+    /// </summary>
+    public enum ApColorPickerShapeMode
+    {
+        [Description("Round Rectangle")] RoundRectangle,
+        [Description("Box")] Box
+    }
+}

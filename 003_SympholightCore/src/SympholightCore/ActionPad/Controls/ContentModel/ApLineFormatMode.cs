@@ -1,0 +1,14 @@
+using System.ComponentModel;
+
+namespace SympholightCore.ActionPad.Controls.ContentModel
+{
+    /// <summary>
+    /// Text layout modes for a label.
+    /// </summary>
+    public enum ApLineFormatMode
+    {
+        [Description("Single Line")] SingleLine,
+        [Description("Multi Line")] MultiLine,
+        [Description("Word Wrap")] WordWrap
+    }
+}

@@ -1,0 +1,13 @@
+using System.ComponentModel;
+
+namespace SympholightCore.ActionPad.Controls.ContentModel
+{
+    /// <summary>
+    /// Selects whether the inactive or active look is previewed.
+    /// </summary>
+    public enum ApPreviewMode
+    {
+        [Description("Inactive")] Inactive,
+        [Description("Active")] Active
+    }
+}

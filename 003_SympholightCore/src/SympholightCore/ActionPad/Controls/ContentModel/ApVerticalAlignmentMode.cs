@@ -1,0 +1,14 @@
+using System.ComponentModel;
+
+namespace SympholightCore.ActionPad.Controls.ContentModel
+{
+    /// <summary>
+    /// Vertical alignment; Center is shown as "Middle".
+    /// </summary>
+    public enum ApVerticalAlignmentMode
+    {
+        [Description("Top")] Top,
+        [Description("Middle")] Center,
+        [Description("Bottom")] Bottom
+    }
+}

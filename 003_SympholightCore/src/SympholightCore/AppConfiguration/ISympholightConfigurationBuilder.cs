@@ -1,0 +1,12 @@
+using Torverex.Contracts.Internal;
+
+namespace SympholightCore.AppConfiguration
+{
+    public interface ISympholightConfigurationBuilder
+    {
+        /// <summary>
+        /// Produces the internal configuration.
+        /// </summary>
+        ISympholightConfigurationInternal Build();
+    }
+}

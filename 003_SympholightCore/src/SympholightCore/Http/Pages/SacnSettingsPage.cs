@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Specialized;
+using System.Net;
+using Torverex.Contracts.Internal;
+using log4net;
+using SympholightCore.Http.Core;
+
+namespace SympholightCore.Http.Pages
+{
+	/// <summary>
+	/// Displays sACN settings
+	/// </summary>
+	internal class SacnSettingsPage : SettingsPage
+	{
+		/// <summary>
+		/// Constructor
+		/// </summary>
+		public SacnSettingsPage(ISympholightConfigurationInternal config, IPathHelper paths)
+		{
+			Title = Loc.Strings.BrowserUiSacnText;
+			Uri = Loc.Strings.BrowserUiSacnUrl;
+			m_config = config;
+			m_paths = paths;
+		}
+
+		/// <summary>
+		/// 
+		/// </summary>
+		public string Title { get; private set; }
+		/// <summary>
+		/// 
+		/// </summary>
+        public string Uri { get; private set; }
+
+        /// <summary>
+        /// 
+        /// </summary>
+        public bool IsTopLevelPage => true;
+
+		/// <summary>
+		/// 
+		/// </summary>
+		/// <param name="ctx"></param>
+		/// <param name="cur"></param>
+		/// <param name="path"></param>
+		/// <param name="isRest"></param>
+		/// <param name="query"></param>
+		/// <returns></returns>
+		public EPage[] GetPages(HttpContext ctx, UPage cur, string path, bool isRest, NameValueCollection query)
+		{
+			string message = null;
+			string response = null;
+
+			var reqUri = query?[Loc.Strings.BrowserUiRequestedUri];
+			if (reqUri == Loc.Strings.BrowserUiSacnUrl && ctx.Request.HttpMethod == HttpMethod.Post)
+			{
+				var sacn = query[Loc.Strings.BrowserUiSacnEnable];
+				var sacnNo = query[Loc.Strings.BrowserUiSacnNoOptimize];
+				m_config.SacnEnabled = !string.IsNullOrEmpty(sacn) && sacn == Loc.Strings.BrowserUiOnValueText;
+				m_config.SacnUseOptimizedTiming = !string.IsNullOrEmpty(sacnNo) && sacnNo == Loc.Strings.BrowserUiOnValueText;
+				response = Loc.Strings.BrowserUiSacnResponseOk;
+				if (!SaveSettings())
+					message = Loc.Strings.BrowserUiSacnMessage;
+			}
+
+			var sacnPage = new SacnSettingsPageContent(message, response, m_config.SacnEnabled, m_config.SacnUseOptimizedTiming);
+			sacnPage.Filename = Loc.Strings.BrowserUiPageFilenameFormat;
+			var jsonResult = sacnPage.ProduceOutput();
+			EPage[] pages = new EPage[] { new HttpPage(Title, jsonResult, HttpStatusCode.OK, null) };
+			return pages;
+		}
+
+		private bool SaveSettings()
+		{
+			try
+			{
+                using (var s = new System.IO.FileInfo(m_paths.GetPath(RootPathKind.Persist, VersionedPath.Versioned, Loc.Strings.BrowserUiNetworkSslSettingsFilename)).Open(System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.Read))
+				{
+					m_config.SaveToXml(s);
+					return true;
+				}
+			}
+			catch (Exception)
+			{
+				m_log.Warn(Loc.Strings.BrowserUiSacnLogMessage);
+			}
+			return false;
+		}
+
+		private readonly ILog m_log = LogManager.GetLogger(Loc.Strings.LogRepositoryName, Loc.Strings.HttpServerLoggerName);
+		private readonly ISympholightConfigurationInternal m_config;
+		private readonly IPathHelper m_paths;
+	}
+}

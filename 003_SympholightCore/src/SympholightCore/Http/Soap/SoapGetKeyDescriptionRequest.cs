@@ -1,0 +1,12 @@
+using System.Xml.Serialization ;
+
+namespace SympholightCore.Http.Soap;
+
+/// <summary>
+/// Carries no fields; the element name alone selects the operation.
+/// </summary>
+[Serializable]
+public class SoapGetKeyDescriptionRequest : SoapBodyContent
+{
+    public SoapGetKeyDescriptionRequest() { }
+}

@@ -1,0 +1,15 @@
+using System.Xml.Serialization ;
+
+namespace SympholightCore.Http.Soap;
+
+/// <summary>
+/// Reads current values of the listed keys.
+/// </summary>
+[Serializable]
+public class SoapGetValuesRequest : SoapBodyContent
+{
+    public SoapGetValuesRequest() { }
+
+    [XmlElement( Namespace = String.Empty, ElementName = "Keys" )]
+    public KeySetRoot Keys { get ; set ; }
+}

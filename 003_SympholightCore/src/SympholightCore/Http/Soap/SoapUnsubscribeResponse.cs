@@ -1,0 +1,10 @@
+namespace SympholightCore.Http.Soap;
+
+/// <summary>
+/// Empty reply confirming Unsubscribe.
+/// </summary>
+[Serializable]
+public class SoapUnsubscribeResponse : SoapBodyContent
+{
+    public SoapUnsubscribeResponse() { }
+}

@@ -1,0 +1,342 @@
+using Autofac;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+using System.Xml.Serialization;
+using Torverex.Base.Data;
+using Torverex.Base.Logging;
+using Torverex.Base.Utils;
+using Torverex.Content.MediaLibrary;
+using Torverex.Contracts;
+using Torverex.Contracts.Internal;
+using Torverex.Contracts.Internal.Clocks;
+using Torverex.Contracts.Internal.Controllers.Temperature;
+using Torverex.Contracts.Internal.Engine;
+using Torverex.Contracts.Internal.KeyValueStore;
+using Torverex.Contracts.Internal.Logging;
+using Torverex.Contracts.Internal.RdmCommand;
+using Torverex.Contracts.Internal.Scripting;
+using Torverex.Contracts.Internal.ShowManagement.Persistence;
+using Torverex.Contracts.Internal.Streaming;
+using Torverex.Contracts.Internal.Threading;
+using Torverex.Contracts.Internal.Workflow;
+using Torverex.Contracts.Providers;
+using Torverex.Contracts.Setup;
+using Torverex.Devices.Arrangement;
+using Torverex.Devices.Configuration;
+using Torverex.Devices.Contracts.Internal.Configuration;
+using Torverex.Devices.Contracts.Internal.DeviceManagement;
+using Torverex.Devices.Contracts.Internal.eDMX;
+using Torverex.Devices.Interfaces.Protocols.ENet.Management;
+using Torverex.Devices.Rdm.Model.DesignTimeModel;
+using Torverex.Devices.Remoting.Services;
+using Torverex.Devices.Repository;
+using Torverex.OldRenderEngine.Dmx;
+using Torverex.OldRenderEngine.Repository;
+using Torverex.Scripting.Compatibility;
+using Torverex.Sympholight.EDmx;
+using SympholightCore.AppConfiguration;
+using SympholightCore.AppConfiguration.Overrides;
+using SympholightCore.DaliSL;
+using SympholightCore.Scripting.Management;
+using SympholightCore.Scripting.Model;
+using SympholightCore.ShowManagement.Persistence;
+using SympholightCore.ShowManagement.Persistence.LayoutImExPort;
+using SympholightCore.Workflow;
+using SympholightCore.Workflow.Blocks.Rdm.PersistentCommand;
+using SympholightCore.Workflow.Engine;
+
+namespace SympholightCore
+{
+   /// <summary>
+   /// Autofac module that registers the core services of the server. Almost every registration is a
+   /// singleton, so each resolved service is shared by the whole container.
+   /// </summary>
+   public class SympholightCoreModule : Module
+   {
+      /// <summary>
+      /// Registration order does not decide resolution order. Autofac resolves lazily, so these
+      /// calls only group the registrations and can be reordered.
+      /// </summary>
+      protected override void Load(ContainerBuilder builder)
+      {
+         base.Load(builder);
+         RegisterScripting(builder);
+         RegisterClocking(builder);
+         RegisterConfiguration(builder);
+         RegisterIo(builder);
+         RegisterControllerAccess(builder);
+         RegisterShowManagement(builder);
+         RegisterDali(builder);
+         RegisterWorkflow(builder);
+         RegisterStreaming(builder);
+         RegisterRepositories(builder);
+         RegisterRendering(builder);
+      }
+
+      #region register
+
+      private static void RegisterScripting(ContainerBuilder builder)
+      {
+         builder.RegisterType<ScriptModel>().
+            As<IScriptModel, IScripting>().
+            SingleInstance();
+      }
+
+      private static void RegisterClocking(ContainerBuilder builder)
+      {
+         builder.RegisterType<DateTimeProvider>().
+            As<IDateTimeProvider>().
+            SingleInstance();
+      }
+
+      private static void RegisterConfiguration(ContainerBuilder builder)
+      {
+         builder.Register(e => new LayoutImExPorter(
+            e.Resolve<LayoutModel>(),
+            e.Resolve<ISystemModel>(),
+            e.Resolve<IDevicesManager>())).
+            As<LayoutImExPorter>().SingleInstance();
+         // PathHelper takes its three strings as named parameters at resolve time. A caller must
+         // pass "RootPath", "MockupPath" and "EmbeddedProductAuthority" on the first resolve,
+         // because as a singleton the instance built then is reused.
+         builder.Register((e, x) => new PathHelper(
+            x.Named<string>("RootPath"),
+            x.Named<string>("MockupPath"),
+            x.Named<string>("EmbeddedProductAuthority"))).
+            As<IPathHelper>().
+            SingleInstance();
+         builder.RegisterType<SympholightConfiguration>().
+            As<ISympholightConfigurationInternal, ISympholightConfiguration>().
+            SingleInstance();
+         builder.RegisterType<SympholightConfigurationBuilder>().
+            As<ISympholightConfigurationBuilder>().
+            SingleInstance();
+         // Configure runs in OnActivating, before the instance is handed to anyone. Every consumer
+         // therefore sees logging already configured.
+         builder.Register(e => new LogConfiguration(
+            e.Resolve<IPlatformInformation>(), 
+            e.Resolve<ISympholightConfigurationInternal>(), 
+            e.Resolve<ILogAccessProvider>(), 
+            e.Resolve<ILogAccessProviderInternal>())).
+            As<ILogConfiguration>().
+            SingleInstance().
+            OnActivating(e => e.Instance.Configure());
+      }
+
+      private static void RegisterIo(ContainerBuilder builder)
+      {
+         // The platform is chosen once, when the singleton is first resolved. Windows NT gets the
+         // Windows features, Unix picks by hardware base, and any other platform falls back to the
+         // Pi features.
+         builder.Register<IPlatformFeatures>(e =>
+         {
+             var os = Environment.OSVersion;
+             switch (os.Platform)
+             {
+                 case PlatformID.Win32NT:
+                     return new PlatformFeaturesWindows(
+                         e.Resolve<IApplicationUpdate>(), 
+                         e.Resolve<ISynchronizationTarget>(), 
+                         e.Resolve<IPathHelper>());
+                 case PlatformID.Unix:
+                     {
+                         var hardwareBase = e.Resolve<IPlatformInformation>().HardwareBase;
+                         // This is an exact comparison. If HardwareBase is a flag combination that
+                         // includes UEmbedded, it will not match and will fall through to the Pi
+                         // features.
+                         if (hardwareBase == SympholightHardwareBase.UEmbedded)
+                         {
+                             return new PlatformFeaturesClient();
+                         }
+                         return new PlatformFeaturesPi();
+                     }
+                 default:
+                     return new PlatformFeaturesPi();
+             }
+         }).
+            As<IPlatformFeatures>().SingleInstance();
+      }
+
+      private static void RegisterControllerAccess(ContainerBuilder builder)
+      {
+         // The last argument is true only when the hardware base lacks the Embedded flag. HasFlag
+         // is true for any value containing those bits, so every combination with Embedded yields
+         // false.
+         builder.Register((e, x) => new ModelLifetimeManager(
+            e.Resolve<SystemModel>(),
+            e.Resolve<RdmDesignTimeModel>(),
+            e.Resolve<IScriptModel>(),
+            e.Resolve<LayoutModel>(),
+            e.Resolve<ArtNetUniverseRepositorySympholight>(),
+            e.Resolve<StreamingAcnUniverseRepositorySympholight>(),
+            e.Resolve<SequenceRepositorySympholight>(),
+            !e.Resolve<IPlatformInformation>().HardwareBase.HasFlag(SympholightHardwareBase.Embedded))).
+            SingleInstance();
+         // CoreLifetimeManager is set after activation instead of in the constructor. Constructor
+         // injection here could form a construction cycle.
+         builder.Register((e, x) => new ApplicationUpdate(
+            e.Resolve<ISympholightFrontend>())).
+            As<IApplicationUpdate>().
+            SingleInstance().
+            OnActivated(e => e.Instance.CoreLifetimeManager = e.Context.Resolve<CoreLifetimeManager>());
+         builder.RegisterType<SystemModel>().
+            AsSelf().
+            As<ISystemModel>().
+            SingleInstance();
+         // Both readers are registered as ITemperatureReader and AsSelf. Resolving
+         // IEnumerable<ITemperatureReader> yields both, while a single ITemperatureReader resolves
+         // to the last one registered, the secondary reader.
+         builder.RegisterType<PrimaryTemperatureReader>().
+            AsSelf().
+            As<ITemperatureReader>().
+            SingleInstance();
+         builder.RegisterType<SecondaryTemperatureReader>().
+            AsSelf().
+            As<ITemperatureReader>().
+            SingleInstance();
+         // The provider is registered with both readers in the order primary, then secondary.
+         // Because both are singletons, the same reader instances are shared with any other
+         // consumer.
+         builder.RegisterType<ControllerTemperatureProvider>().
+            As<IControllerTemperatureProvider>().
+            SingleInstance().
+            OnActivated(e =>
+            {
+               e.Instance.RegisterTemperatureReader(e.Context.Resolve<PrimaryTemperatureReader>());
+               e.Instance.RegisterTemperatureReader(e.Context.Resolve<SecondaryTemperatureReader>());
+            });
+         // SystemInformation receives the engine of CoreLifetimeManager and the hardware base
+         // value at construction. These are captured once and not re-read later.
+         builder.Register(e => new SystemInformation(
+            e.Resolve<IPlatformFeatures>(),
+            e.Resolve<ISympholightConfigurationInternal>(),
+            e.Resolve<IPlatformInformation>().HardwareBase,
+            e.Resolve<IENetSympholightDataProvider>(),
+            e.Resolve<CoreLifetimeManager>().Engine,
+            e.Resolve<IPathHelper>())).
+            As<ISystemInformation>().
+            SingleInstance();
+      }
+      private static void RegisterShowManagement(ContainerBuilder builder)
+      {
+         // ModelLifetimeManager is resolved twice here. Being a singleton, both calls return the
+         // same instance, and DesignTimeContent is read from it once at construction.
+         builder.Register((e, x) => new ShowFileManager(
+            e.Resolve<ModelLifetimeManager>(),
+            e.Resolve<IPathHelper>(),
+            e.Resolve<ModelLifetimeManager>().DesignTimeContent,
+            e.Resolve<PackageManager>(),
+            e.Resolve<MediaManager>(),
+            e.Resolve<IDateTimeProvider>(),
+            e.Resolve<IPlatformFeatures>(),
+            e.Resolve<WorkflowScheduler>(),
+            e.Resolve<RuntimeWorkflowModel>(),
+            e.Resolve<IFixtureDeviceTypeRegistration>())).
+            As<IShowFileManager>().
+            SingleInstance().
+            OnActivated(e => e.Context.Resolve<CoreLifetimeManager>().ShowFileManager = e.Instance);
+      }
+
+      private static void RegisterDali(ContainerBuilder builder)
+      {
+         builder.RegisterType<ExternalDaliManager>().
+            AsSelf().
+            As<IExternalDaliManager>().
+            SingleInstance();
+         builder.RegisterType<DaliAccessProviderSympholight>().
+            AsSelf().
+            As<IDaliAccessProvider>().
+            SingleInstance();
+      }
+
+      private static void RegisterWorkflow(ContainerBuilder builder)
+      {
+         builder.RegisterType<WorkflowScheduler>().
+            AsSelf().
+            SingleInstance();
+         builder.RegisterType<PersistentWorkflowTemplateImporter>().
+            As<IPersistentWorkflowTemplateImporter>().
+            SingleInstance();
+         builder.RegisterType<RuntimeWorkflowModel>().
+            AsSelf().
+            As<IRuntimeWorkflowModelInternal>().
+            SingleInstance();
+         builder.RegisterType<WorkflowRuntimeModelProvider>().
+            As<IWorkflowRuntimeModelProvider>().
+            SingleInstance();
+      }
+
+      private static void RegisterStreaming(ContainerBuilder builder)
+      {
+         builder.RegisterType<DistributedLightingSystem>().
+            AsSelf().
+            As<IDistributedLightingSystem>().
+            SingleInstance();
+      }
+
+      private static void RegisterRepositories(ContainerBuilder builder)
+      {
+          builder.RegisterType<RepositoryContainer>().
+             As<IRepositoryContainer>().
+             SingleInstance();
+         builder.RegisterType<RdmCommandTemplateLibraryManager>().
+            As<IRdmCommandTemplateLibraryManager>().
+            SingleInstance();
+         builder.RegisterType<RdmCommandTemplateLibraryReader>().
+            As<IRdmCommandTemplateLibraryReader>().
+            SingleInstance();
+         // The scripting assembly provider is chosen when the container is built, not when the
+         // service is resolved. Any platform other than Unix gets the Windows provider.
+         if (Environment.OSVersion.Platform == PlatformID.Unix)
+         {
+             builder.RegisterType<AdditionalScriptingAssembliesCollectionProviderUnix>().
+                 As<IAdditionalScriptingAssembliesCollectionProvider>().
+                 SingleInstance();
+         }
+         else
+         {
+             builder.RegisterType<AdditionalScriptingAssembliesCollectionProviderWindows>().
+                 As<IAdditionalScriptingAssembliesCollectionProvider>().
+                 SingleInstance();
+         }
+
+      }
+
+      private static void RegisterRendering(ContainerBuilder builder)
+      {
+         // Both ISettingsContainer and IEditableModel map to the same single ShowSettingsContainer
+         // instance.
+         builder.RegisterType<ShowSettingsContainer>().
+            As<ISettingsContainer>().
+            As<IEditableModel>().
+            SingleInstance();
+         // The processors are attached after activation. Every IDmxProcessor registered anywhere
+         // in the container at build time is passed in.
+         builder.RegisterType<DmxDispatcher>().
+            AsSelf().
+            SingleInstance().
+            OnActivated(
+                e => e.Instance.RegisterDmxProcessors(e.Context.Resolve<IEnumerable<IDmxProcessor>>()));
+         // Each repository is also exposed as IStoredRepository. Resolving
+         // IEnumerable<IStoredRepository> returns all four, in registration order.
+         builder.RegisterType<ControllerRepository>().
+            AsSelf().
+            As<Repository<Controller>, IStoredRepository>().
+            SingleInstance();
+         builder.RegisterType<FixtureRepository>().
+            AsSelf().
+            As<Repository<Fixture>, IStoredRepository>().
+            SingleInstance();
+         builder.RegisterType<LayoutRepository>().
+            AsSelf().
+            As<Repository<Layout>, IStoredRepository>().
+            SingleInstance();
+         builder.RegisterType<EffectRepository>().
+            AsSelf().
+            As<Repository<BlendedEffect>, IStoredRepository>().
+            SingleInstance();
+      }
+      #endregion
+   }
+}

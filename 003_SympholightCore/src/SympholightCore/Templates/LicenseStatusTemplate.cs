@@ -1,0 +1,254 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using System.Text;
+
+namespace SympholightCore.Templates
+{
+    [GeneratedCode("Microsoft.VisualStudio.TextTemplating", "16.0.0.0")]
+    internal class LicenseStatusTemplate : LicenseStatusTemplateBase
+    {
+        private readonly string _licenseStatus;
+        private readonly string _licenseSource;
+        private readonly string _licenseId;
+        private readonly int _dmxCredits;
+        private readonly string _failureMessage;
+        private bool _isOddRow = true;
+
+        public LicenseStatusTemplate(string licenseStatus, string licenseSource, string licenseId, int dmxCredits, string failureMessage = null)
+        {
+            _licenseStatus = licenseStatus;
+            _licenseSource = licenseSource;
+            _licenseId = licenseId;
+            _dmxCredits = dmxCredits;
+            _failureMessage = failureMessage;
+        }
+
+        public virtual string TransformText()
+        {
+            if (!string.IsNullOrEmpty(FailureMessage))
+            {
+                Write("");
+                Write(ToStringHelper.ToStringWithCulture(FailureMessage));
+                Write("");
+            }
+            Write("");
+            Write(ToStringHelper.ToStringWithCulture(NextRowClass()));
+            Write("");
+            Write(ToStringHelper.ToStringWithCulture(LicenseStatus));
+            Write("");
+            Write(ToStringHelper.ToStringWithCulture(NextRowClass()));
+            Write("");
+            Write(ToStringHelper.ToStringWithCulture(LicenseSource));
+            Write("");
+            Write(ToStringHelper.ToStringWithCulture(NextRowClass()));
+            Write("");
+            Write(ToStringHelper.ToStringWithCulture(LicenseId));
+            Write("");
+            Write(ToStringHelper.ToStringWithCulture(NextRowClass()));
+            Write("");
+            Write(ToStringHelper.ToStringWithCulture(DmxCredits));
+            Write("");
+            return GenerationEnvironment.ToString();
+        }
+
+        public string LicenseStatus
+        {
+            get { return _licenseStatus; }
+        }
+
+        public string LicenseSource
+        {
+            get { return _licenseSource; }
+        }
+
+        public string LicenseId
+        {
+            get { return _licenseId; }
+        }
+
+        public int DmxCredits
+        {
+            get { return _dmxCredits; }
+        }
+
+        public string FailureMessage
+        {
+            get { return _failureMessage; }
+        }
+
+        public string NextRowClass()
+        {
+            string rowClass = _isOddRow ? "" : "";
+            _isOddRow = !_isOddRow;
+            return rowClass;
+        }
+    }
+
+    [GeneratedCode("Microsoft.VisualStudio.TextTemplating", "16.0.0.0")]
+    internal class LicenseStatusTemplateBase
+    {
+        private StringBuilder _generationEnvironment;
+        private CompilerErrorCollection _errors;
+        private List<int> _indentLengths;
+        private bool _endsWithNewline;
+        private IDictionary<string, object> _session;
+        private string _currentIndent = "";
+        private readonly ToStringInstanceHelper _toStringHelper = new ToStringInstanceHelper();
+
+        protected StringBuilder GenerationEnvironment
+        {
+            get { return _generationEnvironment ?? (_generationEnvironment = new StringBuilder()); }
+            set { _generationEnvironment = value; }
+        }
+
+        public CompilerErrorCollection Errors
+        {
+            get { return _errors ?? (_errors = new CompilerErrorCollection()); }
+        }
+
+        private List<int> IndentLengths
+        {
+            get { return _indentLengths ?? (_indentLengths = new List<int>()); }
+        }
+
+        public string CurrentIndent
+        {
+            get { return _currentIndent; }
+        }
+
+        public virtual IDictionary<string, object> Session
+        {
+            get { return _session; }
+            set { _session = value; }
+        }
+
+        public ToStringInstanceHelper ToStringHelper
+        {
+            get { return _toStringHelper; }
+        }
+
+        public void Write(string textToAppend)
+        {
+            if (string.IsNullOrEmpty(textToAppend))
+            {
+                return;
+            }
+            if (GenerationEnvironment.Length == 0 || _endsWithNewline)
+            {
+                GenerationEnvironment.Append(_currentIndent);
+                _endsWithNewline = false;
+            }
+            if (textToAppend.EndsWith(Environment.NewLine, StringComparison.CurrentCulture))
+            {
+                _endsWithNewline = true;
+            }
+            if (_currentIndent.Length == 0)
+            {
+                GenerationEnvironment.Append(textToAppend);
+                return;
+            }
+            string indented = textToAppend.Replace(Environment.NewLine, Environment.NewLine + _currentIndent);
+            if (_endsWithNewline)
+            {
+                GenerationEnvironment.Append(indented, 0, indented.Length - _currentIndent.Length);
+            }
+            else
+            {
+                GenerationEnvironment.Append(indented);
+            }
+        }
+
+        public void WriteLine(string textToAppend)
+        {
+            Write(textToAppend);
+            GenerationEnvironment.AppendLine();
+            _endsWithNewline = true;
+        }
+
+        public void Write(string format, params object[] args)
+        {
+            Write(string.Format(CultureInfo.CurrentCulture, format, args));
+        }
+
+        public void WriteLine(string format, params object[] args)
+        {
+            WriteLine(string.Format(CultureInfo.CurrentCulture, format, args));
+        }
+
+        public void Error(string message)
+        {
+            Errors.Add(new CompilerError { ErrorText = message });
+        }
+
+        public void Warning(string message)
+        {
+            Errors.Add(new CompilerError { ErrorText = message, IsWarning = true });
+        }
+
+        public void PushIndent(string indent)
+        {
+            if (indent == null)
+            {
+                throw new ArgumentNullException(nameof(indent));
+            }
+            _currentIndent += indent;
+            IndentLengths.Add(indent.Length);
+        }
+
+        public string PopIndent()
+        {
+            string removed = "";
+            if (IndentLengths.Count > 0)
+            {
+                int lastLength = IndentLengths[IndentLengths.Count - 1];
+                IndentLengths.RemoveAt(IndentLengths.Count - 1);
+                if (lastLength > 0)
+                {
+                    removed = _currentIndent.Substring(_currentIndent.Length - lastLength);
+                    _currentIndent = _currentIndent.Remove(_currentIndent.Length - lastLength);
+                }
+            }
+            return removed;
+        }
+
+        public void ClearIndent()
+        {
+            IndentLengths.Clear();
+            _currentIndent = "";
+        }
+
+        public class ToStringInstanceHelper
+        {
+            private IFormatProvider _formatProvider = CultureInfo.InvariantCulture;
+
+            public IFormatProvider FormatProvider
+            {
+                get { return _formatProvider; }
+                set
+                {
+                    if (value != null)
+                    {
+                        _formatProvider = value;
+                    }
+                }
+            }
+
+            public string ToStringWithCulture(object objectToConvert)
+            {
+                if (objectToConvert == null)
+                {
+                    throw new ArgumentNullException(nameof(objectToConvert));
+                }
+                MethodInfo toStringMethod = objectToConvert.GetType().GetMethod(nameof(object.ToString), new[] { typeof(IFormatProvider) });
+                if (toStringMethod == null)
+                {
+                    return objectToConvert.ToString();
+                }
+                return (string)toStringMethod.Invoke(objectToConvert, new object[] { _formatProvider });
+            }
+        }
+    }
+}

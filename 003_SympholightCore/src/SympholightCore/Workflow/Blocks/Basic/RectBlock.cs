@@ -1,0 +1,548 @@
+using Torverex.Content.ActionPad.Controls.ContentModel;
+using Torverex.Content.Model;
+using Torverex.Scripting.Compatibility;
+using SympholightCore.Workflow.Engine;
+using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Model.Descriptors;
+using System;
+
+namespace SympholightCore.Workflow.Blocks.Basic
+{
+    /// <summary>
+    /// Block; Rect
+    /// </summary>
+    internal sealed class RectBlock : CJS<GQS>
+    {
+        #region Fields
+
+        /// <summary>
+        /// Scale from a byte to a color component.
+        /// </summary>
+        private const float OneOverBYTE = 0.003921569f;
+
+        /// <summary>
+        /// Minimum change of a color component.
+        /// </summary>
+        private const float ColorTolerance = 0.001f;
+
+        /// <summary>
+        /// Color input port.
+        /// </summary>
+        private readonly RuntimeDataPort<ProPhotoColor> colorInPort;
+
+        /// <summary>
+        /// Red input port.
+        /// </summary>
+        private readonly RuntimeDataPort<long> redInPort;
+
+        /// <summary>
+        /// Green input port.
+        /// </summary>
+        private readonly RuntimeDataPort<long> greenInPort;
+
+        /// <summary>
+        /// Blue input port.
+        /// </summary>
+        private readonly RuntimeDataPort<long> blueInPort;
+
+        /// <summary>
+        /// Alpha input port.
+        /// </summary>
+        private readonly RuntimeDataPort<long> alphaInPort;
+
+        /// <summary>
+        /// Force output of all values.
+        /// </summary>
+        private bool forceUpdate;
+
+        /// <summary>
+        /// Time until commands from the control are ignored.
+        /// </summary>
+        private long commandBlockedUntil;
+
+        /// <summary>
+        /// Current color.
+        /// </summary>
+        private UFS currentColor;
+
+        /// <summary>
+        /// Pending color.
+        /// </summary>
+        private UFS pendingColor;
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        /// <param name="model">
+        /// Engine.
+        /// </param>
+        /// <param name="notify">
+        /// Notification.
+        /// </param>
+        /// <param name="content">
+        /// Content.
+        /// </param>
+        /// <param name="identifier">
+        /// Identifier.
+        /// </param>
+        /// <param name="data">
+        /// Data.
+        /// </param>
+        /// <param name="targetId">
+        /// Target ID.
+        /// </param>
+        /// <param name="scheduleMode">
+        /// Schedule mode.
+        /// </param>
+        /// <param name="runtimeId">
+        /// Runtime ID.
+        /// </param>
+        public RectBlock(
+            RuntimeWorkflowModel model,
+            INotifyInitialized notify,
+            RuntimeContent content,
+            Guid identifier,
+            object data,
+            string targetId,
+            WorkflowScheduleModes scheduleMode,
+            Guid runtimeId)
+            : base(
+                model,
+                notify,
+                DRS.K,
+                content,
+                identifier,
+                data,
+                scheduleMode,
+                runtimeId,
+                targetId)
+        {
+            // Input ports are resolved once at construction; the color input carries a
+            // ProPhotoColor and the four component inputs carry long values.
+            this.colorInPort = (RuntimeDataPort<ProPhotoColor>)this.GetPort(DRS.biq);
+            this.redInPort = this.GetPort(DRS.bit);
+            this.greenInPort = this.GetPort(DRS.biu);
+            this.blueInPort = this.GetPort(DRS.M);
+            this.alphaInPort = this.GetPort(DRS.S);
+
+            // Current and pending color start equal, so the timer sends nothing until the control
+            // reports a color or a full send is forced.
+            this.currentColor.bln = ProPhotoColors.Black;
+            this.pendingColor.bln = ProPhotoColors.Black;
+
+            // The handler is removed in OnDestroy; until then the content object's event keeps
+            // this block reachable.
+            this.OY.PropertyChanged += this.OnContentPropertyChanged;
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// On destroy.
+        /// </summary>
+        protected override void OnDestroy()
+        {
+            // OY may be null by now, so the unsubscribe is guarded.
+            if (this.OY != null)
+            {
+                this.OY.PropertyChanged -= this.OnContentPropertyChanged;
+            }
+
+            base.OnDestroy();
+        }
+
+        /// <summary>
+        /// On property created.
+        /// </summary>
+        /// <param name="property">
+        /// Property.
+        /// </param>
+        protected override void OnPropertyCreated(RuntimeBlockProperty property)
+        {
+            base.OnPropertyCreated(property);
+
+            // When the visibility property is created, its value is copied to the visibility
+            // output so the output is correct before any change event.
+            if (property.Descriptor.Identifier == DRS.biv.PropertyDescriptor.Identifier)
+            {
+                RuntimeBlockProperty<bool> p = (RuntimeBlockProperty<bool>)property;
+                RuntimeDataPort port = this.GetPort(DRS.biw);
+                port?.SetValueFromOwner(this, p.Value);
+            }
+        }
+
+        /// <summary>
+        /// On port created.
+        /// </summary>
+        /// <param name="port">
+        /// Port.
+        /// </param>
+        protected override void OnPortCreated(RuntimePort port)
+        {
+            base.OnPortCreated(port);
+
+            // When the visibility input port is created, its current value is copied to the
+            // visibility output.
+            if (port.PortDescriptor == DRS.biv.PortDescriptor)
+            {
+                RuntimeDataPort data = port as RuntimeDataPort;
+                if (data != null)
+                {
+                    RuntimeDataPort p = this.GetPort(DRS.biw);
+                    p?.SetValueFromOwner(this, data.CurrentValue);
+                }
+            }
+        }
+
+        /// <summary>
+        /// On initialized.
+        /// </summary>
+        protected override void OnInitialized()
+        {
+            base.OnInitialized();
+
+            // Makes the next timer tick send the color and all four byte outputs, whatever their
+            // change flags.
+            this.forceUpdate = true;
+
+            // Color changes reported by the control in the next 200 ms are ignored; visibility
+            // changes are not.
+            this.DelayCommandProcessing();
+
+            RuntimeDataPort port = this.GetPort(DRS.biw);
+            RuntimeProperty property = this.OY?.GetProperty(ApRect.PropertyVisible);
+
+            // Without a visible property on the control, the port re-sends its own current value.
+            port?.SetValueFromOwner(this, property != null ? property.Value : port.CurrentValue);
+        }
+
+        /// <summary>
+        /// On timer elapsed.
+        /// </summary>
+        /// <param name="eventTimeInMicros">
+        /// Time.
+        /// </param>
+        protected override void OnTimerElapsed(long eventTimeInMicros)
+        {
+            base.OnTimerElapsed(eventTimeInMicros);
+
+            // Nothing is sent while pending and current color are equal, unless a full send is
+            // forced.
+            if (!this.pendingColor.Equals(this.currentColor) || this.forceUpdate)
+            {
+                GQS controlData = this.OY;
+                if (controlData != null)
+                {
+                    // Copying keeps a component's change flag only if that component moved by more
+                    // than ColorTolerance, so the flags below select which outputs are sent.
+                    RectBlock.CopyColor(ref this.currentColor, this.pendingColor);
+                    controlData.BY(this.currentColor.bln);
+
+                    RuntimeDataPort port;
+
+                    // The color output is sent when any component changed.
+                    if (this.currentColor.blo || this.currentColor.blp || this.currentColor.M || this.currentColor.S || this.forceUpdate)
+                    {
+                        port = this.GetPort(DRS.D) as RuntimeDataPort;
+                        port?.SetValueFromOwner(this, this.currentColor.bln);
+                    }
+
+                    long tempValue;
+
+                    if (this.currentColor.blo || this.forceUpdate)
+                    {
+                        // The component is scaled by 255 and truncated, e.g. 0.5 gives 127 and 1.0
+                        // gives 255.
+                        tempValue = (byte)(this.currentColor.bln.R * 255);
+                        // The flag is cleared once sent, so an unchanged component is not sent
+                        // again on the next tick.
+                        this.currentColor.blo = false;
+                        port = this.GetPort(DRS.O);
+                        port?.SetValueFromOwner(this, tempValue);
+                    }
+
+                    if (this.currentColor.blp || this.forceUpdate)
+                    {
+                        tempValue = (byte)(this.currentColor.bln.G * 255);
+                        this.currentColor.blp = false;
+                        port = this.GetPort(DRS.J);
+                        port?.SetValueFromOwner(this, tempValue);
+                    }
+
+                    if (this.currentColor.M || this.forceUpdate)
+                    {
+                        tempValue = (byte)(this.currentColor.bln.B * 255);
+                        this.currentColor.M = false;
+                        port = this.GetPort(DRS.F);
+                        port?.SetValueFromOwner(this, tempValue);
+                    }
+
+                    if (this.currentColor.S || this.forceUpdate)
+                    {
+                        tempValue = (byte)(this.currentColor.bln.A * 255);
+                        this.currentColor.S = false;
+                        port = this.GetPort(DRS.N);
+                        port?.SetValueFromOwner(this, tempValue);
+                    }
+
+                    // Cleared only when control data exists; with no control data the forced send
+                    // carries over to a later tick.
+                    this.forceUpdate = false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// On port connected.
+        /// </summary>
+        /// <param name="connection">
+        /// Connection.
+        /// </param>
+        protected override void OnPortConnected(WorkflowConnection<RuntimePort> connection)
+        {
+            base.OnPortConnected(connection);
+
+            GQS controlData = this.OY;
+            if (controlData != null)
+            {
+                // Connecting a source applies its current value to the control at once.
+                if (connection.InPort.PortDescriptor == DRS.biq)
+                {
+                    RuntimeDataPort<ProPhotoColor> data = connection.OutPort as RuntimeDataPort<ProPhotoColor>;
+                    if (data != null)
+                    {
+                        this.currentColor.bln.R = data.CurrentValue.R;
+                        this.currentColor.bln.G = data.CurrentValue.G;
+                        this.currentColor.bln.B = data.CurrentValue.B;
+                        this.currentColor.bln.A = data.CurrentValue.A;
+                        controlData.BY(this.currentColor.bln);
+                    }
+                }
+                else if (connection.InPort.PortDescriptor == DRS.bit)
+                {
+                    RuntimeDataPort<long> data = connection.OutPort as RuntimeDataPort<long>;
+                    if (data != null)
+                    {
+                        // The byte is clamped to 0 to 255 and scaled to 0 to 1, e.g. 128 gives
+                        // about 0.502, 300 gives 1.0 and -5 gives 0.
+                        this.currentColor.bln.R = OneOverBYTE * RectBlock.ClampToByte(data.CurrentValue);
+                        controlData.BY(this.currentColor.bln);
+                    }
+                }
+                else if (connection.InPort.PortDescriptor == DRS.biu)
+                {
+                    RuntimeDataPort<long> data = connection.OutPort as RuntimeDataPort<long>;
+                    if (data != null)
+                    {
+                        this.currentColor.bln.G = OneOverBYTE * RectBlock.ClampToByte(data.CurrentValue);
+                        controlData.BY(this.currentColor.bln);
+                    }
+                }
+                else if (connection.InPort.PortDescriptor == DRS.M)
+                {
+                    RuntimeDataPort<long> data = connection.OutPort as RuntimeDataPort<long>;
+                    if (data != null)
+                    {
+                        this.currentColor.bln.B = OneOverBYTE * RectBlock.ClampToByte(data.CurrentValue);
+                        controlData.BY(this.currentColor.bln);
+                    }
+                }
+                else if (connection.InPort.PortDescriptor == DRS.S)
+                {
+                    RuntimeDataPort<long> data = connection.OutPort as RuntimeDataPort<long>;
+                    if (data != null)
+                    {
+                        this.currentColor.bln.A = OneOverBYTE * RectBlock.ClampToByte(data.CurrentValue);
+                        controlData.BY(this.currentColor.bln);
+                    }
+                }
+                else if (connection.InPort.PortDescriptor == DRS.biv.PortDescriptor)
+                {
+                    // The visibility property, when present, takes precedence over the port value.
+                    controlData.BY(this.ShouldRender());
+                }
+            }
+        }
+
+        /// <summary>
+        /// On property changed.
+        /// </summary>
+        /// <param name="property">
+        /// Property.
+        /// </param>
+        protected override void OnPropertyChanged(RuntimeBlockProperty property)
+        {
+            base.OnPropertyChanged(property);
+
+            GQS controlData = this.OY;
+            // Only the visibility property is forwarded to the control.
+            if (controlData != null && property.Descriptor.Identifier == DRS.biv.PropertyDescriptor.Identifier)
+            {
+                RuntimeBlockProperty<bool> p = property as RuntimeBlockProperty<bool>;
+                if (p != null)
+                {
+                    controlData.BY(p.Value);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Copy values.
+        /// </summary>
+        /// <param name="target">
+        /// Left.
+        /// </param>
+        /// <param name="source">
+        /// Right.
+        /// </param>
+        private static void CopyColor(ref UFS target, UFS source)
+        {
+            // Flags are computed before the values are overwritten, since afterwards every
+            // difference would be zero. A flag survives only if the source set it and the
+            // component moved more than 0.001, about a quarter of one byte step (1/255 is about
+            // 0.0039).
+            target.blo = source.blo && Math.Abs(target.bln.R - source.bln.R) > ColorTolerance;
+            target.blp = source.blp && Math.Abs(target.bln.G - source.bln.G) > ColorTolerance;
+            target.M = source.M && Math.Abs(target.bln.B - source.bln.B) > ColorTolerance;
+            target.S = source.S && Math.Abs(target.bln.A - source.bln.A) > ColorTolerance;
+
+            target.bln.R = source.bln.R;
+            target.bln.G = source.bln.G;
+            target.bln.B = source.bln.B;
+            target.bln.A = source.bln.A;
+        }
+
+        /// <summary>
+        /// Delay command processing.
+        /// </summary>
+        private void DelayCommandProcessing()
+        {
+            // The deadline is the current counter plus 200 ms, in microseconds.
+            this.commandBlockedUntil = Torverex.Base.Utils.TimeUtils.AddMilliSecondsToMicros(Torverex.Base.Utils.HighResolutionCounter.Microseconds, 200);
+        }
+
+        /// <summary>
+        /// Check command processing time.
+        /// </summary>
+        /// <returns>
+        /// Command processing is still delayed.
+        /// </returns>
+        private bool IsCommandProcessingDelayed()
+        {
+            // Delayed while the counter is still before the deadline; from the deadline on,
+            // commands are accepted again.
+            return this.commandBlockedUntil > Torverex.Base.Utils.HighResolutionCounter.Microseconds;
+        }
+
+        /// <summary>
+        /// Content object property changed.
+        /// </summary>
+        /// <param name="sender">
+        /// Sender.
+        /// </param>
+        /// <param name="e">
+        /// Event.
+        /// </param>
+        private void OnContentPropertyChanged(object sender, Torverex.Contracts.Internal.Common.ValueEventArgs<RuntimeProperty> e)
+        {
+            GQS controlData = this.OY;
+            // The event is raised for properties of any owner, so only changes on this block's own
+            // control are handled.
+            if (controlData != null && controlData == e.Value.OwnerObject)
+            {
+                if (e.Value.Description == ApRect.PropertyVisible)
+                {
+                    RuntimeDataPort port = this.GetPort(DRS.biw);
+                    if (port != null)
+                    {
+                        object tempValue = e.Value.Value;
+                        port.SetValueFromOwner(this, tempValue);
+                    }
+                }
+                else if (e.Value.Description == ApBasicColorPicker.PropertyColor && !this.IsCommandProcessingDelayed())
+                {
+                    RuntimeProperty p = e.Value;
+                    // Values that are not a ProPhotoColor are ignored.
+                    if (p.Value is ProPhotoColor tempValue)
+                    {
+                        // All four flags start set; CopyColor then drops those whose component
+                        // differs from the previous pending color by no more than ColorTolerance.
+                        UFS temp = default(UFS);
+                        temp.bln = tempValue;
+                        temp.blo = true;
+                        temp.blp = true;
+                        temp.M = true;
+                        temp.S = true;
+
+                        RectBlock.CopyColor(ref this.pendingColor, temp);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Determine if block requests to render.
+        /// </summary>
+        /// <returns>
+        /// Requests render.
+        /// </returns>
+        private bool ShouldRender()
+        {
+            bool shouldRender = true;
+            // The visibility property takes precedence over the port; with neither, the block
+            // renders.
+            RuntimeBlockProperty<bool> p = this.ZY(DRS.biv.PropertyDescriptor) as RuntimeBlockProperty<bool>;
+            if (p != null)
+            {
+                shouldRender = p.Value;
+            }
+            else
+            {
+                RuntimeDataPort<bool> port = (RuntimeDataPort<bool>)this.GetPort(DRS.biv.PortDescriptor);
+                if (port != null)
+                {
+                    shouldRender = port.CurrentValue;
+                }
+            }
+
+            return shouldRender;
+        }
+
+        /// <summary>
+        /// Return a color component as a byte.
+        /// </summary>
+        /// <param name="value">
+        /// Value.
+        /// </param>
+        /// <returns>
+        /// Byte.
+        /// </returns>
+        private static byte ClampToByte(long value)
+        {
+            // Out-of-range values saturate, e.g. -5 gives 0 and 300 gives 255.
+            byte result;
+            if (value < 0)
+            {
+                result = 0;
+            }
+            else if (value > 255)
+            {
+                result = 255;
+            }
+            else
+            {
+                result = (byte)value;
+            }
+
+            return result;
+        }
+
+        #endregion
+    }
+}

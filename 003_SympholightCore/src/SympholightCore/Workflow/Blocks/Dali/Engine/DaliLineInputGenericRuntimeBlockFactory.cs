@@ -1,0 +1,38 @@
+using A;
+using SympholightCore.DaliSL;
+using SympholightCore.Workflow.Engine;
+using SympholightCore.Workflow.Model;
+using System;
+
+namespace SympholightCore.Workflow.Blocks.Dali.Engine {
+    /// <summary>
+    /// Builds the generic DALI input runtime block for blocks whose design-time model is a KOS;
+    /// returns null when the block id is not found or has another model type.
+    /// </summary>
+    public class DaliLineInputGenericRuntimeBlockFactory : RuntimeBlockFactory {
+        readonly ExternalDaliManager
+            M_daliManager;
+
+        readonly IDesignTimeWorkflowModel
+            S_mWorkflow;
+
+        internal DaliLineInputGenericRuntimeBlockFactory(IDesignTimeWorkflowModel iWorkflow, ExternalDaliManager daliManager)
+            : base(GSS.aza) {
+            M_daliManager = daliManager;
+            S_mWorkflow = iWorkflow;
+        }
+
+        internal override RuntimeBlock K(RuntimeWorkflowModel model, INotifyInitialized
+            notifier, Guid id, object groupObject, WorkflowScheduleModes scheduleMode, Guid guid) {
+            RuntimeBlock blockRef = null;
+            KOS blockModel = S_mWorkflow.FindBlockByBlockId(id) as KOS;
+            if (blockModel != null) {
+                // An empty TargetId maps to Guid.Empty so the block starts detached from any line;
+                // a non-empty value that is not a valid Guid throws here.
+                Guid blockTargetId = String.IsNullOrEmpty(blockModel.TargetId)?Guid.Empty:new Guid(blockModel.TargetId);
+                blockRef = new DaliLineInputRuntimeBlock(model, notifier, GSS.aza, id, groupObject, scheduleMode, guid, blockTargetId, M_daliManager);
+            }
+            return blockRef;
+        }
+    }
+}

@@ -1,0 +1,105 @@
+using Torverex.Base;
+using SympholightCore.Workflow.Engine;
+using System;
+using System.Collections.Generic;
+
+namespace SympholightCore.Workflow.Blocks.Data.Flow
+{
+    internal sealed partial class LoggerRuntimeBlock : RuntimeBlock
+    {
+        private readonly RuntimeDataPort<string> _dataOutPort;
+
+        /// <summary>
+        /// The DataOut port is resolved once, here in the constructor.
+        /// </summary>
+        public LoggerRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized creator, System.Guid blockId, object lastModificationToken, Model.WorkflowScheduleModes scheduleMode, System.Guid runtimeId)
+            : base(owner, creator, LoggerDescriptor.Descriptor, blockId, lastModificationToken, scheduleMode, runtimeId)
+        {
+            _dataOutPort = GetPort<string, string>(LoggerDescriptor.DataOut);
+        }
+
+        #region Properties
+
+        /// <summary>
+        /// A bound MessageText property wins over the port. A null or empty text is replaced by a
+        /// placeholder, so an empty log line is never written.
+        /// </summary>
+        private string GetMessageData(ref List<RuntimeBlock> waitingFor)
+        {
+            var msgText = "";
+            RuntimeBlockProperty<string> msgTextProp = GetProperty(LoggerDescriptor.MessageText.PropertyDescriptor) as RuntimeBlockProperty<string>;
+            if (msgTextProp != null)
+            {
+                msgText = msgTextProp.Value;
+            }
+            else
+            {
+                var msgTextPort = (RuntimeDataPort<string>)GetPort(LoggerDescriptor.MessageText.PortDescriptor);
+                List<RuntimeBlock> waitingHere;
+                msgTextPort.GetValue(msgTextPort, out msgText, out waitingHere);
+                if (waitingHere != null)
+                {
+                    // waitingFor is only set, never cleared, so a caller reusing the list keeps
+                    // earlier entries only if it passed them in.
+                    waitingFor = new List<RuntimeBlock>(waitingHere);
+                }
+            }
+
+            if (string.IsNullOrEmpty(msgText))
+            {
+                msgText = "[empty string]";
+            }
+
+            return msgText;
+        }
+
+        /// <summary>
+        /// Defaults to Message level. The port's text is matched by case-insensitive substring
+        /// against localized level names in the order Debug, Message, Warning, Error, and the first
+        /// match wins.
+        /// </summary>
+        private LogLevel GetMessageLevel(ref List<RuntimeBlock> waitingFor)
+        {
+            var level = LogLevel.Message;
+            RuntimeBlockProperty<LogLevel> msgLevelProp = GetProperty(LoggerDescriptor.MessageLevel.PropertyDescriptor) as RuntimeBlockProperty<LogLevel>;
+            if (msgLevelProp != null)
+            {
+                level = msgLevelProp.Value;
+            }
+            else
+            {
+                var msgLevelPort = (RuntimeDataPort<string>)GetPort(LoggerDescriptor.MessageLevel.PortDescriptor);
+                string msgLevel;
+                List<RuntimeBlock> waitingForHere;
+                msgLevelPort.GetValue(msgLevelPort, out msgLevel, out waitingForHere);
+                if (waitingForHere != null)
+                {
+                    waitingFor = new List<RuntimeBlock>(waitingForHere);
+                }
+                else if (msgLevel != null)
+                {
+                    if (msgLevel.IndexOf(LocalizedMessages.DebugText, StringComparison.OrdinalIgnoreCase) >= 0)
+                    {
+                        level = LogLevel.Debug;
+                    }
+                    else if (msgLevel.IndexOf(LocalizedMessages.MessageText, StringComparison.OrdinalIgnoreCase) >= 0)
+                    {
+                        level = LogLevel.Message;
+                    }
+                    else if (msgLevel.IndexOf(LocalizedMessages.WarningText, StringComparison.OrdinalIgnoreCase) >= 0)
+                    {
+                        level = LogLevel.Warning;
+                    }
+                    else if (msgLevel.IndexOf(LocalizedMessages.ErrorText, StringComparison.OrdinalIgnoreCase) >= 0)
+                    {
+                        level = LogLevel.Error;
+                    }
+                }
+            }
+
+            return level;
+        }
+        #endregion
+
+    }
+}

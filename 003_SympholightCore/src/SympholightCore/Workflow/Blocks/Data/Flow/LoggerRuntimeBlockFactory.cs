@@ -1,0 +1,21 @@
+using SympholightCore.Workflow.Engine;
+
+namespace SympholightCore.Workflow.Blocks.Data.Flow
+{
+    internal sealed class LoggerRuntimeBlockFactory : RuntimeBlockFactory
+    {
+        /// <summary>
+        /// Shared singleton instance that creates Logger blocks.
+        /// </summary>
+        public static LoggerRuntimeBlockFactory Instance = new LoggerRuntimeBlockFactory();
+
+        private LoggerRuntimeBlockFactory() : base(LoggerDescriptor.Descriptor)
+        {
+        }
+
+        internal override RuntimeBlock Create(RuntimeWorkflowModel owner, INotifyInitialized creator, System.Guid id, object lastModificationToken, Model.WorkflowScheduleModes scheduleMode, System.Guid runtimeId)
+        {
+            return new LoggerRuntimeBlock(owner, creator, id, lastModificationToken, scheduleMode, runtimeId);
+        }
+    }
+}

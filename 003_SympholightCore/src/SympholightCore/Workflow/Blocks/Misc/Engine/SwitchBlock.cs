@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using SympholightCore.Workflow.Blocks.Misc.Model;
+using SympholightCore.Workflow.Engine;
+using SympholightCore.Workflow.Model;
+namespace SympholightCore.Workflow.Blocks.Misc.Engine
+{
+  sealed partial class SwitchBlock:RuntimeBlock
+  {
+    /// <summary>
+    /// Case name to every port for that case; one case can own several boolean and event outputs.
+    /// </summary>
+    private readonly Dictionary<string,List<RuntimePort>> casePorts=new Dictionary<string,List<RuntimePort>>();
+    private readonly List<RuntimeDataPort<bool>> caseBooleanPorts=new List<RuntimeDataPort<bool>>();
+    private List<string> ignoredCases;
+    private RuntimeDataPort<bool> defaultBooleanPort;
+    private IEventFirePort defaultEventPort;
+    public SwitchBlock(RuntimeWorkflowModel owner,INotifyInitialized notifyInitializedOwner,Guid instanceId,object instanceData,WorkflowScheduleModes scheduleMode,Guid metadataObjectInstanceId,string identifier=null)
+      :base(owner,notifyInitializedOwner,SwitchCaseBlock.Type,instanceId,instanceData,scheduleMode,metadataObjectInstanceId,identifier)
+    {
+      defaultBooleanPort=GetPort<bool,bool>(SwitchCaseBlock.DefaultBooleanPort);
+      defaultEventPort=GetPort(SwitchCaseBlock.DefaultEventPort) as IEventFirePort;
+    }
+
+    protected override bool RunInternal(object initiator,object initiatorDescriptor,RuntimePort remoteInitiator,out List<RuntimeBlock> waitingForBlocks,ref bool blockRequestedReschedule)
+    {
+      waitingForBlocks=null;
+      if(initiatorDescriptor==SwitchCaseBlock.InputPort)
+      {
+        string switchValue=GetValue<string,string>(SwitchCaseBlock.InputPort,out waitingForBlocks);
+        if(waitingForBlocks==null)
+        {
+          EvalSwitch(switchValue);
+        }
+      }
+
+      return true;
+    }
+
+    protected override void OnPropertyChanged(RuntimeBlockProperty property)
+    {
+      base.OnPropertyChanged(property);
+      if(property.Descriptor.Equals(SwitchCaseBlock.Seperator)||property.Descriptor.Equals(SwitchCaseBlock.IgnoredCases))
+      {
+        EvalSwitch();
+      }
+    }
+
+    protected override void OnPropertyCreated(RuntimeBlockProperty property)
+    {
+      base.OnPropertyCreated(property);
+      if(property.Descriptor.Equals(SwitchCaseBlock.Seperator)||property.Descriptor.Equals(SwitchCaseBlock.IgnoredCases))
+      {
+        EvalSwitch();
+      }
+    }
+
+    protected override void OnPortCreated(RuntimePort port)
+    {
+      base.OnPortCreated(port);
+      if(port.Identifier==SwitchCaseBlock.DefaultBooleanPort.Identifier)
+      {
+        defaultBooleanPort=(RuntimeDataPort<bool>)port;
+      }
+      else if(port.Identifier==SwitchCaseBlock.DefaultEventPort.Identifier)
+      {
+        defaultEventPort=(IEventFirePort)port;
+      }
+      else if(SwitchCaseBlock.IsCasePort(port.Identifier,out string caseName))
+      {
+        if(!casePorts.ContainsKey(caseName)) casePorts[caseName]=new List<RuntimePort>();
+        casePorts[caseName].Add(port);
+        if(port is RuntimeDataPort<bool> booleanPort)
+        {
+          caseBooleanPorts.Add(booleanPort);
+        }
+      }
+    }
+
+    protected override void OnPortRemoved(RuntimePort port)
+    {
+      base.OnPortRemoved(port);
+      if(port.Identifier==SwitchCaseBlock.DefaultBooleanPort.Identifier)
+      {
+        defaultBooleanPort=null;
+      }
+      else if(port.Identifier==SwitchCaseBlock.DefaultEventPort.Identifier)
+      {
+        defaultEventPort=null;
+      }
+      else if(SwitchCaseBlock.IsCasePort(port.Identifier,out string caseName))
+      {
+        if(casePorts.TryGetValue(caseName,out var list))
+        {
+          list.Remove(port);
+          if(list.Count==0)
+          {
+            casePorts.Remove(caseName);
+          }
+        }
+
+        if(port is RuntimeDataPort<bool> booleanPort)
+        {
+          caseBooleanPorts.Remove(booleanPort);
+        }
+      }
+    }
+
+    /// <summary>
+    /// Empty or null input changes no output; a match sets that case's boolean ports to true and
+    /// every other case boolean to false, then fires its events.
+    /// </summary>
+    private void EvalSwitch(string switchValue)
+    {
+      if(!string.IsNullOrEmpty(switchValue))
+      {
+        if(casePorts.TryGetValue(switchValue,out var list))
+        {
+          defaultBooleanPort?.SetValueFromOwner(this,false);
+          // Starts with all case booleans so that only those not in the matched case get cleared
+          // afterwards.
+          HashSet<RuntimeDataPort<bool>> unsetPorts=new HashSet<RuntimeDataPort<bool>>(caseBooleanPorts);
+          foreach(RuntimePort item in list)
+          {
+            if(item is RuntimeDataPort<bool> booleanPort)
+            {
+              unsetPorts.Remove(booleanPort);
+              booleanPort.SetValueFromOwner(this,true);
+            }
+            else
+            {
+              (item as IEventFirePort)?.FireEvent();
+            }
+          }
+
+          foreach(RuntimeDataPort<bool> item2 in unsetPorts)
+          {
+            item2.SetValueFromOwner(this,false);
+          }
+        }
+        else
+        {
+          // All outputs are cleared before the default decision, so an ignored value leaves every
+          // boolean false and fires nothing.
+          defaultBooleanPort?.SetValueFromOwner(this,false);
+          foreach(RuntimeDataPort<bool> booleanPort in caseBooleanPorts)
+          {
+            booleanPort.SetValueFromOwner(this,false);
+          }
+
+          if(!ignoredCases.Contains(switchValue))
+          {
+            defaultBooleanPort?.SetValueFromOwner(this,true); 
+            defaultEventPort?.FireEvent();
+          }
+        }
+      }
+    }
+  }
+}

@@ -1,0 +1,15 @@
+using System.ComponentModel;
+
+namespace SympholightCore.Workflow.Blocks.Misc.Model
+{
+    public enum AverageCalculationMode
+    {
+        /// <summary>
+        /// Averages over a time window or over a count of inputs.
+        /// </summary>
+        Time,
+
+        [Description("Input Count")]
+        InputCount
+    }
+}

@@ -1,0 +1,82 @@
+using System;
+using Torverex.Base.Utils;
+using Torverex.Contracts;
+using Torverex.Devices;
+using Torverex.Devices.Commands;
+using Torverex.Sympholight.Engine.Management;
+using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Model.DataTypes;
+using SympholightCore.Workflow.Model.Descriptors;
+
+namespace SympholightCore.Workflow.Blocks.Misc.Model
+{
+	/// <summary>The factory/palette element that creates <see cref="HumanCentricLightingDesignTimeBlock"/> instances.</summary>
+	internal sealed class HumanCentricLightingDesignTimeBlockFactory : DesignTimeBlockFactory
+	{
+		/// <summary>
+		/// Kept for the blocks this factory creates; every created block receives this same
+		/// provider.
+		/// </summary>
+		private readonly IDateTimeProvider dateTimeProvider;
+		#region Constructor
+
+		public HumanCentricLightingDesignTimeBlockFactory(IDateTimeProvider dateTimeProvider) :
+			base(HumanCentricLightingBlock.Type, palettePath)
+		{
+			this.dateTimeProvider = dateTimeProvider;
+		}
+		#endregion
+
+		#region Interface members
+
+		/// <summary>Human Centric Lighting blocks are not anchored to device layouts and thus are only represented as a single <see cref="ManufacturedType"/> instance.</summary>
+		public override bool CreatesInstanceBasedBlocks => false;
+		#endregion
+
+		#region Private fields
+
+		/// <summary>
+		/// Static palette entry under schedule operations; the order value places it among siblings
+		/// and its name and description come from the block type.
+		/// </summary>
+		private static readonly HierarchyElement palettePath = new
+		(
+			Strings.ScheduleOperations, HumanCentricLightingBlock.Type.Name,
+			order: 70,
+			displayImageIndex: 6,
+			toolTipText: string.Empty,
+			description: HumanCentricLightingBlock.Type.Description,
+			true,
+			true,
+			false
+		);
+		#endregion
+
+		/// <summary>
+		/// The design-time key is not used because this factory makes a single non-instance-based
+		/// block type.
+		/// </summary>
+		internal override IDesignTimeBlock CreateInstance(
+			IDesignTimeWorkflowModel containingModel,
+			string designTimeKey,
+			double x,
+			double y,
+			Guid id,
+			Guid? instanceId,
+			WorkflowScheduleModes workflowScheduleMode,
+			Guid? scheduleId)
+		{
+			// Each call creates a new block that shares the factory's date/time provider.
+			return new HumanCentricLightingDesignTimeBlock(
+				containingModel,
+				x,
+				y,
+				id,
+				instanceId,
+				workflowScheduleMode,
+				scheduleId,
+				dateTimeProvider
+			);
+		}
+	}
+}

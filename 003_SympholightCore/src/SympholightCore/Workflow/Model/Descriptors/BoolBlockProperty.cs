@@ -1,0 +1,13 @@
+using SympholightCore.Workflow.Model.DataTypes;
+
+namespace SympholightCore.Workflow.Model.Descriptors {
+	/// <summary Text="true">
+	/// Defines the data type of a boolean property.
+	/// </summary>
+	public static class BoolBlockProperty {
+		/// <summary>
+		/// The singleton boolean data type instance.
+		/// </summary>
+		public static readonly ValueTypeBlockDataType<bool> Type = BoolDataType.Instance;
+	}
+}

@@ -1,0 +1,15 @@
+using Torverex.Base.Data;
+using SympholightCore.Workflow.Model.DataTypes;
+
+namespace SympholightCore.Workflow.Model.Descriptors;
+
+/// <summary>
+/// Descriptor for a GuidDescriptionPair property, using the TVM.K data type.
+/// </summary>
+public sealed class GuidDescriptionPairBlockPropertyDescriptor : ValueDescriptionPairBlockPropertyDescriptor<GuidDescriptionPair>
+{
+    public GuidDescriptionPairBlockPropertyDescriptor(string identifier, string displayName, GuidDescriptionPair initialValue, WorkflowPropertyAccess access, string description, string category = null, params IBlockDataType[] additionalDataTypes)
+        : base(identifier, displayName, A.TVM.K, initialValue, access, description, category, additionalDataTypes)
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using SympholightCore.Workflow.Model.DataTypes;
+
+namespace SympholightCore.Workflow.Model.Descriptors {
+	/// <summary Text="true">
+	/// Defines the data type of a 64-bit integer property.
+	/// </summary>
+	public static class Int64BlockProperty {
+		/// <summary>
+		/// The singleton 64-bit integer data type instance.
+		/// </summary>
+		public static readonly ValueTypeBlockDataType<long> Type = Int64DataType.Instance;
+	}
+}

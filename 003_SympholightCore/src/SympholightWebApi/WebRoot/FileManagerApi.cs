@@ -1,0 +1,32 @@
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Web;
+using System.Web.Http;
+using HttpMultipartParser;
+using Newtonsoft.Json.Linq;
+using SympholightCore;
+using SympholightCore.Extensions;
+using SympholightCore.WebRoot.Repository;
+using SympholightWebApi.DTOs;
+using SympholightWebApi.Utils;
+using SympholightWebApi.WebRoot.Utils;
+
+namespace SympholightWebApi.WebRoot
+{
+    public class FileManagerApi
+    {
+        /// <summary>
+        /// Describes one stored upload: where it was written locally, the name it was given and its
+        /// size in bytes.
+        /// </summary>
+        public class FileUploadResult
+        {
+            public string LocalPath { get; set; }
+            public string FileName { get; set; }
+            /// <summary>
+            /// Held as long so sizes above 2 GB still fit.
+            /// </summary>
+            public long FileLength { get; set; }
+        }
+    }
+}

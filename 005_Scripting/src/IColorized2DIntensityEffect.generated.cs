@@ -1,0 +1,10 @@
+namespace Scripting
+{
+    public  interface IColorized2DIntensityEffect : Scripting.IColorizeEffect
+    {
+        /// <summary>
+        /// Typed as RuntimeContentObject, so the wrapped effect's dimension is not checked by type.
+        /// </summary>
+        Torverex.Content.Model.RuntimeContentObject ColorizedEffect { get; set; }
+    }
+}

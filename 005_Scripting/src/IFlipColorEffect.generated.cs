@@ -1,0 +1,10 @@
+namespace Scripting
+{
+    public  interface IFlipColorEffect : Scripting.IFlipEffect
+    {
+        /// <summary>
+        /// Declared identically on IFlipColorEffect and IFlipIntensityEffect.
+        /// </summary>
+        bool FlipVertically { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Scripting
+{
+    public  interface IPolygonIntensityEffect : Scripting.IPolygonEffect, Scripting.IRatioAdaptable
+    {
+        /// <summary>
+        /// Also inherits IRatioAdaptable, so it exposes Ratio next to this flag.
+        /// </summary>
+        bool FillExterior { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Scripting
+{
+    public  interface IRectangleColorEffect : Scripting.IRectangleEffect, Scripting.IRatioAdaptable
+    {
+        /// <summary>
+        /// Also inherits IRatioAdaptable, so Ratio is settable alongside this flag.
+        /// </summary>
+        bool FillExterior { get; set; }
+    }
+}

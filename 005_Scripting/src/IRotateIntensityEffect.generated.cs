@@ -1,0 +1,10 @@
+namespace Scripting
+{
+    public  interface IRotateIntensityEffect : Scripting.IRotateEffect
+    {
+        /// <summary>
+        /// Angle is a double with no unit or range enforced by the interface.
+        /// </summary>
+        double Angle { get; set; }
+    }
+}

@@ -1,0 +1,127 @@
+namespace Scripting
+{
+	using System;
+	using System.Collections.Generic;
+	using System.Linq;
+	using Torverex.Content.Model;
+	using Torverex.Content;
+	using Torverex.Plugins;
+	using System.ComponentModel;
+	using Torverex.Scripting.Compatibility;
+
+/// <summary>
+/// An color render effect composed of multiple color render effect layers where the result of a layer is used as a background for the next layer.
+/// </summary>
+public class Layered3DColorEffect : ILayered3DColorEffect
+	{
+		private readonly RuntimeContentObject _runtimeContentObject;
+		private readonly RuntimeProperty _propertyIdentifier;
+		private readonly RuntimeProperty _propertyDisplayName;
+		private readonly RuntimeProperty _propertyLayers;
+		private readonly RuntimeProperty _propertyBackgroundEffect;
+		private readonly RuntimeProperty _propertyIsBackgroundEnabled;
+	
+		/// <summary>
+		/// Handles are resolved once by identifier. The accessors work through them without keeping
+		/// any copies.
+		/// </summary>
+		public Layered3DColorEffect(RuntimeContentObject runtimeContentObject)
+		{
+			_runtimeContentObject = runtimeContentObject;
+			_propertyIdentifier = _runtimeContentObject.FindPropertyByIdentifier("Identifier");
+			_propertyDisplayName = _runtimeContentObject.FindPropertyByIdentifier("DisplayName");
+			_propertyLayers = _runtimeContentObject.FindPropertyByIdentifier("Layers");
+			_propertyBackgroundEffect = _runtimeContentObject.FindPropertyByIdentifier("BackgroundEffect");
+			_propertyIsBackgroundEnabled = _runtimeContentObject.FindPropertyByIdentifier("IsBackgroundEnabled");
+		}
+
+		public RuntimeContentObject RuntimeContentObject
+		{
+			get { return _runtimeContentObject; }
+		}
+
+		public string Identifier
+		{
+			get { return (string)_propertyIdentifier.Value; }
+		}
+
+		public string DisplayName
+		{
+			get { return (string)_propertyDisplayName.Value; }
+		}
+
+		/// <summary>
+		/// The individual effect layers that the layered effect consists of.
+		/// </summary>
+		public IColorEffectLayer3D[] Layers
+		{
+			get
+			{
+				// A missing value gives null, not an empty array.
+				if (_propertyLayers.Value == null)
+					return null;
+				var list = (IList<RuntimeContentObject>)_propertyLayers.Value;
+				if (list == null)
+					return null;
+				// One slot per stored layer, in order. A slot stays null when its content class is
+				// not in ScriptClassesInfo.BaseClasses, the type does not resolve, or the result
+				// is not an IColorEffectLayer3D.
+				var returnValues = new IColorEffectLayer3D[list.Count];
+				for (var i = 0; i < list.Count; i++)
+				{
+					var currentObject = list[i];
+					if (ScriptClassesInfo.BaseClasses.Contains(currentObject.Type.ContentClass.Identifier))
+					{
+						var typeIdentifier = "Torverex.Content.Model." + currentObject.Type.Identifier;
+						// Passing false returns null for an unknown name instead of throwing.
+						// Identifier "Foo" resolves as "Torverex.Content.Model.Foo".
+						var contentObjectType = Type.GetType(typeIdentifier, false);
+						if (contentObjectType != null)
+							returnValues[i] = Activator.CreateInstance(contentObjectType, new object[] { currentObject }) as IColorEffectLayer3D;
+					}
+				}
+				return returnValues;
+			}
+			set
+			{
+				// Null clears the stored layers, while null entries inside the array are kept as
+				// null slots.
+				if (value == null)
+				{
+					_propertyLayers.Value = null;
+					return;
+				}
+				var array = new RuntimeContentObject[value.Length];
+				for (var i = 0; i < array.Length; i++)
+				{
+					array[i] = value[i] != null ? value[i].GetRuntimeContentObject() : null;
+				}
+				_propertyLayers.Value = array;
+			}
+		}
+
+		/// <summary>
+		/// The optional main effect to use.
+		/// </summary>
+		public RuntimeContentObject BackgroundEffect
+		{
+			get { return (RuntimeContentObject)_propertyBackgroundEffect.Value; }
+			set { _propertyBackgroundEffect.Value = value; }
+		}
+
+		/// <summary>
+		/// Determines the state of the background effect.
+		/// </summary>
+		public bool IsBackgroundEnabled
+		{
+			// Unboxing throws if the stored value is null or is not a bool.
+			get { return (bool)_propertyIsBackgroundEnabled.Value; }
+			set { _propertyIsBackgroundEnabled.Value = value; }
+		}
+
+		public RuntimeContentObject GetRuntimeContentObject()
+		{
+			return _runtimeContentObject;
+		}
+	}
+}

@@ -1,0 +1,125 @@
+namespace Scripting
+{
+	using System;
+	using System.Collections.Generic;
+	using System.Linq;
+	using Torverex.Content.Model;
+	using Torverex.Content;
+	using Torverex.Plugins;
+	using System.ComponentModel;
+	using Torverex.Scripting.Compatibility;
+
+/// <summary>
+/// An intensity render effect composed of multiple intensity render effect layers where the result of a layer is used as a background for the next layer.
+/// </summary>
+public class Layered3DIntensityEffect : ILayered3DIntensityEffect
+	{
+		private readonly RuntimeContentObject _runtimeContentObject;
+		private readonly RuntimeProperty _propertyIdentifier;
+		private readonly RuntimeProperty _propertyDisplayName;
+		private readonly RuntimeProperty _propertyLayers;
+		private readonly RuntimeProperty _propertyBackgroundEffect;
+		private readonly RuntimeProperty _propertyIsBackgroundEnabled;
+	
+		/// <summary>
+		/// Handles are found once by identifier. The accessors read and write through them without
+		/// caching values.
+		/// </summary>
+		public Layered3DIntensityEffect(RuntimeContentObject runtimeContentObject)
+		{
+			_runtimeContentObject = runtimeContentObject;
+			_propertyIdentifier = _runtimeContentObject.FindPropertyByIdentifier("Identifier");
+			_propertyDisplayName = _runtimeContentObject.FindPropertyByIdentifier("DisplayName");
+			_propertyLayers = _runtimeContentObject.FindPropertyByIdentifier("Layers");
+			_propertyBackgroundEffect = _runtimeContentObject.FindPropertyByIdentifier("BackgroundEffect");
+			_propertyIsBackgroundEnabled = _runtimeContentObject.FindPropertyByIdentifier("IsBackgroundEnabled");
+		}
+
+		public RuntimeContentObject RuntimeContentObject
+		{
+			get { return _runtimeContentObject; }
+		}
+
+		public string Identifier
+		{
+			get { return (string)_propertyIdentifier.Value; }
+		}
+
+		public string DisplayName
+		{
+			get { return (string)_propertyDisplayName.Value; }
+		}
+
+		/// <summary>
+		/// The individual effect layers that the layered effect consists of.
+		/// </summary>
+		public IIntensityEffectLayer3D[] Layers
+		{
+			get
+			{
+				if (_propertyLayers.Value == null)
+					return null;
+				var list = (IList<RuntimeContentObject>)_propertyLayers.Value;
+				if (list == null)
+					return null;
+				// The positions match the stored list. Layers that cannot be wrapped leave a null
+				// at their index instead of shifting later ones.
+				var returnValues = new IIntensityEffectLayer3D[list.Count];
+				for (var i = 0; i < list.Count; i++)
+				{
+					var currentObject = list[i];
+					if (ScriptClassesInfo.BaseClasses.Contains(currentObject.Type.ContentClass.Identifier))
+					{
+						var typeIdentifier = "Torverex.Content.Model." + currentObject.Type.Identifier;
+						var contentObjectType = Type.GetType(typeIdentifier, false);
+						// The resolved type needs a public constructor that takes a single
+						// RuntimeContentObject, as the wrappers in these files have.
+						if (contentObjectType != null)
+							returnValues[i] = Activator.CreateInstance(contentObjectType, new object[] { currentObject }) as IIntensityEffectLayer3D;
+					}
+				}
+				return returnValues;
+			}
+			set
+			{
+				// Assigning null clears the stored layers instead of storing an empty array.
+				if (value == null)
+				{
+					_propertyLayers.Value = null;
+					return;
+				}
+				var array = new RuntimeContentObject[value.Length];
+				for (var i = 0; i < array.Length; i++)
+				{
+					// A null entry stays a null slot, so the count and order are preserved.
+					array[i] = value[i] != null ? value[i].GetRuntimeContentObject() : null;
+				}
+				_propertyLayers.Value = array;
+			}
+		}
+
+		/// <summary>
+		/// The optional main effect to use.
+		/// </summary>
+		public RuntimeContentObject BackgroundEffect
+		{
+			get { return (RuntimeContentObject)_propertyBackgroundEffect.Value; }
+			set { _propertyBackgroundEffect.Value = value; }
+		}
+
+		/// <summary>
+		/// Determines the state of the background effect.
+		/// </summary>
+		public bool IsBackgroundEnabled
+		{
+			// Unboxing throws if the stored value is null or is not a bool.
+			get { return (bool)_propertyIsBackgroundEnabled.Value; }
+			set { _propertyIsBackgroundEnabled.Value = value; }
+		}
+
+		public RuntimeContentObject GetRuntimeContentObject()
+		{
+			return _runtimeContentObject;
+		}
+	}
+}

@@ -1,0 +1,114 @@
+namespace Scripting
+{
+    using Torverex.Content.Model;
+    using Torverex.Content.Model.PositionMappedEffects;
+    ///<summary>Effect that plays one of its children, restricted to the area of a given rectangle.</summary>
+    public class RectangularColorEffect : IRectangleColorEffect, IRectangleEffect, IRatioAdaptable, IColor2DRenderEffect, IColor2DEffect, IRenderEffect, IEffect, IRuntimeContentObject
+    {
+        ///<summary>
+        ///RuntimeContentObject
+        ///</summary>
+        private readonly global::Torverex.Content.Model.RuntimeContentObject _runtimeContentObject;
+        ///<summary>
+        ///Wrapping property for 'Identifier'. type=System.String
+        ///</summary>
+        private readonly global::Torverex.Content.Model.RuntimeProperty _propertyIdentifier;
+        ///<summary>
+        ///Wrapping property for 'DisplayName'. type=System.String
+        ///</summary>
+        private readonly global::Torverex.Content.Model.RuntimeProperty _propertyDisplayName;
+        ///<summary>
+        ///Wrapping property for 'MappedEffect'. type=Torverex.Content.Model.RuntimeContentObject
+        ///</summary>
+        private readonly global::Torverex.Content.Model.RuntimeProperty _propertyMappedEffect;
+        ///<summary>
+        ///Wrapping property for 'Rotation'. type=System.Double
+        ///</summary>
+        private readonly global::Torverex.Content.Model.RuntimeProperty _propertyRotation;
+        ///<summary>
+        ///Wrapping property for 'FillExterior'. type=System.Boolean
+        ///</summary>
+        private readonly global::Torverex.Content.Model.RuntimeProperty _propertyFillExterior;
+        ///<summary>
+        ///Wrapping property for 'Ratio'. type=Torverex.Content.Model.PositionMappedEffects.RatioUsages
+        ///</summary>
+        private readonly global::Torverex.Content.Model.RuntimeProperty _propertyRatio;
+        /// <summary>
+        /// Property handles are resolved once by name. Those names must match the runtime
+        /// properties, because a mismatch is not checked at compile time.
+        /// </summary>
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public RectangularColorEffect(global::Torverex.Content.Model.RuntimeContentObject runtimeContentObject)
+        {
+            // record RuntimeContentObject
+            _runtimeContentObject = runtimeContentObject;
+            // store references to wrapped properties
+            _propertyIdentifier = _runtimeContentObject.FindPropertyByIdentifier("Identifier");
+            _propertyDisplayName = _runtimeContentObject.FindPropertyByIdentifier("DisplayName");
+            // MappedEffect holds the child effect that is played inside the rectangle.
+            _propertyMappedEffect = _runtimeContentObject.FindPropertyByIdentifier("MappedEffect");
+            _propertyRotation = _runtimeContentObject.FindPropertyByIdentifier("Rotation");
+            _propertyFillExterior = _runtimeContentObject.FindPropertyByIdentifier("FillExterior");
+            // Ratio here is a RatioUsages value, a different enum type from the AspectRatioMode
+            // used by the bitmap and video wrappers.
+            _propertyRatio = _runtimeContentObject.FindPropertyByIdentifier("Ratio");
+        }
+        /// <summary>
+        /// Returns the constructor's instance. Scripts and the host share that object.
+        /// </summary>
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public global::Torverex.Content.Model.RuntimeContentObject RuntimeContentObject
+        {
+            get { return _runtimeContentObject; }
+        }
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public string Identifier
+        {
+            get { return (string)_propertyIdentifier.Value; }
+        }
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public string DisplayName
+        {
+            get { return (string)_propertyDisplayName.Value; }
+        }
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public global::Torverex.Content.Model.RuntimeContentObject MappedEffect
+        {
+            // The cast accepts null, so a rectangle with no child effect reads back as null.
+            get { return (global::Torverex.Content.Model.RuntimeContentObject)_propertyMappedEffect.Value; }
+            // The child object is stored as given. Whether it suits this effect is left to the
+            // runtime property.
+            set { _propertyMappedEffect.Value = value; }
+        }
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public double Rotation
+        {
+            get { return (double)_propertyRotation.Value; }
+            // Rotation is written unchanged with no normalisation. The unit and wrap-around are
+            // decided by the runtime side.
+            set { _propertyRotation.Value = (double)value; }
+        }
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public bool FillExterior
+        {
+            // This is an unboxing cast, so the stored value must be a boxed bool.
+            get { return (bool)_propertyFillExterior.Value; }
+            set { _propertyFillExterior.Value = value; }
+        }
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public Torverex.Content.Model.PositionMappedEffects.RatioUsages Ratio
+        {
+            // The stored value must be a boxed RatioUsages.
+            get { return (Torverex.Content.Model.PositionMappedEffects.RatioUsages)_propertyRatio.Value; }
+            set { _propertyRatio.Value = value; }
+        }
+        /// <summary>
+        /// Returns the same reference as the RuntimeContentObject property.
+        /// </summary>
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public global::Torverex.Content.Model.RuntimeContentObject GetRuntimeContentObject()
+        {
+            return _runtimeContentObject;
+        }
+    }
+}

@@ -1,0 +1,26 @@
+namespace Scripting
+{
+    using System;
+
+    using Torverex.Content.Model;
+    using Torverex.Content.Model.ScriptingValueTypes;
+    
+    /// <summary>
+    /// Interface for managing Blended3DRGBWEffect runtime objects.
+    /// </summary>
+    /// <remarks>
+    /// Blends two different 3D sequencies togther into an RGBW rendering effect.
+    /// </remarks>
+    [CLSCompliant(true)]
+    public interface IBlended3DRGBWEffect : IBlendedRGBWEffect, IRGBW3DTransformEffect
+    {
+        /// <summary>
+        /// Gets or sets the Opacity of the content instance.
+        /// </summary>
+        /// <remarks>
+        /// If you do not see the identifier that you are expecting, right-click the content instance in the Manager and select Properties to reveal its PropertyNames.
+        /// </remarks>
+        /// 
+        float Opacity { get; set; }
+    }
+}

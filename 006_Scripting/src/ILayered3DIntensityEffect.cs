@@ -1,0 +1,24 @@
+using System.Timers;
+using Torverex.Content.Model;
+using Torverex.Content.Model.Animation;
+using Torverex.Content.Model.Color;
+using Torverex.Content.Model.Layer;
+using Torverex.Content.Model.Location;
+using Torverex.Content.Model.Sequence;
+using Torverex.Content.Model.Transform;
+
+namespace Scripting
+{
+    /// <summary>
+    /// Overlay a number of child intensity 3D effect layers, laying on top of a background layer.
+    /// All child layers are rendered on the background layer.
+    /// </summary>
+    public interface ILayered3DIntensityEffect : IIntensity3DEffect, IIntensity3DRenderEffect, ILayeredEffect
+    {
+    	/// <summary>
+    	/// When false, the background layer is left out and only the child layers are rendered on
+    	/// top of each other.
+    	/// </summary>
+    	bool IsBackgroundEnabled { get; set; }
+    }
+}

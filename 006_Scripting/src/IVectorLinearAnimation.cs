@@ -1,0 +1,19 @@
+using System;
+using System.Collections.Generic;
+using Torverex.Content.Model;
+using Torverex.Content.Model.Animation;
+using Torverex.Utils.Configuration;
+
+namespace Scripting
+{
+    /// <summary>
+    /// Interface for a linear property animation
+    /// </summary>
+    public interface IVectorLinearAnimation : ILinearAnimation, IVectorAnimation
+    {
+        /// <summary>
+        /// Collection of keyframe/value pairs. Sorted by framenr with the earliest entry first.
+        /// </summary>
+        CollectionPropertyValue<KeyValuePair<Int64, double>> KeyFrames { get; set; }
+    }
+}
