@@ -152,9 +152,13 @@ namespace Sympholight
             // layout state ready when they are created.
             InitializeLayout();
 
+            InitializeWindowCommandsAndStatus();
+
             // Fields defined in XAML, such as _mainWindowControl, _propertyGridControl and
             // thumbnailPanel, are null until this call, so every use of them comes after it.
             InitializeComponent();
+            InitializeCommands();
+            this.DataContext = this;
 
             // Set up Dali windows
             _mainWindowControl?.DaliVirtualDevicesViewModel.Init(frontend.Backend.Models.SystemModel,

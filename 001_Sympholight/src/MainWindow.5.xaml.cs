@@ -160,9 +160,10 @@ namespace Sympholight
         #region Constructor
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="MainWindow"/> class.
+        /// Creates the window's routed commands and status objects; called by the constructor
+        /// (MainWindow.2) before the window's content is built.
         /// </summary>
-        public MainWindow()
+        private void InitializeWindowCommandsAndStatus()
         {
             _resetViewCommand = new RoutedCommand();
             _addGroupCommand = new RoutedCommand();
@@ -179,11 +180,6 @@ namespace Sympholight
             _addKeyframingCommand = new RoutedCommand();
             DayLog = new DayLog();
             CurrentStatus = new CurrentStatus();
-
-            InitializeComponent();
-            InitializeCommands();
-
-            this.DataContext = this;
         }
 
         #endregion Constructor

@@ -26,78 +26,6 @@ namespace Sympholight
 {
   public partial class MainWindow : RibbonWindow, INotifyPropertyChanged
   {
-    #region DependencyProperties
-
-    public static readonly DependencyProperty IsFreeFpsConverterAvailableProperty =
-      DependencyProperty.Register(
-        nameof(IsFreeFpsConverterAvailable),
-        typeof(bool),
-        typeof(MainWindow),
-        new PropertyMetadata((d, e) =>
-        {
-          // The change callback runs on every value change, so the property setter is what keeps
-          // the menu service visibility in step; a missing service (null) leaves the new value
-          // stored but changes nothing else.
-          Content.Services.IMenuService menuService = ((MainWindow)d).SymphonyAppCore.SymphonyCore.GetService<Content.Services.IMenuService>();
-
-          if (menuService != null)
-          {
-            // The unboxing cast holds because the property is registered as bool, so NewValue is
-            // never null here.
-            menuService.IsVisible = (bool)e.NewValue;
-
-            // A menu service that also implements IDLCDynamicFunctionService gets the same
-            // visibility on that interface too, so both views of the one object agree.
-            if (menuService is IDLCDynamicFunctionService service)
-            {
-              service.IsVisible = (bool)e.NewValue;
-            }
-          }
-        }));
-
-    /// <summary>
-    /// Shown as a count in the status bar; registered as int with a default of 0.
-    /// </summary>
-    public static readonly DependencyProperty StatusBarControllersContentProperty =
-      DependencyProperty.Register(
-        nameof(StatusBarControllersContent),
-        typeof(int),
-        typeof(MainWindow),
-        new PropertyMetadata(0));
-
-    public static readonly DependencyProperty StatusBarFixturesContentProperty =
-      DependencyProperty.Register(
-        nameof(StatusBarFixturesContent),
-        typeof(int),
-        typeof(MainWindow),
-        new PropertyMetadata(0));
-
-    public static readonly DependencyProperty StatusBarSelectedFixturesContentProperty =
-      DependencyProperty.Register(
-        nameof(StatusBarSelectedFixturesContent),
-        typeof(int),
-        typeof(MainWindow),
-        new PropertyMetadata(0));
-
-    public static readonly DependencyProperty StatusBarFpsContentProperty =
-      DependencyProperty.Register(
-        nameof(StatusBarFpsContent),
-        typeof(int),
-        typeof(MainWindow),
-        new PropertyMetadata(0));
-
-    /// <summary>
-    /// The status text starts as "READY" until something sets it; the count properties below start
-    /// at 0.
-    /// </summary>
-    public static readonly DependencyProperty StatusBarMainContentProperty =
-      DependencyProperty.Register(
-        nameof(StatusBarMainContent),
-        typeof(string),
-        typeof(MainWindow),
-        new PropertyMetadata("READY"));
-
-    #endregion DependencyProperties
 
     #region SympholightApiHelpFileName
 
@@ -115,80 +43,15 @@ namespace Sympholight
     /// Two separate loggers, both static and shared by every window instance; they must be assigned
     /// in a static constructor or initializer because they are readonly.
     /// </summary>
-    private static readonly log4net.ILog _notify;
-    private static readonly log4net.ILog _log;
+    private static readonly log4net.ILog _notify = log4net.LogManager.GetLogger(Torverex.Base.Logging.LogConfiguration.NotifierRepositoryName, typeof(MainWindow));
+    private static readonly log4net.ILog _log = log4net.LogManager.GetLogger("GUI");
 
-    /// <summary>
-    /// Lock object for state touched off the UI thread, for example from the System.Timers idle
-    /// timer, whose Elapsed event does not run on the dispatcher.
-    /// </summary>
-    private readonly object _syncRoot;
-    private readonly string _clientName;
-    private readonly SelectionManager _deviceSelectionManager;
-    private readonly SelectionManager _sceneSelectionManager;
-    private readonly ControlLayoutLibrary _controlLayoutLibrary;
-    /// <summary>
-    /// DispatcherTimer ticks run on the UI thread, so their handlers may touch WPF elements
-    /// directly.
-    /// </summary>
-    private readonly DispatcherTimer _statusBarUpdateTimer;
-    private readonly DispatcherTimer _fpsUpdateTimer;
-    private readonly DispatcherTimer _selectionUpdateTimer;
     private readonly ContentRenderPipeline _contentRenderPipeline;
     private readonly AddressEditor _addressEditor;
-    private readonly WiringController _wiringController;
-    private TimeLineEditor timeLineEditor;
-    private TimelineCloneEditor cloneEditor;
     private readonly RenderManager _renderManager;
-    private RenderStatistics _renderStatistics;
     private readonly LayoutLayerManager _layoutLayerManager;
     public WireModel WireModel;
-    private DataHubClient Client;
-    /// <summary>
-    /// One byte array per frame buffer; the outer array and each inner array can differ in length.
-    /// </summary>
-    private byte[][] _frameBuffers;
     private WaveCanvasManager _waveCanvasManager;
-    private bool _isInitialized;
-    private bool _isClosing;
-    private string _lastProjectPath;
-    private string _lastLayoutName;
-    private string _statusText;
-    private Visibility _toolbarVisibility;
-    private bool _isFullScreen;
-    private bool _isDeviceTreeVisible;
-    private bool _isSceneTreeVisible;
-    private bool _isLogVisible;
-    private bool _isSimulationRunning;
-    private ShowTreeData _showTreeData;
-    private SceneTreeData _sceneTreeData;
-    private EffectLibraryView _effectLibraryView;
-    private string _draggedItemName;
-    private Point _dragStartPoint;
-    private bool _isDragging;
-    private bool _isMouseDown;
-    private DragAdorner _dragAdorner;
-    /// <summary>
-    /// Unlike the DispatcherTimer fields, this timer raises Elapsed on a thread-pool thread, so UI
-    /// access from it has to go through the Dispatcher.
-    /// </summary>
-    private System.Timers.Timer _idleTimer;
-    private int _frameCounter;
-    private GroupEffectRectangleState _groupEffectRectangleState;
-    private Wave3DClipboard _wave3DClipboard;
-    private WindowState _previousWindowState;
-    private bool _wasMaximizedBeforeFullScreen;
-    private string _currentLayoutFile;
-    private bool _isProjectLoading;
-    private bool _isExporting;
-    private long _lastRenderTicks;
-    private readonly DispatcherTimer _remoteControlTimer;
-    private readonly DispatcherTimer _connectionCheckTimer;
-    private readonly List<IRemoteControlClient> _remoteControlClients;
-    /// <summary>
-    /// A set, so adding a device id that is already selected has no effect.
-    /// </summary>
-    private readonly HashSet<Guid> _selectedDeviceIds;
     private IWaveCanvasConfiguration _waveCanvasConfiguration;
     private readonly SympholightWpfFrontend _frontend;
     private readonly LayoutEditor _layoutEditor;
@@ -200,11 +63,5 @@ namespace Sympholight
 
     #endregion ICommandManager
 
-    private readonly LruHandling _lruHandling;
-    private RecentProjectsView _recentProjectsView;
-    /// <summary>
-    /// Batches status updates so that frequent changes do not each trigger a refresh.
-    /// </summary>
-    private DelayedActionCall _delayedStatusUpdate;
   }
 }

@@ -22,10 +22,10 @@ namespace Sympholight
 				.As<ICommandManager>()
 				.SingleInstance();
 
-			// The "device" string comes from the resolve-time parameter, so only the first
-			// resolve's value is kept under SingleInstance.
-			builder.Register<PlatformInformationSympholightUi>((c, p) => new PlatformInformationSympholightUi(c.Resolve<IPathHelper>(), p.Named<string>("device")))
-				.Named<IPlatformInformation>("device")
+			// The "userDocumentsLogs" string comes from the resolve-time parameter, so only the
+			// first resolve's value is kept under SingleInstance.
+			builder.Register<PlatformInformationSympholightUi>((c, p) => new PlatformInformationSympholightUi(c.Resolve<IPathHelper>(), p.Named<string>("userDocumentsLogs")))
+				.Named<IPlatformInformation>("{55DE4992-DDFC-4302-9F60-037E38A6A80B}")
 				.As<IPlatformInformation>()
 				.SingleInstance();
 
@@ -33,9 +33,9 @@ namespace Sympholight
 			// CoreLifetimeManager is, so its observation starts with the core; the local is never
 			// read.
 			builder.RegisterType<CoreLifetimeManager>().AsSelf().SingleInstance().OnActivated(a => { var enetManager = a.Context.Resolve<IENetManagerObserver>(); });
-			// The "parameters" arguments must be passed on the first resolve; later resolves get
+			// The "args" arguments must be passed on the first resolve; later resolves get
 			// the cached instance.
-			builder.Register((c, p) => new SympholightInstance(p.Named<string[]>("parameters"), c.Resolve<ILogConfiguration>(), c.Resolve<ISympholightConfigurationInternal>(), c.Resolve<IPlatformInformation>(), c.Resolve<IPathHelper>(), c.Resolve<ISingleInstanceControl>(), c.Resolve<ModelLifetimeManager>(), c.Resolve<CoreLifetimeManager>(), c.Resolve<ISympholightFrontend>()))
+			builder.Register((c, p) => new SympholightInstance(p.Named<string[]>("args"), c.Resolve<ILogConfiguration>(), c.Resolve<ISympholightConfigurationInternal>(), c.Resolve<IPlatformInformation>(), c.Resolve<IPathHelper>(), c.Resolve<ISingleInstanceControl>(), c.Resolve<ModelLifetimeManager>(), c.Resolve<CoreLifetimeManager>(), c.Resolve<ISympholightFrontend>()))
 				.AsSelf()
 				.SingleInstance()
 				.OnActivated(a => { });

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Torverex.Base.Threading;
+using Torverex.Contracts.Internal.Threading;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.DeviceManagement;
 using SympholightCore.Workflow.Model;

@@ -65,7 +65,7 @@ internal sealed class DesignTimeLuminaireGeneratingBlockFactory : DesignTimeBloc
     /// <param name="scheduleMode">The call mode for block execution.</param>
     /// <param name="targetId">The unique identifier of the luminaire as addressed to Gateway Server.</param>
     /// <returns>The newly-created design tiem luminaire generating block.</returns>
-    internal override IDesignTimeBlock CreateBlockInternal(IDesignTimeWorkflowModel workflowModel, string trackName, double x, double y, Guid trackId, Guid blockId, WorkflowScheduleModes scheduleMode, Guid targetId)
+    internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string trackName, double x, double y, Guid trackId, Guid blockId, WorkflowScheduleModes scheduleMode, Guid targetId)
     {
         // Every block created here gets this factory's layout model, DALI manager and nested
         // factory. The track name parameter is not passed on to the block.

@@ -48,7 +48,7 @@ internal class WorkingSmartLuminaireBlock : RuntimeBlock
         }
 
         /// <inheritdoc />
-        internal override RuntimeBlock CreateBlockInternal(RuntimeWorkflowModel workflowModel, INotifyInitialized initializationNotifier, Guid blockId, object block, WorkflowScheduleModes scheduleMode, Guid targetId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized initializationNotifier, Guid blockId, object block, WorkflowScheduleModes scheduleMode, Guid targetId)
         {
             WorkingSmartLuminaireBlock ret = null;
 

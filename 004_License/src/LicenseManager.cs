@@ -10,7 +10,7 @@ using JetBrains.Annotations;
 
 namespace License
 {
-    internal class LicenseManager : Contracts.ILicenseManager
+    internal class LicenseManager : Torverex.License.Contracts.Internal.ILicenseManager
     {
         private readonly object _lockObject = new object();
 
@@ -115,6 +115,15 @@ namespace License
                         throw new ArgumentOutOfRangeException(nameof(api), api, null);
                 }
             }
+        }
+
+        /// <summary>
+        /// The web API's names stand for values of <see cref="LicenseApi"/> and
+        /// <see cref="LicenseOptions"/>, so the same sets decide.
+        /// </summary>
+        public bool HasLicense(Torverex.License.Contracts.Internal.LicenseApi api, Torverex.License.Contracts.Internal.LicenseOptions option)
+        {
+            return HasLicense((LicenseApi)api, (LicenseOptions)option);
         }
 
         /// <summary>

@@ -3,9 +3,6 @@ using Torverex.Content;
 using Torverex.Content.Model;
 using Torverex.Scripting;
 using Torverex.Scripting.Compatibility;
-using Torverex.Content.ActionPad;
-using Torverex.Content.ActionPad.Controls;
-using Torverex.Content.ActionPad.Controls.ContentModel;
 
 namespace Scripting
 {

@@ -1,6 +1,5 @@
 using Torverex.Content.Model;
 using Torverex.Scripting.Compatibility;
-using Torverex.Content.ActionPad.Controls.ContentModel;
 
 namespace Scripting
 {

@@ -1,7 +1,5 @@
 using Torverex.Content.Model;
 using log4net;
-using Torverex.Content.ActionPad.Controls.ContentModel;
-using Torverex.Content.ActionPad.Controls;
 
 namespace Scripting
 {

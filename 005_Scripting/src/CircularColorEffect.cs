@@ -1,8 +1,6 @@
-using Torverex.Content.Model.Colors;
 using Torverex.Content.Model;
 using Torverex.Scripting.Compatibility;
 using Torverex.Content.Model.PositionMappedEffects;
-using Torverex.Content.Model.SceneMappedEffects;
 
 namespace Scripting
 {

@@ -1,6 +1,5 @@
 using Torverex.Content.Model;
 using Torverex.Content.Model.RgbwColorMapping;
-using Torverex.Content.Model.RgbwEffects.Effects;
 
 namespace Scripting
 {

@@ -1,5 +1,4 @@
 using Torverex.Content.Model;
-using Torverex.Content.Model.IntensityEffects.ColorEffects;
 
 namespace Scripting
 {

@@ -2,33 +2,9 @@ using System.Collections.Generic;
 
 namespace Scripting
 {
-    using System.ComponentModel.Composition;
     using Torverex.Content;
     using Torverex.Content.Model;
-    using Torverex.Tools.Types.Geometry;
-    using Torverex.Content.Model.Components;
-    using Torverex.Content.Model.Sound;
-    using Torverex.Content.Model.ExternalDevices;
-    using Torverex.Content.Model.IOModuleDriver;
-    using Torverex.Content.Model.Levels;
-    using Torverex.Content.Model.Compilation;
-    using Torverex.Content.Model.DomainObjects;
-    using Torverex.Content.Model.Geometry;
-    using Torverex.Content.Model.Textures;
-    using Torverex.Content.Model.Caming;
-    using Torverex.Content.Model.Fractals;
     using Torverex.Content.Model.Animation;
-    using Torverex.Content.Model.Mapping;
-    using Torverex.Core.Scripting.Compatibility;
-    using Torverex.Data.ProjectFiles;
-    using Torverex.Data.ProjectModel;
-    using Torverex.Effects.Presentation;
-    using Torverex.Effects;
-    using Torverex.Timing;
-    using Torverex.Tools;
-    using Message = Torverex.Content.Message;
-    using Torverex.Hardware.Serialization.Virtual;
-    using Torverex.MetadataSystem.data;
     
     /// <summary>
     /// Blend-mode wrapper that exposes only the identity fields of its content object. Nothing

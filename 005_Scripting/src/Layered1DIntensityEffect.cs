@@ -5,7 +5,6 @@ namespace Scripting
 	using System.Linq;
 	using Torverex.Content.Model;
 	using Torverex.Content;
-	using Torverex.Plugins;
 	using System.ComponentModel;
 	using Torverex.Scripting.Compatibility;
 

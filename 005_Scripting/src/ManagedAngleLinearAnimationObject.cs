@@ -6,7 +6,6 @@ namespace Scripting
   using Torverex.Content.Model;
   using System;
   using Torverex.Content.Model.Animation;
-  using Torverex.Content.Model.Light;
   using PropertyId = System.UInt16;
 
   #endregion

@@ -5,8 +5,6 @@ namespace Scripting
 	using System.Linq;
 	using Torverex.Content.Model;
 	using Torverex.Content;
-	using Torverex.Graphics;
-	using Torverex.Plugins;
 	using Torverex.Scripting.Compatibility;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using Torverex.Content.Model;
-using Torverex.Content.Model.RgbwEffects.Effects;
 
 namespace Scripting
 {

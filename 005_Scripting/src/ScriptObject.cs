@@ -1,12 +1,5 @@
 using Torverex.Content.Model;
-using Torverex.Content.Persistence;
-using Torverex.Content.Persistence.Compression;
-using Torverex.Content.Persistence.Format.Xml;
-using Torverex.Content.Persistence.Provider.Project.File;
-using Torverex.Content.Persistence.Provider.Project.Zip;
 using System.Linq.Expressions;
-using Torverex.Content.Model.ColorIntensityMapping;
-using Torverex.Content.Model.RgbwIntensityMapping;
 using Torverex.Scripting;
 using Torverex.Scripting.Compatibility;
 using log4net;

@@ -2,11 +2,8 @@ namespace Scripting
 {
     using System;
     using System.Collections.Generic;
-    using Torverex.Content.ActionPad.Controls.ContentModel;
 
     using Torverex.Content.Model;
-    using Torverex.Content.Model.Scene;
-    using Torverex.Content.Model.SceneEffect;
     using Torverex.Scripting.Compatibility;
 
     /// <summary>

@@ -1,10 +1,7 @@
 namespace Scripting
 {
     using System;
-    using Torverex.Content.ActionPad.Controls.ContentModel;
     using Torverex.Content.Model;
-    using Torverex.Content.Model.Scene;
-    using Torverex.Content.Model.SceneEffect;
     using Torverex.Scripting.Compatibility;
 
     /// <summary>

@@ -2,10 +2,7 @@ namespace Scripting
 {
     using System;
     using System.Linq;
-    using Torverex.Content.ActionPad.Controls.ContentModel;
     using Torverex.Content.Model;
-    using Torverex.Content.Model.Scene;
-    using Torverex.Content.Model.SceneEffect;
     using Torverex.Scripting.Compatibility;
 
     /// <summary>

@@ -1,11 +1,6 @@
 using System.Timers;
 using Torverex.Content.Model;
 using Torverex.Content.Model.Animation;
-using Torverex.Content.Model.Color;
-using Torverex.Content.Model.Layer;
-using Torverex.Content.Model.Location;
-using Torverex.Content.Model.Sequence;
-using Torverex.Content.Model.Transform;
 
 namespace Scripting
 {

@@ -1,12 +1,7 @@
 using System.Timers;
 using Torverex.Content.Model;
 using Torverex.Content.Model.Animation;
-using Torverex.Content.Model.Color;
-using Torverex.Content.Model.Layer;
-using Torverex.Content.Model.Location;
 using Torverex.Content.Model.PositionMappedEffects;
-using Torverex.Content.Model.Sequence;
-using Torverex.Content.Model.Transform;
 
 namespace Scripting
 {

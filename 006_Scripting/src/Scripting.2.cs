@@ -1,8 +1,5 @@
 using Torverex.Content.Model;
-using Torverex.Content.Model.ActionPad;
 using Torverex.Scripting.Compatibility;
-using Torverex.Content.ActionPad.Controls.ContentModel;
-using Torverex.Content.ActionPad.Controls.Data;
 
 namespace Scripting {
 	/// <summary>

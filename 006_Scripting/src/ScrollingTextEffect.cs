@@ -2,7 +2,6 @@ using Torverex.Content.Model;
 using Torverex.Content.Model.IntensityEffects;
 using Torverex.Content.Model.IntensityEffects.Effects;
 using Torverex.Scripting.Compatibility;
-using Torverex.Utils;
 
 namespace Scripting
 {

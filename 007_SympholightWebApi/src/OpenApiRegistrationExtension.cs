@@ -8,6 +8,8 @@ namespace SympholightWebApi
     using NSwag;
     using NSwag.Generation.Processors.Security;
 
+    using Local = SympholightWebApi.Properties.Resources;
+
     /// <summary>
     /// Registers the NSwag OpenAPI document and serves the Swagger UI for it.
     /// </summary>

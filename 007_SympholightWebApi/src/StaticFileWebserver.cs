@@ -15,6 +15,9 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Threading.Tasks;
 using static SympholightWebApi.Properties.Resources;
+using Log = SympholightWebApi.Properties.Resources;
+using Support = SympholightWebApi.Properties.Resources;
+using SympholightCertificates = SympholightWebApi.Properties.Resources;
 
 namespace SympholightWebApi
 {
@@ -124,7 +127,7 @@ namespace SympholightWebApi
                         {
                             // The certificate is loaded when the listener is configured, so a
                             // failing fallback certificate stops the host from starting.
-                            X509Certificate2 myhttpsConnectionAdapterOptions = LoadCertificate();
+                            X509Certificate2 myhttpsConnectionAdapterOptions = LoadCertificate(_logger, _sympholightConfigurationInternal);
                             listenOptions.UseHttps(myhttpsConnectionAdapterOptions);
                         });
                     }
@@ -140,7 +143,10 @@ namespace SympholightWebApi
                 .UseStartup<StaticFileWebserverStartup>();
         }
 
-        private X509Certificate2 LoadCertificate()
+        /// <summary>
+        /// Also used by <see cref="RestWebserver"/> for its HTTPS listener.
+        /// </summary>
+        internal static X509Certificate2 LoadCertificate(ILog _logger, ISympholightConfigurationInternal _sympholightConfigurationInternal)
         {
             var useOwnSsl = _sympholightConfigurationInternal.UseOwnSslCertificate;
             // The custom certificate is only tried when it is enabled, the file name is not empty

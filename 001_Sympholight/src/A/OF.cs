@@ -24,7 +24,7 @@ namespace A
             return id;
         }
 
-        internal static double iqd(int id)
+        internal static float iqd(int id)
         {
             return id;
         }

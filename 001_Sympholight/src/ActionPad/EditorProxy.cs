@@ -12,7 +12,6 @@ using Torverex.Content.ActionPad.Controls.ViewModel;
 using Sympholight.Properties;
 using Sympholight.ActionPad.Controls;
 using Sympholight.Commands;
-using Xceed.Wpf.AvalonDock.Controls;
 
 namespace Sympholight.ActionPad
 {

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Autofac;
 using log4net;
-using Sympholight.Interfaces.Wave3D;
 using Sympholight.Interfaces.Wave3D.Config;
 using Sympholight.Settings;
 using Sympholight.Wave3D;

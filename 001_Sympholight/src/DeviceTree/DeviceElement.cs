@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows;
 using Sympholight.Common.MultiSelectTreeView;
-using Sympholight.Undo;
+using Sympholight.Commands;
 
 namespace Sympholight.DeviceTree
 {

@@ -1,4 +1,4 @@
-namespace Sympholight.Undo
+namespace Sympholight.Commands
 {
     /// <summary>
     /// Command interface

@@ -7,7 +7,6 @@ using Torverex.Fundamentals.DependencyInjection;
 using Torverex.Fundamentals.Memory;
 using Torverex.Fundamentals.Timing;
 using Torverex.DistributedData;
-using Torverex.DistributedData.Network;
 
 namespace Torverex.Controllers.Dmx
 {

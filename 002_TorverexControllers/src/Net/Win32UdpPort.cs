@@ -24,7 +24,7 @@ namespace Torverex.Controllers.Net
 		/// Winsock's INVALID_SOCKET value, held as a pointer-sized -1 so it compares directly with
 		/// the handle returned by socket creation.
 		/// </summary>
-		private readonly nint _invalidSocket = new(-1);
+		private readonly nint _invalidSocket = -1;
 		
 		private readonly ILogger _logger;
 		private readonly IUdpPortCallback _udpPortCallback;
@@ -336,7 +336,7 @@ namespace Torverex.Controllers.Net
 		/// Runs after every exit from the receive thread. Unless reconnection is cancelled, it
 		/// waits 5 seconds and then starts a fresh receive thread.
 		/// </summary>
-		private async void ReceiveThreadCleanup()
+		private void ReceiveThreadCleanup()
 		{
 			DoCleanup();
 
@@ -344,7 +344,7 @@ namespace Torverex.Controllers.Net
 			{
 				try
 				{
-					await Task.Delay(5000, ReconnectCancellation.Token);
+					Task.Delay(5000, ReconnectCancellation.Token).Wait();
 				}
 				catch (TaskCanceledException)
 				{

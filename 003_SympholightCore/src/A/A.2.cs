@@ -481,7 +481,7 @@ namespace A
         /// <returns>
         /// The created block.
         /// </returns>
-        internal override IDesignTimeBlock K(IDesignTimeWorkflowModel workflowModel, string blockTypeId, double xCoordinate, double yCoordinate,
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string blockTypeId, double xCoordinate, double yCoordinate,
             Guid blockInstanceId, Guid parentBlockInstanceId, WorkflowScheduleModes scheduleMode, Guid fillerId)
         {
             // blockTypeId is not used; this factory always creates an AoMatrixBlock.
@@ -795,7 +795,7 @@ namespace A
         /// <returns>
         /// The created block.
         /// </returns>
-        internal override IDesignTimeBlock K(IDesignTimeWorkflowModel workflowModel, string blockTypeId, double xCoordinate, double yCoordinate,
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string blockTypeId, double xCoordinate, double yCoordinate,
             Guid blockInstanceId, Guid parentBlockInstanceId, WorkflowScheduleModes scheduleMode, Guid fillerId)
         {
             // blockTypeId is not used here either.

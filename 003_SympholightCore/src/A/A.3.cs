@@ -319,7 +319,7 @@ namespace A
             this.dateTimeProvider = dateTimeProvider;
         }
 
-        internal override RuntimeBlock K(RuntimeWorkflowModel model, INotifyInitialized initializer, Guid id, object data, WorkflowScheduleModes scheduleMode, Guid parentId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized initializer, Guid id, object data, WorkflowScheduleModes scheduleMode, Guid parentId)
         {
             return new RuntimeTimeTriggerBlock(model, initializer, id, data, scheduleMode, parentId, this.dateTimeProvider);
         }
@@ -393,7 +393,7 @@ namespace A
         {
         }
 
-        internal override RuntimeBlock K(RuntimeWorkflowModel model, INotifyInitialized initializer, Guid id, object data, WorkflowScheduleModes scheduleMode, Guid parentId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized initializer, Guid id, object data, WorkflowScheduleModes scheduleMode, Guid parentId)
         {
             return new RuntimeFlipFlopBlock(model, initializer, id, data, scheduleMode, parentId);
         }
@@ -756,7 +756,7 @@ namespace A
             this.socketPool = socketPool;
         }
 
-        internal override RuntimeBlock K(RuntimeWorkflowModel model, INotifyInitialized initializer, Guid id, object data, WorkflowScheduleModes scheduleMode, Guid parentId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized initializer, Guid id, object data, WorkflowScheduleModes scheduleMode, Guid parentId)
         {
             return new RuntimeUdpReceiveBlock(model, initializer, id, data, this.socketPool, scheduleMode, parentId);
         }
@@ -895,7 +895,7 @@ namespace A
             this.socketPool = socketPool;
         }
 
-        internal override RuntimeBlock K(RuntimeWorkflowModel model, INotifyInitialized initializer, Guid id, object data, WorkflowScheduleModes scheduleMode, Guid parentId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized initializer, Guid id, object data, WorkflowScheduleModes scheduleMode, Guid parentId)
         {
             return new RuntimeUdpSendBlock(model, initializer, id, data, this.socketPool, scheduleMode, parentId);
         }

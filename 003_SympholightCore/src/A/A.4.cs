@@ -2,11 +2,11 @@ using System;
 using System.IO;
 using System.Net;
 using System.Text;
-using OPS=Torverex.Base.Protection.Obfuscation.PreventStringRetrieving;
+using OPS=A.OPS;
 
 namespace A
 {
-    internal sealed class YTS : BVS
+    internal sealed class YTS : XDB
     {
         private readonly Torverex.Devices.IDirectXCapsUi directXCaps;
         private readonly Torverex.Base.Protection.IHaspExtendedAccess haspAccess;
@@ -60,13 +60,13 @@ namespace A
             get { return uri; }
         }
 
-        public bool K
+        public bool H
         {
             get { return false; }
         }
 
         // ReSharper disable once FunctionComplexityOverflow
-        public EVS[] D(SympholightCore.Http.Core.HttpContext context, UVS captures, string requestUri, bool isFromEws,
+        public YDB[] E(SympholightCore.Http.Core.HttpContext context, Menu captures, string requestUri, bool isFromEws,
             System.Collections.Specialized.NameValueCollection paramsFields)
         {
             // ReSharper disable IdentifierTypo
@@ -172,14 +172,14 @@ namespace A
             sectionViewModel.N(OPS.K(307920));
 
             // ReSharper disable once AssignNullToNotNullAttribute
-            EVS pageViewModel =
-                new HVS(Title, sectionViewModel.K(), HttpStatusCode.OK, null);
+            YDB pageViewModel =
+                new PageResult(Title, sectionViewModel.K(), HttpStatusCode.OK, null);
 
             return new[] { pageViewModel };
         }
     }
 
-    internal sealed class DTS : BVS
+    internal sealed class DTS : XDB
     {
         private readonly Torverex.Base.Protection.IHaspExtendedAccess haspAccess;
         private readonly Torverex.Base.Protection.Pic.IPicExtendedAccess picAccess;
@@ -226,13 +226,13 @@ namespace A
             get { return uri; }
         }
 
-        public bool K
+        public bool H
         {
             get { return true; }
         }
 
         // ReSharper disable once FunctionComplexityOverflow
-        public EVS[] D(SympholightCore.Http.Core.HttpContext context, UVS captures, string requestUri, bool isFromEws,
+        public YDB[] E(SympholightCore.Http.Core.HttpContext context, Menu captures, string requestUri, bool isFromEws,
             // ReSharper disable once InconsistentNaming
             System.Collections.Specialized.NameValueCollection paramsFields)
         {
@@ -385,14 +385,14 @@ namespace A
 
             var sectionViewModel = new QBS(newSecurityDongleId, currentFeatures, errorMessage, null);
             // ReSharper disable once AssignNullToNotNullAttribute
-            EVS pageViewModel =
-                new HVS(Title, sectionViewModel.K(), HttpStatusCode.OK, null);
+            YDB pageViewModel =
+                new PageResult(Title, sectionViewModel.K(), HttpStatusCode.OK, null);
 
             return new[] { pageViewModel };
         }
     }
 
-    internal sealed class MTS : BVS
+    internal sealed class MTS : XDB
     {
         private readonly Torverex.Base.Protection.IHaspExtendedAccess haspAccess;
         private readonly Torverex.Base.Protection.Pic.IPicExtendedAccess picAccess;
@@ -439,13 +439,13 @@ namespace A
             get { return uri; }
         }
 
-        public bool K
+        public bool H
         {
             get { return true; }
         }
 
         // ReSharper disable once FunctionComplexityOverflow
-        public EVS[] D(SympholightCore.Http.Core.HttpContext context, UVS captures, string requestUri, bool isFromEws,
+        public YDB[] E(SympholightCore.Http.Core.HttpContext context, Menu captures, string requestUri, bool isFromEws,
             // ReSharper disable once InconsistentNaming
             System.Collections.Specialized.NameValueCollection paramsFields)
         {
@@ -464,7 +464,7 @@ namespace A
                         // The upload is read into memory with a 128 KiB cap (128 * 1024 = 131072
                         // bytes). A false result means the body could not be read within that
                         // limit.
-                        var success = context.K(dataStream, 128 * 1024, out fileName);
+                        var success = context.GetRequestContent(dataStream, 128 * 1024, out fileName);
                         if (!success)
                         {
                             errorMessage = OPS.K(311045);
@@ -508,16 +508,16 @@ namespace A
                 }
             }
 
-            var sectionViewModel = new ABS(errorMessage, info);
+            var sectionViewModel = new SympholightCore.Templates.LicenseUpdateTemplate(errorMessage, info);
             // ReSharper disable once AssignNullToNotNullAttribute
-            EVS pageViewModel =
-                new HVS(Title, sectionViewModel.K(), HttpStatusCode.OK, null);
+            YDB pageViewModel =
+                new PageResult(Title, sectionViewModel.TransformText(), HttpStatusCode.OK, null);
 
             return new[] { pageViewModel };
         }
     }
 
-    internal sealed class STS : BVS
+    internal sealed class STS : XDB
     {
 		// ReSharper disable once InconsistentNaming
         private readonly log4net.ILog log = log4net.LogManager.GetLogger(OPS.K(5983), OPS.K(308035));
@@ -568,12 +568,12 @@ namespace A
             get { return uri; }
         }
 
-        public bool K
+        public bool H
         {
             get { return true; }
         }
 
-        public EVS[] D(SympholightCore.Http.Core.HttpContext context, UVS captures, string requestUri, bool isFromEws,
+        public YDB[] E(SympholightCore.Http.Core.HttpContext context, Menu captures, string requestUri, bool isFromEws,
             // ReSharper disable once InconsistentNaming
             System.Collections.Specialized.NameValueCollection paramsFields)
         {
@@ -590,7 +590,7 @@ namespace A
                     using (var dataStream = new MemoryStream())
                     {
                         string fileName;
-                        var success = context.K(dataStream, 128 * 1024, out fileName);
+                        var success = context.GetRequestContent(dataStream, 128 * 1024, out fileName);
                         if (!success)
                         {
                             errorMessage = OPS.K(311045);
@@ -745,8 +745,8 @@ namespace A
                 configuration.MaximumLogFileAge.ToString(), configuration.LogDebugToFile, configuration.IsEbusDebuggingEnabled, errorMessage, info);
             sectionViewModel.N(OPS.K(307920));
             // ReSharper disable once AssignNullToNotNullAttribute
-            EVS pageViewModel =
-                new HVS(Title, sectionViewModel.K(), HttpStatusCode.OK, null);
+            YDB pageViewModel =
+                new PageResult(Title, sectionViewModel.K(), HttpStatusCode.OK, null);
 
             return new[] { pageViewModel };
         }

@@ -32,7 +32,7 @@ namespace A
         /// <summary>
         /// Every created block gets the factory's provider; typeName is not used.
         /// </summary>
-        internal override IDesignTimeBlock K(IDesignTimeWorkflowModel model, string typeName, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleMode, Guid instanceId)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string typeName, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleMode, Guid instanceId)
         {
             return new TimeTriggerDesignTimeBlock(model, x, y, id, parentId, scheduleMode, instanceId, dateTimeProvider);
         }

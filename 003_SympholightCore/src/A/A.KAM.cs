@@ -29,7 +29,7 @@ namespace A
         /// <summary>
         /// typeName is ignored; every call makes a sender block.
         /// </summary>
-        internal override IDesignTimeBlock K(IDesignTimeWorkflowModel model, string typeName, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleMode, Guid instanceId)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string typeName, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleMode, Guid instanceId)
         {
             return new UdpSenderDesignTimeBlock(model, x, y, id, parentId, scheduleMode, instanceId);
         }

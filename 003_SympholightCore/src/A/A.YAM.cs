@@ -7,13 +7,13 @@ using SympholightCore.Workflow.Model.Descriptors;
 
 namespace A
 {
-    internal static partial class ValueBlockDefinition
+    internal static partial class YAM
     {
         /// <summary>
-        /// Five data types: the three QVM/VVM/GVM/EVM entries plus the double property type.
+        /// Five data types: Int64, double, bool, string and object.
         /// </summary>
-        public static readonly IBlockDataType[] SupportedDataTypes;
-        public static readonly IBlockType Type;
+        public static readonly IBlockDataType[] K;
+        public static readonly IBlockType agb;
         public static string Text1 = OPS.K(104748);
         public static string Text2 = OPS.K(104769);
         public static string Text3 = OPS.K(104784);
@@ -22,29 +22,39 @@ namespace A
         private static string Text6 = OPS.K(104893);
         public static string Text7 = OPS.K(104964);
         private static string Text8 = OPS.K(104989);
-        public static readonly BoolBlockPropertyDescriptor FirstBoolProperty;
-        public static readonly BoolBlockPropertyDescriptor SecondBoolProperty;
+        public static readonly BoolBlockPropertyDescriptor agn;
+        public static readonly BoolBlockPropertyDescriptor ago;
+        internal static readonly DoublePortDescriptor agd;
+        internal static readonly Int64PortDescriptor age;
+        internal static readonly BoolPortDescriptor agf;
+        internal static readonly StringPortDescriptor agg;
+        internal static readonly ObjectPortDescriptor agh;
+        internal static readonly DoublePortDescriptor agi;
+        internal static readonly Int64PortDescriptor agj;
+        internal static readonly BoolPortDescriptor agk;
+        internal static readonly StringPortDescriptor agl;
+        internal static readonly ObjectPortDescriptor agm;
         /// <summary>
         /// These event inputs are set by field initialisers, which run before the static
         /// constructor body.
         /// </summary>
-        internal static readonly EventInPortDescriptor FirstEventInPort = new EventInPortDescriptor(OPS.K(104060), OPS.K(104095), OPS.K(65921));
-        internal static readonly EventInPortDescriptor SecondEventInPort = new EventInPortDescriptor(OPS.K(104126), OPS.K(104147), OPS.K(65921));
-        internal static readonly EventInPortDescriptor ThirdEventInPort = new EventInPortDescriptor(OPS.K(104190), OPS.K(104229), OPS.K(65921));
-        internal static readonly EventInPortDescriptor FourthEventInPort = new EventInPortDescriptor(OPS.K(104274), OPS.K(104305), OPS.K(65921));
+        internal static readonly EventInPortDescriptor agp = new EventInPortDescriptor(OPS.K(104060), OPS.K(104095), OPS.K(65921));
+        internal static readonly EventInPortDescriptor agq = new EventInPortDescriptor(OPS.K(104126), OPS.K(104147), OPS.K(65921));
+        internal static readonly EventInPortDescriptor agr = new EventInPortDescriptor(OPS.K(104190), OPS.K(104229), OPS.K(65921));
+        internal static readonly EventInPortDescriptor ags = new EventInPortDescriptor(OPS.K(104274), OPS.K(104305), OPS.K(65921));
         /// <summary>
         /// Builds ten ports, an input and an output per value kind, but only the double pair goes
         /// into the block type.
         /// </summary>
-        static ValueBlockDefinition()
+        static YAM()
         {
-            SupportedDataTypes = new IBlockDataType[]
+            K = new IBlockDataType[]
 			{
-                QVM.K,
+                Int64BlockDataType.Instance,
 				DoubleBlockProperty.Type,
-                VVM.K,
-                GVM.K,
-                EVM.K
+                BoolBlockDataType.Instance,
+                StringBlockDataType.Instance,
+                ObjectBlockDataType.Instance
 			};
             // Inputs accept both port modes and take at most one connection.
             agd = new DoublePortDescriptor(OPS.K(103080), OPS.K(61700), PortDirection.In, AllowedPortModes.Both, OPS.K(61705), 1, 1);
@@ -58,8 +68,8 @@ namespace A
             agk = new BoolPortDescriptor(OPS.K(103253), OPS.K(61847), PortDirection.Out, AllowedPortModes.Both, OPS.K(61854), 1, 1);
             agl = new StringPortDescriptor(OPS.K(103272), OPS.K(61847), PortDirection.Out, AllowedPortModes.Both, OPS.K(61854), 1, 1);
             agm = new ObjectPortDescriptor(OPS.K(103295), OPS.K(61847), PortDirection.Out, AllowedPortModes.Both, OPS.K(61854), 1, 1);
-            FirstBoolProperty = new BoolBlockPropertyDescriptor(OPS.K(103318), OPS.K(103357), false, global::SympholightCore.Workflow.Model.WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(103396), OPS.K(65921), Array.Empty<IBlockDataType>());
-            SecondBoolProperty = new BoolBlockPropertyDescriptor(OPS.K(103638), OPS.K(103683), false, global::SympholightCore.Workflow.Model.WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(103732), OPS.K(65921), Array.Empty<IBlockDataType>());
+            agn = new BoolBlockPropertyDescriptor(OPS.K(103318), OPS.K(103357), false, global::SympholightCore.Workflow.Model.WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(103396), OPS.K(65921), Array.Empty<IBlockDataType>());
+            ago = new BoolBlockPropertyDescriptor(OPS.K(103638), OPS.K(103683), false, global::SympholightCore.Workflow.Model.WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(103732), OPS.K(65921), Array.Empty<IBlockDataType>());
             // Every input and output is marked unqueued, so an input holds only its current value
             // instead of a queue.
             agd.AddAttributes(new IPortAttribute[]
@@ -128,16 +138,16 @@ namespace A
             // but not attached here.
             var descriptors = new IPortDescriptor[]
               {
-                ValueBlockDefinition.agd, ValueBlockDefinition.agi
+                YAM.agd, YAM.agi
             };
-            // FirstBoolProperty is the only property listed; SecondBoolProperty is built but not
-            // used.
+            // agn is the only property listed; ago is added by the design-time block while agn is
+            // set.
             var propertyDescriptors = new BlockPropertyDescriptor[]
                 {
-                    ValueBlockDefinition.FirstBoolProperty
+                    YAM.agn
                 };
             // The type is built with RNM, not BlockType as in the other definitions.
-            Type = new RNM(OPS.K(104342), OPS.K(23394), false, (IList<IPortDescriptor>)descriptors, (IList<BlockPropertyDescriptor>)propertyDescriptors, (IList<InterchangeableInputDescriptor>)null);
+            agb = new RNM(OPS.K(104342), OPS.K(23394), false, (IList<IPortDescriptor>)descriptors, (IList<BlockPropertyDescriptor>)propertyDescriptors, (IList<InterchangeableInputDescriptor>)null);
         }
     }
 }

@@ -22,7 +22,7 @@ namespace A
 			}
 		}
 
-		internal override IDesignTimeBlock K(IDesignTimeWorkflowModel workflowModel, string name, double x, double y, Guid id, Guid hyperlinkBlockId, WorkflowScheduleModes scheduleMode, Guid semanticBlockId)
+		internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string name, double x, double y, Guid id, Guid hyperlinkBlockId, WorkflowScheduleModes scheduleMode, Guid semanticBlockId)
 		{
 			return new OLM(workflowModel, x, y, id, hyperlinkBlockId, scheduleMode, semanticBlockId);
 		}

@@ -27,6 +27,6 @@ namespace A
         /// <summary>
         /// The name argument is ignored. The block gets the name that comes from its type.
         /// </summary>
-        internal override IDesignTimeBlock K(IDesignTimeWorkflowModel model, string name, double x, double y, Guid firstId, Guid secondId, WorkflowScheduleModes scheduleMode, Guid thirdId) => new DataDesignTimeBlock(model, x, y, firstId, secondId, scheduleMode, thirdId);
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double x, double y, Guid firstId, Guid secondId, WorkflowScheduleModes scheduleMode, Guid thirdId) => new DataDesignTimeBlock(model, x, y, firstId, secondId, scheduleMode, thirdId);
     }
 }

@@ -775,7 +775,7 @@ namespace A
         }
     }
     
-    internal sealed class DirectoryRequestHandler : IHttpRequestHandler
+    internal sealed class DirectoryRequestHandler : SympholightCore.Http.Core.IHttpRequestHandler
     {
         
         private readonly bool requiresAuthentication;

@@ -13,7 +13,7 @@ namespace A
         {
         }
 
-        internal override RuntimeBlock K(RuntimeWorkflowModel workflowModel, INotifyInitialized notifyInitialized, Guid constantId, object processIdentifier, WorkflowScheduleModes scheduling, Guid scriptId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized notifyInitialized, Guid constantId, object processIdentifier, WorkflowScheduleModes scheduling, Guid scriptId)
         {
             return new AndGateRuntimeBlock(workflowModel, notifyInitialized, constantId, processIdentifier, scheduling, scriptId);
         }

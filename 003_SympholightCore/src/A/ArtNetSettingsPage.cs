@@ -6,7 +6,7 @@ namespace A {
     using Torverex.Contracts.Internal;
 
 
-    internal class ArtNetSettingsPage : BVS {
+    internal class ArtNetSettingsPage : XDB {
         private readonly ISympholightConfigurationInternal configuration;
 
         private readonly IPathHelper pathHelper;
@@ -38,13 +38,13 @@ namespace A {
             }
         }
 
-        public bool K {
+        public bool H {
             get {
                 return true;
             }
         }
 
-        public EVS[] D(HttpContext context, UVS state, string subPath,
+        public YDB[] E(HttpContext context, Menu state, string subPath,
                 bool flag, NameValueCollection formData) {
             string failureMessage = null;
             string successMessage = null;
@@ -67,11 +67,11 @@ namespace A {
             }
             // The template reads back from the configuration, so the page shows the values just
             // applied even when saving failed.
-            XVS template = new XVS(failureMessage, successMessage, this.configuration.ArtNetEnabled, this.configuration.ArtNetSync, this.configuration.ArtNetUseOptimizedTiming);
-            template.N(OPS.K(307920));
-            HVS page = new HVS(Title, template.K(),
+            SympholightCore.Http.AdminPages.AdminPageStartup template = new SympholightCore.Http.AdminPages.AdminPageStartup(failureMessage, successMessage, this.configuration.ArtNetEnabled, this.configuration.ArtNetSync, this.configuration.ArtNetUseOptimizedTiming);
+            template.PushIndent(OPS.K(307920));
+            PageResult page = new PageResult(Title, template.Generate(),
                     HttpStatusCode.OK, null);
-            return new EVS[] { page };
+            return new YDB[] { page };
         }
 
         private bool SaveConfiguration() {

@@ -81,6 +81,6 @@ namespace A
         private static readonly HierarchyElement Hierarchy = new HierarchyElement(OPS.K(64815), OPS.K(64796), 70, 2, string.Empty, OPS.K(64830), true, true, false);
         public static DayLightBlockFactory Instance = new DayLightBlockFactory();
         public override bool CreatesInstanceBasedBlocks { get { return false; } }
-        internal override IDesignTimeBlock K(IDesignTimeWorkflowModel model, string name, double x, double y, Guid firstId, Guid secondId, WorkflowScheduleModes scheduleMode, Guid thirdId) => new DayLightDesignTimeBlock(model, x, y, firstId, secondId, scheduleMode, thirdId);
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double x, double y, Guid firstId, Guid secondId, WorkflowScheduleModes scheduleMode, Guid thirdId) => new DayLightDesignTimeBlock(model, x, y, firstId, secondId, scheduleMode, thirdId);
     }
 }

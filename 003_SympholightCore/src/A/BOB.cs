@@ -321,7 +321,7 @@ namespace A
                                                                              CooperationResponseStatus.Error,
                                                                              PushChangeResponseErrorCode.NoMaster, (ushort)this.TransactionManager.FeatureType );
 
-            (_FinalDestination?.Device as JPB)?.SendMessage( lvPushChangeResponse, null );
+            (_FinalDestination?.Device as SympholightRemoteENet2Device)?.SendMessage( lvPushChangeResponse, null );
         }
 
         //

@@ -1,7 +1,7 @@
 namespace A {
 	using System.Net;
 
-	using Torverex.Base.Backup;
+	using SympholightCore.Backup;
 	using Torverex.Contracts.Internal;
 
 	[System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.TextTemplating", "15.0.0.0")]

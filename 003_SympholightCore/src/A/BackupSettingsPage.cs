@@ -11,7 +11,7 @@ namespace A {
 
 
 
-    internal class BackupSettingsPage : BVS {
+    internal class BackupSettingsPage : XDB {
         private readonly ISympholightConfigurationInternal configuration;
 
         private readonly ISynchronizationTarget synchronizationTarget;
@@ -52,13 +52,13 @@ namespace A {
             }
         }
 
-        public bool K {
+        public bool H {
             get {
                 return true;
             }
         }
 
-        public EVS[] D(HttpContext context, UVS state, string subPath,
+        public YDB[] E(HttpContext context, Menu state, string subPath,
                 bool flag, NameValueCollection formData) {
             string failureMessage = null;
             string successMessage = null;
@@ -122,14 +122,14 @@ namespace A {
             }
             // Built after any changes, so the page shows the manager's and configuration's current
             // state.
-            PVS template = new PVS(this.configuration, backupManager) {
+            SympholightCore.WebApi.Backup.BackupSettingsTemplate template = new SympholightCore.WebApi.Backup.BackupSettingsTemplate(this.configuration, backupManager) {
                 FailureMessage = failureMessage,
                 SuccessMessage = successMessage
             };
-            template.N(OPS.K(307920));
-            HVS page = new HVS(Title, template.K(),
+            template.PushIndent(OPS.K(307920));
+            PageResult page = new PageResult(Title, template.TransformText(),
                     HttpStatusCode.OK, null);
-            return new EVS[] { page };
+            return new YDB[] { page };
         }
 
         private bool SaveConfiguration() {

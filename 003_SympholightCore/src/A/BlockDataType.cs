@@ -8,7 +8,7 @@ namespace A;
 /// <summary>
 /// Typed base that casts the untyped port and property arguments to TDesignTime and TRuntime.
 /// </summary>
-internal abstract class BlockDataType<TDesignTime, TRuntime> : BlockDataTypeBase, UBM<TDesignTime, TRuntime>
+internal abstract class BlockDataType<TDesignTime, TRuntime> : BlockDataTypeBase, IBlockDataType<TDesignTime, TRuntime>
 {
     protected BlockDataType(string name, bool isNumericType)
         : base(name, typeof(TDesignTime), typeof(TRuntime), isNumericType)

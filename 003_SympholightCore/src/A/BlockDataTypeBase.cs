@@ -9,7 +9,7 @@ namespace A;
 /// <summary>
 /// Shared state and conversion checks for every block data type.
 /// </summary>
-internal abstract class BlockDataTypeBase : TBM, IBlockDataType
+internal abstract class BlockDataTypeBase : IBlockDataType
 {
     private readonly bool _isNumericType;
 
@@ -34,11 +34,11 @@ internal abstract class BlockDataTypeBase : TBM, IBlockDataType
     {
         get
         {
-            if (this is BBM || this is HBM)
+            if (this is DoubleBlockDataType || this is Int64BlockDataType)
             {
                 return BlockDataTypeCategory.Number;
             }
-            if (this is GBM)
+            if (this is SympholightCore.Workflow.Model.DataTypes.StringBlockDataType)
             {
                 return BlockDataTypeCategory.Text;
             }

@@ -54,7 +54,7 @@ internal sealed class BoolBlockDataType : ZEM<bool>
     public override RuntimeBlockProperty CreateRuntimeInstance(RuntimeBlock owner, SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor description)
     {
         SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor<bool, bool> blockPropertyDescriptor = (SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor<bool, bool>)description;
-        return new REM(owner, blockPropertyDescriptor, blockPropertyDescriptor.InitialValue);
+        return new BooleanBlockProperty(owner, blockPropertyDescriptor, blockPropertyDescriptor.InitialValue);
     }
 
     /// <summary>
@@ -78,7 +78,7 @@ internal sealed class BoolBlockDataType : ZEM<bool>
         SympholightCore.Workflow.Model.Descriptors.BoolBlockPropertyDescriptor boolBlockPropertyDescriptor = new SympholightCore.Workflow.Model.Descriptors.BoolBlockPropertyDescriptor(description.Identifier, description.DisplayName, min, description.Access, description.Description, description.Category, hashSet.ToArray());
         // Copies the source's attributes after construction so the range attribute still applies
         // to the new descriptor.
-        boolBlockPropertyDescriptor.M(description.GetAttributes());
+        boolBlockPropertyDescriptor.SetAttributes(description.GetAttributes());
         return boolBlockPropertyDescriptor;
     }
 }

@@ -33,7 +33,7 @@ namespace A
         /// <summary>
         /// The Name argument is not passed on to the block.
         /// </summary>
-        internal override IDesignTimeBlock H(IDesignTimeWorkflowModel V,
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel V,
             string Name, double Left, double Top, Guid TypeMajorVersion, Guid TypeId,
             WorkflowScheduleModes ScheduleMode, Guid BlockId)
         {

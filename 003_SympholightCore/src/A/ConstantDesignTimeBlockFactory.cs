@@ -21,7 +21,7 @@ namespace A
             }
         }
 
-        internal override IDesignTimeBlock K(IDesignTimeWorkflowModel workflowModel, string typeIdentifier, double positionX, double positionY, Guid initialSize, Guid relativePosition, WorkflowScheduleModes scheduling, Guid id)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string typeIdentifier, double positionX, double positionY, Guid initialSize, Guid relativePosition, WorkflowScheduleModes scheduling, Guid id)
         {
             return new ConstantDesignTimeBlock(workflowModel, positionX, positionY, initialSize, relativePosition, scheduling, id);
         }

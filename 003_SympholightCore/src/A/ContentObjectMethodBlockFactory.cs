@@ -30,7 +30,7 @@ namespace A
     /// <summary>
     /// The name argument is ignored; every block gets the shared method block type.
     /// </summary>
-    internal override IDesignTimeBlock K(IDesignTimeWorkflowModel model, string name, double x, double y, Guid id, Guid ownerId, WorkflowScheduleModes scheduleMode, Guid sourceId)
+    internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double x, double y, Guid id, Guid ownerId, WorkflowScheduleModes scheduleMode, Guid sourceId)
     {
       return new ContentObjectMethodBlock(model, x, y, id, ownerId, scheduleMode, sourceId);
     }

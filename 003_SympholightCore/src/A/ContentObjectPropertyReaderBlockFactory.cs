@@ -29,7 +29,7 @@ namespace A
     /// <summary>
     /// The name argument is ignored; every block is created from the same fixed block type.
     /// </summary>
-    internal override IDesignTimeBlock K(IDesignTimeWorkflowModel model, string name, double x, double y, System.Guid id, System.Guid ownerId, WorkflowScheduleModes scheduleMode, System.Guid sourceId)
+    internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double x, double y, System.Guid id, System.Guid ownerId, WorkflowScheduleModes scheduleMode, System.Guid sourceId)
     {
       return new ContentObjectPropertyReaderBlock(model, x, y, id, ownerId, scheduleMode, sourceId);
     }

@@ -93,7 +93,7 @@ namespace A
 
     public static ValueChangedBlockFactory Instance = new ValueChangedBlockFactory();
 
-    internal override RuntimeBlock K(RuntimeWorkflowModel model, INotifyInitialized initializedNotifier, Guid id, object data, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid instanceId)
+    internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized initializedNotifier, Guid id, object data, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid instanceId)
     {
       return new ValueChangedBlock(model, initializedNotifier, id, data, scheduleMode, instanceId);
     }

@@ -144,7 +144,7 @@ namespace A
       this.engineCore = engineCore;
     }
 
-    internal override RuntimeBlock K(RuntimeWorkflowModel model, INotifyInitialized initializedNotifier, Guid id, object data, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid instanceId)
+    internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized initializedNotifier, Guid id, object data, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid instanceId)
     {
       return new CounterBlock(model, initializedNotifier, id, data, this.showFileManager, this.engineCore, scheduleMode, instanceId);
     }

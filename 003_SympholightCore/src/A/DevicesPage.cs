@@ -13,7 +13,7 @@ namespace A {
   /// Lists every managed interface with its status, version, temperature and addresses, and accepts
   /// reset and firmware-update requests for ENet devices.
   /// </summary>
-  internal sealed class DevicesPage : BVS {
+  internal sealed class DevicesPage : XDB {
     private readonly IDevicesManager devicesManager;
 
     private readonly string title;
@@ -38,13 +38,13 @@ namespace A {
       }
     }
 
-    public bool K {
+    public bool H {
       get {
         return true;
       }
     }
 
-    public EVS[] D(HttpContext context, UVS state, string subPath,
+    public YDB[] E(HttpContext context, Menu state, string subPath,
         bool flag, NameValueCollection formData) {
       // Only the root and one specific sub-path are served. Any other sub-path is declined with
       // null.
@@ -94,7 +94,7 @@ namespace A {
           }
         }
       }
-      DBS template = new DBS(message);
+      DeviceListPage template = new DeviceListPage(message);
       for (int i = 0; i < interfaces.Length; i = (i + 1)) {
         ILiveDevice liveDevice = interfaces[i].LiveDevice;
         // This status stays for offline interfaces. Runlevel errors further down can still
@@ -202,14 +202,14 @@ namespace A {
         bool firmwareUpdateAvailable = enetDevice != null && enetDevice.IsFirmwareUpdateAvailable(out firmwareUpdateFlag, out IVersionNo _);
         // Null when there is no live device. Such a row has no identifier that a POST could match.
         string deviceIdentifier = liveDevice?.GetIdentifierString();
-        template.bvt.Add(new DBS.YBS(status, name, typeName, softwareVersion, temperatureText,
+        template.Devices.Add(new DeviceListPage.DeviceRow(status, name, typeName, softwareVersion, temperatureText,
             temperatureOutOfRange, ipAddressText, connectedToText, firmwareUpdateAvailable,
             firmwareUpdateFlag, deviceIdentifier, interfaces[i].IsShowElement));
       }
-      template.N(OPS.K(307920));
-      HVS page = new HVS(Title, template.K(),
+      template.PushIndent(OPS.K(307920));
+      PageResult page = new PageResult(Title, template.TransformText(),
           HttpStatusCode.OK, action);
-      return new EVS[] { page };
+      return new YDB[] { page };
     }
   }
 }

@@ -23,7 +23,7 @@ namespace A
         {
         }
 
-        internal override RuntimeBlock H(RuntimeWorkflowModel model, INotifyInitialized initializer, Guid id, object toolboxItem, WorkflowScheduleModes scheduleMode, Guid parentId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized initializer, Guid id, object toolboxItem, WorkflowScheduleModes scheduleMode, Guid parentId)
         {
             return new ConverterRuntimeBlock(model, initializer, id, toolboxItem, scheduleMode, parentId);
         }

@@ -32,6 +32,6 @@ namespace A
         /// <summary>
         /// Only the constructor that names no block is used here, so the name argument is dropped.
         /// </summary>
-        internal override IDesignTimeBlock K(IDesignTimeWorkflowModel model, string name, double x, double y, Guid firstId, Guid secondId, WorkflowScheduleModes scheduleMode, Guid thirdId) => new DynamicEventBlock(model, DynamicEventBlockDescriptors.Definition, x, y, firstId, secondId, scheduleMode, thirdId);
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double x, double y, Guid firstId, Guid secondId, WorkflowScheduleModes scheduleMode, Guid thirdId) => new DynamicEventBlock(model, DynamicEventBlockDescriptors.Definition, x, y, firstId, secondId, scheduleMode, thirdId);
     }
 }

@@ -65,7 +65,7 @@ namespace A
                                                                         -1,
                                                                         -1, (ushort)_TransactionManager.FeatureType );
 
-            ( _TransactionManager.MasterInterface.Device as JPB )?.SendMessage( lvUpdateRequest, null );
+            ( _TransactionManager.MasterInterface.Device as SympholightRemoteENet2Device )?.SendMessage( lvUpdateRequest, null );
         }
 
 
@@ -202,7 +202,7 @@ namespace A
                                                                                  this.TransactionManager.DataTransactionNumberProvider.LastSendTransactionNumber(),
                                                                                  this.revision, (ushort)this.TransactionManager.FeatureType );
 
-                    (_FinalDestination.Device as JPB)?.SendMessage( lvUpdateComplete, null );
+                    (_FinalDestination.Device as SympholightRemoteENet2Device)?.SendMessage( lvUpdateComplete, null );
 
                     // The full download is applied first and then the models accepted during the
                     // transfer, so later accepted changes win.
@@ -225,7 +225,7 @@ namespace A
                                                                                 _ENetSympholightUpdateResponse.SenderInstanceId,
                                                                                 this.TransactionManager.DataTransactionNumberProvider.NextTransactionNumber(), this.revision, this.nextPacketId, (ushort)this.TransactionManager.FeatureType );
 
-                    (_FinalDestination.Device as JPB)?.SendMessage( lvUpdateRequest, null );
+                    (_FinalDestination.Device as SympholightRemoteENet2Device)?.SendMessage( lvUpdateRequest, null );
                 }
             }
             else
@@ -237,7 +237,7 @@ namespace A
                                                                             _ENetSympholightUpdateResponse.SenderInstanceId,
                                                                             this.TransactionManager.DataTransactionNumberProvider.LastSendTransactionNumber(), this.revision, this.nextPacketId, (ushort)this.TransactionManager.FeatureType );
 
-                (_FinalDestination.Device as JPB)?.SendMessage( lvRepeatRequest, null );
+                (_FinalDestination.Device as SympholightRemoteENet2Device)?.SendMessage( lvRepeatRequest, null );
             }
         }
 
@@ -263,7 +263,7 @@ namespace A
                                                                                      PublishDataSetResponseErrorCode.DataCheckSumWrong,
                                                                                      0, (ushort)this.TransactionManager.FeatureType );
 
-                (_FinalDestination.Device as JPB)?.SendMessage( resp, null );
+                (_FinalDestination.Device as SympholightRemoteENet2Device)?.SendMessage( resp, null );
             }
             else
             {
@@ -274,7 +274,7 @@ namespace A
                                                                                      CooperationResponseStatus.Success,
                                                                                      PublishDataSetResponseErrorCode.None, 0, (ushort)this.TransactionManager.FeatureType );
 
-                (_FinalDestination.Device as JPB)?.SendMessage( lvPublishDataSetResp, null );
+                (_FinalDestination.Device as SympholightRemoteENet2Device)?.SendMessage( lvPublishDataSetResp, null );
 
                 // Kept until an ApplyAccept with the same transaction number turns it into an
                 // accepted model.

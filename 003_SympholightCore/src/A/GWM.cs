@@ -364,7 +364,7 @@ internal sealed class SystemInfoRuntimeBlockFactory : RuntimeBlockFactory
         this.runtimeContent = runtimeContent;
     }
 
-    internal override RuntimeBlock K(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
+    internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
     {
         return new SystemInfoRuntimeBlock(owner, notifyInitialized, blockId, designTimeBlockIdentifier, scheduleMode, scheduleInstance, configuration, hardwareBase, devicesManager, engineCore, startTime, platformFeatures, showFileManager, runtimeContent);
     }

@@ -42,7 +42,7 @@ namespace A
 
     public static GatewayBlockFactory Instance = new GatewayBlockFactory();
 
-    internal override RuntimeBlock K(RuntimeWorkflowModel model, INotifyInitialized initializedNotifier, Guid id, object data, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid instanceId)
+    internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized initializedNotifier, Guid id, object data, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid instanceId)
     {
       return new GatewayBlock(model, initializedNotifier, EXM.K, id, data, scheduleMode, instanceId, null);
     }

@@ -82,7 +82,7 @@ namespace A
 
     public static GlobalPropertyBlockFactory Instance = new GlobalPropertyBlockFactory();
 
-    internal override RuntimeBlock K(RuntimeWorkflowModel model, INotifyInitialized initializedNotifier, Guid id, object data, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid instanceId)
+    internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized initializedNotifier, Guid id, object data, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid instanceId)
     {
       return new GlobalPropertyBlock(model, initializedNotifier, id, data, scheduleMode, instanceId);
     }

@@ -301,7 +301,7 @@ TXM.xy,hierarchyElement){
                 return false;
             }
         }
-        internal override IDesignTimeBlock K(
+        internal override IDesignTimeBlock CreateBlockCore(
             IDesignTimeWorkflowModel workflowModel,string name,double x,double y,Guid blockId,Guid parentId,WorkflowScheduleModes scheduleMode,Guid instanceId)
         {
             return new HXM(workflowModel, x, y, blockId, parentId, scheduleMode, instanceId);

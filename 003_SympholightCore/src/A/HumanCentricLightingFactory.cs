@@ -373,7 +373,7 @@ namespace A
       this.dateTimeProvider = dateTimeProvider;
     }
 
-    internal override RuntimeBlock K(RuntimeWorkflowModel model, INotifyInitialized initializedNotifier, Guid id, object data, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid instanceId)
+    internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized initializedNotifier, Guid id, object data, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid instanceId)
     {
       return new HumanCentricLightingRuntimeBlock(model, initializedNotifier, id, data, scheduleMode, instanceId, this.dateTimeProvider);
     }

@@ -51,22 +51,22 @@ namespace A
             return Convert.ToInt64((object)value);
         }
 
-        public override RuntimePort M(RuntimeBlock block, IPortDescriptor descriptor, IPortAttribute[] attributes)
+        public override RuntimePort CreateRuntimeInstance(RuntimeBlock block, IPortDescriptor descriptor, IPortAttribute[] attributes)
         {
             return new RuntimeDataPort<long>(block, (DataPortDescriptor)descriptor, this, attributes);
         }
 
-        public override RuntimeBlockProperty M(RuntimeBlock block, BlockPropertyDescriptor descriptor)
+        public override RuntimeBlockProperty CreateRuntimeInstance(RuntimeBlock block, BlockPropertyDescriptor descriptor)
         {
             var typedDescriptor = (global::SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor<long, long>)descriptor;
-            return new TEM(block, typedDescriptor, typedDescriptor.InitialValue);
+            return new SympholightCore.Workflow.Engine.Int64BlockProperty(block, typedDescriptor, typedDescriptor.InitialValue);
         }
 
         /// <summary>
         /// Rebuilds the descriptor as an Int64 descriptor. The data-type set drops this Instance
         /// and adds description.Type.
         /// </summary>
-        public override BlockPropertyDescriptor S(BlockPropertyDescriptor description)
+        public override BlockPropertyDescriptor CreateConvertedDescriptor(BlockPropertyDescriptor description)
         {
             var dataTypes = description.DataTypes != null ? new HashSet<IBlockDataType>(description.DataTypes) : new HashSet<IBlockDataType>();
             dataTypes.Remove(Instance);
@@ -76,11 +76,11 @@ namespace A
             long initialValue = 0L;
             var range = (BlockPropertyValueRangeAttribute)description.GetAttribute(BlockPropertyValueRangeAttribute.AttributeID);
             if (range != null) {
-                initialValue = ZBM<long, long>.E(initialValue, (long)range.Min, (long)range.Max);
+                initialValue = Clamp(initialValue, (long)range.Min, (long)range.Max);
             }
             var result = new Int64BlockPropertyDescriptor(description.Identifier, description.DisplayName, initialValue, description.Access, description.Description, description.Category, dataTypes.ToArray());
             // Attributes are copied onto the new descriptor after it is built.
-            result.M(description.GetAttributes());
+            result.SetAttributes(description.GetAttributes());
             return result;
         }
     } // class

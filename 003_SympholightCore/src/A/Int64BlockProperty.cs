@@ -5,5 +5,5 @@ namespace A;
 /// </summary>
 internal static class Int64BlockProperty
 {
-    public static readonly ZEM<long> DataType = HBM.kq;
+    public static readonly SympholightCore.Workflow.Model.DataTypes.IBlockDataType<long, long> DataType = Int64BlockDataType.Instance;
 }

@@ -29,15 +29,15 @@ namespace A
         public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, BlockPropertyDescriptor description)
         {
             var typedDescription = (BlockPropertyDescriptor<int[], int[]>)description;
-            return new UNM(typedDescription, owner, typedDescription.InitialValue);
+            return new SympholightCore.Workflow.Model.Internal.IntArrayDesignTimeBlockProperty(typedDescription, owner, typedDescription.InitialValue);
         }
 
-        public override RuntimePort M(RuntimeBlock block, IPortDescriptor descriptor, IPortAttribute[] attributes)
+        public override RuntimePort CreateRuntimeInstance(RuntimeBlock block, IPortDescriptor descriptor, IPortAttribute[] attributes)
         {
             throw new NotSupportedException();
         }
 
-        public override RuntimeBlockProperty M(RuntimeBlock block, BlockPropertyDescriptor descriptor)
+        public override RuntimeBlockProperty CreateRuntimeInstance(RuntimeBlock block, BlockPropertyDescriptor descriptor)
         {
             var typedDescriptor = (BlockPropertyDescriptor<int[], int[]>)descriptor;
             return new IntArrayRuntimeBlockProperty(block, typedDescriptor, typedDescriptor.InitialValue);
@@ -46,13 +46,13 @@ namespace A
         /// <summary>
         /// The rebuilt descriptor always starts with an empty array, never null.
         /// </summary>
-        public override BlockPropertyDescriptor S(BlockPropertyDescriptor description)
+        public override BlockPropertyDescriptor CreateConvertedDescriptor(BlockPropertyDescriptor description)
         {
             var dataTypes = description.DataTypes != null ? new HashSet<IBlockDataType>(description.DataTypes) : new HashSet<IBlockDataType>();
             dataTypes.Remove(Instance);
             dataTypes.Add(description.Type);
             var result = new IntArrayBlockPropertyDescriptor(description.Identifier, description.DisplayName, new int[0], description.Access, description.Description, description.Category, dataTypes.ToArray());
-            result.M(description.GetAttributes());
+            result.SetAttributes(description.GetAttributes());
             return result;
         }
         /// <summary>

@@ -7,7 +7,7 @@ namespace A
     /// Design-time port for a DynamicPortDescriptor; it keeps the typed descriptor so callers need
     /// not cast the base descriptor.
     /// </summary>
-    internal sealed class JLX : DesignTimeDataPort, KLX, IDesignTimeDataPort, IDesignTimePort, IInterchangeableInputContent, IDesignTimeDataTypeChangable
+    internal sealed class JLX : DesignTimeDataPort, IDesignTimeDataPort, IDesignTimePort, IInterchangeableInputContent, IDesignTimeDataTypeChangable
     {
         private readonly DynamicPortDescriptor descriptor;
 

@@ -13,7 +13,7 @@ namespace A {
   /// <summary>
   /// The management section: restart, power off, updates, reset and packet capture.
   /// </summary>
-  internal sealed class JTS : BVS {
+  internal sealed class JTS : XDB {
     /// <summary>
     /// The platform features handler.
     /// </summary>
@@ -21,7 +21,7 @@ namespace A {
     /// <summary>
     /// The host platform HTTP GET handler.
     /// </summary>
-    private readonly THS hostHandler;
+    private readonly DirectoryRequestHandler hostHandler;
     /// <summary>
     /// The human-readable name of this section.
     /// </summary>
@@ -35,7 +35,7 @@ namespace A {
     /// </summary>
     /// <param name="platform">The platform provider object to use for configuration.</param>
     /// <param name="hostHandler">The host platform HTTP GET handler.</param>
-    public JTS(IPlatformFeatures platform, THS hostHandler) {
+    public JTS(IPlatformFeatures platform, DirectoryRequestHandler hostHandler) {
       this.platform = platform;
       this.hostHandler = hostHandler;
       this.title = OPS.K(317121);
@@ -46,10 +46,10 @@ namespace A {
     /// <inheritdoc/>
     public string Uri => this.uri;
     /// <inheritdoc/>
-    public bool K => true;
+    public bool H => true;
 
     /// <inheritdoc/>
-    public EVS[] D(SympholightCore.Http.Core.HttpContext context, UVS io, string requestUri, bool isPartialRequest, NameValueCollection queryParams) {
+    public YDB[] E(SympholightCore.Http.Core.HttpContext context, Menu io, string requestUri, bool isPartialRequest, NameValueCollection queryParams) {
       // Both upload routes share the receiving code below; only the web route answers on its own
       // and then restarts instead of building the normal section pages.
       bool performUpdate = requestUri == OPS.K(313436);
@@ -95,7 +95,7 @@ namespace A {
             this.platform.Restart();
             // Returning here skips the operation handling and page building below for the web
             // update route.
-            return VVS.buc;
+            return ContentManager.HandledResults;
           }
         }
         // Perform any actual behaviors.
@@ -155,7 +155,7 @@ namespace A {
           }
         } else if (requestedOp == OPS.K(313665)) {
           networkConfirmation = OPS.K(314788);
-          this.hostHandler.D(context);
+          this.hostHandler.SendDirectoryAsZip(context);
         } else if (requestedOp == OPS.K(313690)) {
           // This sends a 302 and closes the response itself, but the section pages are still built
           // and returned afterwards.
@@ -167,50 +167,50 @@ namespace A {
 
       // Each page is listed only when the platform supports its feature; the network and access
       // pages are always listed.
-      List<EVS> result = new List<EVS>();
+      List<YDB> result = new List<YDB>();
       if (this.platform.CanRestart) {
-        var rebootPage = new DES(OPS.K(313574), OPS.K(314844), OPS.K(314881), restartError, restartConfirmation);
-        rebootPage.N(OPS.K(307920));
-        result.Add(new HVS(OPS.K(315321), rebootPage.K(), HttpStatusCode.OK, restartImplementation));
+        var rebootPage = new TaskModule(OPS.K(313574), OPS.K(314844), OPS.K(314881), restartError, restartConfirmation);
+        rebootPage.PushIndent(OPS.K(307920));
+        result.Add(new PageResult(OPS.K(315321), rebootPage.TransformText(), HttpStatusCode.OK, restartImplementation));
       }
       if (this.platform.CanPowerOff) {
-        var poweroffPage = new DES(OPS.K(313589), OPS.K(315336), OPS.K(315377), poweroffError, poweroffConfirmation);
-        poweroffPage.N(OPS.K(307920));
-        result.Add(new HVS(OPS.K(315867), poweroffPage.K(), HttpStatusCode.OK, poweroffImplementation));
+        var poweroffPage = new TaskModule(OPS.K(313589), OPS.K(315336), OPS.K(315377), poweroffError, poweroffConfirmation);
+        poweroffPage.PushIndent(OPS.K(307920));
+        result.Add(new PageResult(OPS.K(315867), poweroffPage.TransformText(), HttpStatusCode.OK, poweroffImplementation));
       }
       // The web update page takes precedence, so when both update kinds are supported only one
       // update page is shown.
       if (this.platform.CanTriggerWebUpdate) {
         var webUpdatePage = new PES(updateError, updateConfirmation);
         webUpdatePage.N(OPS.K(307920));
-        result.Add(new HVS(OPS.K(315886), webUpdatePage.K(), HttpStatusCode.OK, updateImplementation));
+        result.Add(new PageResult(OPS.K(315886), webUpdatePage.K(), HttpStatusCode.OK, updateImplementation));
       } else if (this.platform.CanTriggerUpdate) {
-        var updatePage = new DES(OPS.K(313606), OPS.K(315939),
+        var updatePage = new TaskModule(OPS.K(313606), OPS.K(315939),
           OPS.K(315964), updateError, updateConfirmation);
-        updatePage.N(OPS.K(307920));
-        result.Add(new HVS(OPS.K(316051), updatePage.K(), HttpStatusCode.OK, updateImplementation));
+        updatePage.PushIndent(OPS.K(307920));
+        result.Add(new PageResult(OPS.K(316051), updatePage.TransformText(), HttpStatusCode.OK, updateImplementation));
       }
       if (this.platform.CanReset) {
-        var resetPage = new DES(OPS.K(313634), OPS.K(316082),
+        var resetPage = new TaskModule(OPS.K(313634), OPS.K(316082),
           OPS.K(316133), resetError, resetConfirmation);
-        resetPage.N(OPS.K(307920));
-        result.Add(new HVS(OPS.K(316082), resetPage.K(), HttpStatusCode.OK, resetImplementation));
+        resetPage.PushIndent(OPS.K(307920));
+        result.Add(new PageResult(OPS.K(316082), resetPage.TransformText(), HttpStatusCode.OK, resetImplementation));
       }
       if (this.platform.CanCaptureNetworkPackets) {
         var packetCapPage = new VES(captureError, captureConfirmation);
         packetCapPage.N(OPS.K(307920));
         // Capture has no deferred action because it was already started or stopped while the
         // request was handled.
-        result.Add(new HVS(OPS.K(316453), packetCapPage.K(), HttpStatusCode.OK, null));
+        result.Add(new PageResult(OPS.K(316453), packetCapPage.K(), HttpStatusCode.OK, null));
       }
-      var networkPage = new DES(OPS.K(313665), OPS.K(316500),
+      var networkPage = new TaskModule(OPS.K(313665), OPS.K(316500),
         OPS.K(316537), null, networkConfirmation);
-      networkPage.N(OPS.K(307920));
-      result.Add(new HVS(OPS.K(316500), networkPage.K(), HttpStatusCode.OK, null));
+      networkPage.PushIndent(OPS.K(307920));
+      result.Add(new PageResult(OPS.K(316500), networkPage.TransformText(), HttpStatusCode.OK, null));
 
-      var accessPage = new DES(OPS.K(313690), OPS.K(316604), OPS.K(316641), null, null);
-      accessPage.N(OPS.K(307920));
-      result.Add(new HVS(OPS.K(316694), accessPage.K(), HttpStatusCode.OK, null));
+      var accessPage = new TaskModule(OPS.K(313690), OPS.K(316604), OPS.K(316641), null, null);
+      accessPage.PushIndent(OPS.K(307920));
+      result.Add(new PageResult(OPS.K(316694), accessPage.TransformText(), HttpStatusCode.OK, null));
 
       return result.ToArray();
     }

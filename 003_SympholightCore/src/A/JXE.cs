@@ -275,7 +275,7 @@ namespace A
         public VRE() : base(JRE.H, hierarchy)
         {
         }
-        internal override IDesignTimeBlock H(IDesignTimeWorkflowModel model, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleMode, Guid ownerId)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleMode, Guid ownerId)
         {
             return new ORE(model, x, y, id, parentId, scheduleMode, ownerId);
         }
@@ -345,7 +345,7 @@ namespace A
         public HPE() : base(SRE.H, hierarchy)
         {
         }
-        internal override IDesignTimeBlock H(IDesignTimeWorkflowModel model, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleMode, Guid ownerId)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleMode, Guid ownerId)
         {
             return new NRE(model, x, y, id, parentId, scheduleMode, ownerId);
         }
@@ -406,7 +406,7 @@ namespace A
         public BPE() : base(APE.H, hierarchy)
         {
         }
-        internal override IDesignTimeBlock H(IDesignTimeWorkflowModel model, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleMode, Guid ownerId)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleMode, Guid ownerId)
         {
             return new EPE(model, x, y, id, parentId, scheduleMode, ownerId);
         }
@@ -467,7 +467,7 @@ namespace A
         public XPE() : base(CPE.H, hierarchy)
         {
         }
-        internal override IDesignTimeBlock H(IDesignTimeWorkflowModel model, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleMode, Guid ownerId)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleMode, Guid ownerId)
         {
             return new IPE(model, x, y, id, parentId, scheduleMode, ownerId);
         }

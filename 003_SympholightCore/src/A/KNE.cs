@@ -28,7 +28,7 @@ namespace A
             get { return false; }
         }
 
-        internal override IDesignTimeBlock H(IDesignTimeWorkflowModel V,
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel V,
             string Name,
             double Left,
             double Top,

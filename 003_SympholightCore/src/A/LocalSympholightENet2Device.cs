@@ -6,6 +6,7 @@ using Torverex.Base.Protection;
 using Torverex.Base.Timing;
 using Torverex.Base.Utils;
 using Torverex.Contracts.Internal;
+using Torverex.Contracts.Internal.Controllers.Temperature;
 using Torverex.Contracts.Internal.Devices;
 using Torverex.Devices.ENet;
 using Torverex.Devices.ENet.Management;
@@ -30,7 +31,7 @@ namespace A
         private readonly bool _isSympholight;
         private readonly IENetSympholightDataProvider _dataProvider;
 
-        private readonly HVB _hardwareStatisticsProvider;
+        private readonly IControllerTemperatureProvider _hardwareStatisticsProvider;
         private readonly IInstanceSelectedEventSource _instanceSelectedEventSource;
         private readonly ENetTemperature _coreTemperature;
         private readonly ENetTemperature _chassisTemperature;
@@ -203,8 +204,8 @@ namespace A
         private void UpdateLocalHardwareStatistics()
         {
             _nextTimestamp = HighResolutionCounter.MicrosValue;
-            var coreTemperature = _hardwareStatisticsProvider.H(UVB.H);
-            var chassisTemperature = _hardwareStatisticsProvider.H(UVB.E);
+            var coreTemperature = _hardwareStatisticsProvider.GetMaximumTemperature(TemperatureSensorLocation.Primary);
+            var chassisTemperature = _hardwareStatisticsProvider.GetMaximumTemperature(TemperatureSensorLocation.Secondary);
             if (!double.IsNaN(coreTemperature))
             {
                 // Degrees are converted to milli-degrees to match the Milli prefix, for example
@@ -348,7 +349,7 @@ namespace A
                     return null;
                 }
                 // create a new one
-                return new JPB(this, renderEngine, _dataProvider.DateTimeProvider,
+                return new SympholightRemoteENet2Device(this, renderEngine, _dataProvider.DateTimeProvider,
                                                         new StringPropertyDescriptor("Server", PropertyAccess.Read, true,
                                                                                      "Ecn://{0}",
                                                                                      string.Empty, 64));
@@ -391,7 +392,7 @@ namespace A
         /// <param name="instanceSelectedEventSource">The instance selected event source.</param>
         /// <param name="sender">The sender.</param>
         public LocalSympholightENet2Device(ENetPort port, bool isSympholight, VersionNo versionHardware, VersionNo versionSoftware, IENetSympholightDataProvider dataProvider,
-                   HVB hardwareStatisticsProvider, IInstanceSelectedEventSource instanceSelectedEventSource, ENetDeviceType sender = ENetDeviceType.Agent)
+                   IControllerTemperatureProvider hardwareStatisticsProvider, IInstanceSelectedEventSource instanceSelectedEventSource, ENetDeviceType sender = ENetDeviceType.Agent)
             : base(sender, port, versionHardware, versionSoftware)
         {
             this._isSympholight = isSympholight;
@@ -412,8 +413,8 @@ namespace A
             announceMessage.Extra = dataProvider.LocalName;
 
             // A null range leaves Min and Max at 0, which turns off the over-temperature check.
-            var coreTempRangeTemp = hardwareStatisticsProvider.H(dataProvider.HardwareBase, UVB.H);
-            var chassisTempRangeTemp = hardwareStatisticsProvider.H(dataProvider.HardwareBase, UVB.E);
+            var coreTempRangeTemp = hardwareStatisticsProvider.GetTemperatureRange(dataProvider.HardwareBase, TemperatureSensorLocation.Primary);
+            var chassisTempRangeTemp = hardwareStatisticsProvider.GetTemperatureRange(dataProvider.HardwareBase, TemperatureSensorLocation.Secondary);
             // Range bounds are also in milli-degrees and are truncated, for example 85.0 becomes
             // 85000.
             _coreTemperature = new ENetTemperature { MinValue = (coreTempRangeTemp != null ? (int)(coreTempRangeTemp.Item1 * 1000.0) : 0), MaxValue = (coreTempRangeTemp != null ? (int)(coreTempRangeTemp.Item2 * 1000.0) : 0), Prefix = ENetPrefix.Milli, Unit = ENetUnit.Celsius };

@@ -52,7 +52,7 @@ namespace A
 
     public static LogicalNegationBlockFactory Instance = new LogicalNegationBlockFactory();
 
-    internal override RuntimeBlock K(RuntimeWorkflowModel model, INotifyInitialized initializedNotifier, Guid id, object data, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid instanceId)
+    internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized initializedNotifier, Guid id, object data, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid instanceId)
     {
       return new LogicalNegationBlock(model, initializedNotifier, id, data, scheduleMode, instanceId);
     }

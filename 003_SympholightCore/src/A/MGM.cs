@@ -70,7 +70,7 @@ internal sealed class TemplateOutputRuntimeBlockFactory : RuntimeBlockFactory
 {
     private TemplateOutputRuntimeBlockFactory() : base(NPM.K) { }
     public static TemplateOutputRuntimeBlockFactory Instance = new TemplateOutputRuntimeBlockFactory();
-    internal override RuntimeBlock K(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
+    internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
     {
         return new TemplateOutputRuntimeBlock(owner, notifyInitialized, blockId, designTimeBlockIdentifier, scheduleMode, scheduleInstance);
     }

@@ -70,7 +70,7 @@ namespace A
             using (var fileStream =
                    new FileStream(tempPath, FileMode.Create, FileAccess.Write, FileShare.None))
             {
-              received = context.E(fileStream, long.MaxValue, out fileName);
+              received = context.GetRequestContent(fileStream, long.MaxValue, out fileName);
             }
 
             if (received && !string.IsNullOrEmpty(fileName))
@@ -170,7 +170,7 @@ namespace A
             using (var memoryStream = new MemoryStream())
             {
               string fileName;
-              received = context.E(memoryStream, long.MaxValue, out fileName);
+              received = context.GetRequestContent(memoryStream, long.MaxValue, out fileName);
               if (received)
               {
                 memoryStream.Seek(0L, SeekOrigin.Begin);
@@ -233,7 +233,7 @@ namespace A
               import.Owner = this;
               import.Data = memoryStream;
               string fileName;
-              var received = context.E(memoryStream, long.MaxValue, out fileName);
+              var received = context.GetRequestContent(memoryStream, long.MaxValue, out fileName);
               if (received)
               {
                 memoryStream.Seek(0L, SeekOrigin.Begin);
@@ -265,7 +265,7 @@ namespace A
       {
         using (var memoryStream = new MemoryStream())
         {
-          if (!context.E(memoryStream, long.MaxValue, out fileName))
+          if (!context.GetRequestContent(memoryStream, long.MaxValue, out fileName))
           {
             return "There was an issue uploading the .srsx or xml files.";
           }

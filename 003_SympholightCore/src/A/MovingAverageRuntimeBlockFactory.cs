@@ -13,7 +13,7 @@ namespace A {
 		
 		public static MovingAverageRuntimeBlockFactory Instance = new MovingAverageRuntimeBlockFactory();
 		
-		internal override RuntimeBlock Create(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) {
+		internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) {
 			// Passes ManufacturedType so the block carries the same type this factory was built
 			// with.
 			return new MovingAverageRuntimeBlock(owner, notifyInitialized, ManufacturedType, blockId, designTimeBlockIdentifier, scheduleMode, scheduleInstance);

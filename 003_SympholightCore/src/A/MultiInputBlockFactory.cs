@@ -42,7 +42,7 @@ namespace A
 		/// <summary>
 		/// blockName is not passed on; every block gets PortCount inputs from its default value.
 		/// </summary>
-		internal override IDesignTimeBlock K(
+		internal override IDesignTimeBlock CreateBlockCore(
 			IDesignTimeWorkflowModel workflowModel,
 			string blockName,
 			double x,

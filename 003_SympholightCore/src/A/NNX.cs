@@ -5,6 +5,6 @@ namespace A
 	/// </summary>
 	internal static class NNX
 	{
-		public static readonly UEK<string> E = NBX.kn;
+		public static readonly SympholightCore.Workflow.Model.DataTypes.IBlockDataType<string, string> E = SympholightCore.Workflow.Model.DataTypes.StringBlockDataType.Instance;
 	}
 }

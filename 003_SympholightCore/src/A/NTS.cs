@@ -13,7 +13,7 @@ namespace A {
   /// <summary>
   /// Displays interface settings.
   /// </summary>
-  internal sealed class NTS : BVS {
+  internal sealed class NTS : XDB {
     /// <summary>
     /// The logger.
     /// </summary>
@@ -44,10 +44,10 @@ namespace A {
     /// <inheritdoc/>
     public string Uri => this.uri;
     /// <inheritdoc/>
-    public bool K => true;
+    public bool H => true;
 
     /// <inheritdoc/>
-    public EVS[] D(SympholightCore.Http.Core.HttpContext context, UVS io, string requestUri, bool isPartialRequest, NameValueCollection queryParams) {
+    public YDB[] E(SympholightCore.Http.Core.HttpContext context, Menu io, string requestUri, bool isPartialRequest, NameValueCollection queryParams) {
 
       if (!string.IsNullOrEmpty(requestUri) && requestUri != OPS.K(149850)) {
         return null;
@@ -102,9 +102,9 @@ namespace A {
         }
       }
 
-      var auY = new List<EVS>();
-      var auU = new List<EVS>();
-      var auW = new List<EVS>();
+      var auY = new List<YDB>();
+      var auU = new List<YDB>();
+      var auW = new List<YDB>();
 
       // Adapters are read from a directory on Unix only; on other systems this section returns an
       // empty list.
@@ -126,9 +126,9 @@ namespace A {
             rc.N(OPS.K(307920));
             // Adapters whose names start with the given prefix are listed before all others.
             if (directory.Name.StartsWith(OPS.K(318253), StringComparison.Ordinal)) {
-              auU.Add(new HVS(OPS.K(318260) + directory.Name + OPS.K(19077), rc.K(), HttpStatusCode.OK, null));
+              auU.Add(new PageResult(OPS.K(318260) + directory.Name + OPS.K(19077), rc.K(), HttpStatusCode.OK, null));
             } else {
-              auW.Add(new HVS(OPS.K(318325) + directory.Name + OPS.K(19077), rc.K(), HttpStatusCode.OK, null));
+              auW.Add(new PageResult(OPS.K(318325) + directory.Name + OPS.K(19077), rc.K(), HttpStatusCode.OK, null));
             }
           }
         } catch (Exception) {

@@ -33,7 +33,7 @@ namespace A
 
         public bool H => false;
 
-        public YDB[] E(HttpContext context, FDB parent, string path, bool flag, NameValueCollection query)
+        public YDB[] E(HttpContext context, Menu parent, string path, bool flag, NameValueCollection query)
         {
             path = path.Replace(@"/" + Uri, String.Empty);
 
@@ -180,12 +180,12 @@ namespace A
 
                     return new YDB[]
                     {
-                        new UDB(@"Playlists", htmlTextRaw, HttpStatusCode.OK, null),
+                        new PageResult(@"Playlists", htmlTextRaw, HttpStatusCode.OK, null),
                     };
                 }
             }
 
-            return IDB.bps;
+            return ContentManager.HandledResults;
         }
 
         private void OnContentPropertyChanged(Object sender, ValueEventArgs<RuntimeProperty> e)
@@ -232,7 +232,7 @@ namespace A
                 sequences = _sequences;
             }
 
-            var seqs = new System.Collections.Generic.List<AWB.NDB>();
+            var seqs = new System.Collections.Generic.List<SympholightCore.Templates.SequenceListTemplate.SequenceEntry>();
 
             for (int i = 0; i < sequences.Length; i++)
             {
@@ -253,19 +253,19 @@ namespace A
                 }
 
                 var cues = s.GetPropertyValue(Sequence.PropertyCues);
-                var cueList = new System.Collections.Generic.List<AWB.HWB>();
+                var cueList = new System.Collections.Generic.List<SympholightCore.Templates.SequenceListTemplate.CueEntry>();
 
                 if (cues != null)
                 {
                     for (int j = 0; j < cues.Count; j++)
                     {
                         var cue = cues[j];
-                        cueList.Add(new AWB.HWB(cue.ID.ToString(), cue.GetPropertyValue(BaseContentClass.PropertyDisplayName), (j == (cues.Count - 1))));
+                        cueList.Add(new SympholightCore.Templates.SequenceListTemplate.CueEntry(cue.ID.ToString(), cue.GetPropertyValue(BaseContentClass.PropertyDisplayName), (j == (cues.Count - 1))));
                         cue.Release();
                     }
                 }
 
-                seqs.Add(new AWB.NDB(
+                seqs.Add(new SympholightCore.Templates.SequenceListTemplate.SequenceEntry(
                         s.ID.ToString(),
                         s.GetPropertyValue(BaseContentClass.PropertyDisplayName),
                         s.GetPropertyValue(Sequence.PropertyPlaybackState).ToString(),
@@ -279,9 +279,9 @@ namespace A
                         (i == (sequences.Length - 1))));
             }
 
-            var obj = new AWB(nonce, seqs);
+            var obj = new SympholightCore.Templates.SequenceListTemplate(nonce, seqs);
 
-            context.SendAndClose(obj.H(), @"application/json");
+            context.SendAndClose(obj.TransformText(), @"application/json");
         }
 
         private readonly object _lock = new object();

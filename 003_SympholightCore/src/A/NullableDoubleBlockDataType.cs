@@ -26,7 +26,7 @@ namespace A
         public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, BlockPropertyDescriptor description)
         {
             global::SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor<double?, double?> typedDescription = (global::SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor<double?, double?>)description;
-            return new QNM(typedDescription, owner, typedDescription.InitialValue);
+            return new SympholightCore.Workflow.Model.Internal.NullableDoubleDesignTimeBlockProperty(typedDescription, owner, typedDescription.InitialValue);
         }
 
         /// <summary>
@@ -44,18 +44,18 @@ namespace A
             return new double?(Convert.ToDouble((object)value));
         }
 
-        public override RuntimePort M(RuntimeBlock block, IPortDescriptor descriptor, IPortAttribute[] attributes)
+        public override RuntimePort CreateRuntimeInstance(RuntimeBlock block, IPortDescriptor descriptor, IPortAttribute[] attributes)
         {
             return new RuntimeDataPort<double?>(block, (DataPortDescriptor)descriptor, this, attributes);
         }
 
-        public override RuntimeBlockProperty M(RuntimeBlock block, BlockPropertyDescriptor descriptor)
+        public override RuntimeBlockProperty CreateRuntimeInstance(RuntimeBlock block, BlockPropertyDescriptor descriptor)
         {
             var typedDescriptor = (global::SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor<double?, double?>)descriptor;
-            return new XEM(block, typedDescriptor, typedDescriptor.InitialValue);
+            return new SympholightCore.Workflow.Model.NullableDoubleRuntimeBlockProperty(block, typedDescriptor, typedDescriptor.InitialValue);
         }
 
-        public override BlockPropertyDescriptor S(BlockPropertyDescriptor description)
+        public override BlockPropertyDescriptor CreateConvertedDescriptor(BlockPropertyDescriptor description)
         {
             var dataTypes = description.DataTypes != null ? new HashSet<IBlockDataType>(description.DataTypes) : new HashSet<IBlockDataType>();
             dataTypes.Remove(Instance);
@@ -65,12 +65,12 @@ namespace A
             double initialValue = 0d;
             var range = (BlockPropertyValueRangeAttribute)description.GetAttribute(BlockPropertyValueRangeAttribute.AttributeID);
             if (range != null) {
-                // The default is passed to E with the range bounds, so a range such as [5,10] can
+                // The default is clamped to the range bounds, so a range such as [5,10] can
                 // move it off zero.
-                initialValue = ZBM<double?, double?>.E(initialValue, (double)range.Min, (double)range.Max);
+                initialValue = Clamp(initialValue, (double)range.Min, (double)range.Max);
             }
             var result = new NullableDoubleBlockPropertyDescriptor(description.Identifier, description.DisplayName, initialValue, description.Access, description.Description, description.Category, dataTypes.ToArray());
-            result.M(description.GetAttributes());
+            result.SetAttributes(description.GetAttributes());
             return result;
         }
     } // class

@@ -5,5 +5,5 @@ namespace A;
 /// </summary>
 internal static class NullableDoubleBlockProperty
 {
-    public static readonly ZEM<double?> DataType = LBM.kt;
+    public static readonly ZEM<double?> DataType = NullableDoubleBlockDataType.Instance;
 }

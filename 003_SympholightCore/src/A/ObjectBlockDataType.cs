@@ -43,12 +43,12 @@ namespace A
             return value;
         }
 
-        public override RuntimePort M(RuntimeBlock block, IPortDescriptor descriptor, IPortAttribute[] attributes)
+        public override RuntimePort CreateRuntimeInstance(RuntimeBlock block, IPortDescriptor descriptor, IPortAttribute[] attributes)
         {
             return new RuntimeObjectDataPort(block, (DataPortDescriptor)descriptor, this, attributes);
         }
 
-        public override RuntimeBlockProperty M(RuntimeBlock block, BlockPropertyDescriptor descriptor)
+        public override RuntimeBlockProperty CreateRuntimeInstance(RuntimeBlock block, BlockPropertyDescriptor descriptor)
         {
             throw new InvalidOperationException(OPS.K(11978));
         }
@@ -56,7 +56,7 @@ namespace A
         /// <summary>
         /// The descriptor is returned as is, and only null is rejected.
         /// </summary>
-        public override BlockPropertyDescriptor S(BlockPropertyDescriptor description)
+        public override BlockPropertyDescriptor CreateConvertedDescriptor(BlockPropertyDescriptor description)
         {
             if (description == null) {
                 throw new InvalidOperationException(OPS.K(11978));

@@ -5,5 +5,5 @@ namespace A;
 /// </summary>
 internal static class ObjectBlockProperty
 {
-    public static readonly ZEM<object> DataType = PBM.ku;
+    public static readonly SympholightCore.Workflow.Model.DataTypes.IBlockDataType<object, object> DataType = ObjectBlockDataType.Instance;
 }

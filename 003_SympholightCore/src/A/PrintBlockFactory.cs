@@ -99,7 +99,7 @@ namespace A
 
     public static PrintBlockFactory Instance = new PrintBlockFactory();
 
-    internal override RuntimeBlock K(RuntimeWorkflowModel model, INotifyInitialized initializedNotifier, Guid id, object data, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid instanceId)
+    internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized initializedNotifier, Guid id, object data, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid instanceId)
     {
       return new PrintBlock(model, initializedNotifier, id, data, scheduleMode, instanceId);
     }

@@ -27,7 +27,7 @@ namespace A
         public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, BlockPropertyDescriptor description)
         {
             global::SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor<ProPhotoColor, ProPhotoColor> typedDescription = (global::SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor<ProPhotoColor, ProPhotoColor>)description;
-            return new GNM(typedDescription, owner, typedDescription.InitialValue);
+            return new NLX(typedDescription, owner, typedDescription.InitialValue);
         }
 
         /// <summary>
@@ -46,18 +46,18 @@ namespace A
             return color;
         }
 
-        public override RuntimePort M(RuntimeBlock block, IPortDescriptor descriptor, IPortAttribute[] attributes)
+        public override RuntimePort CreateRuntimeInstance(RuntimeBlock block, IPortDescriptor descriptor, IPortAttribute[] attributes)
         {
             return new RuntimeDataPort<ProPhotoColor>(block, (DataPortDescriptor)descriptor, this, attributes);
         }
 
-        public override RuntimeBlockProperty M(RuntimeBlock block, BlockPropertyDescriptor descriptor)
+        public override RuntimeBlockProperty CreateRuntimeInstance(RuntimeBlock block, BlockPropertyDescriptor descriptor)
         {
             var typedDescriptor = (global::SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor<ProPhotoColor, ProPhotoColor>)descriptor;
-            return new QEM(block, typedDescriptor, typedDescriptor.InitialValue);
+            return new SympholightCore.Workflow.Model.ProPhotoColorRuntimeBlockProperty(block, typedDescriptor, typedDescriptor.InitialValue);
         }
 
-        public override BlockPropertyDescriptor S(BlockPropertyDescriptor description)
+        public override BlockPropertyDescriptor CreateConvertedDescriptor(BlockPropertyDescriptor description)
         {
             // The data-type set is rebuilt without this Instance, and the described type is added
             // to it.
@@ -66,7 +66,7 @@ namespace A
             dataTypes.Add(description.Type);
             // Rebuilt colour descriptors default to black.
             var result = new ProPhotoColorBlockPropertyDescriptor(description.Identifier, description.DisplayName, ProPhotoColors.Black, description.Access, description.Description, description.Category, dataTypes.ToArray());
-            result.M(description.GetAttributes());
+            result.SetAttributes(description.GetAttributes());
             return result;
         }
     } // class

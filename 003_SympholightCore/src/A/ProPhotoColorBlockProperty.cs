@@ -7,5 +7,5 @@ namespace A;
 /// </summary>
 internal static class ProPhotoColorBlockProperty
 {
-    public static readonly ZEM<ProPhotoColor> DataType = ABM.kv;
+    public static readonly ZEM<ProPhotoColor> DataType = ProPhotoColorBlockDataType.Instance;
 }

@@ -12,7 +12,7 @@ namespace A {
   /// <summary>
   /// Manages the interface settings.
   /// </summary>
-  internal class RTS : BVS {
+  internal class RTS : XDB {
     /// <summary>
     /// The logger.
     /// </summary>
@@ -56,9 +56,9 @@ namespace A {
     /// <inheritdoc/>
     public string Uri { get { return uri; } }
     /// <inheritdoc/>
-    public bool K { get { return true; } }
+    public bool H { get { return true; } }
     /// <inheritdoc/>
-    public EVS[] D(SympholightCore.Http.Core.HttpContext context, UVS io, string requestUri, bool isPartialRequest, NameValueCollection queryParams) {
+    public YDB[] E(SympholightCore.Http.Core.HttpContext context, Menu io, string requestUri, bool isPartialRequest, NameValueCollection queryParams) {
       string changeConfirm = null;
       string changeError = null;
       // Settings change only on a POST that carries the expected action value; a GET just shows
@@ -114,8 +114,8 @@ namespace A {
       }
       var au = new RES(disabled, ignore, configuration.SacnLocalInterface ?? string.Empty, changeError, changeConfirm);
       au.N(OPS.K(307920));
-      var hvs = new HVS(Title, au.K(), HttpStatusCode.OK, null);
-      return new EVS[] { hvs };
+      var hvs = new PageResult(Title, au.K(), HttpStatusCode.OK, null);
+      return new YDB[] { hvs };
     }
 
     /// <summary>

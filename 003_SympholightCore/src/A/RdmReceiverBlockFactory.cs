@@ -1,4 +1,4 @@
-using Torverex.Base.Threading;
+using Torverex.Contracts.Internal.Threading;
 using Torverex.Devices.Interfaces.Rdm;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Design;
@@ -26,7 +26,7 @@ namespace A
 
     public override bool CreatesInstanceBasedBlocks => false;
 
-    internal override IDesignTimeBlock H(
+    internal override IDesignTimeBlock CreateBlockCore(
       IDesignTimeWorkflowModel workflowModel,
       string name,
       double x,

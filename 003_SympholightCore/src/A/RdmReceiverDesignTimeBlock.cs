@@ -1,6 +1,6 @@
 using Torverex.Base.Data;
 using Torverex.Base.ExtensionMethods.Data;
-using Torverex.Base.Threading;
+using Torverex.Contracts.Internal.Threading;
 using Torverex.Base.Utils;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.Interfaces.DeviceCategories;

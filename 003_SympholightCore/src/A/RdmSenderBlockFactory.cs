@@ -24,7 +24,7 @@ namespace A
     /// </summary>
     public override bool CreatesInstanceBasedBlocks => false;
 
-    internal override IDesignTimeBlock H(
+    internal override IDesignTimeBlock CreateBlockCore(
       IDesignTimeWorkflowModel workflowModel,
       string name,
       double x,

@@ -1,3 +1,5 @@
+using SympholightCore.Workflow.Model.DataTypes;
+
 namespace A
 {
 	/// <summary>
@@ -5,6 +7,6 @@ namespace A
 	/// </summary>
 	internal static class SNX
 	{
-		public static readonly UEK<long> E = VBX.kf;
+		public static readonly IBlockDataType<long, long> E = Int64BlockDataType.Instance;
 	}
 }

@@ -25,7 +25,7 @@ namespace A {
         /// Returns null when the design-time model has no block with this id, so the caller gets no
         /// runtime block for it.
         /// </summary>
-        internal override RuntimeBlock H(RuntimeWorkflowModel runtimeWorkflowModel, INotifyInitialized notifyDesignBlockInitialized, Guid blockId, object designBlock, WorkflowScheduleModes scheduleMode, Guid targetId) {
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel runtimeWorkflowModel, INotifyInitialized notifyDesignBlockInitialized, Guid blockId, object designBlock, WorkflowScheduleModes scheduleMode, Guid targetId) {
             VTB vTB = null;
             IDesignTimeBlock idesignTimeBlock = this.designTimeWorkflowModel.FindBlockByBlockId(blockId);
             if (idesignTimeBlock != null) {

@@ -43,7 +43,7 @@ namespace A
 		/// <summary>
 		/// blockName is not passed on; every block this factory makes is a SimpleDesignTimeBlock.
 		/// </summary>
-		internal override IDesignTimeBlock K(
+		internal override IDesignTimeBlock CreateBlockCore(
 			IDesignTimeWorkflowModel workflowModel,
 			string blockName,
 			double x,

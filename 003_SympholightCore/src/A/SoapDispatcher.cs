@@ -2,6 +2,7 @@ using Torverex.Content.Model;
 using Torverex.Contracts.Internal.Common;
 using SympholightCore.Http.Core;
 using SympholightCore.Http.Soap;
+using SympholightCore.A_.B_;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -31,7 +32,7 @@ namespace A
         /// <summary>
         /// A dictionary of all subscriptions.
         /// </summary>
-        private readonly ConcurrentDictionary<Guid, NMB> subscriptions = new ConcurrentDictionary<Guid, NMB>();
+        private readonly ConcurrentDictionary<Guid, PropertySubscription> subscriptions = new ConcurrentDictionary<Guid, PropertySubscription>();
         /// <summary>
         /// A dictionary that is used to detect endless loops.
         /// </summary>
@@ -59,7 +60,7 @@ namespace A
         /// <param name="request">The decoded SOAP request.</param>
         public void Handle(HttpContext context, SoapSubscribeRequest request)
         {
-            NMB subscription = NMB.H(request, content);
+            PropertySubscription subscription = PropertySubscription.Create(request, content);
             if (subscription == null)
             {
                 server.Send(context, 402, EHC.H(174622));
@@ -103,7 +104,7 @@ namespace A
         public void Handle(HttpContext context, SoapGetSubscribedValuesRequest request)
         {
             List<RuntimeProperty> properties = new List<RuntimeProperty>();
-            if (request.Handle == null || request.Timestamp == null || !Guid.TryParse(request.Handle, out Guid handle) || !subscriptions.TryGetValue(handle, out NMB subscription))
+            if (request.Handle == null || request.Timestamp == null || !Guid.TryParse(request.Handle, out Guid handle) || !subscriptions.TryGetValue(handle, out PropertySubscription subscription))
             {
                 // If the request is invalid report an error.
                 server.Send(context, 402, EHC.H(174622));
@@ -125,12 +126,12 @@ namespace A
                     string currentTimestamp;
                     currentTimestamp = DateTime.UtcNow.ToString(EHC.H(174647));
 
-                    if (subscription.H)
+                    if (subscription.IsActive)
                     {
-                        subscription.H = false;
+                        subscription.IsActive = false;
                         // This is the first client request after sending a notification, we assume that was the true subscribed state.
                         properties.AddRange(subscription.SubscribedProperties.Values);
-                        subscription.H();
+                        subscription.ResetChanged();
                     }
                     else
                     {
@@ -148,7 +149,7 @@ namespace A
                             }
 
                             // This call resets the last notification time.
-                            subscription.H();
+                            subscription.ResetChanged();
                         }
                     }
 
@@ -190,7 +191,7 @@ namespace A
                     else
                     {
                         // Otherwise enable active waiting.
-                        bool isActiveWaiting = subscription.E();
+                        bool isActiveWaiting = subscription.WaitForChange();
 
                         currentTimestamp = DateTime.UtcNow.ToString(EHC.H(174647));
                         if (isActiveWaiting)
@@ -209,7 +210,7 @@ namespace A
                                 }
 
                                 // This call resets the last notification time.
-                                subscription.H();
+                                subscription.ResetChanged();
                             }
                         }
 
@@ -540,13 +541,13 @@ namespace A
                 Torverex.Content.Model.Attributes.ContentObjectPropertyValueRangeAttribute att = pv.Description.GetAttribute(Torverex.Content.Model.Attributes.ContentObjectPropertyValueRangeAttribute.AttributeID) as Torverex.Content.Model.Attributes.ContentObjectPropertyValueRangeAttribute;
                 if (att != null)
                 {
-                    if (att.Min != null)
+                    if (att.Minimum != null)
                     {
-                        miny = att.Min.ToString();
+                        miny = att.Minimum.ToString();
                     }
-                    if (att.Max != null)
+                    if (att.Maximum != null)
                     {
-                        maxy = att.Max.ToString();
+                        maxy = att.Maximum.ToString();
                     }
                 }
                 string direction = ((pv.Description.Access & Torverex.Content.Model.ContentObjectPropertyAccess.WriteRequest) == Torverex.Content.Model.ContentObjectPropertyAccess.WriteRequest) ? EHC.H(174727) : EHC.H(174718);
@@ -581,9 +582,9 @@ namespace A
                 }
             }
 
-            foreach (NMB subscription in subscriptions.Values)
+            foreach (PropertySubscription subscription in subscriptions.Values)
             {
-                subscription.H(e.Value);
+                subscription.NotifyChanged(e.Value);
             }
         }
 

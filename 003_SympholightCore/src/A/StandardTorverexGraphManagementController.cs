@@ -27,7 +27,7 @@ namespace A
 
         public bool H => false;
 
-        public YDB[] E(HttpContext context, FDB parent, string path, bool flag, NameValueCollection query)
+        public YDB[] E(HttpContext context, Menu parent, string path, bool flag, NameValueCollection query)
         {
             var baseUri = EHC.H(175801) + parent.Uri + @"/";
 
@@ -66,7 +66,7 @@ namespace A
             }
             else
             {
-                result.Add(IDB.E(context, HttpStatusCode.BadRequest, EHC.H(277689) + baseUri + EHC.H(277754), false));
+                result.Add(ContentManager.CreateErrorPage(context, HttpStatusCode.BadRequest, EHC.H(277689) + baseUri + EHC.H(277754), false));
             }
 
             return result.ToArray();
@@ -74,7 +74,7 @@ namespace A
 
         private YDB ShowOverview(String baseUri)
         {
-            var aw = new JWB();
+            var aw = new SympholightCore.Templates.ObjectListTemplate();
 
             foreach (var i in _content.GetAllInstances(null))
             {
@@ -101,7 +101,7 @@ namespace A
                         link = baseUri + ident;
                     }
 
-                    aw.btr.Add(new JWB.PWB(
+                    aw.Entries.Add(new SympholightCore.Templates.ObjectListTemplate.ObjectEntry(
                         ident,
                         i.Type.Name,
                         i.ID.ToString(),
@@ -113,8 +113,8 @@ namespace A
                 i.Release();
             }
 
-            aw.Q(EHC.H(270633));
-            return new UDB(EHC.H(277880), aw.H(), HttpStatusCode.OK, null);
+            aw.PushIndent(EHC.H(270633));
+            return new PageResult(EHC.H(277880), aw.TransformText(), HttpStatusCode.OK, null);
         }
 
         private YDB ShowObject(HttpContext context, string baseUri, string objectRef, String errorMessage, string successMessage, String methodName, System.Collections.Generic.Dictionary<string, string> arguments)
@@ -123,14 +123,14 @@ namespace A
             var obj = Guid.TryParse(objectRef, out id) ? _content.GetInstance(id, true) : _content.GetObjectByIdentifier(objectRef);
             if (obj == null)
             {
-                return IDB.E(context, HttpStatusCode.NotFound, EHC.H(277927), false);
+                return ContentManager.CreateErrorPage(context, HttpStatusCode.NotFound, EHC.H(277927), false);
             }
 
             var t = obj.Type;
             var cls = obj.Type.ContentClass;
             obj.Release();
 
-            var ay = new ZWB(errorMessage, successMessage);
+            var ay = new SympholightCore.Templates.HttpApiTemplate(errorMessage, successMessage);
 
             foreach (var i in cls.InheritedMethods)
             {
@@ -147,7 +147,7 @@ namespace A
 
                 if (keep)
                 {
-                    var link = new ZWB.WWB(
+                    var link = new SympholightCore.Templates.HttpApiTemplate.MethodEntry(
                         i.Name,
                         i.Description ?? String.Empty,
                         (baseUri + objectRef) + @"/" + i.Name);
@@ -163,7 +163,7 @@ namespace A
                                 value = String.Empty;
                             }
 
-                            link.H.Add(new System.Tuple<string, string, string>(
+                            link.Parameters.Add(new System.Tuple<string, string, string>(
                                 j.Name,
                                 value,
                                 j.Description ?? String.Empty));
@@ -173,18 +173,18 @@ namespace A
                     {
                         foreach (var j in i.Arguments)
                         {
-                            link.H.Add(new System.Tuple<string, string, string>(
+                            link.Parameters.Add(new System.Tuple<string, string, string>(
                                 j.Name,
                                 String.Empty,
                                 j.Description ?? String.Empty));
                         }
                     }
 
-                    ay.bti.Add(link);
+                    ay.Methods.Add(link);
                 }
             }
 
-            return new UDB(EHC.H(278042) + t.Name + EHC.H(25023) + objectRef, ay.H(), HttpStatusCode.OK, null);
+            return new PageResult(EHC.H(278042) + t.Name + EHC.H(25023) + objectRef, ay.TransformText(), HttpStatusCode.OK, null);
         }
 
         private YDB InvokeMethod(HttpContext context, string baseUri, string objectRef, String methodName, string argumentText)
@@ -193,7 +193,7 @@ namespace A
             var obj = Guid.TryParse(objectRef, out id) ? _content.GetInstance(id, true) : _content.GetObjectByIdentifier(objectRef);
             if (obj == null)
             {
-                return IDB.E(context, HttpStatusCode.NotFound, EHC.H(277927), false);
+                return ContentManager.CreateErrorPage(context, HttpStatusCode.NotFound, EHC.H(277927), false);
             }
 
             var cls = obj.Type.ContentClass;
@@ -211,7 +211,7 @@ namespace A
             if (mi == null)
             {
                 obj.Release();
-                return IDB.E(context, HttpStatusCode.NotFound, EHC.H(278065), false);
+                return ContentManager.CreateErrorPage(context, HttpStatusCode.NotFound, EHC.H(278065), false);
             }
 
             foreach (var i in mi.Arguments)
@@ -219,7 +219,7 @@ namespace A
                 if (i.Direction != ContentObjectMethodArgumentDirection.In)
                 {
                     obj.Release();
-                    return IDB.E(context, HttpStatusCode.Forbidden, EHC.H(278188), false);
+                    return ContentManager.CreateErrorPage(context, HttpStatusCode.Forbidden, EHC.H(278188), false);
                 }
             }
 
@@ -232,7 +232,7 @@ namespace A
                 if (kv.Length != 2)
                 {
                     obj.Release();
-                    return IDB.E(context, HttpStatusCode.BadRequest, EHC.H(277689) + baseUri + EHC.H(277754), false);
+                    return ContentManager.CreateErrorPage(context, HttpStatusCode.BadRequest, EHC.H(277689) + baseUri + EHC.H(277754), false);
                 }
 
                 args[kv[0]] = kv[1];

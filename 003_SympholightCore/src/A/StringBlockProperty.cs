@@ -5,5 +5,5 @@ namespace A;
 /// </summary>
 internal static class StringBlockProperty
 {
-    public static readonly ZEM<string> DataType = GBM.ky;
+    public static readonly SympholightCore.Workflow.Model.DataTypes.IBlockDataType<string, string> DataType = SympholightCore.Workflow.Model.DataTypes.StringBlockDataType.Instance;
 }

@@ -7,5 +7,5 @@ namespace A;
 /// </summary>
 internal static class StringDescriptionPairBlockProperty
 {
-    public static readonly ZEM<StringDescriptionPair> DataType = OEM.ld;
+    public static readonly SympholightCore.Workflow.Model.DataTypes.IBlockDataType<StringDescriptionPair, StringDescriptionPair> DataType = SympholightCore.Workflow.Model.DataTypes.StringDescriptionPairDataType.Instance;
 }

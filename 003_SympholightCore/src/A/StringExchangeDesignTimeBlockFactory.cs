@@ -20,6 +20,6 @@ namespace A
         /// </summary>
         public override bool CreatesInstanceBasedBlocks => false;
 
-        internal override IDesignTimeBlock H(IDesignTimeWorkflowModel workflowModel, string target, double x, double y, Guid blockId, Guid parentId, WorkflowScheduleModes scheduleModes, Guid instanceId) => new StringExchangeDesignTimeBlock(workflowModel, x, y, blockId, parentId, scheduleModes, instanceId);
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string target, double x, double y, Guid blockId, Guid parentId, WorkflowScheduleModes scheduleModes, Guid instanceId) => new StringExchangeDesignTimeBlock(workflowModel, x, y, blockId, parentId, scheduleModes, instanceId);
     }
 }

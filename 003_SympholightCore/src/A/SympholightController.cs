@@ -32,7 +32,7 @@ namespace A
 
         public bool H => true;
 
-        public YDB[] E(HttpContext context, FDB parent, string path, bool flag, NameValueCollection query)
+        public YDB[] E(HttpContext context, Menu parent, string path, bool flag, NameValueCollection query)
         {
             if (!String.IsNullOrEmpty(path) && path != @"/")
             {
@@ -106,37 +106,37 @@ namespace A
 
             if (_platform.CanRestart)
             {
-                var restartPage = new GWB(@"restart", EHC.H(274371), EHC.H(274408), err, infoProp);
-                restartPage.Q(EHC.H(270633));
-                result.Add(new UDB(EHC.H(274646), restartPage.H(), HttpStatusCode.OK, restartAction));
+                var restartPage = new TaskModule(@"restart", EHC.H(274371), EHC.H(274408), err, infoProp);
+                restartPage.PushIndent(EHC.H(270633));
+                result.Add(new PageResult(EHC.H(274646), restartPage.TransformText(), HttpStatusCode.OK, restartAction));
             }
 
             if (_platform.CanTriggerUpdate)
             {
-                var updatePage = new GWB(
+                var updatePage = new TaskModule(
                     @"update",
                     EHC.H(274661),
                     _hardware == SympholightHardwareBase.StandAlone ? EHC.H(274773) : EHC.H(274686),
                     updateUpdaterErr,
                     updateUpdaterInfo);
-                updatePage.Q(EHC.H(270633));
-                result.Add(new UDB(EHC.H(276631), updatePage.H(), HttpStatusCode.OK, updaterAction));
+                updatePage.PushIndent(EHC.H(270633));
+                result.Add(new PageResult(EHC.H(276631), updatePage.TransformText(), HttpStatusCode.OK, updaterAction));
             }
 
             if (_platform.CanReset)
             {
-                var resetPage = new GWB(@"reset", EHC.H(276658), EHC.H(276709), resetErr, resetInfo);
-                resetPage.Q(EHC.H(270633));
-                result.Add(new UDB(EHC.H(276658), resetPage.H(), HttpStatusCode.OK, resetAction));
+                var resetPage = new TaskModule(@"reset", EHC.H(276658), EHC.H(276709), resetErr, resetInfo);
+                resetPage.PushIndent(EHC.H(270633));
+                result.Add(new PageResult(EHC.H(276658), resetPage.TransformText(), HttpStatusCode.OK, resetAction));
             }
 
-            var playListPage = new GWB(@"play-list", EHC.H(277029), EHC.H(277066), null, infoMsg);
-            playListPage.Q(EHC.H(270633));
-            result.Add(new UDB(EHC.H(277029), playListPage.H(), HttpStatusCode.OK, null));
+            var playListPage = new TaskModule(@"play-list", EHC.H(277029), EHC.H(277066), null, infoMsg);
+            playListPage.PushIndent(EHC.H(270633));
+            result.Add(new PageResult(EHC.H(277029), playListPage.TransformText(), HttpStatusCode.OK, null));
 
-            var playTemplatePage = new GWB(@"play-template", EHC.H(277133), EHC.H(277170), null, null);
-            playTemplatePage.Q(EHC.H(270633));
-            result.Add(new UDB(EHC.H(277223), playTemplatePage.H(), HttpStatusCode.OK, null));
+            var playTemplatePage = new TaskModule(@"play-template", EHC.H(277133), EHC.H(277170), null, null);
+            playTemplatePage.PushIndent(EHC.H(270633));
+            result.Add(new PageResult(EHC.H(277223), playTemplatePage.TransformText(), HttpStatusCode.OK, null));
 
             return result.ToArray();
         }

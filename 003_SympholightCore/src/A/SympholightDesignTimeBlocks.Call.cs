@@ -164,7 +164,7 @@ namespace A
       /// </summary>
       public static CallContentMethodBlockFactory Instance = new CallContentMethodBlockFactory();
 
-      internal override RuntimeBlock K(
+      internal override RuntimeBlock CreateRuntimeBlock(
          RuntimeWorkflowModel workflowModel,
          INotifyInitialized initializationNotifier,
          Guid id,

@@ -136,7 +136,7 @@ namespace A
          this.runtimeContent = runtimeContent;
       }
 
-      internal override RuntimeBlock K(
+      internal override RuntimeBlock CreateRuntimeBlock(
          RuntimeWorkflowModel workflowModel,
          INotifyInitialized initializationNotifier,
          Guid id,

@@ -121,7 +121,7 @@ namespace A
 
       public static SetContentPropertyBlockFactory Instance = new SetContentPropertyBlockFactory();
 
-      internal override RuntimeBlock K(
+      internal override RuntimeBlock CreateRuntimeBlock(
          RuntimeWorkflowModel workflowModel,
          INotifyInitialized initializationNotifier,
          Guid id,

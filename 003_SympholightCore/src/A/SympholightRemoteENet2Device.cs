@@ -24,7 +24,7 @@ namespace A
         /// already reads deviceInfo to build the configuration, so a null deviceInfo can fail there
         /// before reaching these checks.
         /// </summary>
-        internal SympholightRemoteENet2Device(PPB localDevice, ENetDeviceInfoSympholight deviceInfo, IDateTimeProvider dateTimeProvider, StringPropertyDescriptor nameProperty)
+        internal SympholightRemoteENet2Device(LocalSympholightENet2Device localDevice, ENetDeviceInfoSympholight deviceInfo, IDateTimeProvider dateTimeProvider, StringPropertyDescriptor nameProperty)
             : base(localDevice, deviceInfo, new ENet2DeviceConfigurationSympholight(deviceInfo, dateTimeProvider, nameProperty), 20)
         {
             if (localDevice == null)
@@ -136,7 +136,7 @@ namespace A
             // The old connected-to address is captured before the configuration is updated, so the
             // two values can be compared afterwards.
             IPAddress oldConnectedTo = _configuration.CurrentDeviceInfoMessage.AddressIpConnectedTo.ManagedAddress;
-            _configuration.H(deviceInfo);
+            _configuration.UpdateFromDeviceInfoMessage(deviceInfo);
             IPAddress newConnectedTo = _configuration.CurrentDeviceInfoMessage.AddressIpConnectedTo.ManagedAddress;
             // object.Equals treats two nulls as equal and compares IPAddress by value, so the
             // event fires only on a real change.

@@ -18,6 +18,6 @@ namespace A
         /// </summary>
         public SymplTraceTagTriggerRuntimeBlockFactory(SymplTraceInterfaceRepository repository) : base(SymplTraceTagTriggerBlock.Type) => interfaceRepository = repository;
 
-        internal override RuntimeBlock H(RuntimeWorkflowModel workflowModel, INotifyInitialized notifyInitialized, Guid blockId, object target, WorkflowScheduleModes scheduleModes, Guid parentId) => new SymplTraceTagTriggerRuntimeBlock(workflowModel, notifyInitialized, blockId, target, scheduleModes, parentId, interfaceRepository);
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized notifyInitialized, Guid blockId, object target, WorkflowScheduleModes scheduleModes, Guid parentId) => new SymplTraceTagTriggerRuntimeBlock(workflowModel, notifyInitialized, blockId, target, scheduleModes, parentId, interfaceRepository);
     }
 }

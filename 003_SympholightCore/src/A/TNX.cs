@@ -1,3 +1,5 @@
+using SympholightCore.Workflow.Model.DataTypes;
+
 namespace A
 {
 	/// <summary>
@@ -5,6 +7,6 @@ namespace A
 	/// </summary>
 	internal static class TNX
 	{
-		public static readonly UEK<object> E = HBX.kj;
+		public static readonly IBlockDataType<object, object> E = ObjectBlockDataType.Instance;
 	}
 }

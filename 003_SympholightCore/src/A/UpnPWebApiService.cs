@@ -8,10 +8,10 @@ using System.Xml.Serialization;
 
 namespace A
 {
-    class UpnPWebApiService : IHttpRequestHandler
+    class UpnPWebApiService : SympholightCore.Http.Core.IHttpRequestHandler
     {
         private readonly ILog log;
-        private readonly HDB requestRouter;
+        private readonly SympholightCore.A_.B_.SoapValueRequestHandler requestRouter;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="UpnPWebApiService" /> class.
@@ -20,7 +20,7 @@ namespace A
         public UpnPWebApiService(Torverex.Content.Model.RuntimeContent content)
         {
             log = log4net.LogManager.GetLogger(EHC.H(1108), EHC.H(175573));
-            requestRouter = new HDB(this, content);
+            requestRouter = new SympholightCore.A_.B_.SoapValueRequestHandler(this, content);
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace A
                 log.Error(EHC.H(174796), e);
             }
 
-            requestRouter.H(context, action, env);
+            requestRouter.HandleRequest(context, action, env);
         }
 
         /// <summary>

@@ -393,7 +393,7 @@ namespace A
 
 		#region Overrides of RuntimeBlockFactory
 
-		internal override RuntimeBlock P(RuntimeWorkflowModel workflowModel,
+		internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel,
 										INotifyInitialized workflowModelContext,
 										Guid blockId,
 										object properties,

@@ -59,7 +59,7 @@ namespace A
             }
         }
 
-        internal override RuntimeBlock H(RuntimeWorkflowModel model, INotifyInitialized initializer, Guid id, object toolboxItem, WorkflowScheduleModes scheduleMode, Guid parentId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized initializer, Guid id, object toolboxItem, WorkflowScheduleModes scheduleMode, Guid parentId)
         {
             // Every block from this factory shares the one cache, and blocks tell their entries
             // apart by block id.

@@ -103,7 +103,7 @@ internal sealed class TemplateInputRuntimeBlockFactory : RuntimeBlockFactory
 {
     private TemplateInputRuntimeBlockFactory() : base(JPM.K) { }
     public static TemplateInputRuntimeBlockFactory Instance = new TemplateInputRuntimeBlockFactory();
-    internal override RuntimeBlock K(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
+    internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
     {
         return new TemplateInputRuntimeBlock(owner, notifyInitialized, blockId, designTimeBlockIdentifier, scheduleMode, scheduleInstance);
     }

@@ -1,3 +1,5 @@
+using SympholightCore.Workflow.Model.DataTypes;
+
 namespace A
 {
 	/// <summary>
@@ -5,6 +7,6 @@ namespace A
 	/// </summary>
 	internal static class ZNX
 	{
-		public static readonly UEK<bool> E = GBX.jv;
+		public static readonly IBlockDataType<bool, bool> E = BoolBlockDataType.Instance;
 	}
 }

@@ -26,7 +26,7 @@ namespace A {
         /// The name and position arguments are dropped, except for positionX and positionY; the new
         /// block always gets this factory's template library manager.
         /// </summary>
-        internal override IDesignTimeBlock K(IDesignTimeWorkflowModel? workflowModel, string? blockName, double positionX, double positionY, Guid blockId, Guid groupId, WorkflowScheduleModes scheduleMode, Guid scheduleId)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel? workflowModel, string? blockName, double positionX, double positionY, Guid blockId, Guid groupId, WorkflowScheduleModes scheduleMode, Guid scheduleId)
         {
             return new OTM(workflowModel, positionX, positionY, blockId, groupId, scheduleMode, scheduleId, this.rdmCommandTemplateLibraryManager);
         }

@@ -289,7 +289,7 @@ namespace A
 		{
 		}
 
-		internal override RuntimeBlock H(RuntimeWorkflowModel workflowModel, INotifyInitialized initializedNotifier, Guid instanceId, object context, WorkflowScheduleModes scheduleModes, Guid id)
+		internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized initializedNotifier, Guid instanceId, object context, WorkflowScheduleModes scheduleModes, Guid id)
 		{
 			return new ConditionRuntimeBlock(workflowModel, initializedNotifier, instanceId, context, scheduleModes, id);
 		}
@@ -443,7 +443,7 @@ namespace A
 		{
 		}
 
-		internal override RuntimeBlock H(RuntimeWorkflowModel workflowModel, INotifyInitialized initializedNotifier, Guid instanceId, object context, WorkflowScheduleModes scheduleModes, Guid id)
+		internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized initializedNotifier, Guid instanceId, object context, WorkflowScheduleModes scheduleModes, Guid id)
 		{
 			return new ChangeDetectionRuntimeBlock(workflowModel, initializedNotifier, instanceId, context, scheduleModes, id);
 		}
@@ -566,7 +566,7 @@ namespace A
 			this.engineCore = engineCore;
 		}
 
-		internal override RuntimeBlock H(RuntimeWorkflowModel workflowModel, INotifyInitialized initializedNotifier, Guid instanceId, object context, WorkflowScheduleModes scheduleModes, Guid id)
+		internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized initializedNotifier, Guid instanceId, object context, WorkflowScheduleModes scheduleModes, Guid id)
 		{
 			return new ShowStartRuntimeBlock(workflowModel, initializedNotifier, instanceId, context, showFileManager, engineCore, scheduleModes, id);
 		}
@@ -599,7 +599,7 @@ namespace A
 		{
 		}
 
-		internal override RuntimeBlock H(RuntimeWorkflowModel workflowModel, INotifyInitialized initializedNotifier, Guid instanceId, object context, WorkflowScheduleModes scheduleModes, Guid id)
+		internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized initializedNotifier, Guid instanceId, object context, WorkflowScheduleModes scheduleModes, Guid id)
 		{
 			return new TriggerForwardRuntimeBlock(workflowModel, initializedNotifier, SNE.H, instanceId, context, scheduleModes, id, null);
 		}
@@ -645,7 +645,7 @@ namespace A
 		{
 		}
 
-		internal override RuntimeBlock H(RuntimeWorkflowModel workflowModel, INotifyInitialized initializedNotifier, Guid instanceId, object context, WorkflowScheduleModes scheduleModes, Guid id)
+		internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized initializedNotifier, Guid instanceId, object context, WorkflowScheduleModes scheduleModes, Guid id)
 		{
 			return new NotRuntimeBlock(workflowModel, initializedNotifier, instanceId, context, scheduleModes, id);
 		}
@@ -707,7 +707,7 @@ namespace A
 		{
 		}
 
-		internal override RuntimeBlock H(RuntimeWorkflowModel workflowModel, INotifyInitialized initializedNotifier, Guid instanceId, object context, WorkflowScheduleModes scheduleModes, Guid id)
+		internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized initializedNotifier, Guid instanceId, object context, WorkflowScheduleModes scheduleModes, Guid id)
 		{
 			return new MovingAverageRuntimeBlock(workflowModel, initializedNotifier, ManufacturedType, instanceId, context, scheduleModes, id);
 		}

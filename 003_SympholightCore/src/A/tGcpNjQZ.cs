@@ -8,18 +8,19 @@ using System.Text;
 using SympholightCore.Http.Core;
 using Torverex.Contracts.Internal;
 using Torverex.Devices.Interfaces.Protocols.ENet.Management;
+using SympholightCore.ENet.Management;
 
 namespace A
 {
-  internal sealed class ApiRootHandler : IHttpRequestHandler
+  internal sealed class ApiRootHandler : SympholightCore.Http.Core.IHttpRequestHandler
   {
-    private readonly UJJ apiHandler;
-    private readonly WLK licensesHandler;
-    private readonly IHttpRequestHandler deviceHandler;
+    private readonly SympholightCore.Http.Core.IHttpRequestHandler apiHandler;
+    private readonly SympholightCore.Http.Core.IHttpRequestHandler licensesHandler;
+    private readonly SympholightCore.Http.Core.IHttpRequestHandler deviceHandler;
     private readonly IENetSympholightDataProvider dataProvider;
     private readonly IPlatformFeatures platformFeatures;
 
-    public ApiRootHandler(UJJ apiHandler, WLK licensesHandler, IHttpRequestHandler deviceHandler,
+    public ApiRootHandler(SympholightCore.Http.Core.IHttpRequestHandler apiHandler, SympholightCore.Http.Core.IHttpRequestHandler licensesHandler, SympholightCore.Http.Core.IHttpRequestHandler deviceHandler,
       IENetSympholightDataProvider dataProvider, IPlatformFeatures platformFeatures)
     {
       this.apiHandler = apiHandler;

@@ -34,7 +34,7 @@ namespace Block_Blanker_21_Y_000
 		#endregion // Constructors and Destructors
 
 		#region Overriden methods
-		internal override RuntimeBlock OnCreateBlock(
+		internal override RuntimeBlock CreateRuntimeBlock(
 				  RuntimeWorkflowModel workflowModel
 				  , INotifyInitialized owner
 				  , Guid blockId

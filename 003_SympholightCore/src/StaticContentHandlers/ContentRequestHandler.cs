@@ -102,7 +102,7 @@ namespace StaticContentHandlers
                     context.CloseWithHttpError(HttpStatusCode.NotFound, null);
                     return;
                 }
-                context.SendPicture(imageStreams, MimeTypeUtility.GetMimeType(filename));
+                context.SendAndClose(imageStreams, MimeTypeUtility.GetMimeType(filename));
                 return;
             }
         
@@ -114,7 +114,7 @@ namespace StaticContentHandlers
                     context.CloseWithHttpError(HttpStatusCode.NotFound, null);
                     return;
                 }
-                context.SendPicture(imageStreams, MimeTypeUtility.GetMimeType(filename));
+                context.SendAndClose(imageStreams, MimeTypeUtility.GetMimeType(filename));
                 return;
             }
 
@@ -126,7 +126,7 @@ namespace StaticContentHandlers
                     context.CloseWithHttpError(HttpStatusCode.NotFound, null);
                     return;
                 }
-                context.SendPicture(image, MimeTypeUtility.GetMimeType(filename));
+                context.SendAndClose(image, MimeTypeUtility.GetMimeType(filename));
                 return;
             }
 
@@ -141,7 +141,7 @@ namespace StaticContentHandlers
                     context.CloseWithHttpError(HttpStatusCode.NotFound, null);
                     return;
                 }
-                context.SendPicture(imageStreams, mime);
+                context.SendAndClose(imageStreams, mime);
 
                 return;
             }
@@ -163,7 +163,7 @@ namespace StaticContentHandlers
                     context.CloseWithHttpError(HttpStatusCode.NotFound, null);
                     return;
                 }
-                context.SendPicture(image, MimeTypeUtility.GetMimeType(filename));
+                context.SendAndClose(image, MimeTypeUtility.GetMimeType(filename));
 
                 return;
             }

@@ -325,7 +325,7 @@ namespace SympholightCore
                     context.CloseWithHttpError(System.Net.HttpStatusCode.NotFound);
                     return;
                 }
-                context.Send(content, Torverex.Base.Utils.MimeTypeUtility.GetMimeType(url));
+                context.SendAndClose(content, Torverex.Base.Utils.MimeTypeUtility.GetMimeType(url));
                 return;
             }
             if (url.StartsWith(@"css2", StringComparison.Ordinal))
@@ -336,7 +336,7 @@ namespace SympholightCore
                     context.CloseWithHttpError(System.Net.HttpStatusCode.NotFound);
                     return;
                 }
-                context.Send(content, Torverex.Base.Utils.MimeTypeUtility.GetMimeType(url));
+                context.SendAndClose(content, Torverex.Base.Utils.MimeTypeUtility.GetMimeType(url));
                 return;
             }
             // This prefix also takes every "js/" path, so the per-control branch further down is
@@ -349,7 +349,7 @@ namespace SympholightCore
                     context.CloseWithHttpError(System.Net.HttpStatusCode.NotFound);
                     return;
                 }
-                context.Send(content, Torverex.Base.Utils.MimeTypeUtility.GetMimeType(url));
+                context.SendAndClose(content, Torverex.Base.Utils.MimeTypeUtility.GetMimeType(url));
                 return;
             }
 
@@ -362,7 +362,7 @@ namespace SympholightCore
                     context.CloseWithHttpError(System.Net.HttpStatusCode.NotFound);
                     return;
                 }
-                context.Send(content, mimeType);
+                context.SendAndClose(content, mimeType);
                 return;
             }
             if (url.StartsWith(@"resources", StringComparison.Ordinal))
@@ -381,7 +381,7 @@ namespace SympholightCore
                     context.CloseWithHttpError(System.Net.HttpStatusCode.NotFound);
                     return;
                 }
-                context.Send(data, Torverex.Base.Utils.MimeTypeUtility.GetMimeType(url));
+                context.SendAndClose(data, Torverex.Base.Utils.MimeTypeUtility.GetMimeType(url));
                 return;
             }
             if (url.StartsWith(@"js/", StringComparison.Ordinal))

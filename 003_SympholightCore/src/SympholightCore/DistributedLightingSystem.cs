@@ -93,7 +93,7 @@ namespace SympholightCore {
         /// </summary>
         /// <param name="sender">the Object to use as Sender</param>
         /// <param name="e">the ConnectionEventArgs to describe the disconnection</param>
-        private static void PublishSubscribeDisconnecting(object sender, ConnectionEventArgs e) {
+        private void PublishSubscribeDisconnecting(object sender, ConnectionEventArgs e) {
             // do nothing
         }
 
@@ -102,7 +102,7 @@ namespace SympholightCore {
         /// </summary>
         /// <param name="sender">the Object to use as Sender</param>
         /// <param name="e">the ConnectionEventArgs to describe the connection</param>
-        private static void PublishSubscribeConnected(object sender, ConnectionEventArgs e) {
+        private void PublishSubscribeConnected(object sender, ConnectionEventArgs e) {
             // do nothing
         }
 

@@ -3,13 +3,15 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Xml.Serialization;
+using Torverex.Base;
 using Torverex.Base.Data;
 using Torverex.Base.Logging;
+using Torverex.Base.Protection;
+using Torverex.Base.SingleInstance;
 using Torverex.Base.Utils;
 using Torverex.Content.MediaLibrary;
 using Torverex.Contracts;
 using Torverex.Contracts.Internal;
-using Torverex.Contracts.Internal.Clocks;
 using Torverex.Contracts.Internal.Controllers.Temperature;
 using Torverex.Contracts.Internal.Engine;
 using Torverex.Contracts.Internal.KeyValueStore;
@@ -17,11 +19,8 @@ using Torverex.Contracts.Internal.Logging;
 using Torverex.Contracts.Internal.RdmCommand;
 using Torverex.Contracts.Internal.Scripting;
 using Torverex.Contracts.Internal.ShowManagement.Persistence;
-using Torverex.Contracts.Internal.Streaming;
 using Torverex.Contracts.Internal.Threading;
-using Torverex.Contracts.Internal.Workflow;
 using Torverex.Contracts.Providers;
-using Torverex.Contracts.Setup;
 using Torverex.Devices.Arrangement;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration;
@@ -31,6 +30,7 @@ using Torverex.Devices.Interfaces.Protocols.ENet.Management;
 using Torverex.Devices.Rdm.Model.DesignTimeModel;
 using Torverex.Devices.Remoting.Services;
 using Torverex.Devices.Repository;
+using Torverex.Fundamentals.DependencyInjection;
 using Torverex.OldRenderEngine.Dmx;
 using Torverex.OldRenderEngine.Repository;
 using Torverex.Scripting.Compatibility;
@@ -72,6 +72,8 @@ namespace SympholightCore
          RegisterStreaming(builder);
          RegisterRepositories(builder);
          RegisterRendering(builder);
+         // The classes marked as singleton services (device layer, distributed data).
+         builder.RegisterSingletonServices(ThisAssembly);
       }
 
       #region register
@@ -98,12 +100,12 @@ namespace SympholightCore
             e.Resolve<IDevicesManager>())).
             As<LayoutImExPorter>().SingleInstance();
          // PathHelper takes its three strings as named parameters at resolve time. A caller must
-         // pass "RootPath", "MockupPath" and "EmbeddedProductAuthority" on the first resolve,
+         // pass "LocalAppRoot", "RoamingAppRoot" and "CommonAppRoot" on the first resolve,
          // because as a singleton the instance built then is reused.
          builder.Register((e, x) => new PathHelper(
-            x.Named<string>("RootPath"),
-            x.Named<string>("MockupPath"),
-            x.Named<string>("EmbeddedProductAuthority"))).
+            x.Named<string>("LocalAppRoot"),
+            x.Named<string>("RoamingAppRoot"),
+            x.Named<string>("CommonAppRoot"))).
             As<IPathHelper>().
             SingleInstance();
          builder.RegisterType<SympholightConfiguration>().
@@ -111,6 +113,18 @@ namespace SympholightCore
             SingleInstance();
          builder.RegisterType<SympholightConfigurationBuilder>().
             As<ISympholightConfigurationBuilder>().
+            SingleInstance();
+         builder.RegisterType<UserAuthorization>().
+            As<IUserAuthorization>().
+            SingleInstance();
+         builder.RegisterType<SympholightCore.UserAccess.UserStorage>().
+            As<Torverex.Contracts.UserAccess.IUserStorage>().
+            SingleInstance();
+         builder.RegisterType<SympholightCore.UserAccess.UserJobs>().
+            As<Torverex.Contracts.Internal.UserAccess.IUserJobs>().
+            SingleInstance();
+         builder.RegisterType<SympholightCore.UserAccess.UserJobFactory>().
+            As<Torverex.Contracts.Internal.UserAccess.IUserJobFactory>().
             SingleInstance();
          // Configure runs in OnActivating, before the instance is handed to anyone. Every consumer
          // therefore sees logging already configured.
@@ -122,6 +136,24 @@ namespace SympholightCore
             As<ILogConfiguration>().
             SingleInstance().
             OnActivating(e => e.Instance.Configure());
+         builder.RegisterType<LogAccessProvider>().
+            As<ILogAccessProvider, ILogAccessProviderInternal>().
+            SingleInstance();
+         builder.RegisterType<SingleInstanceControl>().
+            As<ISingleInstanceControl>().
+            SingleInstance();
+         builder.RegisterType<ProtectionService>().
+            As<IProtectionService>().
+            SingleInstance();
+         builder.RegisterType<ServiceRunner>().
+            AsSelf().
+            SingleInstance();
+         builder.RegisterType<Torverex.Devices.DirectXCapsUi>().
+            As<Torverex.Devices.IDirectXCapsUi>().
+            SingleInstance();
+         builder.RegisterType<global::License.LicenseManager>().
+            As<global::License.Contracts.ILicenseManager, Torverex.License.Contracts.Internal.ILicenseManager>().
+            SingleInstance();
       }
 
       private static void RegisterIo(ContainerBuilder builder)
@@ -258,6 +290,8 @@ namespace SympholightCore
          builder.RegisterType<PersistentWorkflowTemplateImporter>().
             As<IPersistentWorkflowTemplateImporter>().
             SingleInstance();
+         builder.RegisterType<Torverex.Base.Timing.ThreadingTimer>().
+            As<Torverex.Base.Timing.ITimer>();
          builder.RegisterType<RuntimeWorkflowModel>().
             AsSelf().
             As<IRuntimeWorkflowModelInternal>().
@@ -305,6 +339,20 @@ namespace SympholightCore
 
       private static void RegisterRendering(ContainerBuilder builder)
       {
+         // The show's content and the engine that runs it; the engine's runtime content
+         // follows the design-time content, and its cycle runs from its creation until
+         // CoreLifetimeManager stops it.
+         builder.Register(e => new Torverex.Content.Model.DesignTimeContent("Content")).
+            AsSelf().
+            SingleInstance();
+         builder.Register(e => new Torverex.OldRenderEngine.Engine.Core.EngineCore(e.Resolve<Torverex.Content.Model.DesignTimeContent>())).
+            AsSelf().
+            As<IEngineCoreInternal>().
+            SingleInstance().
+            OnActivated(e => e.Instance.Start());
+         builder.RegisterType<Content.RuntimeContentProvider>().
+            As<IRuntimeContentProvider>().
+            SingleInstance();
          // Both ISettingsContainer and IEditableModel map to the same single ShowSettingsContainer
          // instance.
          builder.RegisterType<ShowSettingsContainer>().

@@ -6,7 +6,7 @@ using Torverex.Base.Protection;
 using SympholightCore.ShowManagement.Persistence;
 using System.Security.Cryptography;
 using Torverex.Devices.ENet.Management;
-using Torverex.Base.Threading;
+using Torverex.Contracts.Internal.Threading;
 using Torverex.Contracts.Internal;
 using Torverex.Devices.ENet.Protocol;
 using Torverex.Base.Utils;

@@ -282,7 +282,7 @@ namespace SympholightCore
             this.dateTimeProvider = dateTimeProvider;
         }
 
-        internal override RuntimeBlock H(RuntimeWorkflowModel model, INotifyInitialized notifier, Guid guid, object tag, WorkflowScheduleModes scheduleMode, Guid ownerGuid)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized notifier, Guid guid, object tag, WorkflowScheduleModes scheduleMode, Guid ownerGuid)
         {
             return new TimeConditionRuntimeBlock(model, notifier, guid, tag, scheduleMode, ownerGuid, this.dateTimeProvider);
         }
@@ -628,7 +628,7 @@ namespace SympholightCore
             this.socketPool = socketPool;
         }
 
-        internal override RuntimeBlock H(RuntimeWorkflowModel model, INotifyInitialized notifier, Guid guid, object tag, WorkflowScheduleModes scheduleMode, Guid ownerGuid)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized notifier, Guid guid, object tag, WorkflowScheduleModes scheduleMode, Guid ownerGuid)
         {
             return (RuntimeBlock)new UdpReceiverRuntimeBlock(model, notifier, guid, tag, this.socketPool, scheduleMode, ownerGuid);
         }
@@ -756,7 +756,7 @@ namespace SympholightCore
             this.socketPool = socketPool;
         }
 
-        internal override RuntimeBlock H(RuntimeWorkflowModel model, INotifyInitialized notifier, Guid guid, object tag, WorkflowScheduleModes scheduleMode, Guid ownerGuid)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized notifier, Guid guid, object tag, WorkflowScheduleModes scheduleMode, Guid ownerGuid)
         {
             return (RuntimeBlock)new UdpSenderRuntimeBlock(model, notifier, guid, tag, this.socketPool, scheduleMode, ownerGuid);
         }
@@ -832,7 +832,7 @@ namespace SympholightCore
         {
         }
 
-        internal override RuntimeBlock H(RuntimeWorkflowModel model, INotifyInitialized notifier, Guid guid, object tag, WorkflowScheduleModes scheduleMode, Guid ownerGuid)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized notifier, Guid guid, object tag, WorkflowScheduleModes scheduleMode, Guid ownerGuid)
         {
             return (RuntimeBlock)new AndRuntimeBlock(model, notifier, guid, tag, scheduleMode, ownerGuid);
         }
@@ -895,7 +895,7 @@ namespace SympholightCore
             this.dateTimeProvider = dateTimeProvider;
         }
 
-        internal override RuntimeBlock H(RuntimeWorkflowModel model, INotifyInitialized notifier, Guid guid, object tag, WorkflowScheduleModes scheduleMode, Guid ownerGuid)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized notifier, Guid guid, object tag, WorkflowScheduleModes scheduleMode, Guid ownerGuid)
         {
             return (RuntimeBlock)new AstronomicTriggerRuntimeBlock(model, notifier, guid, tag, this.dateTimeProvider, scheduleMode, ownerGuid);
         }
@@ -910,7 +910,7 @@ namespace SympholightCore
         {
         }
 
-        internal override RuntimeBlock H(RuntimeWorkflowModel model, INotifyInitialized notifier, Guid guid, object tag, WorkflowScheduleModes scheduleMode, Guid ownerGuid)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized notifier, Guid guid, object tag, WorkflowScheduleModes scheduleMode, Guid ownerGuid)
         {
             return (RuntimeBlock)new CompareRuntimeBlock(model, notifier, guid, tag, scheduleMode, ownerGuid);
         }

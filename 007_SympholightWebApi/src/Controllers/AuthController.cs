@@ -10,6 +10,7 @@ using Microsoft.IdentityModel.Tokens;
 using NSwag.Annotations;
 using SympholightWebApi.Entities;
 using SympholightWebApi.ResponseCodes;
+using Localization = SympholightWebApi.Properties.Resources;
 
 namespace SympholightWebApi.Controllers
 {

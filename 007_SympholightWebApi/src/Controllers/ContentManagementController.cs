@@ -10,7 +10,6 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using NSwag.Annotations;
 using SympholightWebApi.Entities;
-using SympholightWebApi.Licensing;
 using SympholightWebApi.Properties;
 using SympholightWebApi.ResponseCodes;
 
@@ -22,7 +21,7 @@ namespace SympholightWebApi.Controllers
    [Authorize]
    [ApiController()]
    [Route("api/[controller]")]
-   [License(LicenseOptions.Standard)]
+   [Ensure(LicenseOptions.Standard)]
    public class ContentManagementController : ControllerBase
    {
       private readonly IDesignTimeContentProvider designTimeContentProvider;

@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using NSwag.Annotations;
 using SympholightWebApi.Entities;
-using SympholightWebApi.Licensing;
 
 namespace SympholightWebApi.Controllers
 {
@@ -15,7 +14,7 @@ namespace SympholightWebApi.Controllers
    [Authorize]
    [ApiController()]
    [Route("api/[controller]")]
-   [License(LicenseOptions.Professional)]
+   [Ensure(LicenseOptions.Professional)]
    public class ControllersController : ControllerBase
    {
       private readonly IControllerInfos controllerInfoProvider;

@@ -8,7 +8,6 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using NSwag.Annotations;
 using SympholightWebApi.Entities;
-using SympholightWebApi.Licensing;
 using SympholightWebApi.Properties;
 using SympholightWebApi.ResponseCodes;
 
@@ -19,7 +18,7 @@ namespace SympholightWebApi.Controllers
    /// </summary>
    [ApiController()]
    [Route("api/[controller]")]
-   [License(LicenseOptions.Standard)]
+   [Ensure(LicenseOptions.Standard)]
    [Authorize]
    public class FileDownloadController : ControllerBase
    {

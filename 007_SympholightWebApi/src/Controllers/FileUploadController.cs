@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using NSwag.Annotations;
-using Sympholight.LicenseProtection;
 using System;
 using System.IO;
 using System.Net;
@@ -22,7 +21,7 @@ namespace SympholightWebApi.Controllers
     [Authorize]
     [ApiController]
     [Route("api/[controller]")]
-    [RequiresLicense(LicenseOptions.SizeControl)]
+    [Ensure(LicenseOptions.SizeControl)]
     public class FileUploadController : ControllerBase
     {
         static long counter = 0;
@@ -67,7 +66,7 @@ namespace SympholightWebApi.Controllers
 
         private static string ComputeFileHash(string filePath)
         {
-            using (FileStream fileStream = File.OpenRead(filePath))
+            using (FileStream fileStream = System.IO.File.OpenRead(filePath))
             using (SHA256 sha = SHA256.Create())
             {
                 byte[] hashBytes = sha.ComputeHash(fileStream);

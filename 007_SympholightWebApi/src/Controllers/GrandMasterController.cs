@@ -3,11 +3,11 @@ using Torverex.License.Contracts.Internal;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using NSwag.Annotations;
-using Sympholight.LicenseProtection;
 using System;
 using System.Net;
 using SympholightWebApi.Entities;
 using SympholightWebApi.ResponseCodes;
+using SsrcResources = SympholightWebApi.Properties.Resources;
 
 namespace SympholightWebApi.Controllers
 {
@@ -17,7 +17,7 @@ namespace SympholightWebApi.Controllers
     [Authorize]
     [ApiController]
     [Route("api/[controller]")]
-    [RequiresLicense(LicenseOptions.Profiles)]
+    [Ensure(LicenseOptions.Profiles)]
     public class GrandMasterController : ControllerBase
     {
         private readonly IRuntimeContentProvider m_runtimeContentProvider;

@@ -4,7 +4,6 @@ using Torverex.License.Contracts.Internal;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using NSwag.Annotations;
-using Sympholight.LicenseProtection;
 using System;
 using System.Linq;
 using System.Net;
@@ -15,7 +14,7 @@ namespace SympholightWebApi.Controllers
     [Authorize]
     [ApiController]
     [Route("api/[controller]")]
-    [RequiresLicense(LicenseOptions.FullEventLog)]
+    [Ensure(LicenseOptions.FullEventLog)]
     public class LoggingController : ControllerBase
     {
         private readonly ILogAccessProvider m_logAccessProvider;

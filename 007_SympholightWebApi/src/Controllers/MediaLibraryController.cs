@@ -10,7 +10,7 @@ using Torverex.License.Contracts.Internal;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using NSwag.Annotations;
-using SympholightWebApi.Common;
+using CommonLocalizationStrings = SympholightWebApi.Properties.Resources;
 using SympholightWebApi.Entities;
 using SympholightWebApi.Entities.MediaLibrary;
 using SympholightWebApi.ResponseCodes;
@@ -21,7 +21,7 @@ namespace SympholightWebApi.Controllers
 /// API controller for the MediaLibrary.
 /// </summary>
 [Authorize]
-[License(LicenseOptions.MediaLibrary)]
+[Ensure(LicenseOptions.MediaLibrary)]
 [Route("api/[controller]")]
 [ApiController]
 public class MediaLibraryController : ControllerBase

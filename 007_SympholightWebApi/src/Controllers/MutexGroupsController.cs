@@ -6,7 +6,7 @@ using Torverex.License.Contracts.Internal;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using NSwag.Annotations;
-using SympholightWebApi.Common;
+using CommonLocalizationStrings = SympholightWebApi.Properties.Resources;
 using SympholightWebApi.Entities;
 using SympholightWebApi.ResponseCodes;
 
@@ -18,7 +18,7 @@ namespace SympholightWebApi.Controllers
 [Route("api/[controller]")]
 [ApiController]
 [Authorize]
-[License(LicenseOptions.Torverex)]
+[Ensure(LicenseOptions.Torverex)]
 public class MutexGroupsController : ControllerBase
 {
     private readonly IRuntimeContentProvider _runtimeContentProvider;

@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using NSwag.Annotations;
 using SympholightWebApi.Entities;
+using SympholightWebApi.Properties;
 using SympholightWebApi.ResponseCodes;
 using System.Net;
 using System.Linq;
@@ -18,7 +19,7 @@ namespace SympholightWebApi.Controllers
     [Route("api/[controller]")]
     [ApiController]
     [Authorize]
-    [License(LicenseOptions.AddonLicense)]
+    [Ensure(LicenseOptions.AddonLicense)]
     public class SequencesController : ControllerBase
     {
         private readonly IRuntimeContentProvider runtimeContentProvider;

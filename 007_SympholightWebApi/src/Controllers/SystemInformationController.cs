@@ -17,7 +17,7 @@ namespace SympholightWebApi.Controllers
     /// Unlike SequencesController, this controller requires only the default license option rather
     /// than the add-on license.
     /// </summary>
-    [License(default(LicenseOptions))]
+    [Ensure(default(LicenseOptions))]
     [ApiController]
     [Authorize]
     [Route("api/[controller]")]

@@ -14,7 +14,7 @@ using SympholightWebApi.ResponseCodes;
 
 namespace SympholightWebApi.Controllers
 {
-    [LicenseOptions(LicenseOptions.Development)]
+    [Ensure(LicenseOptions.Development)]
     [ApiController]
     [Authorize]
     [Route("api/[controller]")]

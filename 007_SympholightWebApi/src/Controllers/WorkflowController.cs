@@ -4,7 +4,7 @@ using System.Net;
 
 using Torverex.Contracts.Providers;
 using Torverex.Contracts.Workflow;
-using Torverex.Authentication;
+using ResourceReader = SympholightWebApi.Properties.Resources;
 using Torverex.License;
 using Torverex.License.Contracts.Internal;
 
@@ -22,7 +22,7 @@ namespace SympholightWebApi.Controllers
     /// <summary>
     /// Available under every license option, while user storage requires the development option.
     /// </summary>
-    [LicenseOptions(LicenseOptions.All)]
+    [Ensure(LicenseOptions.All)]
     [ApiController]
     [Authorize]
     [Route("api/[controller]")]

@@ -3,6 +3,7 @@ using System.ComponentModel.DataAnnotations;
 using System.Diagnostics;
 using Torverex.Contracts.Content;
 using Newtonsoft.Json;
+using AspectRatioMode = Torverex.Content.Model.ColorEffects.AspectRatioMode;
 
 namespace SympholightWebApi.Entities;
 

@@ -6,6 +6,7 @@ using Torverex.Contracts.Providers;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc.ModelBinding;
 using Newtonsoft.Json;
+using SympholightWebApi.Properties;
 
 namespace SympholightWebApi.Entities;
 
@@ -62,7 +63,7 @@ public class MutexGroupEntityBinder : IModelBinder
 				bindingContext.Result = ModelBindingResult.Failed();
 				// Malformed JSON marks the model state invalid under the same key; changes applied
 				// before the error remain on the live group.
-				bindingContext.ModelState.AddModelError(text, A.CPJ.UnableToParseInputData);
+				bindingContext.ModelState.AddModelError(text, Resources.UnableToParseInputData);
 			}
 			else
 			{

@@ -6,6 +6,7 @@ using Torverex.Contracts.Providers;
 using Microsoft.AspNetCore.Mvc.ModelBinding;
 using Newtonsoft.Json;
 using SympholightWebApi.Entities;
+using Localization = SympholightWebApi.Properties.Resources;
 
 namespace SympholightWebApi.Entities
 {

@@ -15,6 +15,8 @@ namespace SympholightWebApi.Extensions
 
     using SympholightWebApi.Entities;
 
+    using Local = SympholightWebApi.Properties.Resources;
+
     /// <summary>
     /// Class to validate if the API endpoints are accessible because of the license
     /// </summary>
@@ -64,15 +66,15 @@ namespace SympholightWebApi.Extensions
         /// </returns>
         public async Task InvokeAsync(HttpContext context)
         {
-            ////Request likes this: /engineBase/snapShot/15d305ba-568f-4b2a-8049-9ad8fc56f7fb
+            ////Request likes this: /api/sequences/15d305ba-568f-4b2a-8049-9ad8fc56f7fb
             var path = context.Request.Path.Value.Split('/');
-            // A path such as "/engineBase/snapShot/15d..." splits into "", "engineBase",
-            // "snapShot", ...; shorter paths cannot name a controller and pass straight through.
+            // A path such as "/api/sequences/15d..." splits into "", "api",
+            // "sequences", ...; shorter paths cannot name a controller and pass straight through.
             if (path.Length > 2)
             {
-                if (string.Equals(path[1], "engineBase", StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(path[1], "api", StringComparison.OrdinalIgnoreCase))
                 {
-                    // The key is "engineBase/<controller>" in lower case, the same shape
+                    // The key is "api/<controller>" in lower case, the same shape
                     // LoadLicenseOptionsMapping stores, so the lookup ignores the casing of the
                     // request.
                     var route = (path[1] + "/" + path[2]).ToLower(CultureInfo.InvariantCulture);
@@ -112,7 +114,7 @@ namespace SympholightWebApi.Extensions
             var controllerNamespace = "SympholightWebApi.Controllers";
             var storedAssembly = Assembly.GetExecutingAssembly();
             var controllerNameSuffix = "Controller";
-            var routeAttributeValue = "engineBase/[controller]";
+            var routeAttributeValue = "api/[controller]";
             foreach (var type in storedAssembly.GetTypes())
             {
                 var controllerName = string.Empty;
@@ -128,7 +130,7 @@ namespace SympholightWebApi.Extensions
                             {
                                 if (attributeArgument.ArgumentType == typeof(string))
                                 {
-                                    // Only controllers routed exactly as "engineBase/[controller]"
+                                    // Only controllers routed exactly as "api/[controller]"
                                     // are mapped; any other route template leaves the controller
                                     // unguarded by this middleware.
                                     if (attributeArgument.Value.ToString() == routeAttributeValue)
@@ -136,7 +138,7 @@ namespace SympholightWebApi.Extensions
                                         if (type.Name.Contains(controllerNameSuffix))
                                         {
                                             // Strips the trailing suffix by length, e.g.
-                                            // "SnapShotController" becomes "SnapShot", which
+                                            // "SequencesController" becomes "Sequences", which
                                             // matches the name ASP.NET Core substitutes for
                                             // [controller].
                                             controllerName = type.Name.Remove(type.Name.Length - controllerNameSuffix.Length, controllerNameSuffix.Length);

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Sympholight.Commands.Runtime;
 
 namespace Sympholight.Commands.Transaction
 {

@@ -1,4 +1,3 @@
-using Sympholight.Commands.Runtime;
 using log4net;
 
 namespace Sympholight.Commands.Transaction
@@ -134,7 +133,9 @@ namespace Sympholight.Commands.Transaction
 		{
 			if (!IsDelayed)
 			{
-				IsDelayed = false;
+				// The commands already ran when they were recorded; from now on (redo) they run
+				// here.
+				IsDelayed = true;
 				return;
 			}
 			// Commands run in insertion order; undo reverses it.

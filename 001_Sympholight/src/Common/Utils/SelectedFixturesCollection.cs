@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using Sympholight.Undo;
+using Sympholight.Commands;
 using SympholightCore.Arrangement;
 using SympholightCore.Topology;
 

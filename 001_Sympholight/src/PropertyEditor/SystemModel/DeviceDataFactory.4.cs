@@ -73,7 +73,7 @@ namespace Sympholight.PropertyEditor.SystemModel
     /// <summary>
     /// Provides data accessors for the properties of an <see cref="IDevice"/>.
     /// </summary>
-    public partial class DeviceDataFactory : SpecificTypeDataFactory<IDevice>
+    public partial class DeviceDataFactory : SpecificTypeDataFactory
     {
         #region Device Configuration
 

@@ -5,12 +5,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using Renbevel.Common.MultiSelectTreeView.Controls;
-using Renbevel.Editor;
-using Renbevel.Editor.Undo;
-using Renbevel.Wave3D;
-using Renbevel.Wave3D.Tools;
-using RenbevelCore.Arrangement;
+using MultiSelectTreeViewLib.Controls;
+using Sympholight.Editor;
+using Sympholight.Editor.Undo;
+using Sympholight.Wave3D;
+using Sympholight.Wave3D.Tools;
+using SympholightCore.Arrangement;
 
 namespace Renbevel.DeviceTree
 {

@@ -41,7 +41,7 @@ using SympholightCore.Arrangement;
 
 namespace Sympholight.Timeline.Control
 {
-    public class TimeLineEditor
+    public partial class TimeLineEditor
     {
         private const int PropertyInspectorUpdateDelay = 100;
 

@@ -11,6 +11,8 @@ using System.Linq;
 
 namespace Sympholight.Wave3D.Components
 {
+    using Camera = WaveEngine.Framework.Graphics.Camera;
+
     /// <summary>
     /// Mesh renderer component. Draw a mesh using the specified materials.
     /// </summary>

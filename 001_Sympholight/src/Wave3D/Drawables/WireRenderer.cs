@@ -6,11 +6,11 @@ using System.Linq;
 using System.Threading;
 using Torverex.Devices.Arrangement;
 using Sympholight.Editor.AddressMapping;
-using Sympholight.Interfaces.Wave3D;
 using Sympholight.Interfaces.Wave3D.Config;
 using WaveEngine.Framework;
 using WaveEngine.Framework.Graphics;
 using Math = System.Math;
+using Component = WaveEngine.Framework.Component;
 namespace Sympholight.Wave3D.Drawables
 {
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using Torverex.Devices.Contracts.Internal.Configuration.Stage;
 using Torverex.Devices.Contracts.Internal.Configuration.Types;
 using Torverex.Devices.Contracts.Internal.Helper;
-using Sympholight.Interfaces.Wave3D;
 using Sympholight.Interfaces.Wave3D.Config;
 using Sympholight.Interfaces.Wave3D.Tools;
 using Sympholight.ShowDeviceTree;

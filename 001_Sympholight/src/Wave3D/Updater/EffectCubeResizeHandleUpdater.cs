@@ -2,7 +2,7 @@ using Torverex.Base.Data.Arrangement;
 using Torverex.Content.Model;
 using Torverex.OldRenderEngine.Effects.Model.Sequencer;
 using Sympholight.Commands.Timeline;
-using Sympholight.Interfaces.Wave3D;
+using Sympholight.Interfaces.Wave3D.Config;
 using WaveEngine.Common.Math;
 
 namespace Sympholight.Wave3D.Updater

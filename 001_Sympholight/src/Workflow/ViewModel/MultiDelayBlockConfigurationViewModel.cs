@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using Torverex.Base.Data;
 using Sympholight.Commands;
 using Sympholight.Commands.Workflow;

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using ActiproSoftware.Windows;
 using ActiproSoftware.Windows.Controls.Ribbon;
 using Torverex.Base.Data;

@@ -16,7 +16,6 @@ using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Persistence;
 
-using Xceed.Wpf.AvalonDock.Layout;
 
 using MessageBox = Sympholight.MessageBoxThemed.MessageBox;
 

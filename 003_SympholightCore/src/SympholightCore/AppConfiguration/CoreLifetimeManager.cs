@@ -109,6 +109,12 @@ using SympholightCore.Scripting.Management;
 using SympholightCore.Scripting.Model;
 using SympholightCore.ShowManagement.Persistence;
 using SympholightCore.ShowManagement.Persistence.DistributedData;
+using SympholightCore.ShowManagement.Persistence.EDmx;
+using SympholightCore.ShowManagement.Persistence.LayoutModel;
+using SympholightCore.ShowManagement.Persistence.ScriptModel.ScriptUpdaters;
+using SympholightCore.ShowManagement.Persistence.SystemModel.SystemModelUpdaters;
+using SympholightCore.ShowManagement.Persistence.Updaters;
+using SympholightCore.InternalDependencies.PersistentModelUpdate;
 using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using SympholightCore.Utils;
 using SympholightCore.Workflow.Blocks.Rdm.Engine;
@@ -128,8 +134,8 @@ namespace SympholightCore.AppConfiguration
 		private static int m_internalIdCounter;
 		private static int m_internalIdGenerationSync;
 		private readonly ILog m_defaultLog = LogManager.GetLogger(Log.SympholightCore, Log.DefaultLoggerName);
-		private readonly List<IRuntimeControlListener> m_runtimeControlListenerList = new List<IRuntimeControlListener>();
-		private readonly List<IRuntimeControlListener> m_runtimeControlWithFrontendListenerList = new List<IRuntimeControlListener>();
+		private readonly List<IRuntimeTask> m_runtimeControlListenerList = new List<IRuntimeTask>();
+		private readonly List<IRuntimeTask> m_runtimeControlWithFrontendListenerList = new List<IRuntimeTask>();
 		private readonly ISympholightConfigurationInternal m_configuration;
 		private readonly ModelLifetimeManager m_modelLifetimeManager;
 		private readonly SympholightHardwareBase m_hardwareBase;
@@ -162,7 +168,6 @@ namespace SympholightCore.AppConfiguration
 		private LayoutRepositoryLayoutModelObserver m_layoutRepositoryLayoutModelObserver;
 		private FixtureRepositoryLayoutModelObserver m_fixtureRepositoryLayoutModelObserver;
 		private EffectRepositoryContentObserver m_effectRepositoryContentObserver;
-		private SympholightWebApi.Startup m_sympholigthRestServer;
 		private VideoInputModule m_videoInputModule;
 		private DataHubClient m_dataHubClient;
 		private bool m_hasBeenDisposed;
@@ -396,7 +401,7 @@ namespace SympholightCore.AppConfiguration
 		internal IModbusSerialInterfaceRepository ModbusSerialInterfaceRepository { get; private set; }
 		internal ISymplTraceInterfaceRepository SymplTraceInterfaceRepository { get; private set; }
 		internal CacheManager CacheManager { get; private set; }
-		internal AdministrativeWebUi AdministrativeWebUi { get; private set; }
+		internal A.ContentManager AdministrativeWebUi { get; private set; }
 		internal PackageManager PackageManager { get; private set; }
 		internal ChannelGroupSpecsManager ChannelGroupsManager { get; private set; }
 		internal RuntimeWorkflowModel RuntimeWorkflowModel { get; private set; }
@@ -482,7 +487,7 @@ namespace SympholightCore.AppConfiguration
 			for(var i = 0; i < m_runtimeControlListenerList.Count; i++)
 			{
 				int c;
-				var result = m_runtimeControlListenerList[i].HandleRuntimeControl(out c);
+				var result = m_runtimeControlListenerList[i].OnInitialize(out c);
 				if(c != 0)
 				{
 					code = c;
@@ -520,7 +525,7 @@ namespace SympholightCore.AppConfiguration
 
 			for(var i = 0; i < m_runtimeControlWithFrontendListenerList.Count; i++)
 			{
-				m_runtimeControlWithFrontendListenerList[i].HandleFrontendReaction(sympholightFrontend);
+				m_runtimeControlWithFrontendListenerList[i].OnUninitialize(sympholightFrontend);
 			}
 		}
 
@@ -569,7 +574,7 @@ namespace SympholightCore.AppConfiguration
 
 			// Calls the handler once with the current capabilities so that the startup log records
 			// the DirectX level. After that it reacts only to changes.
-			DirectXCapsUi_EventDirectXSurfaceLost(DirectXCapsUi, new ValueChangedEventArgs<DirectXCapabilities>(DirectXCapabilities.Unsupported, DirectXCapsUi.AvailableCaps));
+			DirectXCapsUi_EventDirectXSurfaceLost(DirectXCapsUi, new Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<DirectXCapabilities>(DirectXCapabilities.Unsupported, DirectXCapsUi.AvailableCaps));
 			DirectXCapsUi.DirectXSurfaceLost += DirectXCapsUi_EventDirectXSurfaceLost;
 
 			// May already be registered by other platforms
@@ -634,26 +639,26 @@ namespace SympholightCore.AppConfiguration
 			ShowFileManager.RegisterModelReader(new SympholightCore.Workflow.Model.PersistentModelReader(m_modelLifetimeManager.DesignTimeWorkflowModel));
 			ShowFileManager.RegisterModelWriter(new SympholightCore.Workflow.Model.PersistentModelWriter(m_modelLifetimeManager.DesignTimeWorkflowModel));
 
-            ShowFileManager.RegisterModelReader(new PersistentArtNetUniverseReader(m_modelLifetimeManager.ArtNetUniverseRepository));
-            ShowFileManager.RegisterModelWriter(new PersistentArtNetUniverseWriter(m_modelLifetimeManager.ArtNetUniverseRepository));
+            ShowFileManager.RegisterModelReader(new ArtNetModelReader(m_modelLifetimeManager.ArtNetUniverseRepository));
+            ShowFileManager.RegisterModelWriter(new ArtNetModelWriter(m_modelLifetimeManager.ArtNetUniverseRepository));
 
-            ShowFileManager.RegisterModelReader(new PersistentStreamingAcnUniverseReader(m_modelLifetimeManager.StreamingAcnUniverseRepository));
-            ShowFileManager.RegisterModelWriter(new PersistentStreamingAcnUniverseWriter(m_modelLifetimeManager.StreamingAcnUniverseRepository));
+            ShowFileManager.RegisterModelReader(new StreamingAcnModelReader(m_modelLifetimeManager.StreamingAcnUniverseRepository));
+            ShowFileManager.RegisterModelWriter(new StreamingAcnModelWriter(m_modelLifetimeManager.StreamingAcnUniverseRepository));
 
-			ShowFileManager.RegisterModelReader(new PersistentDistributedDataReader(dataHubClient));
+			ShowFileManager.RegisterModelReader(new DistributedDataModelReader(dataHubClient));
 			ShowFileManager.RegisterModelWriter(new PersistentDistributedDataWriter(dataHubClient));
 
 			// Register batch update handlers
-			ShowFileManager.RegisterModelUpdater(new PersistentModelClipDurationUpdate(m_showSettingsContainer));
-            ShowFileManager.RegisterModelUpdater(new PersistentModelDeriveHorizontalBlocks(m_showSettingsContainer));
-			ShowFileManager.RegisterModelUpdater(new PersistentModelEthernet2DaliEncoding());
-			ShowFileManager.RegisterModelUpdater(new PersistentModelFadeTime());
-			ShowFileManager.RegisterModelUpdater(new PersistentModelRgbwSupport());
-			ShowFileManager.RegisterModelUpdater(new PersistentModelSingleBlockLinkTransform());
-			ShowFileManager.RegisterModelUpdater(new PersistentModelStartPositionInBehavior());
-			ShowFileManager.RegisterModelUpdater(new PersistentModelChannelsEncoding());
-			ShowFileManager.RegisterModelUpdater(new PersistentModelDefaultsUpdate());
-			ShowFileManager.RegisterModelUpdater(new PersistentModelSingleSymplLineTransform(m_modelLifetimeManager.SystemModel));
+			ShowFileManager.RegisterModelUpdater(new PersistentSystemModelUpdaterFromModel1To2(m_showSettingsContainer));
+            ShowFileManager.RegisterModelUpdater(new PersistentSystemModelUpdaterFromModel2To3(m_showSettingsContainer));
+			ShowFileManager.RegisterModelUpdater(new RemoveNetworktypeSympholights());
+			ShowFileManager.RegisterModelUpdater(new AddDynamicPoolUpdater());
+			ShowFileManager.RegisterModelUpdater(new RemoveNetworktypeSympholights2());
+			ShowFileManager.RegisterModelUpdater(new AddDaliLine3AndCopperPort3());
+			ShowFileManager.RegisterModelUpdater(new LayoutNextToSurfaceVersionUpdater());
+			ShowFileManager.RegisterModelUpdater(new NotAllLayersVisibleByDefaultUpdater());
+			ShowFileManager.RegisterModelUpdater(new FillSourceDataScriptUpdaters());
+			ShowFileManager.RegisterModelUpdater(new RgbwIntegrationUpdater(m_modelLifetimeManager.SystemModel));
 			// The workflow updaters are registered as an unbroken chain of consecutive versions,
 			// from 1To2 up to 12To13.
 			ShowFileManager.RegisterModelUpdater(new PersistentWorkflowModelUpdater1To2());
@@ -663,17 +668,17 @@ namespace SympholightCore.AppConfiguration
 			ShowFileManager.RegisterModelUpdater(new PersistentWorkflowModelUpdater5To6());
 			ShowFileManager.RegisterModelUpdater(new PersistentWorkflowModelUpdater6To7());
 			ShowFileManager.RegisterModelUpdater(new PersistentWorkflowModelUpdater7To8());
-			ShowFileManager.RegisterModelUpdater(new PersistentWorkflowModelUpdater8To9());
+			ShowFileManager.RegisterModelUpdater(new PersistentWorkflowModelUpdater8To10());
 			ShowFileManager.RegisterModelUpdater(new PersistentWorkflowModelUpdater9To10());
 			ShowFileManager.RegisterModelUpdater(new PersistentWorkflowModelUpdater10To11());
 			ShowFileManager.RegisterModelUpdater(new PersistentWorkflowModelUpdater11To12());
 			ShowFileManager.RegisterModelUpdater(new PersistentWorkflowModelUpdater12To13());
 
-			ShowFileManager.RegisterModelUpdater(new PersistentModelOrderChangeUpdate(m_modelLifetimeManager.LayoutModel, ((EngineCore)Engine).RuntimeContent.RegisteredTypes));
-			ShowFileManager.RegisterModelUpdater(new PersistentModelFeatureImageScale());
-			ShowFileManager.RegisterModelUpdater(new PersistentModelTemplateTargetUpdate(MediaManager));
-			ShowFileManager.RegisterModelUpdater(new PersistentModelOctonionColorFix());
-			ShowFileManager.RegisterModelUpdater(new PersistentModelDevicePropertiesUpdate());
+			ShowFileManager.RegisterModelUpdater(new ContentModelUpdater(m_modelLifetimeManager.LayoutModel, ((EngineCore)Engine).RuntimeContent.RegisteredTypes));
+			ShowFileManager.RegisterModelUpdater(new ContentModelUpdaterV3());
+			ShowFileManager.RegisterModelUpdater(new ContentModelUpdaterV4(MediaManager));
+			ShowFileManager.RegisterModelUpdater(new ContentModelUpdaterV5());
+			ShowFileManager.RegisterModelUpdater(new ContentModelUpdaterV6());
 
 			// Resolved from the main scope with this DevicesManager injected explicitly.
 			SymplTraceRepository = Autofac.ResolutionExtensions.Resolve<SymplTraceRepository>(IoC.MainLifetimeScope, new TypedParameter(typeof(IDevicesManager), DevicesManager));
@@ -695,6 +700,8 @@ namespace SympholightCore.AppConfiguration
 			InitializeENetManager();
 
 			DmxInterfaceRepository.Initialize();
+			DaliInterfaceRepository.Initialize();
+			SerialInterfaceRepository.Initialize();
 
 			((MediaImagePropertyType)MediaImageProperty.Type).MediaManager = MediaManager;
 			((MediaVideoPropertyType)MediaVideoProperty.Type).MediaManager = MediaManager;
@@ -1100,7 +1107,7 @@ namespace SympholightCore.AppConfiguration
 		/// <summary>
 		/// Only logs the new capability level. Values not listed here are ignored.
 		/// </summary>
-		private void DirectXCapsUi_EventDirectXSurfaceLost(object sender, ValueChangedEventArgs<DirectXCapabilities> e)
+		private void DirectXCapsUi_EventDirectXSurfaceLost(object sender, Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<DirectXCapabilities> e)
 		{
 			switch(e.NewValue)
 			{
@@ -1227,7 +1234,7 @@ namespace SympholightCore.AppConfiguration
 		/// <summary>
 		/// Listeners are asked in the order they were registered.
 		/// </summary>
-		private void RegisterRuntimeControlListener(IRuntimeControlListener listener)
+		private void RegisterRuntimeControlListener(IRuntimeTask listener)
 		{
 			if(listener == null) throw new ArgumentNullException(nameof(listener));
 			m_runtimeControlListenerList.Add(listener);
@@ -1238,61 +1245,61 @@ namespace SympholightCore.AppConfiguration
 		/// and BackupManager to be set, and docsWebUiFilesHandler may be null. The groups are
 		/// registered in display order.
 		/// </summary>
-		private void SetupAdministrativeWebUI(StaticFilesHandler docsWebUiFilesHandler)
+		private void SetupAdministrativeWebUI(A.DirectoryRequestHandler docsWebUiFilesHandler)
 		{
-			AdministrativeWebUi = new AdministrativeWebUi(PlatformFeatures);
+			AdministrativeWebUi = new A.ContentManager(PlatformFeatures);
 
-			var networkConfiguration = new AdministrativeFunctionGroup("Network Configuration", string.Empty, false);
-			networkConfiguration.RegisterFunction(new AdaptersFunction(m_hardwareBase, ENetSympholightDataProvider, DevicesManager, Engine, ControllerTemperatureProvider, PlatformFeatures, BackupManager, DataCollector));
-			networkConfiguration.RegisterFunction(new SetNetworkInterfaceParameters(ShowFileManager, m_modelLifetimeManager.SystemModel, m_modelLifetimeManager.LayoutModel, DevicesManager, ((EngineCore)Engine).RuntimeContent));
-			networkConfiguration.RegisterFunction(new RefreshIPConfigFunction());
+			var networkConfiguration = new A.Menu("Network Configuration", string.Empty, false);
+			networkConfiguration.AddModule(new Http.Service.XRB(m_hardwareBase, ENetSympholightDataProvider, DevicesManager, (EngineCore)Engine, ControllerTemperatureProvider, PlatformFeatures, BackupManager, DataCollector));
+			networkConfiguration.AddModule(new Http.Handlers.Pages.QTS(ShowFileManager, m_modelLifetimeManager.SystemModel, m_modelLifetimeManager.LayoutModel, DevicesManager, ((EngineCore)Engine).RuntimeContent));
+			networkConfiguration.AddModule(new A.FTS());
 
-			var projectManagement = new AdministrativeFunctionGroup("Project Management", "Manage your project (show file) from a remote managment system", true);
-			projectManagement.RegisterFunction(new SetShowFile(ShowFileManager, SynchronizationTarget, PathHelper, m_modelLifetimeManager, BackupManager));
-			projectManagement.RegisterFunction(new ReorderTagsFunction(ShowFileManager, SynchronizationTarget, m_modelLifetimeManager));
-			projectManagement.RegisterFunction(new SetMediaFileFunction(ShowFileManager, SynchronizationTarget, MediaManager));
+			var projectManagement = new A.Menu("Project Management", "Manage your project (show file) from a remote managment system", true);
+			projectManagement.AddModule(new Http.Handlers.Pages.LTS(ShowFileManager, SynchronizationTarget, PathHelper, m_modelLifetimeManager, BackupManager));
+			projectManagement.AddModule(new Http.Handlers.Pages.XTS(ShowFileManager, SynchronizationTarget, m_modelLifetimeManager));
+			projectManagement.AddModule(new Http.Handlers.Pages.PTS(ShowFileManager, SynchronizationTarget, MediaManager));
 
-			var sceneConfiguration = new AdministrativeFunctionGroup("Engine Configuration", "Configures render engine", true);
-			sceneConfiguration.RegisterFunction(new SetTriggerRangeFunction(((EngineCore)Engine).RuntimeContent));
+			var sceneConfiguration = new A.Menu("Engine Configuration", "Configures render engine", true);
+			sceneConfiguration.AddModule(new A.StandardTorverexGraphManagementController(((EngineCore)Engine).RuntimeContent));
 
-			var playbackConfiguration = new AdministrativeFunctionGroup("Playback Configuration", "Configures playback", true);
-			playbackConfiguration.RegisterFunction(new SetCuePosition(((EngineCore)Engine).RuntimeContent, OutputPipeline.Sequencer));
+			var playbackConfiguration = new A.Menu("Playback Configuration", "Configures playback", true);
+			playbackConfiguration.AddModule(new A.NextLevelPlaylistController(((EngineCore)Engine).RuntimeContent, OutputPipeline.Sequencer));
 
-			var devicesFunctions = new AdministrativeFunctionGroup("Devices governance", "Device related function", true);
-			devicesFunctions.RegisterFunction(new ListDevicesFunction(DevicesManager));
-			devicesFunctions.RegisterFunction(new RecordDevicesFunction(DevicesManager));
+			var devicesFunctions = new A.Menu("Devices governance", "Device related function", true);
+			devicesFunctions.AddModule(new A.DevicesPage(DevicesManager));
+			devicesFunctions.AddModule(new Http.Handlers.Pages.ATS(DevicesManager));
 
-			var systemConfiguration = new AdministrativeFunctionGroup("System Functions", "Controls base OS", false);
-			systemConfiguration.RegisterFunction(new RebootFunction(m_configuration, PathHelper, Engine, DataCollector, m_modelLifetimeManager.LayoutModel));
-			systemConfiguration.RegisterFunction(new PreheatOperationFunction(m_configuration, PathHelper, PlatformFeatures, DateTimeProvider));
-			systemConfiguration.RegisterFunction(new UploadLogFileOperationFunction(m_configuration, PathHelper, m_userAuthorization));
-			systemConfiguration.RegisterFunction(new GetDmxPatchOperationFunction(m_hardwareBase, m_configuration, PathHelper));
-			systemConfiguration.RegisterFunction(new SwitchUsageOfRemoteUiFunction(m_configuration, SynchronizationTarget, PathHelper, BackupManager));
+			var systemConfiguration = new A.Menu("System Functions", "Controls base OS", false);
+			systemConfiguration.AddModule(new A.STS(m_configuration, PathHelper, Engine, DataCollector, m_modelLifetimeManager.LayoutModel));
+			systemConfiguration.AddModule(new Http.Service.KRB(m_configuration, PathHelper, PlatformFeatures, DateTimeProvider));
+			systemConfiguration.AddModule(new Http.Handlers.Pages.TTS(m_configuration, PathHelper, m_userAuthorization));
+			systemConfiguration.AddModule(new Http.Actions.Pages.Settings.Network.NetworkSettingsAction(m_hardwareBase, m_configuration, PathHelper));
+			systemConfiguration.AddModule(new A.BackupSettingsPage(m_configuration, SynchronizationTarget, PathHelper, BackupManager));
 
-			var dmxFunctions = new AdministrativeFunctionGroup("DMX Control Functions", "Controls Symplight compatible lighting equipment", true);
-			dmxFunctions.RegisterFunction(new HideColorOutputFunction(PlatformFeatures));
-			dmxFunctions.RegisterFunction(new SetDmxValuesFunction(m_configuration, PathHelper));
-			dmxFunctions.RegisterFunction(new ReleaseDmxValuesFunction(m_configuration, PathHelper));
-			dmxFunctions.RegisterFunction(new SetDimmingFunction(m_configuration, PathHelper, ENetManager));
-			dmxFunctions.RegisterFunction(new RefreshIPConfigFunction());
+			var dmxFunctions = new A.Menu("DMX Control Functions", "Controls Symplight compatible lighting equipment", true);
+			dmxFunctions.AddModule(new A.NTS(PlatformFeatures));
+			dmxFunctions.AddModule(new A.ArtNetSettingsPage(m_configuration, PathHelper));
+			dmxFunctions.AddModule(new Http.Pages.SacnSettingsPage(m_configuration, PathHelper));
+			dmxFunctions.AddModule(new A.RTS(m_configuration, PathHelper, ENetManager));
+			dmxFunctions.AddModule(new A.FTS());
 
-			var videoManagement = new AdministrativeFunctionGroup("Direct Output Configuration", "Manages direct output to monitor via DirectX", true);
-			videoManagement.RegisterFunction(new SetOutputResolutionFunction(DirectXCapsUi));
-			videoManagement.RegisterFunction(new GetMonitorVendorModelFunction());
-			videoManagement.RegisterFunction(new GetMonitorConfigFunction());
+			var videoManagement = new A.Menu("Direct Output Configuration", "Manages direct output to monitor via DirectX", true);
+			videoManagement.AddModule(new A.YTS(DirectXCapsUi));
+			videoManagement.AddModule(new A.DTS());
+			videoManagement.AddModule(new A.MTS());
 
-			var videoManagementExperimental = new AdministrativeFunctionGroup("Direct Output Experimental", "Tweaks direct output to monitor via DirectX", true);
-			videoManagementExperimental.RegisterFunction(new GetMonitorDataBlockRawFunction(PlatformFeatures, docsWebUiFilesHandler));
+			var videoManagementExperimental = new A.Menu("Direct Output Experimental", "Tweaks direct output to monitor via DirectX", true);
+			videoManagementExperimental.AddModule(new A.JTS(PlatformFeatures, docsWebUiFilesHandler));
 
-			AdministrativeWebUi.RegisterGroup(networkConfiguration);
-			AdministrativeWebUi.RegisterGroup(projectManagement);
-			AdministrativeWebUi.RegisterGroup(sceneConfiguration);
-			AdministrativeWebUi.RegisterGroup(playbackConfiguration);
-			AdministrativeWebUi.RegisterGroup(devicesFunctions);
-			AdministrativeWebUi.RegisterGroup(systemConfiguration);
-			AdministrativeWebUi.RegisterGroup(dmxFunctions);
-			AdministrativeWebUi.RegisterGroup(videoManagement);
-			AdministrativeWebUi.RegisterGroup(videoManagementExperimental);
+			AdministrativeWebUi.AddMenu(networkConfiguration);
+			AdministrativeWebUi.AddMenu(projectManagement);
+			AdministrativeWebUi.AddMenu(sceneConfiguration);
+			AdministrativeWebUi.AddMenu(playbackConfiguration);
+			AdministrativeWebUi.AddMenu(devicesFunctions);
+			AdministrativeWebUi.AddMenu(systemConfiguration);
+			AdministrativeWebUi.AddMenu(dmxFunctions);
+			AdministrativeWebUi.AddMenu(videoManagement);
+			AdministrativeWebUi.AddMenu(videoManagementExperimental);
 		}
 
 		/// <summary>
@@ -1313,8 +1320,8 @@ namespace SympholightCore.AppConfiguration
 			builder.RegisterInstance(ENetSympholightDataProvider).As<IENetSympholightDataProvider>();
 			builder.RegisterInstance(showFileTransferUtil).As<IShowFileTransferUtil>();
 			builder.RegisterInstance(m_configuration).As<ISympholightConfigurationInternal>();
-			builder.RegisterInstance(ShowFileManager).As<SympholightCore.ShowManagement.Persistence.ShowFileManager>();
-			builder.RegisterInstance(PathHelper).As<PathHelper>();
+			builder.RegisterInstance((SympholightCore.ShowManagement.Persistence.ShowFileManager)ShowFileManager).As<SympholightCore.ShowManagement.Persistence.ShowFileManager>();
+			builder.RegisterInstance((PathHelper)PathHelper).As<PathHelper>();
 			builder.RegisterInstance(SynchronizationTarget).As<ISynchronizationTarget>();
 			builder.RegisterType<BackupManager>().As<IBackupManager>();
 
@@ -1344,6 +1351,15 @@ namespace SympholightCore.AppConfiguration
 				m_pathLog.Error("Could not start webserver to provide static file content. Disable function or adjust server port and try again.");
 			}
 		}
+
+		// Paths of the built-in HTTP server's static folders, the content type their files without
+		// a known extension get, and the package folder under the temporary path.
+		private const string HttpPathDocs = "/docs/";
+		private const string DocsDefaultDocument = "text/html";
+		private const string HttpPathThirdPartyLicenses = "/thirdpartylicenses/";
+		private const string ThirdPartyLicensesDefaultDocument = "text/html";
+		private const string LinuxDocsApiBase = "/opt/sympholight/docs";
+		private const string PackageManagerDirectoryName = "PackageManager";
 
 		/// <summary>
 		/// Sets up the remote control host, then the built-in HTTP server with its handlers. A port
@@ -1381,14 +1397,14 @@ namespace SympholightCore.AppConfiguration
                                     m_configuration.Password);
             }
 
-			var packagingUtil = new PackagingUtil(((EngineCore)Engine).RuntimeContent, MediaManager, ShowFileManager, PathHelper.GetPath(RootPathKind.Temp, VersionedPath.Exclusive, PackageManagerDirectoryName));
+			var packagingUtil = new WebTouch.WebTouchActionPadHandler(((EngineCore)Engine).RuntimeContent, MediaManager, ShowFileManager, PathHelper.GetPath(RootPathKind.Temp, VersionedPath.Exclusive, PackageManagerDirectoryName));
 
-			WebServer.AddHandler(new FileHandler());
+			WebServer.AddHandler(new PublicFileHandler());
             WebServer.AddHandler(packagingUtil);
-			WebServer.AddHandler(new RuntimeContentHandler(((EngineCore)Engine).RuntimeContent));
-			WebServer.AddHandler(new ModuleHTTPHandler(ShowFileManager, MediaManager, SynchronizationTarget, PathHelper, BackupManager));
+			WebServer.AddHandler(new A.UpnPWebApiService(((EngineCore)Engine).RuntimeContent));
+			WebServer.AddHandler(new Http.Content.HttpMediaLibraryHandler(ShowFileManager, MediaManager, SynchronizationTarget, PathHelper, BackupManager));
 
-			StaticFilesHandler docsWebUiFilesHandler = null;
+			A.DirectoryRequestHandler docsWebUiFilesHandler = null;
 			var docsFolder = this.m_staticFilesDirectoryPath;
 			// The Linux hardware bases serve docs from a fixed folder instead of the log
 			// directory. If the folder is missing, there is no docs handler and null goes on to
@@ -1399,7 +1415,7 @@ namespace SympholightCore.AppConfiguration
 			}
 			if(Directory.Exists(docsFolder))
 			{
-			    docsWebUiFilesHandler = new StaticFilesHandler(docsFolder, HttpPathDocs, true, true, DocsDefaultDocument);
+			    docsWebUiFilesHandler = new A.DirectoryRequestHandler(docsFolder, HttpPathDocs, true, true, DocsDefaultDocument);
 				WebServer.AddHandler(docsWebUiFilesHandler);
 			}
 
@@ -1409,10 +1425,10 @@ namespace SympholightCore.AppConfiguration
 
 			if (!string.IsNullOrEmpty(PlatformFeatures.ThirdPartyLicensesDocumentPath) && Directory.Exists(PlatformFeatures.ThirdPartyLicensesDocumentPath))
 			{
-				WebServer.AddHandler(new StaticFilesHandler(PlatformFeatures.ThirdPartyLicensesDocumentPath, HttpPathThirdPartyLicenses, false, true, ThirdPartyLicensesDefaultDocument));
+				WebServer.AddHandler(new A.DirectoryRequestHandler(PlatformFeatures.ThirdPartyLicensesDocumentPath, HttpPathThirdPartyLicenses, false, true, ThirdPartyLicensesDefaultDocument));
 			}
 			
-			WebServer.AddHandler(new ApiHandler(packagingUtil, AdministrativeWebUi, docsWebUiFilesHandler, ENetSympholightDataProvider, PlatformFeatures));
+			WebServer.AddHandler(new A.ApiRootHandler(packagingUtil, AdministrativeWebUi, docsWebUiFilesHandler, ENetSympholightDataProvider, PlatformFeatures));
 
 			// The URL ACL is ensured before the server starts. A start failure throwing
 			// HttpException is logged, and initialization carries on.
@@ -1781,7 +1797,7 @@ namespace SympholightCore.AppConfiguration
 			WorkflowTemplateImporter.RegisterWorkflowTemplateUpdater(new WorkflowTemplateTargetUpdater11To12());
 			WorkflowTemplateImporter.RegisterWorkflowTemplateUpdater(new WorkflowTemplateTargetUpdater12To13());
 
-			((SympholightCore.Workflow.Model.DesignTimeWorkflowModel)m_modelLifetimeManager.DesignTimeWorkflowModel).WorkflowScheduler = WorkflowScheduler;
+			((SympholightCore.Workflow.Model.DesignTimeWorkflowModel)m_modelLifetimeManager.DesignTimeWorkflowModel).Scheduler = WorkflowScheduler;
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.JumpDestinationDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.NotificationDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.SubroutineCallFactory.Instance);

@@ -1,16 +1,11 @@
 using System;
 using System.Threading;
 using Torverex.Base;
-using Torverex.Base.AnotherQuartzAgain;
 using Torverex.Contracts.Internal;
-using Torverex.Contracts.Internal.DistributedData;
-using Torverex.Contracts.Internal.Scripting.ShowManagement;
-using Torverex.Contracts.Internal.Workflow.ShowManagement;
 using Torverex.Devices.Arrangement;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Rdm.Model.DesignTimeModel;
 using Torverex.EDmx;
-using Torverex.OldRenderEngine.Workflow.DesignModel;
 using Torverex.Sympholight.EDmx;
 using SympholightCore.Arrangement;
 using SympholightCore.Scripting.Model;

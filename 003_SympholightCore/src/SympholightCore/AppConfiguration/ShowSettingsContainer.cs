@@ -79,7 +79,7 @@ namespace SympholightCore.AppConfiguration
 
         public void SaveSetting(string settingsName, string value)
         {
-            if (TryGetValue(settingsName, out var oldValue))
+            if (TryGetValue(settingsName, out string oldValue))
             {
                 // Unchanged values are ignored, so saving the same text raises no event and does
                 // not mark the show dirty.
@@ -103,7 +103,7 @@ namespace SympholightCore.AppConfiguration
             // This uses the current culture, while the int and double overloads use the invariant
             // culture.
             var stringVal = value.ToString();
-            if (TryGetValue(settingsName, out var oldValue))
+            if (TryGetValue(settingsName, out string oldValue))
             {
                 if (!oldValue.Equals(stringVal))
                 {
@@ -123,7 +123,7 @@ namespace SympholightCore.AppConfiguration
             // Invariant culture keeps the decimal point fixed, e.g. 1.5 is stored as "1.5" and
             // never as "1,5", so the invariant parse below reads it back.
             var stringVal = value.ToString(CultureInfo.InvariantCulture);
-            if (TryGetValue(settingsName, out var oldValue))
+            if (TryGetValue(settingsName, out string oldValue))
             {
                 if (!oldValue.Equals(stringVal))
                 {
@@ -141,7 +141,7 @@ namespace SympholightCore.AppConfiguration
         public void SaveSetting(string settingsName, int value)
         {
             var stringVal = value.ToString(CultureInfo.InvariantCulture);
-            if (TryGetValue(settingsName, out var oldValue))
+            if (TryGetValue(settingsName, out string oldValue))
             {
                 if (!oldValue.Equals(stringVal))
                 {

@@ -114,6 +114,7 @@ namespace SympholightCore.AppConfiguration
 		private Int32 _timezoneIndex = -1;
 		private Boolean _logDebugToFile = true;
 		private String _ntpServer = "";
+		private Int32 _ntpSynchronizationInterval;
 		private Int32 _backupPort = 13337;
 		private Int32 _staticFileWebserverPort = 5002;
 		private String _staticFileWebserverUsername = "webconfig";
@@ -732,6 +733,20 @@ namespace SympholightCore.AppConfiguration
 			{
 				_ntpServer = value;
 				OnPropertyChanged("NtpServer");
+			}
+		}
+
+		/// <summary>
+		/// Minutes between synchronizations with the time server.
+		/// </summary>
+		[XmlElement]
+		public Int32 NtpSynchronizationInterval
+		{
+			get { return _ntpSynchronizationInterval; }
+			set
+			{
+				_ntpSynchronizationInterval = value;
+				OnPropertyChanged("NtpSynchronizationInterval");
 			}
 		}
 

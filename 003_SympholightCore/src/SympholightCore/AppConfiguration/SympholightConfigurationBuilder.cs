@@ -105,7 +105,7 @@ namespace SympholightCore.AppConfiguration
             }
 
             // Default-Settings für bestimmte Plattformen setzen:
-            if (m_platformInformation.HardwareBase == PlatformInformation.HardwareKind.WinPC)
+            if (m_platformInformation.HardwareBase == SympholightHardwareBase.PC)
             {
                 // On WinPC and Linux, UserStorageDirectory is overwritten on every start, so a
                 // value stored in the file only takes effect on other hardware kinds. Any other
@@ -133,7 +133,7 @@ namespace SympholightCore.AppConfiguration
                     }
                 }
             }
-            else if (m_platformInformation.HardwareBase == PlatformInformation.HardwareKind.Linux)
+            else if (m_platformInformation.HardwareBase == SympholightHardwareBase.Raspberry)
             {
                 m_configurationHolder.UserStorageDirectory = m_pathHelper.GetPath(RootPathKind.App, VersionedPath.LocalUser, "UserData");
                 if (firstConfiguration)

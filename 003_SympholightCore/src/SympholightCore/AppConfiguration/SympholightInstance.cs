@@ -312,7 +312,7 @@ public sealed class SympholightInstance : IDisposable
         }
 
         // process pre-start info from frontend
-        var runtimeControlResult = this.Core.PreCheck(
+        var runtimeControlResult = this.Core.HandleRuntimeControl(
             out var returnValue);
 
         if (runtimeControlResult == RuntimeControlResult.StopInstance)
@@ -333,7 +333,7 @@ public sealed class SympholightInstance : IDisposable
         // check for plugins
         if (runtimeControlResult == RuntimeControlResult.CallFrontend)
         {
-            this.Core.AppendPlugInMenuItems(this.Frontend);
+            this.Core.HandleFrontendReaction(this.Frontend);
         }
 
         // project recent?

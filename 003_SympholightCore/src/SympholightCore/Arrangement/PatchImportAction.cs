@@ -18,6 +18,11 @@ namespace SympholightCore.Arrangement
         /// <summary>
         /// Rename the patch that will be imported. The old patch will remain unchanged.
         /// </summary>
-        Rename
+        Rename,
+
+        /// <summary>
+        /// No choice has been made yet.
+        /// </summary>
+        Unknown
     }
 }

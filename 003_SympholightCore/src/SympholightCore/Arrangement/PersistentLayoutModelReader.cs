@@ -6,7 +6,7 @@ using Torverex.Devices.Arrangement;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
 using Torverex.Devices.Interfaces.Dali.Faders;
-using Torverex.Devices.Interfaces.SymplTrace.Topology.SymplTraceDeviceTypes;
+using static Torverex.Devices.Interfaces.SymplTrace.Topology.SymplTraceDeviceTypes;
 using Torverex.OldRenderEngine.Rendering.Faders;
 using Torverex.Scripting.Compatibility;
 using SympholightCore.ShowManagement.Persistence.LayoutModel;

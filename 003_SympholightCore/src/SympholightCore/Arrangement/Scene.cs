@@ -11,11 +11,12 @@ namespace SympholightCore.Arrangement
 	using Torverex.Devices.Arrangement;
 	using Torverex.Devices.Contracts.Internal.Configuration;
 	using Torverex.Scripting.Compatibility;
+	using SympholightCore.Internal;
 	using ContentSceneType = Torverex.Content.Model.Scenes.ContentScene;
 
 	public sealed class Scene
 	{
-		private readonly Sympholight.Core.Main.Core mSympholightCore;
+		private readonly ISceneEffectAdapter mSympholightCore;
 		private readonly ObservableRangeCollection<IDeviceFunction> mSelectedDeviceFunctions;
 		private bool mApplicationClosing;
 		private DesignTimeContentObject mContentSceneClone;
@@ -31,7 +32,7 @@ namespace SympholightCore.Arrangement
 		public event EventHandler SceneDeleted;
 		public event EventHandler SceneDevicesChanged;
 
-		internal Scene(SceneModel model, LayoutGroup layoutGroup, DesignTimeContentObject contentScene, Sympholight.Core.Main.Core sympholightCore, Guid persistentCloneId, HashSet<Guid> touchedDevices = null)
+		internal Scene(SceneModel model, LayoutGroup layoutGroup, DesignTimeContentObject contentScene, ISceneEffectAdapter sympholightCore, Guid persistentCloneId, HashSet<Guid> touchedDevices = null)
 		{
 			this.mModel = model;
 			this.mLayoutGroup = layoutGroup;
@@ -207,13 +208,13 @@ namespace SympholightCore.Arrangement
 			this.ContentScene.SetPropertyValue(ContentSceneType.PropertyFunctionPositions, (CollectionPropertyValue<Vector3D>)null);
 			this.ContentScene.SetPropertyValue(ContentSceneType.PropertyFunctionSizes, (CollectionPropertyValue<Size3D>)null);
 
-			this.mSympholightCore.RemoveDevices(this.ContentScene, deviceFunctionIndex, deviceFunctionIsTouched);
+			this.mSympholightCore.RemapElements(this.ContentScene, deviceFunctionIndex, deviceFunctionIsTouched);
 
 			if(this.mContentSceneClone != null)
 			{
 				this.mContentSceneClone.SetPropertyValue(ContentSceneType.PropertyFunctionPositions, (CollectionPropertyValue<Vector3D>)null);
 				this.mContentSceneClone.SetPropertyValue(ContentSceneType.PropertyFunctionSizes, (CollectionPropertyValue<Size3D>)null);
-				this.mSympholightCore.RemoveDevices(this.mContentSceneClone, deviceFunctionIndex, deviceFunctionIsTouched);
+				this.mSympholightCore.RemapElements(this.mContentSceneClone, deviceFunctionIndex, deviceFunctionIsTouched);
 			}
 
 			// The arrangement is rebuilt before the selection is replaced, so positions and sizes
@@ -261,7 +262,7 @@ namespace SympholightCore.Arrangement
 
 			// With checkChange false the device sync always runs; with true it runs only when the
 			// stored properties no longer match the current function count.
-			if(!checkChange || !this.mSympholightCore.PropertiesMatchUsedDevices(this.ContentScene, functions.Count))
+			if(!checkChange || !this.mSympholightCore.HasElementCount(this.ContentScene, functions.Count))
 			{
 				var deviceIndexes = new Int32[functions.Count];
 				var deviceIsTouched = new Boolean[functions.Count];
@@ -280,13 +281,13 @@ namespace SympholightCore.Arrangement
 				this.ContentScene.SetPropertyValue(ContentSceneType.PropertyFunctionPositions, (CollectionPropertyValue<Vector3D>)null);
 				this.ContentScene.SetPropertyValue(ContentSceneType.PropertyFunctionSizes, (CollectionPropertyValue<Size3D>)null);
 
-				this.mSympholightCore.RemoveDevices(this.ContentScene, deviceIndexes, deviceIsTouched);
+				this.mSympholightCore.RemapElements(this.ContentScene, deviceIndexes, deviceIsTouched);
 
 				if(this.mContentSceneClone != null)
 				{
 					this.mContentSceneClone.SetPropertyValue(ContentSceneType.PropertyFunctionPositions, (CollectionPropertyValue<Vector3D>)null);
 					this.mContentSceneClone.SetPropertyValue(ContentSceneType.PropertyFunctionSizes, (CollectionPropertyValue<Size3D>)null);
-					this.mSympholightCore.RemoveDevices(this.mContentSceneClone, deviceIndexes, deviceIsTouched);
+					this.mSympholightCore.RemapElements(this.mContentSceneClone, deviceIndexes, deviceIsTouched);
 				}
 
 				this.UpdateArrangement();

@@ -36,7 +36,7 @@ namespace SympholightCore.Blocks
             externalDaliManager.ExternalLineRemoved += On_externalDaliLine_Removed;
         }
 
-        internal override IDesignTimeBlock CreateDesignTimeBlock(IDesignTimeWorkflowModel designTimeWorkflow, string blockName, double x, double y, Guid blockInstanceId, Guid modelId, WorkflowScheduleModes scheduleMode, Guid scheduleOwnerId)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel designTimeWorkflow, string blockName, double x, double y, Guid blockInstanceId, Guid modelId, WorkflowScheduleModes scheduleMode, Guid scheduleOwnerId)
         {
             // modelId is passed on as the block's target id.
             return new DesignTimePowerSupplySLRelayBroadcast(designTimeWorkflow, PowerSupplySLRelayBroadcast.BlockType, blockName, x, y, blockInstanceId, modelId, scheduleMode, scheduleOwnerId);

@@ -1,5 +1,5 @@
 using System;
-using Torverex.Base.Threading;
+using Torverex.Contracts.Internal.Threading;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.DeviceManagement;
 using SympholightCore.Workflow.Model;

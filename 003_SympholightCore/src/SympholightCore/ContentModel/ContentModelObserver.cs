@@ -2,8 +2,8 @@ using System;
 using System.Linq;
 
 using Torverex.Content.Model;
+using Sequencer = Torverex.Content.Model.Sequencer;
 using Torverex.Contracts.Internal.ShowManagement.Persistence;
-using Torverex.OldRenderEngine.Effects;
 using Torverex.OldRenderEngine.Engine.Core;
 using Torverex.Scripting.Compatibility;
 using SympholightCore.AppConfiguration;

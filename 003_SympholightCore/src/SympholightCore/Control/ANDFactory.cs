@@ -17,7 +17,7 @@ namespace SympholightCore.Control
         /// </summary>
         public static ANDFactory Instance = new ANDFactory();
 
-        internal override RuntimeBlock CreateBlock(RuntimeWorkflowModel owner, INotifyInitialized notifier, Guid blockId, 
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized notifier, Guid blockId, 
             object blockDescriptor, WorkflowScheduleModes mode, Guid scheduleBlockId)
         {
             return new AND(owner, notifier, blockId, blockDescriptor, mode, scheduleBlockId);

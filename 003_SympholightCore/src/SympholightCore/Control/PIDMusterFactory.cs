@@ -17,7 +17,7 @@ namespace SympholightCore.Control
 		/// </summary>
 		public static PIDMusterFactory Instance = new PIDMusterFactory();
 
-		internal override RuntimeBlock CreateBlock(RuntimeWorkflowModel owner, INotifyInitialized notifier, Guid blockId, 
+		internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized notifier, Guid blockId, 
             object blockDescriptor,  WorkflowScheduleModes mode, Guid scheduleBlockId)
 		{
             return new PIDMuster(owner, notifier, blockId, blockDescriptor, mode, scheduleBlockId);

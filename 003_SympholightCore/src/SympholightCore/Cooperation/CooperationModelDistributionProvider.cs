@@ -1,6 +1,7 @@
 using System;
 using Torverex.Base.Collections;
 using Torverex.Base.Utils;
+using Torverex.Contracts.Internal.EventArgs;
 using Torverex.Devices.DeviceManagement;
 using Torverex.Devices.ENet.Management;
 using Torverex.Devices.ENet.Protocol;

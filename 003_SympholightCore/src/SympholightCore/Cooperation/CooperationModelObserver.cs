@@ -1,4 +1,4 @@
-using Torverex.Base.Persistence;
+using Torverex.Contracts.Internal.ShowManagement.Persistence;
 using SympholightCore.Cooperation.Model;
 
 namespace SympholightCore.Cooperation;

@@ -1,4 +1,5 @@
 using Torverex.Base.Utils;
+using Torverex.Contracts.Internal.EventArgs;
 using Torverex.Contracts.Internal;
 using Torverex.Contracts.Internal.Common;
 using Torverex.Devices.DeviceManagement;

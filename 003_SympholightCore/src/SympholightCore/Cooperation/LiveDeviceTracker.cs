@@ -2,6 +2,8 @@ using System;
 
 using Torverex.Base;
 using Torverex.Contracts.Internal;
+using Torverex.Devices.Contracts.Internal.DeviceManagement;
+using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management;
 using Torverex.Devices.DeviceManagement;
 using Torverex.Devices.ENet.Protocol;
 using Torverex.Devices.Interfaces.Protocols.ENet.Management;
@@ -16,7 +18,7 @@ namespace SympholightCore.Cooperation
     /// engine mode, the distributed lighting system. Events are honoured only between Start and
     /// Stop.
     /// </summary>
-    internal sealed class LiveDeviceTracker
+    internal sealed class LiveDeviceTracker : IENetManagerObserver
     {
         private readonly IDevicesManager _devicesManager;
         private readonly InstancesManager _instanceManager;

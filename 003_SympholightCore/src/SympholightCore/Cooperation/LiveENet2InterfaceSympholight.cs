@@ -26,7 +26,7 @@ namespace SympholightCore.Cooperation
 	{
 		private readonly CooperationManager _cooperationManager;
 		protected readonly RemoteInstanceManager _remoteInstanceManager;
-		private readonly List<JPB> _alternativeDevices;
+		private readonly List<SympholightRemoteENet2Device> _alternativeDevices;
 		private Tuple<int, int, bool> _deviceStatus;
 		private int _lastStatusUpdate;
 		private string _lastName;
@@ -42,13 +42,13 @@ namespace SympholightCore.Cooperation
 		internal LiveENet2InterfaceSympholight(DevicesManager devicesManager,
 			RemoteInstanceManager remoteInstanceManager,
 			CooperationManager cooperationManager,
-			JPB discoveryDevice)
+			SympholightRemoteENet2Device discoveryDevice)
 			: base(devicesManager, discoveryDevice,
 				LiveDeviceType.ExistingRemoteDevice)
 		{
 			// Alternative devices share this instance id; their messages are forwarded like the
 			// main device's until the main device is replaced.
-			_alternativeDevices = new List<JPB>();
+			_alternativeDevices = new List<SympholightRemoteENet2Device>();
 			// Sentinel status of -1 controllers in show, -1 connected and muted, so the first
 			// configuration change always differs and raises DeviceStatusChanged.
 			_deviceStatus = new Tuple<int, int, bool>(-1, -1, true);
@@ -342,7 +342,7 @@ namespace SympholightCore.Cooperation
 		/// Adds a device reaching the same instance by another path; a device with the same
 		/// DiscoveryDevice is ignored, so handlers are never attached twice.
 		/// </summary>
-		internal void AddAlternativeDevice(JPB device)
+		internal void AddAlternativeDevice(SympholightRemoteENet2Device device)
 		{
 			for (var index = 0; index < this._alternativeDevices.Count; index++)
 			{
@@ -357,7 +357,7 @@ namespace SympholightCore.Cooperation
 		/// <inheritdoc />
 		public override bool RepresentsInternal(RemoteENetDevice device)
 		{
-			return device is JPB d && d.InstanceId == Identifier;
+			return device is SympholightRemoteENet2Device d && d.InstanceId == Identifier;
 		}
 
 		private void OnENet2MessageReceived(object sender, ENet2MessageReceivedEventArgs e)

@@ -90,7 +90,7 @@ namespace SympholightCore.Http
 
                     using (FileStream fileStream = new FileStream(tempPath, FileMode.Create, FileAccess.Write, FileShare.None))
                     {
-                        headerIsParsed = context.P(fileStream, long.MaxValue, out requestedFilePath);
+                        headerIsParsed = context.GetRequestContent(fileStream, long.MaxValue, out requestedFilePath);
                     }
 
                     if (headerIsParsed && !string.IsNullOrEmpty(requestedFilePath))
@@ -184,7 +184,7 @@ namespace SympholightCore.Http
                     using (MemoryStream ms = new MemoryStream())
                     {
                         string path;
-                        headerIsParsed = context.P(ms, long.MaxValue, out path);
+                        headerIsParsed = context.GetRequestContent(ms, long.MaxValue, out path);
 
                         if (headerIsParsed)
                         {
@@ -264,7 +264,7 @@ namespace SympholightCore.Http
                     {
                         bool headerIsParsed;
                         string path;
-                        headerIsParsed = context.P(ms, long.MaxValue, out path);
+                        headerIsParsed = context.GetRequestContent(ms, long.MaxValue, out path);
 
                         if (headerIsParsed)
                         {
@@ -306,7 +306,7 @@ namespace SympholightCore.Http
 
                 using (MemoryStream ms = new MemoryStream())
                 {
-                    if (!context.P(ms, long.MaxValue, out requestedFilePath))
+                    if (!context.GetRequestContent(ms, long.MaxValue, out requestedFilePath))
                     {
                         return WSW.P(311824);
                     }

@@ -20,7 +20,7 @@ namespace SympholightCore.Model
             _ScriptModel = scriptModel;
         }
 
-        internal override RuntimeBlock CreateBlock(RuntimeWorkflowModel owner, INotifyInitialized notifier, Guid blockId, 
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized notifier, Guid blockId, 
             object blockDescriptor, WorkflowScheduleModes mode, Guid scheduleBlockId)
         {
             RuntimeBlock model = null;

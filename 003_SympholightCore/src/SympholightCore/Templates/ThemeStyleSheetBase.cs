@@ -1,3 +1,4 @@
+using A;
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;

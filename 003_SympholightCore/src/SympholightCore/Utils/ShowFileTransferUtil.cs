@@ -419,7 +419,7 @@ namespace SympholightCore.Utils {
 			// For the current show, the show is saved into memory. Otherwise the path is opened as
 			// a file, and the MemoryStream created just before is replaced and never used.
 			if (useSesPath) {
-				if (!_showFileManager.SaveToStream(mShowStream))
+				if (!_showFileManager.SaveToStream(mShowStream, false, false))
 					throw new InvalidOperationException(A.OPS.K(147855));
 			}
 			else {

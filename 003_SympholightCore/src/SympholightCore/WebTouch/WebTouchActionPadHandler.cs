@@ -35,7 +35,7 @@ namespace SympholightCore.WebTouch
         /// <param name="mediaManager">The media library manager.</param>
         /// <param name="showManager">The show file manager.</param>
         /// <param name="serverRootDir">The directory where the web touch files are installed.</param>
-        public WebTouchActionPadHandler(RuntimeContent runtimeContent, MediaManager mediaManager, ShowFileManager showManager, string serverRootDir)
+        public WebTouchActionPadHandler(RuntimeContent runtimeContent, MediaManager mediaManager, IShowFileManager showManager, string serverRootDir)
         {
             // The show manager reference is kept because the load handlers below read its ShowId,
             // not just the event arguments.
@@ -148,7 +148,7 @@ namespace SympholightCore.WebTouch
             }
             // Everything after "/webtouch". In a web page this path will be escaped. Something like:
             // "%C3%BCmlaut/%C3%A4.html" will be transformed to "ümlaut/ä.html"
-            string answer = Uri.UnescapeDataString(rawUrl.Replace('/', System.IO.Path.DirectorySeparatorChar)).Remove(0, this.Key.Length);
+            string answer = Uri.UnescapeDataString(rawUrl.Replace('/', '\\')).Remove(0, this.Key.Length);
 
             // if the plain request comes in: "/webtouch/" then serve the index.html
             if (answer == @"\")
@@ -276,7 +276,7 @@ namespace SympholightCore.WebTouch
             {
                 // TrimStart drops the leading separator; otherwise Path.Combine would treat the
                 // rest as rooted and discard serverRootDir.
-                string filePath = System.IO.Path.Combine(this.serverRootDir, answer.TrimStart(System.IO.Path.DirectorySeparatorChar));
+                string filePath = System.IO.Path.Combine(this.serverRootDir, answer.TrimStart('\\').Replace('\\', System.IO.Path.DirectorySeparatorChar));
                 // The containment check runs on the combined path so "..\" segments that resolve
                 // outside serverRootDir get a not found answer rather than a file.
                 byte[] buffer = IsInsideDirectory(this.serverRootDir, filePath) ? GetLocalFileContent(filePath) : null;
@@ -451,7 +451,7 @@ namespace SympholightCore.WebTouch
         {
             // Until an image is found the mime type is whatever GetMimeType returns for null.
             mimeType = MimeTypeUtility.GetMimeType(null);
-            string[] bits = str.Split(Path.DirectorySeparatorChar);
+            string[] bits = str.Split('\\');
 
             if (bits.Length > 1)
             {
@@ -545,7 +545,7 @@ namespace SympholightCore.WebTouch
         /// <summary>
         /// Grants access to the show manager.
         /// </summary>
-        private readonly ShowFileManager showManager;
+        private readonly IShowFileManager showManager;
 
         /// <summary>
         /// Stores the installation directory of the web touch files.

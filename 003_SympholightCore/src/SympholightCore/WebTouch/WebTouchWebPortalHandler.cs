@@ -49,7 +49,7 @@ namespace SympholightCore.WebTouch
         {
             // Everything after "/portal". In a web page this path will be escaped. Something like:
             // "%C3%BCmlaut/%C3%A4.html" will be transformed to "ümlaut/ä.html"
-            string answer = System.Uri.UnescapeDataString(context.Request.Url.AbsolutePath.Replace('/', Path.DirectorySeparatorChar)).Remove(0, this.Key.Length);
+            string answer = System.Uri.UnescapeDataString(context.Request.Url.AbsolutePath.Replace('/', '\\')).Remove(0, this.Key.Length);
 
             // if the plain request comes in: "/portal/" then serve the index.html
             if (answer == @"\")

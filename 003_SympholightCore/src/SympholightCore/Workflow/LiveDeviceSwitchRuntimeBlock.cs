@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Torverex.Contracts.Internal.EventArgs;
+using Torverex.Base.Utils;
 using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Contracts.Internal.Interfaces;
@@ -264,7 +265,7 @@ namespace SympholightCore.Workflow
         /// </summary>
         private void OnDevicesChanged(object sender, ListChangedEventArgs<IManagedDevice> e)
         {
-            if (e.Action == ListAction.Addition)
+            if (e.Action == ListAction.Add)
             {
                 for (var i = 0; i < e.NewItems.Count; i++)
                 {

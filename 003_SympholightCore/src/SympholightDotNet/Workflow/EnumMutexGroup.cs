@@ -38,7 +38,7 @@ namespace SympholightDotNet.Workflow
             }
         }
 
-        internal override IDesignTimeBlock CreateDesignTimeBlock(IDesignTimeWorkflowModel workflowModel,
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel,
                                                                  string displayName,
                                                                  double x,
                                                                  double y,

@@ -25,7 +25,7 @@ namespace SympholightDotNet.Workflow
                 , 80, 8, string.Empty, Names.SequenceTriggerPointBlockDescription, true, true, false);
         }
 
-        internal override IDesignTimeBlock CreateDesignTimeBlock(IDesignTimeWorkflowModel workflowModel, string displayName
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string displayName
             , double x, double y, Guid blockId, Guid endpointId, WorkflowScheduleModes scheduleMode, Guid targetId)
         {
             return new SequenceTriggerPointDefinitionDesignTimeBlock(workflowModel, ManufacturedType, displayName, x, y, blockId, endpointId, scheduleMode, targetId);

@@ -22,7 +22,7 @@ namespace SympholightDotNet.Workflow
             Feature = new HierarchyElement(Names.MiscBlocksCategoryIdentifier, Names.TimerControlBlockDisplayName, 80, 2, string.Empty, Names.TimerControlBlockDescription, true, true, false);
         }
 
-        internal override IDesignTimeBlock CreateDesignTimeBlock(IDesignTimeWorkflowModel workflowModel, string displayName, double x, double y, Guid blockId, Guid endpointId, WorkflowScheduleModes scheduleMode, Guid targetId)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string displayName, double x, double y, Guid blockId, Guid endpointId, WorkflowScheduleModes scheduleMode, Guid targetId)
         {
             return new TimerControlDesignTimeBlock(workflowModel, ManufacturedType, displayName, x, y, blockId, endpointId, scheduleMode, targetId);
         }

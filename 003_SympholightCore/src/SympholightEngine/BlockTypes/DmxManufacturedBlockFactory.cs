@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Torverex.Base.Threading;
+using Torverex.Contracts.Internal.Threading;
 using Torverex.Base.Utils;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.DeviceManagement;
@@ -268,7 +268,7 @@ namespace SympholightEngine.BlockTypes
             return device;
         }
 
-        internal override IDesignTimeBlock CreateBlock(IDesignTimeWorkflowModel workflowModel, string targetId, double x, double y, Guid guid, Guid contextGuid, WorkflowScheduleModes workflowMode, Guid scheduleGuid)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string targetId, double x, double y, Guid guid, Guid contextGuid, WorkflowScheduleModes workflowMode, Guid scheduleGuid)
         {
             // allow derived classes to determine the block type and construct the appropriate block
             IDesignTimeBlock block = CreateInstanceBlock(workflowModel, targetId, x, y, guid, contextGuid, workflowMode, scheduleGuid);

@@ -6,9 +6,11 @@ using System.Threading.Tasks;
 using Torverex.Contracts;
 using Torverex.Contracts.Providers;
 using Torverex.Contracts.Workflow;
+using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.ModelBinding;
 using Newtonsoft.Json;
 using SympholightWebApi.Entities.Workflow;
+using Localization = SympholightWebApi.Properties.Resources;
 
 namespace SympholightWebApi.Entities.Workflow
 {

@@ -1,7 +1,10 @@
 using System.Windows;
+using MultiSelectTreeViewLib.Controls;
 
 namespace Sympholight.Common.MultiSelectTreeView.Controls
 {
+    using MultiSelectTreeView = MultiSelectTreeViewLib.Controls.MultiSelectTreeView;
+
     public static class FocusHelper
     {
         public static void Focus(EditTextBox element)

@@ -9,6 +9,8 @@ using Torverex.Scripting.Compatibility;
 
 namespace Sympholight.PropertyEditor.ValueEditors.HdrIntensityEditor
 {
+    using PropertyEditor = ActiproSoftware.Windows.Controls.PropertyGrid.Editors.PropertyEditor;
+
     /// <summary>
     /// A custom property editor.
     /// </summary>

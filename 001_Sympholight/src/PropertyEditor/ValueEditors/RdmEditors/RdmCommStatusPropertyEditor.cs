@@ -5,6 +5,8 @@ using Sympholight.PropertyEditor.RdmModel;
 
 namespace Sympholight.PropertyEditor.ValueEditors.RdmEditors
 {
+    using PropertyEditor = ActiproSoftware.Windows.Controls.PropertyGrid.Editors.PropertyEditor;
+
 	/// <summary>
 	/// Editor for RdmCommStatusParameterVM properties; the value is shown only through the template
 	/// found by ValueTemplateKey.

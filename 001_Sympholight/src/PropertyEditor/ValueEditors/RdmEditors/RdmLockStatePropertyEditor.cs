@@ -5,6 +5,8 @@ using Sympholight.PropertyEditor.RdmModel;
 
 namespace Sympholight.PropertyEditor.ValueEditors.RdmEditors
 {
+    using PropertyEditor = ActiproSoftware.Windows.Controls.PropertyGrid.Editors.PropertyEditor;
+
 	/// <summary>
 	/// Editor for RdmLockStateParameterVM properties, displayed by the keyed template.
 	/// </summary>

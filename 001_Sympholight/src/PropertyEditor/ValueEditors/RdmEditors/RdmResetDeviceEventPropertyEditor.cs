@@ -5,6 +5,8 @@ using System.Windows;
 
 namespace Sympholight.PropertyEditor.ValueEditors.RdmEditors
 {
+    using PropertyEditor = ActiproSoftware.Windows.Controls.PropertyGrid.Editors.PropertyEditor;
+
     /// <summary>
     /// The class name says Event, but the editor targets RdmResetDeviceParameterVM and uses the
     /// "RdmResetDeviceParameter" resource.

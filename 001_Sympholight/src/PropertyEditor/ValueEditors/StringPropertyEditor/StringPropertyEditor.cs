@@ -5,6 +5,8 @@ using ActiproSoftware.Windows.Controls.PropertyGrid.Editors;
 
 namespace Sympholight.PropertyEditor.ValueEditors.StringPropertyEditor
 {
+    using PropertyEditor = ActiproSoftware.Windows.Controls.PropertyGrid.Editors.PropertyEditor;
+
     /// <summary>
     /// 表示一个string类型的属性编辑器。
     /// </summary>

@@ -1,10 +1,10 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using Renbevel.Annotations;
-using RenbevelCore.Dali;
-using RenbevelCore.Dali.Model;
-using RenbevelCore.Interfaces.Dali;
-using RenbevelCore.Topology;
+using Sympholight.Annotations;
+using SympholightCore.Dali;
+using SympholightCore.Dali.Model;
+using SympholightCore.Interfaces.Dali;
+using SympholightCore.Topology;
 
 namespace Renbevel.Dali.ViewModel
 {

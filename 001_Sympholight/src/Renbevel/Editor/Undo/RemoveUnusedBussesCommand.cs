@@ -1,6 +1,6 @@
-using Renbevel.Undo;
-using RenbevelCore.ShowManagement.Persistence.SystemModel;
-using RenbevelCore.Topology;
+using Sympholight.Commands;
+using SympholightCore.ShowManagement.Persistence.SystemModel;
+using SympholightCore.Topology;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,18 +1,18 @@
 using System;
 using System.Linq;
 
-using RenbevelCore.ContentModel;
-using RenbevelCore.Effects.Model;
-using RenbevelCore.Effects.Model.ColorEffects;
-using RenbevelCore.Effects.Model.ColorEffects.Effects;
-using RenbevelCore.Effects.Model.IntensityEffects;
-using RenbevelCore.Effects.Model.IntensityEffects.Effects;
-using RenbevelCore.Effects.Model.PositionMappedEffects;
-using RenbevelCore.Effects.Model.Sequencer;
-using RenbevelCore.Effects.Engine.ColorIntensityMapping;
-using RenbevelCore.Sequencer.ContentModel;
-using RenbevelCore.ShowManagement.Persistence.ContentModel;
-using RenbevelCore.Rendering.Data;
+using SympholightCore.ContentModel;
+using SympholightCore.Effects.Model;
+using SympholightCore.Effects.Model.ColorEffects;
+using SympholightCore.Effects.Model.ColorEffects.Effects;
+using SympholightCore.Effects.Model.IntensityEffects;
+using SympholightCore.Effects.Model.IntensityEffects.Effects;
+using SympholightCore.Effects.Model.PositionMappedEffects;
+using SympholightCore.Effects.Model.Sequencer;
+using SympholightCore.Effects.Engine.ColorIntensityMapping;
+using SympholightCore.Sequencer.ContentModel;
+using SympholightCore.ShowManagement.Persistence.ContentModel;
+using SympholightCore.Rendering.Data;
 
 namespace Renbevel.Timeline.Control
 {

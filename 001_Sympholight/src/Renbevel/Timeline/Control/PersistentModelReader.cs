@@ -1,14 +1,14 @@
 namespace Renbevel.Timeline.Control {
   using System;
-  using Renbevel.Editor;
-  using Renbevel.Timeline.Control.Model;
-  using RenbevelCore.ContentModel;
-  using RenbevelCore.Arrangement;
+  using Sympholight.Editor;
+  using Sympholight.Timeline.Control.Model;
+  using SympholightCore.ContentModel;
+  using SympholightCore.Arrangement;
 
   using log4net;
 
-  using RenbevelCore.ShowManagement.Persistence;
-  using RenbevelCore.ShowManagement.Persistence.TimelineLayoutModel;
+  using SympholightCore.ShowManagement.Persistence;
+  using SympholightCore.ShowManagement.Persistence.TimelineLayoutModel;
 
   public sealed class PersistentModelReader {
     private readonly DesignTimeContent _contentStore;

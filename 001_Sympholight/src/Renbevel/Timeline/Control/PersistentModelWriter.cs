@@ -3,9 +3,9 @@ using System.Linq;
 namespace Renbevel.Timeline.Control {
   using System;
   using System.Collections.Generic;
-  using Renbevel.Timeline.Control.Model;
-  using RenbevelCore.ShowManagement.Persistence;
-  using RenbevelCore.ShowManagement.Persistence.TimelineLayoutModel;
+  using Sympholight.Timeline.Control.Model;
+  using SympholightCore.ShowManagement.Persistence;
+  using SympholightCore.ShowManagement.Persistence.TimelineLayoutModel;
 
   /// <summary>
   /// Contains code for creating a PersistentModel from a TimelineModel 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 
-using RenbevelCore.Arrangement;
+using SympholightCore.Arrangement;
 
 using WaveEngine.Framework;
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using RenbevelCore.Arrangement;
+using SympholightCore.Arrangement;
 
 using WaveEngine.Framework;
 

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using Renbevel.ContentTab.Scenes;
-using Renbevel.Interfaces.Wave3D;
-using RenbevelCore.Arrangement;
+using Sympholight.ContentTab.Scenes;
+using Sympholight.Interfaces.Wave3D.Config;
+using SympholightCore.Arrangement;
 using WaveEngine.Framework;
 
 namespace Renbevel.Wave3D.LayoutLayers

@@ -5,7 +5,7 @@ using Torverex.Content.Model.Sequencer;
 using Torverex.Devices.Arrangement;
 using Torverex.Scripting.Compatibility;
 using Sympholight.Commands;
-using Sympholight.Commands.CommandManager;
+using static Sympholight.Commands.CommandManager;
 using Sympholight.Commands.Content;
 using Sympholight.Timeline.Control.Model;
 using Vector2D = Torverex.Scripting.Compatibility.Vector2D;

@@ -1,4 +1,5 @@
 using System;
+using A;
 using System.Linq;
 using Autofac;
 using Torverex.Base;
@@ -16,10 +17,10 @@ namespace SympholightCore.A_.B_
         protected override void Load(Autofac.ContainerBuilder builder)
         {
             base.Load(builder);
-            // Registers the NOB.W instance only when NOB.W() returns true.
-            if (NOB.W())
+            // Registers the GPIO instance only when the GPIO is available.
+            if (RaspberryGpio.IsAvailable())
             {
-                builder.RegisterInstance(NOB.W).As<IPicIoInterface>().As<IInstanceSelectedEventSource>();
+                builder.RegisterInstance(RaspberryGpio.Instance).As<IPicIoInterface>().As<IInstanceSelectedEventSource>();
             }
             // HASP protection is registered only on Windows platform IDs, so other platforms get
             // no IProtectionImplementation from this module.

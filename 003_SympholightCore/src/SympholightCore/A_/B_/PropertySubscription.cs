@@ -110,7 +110,7 @@ namespace SympholightCore.A_.B_
                     {
                         return null;
                     }
-                    RuntimeInstance instance = content.GetInstance(guid, true);
+                    RuntimeContentObject instance = content.GetInstance(guid, true);
                     RuntimeProperty runtimeProperty = (instance != null) ? instance.FindPropertyByIdentifier(array[2]) : null;
                     if (runtimeProperty == null)
                     {

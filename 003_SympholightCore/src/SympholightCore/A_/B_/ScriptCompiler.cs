@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using Torverex.Base;
 using Torverex.Contracts.Internal.Scripting;
+using A;
 using log4net;
 
 namespace SympholightCore.A_.B_

@@ -1,18 +1,19 @@
 using Torverex.Content.Model;
 using SympholightCore.Http.Core;
 using SympholightCore.Http.Soap;
+using A;
 
 namespace SympholightCore.A_.B_
 {
     internal class SoapValueRequestHandler
     {
-        private readonly BDB service;
-        private readonly CDB responder;
+        private readonly SoapDispatcher service;
+        private readonly UpnPWebApiService responder;
 
-        public SoapValueRequestHandler(CDB responder, RuntimeContent content)
+        public SoapValueRequestHandler(UpnPWebApiService responder, RuntimeContent content)
         {
             this.responder = responder;
-            this.service = new BDB(responder, content);
+            this.service = new SoapDispatcher(responder, content);
         }
 
         public void HandleRequest(HttpContext context, string path, SoapEnvelope envelope)
@@ -23,45 +24,45 @@ namespace SympholightCore.A_.B_
             {
                 if (envelope.Body.Content is SoapSubscribeRequest)
                 {
-                    // Each request type goes to its own overload of service.H, chosen by a cast
+                    // Each request type goes to its own overload of service.Handle, chosen by a cast
                     // after the type test.
-                    this.service.H(context, (SoapSubscribeRequest)envelope.Body.Content);
+                    this.service.Handle(context, (SoapSubscribeRequest)envelope.Body.Content);
                     return;
                 }
                 if (envelope.Body.Content is SoapUnsubscribeRequest)
                 {
-                    this.service.H(context, (SoapUnsubscribeRequest)envelope.Body.Content);
+                    this.service.Handle(context, (SoapUnsubscribeRequest)envelope.Body.Content);
                     return;
                 }
                 if (envelope.Body.Content is SoapGetSubscribedValuesRequest)
                 {
-                    this.service.H(context, (SoapGetSubscribedValuesRequest)envelope.Body.Content);
+                    this.service.Handle(context, (SoapGetSubscribedValuesRequest)envelope.Body.Content);
                     return;
                 }
                 if (envelope.Body.Content is SoapGetValuesRequest)
                 {
-                    this.service.H(context, (SoapGetValuesRequest)envelope.Body.Content);
+                    this.service.Handle(context, (SoapGetValuesRequest)envelope.Body.Content);
                     return;
                 }
                 if (envelope.Body.Content is SoapGetChangedValuesRequest)
                 {
-                    this.service.H(context, (SoapGetChangedValuesRequest)envelope.Body.Content);
+                    this.service.Handle(context, (SoapGetChangedValuesRequest)envelope.Body.Content);
                     return;
                 }
                 if (envelope.Body.Content is SoapSetValuesRequest)
                 {
-                    this.service.H(context, (SoapSetValuesRequest)envelope.Body.Content);
+                    this.service.Handle(context, (SoapSetValuesRequest)envelope.Body.Content);
                     return;
                 }
                 if (envelope.Body.Content is SoapGetKeyDescriptionRequest)
                 {
-                    this.service.H(context, (SoapGetKeyDescriptionRequest)envelope.Body.Content);
+                    this.service.Handle(context, (SoapGetKeyDescriptionRequest)envelope.Body.Content);
                     return;
                 }
             }
             else
             {
-                this.responder.E(context, 401, EHC.H(174593));
+                this.responder.Send(context, 401, EHC.H(174593));
             }
         }
     }

@@ -1,6 +1,6 @@
 using Torverex.Devices.ENet.Management;
 
-namespace SympholightCore.Controllers.Platform
+namespace Torverex.Contracts.Internal
 {
     /// <summary>
     /// Device platform capabilities. The Can* flags say whether the matching operation is

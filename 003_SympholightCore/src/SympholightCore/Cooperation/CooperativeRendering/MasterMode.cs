@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using Torverex.Base.Utils;
+using Torverex.Contracts.Internal.EventArgs;
 using Torverex.Devices.DeviceManagement;
 using Torverex.Devices.ENet;
 using Torverex.Devices.ENet.Management;

@@ -7,6 +7,7 @@ using Autofac;
 using Autofac.Core;
 using Torverex.Base.Log;
 using Torverex.Base.Utils;
+using Torverex.Contracts.Internal.EventArgs;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.DeviceManagement;
 using Torverex.Devices.ENet;

@@ -1,5 +1,6 @@
 using Torverex.Base.Collections.PriorityList;
 using Torverex.Base.Utils;
+using Torverex.Contracts.Internal.EventArgs;
 using Torverex.Devices.ENet.Management;
 using Torverex.Devices.ENet.Protocol;
 using System;

@@ -6,6 +6,8 @@ using A;
 using Torverex.Base.Utils;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.DeviceManagement;
+using Torverex.Devices.Contracts.Internal.Configuration;
+using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Scripting.Compatibility;
 using SympholightCore.Cooperation.Management;
 

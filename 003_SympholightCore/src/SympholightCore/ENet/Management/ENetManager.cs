@@ -8,7 +8,11 @@ using Autofac;
 using Torverex.Base.Net;
 using Torverex.Base.Utils;
 using Torverex.Contracts.Internal;
+using Torverex.Contracts.Internal.Controllers.Temperature;
 using Torverex.Contracts.Internal.Devices;
+using Torverex.Contracts.Internal.EventArgs;
+using Torverex.Devices.Contracts.Internal.DeviceManagement;
+using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management;
 using Torverex.Devices.DeviceManagement;
 using Torverex.Devices.ENet.Management;
 using Torverex.Devices.ENet.Protocol;
@@ -28,7 +32,7 @@ namespace SympholightCore.ENet.Management
 	/// that are up, and keeps one managed interface per discovered controller. Device events are
 	/// raised outside the locks.
 	/// </summary>
-	public class ENetManager : IENetSympholightDataProvider
+	public class ENetManager : IENetSympholightDataProvider, IENetManager
 	{
 		private static ILog _log;
 		private static ILog _interfaceLog;
@@ -43,7 +47,7 @@ namespace SympholightCore.ENet.Management
 		private readonly RemoteInstanceManager _remoteInstanceManager;
 		private readonly CooperationManager _cooperationManager;
 		private readonly EngineCore _engineCore;
-		private readonly HardwareCalibrationProvider _calibrationProvider;
+		private readonly IControllerTemperatureProvider _calibrationProvider;
 		private readonly IInstanceSelectedEventSource _instanceSelectedEventSource;
 		private readonly IDateTimeProvider _dateTimeProvider;
 		private readonly IPlatformFeatures _platformFeatures;
@@ -64,7 +68,7 @@ namespace SympholightCore.ENet.Management
 		internal ENetManager([NotNull] ISympholightConfigurationInternal config, [NotNull] SympholightHardwareBase hardwareBase,
 			[NotNull] DevicesManager devicesManager, [NotNull] ShowFileManager showManager,
 			[NotNull] RemoteInstanceManager remoteInstanceManager, [NotNull] CooperationManager cooperationManager,
-			[NotNull] EngineCore engineCore, [NotNull] HardwareCalibrationProvider calibrationProvider,
+			[NotNull] EngineCore engineCore, [NotNull] IControllerTemperatureProvider calibrationProvider,
 			[NotNull] IInstanceSelectedEventSource instanceSelectedEventSource, [NotNull] IDateTimeProvider dateTimeProvider,
 			[NotNull] IPlatformFeatures platformFeatures)
 		{
@@ -355,8 +359,8 @@ namespace SympholightCore.ENet.Management
 				"ENet.NodeName", string.Empty, 64);
 			var settings = dataProvider.PlatformFeatures.NetworkPort1Settings ?? new NetworkPortSettings();
 			var settings2 = dataProvider.PlatformFeatures.NetworkPort2Settings ?? new NetworkPortSettings();
-			var valueTuple = _calibrationProvider.GetCalibrationRange(dataProvider.HardwareBase, CalibrationRange.Temperature);
-			var valueTuple2 = _calibrationProvider.GetCalibrationRange(dataProvider.HardwareBase, CalibrationRange.Isr);
+			var valueTuple = _calibrationProvider.GetTemperatureRange(dataProvider.HardwareBase, TemperatureSensorLocation.Primary);
+			var valueTuple2 = _calibrationProvider.GetTemperatureRange(dataProvider.HardwareBase, TemperatureSensorLocation.Secondary);
 			var minTemp = new ENetTemperature
 			{
 				MinValue = (valueTuple != null) ? (int) (valueTuple.Item1 * 1000.0) : 0,
@@ -701,7 +705,7 @@ namespace SympholightCore.ENet.Management
 
 			if (liveENet2InterfaceSympholight != null)
 			{
-				var remoteSympholightDevice = newDevice as RemoteSympholightDevice;
+				var remoteSympholightDevice = newDevice as A.SympholightRemoteENet2Device;
 				if (remoteSympholightDevice != null)
 				{
 					device?.DiscoveryDevice.ForceDispose(device);
@@ -740,7 +744,7 @@ namespace SympholightCore.ENet.Management
 						{
 							// A Sympholight device always takes over from an existing one. The
 							// interface is cleared afterwards, so DeviceFound is not raised again.
-							var remoteSympholightDevice = newDevice as RemoteSympholightDevice;
+							var remoteSympholightDevice = newDevice as A.SympholightRemoteENet2Device;
 							if (remoteSympholightDevice != null)
 							{
 								Log.InfoFormat("{0} replacing remote device at: {1}. New device at {2} taking over.", device.Name,
@@ -778,7 +782,7 @@ namespace SympholightCore.ENet.Management
 					var remoteENet1Device = newDevice as RemoteENet1Device;
 					var remoteENet2DeviceLegacy = newDevice as RemoteENet2DeviceLegacy;
 					var remoteENet2DeviceSympl = newDevice as RemoteENet2DeviceSympl;
-					var remoteSympholightDevice2 = newDevice as RemoteSympholightDevice;
+					var remoteSympholightDevice2 = newDevice as A.SympholightRemoteENet2Device;
 					var remoteENet2DeviceRenderEngine = newDevice as RemoteENet2DeviceRenderEngine;
 					// A device of any other type gets no interface, is not tracked and raises no
 					// event.

@@ -6,6 +6,7 @@ namespace SympholightCore.ENet.Management
 
     using Torverex.Base.Utils;
     using Torverex.Contracts.Internal;
+    using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management;
     using Torverex.Devices.Interfaces.Protocols.ENet.Management;
 
     /// <summary>

@@ -10,7 +10,6 @@ using System.Web;
 using Torverex.Base.Utils;
 using Torverex.Contracts.Internal;
 using Torverex.Sympholight.Engine.Management;
-using SympholightCore.Engine;
 using SympholightCore.Http.Core;
 
 

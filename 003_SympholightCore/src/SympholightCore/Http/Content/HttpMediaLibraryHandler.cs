@@ -7,7 +7,7 @@ using System.Net;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
-using Torverex.Contracts.ShowManagement;
+using SympholightCore.ShowManagement.Persistence;
 using SympholightCore.Backup;
 using System.Linq;
 using System.Net.Http;

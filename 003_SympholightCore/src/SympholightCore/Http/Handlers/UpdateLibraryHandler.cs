@@ -5,8 +5,8 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Xml.Linq;
-using Torverex.Base.Backup;
-using Torverex.Base.Threading;
+using SympholightCore.Backup;
+using Torverex.Contracts.Internal.Threading;
 using Torverex.Content.MediaLibrary;
 using Torverex.Contracts.Content;
 using Torverex.Contracts.Internal;
@@ -86,7 +86,7 @@ namespace SympholightCore.Http.Handlers
                         bool writeSuccess;
                         using (var writeStream = new FileStream(libraryFile, FileMode.Create, FileAccess.Write, FileShare.None))
                         {
-                            writeSuccess = context.WriteRequestBodyToStream(writeStream, Int64.MaxValue, out filepath);
+                            writeSuccess = context.GetRequestContent(writeStream, Int64.MaxValue, out filepath);
                         }
                         if (writeSuccess && !string.IsNullOrEmpty(filepath))
                         {
@@ -180,7 +180,7 @@ namespace SympholightCore.Http.Handlers
                         bool importSuccess;
                         using (var ms = new System.IO.MemoryStream())
                         {
-                            importSuccess = context.WriteRequestBodyToStream(ms, Int64.MaxValue, out var _);
+                            importSuccess = context.GetRequestContent(ms, Int64.MaxValue, out var _);
                             if (importSuccess)
                             {
                                 ms.Seek(0, System.IO.SeekOrigin.Begin);
@@ -235,7 +235,7 @@ namespace SympholightCore.Http.Handlers
                     {
                         using (var ms = new MemoryStream())
                         {
-                            bool importSuccess = context.WriteRequestBodyToStream(ms, Int64.MaxValue, out string filename);
+                            bool importSuccess = context.GetRequestContent(ms, Int64.MaxValue, out string filename);
 
                             if (importSuccess)
                             {
@@ -266,7 +266,7 @@ namespace SympholightCore.Http.Handlers
             {
                 using (var ms = new MemoryStream())
                 {
-                    if (!context.WriteRequestBodyToStream(ms, Int64.MaxValue, out filepath))
+                    if (!context.GetRequestContent(ms, Int64.MaxValue, out filepath))
                     {
                         return "File send was not correctly formatted";
                     }

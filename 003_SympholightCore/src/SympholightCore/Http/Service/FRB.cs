@@ -6,6 +6,7 @@ using System.Net.NetworkInformation;
 using Torverex.Devices.ENet.Management;
 
 using SympholightCore.Http.Core;
+using A;
 
 namespace SympholightCore.Http.Service
 {
@@ -42,8 +43,8 @@ namespace SympholightCore.Http.Service
             get { return this.uri; }
         }
 
-        /// <summary>Gets a value indicating whether authentication is required to access this service.</summary>
-        public bool RequiresAuthentication
+        /// <summary>Gets a value indicating whether the menu parses a POST body as form fields for this service.</summary>
+        public bool H
         {
             get { return false; }
         }
@@ -57,7 +58,7 @@ namespace SympholightCore.Http.Service
         /// <param name="isAuthenticated">if set to <c>true</c> [the client has a valid authentication token].</param>
         /// <param name="queryKeyValues">The query key values.</param>
         /// <returns>The page to serve.</returns>
-        public YDB[] E(HttpContext httpContext, FDB sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
+        public YDB[] E(HttpContext httpContext, Menu sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
         {
             if (!string.IsNullOrEmpty(lastSegment) && lastSegment != EHC.H(140743)) // "/"
             {
@@ -123,7 +124,7 @@ namespace SympholightCore.Http.Service
 
             // generate text and return the result
             var text = interfaceList.H();
-            return new YDB[] { new UDB(EHC.H(283963), text, HttpStatusCode.OK, null) }; // Network device summary
+            return new YDB[] { new PageResult(EHC.H(283963), text, HttpStatusCode.OK, null) }; // Network device summary
         }
     }
 }

@@ -3,12 +3,13 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Net;
 
-using Torverex.Base.Threading;
+using Torverex.Contracts.Internal.Threading;
 using Torverex.Base.Utils;
 using Torverex.Contracts.Internal;
 using log4net;
 using SympholightCore.AppConfiguration;
 using SympholightCore.Http.Core;
+using A;
 
 namespace SympholightCore.Http.Service
 {
@@ -59,8 +60,8 @@ namespace SympholightCore.Http.Service
             get { return this.uri; }
         }
 
-        /// <summary>Gets a value indicating whether authentication is required to access this service.</summary>
-        public bool RequiresAuthentication
+        /// <summary>Gets a value indicating whether the menu parses a POST body as form fields for this service.</summary>
+        public bool H
         {
             get { return true; }
         }
@@ -74,7 +75,7 @@ namespace SympholightCore.Http.Service
         /// <param name="isAuthenticated">if set to <c>true</c> [the client has a valid authentication token].</param>
         /// <param name="queryKeyValues">The query key values.</param>
         /// <returns>The pages to serve.</returns>
-        public YDB[] E(HttpContext httpContext, FDB sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
+        public YDB[] E(HttpContext httpContext, Menu sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
         {
             string errorMessage = null;
             string statusMessage = null;
@@ -193,11 +194,11 @@ namespace SympholightCore.Http.Service
                 }
             }
 
-            var pageContent = new ZZB(this.dateTimeProvider, this.configuration.TimezoneIndex, this.platformFeatures.CanSetDateTime, this.configuration.NtpServer, this.configuration.NtpSynchronizationInterval, errorMessage, statusMessage);
-            pageContent.Q(EHC.H(270633));
+            var pageContent = new DateTimeSettingsTemplate(this.dateTimeProvider, this.configuration.TimezoneIndex, this.platformFeatures.CanSetDateTime, this.configuration.NtpServer, errorMessage, statusMessage);
+            pageContent.PushIndent(EHC.H(270633));
 
             // create the page
-            var result = new UDB(this.Title, pageContent.H(), HttpStatusCode.OK, null);
+            var result = new PageResult(this.Title, pageContent.TransformText(), HttpStatusCode.OK, null);
 
             return new YDB[] { result };
         }

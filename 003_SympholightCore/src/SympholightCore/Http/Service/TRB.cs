@@ -2,12 +2,13 @@ using System;
 using System.Collections.Specialized;
 using System.Net;
 
-using Torverex.Base.Backup;
-using Torverex.Base.Threading;
+using SympholightCore.Backup;
+using Torverex.Contracts.Internal.Threading;
 using Torverex.Contracts.Internal;
 using log4net;
 using SympholightCore.AppConfiguration;
 using SympholightCore.Http.Core;
+using A;
 using SympholightCore.ShowManagement.Persistence;
 
 namespace SympholightCore.Http.Service
@@ -60,8 +61,8 @@ namespace SympholightCore.Http.Service
             get { return this.uri; }
         }
 
-        /// <summary>Gets a value indicating whether authentication is required to access this service.</summary>
-        public bool RequiresAuthentication
+        /// <summary>Gets a value indicating whether the menu parses a POST body as form fields for this service.</summary>
+        public bool H
         {
             get { return false; }
         }
@@ -75,7 +76,7 @@ namespace SympholightCore.Http.Service
         /// <param name="isAuthenticated">if set to <c>true</c> [the client has a valid authentication token].</param>
         /// <param name="queryKeyValues">The query key values.</param>
         /// <returns>The pages to serve.</returns>
-        public YDB[] E(HttpContext httpContext, FDB sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
+        public YDB[] E(HttpContext httpContext, Menu sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
         {
             string errorMessage = null;
             string statusMessage = null;
@@ -91,7 +92,7 @@ namespace SympholightCore.Http.Service
                 String responseString;
 
                 // use the helper to do the parsing and loading
-                var resultString = ZRB.E(httpContext, this.pathHelper, this.backupManager, this.synchronizationTarget, this.fileManager, false, out responseCode, out responseString, null);
+                var resultString = SympholightCore.Http.Content.HttpMediaLibraryHandler.HandleShowOrBackup(httpContext, this.pathHelper, this.backupManager, this.synchronizationTarget, this.fileManager, false, out responseCode, out responseString, null);
                 bool loadedSuccessfully = responseCode.Equals((int)HttpStatusCode.OK);
 
                 if (loadedSuccessfully)
@@ -111,7 +112,7 @@ namespace SympholightCore.Http.Service
                         : new ODB(responseString, statusMessage).H();
 
                     httpContext.SendAndClose(data, EHC.H(285015));
-                    return IDB.bps;
+                    return ContentManager.HandledResults;
                 }
             }
 
@@ -119,7 +120,7 @@ namespace SympholightCore.Http.Service
             var status = new GLB(this.lifetimeManager.IsDirty, errorMessage, statusMessage);
 
             // add it
-            var result = new UDB(this.Title, status.H(), HttpStatusCode.OK, null);
+            var result = new PageResult(this.Title, status.H(), HttpStatusCode.OK, null);
 
             return new YDB[] { result };
         }

@@ -2,9 +2,10 @@ using System;
 using System.Collections.Specialized;
 using System.Net;
 
-using Torverex.Base.Threading;
+using Torverex.Contracts.Internal.Threading;
 using SympholightCore.AppConfiguration;
 using SympholightCore.Http.Core;
+using A;
 using SympholightCore.ShowManagement.Persistence;
 
 namespace SympholightCore.Http.Service
@@ -52,8 +53,8 @@ namespace SympholightCore.Http.Service
             get { return this.uri; }
         }
 
-        /// <summary>Gets a value indicating whether authentication is required to access this service.</summary>
-        public bool RequiresAuthentication
+        /// <summary>Gets a value indicating whether the menu parses a POST body as form fields for this service.</summary>
+        public bool H
         {
             get { return false; }
         }
@@ -67,7 +68,7 @@ namespace SympholightCore.Http.Service
         /// <param name="isAuthenticated">if set to <c>true</c> [the client has a valid authentication token].</param>
         /// <param name="queryKeyValues">The query key values.</param>
         /// <returns>The pages to serve.</returns>
-        public YDB[] E(HttpContext httpContext, FDB sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
+        public YDB[] E(HttpContext httpContext, Menu sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
         {
             lastSegment = lastSegment.Replace(EHC.H(140743) + this.Uri, string.Empty);
             var questionMarkIndex = lastSegment.IndexOf('?');
@@ -82,7 +83,7 @@ namespace SympholightCore.Http.Service
                 httpContext.Response.ContentType = EHC.H(284870); // "application/zip;charset=utf-8"
                 this.synchronizationTarget.ExecuteSynchronized(() => { this.fileManager.SaveToStream(httpContext.Response.OutputStream, false, false, null, null); });
                 httpContext.Response.Close();
-                return IDB.bps;
+                return ContentManager.HandledResults;
             }
             else if (lastSegment == EHC.H(284791)) // /repository/archive.slitp
             {
@@ -90,14 +91,14 @@ namespace SympholightCore.Http.Service
                 httpContext.Response.ContentType = EHC.H(137877); // "application/zip"
                 this.synchronizationTarget.ExecuteSynchronized(() => { this.fileManager.SaveToStream(httpContext.Response.OutputStream, true, false, null, null); });
                 httpContext.Response.Close();
-                return IDB.bps;
+                return ContentManager.HandledResults;
             }
 
             // generate the actual status page
             var status = new AZB(this.lifetimeManager.IsDirty);
 
             // add it
-            var result = new UDB(this.Title, status.H(), HttpStatusCode.OK, null);
+            var result = new PageResult(this.Title, status.H(), HttpStatusCode.OK, null);
 
             return new YDB[] { result };
         }

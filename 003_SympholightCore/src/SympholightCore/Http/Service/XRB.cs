@@ -4,10 +4,11 @@ using System.Globalization;
 using System.Net;
 
 using Torverex.Base;
-using Torverex.Base.Backup;
+using SympholightCore.Backup;
 using Torverex.Base.Protection;
 using Torverex.Base.Utils;
 using Torverex.Contracts.Internal;
+using Torverex.Contracts.Internal.Controllers.Temperature;
 using Torverex.Devices.DataCollection;
 using Torverex.Devices.DeviceManagement;
 using Torverex.Devices.ENet.Protocol;
@@ -15,6 +16,7 @@ using Torverex.OldRenderEngine.Engine.Core;
 using Torverex.Scripting.Compatibility.Utils;
 using SympholightCore.ENet.Management;
 using SympholightCore.Http.Core;
+using A;
 
 namespace SympholightCore.Http.Service
 {
@@ -30,7 +32,7 @@ namespace SympholightCore.Http.Service
         private readonly IENetSympholightDataProvider dataProvider;
         private readonly DevicesManager devicesManager;
         private readonly EngineCore engineCore;
-        private readonly HVB statusPageManager;
+        private readonly IControllerTemperatureProvider statusPageManager;
         private readonly IPlatformFeatures platformFeatures;
         private readonly IBackupManager backupManager;
         private readonly IDataCollector dataCollector;
@@ -48,7 +50,7 @@ namespace SympholightCore.Http.Service
         /// <param name="platformFeatures">The platform features information provider</param>
         /// <param name="backupManager">The backup manager</param>
         /// <param name="dataCollector">The data collector</param>
-        public XRB(SympholightHardwareBase hardware, IENetSympholightDataProvider dataProvider, DevicesManager devicesManager, EngineCore engineCore, HVB statusPageManager,
+        public XRB(SympholightHardwareBase hardware, IENetSympholightDataProvider dataProvider, DevicesManager devicesManager, EngineCore engineCore, IControllerTemperatureProvider statusPageManager,
                    IPlatformFeatures platformFeatures, IBackupManager backupManager, IDataCollector dataCollector)
         {
             this.hardware = hardware;
@@ -78,8 +80,8 @@ namespace SympholightCore.Http.Service
             get { return this.uri; }
         }
 
-        /// <summary>Gets a value indicating whether authentication is required to access this service.</summary>
-        public bool RequiresAuthentication
+        /// <summary>Gets a value indicating whether the menu parses a POST body as form fields for this service.</summary>
+        public bool H
         {
             get { return false; }
         }
@@ -93,7 +95,7 @@ namespace SympholightCore.Http.Service
         /// <param name="isAuthenticated">if set to <c>true</c> [the client has a valid authentication token].</param>
         /// <param name="queryKeyValues">The query key values.</param>
         /// <returns>The pages to serve.</returns>
-        public YDB[] E(HttpContext httpContext, FDB sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
+        public YDB[] E(HttpContext httpContext, Menu sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
         {
             if (!string.IsNullOrEmpty(lastSegment) && lastSegment != EHC.H(140743)) // "/"
             {
@@ -188,14 +190,14 @@ namespace SympholightCore.Http.Service
             }
 
             // temperatures
-            Tuple<double, double> unlockedRange = this.statusPageManager.H(this.hardware, UVB.H);
-            Tuple<double, double> lockedRange = this.statusPageManager.H(this.hardware, UVB.E);
+            Tuple<double, double> unlockedRange = this.statusPageManager.GetTemperatureRange(this.hardware, TemperatureSensorLocation.Primary);
+            Tuple<double, double> lockedRange = this.statusPageManager.GetTemperatureRange(this.hardware, TemperatureSensorLocation.Secondary);
 
             var unlockedLimits = new ENetTemperature { MinValue = unlockedRange != null ? (int)(unlockedRange.Item1 * 1000) : 0, MaxValue = unlockedRange != null ? (int)(unlockedRange.Item2 * 1000) : 0, Prefix = ENetPrefix.Milli, Unit = ENetUnit.Celsius };
             var lockedLimits = new ENetTemperature { MinValue = lockedRange != null ? (int)(lockedRange.Item1 * 1000) : 0, MaxValue = lockedRange != null ? (int)(lockedRange.Item2 * 1000) : 0, Prefix = ENetPrefix.Milli, Unit = ENetUnit.Celsius };
 
-            double tempUnlockedValue = this.statusPageManager.H(UVB.H);
-            double tempLockedValue = this.statusPageManager.H(UVB.E);
+            double tempUnlockedValue = this.statusPageManager.GetMaximumTemperature(TemperatureSensorLocation.Primary);
+            double tempLockedValue = this.statusPageManager.GetMaximumTemperature(TemperatureSensorLocation.Secondary);
             
             string tempUnlockedStatus = null;
             string tempLockedStatus = null;
@@ -285,10 +287,10 @@ namespace SympholightCore.Http.Service
             bool isMuted = this.devicesManager.IsMuted;
 
             // generate the page
-            var status = new MZB(
+            var status = new SympholightCore.Templates.DeviceInformationTemplate(
                 this.dataProvider.LocalName,
                 hardwareName,
-                IDB.F,
+                ContentManager.VersionString,
                 licenseInformation,
                 isMuted,
                 engineStatus,
@@ -309,9 +311,9 @@ namespace SympholightCore.Http.Service
                 connectionStatus,
                 errorShow);
 
-            status.Q(EHC.H(270633)); // "\r\n"
+            status.PushIndent(EHC.H(270633)); // "\r\n"
 
-            var result = new UDB(this.Title, status.H(), HttpStatusCode.OK, null);
+            var result = new PageResult(this.Title, status.TransformText(), HttpStatusCode.OK, null);
 
             return new YDB[] { result };
         }

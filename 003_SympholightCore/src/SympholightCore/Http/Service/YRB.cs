@@ -11,6 +11,7 @@ using Torverex.Devices.ENet.Protocol;
 using log4net;
 
 using SympholightCore.Http.Core;
+using A;
 
 namespace SympholightCore.Http.Service
 {
@@ -49,8 +50,8 @@ namespace SympholightCore.Http.Service
             get { return this.uri; }
         }
 
-        /// <summary>Gets a value indicating whether authentication is required to access this service.</summary>
-        public bool RequiresAuthentication
+        /// <summary>Gets a value indicating whether the menu parses a POST body as form fields for this service.</summary>
+        public bool H
         {
             get { return true; }
         }
@@ -64,7 +65,7 @@ namespace SympholightCore.Http.Service
         /// <param name="isAuthenticated">if set to <c>true</c> [the client has a valid authentication token].</param>
         /// <param name="queryKeyValues">The query key values.</param>
         /// <returns>The page to serve.</returns>
-        public YDB[] E(HttpContext httpContext, FDB sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
+        public YDB[] E(HttpContext httpContext, Menu sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
         {
             if (!string.IsNullOrEmpty(lastSegment) && lastSegment != EHC.H(140743)) // "/"
             {
@@ -170,7 +171,7 @@ namespace SympholightCore.Http.Service
                 var port1PageContents = new CLB(EHC.H(284406), this.platformFeatures.NetworkPort1Settings.Configuration, this.platformFeatures.NetworkPort1Settings.IpAddress.ManagedAddress.ToString(), this.platformFeatures.NetworkPort1Settings.SubnetMask.ManagedAddress.ToString(), this.platformFeatures.NetworkPort1Settings.Gateway.ManagedAddress.ToString(), port1Error, port1Status); // Port 1
                 port1PageContents.Q(EHC.H(270633)); // "\r\n"
 
-                pages.Add(new UDB(EHC.H(284648), port1PageContents.H(), HttpStatusCode.OK, null)); // Port 1
+                pages.Add(new PageResult(EHC.H(284648), port1PageContents.H(), HttpStatusCode.OK, null)); // Port 1
             }
 
             // add port 2, only if enabled
@@ -179,7 +180,7 @@ namespace SympholightCore.Http.Service
                 var port2PageContents = new CLB(EHC.H(284415), this.platformFeatures.NetworkPort2Settings.Configuration, this.platformFeatures.NetworkPort2Settings.IpAddress.ManagedAddress.ToString(), this.platformFeatures.NetworkPort2Settings.SubnetMask.ManagedAddress.ToString(), this.platformFeatures.NetworkPort2Settings.Gateway.ManagedAddress.ToString(), port2Error, port2Status); // Port 2
                 port2PageContents.Q(EHC.H(270633)); // "\r\n"
                 
-                pages.Add(new UDB(EHC.H(284677), port2PageContents.H(), HttpStatusCode.OK, null)); // Port 2
+                pages.Add(new PageResult(EHC.H(284677), port2PageContents.H(), HttpStatusCode.OK, null)); // Port 2
             }
 
             return pages.ToArray();

@@ -1,5 +1,7 @@
+using System;
 using System.Xml ;
 using System.Xml.Serialization ;
+using A;
 
 namespace SympholightCore.Http.Soap;
 

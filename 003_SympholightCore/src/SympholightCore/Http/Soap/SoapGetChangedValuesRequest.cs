@@ -1,3 +1,4 @@
+using System;
 using System.Xml.Serialization ;
 
 namespace SympholightCore.Http.Soap;
@@ -13,9 +14,9 @@ public class SoapGetChangedValuesRequest : SoapBodyContent
     /// <summary>
     /// Timestamp stays an opaque string, echoed back from an earlier response.
     /// </summary>
-    [XmlElement( Namespace = String.Empty, ElementName = "Timestamp" )]
+    [XmlElement( Namespace = "", ElementName = "Timestamp" )]
     public string Timestamp { get ; set ; }
 
-    [XmlElement( Namespace = String.Empty, ElementName = "Keys" )]
+    [XmlElement( Namespace = "", ElementName = "Keys" )]
     public KeySetRoot Keys { get ; set ; }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Xml.Serialization ;
 
 namespace SympholightCore.Http.Soap;
@@ -10,9 +11,9 @@ public class SoapGetChangedValuesResponse : SoapBodyContent
 {
     public SoapGetChangedValuesResponse() { }
 
-    [XmlElement( Namespace = String.Empty, ElementName = "Timestamp" )]
+    [XmlElement( Namespace = "", ElementName = "Timestamp" )]
     public string Timestamp { get ; set ; }
 
-    [XmlElement( Namespace = String.Empty, ElementName = "Values" )]
+    [XmlElement( Namespace = "", ElementName = "Values" )]
     public KeyValuesRoot Values { get ; set ; }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Xml.Serialization ;
 
 namespace SympholightCore.Http.Soap;
@@ -10,6 +11,6 @@ public class SoapGetKeyDescriptionResponse : SoapBodyContent
 {
     public SoapGetKeyDescriptionResponse() { }
 
-    [XmlElement( Namespace = String.Empty, ElementName = "Description" )]
+    [XmlElement( Namespace = "", ElementName = "Description" )]
     public KeyDescriptionsRoot Description { get ; set ; }
 }

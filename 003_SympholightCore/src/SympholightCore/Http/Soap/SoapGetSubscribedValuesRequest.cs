@@ -1,3 +1,4 @@
+using System;
 using System.Xml.Serialization ;
 
 namespace SympholightCore.Http.Soap;
@@ -10,9 +11,9 @@ public class SoapGetSubscribedValuesRequest : SoapBodyContent
 {
     public SoapGetSubscribedValuesRequest() { }
 
-    [XmlElement( Namespace = String.Empty, ElementName = "Handle" )]
+    [XmlElement( Namespace = "", ElementName = "Handle" )]
     public string Handle { get ; set ; }
 
-    [XmlElement( Namespace = String.Empty, ElementName = "Timestamp" )]
+    [XmlElement( Namespace = "", ElementName = "Timestamp" )]
     public string Timestamp { get ; set ; }
 }

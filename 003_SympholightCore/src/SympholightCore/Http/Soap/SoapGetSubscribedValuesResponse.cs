@@ -1,3 +1,4 @@
+using System;
 using System.Xml.Serialization ;
 
 namespace SympholightCore.Http.Soap;
@@ -13,9 +14,9 @@ public class SoapGetSubscribedValuesResponse : SoapBodyContent
     /// <summary>
     /// The XML element is CurrentTimestamp though the property is named Timestamp.
     /// </summary>
-    [XmlElement( Namespace = String.Empty, ElementName = "CurrentTimestamp" )]
+    [XmlElement( Namespace = "", ElementName = "CurrentTimestamp" )]
     public string Timestamp { get ; set ; }
 
-    [XmlElement( Namespace = String.Empty, ElementName = "Values" )]
+    [XmlElement( Namespace = "", ElementName = "Values" )]
     public KeyValuesRoot Values { get ; set ; }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Xml.Serialization ;
 
 namespace SympholightCore.Http.Soap;
@@ -10,6 +11,6 @@ public class SoapGetValuesRequest : SoapBodyContent
 {
     public SoapGetValuesRequest() { }
 
-    [XmlElement( Namespace = String.Empty, ElementName = "Keys" )]
+    [XmlElement( Namespace = "", ElementName = "Keys" )]
     public KeySetRoot Keys { get ; set ; }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Xml.Serialization ;
 
 namespace SympholightCore.Http.Soap;
@@ -10,6 +11,6 @@ public class SoapSetValuesRequest : SoapBodyContent
 {
     public SoapSetValuesRequest() { }
 
-    [XmlElement( Namespace = String.Empty, ElementName = "Values" )]
+    [XmlElement( Namespace = "", ElementName = "Values" )]
     public KeyValuesRoot Values { get ; set ; }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Xml.Serialization ;
 
 namespace SympholightCore.Http.Soap;
@@ -10,6 +11,6 @@ public class SoapUnsubscribeRequest : SoapBodyContent
 {
     public SoapUnsubscribeRequest() { }
 
-    [XmlElement( Namespace = String.Empty, ElementName = "Handle" )]
+    [XmlElement( Namespace = "", ElementName = "Handle" )]
     public string Handle { get ; set ; }
 }

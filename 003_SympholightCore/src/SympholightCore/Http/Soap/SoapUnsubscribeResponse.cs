@@ -1,3 +1,4 @@
+using System;
 namespace SympholightCore.Http.Soap;
 
 /// <summary>

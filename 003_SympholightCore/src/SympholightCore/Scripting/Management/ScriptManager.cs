@@ -17,6 +17,7 @@ namespace SympholightCore.Scripting.Management
 	using SympholightCore.AppConfiguration;
 	using System.Diagnostics.CodeAnalysis;
 	using SympholightCore.Properties;
+	using SympholightCore.A_.B_;
 
 	/// <summary>
 	/// 'ScriptManager' is responsible for compiling scripts. And it is also responsible for executing pre-compiled ones.
@@ -278,7 +279,7 @@ namespace SympholightCore.Scripting.Management
 			// loaded and locked.
 			Guid id = Guid.NewGuid();
 			string sourceFiles;
-			CompilerResults compilerResults = Utilities.CompileCSharpCode(
+			CompilerResults compilerResults = ScriptCompiler.Compile(
 					this.GeneratedScriptingAssembly,
 					testCodeToCompile,
 					Path.Combine(Path.GetTempPath(),
@@ -290,7 +291,7 @@ namespace SympholightCore.Scripting.Management
 				int warningCount = 0;
 				foreach (CompilerError error in compilerResults.Errors)
 				{
-					int scriptIndex = Utilities.GetScriptIndex(sourceFiles, error.FileName);
+					int scriptIndex = ScriptCompiler.GetScriptIndex(sourceFiles, error.FileName);
 					// Errors whose file cannot be matched to a script get an empty script name
 					// instead of an out-of-range index.
 					string scriptName = scriptIndex >= 0 && scriptIndex < testCodeToCompile.Length ? codeToCompile[scriptIndex] : string.Empty;
@@ -455,7 +456,7 @@ namespace SympholightCore.Scripting.Management
 			}
 
 			Guid id = Guid.NewGuid();
-			CompilerResults compilerResults = Utilities.CompileCSharpCode(
+			CompilerResults compilerResults = ScriptCompiler.Compile(
 					this.GeneratedScriptingAssembly,
 					codeToCompile,
 					Path.Combine(Path.GetTempPath(),

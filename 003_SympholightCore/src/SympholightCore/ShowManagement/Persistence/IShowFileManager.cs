@@ -1,16 +1,16 @@
-namespace SympholightCore.ShowManagement.Persistence
+namespace Torverex.Contracts.Internal.ShowManagement.Persistence
 {
     using System;
     using System.ComponentModel;
     using System.Collections.Generic;
     using System.IO;
 
-    using Torverex.Base.Persistence;
     using Torverex.Contracts.Internal.Content;
     using Torverex.Devices.DeviceManagement;
     using Torverex.Scripting.Compatibility;
 
-    using SympholightCore.ShowManagement.Persistence.FixtureLibrary;
+    using SympholightCore.ShowManagement.Persistence;
+    using Torverex.Contracts.Internal.ShowManagement.Persistence.FixtureLibrary;
 
     /// <summary>
     /// This interface describes an object which can be used to save and load a show
@@ -78,7 +78,7 @@ namespace SympholightCore.ShowManagement.Persistence
         /// <summary>
         /// Gets the library manager, which can be used to import fixture libraries
         /// </summary>
-        FixtureLibraryManager LibraryManager { get; }
+        IFixtureLibraryManager LibraryManager { get; }
 
         /// <summary>
         /// Gets this show's id
@@ -214,7 +214,8 @@ namespace SympholightCore.ShowManagement.Persistence
             bool includeMedia, 
             bool resetShowMigration, 
             IList<object> additionalObjects = null, 
-            IList<IEditableModel> modelsToInclude = null);
+            IList<IEditableModel> modelsToInclude = null,
+            string showFileName = null);
 
         /// <summary>
         /// Unregisters an observer with the model's writer and reader
@@ -227,7 +228,7 @@ namespace SympholightCore.ShowManagement.Persistence
         /// </summary>
         /// <param name="persistentShowFileContent">The persistent patch file.</param>
         /// <returns>The result of the operation.</returns>
-        LoadShowResult ImportPatch(PersistentShowFile persistentShowFileContent);
+        LoadShowResult ImportPatch(IPersistentShowFile persistentShowFileContent);
 
         /// <summary>
         /// Performs an update of the provided persistent template model to the expected persistent model version.

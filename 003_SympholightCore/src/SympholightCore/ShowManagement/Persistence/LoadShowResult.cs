@@ -45,6 +45,46 @@ namespace SympholightCore.ShowManagement.Persistence
         /// <summary>
         /// The file is a show file instead of a patch file.
         /// </summary>
-        InvalidPatchContent
+        InvalidPatchContent,
+
+        /// <summary>
+        /// The file is not a show file or a model in it could not be loaded
+        /// </summary>
+        InvalidFileFormat,
+
+        /// <summary>
+        /// The media library or other data the show refers to could not be loaded
+        /// </summary>
+        MissingReferencedModelData,
+
+        /// <summary>
+        /// The file could not be opened or copied
+        /// </summary>
+        FailureAccessingStream,
+
+        /// <summary>
+        /// Opening the show was cancelled
+        /// </summary>
+        OperationCancelled,
+
+        /// <summary>
+        /// A persistent model has a newer version than its reader or could not be migrated
+        /// </summary>
+        PatchHasIncompatibleVersion,
+
+        /// <summary>
+        /// A patch does not fit the model it is applied to
+        /// </summary>
+        PatchDataMismatch,
+
+        /// <summary>
+        /// The show file format version is newer than the one this program writes
+        /// </summary>
+        PersistentShowVersionTooNew,
+
+        /// <summary>
+        /// The show file was written by a newer program version
+        /// </summary>
+        IncompatibleShowVersion
     }
 }

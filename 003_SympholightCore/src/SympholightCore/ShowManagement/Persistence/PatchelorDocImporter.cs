@@ -40,7 +40,7 @@ namespace SympholightCore.ShowManagement.Persistence
     using log4net;
     using log4net.Core;
 
-    using LoadResult = Torverex.Contracts.Internal.ShowManagement.LoadShowResult;
+    using LoadResult = SympholightCore.ShowManagement.Persistence.LoadShowResult;
 
     public class PatchelorDocImporter : IPatchelorDocImporter
     {
@@ -110,7 +110,7 @@ namespace SympholightCore.ShowManagement.Persistence
         {
             if(!File.Exists(path))
             {
-                return LoadResult.UnknownError;
+                return LoadResult.NotFound;
             }
             
             var universeMap = new Dictionary<uint, uint>();

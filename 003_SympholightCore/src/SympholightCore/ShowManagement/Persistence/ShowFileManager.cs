@@ -50,7 +50,7 @@ namespace SympholightCore.ShowManagement.Persistence
 
         private readonly IDateTimeProvider dateTimeProvider;
 
-        private readonly EffectTemplateFileManager effectTemplateFileManager;
+        private readonly EffectTemplateArchive effectTemplateFileManager;
 
         private readonly MediaManager mediaManager;
 
@@ -119,7 +119,7 @@ namespace SympholightCore.ShowManagement.Persistence
             this.packageManager = packageManager;
             this.mediaManager = mediaManager;
             usedMediaItemsCollector = new UsedMediaItemsCollector(designTimeContent);
-            effectTemplateFileManager = new EffectTemplateFileManager(pathHelper);
+            effectTemplateFileManager = new EffectTemplateArchive(pathHelper);
             libraryManager = new FixtureLibraryManager(
                 pathHelper,
                 modelLifetimeManager.SystemModel,
@@ -558,7 +558,7 @@ namespace SympholightCore.ShowManagement.Persistence
                                     result = LoadShowResult.InvalidFileFormat;
                                 }
                             }
-                            else if (!effectTemplateFileManager.ImportFromFile(
+                            else if (!effectTemplateFileManager.ImportTemplates(
                                 zipFile))
                             {
                                 Log.ErrorFormat(
@@ -993,7 +993,7 @@ namespace SympholightCore.ShowManagement.Persistence
                                     GetEffectTemplates(
                                         additionalObjects);
 
-                                effectTemplateFileManager.ExportToFile(
+                                effectTemplateFileManager.ExportTemplates(
                                     effectTemplates,
                                     ref dictionary);
                             }
@@ -2123,7 +2123,7 @@ namespace SympholightCore.ShowManagement.Persistence
             var lastVersion = persistentShowFile.Versions?.LastOrDefault();
 
             if (lastVersion != null &&
-                PersistentShowFileVersionComparer.IsNewerThan(
+                PersistentShowFileVersionExtensions.IsNewerThan(
                     lastVersion,
                     currentVersion))
             {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace SympholightCore.Workflow.Blocks
 {
-    using Torverex.Base.Threading;
+    using Torverex.Contracts.Internal.Threading;
     using Torverex.Devices.Configuration;
     using Torverex.Devices.DeviceManagement;
     using SympholightCore.Workflow.Model;

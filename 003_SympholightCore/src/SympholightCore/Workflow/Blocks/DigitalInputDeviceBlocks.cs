@@ -3,7 +3,7 @@ using System;
 namespace SympholightCore.Workflow.Blocks
 {
     using Torverex.Base.Structs;
-    using Torverex.Base.Threading;
+    using Torverex.Contracts.Internal.Threading;
     using Torverex.Contracts.Configurations.Base;
     using Torverex.Devices;
     using Torverex.Devices.Configuration;

@@ -6,7 +6,7 @@ using System.Linq;
 namespace SympholightCore.Workflow.Blocks
 {
     using Torverex.Base.Exceptions;
-    using Torverex.Base.Threading;
+    using Torverex.Contracts.Internal.Threading;
     using Torverex.Base.Utils;
     using Torverex.Contracts.Internal.Devices;
     using Torverex.Devices;

@@ -20,7 +20,7 @@ namespace SympholightCore.Workflow.Blocks
             _symplTraceTagRepository = symplTraceTagRepository;
         }
 
-        internal override RuntimeBlock CreateBlockInternal(RuntimeWorkflowModel model, INotifyInitialized notificationCallback, System.Guid id,
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized notificationCallback, System.Guid id,
             object targetId, WorkflowScheduleModes scheduleMode, System.Guid targetCollectionId)
         {
             // Every block gets the same repository instance and subscribes to its detection event.

@@ -23,7 +23,7 @@ namespace SympholightCore.Workflow.Blocks
 		/// Returns null when the design-time model has no block with this id; the caller must
 		/// handle that.
 		/// </summary>
-		internal override RuntimeBlock CreateBlock(RuntimeWorkflowModel model, INotifyInitialized parentNotifyInitialized, Guid id, object parentId, WorkflowScheduleModes workflowScheduleMode, Guid blockKind)
+		internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized parentNotifyInitialized, Guid id, object parentId, WorkflowScheduleModes workflowScheduleMode, Guid blockKind)
 		{
 			TextVisibilityControlBlock result = null;
 			IDesignTimeBlock baseBlock = _workflowModel.FindBlockByBlockId(id);

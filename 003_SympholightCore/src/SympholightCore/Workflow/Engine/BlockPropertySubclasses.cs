@@ -112,7 +112,7 @@ namespace SympholightCore.Workflow.Engine
 		/// </summary>
 		public bool Signal(EventOutPort sourcePort)
 		{
-			return Owner.SignalEvent(this, sourcePort);
+			return Owner.Rerun(this, sourcePort);
 		}
 	}
 
@@ -158,7 +158,7 @@ namespace SympholightCore.Workflow.Engine
 			{
 				// Connections whose in port is not an EventInPort are skipped, and they do not
 				// affect the result.
-				DataConnection conn = Connections[i];
+				RuntimeConnection conn = Connections[i];
 				EventInPort inPort = conn.InPort as EventInPort;
 
 				if (inPort == null)

@@ -3,14 +3,14 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
-using Torverex.Base.Utils;
+using Torverex.Contracts.Internal.EventArgs;
 using Torverex.Contracts.Internal.Common;
+using Torverex.Contracts.Workflow;
 using log4net;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model.Descriptors;
 using System;
 
-using SympholightCore.Scripts.Execution;
 using SympholightCore.Workflow.Blocks.Misc.Engine;
 using SympholightCore.Workflow.Blocks.Misc.Model;
 using SympholightCore.Workflow.Model;
@@ -85,7 +85,7 @@ namespace SympholightCore.Workflow.Engine {
 
 			// Initialization is requested only after all blocks, ports and wires are in place, so
 			// no block starts from a half-built model.
-			runtimeModel.RequestInitialization();
+			runtimeModel.RaiseModelUpdated();
 		}
 
 		/// <summary>
@@ -193,9 +193,10 @@ namespace SympholightCore.Workflow.Engine {
 				// through RuntimeBlockAddPort.
 				foreach (IDesignTimePort designTimePort in designTimeBlock.Ports) {
 					// Update port datatype
-					RuntimePort runtimePort = runtimeBlock.GetPort(designTimePort.Identifier);
-					if (runtimePort != null) {
-						runtimePort.UpdateDataTypeFromDesignTime(designTimePort);
+					RuntimeDataPort runtimePort = runtimeBlock.FindPort(designTimePort.Identifier) as RuntimeDataPort;
+					DynamicPortDescriptor dynamicPort = designTimePort.PortDescriptor as DynamicPortDescriptor;
+					if (runtimePort != null && dynamicPort != null && ((IDesignTimeDataPort)designTimePort).CurrentDataType != runtimePort.DataType) {
+						runtimeBlock.SwapPortInternal(((IDesignTimeDataPort)designTimePort).CurrentDataType, dynamicPort);
 					}
 				}
 
@@ -235,19 +236,19 @@ namespace SympholightCore.Workflow.Engine {
 			if (dynamicPort != null) {
 				// The attributes on the design-time port are used only when they are an
 				// IPortAttribute array. Otherwise the descriptor's defaults apply.
-				runtimeBlock.AddPort(((IDesignTimeDataPort)designTimePort).CurrentDataType, dynamicPort, (designTimePort.Attributes as IPortAttribute[]) ?? dynamicPort.Attributes);
+				runtimeBlock.AddPortInternal(((IDesignTimeDataPort)designTimePort).CurrentDataType, dynamicPort, (designTimePort.Attributes as IPortAttribute[]) ?? dynamicPort.Attributes);
 			} else {
-				runtimeBlock.AddPort(designTimePort.PortDescriptor, designTimePort.Identifier, (designTimePort.Attributes as IPortAttribute[]) ?? designTimePort.PortDescriptor.Attributes);
+				runtimeBlock.AddPortInternal(designTimePort.PortDescriptor, designTimePort.Identifier, (designTimePort.Attributes as IPortAttribute[]) ?? designTimePort.PortDescriptor.Attributes);
 			}
 			// Update port mode
 			IDesignTimeDataPort designTimeDataPort = designTimePort as IDesignTimeDataPort;
 			// Only data ports carry a port mode.
 			if (designTimeDataPort != null) {
-				runtimeBlock.SetPortMode(designTimePort.Identifier, designTimeDataPort.CurrentPortMode);
+				runtimeBlock.SetPortAccessMode(designTimePort.Identifier, designTimeDataPort.CurrentPortMode);
 			}
 
 			// Update port datatype
-			RuntimePort runtimePort = runtimeBlock.GetPort(designTimePort.Identifier);
+			RuntimePort runtimePort = runtimeBlock.FindPort(designTimePort.Identifier);
 			if (runtimePort != null) {
 				RuntimeDataPortAdded(new[] { runtimePort });
 			}
@@ -269,13 +270,13 @@ namespace SympholightCore.Workflow.Engine {
 		private void RuntimeBlockRemovePort(RuntimeBlock runtimeBlock, IDesignTimePort designTimePort) {
 			// The value helper is detached before the port goes away, so it is not left attached
 			// to a removed port.
-			RuntimePort runtimePort = runtimeBlock.GetPort(designTimePort.Identifier);
+			RuntimePort runtimePort = runtimeBlock.FindPort(designTimePort.Identifier);
 			if (runtimePort != null) {
 				RuntimeDataPortRemoved(new[] { runtimePort });
 			}
 
 			// Remove port
-			runtimeBlock.RemovePort(designTimePort.PortDescriptor);
+			runtimeBlock.RemovePortInternal(designTimePort.PortDescriptor);
 		}
 		/// <summary>
 		/// Hooks up to events of a design time block.
@@ -418,11 +419,11 @@ namespace SympholightCore.Workflow.Engine {
 								// a regular port or as an interchangeable input.
 								if (dtPort == null && dtInterchangePort == null) {
 									// Remove, not present in design time port
-									block.RemovePort(rtPort.PortDescriptor);
+									block.RemovePortInternal(rtPort.PortDescriptor);
 								} else {
 									// Fixed ports are assumed to be data ports. The casts throw
 									// InvalidCastException for any other kind.
-									if (rtPort.PortDescriptor.PortClass == PortClasses.Fixed) {
+									if (rtPort.PortDescriptor.PortClass == PortClass.DataPort) {
 										RuntimeDataPort rtDataPort = (RuntimeDataPort)rtPort;
 										IDesignTimeDataPort dtDataPort;
 										if (dtPort != null) {
@@ -435,7 +436,7 @@ namespace SympholightCore.Workflow.Engine {
 										}
 
 										if (dtDataPort.CurrentDataType != rtDataPort.DataType) {
-											block.UpdateDataTypeFromDesignTime(dtDataPort.CurrentDataType, (DynamicPortDescriptor)rtPort.PortDescriptor);
+											block.SwapPortInternal(dtDataPort.CurrentDataType, (DynamicPortDescriptor)rtPort.PortDescriptor);
 										}
 									}
 								}
@@ -449,12 +450,12 @@ namespace SympholightCore.Workflow.Engine {
 								IDesignTimeInterchangeableInput dtInterchangeProperty = designTimeBlock.FindInputByIdentifier(prop.Identifier);
 
 								if (dtProp == null && dtInterchangeProperty == null) {
-									block.RemoveProperty(prop.Descriptor);
+									block.RemovePropertyInternal(prop.Descriptor);
 								} else if (dtProp != null) {
 									// A property whose design-time type differs from the runtime
 									// descriptor is removed rather than converted.
 									if (dtProp.CurrentDataType != prop.Descriptor.Type) {
-										block.RemoveProperty(prop.Descriptor);
+										block.RemovePropertyInternal(prop.Descriptor);
 									}
 								}
 							}
@@ -601,16 +602,16 @@ namespace SympholightCore.Workflow.Engine {
 						// Unsubscribe from port changes
 						PortsRemoved(new List<IDesignTimePort> { port });
 
-						RuntimePort runtimePort = runtimeBlock.GetPort(port.Identifier);
+						RuntimePort runtimePort = runtimeBlock.FindPort(port.Identifier);
 						if (runtimePort != null) {
 							RuntimeDataPortRemoved(new[] { runtimePort });
 						}
-						runtimeBlock.RemovePort(((IDesignTimePort)input.CurrentContent).PortDescriptor);
+						runtimeBlock.RemovePortInternal(((IDesignTimePort)input.CurrentContent).PortDescriptor);
 					} else if (input.CurrentContentType == InterchangeableInputType.Property) {
 						// Unsubscribe from runtime changes
 						PropertiesRemoved(new List<IDesignTimeBlockProperty> { (IDesignTimeBlockProperty)input.CurrentContent });
 
-						runtimeBlock.RemoveProperty(((IDesignTimeBlockProperty)input.CurrentContent).Descriptor);
+						runtimeBlock.RemovePropertyInternal(((IDesignTimeBlockProperty)input.CurrentContent).Descriptor);
 					}
 				}
 			}
@@ -631,11 +632,11 @@ namespace SympholightCore.Workflow.Engine {
 			for (int index = 0; index < content.Count; index++) {
 				IDesignTimePort input = content[index] as IDesignTimePort;
 				if (input != null) {
-					RuntimePort runtimePort = runtimeBlock.GetPort(input.Identifier);
+					RuntimePort runtimePort = runtimeBlock.FindPort(input.Identifier);
 					if (runtimePort != null) {
 						RuntimeDataPortRemoved(new[] { runtimePort });
 					}
-					runtimeBlock.RemovePort(input.PortDescriptor);
+					runtimeBlock.RemovePortInternal(input.PortDescriptor);
 					// Unsubscribe from events
 					PortsRemoved(new List<IDesignTimePort> { input });
 				}
@@ -658,7 +659,7 @@ namespace SympholightCore.Workflow.Engine {
 			for (int index = 0; index < content.Count; index++) {
 				IDesignTimeBlockProperty input = content[index] as IDesignTimeBlockProperty;
 				if (input != null) {
-					runtimeBlock.RemoveProperty(input.Descriptor);
+					runtimeBlock.RemovePropertyInternal(input.Descriptor);
 					// Unsubscribe from runtime changes
 					PropertiesRemoved(new List<IDesignTimeBlockProperty> { input });
 				}
@@ -757,7 +758,7 @@ namespace SympholightCore.Workflow.Engine {
 			IDesignTimeBlockProperty oldProp = oldContent as IDesignTimeBlockProperty;
 			if (oldPort != null && newProp != null) {
 				// Port -> Prop
-				runtimeBlock.UpdateInterchangeableInput(delegate {
+				runtimeBlock._Call(delegate {
 					// Remove Port
 					RuntimeBlockRemovePort(runtimeBlock, oldPort);
 
@@ -768,9 +769,9 @@ namespace SympholightCore.Workflow.Engine {
 			} else {
 				if (oldProp != null && newPort != null) {
 					// Prop -> Port
-					runtimeBlock.UpdateInterchangeableInput(delegate {
+					runtimeBlock._Call(delegate {
 						// Remove Prop
-						runtimeBlock.RemoveProperty(oldProp.Descriptor);
+						runtimeBlock.RemovePropertyInternal(oldProp.Descriptor);
 
 						// The new port is added with its existing wires, unless a full rebuild is
 						// running.
@@ -780,9 +781,9 @@ namespace SympholightCore.Workflow.Engine {
 				} else {
 					if (oldPort != null && newPort != null) {
 						// OldDataPort -> NewDataPort
-						runtimeBlock.UpdateInterchangeableInput(delegate {
+						runtimeBlock._Call(delegate {
 							RuntimeBlockRemovePort(runtimeBlock, oldPort);
-							runtimeBlock.RemovePort(oldPort.PortDescriptor);
+							runtimeBlock.RemovePortInternal(oldPort.PortDescriptor);
 							// Update Port
 							RuntimeBlockAddPort(runtimeBlock, newPort);
 						});
@@ -790,9 +791,9 @@ namespace SympholightCore.Workflow.Engine {
 					} else {
 						if (oldProp != null && newProp != null) {
 							// Prop -> Prop
-							runtimeBlock.UpdateInterchangeableInput(delegate {
+							runtimeBlock._Call(delegate {
 								// Update Prop
-								runtimeBlock.RemoveProperty(oldProp.Descriptor);
+								runtimeBlock.RemovePropertyInternal(oldProp.Descriptor);
 								runtimeBlock.GetProperty(newProp.Descriptor)?.UpdatePropertyFromDesignTime(newProp);
 							});
 							handled = true;
@@ -845,9 +846,9 @@ namespace SympholightCore.Workflow.Engine {
 			if (dtPort != null) {
 				RuntimeBlock rtBlock = runtimeModel.FindBlock(dtPort.Owner.Id);
 				if (rtBlock != null) {
-					RuntimeEventOutPort rtPort = rtBlock.GetPort(dtPort.Identifier) as RuntimeEventOutPort;
+					RuntimeEventOutPort rtPort = rtBlock.FindPort(dtPort.Identifier) as RuntimeEventOutPort;
 					if (rtPort != null) {
-						rtPort.RequestEventExecution();
+						rtPort.Trigger();
 					}
 				}
 			}
@@ -862,9 +863,9 @@ namespace SympholightCore.Workflow.Engine {
 			if (dtPort != null) {
 				RuntimeBlock rtBlock = runtimeModel.FindBlock(dtPort.Owner.Id);
 				if (rtBlock != null) {
-					RuntimeEventInPort rtPort = rtBlock.GetPort(dtPort.Identifier) as RuntimeEventInPort;
+					RuntimeEventInPort rtPort = rtBlock.FindPort(dtPort.Identifier) as RuntimeEventInPort;
 					if (rtPort != null) {
-						rtPort.RequestEventExecution(null);
+						rtPort.ReceiveEvent(null);
 					}
 				}
 			}
@@ -934,7 +935,7 @@ namespace SympholightCore.Workflow.Engine {
 				return;
 			}
 
-			RuntimePort rtPort = rtBlock.GetPort(dtPort.Identifier);
+			RuntimePort rtPort = rtBlock.FindPort(dtPort.Identifier);
 			if (rtPort == null) {
 				logger.DebugFormat("PortAttributeChanged: Attribute {0} of block {1}: runtime port {2} not found.", e.Attribute.Name, dtPort.Owner.DisplayName, dtPort.Identifier);
 				return;
@@ -959,7 +960,7 @@ namespace SympholightCore.Workflow.Engine {
 			if (inBlock != null && outBlock != null) {
 				// IsConnected is checked first, so an existing wire is not connected twice. A
 				// failure is logged only when a new connection was attempted.
-				if (!inBlock.IsConnected(connection.InPort.Identifier, outBlock, connection.OutPort.Identifier) && !inBlock.Connect(connection.InPort.Identifier, outBlock, connection.OutPort.Identifier)) {
+				if (!inBlock.IsPortConnectedTo(connection.InPort.Identifier, outBlock, connection.OutPort.Identifier) && !inBlock.Connect(connection.InPort.Identifier, outBlock, connection.OutPort.Identifier)) {
 					logger.DebugFormat("ConnectionAdded: Couldn't connect {0}.{1} with {2}.{3}.", inBlock.Id, connection.InPort.Identifier, outBlock.Id, connection.OutPort.Identifier);
 				}
 			} else if (inBlock == null && outBlock == null) {
@@ -982,7 +983,7 @@ namespace SympholightCore.Workflow.Engine {
 			if (inBlock != null && outBlock != null) {
 				// Only an existing runtime wire is disconnected. A missing one counts as already
 				// removed.
-				if (inBlock.IsConnected(connection.InPort.Identifier, outBlock, connection.OutPort.Identifier) && !inBlock.Disconnect(connection.InPort.Identifier, outBlock, connection.OutPort.Identifier)) {
+				if (inBlock.IsPortConnectedTo(connection.InPort.Identifier, outBlock, connection.OutPort.Identifier) && !inBlock.Disconnect(connection.InPort.Identifier, outBlock, connection.OutPort.Identifier)) {
 					logger.DebugFormat("ConnectionRemoved: Couldn't disconnect {0}.{1} from {2}.{3}.", inBlock.Id, connection.InPort.Identifier, outBlock.Id, connection.OutPort.Identifier);
 				}
 			} else if (inBlock == null && outBlock == null) {
@@ -1037,24 +1038,24 @@ namespace SympholightCore.Workflow.Engine {
 					property.PropertyChanged += DesignTimeBlockPropertyChanged;
 
 					RuntimeBlock rtBlock = runtimeModel.FindBlock(property.Owner.Id);
-					RuntimeBlockProperty runtimeBlockProperty = rtBlock?.FindProperty(property.Descriptor);
+					RuntimeBlockProperty runtimeBlockProperty = rtBlock?.GetProperty(property.Descriptor);
 					// A new helper is created on every call, so the removal below only detaches
 					// this same new instance. The handlers stay bound to the design-time property
 					// it was built for.
 					OldRenderBlockPropertyHelper oldRenderBlockPropertyHelper = new OldRenderBlockPropertyHelper(property);
 					if (runtimeBlockProperty != null) {
 						// Remove handlers - avoid multiple subscriptions (interchangable inputs)
-						runtimeBlockProperty.ValueChanged -= oldRenderBlockPropertyHelper.ValueChanged;
-						runtimeBlockProperty.ValueChanged += oldRenderBlockPropertyHelper.ValueChanged;
+						((IRuntimeBlockProperty)runtimeBlockProperty).PropertyValueChanged -= oldRenderBlockPropertyHelper.ValueChanged;
+						((IRuntimeBlockProperty)runtimeBlockProperty).PropertyValueChanged += oldRenderBlockPropertyHelper.ValueChanged;
 
-						runtimeBlockProperty.LabelPrefixChanged -= oldRenderBlockPropertyHelper.PrefixChanged;
-						runtimeBlockProperty.LabelPrefixChanged += oldRenderBlockPropertyHelper.PrefixChanged;
+						((IRuntimeBlockProperty)runtimeBlockProperty).PropertyPrefixChanged -= oldRenderBlockPropertyHelper.PrefixChanged;
+						((IRuntimeBlockProperty)runtimeBlockProperty).PropertyPrefixChanged += oldRenderBlockPropertyHelper.PrefixChanged;
 
-						runtimeBlockProperty.LabelPostfixChanged -= oldRenderBlockPropertyHelper.PostfixChanged;
-						runtimeBlockProperty.LabelPostfixChanged += oldRenderBlockPropertyHelper.PostfixChanged;
+						((IRuntimeBlockProperty)runtimeBlockProperty).PropertyPostfixChanged -= oldRenderBlockPropertyHelper.PostfixChanged;
+						((IRuntimeBlockProperty)runtimeBlockProperty).PropertyPostfixChanged += oldRenderBlockPropertyHelper.PostfixChanged;
 					}
 					//  Update the current values
-					rtBlock?.UpdateRuntimeProperty(property);
+					rtBlock?.UpdateProperty(property);
 				}
 			}
 		}
@@ -1071,7 +1072,7 @@ namespace SympholightCore.Workflow.Engine {
 
 			RuntimeBlock rtBlock = runtimeModel.FindBlock(dtBlockProp.Owner.Id);
 
-			rtBlock?.UpdateRuntimeProperty(dtBlockProp);
+			rtBlock?.UpdateProperty(dtBlockProp);
 		}
 		/// <summary>
 		/// Unsubscribes from events (memory leak prevention) of the runtime properties.
@@ -1199,7 +1200,7 @@ namespace SympholightCore.Workflow.Engine {
 			IDesignTimeDataPort dtPort = (IDesignTimeDataPort)sender;
 
 			RuntimeBlock runtimeBlock = runtimeModel.FindBlock(dtPort.Owner.Id);
-			if (runtimeBlock != null && !runtimeBlock.SetPortMode(dtPort.Identifier, e.NewValue)) {
+			if (runtimeBlock != null && !runtimeBlock.SetPortAccessMode(dtPort.Identifier, e.NewValue)) {
 				logger.DebugFormat("DesignTimePortModeChanged: Couldn't set the port mode for block {0} to {1}.", runtimeBlock.Id, dtPort.Identifier);
 			}
 		}
@@ -1218,7 +1219,7 @@ namespace SympholightCore.Workflow.Engine {
 			RuntimeBlock rtBlock = runtimeModel.FindBlock(dtPort.Owner.Id);
 			if (rtBlock != null) {
 
-				RuntimePort rtPort = rtBlock.GetPort(dtPort.Identifier);
+				RuntimePort rtPort = rtBlock.FindPort(dtPort.Identifier);
 
 				if (rtPort != null) {
 					RuntimeDataPortRemoved(new[] { rtPort });
@@ -1226,16 +1227,16 @@ namespace SympholightCore.Workflow.Engine {
 				// Update port datatype
 				DynamicPortDescriptor dynamicPort = dtPort.PortDescriptor as DynamicPortDescriptor;
 				if (dynamicPort != null) {
-					if (!rtBlock.UpdateDataTypeFromDesignTime(dtPort.CurrentDataType, dynamicPort)) {
+					if (!rtBlock.SwapPortInternal(dtPort.CurrentDataType, dynamicPort)) {
 						logger.DebugFormat("DesignTimePortUpdatedToRuntimeTypeChanged: {0}.{1}==Error updating Datatype.", rtBlock.Id, dtPort.Identifier);
 					}
 				} else {
-					if (!rtBlock.UpdateDataTypeFromDesignTime(dtPort.PortDescriptor, dtPort.Identifier)) {
+					if (!rtBlock.SwapPortInternal(dtPort.PortDescriptor, dtPort.Identifier)) {
 						logger.DebugFormat("DesignTimePortUpdatedToRuntimeTypeChanged: {0}.{1}==Error updating Datatype.", rtBlock.Id, dtPort.Identifier);
 					}
 				}
 
-				rtPort = rtBlock.GetPort(dtPort.Identifier);
+				rtPort = rtBlock.FindPort(dtPort.Identifier);
 				if (rtPort != null) {
 					RuntimeDataPortAdded(new[] { rtPort });
 				}

@@ -582,7 +582,7 @@ namespace SympholightCore.Workflow.Engine
                 BlockPropertyDescriptor descriptor = propertyDescriptors[i];
                 if (descriptor.IsRuntimeProperty)
                 {
-                    runtimeProperties.Add(descriptor.CreateRuntimePropertyInstance(this));
+                    runtimeProperties.Add(descriptor.CreateRuntimeInstance(this));
                 }
             }
 
@@ -682,12 +682,12 @@ namespace SympholightCore.Workflow.Engine
 
                 for (int i = 0; i < this.Ports.Count; ++i)
                 {
-                    // Connections are read back by index while disconnecting. If Disconnect
+                    // Connections are read back by index while disconnecting. If RemoveConnection
                     // removes entries from the same Connections list, some connections can be
                     // skipped.
                     for (int j = 0; j < this.Ports[i].Connections.Count; j++)
                     {
-                        this.Ports[i].Disconnect(this.Ports[i].Connections[j]);
+                        this.Ports[i].RemoveConnection(this.Ports[i].Connections[j]);
                     }
                 }
 
@@ -1001,7 +1001,7 @@ namespace SympholightCore.Workflow.Engine
             {
                 if (this.TestPortIsAlreadyPresent(dynamicPortDescriptor.Identifier) == false)
                 {
-                    var port = blockDataType.CreateRuntimePortInstanceInternal(this, dynamicPortDescriptor, attributes);
+                    var port = blockDataType.CreateRuntimeInstance(this, dynamicPortDescriptor, attributes);
                     if (index < 0 || index >= ports.Count)
                     {
                         this.ports.Add(port);
@@ -1074,7 +1074,7 @@ namespace SympholightCore.Workflow.Engine
             {
                 lock (this._syncRoot)
                 {
-                    newProperty = descriptor.CreateRuntimePropertyInstance(this);
+                    newProperty = descriptor.CreateRuntimeInstance(this);
                     this.properties.Add(newProperty);
                     this.OnPropertyCreated(newProperty);
                 }
@@ -1137,7 +1137,7 @@ namespace SympholightCore.Workflow.Engine
 
                 if (thisPort != null && otherPort != null)
                 {
-                    var connection = thisPort.ConnectToPort(otherPort);
+                    var connection = thisPort.Connect(otherPort);
 
                     if (connection != null)
                     {
@@ -1192,7 +1192,7 @@ namespace SympholightCore.Workflow.Engine
 
                 if (thisPort != null && otherPort != null)
                 {
-                    thisPort.DisconnectInternal(otherPort);
+                    thisPort.Disconnect(otherPort);
                     this.OnPortDisconnected(thisPort, otherPort);
                     target.OnPortDisconnected(otherPort, thisPort);
 
@@ -1277,7 +1277,7 @@ namespace SympholightCore.Workflow.Engine
                     var connections = oldPort.Connections.ToArray();
                     foreach (var connection in connections)
                     {
-                        oldPort.Disconnect(connection);
+                        oldPort.RemoveConnection(connection);
                     }
 
                     ports.RemoveAt(index);
@@ -1317,7 +1317,7 @@ namespace SympholightCore.Workflow.Engine
 
                     foreach (var connection in connections)
                     {
-                        oldPort.Disconnect(connection);
+                        oldPort.RemoveConnection(connection);
                     }
 
                     ports.RemoveAt(index);
@@ -1418,7 +1418,7 @@ namespace SympholightCore.Workflow.Engine
                 OnPropertyChanged(property);
             }
 
-            _owner._SendPropertyUpdate(property);
+            _owner.RaisePropertyChanged(property);
         }
 
         /// <summary>
@@ -1429,7 +1429,7 @@ namespace SympholightCore.Workflow.Engine
         {
             lock (_syncRoot)
             {
-                EventOutPort port = this.GetPort(portDescriptor) as EventOutPort;
+                RuntimeEventOutPort port = this.GetPort(portDescriptor) as RuntimeEventOutPort;
                 if (port == null)
                 {
                     return;
@@ -1485,6 +1485,11 @@ namespace SympholightCore.Workflow.Engine
         }
 
         internal virtual void ResetReschedulingState() { }
+
+        /// <summary>
+        /// Asks a running block to stop early, so that the scheduler can pause without waiting for it.
+        /// </summary>
+        internal virtual void Cancel() { }
 
         /// <summary>
         /// Ports that request PushPortValue re-publish their current value. Other ports with the
@@ -1580,7 +1585,7 @@ namespace SympholightCore.Workflow.Engine
                 this.errorSourcesRemote.Remove(port);
             }
 
-            port.ErrorConditionChanged -= DescriptionPortRemoterErrorChanged;
+            port.HasRuntimeErrorChanged -= DescriptionPortRemoterErrorChanged;
         }
 
         /// <summary>
@@ -1595,8 +1600,8 @@ namespace SympholightCore.Workflow.Engine
                 this.errorSourcesRemote.Remove(port);
             }
 
-            port.ErrorConditionChanged -= DescriptionPortRemoterErrorChanged;
-            port.ErrorConditionChanged += DescriptionPortRemoterErrorChanged;
+            port.HasRuntimeErrorChanged -= DescriptionPortRemoterErrorChanged;
+            port.HasRuntimeErrorChanged += DescriptionPortRemoterErrorChanged;
         }
 
         /// <summary>

@@ -83,14 +83,14 @@ namespace SympholightCore.Workflow.Engine
                     {
                         if (_changeComingFromDesignTime)
                         {
-                            if (!Owner.ValidateDesignTimeChange(_securityToken))
+                            if (!Owner.Compare(_securityToken))
                             {
                                 throw new UnauthorizedAccessException(SR.block_CannotChangeStateDuring);
                             }
                         }
                         else
                         {
-                            if (!Owner.AllowPropertyWriting(_securityToken))
+                            if (!Owner.IsSecurityToken(_securityToken))
                             {
                                 throw new UnauthorizedAccessException(SR.block_CannotChangeStateDuringNoDesign);
                             }
@@ -112,7 +112,7 @@ namespace SympholightCore.Workflow.Engine
                 // lock.
                 if (!_disposing && valueChanged && !Monitor.IsEntered(_thisLock))
                 {
-                    Owner.AnnouncePropertyChange(this);
+                    Owner._UpdateProperty(this);
                     FirePropertyChanged(_currentValue);
                 }
             }
@@ -139,7 +139,7 @@ namespace SympholightCore.Workflow.Engine
             // change result back to this method.
             if (!_disposing && !Monitor.IsEntered(_thisLock))
             {
-                Owner.AnnouncePropertyChange(this);
+                Owner._UpdateProperty(this);
                 FirePropertyChanged(_currentValue);
             }
         }
@@ -156,14 +156,14 @@ namespace SympholightCore.Workflow.Engine
                 // AllowPropertyWriting. It is instance state, so the write has to happen on this
                 // thread inside the lock.
                 _changeComingFromDesignTime = true;
-                Descriptor.Type.WriteToRuntimeProperty(designTimeBlockProperty, this,
+                Descriptor.Type.ApplyValue(designTimeBlockProperty, this,
                     designTimeBlockProperty.Owner.SecurityToken);
                 _changeComingFromDesignTime = false;
             }
 
             if (!_disposing && !Monitor.IsEntered(_thisLock))
             {
-                Owner.AnnouncePropertyChange(this);
+                Owner._UpdateProperty(this);
                 FirePropertyChanged(_currentValue);
             }
         }

@@ -44,7 +44,10 @@ namespace SympholightCore.Workflow.Engine
         /// </summary>
         public abstract void SetValue(object value);
 
-        internal abstract void Refresh();
+        /// <summary>
+        /// Called by the owning block when it is destroyed.
+        /// </summary>
+        internal abstract void Destroy();
 
         /// <summary>
         /// Creates a new instance of <see cref="RuntimeBlockProperty"/> for a specific owner.

@@ -30,7 +30,7 @@ namespace SympholightCore.Workflow.Engine
         private readonly DataPortDescriptor portDescriptor;
         private readonly IBlockDataType dataType;
         private long lastSetTime;
-        private EventHandler<ValueChangedEventArgs<object>> valueChanged;
+        private EventHandler<Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<object>> valueChanged;
 
         /// <summary>
         /// Indicates if a value is currently being set as the result of an internal operation (e.g., pass-through,
@@ -110,6 +110,11 @@ namespace SympholightCore.Workflow.Engine
         /// <see cref="CurrentPortMode"/>.
         /// </summary>
         public abstract void Dequeue();
+
+        /// <summary>
+        /// Takes over the values still queued at another port of the same value type.
+        /// </summary>
+        internal abstract void CopyQueuedValues(RuntimePort source);
         /// <summary>
         /// Gets the value of the port as test.
         /// </summary>
@@ -195,22 +200,22 @@ namespace SympholightCore.Workflow.Engine
         /// Raised when something requests updates of clients that may be listening, e.g. a control,
         /// which is remoted to a client.
         /// </summary>
-        public event EventHandler<ValueChangedEventArgs<object>> ValueChanged
+        public event EventHandler<Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<object>> ValueChanged
         {
             add
             {
                 // Subscription is lock-free: the combined delegate is published only if no other
                 // thread replaced the field in between, otherwise the loop retries with the newer
                 // value.
-                EventHandler<ValueChangedEventArgs<object>> handler = this.valueChanged;
+                EventHandler<Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<object>> handler = this.valueChanged;
 
-                EventHandler<ValueChangedEventArgs<object>> comparand;
+                EventHandler<Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<object>> comparand;
                 do
                 {
                     comparand = handler;
                     handler = Interlocked.CompareExchange(
                         ref this.valueChanged,
-                        (EventHandler<ValueChangedEventArgs<object>>)Delegate.Combine(comparand, value),
+                        (EventHandler<Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<object>>)Delegate.Combine(comparand, value),
                         comparand);
                 }
                 while ((object)handler != (object)comparand);
@@ -219,15 +224,15 @@ namespace SympholightCore.Workflow.Engine
             {
                 // Removal uses the same compare-and-swap loop as add, so concurrent add and remove
                 // calls never lose a handler.
-                EventHandler<ValueChangedEventArgs<object>> handler = this.valueChanged;
+                EventHandler<Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<object>> handler = this.valueChanged;
 
-                EventHandler<ValueChangedEventArgs<object>> comparand;
+                EventHandler<Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<object>> comparand;
                 do
                 {
                     comparand = handler;
                     handler = Interlocked.CompareExchange(
                         ref this.valueChanged,
-                        (EventHandler<ValueChangedEventArgs<object>>)Delegate.Remove(comparand, value),
+                        (EventHandler<Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<object>>)Delegate.Remove(comparand, value),
                         comparand);
                 }
                 while ((object)handler != (object)comparand);
@@ -246,12 +251,12 @@ namespace SympholightCore.Workflow.Engine
             // during setup stay silent.
             if (this.Owner.Initialized)
             {
-                EventHandler<ValueChangedEventArgs<object>> eventHandler = this.valueChanged;
+                EventHandler<Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<object>> eventHandler = this.valueChanged;
                 if (eventHandler != null)
                 {
                     eventHandler(
                         this,
-                        new ValueChangedEventArgs<object>(oldValue, newValue));
+                        new Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<object>(oldValue, newValue));
                 }
             }
         }
@@ -314,7 +319,7 @@ namespace SympholightCore.Workflow.Engine
                 // becomes current only when Dequeue is called, so the block sees each value in
                 // order.
                 if (this.PortDescriptor.Direction == PortDirection.In &&
-                        !this.K(PortInputValuesUnqueuedAttribute.AttributeID) &&
+                        !this.HasAttribute(PortInputValuesUnqueuedAttribute.AttributeID) &&
                         this.CurrentPortMode == PortMode.Passive &&
                         this.Owner.Initialized)
                 {
@@ -384,6 +389,15 @@ namespace SympholightCore.Workflow.Engine
         /// Gets the next queued value without removing it from the queue.
         /// </summary>
         public TRuntimeValueType PeekNextValue() => this.valueQueue.Peek();
+
+        internal override void CopyQueuedValues(RuntimePort source)
+        {
+            if (source is RuntimeDataPort<TRuntimeValueType> typedSource)
+            {
+                foreach (var value in typedSource.valueQueue)
+                    this.valueQueue.Enqueue(value);
+            }
+        }
 
         /// <summary>
         /// Flushes the value queue by forcing the port to take on the last value. This is mostly meant to be used
@@ -545,7 +559,7 @@ namespace SympholightCore.Workflow.Engine
         {
             // The target port is resolved through the owning workflow by block id and port id; if
             // either is unknown, only an error is logged.
-            RuntimeDataPort requestedPort = (RuntimeDataPort)this.Owner.Owner.FindBlock(requestedBlockId)?.OY(requestedPortId);
+            RuntimeDataPort requestedPort = (RuntimeDataPort)this.Owner.Owner.FindBlock(requestedBlockId)?.FindPort(requestedPortId);
             if (requestedPort != null)
             {
                 try
@@ -589,7 +603,7 @@ namespace SympholightCore.Workflow.Engine
                     this.LastSetTime = timeStamp;
                     // Requires at least one connection; the first connection's out port is
                     // reported to the owner as the source.
-                    this.Owner.ZY((RuntimePort)this, this.Connections[0].OutPort);
+                    this.Owner._Hook((RuntimePort)this, this.Connections[0].OutPort);
                 }
             }
             catch (Exception ex)
@@ -699,7 +713,7 @@ namespace SympholightCore.Workflow.Engine
                 this.CurrentValue = value;
             if (this.Owner.Owner.WorkflowPaused || !this.Owner.Initialized)
                 return;
-            this.Owner.OY((RuntimePort)this, (RuntimePort)null);
+            this.Owner.Rerun((RuntimePort)this, (RuntimePort)null);
         }
 
         /// <summary>
@@ -754,7 +768,7 @@ namespace SympholightCore.Workflow.Engine
             // cannot deadlock on syncRoot.
             if (!flag || !this.Owner.Initialized)
                 return;
-            this.Owner.OY((RuntimePort)this, (RuntimePort)null);
+            this.Owner.Rerun((RuntimePort)this, (RuntimePort)null);
         }
 
         /// <summary>
@@ -774,7 +788,7 @@ namespace SympholightCore.Workflow.Engine
             // requires at least one connection.
             if (this.CurrentPortMode != PortMode.Passive)
                 return;
-            this.Owner.OY((RuntimePort)this, this.Connections[0].OutPort);
+            this.Owner.Rerun((RuntimePort)this, this.Connections[0].OutPort);
         }
     }
 }

@@ -30,7 +30,7 @@ namespace SympholightCore.Workflow.Engine
         {
             // The result comes directly from the owner's handling of the event, with the sending
             // out port given as the source.
-            return this.Owner.OY((RuntimePort)this, (RuntimePort)connection);
+            return this.Owner.Rerun((RuntimePort)this, (RuntimePort)connection);
         }
     }
 }

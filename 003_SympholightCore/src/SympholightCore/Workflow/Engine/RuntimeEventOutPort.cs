@@ -32,7 +32,7 @@ namespace SympholightCore.Workflow.Engine
         /// Something indicating exectution status.
         /// </returns>
         /// <remarks>This code will return false, if the block Owner has pauses all executions.</remarks>
-        public bool Fire()
+        public bool Trigger()
         {
             bool flag = false;
             // While the workflow is paused nothing is sent and false is returned, so callers

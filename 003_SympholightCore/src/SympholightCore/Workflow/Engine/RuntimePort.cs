@@ -21,8 +21,8 @@ namespace SympholightCore.Workflow.Engine {
     /// A method for handling changes to the collection of connections
     /// </summary>
     /// <param name="sender">The sender of the event.</param>
-    /// <param name="e">The <see cref="ListChangedEventArgs{Connection}"/> instance containing the event data.</param>
-    internal event EventHandler<ListChangedEventArgs<Connection>> ConnectionsChanged;
+    /// <param name="e">The <see cref="ListChangedEventArgs{RuntimeConnection}"/> instance containing the event data.</param>
+    internal event EventHandler<ListChangedEventArgs<RuntimeConnection>> ConnectionsChanged;
     #endregion
     #region PREFIX/POSTFIX
     /// <summary>
@@ -50,8 +50,8 @@ namespace SympholightCore.Workflow.Engine {
     #endregion
     #region MEMBERS
     #region CONNECTIONS
-    private readonly List<Connection> _connections=new List<Connection>();
-    private readonly ReadOnlyCollection<Connection> _readonlycollConnections;
+    private readonly List<RuntimeConnection> _connections=new List<RuntimeConnection>();
+    private readonly ReadOnlyCollection<RuntimeConnection> _readonlycollConnections;
     #endregion
     #region ATTRIBUTES
     /// <summary>
@@ -217,7 +217,7 @@ namespace SympholightCore.Workflow.Engine {
     #endregion
     #region INTERNAL PROPERTIES
     #region CONNECTIONS
-    internal ReadOnlyCollection<Connection> Connections {
+    internal ReadOnlyCollection<RuntimeConnection> Connections {
       get {
         return _readonlycollConnections;
       }
@@ -255,12 +255,12 @@ namespace SympholightCore.Workflow.Engine {
       }
     }
 
-    internal Connection Connect(RuntimePort e) {
+    internal RuntimeConnection Connect(RuntimePort e) {
       // A port whose direction includes In becomes the connection's InPort and the other port its
       // OutPort; otherwise the roles are reversed.
-      Connection connection=(PortDescriptor.Direction&PortDirection.In)!=0
-        ? new Connection(this, e)
-        : new Connection(e, this);
+      RuntimeConnection connection=(PortDescriptor.Direction&PortDirection.In)!=0
+        ? new RuntimeConnection(this, e)
+        : new RuntimeConnection(e, this);
       {
         var newconnection=true;
         // An existing connection with the same InPort and OutPort is returned instead of a
@@ -293,7 +293,7 @@ namespace SympholightCore.Workflow.Engine {
       // Iterates backwards because RemoveConnection removes entries from this same list during the
       // loop.
       for (var j=_connections.Count-1; j>=0; j--) {
-        Connection connection=_connections[j];
+        RuntimeConnection connection=_connections[j];
         // Every connection touching the other port is removed, whichever side it is on.
         if (connection.InPort==e||connection.OutPort==e) {
           RemoveConnection(connection);
@@ -301,7 +301,7 @@ namespace SympholightCore.Workflow.Engine {
       }
     }
 
-    internal void RemoveConnection(Connection e) {
+    internal void RemoveConnection(RuntimeConnection e) {
       // The peer is the end that is not this port; it is detached first, then this port, so each
       // side raises its own Remove event.
       if (e.InPort==this) {
@@ -313,7 +313,7 @@ namespace SympholightCore.Workflow.Engine {
       DetachConnection(e);
     }
 
-    private void DetachConnection(Connection e) {
+    private void DetachConnection(RuntimeConnection e) {
       // Remove returns false if the connection is absent, so detaching twice raises no event and
       // leaves the error state unchanged.
       if (_connections.Remove(e)) {
@@ -322,8 +322,8 @@ namespace SympholightCore.Workflow.Engine {
       }
     }
 
-    private void OnListChanged(IList<Connection> removed, IList<Connection> added, ListAction action) {
-      ConnectionsChanged?.Invoke(this, new ListChangedEventArgs<Connection>(removed, added, action));
+    private void OnListChanged(IList<RuntimeConnection> removed, IList<RuntimeConnection> added, ListAction action) {
+      ConnectionsChanged?.Invoke(this, new ListChangedEventArgs<RuntimeConnection>(removed, added, action));
     }
     #endregion
   }

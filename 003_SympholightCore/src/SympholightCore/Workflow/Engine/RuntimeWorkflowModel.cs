@@ -151,7 +151,7 @@ public sealed class RuntimeWorkflowModel : IRuntimeWorkflowModelInternal, IDispo
 			List<RuntimeBlock> list = new List<RuntimeBlock>(blocks.Values);
 			foreach (RuntimeBlock item in list)
 			{
-				item.OY();
+				item.DestroyInternal();
 			}
 			blocks.Clear();
 		}
@@ -163,7 +163,7 @@ public sealed class RuntimeWorkflowModel : IRuntimeWorkflowModelInternal, IDispo
 		// A null factory, or a factory returning null, gives a null result and nothing is added.
 		if (factory != null)
 		{
-			runtimeBlock = factory.K(this, notifyInitialized, id, designTimeBlockIdentifier, scheduleMode, scheduleInstance);
+			runtimeBlock = factory.CreateRuntimeBlock(this, notifyInitialized, id, designTimeBlockIdentifier, scheduleMode, scheduleInstance);
 			if (runtimeBlock != null)
 			{
 				lock (blocksLock)
@@ -196,7 +196,7 @@ public sealed class RuntimeWorkflowModel : IRuntimeWorkflowModelInternal, IDispo
 			// no effect.
 			if (blocks.Remove(block.Id))
 			{
-				block.OY();
+				block.DestroyInternal();
 			}
 		}
 	}
@@ -245,7 +245,7 @@ public sealed class RuntimeWorkflowModel : IRuntimeWorkflowModelInternal, IDispo
 	{
 		lock (blocksLock)
 		{
-			return scheduler.K(block);
+			return scheduler.Execute(block);
 		}
 	}
 
@@ -253,8 +253,17 @@ public sealed class RuntimeWorkflowModel : IRuntimeWorkflowModelInternal, IDispo
 	{
 		lock (blocksLock)
 		{
-			return scheduler.K(blocks);
+			return scheduler.Execute(blocks);
 		}
+	}
+
+	/// <summary>
+	/// Drops the block from the scheduler's queue, for a block whose events pile up faster than it
+	/// runs.
+	/// </summary>
+	internal void RemoveBlocksFromSchedulerQueue(RuntimeBlock block)
+	{
+		scheduler.Remove(block);
 	}
 
 	internal void RaisePropertyChanged(RuntimeBlockProperty property)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Torverex.Base.Utils;
+using Torverex.Contracts.Internal.EventArgs;
 using SympholightCore.Cooperation.Management;
 using SympholightCore.Workflow.Model;
 
@@ -187,11 +188,11 @@ namespace SympholightCore.Workflow.Engine
             }
         }
 
-        private void PortConnectionsChanged(object sender, ListChangedEventArgs<IRuntimeConnection> e)
+        private void PortConnectionsChanged(object sender, ListChangedEventArgs<RuntimeConnection> e)
         {
             switch (e.Action)
             {
-                case ListAction.Added:
+                case ListAction.Add:
                     {
                         for (int i = 0; i < e.NewItems.Count; i++)
                         {
@@ -201,7 +202,7 @@ namespace SympholightCore.Workflow.Engine
                         }
                     }
                     break;
-                case ListAction.Removed:
+                case ListAction.Remove:
                     {
                         for (int i = 0; i < e.OldItems.Count; i++)
                         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Torverex.Base.Utils;
+using Torverex.Contracts.Internal.EventArgs;
 using SympholightCore.Cooperation.Management;
 using SympholightCore.Cooperation.Model;
 
@@ -149,14 +150,14 @@ namespace SympholightCore.Workflow.Engine
         {
             switch (e.Action)
             {
-                case ListAction.Added:
+                case ListAction.Add:
                     for (int i = 0; i < e.NewItems.Count; i++)
                     {
                         AddDevice(new CooperationDeviceEventArgs(
                             _cooperationManager.CooperationModel.GetCooperationDevice(e.NewItems[i])));
                     }
                     break;
-                case ListAction.Removed:
+                case ListAction.Remove:
                     for (int i = 0; i < e.OldItems.Count; i++)
                     {
                         RemoveDevice(new CooperationDeviceEventArgs(

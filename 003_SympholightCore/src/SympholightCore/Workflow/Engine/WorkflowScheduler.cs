@@ -57,6 +57,11 @@ namespace SympholightCore.Workflow.Engine
       return _core != null && _core.Execute(runtimeBlock);
     }
 
+    internal void Remove(RuntimeBlock runtimeBlock)
+    {
+      _core?.Remove(runtimeBlock);
+    }
+
     internal bool Execute(IList<RuntimeBlock> runtimeBlocks)
     {
       // Reads the field once so a concurrent Deinitialize cannot null it between the check and the
@@ -105,12 +110,12 @@ namespace SympholightCore.Workflow.Engine
       {
         _isActive = true;
         // A fresh thread per Start because Stop joins and drops the previous one.
-        _executingThread = new System.Threading.Thread(start: ExecutionLoop) { Name = OPS.K(16791) };
+        _executingThread = new System.Threading.Thread(start: ExecutionLoop) { Name = A.OPS.K(16791) };
         _executingThread.Start();
         _isActiveChanged?.Invoke(this, new ValueEventArgs<bool>(true));
         // Blocks that arrived while paused are resumed only after the loop is running, so anything
         // they queue is accepted rather than parked again.
-        foreach (var runtimeBlock in _resumeAfterPauseBlocks) { runtimeBlock.Resume(); }
+        foreach (var runtimeBlock in _resumeAfterPauseBlocks) { runtimeBlock.OnSleepMode(); }
         _resumeAfterPauseBlocks.Clear();
       }
     }
@@ -180,6 +185,14 @@ namespace SympholightCore.Workflow.Engine
       return _isActive;
     }
 
+    internal void Remove(RuntimeBlock runtimeBlock)
+    {
+      lock (_guard)
+      {
+        _workQueue.Remove(runtimeBlock);
+      }
+    }
+
     private void ExecutionLoop()
     {
       while (_isActive)
@@ -200,7 +213,7 @@ namespace SympholightCore.Workflow.Engine
         while (_isActive == true && nextNode != null)
         {
           _currentExecutingBlock = nextNode.NodeObject;
-          var currentBlockSucceeded = nextNode.NodeObject.Execute(out List<RuntimeBlock> predecessors, out var resumeAfterCurrentUpdate);
+          var currentBlockSucceeded = nextNode.NodeObject.RunInternal(out List<RuntimeBlock> predecessors, out var resumeAfterCurrentUpdate);
           _currentExecutingBlock = null;
           // The block asked for predecessors to run first: they become roots ahead of it, and if
           // they cannot be added the block is removed.
@@ -253,7 +266,7 @@ namespace SympholightCore.Workflow.Engine
       for (int i = 0; i < runtimeBlock.Ports.Count; i++)
       {
         var port = runtimeBlock.Ports[i];
-        if (port.IsAttributeSet(Model.ResumeAfterPauseBehaviorPortAttribute.AttributeID))
+        if (port.HasAttribute(Model.ResumeAfterPauseBehaviorPortAttribute.AttributeID))
         {
           _resumeAfterPauseBlocks.Add(runtimeBlock);
           break;

@@ -34,7 +34,7 @@ namespace SympholightCore.Workflow.FactoryImpl
 		/// </summary>
 		public override bool CreatesInstanceBasedBlocks => false;
 
-		internal override IDesignTimeBlock K(IDesignTimeWorkflowModel model, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleMode, Guid ownerId)
+		internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleMode, Guid ownerId)
 		{
 			return new TimeConditionDesignTimeBlock(model, x, y, id, parentId, scheduleMode, ownerId, dateTimeProvider);
 		}

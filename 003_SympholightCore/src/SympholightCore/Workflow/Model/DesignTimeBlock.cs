@@ -1140,7 +1140,7 @@ namespace SympholightCore.Workflow.Model
 							continue;
 						}
 						// When loading without the target id, the property that holds it is skipped.
-						if (withoutTargetId && this.Properties[i].Descriptor == BlockPropertyDescriptor.Uris)
+						if (withoutTargetId && this.Properties[i].Descriptor == ScriptingBlockPropertyManager.TargetId)
 						{
 							continue;
 						}
@@ -1774,10 +1774,8 @@ namespace SympholightCore.Workflow.Model
 			// This is the index of the interchangeable input currently holding this exact property
 			// instance, or -1.
 			var interchangeableIndx = this._designTimeInterchangeableInputs.FindIndex(input => input.CurrentContent == property);
-			// newDataType must implement IPropertyDescriptorConverter, otherwise the cast throws
-			// InvalidCastException. A null descriptor result means the conversion is not possible,
-			// and nothing changes.
-			var newDescriptor = ((IPropertyDescriptorConverter)newDataType).ConvertPropertyDescriptorToNewDataType(property.Descriptor);
+			// A null descriptor result means the conversion is not possible, and nothing changes.
+			var newDescriptor = newDataType.CreateConvertedDescriptor(property.Descriptor);
 
 			if (newDescriptor != null)
 			{

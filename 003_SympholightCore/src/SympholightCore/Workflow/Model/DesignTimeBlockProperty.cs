@@ -12,7 +12,7 @@ namespace SympholightCore.Workflow.Model;
 /// <summary>
 ///   Represents the model with block properties
 /// </summary>
-public abstract class DesignTimeBlockProperty : InterchangeableInputContent, IDesignTimeBlockProperty
+public abstract class DesignTimeBlockProperty : InterchangeableInputContent, IDesignTimeBlockProperty, IDesignTimeDataTypeChangable
 {
 	private readonly IBlockDataType dataType;
 	private readonly IDesignTimeWorkflowModel workflowKey;
@@ -279,7 +279,7 @@ public abstract class DesignTimeBlockProperty<TDesignTimeValueType> : DesignTime
 				object newValue = value;
 				// The owning block may reject the change, which returns with no events and no
 				// dirty flag. It may also replace the value through newValue.
-				if (!((DesignTimeBlock)this.Owner).OnValidateBlockPropertyChange(this, ref newValue))
+				if (!((IDesignTimeBlockChangeHandler)this.Owner).OnPropertyIsChanging(this, ref newValue))
 					return;
 				// The order is fixed: the hook and the changing event run while the old value is
 				// still stored, then the value is assigned, then the changed hook, the block
@@ -298,7 +298,7 @@ public abstract class DesignTimeBlockProperty<TDesignTimeValueType> : DesignTime
 					this.value = value;
 				}
 				this.OnValueChanged();
-				((DesignTimeBlock)this.Owner).OnBlockPropertyChanged(this);
+				((IDesignTimeBlockChangeHandler)this.Owner).OnPropertyChanged(this);
 				this.FirePropertyChanged();
 				// The model is marked dirty even during silent update, when the events above are
 				// suppressed.
@@ -393,7 +393,7 @@ public abstract class DesignTimeBlockProperty<TDesignTimeValueType> : DesignTime
 	{
 	}
 
-	internal void SetAvailableValuesInternal(IList<TDesignTimeValueType> availableValues)
+	internal void UpdateAvailableValues(IList<TDesignTimeValueType> availableValues)
 	{
 		if (availableValues != null)
 		{

@@ -147,7 +147,7 @@ namespace SympholightCore.Workflow.Model
 
             var displayName = string.IsNullOrEmpty(source.DisplayName) ? "[Kein Anzeigename]" : source.DisplayName;
 
-            if (source.Type != PortType.Data)
+            if (source.Type != PortClass.DataPort)
             {
                 logTarget.ErrorFormat("Der Port '{0}' (Name: '{1}') ist kein Datenport ({2}).", source.Identifier, displayName, source.Type);
                 return false;

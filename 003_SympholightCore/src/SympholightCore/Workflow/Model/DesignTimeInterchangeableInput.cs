@@ -44,7 +44,7 @@ namespace SympholightCore.Workflow.Model
                 if (value != oldContentType)
                 {
                     var oldContent = CurrentContent;
-                    ((DesignTimeBlock)Owner).HandleOnCurrentContentTypeChange(this, value);
+                    ((IDesignTimeBlockChangeHandler)Owner).OnInterchangeableInputTypeIsChanging(this, value);
                     if (value == InterchangeableInputType.Port)
                     {
                         CurrentContent = InputDescriptor.PortDescriptor.CreateDesignTimePort(Owner);
@@ -62,7 +62,7 @@ namespace SympholightCore.Workflow.Model
                             var dataType = targetDescriptor.DataTypes[index];
                             if (dataType == currentType)
                             {
-                                targetDescriptor = ((DataTypes.BlockDataType)currentType).GetMatchingSpecificValueBlockProperty(InputDescriptor.PropertyDescriptor);
+                                targetDescriptor = currentType.CreateConvertedDescriptor(InputDescriptor.PropertyDescriptor);
                                 break;
                             }
                         }
@@ -71,7 +71,7 @@ namespace SympholightCore.Workflow.Model
                     }
 
                     CurrentContent.DisplayName = oldContent.DisplayName;
-                    ((DesignTimeBlock)Owner).HandleMeAfterChange(this, oldContent);
+                    ((IDesignTimeBlockChangeHandler)Owner).OnInterchangeableInputTypeChanged(this, oldContent);
                     // The events fire before the old port is disconnected, so handlers can still
                     // see its connections.
                     CurrentContentTypeChanged?.Invoke(this, new ValueChangedEventArgs<InterchangeableInputType>(oldContentType, value));
@@ -124,7 +124,7 @@ namespace SympholightCore.Workflow.Model
                 // otherwise the content gets replaced
                 CurrentContentType = InterchangeableInputType.Port;
                 // When a saved port is not a data port the method returns false without logging.
-                if (source.Port.Type == PortType.Data)
+                if (source.Port.Type == PortClass.DataPort)
                 {
                     if (!((IDesignTimePort)CurrentContent).LoadPersistentPort(source.Port, logTarget))
                     {
@@ -163,7 +163,7 @@ namespace SympholightCore.Workflow.Model
                                 // A property whose saved type differs gets rebuilt from the
                                 // descriptor specific to that type, which drops the display name
                                 // set above.
-                                var targetDescriptor = ((DataTypes.BlockDataType)property.Descriptor.DataTypes[index]).GetMatchingSpecificValueBlockProperty(property.Descriptor);
+                                var targetDescriptor = property.Descriptor.DataTypes[index].CreateConvertedDescriptor(property.Descriptor);
                                 CurrentContent = targetDescriptor.CreateDesignTimeInstance(Owner);
                                 break;
                             }

@@ -514,7 +514,7 @@ namespace SympholightCore.Workflow.Model
             // neither raises the event nor marks the model dirty.
             if (!_owningModel.SilentUpdate & raiseEvent)
             {
-                RaiseConnectionChanged(null, new[] { connection }, ListAction.Added);
+                RaiseConnectionChanged(null, new[] { connection }, ListAction.Add);
 
                 _owningModel.IsDirty = true;
             }
@@ -530,7 +530,7 @@ namespace SympholightCore.Workflow.Model
             // Disconnect on an unrelated connection can still change flag state.
             if (_connections.Remove(connection) && !_owningModel.SilentUpdate)
             {
-                RaiseConnectionChanged(new[] { connection }, null, ListAction.Removed);
+                RaiseConnectionChanged(new[] { connection }, null, ListAction.Remove);
                 _owningModel.IsDirty = true;
             }
 

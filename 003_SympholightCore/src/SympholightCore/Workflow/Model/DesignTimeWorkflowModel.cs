@@ -7,7 +7,6 @@ using Torverex.Contracts.Internal.Common;
 using Torverex.Contracts.Internal.EventArgs;
 using Torverex.Scripting.Compatibility;
 using log4net;
-using SympholightCore.Devices;
 using SympholightCore.Workflow.Blocks.Misc.Model;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Persistence;
@@ -329,7 +328,7 @@ namespace SympholightCore.Workflow.Model
             OnBlocksChanged(removedBlocks, null, ListAction.Remove);
             foreach (var block in removedBlocks)
             {
-                ((DesignTimeBlock) block).Reset();
+                ((DesignTimeBlock) block).NotifyDestroy();
             }
 
             var removedModels = new List<IDesignTimeWorkflowModel>(workflowModels.Values);
@@ -592,7 +591,7 @@ namespace SympholightCore.Workflow.Model
         public void CloseTemplateInstance(Guid templateBlockId)
         {
             IDesignTimeBlock block = FindBlockByBlockId(templateBlockId);
-            TemplateBlock templateBlock = block as TemplateBlock;
+            DesignTimeBlockTemplateModel templateBlock = block as DesignTimeBlockTemplateModel;
             if (templateBlock != null)
             {
                 for (var i = 0; i < templateEditList.Count; ++i)
@@ -612,7 +611,7 @@ namespace SympholightCore.Workflow.Model
         public void OpenTemplateForEditing(Guid templateBlockId)
         {
             IDesignTimeBlock block = FindBlockByBlockId(templateBlockId);
-            TemplateBlock templateBlock = block as TemplateBlock;
+            DesignTimeBlockTemplateModel templateBlock = block as DesignTimeBlockTemplateModel;
             if (templateBlock != null)
             {
                 // A new edit tab is added on every call, even if one for this block is already
@@ -625,7 +624,7 @@ namespace SympholightCore.Workflow.Model
         public void OpenTemplateInstanceForEditing(Guid templateBlockId)
         {
             IDesignTimeBlock block = FindBlockByBlockId(templateBlockId);
-            TemplateBlock templateBlock = block as TemplateBlock;
+            DesignTimeBlockTemplateModel templateBlock = block as DesignTimeBlockTemplateModel;
             if (templateBlock != null)
             {
                 // If the template corresponding to this block has not been opened for editing, then
@@ -1041,7 +1040,7 @@ namespace SympholightCore.Workflow.Model
             {
                 // Guid.Empty asks for a fresh id. Any other value is kept so that loaded blocks
                 // retain their stored identity.
-                block = factory.Create(this, targetId, posX, posY, tabView, blockId != Guid.Empty ? blockId : Guid.NewGuid(), scheduleMode, scheduleInstance);
+                block = factory.CreateBlockCore(this, targetId, posX, posY, tabView, blockId != Guid.Empty ? blockId : Guid.NewGuid(), scheduleMode, scheduleInstance);
                 OnBlocksChanged(blockType, targetId, block);
             }
 
@@ -1115,11 +1114,11 @@ namespace SympholightCore.Workflow.Model
                     // ports can still be read.
                     OnBlocksChanged(block);
                     OnBlockCloseSignalFlags(block);
-                    ((DesignTimeBlock) block).Delete();
+                    ((DesignTimeBlock) block).NotifyPreDestroy();
                     // Listeners receive the Remove event after Delete but before Reset, so they
                     // can still read the block's identity.
                     OnBlocksChanged(new List<IDesignTimeBlock>{block}, null, ListAction.Remove);
-                    ((DesignTimeBlock)block).Reset();
+                    ((DesignTimeBlock)block).NotifyDestroy();
                     return true;
                 }
             }
@@ -1163,14 +1162,14 @@ namespace SympholightCore.Workflow.Model
             {
                 for (var i = 0; i < removedBlocks.Count; ++i)
                 {
-                    ((DesignTimeBlock)removedBlocks[i]).Delete();
+                    ((DesignTimeBlock)removedBlocks[i]).NotifyPreDestroy();
                 }
 
                 OnBlocksChanged(removedBlocks, null, ListAction.Remove);
 
                 for (var i = 0; i < removedBlocks.Count; i++)
                 {
-                    ((DesignTimeBlock)removedBlocks[i]).Reset();
+                    ((DesignTimeBlock)removedBlocks[i]).NotifyDestroy();
                 }
 
                 // Unlike RemoveDesignTimeBlock, the batch removal marks the model dirty itself,

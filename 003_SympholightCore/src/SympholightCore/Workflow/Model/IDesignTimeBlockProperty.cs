@@ -1,3 +1,7 @@
+using System;
+using System.Collections.ObjectModel;
+using Torverex.Contracts.Internal.EventArgs;
+using SympholightCore.Workflow.Model.DataTypes;
 using SympholightCore.Workflow.Model.Descriptors;
 using SympholightCore.Workflow.Persistence;
 
@@ -6,30 +10,39 @@ namespace SympholightCore.Workflow.Model
     /// <summary>
     /// Represents a property of a <see cref="IDesignTimeBlock"/> that can be changed in the designer.
     /// </summary>
-    public interface IDesignTimeBlockProperty
+    public interface IDesignTimeBlockProperty : IInterchangeableInputContent
     {
-        string Identifier { get; }
+        event EventHandler<DesignTimeBlockPropertyChangingEventArgs> PropertyChanging;
+        event EventHandler<DesignTimeBlockPropertyEventArgs> PropertyChanged;
+        event EventHandler<ValueChangedEventArgs<IBlockDataType>> DataTypeChanged;
+        event EventHandler DisplayValueChanged;
+
         BlockPropertyDescriptor Descriptor { get; }
 
         /// <summary>
-        /// Tells whether the designer lets the user change the property.
+        /// Gets or sets the value of the property.
         /// </summary>
-        bool Editable { get; }
+        object Value { get; set; }
 
-        /// <summary>
-        /// When true, nothing can set this property.
-        /// </summary>
-        bool HasNoSetters { get; }
+        IBlockDataType CurrentDataType { get; set; }
+        ReadOnlyObservableCollection<object> AvailableValues { get; }
+        bool AreAvailableValuesUsed { get; }
+        bool CanUnsetValue { get; set; }
+        bool CanEditText { get; set; }
+        void ResetToInitialValue();
+        void NotifyPotentialDisplayValueChanged();
+        object GetValue();
+        void SetValue(object value);
+        bool LoadPersistentValue(IPersistentWorkflowProperty source);
+        string GetTextValue();
+    }
 
-        /// <summary>
-        /// Gets the value of the property.
-        /// </summary>
-        object Value { get; }
-
-        /// <summary>
-        /// Gets the persistent value of the property.
-        /// </summary>
-        /// <remarks>Use this property to get the persist ready representation of the value.</remarks>
-        object PersistentValue { get; }
+    /// <summary>
+    /// A design-time block property with a value of a known type.
+    /// </summary>
+    public interface IDesignTimeBlockProperty<TDesignTimeValueType> : IDesignTimeBlockProperty
+    {
+        new TDesignTimeValueType Value { get; set; }
+        new ReadOnlyObservableCollection<TDesignTimeValueType> AvailableValues { get; }
     }
 }

@@ -10,6 +10,7 @@ namespace SympholightCore.Workflow.Model
     using log4net;
 
     using SympholightCore.ShowManagement.Persistence;
+    using SympholightCore.ShowManagement.Resources;
     using SympholightCore.ShowManagement.Persistence.WorkflowModel;
     using SympholightCore.Workflow.Persistence;
 
@@ -121,7 +122,7 @@ namespace SympholightCore.Workflow.Model
             // The comparer matches keys by block id and port identifier value, not by reference.
             // This lets connections look up ports with freshly built keys.
             var persistentBlockPortLookupById = new Dictionary<UidBlockPortName, IDesignTimePort>(new PortUidNameComparer());
-            OperationTemplate opTemplate = null;
+            DesignTimeBlockTemplateModel opTemplate = null;
 
             foreach (var block in persistentTemplate.Blocks)
             {
@@ -131,7 +132,7 @@ namespace SympholightCore.Workflow.Model
                     continue;
                 }
 
-                if (source is OperationTemplate temp)
+                if (source is DesignTimeBlockTemplateModel temp)
                 {
                     opTemplate = temp;
                     opTemplate.TemplateId = persistentTemplate.TemplateId;
@@ -170,11 +171,11 @@ namespace SympholightCore.Workflow.Model
                 }
 
                 // The returned block is the one whose id equals TemplateBlockId. It is cast to
-                // OperationTemplate, so that block must be one.
+                // DesignTimeBlockTemplateModel, so that block must be one.
                 if (source.Id == persistentTemplate.TemplateBlockId)
                 {
                     ret = source;
-                    ((OperationTemplate)ret).DisplayName = persistentTemplate.Name;
+                    ((DesignTimeBlockTemplateModel)ret).DisplayName = persistentTemplate.Name;
                 }
             }
 
@@ -200,7 +201,7 @@ namespace SympholightCore.Workflow.Model
             LoadPersistentConnections(persistentTemplate.Connections, persistentBlockPortLookupById, persistentTemplate.Blocks);
 
             // Names are finalised only after all connections exist. A template without an
-            // OperationTemplate block skips this.
+            // DesignTimeBlockTemplateModel block skips this.
             opTemplate?.FinishChangeNames();
 
             return ret;
@@ -265,7 +266,7 @@ namespace SympholightCore.Workflow.Model
                 var is_dangling = true;
                 for (int index = 0; index < model.TabList.Count; index++)
                 {
-                    if (model.Blocks[i] is OperationTemplate operationTemplate)
+                    if (model.Blocks[i] is DesignTimeBlockTemplateModel operationTemplate)
                     {
                         // This collects the ids of operation templates. The filter below skips any
                         // dangling group whose tab id equals one of these ids, so blocks placed

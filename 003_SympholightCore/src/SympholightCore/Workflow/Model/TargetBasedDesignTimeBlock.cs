@@ -40,7 +40,7 @@ namespace SympholightCore.Workflow.Model
             // Copies the base properties so the target-id property can be put first; the cast
             // below relies on it being at index 0.
             List<IDesignTimeBlockProperty> properties = new List<IDesignTimeBlockProperty>(Properties);
-            properties.InsertRange(0, CreateDesignTimeProperties(ScriptingBlockPropertyManager.TargetId));
+            properties.InsertRange(0, CreateDesignTimeProperties(new BlockPropertyDescriptor[] { ScriptingBlockPropertyManager.TargetId }));
 
             IDesignTimeBlockProperty<StringDescriptionPair> targetIdProperty = (IDesignTimeBlockProperty<StringDescriptionPair>)properties[0];
             // With no target id the pair carries only the display name, so the editor shows a

@@ -189,7 +189,7 @@ namespace A
                     // on property change add additional port                    
                     if (GetPort(JNM.ExecuteReplacement) == null)
                     {
-                        var portsToAdd = CreateDesignTimePorts(JNM.ExecuteReplacement);
+                        var portsToAdd = CreateDesignTimePorts(new List<IPortDescriptor> { JNM.ExecuteReplacement });
                         if (portsToAdd != null)
                         {
                             // CreateDesignTimePorts was given the single replacement descriptor,
@@ -476,7 +476,7 @@ namespace A
                     // on property change add additional port                    
                     if (GetPort(JNM.ExecuteReplacement) == null)
                     {
-                        var portsToAdd = CreateDesignTimePorts(JNM.ExecuteReplacement);
+                        var portsToAdd = CreateDesignTimePorts(new List<IPortDescriptor> { JNM.ExecuteReplacement });
                         if (portsToAdd != null)
                         {
                             var port = portsToAdd[0];

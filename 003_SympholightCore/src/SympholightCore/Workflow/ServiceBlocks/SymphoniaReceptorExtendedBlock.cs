@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 
-using Torverex.Base.Threading;
+using Torverex.Contracts.Internal.Threading;
 using Torverex.Base.Utils;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.DeviceManagement;

@@ -1,7 +1,7 @@
 using System;
-using Renbevel.Undo;
-using Renbevel.Timeline.Control.Model;
-using RenbevelCore.ShowManagement.Persistence.TimelineLayoutModel;
+using Sympholight.Commands;
+using Sympholight.Timeline.Control.Model;
+using SympholightCore.ShowManagement.Persistence.TimelineLayoutModel;
 
 namespace Renbevel.Timeline.Control.Undo
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using Torverex.Contracts.Internal.Common;
 using Torverex.Contracts.Internal.Devices;
 using Torverex.Devices.Contracts.Internal.Configuration;

@@ -10,6 +10,7 @@ using System.Net.NetworkInformation;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using log4net;
 using Torverex.Contracts.Internal;
 using Torverex.Contracts.Internal.EventArgs;

@@ -7,6 +7,7 @@ using Sympholight.Commands;
 using Sympholight.Commands.Devices;
 using Sympholight.Common.Commands;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 {

@@ -2,7 +2,7 @@ using System;
 using Torverex.Base;
 using Torverex.Base.Data.Arrangement;
 using Torverex.Base.Data.Drawing;
-using Torverex.Base.Data.Rendering;
+using Torverex.Scripting.Compatibility;
 using Torverex.Base.Data.StringToType;
 using Torverex.Base.Data.TypeToString;
 using Torverex.Content.Model;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Torverex.Base.Data.Arrangement;
-using Torverex.Base.Data.Rendering;
+using Torverex.Scripting.Compatibility;
 using Torverex.Content.MediaLibrary;
 using Torverex.Content.Model;
 using SympholightCore.ActionPad.Controls.Data;

@@ -1,7 +1,7 @@
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
 using Torverex.Base.Data.Arrangement;
-using Torverex.Base.Data.Rendering;
+using Torverex.Scripting.Compatibility;
 using Torverex.Content.MediaLibrary;
 using SympholightCore.ActionPad.Controls.ContentModel;
 

@@ -1,5 +1,5 @@
 using System.Runtime.Serialization;
-using Torverex.Base.Data.Rendering;
+using Torverex.Scripting.Compatibility;
 
 namespace SympholightCore.ActionPad.Controls.Data
 {

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Serialization;
 using SympholightCore.ActionPad.Controls.ContentModel;
 using Torverex.Base.Data.Arrangement;
-using Torverex.Base.Data.Rendering;
+using Torverex.Scripting.Compatibility;
 
 namespace SympholightCore.ActionPad.Controls.Data
 {

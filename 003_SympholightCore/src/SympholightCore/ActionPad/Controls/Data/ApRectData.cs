@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using Torverex.Base.Data.Arrangement;
+using Torverex.Scripting.Compatibility;
 
 
 namespace SympholightCore.ActionPad.Controls.Data

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using Torverex.Content.MediaLibrary;
-using Torverex.Base.Data.Rendering;
+using Torverex.Scripting.Compatibility;
 using SympholightCore.ActionPad.Controls.ContentModel;
 
 namespace SympholightCore.ActionPad.Controls.Data

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Torverex.Base.Utils;
+using Torverex.Contracts.Internal.EventArgs;
 using Torverex.Content.Model;
 using Torverex.Content.Model.Attributes;
 using log4net;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Torverex.Base.Persistence;
+using Torverex.Contracts.Internal.ShowManagement.Persistence;
 using SympholightCore.Cooperation.Management;
 using SympholightCore.Cooperation.Model;
 using SympholightCore.ShowManagement.Persistence.CooperationModel;

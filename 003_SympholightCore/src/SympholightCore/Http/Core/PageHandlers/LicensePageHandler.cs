@@ -92,7 +92,7 @@ namespace SympholightCore.Http.Core.PageHandlers
 					{
 						// The upload is buffered in memory, capped at 131072 bytes (128 KiB). A
 						// false return is reported as a failed credit update.
-						if (!context.InputStream(ms, 131072L, out var fileName))
+						if (!context.GetRequestContent(ms, 131072L, out var fileName))
 						{
 							failure = WebResources.WebString_GetValue("CreditsUpdateCreditsFailureMessage");
 						}

@@ -19,6 +19,7 @@ using log4net;
 using SympholightCore.AppConfiguration;
 using SympholightCore.Backup;
 using SympholightCore.Http.Core;
+using A;
 using SympholightCore.ShowManagement.Persistence;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Interfaces.Dmx.Topology;
@@ -38,7 +39,7 @@ using System.Threading;
 
 namespace SympholightCore.Http.Handlers.Pages
 {
-	internal sealed class TTS : BVS
+	internal sealed class TTS : XDB
 	{
 		private readonly ISympholightConfigurationInternal configuration;
 		private readonly IPathHelper pathHelper;
@@ -78,7 +79,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public bool K
+		public bool H
 		{
 			get
 			{
@@ -86,7 +87,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public EVS[] D(HttpContext context, UVS flags, string relativePath,
+		public YDB[] E(HttpContext context, Menu flags, string relativePath,
 			bool isPartOfService, NameValueCollection queryParameters)
 		{
 			string validationFailureCause = null;
@@ -190,7 +191,7 @@ namespace SympholightCore.Http.Handlers.Pages
 
 			editController.N(OPS.K(307920));
 
-			EVS result = new HVS(
+			YDB result = new PageResult(
 				Title,
 				editController.K(),
 				HttpStatusCode.OK,
@@ -221,7 +222,7 @@ namespace SympholightCore.Http.Handlers.Pages
 		}
 	}
 
-	internal sealed class XTS : BVS
+	internal sealed class XTS : XDB
 	{
 		private readonly IShowFileManager showFileManager;
 		private readonly ISynchronizationTarget synchronizationTarget;
@@ -259,7 +260,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public bool K
+		public bool H
 		{
 			get
 			{
@@ -267,7 +268,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public EVS[] D(HttpContext context, UVS flags, string relativePath,
+		public YDB[] E(HttpContext context, Menu flags, string relativePath,
 			bool isPartOfService, NameValueCollection queryParameters)
 		{
 			// The request path arrives with the page's own prefix; stripping it and any query
@@ -293,7 +294,7 @@ namespace SympholightCore.Http.Handlers.Pages
 				// The response is closed here and the shared empty result is returned, so the
 				// caller does not render a page over the file body.
 				context.Response.Close();
-				return VVS.buc;
+				return ContentManager.HandledResults;
 			}
 			else if (relativePath == OPS.K(321738))
 			{
@@ -306,20 +307,20 @@ namespace SympholightCore.Http.Handlers.Pages
 				});
 
 				context.Response.Close();
-				return VVS.buc;
+				return ContentManager.HandledResults;
 			}
 			else
 			{
 				// Either the local model or the distributed data hub having unsaved changes counts
 				// as unsaved.
 				var controller = new PCS(modelLifetimeManager.IsDirty || ((IEditableModel)dataHubClient).IsDirty);
-				EVS result = new HVS(Title, controller.K(), HttpStatusCode.OK, null);
+				YDB result = new PageResult(Title, controller.K(), HttpStatusCode.OK, null);
 				return new[] { result };
 			}
 		}
 	}
 
-	internal sealed class QTS : BVS
+	internal sealed class QTS : XDB
 	{
 		private readonly IShowFileManager showFileManager;
 		private readonly ISystemModel systemModel;
@@ -363,7 +364,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public bool K
+		public bool H
 		{
 			get
 			{
@@ -371,7 +372,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public EVS[] D(HttpContext context, UVS flags, string relativePath,
+		public YDB[] E(HttpContext context, Menu flags, string relativePath,
 			bool isPartOfService, NameValueCollection queryParameters)
 		{
 			// Only the page root is handled here; a null result for any other sub-path leaves the
@@ -495,7 +496,7 @@ namespace SympholightCore.Http.Handlers.Pages
 
 			edit.N(OPS.K(307920));
 
-			EVS result = new HVS(
+			YDB result = new PageResult(
 				Title,
 				edit.K(),
 				HttpStatusCode.OK,
@@ -509,7 +510,7 @@ namespace SympholightCore.Http.Handlers.Pages
 		}
 	}
 
-	internal class LTS : BVS
+	internal class LTS : XDB
 	{
 		private readonly IShowFileManager showFileManager;
 		private readonly ISynchronizationTarget synchronizationTarget;
@@ -553,7 +554,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public bool K
+		public bool H
 		{
 			get
 			{
@@ -561,7 +562,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public EVS[] D(HttpContext context, UVS flags, string relativePath,
+		public YDB[] E(HttpContext context, Menu flags, string relativePath,
 			bool isPartOfService, NameValueCollection queryParameters)
 		{
 			string showActionStatus = null;
@@ -576,7 +577,7 @@ namespace SympholightCore.Http.Handlers.Pages
 				string statusString;
 				// Export and import share one handler; a status code of 200 is the only one
 				// treated as success.
-				string action = FHS.D(
+				string action = SympholightCore.Http.Content.HttpMediaLibraryHandler.HandleShowOrBackup(
 					context, pathHelper, backupManager, synchronizationTarget, showFileManager, false, out statusCode, out statusString, null);
 				bool success = statusCode.Equals(200);
 				if (success)
@@ -593,20 +594,20 @@ namespace SympholightCore.Http.Handlers.Pages
 				{
 					var result = !success ? new OBS(statusString, showActionErrors).K() : new RBS(statusString, showActionStatus).K();
 					context.SendAndClose(result, OPS.K(313542));
-					return VVS.buc;
+					return ContentManager.HandledResults;
 				}
 			}
 
 			bool needsSaving = modelLifetimeManager.IsDirty || ((IEditableModel)dataHubClient).IsDirty;
 			var viewData = new YUS(needsSaving, showActionErrors, showActionStatus);
-			return new EVS[]
+			return new YDB[]
 			{
-				new HVS(Title, viewData.K(), HttpStatusCode.OK, null),
+				new PageResult(Title, viewData.K(), HttpStatusCode.OK, null),
 			};
 		}
 	}
 
-	internal sealed class PTS : BVS
+	internal sealed class PTS : XDB
 	{
 		private readonly IShowFileManager showFileManager;
 		private readonly ISynchronizationTarget synchronizationTarget;
@@ -655,7 +656,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public bool K
+		public bool H
 		{
 			get
 			{
@@ -663,7 +664,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public EVS[] D(HttpContext context, UVS flags, string relativePath,
+		public YDB[] E(HttpContext context, Menu flags, string relativePath,
 			bool isPartOfService, NameValueCollection queryParameters)
 		{
 			if ((!String.IsNullOrEmpty(relativePath)) &&
@@ -733,8 +734,8 @@ namespace SympholightCore.Http.Handlers.Pages
 				spaceInfo = OPS.K(1566);
 			}
 
-			var storage = new SUS(percentUsed, spaceInfo, migrateStatus);
-			EVS result = new HVS(Title, storage.K(), HttpStatusCode.OK, null);
+			var storage = new SympholightCore.Templates.DiskSpaceTemplate(percentUsed, spaceInfo, migrateStatus);
+			YDB result = new PageResult(Title, storage.TransformText(), HttpStatusCode.OK, null);
 			return new[] { result };
 		}
 
@@ -774,7 +775,7 @@ namespace SympholightCore.Http.Handlers.Pages
 		}
 	}
 
-	internal sealed class ATS : BVS
+	internal sealed class ATS : XDB
 	{
 		private readonly IDevicesManager devicesManager;
 		private readonly string title;
@@ -804,7 +805,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public bool K
+		public bool H
 		{
 			get
 			{
@@ -812,7 +813,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public EVS[] D(HttpContext context, UVS flags, string relativePath,
+		public YDB[] E(HttpContext context, Menu flags, string relativePath,
 			bool isPartOfService, NameValueCollection queryParameters)
 		{
 			if ((!String.IsNullOrEmpty(relativePath)) &&
@@ -836,7 +837,7 @@ namespace SympholightCore.Http.Handlers.Pages
 				devicesNotSelf.Add((ILiveDevice)device);
 			}
 
-			var editor = new VUS(context.Request.HttpMethod != HttpMethod.Post);
+			var editor = new SympholightCore.Templates.ConnectedDevicesTemplate(context.Request.HttpMethod != HttpMethod.Post);
 
 			for (int index = 0; index < devicesNotSelf.Count; ++index)
 			{
@@ -919,8 +920,8 @@ namespace SympholightCore.Http.Handlers.Pages
 
 					var musterInfo = GetMusterInfo(devicesNotSelf[index], softwareVersion);
 
-					editor.ceu.Add(
-						new VUS.NUS(name,
+					editor.Devices.Add(
+						new SympholightCore.Templates.ConnectedDevicesTemplate.DeviceRow(name,
 						   softwareVersionString,
 						   hardwareString,
 						   ipAddress,
@@ -932,9 +933,9 @@ namespace SympholightCore.Http.Handlers.Pages
 						   musterInfo));
 				}
 			}
-			editor.N(OPS.K(307920));
+			editor.PushIndent(OPS.K(307920));
 
-			EVS result = new HVS(Title, editor.K(), HttpStatusCode.OK, null);
+			YDB result = new PageResult(Title, editor.TransformText(), HttpStatusCode.OK, null);
 			return new[] { result };
 		}
 

@@ -1,4 +1,4 @@
-using Torverex.Base.Threading;
+using Torverex.Contracts.Internal.Threading;
 using Torverex.Content.MediaLibrary;
 using SympholightCore.Http.Core;
 using SympholightCore.ShowManagement.Persistence;

@@ -25,7 +25,7 @@ namespace SympholightCore.SharedBlocks.Misc.Model
         /// <summary>
         /// The name is ignored and every block gets the same shared type.
         /// </summary>
-        internal override IDesignTimeBlock H(IDesignTimeWorkflowModel model, string name, double x, double y, Guid blockId, Guid parentId, WorkflowScheduleModes scheduleModes, Guid ownerId)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double x, double y, Guid blockId, Guid parentId, WorkflowScheduleModes scheduleModes, Guid ownerId)
         {
             return new DataTypeAnyDesignTimeBlock(model, x, y, blockId, parentId, scheduleModes, ownerId);
         }

@@ -25,7 +25,7 @@ namespace SympholightCore.SharedBlocks.Misc.Model
 
         public override bool CreatesInstanceBasedBlocks => false;
 
-        internal override IDesignTimeBlock H(IDesignTimeWorkflowModel model, string name, double x, double y, Guid blockId, Guid parentId, WorkflowScheduleModes scheduleModes, Guid ownerId)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double x, double y, Guid blockId, Guid parentId, WorkflowScheduleModes scheduleModes, Guid ownerId)
         {
             return new DataTypeAnyPinContainerDesignTimeBlock(model, x, y, blockId, parentId, scheduleModes, ownerId);
         }

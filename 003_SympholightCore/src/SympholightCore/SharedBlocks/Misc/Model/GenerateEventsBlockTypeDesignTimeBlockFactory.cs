@@ -24,7 +24,7 @@ namespace SympholightCore.SharedBlocks.Misc.Model
 
         public override bool CreatesInstanceBasedBlocks => false;
 
-        internal override IDesignTimeBlock H(IDesignTimeWorkflowModel model, string name, double x, double y, Guid blockId, Guid parentId, WorkflowScheduleModes scheduleModes, Guid ownerId)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double x, double y, Guid blockId, Guid parentId, WorkflowScheduleModes scheduleModes, Guid ownerId)
         {
             return new GenerateEventsDesignTimeBlock(model, x, y, blockId, parentId, scheduleModes, ownerId);
         }

@@ -101,7 +101,7 @@ namespace SympholightCore.ShowManagement.Persistence.FixtureLibrary
             {
                 var exitCode = LibraryMerger.ImportLasLibrary(_pathHelper);
                 // Any exit code other than Success registers all fixture types.
-                Initialize(exitCode != LibraryMerger.ExitCode.Success);
+                Initialize(exitCode != LibraryMerger.ExitCode.Ok);
                 LibraryImported?.Invoke(this, EventArgs.Empty);
                 _canImportLibrary = false;
             }

@@ -8,6 +8,7 @@ namespace SympholightCore.ShowManagement.Persistence.LayoutImExPort
   /// </summary>
   [Serializable]
   [XmlType("Bus")]
+  [XmlInclude(typeof(IeDmxUniverseCtrlBus))]
   public class IeControllerBus : IIeItem
   {
     #region Constructors

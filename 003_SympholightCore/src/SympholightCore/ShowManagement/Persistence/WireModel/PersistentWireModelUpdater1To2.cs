@@ -13,9 +13,9 @@ namespace SympholightCore.ShowManagement.Persistence.WireModel
     /// </summary>
     public sealed class PersistentWireModelUpdater1To2 : IPersistentModelUpdater
     {
-        private readonly LayoutModel m_layoutModel;
+        private readonly Torverex.Devices.Arrangement.LayoutModel m_layoutModel;
 
-        public PersistentWireModelUpdater1To2(LayoutModel layoutModel)
+        public PersistentWireModelUpdater1To2(Torverex.Devices.Arrangement.LayoutModel layoutModel)
         {
             m_layoutModel = layoutModel;
         }

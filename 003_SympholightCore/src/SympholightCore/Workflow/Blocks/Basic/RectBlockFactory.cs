@@ -37,12 +37,12 @@ namespace SympholightCore.Workflow.Blocks.Basic
         }
 
         /// <inheritdoc/>
-        internal override RuntimeBlock K(
+        internal override RuntimeBlock CreateRuntimeBlock(
             RuntimeWorkflowModel model,
             INotifyInitialized notify,
             Guid targetId,
             object data,
-            Model.WorkflowScheduleModes scheduleMode,
+            Workflow.Model.WorkflowScheduleModes scheduleMode,
             Guid runtimeId)
         {
             RectBlock result = null;

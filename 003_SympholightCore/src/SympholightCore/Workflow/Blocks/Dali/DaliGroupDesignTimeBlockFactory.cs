@@ -51,7 +51,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
         /// </summary>
         public override bool CreatesInstanceBasedBlocks => false;
 
-        internal override IDesignTimeBlock CreateMasterDesignTimeBlock(IDesignTimeWorkflowModel designTimeWorkflowModel, string blockName, double x, double y, Guid blockId, Guid mastertBlockId, WorkflowScheduleModes scheduleMode, Guid propertyScopeId)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel designTimeWorkflowModel, string blockName, double x, double y, Guid blockId, Guid mastertBlockId, WorkflowScheduleModes scheduleMode, Guid propertyScopeId)
         {
             // Position, ids, schedule mode and property scope are passed through unchanged.
             return new VOS(designTimeWorkflowModel, x, y, blockId, mastertBlockId, scheduleMode, propertyScopeId, _layoutModel,

@@ -52,7 +52,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
         /// Create a runtime instance of the designtime workflow block.
         /// </summary>
         /// <returns>Runtime block instance</returns>
-        internal override RuntimeBlock CreateRuntimeInstance(RuntimeWorkflowModel runtimeOwner, INotifyInitialized initHandler, Guid blockId,
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel runtimeOwner, INotifyInitialized initHandler, Guid blockId,
             object metaDataDescriptor, WorkflowScheduleModes scheduleMode, Guid instanceId)
         {
             // No workflowId is passed, so the block's default applies.

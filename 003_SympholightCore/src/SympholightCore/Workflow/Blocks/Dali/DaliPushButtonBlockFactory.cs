@@ -39,7 +39,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
         }
 
 
-        internal override RuntimeBlock CreateBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized blockInitialization, Guid blockId, object propertyScopeId, WorkflowScheduleModes scheduleMode, Guid codeModuleId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized blockInitialization, Guid blockId, object propertyScopeId, WorkflowScheduleModes scheduleMode, Guid codeModuleId)
         {
             DaliPushButtonBlock ossTargetBlock = null;
             // Returns null when no block has this id or the block is not an ESS.

@@ -16,7 +16,7 @@ namespace SympholightCore.Workflow.Blocks.Math
         /// </summary>
         public static MultiplyRuntimeBlockFactory Instance = new MultiplyRuntimeBlockFactory();
 
-        internal override RuntimeBlock Create(RuntimeWorkflowModel owner, INotifyInitialized creator, System.Guid id, object lastModificationToken, Model.WorkflowScheduleModes scheduleMode, System.Guid runtimeId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized creator, System.Guid id, object lastModificationToken, Workflow.Model.WorkflowScheduleModes scheduleMode, System.Guid runtimeId)
         {
             return new MultiplyRuntimeBlock(owner, creator, id, lastModificationToken, scheduleMode, runtimeId);
         }

@@ -24,7 +24,7 @@ namespace SympholightCore.Workflow.Blocks.Misc
 
         public override bool CreatesInstanceBasedBlocks => false;
 
-        internal override IDesignTimeBlock Create(IDesignTimeWorkflowModel parent, string name, double x, double y, Guid outputConnection, Guid parentId, WorkflowScheduleModes scheduleMode, Guid id)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel parent, string name, double x, double y, Guid outputConnection, Guid parentId, WorkflowScheduleModes scheduleMode, Guid id)
         {
             // Each new block is handed the stored configuration.
             return new AstronomicTriggerDesignTimeBlock(parent, x, y, outputConnection, parentId, scheduleMode, id, configuration);

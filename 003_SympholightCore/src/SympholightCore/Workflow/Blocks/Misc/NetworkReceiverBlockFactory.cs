@@ -15,7 +15,7 @@ namespace SympholightCore.Workflow.Blocks.Misc
             this.udpReceiverPort = udpReceiverPort;
         }
 
-        internal override RuntimeBlock Create(RuntimeWorkflowModel model, INotifyInitialized isInitializedCallback, Guid definitionId, object parent, WorkflowScheduleModes schedule, Guid instanceId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized isInitializedCallback, Guid definitionId, object parent, WorkflowScheduleModes schedule, Guid instanceId)
         {
             return new RuntimeNetworkReceiverBlock(model, isInitializedCallback, definitionId, parent, this.udpReceiverPort, schedule, instanceId);
         }

@@ -12,7 +12,7 @@ namespace SympholightCore.Workflow.Blocks.Misc
         {
         }
 
-        internal override RuntimeBlock Create(RuntimeWorkflowModel model, INotifyInitialized isInitializedCallback, Guid definitionId, object parent, WorkflowScheduleModes schedule, Guid instanceId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized isInitializedCallback, Guid definitionId, object parent, WorkflowScheduleModes schedule, Guid instanceId)
         {
             return new RuntimeNetworkSenderBlock(model, isInitializedCallback, definitionId, parent, schedule, instanceId);
         }

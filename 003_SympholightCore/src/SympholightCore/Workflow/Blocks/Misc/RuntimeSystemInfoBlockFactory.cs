@@ -43,7 +43,7 @@ namespace SympholightCore.Workflow.Blocks.Misc
             this.content = content;
         }
 
-        internal override RuntimeBlock Create(RuntimeWorkflowModel model, INotifyInitialized isInitializedCallback, Guid definitionId, object parent, WorkflowScheduleModes schedule, Guid instanceId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized isInitializedCallback, Guid definitionId, object parent, WorkflowScheduleModes schedule, Guid instanceId)
         {
             return new RuntimeSystemInfoBlock(
                 model,

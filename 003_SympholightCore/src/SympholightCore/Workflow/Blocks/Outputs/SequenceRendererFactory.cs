@@ -24,7 +24,7 @@ namespace SympholightCore.Workflow.Blocks.Outputs
         /// Returns null when the design-time model has no block with this id, so callers must
         /// handle a missing renderer.
         /// </summary>
-        internal override RuntimeBlock CreateBlockInternal(RuntimeWorkflowModel model, INotifyInitialized notificationCallback, System.Guid id,
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized notificationCallback, System.Guid id,
             object targetId, WorkflowScheduleModes scheduleMode, System.Guid targetCollectionId)
         {
             SequenceRenderer renderer = null;

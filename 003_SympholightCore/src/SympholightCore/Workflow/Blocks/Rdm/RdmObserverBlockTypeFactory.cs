@@ -26,7 +26,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm
         /// <summary>
         /// Creates and returns a <see cref="RdmObserverBlock"/>.
         /// </summary>
-        internal override RuntimeBlock Create( RuntimeWorkflowModel outerWorkflow, INotifyInitialized notifyInitializationHandler, Guid templateBlockID, object castResult, WorkflowScheduleModes scheduleMode, Guid userData )
+        internal override RuntimeBlock CreateRuntimeBlock( RuntimeWorkflowModel outerWorkflow, INotifyInitialized notifyInitializationHandler, Guid templateBlockID, object castResult, WorkflowScheduleModes scheduleMode, Guid userData )
         {
             // Every block made by this factory gets the same updater cache, which lets blocks that
             // watch the same group share one updater.

@@ -55,7 +55,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm
             this.syncTarget = syncTarget ?? throw new ArgumentNullException(Strings.SharedSnippets.ActionArgumentNull);
         }
 
-        internal override IDesignTimeBlock CreateDesignTimeBlock(IDesignTimeWorkflowModel model, string name, double xPosition, double yPosition, Guid blockType, Guid id, WorkflowScheduleModes scheduleMode, Guid workflowId)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double xPosition, double yPosition, Guid blockType, Guid id, WorkflowScheduleModes scheduleMode, Guid workflowId)
         {
             // Each call hands the same manager, layout model, sync target and log service to the
             // new block, so all blocks from one factory share them.

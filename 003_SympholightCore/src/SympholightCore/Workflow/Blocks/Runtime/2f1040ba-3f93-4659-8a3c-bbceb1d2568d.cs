@@ -75,7 +75,7 @@ namespace SympholightCore.Workflow.Blocks.Runtime
 			engineCore = core;
 		}
 
-		internal override RuntimeBlock H(RuntimeWorkflowModel workflow, INotifyInitialized initializer, Guid id, object tag, WorkflowScheduleModes scheduleMode, Guid parentId)
+		internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflow, INotifyInitialized initializer, Guid id, object tag, WorkflowScheduleModes scheduleMode, Guid parentId)
 		{
 			return new StartupTriggerRuntimeBlock(workflow, initializer, id, tag, showFileManager, engineCore, scheduleMode, parentId);
 		}
@@ -152,7 +152,7 @@ namespace SympholightCore.Workflow.Blocks.Runtime
 		{
 		}
 
-		internal override RuntimeBlock H(RuntimeWorkflowModel workflow, INotifyInitialized initializer, Guid id, object tag, WorkflowScheduleModes scheduleMode, Guid parentId)
+		internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflow, INotifyInitialized initializer, Guid id, object tag, WorkflowScheduleModes scheduleMode, Guid parentId)
 		{
 			return new JunctionRuntimeBlock(workflow, initializer, id, tag, scheduleMode, parentId);
 		}
@@ -364,7 +364,7 @@ namespace SympholightCore.Workflow.Blocks.Runtime
 		{
 		}
 
-		internal override RuntimeBlock H(RuntimeWorkflowModel workflow, INotifyInitialized initializer, Guid id, object tag, WorkflowScheduleModes scheduleMode, Guid parentId)
+		internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflow, INotifyInitialized initializer, Guid id, object tag, WorkflowScheduleModes scheduleMode, Guid parentId)
 		{
 			return new AddSubtractRuntimeBlock(workflow, initializer, id, tag, scheduleMode, parentId);
 		}
@@ -626,7 +626,7 @@ namespace SympholightCore.Workflow.Blocks.Runtime
 			dateTimeProvider = provider;
 		}
 
-		internal override RuntimeBlock H(RuntimeWorkflowModel workflow, INotifyInitialized initializer, Guid id, object tag, WorkflowScheduleModes scheduleMode, Guid parentId)
+		internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflow, INotifyInitialized initializer, Guid id, object tag, WorkflowScheduleModes scheduleMode, Guid parentId)
 		{
 			return new TimeTriggerRuntimeBlock(workflow, initializer, id, tag, scheduleMode, parentId, dateTimeProvider);
 		}

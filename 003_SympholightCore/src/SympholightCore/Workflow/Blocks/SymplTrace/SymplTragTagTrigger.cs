@@ -69,7 +69,7 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace
         /// <summary>
         /// Opprett en designtidsrepresentasjon av denne blokken
         /// </summary>
-        internal override IDesignTimeBlock Create(
+        internal override IDesignTimeBlock CreateBlockCore(
             IDesignTimeWorkflowModel parentModel,
             string? variantName,
             double x,

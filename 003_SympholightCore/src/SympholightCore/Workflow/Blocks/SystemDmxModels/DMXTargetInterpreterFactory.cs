@@ -338,7 +338,7 @@ namespace SympholightCore.Workflow.Blocks.SystemDmxModels
 		/// <param name="scheduleMode">The schedule determining how to run this block.</param>
 		/// <param name="scheduleId">An sceduler ID.</param>
 		/// <returns>A new block of this type.</returns>
-		internal override IDesignTimeBlock CreateInstance(IDesignTimeWorkflowModel targetModel,
+		internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel targetModel,
 		                                                  string blockId,
 		                                                  double left,
 		                                                  double top,

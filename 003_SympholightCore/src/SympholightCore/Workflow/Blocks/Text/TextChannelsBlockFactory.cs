@@ -33,7 +33,7 @@ namespace SympholightCore.Workflow.Blocks.Text
         /// <summary>
         /// The targetId argument is ignored.
         /// </summary>
-        internal override IDesignTimeBlock CreateBlockInternal(IDesignTimeWorkflowModel model, string targetId, double x, double y, Guid id, Guid lineId, WorkflowScheduleModes scheduleMode, Guid collectionId)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string targetId, double x, double y, Guid id, Guid lineId, WorkflowScheduleModes scheduleMode, Guid collectionId)
         {
             return new TextChannelsBlock(model, x, y, id, lineId, scheduleMode, collectionId);
         }

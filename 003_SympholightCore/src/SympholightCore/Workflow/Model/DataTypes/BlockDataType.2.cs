@@ -1,6 +1,6 @@
 using Torverex.Base.Extensions;
 using SympholightCore.Workflow.Engine;
-using SympholightCore.Workflow.Model.Blocks;
+using SympholightCore.Workflow.Model.DataTypes;
 
 namespace SympholightCore.Workflow.Model.DataTypes
 {

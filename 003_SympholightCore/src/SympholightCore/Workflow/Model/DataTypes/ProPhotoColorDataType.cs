@@ -1,7 +1,7 @@
 namespace SympholightCore.Workflow.Model.DataTypes
 {
     using System;
-    using Torverex.Base.Data.Rendering;
+    using Torverex.Scripting.Compatibility;
     using Torverex.Base.Data.Serialization;
     using SympholightCore.Workflow.Engine;
     using SympholightCore.Workflow.Model.Descriptors;

@@ -9,7 +9,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
     /// This is a base class for block data types that apply a common serializer to represent design time values as text.
     /// </summary>
     /// <typeparam name="T">The .NET class or struct type that is used for design time and runtime values</typeparam>
-    internal abstract class SerializerBlockDataTypeBase<T> : BlockDataTypeBase<T, T>
+    internal abstract class SerializerBlockDataTypeBase<T> : A.BlockDataType<T, T>
     {
         /// <summary>
         /// The same serializer handles design-time and runtime text, so both forms of a value are
@@ -84,27 +84,27 @@ namespace SympholightCore.Workflow.Model.DataTypes
         /// A changed value is pushed straight back into the runtime property, scoped to the owner
         /// that caused the change.
         /// </summary>
-        protected sealed override void OnPropertyValueChanged(T value, RuntimeBlockProperty<T> runtimeProperty, object owner)
+        protected sealed override void ApplyValue(T value, RuntimeBlockProperty<T> runtimeProperty, object owner)
         {
             runtimeProperty.UpdatePropertyFromOwner(owner, value);
         }
 
-        protected override bool CanConvertRuntimeType(Type type)
+        protected override bool CanConvertFromRuntime(Type type)
         {
             return CanConvert(type);
         }
 
-        protected override bool CanConvertDesignType(Type type)
+        protected override bool CanConvertFromDesignTime(Type type)
         {
             return CanConvert(type);
         }
 
-        protected override object ConvertDesignValue<TValue>(TValue value)
+        protected override object ConvertFromDesignTime<TValue>(TValue value)
         {
             return ConvertRuntime(value);
         }
 
-        protected override object ConvertRuntimeValue<TValue>(TValue value)
+        protected override object ConvertFromRuntime<TValue>(TValue value)
         {
             return ConvertRuntime(value);
         }

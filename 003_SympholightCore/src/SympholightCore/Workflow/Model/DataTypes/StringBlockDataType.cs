@@ -45,7 +45,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
         public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, BlockPropertyDescriptor description)
         {
             var typedDescription = (BlockPropertyDescriptor<string, string>)description;
-            return new DesignTimeStringBlockProperty(typedDescription, owner, typedDescription.InitialValue);
+            return new A.KNX(typedDescription, owner, typedDescription.InitialValue);
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
         /// <returns>A design time data port</returns>
         public override IDesignTimePort CreateDesignTimeInstance(IDesignTimeBlock owner, IPortDescriptor description)
         {
-            return new DesignTimeDataPort((DataPortDescriptor)description, owner);
+            return new A.MVM((DataPortDescriptor)description, owner);
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
         public override RuntimeBlockProperty CreateRuntimeInstance(RuntimeBlock owner, BlockPropertyDescriptor propertyDescriptor)
         {
             var typedDescription = (BlockPropertyDescriptor<string, string>)propertyDescriptor;
-            return new StringRuntimeBlockProperty(owner, typedDescription, typedDescription.InitialValue);
+            return new Engine.StringBlockProperty(owner, typedDescription, typedDescription.InitialValue);
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
         /// </summary>
         /// <param name="propertyDescriptor">A property descriptor that can be used during design</param>
         /// <returns>A property descriptor that can be used at runtime</returns>
-        public override BlockPropertyDescriptor FixedForRuntime(BlockPropertyDescriptor propertyDescriptor)
+        public override BlockPropertyDescriptor CreateConvertedDescriptor(BlockPropertyDescriptor propertyDescriptor)
         {
             // The runtime descriptor lists the property's declared type in place of this
             // design-time string type. For example, {String, X} with Type Y becomes {X, Y}. The
@@ -106,7 +106,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
             {
                 // The range Min and Max are cast to string, so a range attribute with non-string
                 // bounds throws here.
-                initialValue = StringifyRange<string>(initialValue, (string)attr.Min, (string)attr.Max);
+                initialValue = Clamp(initialValue, (string)attr.Min, (string)attr.Max);
             }
 
             var runtimeDescriptor = new StringBlockPropertyDescriptor(

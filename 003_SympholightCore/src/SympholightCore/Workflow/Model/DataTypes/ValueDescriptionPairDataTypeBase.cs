@@ -29,7 +29,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
         {
             // The cast throws unless the descriptor's design and runtime types are both exactly T.
             var typedDescription = (BlockPropertyDescriptor<T, T>)description;
-            return new DesignTimeValueDescriptionPairBlockProperty<T>(typedDescription, owner, typedDescription.InitialValue);
+            return new A.JNX<T>(typedDescription, owner, typedDescription.InitialValue);
         }
 
         public override RuntimePort CreateRuntimeInstance(RuntimeBlock owner, IPortDescriptor portDescriptor, IPortAttribute[] portAttributes)
@@ -40,14 +40,14 @@ namespace SympholightCore.Workflow.Model.DataTypes
         public override RuntimeBlockProperty CreateRuntimeInstance(RuntimeBlock owner, BlockPropertyDescriptor description)
         {
             var typedDescription = (BlockPropertyDescriptor<T, T>)description;
-            return new ValueDescriptionPairRuntimeBlockProperty<T>(owner, typedDescription, typedDescription.InitialValue);
+            return new Engine.EnumBlockProperty<T>(owner, typedDescription, typedDescription.InitialValue);
         }
 
         /// <summary>
         /// No runtime copy is needed because design and runtime share T. The method only verifies
         /// the descriptor type and returns the same instance.
         /// </summary>
-        public override BlockPropertyDescriptor FixedForRuntime(BlockPropertyDescriptor propertyDescriptor)
+        public override BlockPropertyDescriptor CreateConvertedDescriptor(BlockPropertyDescriptor propertyDescriptor)
         {
             var typedDescription = propertyDescriptor as BlockPropertyDescriptor<T, T>;
             if (typedDescription == null)

@@ -307,9 +307,7 @@ namespace SympholightCore.Workflow.Model.Descriptors
         /// </summary>
         internal sealed override RuntimeBlockProperty CreateRuntimeInstance(RuntimeBlock owner)
         {
-            // The data type must also implement the runtime interface, otherwise this cast throws
-            // InvalidCastException.
-            return ((IRuntimeBlockDataType<TDesignTimeValueType, TRuntimeValueType>)Type).CreateRuntimeInstance(owner, this);
+            return Type.CreateRuntimeInstance(owner, this);
         }
 
         /// <summary>

@@ -8,6 +8,6 @@ namespace SympholightCore.Workflow.Model.Descriptors {
 		/// <summary>
 		/// The singleton boolean data type instance.
 		/// </summary>
-		public static readonly ValueTypeBlockDataType<bool> Type = BoolDataType.Instance;
+		public static readonly IBlockDataType<bool, bool> Type = A.BoolBlockDataType.Instance;
 	}
 }

@@ -85,11 +85,9 @@ namespace SympholightCore.Workflow.Model.Descriptors
 			return DataType.CreateDesignTimeInstance(owner, this);
 		}
 
-		internal override RuntimePort CreateRuntimePort(RuntimeBlock owner, IPortAttribute[] attributes)
+		internal override RuntimePort CreateRuntimePortInstance(RuntimeBlock owner, IPortAttribute[] attributes)
 		{
-			// The runtime port needs the data type to also implement IRuntimeBlockDataType,
-			// otherwise this cast throws.
-			return ((IRuntimeBlockDataType<TDesignTimeValueType, TRuntimeValueType>)DataType).CreateRuntimePort(owner, this, attributes);
+			return DataType.CreateRuntimeInstance(owner, this, attributes);
 		}
 	}
 }

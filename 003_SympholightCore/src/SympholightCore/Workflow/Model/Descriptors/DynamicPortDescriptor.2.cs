@@ -69,15 +69,15 @@ namespace SympholightCore.Workflow.Model.Descriptors
                 return ((IBX)dataType).K(block, (IPortDescriptor)this, attributes);
             }
 
-            return this.E(block, attributes);
+            return this.CreateRuntimePortInstance(block, attributes);
         }
 
         /// <summary>
-        /// Default path: the runtime port uses the descriptor's DataType, which must implement IBX.
+        /// Default path: the runtime port is made by the descriptor's DataType.
         /// </summary>
-        internal override RuntimePort E(RuntimeBlock block, IPortAttribute[] attributes)
+        internal override RuntimePort CreateRuntimePortInstance(RuntimeBlock block, IPortAttribute[] attributes)
         {
-            return ((IBX)this.DataType).K(block, (IPortDescriptor)this, attributes);
+            return this.DataType.CreateRuntimeInstance(block, this, attributes);
         }
     }
 }

@@ -31,10 +31,10 @@ namespace SympholightCore.Workflow.Model.Descriptors
             return new DesignTimeEventInPort(this, owner);
         }
 
-        internal override RuntimePort CreateRuntimePort(RuntimeBlock owner, IPortAttribute[] attributes)
+        internal override RuntimePort CreateRuntimePortInstance(RuntimeBlock owner, IPortAttribute[] attributes)
         {
             // Runtime event input port, built with the attributes given for this block instance.
-            return new EventInPort(owner, this, attributes);
+            return new RuntimeEventInPort(owner, this, attributes);
         }
 
         #endregion

@@ -19,9 +19,9 @@ namespace SympholightCore.Workflow.Model.Descriptors
         /// <summary>
         /// Runtime event output port, built with the attributes given for this block instance.
         /// </summary>
-        internal override RuntimePort CreateRuntimePort(RuntimeBlock owner, IPortAttribute[] attributes)
+        internal override RuntimePort CreateRuntimePortInstance(RuntimeBlock owner, IPortAttribute[] attributes)
         {
-            return new EventOutPort(owner, this, attributes);
+            return new RuntimeEventOutPort(owner, this, attributes);
         }
 	}
 }

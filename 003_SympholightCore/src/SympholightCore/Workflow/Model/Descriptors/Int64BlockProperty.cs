@@ -8,6 +8,6 @@ namespace SympholightCore.Workflow.Model.Descriptors {
 		/// <summary>
 		/// The singleton 64-bit integer data type instance.
 		/// </summary>
-		public static readonly ValueTypeBlockDataType<long> Type = Int64DataType.Instance;
+		public static readonly IBlockDataType<long, long> Type = A.Int64BlockDataType.Instance;
 	}
 }

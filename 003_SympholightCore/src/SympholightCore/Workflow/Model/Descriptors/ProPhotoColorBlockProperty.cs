@@ -1,4 +1,4 @@
-using Torverex.Base.Data.Rendering;
+using Torverex.Scripting.Compatibility;
 using SympholightCore.Workflow.Model.DataTypes;
 
 namespace SympholightCore.Workflow.Model.Descriptors {

@@ -8,6 +8,6 @@ namespace SympholightCore.Workflow.Model.Descriptors {
 		/// <summary>
 		/// The singleton string data type instance.
 		/// </summary>
-		public static readonly ValueTypeBlockDataType<string> Type = StringDataType.Instance;
+		public static readonly IBlockDataType<string, string> Type = StringBlockDataType.Instance;
 	}
 }

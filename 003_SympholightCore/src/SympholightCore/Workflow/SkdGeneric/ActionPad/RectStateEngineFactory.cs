@@ -22,7 +22,7 @@ namespace SympholightCore.Workflow.SkdGeneric.ActionPad
       this.mDesignTimeWorkflowModel = designTimeWorkflowModel;
     }
 
-    internal override RuntimeBlock OnCreateBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized notifyInitialized, Guid blockId,
+    internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized notifyInitialized, Guid blockId,
       object createConfig, WorkflowScheduleModes scheduleMode, Guid processId)
     {
       RectStateEngine rectStateEngine = null;

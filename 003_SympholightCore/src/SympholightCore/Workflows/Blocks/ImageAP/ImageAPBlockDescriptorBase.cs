@@ -31,7 +31,7 @@ namespace SympholightCore.Workflows.Blocks.ImageAP
             mMediaManager = mediaManager;
         }
 
-        internal override RuntimeBlock CreateInstance(RuntimeWorkflowModel model, INotifyInitialized initialized, Guid instanceId, object obj, WorkflowScheduleModes scheduleMode, Guid sessionKey)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized initialized, Guid instanceId, object obj, WorkflowScheduleModes scheduleMode, Guid sessionKey)
         {
             ImageAPBlock block = null;
 

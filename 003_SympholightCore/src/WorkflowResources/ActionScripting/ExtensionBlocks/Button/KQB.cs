@@ -28,7 +28,7 @@ namespace WorkflowResources.ActionScripting.ExtensionBlocks.Button
             _ownerWorkflow = ownerWorkflow;
         }
 
-        internal override RuntimeBlock H(RuntimeWorkflowModel ownerWorkflow, INotifyInitialized notifyInitialized,
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel ownerWorkflow, INotifyInitialized notifyInitialized,
             Guid runtimeBlockId, object userData, WorkflowScheduleModes scheduleMode, Guid refBlockId)
         {
             XQB result = null;

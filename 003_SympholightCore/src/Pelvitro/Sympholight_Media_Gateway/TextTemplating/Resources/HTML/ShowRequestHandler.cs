@@ -242,7 +242,7 @@ internal sealed class ShowRequestHandler : IHttpRequestHandler
             else
             {
                 // The MIME type comes from the file extension in the URL.
-                context.P(content, MimeTypeUtility.GetMimeType(urlPath));
+                context.SendAndClose(content, MimeTypeUtility.GetMimeType(urlPath));
             }
         }
         else if (urlPath.StartsWith(@"\media\", StringComparison.Ordinal))
@@ -256,7 +256,7 @@ internal sealed class ShowRequestHandler : IHttpRequestHandler
             }
             else
             {
-                context.P(content, MimeTypeUtility.GetMimeType(urlPath));
+                context.SendAndClose(content, MimeTypeUtility.GetMimeType(urlPath));
             }
 
         }
@@ -271,7 +271,7 @@ internal sealed class ShowRequestHandler : IHttpRequestHandler
             }
             else
             {
-                context.P(content, MimeTypeUtility.GetMimeType(urlPath));
+                context.SendAndClose(content, MimeTypeUtility.GetMimeType(urlPath));
             }
         }
         else if (urlPath.StartsWith(@"\images\", StringComparison.Ordinal))
@@ -287,7 +287,7 @@ internal sealed class ShowRequestHandler : IHttpRequestHandler
             }
             else
             {
-                context.P(content, mimeType);
+                context.SendAndClose(content, mimeType);
             }
         }
         else if (urlPath.StartsWith(@"\downloads\", StringComparison.Ordinal))
@@ -303,7 +303,7 @@ internal sealed class ShowRequestHandler : IHttpRequestHandler
             }
             else
             {
-                context.P(content, MimeTypeUtility.GetMimeType(urlPath));
+                context.SendAndClose(content, MimeTypeUtility.GetMimeType(urlPath));
             }
         }
         else if (urlPath.StartsWith(@"\download\", StringComparison.Ordinal))

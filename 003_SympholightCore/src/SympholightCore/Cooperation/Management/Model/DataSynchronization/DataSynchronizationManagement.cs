@@ -111,7 +111,7 @@ namespace SympholightCore.Cooperation.Management.Model.DataSynchronization
         /// #->Client Methods
         /// CooperationInstances are added or removed.
         /// </summary>
-        public void CooperationInstancesChanged(object sender, Torverex.Base.Utils.ListChangedEventArgs<ManagedCooperationDevice> e)
+        public void CooperationInstancesChanged(object sender, Torverex.Contracts.Internal.EventArgs.ListChangedEventArgs<ManagedCooperationDevice> e)
         {
         }
 
@@ -119,7 +119,7 @@ namespace SympholightCore.Cooperation.Management.Model.DataSynchronization
         /// Method notifies all stores if some instances have changed affinity.
         /// </summary>
         /// <param name="e"></param>
-        public void SyncAffinityChanged(Torverex.Base.Utils.ListChangedEventArgs<Guid> e)
+        public void SyncAffinityChanged(Torverex.Contracts.Internal.EventArgs.ListChangedEventArgs<Guid> e)
         {
             // Affinity changes are dropped while cooperation is disabled; stores are not updated
             // later when it is enabled.

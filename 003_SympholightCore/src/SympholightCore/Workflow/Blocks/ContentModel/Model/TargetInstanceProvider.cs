@@ -1,4 +1,4 @@
-using Torverex.Base.Threading;
+using Torverex.Contracts.Internal.Threading;
 using Torverex.Content.Model;
 using Torverex.Contracts.Internal;
 using SympholightCore.Workflow.Model;

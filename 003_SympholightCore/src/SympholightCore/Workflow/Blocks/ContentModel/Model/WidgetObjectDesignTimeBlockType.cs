@@ -32,7 +32,7 @@ namespace SympholightCore.Workflow.Blocks.ContentModel.Model
             get { return false; }
         }
 
-        internal override IDesignTimeBlock CreateDesignTimeBlock(IDesignTimeWorkflowModel workflow, string version,
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflow, string version,
             double xCoordinate, double yCoordinate,
             Guid id, Guid properties, WorkflowScheduleModes schedulingMode, Guid typeId)
         {

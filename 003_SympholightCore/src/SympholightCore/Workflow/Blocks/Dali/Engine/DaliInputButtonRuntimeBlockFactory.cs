@@ -49,7 +49,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
         /// <summary>
         /// Returns null when the design-time model has no matching block for this id.
         /// </summary>
-        internal override RuntimeBlock H(RuntimeWorkflowModel workflowModel, INotifyInitialized initializedNotifier,
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized initializedNotifier,
             Guid blockId, object blockData, WorkflowScheduleModes scheduleMode, Guid instanceId)
         {
             DaliInputButtonRuntimeBlock bIOEInputStateRuntimeBlock = null;

@@ -23,7 +23,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine {
             _workflow = workflow;
         }
 
-        internal override RuntimeBlock K(RuntimeWorkflowModel model, INotifyInitialized
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized
             notifier, Guid id, object groupObject, WorkflowScheduleModes scheduleMode, Guid guid) {
             RuntimeBlock blockRef = null;
             MOS blockModel = (MOS)

@@ -51,7 +51,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
             _systemModel = systemModel;
         }
 
-        internal override RuntimeBlock H(RuntimeWorkflowModel workflowModel, INotifyInitialized initializedNotifier,
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized initializedNotifier,
             Guid blockId, object blockData, WorkflowScheduleModes scheduleMode, Guid instanceId)
         {
             return new DaliObserverRuntimeBlock(workflowModel, initializedNotifier, SFB.ayl, blockId, blockData,

@@ -43,7 +43,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
         /// Returns null when the block id is not found or the found block is not a
         /// DaliGroupLevelBlockModel, so callers must handle a missing block.
         /// </summary>
-        internal override RuntimeBlock CreateParentedRuntimeBlock(RuntimeWorkflowModel runtimeWorkflowModel, INotifyInitialized notifyInitParent, Guid blockId, object parameter, WorkflowScheduleModes workflowScheduleMode, Guid parentWorkFlowInstanceId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel runtimeWorkflowModel, INotifyInitialized notifyInitParent, Guid blockId, object parameter, WorkflowScheduleModes workflowScheduleMode, Guid parentWorkFlowInstanceId)
         {
             DaliGroupLevelBlockModel daliGroupLevelBlockModel = _designTimeWorkflowModel.FindBlockByBlockId(blockId) as DaliGroupLevelBlockModel;
             RuntimeDaliGroupLevelBlock runtimeDaliGroupLevelBlock = null;

@@ -35,7 +35,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
             this.externDaliMgr = externDaliMgr;
         }
 
-        internal override RuntimeBlock Create(
+        internal override RuntimeBlock CreateRuntimeBlock(
             RuntimeWorkflowModel workflowModel,
             INotifyInitialized initializer,
             Guid blockId,

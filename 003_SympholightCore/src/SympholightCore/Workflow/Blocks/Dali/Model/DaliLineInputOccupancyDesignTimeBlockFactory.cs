@@ -42,7 +42,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
 
         public override bool CreatesInstanceBasedBlocks => true;
 
-        internal override IDesignTimeBlock Manufacture(IDesignTimeWorkflowModel model, string displayName, double x, double y, Guid diagramGuid, Guid id, WorkflowScheduleModes scheduleMode, Guid scheduleGuid) => new DaliLineInputOccupancyDesignTimeBlock(model, DaliLineInputOccupancyBlock.BlockDefinition, displayName, x, y, diagramGuid, id, scheduleMode, scheduleGuid);
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string displayName, double x, double y, Guid diagramGuid, Guid id, WorkflowScheduleModes scheduleMode, Guid scheduleGuid) => new DaliLineInputOccupancyDesignTimeBlock(model, DaliLineInputOccupancyBlock.BlockDefinition, displayName, x, y, diagramGuid, id, scheduleMode, scheduleGuid);
 
         /// <summary>
         /// The category is copied before the name is set so the shared static category keeps its

@@ -37,7 +37,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
 
         public override bool CreatesInstanceBasedBlocks => true;
 
-        internal override IDesignTimeBlock Manufacture(IDesignTimeWorkflowModel model, string displayName, double x, double y, Guid diagramGuid, Guid id, WorkflowScheduleModes scheduleMode, Guid scheduleGuid) => new DaliLineInputPushButtonDesignTimeBlock(model, DaliLineInputPushButtonBlock.BlockDefinition, displayName, x, y, diagramGuid, id, scheduleMode, scheduleGuid);
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string displayName, double x, double y, Guid diagramGuid, Guid id, WorkflowScheduleModes scheduleMode, Guid scheduleGuid) => new DaliLineInputPushButtonDesignTimeBlock(model, DaliLineInputPushButtonBlock.BlockDefinition, displayName, x, y, diagramGuid, id, scheduleMode, scheduleGuid);
 
         /// <summary>
         /// The static category is copied so that renaming one line's category leaves the shared one

@@ -47,7 +47,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Runtime
             _externalDaliManager = externalDaliManager;
         }
 
-        internal override RuntimeBlock CreateBlock(RuntimeWorkflowModel owner, INotifyInitialized attachedToRuntimeModelOwner, Guid blockId, object usagePath, WorkflowScheduleModes scheduleMode, Guid modelVersion)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized attachedToRuntimeModelOwner, Guid blockId, object usagePath, WorkflowScheduleModes scheduleMode, Guid modelVersion)
         {
             RuntimeDaliGroupBlock runtimeBlock = null;
 
@@ -248,7 +248,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Runtime
             _externalDaliManager = externalDaliManager;
         }
 
-        internal override RuntimeBlock CreateBlock(RuntimeWorkflowModel owner, INotifyInitialized attachedToRuntimeModelOwner, Guid blockId, object usagePath, WorkflowScheduleModes scheduleMode, Guid modelVersion)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized attachedToRuntimeModelOwner, Guid blockId, object usagePath, WorkflowScheduleModes scheduleMode, Guid modelVersion)
         {
             RuntimeDaliLightSensorBlock runtimeBlock = null;
 
@@ -563,7 +563,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Runtime
             _systemModel = systemModel;
         }
 
-        internal override RuntimeBlock CreateBlock(RuntimeWorkflowModel owner, INotifyInitialized attachedToRuntimeModelOwner, Guid blockId, object usagePath, WorkflowScheduleModes scheduleMode, Guid modelVersion)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized attachedToRuntimeModelOwner, Guid blockId, object usagePath, WorkflowScheduleModes scheduleMode, Guid modelVersion)
         {
             var description = default(string);
             return new RuntimeDaliObserverBlock(owner, attachedToRuntimeModelOwner, DaliObserverBlockDefinition.Type, blockId, usagePath, scheduleMode, modelVersion, _externalDaliManager, _layoutManager, _systemModel, description);

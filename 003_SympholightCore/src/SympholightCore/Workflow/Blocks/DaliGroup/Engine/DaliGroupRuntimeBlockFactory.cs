@@ -39,7 +39,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Engine
 
         #region Overrides of RuntimeBlockFactory
 
-        internal override RuntimeBlock Create( RuntimeWorkflowModel aSchedule,
+        internal override RuntimeBlock CreateRuntimeBlock( RuntimeWorkflowModel aSchedule,
                                                             INotifyInitialized aNotifyScheduleParentInitialized,
                                                             Guid creatingBlockInstanceRef, object aState,
                                                             WorkflowScheduleModes aMode, Guid originalBlockInstanceRef )

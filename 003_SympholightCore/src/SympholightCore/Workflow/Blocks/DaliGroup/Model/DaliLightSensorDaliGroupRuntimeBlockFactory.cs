@@ -47,7 +47,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
 
         #region Overrides of RuntimeBlockFactory
 
-        internal override RuntimeBlock Create(RuntimeWorkflowModel rws, INotifyInitialized notifyInitialized, Guid creatingBlockInstanceRef, object state, WorkflowScheduleModes mode, Guid originalBlockInstanceRef)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel rws, INotifyInitialized notifyInitialized, Guid creatingBlockInstanceRef, object state, WorkflowScheduleModes mode, Guid originalBlockInstanceRef)
         {
             DaliLightSensorDaliGroupRuntimeBlock daliAnalogBlock = null;
 

@@ -153,7 +153,7 @@ namespace SympholightCore.Workflow.Blocks.Data.Communication
             }
         }
 
-        public SmtpRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized creator, System.Guid blockId, object lastModificationToken, Model.WorkflowScheduleModes scheduleMode, System.Guid runtimeId)
+        public SmtpRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized creator, System.Guid blockId, object lastModificationToken, Workflow.Model.WorkflowScheduleModes scheduleMode, System.Guid runtimeId)
             : base(owner, creator, SmtpDescriptor.Descriptor, blockId, lastModificationToken, scheduleMode, runtimeId)
         {
         }

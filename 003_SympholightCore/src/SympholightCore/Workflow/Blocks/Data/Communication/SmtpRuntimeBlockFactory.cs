@@ -13,7 +13,7 @@ namespace SympholightCore.Workflow.Blocks.Data.Communication
         /// </summary>
         public static SmtpRuntimeBlockFactory Instance = new SmtpRuntimeBlockFactory();
 
-        internal override RuntimeBlock Create(RuntimeWorkflowModel owner, INotifyInitialized creator, System.Guid id, object lastModificationToken, Model.WorkflowScheduleModes scheduleMode, System.Guid runtimeId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized creator, System.Guid id, object lastModificationToken, Workflow.Model.WorkflowScheduleModes scheduleMode, System.Guid runtimeId)
         {
             return new SmtpRuntimeBlock(owner, creator, id, lastModificationToken, scheduleMode, runtimeId);
         }

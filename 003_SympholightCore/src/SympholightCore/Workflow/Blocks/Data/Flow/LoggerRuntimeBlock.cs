@@ -12,7 +12,7 @@ namespace SympholightCore.Workflow.Blocks.Data.Flow
         /// <summary>
         /// The DataOut port is resolved once, here in the constructor.
         /// </summary>
-        public LoggerRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized creator, System.Guid blockId, object lastModificationToken, Model.WorkflowScheduleModes scheduleMode, System.Guid runtimeId)
+        public LoggerRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized creator, System.Guid blockId, object lastModificationToken, Workflow.Model.WorkflowScheduleModes scheduleMode, System.Guid runtimeId)
             : base(owner, creator, LoggerDescriptor.Descriptor, blockId, lastModificationToken, scheduleMode, runtimeId)
         {
             _dataOutPort = GetPort<string, string>(LoggerDescriptor.DataOut);

@@ -91,7 +91,7 @@ namespace SympholightCore.Workflow.Blocks.Data.Logic
             }
         }
 
-        public NotRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized creator, System.Guid blockId, object lastModificationToken, Model.WorkflowScheduleModes scheduleMode, System.Guid runtimeId)
+        public NotRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized creator, System.Guid blockId, object lastModificationToken, Workflow.Model.WorkflowScheduleModes scheduleMode, System.Guid runtimeId)
 
             : base(owner, creator, NotDescriptor.Descriptor, blockId, lastModificationToken, scheduleMode, runtimeId)
         {

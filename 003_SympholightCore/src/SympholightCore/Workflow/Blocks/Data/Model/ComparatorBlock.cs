@@ -177,7 +177,7 @@ namespace SympholightCore.Workflow.Blocks.Data.Model
         /// <param name="parentInstanceId">The model in which this workflow exists.</param>
         /// <param name="parentTypeId">The ID of the Workflow in which this instance was created.</param>
         /// <param name="id">The ID of the newly created instance.</param>
-        internal override IDesignTimeBlock CreateBlock(IDesignTimeWorkflowModel model, string factoryKey, double petLeft, double petTop, Guid parentInstanceId, Guid parentTypeId, WorkflowScheduleModes schedulingMode, System.Guid id)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string factoryKey, double petLeft, double petTop, Guid parentInstanceId, Guid parentTypeId, WorkflowScheduleModes schedulingMode, System.Guid id)
         {
             // ManufacturedType is passed through so each block is tied to the type this factory
             // was built with.

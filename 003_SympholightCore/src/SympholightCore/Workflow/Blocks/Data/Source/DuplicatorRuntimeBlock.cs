@@ -8,7 +8,7 @@ namespace SympholightCore.Workflow.Blocks.Data.Source
     /// </summary>
     internal sealed class DuplicatorRuntimeBlock : RuntimeBlock
     {
-        public DuplicatorRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized creator, System.Guid blockId, object lastModificationToken, Model.WorkflowScheduleModes scheduleMode, System.Guid runtimeId)
+        public DuplicatorRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized creator, System.Guid blockId, object lastModificationToken, Workflow.Model.WorkflowScheduleModes scheduleMode, System.Guid runtimeId)
 
             : base(owner, creator, DuplicatorDescriptor.Descriptor, blockId, lastModificationToken, scheduleMode, runtimeId)
         {

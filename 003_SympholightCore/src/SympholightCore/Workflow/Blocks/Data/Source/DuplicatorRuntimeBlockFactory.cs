@@ -13,7 +13,7 @@ namespace SympholightCore.Workflow.Blocks.Data.Source
         {
         }
 
-        internal override RuntimeBlock Create(RuntimeWorkflowModel owner, INotifyInitialized creator, System.Guid id, object lastModificationToken, Model.WorkflowScheduleModes scheduleMode, System.Guid runtimeId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized creator, System.Guid id, object lastModificationToken, Workflow.Model.WorkflowScheduleModes scheduleMode, System.Guid runtimeId)
         {
             return new DuplicatorRuntimeBlock(owner, creator, id, lastModificationToken, scheduleMode, runtimeId);
         }

@@ -21,7 +21,7 @@ namespace SympholightCore.Workflow.Blocks.Device.Triggers
         /// <summary>
         /// The name argument is not used.
         /// </summary>
-        internal override IDesignTimeBlock Create(IDesignTimeWorkflowModel parent, string name, double x, double y, Guid outputConnection, Guid parentId, WorkflowScheduleModes scheduleMode, Guid id)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel parent, string name, double x, double y, Guid outputConnection, Guid parentId, WorkflowScheduleModes scheduleMode, Guid id)
         {
             return new ShowStateTriggerBlock(parent, x, y, outputConnection, parentId, scheduleMode, id);
         }

@@ -24,7 +24,7 @@ namespace SympholightCore.Workflow.Blocks.Device.Variables
         /// <summary>
         /// The name argument is ignored; the block takes no name.
         /// </summary>
-        internal override IDesignTimeBlock Create(IDesignTimeWorkflowModel parent, string name, double x, double y, Guid outputConnection, Guid parentId, WorkflowScheduleModes scheduleMode, Guid id)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel parent, string name, double x, double y, Guid outputConnection, Guid parentId, WorkflowScheduleModes scheduleMode, Guid id)
         {
             return new ULongVariableBlock(parent, x, y, outputConnection, parentId, scheduleMode, id);
         }

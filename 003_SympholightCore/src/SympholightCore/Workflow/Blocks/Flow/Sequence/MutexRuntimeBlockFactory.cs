@@ -21,7 +21,7 @@ namespace SympholightCore.Workflow.Blocks.Flow.Sequence
             _designTimeCircuit = designTimeCircuit;
         }
 
-        internal override RuntimeBlock Create(RuntimeWorkflowModel owner, INotifyInitialized creator, System.Guid id, object lastModificationToken, WorkflowScheduleModes scheduleMode, System.Guid runtimeId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized creator, System.Guid id, object lastModificationToken, WorkflowScheduleModes scheduleMode, System.Guid runtimeId)
         {
             MutexRuntimeBlock playableRuntimeBlock = null;
             // Returns null when the design-time model has no block with this id; the caller must

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Torverex.Base;
-using Torverex.Base.Threading;
+using Torverex.Contracts.Internal.Threading;
 using Mathos.Parser;
 using SympholightCore.Workflow.DataTypes;
 using SympholightCore.Workflow.Engine;

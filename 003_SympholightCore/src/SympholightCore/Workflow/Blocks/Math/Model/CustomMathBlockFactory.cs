@@ -47,7 +47,7 @@ namespace SympholightCore.Workflow.Blocks.Math.Model
         /// <summary>
         /// targetType is ignored; every call returns a new custom math block.
         /// </summary>
-        internal override IDesignTimeBlock CreateBlock(
+        internal override IDesignTimeBlock CreateBlockCore(
             IDesignTimeWorkflowModel model,
             string targetType,
             double modelX, 

@@ -24,7 +24,7 @@ namespace SympholightCore.Workflow.Blocks.Math.Runtime
         /// </summary>
         public static CustomMathBlockFactory Instance = new CustomMathBlockFactory();
 
-        internal override RuntimeBlock CreateBlock(
+        internal override RuntimeBlock CreateRuntimeBlock(
             RuntimeWorkflowModel scheduler,
             INotifyInitialized notifyInitialized,
             Guid cloneToken, 

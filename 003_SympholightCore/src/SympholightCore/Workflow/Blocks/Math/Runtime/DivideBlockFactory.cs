@@ -32,7 +32,7 @@ namespace SympholightCore.Workflow.Blocks.Math.Runtime
 
         #region Methods
 
-        internal override RuntimeBlock CreateBlock(
+        internal override RuntimeBlock CreateRuntimeBlock(
             RuntimeWorkflowModel model,
             INotifyInitialized notifyInitialized,
             Guid cloningToken,

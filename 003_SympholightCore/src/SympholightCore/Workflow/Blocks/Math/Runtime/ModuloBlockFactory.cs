@@ -16,7 +16,7 @@ namespace SympholightCore.Workflow.Blocks.Math.Runtime
 
         public static ModuloBlockFactory Instance = new ModuloBlockFactory(Model.ModuloBlock.Type);
 
-        internal override RuntimeBlock CreateBlock(
+        internal override RuntimeBlock CreateRuntimeBlock(
             RuntimeWorkflowModel model,
             INotifyInitialized notifyInitialized,
             Guid cloningToken,

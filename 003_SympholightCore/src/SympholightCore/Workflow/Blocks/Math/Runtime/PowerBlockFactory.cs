@@ -16,7 +16,7 @@ namespace SympholightCore.Workflow.Blocks.Math.Runtime
 
         public static PowerBlockFactory Instance = new PowerBlockFactory(Model.PowerBlock.Type);
 
-        internal override RuntimeBlock CreateBlock(
+        internal override RuntimeBlock CreateRuntimeBlock(
             RuntimeWorkflowModel model,
             INotifyInitialized notifyInitialized,
             Guid cloningToken,

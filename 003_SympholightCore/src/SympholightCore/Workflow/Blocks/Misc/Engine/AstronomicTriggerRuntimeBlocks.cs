@@ -23,7 +23,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
          this.dateTimeProvider = dateTimeProvider;
       }
 
-      internal override RuntimeBlock Create(RuntimeWorkflowModel model, INotifyInitialized notifyInitialized, Guid clientId, object uiNode, WorkflowScheduleModes scheduleMode, Guid id)
+      internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized notifyInitialized, Guid clientId, object uiNode, WorkflowScheduleModes scheduleMode, Guid id)
       {
          return new AstronomicConditionRuntimeBlock(model, notifyInitialized, clientId, uiNode, this.dateTimeProvider, scheduleMode, id);
       }

@@ -108,7 +108,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine {
 		public MqttReceiverRuntimeBlockFactory() : base(MqttReceiverBlock.Type) {
 		}
 
-		internal override RuntimeBlock Create(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) {
+		internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) {
 			return new MqttReceiverRuntimeBlock(owner, notifyInitialized, blockId, designTimeBlockIdentifier, scheduleMode, scheduleInstance);
 		}
 	}

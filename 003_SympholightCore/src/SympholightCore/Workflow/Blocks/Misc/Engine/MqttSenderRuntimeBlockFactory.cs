@@ -14,7 +14,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine {
 		/// <summary>
 		/// No shared state; each workflow block gets its own sender.
 		/// </summary>
-		internal override RuntimeBlock Create(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) {
+		internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) {
 			return new MqttSenderRuntimeBlock(owner, notifyInitialized, blockId, designTimeBlockIdentifier, scheduleMode, scheduleInstance);
 		}
 	}

@@ -197,7 +197,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
 
       public static MergeWithConditionBlockFactory Instance = new MergeWithConditionBlockFactory();
 
-      internal override RuntimeBlock Create(RuntimeWorkflowModel model, INotifyInitialized notifyInitialized, Guid clientId, object uiNode, WorkflowScheduleModes scheduleMode, Guid id)
+      internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized notifyInitialized, Guid clientId, object uiNode, WorkflowScheduleModes scheduleMode, Guid id)
       {
          return new MergeWithConditionRuntimeBlock(model, notifyInitialized, clientId, uiNode, scheduleMode, id);
       }
@@ -234,7 +234,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
       /// <param name="scheduleMode">Schedule mode.</param>
       /// <param name="id">Block ID.</param>
       /// <returns>Instance of type converter.</returns>
-      internal override RuntimeBlock Create(RuntimeWorkflowModel model, INotifyInitialized notifyInitialized, Guid clientId, object uiNode, WorkflowScheduleModes scheduleMode, Guid id)
+      internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized notifyInitialized, Guid clientId, object uiNode, WorkflowScheduleModes scheduleMode, Guid id)
       {
          // Created without a network ID.
          return new TypeConverterBlock(model, notifyInitialized, clientId, uiNode, scheduleMode, id, null);

@@ -17,7 +17,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
         {
         }
 
-        internal override RuntimeBlock Create(RuntimeWorkflowModel workflowModel, INotifyInitialized runtimeWorkflow, Guid id, object manufacturingState,
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized runtimeWorkflow, Guid id, object manufacturingState,
             WorkflowScheduleModes scheduleMode, Guid scheduleBlockId)
         {
             // The final argument is passed as null here, unlike the time condition factory which

@@ -19,7 +19,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
             _dateTimeProvider = dateTimeProvider;
         }
 
-        internal override RuntimeBlock Create(RuntimeWorkflowModel workflowModel, INotifyInitialized runtimeWorkflow, Guid id,
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized runtimeWorkflow, Guid id,
             Object manufacturingState, WorkflowScheduleModes scheduleMode, Guid scheduleBlockId)
         {
             // The provider is passed into the block rather than read there, so a test clock can

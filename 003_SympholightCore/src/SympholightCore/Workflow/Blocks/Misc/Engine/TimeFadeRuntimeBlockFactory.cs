@@ -14,7 +14,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
         {
         }
 
-        internal override RuntimeBlock Create(RuntimeWorkflowModel workflowModel, INotifyInitialized runtimeWorkflow, Guid id,
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized runtimeWorkflow, Guid id,
             Object manufacturingState, WorkflowScheduleModes scheduleMode, Guid scheduleBlockId)
         {
             return new TimeFadeRuntimeBlockWotKeyframes(workflowModel, runtimeWorkflow, this.ManufacturedType, id,

@@ -65,7 +65,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
       /// </summary>
       public static TwilightTriggerBlockFactory Instance = new TwilightTriggerBlockFactory();
 
-      internal override RuntimeBlock Create(RuntimeWorkflowModel model, INotifyInitialized notifyInitialized, Guid clientId, object uiNode, WorkflowScheduleModes scheduleMode, Guid id)
+      internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized notifyInitialized, Guid clientId, object uiNode, WorkflowScheduleModes scheduleMode, Guid id)
       {
          return new TwilightTriggerRuntimeBlock(model, notifyInitialized, clientId, uiNode, scheduleMode, id);
       }

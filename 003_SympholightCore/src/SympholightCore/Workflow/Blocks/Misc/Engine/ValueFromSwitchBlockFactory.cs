@@ -15,7 +15,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
     }
 
     public static ValueFromSwitchBlockFactory Instance=new ValueFromSwitchBlockFactory();
-    internal override RuntimeBlock Create(RuntimeWorkflowModel owner,INotifyInitialized notifyInitializedOwner,Guid instanceId,object instanceData,WorkflowScheduleModes scheduleMode,Guid metadataObjectInstanceId)
+    internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel owner,INotifyInitialized notifyInitializedOwner,Guid instanceId,object instanceData,WorkflowScheduleModes scheduleMode,Guid metadataObjectInstanceId)
     {
       return new ValueFromSwitchBlock(owner,notifyInitializedOwner,instanceId,instanceData,scheduleMode,metadataObjectInstanceId);
     }

@@ -39,7 +39,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         /// blockScope is ignored here as well. The model, position, ids and schedule go straight to
         /// the design-time block.
         /// </summary>
-        internal override IDesignTimeBlock CreateFromType(IDesignTimeWorkflowModel workflowModel, string blockScope, double posX, double posY, Guid tabview, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string blockScope, double posX, double posY, Guid tabview, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
         {
             return new ConstantSourceChoiceDesignTimeBlock(workflowModel, posX, posY, tabview, blockId, scheduleMode, scheduleInstance);
         }

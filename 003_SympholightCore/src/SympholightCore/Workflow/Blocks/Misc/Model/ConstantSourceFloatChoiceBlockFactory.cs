@@ -41,7 +41,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         /// blockScope is not passed on, so the block is built only from the model, position, ids
         /// and schedule.
         /// </summary>
-        internal override IDesignTimeBlock CreateFromType(IDesignTimeWorkflowModel workflowModel, string blockScope, double posX, double posY, Guid tabview, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string blockScope, double posX, double posY, Guid tabview, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
         {
             return new ConstantSourceFloatChoiceDesignTimeBlock(workflowModel, posX, posY, tabview, blockId, scheduleMode, scheduleInstance);
         }

@@ -157,7 +157,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
             }
         }
 
-        internal override IDesignTimeBlock CreateDesignTimeBlock(IDesignTimeWorkflowModel owner, string nameSpace, double x, double y, Guid blockId, Guid assemblyId, WorkflowScheduleModes scheduleMode, Guid scheduleInstanceId)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel owner, string nameSpace, double x, double y, Guid blockId, Guid assemblyId, WorkflowScheduleModes scheduleMode, Guid scheduleInstanceId)
         {
             return new GenerateInputCharDesignTimeBlock(owner, x, y, blockId, assemblyId, scheduleMode, scheduleInstanceId);
         }

@@ -41,7 +41,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         /// <summary>
         /// See <see cref="DesignTimeBlockFactory.CreateBlock"/>.
         /// </summary>
-        internal override IDesignTimeBlock CreateBlock(IDesignTimeWorkflowModel workflow,
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflow,
                                                        string displayName,
                                                        double locationX,
                                                        double locationY,

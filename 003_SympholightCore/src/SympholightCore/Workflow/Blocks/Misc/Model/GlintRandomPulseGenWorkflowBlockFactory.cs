@@ -33,7 +33,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
             }
         }
 
-        internal override IDesignTimeBlock Create(IDesignTimeWorkflowModel model, string name, double posX, double posY, Guid idInWorkflow, Guid idOnWorkflowSurface, WorkflowScheduleModes scheduleMode, Guid sDSRef)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double posX, double posY, Guid idInWorkflow, Guid idOnWorkflowSurface, WorkflowScheduleModes scheduleMode, Guid sDSRef)
         {
             return new GlintRandomPulseGenDesignTimeBlock(model, posX, posY, idInWorkflow, idOnWorkflowSurface, scheduleMode, sDSRef);
         }

@@ -55,7 +55,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 		/// The design-time key is not used because this factory makes a single non-instance-based
 		/// block type.
 		/// </summary>
-		internal override IDesignTimeBlock CreateInstance(
+		internal override IDesignTimeBlock CreateBlockCore(
 			IDesignTimeWorkflowModel containingModel,
 			string designTimeKey,
 			double x,

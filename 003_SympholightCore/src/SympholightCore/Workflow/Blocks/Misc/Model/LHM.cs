@@ -56,7 +56,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 		}
 
 
-		internal override IDesignTimeBlock CreateBlock(IDesignTimeWorkflowModel model, string factoryKey, double x, double y, System.Guid parentInstanceId, System.Guid parentTypeId, WorkflowScheduleModes schedulingMode, System.Guid id)
+		internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string factoryKey, double x, double y, System.Guid parentInstanceId, System.Guid parentTypeId, WorkflowScheduleModes schedulingMode, System.Guid id)
 		{
 			// The factory key is not used; every trigger starts from the same defaults.
 			return new AstronomicTriggerDesignTimeBlock(model, x, y, parentInstanceId, parentTypeId, schedulingMode, id, configuration);

@@ -23,7 +23,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 		{
 		}
 
-		internal override IDesignTimeBlock CreateDesignTimeBlock(IDesignTimeWorkflowModel owner, string typeName, double posX, double posY,
+		internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel owner, string typeName, double posX, double posY,
 			Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
 		{
 

@@ -43,7 +43,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         /// </summary>
         public override bool CreatesInstanceBasedBlocks => false;
 
-        internal override IDesignTimeBlock CreateBlock(IDesignTimeWorkflowModel workflowModel,
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel,
                                         string blockName,
                                         double x,
                                         double y,

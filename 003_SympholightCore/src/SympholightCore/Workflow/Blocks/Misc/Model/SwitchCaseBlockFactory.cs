@@ -33,7 +33,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         /// <summary>
         /// blockScope is not used. The block starts with an empty case map.
         /// </summary>
-        internal override IDesignTimeBlock CreateFromType(IDesignTimeWorkflowModel workflowModel, string blockScope, double posX, double posY, Guid tabview, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string blockScope, double posX, double posY, Guid tabview, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
         {
 			return new SwitchCaseDesignTimeBlock(workflowModel, posX, posY, tabview, blockId, scheduleMode, scheduleInstance);
         }

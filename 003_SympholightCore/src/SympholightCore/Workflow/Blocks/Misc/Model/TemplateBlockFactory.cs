@@ -42,7 +42,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         /// <summary>
         /// See <see cref="DesignTimeBlockFactory.CreateBlock"/>.
         /// </summary>
-        internal override IDesignTimeBlock CreateBlock(IDesignTimeWorkflowModel workflow,
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflow,
                                                        string displayName,
                                                        double locationX,
                                                        double locationY,
@@ -53,7 +53,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         {
             // The factory reports instance-based blocks, unlike the SetEvent and GetEvent
             // factories, which report false for the same property.
-            return new OPM(workflow, locationX, locationY, immutableIdentifier, blockIdentifier, schedulingMode, scheduleEvent);
+            return new TemplateDesignTimeBlock(workflow, locationX, locationY, immutableIdentifier, blockIdentifier, schedulingMode, scheduleEvent);
         }
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Torverex.Base.Data;
-using Torverex.Base.Utils;
+using Torverex.Contracts.Internal.EventArgs;
 using SympholightCore.Properties;
 using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using SympholightCore.Workflow.Model;
@@ -21,7 +21,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
     /// inner block that a mirrored member stands for, so an inner block owns at most one mirrored
     /// member across the three maps.
     /// </summary>
-    internal sealed class TemplateDesignTimeBlock : DesignTimeBlock
+    internal sealed class TemplateDesignTimeBlock : DesignTimeBlockTemplateModel
     {
         /// <summary>
         /// Mirrored identifiers take the form "&lt;inner block guid&gt;:&lt;inner port
@@ -90,10 +90,10 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         }
 
 
-        public Guid TemplateId { get; set; }
+        public override Guid TemplateId { get; set; }
 
 
-        public int Version { get; set; }
+        public override int Version { get; set; }
 
 
         /// <summary>

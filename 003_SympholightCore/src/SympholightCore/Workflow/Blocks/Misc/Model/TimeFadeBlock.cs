@@ -239,7 +239,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
             { return false; }
         }
 
-        internal override IDesignTimeBlock CreateDesignTimeBlock(
+        internal override IDesignTimeBlock CreateBlockCore(
             IDesignTimeWorkflowModel owner, string idString, double posX, double posY, Guid tabView, Guid blockId,
             WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
         {

@@ -59,7 +59,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 		}
 
 
-		internal override IDesignTimeBlock CreateBlock(IDesignTimeWorkflowModel model, string factoryKey, double x, double y, System.Guid parentInstanceId, System.Guid parentTypeId, WorkflowScheduleModes schedulingMode, System.Guid id)
+		internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string factoryKey, double x, double y, System.Guid parentInstanceId, System.Guid parentTypeId, WorkflowScheduleModes schedulingMode, System.Guid id)
 		{
 			// The factory key is not used here; every block gets the same default properties.
 			return new AstronomicConditionDesignTimeBlock(model, x, y, parentInstanceId, parentTypeId, schedulingMode, id, configuration);

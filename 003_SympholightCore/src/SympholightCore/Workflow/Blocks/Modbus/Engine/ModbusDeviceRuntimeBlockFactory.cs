@@ -28,7 +28,7 @@ namespace SympholightCore.Workflow.Blocks.Modbus.Engine
             this.m_extModbusManager = extModbusManager;
         }
 
-        internal override RuntimeBlock InternalCreateRuntimeBlock(
+        internal override RuntimeBlock CreateRuntimeBlock(
             RuntimeWorkflowModel owner,
             INotifyInitialized notifyInitialized,
             Guid blockInstanceId,

@@ -33,7 +33,7 @@ namespace SympholightCore.Workflow.Blocks.Modbus.Model
         /// </summary>
         public override bool CreatesInstanceBasedBlocks => true;
 
-        internal override IDesignTimeBlock CreateDesignTimeBlock(IDesignTimeWorkflowModel model, string targetIdentifier, double positionX, double positionY, System.Guid tabView, System.Guid blockId, WorkflowScheduleModes scheduleMode, System.Guid scheduleInstance)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string targetIdentifier, double positionX, double positionY, System.Guid tabView, System.Guid blockId, WorkflowScheduleModes scheduleMode, System.Guid scheduleInstance)
         {
             return new ModbusDeviceDesignTimeBlock(model, targetIdentifier, positionX, positionY, tabView, blockId, scheduleMode, scheduleInstance, 260, _modbusManager);
         }

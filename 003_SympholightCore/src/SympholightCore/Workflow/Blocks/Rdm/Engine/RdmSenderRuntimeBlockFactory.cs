@@ -22,7 +22,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Engine
             _rdm = rdm;
         }
 
-        internal override RuntimeBlock BuildBlock(RuntimeWorkflowModel runtimeWorkflowModel, INotifyInitialized notifyInitialized, Guid id, object userData, WorkflowScheduleModes scheduleMode, Guid runtimeBlockIdentifier)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel runtimeWorkflowModel, INotifyInitialized notifyInitialized, Guid id, object userData, WorkflowScheduleModes scheduleMode, Guid runtimeBlockIdentifier)
         {
             return new RdmSenderRuntimeBlock(runtimeWorkflowModel, notifyInitialized, ManufacturedType, id, userData, scheduleMode, runtimeBlockIdentifier, _rdmCommandBuilder, _rdm);
         }

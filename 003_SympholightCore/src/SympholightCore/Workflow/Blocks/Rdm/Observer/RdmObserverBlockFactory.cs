@@ -41,7 +41,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Observer
             _sympholightRdmManager = sympholightRdmManager;
         }
 
-        internal override RuntimeBlock Create(RuntimeWorkflowModel workflowModel, INotifyInitialized workflowBlock,
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized workflowBlock,
             Guid instanceId, object initialConfiguration, WorkflowScheduleModes scheduleMode,
             Guid precedingBlock)
         {

@@ -18,9 +18,9 @@ namespace SympholightCore.Workflow.Blocks.Rdm.PersistentCommand
             m_rdmCommandManager = rdmCommandManager;
         }
 
-        internal override RuntimeBlock CreateRuntimeBlockInternal(RuntimeWorkflowModel runtimeWorkflowModel,
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel runtimeWorkflowModel,
             INotifyInitialized notifyInitialized, Guid id, object positionData,
-            Model.WorkflowScheduleModes scheduleMode, Guid parentInstance)
+            Workflow.Model.WorkflowScheduleModes scheduleMode, Guid parentInstance)
         {
             return new RdmPersistentCommandBlock(runtimeWorkflowModel, notifyInitialized, ManufacturedType, id,
                 positionData, scheduleMode, parentInstance, m_rdmCommandManager);

@@ -20,7 +20,7 @@ namespace SympholightCore.Workflow.Blocks.Render.SequenceControl
             _designTimeWorkflow = designTimeWorkflow;
         }
 
-        internal override RuntimeBlock Create(RuntimeWorkflowModel parent, INotifyInitialized blockNotify, Guid workflowBlockId, object bridgeHandle, WorkflowScheduleModes scheduleMode, Guid workflowTemplateId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel parent, INotifyInitialized blockNotify, Guid workflowBlockId, object bridgeHandle, WorkflowScheduleModes scheduleMode, Guid workflowTemplateId)
         {
             SequenceControlRuntimeBlock runtimeBlock = null;
 

@@ -65,7 +65,7 @@ namespace SympholightCore.Workflow.Blocks.Schedule.Model
         {
         }
 
-        internal override IDesignTimeBlock CreateBlock(IDesignTimeWorkflowModel model, string factoryKey, double x, double y, System.Guid parentInstanceId, System.Guid parentTypeId, WorkflowScheduleModes schedulingMode, System.Guid id)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string factoryKey, double x, double y, System.Guid parentInstanceId, System.Guid parentTypeId, WorkflowScheduleModes schedulingMode, System.Guid id)
         {
             return new GateDesignTimeBlock(model, x, y, parentInstanceId, parentTypeId, schedulingMode, id);
         }

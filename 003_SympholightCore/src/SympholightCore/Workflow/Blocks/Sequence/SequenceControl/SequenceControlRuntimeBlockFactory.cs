@@ -19,7 +19,7 @@ namespace SympholightCore.Workflow.Blocks.Sequence.SequenceControl
             _designTimeWorkflow = designTimeWorkflow;
         }
 
-        internal override RuntimeBlock Create(RuntimeWorkflowModel parent, INotifyInitialized blockNotify, Guid workflowBlockId, object bridgeHandle, WorkflowScheduleModes scheduleMode, Guid workflowTemplateId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel parent, INotifyInitialized blockNotify, Guid workflowBlockId, object bridgeHandle, WorkflowScheduleModes scheduleMode, Guid workflowTemplateId)
         {
             SequenceControlRuntimeBlock runtimeBlock = null;
 

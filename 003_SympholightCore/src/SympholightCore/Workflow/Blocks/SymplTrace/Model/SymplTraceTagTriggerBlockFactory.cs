@@ -1,5 +1,5 @@
 using System;
-using Torverex.Base.Threading;
+using Torverex.Contracts.Internal.Threading;
 using Torverex.Devices.Interfaces.SymplTrace;
 using SympholightCore.Workflow.Model;
 
@@ -46,7 +46,7 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace.Model
             }
         }
 
-        internal override IDesignTimeBlock CreateBlock(
+        internal override IDesignTimeBlock CreateBlockCore(
             IDesignTimeWorkflowModel model,
             string targetType,
             double modelX,

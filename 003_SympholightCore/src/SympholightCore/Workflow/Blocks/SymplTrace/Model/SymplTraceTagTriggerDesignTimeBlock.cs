@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Torverex.Base.Threading;
+using Torverex.Contracts.Internal.Threading;
 using Torverex.Base.Utils;
 using Torverex.Contracts.Internal.Common;
 using Torverex.Devices.Configuration;

@@ -14,7 +14,7 @@ namespace SympholightCore.Workflow.Model.Factories.ObjectModelList
 		/// </summary>
 		public static TargetValueBlockFactory Instance = new TargetValueBlockFactory();
 		public override bool CreatesInstanceBasedBlocks { get { return false; } }
-		internal override IDesignTimeBlock CreateBlock(IDesignTimeWorkflowModel blueprint, string factoryIdentifier, double x, double y, Guid myVisual, Guid myTree, WorkflowScheduleModes mode, Guid nodeId)
+		internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel blueprint, string factoryIdentifier, double x, double y, Guid myVisual, Guid myTree, WorkflowScheduleModes mode, Guid nodeId)
 		{
 			return new TargetValueBlock(blueprint, x, y, myVisual, myTree, mode, nodeId);
 		}

@@ -37,7 +37,7 @@ namespace Torverex.Content.ActionPad.Controls.RuntimeModel
         /// Returns null when the block id is not in the design-time model, so callers must handle a
         /// missing block.
         /// </summary>
-        internal override RuntimeBlock CreateInstance(RuntimeWorkflowModel runtimeWorkflowModel,
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel runtimeWorkflowModel,
                                                       INotifyInitialized parent,
                                                       Guid blockId,
                                                       object owner,

@@ -494,7 +494,7 @@ namespace Torverex.Sympholight.Dali.Blocks.Logic
         /// Returns null when the block id has no design-time block, so no label name can be
         /// resolved.
         /// </summary>
-        internal override RuntimeBlock DoCreate(RuntimeWorkflowModel workflowModel, INotifyInitialized parentRuntimeBlock, Guid blockId, object designTimeObject, WorkflowScheduleModes scheduleMode, Guid logicalParentBlockId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized parentRuntimeBlock, Guid blockId, object designTimeObject, WorkflowScheduleModes scheduleMode, Guid logicalParentBlockId)
         {
             ColorPickerBasicWithoutAlphaRuntimeBlock runtimeBlock = null;
 

@@ -464,7 +464,7 @@ namespace Torverex.Sympholight.Dali.Blocks.Logic
         /// <summary>
         /// Returns null when no design-time block matches the block id.
         /// </summary>
-        internal override RuntimeBlock DoCreate(RuntimeWorkflowModel workflowModel, INotifyInitialized parentRuntimeBlock, Guid blockId, object designTimeObject, WorkflowScheduleModes scheduleMode, Guid logicalParentBlockId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized parentRuntimeBlock, Guid blockId, object designTimeObject, WorkflowScheduleModes scheduleMode, Guid logicalParentBlockId)
         {
             ColorPickerBasicRuntimeBlock runtimeBlock = null;
 

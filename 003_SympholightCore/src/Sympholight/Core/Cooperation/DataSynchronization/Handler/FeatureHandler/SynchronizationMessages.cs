@@ -21,7 +21,7 @@ namespace Sympholight.Core.Cooperation.DataSynchronization.Handler.FeatureHandle
         {
         }
 
-        public override void OnStaticWorkflowScheduleModelSlaveListChanged(Torverex.Base.Utils.ListChangedEventArgs<Guid> eventArgs)
+        public override void OnStaticWorkflowScheduleModelSlaveListChanged(Torverex.Contracts.Internal.EventArgs.ListChangedEventArgs<Guid> eventArgs)
         {
             this.State?.OnStaticWorkflowScheduleModelSlaveListChanged(eventArgs);
         }

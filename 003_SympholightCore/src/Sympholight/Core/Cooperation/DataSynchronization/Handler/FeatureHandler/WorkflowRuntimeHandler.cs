@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Torverex.Base.Utils;
+using Torverex.Contracts.Internal.EventArgs;
 using log4net;
 using SympholightCore.Cooperation.DataSynchronization.Handler.FeatureHandler;
 using SympholightCore.Cooperation.DataSynchronization.Persistence;

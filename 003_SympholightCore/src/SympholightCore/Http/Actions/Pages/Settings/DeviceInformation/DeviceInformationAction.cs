@@ -9,10 +9,7 @@ using Torverex.Devices.ENet.Management;
 using Torverex.Devices.ENet.Protocol;
 using Torverex.Devices.Interfaces.Protocols.ENet.Management;
 using SympholightCore.Http.Core;
-using SympholightWebApi.Actions;
-using SympholightWebApi.Pages;
 using log4net;
-using Torverex.Base.Utilities.Helpers;
 using A;
 
 namespace SympholightCore.Http.Actions.Pages.Settings.DeviceInformation
@@ -58,7 +55,7 @@ namespace SympholightCore.Http.Actions.Pages.Settings.DeviceInformation
             }
         }
 
-        public YDB[] E(HttpContext context, FDB query, string controllerName, bool endsWithSlash, NameValueCollection requestParams)
+        public YDB[] E(HttpContext context, Menu query, string controllerName, bool endsWithSlash, NameValueCollection requestParams)
         {
             // Answers only the base route or one specific controller name. Any other sub-path
             // returns null so that it is not handled here.
@@ -110,7 +107,7 @@ namespace SympholightCore.Http.Actions.Pages.Settings.DeviceInformation
                 }
             }
 
-            var body = new WDB(operationResultMessage);
+            var body = new DeviceListPage(operationResultMessage);
 
             for (var i = 0; i < interfaces.Length; i++)
             {
@@ -220,14 +217,14 @@ namespace SympholightCore.Http.Actions.Pages.Settings.DeviceInformation
                 bool isUpgradeToNewVersionNeeded = liveDevice is IManagedENetInterface enetInterface1 && enetInterface1.IsFirmwareUpdateAvailable(out isChangeFirmwareRequest, out var _);
                 var identifier = liveDevice != null ? liveDevice.GetIdentifierString() : null;
 
-                body.bqr.Add(new WDB.DDB(status, name, type, version, temperature, isTemperatureCorrect, portalIpAddress, toDeviceIpAddress, isUpgradeToNewVersionNeeded, isChangeFirmwareRequest, identifier, interfaces[i].IsShowElement));
+                body.Devices.Add(new DeviceListPage.DeviceRow(status, name, type, version, temperature, isTemperatureCorrect, portalIpAddress, toDeviceIpAddress, isUpgradeToNewVersionNeeded, isChangeFirmwareRequest, identifier, interfaces[i].IsShowElement));
             }
 
             body.PushIndent(EHC.H(270633));
 
             // The queued reset/update operation, or null, travels with the response so it runs
             // after the page is served.
-            YDB response = new UDB(Title, body.H(), HttpStatusCode.OK, operation);
+            YDB response = new PageResult(Title, body.TransformText(), HttpStatusCode.OK, operation);
 
             return new[] { response };
         }

@@ -6,7 +6,6 @@ using Torverex.Base;
 using Torverex.Base.Configuration;
 using Torverex.Base.Services;
 using Torverex.Base.Services.Extensions;
-using Torverex.Base.Utilities.Helpers;
 using Torverex.Contracts;
 using Torverex.Contracts.Internal;
 using Torverex.Devices.DataCollection;
@@ -17,8 +16,6 @@ using HttpMultipartParser;
 using log4net;
 using SympholightCore.Http.Core;
 using SympholightWebApi;
-using SympholightWebApi.Actions;
-using SympholightWebApi.Pages;
 using System.IO;
 using System.Text;
 using Autofac.Features.Indexed;
@@ -81,7 +78,7 @@ namespace SympholightCore.Http.Actions.Pages.Settings.General
             }
         }
         
-        public YDB[] E(HttpContext context, FDB query, string controllerName, bool endsWithSlash, NameValueCollection requestParams) {
+        public YDB[] E(HttpContext context, Menu query, string controllerName, bool endsWithSlash, NameValueCollection requestParams) {
             string failureMessage = null;
             string successMessage = null;
 
@@ -99,7 +96,7 @@ namespace SympholightCore.Http.Actions.Pages.Settings.General
                     using (var memoryStream = new MemoryStream()) {
                         // The body is limited to 128 KiB (131072 bytes). A larger or unreadable
                         // body sets the failure message, and nothing is stored.
-                        if (!context.H(memoryStream, 128 * 1024, out string readError)) {
+                        if (!context.GetRequestContent(memoryStream, 128 * 1024, out string readError)) {
                             failureMessage = EHC.H(272225);
                         }
                         else {
@@ -210,12 +207,12 @@ namespace SympholightCore.Http.Actions.Pages.Settings.General
 
             #endregion
 
-            var body = new KWB(configuration.Name, configuration.EngineFps.ToString(), configuration.IsAutoRestoreProjectEnabled, configuration.IsAutomaticNodeReplacementEnabled, configuration.MaximumLogFileAge.ToString(), configuration.LogDebugToFile, configuration.IsEbusDebuggingEnabled,
+            var body = new DisplayRestModule(configuration.Name, configuration.EngineFps.ToString(), configuration.IsAutoRestoreProjectEnabled, configuration.IsAutomaticNodeReplacementEnabled, configuration.MaximumLogFileAge.ToString(), configuration.LogDebugToFile, configuration.IsEbusDebuggingEnabled,
                 failureMessage, successMessage);
 
             body.PushIndent(EHC.H(270633));
 
-            YDB response = new UDB(Title, body.H(), HttpStatusCode.OK, null);
+            YDB response = new PageResult(Title, body.TransformText(), HttpStatusCode.OK, null);
 
             return new[] { response };
         }

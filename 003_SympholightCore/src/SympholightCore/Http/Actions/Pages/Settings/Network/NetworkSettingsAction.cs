@@ -8,9 +8,6 @@ using Torverex.Contracts.Internal;
 using HttpMultipartParser;
 using log4net;
 using SympholightCore.Http.Core;
-using SympholightWebApi.Actions;
-using SympholightWebApi.Pages;
-using Torverex.Base.Utilities.Helpers;
 using System.Globalization;
 using System.IO;
 using A;
@@ -63,7 +60,7 @@ namespace SympholightCore.Http.Actions.Pages.Settings.Network
             }
         }
 
-        public YDB[] E(HttpContext context, FDB query, string controllerName, bool endsWithSlash, NameValueCollection requestParams)
+        public YDB[] E(HttpContext context, Menu query, string controllerName, bool endsWithSlash, NameValueCollection requestParams)
         {
             string failureMessage = null;
             string successMessage = null;
@@ -133,12 +130,12 @@ namespace SympholightCore.Http.Actions.Pages.Settings.Network
 
             #endregion
 
-            var body = new CWB(configuration.EnableRestHttp, configuration.EnableRestHttps, isNotMaster, configuration.UseOwnSslCertificate, configuration.SslCertificateFilename, configuration.SslCertificatePassword,
+            var body = new SympholightCore.Templates.RestApiConfigurationTemplate(configuration.EnableRestHttp, configuration.EnableRestHttps, isNotMaster, configuration.UseOwnSslCertificate, configuration.SslCertificateFilename, configuration.SslCertificatePassword,
                     failureMessage, successMessage);
 
             body.PushIndent(EHC.H(270633));
 
-            YDB response = new UDB(Title, body.H(), HttpStatusCode.OK, null);
+            YDB response = new PageResult(Title, body.TransformText(), HttpStatusCode.OK, null);
 
             return new[] { response };
         }

@@ -3,14 +3,11 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
 using Autofac;
-using Torverex.Base.Backup;
+using SympholightCore.Backup;
 using Torverex.Base.Services;
 using log4net;
 using SympholightCore.Http.Core;
-using SympholightWebApi.Actions;
-using SympholightWebApi.Pages;
-using Torverex.Base.Utilities.Helpers;
-using Torverex.Base.Threading;
+using Torverex.Contracts.Internal.Threading;
 using Torverex.Contracts;
 using Torverex.Contracts.Internal;
 using Torverex.Base.Services.Higher;
@@ -70,7 +67,7 @@ namespace SympholightCore.Http.Actions.Pages.Settings.RawSettings {
         /// Without a recognised POST action, both messages stay null and the page just shows the
         /// current configuration.
         /// </summary>
-        public YDB[] E(HttpContext context, FDB query, string controllerName, bool endsWithSlash, NameValueCollection requestParams) {
+        public YDB[] E(HttpContext context, Menu query, string controllerName, bool endsWithSlash, NameValueCollection requestParams) {
             string failureMessage = null;
             string successMessage = null;
 
@@ -143,14 +140,14 @@ namespace SympholightCore.Http.Actions.Pages.Settings.RawSettings {
                 }
             }
 
-            var body = new TDB(configuration, backupManager) {
+            var body = new SympholightCore.WebApi.Backup.BackupSettingsTemplate(configuration, backupManager) {
                 FailureMessage = failureMessage,
                 SuccessMessage = successMessage
             };
             
             body.PushIndent(EHC.H(270633));
 
-            YDB response = new UDB(Title, body.H(), HttpStatusCode.OK, null);
+            YDB response = new PageResult(Title, body.TransformText(), HttpStatusCode.OK, null);
             
             return new[] { response };
         }

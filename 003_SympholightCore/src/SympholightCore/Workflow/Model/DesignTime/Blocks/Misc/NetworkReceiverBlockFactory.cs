@@ -29,7 +29,7 @@ namespace SympholightCore.Workflow.Model.DesignTime.Blocks.Misc
         /// parentId and moduleId are forwarded into the constructor's moduleId and typeId
         /// positions, so the arguments are passed in positional order.
         /// </summary>
-        internal override IDesignTimeBlock K(IDesignTimeWorkflowModel workflowModel, string name, double x, double y, Guid parentId, Guid moduleId, WorkflowScheduleModes scheduleMode, Guid id)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string name, double x, double y, Guid parentId, Guid moduleId, WorkflowScheduleModes scheduleMode, Guid id)
         {
             return new NetworkReceiverBlock(workflowModel, x, y, parentId, moduleId, scheduleMode, id);
         }

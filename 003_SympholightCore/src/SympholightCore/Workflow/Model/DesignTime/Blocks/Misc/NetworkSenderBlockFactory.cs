@@ -28,7 +28,7 @@ namespace SympholightCore.Workflow.Model.DesignTime.Blocks.Misc
         /// parentId is forwarded into the block's moduleId position and moduleId into typeId, so
         /// the argument order here differs from the parameter names.
         /// </summary>
-        internal override IDesignTimeBlock K(IDesignTimeWorkflowModel workflowModel, string name, double x, double y, Guid parentId, Guid moduleId, WorkflowScheduleModes scheduleMode, Guid id)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string name, double x, double y, Guid parentId, Guid moduleId, WorkflowScheduleModes scheduleMode, Guid id)
         {
             return new NetworkSenderBlock(workflowModel, x, y, parentId, moduleId, scheduleMode, id);
         }

@@ -57,7 +57,7 @@ namespace Torverex.App.SympholightCore.Workflow.Block.Variables
 
 		#region methods
 
-		internal override RuntimeBlock CreateRuntimeBlockInternal(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid designTimeId, object eventId, WorkflowScheduleModes scheduleMode, Guid designTimeBlockId)
+		internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid designTimeId, object eventId, WorkflowScheduleModes scheduleMode, Guid designTimeBlockId)
 		{
 			// ValueBlockEditableCache is null until Name has been set, and blocks created before
 			// that get a null cache.

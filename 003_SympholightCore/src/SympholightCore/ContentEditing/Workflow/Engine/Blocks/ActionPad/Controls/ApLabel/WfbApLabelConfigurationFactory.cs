@@ -42,7 +42,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
         /// <param name="scheduleMode">A <see cref="WorkflowScheduleModes"/> value that represents the scheduling mode of the block to be created.</param>
         /// <param name="guid">The guid of the runtime block (unique id of this block instance)</param>
         /// <returns>Returns a new block instance.</returns>
-        internal override RuntimeBlock CreateBlockInstance(RuntimeWorkflowModel workflowModel, INotifyInitialized owner, Guid blockId, object blockConfigurationDescriptor, WorkflowScheduleModes scheduleMode, Guid guid)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized owner, Guid blockId, object blockConfigurationDescriptor, WorkflowScheduleModes scheduleMode, Guid guid)
         {
             // Returns null when the design time model has no block with this id, so callers must
             // handle a missing instance.

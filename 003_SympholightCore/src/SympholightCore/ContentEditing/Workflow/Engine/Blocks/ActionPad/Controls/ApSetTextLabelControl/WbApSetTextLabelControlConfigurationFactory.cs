@@ -36,7 +36,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
         /// <param name="scheduleMode">A <see cref="WorkflowScheduleModes"/> value that represents the scheduling mode of the block to be created.</param>
         /// <param name="guid">The guid of the runtime block (unique id of this block instance)</param>
         /// <returns>Returns a new block instance.</returns>
-        internal override RuntimeBlock CreateBlockInstance(RuntimeWorkflowModel workflowModel, INotifyInitialized owner, Guid blockId, object blockConfigurationDescriptor, WorkflowScheduleModes scheduleMode, Guid guid)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized owner, Guid blockId, object blockConfigurationDescriptor, WorkflowScheduleModes scheduleMode, Guid guid)
         {
             // Returns null when the block id is not in the design time model; no instance is
             // created for unknown blocks.

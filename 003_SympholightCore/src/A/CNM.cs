@@ -1,0 +1,16 @@
+using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Model.Descriptors;
+
+namespace A
+{
+	/// <summary>
+	/// Design-time block property holding a 64-bit integer.
+	/// </summary>
+	internal sealed class CNM : DesignTimeBlockProperty<long>
+	{
+		public CNM(BlockPropertyDescriptor<long, long> descriptor, IDesignTimeBlock owner, long initialValue)
+			: base(descriptor, owner, initialValue)
+		{
+		}
+	}
+}

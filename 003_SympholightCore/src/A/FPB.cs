@@ -1,0 +1,10 @@
+namespace A {
+	using SympholightCore.Http.Core;
+
+	/// <summary>
+	/// A request handler that can also answer a request as not logged in.
+	/// </summary>
+	internal interface FPB {
+		void HandleUnauthenticated(HttpContext context);
+	}
+}

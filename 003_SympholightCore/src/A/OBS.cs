@@ -1,0 +1,20 @@
+namespace A {
+	/// <summary>
+	/// Template of a UI page section showing a failed action.
+	/// </summary>
+	internal class OBS : PageSectionTemplate {
+		private readonly object detail;
+		private readonly object error;
+
+		public OBS(object detail, object error) {
+			this.detail = detail;
+			this.error = error;
+		}
+
+		public string K() {
+			this.WriteMessage("error", this.error);
+			this.WriteValues("detail", this.detail);
+			return this.GenerationEnvironment.ToString();
+		}
+	}
+}

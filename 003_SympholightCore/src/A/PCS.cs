@@ -1,0 +1,17 @@
+namespace A {
+	/// <summary>
+	/// Template of a UI page section showing whether the show has unsaved changes.
+	/// </summary>
+	internal class PCS : PageSectionTemplate {
+		private readonly object isDirty;
+
+		public PCS(object isDirty) {
+			this.isDirty = isDirty;
+		}
+
+		public string K() {
+			this.WriteValues("isDirty", this.isDirty);
+			return this.GenerationEnvironment.ToString();
+		}
+	}
+}

@@ -1,0 +1,24 @@
+namespace A {
+	/// <summary>
+	/// Template of a UI page section showing a software update.
+	/// </summary>
+	internal class PES : PageSectionTemplate {
+		private readonly object error;
+		private readonly object info;
+
+		public PES(object error, object info) {
+			this.error = error;
+			this.info = info;
+		}
+
+		public void N(string indent) {
+			this.PushIndent(indent);
+		}
+
+		public string K() {
+			this.WriteMessage("error", this.error);
+			this.WriteMessage("info", this.info);
+			return this.GenerationEnvironment.ToString();
+		}
+	}
+}

@@ -1,0 +1,17 @@
+namespace A {
+	/// <summary>
+	/// Template of a UI page section showing the playlist view.
+	/// </summary>
+	internal class QWB : PageSectionTemplate {
+		public QWB() {
+		}
+
+		public void Q(string indent) {
+			this.PushIndent(indent);
+		}
+
+		public string H() {
+			return this.GenerationEnvironment.ToString();
+		}
+	}
+}

@@ -1,0 +1,20 @@
+namespace A {
+	/// <summary>
+	/// Template of a UI page section showing a completed action.
+	/// </summary>
+	internal class RBS : PageSectionTemplate {
+		private readonly object detail;
+		private readonly object info;
+
+		public RBS(object detail, object info) {
+			this.detail = detail;
+			this.info = info;
+		}
+
+		public string K() {
+			this.WriteMessage("info", this.info);
+			this.WriteValues("detail", this.detail);
+			return this.GenerationEnvironment.ToString();
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using SympholightCore.Workflow.Model.Descriptors;
+
+namespace A
+{
+    /// <summary>
+    /// The event input that starts an inner block; it comes first on every such block.
+    /// </summary>
+    internal static class VXM
+    {
+        public static readonly EventInPortDescriptor Execute = new EventInPortDescriptor("Execute", "Execute");
+    }
+}

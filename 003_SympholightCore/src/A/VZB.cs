@@ -1,0 +1,34 @@
+namespace A {
+	using System.Collections.Generic;
+	using System.Web;
+
+	/// <summary>
+	/// Template of the UI navigation: a link to each menu, the current one marked.
+	/// </summary>
+	internal class VZB : SympholightCore.Templates.TextTemplateBase {
+		private readonly Menu currentMenu;
+
+		/// <summary>The menus to list.</summary>
+		public IList<Menu> bxa;
+
+		public VZB(Menu currentMenu) {
+			this.currentMenu = currentMenu;
+		}
+
+		public void Q(string indent) {
+			this.PushIndent(indent);
+		}
+
+		public string H() {
+			this.Write("<ul>\r\n");
+			if (this.bxa != null) {
+				foreach (Menu menu in this.bxa) {
+					string current = menu == this.currentMenu ? " class=\"current\"" : string.Empty;
+					this.Write("<li" + current + "><a href=\"/ui/" + HttpUtility.HtmlAttributeEncode(menu.Uri) + "\">" + HttpUtility.HtmlEncode(menu.Title) + "</a></li>\r\n");
+				}
+			}
+			this.Write("</ul>\r\n");
+			return this.GenerationEnvironment.ToString();
+		}
+	}
+}

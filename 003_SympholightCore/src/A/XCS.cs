@@ -1,0 +1,31 @@
+namespace A {
+	/// <summary>
+	/// Template of a UI page section showing the web server login settings.
+	/// </summary>
+	internal class XCS : PageSectionTemplate {
+		private readonly object webserverPort;
+		private readonly object username;
+		private readonly object validationFailure;
+		private readonly object info;
+		private readonly object error;
+
+		public XCS(object webserverPort, object username, object validationFailure, object info, object error) {
+			this.webserverPort = webserverPort;
+			this.username = username;
+			this.validationFailure = validationFailure;
+			this.info = info;
+			this.error = error;
+		}
+
+		public void N(string indent) {
+			this.PushIndent(indent);
+		}
+
+		public string K() {
+			this.WriteMessage("error", this.error);
+			this.WriteMessage("info", this.info);
+			this.WriteValues("webserverPort", this.webserverPort, "username", this.username, "validationFailure", this.validationFailure);
+			return this.GenerationEnvironment.ToString();
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace SympholightCore
+{
+    /// <summary>
+    /// What a temperature sensor of this machine measures.
+    /// </summary>
+    internal enum TemperatureSensorType
+    {
+        Cpu,
+        Apu
+    }
+}

@@ -1,0 +1,55 @@
+using System;
+using A;
+using Torverex.Base.Data.Serialization;
+using SympholightCore.Workflow.Engine;
+using SympholightCore.Workflow.Model.Descriptors;
+
+namespace SympholightCore.Workflow.Model.DataTypes
+{
+    /// <summary>
+    /// Data type of a port that takes values of any type; a connection to it is always allowed.
+    /// </summary>
+    internal sealed class IgnoreType : ZEM<object>
+    {
+        public static readonly IgnoreType Instance = new IgnoreType();
+
+        private IgnoreType() : base(typeof(IgnoreType).Name, false, ObjectSerializer.Instance)
+        {
+        }
+
+        public override IDesignTimePort CreateDesignTimeInstance(IDesignTimeBlock owner, IPortDescriptor description)
+        {
+            return new MVM((DataPortDescriptor)description, owner);
+        }
+
+        public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, BlockPropertyDescriptor description)
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected override bool K(Type type)
+        {
+            return false;
+        }
+
+        protected override object D<TValue>(TValue value)
+        {
+            throw new InvalidOperationException();
+        }
+
+        public override RuntimePort CreateRuntimeInstance(RuntimeBlock owner, IPortDescriptor description, IPortAttribute[] attributes)
+        {
+            return new RuntimeObjectDataPort(owner, (DataPortDescriptor)description, this, attributes);
+        }
+
+        public override RuntimeBlockProperty CreateRuntimeInstance(RuntimeBlock owner, BlockPropertyDescriptor description)
+        {
+            throw new InvalidOperationException();
+        }
+
+        public override BlockPropertyDescriptor CreateConvertedDescriptor(BlockPropertyDescriptor description)
+        {
+            throw new InvalidOperationException();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Torverex.Base.Events
+{
+    /// <summary>
+    /// Handles an event that carries a message.
+    /// </summary>
+    public delegate void MessageEventHandler(object sender, MessageEventAgrs e);
+}

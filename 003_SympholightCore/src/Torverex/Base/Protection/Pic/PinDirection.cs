@@ -1,0 +1,8 @@
+namespace Torverex.Base.Protection.Pic
+{
+    public enum PinDirection
+    {
+        Input,
+        Output
+    }
+}

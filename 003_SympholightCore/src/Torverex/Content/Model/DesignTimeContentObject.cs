@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+
+namespace Torverex.Content.Model
+{
+    /// <summary>
+    /// A content object as the show file and the editor see it: an ID, a type and one value per
+    /// property of the type's class. Objects count the references to them; an object released to
+    /// no reference is removed by <see cref="DesignTimeContent.Cleanup"/>.
+    /// </summary>
+    public class DesignTimeContentObject
+    {
+        private readonly ReadOnlyCollection<DesignTimeProperty> _properties;
+        private readonly Dictionary<string, DesignTimeProperty> _propertiesByIdentifier = new Dictionary<string, DesignTimeProperty>();
+        private int _referenceCount;
+
+        internal DesignTimeContentObject(DesignTimeContent owner, ContentObjectType type, Guid id)
+        {
+            Owner = owner;
+            Type = type;
+            ID = id;
+
+            var properties = new List<DesignTimeProperty>();
+            foreach (var descriptor in type.ContentClass.InheritedProperties)
+            {
+                var property = descriptor.CreateDesignTimeInstance(this);
+                properties.Add(property);
+                _propertiesByIdentifier[descriptor.Identifier] = property;
+            }
+            _properties = properties.AsReadOnly();
+        }
+
+        public DesignTimeContent Owner { get; private set; }
+
+        public Guid ID { get; }
+
+        public ContentObjectType Type { get; }
+
+        public IList<DesignTimeProperty> Properties
+        {
+            get { return _properties; }
+        }
+
+        public int ReferenceCount
+        {
+            get { return _referenceCount; }
+        }
+
+        /// <summary>
+        /// True once the object was released to no reference; Cleanup then removes it.
+        /// </summary>
+        public bool IsReleased { get; private set; }
+
+        public DesignTimeProperty FindPropertyByIdentifier(string identifier)
+        {
+            DesignTimeProperty property;
+            return identifier != null && _propertiesByIdentifier.TryGetValue(identifier, out property) ? property : null;
+        }
+
+        public DesignTimeProperty GetProperty(ContentObjectPropertyDescriptor descriptor)
+        {
+            return _properties.FirstOrDefault(p => p.Description == descriptor) ?? FindPropertyByIdentifier(descriptor.Identifier);
+        }
+
+        public TDesignTimeValueType GetPropertyValue<TDesignTimeValueType, TRuntimeValueType>(ContentObjectPropertyDescriptor<TDesignTimeValueType, TRuntimeValueType> descriptor)
+        {
+            var property = GetProperty(descriptor) as DesignTimeProperty<TDesignTimeValueType>;
+            if (property == null)
+            {
+                throw new ArgumentException("The object of type " + Type.Identifier + " has no property " + descriptor.Identifier + ".");
+            }
+            return property.Value;
+        }
+
+        public void SetPropertyValue<TDesignTimeValueType, TRuntimeValueType>(ContentObjectPropertyDescriptor<TDesignTimeValueType, TRuntimeValueType> descriptor, TDesignTimeValueType value)
+        {
+            var property = GetProperty(descriptor) as DesignTimeProperty<TDesignTimeValueType>;
+            if (property == null)
+            {
+                throw new ArgumentException("The object of type " + Type.Identifier + " has no property " + descriptor.Identifier + ".");
+            }
+            property.Value = value;
+        }
+
+        public void AddReference()
+        {
+            _referenceCount++;
+            IsReleased = false;
+        }
+
+        public void Release()
+        {
+            if (_referenceCount > 0)
+            {
+                _referenceCount--;
+            }
+            if (_referenceCount == 0)
+            {
+                IsReleased = true;
+            }
+        }
+
+        internal void Detach()
+        {
+            Owner = null;
+        }
+
+        public override string ToString()
+        {
+            return Type.Identifier + " " + ID;
+        }
+    }
+}

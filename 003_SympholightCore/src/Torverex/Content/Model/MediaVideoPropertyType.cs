@@ -1,0 +1,53 @@
+using System;
+using System.Globalization;
+using Torverex.Content.MediaLibrary;
+using Torverex.Contracts.Internal.Content;
+
+namespace Torverex.Content.Model
+{
+    /// <summary>
+    /// The type of a property holding a video of the media library. The file holds the video's
+    /// ID; reading it needs the <see cref="MediaManager"/>, which the program sets at start.
+    /// </summary>
+    public class MediaVideoPropertyType : ContentObjectPropertyType<IMediaLibraryVideoItemInternal, IMediaLibraryVideoItemInternal>
+    {
+        public MediaVideoPropertyType(string name)
+            : base(name)
+        {
+        }
+
+        public MediaManager MediaManager { get; set; }
+
+        public override IMediaLibraryVideoItemInternal ToRuntimeValue(IMediaLibraryVideoItemInternal value, RuntimeContent content)
+        {
+            return value;
+        }
+
+        public override bool SaveValue(IMediaLibraryVideoItemInternal value, IPersistentContentObjectProperty target)
+        {
+            target.Value = value == null ? null : value.Id.ToString("D", CultureInfo.InvariantCulture);
+            return true;
+        }
+
+        /// <summary>
+        /// An ID that is not a video of the library reads as no video.
+        /// </summary>
+        public override bool LoadValue(IPersistentContentObjectProperty source, out IMediaLibraryVideoItemInternal value, out bool pending)
+        {
+            value = null;
+            pending = false;
+            if (string.IsNullOrEmpty(source.Value))
+            {
+                return true;
+            }
+
+            Guid id;
+            if (!Guid.TryParse(source.Value, out id))
+            {
+                return false;
+            }
+            value = MediaManager == null ? null : MediaManager.FindById(id) as IMediaLibraryVideoItemInternal;
+            return true;
+        }
+    }
+}

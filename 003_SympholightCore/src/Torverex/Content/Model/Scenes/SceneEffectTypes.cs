@@ -1,0 +1,20 @@
+using Torverex.Content.Model;
+
+namespace Torverex.Content.Model.Scenes
+{
+    /// <summary>
+    /// The effects playing a scene, for colour, intensity and RGBW.
+    /// </summary>
+    public static class SceneEffectTypes
+    {
+        public const string ElementsProperty = "Elements";
+
+        public static readonly ContentClass Class = new ContentClass("SceneEffect", "Scene Effect", "An effect playing a scene.", RenderEffect.Class, null, null);
+
+        public static readonly ContentObjectType ColorType = new ContentObjectType("ColorSceneEffect", "ColorSceneEffect", new ContentClass("ColorSceneEffect", "ColorSceneEffect", "A colour effect playing a scene.", Class, null, null));
+
+        public static readonly ContentObjectType IntensityType = new ContentObjectType("IntensitySceneEffect", "IntensitySceneEffect", new ContentClass("IntensitySceneEffect", "IntensitySceneEffect", "An intensity effect playing a scene.", Class, null, null));
+
+        public static readonly ContentObjectType RgbwType = new ContentObjectType("RgbwSceneEffect", "RgbwSceneEffect", new ContentClass("RgbwSceneEffect", "RgbwSceneEffect", "An RGBW effect playing a scene.", Class, null, null));
+    }
+}

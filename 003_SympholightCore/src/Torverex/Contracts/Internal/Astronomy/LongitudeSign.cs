@@ -1,0 +1,8 @@
+namespace Torverex.Contracts.Internal.Astronomy
+{
+    public enum LongitudeSign
+    {
+        East,
+        West
+    }
+}

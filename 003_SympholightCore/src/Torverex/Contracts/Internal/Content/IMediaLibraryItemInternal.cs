@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+using Torverex.Contracts.Content;
+
+namespace Torverex.Contracts.Internal.Content
+{
+    /// <summary>
+    /// An item of the media library: a folder or a medium.
+    /// </summary>
+    public interface IMediaLibraryItemInternal
+    {
+        Guid Id { get; set; }
+
+        string DisplayName { get; set; }
+
+        MediaTopologyType ItemType { get; set; }
+
+        MediaFileType Category { get; set; }
+
+        /// <summary>
+        /// Null at the top of the library.
+        /// </summary>
+        IMediaLibraryItemInternal Parent { get; set; }
+
+        IEnumerable<IMediaLibraryItemInternal> Children { get; }
+
+        /// <summary>
+        /// Adds an item below this one and makes this its parent.
+        /// </summary>
+        void AddChild(IMediaLibraryItemInternal child);
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+
+namespace Torverex.Contracts.Internal.Devices
+{
+	/// <summary>
+	/// Describes a configuration property of a device: name, access, value type and the editor
+	/// that shows and edits its value.
+	/// </summary>
+	public abstract class PropertyDescriptorBase
+	{
+		protected PropertyDescriptorBase(string name, PropertyAccess access, bool isPrimary, string editor)
+		{
+			Name          = name;
+			Access        = access;
+			IsPrimary     = isPrimary;
+			Editor        = editor;
+		}
+
+		public string Name { get; }
+
+		public PropertyAccess Access { get; }
+
+		/// <summary>
+		/// True for the property that names the device.
+		/// </summary>
+		public bool IsPrimary { get; }
+
+		/// <summary>
+		/// The kind of editor for the value (for example an IP address editor), or a format.
+		/// </summary>
+		public string Editor { get; }
+
+		public abstract Type ValueType { get; }
+
+		public abstract object DefaultValueObject { get; }
+	}
+}

@@ -1,0 +1,12 @@
+namespace Torverex.Contracts.Internal
+{
+    /// <summary>
+    /// Runs the new engine's render engine.
+    /// </summary>
+    public interface IRenderEngineManagement
+    {
+        bool StartRenderEngine();
+
+        bool StopRenderEngine();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Torverex.Contracts.Internal.KeyValueStore
+{
+    public interface IEngineConfigurationBuilder
+    {
+        IEngineConfiguration BuildConfiguration(IEngineInstanceId engineInstanceId);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Torverex.Contracts.Internal.ShowManagement.Persistence
+{
+    /// <summary>
+    /// A show file as it is stored.
+    /// </summary>
+    public interface IPersistentShowFile
+    {
+    }
+}

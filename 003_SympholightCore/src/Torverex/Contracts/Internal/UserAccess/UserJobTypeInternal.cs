@@ -1,0 +1,8 @@
+namespace Torverex.Contracts.Internal.UserAccess
+{
+    public enum UserJobTypeInternal
+    {
+        FileDownload,
+        ImportVideo,
+    }
+}

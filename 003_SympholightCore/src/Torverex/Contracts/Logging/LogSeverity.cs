@@ -1,0 +1,11 @@
+namespace Torverex.Contracts.Logging
+{
+    public enum LogSeverity
+    {
+        Debug,
+        Info,
+        Warning,
+        Error,
+        Fatal
+    }
+}

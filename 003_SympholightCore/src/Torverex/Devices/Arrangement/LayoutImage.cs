@@ -1,0 +1,33 @@
+using System;
+
+namespace Torverex.Devices.Arrangement
+{
+    /// <summary>
+    /// A background image on a layout; its name is kept as Text.
+    /// </summary>
+    public sealed class LayoutImage : LayoutElement
+    {
+        public LayoutImage(Layout layout, string name, string comment, string imageSource, double width, double height, Guid id, double posX, double posY, double posZ, double pan, double tilt, double roll)
+            : base(layout, id, posX, posY, posZ, pan, tilt, roll)
+        {
+            Text = name;
+            Comment = comment;
+            ImageSource = imageSource;
+            Width = width;
+            Height = height;
+        }
+
+        public string Text { get; set; }
+
+        public string Comment { get; set; }
+
+        /// <summary>
+        /// The image data as stored in the show file.
+        /// </summary>
+        public string ImageSource { get; set; }
+
+        public double Width { get; set; }
+
+        public double Height { get; set; }
+    }
+}

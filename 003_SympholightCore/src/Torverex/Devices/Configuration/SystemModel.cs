@@ -1,0 +1,276 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Torverex.Devices.Contracts.Internal.Configuration;
+using Torverex.Devices.Contracts.Internal.Configuration.Accessors;
+using Torverex.Devices.Contracts.Internal.Configuration.Enums;
+using Torverex.Devices.Contracts.Internal.Configuration.Types;
+using Torverex.Fundamentals;
+using Torverex.Scripting.Compatibility;
+
+namespace Torverex.Devices.Configuration
+{
+    /// <summary>
+    /// The devices and busses of the show, and the registered device and bus types they are made
+    /// from. Devices created between BeginUpdate and the last EndUpdate are announced together.
+    /// </summary>
+    public class SystemModel : ISystemModel, IEditableModel
+    {
+        private readonly List<ISystemDevice> devices = new List<ISystemDevice>();
+        private readonly List<IBus> busses = new List<IBus>();
+        private readonly List<IBusType> busTypes = new List<IBusType>();
+        private readonly List<ISystemDeviceType> deviceTypes = new List<ISystemDeviceType>();
+        private readonly Dictionary<ISystemDeviceType, bool> fixtureDeviceTypes = new Dictionary<ISystemDeviceType, bool>();
+        private readonly Dictionary<object, UniqueNameComponent> uniqueNameComponents = new Dictionary<object, UniqueNameComponent>();
+        private readonly List<ISystemDevice> createdDuringUpdate = new List<ISystemDevice>();
+        private int updateDepth;
+        private bool isDirty;
+        private long lastChange;
+
+        public SystemModel()
+        {
+            Devices = new ReadOnlyCollection<ISystemDevice>(devices);
+            Busses = new ReadOnlyCollection<IBus>(busses);
+            BusTypes = new ReadOnlyCollection<IBusType>(busTypes);
+        }
+
+        public event EventHandler IsDirtyChanged;
+
+        public event EventHandler<AttributeEventArgs> AttributeChanged;
+
+        public event EventHandler<BusRoleEventArgs> DeviceConnected;
+
+        public event EventHandler<BusRoleEventArgs> DeviceDisconnected;
+
+        public event EventHandler<SystemDeviceEventArgs> DevicesCreated;
+
+        public event EventHandler<SystemDeviceEventArgs> DeviceDeleted;
+
+        public event EventHandler Cleared;
+
+        public bool IsDirty
+        {
+            get => isDirty;
+            set
+            {
+                if (value)
+                    LastChange = HighResolutionCounter.Microseconds;
+
+                if (isDirty == value)
+                    return;
+
+                isDirty = value;
+                IsDirtyChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public long LastChange
+        {
+            get => lastChange;
+            set
+            {
+                lastChange = value;
+                EditableModelCommon.LastChange = Math.Max(EditableModelCommon.LastChange, value);
+            }
+        }
+
+        public bool ModifiedDuringLoad { get; set; }
+
+        public bool BussesLocked { get; set; }
+
+        public bool ContainsCustomFixtures => fixtureDeviceTypes.Values.Any(isCustom => isCustom);
+
+        public ReadOnlyCollection<ISystemDevice> Devices { get; }
+
+        public ReadOnlyCollection<IBus> Busses { get; }
+
+        public ReadOnlyCollection<IBusType> BusTypes { get; }
+
+        public void RegisterDeviceType(ISystemDeviceType deviceType)
+        {
+            if (!deviceTypes.Contains(deviceType))
+                deviceTypes.Add(deviceType);
+        }
+
+        /// <summary>
+        /// Registers a device type of the fixture library; <paramref name="isCustom"/> tells that
+        /// it comes from a library other than the installed one.
+        /// </summary>
+        public void RegisterFixtureDeviceType(ISystemDeviceType deviceType, bool isCustom)
+        {
+            RegisterDeviceType(deviceType);
+            fixtureDeviceTypes[deviceType] = isCustom;
+        }
+
+        public void RegisterBusType(IBusType busType)
+        {
+            if (!busTypes.Contains(busType))
+                busTypes.Add(busType);
+        }
+
+        public void UnregisterAllFixtureDeviceTypes()
+        {
+            foreach (var deviceType in fixtureDeviceTypes.Keys)
+                deviceTypes.Remove(deviceType);
+
+            fixtureDeviceTypes.Clear();
+        }
+
+        public ISystemDevice GetDevice(Guid deviceId)
+        {
+            return devices.FirstOrDefault(device => device.ID == deviceId);
+        }
+
+        public IBus GetBus(Guid busId)
+        {
+            return busses.FirstOrDefault(bus => bus != null && bus.ID == busId);
+        }
+
+        public ISystemDeviceType FindDeviceType(string manufacturer, string typeName)
+        {
+            return deviceTypes.FirstOrDefault(deviceType => deviceType.Manufacturer == manufacturer && deviceType.Name == typeName);
+        }
+
+        /// <summary>
+        /// Finds a fixture device type by the fixture's name (kept as manufacturer of the type) and
+        /// its model name.
+        /// </summary>
+        public ISystemDeviceType FindFixtureDeviceType(string fixtureName, string modelName)
+        {
+            return fixtureDeviceTypes.Keys.FirstOrDefault(deviceType => deviceType.Manufacturer == fixtureName && deviceType.Name == modelName);
+        }
+
+        public ISystemDevice Create(ISystemDeviceType deviceType, Guid deviceId)
+        {
+            return Create(deviceType, new[] { deviceId })[0];
+        }
+
+        public ISystemDevice[] Create(ISystemDeviceType deviceType, Guid[] deviceIds)
+        {
+            var created = deviceIds.Select(deviceId => (ISystemDevice)new SystemDevice(this, deviceType, deviceId)).ToArray();
+            devices.AddRange(created);
+            IsDirty = true;
+
+            if (updateDepth > 0)
+                createdDuringUpdate.AddRange(created);
+            else
+                DevicesCreated?.Invoke(this, new SystemDeviceEventArgs(created));
+
+            return created;
+        }
+
+        /// <summary>
+        /// Creates a bus; a negative <paramref name="index"/> appends it to the busses.
+        /// </summary>
+        public IBus Create(IBusType busType, Guid busId, int index, string name)
+        {
+            var bus = new Bus(this, busType, busId, name);
+            if (index < 0 || index > busses.Count)
+                busses.Add(bus);
+            else
+                busses.Insert(index, bus);
+
+            IsDirty = true;
+            return bus;
+        }
+
+        public void Delete(ISystemDevice[] devicesToDelete)
+        {
+            var deleted = devicesToDelete.Where(device => devices.Remove(device)).ToArray();
+            if (deleted.Length == 0)
+                return;
+
+            foreach (var device in deleted)
+                FindUniqueNameComponent(device.Type)?.ReleaseName(device.Name);
+
+            IsDirty = true;
+            DeviceDeleted?.Invoke(this, new SystemDeviceEventArgs(deleted));
+        }
+
+        public void BeginUpdate()
+        {
+            BeginUpdate(UpdateCallerType.System);
+        }
+
+        public void BeginUpdate(UpdateCallerType caller)
+        {
+            updateDepth++;
+        }
+
+        public void EndUpdate()
+        {
+            EndUpdate(UpdateCallerType.System);
+        }
+
+        public void EndUpdate(UpdateCallerType caller)
+        {
+            if (updateDepth == 0 || --updateDepth > 0 || createdDuringUpdate.Count == 0)
+                return;
+
+            var created = createdDuringUpdate.ToArray();
+            createdDuringUpdate.Clear();
+            DevicesCreated?.Invoke(this, new SystemDeviceEventArgs(created));
+        }
+
+        public IUniqueNameComponent FindUniqueNameComponent(ISystemDeviceType deviceType)
+        {
+            return GetUniqueNameComponent(deviceType);
+        }
+
+        public IUniqueNameComponent FindUniqueNameComponent(IBusType busType)
+        {
+            return GetUniqueNameComponent(busType);
+        }
+
+        public void Reset()
+        {
+            Clear();
+            IsDirty = false;
+        }
+
+        /// <summary>
+        /// Removes all devices and busses; the registered types stay.
+        /// </summary>
+        public void Clear()
+        {
+            devices.Clear();
+            busses.Clear();
+            createdDuringUpdate.Clear();
+            BussesLocked = false;
+            foreach (var uniqueNameComponent in uniqueNameComponents.Values)
+                uniqueNameComponent.Clear();
+
+            Cleared?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Called by the elements of the model when one of their attributes changed.
+        /// </summary>
+        internal void OnAttributeChanged(IAttributeAccessorBase attribute)
+        {
+            IsDirty = true;
+            AttributeChanged?.Invoke(this, new AttributeEventArgs(attribute));
+        }
+
+        /// <summary>
+        /// Called when a device interface was connected to or disconnected from a bus role.
+        /// </summary>
+        internal void OnConnectionChanged(IBusRole busRole, IBusInterface busInterface, bool connected)
+        {
+            IsDirty = true;
+            (connected ? DeviceConnected : DeviceDisconnected)?.Invoke(this, new BusRoleEventArgs(busRole, busInterface));
+        }
+
+        private UniqueNameComponent GetUniqueNameComponent(object type)
+        {
+            if (type == null)
+                return null;
+
+            if (!uniqueNameComponents.TryGetValue(type, out var uniqueNameComponent))
+                uniqueNameComponents[type] = uniqueNameComponent = new UniqueNameComponent();
+
+            return uniqueNameComponent;
+        }
+    }
+}

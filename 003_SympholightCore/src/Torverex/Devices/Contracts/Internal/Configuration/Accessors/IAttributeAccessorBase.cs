@@ -1,0 +1,16 @@
+using Torverex.Devices.Contracts.Internal.Configuration.Descriptors;
+
+namespace Torverex.Devices.Contracts.Internal.Configuration.Accessors
+{
+    /// <summary>
+    /// An attribute of an element of the system model, read and written as text.
+    /// </summary>
+    public interface IAttributeAccessorBase
+    {
+        IAttributeDescriptorBase Descriptor { get; }
+
+        string TextValue { get; }
+
+        bool TryParse(string textValue);
+    }
+}

@@ -1,0 +1,11 @@
+namespace Torverex.Devices.Contracts.Internal.Configuration.Descriptors
+{
+    /// <summary>
+    /// Describes an interface of a device type to a bus; the name tells the interfaces of a device
+    /// apart.
+    /// </summary>
+    public interface IBusInterfaceDescriptor
+    {
+        string Name { get; }
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using System.Collections.ObjectModel;
+using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
+using Torverex.Devices.Contracts.Internal.Configuration.Types;
+
+namespace Torverex.Devices.Contracts.Internal.Configuration
+{
+    /// <summary>
+    /// A device of the system model.
+    /// </summary>
+    public interface ISystemDevice : IAttributedElement
+    {
+        Guid ID { get; }
+
+        string Name { get; set; }
+
+        ISystemDeviceType Type { get; }
+
+        ReadOnlyCollection<IBusInterface> BusInterfaces { get; }
+
+        /// <summary>
+        /// Finds the bus interface with the descriptor name <paramref name="name"/>; null if there is none.
+        /// </summary>
+        IBusInterface FindBusInterface(string name);
+    }
+}

@@ -1,0 +1,74 @@
+using System;
+using System.Collections.ObjectModel;
+using Torverex.Devices.Contracts.Internal.Configuration.Enums;
+using Torverex.Devices.Contracts.Internal.Configuration.Types;
+
+namespace Torverex.Devices.Contracts.Internal.Configuration
+{
+    /// <summary>
+    /// The devices and busses of the show, and the device and bus types they are made from.
+    /// </summary>
+    public interface ISystemModel
+    {
+        event EventHandler IsDirtyChanged;
+
+        event EventHandler<AttributeEventArgs> AttributeChanged;
+
+        event EventHandler<BusRoleEventArgs> DeviceConnected;
+
+        event EventHandler<BusRoleEventArgs> DeviceDisconnected;
+
+        event EventHandler<SystemDeviceEventArgs> DevicesCreated;
+
+        event EventHandler<SystemDeviceEventArgs> DeviceDeleted;
+
+        event EventHandler Cleared;
+
+        bool IsDirty { get; set; }
+
+        bool BussesLocked { get; set; }
+
+        /// <summary>
+        /// Gets a value indicating whether fixture device types of a custom library are registered.
+        /// </summary>
+        bool ContainsCustomFixtures { get; }
+
+        ReadOnlyCollection<ISystemDevice> Devices { get; }
+
+        ReadOnlyCollection<IBus> Busses { get; }
+
+        ReadOnlyCollection<IBusType> BusTypes { get; }
+
+        ISystemDevice GetDevice(Guid deviceId);
+
+        IBus GetBus(Guid busId);
+
+        ISystemDeviceType FindDeviceType(string manufacturer, string typeName);
+
+        ISystemDeviceType FindFixtureDeviceType(string fixtureName, string modelName);
+
+        ISystemDevice Create(ISystemDeviceType deviceType, Guid deviceId);
+
+        ISystemDevice[] Create(ISystemDeviceType deviceType, Guid[] deviceIds);
+
+        IBus Create(IBusType busType, Guid busId, int index, string name);
+
+        void Delete(ISystemDevice[] devices);
+
+        void BeginUpdate();
+
+        void BeginUpdate(UpdateCallerType caller);
+
+        void EndUpdate();
+
+        void EndUpdate(UpdateCallerType caller);
+
+        IUniqueNameComponent FindUniqueNameComponent(ISystemDeviceType deviceType);
+
+        IUniqueNameComponent FindUniqueNameComponent(IBusType busType);
+
+        void UnregisterAllFixtureDeviceTypes();
+
+        void Reset();
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+using Torverex.Contracts.Internal.Common;
+using Torverex.Contracts.Internal.EventArgs;
+using Torverex.Devices.Contracts.Internal.Configuration;
+using Torverex.Devices.Contracts.Internal.Configuration.Types;
+
+namespace Torverex.Devices.Contracts.Internal.DeviceManagement
+{
+	/// <summary>
+	/// Keeps the devices of the show and the live devices found, matches them, and mutes all
+	/// output on request.
+	/// </summary>
+	public interface IDevicesManager
+	{
+		bool IsMuted { get; }
+
+		/// <summary>
+		/// While set, no output (DMX frames) is sent to the devices.
+		/// </summary>
+		bool MuteOutput { get; set; }
+
+		event EventHandler<bool> IsMutedChanged;
+
+		event EventHandler<ListChangedEventArgs<IManagedDevice>> InterfacesChanged;
+
+		event EventHandler<ListChangedEventArgs<IManagedDevice>> EndpointDevicesChanged;
+
+		event EventHandler<ValueEventArgs<ILiveDevice>> LiveDeviceAdded;
+
+		event EventHandler<ValueEventArgs<ILiveDevice>> LiveDeviceRemoved;
+
+		IManagedInterface[] GetInterfaces();
+
+		IManagedDevice[] GetEndpointDevices();
+
+		IManagedDevice[] GetAllDevicesInShow();
+
+		IManagedDevice GetManagedDevice(ISystemDevice systemDevice);
+
+		IManagedInterface GetManagedInterface(ILiveDevice liveDevice);
+
+		void AddLiveDevice(ILiveDevice liveDevice, ISystemDeviceType systemDeviceType);
+
+		void RemoveLiveDevice(ILiveDevice liveDevice);
+
+		/// <summary>
+		/// Makes the system device represent the live device of the managed device from now on.
+		/// </summary>
+		bool MatchLiveDeviceToSystemDevice(IManagedDevice managedDevice, ISystemDevice systemDevice);
+
+		void SetMuted(bool isMuted);
+	}
+}

@@ -1,0 +1,14 @@
+namespace Torverex.Devices.Contracts.Internal.Enet.Protocol
+{
+	/// <summary>
+	/// A version of a device's hardware, software or protocol.
+	/// </summary>
+	public interface IVersionNo
+	{
+		byte Major { get; }
+
+		byte Minor { get; }
+
+		ushort Build { get; }
+	}
+}

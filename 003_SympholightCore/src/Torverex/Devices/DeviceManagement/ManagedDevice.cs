@@ -1,0 +1,156 @@
+using System;
+using Torverex.Contracts.Internal.EventArgs;
+using Torverex.Devices.Contracts.Internal.Configuration;
+using Torverex.Devices.Contracts.Internal.Configuration.Types;
+using Torverex.Devices.Contracts.Internal.DeviceManagement;
+using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management;
+
+namespace Torverex.Devices.DeviceManagement
+{
+	/// <summary>
+	/// A device kept by the device manager: a device of the show, the live device matched to it,
+	/// or a live device that is not in the show.
+	/// </summary>
+	public class ManagedDevice : IManagedInterface
+	{
+		private ISystemDevice _systemDevice;
+		private ILiveDevice _liveDevice;
+
+		private readonly DevicesManager _devicesManager;
+		private readonly ISystemDeviceType _liveDeviceType;
+		private bool _isDeviceNotificationEnabled;
+
+		internal ManagedDevice(DevicesManager devicesManager, ISystemDevice systemDevice, ILiveDevice liveDevice, ISystemDeviceType liveDeviceType = null)
+		{
+			_devicesManager = devicesManager;
+			_systemDevice   = systemDevice;
+			_liveDeviceType = liveDeviceType;
+			LiveDevice      = liveDevice;
+		}
+
+		public Guid SystemDeviceID => _systemDevice?.ID ?? Guid.Empty;
+
+		public bool IsDeviceNotificationEnabled
+		{
+			get => _isDeviceNotificationEnabled;
+			set
+			{
+				if (_isDeviceNotificationEnabled == value)
+					return;
+
+				_isDeviceNotificationEnabled = value;
+				(_liveDevice as IManagedENetInterface)?.SetEnableDeviceNotification(value);
+			}
+		}
+
+		public ISystemDeviceType DeviceType => _systemDevice?.Type ?? _liveDeviceType;
+
+		public ISystemDevice SystemDevice
+		{
+			get => _systemDevice;
+			internal set
+			{
+				var oldDevice = _systemDevice;
+				if (ReferenceEquals(oldDevice, value))
+					return;
+
+				_systemDevice = value;
+				SystemDeviceChanged?.Invoke(this, new ValueChangedEventArgs<ISystemDevice>(oldDevice, value));
+				DisplayNameChanged?.Invoke(this, EventArgs.Empty);
+			}
+		}
+
+		public ILiveDevice LiveDevice
+		{
+			get => _liveDevice;
+			internal set
+			{
+				var oldDevice = _liveDevice;
+				if (ReferenceEquals(oldDevice, value))
+					return;
+
+				if (oldDevice != null)
+				{
+					oldDevice.IsOnlineChanged    -= OnLiveDeviceIsOnlineChanged;
+					oldDevice.IsAvailableChanged -= OnLiveDeviceIsAvailableChanged;
+					oldDevice.NameChanged        -= OnLiveDeviceNameChanged;
+					if (oldDevice is IManagedENetInterface oldController)
+					{
+						oldController.NotificationButtonPressed -= OnLiveDeviceNotificationButtonPressed;
+						if (_isDeviceNotificationEnabled)
+							oldController.SetEnableDeviceNotification(false);
+					}
+				}
+
+				_liveDevice = value;
+				if (value != null)
+				{
+					value.IsOnlineChanged    += OnLiveDeviceIsOnlineChanged;
+					value.IsAvailableChanged += OnLiveDeviceIsAvailableChanged;
+					value.NameChanged        += OnLiveDeviceNameChanged;
+					if (value is IManagedENetInterface newController)
+					{
+						newController.NotificationButtonPressed += OnLiveDeviceNotificationButtonPressed;
+						if (_isDeviceNotificationEnabled)
+							newController.SetEnableDeviceNotification(true);
+					}
+				}
+
+				LiveDeviceChanged?.Invoke(this, new ValueChangedEventArgs<ILiveDevice>(oldDevice, value));
+				IsOnlineChanged?.Invoke(this, EventArgs.Empty);
+				IsAvailableChanged?.Invoke(this, EventArgs.Empty);
+			}
+		}
+
+		/// <summary>
+		/// The name in the show, or the live device's name for a device not in the show.
+		/// </summary>
+		public string Name => _systemDevice?.Name ?? _liveDevice?.Name ?? string.Empty;
+
+		public string DisplayName => Name;
+
+		public bool IsShowElement => _systemDevice != null;
+
+		public bool IsOnline => _liveDevice?.IsOnline ?? false;
+
+		public bool IsAvailable => _liveDevice?.IsAvailable ?? false;
+
+		public event EventHandler<ValueChangedEventArgs<ILiveDevice>> LiveDeviceChanged;
+
+		public event EventHandler<ValueChangedEventArgs<ISystemDevice>> SystemDeviceChanged;
+
+		public event EventHandler IsOnlineChanged;
+
+		public event EventHandler IsAvailableChanged;
+
+		public event EventHandler DisplayNameChanged;
+
+		public event EventHandler DeviceNotificationOccurred;
+
+		public void AddToShow(Guid systemDeviceId)
+		{
+			_devicesManager.AddToShow(this, systemDeviceId);
+		}
+
+		private void OnLiveDeviceIsOnlineChanged(object sender, EventArgs e)
+		{
+			IsOnlineChanged?.Invoke(this, EventArgs.Empty);
+		}
+
+		private void OnLiveDeviceIsAvailableChanged(object sender, EventArgs e)
+		{
+			IsAvailableChanged?.Invoke(this, EventArgs.Empty);
+		}
+
+		private void OnLiveDeviceNotificationButtonPressed(object sender, EventArgs e)
+		{
+			DeviceNotificationOccurred?.Invoke(this, EventArgs.Empty);
+		}
+
+		private void OnLiveDeviceNameChanged(object sender, EventArgs e)
+		{
+			if (_systemDevice == null)
+				DisplayNameChanged?.Invoke(this, EventArgs.Empty);
+		}
+	}
+}

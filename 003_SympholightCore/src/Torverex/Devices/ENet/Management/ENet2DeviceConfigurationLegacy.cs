@@ -1,0 +1,56 @@
+using System.Net;
+using System.Net.NetworkInformation;
+using Torverex.Base.Devices;
+using Torverex.Contracts.Internal.Devices;
+using Torverex.Devices.ENet.Protocol;
+
+namespace Torverex.Devices.ENet.Management
+{
+	/// <summary>
+	/// Configuration of an ENet2 controller, filled from its device infos; temperature and
+	/// runlevel keep their defaults while the device reports none.
+	/// </summary>
+	public class ENet2DeviceConfigurationLegacy : DeviceConfiguration
+	{
+		public static readonly PropertyDescriptor<IPAddress> IpAddressProperty = new PropertyDescriptor<IPAddress>("IpAddress", PropertyAccess.ReadOnly, false, "{0}", IPAddress.None);
+		public static readonly PropertyDescriptor<IPAddress> SubnetMaskProperty = new PropertyDescriptor<IPAddress>("SubnetMask", PropertyAccess.ReadOnly, false, "{0}", IPAddress.None);
+		public static readonly PropertyDescriptor<PhysicalAddress> MacAddressProperty = new PropertyDescriptor<PhysicalAddress>("MacAddress", PropertyAccess.ReadOnly, false, "{0}", PhysicalAddress.None);
+		public static readonly PropertyDescriptor<IPAddress> ConnectedToIpAddressProperty = new PropertyDescriptor<IPAddress>("ConnectedToIpAddress", PropertyAccess.ReadOnly, false, "{0}", IPAddress.None);
+		public static readonly PropertyDescriptor<PhysicalAddress> ConnectedToMacAddressProperty = new PropertyDescriptor<PhysicalAddress>("ConnectedToMacAddress", PropertyAccess.ReadOnly, false, "{0}", PhysicalAddress.None);
+		public static readonly PropertyDescriptor<VersionNo> SoftwareVersionProperty = new PropertyDescriptor<VersionNo>("SoftwareVersion", PropertyAccess.ReadOnly, false, "{0}", VersionNo.Empty);
+		public static readonly PropertyDescriptor<VersionNo> HardwareVersionProperty = new PropertyDescriptor<VersionNo>("HardwareVersion", PropertyAccess.ReadOnly, false, "{0}", VersionNo.Empty);
+		public static readonly PropertyDescriptor<ENetTemperature> TemperatureProperty = new PropertyDescriptor<ENetTemperature>("Temperature", PropertyAccess.ReadOnly, false, "{0}", null);
+		public static readonly PropertyDescriptor<ENetDeviceInfoButlerXtRunlevel> RunlevelProperty = new PropertyDescriptor<ENetDeviceInfoButlerXtRunlevel>("Runlevel", PropertyAccess.ReadOnly, false, "{0}", ENetDeviceInfoButlerXtRunlevel.Kernel);
+
+		public ENet2DeviceConfigurationLegacy(ENetDeviceInfo deviceInfo, StringPropertyDescriptor nameProperty)
+			: base(nameProperty)
+		{
+			DeviceType = deviceInfo.DeviceTypeSender;
+			RegisterProperty(NameProperty);
+			RegisterProperty(IpAddressProperty);
+			RegisterProperty(SubnetMaskProperty);
+			RegisterProperty(MacAddressProperty);
+			RegisterProperty(ConnectedToIpAddressProperty);
+			RegisterProperty(ConnectedToMacAddressProperty);
+			RegisterProperty(SoftwareVersionProperty);
+			RegisterProperty(HardwareVersionProperty);
+			RegisterProperty(TemperatureProperty);
+			RegisterProperty(RunlevelProperty);
+			UpdateFromDeviceInfoMessage(deviceInfo);
+		}
+
+		public ENetDeviceType DeviceType { get; }
+
+		internal void UpdateFromDeviceInfoMessage(ENetDeviceInfo deviceInfo)
+		{
+			SetPropertyValueInternal(NameProperty, deviceInfo.DeviceName);
+			SetPropertyValueInternal(IpAddressProperty, deviceInfo.AddressIpSender.ManagedAddress);
+			SetPropertyValueInternal(SubnetMaskProperty, deviceInfo.IpSubNetMaskSender.ManagedAddress);
+			SetPropertyValueInternal(MacAddressProperty, deviceInfo.AddressMacSender.PhysicalAddress);
+			SetPropertyValueInternal(ConnectedToIpAddressProperty, deviceInfo.AddressIpConnectedTo.ManagedAddress);
+			SetPropertyValueInternal(ConnectedToMacAddressProperty, deviceInfo.AddressMacConnectedTo.PhysicalAddress);
+			SetPropertyValueInternal(SoftwareVersionProperty, deviceInfo.VersionSoftware);
+			SetPropertyValueInternal(HardwareVersionProperty, deviceInfo.VersionHardware);
+		}
+	}
+}

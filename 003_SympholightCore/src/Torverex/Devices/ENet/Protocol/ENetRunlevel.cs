@@ -1,0 +1,13 @@
+namespace Torverex.Devices.ENet.Protocol
+{
+	/// <summary>
+	/// Operating mode of a device.
+	/// </summary>
+	public enum ENetRunlevel : byte
+	{
+		Unknown = 0,
+		Bootloader = 1,
+		Operational = 2,
+		Testmode = 3
+	}
+}

@@ -1,0 +1,71 @@
+using Torverex.Contracts.Internal.Devices;
+using Torverex.Dali;
+using Torverex.Devices.Contracts.Internal.Configuration;
+using Torverex.Devices.Contracts.Internal.DeviceManagement;
+using Torverex.Devices.Contracts.Internal.Interfaces.Dali;
+using Torverex.Devices.ENet.Management;
+using Torverex.Devices.ENet.Protocol;
+using Torverex.Devices.Interfaces.Protocols.ENet.Management;
+
+namespace Torverex.Devices.Interfaces.Dali
+{
+	/// <summary>
+	/// The DALI lines of an ENet controller of the show: forward frames go to the controller,
+	/// which answers each with what its line received. One frame at a time.
+	/// </summary>
+	public sealed class ENetDaliInterface : IDaliInterface
+	{
+		/// <summary>
+		/// How long the controller may take to answer (a backward frame comes within 22 ms of the
+		/// line; the rest is the network).
+		/// </summary>
+		private const int TimeoutMilliseconds = 1000;
+
+		private readonly LiveENet2InterfaceLegacy _controller;
+		private readonly object _sync = new object();
+
+		public ENetDaliInterface(ISystemDevice device, LiveENet2InterfaceLegacy controller)
+		{
+			Device = device;
+			_controller = controller;
+		}
+
+		public ISystemDevice Device { get; }
+
+		public ILiveDevice LiveInterface => _controller;
+
+		public void SendDaliCommandFrame(IDaliCommandFrame frame)
+		{
+			QueryDaliCommandFrame(frame, out _);
+		}
+
+		public ENetLineStatus QueryDaliCommandFrame(IDaliCommandFrame frame, out byte answer)
+		{
+			answer = 0;
+			var device = _controller.RemoteDevice;
+			if (device == null || !device.Available)
+				return ENetLineStatus.NoAnswer;
+
+			var line = (frame as DaliInterfaceCommandFrame)?.LineNo ?? 0;
+			var message = new ENetDaliFrame
+			{
+				AddressMacTarget = new MacAddress(device.Mac),
+				Line = line,
+				BitCount = frame.BitCount,
+				SendTwice = frame.SendTwice,
+				Priority = (byte) frame.CommandPriority,
+				Data = frame.Data
+			};
+			lock (_sync)
+			{
+				var response = ENetLineRequest.Send<ENetDaliFrame>(device, message, m => m.Line == line, TimeoutMilliseconds);
+				if (response == null)
+					return ENetLineStatus.NoAnswer;
+
+				if (response.Status == ENetLineStatus.Answer && response.Data.Length > 0)
+					answer = response.Data[0];
+				return response.Status;
+			}
+		}
+	}
+}

@@ -1,0 +1,19 @@
+namespace Torverex.Devices.Rdm.Enum
+{
+	/// <summary>
+	/// The RDM parameter IDs (PIDs, ANSI E1.20) the program asks for.
+	/// </summary>
+	public enum RdmParameterId : ushort
+	{
+		DiscUniqueBranch = 0x0001,
+		DiscMute = 0x0002,
+		DiscUnMute = 0x0003,
+		DeviceInfo = 0x0060,
+		ManufacturerLabel = 0x0081,
+		DeviceLabel = 0x0082,
+		DmxStartAddress = 0x00F0,
+		SensorDefinition = 0x0200,
+		SensorValue = 0x0201,
+		IdentifyDevice = 0x1000
+	}
+}

@@ -1,0 +1,27 @@
+using System;
+using Torverex.Devices.Rdm.Model.RunTimeModel;
+
+namespace Torverex.Devices.Rdm.Model
+{
+	/// <summary>
+	/// An attribute (a value read from a device) of the RDM run-time model was added or changed.
+	/// </summary>
+	public sealed class RdmModelAttributeChangedEventArgs : EventArgs
+	{
+		public RdmModelAttributeChangedEventArgs(RdmModelEventType eventType, RdmModelElementId modelElementId, RdmAttributeBase modelElement)
+		{
+			EventType = eventType;
+			ModelElementId = modelElementId;
+			ModelElement = modelElement;
+		}
+
+		public RdmModelEventType EventType { get; }
+
+		/// <summary>
+		/// The topology element the attribute belongs to.
+		/// </summary>
+		public RdmModelElementId ModelElementId { get; }
+
+		public RdmAttributeBase ModelElement { get; }
+	}
+}

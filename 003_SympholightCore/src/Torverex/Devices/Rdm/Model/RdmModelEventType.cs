@@ -1,0 +1,12 @@
+namespace Torverex.Devices.Rdm.Model
+{
+	/// <summary>
+	/// What happened to an element or attribute of the RDM run-time model.
+	/// </summary>
+	public enum RdmModelEventType
+	{
+		Added,
+		Changed,
+		Removed
+	}
+}

@@ -1,0 +1,89 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using Torverex.Devices.Rdm.Enum;
+
+namespace Torverex.Devices.Rdm.Model.RunTimeModel
+{
+	/// <summary>
+	/// A controller, port, RDM device or sub-device of the RDM topology, with its child elements
+	/// and the parameters read from it.
+	/// </summary>
+	public sealed class RdmTopologyElement
+	{
+		private readonly Dictionary<RdmModelElementId, RdmTopologyElement> children = new Dictionary<RdmModelElementId, RdmTopologyElement>();
+		private readonly Dictionary<string, RdmElement> elements = new Dictionary<string, RdmElement>();
+
+		public RdmTopologyElement(RdmModelElementId id)
+		{
+			Id = id;
+			ReadOnlyChildrenCollection = new ReadOnlyDictionary<RdmModelElementId, RdmTopologyElement>(children);
+		}
+
+		public RdmModelElementId Id { get; }
+
+		public RdmModelElementId RdmModelElementId => Id;
+
+		public RdmTopologyElement Parent { get; internal set; }
+
+		public ReadOnlyDictionary<RdmModelElementId, RdmTopologyElement> ReadOnlyChildrenCollection { get; }
+
+		public RdmElement GetElement(string identifier)
+		{
+			lock (elements)
+			{
+				return elements.TryGetValue(identifier, out var element) ? element : null;
+			}
+		}
+
+		public RdmElement GetElement(RdmParameterId parameterId)
+		{
+			return GetElement(RdmElement.GetIdentifier(parameterId));
+		}
+
+		/// <summary>
+		/// The attribute of that identifier in any element of the device.
+		/// </summary>
+		public RdmAttributeBase GetAttribute(string identifier)
+		{
+			lock (elements)
+			{
+				foreach (var element in elements.Values)
+				{
+					var attribute = element.GetAttribute(identifier);
+					if (attribute != null)
+						return attribute;
+				}
+			}
+
+			return null;
+		}
+
+		internal RdmElement GetOrAddElement(string identifier)
+		{
+			lock (elements)
+			{
+				if (!elements.TryGetValue(identifier, out var element))
+					elements[identifier] = element = new RdmElement(identifier);
+				return element;
+			}
+		}
+
+		internal void AddChild(RdmTopologyElement child)
+		{
+			lock (children)
+			{
+				children[child.Id] = child;
+			}
+
+			child.Parent = this;
+		}
+
+		internal void RemoveChild(RdmTopologyElement child)
+		{
+			lock (children)
+			{
+				children.Remove(child.Id);
+			}
+		}
+	}
+}

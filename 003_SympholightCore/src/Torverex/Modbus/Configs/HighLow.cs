@@ -1,0 +1,11 @@
+namespace Torverex.Modbus.Configs
+{
+	/// <summary>
+	/// The byte of a 16 bit register.
+	/// </summary>
+	public enum HighLow
+	{
+		High,
+		Low
+	}
+}

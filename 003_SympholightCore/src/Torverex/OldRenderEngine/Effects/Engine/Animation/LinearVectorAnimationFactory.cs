@@ -1,0 +1,21 @@
+// Stand-in for the product's renderer (Torverex.OldRenderEngine): the animation's runtime
+// object; playing the key frames is not rebuilt.
+using Torverex.Content.Model;
+using Torverex.Content.Model.Animation;
+using Torverex.OldRenderEngine.Sequencer.Engine;
+
+namespace Torverex.OldRenderEngine.Effects.Engine.Animation
+{
+    /// <summary>
+    /// Makes the runtime objects of linear animations of vectors.
+    /// </summary>
+    public sealed class LinearVectorAnimationFactory : PlainContentObjectFactory
+    {
+        public static readonly LinearVectorAnimationFactory Instance = new LinearVectorAnimationFactory();
+
+        private LinearVectorAnimationFactory()
+            : base(KeyFrameAnimationTypes.VectorLinearAnimation)
+        {
+        }
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for the product's renderer (Torverex.OldRenderEngine): the blend method's runtime
+// object; the blending maths is not rebuilt.
+using Torverex.Content.Model;
+using Torverex.Content.Model.ColorEffects.BlendMethods;
+using Torverex.OldRenderEngine.Sequencer.Engine;
+
+namespace Torverex.OldRenderEngine.Effects.Engine.ColorEffects.BlendMethods
+{
+    /// <summary>
+    /// The Divide blend method of color effects.
+    /// </summary>
+    public static class DivideColorBlendMethodImpl
+    {
+        public static readonly ContentObjectType Type = new ContentObjectType("DivideColorBlending", "DivideColorBlending", new ContentClass("DivideColorBlending", "Divide", "The Divide blend method of color effects.", ColorBlendMethod.Class, null, null));
+
+        public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for the product's renderer (Torverex.OldRenderEngine): the blend method's runtime
+// object; the blending maths is not rebuilt.
+using Torverex.Content.Model;
+using Torverex.Content.Model.IntensityEffects.BlendMethods;
+using Torverex.OldRenderEngine.Sequencer.Engine;
+
+namespace Torverex.OldRenderEngine.Effects.Engine.IntensityEffects.BlendMethods
+{
+    /// <summary>
+    /// The IntensityBurn blend method of intensity effects.
+    /// </summary>
+    public static class IntensityBurnIntensityBlendMethodImpl
+    {
+        public static readonly ContentObjectType Type = new ContentObjectType("IntensityBurnIntensityBlending", "IntensityBurnIntensityBlending", new ContentClass("IntensityBurnIntensityBlending", "IntensityBurn", "The IntensityBurn blend method of intensity effects.", IntensityBlendMethod.Class, null, null));
+
+        public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for the product's renderer (Torverex.OldRenderEngine): the blend method's runtime
+// object; the blending maths is not rebuilt.
+using Torverex.Content.Model;
+using Torverex.Content.Model.IntensityEffects.BlendMethods;
+using Torverex.OldRenderEngine.Sequencer.Engine;
+
+namespace Torverex.OldRenderEngine.Effects.Engine.IntensityEffects.BlendMethods
+{
+    /// <summary>
+    /// The Multiply blend method of intensity effects.
+    /// </summary>
+    public static class MultiplyIntensityBlendMethodImpl
+    {
+        public static readonly ContentObjectType Type = new ContentObjectType("MultiplyIntensityBlending", "MultiplyIntensityBlending", new ContentClass("MultiplyIntensityBlending", "Multiply", "The Multiply blend method of intensity effects.", IntensityBlendMethod.Class, null, null));
+
+        public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
+    }
+}

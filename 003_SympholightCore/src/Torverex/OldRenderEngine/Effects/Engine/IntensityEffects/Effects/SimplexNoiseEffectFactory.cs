@@ -1,0 +1,21 @@
+// Stand-in for the product's renderer (Torverex.OldRenderEngine): the factory makes runtime
+// objects that hold the effect's property values; the effect maths and buffers are not rebuilt.
+using Torverex.Content.Model;
+using Torverex.Contracts.Internal.Utils;
+using Torverex.OldRenderEngine.Sequencer.Engine;
+using Torverex.Scripting.Compatibility;
+using Torverex.Content.Model.IntensityEffects.Effects;
+
+namespace Torverex.OldRenderEngine.Effects.Engine.IntensityEffects.Effects
+{
+    /// <summary>
+    /// Makes the runtime objects of simplex noise effects.
+    /// </summary>
+    public sealed class SimplexNoiseEffectFactory : PlainContentObjectFactory
+    {
+        public SimplexNoiseEffectFactory(IValueBufferManager<HdrIntensity> bufferManager)
+            : base(SimplexNoiseEffect.Type)
+        {
+        }
+    }
+}

@@ -1,0 +1,20 @@
+// Stand-in for the product's renderer (Torverex.OldRenderEngine): the factory makes runtime
+// objects that hold the effect's property values; the effect maths and buffers are not rebuilt.
+using Torverex.Content.Model;
+using Torverex.Contracts.Internal.Utils;
+using Torverex.OldRenderEngine.Sequencer.Engine;
+using Torverex.Scripting.Compatibility;
+
+namespace Torverex.OldRenderEngine.Effects.Engine.RgbwColorMapping
+{
+    /// <summary>
+    /// Makes the runtime objects of RGBW to colour effects.
+    /// </summary>
+    public sealed class RgbwToColorEffectFactory<TPosition> : PlainContentObjectFactory
+    {
+        public RgbwToColorEffectFactory(ContentObjectType type, IValueBufferManager<ProPhotoColor> bufferManager)
+            : base(type)
+        {
+        }
+    }
+}

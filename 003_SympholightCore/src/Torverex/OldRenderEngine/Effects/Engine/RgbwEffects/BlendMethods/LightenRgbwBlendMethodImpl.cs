@@ -1,0 +1,18 @@
+// Stand-in for the product's renderer (Torverex.OldRenderEngine): the blend method's runtime
+// object; the blending maths is not rebuilt.
+using Torverex.Content.Model;
+using Torverex.Content.Model.RgbwEffects.BlendMethods;
+using Torverex.OldRenderEngine.Sequencer.Engine;
+
+namespace Torverex.OldRenderEngine.Effects.Engine.RgbwEffects.BlendMethods
+{
+    /// <summary>
+    /// The Lighten blend method of rgbw effects.
+    /// </summary>
+    public static class LightenRgbwBlendMethodImpl
+    {
+        public static readonly ContentObjectType Type = new ContentObjectType("LightenRgbwBlending", "LightenRgbwBlending", new ContentClass("LightenRgbwBlending", "Lighten", "The Lighten blend method of rgbw effects.", RgbwBlendMethod.Class, null, null));
+
+        public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
+    }
+}

@@ -1,0 +1,122 @@
+// Stand-in for the product's renderer (Torverex.OldRenderEngine): the engine holds the runtime
+// content and runs the cycle that moves the sequences on; rendering, mixing and DMX output of
+// the effects are not rebuilt here. The content model it works on is real.
+using System;
+using System.Diagnostics;
+using System.Threading;
+using System.Threading.Tasks;
+using Torverex.Content.Model;
+using Torverex.Contracts.Internal.Engine;
+
+namespace Torverex.OldRenderEngine.Engine.Core
+{
+    /// <summary>
+    /// The render engine: the runtime content of the show and the cycle that plays it.
+    /// </summary>
+    public class EngineCore : IEngineCoreInternal
+    {
+        private readonly object _sync = new object();
+        private Thread _thread;
+        private volatile bool _running;
+        private volatile bool _paused;
+
+        public EngineCore(DesignTimeContent designTimeContent)
+        {
+            RuntimeContent = new RuntimeContent(designTimeContent);
+            Sequencer = new Torverex.OldRenderEngine.Sequencer.Engine.Sequencer(RuntimeContent);
+            UpdateInterval = 25000;
+        }
+
+        public RuntimeContent RuntimeContent { get; }
+
+        public Torverex.OldRenderEngine.Sequencer.Engine.Sequencer Sequencer { get; }
+
+        /// <summary>
+        /// Where the renderer's tasks run.
+        /// </summary>
+        public TaskScheduler Pool
+        {
+            get { return TaskScheduler.Default; }
+        }
+
+        /// <summary>
+        /// The time between two engine cycles in microseconds.
+        /// </summary>
+        public long UpdateInterval { get; set; }
+
+        public double Fps
+        {
+            get { return UpdateInterval > 0 ? 1000000.0 / UpdateInterval : 0.0; }
+        }
+
+        /// <summary>
+        /// When the engine was started, in UTC ticks; 0 before.
+        /// </summary>
+        public long StartTime { get; private set; }
+
+        /// <summary>
+        /// Raised when the engine's cycle has started.
+        /// </summary>
+        public event EventHandler Started;
+
+        public void Start()
+        {
+            lock (_sync)
+            {
+                if (_running)
+                {
+                    return;
+                }
+                _running = true;
+                _paused = false;
+                StartTime = DateTime.UtcNow.Ticks;
+                _thread = new Thread(Run) { IsBackground = true, Name = "EngineCore" };
+                _thread.Start();
+            }
+            Started?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void Stop()
+        {
+            Thread thread;
+            lock (_sync)
+            {
+                _running = false;
+                thread = _thread;
+                _thread = null;
+            }
+            if (thread != null && thread != Thread.CurrentThread)
+            {
+                thread.Join();
+            }
+        }
+
+        public void Pause()
+        {
+            _paused = true;
+        }
+
+        public void Resume()
+        {
+            _paused = false;
+        }
+
+        private void Run()
+        {
+            var clock = Stopwatch.StartNew();
+            long last = 0;
+            while (_running)
+            {
+                long now = clock.ElapsedTicks * 1000000 / Stopwatch.Frequency;
+                if (!_paused)
+                {
+                    Sequencer.Update(now - last);
+                }
+                last = now;
+
+                long sleep = Math.Max(1L, UpdateInterval / 1000);
+                Thread.Sleep((int)Math.Min(sleep, int.MaxValue));
+            }
+        }
+    }
+}

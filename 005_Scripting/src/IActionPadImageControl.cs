@@ -1,0 +1,9 @@
+namespace Scripting
+{
+    /// <summary>
+    /// Generated scripting interface of an ActionPad image control.
+    /// </summary>
+    public interface IActionPadImageControl : IActionPadControl
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Scripting
+{
+    /// <summary>
+    /// Generated scripting interface of a tangential effect.
+    /// </summary>
+    public interface ITangentialEffect : IRenderEffect
+    {
+    }
+}

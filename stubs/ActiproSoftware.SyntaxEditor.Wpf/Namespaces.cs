@@ -1,0 +1,16 @@
+// Compile-only stand-in for Actipro: namespaces that the callers name in usings and whose
+// types are not all written yet (each holds an internal marker only).
+
+namespace ActiproSoftware.Text.Languages.DotNet
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace ActiproSoftware.Documents
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using System.Linq;
+using Torverex.Content.MediaLibrary;
+using Torverex.Contracts.Content;
+using Torverex.Contracts.Internal.Content;
+using Xunit;
+
+namespace Sympholight.Tests.Content
+{
+    public class MediaLibraryTests : IDisposable
+    {
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "sympholight-media-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (Directory.Exists(_root))
+            {
+                Directory.Delete(_root, true);
+            }
+        }
+
+        private string SourceFile(string name, string content)
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + "-" + name);
+            File.WriteAllText(path, content);
+            return path;
+        }
+
+        [Fact]
+        public void AddedMediaIsStoredAndTheLibraryReadsBackWithItsTree()
+        {
+            var manager = new MediaManager(Path.Combine(_root, "lib"));
+            var folder = manager.Add(this, "Images", null, Guid.Empty, MediaTopologyType.Node, MediaFileType.None);
+            var image = (IMediaLibraryImageItemInternal)manager.Add(this, "Logo", SourceFile("logo.png", "png data"), folder.Id, MediaTopologyType.Leaf, MediaFileType.Image);
+
+            Assert.True(File.Exists(Path.Combine(manager.LibraryRootPath, image.TranscodedFilePath)));
+
+            var reopened = new MediaManager(Path.Combine(_root, "lib"));
+            Assert.False(reopened.LibraryLoadError);
+            var readImage = (IMediaLibraryImageItemInternal)reopened.FindById(image.Id);
+            Assert.Equal("Logo", readImage.DisplayName);
+            Assert.Equal(image.Hash, readImage.Hash);
+            Assert.Equal(folder.Id, readImage.Parent.Id);
+            Assert.Single(reopened.GetMediaItems());
+        }
+
+        [Fact]
+        public void TidyUpRemovesUnusedMediaAndTheirFilesButKeepsUsedOnesAndFolders()
+        {
+            var manager = new MediaManager(Path.Combine(_root, "lib"));
+            var folder = manager.Add(this, "Images", null, Guid.Empty, MediaTopologyType.Node, MediaFileType.None);
+            var used = (IMediaLibraryImageItemInternal)manager.Add(this, "Used", SourceFile("a.png", "a"), folder.Id, MediaTopologyType.Leaf, MediaFileType.Image);
+            var unused = (IMediaLibraryImageItemInternal)manager.Add(this, "Unused", SourceFile("b.png", "b"), folder.Id, MediaTopologyType.Leaf, MediaFileType.Image);
+
+            manager.TidyUp(new[] { used });
+
+            Assert.Null(manager.FindById(unused.Id));
+            Assert.False(File.Exists(Path.Combine(manager.LibraryRootPath, unused.TranscodedFilePath)));
+            Assert.NotNull(manager.FindById(used.Id));
+            Assert.NotNull(manager.FindById(folder.Id));
+        }
+
+        [Fact]
+        public void UnreadableLibraryIsReportedAndResetStartsAnEmptyOne()
+        {
+            Directory.CreateDirectory(_root);
+            File.WriteAllText(Path.Combine(_root, MediaManager.LibraryFileName), "not xml");
+
+            var manager = new MediaManager(_root);
+            Assert.True(manager.LibraryLoadError);
+
+            manager.ResetLibrary();
+            Assert.False(new MediaManager(_root).LibraryLoadError);
+            Assert.Empty(manager.Library.Elements);
+        }
+    }
+}

@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using SympholightCore.AppConfiguration;
+using Torverex.Devices.Configuration;
+using Torverex.Devices.Contracts.Internal.Configuration.Types;
+using Torverex.DistributedData;
+using Torverex.Fundamentals;
+using Torverex.OldRenderEngine.Dmx;
+using Torverex.Sympholight.EDmx;
+using Xunit;
+
+namespace Sympholight.Tests.Protocols
+{
+    /// <summary>
+    /// Art-Net and sACN: the show's DMX universes mapped to network universes are sent with every
+    /// rendered frame to the address of the mapping (here this machine).
+    /// </summary>
+    public class NetworkDmxTests
+    {
+        private sealed class BusType : IBusType
+        {
+            public string Name => "DmxBus";
+        }
+
+        private static (SystemModel model, Guid second) TwoUniverses()
+        {
+            var model = new SystemModel();
+            var type = new BusType();
+            model.Create(type, Guid.NewGuid(), -1, "U0");
+            var second = Guid.NewGuid();
+            model.Create(type, second, -1, "U1");
+            return (model, second);
+        }
+
+        private static byte[] Frame(byte first)
+        {
+            var data = new byte[512];
+            data[0] = first;
+            data[511] = 0x55;
+            return data;
+        }
+
+        private static byte[] Receive(UdpClient receiver)
+        {
+            receiver.Client.ReceiveTimeout = 3000;
+            var from = new IPEndPoint(IPAddress.Any, 0);
+            return receiver.Receive(ref from);
+        }
+
+        [Fact]
+        public void AnArtNetUniverseIsSentToItsUnicastAddress()
+        {
+            var (model, second) = TwoUniverses();
+            var repository = new ArtNetUniverseRepositorySympholight(new InstanceRepositoryPool());
+            repository.CreateUniverse(0x1234, second, IPAddress.Loopback, false);
+            var configuration = new SympholightConfiguration { ArtNetEnabled = true, ArtNetDefaultInterface = "127.0.0.1" };
+            using (var receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, ArtNetOutputSympholight.ArtNetPort)))
+            using (var output = new ArtNetOutputSympholight(repository, model, configuration))
+            {
+                var dispatcher = new DmxDispatcher();
+                dispatcher.RegisterDmxProcessors(new IDmxProcessor[] { output });
+                dispatcher.Dispatch(new Dictionary<int, byte[]> { { 0, Frame(1) }, { 1, Frame(200) } }, HighResolutionCounter.Microseconds);
+
+                var packet = Receive(receiver);
+                Assert.Equal("Art-Net\0", System.Text.Encoding.ASCII.GetString(packet, 0, 8));
+                Assert.Equal(new byte[] { 0x00, 0x50, 0, 14 }, new[] { packet[8], packet[9], packet[10], packet[11] });
+                Assert.Equal(1, packet[12]);
+                // port address 0x1234: sub-net/universe byte 0x34, net 0x12
+                Assert.Equal(0x34, packet[14]);
+                Assert.Equal(0x12, packet[15]);
+                Assert.Equal(512, packet[16] << 8 | packet[17]);
+                Assert.Equal(200, packet[18]);
+                Assert.Equal(0x55, packet[18 + 511]);
+            }
+        }
+
+        [Fact]
+        public void AnSacnUniverseIsSentToItsUnicastAddress()
+        {
+            var (model, second) = TwoUniverses();
+            var repository = new StreamingAcnUniverseRepositorySympholight(new InstanceRepositoryPool());
+            repository.CreateUniverse(7, second, IPAddress.Loopback, false);
+            var configuration = new SympholightConfiguration { SacnEnabled = true, SacnLocalInterface = "127.0.0.1" };
+            using (var receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, StreamingAcnOutputSympholight.AcnPort)))
+            using (var output = new StreamingAcnOutputSympholight(repository, model, configuration))
+            {
+                output.ProcessDmxFrame(new Dictionary<int, byte[]> { { 1, Frame(9) } }, 0, 1);
+
+                var packet = Receive(receiver);
+                Assert.Equal(638, packet.Length);
+                Assert.Equal("ASC-E1.17", System.Text.Encoding.ASCII.GetString(packet, 4, 9));
+                Assert.Equal(0x7000 | 622, packet[16] << 8 | packet[17]);
+                Assert.Equal(0x7000 | 600, packet[38] << 8 | packet[39]);
+                Assert.Equal(0x7000 | 523, packet[115] << 8 | packet[116]);
+                Assert.Equal(7, packet[113] << 8 | packet[114]);
+                Assert.Equal(513, packet[123] << 8 | packet[124]);
+                Assert.Equal(0, packet[125]);
+                Assert.Equal(9, packet[126]);
+            }
+        }
+
+        [Fact]
+        public void NothingIsSentWhileTheProtocolIsOffOrTheUniverseUnmapped()
+        {
+            var (model, second) = TwoUniverses();
+            var repository = new ArtNetUniverseRepositorySympholight(new InstanceRepositoryPool());
+            repository.CreateUniverse(3, Guid.Empty, IPAddress.Loopback, false);
+            var configuration = new SympholightConfiguration { ArtNetEnabled = true, ArtNetDefaultInterface = "127.0.0.1" };
+            using (var receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, ArtNetOutputSympholight.ArtNetPort)))
+            using (var output = new ArtNetOutputSympholight(repository, model, configuration))
+            {
+                output.ProcessDmxFrame(new Dictionary<int, byte[]> { { 0, Frame(1) }, { 1, Frame(2) } }, 0, 1);
+                repository.CreateUniverse(4, second, IPAddress.Loopback, false);
+                configuration.ArtNetEnabled = false;
+                output.ProcessDmxFrame(new Dictionary<int, byte[]> { { 0, Frame(1) }, { 1, Frame(2) } }, 0, 2);
+
+                Assert.Throws<SocketException>(() => { receiver.Client.ReceiveTimeout = 300; var from = new IPEndPoint(IPAddress.Any, 0); receiver.Receive(ref from); });
+            }
+        }
+
+        [Theory]
+        [InlineData(1, "239.255.0.1")]
+        [InlineData(0x0102, "239.255.1.2")]
+        [InlineData(63999, "239.255.249.255")]
+        public void AnSacnUniverseHasItsOwnMulticastGroup(int universe, string group)
+        {
+            Assert.Equal(IPAddress.Parse(group), StreamingAcnOutputSympholight.MulticastAddress(universe));
+        }
+
+        [Fact]
+        public void AnOddArtNetLengthIsPaddedAndLongDataCut()
+        {
+            Assert.Equal(4, ArtNetOutputSympholight.CreateArtDmx(1, 1, new byte[3])[17]);
+            var packet = ArtNetOutputSympholight.CreateArtDmx(0x7FFF, 1, new byte[600]);
+            Assert.Equal(18 + 512, packet.Length);
+            Assert.Equal(0x7F, packet[15]);
+        }
+    }
+}
