@@ -31,17 +31,28 @@ namespace ENetControllerStandIn
         public bool Muted { get; set; }
     }
 
-    /// <summary>A DALI ballast on a DALI line.</summary>
+    /// <summary>A DALI ballast on a DALI line (short address 255: none).</summary>
     public sealed class DaliBallastStandIn
     {
+        private static readonly Random Random = new Random();
+
         public DaliBallastStandIn(byte shortAddress)
         {
             ShortAddress = shortAddress;
         }
 
-        public byte ShortAddress { get; }
+        public byte ShortAddress { get; set; }
         public byte Level { get; set; }
         public ushort Groups { get; set; }
+        public uint RandomAddress { get; set; } = 0xFFFFFF;
+        internal bool Initialised { get; set; }
+        internal bool Withdrawn { get; set; }
+        internal byte Dtr0 { get; set; }
+
+        internal void Randomise()
+        {
+            lock (Random) RandomAddress = (uint) Random.Next(0, 0xFFFFFF);
+        }
     }
 
     /// <summary>A DALI forward frame the stand-in received.</summary>
@@ -314,6 +325,9 @@ namespace ENetControllerStandIn
                 return StatusNoAnswer;
 
             var address = data[0];
+            if (address >= 0xA1 && address <= 0xCB && (address & 1) == 1)
+                return AnswerDaliSpecial(ballasts, address, data[1], out answer);
+
             IEnumerable<DaliBallastStandIn> addressed;
             if ((address & 0x80) == 0)
                 addressed = ballasts.Where(b => b.ShortAddress == (address >> 1 & 0x3F));
@@ -370,6 +384,56 @@ namespace ENetControllerStandIn
 
             answer = new[] { value };
             return StatusAnswer;
+        }
+
+        // DALI special commands: addressing with random addresses (IEC 62386-102)
+        private uint _search = 0xFFFFFF;
+
+        private byte AnswerDaliSpecial(List<DaliBallastStandIn> ballasts, byte command, byte data, out byte[] answer)
+        {
+            answer = new byte[0];
+            var selected = ballasts.Where(b => b.Initialised && !b.Withdrawn).ToArray();
+            switch (command)
+            {
+                case 0xA1: // terminate
+                    foreach (var ballast in ballasts) { ballast.Initialised = false; ballast.Withdrawn = false; }
+                    break;
+                case 0xA3: // DTR0
+                    foreach (var ballast in ballasts) ballast.Dtr0 = data;
+                    break;
+                case 0xA5: // initialise: 0 all, 255 without short address, else the one of address data >> 1
+                    foreach (var ballast in ballasts)
+                    {
+                        ballast.Initialised = data == 0 || (data == 0xFF && ballast.ShortAddress == 255) || (data & 1) == 1 && ballast.ShortAddress == data >> 1;
+                        ballast.Withdrawn = false;
+                    }
+                    break;
+                case 0xA7: // randomise
+                    foreach (var ballast in selected) ballast.Randomise();
+                    break;
+                case 0xA9: // compare
+                    var yes = selected.Count(b => b.RandomAddress <= _search);
+                    if (yes == 0) return StatusNoAnswer;
+                    if (yes > 1) return StatusCollision;
+                    answer = new byte[] { 0xFF };
+                    return StatusAnswer;
+                case 0xAB: // withdraw
+                    foreach (var ballast in selected.Where(b => b.RandomAddress == _search)) ballast.Withdrawn = true;
+                    break;
+                case 0xB1: _search = (_search & 0x00FFFF) | (uint) data << 16; break;
+                case 0xB3: _search = (_search & 0xFF00FF) | (uint) data << 8; break;
+                case 0xB5: _search = (_search & 0xFFFF00) | data; break;
+                case 0xB7: // program short address
+                    foreach (var ballast in selected.Where(b => b.RandomAddress == _search))
+                        ballast.ShortAddress = data == 0xFF ? (byte) 255 : (byte) (data >> 1 & 0x3F);
+                    break;
+                case 0xB9: // verify short address
+                    if (!selected.Any(b => b.ShortAddress == (data >> 1 & 0x3F))) return StatusNoAnswer;
+                    answer = new byte[] { 0xFF };
+                    return StatusAnswer;
+            }
+
+            return StatusNoAnswer;
         }
 
         // Modbus RTU

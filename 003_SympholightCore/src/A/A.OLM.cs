@@ -17,7 +17,7 @@ namespace A
 
 		public OLM(IDesignTimeWorkflowModel workflowModel, double x, double y, Guid id, Guid hyperlinkBlockId, WorkflowScheduleModes scheduleMode, Guid semanticBlockId) : base(workflowModel, SLM.Type, x, y, id, hyperlinkBlockId, scheduleMode, semanticBlockId, OPS.K(51997))
 		{
-			this.SetPropertyValue<bool, bool>(JNM.hi, true);
+			this.SetPropertyValue<bool, bool>(JNM.UseOuterPort, true);
 		}
 
 		public override void OverrideSavedPropertyValue(IDesignTimeBlockProperty property, ref string savedValue)

@@ -21,10 +21,10 @@ namespace A
         {
             this.inputPort = (IDesignTimeDataPort)this.GetPort(YAM.agd);
             this.outputPort = (IDesignTimeDataPort)this.GetPort(YAM.agi);
-            // The value descriptor lists every data type from YAM.K except GVM.K, so the user can
+            // The value descriptor lists every data type from YAM.K except string (its own type), so the user can
             // switch the constant's type among those only.
             StringBlockPropertyDescriptor blockPropertyDescriptor = new StringBlockPropertyDescriptor("Value", "$LocText.Strings.ConstantValue.Value.Name", string.Empty, WorkflowPropertyAccess.DesignTimeRuntimeReadable, "$LocText.Strings.ConstantValue.Value.Description", "$LocText.Strings.ConstantValue.Value.Help", (from dataType in YAM.K
-                                                                                                                                                                                                                                                                                                                                                    where dataType != GVM.K
+                                                                                                                                                                                                                                                                                                                                                    where dataType != StringBlockDataType.Instance
                                                                                                                                                                                                                                                                                                                                                     select dataType).ToArray<IBlockDataType>());
             this.valuePropertyDescriptor = blockPropertyDescriptor;
             // Runs after the ports are fetched, because UpdateValueProperty reads outputPort's
@@ -91,9 +91,9 @@ namespace A
                 YAM.ags
             };
             List<IDesignTimePort> list2 = base.CreateDesignTimePorts(ports);
-            // The optional ports go just before port JNM.hj when it exists, so they keep a fixed
+            // The optional ports go just before port JNM.ExecuteReplacement when it exists, so they keep a fixed
             // place in the port order; otherwise they are appended.
-            IDesignTimePort port = base.GetPort(JNM.hj);
+            IDesignTimePort port = base.GetPort(JNM.ExecuteReplacement);
             int num = -1;
             if (port != null)
             {
@@ -144,7 +144,7 @@ namespace A
                     this.outputPort
                 });
                 List<IDesignTimePort> list;
-                if (property.CurrentDataType == BBM.kn)
+                if (property.CurrentDataType == DoubleBlockProperty.Type)
                 {
                     list = base.CreateDesignTimePorts(new List<IPortDescriptor>
                     {
@@ -152,7 +152,7 @@ namespace A
                         YAM.agi
                     });
                 }
-                else if (property.CurrentDataType == HBM.kq)
+                else if (property.CurrentDataType == Int64BlockDataType.Instance)
                 {
                     list = base.CreateDesignTimePorts(new List<IPortDescriptor>
                     {
@@ -160,7 +160,7 @@ namespace A
                         YAM.agj
                     });
                 }
-                else if (property.CurrentDataType == JBM.kg)
+                else if (property.CurrentDataType == BoolBlockDataType.Instance)
                 {
                     list = base.CreateDesignTimePorts(new List<IPortDescriptor>
                     {
@@ -168,7 +168,7 @@ namespace A
                         YAM.agk
                     });
                 }
-                else if (property.CurrentDataType == GBM.ky)
+                else if (property.CurrentDataType == StringBlockDataType.Instance)
                 {
                     list = base.CreateDesignTimePorts(new List<IPortDescriptor>
                     {
@@ -180,7 +180,7 @@ namespace A
                 {
                     // Any data type outside the five handled here throws, so adding a type to the
                     // descriptor's allowed list needs a matching port pair here too.
-                    if (!(property.CurrentDataType == NBM.kl))
+                    if (!(property.CurrentDataType == ObjectBlockDataType.Instance))
                     {
                         throw new InvalidOperationException(string.Format("Invalid data type encountered: {0}", property.CurrentDataType));
                     }
@@ -204,9 +204,9 @@ namespace A
 
         private void UpdateValueProperty()
         {
-            // When the output port reports PBM.ku, the value property falls back to NBM.kl's
-            // descriptor; otherwise the port type must be a TBM to cast.
-            BlockPropertyDescriptor blockPropertyDescriptor = (this.outputPort.CurrentDataType == PBM.ku) ? NBM.kl.S(this.valuePropertyDescriptor) : ((TBM)this.outputPort.CurrentDataType).S(this.valuePropertyDescriptor);
+            // An object output port takes the object descriptor; any other port type converts the
+            // descriptor itself.
+            BlockPropertyDescriptor blockPropertyDescriptor = (this.outputPort.CurrentDataType == ObjectBlockDataType.Instance) ? ObjectBlockDataType.Instance.CreateConvertedDescriptor(this.valuePropertyDescriptor) : ((BlockDataTypeBase)this.outputPort.CurrentDataType).CreateConvertedDescriptor(this.valuePropertyDescriptor);
             int num4;
             int num5;
             IDesignTimeBlockProperty designTimeBlockProperty = this.FindPropertyByIdentifier("Value", out num4, out num5);
@@ -228,10 +228,10 @@ namespace A
 
                 if (this.pendingPersistentValue != null)
                 {
-                    // Non-empty values of type BBM.kn have the current culture's currency decimal
+                    // Non-empty values of type DoubleBlockProperty.Type have the current culture's currency decimal
                     // separator changed to the invariant one before parsing, e.g. "1,5" becomes
                     // "1.5" when the current culture uses a comma.
-                    if (!string.IsNullOrEmpty(this.pendingPersistentValue.Value) && designTimeBlockProperty4.CurrentDataType == BBM.kn)
+                    if (!string.IsNullOrEmpty(this.pendingPersistentValue.Value) && designTimeBlockProperty4.CurrentDataType == DoubleBlockProperty.Type)
                     {
                         this.pendingPersistentValue.Value = ((NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator == NumberFormatInfo.InvariantInfo.CurrencyDecimalSeparator) ? this.pendingPersistentValue.Value : this.pendingPersistentValue.Value.Replace(NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator, NumberFormatInfo.InvariantInfo.CurrencyDecimalSeparator));
                     }
@@ -250,18 +250,18 @@ namespace A
                 else if (designTimeBlockProperty.Value != null)
                 {
                     object convertValue = designTimeBlockProperty.Value;
-                    // Going from GBM.ky to BBM.kn: text typed with the local decimal separator is
+                    // Going from StringBlockDataType.Instance to DoubleBlockProperty.Type: text typed with the local decimal separator is
                     // normalised to the invariant one before conversion.
-                    if (designTimeBlockProperty.CurrentDataType == GBM.ky && designTimeBlockProperty4.CurrentDataType == BBM.kn && NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator != NumberFormatInfo.InvariantInfo.CurrencyDecimalSeparator)
+                    if (designTimeBlockProperty.CurrentDataType == StringBlockDataType.Instance && designTimeBlockProperty4.CurrentDataType == DoubleBlockProperty.Type && NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator != NumberFormatInfo.InvariantInfo.CurrencyDecimalSeparator)
                     {
                         convertValue = convertValue.ToString().Replace(NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator, NumberFormatInfo.InvariantInfo.CurrencyDecimalSeparator);
                     }
                     try
                     {
-                        // Going from BBM.kn to GBM.ky converts with the current culture, so the
+                        // Going from DoubleBlockProperty.Type to StringBlockDataType.Instance converts with the current culture, so the
                         // resulting text shows the local decimal separator; every other pair uses
                         // the invariant culture.
-                        if (designTimeBlockProperty4.CurrentDataType == GBM.ky && designTimeBlockProperty.CurrentDataType == BBM.kn)
+                        if (designTimeBlockProperty4.CurrentDataType == StringBlockDataType.Instance && designTimeBlockProperty.CurrentDataType == DoubleBlockProperty.Type)
                         {
                             designTimeBlockProperty4.Value = Convert.ChangeType(convertValue, designTimeBlockProperty4.CurrentDataType.DesignTimeValueType, NumberFormatInfo.CurrentInfo);
                         }

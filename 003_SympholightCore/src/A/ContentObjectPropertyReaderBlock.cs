@@ -156,9 +156,9 @@ namespace A
       }
       // The event port toggle is handled after the base call, independently of the branches above.
       base.OnPropertyChanged(property);
-      if (property.Descriptor == JNM.hi)
+      if (property.Descriptor == JNM.UseOuterPort)
       {
-        eventPort = ((IDesignTimeBlockProperty<bool>) property).Value ? JNM.hj : null;
+        eventPort = ((IDesignTimeBlockProperty<bool>) property).Value ? JNM.ExecuteReplacement : null;
         UpdatePorts();
       }
     }
@@ -209,7 +209,7 @@ namespace A
     private List<IDesignTimeBlockProperty> GetBaseProperties()
     {
       var properties = new List<IDesignTimeBlockProperty>();
-      var property = FindProperty(JNM.hi.Identifier);
+      var property = FindProperty(JNM.UseOuterPort.Identifier);
       if (property != null)
       {
         properties.Add(property);

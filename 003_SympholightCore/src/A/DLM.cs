@@ -35,7 +35,7 @@ namespace A
             : base(model, YLM.abf, x, y, iconId, layoutId, schedule, secondaryIconSetId, OPS.K(87093))
         {
             _scriptModel = scriptModel;
-            SetPropertyValue(JNM.hi, true);
+            SetPropertyValue(JNM.UseOuterPort, true);
 
             // Fetch currently known script classes
             _availableClasses = _scriptModel.GetExecutableScriptClasses();
@@ -420,7 +420,7 @@ namespace A
                 = new List<IDesignTimePort>();
             
             // Re-add global port
-            IDesignTimePort globalSwitchPort = GetPort(JNM.hj);
+            IDesignTimePort globalSwitchPort = GetPort(JNM.ExecuteReplacement);
             if (globalSwitchPort != null)
                 portList.Add(globalSwitchPort);
 

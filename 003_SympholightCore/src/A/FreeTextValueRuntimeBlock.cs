@@ -206,7 +206,7 @@ namespace A
             if (property.Descriptor.Identifier == EHC.H(84459))
             {
                 object obj = null;
-                if (((YLE)(object)GetProperty(UNE.adw.Identifier)).Value)
+                if (((SympholightCore.Workflow.Engine.BooleanBlockProperty)(object)GetProperty(UNE.adw.Identifier)).Value)
                 {
                     obj = ReadCachedValue() ?? property.Value;
                 }
@@ -806,7 +806,7 @@ namespace A
                 return;
             }
 
-            object value = ((YLE)(object)GetProperty(UNE.adw.Identifier)).Value ? (ReadCachedValue() ?? property.Value) : property.Value;
+            object value = ((SympholightCore.Workflow.Engine.BooleanBlockProperty)(object)GetProperty(UNE.adw.Identifier)).Value ? (ReadCachedValue() ?? property.Value) : property.Value;
             ApplyValue(value, storeValue: false, !triggerControlled && Initialized);
         }
     }

@@ -28,7 +28,7 @@ namespace A
             _libraryManager = libraryManager;
             // The flag is set before the libraries are loaded so that it is already in place when
             // the property changes raised during initialization run.
-            SetPropertyValue(JNM.hi, true);
+            SetPropertyValue(JNM.UseOuterPort, true);
             // Selecting the initial library here runs through OnPropertyChanged, which fills the
             // commands and then builds the inputs.
             InitializeLibraries();

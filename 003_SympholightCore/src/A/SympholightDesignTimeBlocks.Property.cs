@@ -118,7 +118,7 @@ namespace A
       /// </summary>
       private void OnContentPropertyChanged(object sender, ValueEventArgs<RuntimeProperty> eventArgs)
       {
-         if (eventArgs.Value != contentProperty || GetPort(JNM.hj) != null)
+         if (eventArgs.Value != contentProperty || GetPort(JNM.ExecuteReplacement) != null)
             return;
 
          UpdateOutput();

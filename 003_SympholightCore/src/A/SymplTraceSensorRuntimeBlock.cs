@@ -24,8 +24,8 @@ namespace A
         private readonly RuntimeDataPort<double> currentPort;
         private readonly RuntimeDataPort<double> proximityPort;
         private readonly RuntimeDataPort<double> vibrationPort;
-        private readonly ZLE presenceStartedPort;
-        private readonly ZLE presenceEndedPort;
+        private readonly RuntimeEventOutPort presenceStartedPort;
+        private readonly RuntimeEventOutPort presenceEndedPort;
         private ISymplTraceSensorBox sensorBox;
         private long presenceTimeoutMicros;
         /// <summary>
@@ -55,7 +55,7 @@ namespace A
             if (property.Descriptor != SymplTraceSensorBlock.PresenceTimeoutProperty)
                 return;
             // Seconds to microseconds: a timeout of 5 gives 5,000,000 us.
-            presenceTimeoutMicros = ((QLE)property).Value * 1000000L;
+            presenceTimeoutMicros = ((SympholightCore.Workflow.Engine.Int64BlockProperty)property).Value * 1000000L;
         }
 
         protected override void U(ILiveDevice oldDevice, ILiveDevice newDevice)
@@ -101,7 +101,7 @@ namespace A
                 return;
             }
             presenceActive = false;
-            presenceEndedPort.H();
+            presenceEndedPort.Trigger();
         }
 
         private void Subscribe(ISymplTraceSensorBox box)
@@ -155,7 +155,7 @@ namespace A
                             if (presenceActive)
                                 break;
                             presenceActive = true;
-                            presenceStartedPort.H();
+                            presenceStartedPort.Trigger();
                             break;
                         }
                         lastChangeMicros = HighResolutionCounter.MicrosValue;

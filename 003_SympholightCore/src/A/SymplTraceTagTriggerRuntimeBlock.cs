@@ -21,8 +21,8 @@ namespace A
     internal sealed class SymplTraceTagTriggerRuntimeBlock : RuntimeBlock
     {
         private readonly SymplTraceInterfaceRepository interfaceRepository;
-        private readonly ZLE tagDetectedPort;
-        private readonly ZLE tagLostPort;
+        private readonly RuntimeEventOutPort tagDetectedPort;
+        private readonly RuntimeEventOutPort tagLostPort;
         private string tagAddress;
         private string discoverer;
         private long discoveryTimeoutMicros;
@@ -55,7 +55,7 @@ namespace A
                 if (property.Descriptor != SymplTraceTagTriggerBlock.DiscoveryTimeoutProperty)
                     return;
                 // Seconds to microseconds, as in the sensor block.
-                discoveryTimeoutMicros = ((QLE)property).Value * 1000000L;
+                discoveryTimeoutMicros = ((SympholightCore.Workflow.Engine.Int64BlockProperty)property).Value * 1000000L;
             }
         }
 
@@ -68,7 +68,7 @@ namespace A
                 return;
             }
             tagPresent = false;
-            tagLostPort.H();
+            tagLostPort.Trigger();
         }
 
         private void OnTrackingTagDetectionTransmitted(object sender, ValueEventArgs<JObject> args)
@@ -98,7 +98,7 @@ namespace A
                 if (tagPresent)
                     return;
                 tagPresent = true;
-                tagDetectedPort.H();
+                tagDetectedPort.Trigger();
             }
             catch (Exception)
             {

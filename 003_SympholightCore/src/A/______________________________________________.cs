@@ -245,9 +245,9 @@ namespace A
 	{
 		private readonly RuntimeDataPort<bool> conditionPort;
 
-		private readonly ZLE truePort;
+		private readonly RuntimeEventOutPort truePort;
 
-		private readonly ZLE falsePort;
+		private readonly RuntimeEventOutPort falsePort;
 
 		private bool? lastValue = null;
 
@@ -255,8 +255,8 @@ namespace A
 			: base(workflowModel, initializedNotifier, INE.H, instanceId, context, scheduleModes, id, null)
 		{
 			conditionPort = GetPort<bool, bool>(INE.acx);
-			truePort = (ZLE)(object)GetPort(INE.acy);
-			falsePort = (ZLE)(object)GetPort(INE.E);
+			truePort = (RuntimeEventOutPort)(object)GetPort(INE.acy);
+			falsePort = (RuntimeEventOutPort)(object)GetPort(INE.E);
 		}
 
 		protected override void OnPropertyChanged(RuntimeBlockProperty property)
@@ -272,11 +272,11 @@ namespace A
 		{
 			if (condition)
 			{
-				truePort.H();
+				truePort.Trigger();
 			}
 			else
 			{
-				falsePort.H();
+				falsePort.Trigger();
 			}
 		}
 	}
@@ -362,7 +362,7 @@ namespace A
 	}
 	internal sealed class ChangeDetectionRuntimeBlock : RuntimeBlock
 	{
-		private readonly ZLE changedPort;
+		private readonly RuntimeEventOutPort changedPort;
 
 		private readonly RuntimeDataPort inputPort;
 
@@ -372,7 +372,7 @@ namespace A
 			: base(workflowModel, initializedNotifier, DNE.H, instanceId, context, scheduleModes, id, null)
 		{
 			inputPort = GetPort<object, object>(DNE.aej);
-			changedPort = (ZLE)(object)GetPort(DNE.aek);
+			changedPort = (RuntimeEventOutPort)(object)GetPort(DNE.aek);
 		}
 
 		/// <summary>
@@ -431,7 +431,7 @@ namespace A
 					return;
 				}
 			}
-			changedPort.H();
+			changedPort.Trigger();
 		}
 	}
 	internal sealed class ChangeDetectionRuntimeBlockFactory : RuntimeBlockFactory
@@ -585,7 +585,7 @@ namespace A
 			// block is initialized and enabled. Any other initiator is accepted and ignored.
 			if (Initialized && Enabled && initiatorDescriptor == (object)SNE.aez)
 			{
-				(GetPort(SNE.aey) as ZLE)?.H();
+				(GetPort(SNE.aey) as RuntimeEventOutPort)?.Trigger();
 			}
 			return true;
 		}

@@ -11,6 +11,11 @@ namespace SympholightCore
         public const string HS_APPLICATION_TEMP_NAME = "Sympholight";
 
         /// <summary>
+        /// The log repository of the usage log (what is loaded and used).
+        /// </summary>
+        public const string UsageLoggerName = "Usage";
+
+        /// <summary>
         /// The assembly user scripts are compiled against, next to the program.
         /// </summary>
         public const string GENERATED_ASSEMBLY_NAME = "Scripting.dll";

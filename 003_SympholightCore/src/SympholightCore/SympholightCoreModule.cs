@@ -30,6 +30,7 @@ using Torverex.Devices.Interfaces.Protocols.ENet.Management;
 using Torverex.Devices.Rdm.Model.DesignTimeModel;
 using Torverex.Devices.Remoting.Services;
 using Torverex.Devices.Repository;
+using SympholightCore.ENet.Management;
 using Torverex.Fundamentals.DependencyInjection;
 using Torverex.OldRenderEngine.Dmx;
 using Torverex.OldRenderEngine.Repository;

@@ -9,6 +9,7 @@ using Torverex.Contracts.Internal;
 using Torverex.Contracts.Internal.Engine;
 
 using Torverex.Devices.Interfaces.Protocols.ENet.Management;
+using SympholightCore.ENet.Management;
 
 namespace SympholightCore
 {
@@ -80,7 +81,7 @@ namespace SympholightCore
 
       public float EngineFps
       {
-         get { return _engine.Fps; }
+         get { return (float)_engine.Fps; }
       }
 
       public long LatePacketsCount

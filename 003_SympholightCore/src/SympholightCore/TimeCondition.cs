@@ -20,20 +20,20 @@ namespace SympholightCore
     {
         private readonly IDateTimeProvider dateTimeProvider;
         private readonly RuntimeDataPort<bool> output;
-        private readonly YLE invert;
-        private readonly FLE<Period> period;
-        private readonly GLE onceDate;
-        private readonly QLE dailyInterval;
-        private readonly GLE startDate;
-        private readonly QLE weeklyInterval;
-        private readonly QLE weekDays;
-        private readonly QLE months;
-        private readonly YLE useDaysOfMonth;
-        private readonly QLE weeksOfMonth;
-        private readonly QLE daysOfMonth;
-        private readonly QLE monthWeekDays;
-        private readonly HLE startTime;
-        private readonly HLE endTime;
+        private readonly SympholightCore.Workflow.Engine.BooleanBlockProperty invert;
+        private readonly SympholightCore.Workflow.Model.EnumRuntimeBlockProperty<Period> period;
+        private readonly SympholightCore.Workflow.Model.DateTimeRuntimeBlockProperty onceDate;
+        private readonly SympholightCore.Workflow.Engine.Int64BlockProperty dailyInterval;
+        private readonly SympholightCore.Workflow.Model.DateTimeRuntimeBlockProperty startDate;
+        private readonly SympholightCore.Workflow.Engine.Int64BlockProperty weeklyInterval;
+        private readonly SympholightCore.Workflow.Engine.Int64BlockProperty weekDays;
+        private readonly SympholightCore.Workflow.Engine.Int64BlockProperty months;
+        private readonly SympholightCore.Workflow.Engine.BooleanBlockProperty useDaysOfMonth;
+        private readonly SympholightCore.Workflow.Engine.Int64BlockProperty weeksOfMonth;
+        private readonly SympholightCore.Workflow.Engine.Int64BlockProperty daysOfMonth;
+        private readonly SympholightCore.Workflow.Engine.Int64BlockProperty monthWeekDays;
+        private readonly SympholightCore.Workflow.Model.DateTimeRuntimeBlockProperty startTime;
+        private readonly SympholightCore.Workflow.Model.DateTimeRuntimeBlockProperty endTime;
         private EventHandler evaluated;
         public event EventHandler EA
         {
@@ -501,7 +501,7 @@ namespace SympholightCore
         private readonly RuntimeDataPort<string> receivedData;
         private readonly RuntimeDataPort<string> senderAddress;
         private readonly RuntimeDataPort<long> senderPort;
-        private readonly ZLE receivedTrigger;
+        private readonly RuntimeEventOutPort receivedTrigger;
         private IPAddress listenAddress;
         private int listenPort;
         private StringEncoding encoding;
@@ -539,14 +539,14 @@ namespace SympholightCore
             else if (property.Descriptor == HAB.ahn)
             {
                 this.socketPool.H((SBB)this);
-                this.listenPort = Math.Max(0, Math.Min((int)ushort.MaxValue, (int)((QLE)property).Value));
+                this.listenPort = Math.Max(0, Math.Min((int)ushort.MaxValue, (int)((SympholightCore.Workflow.Engine.Int64BlockProperty)property).Value));
                 if (this.listenAddress == null)
                     return;
                 this.socketPool.H((SBB)this, this.listenAddress, this.listenPort);
             }
             else if (property.Descriptor == HAB.ahl)
             {
-                this.encoding = ((FLE<StringEncoding>)property).Value;
+                this.encoding = ((SympholightCore.Workflow.Model.EnumRuntimeBlockProperty<StringEncoding>)property).Value;
                 // The delimiter bytes depend on both the encoding and the delimiter, so each of
                 // these properties re-encodes them, whichever one changes.
                 this.delimiterBytes = this.delimiter != null ? BinUtils.StringToBin(this.delimiter, this.encoding) : (byte[])null;
@@ -592,7 +592,7 @@ namespace SympholightCore
                     this.receivedData.SetValueFromOwner((RuntimeBlock)this, text);
                     ((RuntimeDataPort)this.senderAddress).SetValueFromOwner((RuntimeBlock)this, (object)sender.Address);
                     this.senderPort.SetValueFromOwner((RuntimeBlock)this, (long)sender.Port);
-                    this.receivedTrigger.H();
+                    this.receivedTrigger.Trigger();
                 }
                 else
                 {
@@ -607,7 +607,7 @@ namespace SympholightCore
                     while (matchIndex > -1)
                     {
                         this.receivedData.SetValueFromOwner((RuntimeBlock)this, text);
-                        this.receivedTrigger.H();
+                        this.receivedTrigger.Trigger();
                         int nextStart = matchIndex + this.delimiterBytes.Length;
                         matchIndex = BinUtils.IndexOf(data, this.delimiterBytes, out notFound, nextStart);
                         if (notFound)
@@ -637,7 +637,7 @@ namespace SympholightCore
     internal sealed partial class UdpSenderRuntimeBlock : RuntimeBlock, SBB
     {
         private readonly UdpSocketPool socketPool;
-        private readonly ZLE sentTrigger;
+        private readonly RuntimeEventOutPort sentTrigger;
         private readonly UdpClient udpClient;
         private NBB sharedSocket;
         private int localPort;
@@ -680,13 +680,13 @@ namespace SympholightCore
             }
             if(property.Descriptor == BAB.ahu)
             {
-                this.targetPort = Math.Max(0, Math.Min((int)ushort.MaxValue, (int)((QLE)property).Value));
+                this.targetPort = Math.Max(0, Math.Min((int)ushort.MaxValue, (int)((SympholightCore.Workflow.Engine.Int64BlockProperty)property).Value));
                 this.targetEndPoint = this.targetAddress != null ? new IPEndPoint(this.targetAddress, this.targetPort) : (IPEndPoint)null;
                 return;
             }
             if(property.Descriptor == BAB.ahs)
             {
-                this.encoding = ((FLE<StringEncoding>)property).Value;
+                this.encoding = ((SympholightCore.Workflow.Model.EnumRuntimeBlockProperty<StringEncoding>)property).Value;
                 return;
             }
             // The local-port property chooses between the shared pooled socket and the block's own
@@ -695,7 +695,7 @@ namespace SympholightCore
                 return;
             this.socketPool.H((SBB)this);
             this.sharedSocket = (NBB)null;
-            this.localPort = Math.Max(-1, Math.Min((int)ushort.MaxValue, (int)((QLE)property).Value));
+            this.localPort = Math.Max(-1, Math.Min((int)ushort.MaxValue, (int)((SympholightCore.Workflow.Engine.Int64BlockProperty)property).Value));
             if (this.localPort < 0)
                 return;
             this.sharedSocket = this.socketPool.H((SBB)this, IPAddress.Any, this.localPort);
@@ -726,13 +726,13 @@ namespace SympholightCore
                             // byte was accepted.
                             if (socket.H(buffer, buffer.Length, target) == buffer.Length)
                             {
-                                this.sentTrigger.H();
+                                this.sentTrigger.Trigger();
                                 flag = true;
                             }
                         }
                         else if (this.udpClient.Send(buffer, buffer.Length, target) == buffer.Length)
                         {
-                            this.sentTrigger.H();
+                            this.sentTrigger.Trigger();
                             flag = true;
                         }
                     }
@@ -795,7 +795,7 @@ namespace SympholightCore
             }
             for (int index = 0; index < this.Properties.Count; ++index)
             {
-                YLE boolProperty = this.Properties[index] as YLE;
+                SympholightCore.Workflow.Engine.BooleanBlockProperty boolProperty = this.Properties[index] as SympholightCore.Workflow.Engine.BooleanBlockProperty;
                 // Boolean properties other than invert and the other excluded descriptor act as
                 // extra AND terms.
                 if (boolProperty != null && boolProperty.Descriptor != GAB.aii && boolProperty.Descriptor != GAB.aih)
@@ -840,7 +840,7 @@ namespace SympholightCore
 
     internal sealed class AstronomicTriggerRuntimeBlock : TBB
     {
-        private readonly ZLE triggerPort;
+        private readonly RuntimeEventOutPort triggerPort;
         private long lastTriggerMicros;
         private long lastCheckMicros;
         private bool wasActive;
@@ -848,7 +848,7 @@ namespace SympholightCore
         public AstronomicTriggerRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized notifier, Guid guid, object tag, AppConfiguration.DateTimeProvider dateTimeProvider, WorkflowScheduleModes activationMode, Guid ownerGuid)
             : base(model, notifier, AstronomicTriggerBlock.Type, guid, tag, activationMode, ownerGuid, dateTimeProvider)
         {
-            this.triggerPort = this.GetPort((IPortDescriptor)AstronomicTriggerBlock.Trigger) as ZLE;
+            this.triggerPort = this.GetPort((IPortDescriptor)AstronomicTriggerBlock.Trigger) as RuntimeEventOutPort;
         }
 
         /// <summary>
@@ -868,7 +868,7 @@ namespace SympholightCore
                     if (microsValue > this.lastTriggerMicros + 1000000L)
                     {
                         this.lastTriggerMicros = microsValue;
-                        this.triggerPort.H();
+                        this.triggerPort.Trigger();
                     }
                 }
                 // The edge flag resets only once the condition goes inactive, so a condition that

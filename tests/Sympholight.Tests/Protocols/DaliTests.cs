@@ -69,6 +69,41 @@ namespace Sympholight.Tests.Protocols
             }
         }
 
+        [Fact]
+        public void BallastsWithoutShortAddressGetFreeOnes()
+        {
+            using (var network = new StandInNetwork())
+            using (var standIn = network.StartController("Stage left"))
+            {
+                var ballasts = new List<DaliBallastStandIn> { new DaliBallastStandIn(0), new DaliBallastStandIn(255), new DaliBallastStandIn(255), new DaliBallastStandIn(2) };
+                standIn.DaliLines[0] = ballasts;
+
+                using (var layer = new ControllerLayer(network, 1))
+                using (var daliInterfaces = new DaliInterfaceRepository(layer.Manager, new FunctionalInterfaceProvider()))
+                using (var daliManager = new DaliManager())
+                {
+                    daliInterfaces.Initialize();
+                    var line = daliManager.AddDaliLine(Guid.NewGuid(), DaliLineInputType.Poll, TaskManageType.External);
+                    var addressed = new BlockingCollection<DaliDevicesEventArgs>();
+                    var ready = new ManualResetEventSlim();
+                    line.DevicesChanged += (sender, e) => addressed.Add(e);
+                    line.LineEngineChanged += (sender, e) => { if (e.EventType == DaliLineEngineEventArgs.DaliLineEngineEventType.Ready) ready.Set(); };
+                    line.Interface = Assert.Single(daliInterfaces.Interfaces);
+                    line.Connect(0);
+                    line.StartEngineThread();
+
+                    line.TaskManageMode = TaskManageType.AddressUnaddressed;
+
+                    Assert.True(ready.Wait(30000));
+                    Assert.Equal(new byte[] { 0, 1, 2, 3 }, ballasts.Select(b => b.ShortAddress).OrderBy(a => a));
+                    Assert.Equal(0, ballasts[0].ShortAddress);
+                    Assert.Equal(2, ballasts[3].ShortAddress);
+                    Assert.Equal(new byte[] { 1, 3 }, addressed.Select(e => e.ShortAddress).OrderBy(a => a));
+                    Assert.All(addressed, e => Assert.Equal(DaliDevicesEventArgs.DevicesEventType.DeviceAddressed, e.EventType));
+                }
+            }
+        }
+
         [Theory]
         [InlineData(DaliAddressType.Short, 17, true, 0x23)]
         [InlineData(DaliAddressType.Short, 63, false, 0x7E)]

@@ -120,6 +120,22 @@ namespace Sympholight.Tests.Protocols
             }
         }
 
+        [Fact]
+        public void ANewUniverseTakesTheLowestFreeNumber()
+        {
+            var artNet = new ArtNetUniverseRepositorySympholight(new InstanceRepositoryPool());
+            var sacn = new StreamingAcnUniverseRepositorySympholight(new InstanceRepositoryPool());
+            Assert.Equal(0, artNet.GetNextFreeUniverseNumber());
+            Assert.Equal(1, sacn.GetNextFreeUniverseNumber());
+
+            artNet.CreateUniverse(0);
+            var second = artNet.CreateUniverse(1);
+            artNet.CreateUniverse(3);
+            Assert.Equal(2, artNet.GetNextFreeUniverseNumber());
+            Assert.True(artNet.DeleteUniverse(second.Identifier));
+            Assert.Equal(1, artNet.GetNextFreeUniverseNumber());
+        }
+
         [Theory]
         [InlineData(1, "239.255.0.1")]
         [InlineData(0x0102, "239.255.1.2")]

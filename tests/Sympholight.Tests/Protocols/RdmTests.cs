@@ -4,6 +4,7 @@ using System.Linq;
 using ENetControllerStandIn;
 using Sympholight.Tests.Devices;
 using Torverex.Contracts.Internal.Rdm.Enum;
+using Torverex.Contracts.Rdm;
 using Torverex.Devices.Contracts.Internal.Interfaces.Rdm;
 using Torverex.Devices.Interfaces.Rdm;
 using Torverex.Devices.Rdm;
@@ -18,6 +19,13 @@ namespace Sympholight.Tests.Protocols
     [Collection(nameof(StandInNetwork))]
     public class RdmTests
     {
+        private sealed class Target : IRdmDeviceId
+        {
+            public ushort ManufacturerId { get; set; }
+            public uint DeviceId { get; set; }
+            public ushort SubDeviceIndex { get; set; }
+        }
+
         [Fact]
         public void DiscoveryListsTheFixturesOfAPortAndAGetReturnsTheirValue()
         {
@@ -52,10 +60,18 @@ namespace Sympholight.Tests.Protocols
                     Assert.Equal(new byte[] { 1, 2 }, rdm.Get(fixture, RdmParameterId.DmxStartAddress));
                     Assert.Equal((ushort) 0x102, ((RdmAttribute<ushort>) element.GetAttribute("DmxStartAddress.1")).Value);
 
-                    // A fixture gone from the port is lost at the next discovery.
+                    // A command of the workflow's sender block: to one device of a port, then to all devices of the controller.
+                    var builder = new RdmCommandBuilder();
+                    rdm.GetPortById(layer.ShowController.ID, 1).Send(builder.Build(0x82, false, System.Text.Encoding.ASCII.GetBytes("Front")), new Target { ManufacturerId = 0x4C55, DeviceId = 0x10 });
+                    Assert.Equal("Front", near.Label);
+                    Assert.Null(rdm.GetPortById(layer.ShowController.ID, 2));
+                    rdm.GetControllerById(layer.ShowController.ID).Send(builder.Build(0xF0, false, new byte[] { 0, 200 }), null);
+                    Assert.All(standIn.RdmPorts[1], f => Assert.Equal(200, f.StartAddress));
+
+                    // A fixture gone from the port is lost at the next discovery; it stays listed as not connected.
                     standIn.RdmPorts[1].Remove(far);
                     rdm.Discover(layer.ShowController.ID);
-                    Assert.Equal(2, port.ReadOnlyChildrenCollection.Count);
+                    Assert.Equal(new[] { far.DeviceId }, port.ReadOnlyChildrenCollection.Values.Where(d => !d.IsConnected).Select(d => d.Id.DeviceId.Value));
                     Assert.Contains(discovered, e => e.EventType == RdmDeviceDiscoveryEventType.DeviceRemoved && e.Element.Id.DeviceId == far.DeviceId);
                 }
             }

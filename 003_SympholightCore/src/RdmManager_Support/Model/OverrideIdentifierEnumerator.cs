@@ -12,6 +12,8 @@ using Torverex.Devices.Interfaces.Dmx.Topology;
 using Torverex.Devices.Rdm.Model;
 using Torverex.Devices.Rdm.Model.RunTimeModel;
 using Torverex.Devices.Rdm.Enum;
+using Torverex.Contracts.Internal.Rdm.Enum;
+using Torverex.Devices.Contracts.Internal.Interfaces.Rdm;
 using Timer = System.Timers.Timer;
 
 namespace RdmManager_Support.Model

@@ -18,21 +18,6 @@ namespace SympholightCore.AppConfiguration
 
 		private const string CacheManagerDirectoryName = "Cache";
 
-		private const string PackageManagerDirectoryName = "Packages";
-
-		/// <summary>
-		/// Where the Linux hardware bases keep the documentation served under <see cref="HttpPathDocs"/>.
-		/// </summary>
-		private const string LinuxDocsApiBase = "/usr/share/sympholight/docs";
-
-		private const string HttpPathDocs = "/docs";
-
-		private const string DocsDefaultDocument = "index.html";
-
-		private const string HttpPathThirdPartyLicenses = "/licenses";
-
-		private const string ThirdPartyLicensesDefaultDocument = "index.html";
-
 		/// <summary>
 		/// Stops the core: tears down what Initialize built and releases it (see Dispose); later
 		/// calls do nothing.

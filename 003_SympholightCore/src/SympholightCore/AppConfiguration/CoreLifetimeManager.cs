@@ -62,6 +62,7 @@ using Torverex.Devices.Interfaces.SymplTrace;
 using Torverex.Devices.Interfaces.SymplTrace.Topology;
 using Torverex.Devices.Rdm.Model;
 using Torverex.Devices.Repository;
+using SympholightCore.ENet.Management;
 using Torverex.DistributedData;
 using Torverex.DistributedData.NetFramework;
 using Torverex.License.Contracts.Internal;
@@ -406,7 +407,7 @@ namespace SympholightCore.AppConfiguration
 		internal ChannelGroupSpecsManager ChannelGroupsManager { get; private set; }
 		internal RuntimeWorkflowModel RuntimeWorkflowModel { get; private set; }
 		internal WorkflowScheduler WorkflowScheduler { get; private set; }
-		internal WorkflowRuntimeUpdater WorkflowRuntimeUpdater { get; private set; }
+		internal EngineRuntimeAdapter WorkflowRuntimeUpdater { get; private set; }
 		internal UdpClientManager UdpClientManager { get; private set; }
 		internal RdmObserverBlockUpdaterManager RdmObserverBlockUpdaterManager { get; private set; }
 		internal IRepositoryContainer RepositoryContainer { get; private set; }
@@ -1782,13 +1783,13 @@ namespace SympholightCore.AppConfiguration
 			Workflow.Blocks.Rdm.Model.VariableSlotId.Initialize(m_modelLifetimeManager.DesignTimeContent, runtimeContent);
 
 			RdmObserverBlockUpdaterManager = new RdmObserverBlockUpdaterManager(m_modelLifetimeManager.SystemModel, RdmModelManager);
-			WorkflowRuntimeUpdater = new WorkflowRuntimeUpdater(m_modelLifetimeManager.DesignTimeWorkflowModel, RuntimeWorkflowModel, true); // Last is debug indication
+			WorkflowRuntimeUpdater = new EngineRuntimeAdapter(m_modelLifetimeManager.DesignTimeWorkflowModel, RuntimeWorkflowModel, true); // Last is debug indication
 			UdpClientManager = new UdpClientManager();
 
 			var workflowModelObserver = new WorkflowModelReferenceObserver(m_modelLifetimeManager.SystemModel, ShowFileManager);
 			workflowModelObserver.Activate();
 
-			var showTrigger = new WorkflowModelTriggerObserver(m_modelLifetimeManager.DesignTimeWorkflowModel, WorkflowScheduler);
+			var showTrigger = new A.UNX(m_modelLifetimeManager.DesignTimeWorkflowModel, WorkflowScheduler);
 			ShowFileManager.RegisterModelObserver(showTrigger);
 
 			// Template updaters are registered in consecutive version order, 9To10 through 12To13.
@@ -1826,7 +1827,7 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.UpwardMergeDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Serial.Model.SerialSenderDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.IndexerDesignTimeBlockFactory.Instance);
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.ConstantDesignTimeBlockFactory.Instance);
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.ConstantDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.UdpIp.Model.UdpIpSenderDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.UdpIp.Model.UdpIpReceiverDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Dali.Model.DaliCommandSenderDesignTimeBlockFactory.Instance);
@@ -1837,7 +1838,8 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Rdm.Model.RdmSenderDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Rdm.Model.RdmReceiverDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.VariableContainerDesignTimeBlockFactory.Instance);
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Model.TimerDesignTimeBlockFactory(DateTimeProvider));
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new A.TimeTriggerDesignTimeBlockFactory(DateTimeProvider));
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.FactoryImpl.TimeConditionBlockFactory(DateTimeProvider));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.ContentSourcePreprocessorDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.ItemPreprocessorDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.ContentConverterDesignTimeBlockFactory.Instance);
@@ -1900,7 +1902,8 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.SubroutineRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.TriggerNotificationRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Engine.TimeSpanDetectorRuntimeBlockFactory(DateTimeProvider));
-			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Engine.TimerRuntimeBlockFactory(DateTimeProvider));
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Runtime.TimeTriggerBlockFactory(DateTimeProvider));
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Engine.TimeConditionRuntimeBlockFactory(DateTimeProvider));
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.UnknownBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.LabelRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Engine.CoreAccessRuntimeBlockFactory(this));

@@ -12,10 +12,10 @@ using Torverex.Devices.ENet.Protocol;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Contracts.Internal.Enet.Protocol;
 using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management;
-using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management.EventArgs;
 using Torverex.Devices.Interfaces.Protocols.ENet.Management;
 using log4net;
 using SympholightCore.AppConfiguration;
+using SympholightCore.ENet.Management;
 using SympholightCore.ShowManagement.Persistence;
 using SympholightCore.Utils;
 

@@ -1331,7 +1331,7 @@ namespace SympholightCore.DaliSL
 
             // Both handlers are connected before the line is stored and announced, so no device
             // change is missed once the engine thread starts.
-            lineEngine.DevicesChanged += line.LineEngine_DevicesChanged;
+            lineEngine.DevicesChanged += line.OnDevicesChanged;
             line.DeviceStateChanged += ExternalLine_DeviceStateChanged;
 
             _externalLinesInt.Add(lineEngine.Id, line);
@@ -1413,7 +1413,7 @@ namespace SympholightCore.DaliSL
 
             if (line?.LineEngine != null)
             {
-                line.LineEngine.DevicesChanged -= line.LineEngine_DevicesChanged;
+                line.LineEngine.DevicesChanged -= line.OnDevicesChanged;
             }
 
             if (line != null)

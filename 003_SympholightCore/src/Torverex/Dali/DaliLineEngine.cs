@@ -14,12 +14,15 @@ namespace Torverex.Dali
 	/// The engine of one DALI line. Its thread works off the line's jobs in order: the commands
 	/// for its devices and the tasks set through TaskManageMode. The query task (scan) asks every
 	/// short address whether control gear is present (an answer or a collision means yes) and of
-	/// what device type, and reports the devices found and those no longer there.
+	/// what device type, and reports the devices found and those no longer there; the addressing
+	/// tasks give short addresses to the gear.
 	/// </summary>
 	public sealed class DaliLineEngine : IDaliLineEngine
 	{
 		private const byte QueryControlGearPresent = 0x91;
 		private const byte QueryDeviceType = 0x99;
+		private const byte Terminate = 0xA1, Initialise = 0xA5, Randomise = 0xA7, Compare = 0xA9, Withdraw = 0xAB;
+		private const byte SearchAddressH = 0xB1, SearchAddressM = 0xB3, SearchAddressL = 0xB5, ProgramShortAddress = 0xB7, VerifyShortAddress = 0xB9;
 		private static readonly ILog Log = LogManager.GetLogger(typeof(DaliLineEngine));
 
 		private readonly BlockingCollection<Action> _jobs = new BlockingCollection<Action>();
@@ -53,8 +56,13 @@ namespace Torverex.Dali
 			{
 				_taskManageMode = value;
 				_stopTask = value == TaskManageType.Stop;
-				if (value == TaskManageType.Query && IsConnected)
+				if (!IsConnected)
+					return;
+
+				if (value == TaskManageType.Query)
 					_jobs.Add(Scan);
+				else if (value == TaskManageType.AddressAll || value == TaskManageType.AddressUnaddressed)
+					_jobs.Add(() => Address(value == TaskManageType.AddressAll));
 			}
 		}
 
@@ -168,6 +176,96 @@ namespace Torverex.Dali
 
 			_taskManageMode = TaskManageType.External;
 			LineEngineChanged?.Invoke(this, new DaliLineEngineEventArgs(DaliLineEngineEventArgs.DaliLineEngineEventType.Ready));
+		}
+
+		/// <summary>
+		/// Gives short addresses to the control gear of the line (all of it, or the gear without
+		/// one): the gear picks random addresses, the lowest is found by binary search with
+		/// COMPARE, given the next free short address and withdrawn, until no gear answers.
+		/// </summary>
+		private void Address(bool all)
+		{
+			_stopTask = false;
+			LineEngineChanged?.Invoke(this, new DaliLineEngineEventArgs(DaliLineEngineEventArgs.DaliLineEngineEventType.Addressing));
+			var used = new HashSet<byte>();
+			if (all)
+				_ballasts.Clear();
+			else
+				for (byte address = 0; address < 64; address++)
+					if (Query(address, QueryControlGearPresent, out _) != ENetLineStatus.NoAnswer)
+						used.Add(address);
+
+			Special(Terminate, 0);
+			Special(Initialise, all ? (byte) 0x00 : (byte) 0xFF, true);
+			Special(Randomise, 0, true);
+			Thread.Sleep(100);
+
+			byte next = 0;
+			while (!_stopTask)
+			{
+				var randomAddress = FindLowestRandomAddress();
+				while (next < 64 && used.Contains(next))
+					next++;
+				if (randomAddress == null || next >= 64)
+					break;
+
+				SetSearchAddress(randomAddress.Value);
+				Special(ProgramShortAddress, (byte) (next << 1 | 1));
+				var verified = Special(VerifyShortAddress, (byte) (next << 1 | 1)) != ENetLineStatus.NoAnswer;
+				Special(Withdraw, 0);
+				if (!verified)
+					continue;
+
+				used.Add(next);
+				_ballasts.Add(next);
+				OnDevicesChanged(DaliDevicesEventArgs.DevicesEventType.DeviceAddressed, next, false);
+			}
+
+			Special(Terminate, 0);
+			_taskManageMode = TaskManageType.External;
+			LineEngineChanged?.Invoke(this, new DaliLineEngineEventArgs(DaliLineEngineEventArgs.DaliLineEngineEventType.Ready));
+		}
+
+		private uint? FindLowestRandomAddress()
+		{
+			SetSearchAddress(0xFFFFFF);
+			if (Special(Compare, 0) == ENetLineStatus.NoAnswer)
+				return null;
+
+			uint low = 0, high = 0xFFFFFF;
+			while (low < high)
+			{
+				var middle = low + (high - low) / 2;
+				SetSearchAddress(middle);
+				if (Special(Compare, 0) == ENetLineStatus.NoAnswer)
+					low = middle + 1;
+				else
+					high = middle;
+			}
+
+			return low;
+		}
+
+		private void SetSearchAddress(uint address)
+		{
+			Special(SearchAddressH, (byte) (address >> 16));
+			Special(SearchAddressM, (byte) (address >> 8));
+			Special(SearchAddressL, (byte) address);
+		}
+
+		/// <summary>
+		/// Sends a special command (its opcode in the address byte) and returns what the line
+		/// received.
+		/// </summary>
+		private ENetLineStatus Special(byte command, byte data, bool sendTwice = false)
+		{
+			var lineNo = _lineNo;
+			var daliInterface = Interface;
+			if (lineNo == null || daliInterface == null)
+				return ENetLineStatus.NoAnswer;
+
+			var frame = DaliInterfaceCommandFrame.CreateToControllerFrame(lineNo.Value, command, data, 0, 16, sendTwice, (byte) DaliCommandPriority.Normal);
+			return daliInterface.QueryDaliCommandFrame(frame, out _);
 		}
 
 		private void OnDevicesChanged(DaliDevicesEventArgs.DevicesEventType eventType, byte shortAddress, bool collision)

@@ -1,7 +1,7 @@
 using Renbevel.Undo;
 using RenbevelCore.Arrangement;
 using RenbevelCore.Rendering.Faders;
-using RenbevelCore.ShowManagement.Persistence.LayoutModel;
+using SympholightCore.ShowManagement.Persistence.LayoutModel;
 using RenbevelCore.Topology;
 using System;
 using System.Collections.Generic;

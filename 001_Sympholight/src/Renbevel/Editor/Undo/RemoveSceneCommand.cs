@@ -2,7 +2,7 @@ using Renbevel.Editor.Arrangement;
 using RenbevelCore.Arrangement;
 using RenbevelCore.ContentModel;
 using RenbevelCore.Effects.Model;
-using RenbevelCore.ShowManagement.Persistence.SceneModel;
+using SympholightCore.ShowManagement.Persistence.SceneModel;
 using System;
 using System.Linq;
 using Renbevel.Undo;

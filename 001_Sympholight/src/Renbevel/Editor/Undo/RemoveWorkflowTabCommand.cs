@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Renbevel.Undo;
-using RenbevelCore.ShowManagement.Persistence.WorkflowModel;
+using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using RenbevelCore.Workflow.Model;
 
 namespace Renbevel.Editor.Undo

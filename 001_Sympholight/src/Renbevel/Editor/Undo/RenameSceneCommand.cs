@@ -1,7 +1,7 @@
 using Renbevel.Editor.Arrangement;
 using Renbevel.Undo;
 using RenbevelCore.Arrangement;
-using RenbevelCore.ShowManagement.Persistence.SceneModel;
+using SympholightCore.ShowManagement.Persistence.SceneModel;
 
 namespace Renbevel.Editor.Undo
 {

@@ -1,5 +1,5 @@
 using Renbevel.Undo;
-using RenbevelCore.ShowManagement.Persistence.WorkflowModel;
+using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using RenbevelCore.Workflow.Model;
 using System;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RenbevelCore.Workflow.Model;
-using RenbevelCore.ShowManagement.Persistence.WorkflowModel;
+using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using RenbevelCore.Workflow.Blocks;
 using RenbevelCore.ShowManagement.Persistence.CatalogModel;
 

@@ -61,7 +61,7 @@ namespace SympholightCore.Content.Workflow
         public override RuntimeBlockProperty CreateRuntimeInstance(RuntimeBlock owner, BlockPropertyDescriptor description)
         {
             BlockPropertyDescriptor<DateTime, DateTime> dateTimeDescription = (BlockPropertyDescriptor<DateTime, DateTime>)description;
-            return new RuntimeDateTimeBlockProperty(owner, dateTimeDescription, dateTimeDescription.InitialValue);
+            return new DateTimeRuntimeBlockProperty(owner, dateTimeDescription, dateTimeDescription.InitialValue);
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace SympholightCore.Content.Workflow
             }
             DateTimeBlockPropertyDescriptor newDesc = new DateTimeBlockPropertyDescriptor(source.Identifier, source.DisplayName, value, source.Access, source.Description, source.Category, newDataTypes.ToArray());
             // Attributes are copied after construction, so the range attribute carries over too.
-            newDesc.CopyAttributesFrom(source.GetAttributes());
+            newDesc.SetAttributes(source.GetAttributes());
             return newDesc;
         }
     }

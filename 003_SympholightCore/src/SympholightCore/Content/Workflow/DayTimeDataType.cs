@@ -61,7 +61,7 @@ namespace SympholightCore.Content.Workflow
         public override RuntimeBlockProperty CreateRuntimeInstance(RuntimeBlock owner, BlockPropertyDescriptor description)
         {
             BlockPropertyDescriptor<DateTime, DateTime> dateTimeDescription = (BlockPropertyDescriptor<DateTime, DateTime>)description;
-            return new RuntimeDayTimeBlockProperty(owner, dateTimeDescription, dateTimeDescription.InitialValue);
+            return new DateTimeRuntimeBlockProperty(owner, dateTimeDescription, dateTimeDescription.InitialValue);
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace SympholightCore.Content.Workflow
                 value = ConstrainToMinAndMax(value, (DateTime)attr.Min, (DateTime)attr.Max);
             }
             DayTimeBlockPropertyDescriptor newDesc = new DayTimeBlockPropertyDescriptor(source.Identifier, source.DisplayName, value, source.Access, source.Description, source.Category, newDataTypes.ToArray());
-            newDesc.CopyAttributesFrom(source.GetAttributes());
+            newDesc.SetAttributes(source.GetAttributes());
             return newDesc;
         }
     }

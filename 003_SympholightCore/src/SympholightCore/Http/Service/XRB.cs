@@ -13,7 +13,6 @@ using Torverex.Devices.DataCollection;
 using Torverex.Devices.DeviceManagement;
 using Torverex.Devices.ENet.Protocol;
 using Torverex.OldRenderEngine.Engine.Core;
-using Torverex.Scripting.Compatibility.Utils;
 using SympholightCore.ENet.Management;
 using SympholightCore.Http.Core;
 using A;

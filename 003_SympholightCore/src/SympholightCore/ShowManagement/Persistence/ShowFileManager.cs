@@ -291,13 +291,13 @@ namespace SympholightCore.ShowManagement.Persistence
 
             DesignTimeWorkflowModel designTimeWorkflowModel = null;
 
-            // The workflow consumer is paused while the models are cleared and resumed after the
+            // Workflow scheduling is paused while the models are cleared and resumed after the
             // new ids are set. Only the first DesignTimeWorkflowModel is paused.
             foreach (var editableModel in editableModels)
             {
                 if (editableModel is DesignTimeWorkflowModel workflowModel)
                 {
-                    workflowModel.Consumer.Pause();
+                    workflowModel.PauseScheduling();
                     designTimeWorkflowModel = workflowModel;
 
                     break;
@@ -328,7 +328,7 @@ namespace SympholightCore.ShowManagement.Persistence
 
             ShowSaveTimestamp = InvalidSaveDate;
 
-            designTimeWorkflowModel?.Consumer.Resume();
+            designTimeWorkflowModel?.ResumeScheduling();
 
             ShowLoaded?.Invoke(
                 this,

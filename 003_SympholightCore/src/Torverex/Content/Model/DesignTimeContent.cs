@@ -12,7 +12,7 @@ namespace Torverex.Content.Model
     /// <summary>
     /// The content of a show as it is edited and stored: all design-time content objects.
     /// </summary>
-    public class DesignTimeContent : IEditableModel
+    public partial class DesignTimeContent : IEditableModel
     {
         private readonly List<DesignTimeContentObject> _elements = new List<DesignTimeContentObject>();
         private readonly Dictionary<Guid, DesignTimeContentObject> _elementsById = new Dictionary<Guid, DesignTimeContentObject>();
@@ -77,10 +77,6 @@ namespace Torverex.Content.Model
 
         public void Clear()
         {
-            foreach (var element in _elements)
-            {
-                element.Detach();
-            }
             _elements.Clear();
             _elementsById.Clear();
             _uniqueNameComponent.Clear();
@@ -168,7 +164,6 @@ namespace Torverex.Content.Model
             int index = _elements.IndexOf(contentObject);
             _elements.RemoveAt(index);
             ReleaseReferencedObjects(contentObject);
-            contentObject.Detach();
             IsDirty = true;
             ElementsChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, contentObject, index));
         }

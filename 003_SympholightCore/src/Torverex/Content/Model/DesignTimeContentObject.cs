@@ -102,11 +102,6 @@ namespace Torverex.Content.Model
             }
         }
 
-        internal void Detach()
-        {
-            Owner = null;
-        }
-
         public override string ToString()
         {
             return Type.Identifier + " " + ID;

@@ -76,7 +76,10 @@ namespace Torverex.Content.Model
             var parts = new string[fields.Length];
             for (int i = 0; i < fields.Length; i++)
             {
-                parts[i] = Convert.ToString(fields[i].GetValue(boxed), CultureInfo.InvariantCulture);
+                var field = fields[i].GetValue(boxed);
+                parts[i] = field is float || field is double
+                    ? ((IFormattable)field).ToString("R", CultureInfo.InvariantCulture)
+                    : Convert.ToString(field, CultureInfo.InvariantCulture);
             }
             return string.Join(";", parts);
         }

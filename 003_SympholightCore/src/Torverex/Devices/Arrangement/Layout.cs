@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
+using Torverex.Base.Data.Arrangement;
 using Torverex.Base.Utils;
 using Torverex.Devices.Contracts.Internal.Configuration;
+using Torverex.Scripting.Compatibility;
 
 namespace Torverex.Devices.Arrangement
 {
@@ -211,6 +213,70 @@ namespace Torverex.Devices.Arrangement
 
                 foreach (var function in GetFunctions(elements[index], functionClass))
                     functions.Add(function);
+            }
+        }
+
+        /// <summary>
+        /// The box around the elements at <paramref name="items"/>: an element takes the device
+        /// size of its type, scaled and turned with it, where the type has a layout descriptor, and
+        /// its position alone otherwise. Without elements the box is empty at the origin.
+        /// </summary>
+        public Rect2D GetFullBoundingBox2D(IEnumerable<int> items)
+        {
+            double left = double.MaxValue, bottom = double.MaxValue, right = double.MinValue, top = double.MinValue;
+            foreach (var index in items)
+            {
+                if (index < 0 || index >= elements.Count)
+                    continue;
+
+                var element = elements[index];
+                var descriptor = (element as LayoutItem)?.Device.Type?.LayoutDescriptor;
+                double halfX = descriptor == null ? 0 : descriptor.DeviceSizeX * element.ScaleX / 2;
+                double halfY = descriptor == null ? 0 : descriptor.DeviceSizeY * element.ScaleY / 2;
+                double cos = Math.Abs(Math.Cos(element.RotZ)), sin = Math.Abs(Math.Sin(element.RotZ));
+                double extentX = cos * halfX + sin * halfY;
+                double extentY = sin * halfX + cos * halfY;
+                left = Math.Min(left, element.PosX - extentX);
+                right = Math.Max(right, element.PosX + extentX);
+                bottom = Math.Min(bottom, element.PosY - extentY);
+                top = Math.Max(top, element.PosY + extentY);
+            }
+
+            return left > right ? new Rect2D() : new Rect2D(left, bottom, right - left, top - bottom);
+        }
+
+        /// <summary>
+        /// Adds to <paramref name="positions"/> the positions of the functions of class
+        /// <paramref name="functionClass"/> of the elements at <paramref name="items"/>, in the
+        /// order of <see cref="GetFunctionsForItems"/>. Function i of a device sits in the cell
+        /// (i mod FunctionCountX, i div FunctionCountX) of the grid of its type's layout
+        /// descriptor, centred on the element, scaled and turned with it; without a descriptor
+        /// every function sits at the element's position.
+        /// </summary>
+        public void GetFunctionPositions2D(IEnumerable<int> items, IDeviceFunctionClass functionClass, ICollection<Vector2D> positions)
+        {
+            foreach (var index in items)
+            {
+                if (index < 0 || index >= elements.Count)
+                    continue;
+
+                var element = elements[index];
+                var descriptor = (element as LayoutItem)?.Device.Type?.LayoutDescriptor;
+                double cos = Math.Cos(element.RotZ), sin = Math.Sin(element.RotZ);
+                int i = 0;
+                foreach (var function in GetFunctions(element, functionClass))
+                {
+                    double x = 0, y = 0;
+                    if (descriptor != null && descriptor.FunctionCountX > 0)
+                    {
+                        int cellX = i % descriptor.FunctionCountX;
+                        int cellY = i / descriptor.FunctionCountX % Math.Max(1, descriptor.FunctionCountY);
+                        x = ((cellX + 0.5) - descriptor.FunctionCountX / 2.0) * descriptor.FunctionSizeX * element.ScaleX;
+                        y = ((cellY + 0.5) - descriptor.FunctionCountY / 2.0) * descriptor.FunctionSizeY * element.ScaleY;
+                    }
+                    positions.Add(new Vector2D(element.PosX + x * cos - y * sin, element.PosY + x * sin + y * cos));
+                    i++;
+                }
             }
         }
 

@@ -21,6 +21,9 @@ namespace Torverex.Devices.Arrangement
             RotZ = pan;
             RotY = tilt;
             RotX = roll;
+            ScaleX = 1;
+            ScaleY = 1;
+            ScaleZ = 1;
             IsVisible = true;
         }
 
@@ -39,6 +42,12 @@ namespace Torverex.Devices.Arrangement
         public double RotY { get; set; }
 
         public double RotZ { get; set; }
+
+        public double ScaleX { get; set; }
+
+        public double ScaleY { get; set; }
+
+        public double ScaleZ { get; set; }
 
         public bool IsVisible { get; set; }
 

@@ -22,11 +22,5 @@ namespace Torverex.Devices.Arrangement
         public ISystemDevice Device => device;
 
         public override Guid Id => device.ID;
-
-        public double ScaleX { get; set; }
-
-        public double ScaleY { get; set; }
-
-        public double ScaleZ { get; set; }
     }
 }

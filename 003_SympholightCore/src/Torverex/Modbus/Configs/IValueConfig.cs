@@ -36,6 +36,11 @@ namespace Torverex.Modbus.Configs
 		/// </summary>
 		int RefreshTime { get; }
 
+		/// <summary>
+		/// The refresh time in whole seconds (0 for less than a second).
+		/// </summary>
+		int RefreshTimeInSeconds { get; }
+
 		double ScaleFactor { get; }
 
 		bool IsReadable { get; }

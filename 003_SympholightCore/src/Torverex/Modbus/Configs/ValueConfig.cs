@@ -44,6 +44,8 @@ namespace Torverex.Modbus.Configs
 
 		public int RefreshTime { get; }
 
+		public int RefreshTimeInSeconds => RefreshTime / 1000;
+
 		public double ScaleFactor { get; }
 
 		public bool IsReadable => ReadFunction != ModbusReadFunction.None;

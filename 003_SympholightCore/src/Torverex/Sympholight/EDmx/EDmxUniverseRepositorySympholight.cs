@@ -25,6 +25,11 @@ namespace Torverex.Sympholight.EDmx
 
         public event EventHandler IsDirtyChanged;
 
+        /// <summary>
+        /// A universe was created or deleted.
+        /// </summary>
+        public event EventHandler UniverseListChanged;
+
         public bool IsDirty
         {
             get => isDirty;
@@ -72,17 +77,48 @@ namespace Torverex.Sympholight.EDmx
         /// <paramref name="sympholightUniverse"/>; a null <paramref name="unicastAddress"/> sends to
         /// all.
         /// </summary>
-        public TUniverse CreateUniverse(int universe, Guid sympholightUniverse, IPAddress unicastAddress, bool useCredit)
+        public TUniverse CreateUniverse(int universe, Guid sympholightUniverse = default(Guid), IPAddress unicastAddress = null, bool autoMapable = false)
         {
             var created = Create(UniverseType, Guid.NewGuid().ToString());
             created.UniverseId.Value = universe;
             created.SympholightUniverse.Value = sympholightUniverse;
             created.UnicastIp.Value = unicastAddress == null ? 0u : BitConverter.ToUInt32(unicastAddress.GetAddressBytes(), 0);
-            created.UseCredit.Value = useCredit;
+            created.UseCredit.Value = autoMapable;
             if (bulkUpdateDepth == 0)
                 IsDirty = true;
 
+            UniverseListChanged?.Invoke(this, EventArgs.Empty);
             return created;
+        }
+
+        /// <summary>
+        /// Deletes the universe of that identifier; false for an unknown one.
+        /// </summary>
+        public bool DeleteUniverse(string identifier)
+        {
+            if (!Delete(identifier))
+                return false;
+
+            if (bulkUpdateDepth == 0)
+                IsDirty = true;
+
+            UniverseListChanged?.Invoke(this, EventArgs.Empty);
+            return true;
+        }
+
+        /// <summary>
+        /// The lowest network universe number no universe of the repository uses.
+        /// </summary>
+        public int GetNextFreeUniverseNumber()
+        {
+            var used = new HashSet<int>();
+            foreach (var universe in Objects)
+                used.Add(universe.UniverseId.Value);
+
+            var number = FirstUniverseNumber;
+            while (used.Contains(number))
+                number++;
+            return number;
         }
 
         public void Reset()
@@ -96,11 +132,19 @@ namespace Torverex.Sympholight.EDmx
             var universes = new List<TUniverse>(Objects);
             foreach (var universe in universes)
                 Delete(universe.Identifier);
+
+            if (universes.Count > 0)
+                UniverseListChanged?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>
         /// The type name the universes of this repository are created with.
         /// </summary>
         protected abstract string UniverseType { get; }
+
+        /// <summary>
+        /// The lowest valid network universe number.
+        /// </summary>
+        protected virtual int FirstUniverseNumber => 0;
     }
 }

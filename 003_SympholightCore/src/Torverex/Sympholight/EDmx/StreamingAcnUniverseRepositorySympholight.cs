@@ -18,6 +18,11 @@ namespace Torverex.Sympholight.EDmx
 
         protected override string UniverseType => "StreamingAcnUniverse";
 
+        /// <summary>
+        /// sACN universes are numbered from 1 (0 is reserved).
+        /// </summary>
+        protected override int FirstUniverseNumber => 1;
+
         protected override StreamingAcnUniverseSympholight Construct(string type, string identifier)
         {
             return new StreamingAcnUniverseSympholight(this, type, identifier);

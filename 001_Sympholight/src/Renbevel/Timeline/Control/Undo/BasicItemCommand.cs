@@ -1,6 +1,6 @@
 using Renbevel.Undo;
 using RenbevelCore.ContentModel;
-using RenbevelCore.ShowManagement.Persistence.ContentModel;
+using SympholightCore.ShowManagement.Persistence.ContentModel;
 using System;
 using System.Collections.Generic;
 

@@ -2,7 +2,7 @@ using System;
 using RenbevelCore.ContentModel;
 using Renbevel.Undo;
 using Renbevel.Timeline.Control.Model;
-using RenbevelCore.ShowManagement.Persistence.TimelineLayoutModel;
+using SympholightCore.ShowManagement.Persistence.TimelineLayoutModel;
 namespace Renbevel.Timeline.Control.Undo
 {
 	/// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using RenbevelCore.ContentModel;
-using RenbevelCore.ShowManagement.Persistence.TimelineLayoutModel;
+using SympholightCore.ShowManagement.Persistence.TimelineLayoutModel;
 using Renbevel.Timeline.Control.Model;
 using Renbevel.Timeline.Control.TimelineVM;
 using Renbevel.Undo;

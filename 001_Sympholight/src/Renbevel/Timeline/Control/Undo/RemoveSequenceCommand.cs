@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RenbevelCore.ContentModel;
-using RenbevelCore.ShowManagement.Persistence.ContentModel;
-using RenbevelCore.ShowManagement.Persistence.TimelineLayoutModel;
+using SympholightCore.ShowManagement.Persistence.ContentModel;
+using SympholightCore.ShowManagement.Persistence.TimelineLayoutModel;
 using Renbevel.Undo;
 using Renbevel.Timeline.Control.Model;
 

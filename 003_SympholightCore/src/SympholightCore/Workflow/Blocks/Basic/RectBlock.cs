@@ -8,6 +8,8 @@ using System;
 
 namespace SympholightCore.Workflow.Blocks.Basic
 {
+    using Math = System.Math;
+
     /// <summary>
     /// Block; Rect
     /// </summary>

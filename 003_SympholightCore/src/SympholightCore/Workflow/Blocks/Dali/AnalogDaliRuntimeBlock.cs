@@ -14,6 +14,8 @@ using System.Collections.Generic;
 
 namespace SympholightCore.Workflow.Blocks.Dali
 {
+    using Math = System.Math;
+
     /// <summary>
     /// Light sensor block that turns the raw sensor value into a percentage of its range and
     /// outputs it on the Percentage port.

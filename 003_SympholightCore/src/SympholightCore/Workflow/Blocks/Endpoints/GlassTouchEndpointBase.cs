@@ -14,6 +14,8 @@ using System.Collections.Generic;
 
 namespace SympholightCore.Workflow.Blocks.Endpoints
 {
+	using Math = System.Math;
+
 	/// <summary>Base for one of the many GlassTouch endpoint types.</summary>
 	internal abstract partial class GlassTouchEndpointBase : SingleFunctionalInterfaceBlockBase
 	{
@@ -174,16 +176,16 @@ namespace SympholightCore.Workflow.Blocks.Endpoints
 						{
 							//	Toggle button.
 							btn.SinglePush = btn.DoublePush = btn.LongPushStart = btn.LongPushEnd = null;
-							btn.ToggleOn = (RuntimeTriggerPort)GetPort(GlassTouchBlock.GetButtonToggleOnIdentifier(index));
-							btn.ToggleOff = (RuntimeTriggerPort)GetPort(GlassTouchBlock.GetButtonToggleOffIdentifier(index));
+							btn.ToggleOn = (RuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonToggleOnIdentifier(index));
+							btn.ToggleOff = (RuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonToggleOffIdentifier(index));
 						}
 						else
 						{
 							//	Push butons.
-							btn.SinglePush = (RuntimeTriggerPort)GetPort(GlassTouchBlock.GetButtonShortPushIdentifier(index));
-							btn.LongPushStart = (RuntimeTriggerPort)GetPort(GlassTouchBlock.GetButtonLongPushStartIdentifier(index));
-							btn.LongPushEnd = (RuntimeTriggerPort)GetPort(GlassTouchBlock.GetButtonLongPushStopIdentifier(index));
-							btn.DoublePush = (RuntimeTriggerPort)GetPort(GlassTouchBlock.GetButtonDoublePressIdentifier(index));
+							btn.SinglePush = (RuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonShortPushIdentifier(index));
+							btn.LongPushStart = (RuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonLongPushStartIdentifier(index));
+							btn.LongPushEnd = (RuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonLongPushStopIdentifier(index));
+							btn.DoublePush = (RuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonDoublePressIdentifier(index));
 
 							btn.ToggleOn = btn.ToggleOff = null;
 
@@ -581,12 +583,12 @@ namespace SympholightCore.Workflow.Blocks.Endpoints
 		{
 			public RuntimeDataPort<long> LedState;
 			public RuntimeDataPort<bool> IsPressed;
-			public RuntimeTriggerPort SinglePush;
-			public RuntimeTriggerPort LongPushStart;
-			public RuntimeTriggerPort LongPushEnd;
-			public RuntimeTriggerPort DoublePush;
-			public RuntimeTriggerPort ToggleOn;
-			public RuntimeTriggerPort ToggleOff;
+			public RuntimeEventOutPort SinglePush;
+			public RuntimeEventOutPort LongPushStart;
+			public RuntimeEventOutPort LongPushEnd;
+			public RuntimeEventOutPort DoublePush;
+			public RuntimeEventOutPort ToggleOn;
+			public RuntimeEventOutPort ToggleOff;
 			public RuntimeBlockProperty<bool> IsToggleButton;
 			public RuntimeBlockProperty<bool> LedRepresentsInternalButtonState;
 			public long LastPressTime;

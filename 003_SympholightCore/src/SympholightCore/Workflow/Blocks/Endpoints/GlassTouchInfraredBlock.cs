@@ -17,7 +17,7 @@ namespace SympholightCore.Workflow.Blocks.Endpoints
 	/// <summary>Implements the glass touch infrared endpoint block.</summary>
 	internal sealed class GlassTouchInfraredBlock : SingleFunctionalInterfaceBlockBase
 	{
-		private readonly Dictionary<string, RuntimeTriggerPort> _irPorts;
+		private readonly Dictionary<string, RuntimeEventOutPort> _irPorts;
 		private readonly RuntimeBlockProperty<bool> _propOnlyTriggerUnknownSignal;
 		private IEBusEndpoint _bus;
 
@@ -94,7 +94,7 @@ namespace SympholightCore.Workflow.Blocks.Endpoints
 		protected override void OnPortCreated(RuntimePort port)
 		{
 			base.OnPortCreated(port);
-			RuntimeTriggerPort bp = port as RuntimeTriggerPort;
+			RuntimeEventOutPort bp = port as RuntimeEventOutPort;
 			if (bp != null)
 			{
 				// Every trigger port is keyed by its identifier so that an IR code can be looked
@@ -107,7 +107,7 @@ namespace SympholightCore.Workflow.Blocks.Endpoints
 		protected override void OnPortRemoved(RuntimePort port)
 		{
 			base.OnPortRemoved(port);
-			RuntimeTriggerPort bp = port as RuntimeTriggerPort;
+			RuntimeEventOutPort bp = port as RuntimeEventOutPort;
 			if (bp != null)
 			{
 				_irPorts.Remove(bp.Identifier);
@@ -129,7 +129,7 @@ namespace SympholightCore.Workflow.Blocks.Endpoints
 				// event; a code with no port is dropped.
 				if (_propOnlyTriggerUnknownSignal.Value == false)
 				{
-					RuntimeTriggerPort port;
+					RuntimeEventOutPort port;
 					// The port identifier is built from the device code and command, so a port
 					// matches only when both are equal.
 					string id = Model.GlassTouchInfraredBlock.GetIrCodeReceivedIdentifier(cmd.DeviceCode, cmd.Command);

@@ -31,12 +31,12 @@ namespace SympholightCore.Workflow.Blocks.Endpoints
 				string index = i.ToString();
 				GlassTouchButton btn = new GlassTouchButton();
 				btn.IsPressed = (RuntimeDataPort<bool>)GetPort(GlassTouchBlock.GetButtonIsPressedIdentifier(index));
-				btn.SinglePush = (RuntimeTriggerPort)GetPort(GlassTouchBlock.GetButtonShortPushIdentifier(index));
-				btn.LongPushStart = (RuntimeTriggerPort)GetPort(GlassTouchBlock.GetButtonLongPushStartIdentifier(index));
-				btn.LongPushEnd = (RuntimeTriggerPort)GetPort(GlassTouchBlock.GetButtonLongPushStopIdentifier(index));
-				btn.DoublePush = (RuntimeTriggerPort)GetPort(GlassTouchBlock.GetButtonDoublePressIdentifier(index));
-				btn.ToggleOn = (RuntimeTriggerPort)GetPort(GlassTouchBlock.GetButtonToggleOnIdentifier(index));
-				btn.ToggleOff = (RuntimeTriggerPort)GetPort(GlassTouchBlock.GetButtonToggleOffIdentifier(index));
+				btn.SinglePush = (RuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonShortPushIdentifier(index));
+				btn.LongPushStart = (RuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonLongPushStartIdentifier(index));
+				btn.LongPushEnd = (RuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonLongPushStopIdentifier(index));
+				btn.DoublePush = (RuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonDoublePressIdentifier(index));
+				btn.ToggleOn = (RuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonToggleOnIdentifier(index));
+				btn.ToggleOff = (RuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonToggleOffIdentifier(index));
 				btn.IsToggleButton = (RuntimeBlockProperty<bool>)GetProperty(GlassTouchBlock.GetIsToggleButtonIdentifier(index));
 				btn.LedRepresentsInternalButtonState = (RuntimeBlockProperty<bool>)GetProperty(GlassTouchBlock.GetLedRepresentsInternalButtonStateIdentifier(index));
 				_buttons.Add(btn);

@@ -20,7 +20,7 @@ namespace SympholightCore.Workflow.Blocks.Endpoints
 		private readonly RuntimeDataPort<double> _portJogValue;
 		private readonly RuntimeDataPort<double> _propJogIncrementAbs;
 
-		private readonly RuntimeTriggerPort _portJogReset;
+		private readonly RuntimeEventOutPort _portJogReset;
 
 		private readonly RuntimeBlockProperty<double> _propJogMinValue;
 		private readonly RuntimeBlockProperty<double> _propJogMaxValue;
@@ -50,16 +50,16 @@ namespace SympholightCore.Workflow.Blocks.Endpoints
 					{
 						//	Toggle button.
 						btnPlayPause.SinglePush = btnPlayPause.DoublePush = btnPlayPause.LongPushStart = btnPlayPause.LongPushEnd = null;
-						btnPlayPause.ToggleOn = (RuntimeTriggerPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseToggleOn);
-						btnPlayPause.ToggleOff = (RuntimeTriggerPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseToggleOff);
+						btnPlayPause.ToggleOn = (RuntimeEventOutPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseToggleOn);
+						btnPlayPause.ToggleOff = (RuntimeEventOutPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseToggleOff);
 					}
 					else
 					{
 						//	Push butons.
-						btnPlayPause.SinglePush = (RuntimeTriggerPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseShortPush);
-						btnPlayPause.LongPushStart = (RuntimeTriggerPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseLongPushStart);
-						btnPlayPause.LongPushEnd = (RuntimeTriggerPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseLongPushStop);
-						btnPlayPause.DoublePush = (RuntimeTriggerPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseDoublePress);
+						btnPlayPause.SinglePush = (RuntimeEventOutPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseShortPush);
+						btnPlayPause.LongPushStart = (RuntimeEventOutPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseLongPushStart);
+						btnPlayPause.LongPushEnd = (RuntimeEventOutPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseLongPushStop);
+						btnPlayPause.DoublePush = (RuntimeEventOutPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseDoublePress);
 
 						btnPlayPause.ToggleOn = btnPlayPause.ToggleOff = null;
 					}

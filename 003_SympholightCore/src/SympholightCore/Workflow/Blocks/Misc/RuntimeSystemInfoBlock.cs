@@ -1,5 +1,7 @@
 namespace SympholightCore.Workflow.Blocks.Misc
 {
+    using Math = System.Math;
+
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;

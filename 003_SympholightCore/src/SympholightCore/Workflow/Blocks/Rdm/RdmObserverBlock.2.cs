@@ -20,6 +20,8 @@ using SympholightCore.Workflow.Engine;
 
 namespace SympholightCore.Workflow.Blocks.Rdm
 {
+    using Math = System.Math;
+
     /// <summary>
     /// Executes in response to rdm attribute changes and device discovery.
     /// </summary>

@@ -32,6 +32,8 @@ using SympholightCore.Workflow.Model.Descriptors;
 
 namespace SympholightCore.Workflow.Blocks.Rdm
 {
+    using Math = System.Math;
+
   /// <summary>
   /// Design-time block that observes RDM parameters on one device, on the devices of a layout
   /// group, or on any discovered device. Each watched parameter has its own indexed group of

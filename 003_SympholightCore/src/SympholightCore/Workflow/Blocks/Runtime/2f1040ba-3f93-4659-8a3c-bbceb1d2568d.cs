@@ -15,18 +15,20 @@ using Torverex.OldRenderEngine.Engine.Core;
 
 namespace SympholightCore.Workflow.Blocks.Runtime
 {
+	using Math = System.Math;
+
 	internal sealed class StartupTriggerRuntimeBlock : RuntimeBlock
 	{
 		private readonly ShowFileManager showFileManager;
 		private readonly EngineCore engineCore;
-		private readonly ZLE startedPort;
+		private readonly RuntimeEventOutPort startedPort;
 		private bool hasFired;
 
 		public StartupTriggerRuntimeBlock(RuntimeWorkflowModel workflow, INotifyInitialized initializer, Guid id, object tag, ShowFileManager fileManager, EngineCore core, WorkflowScheduleModes scheduleMode, Guid parentId) : base(workflow, initializer, AEB.H, id, tag, scheduleMode, parentId, null)
 		{
 			showFileManager = fileManager;
 			engineCore = core;
-			startedPort = (ZLE)GetPort(AEB.ajh);
+			startedPort = (RuntimeEventOutPort)GetPort(AEB.ajh);
 
 			engineCore.Started += OnReady;
 			showFileManager.FinishLoad += OnReady;
@@ -60,7 +62,7 @@ namespace SympholightCore.Workflow.Blocks.Runtime
 			// block. hasFired stays false if the trigger call reports failure, so a later event
 			// retries.
 			if (hasFired == false)
-				hasFired = startedPort.H();
+				hasFired = startedPort.Trigger();
 		}
 	}
 
@@ -109,7 +111,7 @@ namespace SympholightCore.Workflow.Blocks.Runtime
 				handled = true;
 
 				for (int index = 0; index < Ports.Count; index++) {
-					(Ports[index] as ZLE)?.H();
+					(Ports[index] as RuntimeEventOutPort)?.Trigger();
 				}
 			}
 			
@@ -373,20 +375,20 @@ namespace SympholightCore.Workflow.Blocks.Runtime
 	internal class TimeTriggerRuntimeBlock : RuntimeBlock
 	{
 		private readonly IDateTimeProvider dateTimeProvider;
-		private readonly ZLE triggerPort;
-		private readonly FLE<Period> periodProperty;
-		private readonly GLE onceDateProperty;
-		private readonly QLE dailyIntervalProperty;
-		private readonly GLE startDateProperty;
-		private readonly QLE weeklyIntervalProperty;
-		private readonly QLE weekDaysProperty;
-		private readonly QLE monthsProperty;
-		private readonly YLE useDaysOfMonthProperty;
-		private readonly QLE weeksOfMonthProperty;
-		private readonly QLE daysOfMonthProperty;
-		private readonly QLE monthWeekDaysProperty;
-		private readonly HLE startTimeProperty;
-		private readonly HLE endTimeProperty;
+		private readonly RuntimeEventOutPort triggerPort;
+		private readonly SympholightCore.Workflow.Model.EnumRuntimeBlockProperty<Period> periodProperty;
+		private readonly SympholightCore.Workflow.Model.DateTimeRuntimeBlockProperty onceDateProperty;
+		private readonly SympholightCore.Workflow.Engine.Int64BlockProperty dailyIntervalProperty;
+		private readonly SympholightCore.Workflow.Model.DateTimeRuntimeBlockProperty startDateProperty;
+		private readonly SympholightCore.Workflow.Engine.Int64BlockProperty weeklyIntervalProperty;
+		private readonly SympholightCore.Workflow.Engine.Int64BlockProperty weekDaysProperty;
+		private readonly SympholightCore.Workflow.Engine.Int64BlockProperty monthsProperty;
+		private readonly SympholightCore.Workflow.Engine.BooleanBlockProperty useDaysOfMonthProperty;
+		private readonly SympholightCore.Workflow.Engine.Int64BlockProperty weeksOfMonthProperty;
+		private readonly SympholightCore.Workflow.Engine.Int64BlockProperty daysOfMonthProperty;
+		private readonly SympholightCore.Workflow.Engine.Int64BlockProperty monthWeekDaysProperty;
+		private readonly SympholightCore.Workflow.Model.DateTimeRuntimeBlockProperty startTimeProperty;
+		private readonly SympholightCore.Workflow.Model.DateTimeRuntimeBlockProperty endTimeProperty;
 		private bool hasTriggered;
 
 		public event EventHandler TriggerStateChanged;
@@ -395,7 +397,7 @@ namespace SympholightCore.Workflow.Blocks.Runtime
 		{
 			waitingForBlocks = null;
 
-			triggerPort.H();
+			triggerPort.Trigger();
 			hasTriggered = true;
 			TriggerStateChanged?.Invoke(this, EventArgs.Empty);
 

@@ -15,14 +15,16 @@ using SympholightCore.Workflow.Model;
 
 namespace SympholightCore.Workflow.Blocks.SymplTrace
 {
+    using Math = System.Math;
+
     /// <summary>
     /// En runtimeblokk som har ansvaret for en SymplTrace-sensorboks
     /// </summary>
     internal sealed class SymplTraceSensorRuntimeBlock : DeviceListRuntimeBlock
     {
         private readonly RuntimeDataPort<double> _portProximitySensor;
-        private readonly RuntimeTriggerPort _portProximityTrigger;
-        private readonly RuntimeTriggerPort _portProximitySensorTimeout;
+        private readonly RuntimeEventOutPort _portProximityTrigger;
+        private readonly RuntimeEventOutPort _portProximitySensorTimeout;
         private readonly RuntimeDataPort<double> _portPowerMeter;
         private readonly RuntimeDataPort<double> _portVoltageMeter;
         private readonly RuntimeDataPort<double> _portAmpereMeter;
@@ -65,8 +67,8 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace
                    viewId, modelId, scheduleMode, instanceId, typeId)
         {
             _portProximitySensor = GetPort(SymplTraceSensorBlock.PortProximityDatapoint);
-            _portProximityTrigger = (RuntimeTriggerPort)GetPort(SymplTraceSensorBlock.PortProximityDetected);
-            _portProximitySensorTimeout = (RuntimeTriggerPort)GetPort(SymplTraceSensorBlock.PortProximityDatapointTimeout);
+            _portProximityTrigger = (RuntimeEventOutPort)GetPort(SymplTraceSensorBlock.PortProximityDetected);
+            _portProximitySensorTimeout = (RuntimeEventOutPort)GetPort(SymplTraceSensorBlock.PortProximityDatapointTimeout);
             _portPowerMeter = GetPort(SymplTraceSensorBlock.PortPowerDatapoint);
             _portVoltageMeter = GetPort(SymplTraceSensorBlock.PortVoltageDatapoint);
             _portAmpereMeter = GetPort(SymplTraceSensorBlock.PortAmpereDatapoint);

@@ -49,7 +49,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
         public override RuntimeBlockProperty CreateRuntimeInstance(RuntimeBlock owner, BlockPropertyDescriptor description)
         {
             var typedDescription = (EnumBlockPropertyDescriptor<T>)description;
-            return new EnumPrimBlockProperty<T>(owner, typedDescription, typedDescription.InitialValue);
+            return new EnumRuntimeBlockProperty<T>(owner, typedDescription, typedDescription.InitialValue);
         }
 
         /// <summary>

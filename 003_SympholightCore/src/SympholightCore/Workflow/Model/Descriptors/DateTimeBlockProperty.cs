@@ -9,6 +9,6 @@ namespace SympholightCore.Workflow.Model.Descriptors {
 		/// <summary>
 		/// The singleton date/time data type instance.
 		/// </summary>
-		public static readonly ValueTypeBlockDataType<DateTime> Type = DateTimeDataType.Instance;
+		public static readonly IBlockDataType<DateTime, DateTime> Type = SympholightCore.Content.Workflow.DateTimeDataType.Instance;
 	}
 }

@@ -4,14 +4,6 @@ using SympholightCore.Workflow.Model.DataTypes;
 namespace SympholightCore.Workflow.Model.Descriptors
 {
 	/// <summary>
-	/// Holds the shared DateTime data type instance for date-time properties.
-	/// </summary>
-	internal static class DateTimeBlockProperty
-	{
-		public static readonly ValueTypeBlockDataType<System.DateTime> Type = DateTimeBlockDataType.Instance;
-	}
-
-	/// <summary>
 	/// Describes a full DateTime block property using the DateTime data type.
 	/// </summary>
 	public sealed class DateTimeBlockPropertyDescriptor : ValueTypeBlockPropertyDescriptor<System.DateTime>

@@ -9,6 +9,6 @@ namespace SympholightCore.Workflow.Model.Descriptors {
 		/// <summary>
 		/// The singleton day time data type instance.
 		/// </summary>
-		public static readonly ValueTypeBlockDataType<DateTime> Type = DayTimeDataType.Instance;
+		public static readonly IBlockDataType<DateTime, DateTime> Type = SympholightCore.Content.Workflow.DayTimeDataType.Instance;
 	}
 }

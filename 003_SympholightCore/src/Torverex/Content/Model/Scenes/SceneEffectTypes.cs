@@ -7,7 +7,11 @@ namespace Torverex.Content.Model.Scenes
     /// </summary>
     public static class SceneEffectTypes
     {
-        public const string ElementsProperty = "Elements";
+        /// <summary>
+        /// The property of a scene holding the value of each of its functions; scripts read it as
+        /// the scene's Values.
+        /// </summary>
+        public const string ElementsProperty = "Values";
 
         public static readonly ContentClass Class = new ContentClass("SceneEffect", "Scene Effect", "An effect playing a scene.", RenderEffect.Class, null, null);
 

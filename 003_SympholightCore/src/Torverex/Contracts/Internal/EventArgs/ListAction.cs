@@ -6,8 +6,34 @@ namespace Torverex.Contracts.Internal.EventArgs
     public enum ListAction
     {
         Add,
-        Insert,
+
+        /// <summary>
+        /// Items came into the list; the same as <see cref="Add"/>.
+        /// </summary>
+        Insert = Add,
+
+        /// <summary>
+        /// The same as <see cref="Add"/>.
+        /// </summary>
+        ItemAdded = Add,
+
+        /// <summary>
+        /// The same as <see cref="Add"/>.
+        /// </summary>
+        Added = Add,
+
         Remove,
+
+        /// <summary>
+        /// The same as <see cref="Remove"/>.
+        /// </summary>
+        ItemRemoved = Remove,
+
+        /// <summary>
+        /// The same as <see cref="Remove"/>.
+        /// </summary>
+        Removed = Remove,
+
         Replace,
         Set,
         Update,

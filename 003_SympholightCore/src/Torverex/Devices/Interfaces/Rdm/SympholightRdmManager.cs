@@ -22,7 +22,8 @@ namespace Torverex.Devices.Interfaces.Rdm
 	/// <summary>
 	/// RDM on the DMX ports of the controllers: when a controller comes, the devices on its
 	/// patched ports are discovered (binary search with DISC_UNIQUE_BRANCH, each device found is
-	/// muted) and put into the run-time model with their labels and DMX start address; parameters
+	/// muted) and put into the run-time model with their labels and DMX start address; devices that
+	/// no longer answer stay there, marked as not connected, until removed from the model; parameters
 	/// can then be read and written, and commands sent to a device or to all devices of a port or
 	/// controller. Each controller runs one discovery at a time.
 	/// </summary>
@@ -167,15 +168,21 @@ namespace Torverex.Devices.Interfaces.Rdm
 					return;
 			}
 
-			var controllerId = new RdmModelElementId(controllerGuid, RdmModelElementTarget.Controller);
-			var controllerElement = ModelManager.RunTimeModel.GetTopologyElement(controllerId);
+			var model = ModelManager.RunTimeModel;
+			var controllerElement = model.GetTopologyElement(new RdmModelElementId(controllerGuid, RdmModelElementTarget.Controller));
 			if (controllerElement == null)
 				return;
 
-			var devices = controllerElement.ReadOnlyChildrenCollection.Values.SelectMany(port => port.ReadOnlyChildrenCollection.Values).ToArray();
-			ModelManager.RunTimeModel.RemoveTopologyElement(controllerId);
-			foreach (var device in devices)
-				OnDeviceLost(device);
+			model.SetConnected(controllerElement, false);
+			foreach (var port in controllerElement.ReadOnlyChildrenCollection.Values.ToArray())
+			{
+				model.SetConnected(port, false);
+				foreach (var device in port.ReadOnlyChildrenCollection.Values.Where(d => d.IsConnected).ToArray())
+				{
+					model.SetConnected(device, false);
+					OnDeviceLost(device);
+				}
+			}
 		}
 
 		private void StartDiscovery(ITorverexDmxRdmInterface controller)
@@ -213,15 +220,19 @@ namespace Torverex.Devices.Interfaces.Rdm
 
 				var model = ModelManager.RunTimeModel;
 				var controllerElement = model.GetOrAddTopologyElement(new RdmModelElementId(controllerGuid, RdmModelElementTarget.Controller));
+				model.SetConnected(controllerElement, true);
 				for (var port = 0; port < controller.PortCount; port++)
 				{
 					var portElement = model.GetOrAddTopologyElement(new RdmModelElementId(controllerGuid, RdmModelElementTarget.Port) { PortId = (uint) port });
+					model.SetConnected(portElement, true);
 					var found = DiscoverPort(controller, port);
 					result[port] = found.ToArray();
 
-					foreach (var lost in portElement.ReadOnlyChildrenCollection.Values.Where(d => !found.Contains(new RdmUniqueId(d.Id.ManufacturerId.Value, d.Id.DeviceId.Value))).ToArray())
+					// A device no longer answering stays in the model, marked as not connected.
+					foreach (var lost in portElement.ReadOnlyChildrenCollection.Values
+						         .Where(d => d.IsConnected && !found.Contains(new RdmUniqueId(d.Id.ManufacturerId.Value, d.Id.DeviceId.Value))).ToArray())
 					{
-						model.RemoveTopologyElement(lost.Id);
+						model.SetConnected(lost, false);
 						OnDeviceLost(lost);
 					}
 
@@ -233,8 +244,10 @@ namespace Torverex.Devices.Interfaces.Rdm
 							ManufacturerId = uniqueId.ManufacturerId,
 							DeviceId = uniqueId.DeviceId
 						};
-						var isNew = model.GetTopologyElement(id) == null;
+						var existing = model.GetTopologyElement(id);
+						var isNew = existing == null || !existing.IsConnected;
 						var device = model.GetOrAddTopologyElement(id);
+						model.SetConnected(device, true);
 						Get(controller, device, RdmParameterId.ManufacturerLabel, null);
 						Get(controller, device, RdmParameterId.DeviceLabel, null);
 						Get(controller, device, RdmParameterId.DmxStartAddress, null);

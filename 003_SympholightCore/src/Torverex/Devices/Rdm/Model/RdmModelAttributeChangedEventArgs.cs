@@ -23,5 +23,10 @@ namespace Torverex.Devices.Rdm.Model
 		public RdmModelElementId ModelElementId { get; }
 
 		public RdmAttributeBase ModelElement { get; }
+
+		/// <summary>
+		/// The element (parameter) of the attribute.
+		/// </summary>
+		public RdmElement Parent => ModelElement.Parent;
 	}
 }

@@ -33,6 +33,11 @@ namespace Torverex.Devices.Rdm.Model
 			return TargetModelElement == RdmModelElementTarget.DeviceRootElement;
 		}
 
+		public bool IsPort()
+		{
+			return TargetModelElement == RdmModelElementTarget.Port;
+		}
+
 		public bool IsSubDevice()
 		{
 			return TargetModelElement == RdmModelElementTarget.Subdevice;

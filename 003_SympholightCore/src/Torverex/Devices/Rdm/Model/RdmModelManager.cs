@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using Torverex.Devices.Contracts.Internal.Interfaces.Rdm;
 using Torverex.Contracts.Internal.ShowManagement.Persistence;
 using Torverex.Devices.Rdm.Model.RunTimeModel;
 using Torverex.Fundamentals.DependencyInjection;
@@ -13,6 +15,14 @@ namespace Torverex.Devices.Rdm.Model
 	public sealed class RdmModelManager : IModelObserver, IDisposable
 	{
 		public RdmRunTimeModel RunTimeModel { get; } = new RdmRunTimeModel();
+
+		/// <summary>
+		/// Whether the fixture was found on any port.
+		/// </summary>
+		public bool Contains(RdmIdentifier identifier)
+		{
+			return RunTimeModel.FindTopologyElements(identifier).Any();
+		}
 
 		public void BeforePrepareModelChange()
 		{

@@ -18,6 +18,8 @@ using Torverex.Dali;
 
 namespace SympholightCore.Workflow.Blocks.Dali.Engine
 {
+    using Math = System.Math;
+
     internal sealed class DaliGroupRuntimeBlock : RuntimeBlock
     {
         public enum GroupState

@@ -52,27 +52,27 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
                 {
                     var pressedPort = this.GetPort<bool, bool>(KYB.aze);
                     pressedPort?.SetValueFromOwner(this, true);
-                    (GetPort(KYB.azf) as ZLE)?.H();
+                    (GetPort(KYB.azf) as RuntimeEventOutPort)?.Trigger();
                     pressedPort?.SetValueFromOwner(this, false);
                     break;
                 }
                 case DaliInputSignalEventArgs.PushValueType.KeyDown:
                 {
                     this.GetPort<bool, bool>(KYB.aze)?.SetValueFromOwner(this, true);
-                    (GetPort(KYB.E) as ZLE)?.H();
+                    (GetPort(KYB.E) as RuntimeEventOutPort)?.Trigger();
                     break;
                 }
                 case DaliInputSignalEventArgs.PushValueType.KeyUp:
                 {
                     this.GetPort<bool, bool>(KYB.aze)?.SetValueFromOwner(this, false);
-                    (GetPort(KYB.I) as ZLE)?.H();
+                    (GetPort(KYB.I) as RuntimeEventOutPort)?.Trigger();
                     break;
                 }
                 case DaliInputSignalEventArgs.PushValueType.DoubleClicked:
                 {
                     var pressedPort = this.GetPort<bool, bool>(KYB.aze);
                     pressedPort?.SetValueFromOwner(this, true);
-                    (GetPort(KYB.K) as ZLE)?.H();
+                    (GetPort(KYB.K) as RuntimeEventOutPort)?.Trigger();
                     pressedPort?.SetValueFromOwner(this, false);
                     break;
                 }
@@ -81,13 +81,13 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
                 case DaliInputSignalEventArgs.PushValueType.StuckLong:
                 {
                     this.GetPort<bool, bool>(KYB.aze)?.SetValueFromOwner(this, false);
-                    (GetPort(KYB.U) as ZLE)?.H();
+                    (GetPort(KYB.U) as RuntimeEventOutPort)?.Trigger();
                     break;
                 }
                 case DaliInputSignalEventArgs.PushValueType.StuckShort:
                 {
                     this.GetPort<bool, bool>(KYB.aze)?.SetValueFromOwner(this, true);
-                    (GetPort(KYB.F) as ZLE)?.H();
+                    (GetPort(KYB.F) as RuntimeEventOutPort)?.Trigger();
                     break;
                 }
             }

@@ -84,7 +84,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
             bool flag = false;
             // When the port is missing, queued events stay in the queue and the method returns
             // false.
-            var stateChangedPort = GetPort(SFB.ayo) as ZLE;
+            var stateChangedPort = GetPort(SFB.ayo) as RuntimeEventOutPort;
             if (stateChangedPort != null)
                 while (!_pendingStates.IsEmpty)
                 {
@@ -128,7 +128,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
                             if (!stateKey.Equals(_lastStateKey))
                             {
                                 _lastStateKey = stateKey;
-                                stateChangedPort.H();
+                                stateChangedPort.Trigger();
                             }
                         }
                     }
@@ -167,28 +167,28 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
                     // Choosing a new state kind resets the detail value to null until the matching
                     // detail property sets it.
                     _stateFilter = new Tuple<DaliDeviceStateEventArgs.DeviceStateType, object>(
-                        ((FLE<DaliDeviceStateEventArgs.DeviceStateType>) property).Value, null);
+                        ((SympholightCore.Workflow.Model.EnumRuntimeBlockProperty<DaliDeviceStateEventArgs.DeviceStateType>) property).Value, null);
                     return;
                 }
 
                 if (property.Descriptor == SFB.ayq)
                 {
                     _stateFilter = new Tuple<DaliDeviceStateEventArgs.DeviceStateType, object>(_stateFilter.Item1,
-                        ((FLE<DaliDeviceInfoStateEventArgs.DeviceStateConnectionType>) property).Value);
+                        ((SympholightCore.Workflow.Model.EnumRuntimeBlockProperty<DaliDeviceInfoStateEventArgs.DeviceStateConnectionType>) property).Value);
                     return;
                 }
 
                 if (property.Descriptor == SFB.ayr)
                 {
                     _stateFilter = new Tuple<DaliDeviceStateEventArgs.DeviceStateType, object>(_stateFilter.Item1,
-                        ((FLE<DaliDeviceWarningStateEventArgs.DeviceStateWarningType>) property).Value);
+                        ((SympholightCore.Workflow.Model.EnumRuntimeBlockProperty<DaliDeviceWarningStateEventArgs.DeviceStateWarningType>) property).Value);
                     return;
                 }
 
                 if (property.Descriptor == SFB.ays)
                 {
                     _stateFilter = new Tuple<DaliDeviceStateEventArgs.DeviceStateType, object>(_stateFilter.Item1,
-                        ((FLE<DaliDeviceErrorStateEventArgs.DeviceStateErrorType>) property).Value);
+                        ((SympholightCore.Workflow.Model.EnumRuntimeBlockProperty<DaliDeviceErrorStateEventArgs.DeviceStateErrorType>) property).Value);
                     return;
                 }
             }

@@ -17,6 +17,8 @@ using System.Globalization;
 
 namespace SympholightCore.Workflow.Blocks.Dali.Modules
 {
+    using Math = System.Math;
+
     sealed internal class DaliGroupModuleExecutor : RuntimeBlock
     {
         #region Enum
@@ -216,7 +218,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Modules
                         _commandQueue.CompressListByActionType = true;
                         _isGroupInitialSent = false;
                         RunCommandQueue();
-                        (GetPort(DaliGroupBlock.AllBallastsReady) as RuntimeTriggerPort)?.Trigger();
+                        (GetPort(DaliGroupBlock.AllBallastsReady) as RuntimeEventOutPort)?.Trigger();
                         break;
                 }
             }

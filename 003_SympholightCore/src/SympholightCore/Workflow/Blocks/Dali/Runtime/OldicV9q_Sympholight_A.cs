@@ -26,6 +26,8 @@ using SympholightCore.Workflow.Model.Descriptors;
 
 namespace SympholightCore.Workflow.Blocks.Dali.Runtime
 {
+    using Math = System.Math;
+
     internal sealed class DaliGroupBlockFactory : RuntimeBlockFactory
     {
         private readonly IDesignTimeWorkflowModel _workflowModel;

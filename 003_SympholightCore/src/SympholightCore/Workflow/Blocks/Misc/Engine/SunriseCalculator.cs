@@ -1,8 +1,11 @@
 using System;
 using Torverex.Base.Utils;
 using Torverex.Contracts.Internal.Astronomy;
+using SympholightCore.AppConfiguration.Locations;
 namespace SympholightCore.Workflow.Blocks.Misc.Engine
 {
+    using Math = System.Math;
+
     /// <summary>
     /// Lazily computes one day's sun times; every result getter runs Calculate on first read after
     /// any input change, and all times are hours from local midnight of Date.

@@ -3,30 +3,62 @@ using System.Collections.Generic;
 using SympholightCore.Workflow.Blocks.Data;
 using SympholightCore.Workflow.Blocks.Misc.Model;
 using SympholightCore.Workflow.Engine;
+using SympholightCore.Workflow.Model;
 using Torverex.Base.Utils;
 
 namespace SympholightCore.Workflow.Blocks.Misc.Engine
 {
-    internal partial class TimeConditionRuntimeBlock : RuntimeBlock
+    internal partial class TimeConditionRuntimeBlock : RuntimeBlock, TriggeredBlockExecution
     {
         private readonly IDateTimeProvider _dateTimeProvider;
         private readonly RuntimeDataPort<Boolean> _conditionResultPort;
-        private readonly BooleanRuntimeBlockProperty _invertResultProperty;
+        private readonly BooleanBlockProperty _invertResultProperty;
         private readonly EnumRuntimeBlockProperty<Period> _periodProperty;
-        private readonly DateRuntimeBlockProperty _datesProperty;
-        private readonly IntegerRuntimeBlockProperty _repeatDaysProperty;
-        private readonly DateRuntimeBlockProperty _dateProperty;
-        private readonly IntegerRuntimeBlockProperty _repeatWeeksProperty;
-        private readonly IntegerRuntimeBlockProperty _repeatWeekdaysProperty;
-        private readonly IntegerRuntimeBlockProperty _monthProperty;
-        private readonly BooleanRuntimeBlockProperty _isRepeatingWeekdays;
-        private readonly IntegerRuntimeBlockProperty _weekInMonthIndicesProperty;
-        private readonly IntegerRuntimeBlockProperty _weekRepeatWeekdaysProperty;
-        private readonly IntegerRuntimeBlockProperty _weekDaysProperty;
-        private readonly TimeRuntimeBlockProperty _startTimeProperty;
-        private readonly TimeRuntimeBlockProperty _endTimeProperty;
+        private readonly DateTimeRuntimeBlockProperty _datesProperty;
+        private readonly Int64BlockProperty _repeatDaysProperty;
+        private readonly DateTimeRuntimeBlockProperty _dateProperty;
+        private readonly Int64BlockProperty _repeatWeeksProperty;
+        private readonly Int64BlockProperty _repeatWeekdaysProperty;
+        private readonly Int64BlockProperty _monthProperty;
+        private readonly BooleanBlockProperty _isRepeatingWeekdays;
+        private readonly Int64BlockProperty _weekInMonthIndicesProperty;
+        private readonly Int64BlockProperty _weekRepeatWeekdaysProperty;
+        private readonly Int64BlockProperty _weekDaysProperty;
+        private readonly DateTimeRuntimeBlockProperty _startTimeProperty;
+        private readonly DateTimeRuntimeBlockProperty _endTimeProperty;
 
         public event EventHandler TimeEvt;
+
+        /// <summary>
+        /// The end of a run is told through TimeEvt.
+        /// </summary>
+        event EventHandler TriggeredBlockExecution.ExecutionEnd
+        {
+            add { TimeEvt += value; }
+            remove { TimeEvt -= value; }
+        }
+
+        public TimeConditionRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid id, Object designTimeBlock,
+                                         WorkflowScheduleModes scheduleMode, Guid scheduleInstance, IDateTimeProvider dateTimeProvider)
+            : base(owner, notifyInitialized, TimeConditionBlock.Type, id, designTimeBlock, scheduleMode, scheduleInstance)
+        {
+            _dateTimeProvider = dateTimeProvider;
+            _conditionResultPort = GetPort<Boolean, Boolean>(TimeConditionBlock.Result);
+            _invertResultProperty = (BooleanBlockProperty)GetProperty(TimeConditionBlock.PropertyInvert);
+            _periodProperty = (EnumRuntimeBlockProperty<Period>)GetProperty(TimeConfigurableBlock.PropertyPeriod);
+            _datesProperty = (DateTimeRuntimeBlockProperty)GetProperty(TimeConfigurableBlock.PropertySpecificDate);
+            _repeatDaysProperty = (Int64BlockProperty)GetProperty(TimeConfigurableBlock.PropertyDayPeriod);
+            _dateProperty = (DateTimeRuntimeBlockProperty)GetProperty(TimeConfigurableBlock.PropertyDayPeriodStart);
+            _repeatWeeksProperty = (Int64BlockProperty)GetProperty(TimeConfigurableBlock.PropertyWeekPeriod);
+            _repeatWeekdaysProperty = (Int64BlockProperty)GetProperty(TimeConfigurableBlock.PropertySpecificWeekdays);
+            _monthProperty = (Int64BlockProperty)GetProperty(TimeConfigurableBlock.PropertySpecificMonths);
+            _isRepeatingWeekdays = (BooleanBlockProperty)GetProperty(TimeConfigurableBlock.PropertyMonthlyUsesSpecificDays);
+            _weekInMonthIndicesProperty = (Int64BlockProperty)GetProperty(TimeConfigurableBlock.PropertyMonthOrdinal);
+            _weekRepeatWeekdaysProperty = (Int64BlockProperty)GetProperty(TimeConfigurableBlock.PropertySpecificDays);
+            _weekDaysProperty = (Int64BlockProperty)GetProperty(TimeConfigurableBlock.PropertyMonthSpecificWeekdays);
+            _startTimeProperty = (DateTimeRuntimeBlockProperty)GetProperty(TimeConfigurableBlock.PropertyStartTime);
+            _endTimeProperty = (DateTimeRuntimeBlockProperty)GetProperty(TimeConfigurableBlock.PropertyEndTime);
+        }
 
         /// <summary>
         /// Writes the (optionally inverted) schedule result to the output port, then always raises
@@ -118,7 +150,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
         {
             var repeatDays = (Int32)_repeatDaysProperty.Value;
             // Rounding absorbs fractional days when the start value carries a time of day.
-            var daysSinceStart = (Int32)(Math.Round((_dateTimeProvider.Now.Date - start).TotalDays) + 0.25);
+            var daysSinceStart = (Int32)(System.Math.Round((_dateTimeProvider.Now.Date - start).TotalDays) + 0.25);
             if (repeatDays < 1)
             {
                 return true;
@@ -150,7 +182,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
 
             // Weeks are counted between the Mondays of both weeks, so any day in a matching week
             // is in the right week.
-            var weeksSinceStart = (Int32)(Math.Round((currentMonday - startMonday).TotalDays/7.0) + 0.25);
+            var weeksSinceStart = (Int32)(System.Math.Round((currentMonday - startMonday).TotalDays/7.0) + 0.25);
             // Below one week of repeat, every week matches.
             if (repeatWeeks >= 1 && weeksSinceStart % repeatWeeks != 0) return false;
 

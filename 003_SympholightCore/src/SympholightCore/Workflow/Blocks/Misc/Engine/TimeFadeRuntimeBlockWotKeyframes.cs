@@ -6,6 +6,8 @@ using SympholightCore.Workflow.Engine;
 
 namespace SympholightCore.Workflow.Blocks.Misc.Engine
 {
+    using Math = System.Math;
+
     internal sealed partial class TimeFadeRuntimeBlockWotKeyframes : RuntimeBlock
     {
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Torverex.Base.Utils;
 using SympholightCore.Workflow.Blocks.Data;
+using SympholightCore.Workflow.FactoryImpl;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Persistence;
 using SympholightCore.Workflow.Properties;
@@ -21,7 +22,7 @@ public sealed class TimeTriggerDesignTimeBlock : DesignTimeBlock
     public void UpdateBlockInformation()
     {
         // The long-typed properties are narrowed to int for the calculator.
-        DateTime? dateTime = TimeTriggerScheduleCalculator.GetNextEventDateTime(GetPropertyValue<Period, Period>(TimeConfigurableBlock.PropertyPeriod), GetPropertyValue<DateTime, DateTime>(TimeConfigurableBlock.PropertyDayPeriodStart), (int)GetPropertyValue<long, long>(TimeConfigurableBlock.PropertyDayPeriod), (int)GetPropertyValue<long, long>(TimeConfigurableBlock.PropertyWeekPeriod), (int)GetPropertyValue<long, long>(TimeConfigurableBlock.PropertySpecificWeekdays), GetPropertyValue<DateTime, DateTime>(TimeConfigurableBlock.PropertyStartTime), GetPropertyValue<DateTime, DateTime>(TimeConfigurableBlock.PropertySpecificDate), (int)GetPropertyValue<long, long>(TimeConfigurableBlock.PropertySpecificMonths), GetPropertyValue<bool, bool>(TimeConfigurableBlock.PropertyMonthlyUsesSpecificDays), GetPropertyValue<long, long>(TimeConfigurableBlock.PropertySpecificDays), GetPropertyValue<long, long>(TimeConfigurableBlock.PropertyMonthOrdinal), GetPropertyValue<long, long>(TimeConfigurableBlock.PropertyMonthSpecificWeekdays), dateTimeProvider);
+        DateTime? dateTime = NextOccurrenceCalculator.GetNextOccurrence(GetPropertyValue<Period, Period>(TimeConfigurableBlock.PropertyPeriod), GetPropertyValue<DateTime, DateTime>(TimeConfigurableBlock.PropertyDayPeriodStart), (int)GetPropertyValue<long, long>(TimeConfigurableBlock.PropertyDayPeriod), (int)GetPropertyValue<long, long>(TimeConfigurableBlock.PropertyWeekPeriod), (int)GetPropertyValue<long, long>(TimeConfigurableBlock.PropertySpecificWeekdays), GetPropertyValue<DateTime, DateTime>(TimeConfigurableBlock.PropertyStartTime), GetPropertyValue<DateTime, DateTime>(TimeConfigurableBlock.PropertySpecificDate), (int)GetPropertyValue<long, long>(TimeConfigurableBlock.PropertySpecificMonths), GetPropertyValue<bool, bool>(TimeConfigurableBlock.PropertyMonthlyUsesSpecificDays), GetPropertyValue<long, long>(TimeConfigurableBlock.PropertySpecificDays), GetPropertyValue<long, long>(TimeConfigurableBlock.PropertyMonthOrdinal), GetPropertyValue<long, long>(TimeConfigurableBlock.PropertyMonthSpecificWeekdays), dateTimeProvider);
         if (dateTime.HasValue)
         {
             // A result in year 1 means the schedule will never fire. Only a real date is written

@@ -52,7 +52,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
             // the block's port layout.
             IPortDescriptor[] portDescriptors = new IPortDescriptor[]
             {
-                A.FXM.xn,
+                CommonDescriptors.EnablePort,
                 Trigger,
                 Result
             };

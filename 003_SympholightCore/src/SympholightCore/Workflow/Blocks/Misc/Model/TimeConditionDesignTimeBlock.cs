@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Blocks.Data;
+using SympholightCore.Workflow.FactoryImpl;
 using SympholightCore.Workflow.Persistence;
 using Torverex.Base.Utils;
 
@@ -26,7 +27,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         {
             // The "now" for the calculation comes from the injected provider, not the system clock
             // directly.
-            DateTime? nextRun = ScheduleCalculator.GetNextRunTime(GetPropertyValue<Period, Period>(TimeConfigurableBlock.PropertyPeriod),
+            DateTime? nextRun = NextOccurrenceCalculator.GetNextOccurrence(GetPropertyValue<Period, Period>(TimeConfigurableBlock.PropertyPeriod),
                                              GetPropertyValue<DateTime, DateTime>(TimeConfigurableBlock.PropertyDayPeriodStart),
                                              (int)GetPropertyValue<long, long>(TimeConfigurableBlock.PropertyDayPeriod),
                                              (int)GetPropertyValue<long, long>(TimeConfigurableBlock.PropertyWeekPeriod),

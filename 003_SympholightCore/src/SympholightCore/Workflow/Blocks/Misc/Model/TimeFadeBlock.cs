@@ -7,6 +7,8 @@ using SympholightCore.Workflow.Model.InteractiveCommands;
 
 namespace SympholightCore.Workflow.Blocks.Misc.Model
 {
+    using Math = System.Math;
+
     /// <summary>
     /// Holds the block type and every port and property descriptor of the time fader; the
     /// descriptors are shared instances compared by identity in the design-time block.

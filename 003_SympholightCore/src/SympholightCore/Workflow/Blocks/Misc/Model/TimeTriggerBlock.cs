@@ -1,17 +1,13 @@
 using System;
-using SympholightCore.Workflow.Blocks.Misc.Controller;
-using SympholightCore.Workflow.Blocks.Types;
 using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Model.DataTypes;
 using SympholightCore.Workflow.Model.Descriptors;
-using SympholightCore.Workflow.Model.Dispatching;
-using SympholightCore.Workflow.Model.InteractiveCommands;
-using SympholightCore.Workflow.Model.Serialization;
 
 namespace SympholightCore.Workflow.Blocks.Misc.Model
 {
     /// <summary>
     /// Holds the block type of the time trigger; its schedule properties are shared with
-    /// TimeConfigurableBlock, and it forbids static configuration changes.
+    /// TimeConfigurableBlock.
     /// </summary>
     public static class TimeTriggerBlock
     {
@@ -36,14 +32,14 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         static TimeTriggerBlock()
         {
             Type = new BlockType("TimeTriggerBlock", "Time Trigger",
-                allowStaticConfigurationChanges: false,
+                fetchAndPropagatePortValuesOnConnect: false,
                 ports: new IPortDescriptor[]
                 {
-                    BlockBasePorts.BlockEntered,
+                    CommonDescriptors.EnablePort,
                     Trigger,
                     NextEventDateTime
                 },
-                propertyDescriptors: new BlockPropertyDescriptor[]
+                properties: new BlockPropertyDescriptor[]
                 {
                     TimeConfigurableBlock.PropertyPeriod,
                     TimeConfigurableBlock.PropertySpecificDate,

@@ -5,6 +5,8 @@ using SympholightCore.Workflow.Model.Descriptors;
 
 namespace SympholightCore.Workflow.Blocks.Misc.Model
 { 
+    using Math = System.Math;
+
     // This design time block takes care of keeping track of the interchangeable inputs.
     class WCSDesignTimeBlock : DesignTimeBlock
     {

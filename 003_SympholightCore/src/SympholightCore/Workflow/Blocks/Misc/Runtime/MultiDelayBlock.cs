@@ -39,7 +39,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Runtime
         /// null until that port exists.
         /// </summary>
         private RuntimeDataPort valueOutputPort;
-        private RuntimeTriggerPort elapsedPort;
+        private RuntimeEventOutPort elapsedPort;
         private readonly RuntimeBlockProperty<RetriggerBehavior> retriggerBehavior;
         /// <summary>
         /// One entry per stage, in the order of the TriggerIndices property; rebuilt whenever that
@@ -93,7 +93,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Runtime
                             // Restarts the countdown of the current stage instead of returning to
                             // stage 0, and fires its started port again.
                             endOfDelay = DateTime.Now.AddSeconds(holdTimeValues[activeStageIndex].holdTimeInSeconds);
-                            if (holdTimeValues[activeStageIndex].startedPort is RuntimeTriggerPort delayTimeRemainingOutput)
+                            if (holdTimeValues[activeStageIndex].startedPort is RuntimeEventOutPort delayTimeRemainingOutput)
                             {
                                 delayTimeRemainingOutput.Fire();
                             }
@@ -231,7 +231,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Runtime
             }
             else if (port.PortDescriptor == MultiDelayBlock.ElapsedPort)
             {
-                elapsedPort = (RuntimeTriggerPort)port;
+                elapsedPort = (RuntimeEventOutPort)port;
             }
             else if (port.PortDescriptor.Identifier.StartsWith(EncodedStrings.Get(78530), StringComparison.Ordinal))
             {
@@ -421,7 +421,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Runtime
             holdTimeValue.stateOut = (RuntimeDataPort<bool>)GetPort(identifier);
 
             identifier = MultiDelayBlock.CreateStartedPortDescriptorIdentifier(index);
-            holdTimeValue.startedPort = (RuntimeTriggerPort)GetPort(identifier);
+            holdTimeValue.startedPort = (RuntimeEventOutPort)GetPort(identifier);
             return holdTimeValue;
         }
 
@@ -439,7 +439,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Runtime
         private class HoldTimeValue
         {
             public double holdTimeInSeconds;
-            public RuntimeTriggerPort startedPort;
+            public RuntimeEventOutPort startedPort;
             public RuntimeDataPort<bool> stateOut;
             public RuntimeDataPort valueInput;
             public RuntimeBlockProperty valueInputProperty;

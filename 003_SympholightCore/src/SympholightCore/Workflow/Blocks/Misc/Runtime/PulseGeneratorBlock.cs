@@ -7,6 +7,8 @@ using SympholightCore.Workflow.Model;
 
 namespace SympholightCore.Workflow.Blocks.Misc.Runtime
 {
+    using Math = System.Math;
+
     internal sealed class PulseGeneratorBlockFactory : RuntimeBlockFactory
     {
         /// <summary>
@@ -29,7 +31,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Runtime
 
     internal partial class PulseGeneratorRuntimeBlock : RuntimeBlock
     {
-        private readonly RuntimeTriggerPort pulseOut;
+        private readonly RuntimeEventOutPort pulseOut;
         /// <summary>
         /// Static, so every instance of this block would share this field.
         /// </summary>

@@ -20,6 +20,8 @@ using Torverex.Devices.Configuration;
 
 namespace SympholightCore.Workflow.Blocks.Rdm.Action
 {
+    using Math = System.Math;
+
     /// <summary>
     /// The main RDM Receive block.
     /// </summary>

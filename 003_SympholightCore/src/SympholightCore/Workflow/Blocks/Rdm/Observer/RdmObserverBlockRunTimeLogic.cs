@@ -18,6 +18,8 @@ using SympholightCore.Workflow.Model;
 
 namespace SympholightCore.Workflow.Blocks.Rdm.Observer
 {
+    using Math = System.Math;
+
     /// <summary>
     /// Implementation of the RDM observer run time logic. The run time logic is used to observe RDM sensor values of RDM
     /// devices in the layout. The block detects changes of the RDM sensor values of RDM devices that are available on 

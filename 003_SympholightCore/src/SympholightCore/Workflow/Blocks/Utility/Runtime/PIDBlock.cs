@@ -8,6 +8,8 @@ using SympholightCore.Workflow.Model.Descriptors;
 
 namespace SympholightCore.Workflow.Blocks.Utility.Runtime
 {
+    using Math = System.Math;
+
     /// <summary>
     /// Holds the PID state. The integral term is stored already multiplied by GainIntegral and is
     /// clamped to the output range.

@@ -14,7 +14,17 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 
 		public string Identifier { get; }
 
+		/// <summary>
+		/// The element (parameter) the attribute belongs to.
+		/// </summary>
+		public RdmElement Parent { get; internal set; }
+
 		public abstract object GetValue();
+
+		public object GetCurrentValue()
+		{
+			return GetValue();
+		}
 
 		public string GetTextValue()
 		{

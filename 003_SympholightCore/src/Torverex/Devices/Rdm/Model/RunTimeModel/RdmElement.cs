@@ -17,6 +17,11 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 
 		public string Identifier { get; }
 
+		/// <summary>
+		/// The device the parameter belongs to.
+		/// </summary>
+		public RdmTopologyElement Parent { get; internal set; }
+
 		public IReadOnlyDictionary<string, RdmAttributeBase> ReadOnlyAttributes => attributes;
 
 		/// <summary>
@@ -46,6 +51,8 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 			{
 				attributes[attribute.Identifier] = attribute;
 			}
+
+			attribute.Parent = this;
 		}
 	}
 }

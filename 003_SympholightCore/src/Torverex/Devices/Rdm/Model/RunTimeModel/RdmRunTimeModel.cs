@@ -82,6 +82,18 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 		}
 
 		/// <summary>
+		/// Marks a device as answering or not; reported as a change of the element.
+		/// </summary>
+		public void SetConnected(RdmTopologyElement element, bool isConnected)
+		{
+			if (element.IsConnected == isConnected)
+				return;
+
+			element.IsConnected = isConnected;
+			TopologyElementChanged?.Invoke(this, new RdmModelTopologyElementChangedEventArgs(RdmModelEventType.Changed, element));
+		}
+
+		/// <summary>
 		/// Stores a value read from a device under its parameter's element.
 		/// </summary>
 		public RdmAttribute<T> SetAttributeValue<T>(RdmTopologyElement element, string identifier, T value)

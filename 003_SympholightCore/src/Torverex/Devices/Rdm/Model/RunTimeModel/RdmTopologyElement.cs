@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using Torverex.Devices.Rdm.Enum;
 
 namespace Torverex.Devices.Rdm.Model.RunTimeModel
@@ -25,6 +26,12 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 
 		public RdmTopologyElement Parent { get; internal set; }
 
+		/// <summary>
+		/// Whether the device answered the last discovery of its port (controllers and ports: whether
+		/// the controller is there).
+		/// </summary>
+		public bool IsConnected { get; internal set; } = true;
+
 		public ReadOnlyDictionary<RdmModelElementId, RdmTopologyElement> ReadOnlyChildrenCollection { get; }
 
 		public RdmElement GetElement(string identifier)
@@ -32,6 +39,17 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 			lock (elements)
 			{
 				return elements.TryGetValue(identifier, out var element) ? element : null;
+			}
+		}
+
+		/// <summary>
+		/// The elements whose identifier starts with the prefix (the instances of a parameter).
+		/// </summary>
+		public IEnumerable<RdmElement> GetElementsByPrefix(string prefix)
+		{
+			lock (elements)
+			{
+				return elements.Values.Where(e => e.Identifier.StartsWith(prefix, System.StringComparison.Ordinal)).ToArray();
 			}
 		}
 
@@ -63,7 +81,7 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 			lock (elements)
 			{
 				if (!elements.TryGetValue(identifier, out var element))
-					elements[identifier] = element = new RdmElement(identifier);
+					elements[identifier] = element = new RdmElement(identifier) { Parent = this };
 				return element;
 			}
 		}

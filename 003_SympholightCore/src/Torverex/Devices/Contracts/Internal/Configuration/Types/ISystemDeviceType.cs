@@ -1,3 +1,5 @@
+using Torverex.Devices.Contracts.Internal.Configuration.Descriptors;
+
 namespace Torverex.Devices.Contracts.Internal.Configuration.Types
 {
 	/// <summary>
@@ -10,5 +12,10 @@ namespace Torverex.Devices.Contracts.Internal.Configuration.Types
 		string Manufacturer { get; }
 
 		string DisplayName { get; }
+
+		/// <summary>
+		/// How devices of the type are drawn on a layout; null for a type that has no place there.
+		/// </summary>
+		ILayoutDescriptor LayoutDescriptor { get; }
 	}
 }

@@ -41,6 +41,8 @@ namespace Torverex.Devices.Interfaces.Protocols.ENet.Topology
 			public string Manufacturer => string.Empty;
 
 			public string DisplayName => Name;
+
+			public Torverex.Devices.Contracts.Internal.Configuration.Descriptors.ILayoutDescriptor LayoutDescriptor => null;
 		}
 	}
 }

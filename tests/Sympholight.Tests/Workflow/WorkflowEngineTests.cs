@@ -1,0 +1,274 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
+using Autofac;
+using SympholightCore.Workflow.Blocks.Data;
+using SympholightCore.Workflow.Blocks.Misc.Engine;
+using SympholightCore.Workflow.Blocks.Misc.Model;
+using SympholightCore.Workflow.Engine;
+using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Model.Descriptors;
+using Torverex.Base;
+using Torverex.Base.Timing;
+using Xunit;
+
+namespace Sympholight.Tests.Workflow
+{
+    [CollectionDefinition(Name, DisableParallelization = true)]
+    public class WorkflowEngineCollection
+    {
+        // The engine resolves its timer from the program's container, which is static.
+        public const string Name = "Workflow engine";
+    }
+
+    /// <summary>
+    /// The runtime workflow as the program runs it: a model with its scheduler, blocks made by
+    /// registered factories, a connection, and a value passed on by the scheduler's thread.
+    /// </summary>
+    [Collection(WorkflowEngineCollection.Name)]
+    public class WorkflowEngineTests : IDisposable
+    {
+        /// <summary>
+        /// What the program's workflow registration provides to the runtime model.
+        /// </summary>
+        private sealed class TimerModule : Module
+        {
+            protected override void Load(ContainerBuilder builder)
+            {
+                builder.RegisterType<ThreadingTimer>().As<ITimer>();
+            }
+        }
+
+        private static readonly DoublePortDescriptor ValueOut = new DoublePortDescriptor("value", "value", PortDirection.Out);
+        private static readonly DoublePortDescriptor DoubleIn = new DoublePortDescriptor("in", "in", PortDirection.In);
+        private static readonly DoublePortDescriptor DoubleOut = new DoublePortDescriptor("out", "out", PortDirection.Out);
+        private static readonly IBlockType SourceType = new BlockType("test.source", "Source", false, new IPortDescriptor[] { ValueOut });
+        private static readonly IBlockType DoublerType = new BlockType("test.doubler", "Doubler", false, new IPortDescriptor[] { DoubleIn, DoubleOut });
+
+        /// <summary>A block whose output the test sets, as a sensor block would.</summary>
+        private sealed class SourceBlock : RuntimeBlock
+        {
+            public SourceBlock(RuntimeWorkflowModel owner, INotifyInitialized notify, Guid id)
+                : base(owner, notify, SourceType, id, null, WorkflowScheduleModes.Unspecified, Guid.Empty)
+            {
+            }
+
+            public void Emit(double value)
+            {
+                GetPort<double, double>(ValueOut).SetValueFromOwner(this, value);
+            }
+
+            protected override bool RunInternal(object initiator, object initiatorDescriptor, RuntimePort remoteInitiator, out System.Collections.Generic.List<RuntimeBlock> waitingForBlocks, ref bool blockRequestedReschedule)
+            {
+                waitingForBlocks = null;
+                return true;
+            }
+        }
+
+        /// <summary>A block that writes twice its input to its output.</summary>
+        private sealed class DoublerBlock : RuntimeBlock
+        {
+            public DoublerBlock(RuntimeWorkflowModel owner, INotifyInitialized notify, Guid id)
+                : base(owner, notify, DoublerType, id, null, WorkflowScheduleModes.Unspecified, Guid.Empty)
+            {
+            }
+
+            public double Output
+            {
+                get { return GetPort<double, double>(DoubleOut).CurrentValue; }
+            }
+
+            protected override bool RunInternal(object initiator, object initiatorDescriptor, RuntimePort remoteInitiator, out System.Collections.Generic.List<RuntimeBlock> waitingForBlocks, ref bool blockRequestedReschedule)
+            {
+                waitingForBlocks = null;
+                GetPort<double, double>(DoubleOut).SetValueFromOwner(this, 2 * GetPort<double, double>(DoubleIn).CurrentValue);
+                return true;
+            }
+        }
+
+        private sealed class Factory : RuntimeBlockFactory
+        {
+            private readonly Func<RuntimeWorkflowModel, INotifyInitialized, Guid, RuntimeBlock> create;
+
+            public Factory(IBlockType type, Func<RuntimeWorkflowModel, INotifyInitialized, Guid, RuntimeBlock> create)
+                : base(type)
+            {
+                this.create = create;
+            }
+
+            internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized initializationTarget, Guid blockId, object configuration, WorkflowScheduleModes scheduleMode, Guid parentId)
+            {
+                return create(workflowModel, initializationTarget, blockId);
+            }
+        }
+
+        /// <summary>The designer's form of the test blocks, made by the registered factories.</summary>
+        private sealed class DesignBlock : DesignTimeBlock
+        {
+            public DesignBlock(IDesignTimeWorkflowModel owner, IBlockType type, double x, double y, Guid tab, Guid id, WorkflowScheduleModes mode, Guid instance)
+                : base(owner, type, x, y, tab, id, mode, instance)
+            {
+            }
+        }
+
+        private sealed class DesignFactory : DesignTimeBlockFactory
+        {
+            public DesignFactory(IBlockType type) : base(type, null)
+            {
+            }
+
+            public override bool CreatesInstanceBasedBlocks => false;
+
+            internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel owner, string targetId, double x, double y, Guid tab, Guid id, WorkflowScheduleModes mode, Guid instance)
+            {
+                return new DesignBlock(owner, ManufacturedType, x, y, tab, id, mode, instance);
+            }
+        }
+
+        /// <summary>Fires the blocks' initialization once the test has wired them up.</summary>
+        private sealed class Initializer : INotifyInitialized
+        {
+            private Action callbacks;
+
+            public void SetNotificationCallback(Action callback)
+            {
+                callbacks += callback;
+            }
+
+            public void Complete()
+            {
+                callbacks?.Invoke();
+            }
+        }
+
+        private readonly WorkflowScheduler scheduler = new WorkflowScheduler();
+        private readonly RuntimeWorkflowModel model;
+
+        public WorkflowEngineTests()
+        {
+            SympholightInitialization.Initialize();
+            IoC.BootstrapApplication();
+            scheduler.Initialize();
+            model = new RuntimeWorkflowModel(scheduler, null);
+            model.RegisterBlockFactory(new Factory(SourceType, (m, n, id) => new SourceBlock(m, n, id)));
+            model.RegisterBlockFactory(new Factory(DoublerType, (m, n, id) => new DoublerBlock(m, n, id)));
+        }
+
+        public void Dispose()
+        {
+            model.Clear();
+            model.Dispose();
+            scheduler.Deinitialize();
+            IoC.Dispose();
+        }
+
+        private static bool WaitFor(Func<bool> condition)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.ElapsedMilliseconds > 5000)
+                    return false;
+                Thread.Sleep(10);
+            }
+            return true;
+        }
+
+        private (SourceBlock, DoublerBlock) CreateConnectedBlocks()
+        {
+            var initializer = new Initializer();
+            var source = (SourceBlock)model.Create(initializer, SourceType, Guid.NewGuid(), null, WorkflowScheduleModes.Unspecified, Guid.Empty);
+            var doubler = (DoublerBlock)model.Create(initializer, DoublerType, Guid.NewGuid(), null, WorkflowScheduleModes.Unspecified, Guid.Empty);
+            Assert.True(source.Connect("value", doubler, "in"));
+            initializer.Complete();
+            return (source, doubler);
+        }
+
+        [Fact]
+        public void ValueSetAtAnOutputIsPassedOnAndTheConnectedBlockRuns()
+        {
+            var (source, doubler) = CreateConnectedBlocks();
+
+            source.Emit(21.0);
+
+            Assert.True(WaitFor(() => doubler.Output == 42.0), "the doubler did not run on the new value");
+            Assert.Same(doubler, model.FindBlock(doubler.Id));
+        }
+
+        [Fact]
+        public void PausedWorkflowPassesNothingOnUntilResumed()
+        {
+            var (source, doubler) = CreateConnectedBlocks();
+            scheduler.Pause();
+            Assert.True(WaitFor(() => model.WorkflowPaused));
+
+            source.Emit(5.0);
+            Thread.Sleep(200);
+            Assert.Equal(0.0, doubler.Output);
+
+            scheduler.Resume();
+            source.Emit(6.0);
+            Assert.True(WaitFor(() => doubler.Output == 12.0));
+        }
+
+        [Fact]
+        public void DesignedWorkflowIsBuiltAtRuntimeRunsAndShowsItsValues()
+        {
+            var design = new DesignTimeWorkflowModel();
+            design.RegisterBlockFactory(new DesignFactory(SourceType));
+            design.RegisterBlockFactory(new DesignFactory(DoublerType));
+            using (new EngineRuntimeAdapter(design, model))
+            {
+                var tab = design.CreateTab("Main").TabIdentifier;
+                var sourceDesign = design.CreateDesignTimeBlock(SourceType, 0, 0, tab, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                var doublerDesign = design.CreateDesignTimeBlock(DoublerType, 100, 0, tab, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                Assert.NotNull(sourceDesign.GetPort(ValueOut).Connect(doublerDesign.GetPort(DoubleIn)));
+
+                var source = (SourceBlock)model.FindBlock(sourceDesign.Id);
+                var doubler = (DoublerBlock)model.FindBlock(doublerDesign.Id);
+                source.Emit(21.0);
+
+                Assert.True(WaitFor(() => doubler.Output == 42.0), "the designed connection does not carry the value");
+                var shown = (IDesignTimeDataPort)doublerDesign.GetPort(DoubleOut);
+                Assert.True(WaitFor(() => Equals(shown.CurrentRuntimeValue, 42.0)), "the designer does not show the runtime value");
+
+                Assert.True(design.RemoveDesignTimeBlock(doublerDesign));
+                Assert.Null(model.FindBlock(doublerDesign.Id));
+            }
+        }
+
+        [Fact]
+        public void TimeConditionTellsWhetherNowLiesInItsDailyWindow()
+        {
+            var clock = new FixedClock { Now = new DateTime(2026, 1, 10, 12, 0, 0) };
+            var design = new DesignTimeWorkflowModel();
+            design.RegisterBlockFactory(new SympholightCore.Workflow.FactoryImpl.TimeConditionBlockFactory(clock));
+            model.RegisterBlockFactory(new TimeConditionRuntimeBlockFactory(clock));
+            using (new EngineRuntimeAdapter(design, model))
+            {
+                var tab = design.CreateTab("Main").TabIdentifier;
+                var block = (DesignTimeBlock)design.CreateDesignTimeBlock(TimeConditionBlock.Type, 0, 0, tab, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                block.SetPropertyValue(TimeConfigurableBlock.PropertyPeriod, Period.Daily);
+                block.SetPropertyValue(TimeConfigurableBlock.PropertyDayPeriod, 1L);
+                block.SetPropertyValue(TimeConfigurableBlock.PropertyStartTime, new DateTime(1, 1, 1, 8, 0, 0));
+                block.SetPropertyValue(TimeConfigurableBlock.PropertyEndTime, new DateTime(1, 1, 1, 18, 0, 0));
+                var result = (IDesignTimeDataPort)block.GetPort(TimeConditionBlock.Result);
+                var trigger = (RuntimeEventInPort)model.FindBlock(block.Id).FindPort(TimeConditionBlock.Trigger.Identifier);
+
+                trigger.ReceiveEvent(null);
+                Assert.True(WaitFor(() => Equals(result.CurrentRuntimeValue, true)), "noon is inside 08:00-18:00");
+                Assert.True(WaitFor(() => block.TargetDisplayName?.StartsWith("Next run: " + new DateTime(2026, 1, 11).ToShortDateString()) == true), "the designer is not told the next run");
+
+                block.SetPropertyValue(TimeConditionBlock.PropertyInvert, true);
+                trigger.ReceiveEvent(null);
+                Assert.True(WaitFor(() => Equals(result.CurrentRuntimeValue, false)), "the inverted condition still reports true");
+            }
+        }
+
+        [Fact]
+        public void OnlyOneFactoryPerBlockType()
+        {
+            Assert.Throws<ArgumentException>(() => model.RegisterBlockFactory(new Factory(SourceType, (m, n, id) => new SourceBlock(m, n, id))));
+        }
+    }
+}
