@@ -1,14 +1,24 @@
 using System.Collections.Generic;
+using System;
+using SympholightCore.Workflow.Blocks.Misc;
 using SympholightCore.Workflow.Engine;
+using SympholightCore.Workflow.Model;
 
 namespace A
 {
     /// <summary>
-    /// AND gate over every boolean input port and every boolean property other than UHM.wd and
-    /// UHM.wc, with an optional inverted result.
+    /// AND gate over every boolean input port and every boolean property other than LogicGateBlocks.InvertOutputDescriptor and
+    /// LogicGateBlocks.InputCountDescriptor, with an optional inverted result.
     /// </summary>
     internal sealed class AndGateRuntimeBlock : RuntimeBlock
     {
+        public AndGateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
+            : base(workflowModel, notifyInitialized, LogicGateBlocks.Type, blockId, designTimeBlockIdentifier, scheduleMode, scheduleInstance)
+        {
+            this.resultPort = GetPort<bool, bool>(LogicGateBlocks.OutputPortDescriptor);
+            this.isInverted = GetProperty(LogicGateBlocks.InvertOutputDescriptor) is RuntimeBlockProperty<bool> invert && invert.Value;
+        }
+
         protected override bool RunInternal(object initiator, object initiatorDescriptor, RuntimePort remoteInitiator, out List<RuntimeBlock> waitingForBlocks, ref bool blockRequestedReschedule)
         {
             waitingForBlocks = null;
@@ -42,8 +52,8 @@ namespace A
             }
             for (int j = 0; j < base.Properties.Count; j++)
             {
-                REM rem = base.Properties[j] as REM;
-                if (rem != null && rem.Descriptor != UHM.wd && rem.Descriptor != UHM.wc)
+                RuntimeBlockProperty<bool> rem = base.Properties[j] as RuntimeBlockProperty<bool>;
+                if (rem != null && rem.Descriptor != LogicGateBlocks.InvertOutputDescriptor && rem.Descriptor != LogicGateBlocks.InputCountDescriptor)
                 {
                     flag = (flag && rem.Value);
                 }
@@ -63,7 +73,7 @@ namespace A
 
         protected override void OnPropertyChanged(RuntimeBlockProperty property)
         {
-            if (UHM.wd == property.Descriptor)
+            if (LogicGateBlocks.InvertOutputDescriptor == property.Descriptor)
             {
                 // Changing the invert flag only stores it and does not reschedule, so the output
                 // flips on the next run.

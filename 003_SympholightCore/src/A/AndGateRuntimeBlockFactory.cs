@@ -9,7 +9,7 @@ namespace A
     /// </summary>
     internal sealed class AndGateRuntimeBlockFactory : RuntimeBlockFactory
     {
-        private AndGateRuntimeBlockFactory() : base(UHM.K)
+        private AndGateRuntimeBlockFactory() : base(SympholightCore.Workflow.Blocks.Misc.LogicGateBlocks.Type)
         {
         }
 

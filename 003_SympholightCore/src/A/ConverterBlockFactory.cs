@@ -62,7 +62,7 @@ namespace A
 		/// <summary>
 		/// Create the design-time converter block.
 		/// </summary>
-		internal override SympholightCore.Workflow.Model.IDesignTimeBlock K(
+		internal override SympholightCore.Workflow.Model.IDesignTimeBlock CreateBlockCore(
 			SympholightCore.Workflow.Model.IDesignTimeWorkflowModel owner,
 			string name,
 			double posX,

@@ -263,7 +263,7 @@ internal sealed class SystemInfoRuntimeBlock : RuntimeBlock
     /// <summary>
     /// A license level not listed here leaves the platform port at its previous value.
     /// </summary>
-    private void OnLicenseLevelChanged(object sender, ValueChangedEventArgs<LicenseLevel> e)
+    private void OnLicenseLevelChanged(object sender, Torverex.Base.Utils.ValueChangedEventArgs<LicenseLevel> e)
     {
         switch (e.NewValue)
         {

@@ -13,7 +13,7 @@ namespace A {
 		/// Walks through the steps in order; each holds its value output for HoldTime seconds, then
 		/// the next step starts.
 		/// </summary>
-		private IEM _elapsedPort;
+		private RuntimeEventOutPort _elapsedPort;
 
 		private RuntimeDataPort _valueOutPort;
 		
@@ -34,6 +34,18 @@ namespace A {
 		/// TriggerIndices array.
 		/// </summary>
 		private readonly Dictionary<int, int> _stepIndexByInputIndex;
+
+		public MultiDelayRuntimeBlock (RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid scheduleInstance, string targetId)
+			: base(owner, notifyInitialized, MultiDelayBlock.Type, blockId, designTimeBlockIdentifier, scheduleMode, scheduleInstance, targetId) {
+			_steps = new List<DelayStep>();
+			_stepIndexByInputIndex = new Dictionary<int, int>();
+			_retriggerBehavior = GetProperty(MultiDelayBlock.RetriggerBehaviorProperty) as RuntimeBlockProperty<RetriggerBehavior>;
+			_valueOutPort = GetPort(MultiDelayBlock.ValueOutPort) as RuntimeDataPort;
+			_elapsedPort = GetPort(MultiDelayBlock.ElapsedPort) as RuntimeEventOutPort;
+			var triggerIndices = GetProperty(MultiDelayBlock.TriggerIndices);
+			if (triggerIndices != null)
+				UpdateSteps(triggerIndices);
+		}
 
 		protected override void OnDestroy() {
 			base.OnDestroy();
@@ -60,7 +72,7 @@ namespace A {
 						// Extends the current step from now without advancing; 2 s hold
 						// retriggered at t=5 ends at t=7.
 						_nextStepTime = DateTime.Now.AddSeconds(_steps[_currentStepIndex].HoldTime);
-						_steps[_currentStepIndex].StartedPort?.K();
+						_steps[_currentStepIndex].StartedPort?.Trigger();
 					}
 					else
 						Start();
@@ -119,7 +131,7 @@ namespace A {
 			if (property.Descriptor.Identifier.StartsWith(OPS.K(75712), StringComparison.Ordinal) && _stepIndexByInputIndex.Count > 0) {
 				int inputPortIndex = ParseIndex(property.Descriptor.Identifier, OPS.K(75712));
 				if (_stepIndexByInputIndex.TryGetValue(inputPortIndex, out int index)) {
-					_steps[index].HoldTime = ((BEM)property).Value;
+					_steps[index].HoldTime = ((RuntimeBlockProperty<double>)property).Value;
 				}
 			}
 			else if (property.Descriptor.Identifier.StartsWith(OPS.K(72391), StringComparison.Ordinal) && _stepIndexByInputIndex.Count > 0) {
@@ -145,13 +157,13 @@ namespace A {
 				int inputPortIndex = ParseIndex(property.Descriptor.Identifier, OPS.K(75712));
 				// A negative index is skipped, and so is one not in the map.
 				if (inputPortIndex >= 0 && _stepIndexByInputIndex.ContainsKey(inputPortIndex))
-					_steps[_stepIndexByInputIndex[inputPortIndex]].HoldTime = ((BEM)property).Value;
+					_steps[_stepIndexByInputIndex[inputPortIndex]].HoldTime = ((RuntimeBlockProperty<double>)property).Value;
 			}
 			else if (property.Descriptor.Identifier.StartsWith(OPS.K(72391), StringComparison.Ordinal) && _stepIndexByInputIndex.Count > 0) {
 				int inputPortIndex = ParseIndex(property.Descriptor.Identifier, OPS.K(72391));
 				if (inputPortIndex >= 0 && _stepIndexByInputIndex.ContainsKey(inputPortIndex))
 					if (_stepIndexByInputIndex[inputPortIndex] == _currentStepIndex && _isRunning)
-						_valueOutPort.SetValueFromOwner(this, ((TEM)property).Value);
+						_valueOutPort.SetValueFromOwner(this, property.Value);
 			}
 		}
 
@@ -164,7 +176,7 @@ namespace A {
 			}
 			
 			if (port.PortDescriptor == MultiDelayBlock.ElapsedPort) {
-				_elapsedPort = (IEM) port;
+				_elapsedPort = (RuntimeEventOutPort) port;
 				return;
 			}
 			
@@ -228,7 +240,7 @@ namespace A {
 						}
 					}
 
-					_steps[_currentStepIndex].StartedPort?.K();
+					_steps[_currentStepIndex].StartedPort?.Trigger();
 					
 					//Fix for SSOL-573: Zero ms triggers in Multi-Delay can lead to an endless loop
 					if (_steps[_currentStepIndex].HoldTime <= 0)
@@ -241,7 +253,7 @@ namespace A {
 					if (_steps.Count > 0)
 						_steps[_steps.Count - 1].StatePort.SetValueFromOwner(this, false);
 					
-					_elapsedPort?.K();
+					_elapsedPort?.Trigger();
 					
 					_currentStepIndex = 0;
 					// Runs the queued LoopOnce restart; a failure is swallowed so the block stays
@@ -286,7 +298,7 @@ namespace A {
 					}
 					
 					UpdateStatePorts();
-					_steps[_currentStepIndex].StartedPort?.K();
+					_steps[_currentStepIndex].StartedPort?.Trigger();
 					
 					//Fix for SSOL-573: Zero ms triggers in Multi-Delay can lead to an endless loop
 					if (_steps[_currentStepIndex].HoldTime <= 0) {
@@ -348,7 +360,7 @@ namespace A {
 			rec.StatePort = (RuntimeDataPort<bool>) GetPort(inputPropertyDescriptorIdentifier);
 			
 			inputPropertyDescriptorIdentifier = MultiDelayBlock.CreateStartedPortDescriptorIdentifier(index);
-			rec.StartedPort = (IEM) GetPort(inputPropertyDescriptorIdentifier);
+			rec.StartedPort = (RuntimeEventOutPort) GetPort(inputPropertyDescriptorIdentifier);
 			
 			return rec;
 		}
@@ -369,7 +381,7 @@ namespace A {
 			// output variable
 			public RuntimeBlockProperty ValueProperty;
 			
-			public IEM StartedPort;
+			public RuntimeEventOutPort StartedPort;
 			
 			public RuntimeDataPort<bool> StatePort;
 			

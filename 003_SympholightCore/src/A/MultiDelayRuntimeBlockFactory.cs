@@ -13,7 +13,7 @@ namespace A {
 		
 		public static MultiDelayRuntimeBlockFactory Instance = new MultiDelayRuntimeBlockFactory();
 		
-		internal override RuntimeBlock Create (RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) {
+		internal override RuntimeBlock CreateRuntimeBlock (RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) {
 			// Every block gets its own step list and timer state.
 			return new MultiDelayRuntimeBlock(owner, notifyInitialized, blockId, designTimeBlockIdentifier, scheduleMode, scheduleInstance, null);
 		}

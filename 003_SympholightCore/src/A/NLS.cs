@@ -16,7 +16,7 @@ namespace A
 		public override RuntimeContentObject CreateInstance(RuntimeContent owner, Guid id, object designTimeObjectIdentificator)
 		{
 			// Passes ManufacturedType, which is the ApSlider type given to the base constructor.
-			return new VLS(owner, base.ManufacturedType, id, designTimeObjectIdentificator);
+			return new SympholightCore.ActionPad.ApSliderImpl(owner, base.ManufacturedType, id, designTimeObjectIdentificator);
 		}
 
 		/// <summary>

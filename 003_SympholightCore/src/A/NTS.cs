@@ -63,7 +63,7 @@ namespace A {
         if (requestedConfig == OPS.K(317530)) {
           config = NetworkPortConfiguration.Unconfigured;
         } else if (requestedConfig == OPS.K(317553)) {
-          config = NetworkPortConfiguration.StaticIP;
+          config = NetworkPortConfiguration.Static;
         } else if (requestedConfig == OPS.K(317566)) {
           config = NetworkPortConfiguration.DHCP;
         } else {

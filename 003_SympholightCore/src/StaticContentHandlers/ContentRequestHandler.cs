@@ -6,7 +6,7 @@ using System.Net;
 using Torverex.Base.Utils;
 using Torverex.Content.Model;
 
-using SympholightCore.ActionPad.Controls.ContentModel;
+using Torverex.Content.ActionPad.Controls.ContentModel;
 using SympholightCore.Http.Core;
 
 namespace StaticContentHandlers

@@ -16,6 +16,17 @@ namespace SympholightCore
         public const string UsageLoggerName = "Usage";
 
         /// <summary>
+        /// The program's general logger, the one the ActionPad web handlers log to.
+        /// </summary>
+        public const string SympholightLogger = "Sympholight";
+
+        /// <summary>
+        /// Separates class, object id and property in an ActionPad settings request
+        /// ("Slider;{id};Settings"), as WebTouch answers them.
+        /// </summary>
+        public const string SEPARATOR = ";";
+
+        /// <summary>
         /// The assembly user scripts are compiled against, next to the program.
         /// </summary>
         public const string GENERATED_ASSEMBLY_NAME = "Scripting.dll";

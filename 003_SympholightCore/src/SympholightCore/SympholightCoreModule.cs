@@ -25,10 +25,8 @@ using Torverex.Devices.Arrangement;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
-using Torverex.Devices.Contracts.Internal.eDMX;
 using Torverex.Devices.Interfaces.Protocols.ENet.Management;
 using Torverex.Devices.Rdm.Model.DesignTimeModel;
-using Torverex.Devices.Remoting.Services;
 using Torverex.Devices.Repository;
 using SympholightCore.ENet.Management;
 using Torverex.Fundamentals.DependencyInjection;
@@ -36,6 +34,7 @@ using Torverex.OldRenderEngine.Dmx;
 using Torverex.OldRenderEngine.Repository;
 using Torverex.Scripting.Compatibility;
 using Torverex.Sympholight.EDmx;
+using Torverex.EDmx;
 using SympholightCore.AppConfiguration;
 using SympholightCore.AppConfiguration.Overrides;
 using SympholightCore.DaliSL;
@@ -231,7 +230,7 @@ namespace SympholightCore
          // The provider is registered with both readers in the order primary, then secondary.
          // Because both are singletons, the same reader instances are shared with any other
          // consumer.
-         builder.RegisterType<ControllerTemperatureProvider>().
+         builder.RegisterType<A.ControllerTemperatureProvider>().
             As<IControllerTemperatureProvider>().
             SingleInstance().
             OnActivated(e =>
@@ -315,7 +314,7 @@ namespace SympholightCore
           builder.RegisterType<RepositoryContainer>().
              As<IRepositoryContainer>().
              SingleInstance();
-         builder.RegisterType<RdmCommandTemplateLibraryManager>().
+         builder.RegisterType<A.RdmCommandTemplateLibraryManager>().
             As<IRdmCommandTemplateLibraryManager>().
             SingleInstance();
          builder.RegisterType<RdmCommandTemplateLibraryReader>().

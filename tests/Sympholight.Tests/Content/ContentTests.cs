@@ -133,6 +133,105 @@ namespace Sympholight.Tests.Content
         }
 
         [Fact]
+        public void MutexGroupMethodIsCalledByItsNameAndAnUnknownNameIsRefused()
+        {
+            var first = NewSequence(1000000);
+            var group = _design.CreateObject(MutexGroup.Type);
+            ((ObjectRefCollectionDesignTimeProperty)group.GetProperty(MutexGroup.PropertySequences)).ReplaceCollection(new[] { first });
+            var runtime = _engine.RuntimeContent.EnforceInstance(group);
+
+            // As the admin pages call content methods by name.
+            runtime.CallContentMethodInOut("Start", new object[0]);
+            Assert.True(Runtime(first).IsPlaying);
+
+            Assert.Throws<ArgumentException>(() => runtime.CallContentMethodInOut("Explode", new object[0]));
+            Assert.True(Runtime(first).IsPlaying);
+        }
+
+        [Fact]
+        public void LoadedShowGetsShowInformationAndOneInitialSequenceOnlyOnce()
+        {
+            // As the show file manager calls the program's content observer around a load.
+            var observer = new SympholightCore.ContentModel.ContentModelObserver(_design, _engine,
+                new SympholightCore.AppConfiguration.DateTimeProvider(new SympholightCore.AppConfiguration.SympholightConfiguration()), true);
+
+            observer.PrepareModelChange();
+            Assert.True(observer.Resynchronize());
+
+            var info = Assert.Single(_design.GetElementsByClass(ShowInformation.Class));
+            Assert.Equal("ShowInformation", info.GetPropertyValue(BaseContentClass.PropertyIdentifier));
+            Assert.Equal(100f, info.GetPropertyValue(ShowInformation.PropertyOpacity));
+            Assert.Equal(3, info.GetPropertyValue(ShowInformation.PropertyPostRenderSteps).Count());
+            Assert.Single(_design.GetElementsByClass(Sequence.Class));
+
+            observer.PrepareModelChange();
+            Assert.True(observer.Resynchronize());
+            Assert.Same(info, Assert.Single(_design.GetElementsByClass(ShowInformation.Class)));
+            Assert.Single(_design.GetElementsByClass(Sequence.Class));
+        }
+
+        [Fact]
+        public void ShowInformationWithAWrongNumberOfPostRenderStepsGetsTheThreeDefaultSteps()
+        {
+            var info = _design.CreateObject(ShowInformation.Type);
+            var stray = _design.CreateObject(Torverex.Content.Model.Sequencer.PostRenderColorEffect.Type);
+            ((ObjectRefCollectionDesignTimeProperty)info.GetProperty(ShowInformation.PropertyPostRenderSteps)).ReplaceCollection(new[] { stray, stray });
+            var observer = new SympholightCore.ContentModel.ContentModelObserver(_design, _engine,
+                new SympholightCore.AppConfiguration.DateTimeProvider(new SympholightCore.AppConfiguration.SympholightConfiguration()), false);
+
+            Assert.True(observer.Resynchronize());
+
+            var steps = info.GetPropertyValue(ShowInformation.PropertyPostRenderSteps).ToList();
+            Assert.Equal(3, steps.Count);
+            Assert.DoesNotContain(stray, steps);
+            Assert.Empty(_design.GetElementsByClass(Sequence.Class));
+        }
+
+        [Fact]
+        public void SavedShowContentLoadsBackAndItsSequencePlays()
+        {
+            var sequence = NewSequence(1000000, 2000000);
+            sequence.SetPropertyValue(BaseContentClass.PropertyDisplayName, "Intro");
+            // As the show file manager writes and reads the content model.
+            var stored = (PersistentContentModel)new SympholightCore.ContentModel.PersistentModelWriter(_design).SaveToPersistentModel();
+
+            var loaded = new DesignTimeContent("Loaded");
+            var engine = new EngineCore(loaded);
+            engine.RuntimeContent.Register(new SequenceFactory());
+            engine.RuntimeContent.Register(new SequenceCueFactory());
+            Assert.True(new SympholightCore.ContentModel.PersistentModelReader(loaded, engine.RuntimeContent.RegisteredTypes).LoadFromPersistentModel(stored));
+
+            var loadedSequence = loaded.Find(sequence.ID);
+            Assert.Equal("Intro", loadedSequence.GetPropertyValue(BaseContentClass.PropertyDisplayName));
+            var runtime = (SequenceImpl)engine.RuntimeContent.EnforceInstance(loadedSequence);
+            Assert.Equal(2, runtime.CueList.Count);
+            runtime.Play();
+            engine.Sequencer.Update(500000);
+            Assert.Equal(500000L, runtime.Position);
+            runtime.Stop();
+            Assert.False(runtime.IsActive);
+        }
+
+        [Fact]
+        public void ContentOfAnotherModelVersionIsRefusedAndUnknownTypesAreSkipped()
+        {
+            var sequence = NewSequence(1000000);
+            var stored = (PersistentContentModel)new SympholightCore.ContentModel.PersistentModelWriter(_design).SaveToPersistentModel();
+
+            var loaded = new DesignTimeContent("Loaded");
+            // Only cues are known to this reader.
+            var reader = new SympholightCore.ContentModel.PersistentModelReader(loaded, new[] { SequenceCue.Type });
+            stored.Version = 6;
+            Assert.False(reader.LoadFromPersistentModel(stored));
+            Assert.Empty(loaded.Elements);
+
+            stored.Version = 7;
+            Assert.True(reader.LoadFromPersistentModel(stored));
+            Assert.Null(loaded.Find(sequence.ID));
+            Assert.Single(loaded.GetElementsByClass(SequenceCue.Class));
+        }
+
+        [Fact]
         public void WebApiProviderDimsThroughTheGrandMasterAndFindsSequencesAndGroups()
         {
             _engine.RuntimeContent.Register(new ShowInformationFactory(new FixedClock()));

@@ -74,5 +74,24 @@ namespace Sympholight.Tests.Content
             Assert.False(new MediaManager(_root).LibraryLoadError);
             Assert.Empty(manager.Library.Elements);
         }
+
+        [Fact]
+        public void AnItemOfAnotherLibraryIsTheSameNodeOnlyUnderTheSameFolderPath()
+        {
+            // As the upload handlers match an uploaded library against this machine's one.
+            var local = new MediaManager(Path.Combine(_root, "local"));
+            var remote = new MediaManager(Path.Combine(_root, "remote"));
+            var localFolder = local.Add(this, "Images", null, Guid.Empty, MediaTopologyType.Node, MediaFileType.None);
+            var localLogo = local.Add(this, "Logo", SourceFile("logo.png", "png"), localFolder.Id, MediaTopologyType.Leaf, MediaFileType.Image);
+            var remoteFolder = remote.Add(this, "Images", null, Guid.Empty, MediaTopologyType.Node, MediaFileType.None);
+            var remoteLogo = remote.Add(this, "Logo", SourceFile("logo.png", "png"), remoteFolder.Id, MediaTopologyType.Leaf, MediaFileType.Image);
+            var otherFolder = remote.Add(this, "Backgrounds", null, Guid.Empty, MediaTopologyType.Node, MediaFileType.None);
+            var otherLogo = remote.Add(this, "Logo", SourceFile("logo.png", "png"), otherFolder.Id, MediaTopologyType.Leaf, MediaFileType.Image);
+
+            Assert.NotEqual(localLogo.Id, remoteLogo.Id);
+            Assert.True(localLogo.RepresentsSameNode(remoteLogo));
+            Assert.False(localLogo.RepresentsSameNode(otherLogo));
+            Assert.False(localLogo.RepresentsSameNode(remoteFolder));
+        }
     }
 }

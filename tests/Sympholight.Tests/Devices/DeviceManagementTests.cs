@@ -14,6 +14,7 @@ using Torverex.Devices.Interfaces;
 using Torverex.Devices.Interfaces.Dmx;
 using Torverex.Devices.Interfaces.Protocols.ENet.Management;
 using Torverex.Devices.Interfaces.Protocols.ENet.Topology;
+using Torverex.Devices.Repository;
 using Torverex.DistributedData;
 using Torverex.Fundamentals;
 using Torverex.Fundamentals.Timing;
@@ -50,8 +51,12 @@ namespace Sympholight.Tests.Devices
 
             public ISystemDevice AddControllerToShow(string name)
             {
+                // Created and named in one update, as a show is loaded: the model announces the
+                // device when the update ends.
+                SystemModel.BeginUpdate();
                 var device = SystemModel.Create(ENetDeviceTypeMappings.FindSystemDeviceType(ENetDeviceType.DmxController, 0), Guid.NewGuid());
                 device.Name = name;
+                SystemModel.EndUpdate();
                 return device;
             }
         }
@@ -113,6 +118,102 @@ namespace Sympholight.Tests.Devices
                     // Found again, it is matched at once.
                     layer.Manager.AddLiveDevice(controller, ENetDeviceTypeMappings.FindSystemDeviceType(ENetDeviceType.DmxController, 0));
                     Assert.Same(controller, managed.LiveDevice);
+                }
+                finally
+                {
+                    ControllerDiscoveryTests.Stop(local);
+                }
+            }
+        }
+
+        [Fact]
+        public void AFoundControllerIsMatchedToTheDeviceOfTheShowThatBearsItsName()
+        {
+            using (var network = new StandInNetwork())
+            using (network.StartController("Stage left"))
+            {
+                var layer = new DeviceLayer();
+                var otherName = layer.AddControllerToShow("Stage right");
+                var observer = new LiveDevicesShowTopologyObserver(layer.SystemModel, layer.Manager);
+                observer.Activate();
+                var events = new BlockingCollection<ENetPortDiscoveryEventArgs>();
+                var local = ControllerDiscoveryTests.StartLocalDevice(network, events);
+                try
+                {
+                    // No device of the show bears its name: it stays outside the show.
+                    var controller = Discover(layer, events);
+                    Assert.Null(layer.Manager.GetManagedDevice(otherName).LiveDevice);
+                    Assert.Same(controller, layer.Manager.GetInterfaces().Single(d => !d.IsShowElement).LiveDevice);
+
+                    // Renamed to its name, the device of the show takes it at once.
+                    otherName.Name = "Stage left";
+                    Assert.Same(controller, layer.Manager.GetManagedDevice(otherName).LiveDevice);
+                    Assert.DoesNotContain(layer.Manager.GetInterfaces(), d => !d.IsShowElement);
+
+                    // A second device of that name entering the show finds it taken.
+                    var sameName = layer.AddControllerToShow("Stage left");
+                    Assert.Null(layer.Manager.GetManagedDevice(sameName).LiveDevice);
+                    Assert.Same(controller, layer.Manager.GetManagedDevice(otherName).LiveDevice);
+                }
+                finally
+                {
+                    observer.Deactivate();
+                    ControllerDiscoveryTests.Stop(local);
+                }
+            }
+        }
+
+        [Fact]
+        public void ASymplNodeOfTheShowIsAControllerAndAFixtureIsNot()
+        {
+            var layer = new DeviceLayer();
+            new SystemDeviceTypeRegistration(layer.SystemModel).RegisterSystemModelTypes();
+            // A show names its device types by manufacturer and model.
+            var nodeType = layer.SystemModel.FindDeviceType("Torverex", "SymplDmx");
+            Assert.Same(SymplNodeTypes.SymplDmx, nodeType);
+
+            var node = layer.SystemModel.Create(nodeType, Guid.NewGuid());
+            var fader = layer.SystemModel.Create(new SystemDeviceType("Torverex", null, "Generic RGB Fader", null, "Generic_RGB_Fader", false, null, null), Guid.NewGuid());
+
+            Assert.Contains(layer.Manager.GetInterfaces(), d => d.SystemDevice == node);
+            Assert.DoesNotContain(layer.Manager.GetInterfaces(), d => d.SystemDevice == fader);
+            Assert.Contains(layer.Manager.GetEndpointDevices(), d => d.SystemDevice == fader);
+        }
+
+        [Fact]
+        public void TheControllerListOfTheWebApiShowsTheFoundControllerWithItsNameAndAddress()
+        {
+            using (var network = new StandInNetwork())
+            using (network.StartController("Stage left", lastMacByte: 7))
+            {
+                var layer = new DeviceLayer();
+                var showDevice = layer.AddControllerToShow("Controller 1");
+                var infos = new ControllerInfoProvider(layer.Manager);
+                var events = new BlockingCollection<ENetPortDiscoveryEventArgs>();
+                var local = ControllerDiscoveryTests.StartLocalDevice(network, events);
+                try
+                {
+                    // Before discovery only the device of the show is listed, offline.
+                    var before = Assert.Single(infos.GetControllerInfos());
+                    Assert.True(before.IsInProject);
+                    Assert.False(before.IsOnline);
+                    Assert.Null(before.IpAddress);
+
+                    Discover(layer, events);
+                    var found = Assert.Single(infos.GetControllerInfos(), c => !c.IsInProject);
+                    Assert.True(found.IsOnline);
+                    Assert.Equal("Stage left", found.LiveName);
+                    Assert.Equal(network.ControllerAddress, found.IpAddress);
+                    Assert.Equal(network.HostAddress, found.ConnectedTo);
+                    Assert.Equal(new byte[] { 2, 0, 0, 0x5e, 0, 7 }, found.MacAddress.GetAddressBytes());
+
+                    // Matched to the device of the show, the one entry is in the project and online.
+                    layer.Manager.MatchLiveDeviceToSystemDevice(layer.Manager.GetInterfaces().Single(d => !d.IsShowElement), showDevice);
+                    var matched = Assert.Single(infos.GetControllerInfos());
+                    Assert.True(matched.IsInProject);
+                    Assert.True(matched.IsOnline);
+                    Assert.Equal(showDevice.ID, matched.Id);
+                    Assert.Equal(network.ControllerAddress, new SympholightWebApi.Entities.ControllerInfo(matched).IpAddress);
                 }
                 finally
                 {

@@ -31,6 +31,10 @@ using Torverex.Sympholight.EDmx;
 using Xunit;
 using SystemModelReader = SympholightCore.ShowManagement.Persistence.SystemModel.PersistentModelReader;
 using SystemModelWriter = SympholightCore.ShowManagement.Persistence.SystemModel.PersistentModelWriter;
+using SettingsReader = SympholightCore.AppConfiguration.PersistentModelReader;
+using SettingsWriter = SympholightCore.AppConfiguration.PersistentModelWriter;
+using WorkflowReader = SympholightCore.Workflow.Model.PersistentModelReader;
+using WorkflowWriter = SympholightCore.Workflow.Model.PersistentModelWriter;
 
 namespace Sympholight.Tests.Shows
 {
@@ -87,10 +91,24 @@ namespace Sympholight.Tests.Shows
         private readonly string root = Path.Combine(Path.GetTempPath(), "SympholightShows" + Guid.NewGuid().ToString("N"));
         private readonly SystemModel systemModel = new SystemModel();
         private readonly LayoutModel layoutModel = new LayoutModel();
+        private readonly ShowSettingsContainer settings = new ShowSettingsContainer();
+        private readonly ScriptModel scriptModel = new ScriptModel();
+        private readonly ModelLifetimeManager models;
         private readonly ArtNetUniverseRepositorySympholight artNet;
         private readonly StreamingAcnUniverseRepositorySympholight sacn;
         private readonly SynchronizationRepository repository;
         private readonly ShowFileManager showFileManager;
+        private readonly MediaManager mediaManager;
+        private readonly PathHelper pathHelper;
+
+        /// <summary>
+        /// Runs the transfer's notifications on the calling thread, as the frontend's dispatcher
+        /// would run them on its own.
+        /// </summary>
+        private sealed class CallingThread : Torverex.Contracts.Internal.Threading.ISynchronizationTarget
+        {
+            public void ExecuteSynchronized(Action action) => action();
+        }
 
         public ShowFileManagerTests()
         {
@@ -103,9 +121,9 @@ namespace Sympholight.Tests.Shows
             sacn = new StreamingAcnUniverseRepositorySympholight(pool);
             repository = new SynchronizationRepository(pool);
             var hub = new DataHubClient(pool);
-            var models = new ModelLifetimeManager(systemModel, new RdmDesignTimeModel(), new ScriptModel(), layoutModel, artNet, sacn, new SequenceRepositorySympholight(pool), false);
-            var pathHelper = new PathHelper(root, root, root);
-            var mediaManager = new MediaManager(pathHelper);
+            models = new ModelLifetimeManager(systemModel, new RdmDesignTimeModel(), scriptModel, layoutModel, artNet, sacn, new SequenceRepositorySympholight(pool), false);
+            pathHelper = new PathHelper(root, root, root);
+            mediaManager = new MediaManager(pathHelper);
             var platform = new PlatformFeaturesPi();
             var scheduler = new WorkflowScheduler();
             showFileManager = new ShowFileManager(models, pathHelper, models.DesignTimeContent, new PackageManager(mediaManager), mediaManager,
@@ -126,6 +144,20 @@ namespace Sympholight.Tests.Shows
             showFileManager.RegisterModelWriter(new StreamingAcnModelWriter(sacn));
             showFileManager.RegisterModelReader(new DistributedDataModelReader(hub));
             showFileManager.RegisterModelWriter(new PersistentDistributedDataWriter(hub));
+            // the show settings, scene, script and workflow models, as CoreLifetimeManager
+            // registers them
+            showFileManager.RegisterModel(settings);
+            showFileManager.RegisterModel(models.SceneModel);
+            showFileManager.RegisterModel(scriptModel);
+            showFileManager.RegisterModel(models.DesignTimeWorkflowModel);
+            showFileManager.RegisterModelReader(new SettingsReader(settings));
+            showFileManager.RegisterModelWriter(new SettingsWriter(settings));
+            showFileManager.RegisterModelReader(new PersistentSceneModelReader(models.SceneModel, layoutModel, models.DesignTimeContent));
+            showFileManager.RegisterModelWriter(new PersistentSceneModelWriter(models.SceneModel));
+            showFileManager.RegisterModelReader(new PersistentScriptModelReader(scriptModel));
+            showFileManager.RegisterModelWriter(new PersistentScriptModelWriter(scriptModel));
+            showFileManager.RegisterModelReader(new WorkflowReader(models.DesignTimeWorkflowModel));
+            showFileManager.RegisterModelWriter(new WorkflowWriter(models.DesignTimeWorkflowModel));
         }
 
         public void Dispose()
@@ -147,7 +179,11 @@ namespace Sympholight.Tests.Shows
             var entry = repository.Create("entry", "a");
             entry.Count.Value = 5;
             entry.Names.Value = new[] { "x", "y" };
+            settings.SaveSetting("StageName", "Hall 2");
+            scriptModel.AddScript(ScriptId, "public class Blink { }");
         }
+
+        private static readonly Guid ScriptId = Guid.NewGuid();
 
         private byte[] Save()
         {
@@ -177,7 +213,7 @@ namespace Sympholight.Tests.Shows
             var show = Save();
 
             var saved = PersistentShowFile.FromXml(new MemoryStream(show));
-            Assert.Equal(5, saved.Models.Count);
+            Assert.Equal(9, saved.Models.Count);
             Assert.Equal(LoadShowResult.IncompatibleShowVersion, Load(show));
             Assert.Empty(layoutModel.Layouts);
 
@@ -197,8 +233,146 @@ namespace Sympholight.Tests.Shows
             Assert.Equal("a", restored.Identifier);
             Assert.Equal(5, restored.Count.Value);
             Assert.Equal(new[] { "x", "y" }, restored.Names.Value);
+            Assert.True(settings.TryGetValue("StageName", out string stageName));
+            Assert.Equal("Hall 2", stageName);
+            var script = Assert.Single(scriptModel.Scripts);
+            Assert.Equal(ScriptId, script.Id);
+            Assert.Equal("public class Blink { }", script.Code);
             Assert.Equal(saved.ShowId, showFileManager.ShowId);
             Assert.False(layoutModel.IsDirty);
+        }
+
+        /// <summary>
+        /// A show exported with its media is a package (media library, effect templates, fixture
+        /// library and the show) written beside the target first and moved over it once saved;
+        /// loaded again as a show with media, its effect templates go to the template directory
+        /// and its models come back (with the version history taken out, see above).
+        /// </summary>
+        [Fact]
+        public void ShowExportedWithMediaLoadsBack()
+        {
+            FillShow();
+            var file = Path.Combine(root, "Export.smsm");
+            var template = new SympholightCore.ShowManagement.Persistence.EffectTemplates.PersistentEffectTemplate { Name = "Chase", Id = Guid.NewGuid(), Models = new System.Collections.Generic.List<PersistentModel>() };
+            var exporter = new AsynchShowExporter(showFileManager, file, new System.Collections.Generic.List<object> { template });
+
+            exporter.Export();
+
+            Assert.True(exporter.Success);
+            Assert.True(exporter.CoreSCompatible);
+            Assert.False(File.Exists(file + ".SAVING"));
+            byte[] show;
+            using (var package = Ionic.Zip.ZipFile.Read(file))
+            using (var entry = new MemoryStream())
+            {
+                package["Show.smes"].Extract(entry);
+                show = entry.ToArray();
+            }
+            Assert.Equal(LoadShowResult.IncompatibleShowVersion, showFileManager.LoadFromFile(file));
+
+            var withoutHistory = XDocument.Load(new MemoryStream(show));
+            withoutHistory.Root.Element("Versions").Remove();
+            using (var package = Ionic.Zip.ZipFile.Read(file))
+            {
+                package.UpdateEntry("Show.smes", Encoding.UTF8.GetBytes(withoutHistory.ToString()));
+                package.Save();
+            }
+            string templateEntry;
+            using (var package = Ionic.Zip.ZipFile.Read(file))
+                templateEntry = Assert.Single(package.EntryFileNames, name => name.StartsWith("Chase", StringComparison.Ordinal));
+            Assert.Equal(LoadShowResult.Success, showFileManager.LoadFromFile(file));
+            Assert.Equal("Bar", Assert.IsType<LayoutLabel>(Assert.Single(Assert.Single(layoutModel.Layouts).Elements)).Text);
+            Assert.Equal(ScriptId, Assert.Single(scriptModel.Scripts).Id);
+            // the template directory's name is a hidden string (OPS.K(168342))
+            var templates = pathHelper.GetPath(RootPathKind.AppDataPath, VersionedPath.Versioned, A.OPS.K(168342));
+            Assert.True(File.Exists(Path.Combine(templates, templateEntry)));
+        }
+
+        /// <summary>
+        /// The master sends its current show to the backup slave as multipart uploads to the
+        /// slave's web server (media library, media, fixture library, show). The upload addresses
+        /// are hidden strings (OPS.K(148192) and on), so the first upload, the media library's,
+        /// is refused before any connection is made and the transfer reports the failure.
+        /// </summary>
+        [Fact]
+        public void ShowTransferToTheBackupPartnerStopsOnTheHiddenUploadAddress()
+        {
+            FillShow();
+            var transfer = new SympholightCore.Utils.ShowFileTransferUtil(new CallingThread(), showFileManager, mediaManager);
+            string failure = null;
+            var failed = new System.Threading.ManualResetEventSlim();
+            var steps = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            transfer.ProgressDescriptionChanged += (sender, e) => steps.Enqueue(e.Data);
+            transfer.ShowTransferFailed += (sender, e) =>
+            {
+                failure = e.Message;
+                failed.Set();
+            };
+
+            transfer.UploadCurrentShow(IPAddress.Loopback, 1, "admin", "secret");
+
+            Assert.True(failed.Wait(TimeSpan.FromSeconds(20)));
+            Assert.False(string.IsNullOrEmpty(failure));
+            // the step reached: the media library upload (its description is hidden as well)
+            Assert.Contains("148095", steps);
+            transfer.Cancel();
+        }
+
+        /// <summary>
+        /// A show whose layout model was written in version 4 is carried to the current version
+        /// by the registered updaters while it loads (4 to 5 makes every layer and element
+        /// visible, 5 to 6 sorts the RGB and RGBW devices), and then read as a current one.
+        /// </summary>
+        [Fact]
+        public void OlderLayoutModelIsUpdatedOnLoad()
+        {
+            FillShow();
+            var old = PersistentShowFile.FromXml(new MemoryStream(Save()));
+            old.Versions = null;
+            var layouts = old.Models.OfType<SympholightCore.ShowManagement.Persistence.LayoutModel.PersistentLayoutModel>().Single();
+            layouts.Version = 4;
+            layouts.Layouts[0].IsVisible = LayoutRootLayers.Venue;
+            layouts.Layouts[0].Labels[0].Preview = false;
+            byte[] show;
+            using (var stream = new MemoryStream())
+            {
+                old.SaveToXml(stream);
+                show = stream.ToArray();
+            }
+            Assert.NotEqual(LoadShowResult.Success, Load(show));
+
+            showFileManager.RegisterModelUpdater(new SympholightCore.ShowManagement.Persistence.LayoutModel.LayoutNextToSurfaceVersionUpdater());
+            showFileManager.RegisterModelUpdater(new SympholightCore.ShowManagement.Persistence.LayoutModel.NotAllLayersVisibleByDefaultUpdater());
+            showFileManager.RegisterModelUpdater(new SympholightCore.ShowManagement.Persistence.LayoutModel.RgbwIntegrationUpdater(systemModel));
+
+            Assert.Equal(LoadShowResult.Success, Load(show));
+            var layout = Assert.Single(layoutModel.Layouts);
+            Assert.Equal(LayoutRootLayers.Aim | LayoutRootLayers.Effect, layout.IsVisible);
+            Assert.True(Assert.IsType<LayoutLabel>(Assert.Single(layout.Elements)).IsVisible);
+        }
+
+        /// <summary>
+        /// Every show loaded is kept as "&lt;name&gt;.smsa" in the auto-save directory, the copy the
+        /// program restores at its next start; loaded from there it comes back (version history
+        /// taken out, see above).
+        /// </summary>
+        [Fact]
+        public void LoadedShowIsKeptForTheNextStartAndRestoresFromThere()
+        {
+            FillShow();
+            var withoutHistory = XDocument.Load(new MemoryStream(Save()));
+            withoutHistory.Root.Element("Versions").Remove();
+            using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(withoutHistory.ToString())))
+                Assert.Equal(LoadShowResult.Success, showFileManager.LoadFromStream(stream, false, false, Path.Combine(root, "Gala.smes")));
+
+            var kept = Path.Combine(showFileManager.AutoSaveDirectory, "Gala.smsa");
+            Assert.Equal(kept, Assert.Single(Directory.GetFiles(showFileManager.AutoSaveDirectory)));
+            showFileManager.CreateNewShow(false);
+            Assert.Empty(layoutModel.Layouts);
+
+            Assert.Equal(LoadShowResult.Success, showFileManager.LoadFromFile(kept));
+            Assert.Equal("Bar", Assert.IsType<LayoutLabel>(Assert.Single(Assert.Single(layoutModel.Layouts).Elements)).Text);
+            Assert.True(File.Exists(kept));
         }
 
         /// <summary>

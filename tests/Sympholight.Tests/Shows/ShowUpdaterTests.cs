@@ -3,7 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using Ionic.Zip;
+using System.Linq;
+using SympholightCore.InternalDependencies.PersistentModelUpdate;
+using SympholightCore.ShowManagement.Persistence.ContentModel;
 using SympholightCore.ShowManagement.Persistence.ScriptModel;
+using Torverex.Content.Model;
 using SympholightCore.ShowManagement.Persistence.ScriptModel.ScriptUpdaters;
 using Torverex.Contracts.Internal.ShowManagement.Persistence;
 using Xunit;
@@ -61,6 +65,42 @@ namespace Sympholight.Tests.Shows
             Assert.Equal("Blink", script.Name);
             Assert.Equal(source, Unzip(script.Code, id + ".cs"));
             Assert.Equal(string.Empty, updated.ScriptAssembly);
+        }
+    
+        private static PersistentContentObject ContentObject(string type, params (string Name, string Value)[] properties) => new PersistentContentObject
+        {
+            ID = Guid.NewGuid(),
+            Type = type,
+            Properties = properties.Select(p => new PersistentContentObjectProperty { Name = p.Name, Value = p.Value }).ToList()
+        };
+
+        /// <summary>
+        /// Content model 6 kept a sequence's mutex group as a number on the sequence; 7 keeps the
+        /// group as an object listing its sequences in order. The sequences of one number get a
+        /// group, their positions are numbered from 1 in the order they keep; a sequence with
+        /// no group stays as it was and a group without sequences is dropped.
+        /// </summary>
+        [Fact]
+        public void ContentModelVersion6GetsMutexGroupObjects()
+        {
+            var first = ContentObject(Sequence.Type.Identifier, (Sequence.PropertyExcludeCollection.Identifier, "2"), (Sequence.PropertyMutexPosition.Identifier, "5"));
+            var second = ContentObject(Sequence.Type.Identifier, (Sequence.PropertyExcludeCollection.Identifier, "2"));
+            var alone = ContentObject(Sequence.Type.Identifier, (Sequence.PropertyExcludeCollection.Identifier, "None"));
+            var empty = ContentObject(MutexGroup.Type.Identifier, (MutexGroup.PropertyDescriptorMutexId.Identifier, "7"));
+            var model = new PersistentContentModel { Version = 6, ContentObjects = new List<PersistentContentObject> { first, second, alone, empty } };
+            IPersistentModelUpdater updater = new ContentModelUpdaterV6();
+
+            var updated = (PersistentContentModel)updater.UpdateModel(model, new List<IPersistentModel> { model });
+
+            Assert.Equal(7, updated.Version);
+            Assert.DoesNotContain(empty, updated.ContentObjects);
+            var group = Assert.Single(updated.GetContentObjectsOfType(MutexGroup.Type.Identifier));
+            Assert.Equal("2", group.GetProperty(MutexGroup.PropertyDescriptorMutexId).Value);
+            Assert.Equal("Mutex Group 2", group.GetProperty(BaseContentClass.PropertyDisplayName).Value);
+            Assert.Equal(new[] { first.ID.ToString(), second.ID.ToString() }, group.GetProperty(MutexGroup.PropertySequences).Values);
+            Assert.Equal("1", first.GetProperty(Sequence.PropertyMutexPosition).Value);
+            Assert.Equal("2", second.GetProperty(Sequence.PropertyMutexPosition).Value);
+            Assert.Null(alone.GetProperty(Sequence.PropertyMutexPosition));
         }
     }
 }

@@ -14,9 +14,9 @@ using Torverex.Devices.Interfaces.Dmx.Topology;
 using Torverex.Devices.Rdm.Model;
 using Torverex.Devices.Rdm.Model.RunTimeModel;
 using Torverex.Devices.Contracts.Internal.Configuration.Descriptors;
-using Torverex.Devices.Contracts.Internal.Configuration.EventArgs;
 using Torverex.Contracts.Internal.Rdm;
 using Torverex.Contracts.Internal.Rdm.Enum;
+using A;
 
 namespace Sympholight.Core
 {

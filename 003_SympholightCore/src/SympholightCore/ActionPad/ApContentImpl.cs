@@ -6,7 +6,6 @@ using Torverex.Content.ActionPad.Controls.Data;
 using Torverex.Content.Model;
 using Torverex.Contracts.Internal.Content;
 using Torverex.Scripting.Compatibility;
-using Torverex.Content.Support;
 
 namespace SympholightCore.ActionPad
 {

@@ -22,7 +22,7 @@ namespace SympholightCore.ActionPad
         /// </summary>
         public override RuntimeContentObject CreateInstance(RuntimeContent owner, Guid id, object designTimeObjectIdentificator)
         {
-            return new ApIFrameImpl(owner, ManufacturedType, id, designTimeObjectIdentificator);
+            return new Torverex.Content.ActionPad.Controls.IFrameControl(owner, ManufacturedType, id, designTimeObjectIdentificator);
         }
     }
 }

@@ -5,11 +5,12 @@ using Torverex.Content.ActionPad.Controls.Data;
 using Torverex.Content.Model;
 using Torverex.Contracts.Internal.Content;
 using Torverex.Scripting.Compatibility;
-using SympholightCore.Sympholight.Content;
-using SympholightCore.Sympholight.Content.ActionPad;
 
 namespace SympholightCore.ActionPad
 {
+    // The control classes are named ContentModel.X here, as in the ActionPad's own namespace.
+    using ContentModel = Torverex.Content.ActionPad.Controls.ContentModel;
+
     /// <summary>
     /// Runtime side of a touch panel slider. It mirrors its content properties into ApSliderData
     /// and pushes the serialized data to the panel after each change.

@@ -370,7 +370,7 @@ namespace SympholightCore.ActionPad
         /// </summary>
         private void OnWorkAreaModeUpdated(ApWorkAreaMode value)
         {
-            string workAreaString = value.ToString().Replace("WorkAreaModeTemp_", "");
+            string workAreaString = value.ToString().Replace("WorkAreaModeTemp_", "").Replace("WorkArea", "");
             var workAreaValues = workAreaString.Split('X');
 
             if (workAreaValues.Length > 1)
@@ -388,7 +388,7 @@ namespace SympholightCore.ActionPad
             // Any explicit size switches the mode to Custom. If that property change comes back
             // through OnPropertyChanged, OnWorkAreaModeUpdated finds no 'X' and does nothing, so
             // the two handlers do not keep triggering each other.
-            this.FireApPropertyUpdated(ApTab.PropertyWorkArea, ApWorkAreaMode.Custom);
+            this.FireApPropertyUpdated(ApTab.PropertyWorkArea, ApWorkAreaMode.WorkAreaCustom);
             FireApScriptContentUpdated();
         }
 

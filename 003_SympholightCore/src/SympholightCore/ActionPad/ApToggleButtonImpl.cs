@@ -1,5 +1,6 @@
 namespace SympholightCore.ActionPad;
 using System;
+using A;
 using System.Collections.Generic;
 
 

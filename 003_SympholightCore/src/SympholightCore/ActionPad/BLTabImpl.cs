@@ -1,7 +1,6 @@
 using Torverex.Content.ActionPad.Controls.ContentModel;
 using System;
 using Torverex.Content.Model;
-using SympholightCore.Sympholight.Content;
 
 namespace SympholightCore.ActionPad
 {

@@ -1,5 +1,5 @@
 using Torverex.Content.Model;
-using SympholightCore.ActionPad.Controls.Data;
+using Torverex.Content.ActionPad.Controls.Data;
 
 namespace SympholightCore.ActionPad
 {

@@ -1,4 +1,4 @@
-using SympholightCore.ActionPad.Controls.Data;
+using Torverex.Content.ActionPad.Controls.Data;
 
 namespace SympholightCore.ActionPad
 {

@@ -28,6 +28,14 @@ namespace SympholightCore.AppConfiguration
 		}
 
 		/// <summary>
+		/// Releases the core before an update installs over the program: the same as Shutdown.
+		/// </summary>
+		public void ReleaseCore()
+		{
+			Shutdown();
+		}
+
+		/// <summary>
 		/// The ENet manager opens no port on the addresses the configuration disables, then starts
 		/// looking for controllers. Cleanup disables it again.
 		/// </summary>

@@ -592,6 +592,12 @@ namespace SympholightCore.AppConfiguration
 			Engine.RecurringErrorOccurred += Engine_RecurringErrorOccurred;
 
 			//Setup ShowFileManager
+			// The show file manager hands itself to the core when it is first resolved; unless a
+			// service already took it, that happens here.
+			if(ShowFileManager == null)
+			{
+				IoC.Get<IShowFileManager>();
+			}
 			
 			ShowFileManager.RegisterModelObserver(new ModelObserver(Engine));
 
@@ -714,6 +720,16 @@ namespace SympholightCore.AppConfiguration
 			ContentModelObserver = new ContentModelObserver(m_modelLifetimeManager.DesignTimeContent, (EngineCore)Engine, DateTimeProvider, !m_hardwareBase.HasFlag(SympholightHardwareBase.Sixteen));
 			ShowFileManager.RegisterModelObserver(ContentModelObserver);
 			
+			// The render side the DALI manager, the layout observer, the admin pages and the cue
+			// blocks take: channel groups and layouts of the layout model, the output pipeline with
+			// its sequencer, and the DMX renderers.
+			ChannelGroupsManager = new ChannelGroupSpecsManager(m_modelLifetimeManager.LayoutModel);
+			LayoutManager = new LayoutManager(m_modelLifetimeManager.LayoutModel);
+			OutputPipeline = new ContentRenderPipeline("Output", (EngineCore)Engine);
+			OutputSequencer = new LiveModelSequencer(OutputPipeline.Sequencer, m_modelLifetimeManager.DesignTimeContent, ((EngineCore)Engine).RuntimeContent, false);
+			DmxRenderer = new DmxRenderer(_dmxUniverseMerger);
+			TestingToolDmxRenderer = new TestingToolDmxRenderer(_dmxUniverseMerger);
+
 			// ChannelGroupsManager and DaliEngineModule are passed as they currently stand.
 			SympholightDaliManager = new ExternalDaliManager(m_modelLifetimeManager.SystemModel, m_modelLifetimeManager.LayoutModel, DaliInterfaceRepository, DevicesManager, ChannelGroupsManager, DaliEngineModule, ShowFileManager, DataCollector, DateTimeProvider);
 			
@@ -1509,7 +1525,7 @@ namespace SympholightCore.AppConfiguration
 		private void SetupDevicesRepositories()
 		{
 			var rdmObserver = new RdmShowTopologyObserver(m_modelLifetimeManager.SystemModel, SympholightRdmManager);
-			var daliLineObserver = new DaliLineObserver(m_modelLifetimeManager.SystemModel, SympholightDaliManager);
+			var daliLineObserver = new A.DaliModelObserver(m_modelLifetimeManager.SystemModel, SympholightDaliManager);
 
 			ShowFileManager.RegisterModelObserver(daliLineObserver);
 
@@ -1815,7 +1831,7 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.EnvironmentVariableDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.ShellExecutionDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.ErrorHandlerDesignTimeBlockFactory.Instance);
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.TemplateDesignTimeBlockFactory.Instance);
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Model.TemplateBlockFactory.Default);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.HttpClientDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.AdministrationQueryDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.AdministrationUpdateDesignTimeBlockFactory.Instance);
@@ -1828,18 +1844,21 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Serial.Model.SerialSenderDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.IndexerDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.ConstantDesignTimeBlockFactory.Instance);
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.UdpIp.Model.UdpIpSenderDesignTimeBlockFactory.Instance);
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.UdpIp.Model.UdpIpReceiverDesignTimeBlockFactory.Instance);
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.UdpSenderBlockFactory.Instance);
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.UdpReceiverBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Dali.Model.DaliCommandSenderDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Dali.Model.DaliCommandReceiverDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.EnOcean.Model.EnOceanCommandReceiverDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.SubroutineDefinitionFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.ArrayAccessDesignTimeBlockFactory.Instance);
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Rdm.Model.RdmSenderDesignTimeBlockFactory.Instance);
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Rdm.Model.RdmReceiverDesignTimeBlockFactory.Instance);
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new A.RdmSenderBlockFactory(m_rdmCommandTemplateLibraryManager));
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new A.RdmReceiverBlockFactory(SympholightRdmManager, workflowModelObserver, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.VariableContainerDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new A.TimeTriggerDesignTimeBlockFactory(DateTimeProvider));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.FactoryImpl.TimeConditionBlockFactory(DateTimeProvider));
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.LogicGateBlockFactory.Instance);
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Model.CustomMathBlockFactory.Instance);
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Model.TimeFadeBlockFactory());
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.ContentSourcePreprocessorDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.ItemPreprocessorDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.ContentConverterDesignTimeBlockFactory.Instance);
@@ -1856,7 +1875,7 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Devices.Model.ENetDeviceDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { TiUsbInterfaceTypes.Lce2, TiUsbInterfaceTypes.Lce3, LegacyENetControllerTypes.ButlerXt, LegacyENetControllerTypes.ButlerXt2, LegacyENetControllerTypes.Eth2Dali }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Devices.Model.TiUsbDeviceDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { TiUsbInterfaceTypes.Lce2, TiUsbInterfaceTypes.Lce3 }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Devices.Model.GlasstouchT6DesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { EBusEndpointTypes.TorverexGlasstouchT6 }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Devices.Model.GlasstouchT6RDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { EBusEndpointTypes.TorverexGlasstouchT6R }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Endpoints.GlassTouch.GlassTouchT6RDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { EBusEndpointTypes.TorverexGlasstouchT6R }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Devices.Model.GlasstouchT12DesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { EBusEndpointTypes.TorverexGlasstouchT12 }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Devices.Model.EBusDeviceDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { EBusEndpointTypes.TorverexGlasstouchT6, EBusEndpointTypes.TorverexGlasstouchT6R, EBusEndpointTypes.TorverexGlasstouchT12 }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Devices.Model.RelayDeviceDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { SymplNodeTypes.SymplRelay, LegacyENetControllerTypes.Eth2Dali, TiUsbInterfaceTypes.Lce2, TiUsbInterfaceTypes.Lce3 }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
@@ -1864,15 +1883,15 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Model.SequencePlayDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Model.SequenceStopDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Model.SequencePauseDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Model.SequenceStatusDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new A.SequenceStatusBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Model.DaliPushButtonDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { DaliOsmInputTypes.DaliButton, DaliStdInputTypes.DaliStdInputPushButton }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Model.DaliOccupancySensorDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { DaliOsmInputTypes.DaliPir, DaliStdInputTypes.DaliStdInputOccupancySensor }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Model.DaliLightSensorDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { DaliOsmInputTypes.DaliLightSensor, DaliStdInputTypes.DaliStdInputLightSensor }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Model.DaliGenericInputDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { DaliStdInputTypes.DaliStdInputGeneric }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Model.DaliAbsoluteInputDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { DaliStdInputTypes.DaliStdInputAbsolute }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Model.DaliControlGearBroadcastBlockFactory(m_modelLifetimeManager.LayoutModel, m_modelLifetimeManager.SystemModel, SympholightDaliManager, m_modelLifetimeManager.DesignTimeWorkflowModel, workflowModelObserver));
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new A.GYB(m_modelLifetimeManager.LayoutModel, m_modelLifetimeManager.SystemModel, SympholightDaliManager, m_modelLifetimeManager.DesignTimeWorkflowModel, workflowModelObserver));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Model.DaliLineInputDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new SympholightCore.Workflow.Blocks.Dali.Model.DaliLineInputGenericDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new A.DaliLineInputGenericDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new SympholightCore.Workflow.Blocks.Dali.Model.DaliLineInputOccupancyDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new SympholightCore.Workflow.Blocks.Dali.Model.DaliLineInputPushButtonDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Content.Model.EffectPropertyDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
@@ -1882,19 +1901,19 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Content.Model.MediaDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Content.Model.CueDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Content.Model.MasterIntensityDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Content.Model.TriggerPointDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Content.Model.MutexGroupDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new A.SequenceTriggerPointBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new A.MutexGroupBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Model.LogTracepointDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, m_modelLifetimeManager.ScriptModel));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Rdm.Model.RdmObserverDesignTimeBlockFactory(RdmObserverBlockUpdaterManager, SympholightRdmManager, m_modelLifetimeManager.LayoutModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.RdmControl.Model.RdmMeasurementCommandDesignTimeBlockFactory(SympholightRdmManager, workflowModelObserver, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Rdm.Model.RdmCommandBuilderDesignTimeBlockFactory(m_rdmCommandTemplateLibraryManager));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Model.DaliTriggerSenderDesignTimeBlockFactory(m_modelLifetimeManager.LayoutModel, SympholightDaliManager, workflowModelObserver));
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.SymplTrace.Model.SymplTraceControllerDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { SymplTraceDeviceTypes.SymplTraceController }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.SymplTrace.Model.SymplTraceSensorDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { SymplTraceDeviceTypes.SymplTraceSensor }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.SymplTrace.Model.SymplTraceControllerBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { SymplTraceDeviceTypes.SymplTraceController }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.SymplTrace.Model.SymplTraceSensorBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { SymplTraceDeviceTypes.SymplTraceSensor }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.SymplTrace.Model.SymplTraceSenderDesignTimeBlockFactory(workflowModelObserver, SymplTraceInterfaceRepository, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Model.ContentGeneratorDesignTimeBlockFactory());
 
-			RuntimeWorkflowModel.RegisterBlockFactory(new RdmObserverBlockFactory(RdmObserverBlockUpdaterManager, m_modelLifetimeManager.LayoutModel, SympholightRdmManager));
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Rdm.Observer.RdmObserverBlockFactory(RdmObserverBlockUpdaterManager, m_modelLifetimeManager.LayoutModel, SympholightRdmManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new RdmSenderRuntimeBlockFactory(m_rdmCommandBuilder, m_rdm));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Rdm.Engine.RdmCommandBuilderRuntimeBlockFactory(m_rdmCommandTemplateLibraryManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.JumpDestinationRuntimeBlockFactory.Instance);
@@ -1904,6 +1923,8 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Engine.TimeSpanDetectorRuntimeBlockFactory(DateTimeProvider));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Runtime.TimeTriggerBlockFactory(DateTimeProvider));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Engine.TimeConditionRuntimeBlockFactory(DateTimeProvider));
+			RuntimeWorkflowModel.RegisterBlockFactory(A.AndGateRuntimeBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Runtime.CustomMathBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.UnknownBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.LabelRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Engine.CoreAccessRuntimeBlockFactory(this));
@@ -1921,7 +1942,7 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Engine.ContentTriggerRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.ItemPreprocessorRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.ContentConverterRuntimeBlockFactory.Instance);
-			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Engine.SequencePlayRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Render.SequenceControl.SequenceControlRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Engine.SequenceStopRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Engine.SequencePauseRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Engine.SequenceStatusRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
@@ -1931,11 +1952,11 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Engine.TimeRuntimeBlockFactory(DateTimeProvider));
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.VariableContainerRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.LoadShowActionRuntimeBlockFactory.Instance);
-			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.SimpleMailRuntimeBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.SendMail.SendMailRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.HttpGetRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.HttpPostRuntimeBlockFactory.Instance);
-			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Engine.DaliLightSensorRuntimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
-			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Engine.DaliAbsoluteInputRuntimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Runtime.DaliLightSensorBlockFactory(DevicesManager, m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.DaliAbsoluteInputBlockFactory(DevicesManager, m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Engine.DaliLineInputGenericRuntimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Engine.DaliLineInputOccupancyRuntimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Engine.DaliLineInputPushButtonRuntimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
@@ -1943,7 +1964,7 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Engine.DaliInputDeviceRuntimeBlockFactory(DevicesManager, m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Engine.DaliLineInputRuntimeBlockFactory(m_modelLifetimeManager.SystemModel, DevicesManager, m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Engine.DaliTriggerSenderRuntimeBlockFactory(DevicesManager, m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
-			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Engine.DaliPushButtonRuntimeBlockFactory(DevicesManager, m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.DaliPushButtonBlockFactory(DevicesManager, m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Modbus.Engine.ModbusDeviceRuntimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightModbusManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.EnOcean.Engine.EnOceanCommandReceiverRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.EnOcean.Engine.EnOceanCommandSenderRuntimeBlockFactory.Instance);
@@ -1954,7 +1975,7 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Serial.Engine.SerialSenderRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Engine.ContentQueryRuntimeBlockFactory(runtimeContent));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Engine.ContentUpdateRuntimeBlockFactory(runtimeContent));
-			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.MergeRuntimeBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Engine.MergeWithConditionBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Content.Engine.EffectPropertyRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Content.Engine.EffectParameterRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Content.Engine.SceneRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));

@@ -456,6 +456,12 @@ public sealed class SympholightInstance : IDisposable
                 else
                 {
                     candidates = showsDirectory.GetFiles("Current.show", SearchOption.TopDirectoryOnly);
+                    if (candidates.Length == 0)
+                    {
+                        // the auto-save copy the show file manager keeps of the open show: "<show name>.smsa"
+                        candidates = showsDirectory.GetFiles("*.smsa", SearchOption.TopDirectoryOnly);
+                    }
+
                     if (candidates.Length > 0)
                     {
                         this.Core.ShowFileManager.LoadFromFile(candidates[0].FullName);

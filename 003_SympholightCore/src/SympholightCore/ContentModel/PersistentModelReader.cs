@@ -5,6 +5,7 @@ using System.Linq;
 using Torverex.Base.Data;
 using Torverex.Content.ActionPad.Controls.ContentModel;
 using Torverex.Content.Model;
+using Torverex.Devices.Configuration;
 using Torverex.Contracts.Internal.ShowManagement.Persistence;
 using Torverex.Contracts.Internal.Threading;
 using SympholightCore.ShowManagement.Persistence;

@@ -22,7 +22,7 @@ namespace SympholightCore.Cooperation
 	/// <summary>
 	/// Wraps a device communicating via ENet2.
 	/// </summary>
-	public class LiveENet2InterfaceSympholight : LiveENetInterface<Guid>
+	public class LiveENet2InterfaceSympholight : LiveENetInterface<Guid>, Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management.ILiveENet2InterfaceSympholight
 	{
 		private readonly CooperationManager _cooperationManager;
 		protected readonly RemoteInstanceManager _remoteInstanceManager;

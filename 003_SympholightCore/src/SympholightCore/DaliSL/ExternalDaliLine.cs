@@ -2114,7 +2114,7 @@ namespace SympholightCore.DaliSL
             }
         }
 
-        private void OnInterfaceOnlineChanged(object sender, ValueChangedEventArgs<Boolean> e)
+        private void OnInterfaceOnlineChanged(object sender, Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<Boolean> e)
         {
             if (e.NewValue)
             {

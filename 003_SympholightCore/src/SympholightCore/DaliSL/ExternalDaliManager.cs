@@ -1775,7 +1775,7 @@ namespace SympholightCore.DaliSL
             DaliVirtualGroupItemsChanged?.Invoke(sender, e);
         }
 
-        private void _layoutGroup_NameChanged(object sender, ValueChangedEventArgs<string> e)
+        private void _layoutGroup_NameChanged(object sender, Torverex.Base.Utils.ValueChangedEventArgs<string> e)
         {
             LayoutGroup layoutGroup = (LayoutGroup)sender;
             if (layoutGroup == null)

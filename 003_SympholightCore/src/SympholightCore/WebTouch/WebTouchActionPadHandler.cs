@@ -5,7 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Reflection;
-using Torverex.Base.Persistence;
+using Torverex.Contracts.Internal.ShowManagement.Persistence;
 using Torverex.Base.Utils;
 using Torverex.Contracts;
 using Torverex.Contracts.Content;
@@ -57,7 +57,7 @@ namespace SympholightCore.WebTouch
             // One generator is shared by all api.json requests; GenerateOptions and
             // GenerateJsonApi are called back to back on it, so the options set for one request
             // are what its JSON is built from.
-            generator = new WebPageGenerator(this.runtimeContent);
+            generator = new ActionPadScriptBuilder(this.runtimeContent);
 
             // The key is checked before subscribing, so a rejected key throws without leaving
             // handlers attached to the show manager.
@@ -290,7 +290,8 @@ namespace SympholightCore.WebTouch
             }
             else if (answer.StartsWith(@"\apcomp", StringComparison.Ordinal))
             {
-                string answerWithoutExtension = Path.GetFileNameWithoutExtension(answer);
+                // The path uses '\' throughout; under Mono that is no directory separator.
+                string answerWithoutExtension = Path.GetFileNameWithoutExtension(answer.Replace('\\', Path.DirectorySeparatorChar));
                 ContentClass contentClass = null;
                 // Order matters for shared prefixes: "ColorPickerWheel" is tested before
                 // "ColorPicker", otherwise a wheel id such as "ColorPickerWheel1" would be looked
@@ -368,8 +369,8 @@ namespace SympholightCore.WebTouch
         /// <returns>A json formatted string that contains the textual representation of the current user interface.</returns>
         private string GetWebApiResponse(bool autoChooseFirst, int contentIndex)
         {
-            this.generator.GenerateOptions(autoChooseFirst, contentIndex);
-            return this.generator.GenerateJsonApi();
+            this.generator.Set(autoChooseFirst, contentIndex);
+            return this.generator.PrepareScript();
         }
 
         /// <summary>
@@ -560,7 +561,7 @@ namespace SympholightCore.WebTouch
         /// <summary>
         /// The web page generator.
         /// </summary>
-        private readonly WebPageGenerator generator;
+        private readonly ActionPadScriptBuilder generator;
 
         #endregion private members
     }

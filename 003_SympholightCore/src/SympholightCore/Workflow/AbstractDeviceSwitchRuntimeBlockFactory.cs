@@ -2,7 +2,6 @@ using System;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Contracts.Internal.Interfaces;
 using Torverex.Devices.Interfaces;
-using Torverex.Exceptions;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 

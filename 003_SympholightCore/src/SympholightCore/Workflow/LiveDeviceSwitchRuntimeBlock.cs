@@ -283,7 +283,7 @@ namespace SympholightCore.Workflow
             }
         }
 
-        private void OnSourceDeviceLiveChanged(object sender, ValueChangedEventArgs<ILiveDevice> e)
+        private void OnSourceDeviceLiveChanged(object sender, Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<ILiveDevice> e)
         {
             // Status is taken from the new live device itself, not from the managed device.
             OnSourceDeviceOnlineOrAvailableChanged((e.NewValue != null && e.NewValue.IsOnline && e.NewValue.IsAvailable));

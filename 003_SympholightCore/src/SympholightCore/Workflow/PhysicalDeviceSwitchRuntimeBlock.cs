@@ -5,7 +5,6 @@ using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Contracts.Internal.Interfaces;
 using Torverex.Devices.Interfaces;
-using Torverex.Exceptions;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 

@@ -1,6 +1,6 @@
 using Torverex.Content.Model;
 
-namespace SympholightCore.ActionPad.Controls
+namespace Torverex.Content.ActionPad.Controls
 {
     #region Using Directives
 

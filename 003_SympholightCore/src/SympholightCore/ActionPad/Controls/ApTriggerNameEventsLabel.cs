@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace SympholightCore.ActionPad.Controls
+namespace Torverex.Content.ActionPad.Controls
 {
     /// <summary>
     /// Labels shown in trigger-name lists; the leading '+' is part of the text.

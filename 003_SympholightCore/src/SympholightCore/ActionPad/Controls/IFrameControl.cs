@@ -1,13 +1,12 @@
 using Torverex.Content.ActionPad;
+using SympholightCore.ActionPad;
 using Torverex.Content.ActionPad.Controls.ContentModel;
 using Torverex.Content.ActionPad.Controls.Data;
-using Torverex.Content.ActionPad.Controls.Validation;
 using Torverex.Content.Model;
 using Torverex.Scripting.Compatibility;
 using System;
-using Torverex.Content.Model.Assignments;
 
-namespace SympholightCore.ActionPad.Controls
+namespace Torverex.Content.ActionPad.Controls
 {
     /// <summary>
     /// Live web-frame control. Every design change is copied into Data, and the whole of Data is

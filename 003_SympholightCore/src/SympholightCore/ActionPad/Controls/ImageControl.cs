@@ -1,12 +1,12 @@
 using Torverex.Content.ActionPad;
+using SympholightCore.ActionPad;
 using Torverex.Content.ActionPad.Controls.ContentModel;
 using Torverex.Content.ActionPad.Controls.Data;
 using Torverex.Content.Model;
 using Torverex.Scripting.Compatibility;
 using System;
-using Torverex.Content.Model.Assignments;
 
-namespace SympholightCore.ActionPad.Controls
+namespace Torverex.Content.ActionPad.Controls
 {
     /// <summary>
     /// Live image control. Like the web-frame control, it mirrors design properties into Data and

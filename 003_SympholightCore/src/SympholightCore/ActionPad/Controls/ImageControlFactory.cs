@@ -1,10 +1,10 @@
 using Torverex.Content.ActionPad;
+using SympholightCore.ActionPad;
 using Torverex.Content.ActionPad.Controls.ContentModel;
 using Torverex.Content.Model;
 using System;
-using Torverex.Content.Model.Assignments;
 
-namespace SympholightCore.ActionPad.Controls
+namespace Torverex.Content.ActionPad.Controls
 {
     /// <summary>
     /// Creates ImageControl instances for the ApImage type.

@@ -1,10 +1,11 @@
 using Torverex.Content.ActionPad;
+using SympholightCore.ActionPad;
+using A;
 using Torverex.Content.ActionPad.Controls.ContentModel;
 using Torverex.Content.Model;
 using System;
-using Torverex.Content.Model.Assignments;
 
-namespace SympholightCore.ActionPad.Controls
+namespace Torverex.Content.ActionPad.Controls
 {
     /// <summary>
     /// Creates label controls for ApLabel and passes each one the handler given when the factory

@@ -1,6 +1,7 @@
 using Torverex.Content.Model;
+using Torverex.Content.ActionPad.Controls.Data;
 
-namespace SympholightCore.ActionPad.Controls
+namespace Torverex.Content.ActionPad.Controls
 {
     #region Using Directives
 

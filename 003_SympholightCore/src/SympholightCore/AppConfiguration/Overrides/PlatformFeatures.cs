@@ -42,6 +42,16 @@ namespace SympholightCore.AppConfiguration.Overrides
 
         public string ThirdPartyLicensesDocumentPath => null;
 
+        public virtual bool CanPowerOff => false;
+
+        public virtual bool CanTriggerWebUpdate => false;
+
+        public virtual string WebUpdateTargetPath => null;
+
+        public virtual bool CanCaptureNetworkPackets => false;
+
+        public System.Collections.Generic.IReadOnlyDictionary<string, NetworkPortSettings> NetworkSettings { get; } = new System.Collections.Generic.Dictionary<string, NetworkPortSettings>();
+
         public uint DeviceMinutes { get; set; }
 
         public uint DeviceDutyMinutes { get; set; }
@@ -75,6 +85,20 @@ namespace SympholightCore.AppConfiguration.Overrides
             throw new NotSupportedException("This platform cannot update itself.");
         }
 
+        public virtual void PowerOff()
+        {
+            throw new NotSupportedException("This platform cannot power off.");
+        }
+
+        public virtual void StartNetworkPacketCapture(string adapterName)
+        {
+            throw new NotSupportedException("This platform cannot capture network packets.");
+        }
+
+        public virtual void StopAllNetworkPacketCaptures()
+        {
+        }
+
         public void SetDateTime(DateTime dateTime)
         {
             throw new NotSupportedException("This platform cannot set the clock.");
@@ -89,6 +113,10 @@ namespace SympholightCore.AppConfiguration.Overrides
         /// There are no managed ports, so there is nothing to apply, set up or shut down.
         /// </summary>
         public void ApplyNetworkSettings(NetworkPortSettings networkPort1Settings, NetworkPortSettings networkPort2Settings)
+        {
+        }
+
+        public void ApplyNetworkSettings(string adapterName, NetworkPortSettings settings)
         {
         }
 

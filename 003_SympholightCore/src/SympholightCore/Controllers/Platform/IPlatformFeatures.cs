@@ -27,6 +27,22 @@ namespace Torverex.Contracts.Internal
 
         string ThirdPartyLicensesDocumentPath { get; }
 
+        bool CanPowerOff { get; }
+
+        /// <summary>
+        /// Whether an update uploaded through the web pages can be installed (to WebUpdateTargetPath).
+        /// </summary>
+        bool CanTriggerWebUpdate { get; }
+
+        string WebUpdateTargetPath { get; }
+
+        bool CanCaptureNetworkPackets { get; }
+
+        /// <summary>
+        /// The stored settings of each network adapter, by adapter name.
+        /// </summary>
+        System.Collections.Generic.IReadOnlyDictionary<string, NetworkPortSettings> NetworkSettings { get; }
+
         /// <summary>
         /// Settable runtime and power-cycle counters kept by the platform.
         /// </summary>
@@ -52,8 +68,22 @@ namespace Torverex.Contracts.Internal
         void ApplyNetworkSettings(NetworkPortSettings networkPort1Settings,
             NetworkPortSettings networkPort2Settings);
 
+        /// <summary>
+        /// Applies the settings of one network adapter, named as in NetworkSettings.
+        /// </summary>
+        void ApplyNetworkSettings(string adapterName, NetworkPortSettings settings);
+
         void InitializeNetworkSettings();
         void ShutdownNetwork();
+
+        void PowerOff();
+
+        /// <summary>
+        /// Starts capturing the network packets of the adapter (null: of every adapter).
+        /// </summary>
+        void StartNetworkPacketCapture(string adapterName);
+
+        void StopAllNetworkPacketCaptures();
 
         void VisualizeError(bool doVisualize = true);
         void VisualizeSympholightCooperation(bool isActive);

@@ -9,7 +9,7 @@ using SympholightCore.Cooperation;
 
 namespace SympholightCore.Controllers.RemoteControl
 {
-    public sealed class RemoteControlClient : Torverex.Base.Protection.ISharedLicensingSource
+    public sealed class RemoteControlClient : Torverex.Base.Protection.ISharedLicensingSource, Torverex.Devices.Contracts.Internal.Interfaces.RemoteControl.IRemoteControlClient
     {
         /// <summary>
         /// One SHA-256 instance shared by every client. Each use locks on it, because a

@@ -1,4 +1,5 @@
 using System;
+using A;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Torverex.Contracts.Internal.Common;

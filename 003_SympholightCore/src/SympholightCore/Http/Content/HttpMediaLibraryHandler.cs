@@ -353,7 +353,7 @@ namespace SympholightCore.Http.Content
 
             switch (s)
             {
-              case LoadShowResult.Ok:
+              case LoadShowResult.Success:
                 context.Response.StatusCode = 200;
                 result = "show \"" + fileName  + "\" loaded successfully";
                 break;
@@ -367,7 +367,7 @@ namespace SympholightCore.Http.Content
                 replyCode = 500;
                 result = "show " + fileName + " could NOT be loaded. The Engine did not respond.";
                 break;
-              case LoadShowResult.VersionMissmatch:
+              case LoadShowResult.ShowVersionMismatch:
                 context.Response.StatusCode = 500;
                 replyCode = 500;
                 result = "show " + fileName + " could NOT be loaded. The version of the file is not compatible with the player!";

@@ -4,6 +4,10 @@ using System.Net;
 using Torverex.Contracts.Internal;
 using log4net;
 using SympholightCore.Http.Core;
+using SettingsPage = A.XDB;
+using EPage = A.YDB;
+using UPage = A.Menu;
+using HttpPage = A.PageResult;
 
 namespace SympholightCore.Http.Pages
 {
@@ -36,6 +40,10 @@ namespace SympholightCore.Http.Pages
         /// 
         /// </summary>
         public bool IsTopLevelPage => true;
+
+		// The menu asks H whether the page reads posted form fields, and calls E for its pages.
+		bool SettingsPage.H => IsTopLevelPage;
+		EPage[] SettingsPage.E(HttpContext ctx, UPage cur, string path, bool isRest, NameValueCollection query) => GetPages(ctx, cur, path, isRest, query);
 
 		/// <summary>
 		/// 

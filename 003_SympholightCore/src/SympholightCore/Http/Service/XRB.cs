@@ -11,6 +11,7 @@ using Torverex.Contracts.Internal;
 using Torverex.Contracts.Internal.Controllers.Temperature;
 using Torverex.Devices.DataCollection;
 using Torverex.Devices.DeviceManagement;
+using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.ENet.Protocol;
 using Torverex.OldRenderEngine.Engine.Core;
 using SympholightCore.ENet.Management;
@@ -29,7 +30,7 @@ namespace SympholightCore.Http.Service
         private readonly IProtectionService protectionService = IoC.Get<IProtectionService>();
         private readonly SympholightHardwareBase hardware;
         private readonly IENetSympholightDataProvider dataProvider;
-        private readonly DevicesManager devicesManager;
+        private readonly IDevicesManager devicesManager;
         private readonly EngineCore engineCore;
         private readonly IControllerTemperatureProvider statusPageManager;
         private readonly IPlatformFeatures platformFeatures;
@@ -49,7 +50,7 @@ namespace SympholightCore.Http.Service
         /// <param name="platformFeatures">The platform features information provider</param>
         /// <param name="backupManager">The backup manager</param>
         /// <param name="dataCollector">The data collector</param>
-        public XRB(SympholightHardwareBase hardware, IENetSympholightDataProvider dataProvider, DevicesManager devicesManager, EngineCore engineCore, IControllerTemperatureProvider statusPageManager,
+        public XRB(SympholightHardwareBase hardware, IENetSympholightDataProvider dataProvider, IDevicesManager devicesManager, EngineCore engineCore, IControllerTemperatureProvider statusPageManager,
                    IPlatformFeatures platformFeatures, IBackupManager backupManager, IDataCollector dataCollector)
         {
             this.hardware = hardware;

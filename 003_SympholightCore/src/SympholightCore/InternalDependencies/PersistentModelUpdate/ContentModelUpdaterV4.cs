@@ -13,6 +13,7 @@ using Torverex.Content.MediaLibrary;
 using SympholightCore.ShowManagement.Persistence.ContentModel;
 using Torverex.OldRenderEngine.Effects;
 using Torverex.Content.Model.IntensityEffects.Effects;
+using ShowInformation = Torverex.Content.Model.ShowInformation;
 
 namespace SympholightCore.InternalDependencies.PersistentModelUpdate
 {

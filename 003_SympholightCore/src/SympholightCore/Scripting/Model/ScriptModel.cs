@@ -351,7 +351,7 @@ namespace SympholightCore.Scripting.Model
           }
       }
 
-      internal void SetScripting(Assembly showScriptsAssembly, ReadOnlyDictionary<string, Guid> readOnlyDictionary)
+      internal void SetGeneratedScriptingAssembly(Assembly showScriptsAssembly, ReadOnlyDictionary<string, Guid> readOnlyDictionary)
       {
           // Listeners are told before the library is swapped, so they can still use the old one.
           this.beforeShutDownScripting?.Invoke(this, EventArgs.Empty);

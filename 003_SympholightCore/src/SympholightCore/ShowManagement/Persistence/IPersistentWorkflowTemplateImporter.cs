@@ -1,4 +1,3 @@
-using SympholightCore.Workflow.Model.TemplateTargetUpdater;
 using SympholightCore.Workflow.Persistence;
 
 namespace SympholightCore.ShowManagement.Persistence

@@ -85,6 +85,26 @@ namespace SympholightCore.ShowManagement.Persistence
         /// <summary>
         /// The show file was written by a newer program version
         /// </summary>
-        IncompatibleShowVersion
+        IncompatibleShowVersion,
+
+        /// <summary>
+        /// Loading failed with an exception (the show upload handler's answer before a result)
+        /// </summary>
+        Exception,
+
+        /// <summary>
+        /// The engine did not respond while the show was loaded
+        /// </summary>
+        EngineCollision,
+
+        /// <summary>
+        /// The licences of the show do not match those of this player
+        /// </summary>
+        LicensesNotMatch,
+
+        /// <summary>
+        /// The running transition did not end in time for the show to be loaded
+        /// </summary>
+        TransitionWaitTimeout
     }
 }

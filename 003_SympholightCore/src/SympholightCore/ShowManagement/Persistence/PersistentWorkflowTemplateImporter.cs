@@ -13,7 +13,6 @@ using Torverex.Contracts;
 
 using A;
 
-using SympholightCore.Workflow.Model.TemplateTargetUpdater;
 using SympholightCore.Workflow.Persistence;
 using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 

@@ -579,9 +579,9 @@ namespace SympholightCore.Workflow.Engine {
 						PortsAdded(new List<IDesignTimePort> { (IDesignTimePort)input.CurrentContent });
 					} else if (input.CurrentContentType == InterchangeableInputType.Property) {
 						IDesignTimeBlockProperty prop = ((IDesignTimeBlockProperty)input.CurrentContent);
-						// The property is updated only if the runtime block already defines it. No
-						// property is created here.
-						runtimeBlock.GetProperty(prop.Descriptor)?.UpdatePropertyFromDesignTime(prop);
+						// An input set to Property is not among the block type's properties, so the
+						// runtime block gets it here, as a port input gets its port.
+						(runtimeBlock.GetProperty(prop.Descriptor) ?? runtimeBlock.AddProperty(prop.Descriptor))?.UpdatePropertyFromDesignTime(prop);
 						// Subscribe for runtime changes
 						PropertiesAdded(new List<IDesignTimeBlockProperty> { (IDesignTimeBlockProperty)input.CurrentContent });
 					}
@@ -647,7 +647,7 @@ namespace SympholightCore.Workflow.Engine {
 			for (int index = 0; index < content.Count; index++) {
 				IDesignTimeBlockProperty input = content[index] as IDesignTimeBlockProperty;
 				if (input != null) {
-					runtimeBlock.GetProperty(input.Descriptor)?.UpdatePropertyFromDesignTime(input);
+					(runtimeBlock.GetProperty(input.Descriptor) ?? runtimeBlock.AddProperty(input.Descriptor))?.UpdatePropertyFromDesignTime(input);
 
 					// Subscribe for runtime changes
 					PropertiesAdded(new List<IDesignTimeBlockProperty> { input });
@@ -762,8 +762,8 @@ namespace SympholightCore.Workflow.Engine {
 					// Remove Port
 					RuntimeBlockRemovePort(runtimeBlock, oldPort);
 
-					// Update Prop
-					runtimeBlock.GetProperty(newProp.Descriptor)?.UpdatePropertyFromDesignTime(newProp);
+					// Add or update Prop
+					(runtimeBlock.GetProperty(newProp.Descriptor) ?? runtimeBlock.AddProperty(newProp.Descriptor))?.UpdatePropertyFromDesignTime(newProp);
 				});
 				handled = true;
 			} else {
@@ -794,7 +794,7 @@ namespace SympholightCore.Workflow.Engine {
 							runtimeBlock._Call(delegate {
 								// Update Prop
 								runtimeBlock.RemovePropertyInternal(oldProp.Descriptor);
-								runtimeBlock.GetProperty(newProp.Descriptor)?.UpdatePropertyFromDesignTime(newProp);
+								(runtimeBlock.GetProperty(newProp.Descriptor) ?? runtimeBlock.AddProperty(newProp.Descriptor))?.UpdatePropertyFromDesignTime(newProp);
 							});
 							handled = true;
 						}

@@ -3,7 +3,6 @@ using Torverex.Base;
 using Torverex.Base.Data;
 using Torverex.Content.Model;
 using Torverex.Contracts.Internal.EventArgs;
-using SympholightCore.Workflow.Blocks.ContentList;
 using SympholightCore.Workflow.Model.Descriptors;
 using SympholightCore.Workflow.Model.DataTypes;
 namespace SympholightCore.Workflow.Model

@@ -10,9 +10,10 @@ namespace SympholightCore.Workflow.Model
 {
     /// <summary>
     /// The design-time workflow of a show: tabs, templates, signal flags and blocks, and the
-    /// factories that make the blocks.
+    /// factories that make the blocks. Like the show's other models it is cleared, loaded, saved and
+    /// marked dirty as a whole.
     /// </summary>
-    public interface IDesignTimeWorkflowModel
+    public interface IDesignTimeWorkflowModel : Torverex.Scripting.Compatibility.IEditableModel
     {
         bool NewShowIsLoading { get; set; }
         ILog Log { get; }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using A;
 using Torverex.Contracts.Internal.Data;
 
 namespace SympholightCore.Workflow.Model
@@ -31,13 +32,13 @@ namespace SympholightCore.Workflow.Model
             string text;
             switch (encoding)
             {
-                case StringEncoding.Default:
+                case StringEncoding.Ansi:
                     text = Encoding.Default.GetString(data);
                     break;
-                case StringEncoding.ASCII:
+                case StringEncoding.Ascii:
                     text = Encoding.ASCII.GetString(data);
                     break;
-                case StringEncoding.UTF8:
+                case StringEncoding.Utf8:
                     text = Encoding.UTF8.GetString(data);
                     break;
                 case StringEncoding.Hex:

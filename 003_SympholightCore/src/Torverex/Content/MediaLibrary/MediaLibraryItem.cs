@@ -65,6 +65,27 @@ namespace Torverex.Content.MediaLibrary
             child.Parent = this;
         }
 
+        public bool RepresentsSameNode(IMediaLibraryItemInternal other)
+        {
+            if (other == null)
+            {
+                return false;
+            }
+            if (ReferenceEquals(this, other))
+            {
+                return true;
+            }
+            if (ItemType != other.ItemType || Category != other.Category || !string.Equals(DisplayName, other.DisplayName, StringComparison.Ordinal))
+            {
+                return false;
+            }
+            if (Parent == null || other.Parent == null)
+            {
+                return Parent == null && other.Parent == null;
+            }
+            return Parent.RepresentsSameNode(other.Parent);
+        }
+
         public override string ToString()
         {
             return DisplayName;

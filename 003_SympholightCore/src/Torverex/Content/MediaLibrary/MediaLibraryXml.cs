@@ -22,7 +22,7 @@ namespace Torverex.Content.MediaLibrary
         }
 
         [XmlIgnore]
-        public List<IMediaLibraryItemInternal> Elements { get; private set; }
+        public List<IMediaLibraryItemInternal> Elements { get; set; }
 
         /// <summary>
         /// The top items as the file holds them.
@@ -58,7 +58,7 @@ namespace Torverex.Content.MediaLibrary
             return library;
         }
 
-        public void ToXml(Stream stream)
+        public void SaveToXml(Stream stream)
         {
             Serializer.Serialize(stream, this);
         }

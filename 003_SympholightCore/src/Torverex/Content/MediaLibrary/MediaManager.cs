@@ -92,7 +92,7 @@ namespace Torverex.Content.MediaLibrary
                 var temp = file + ".tmp";
                 using (var stream = File.Create(temp))
                 {
-                    Library.ToXml(stream);
+                    Library.SaveToXml(stream);
                 }
                 if (File.Exists(file))
                 {

@@ -58,7 +58,7 @@ namespace Torverex.Content.MediaLibrary
                 }
 
                 var definition = new MemoryStream();
-                library.ToXml(definition);
+                library.SaveToXml(definition);
                 definition.Position = 0;
                 entries.Add(MediaManager.LibraryFileName, definition);
                 return entries;

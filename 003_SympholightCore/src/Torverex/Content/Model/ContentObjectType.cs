@@ -16,6 +16,11 @@ namespace Torverex.Content.Model
 
         public string Identifier { get; }
 
+        /// <summary>
+        /// The name objects of this type are shown under (the display name).
+        /// </summary>
+        public string Name => DisplayName;
+
         public ContentClass ContentClass { get; }
 
         public override string ToString()

@@ -12,6 +12,14 @@ namespace Torverex.Content.Model
         {
         }
 
+        /// <summary>
+        /// Holds objects of the class of <paramref name="type"/>, starting with <paramref name="initialValue"/>.
+        /// </summary>
+        public ObjectRefCollectionPropertyDescriptor(string identifier, string displayName, ContentObjectPropertyAccess access, ContentObjectType type, CollectionPropertyValue<DesignTimeContentObject> initialValue, string description)
+            : base(identifier, displayName, access, new ObjectRefCollectionPropertyType(type.ContentClass), initialValue, description, null)
+        {
+        }
+
         public ContentClass ContentClass
         {
             get { return ((ObjectRefCollectionPropertyType)Type).ContentClass; }

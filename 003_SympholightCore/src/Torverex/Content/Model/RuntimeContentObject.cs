@@ -149,6 +149,14 @@ namespace Torverex.Content.Model
         }
 
         /// <summary>
+        /// Begins a use of the object, ended by <see cref="Release"/>. The object lives as long as
+        /// its design-time object, so a use keeps nothing.
+        /// </summary>
+        public void AddReference()
+        {
+        }
+
+        /// <summary>
         /// Ends a use that began with <see cref="RuntimeContent.GetInstance(System.Guid, bool)"/>.
         /// The object lives as long as its design-time object, so a use keeps nothing to give back.
         /// </summary>
@@ -163,6 +171,22 @@ namespace Torverex.Content.Model
             {
                 Owner.OnPropertyChanged(property);
             }
+        }
+
+        /// <summary>
+        /// Carries out the method <paramref name="name"/> of the class with <paramref name="arguments"/>
+        /// in order; out arguments are written back into the array. Returns the result, or null
+        /// for a method without one.
+        /// </summary>
+        /// <exception cref="ArgumentException">The class has no method of that name.</exception>
+        public object CallContentMethodInOut(string name, object[] arguments)
+        {
+            var method = FindMethodByIdentifier(name);
+            if (method == null)
+            {
+                throw new ArgumentException("The content object " + Type.Identifier + " has no method " + name + ".", nameof(name));
+            }
+            return method.Invoke(arguments);
         }
 
         internal object InvokeMethod(ContentObjectMethodDescriptor method, object[] arguments)

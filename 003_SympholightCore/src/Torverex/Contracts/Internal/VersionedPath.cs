@@ -38,6 +38,11 @@ namespace Torverex.Contracts.Internal
         SharedFile = 1 << 22,
         Volatile = 1 << 23,
         Web = 1 << 24,
-        Writable = 1 << 25
+        Writable = 1 << 25,
+        /// <summary>
+        /// The folder of the running version, as a file written for release 12.3 and later
+        /// reads it (the admin pages' configuration file).
+        /// </summary>
+        Version012_003 = Versioned | 1 << 26
     }
 }

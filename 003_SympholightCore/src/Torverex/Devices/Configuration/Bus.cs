@@ -16,25 +16,57 @@ namespace Torverex.Devices.Configuration
         private static readonly ReadOnlyCollection<IBusRole> NoRoles = new ReadOnlyCollection<IBusRole>(new IBusRole[0]);
         private static readonly IReadOnlyList<IAttributeAccessorBase> NoAttributes = new IAttributeAccessorBase[0];
 
+        /// <summary>
+        /// The attribute that holds a bus's name.
+        /// </summary>
+        public static readonly Attributes.AttributeDescriptor<string> NameAttribute = new Attributes.AttributeDescriptor<string>("Name", null);
+
+        private readonly AttributeAccessor<string> nameAttribute;
+
         public Bus(SystemModel model, IBusType type, Guid id, string name)
         {
             Model = model;
             Type = type;
             ID = id;
-            Name = name;
+            nameAttribute = (AttributeAccessor<string>) NameAttribute.CreateAccessor(this, attribute => Model?.OnAttributeChanged(attribute));
+            nameAttribute.Initialize(name);
+            // A bus of a described kind has the roles and attributes of its kind.
+            if (type is BusType busType)
+            {
+                Roles = new ReadOnlyCollection<IBusRole>(busType.Roles.Select(role => (IBusRole) new BusRole(this, role)).ToList());
+                Attributes = new IAttributeAccessorBase[] { nameAttribute }
+                    .Concat(busType.Attributes.Select(attribute => (IAttributeAccessorBase) attribute.CreateAccessor(this, changed => Model?.OnAttributeChanged(changed))))
+                    .ToArray();
+            }
+            else
+            {
+                Roles = NoRoles;
+                Attributes = new IAttributeAccessorBase[] { nameAttribute };
+            }
         }
 
         public SystemModel Model { get; }
 
         public Guid ID { get; }
 
-        public string Name { get; set; }
+        /// <summary>
+        /// The bus's name, held by its name attribute.
+        /// </summary>
+        public string Name
+        {
+            get { return nameAttribute.Value; }
+            set { nameAttribute.Value = value; }
+        }
+
+        object Torverex.Devices.Contracts.Internal.Configuration.Attributes.IAttributedElement.Type => Type;
+
+        public Torverex.Devices.Contracts.Internal.Configuration.Descriptors.IAttributeDescriptorBase NameAttributeDescriptor => NameAttribute;
 
         public IBusType Type { get; }
 
-        public virtual ReadOnlyCollection<IBusRole> Roles => NoRoles;
+        public virtual ReadOnlyCollection<IBusRole> Roles { get; }
 
-        public virtual IReadOnlyList<IAttributeAccessorBase> Attributes => NoAttributes;
+        public virtual IReadOnlyList<IAttributeAccessorBase> Attributes { get; }
 
         public IAttributeAccessorBase FindAttribute(string name)
         {
@@ -44,6 +76,12 @@ namespace Torverex.Devices.Configuration
         public IBusRole FindRole(string name)
         {
             return Roles.FirstOrDefault(role => role.Description.Name == name);
+        }
+
+        public IBusRole GetRole(Torverex.Devices.Contracts.Internal.Configuration.Descriptors.IBusRoleDescriptor role)
+        {
+            return Roles.FirstOrDefault(busRole => ReferenceEquals(busRole.Description, role))
+                   ?? (role == null ? null : FindRole(role.Name));
         }
     }
 }

@@ -49,6 +49,10 @@ namespace Torverex.Devices.Configuration
 
         public event EventHandler Cleared;
 
+        public event EventHandler<Torverex.Contracts.Internal.Common.ValueEventArgs<UpdateCallerType>> UpdateEnded;
+
+        public bool DeviceListChangedDuringSilentUpdate { get; private set; }
+
         public bool IsDirty
         {
             get => isDirty;
@@ -153,7 +157,10 @@ namespace Torverex.Devices.Configuration
             IsDirty = true;
 
             if (updateDepth > 0)
+            {
                 createdDuringUpdate.AddRange(created);
+                DeviceListChangedDuringSilentUpdate = true;
+            }
             else
                 DevicesCreated?.Invoke(this, new SystemDeviceEventArgs(created));
 
@@ -185,6 +192,8 @@ namespace Torverex.Devices.Configuration
                 FindUniqueNameComponent(device.Type)?.ReleaseName(device.Name);
 
             IsDirty = true;
+            if (updateDepth > 0)
+                DeviceListChangedDuringSilentUpdate = true;
             DeviceDeleted?.Invoke(this, new SystemDeviceEventArgs(deleted));
         }
 
@@ -195,7 +204,8 @@ namespace Torverex.Devices.Configuration
 
         public void BeginUpdate(UpdateCallerType caller)
         {
-            updateDepth++;
+            if (updateDepth++ == 0)
+                DeviceListChangedDuringSilentUpdate = false;
         }
 
         public void EndUpdate()
@@ -205,12 +215,17 @@ namespace Torverex.Devices.Configuration
 
         public void EndUpdate(UpdateCallerType caller)
         {
-            if (updateDepth == 0 || --updateDepth > 0 || createdDuringUpdate.Count == 0)
+            if (updateDepth == 0 || --updateDepth > 0)
                 return;
 
-            var created = createdDuringUpdate.ToArray();
-            createdDuringUpdate.Clear();
-            DevicesCreated?.Invoke(this, new SystemDeviceEventArgs(created));
+            if (createdDuringUpdate.Count > 0)
+            {
+                var created = createdDuringUpdate.ToArray();
+                createdDuringUpdate.Clear();
+                DevicesCreated?.Invoke(this, new SystemDeviceEventArgs(created));
+            }
+
+            UpdateEnded?.Invoke(this, new Torverex.Contracts.Internal.Common.ValueEventArgs<UpdateCallerType>(caller));
         }
 
         public IUniqueNameComponent FindUniqueNameComponent(ISystemDeviceType deviceType)

@@ -67,6 +67,12 @@ namespace Torverex.Devices.DeviceManagement
 
 		public event EventHandler<ValueEventArgs<ILiveDevice>> LiveDeviceRemoved;
 
+		/// <summary>
+		/// Raised by the cooperation layer that keeps the other Sympholight instances
+		/// (SympholightCore/Cooperation, not in the build yet); nothing raises it before.
+		/// </summary>
+		public event EventHandler SympholightInstancesChanged;
+
 		public IManagedInterface[] GetInterfaces()
 		{
 			lock (_sync)

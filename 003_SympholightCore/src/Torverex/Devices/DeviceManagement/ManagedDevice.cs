@@ -26,6 +26,7 @@ namespace Torverex.Devices.DeviceManagement
 			_systemDevice   = systemDevice;
 			_liveDeviceType = liveDeviceType;
 			LiveDevice      = liveDevice;
+			_reportedDisplayName = DisplayName;
 		}
 
 		public Guid SystemDeviceID => _systemDevice?.ID ?? Guid.Empty;
@@ -56,7 +57,7 @@ namespace Torverex.Devices.DeviceManagement
 
 				_systemDevice = value;
 				SystemDeviceChanged?.Invoke(this, new ValueChangedEventArgs<ISystemDevice>(oldDevice, value));
-				DisplayNameChanged?.Invoke(this, EventArgs.Empty);
+				RaiseDisplayNameChanged();
 			}
 		}
 
@@ -109,6 +110,8 @@ namespace Torverex.Devices.DeviceManagement
 
 		public string DisplayName => Name;
 
+		public string LiveName => _liveDevice?.Name;
+
 		public bool IsShowElement => _systemDevice != null;
 
 		public bool IsOnline => _liveDevice?.IsOnline ?? false;
@@ -123,7 +126,7 @@ namespace Torverex.Devices.DeviceManagement
 
 		public event EventHandler IsAvailableChanged;
 
-		public event EventHandler DisplayNameChanged;
+		public event EventHandler<ValueChangedEventArgs<string>> DisplayNameChanged;
 
 		public event EventHandler DeviceNotificationOccurred;
 
@@ -147,10 +150,23 @@ namespace Torverex.Devices.DeviceManagement
 			DeviceNotificationOccurred?.Invoke(this, EventArgs.Empty);
 		}
 
+		/// <summary>
+		/// Reports the display name with the one reported before (the first report has none
+		/// before it).
+		/// </summary>
+		private void RaiseDisplayNameChanged()
+		{
+			var oldName = _reportedDisplayName;
+			_reportedDisplayName = DisplayName;
+			DisplayNameChanged?.Invoke(this, new ValueChangedEventArgs<string>(oldName, _reportedDisplayName));
+		}
+
+		private string _reportedDisplayName;
+
 		private void OnLiveDeviceNameChanged(object sender, EventArgs e)
 		{
 			if (_systemDevice == null)
-				DisplayNameChanged?.Invoke(this, EventArgs.Empty);
+				RaiseDisplayNameChanged();
 		}
 	}
 }

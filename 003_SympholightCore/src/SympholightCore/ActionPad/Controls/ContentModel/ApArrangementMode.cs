@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace SympholightCore.ActionPad.Controls.ContentModel
+namespace Torverex.Content.ActionPad.Controls.ContentModel
 {
     /// <summary>
     /// Image arrangement modes; Repeat is shown as "Tile".

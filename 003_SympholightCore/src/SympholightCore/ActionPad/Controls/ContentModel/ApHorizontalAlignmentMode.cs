@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Runtime.Serialization;
 
-namespace SympholightCore.ActionPad.Controls.ContentModel
+namespace Torverex.Content.ActionPad.Controls.ContentModel
 {
     /// <summary>
     /// EnumMember on each value lets DataContract serialization write the names.

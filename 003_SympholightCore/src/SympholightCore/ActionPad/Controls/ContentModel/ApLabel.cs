@@ -1,19 +1,11 @@
 using System;
 using Torverex.Base;
 using Torverex.Base.Data.Arrangement;
-using Torverex.Base.Data.Drawing;
 using Torverex.Scripting.Compatibility;
-using Torverex.Base.Data.StringToType;
-using Torverex.Base.Data.TypeToString;
 using Torverex.Content.Model;
 using Torverex.Content.Model.Attributes;
-using Torverex.Content.Model.Builder;
-using Torverex.Content.Model.Data.TypeBasedConversion;
-using Torverex.Devices.Interfaces.AnalogInput;
-using Torverex.OldRenderEngine.Effects.Model.ColorEffects;
-using Torverex.OldRenderEngine.Effects.Model.Converters;
 
-namespace SympholightCore.ActionPad.Controls.ContentModel
+namespace Torverex.Content.ActionPad.Controls.ContentModel
 {
 	/// <summary>
 	/// Descriptor set and content class for the label control. C# runs static field initializers in

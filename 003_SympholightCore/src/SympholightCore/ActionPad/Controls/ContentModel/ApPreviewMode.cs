@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace SympholightCore.ActionPad.Controls.ContentModel
+namespace Torverex.Content.ActionPad.Controls.ContentModel
 {
     /// <summary>
     /// Selects whether the inactive or active look is previewed.

@@ -1,7 +1,7 @@
 using System;
 using Torverex.Content.Model;
 
-namespace SympholightCore.ActionPad.Controls.ContentModel
+namespace Torverex.Content.ActionPad.Controls.ContentModel
 {
     /// <summary>
     /// Event payload that pairs a changed property descriptor with its new value. Both are fixed at

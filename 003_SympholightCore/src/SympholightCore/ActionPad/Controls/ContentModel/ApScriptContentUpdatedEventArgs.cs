@@ -1,6 +1,6 @@
 using System;
 
-namespace SympholightCore.ActionPad.Controls.ContentModel
+namespace Torverex.Content.ActionPad.Controls.ContentModel
 {
     /// <summary>
     /// Carries a control's published JSON and the ID of the tab it belongs to.
@@ -19,6 +19,20 @@ namespace SympholightCore.ActionPad.Controls.ContentModel
             _json = json;
             _tabId = tabId;
         }
+
+        /// <summary>
+        /// Names the element the JSON is of as well.
+        /// </summary>
+        public ApScriptContentUpdatedEventArgs(string id, string json, string tabId)
+            : this(json, tabId)
+        {
+            Id = id;
+        }
+
+        /// <summary>
+        /// The id of the element the JSON is of; null when not given.
+        /// </summary>
+        public string Id { get; }
 
         public string Json
         {

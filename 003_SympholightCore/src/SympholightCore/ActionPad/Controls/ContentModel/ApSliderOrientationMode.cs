@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace SympholightCore.ActionPad.Controls.ContentModel
+namespace Torverex.Content.ActionPad.Controls.ContentModel
 {
     /// <summary>
     /// Slider orientation; Auto leaves the choice to the renderer.

@@ -5,9 +5,9 @@ using Torverex.Base.Data.Arrangement;
 using Torverex.Scripting.Compatibility;
 using Torverex.Content.MediaLibrary;
 using Torverex.Content.Model;
-using SympholightCore.ActionPad.Controls.Data;
+using Torverex.Content.ActionPad.Controls.Data;
 
-namespace SympholightCore.ActionPad.Controls.ContentModel
+namespace Torverex.Content.ActionPad.Controls.ContentModel
 {
     /// <summary>
     /// Runtime side of a tab page: mirrors the tab's properties into Data and republishes the whole

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace SympholightCore.ActionPad.Controls.ContentModel
+namespace Torverex.Content.ActionPad.Controls.ContentModel
 {
     /// <summary>
     /// Member names must stay "WorkArea&lt;width&gt;X&lt;height&gt;", because

@@ -1,4 +1,4 @@
-namespace SympholightCore.ActionPad.Controls.Data
+namespace Torverex.Content.ActionPad.Controls.Data
 {
     using Torverex.Content.Model;
     using Symphonica.Core;

@@ -1,7 +1,7 @@
 using System.Runtime.Serialization;
 
 
-namespace SympholightCore.ActionPad.Controls.Data
+namespace Torverex.Content.ActionPad.Controls.Data
 {
     /// <summary>
     /// KnownType lets DataContractSerializer accept ApRectData and ApLabelData instances where

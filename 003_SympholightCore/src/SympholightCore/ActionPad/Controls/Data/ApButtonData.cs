@@ -3,10 +3,10 @@ using System.Xml.Serialization;
 using Torverex.Base.Data.Arrangement;
 using Torverex.Scripting.Compatibility;
 using Torverex.Content.MediaLibrary;
-using SympholightCore.ActionPad.Controls.ContentModel;
+using Torverex.Content.ActionPad.Controls.ContentModel;
 
 
-namespace SympholightCore.ActionPad.Controls.Data
+namespace Torverex.Content.ActionPad.Controls.Data
 {
     [DataContract]
     public class ApButtonData : ApRectData
@@ -390,17 +390,17 @@ namespace SympholightCore.ActionPad.Controls.Data
         /// Each state's image replaces the previous media object outright. The style and alignment
         /// settings for that state are left as they are.
         /// </summary>
-        public void SetInactiveBackgroundImage(MediaLibraryImageItem item)
+        public void SetInactiveBackgroundImage(Torverex.Contracts.Internal.Content.IMediaLibraryImageItemInternal item)
         {
             InactiveBackgroundMedia = new ApMedia(item);
         }
 
-        public void SetActiveBackgroundImage(MediaLibraryImageItem item)
+        public void SetActiveBackgroundImage(Torverex.Contracts.Internal.Content.IMediaLibraryImageItemInternal item)
         {
             ActiveBackgroundMedia = new ApMedia(item);
         }
 
-        public void SetHoverBackgroundImage(MediaLibraryImageItem item)
+        public void SetHoverBackgroundImage(Torverex.Contracts.Internal.Content.IMediaLibraryImageItemInternal item)
         {
             HoverBackgroundMedia = new ApMedia(item);
         }

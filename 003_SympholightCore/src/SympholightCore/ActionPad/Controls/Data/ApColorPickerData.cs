@@ -2,9 +2,9 @@ using System;
 using System.Runtime.Serialization;
 using Torverex.Base.Data.Arrangement;
 using Torverex.Scripting.Compatibility;
-using SympholightCore.ActionPad.Controls.ContentModel;
+using Torverex.Content.ActionPad.Controls.ContentModel;
 
-namespace SympholightCore.ActionPad.Controls.Data
+namespace Torverex.Content.ActionPad.Controls.Data
 {
     /// <summary>
     /// Layout data for a colour picker: default colour, background gradient, shape and the linked

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Torverex.Scripting.Compatibility;
 using Torverex.Content.MediaLibrary;
-using SympholightCore.ActionPad.Controls.ContentModel;
+using Torverex.Content.ActionPad.Controls.ContentModel;
 
-namespace SympholightCore.ActionPad.Controls.Data
+namespace Torverex.Content.ActionPad.Controls.Data
 {
 	/// <summary>
 	/// Page layout of tabs and background sent to the panel; defaults to page 1 with tabs shown.
@@ -14,7 +14,7 @@ namespace SympholightCore.ActionPad.Controls.Data
 	[KnownType(typeof(ApTabData))]
 	public class ApContentData : ApBaseRequest 
 	{
-		private int _itemUpdated;
+		private Guid _itemUpdated;
 		private List<ApTabData> _items;
 		private bool _showTab;
 		private int _pageNumber;
@@ -29,11 +29,11 @@ namespace SympholightCore.ActionPad.Controls.Data
 			Background = new ApGradient();
 			PageNumber = 1;
 			ShowTab = true;
-			ItemUpdated = 0;
+			ItemUpdated = Guid.Empty;
 		}
 
 		[DataMember]
-		public int ItemUpdated
+		public Guid ItemUpdated
 		{
 			get { return _itemUpdated; }
 			set { _itemUpdated = value; }
@@ -48,6 +48,12 @@ namespace SympholightCore.ActionPad.Controls.Data
 			get { return _items; }
 			set { _items = value; }
 		}
+
+		/// <summary>
+		/// The id of the tab shown.
+		/// </summary>
+		[DataMember]
+		public string PageId { get; set; }
 
 		[DataMember]
 		public bool ShowTab
@@ -134,7 +140,7 @@ namespace SympholightCore.ActionPad.Controls.Data
 		/// <summary>
 		/// A null item still stores an ApMedia with empty Path and ID, not null.
 		/// </summary>
-		public void SetBackgroundImage(MediaLibraryImageItem item)
+		public void SetBackgroundImage(Torverex.Contracts.Internal.Content.IMediaLibraryImageItemInternal item)
 		{
 			BackgroundMedia = new ApMedia(item);
 		}

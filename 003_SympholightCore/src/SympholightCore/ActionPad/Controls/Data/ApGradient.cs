@@ -1,8 +1,8 @@
 using System.Runtime.Serialization;
 using Torverex.Scripting.Compatibility;
-using SympholightCore.ActionPad.Controls.ContentModel;
+using Torverex.Content.ActionPad.Controls.ContentModel;
 
-namespace SympholightCore.ActionPad.Controls.Data
+namespace Torverex.Content.ActionPad.Controls.Data
 {
 	[DataContract]
 	public class ApGradient

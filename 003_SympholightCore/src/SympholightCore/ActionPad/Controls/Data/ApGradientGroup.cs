@@ -1,7 +1,7 @@
 using System.Runtime.Serialization;
 using Torverex.Scripting.Compatibility;
 
-namespace SympholightCore.ActionPad.Controls.Data
+namespace Torverex.Content.ActionPad.Controls.Data
 {
 	[DataContract]
 	public class ApGradientGroup

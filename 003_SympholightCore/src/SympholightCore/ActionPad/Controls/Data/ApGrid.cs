@@ -1,4 +1,4 @@
-namespace SympholightCore.ActionPad.Controls.Data
+namespace Torverex.Content.ActionPad.Controls.Data
 {
 	/// <summary>
 	/// Editor grid setting; defaults to shown, snapping, 20 by 20.

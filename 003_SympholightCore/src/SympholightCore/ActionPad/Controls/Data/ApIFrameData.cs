@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 
-namespace SympholightCore.ActionPad.Controls.Data
+namespace Torverex.Content.ActionPad.Controls.Data
 {
     /// <summary>
     /// iframe の情報

@@ -1,7 +1,7 @@
 using System.Runtime.Serialization;
 using Torverex.Content.MediaLibrary;
 
-namespace SympholightCore.ActionPad.Controls.Data
+namespace Torverex.Content.ActionPad.Controls.Data
 {
     /// <summary>
     /// Layout data for an image element; the picture is held as an ApMedia.
@@ -27,7 +27,7 @@ namespace SympholightCore.ActionPad.Controls.Data
         /// <summary>
         /// 表示画像クラスを作成
         /// </summary>
-        public void SetImage(MediaLibraryImageItem item)
+        public void SetImage(Torverex.Contracts.Internal.Content.IMediaLibraryImageItemInternal item)
         {
             // Each call replaces Media with a new object built from the library item.
             this.Media = new ApMedia(item);

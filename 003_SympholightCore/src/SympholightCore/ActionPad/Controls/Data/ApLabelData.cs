@@ -1,10 +1,10 @@
 using System;
 using System.Runtime.Serialization;
-using SympholightCore.ActionPad.Controls.ContentModel;
+using Torverex.Content.ActionPad.Controls.ContentModel;
 using Torverex.Base.Data.Arrangement;
 using Torverex.Scripting.Compatibility;
 
-namespace SympholightCore.ActionPad.Controls.Data
+namespace Torverex.Content.ActionPad.Controls.Data
 {
     /// <summary>
     /// Layout data for a text label: text, font, colours, border, background, padding and

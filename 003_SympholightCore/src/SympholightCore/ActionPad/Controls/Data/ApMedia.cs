@@ -1,18 +1,19 @@
 using System.Runtime.Serialization;
 using Torverex.Content.MediaLibrary;
+using Torverex.Contracts.Internal.Content;
 
-namespace SympholightCore.ActionPad.Controls.Data
+namespace Torverex.Content.ActionPad.Controls.Data
 {
 	[DataContract]
 	public class ApMedia
 	{
 
-		public ApMedia(MediaLibraryImageItem item)
+		public ApMedia(IMediaLibraryImageItemInternal item)
 		{
 			if (item != null)
 			{
 				Path = item.TranscodedFilePath;
-				ID = @"guid://" + item.ID;
+				ID = @"guid://" + item.Id;
 			}
 			else
 			{

@@ -4,7 +4,7 @@ using Torverex.Base.Data.Arrangement;
 using Torverex.Scripting.Compatibility;
 
 
-namespace SympholightCore.ActionPad.Controls.Data
+namespace Torverex.Content.ActionPad.Controls.Data
 {
     /// <summary>
     /// Base for positioned elements: integer position, size, stacking order and visibility.

@@ -2,9 +2,9 @@ using System;
 using System.Runtime.Serialization;
 using Torverex.Content.MediaLibrary;
 using Torverex.Scripting.Compatibility;
-using SympholightCore.ActionPad.Controls.ContentModel;
+using Torverex.Content.ActionPad.Controls.ContentModel;
 
-namespace SympholightCore.ActionPad.Controls.Data
+namespace Torverex.Content.ActionPad.Controls.Data
 {
     /// <summary>
     /// Layout data for a slider: value range, step, trackbar gradients, images, orientation and
@@ -187,7 +187,7 @@ namespace SympholightCore.ActionPad.Controls.Data
         /// 背景画像のメディアの設定
         /// </summary>
         /// <param name="item">画像</param>
-        public void SetBackgroundImage(MediaLibraryImageItem item)
+        public void SetBackgroundImage(Torverex.Contracts.Internal.Content.IMediaLibraryImageItemInternal item)
         {
             // Each call replaces the background media with a new object.
             this.BackgroundMedia = new ApMedia(item);
@@ -197,7 +197,7 @@ namespace SympholightCore.ActionPad.Controls.Data
         /// つまみ画像の設定
         /// </summary>
         /// <param name="item">画像</param>
-        public void SetThumbImage(MediaLibraryImageItem item)
+        public void SetThumbImage(Torverex.Contracts.Internal.Content.IMediaLibraryImageItemInternal item)
         {
             // Replaces the thumb media with a new object built from the item.
             this.ThumbMedia = new ApMedia(item);
@@ -230,5 +230,38 @@ namespace SympholightCore.ActionPad.Controls.Data
             }
             this.TrackbarHighlight.Gradient = gradient;
         }
+
+        /// <summary>
+        /// The shape of the track and thumb; written by its name.
+        /// </summary>
+        public ApSliderShapeMode ShapeMode { get; set; }
+
+        [DataMember]
+        string Shape
+        {
+            get { return Enum.GetName(typeof(ApSliderShapeMode), ShapeMode); }
+            set { ShapeMode = (ApSliderShapeMode)Enum.Parse(typeof(ApSliderShapeMode), value, true); }
+        }
+
+        /// <summary>
+        /// The color of the thumb.
+        /// </summary>
+        [DataMember]
+        public ApColor ThumbColor { get; set; }
+
+        public void SetThumbColor(ProPhotoColor color)
+        {
+            if (this.ThumbColor == null)
+            {
+                this.ThumbColor = new ApColor();
+            }
+            this.ThumbColor.Color = color;
+        }
+
+        /// <summary>
+        /// The width of the track in pixels.
+        /// </summary>
+        [DataMember]
+        public int TrackWidth { get; set; }
     }
 }

@@ -1,4 +1,4 @@
-namespace SympholightCore.ActionPad.Controls.Data
+namespace Torverex.Content.ActionPad.Controls.Data
 {
 	/// <summary>
 	/// Margin on four sides; the default constructor sets all of them to zero.

@@ -1,8 +1,8 @@
 using Torverex.Content.MediaLibrary;
 using Torverex.Content.Model;
-using SympholightCore.ActionPad.Controls.Data;
+using Torverex.Content.ActionPad.Controls.Data;
 
-namespace SympholightCore.ActionPad.Controls.ViewModel
+namespace Torverex.Content.ActionPad.Controls.ViewModel
 {
     #region Using Directives
 

@@ -1,8 +1,8 @@
 using Torverex.Content.MediaLibrary;
 using Torverex.Content.Model;
-using SympholightCore.ActionPad.Controls.ContentModel;
+using Torverex.Content.ActionPad.Controls.ContentModel;
 
-namespace SympholightCore.ActionPad.Controls.ViewModel
+namespace Torverex.Content.ActionPad.Controls.ViewModel
 {
     /// <summary>
     /// Creates tab view models for content objects of type ApTab.Type.

@@ -3,10 +3,10 @@ using System.IO;
 using System.Linq;
 using Torverex.Content.MediaLibrary;
 using Torverex.Content.Model;
-using SympholightCore.ActionPad.Controls.ContentModel;
-using SympholightCore.ActionPad.Controls.Data;
+using Torverex.Content.ActionPad.Controls.ContentModel;
+using Torverex.Content.ActionPad.Controls.Data;
 
-namespace SympholightCore.ActionPad.Controls.ViewModel
+namespace Torverex.Content.ActionPad.Controls.ViewModel
 {
 	/// <summary>
 	/// Base for view models that bind one design-time content object to the property editor and to

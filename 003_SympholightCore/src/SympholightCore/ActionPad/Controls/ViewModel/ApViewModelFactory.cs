@@ -1,7 +1,7 @@
 using Torverex.Content.MediaLibrary;
 using Torverex.Content.Model;
 
-namespace SympholightCore.ActionPad.Controls.ViewModel
+namespace Torverex.Content.ActionPad.Controls.ViewModel
 {
 	/// <summary>
 	/// Creates the view model for one content object type, passing the shared property control and

@@ -1,4 +1,5 @@
 using System;
+using A;
 using System.Collections.Generic;
 using Torverex.Contracts.Internal.ShowManagement.Persistence;
 using SympholightCore.Cooperation.Management;

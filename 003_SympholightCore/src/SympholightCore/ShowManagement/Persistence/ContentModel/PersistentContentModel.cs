@@ -20,5 +20,21 @@ namespace SympholightCore.ShowManagement.Persistence.ContentModel
 
     /// <inheritdoc/>
     public override string ModelDescription => "Content Model";
+
+    /// <summary>
+    /// The content object of that ID, or null.
+    /// </summary>
+    public PersistentContentObject GetContentObject(Guid id)
+    {
+      return ContentObjects?.Find(contentObject => contentObject.ID == id);
+    }
+
+    /// <summary>
+    /// The content objects of that type, in their order in the model.
+    /// </summary>
+    public List<PersistentContentObject> GetContentObjectsOfType(string type)
+    {
+      return ContentObjects == null ? new List<PersistentContentObject>() : ContentObjects.FindAll(contentObject => contentObject.Type == type);
+    }
   }
 }

@@ -11,6 +11,22 @@ namespace SympholightCore.ShowManagement.Persistence.ContentModel
         [XmlAttribute] public Guid ID;
         [XmlAttribute] public string Type;
         [XmlArrayItem("Property")] [XmlArray] public List<PersistentContentObjectProperty> Properties;
+
+        /// <summary>
+        /// The property of that name, or null.
+        /// </summary>
+        public PersistentContentObjectProperty GetProperty(string name)
+        {
+            return Properties?.Find(property => property.Name == name);
+        }
+
+        /// <summary>
+        /// The property the descriptor stands for, or null.
+        /// </summary>
+        public PersistentContentObjectProperty GetProperty(ContentObjectPropertyDescriptor descriptor)
+        {
+            return GetProperty(descriptor.Identifier);
+        }
     }
 
     [Serializable]

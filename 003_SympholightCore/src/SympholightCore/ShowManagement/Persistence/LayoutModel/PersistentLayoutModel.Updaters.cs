@@ -203,6 +203,24 @@ namespace SympholightCore.ShowManagement.Persistence.LayoutModel
     }
 
     /// <summary>
+    /// Gives every wildcard group of the RGBW (colour X) fader class, in every layout, the name of
+    /// the all-DMX-colour-X-fixtures group.
+    /// </summary>
+    private static void ReplaceAllDmxColXFixturesNameInGroups(PersistentLayoutModel model)
+    {
+      foreach (var layout in model.Layouts)
+      {
+        foreach (var group in layout.Groups)
+        {
+          if (group.IsWildcardGroup && group.FunctionClass == RgbwFaderFuncSpec.Class.Name)
+          {
+            group.Name = LayoutManager.AllDmxColorXFixturesName;
+          }
+        }
+      }
+    }
+
+    /// <summary>
     /// Does nothing when no device has an RGBW fader. Otherwise it handles each layout separately.
     /// </summary>
     private static void UpdateRgbwGroupMembership(PersistentLayoutModel model)

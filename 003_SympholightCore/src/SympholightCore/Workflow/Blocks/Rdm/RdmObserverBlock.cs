@@ -456,7 +456,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm
       }
     }
     private void Layout_NameChanged(object sender,
-                                    ValueChangedEventArgs<string> e)
+                                    Torverex.Base.Utils.ValueChangedEventArgs<string> e)
     {
       var layout = sender as Layout;
       if (layout != null)
@@ -474,7 +474,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm
       }
     }
     private void LayoutGroup_NameChanged(object sender,
-                                         ValueChangedEventArgs<string> e)
+                                         Torverex.Base.Utils.ValueChangedEventArgs<string> e)
     {
       var layoutGroup = sender as LayoutGroup;
       // Ignores groups of unsupported function classes, because the group choice only lists

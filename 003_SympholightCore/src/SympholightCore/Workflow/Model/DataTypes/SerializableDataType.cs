@@ -33,7 +33,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
 
         public override IDesignTimePort CreateDesignTimeInstance(IDesignTimeBlock owner, IPortDescriptor description)
         {
-            return new DesignTimeDataPort((DataPortDescriptor)description, owner);
+            return new A.MVM((DataPortDescriptor)description, owner);
         }
 
         public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, BlockPropertyDescriptor description)
@@ -41,7 +41,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
             // The descriptor must be a SerializableBlockPropertyDescriptor<T> for the same T, or
             // the cast throws.
             var typedDescription = (SerializableBlockPropertyDescriptor<T>)description;
-            return new DesignTimeSerializableBlockProperty<T>(typedDescription, owner, typedDescription.InitialValue);
+            return new A.ENX<T>(typedDescription, owner, typedDescription.InitialValue);
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
         /// The runtime descriptor swaps this type for the declared type, in the same way the string
         /// type does.
         /// </summary>
-        public override BlockPropertyDescriptor FixedForRuntime(BlockPropertyDescriptor propertyDescriptor)
+        public override BlockPropertyDescriptor CreateConvertedDescriptor(BlockPropertyDescriptor propertyDescriptor)
         {
             var dataTypes = propertyDescriptor.DataTypes != null ? new HashSet<IBlockDataType>(propertyDescriptor.DataTypes) : new HashSet<IBlockDataType>();
             dataTypes.Remove(Instance);

@@ -61,7 +61,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
 			return new TimeValuePairArrayRuntimeBlockProperty(owner, typedDescription, typedDescription.InitialValue);
 		}
 
-		public override BlockPropertyDescriptor FixedForRuntime(BlockPropertyDescriptor propertyDescriptor)
+		public override BlockPropertyDescriptor CreateConvertedDescriptor(BlockPropertyDescriptor propertyDescriptor)
 		{
 			throw new NotSupportedException();
 		}

@@ -9,7 +9,7 @@ namespace SympholightCore.Workflow.Model.Descriptors;
 public sealed class IndexDescriptionPairBlockPropertyDescriptor : ValueDescriptionPairBlockPropertyDescriptor<IndexDescriptionPair>
 {
     public IndexDescriptionPairBlockPropertyDescriptor(string identifier, string displayName, IndexDescriptionPair initialValue, WorkflowPropertyAccess access, string description, string category = null, params IBlockDataType[] additionalDataTypes)
-        : base(identifier, displayName, A.IndexDescriptionPairBlockProperty.DataType, initialValue, access, description, category, additionalDataTypes)
+        : base(identifier, displayName, IndexDescriptionPairDataType.Instance, initialValue, access, description, category, additionalDataTypes)
     {
     }
 }

@@ -10,7 +10,7 @@ namespace SympholightCore.Workflow.Model.Descriptors;
 public sealed class SerializableBlockPropertyDescriptor<TSerializableType> : ValueTypeBlockPropertyDescriptor<TSerializableType> where TSerializableType : ISerializableData
 {
     public SerializableBlockPropertyDescriptor(string identifier, string displayName, TSerializableType value, WorkflowPropertyAccess access, string description, string category = null, params IBlockDataType[] additionalDataTypes)
-        : base(identifier, displayName, A.WBM<TSerializableType>.kx, value, access, description, category, additionalDataTypes)
+        : base(identifier, displayName, SerializableDataType<TSerializableType>.Instance, value, access, description, category, additionalDataTypes)
     {
         // The type must have a public constructor that takes one string argument, or construction
         // fails right after the base has run.

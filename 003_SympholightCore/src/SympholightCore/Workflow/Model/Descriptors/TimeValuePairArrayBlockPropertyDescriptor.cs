@@ -8,7 +8,7 @@ namespace SympholightCore.Workflow.Model.Descriptors;
 public sealed class TimeValuePairArrayBlockPropertyDescriptor : ValueTypeBlockPropertyDescriptor<TimeValuePair[]>
 {
     public TimeValuePairArrayBlockPropertyDescriptor(string identifier, string displayName, TimeValuePair[] value, WorkflowPropertyAccess access, string description, string category = null, params IBlockDataType[] additionalDataTypes)
-        : base(identifier, displayName, A.TimeValuePairArrayBlockProperty.DataType, value, access, description, category, additionalDataTypes)
+        : base(identifier, displayName, TimeValuePairArrayDataType.Instance, value, access, description, category, additionalDataTypes)
     {
     }
 }

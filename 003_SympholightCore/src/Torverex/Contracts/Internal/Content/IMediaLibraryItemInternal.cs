@@ -28,5 +28,11 @@ namespace Torverex.Contracts.Internal.Content
         /// Adds an item below this one and makes this its parent.
         /// </summary>
         void AddChild(IMediaLibraryItemInternal child);
+
+        /// <summary>
+        /// True when <paramref name="other"/> stands for the same node of the library (same kind,
+        /// name and parent path), whatever the ids of the two.
+        /// </summary>
+        bool RepresentsSameNode(IMediaLibraryItemInternal other);
     }
 }

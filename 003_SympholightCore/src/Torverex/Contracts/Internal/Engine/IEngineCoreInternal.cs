@@ -1,3 +1,5 @@
+using System;
+
 namespace Torverex.Contracts.Internal.Engine
 {
     /// <summary>
@@ -9,6 +11,27 @@ namespace Torverex.Contracts.Internal.Engine
         /// The engine cycles per second.
         /// </summary>
         double Fps { get; }
+
+        /// <summary>
+        /// The time between two engine cycles in microseconds.
+        /// </summary>
+        long UpdateInterval { get; set; }
+
+        /// <summary>
+        /// True when the show is to be unloaded after recurring engine errors; otherwise the show
+        /// stays loaded and only the error is shown.
+        /// </summary>
+        bool UnloadShowOnError { get; }
+
+        /// <summary>
+        /// Raised when an engine cycle failed.
+        /// </summary>
+        event EventHandler Failed;
+
+        /// <summary>
+        /// Raised when engine cycles keep failing.
+        /// </summary>
+        event EventHandler RecurringErrorOccurred;
 
         void Start();
 

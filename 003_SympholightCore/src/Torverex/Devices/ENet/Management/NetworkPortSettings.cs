@@ -7,12 +7,12 @@ namespace Torverex.Devices.ENet.Management
 	/// How a network port of a device is set up: address mode and, for a static address, address,
 	/// subnet mask and gateway.
 	/// </summary>
-	public class NetworkPortSettings
+	public class NetworkPortSettings : INetworkPortSettings
 	{
 		public static readonly NetworkPortSettings Empty = new NetworkPortSettings();
 
 		public NetworkPortSettings()
-			: this(NetworkPortConfiguration.Unconfigured, default(IpAddress), default(IpAddress), default(IpAddress))
+			: this(NetworkPortConfiguration.Unconfigured, new IpAddress(0u), new IpAddress(0u), new IpAddress(0u))
 		{
 		}
 

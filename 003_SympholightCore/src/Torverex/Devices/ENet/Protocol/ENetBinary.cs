@@ -25,7 +25,7 @@ namespace Torverex.Devices.ENet.Protocol
 
 		public static void Write(this BinaryWriter writer, IpAddress value)
 		{
-			writer.Write(value.Address);
+			writer.Write(value?.Address ?? 0u);
 		}
 
 		public static IpAddress ReadIpAddress(this BinaryReader reader)

@@ -8,6 +8,7 @@ namespace Torverex.Devices.ENet.Protocol
 		None = 0,
 		Celsius = 1,
 		Degree = Celsius,
+		DegreesCelsius = Celsius,
 		Kelvin = 2
 	}
 }

@@ -3,9 +3,10 @@ using System.Net;
 namespace Torverex.Devices.ENet.Protocol
 {
 	/// <summary>
-	/// An IPv4 address as carried in ENet messages (network byte order).
+	/// An IPv4 address as carried in ENet messages (network byte order). Settings and messages
+	/// leave an address they do not carry null; it goes on the wire as 0.0.0.0.
 	/// </summary>
-	public struct IpAddress
+	public sealed class IpAddress
 	{
 		public IpAddress(uint address)
 		{
@@ -22,6 +23,16 @@ namespace Torverex.Devices.ENet.Protocol
 		public uint Address { get; }
 
 		public IPAddress ManagedAddress => new IPAddress(Address);
+
+		public override bool Equals(object obj)
+		{
+			return obj is IpAddress other && other.Address == Address;
+		}
+
+		public override int GetHashCode()
+		{
+			return Address.GetHashCode();
+		}
 
 		public override string ToString()
 		{

@@ -32,6 +32,17 @@ namespace Torverex.Devices.ENet.Protocol
 			return !(version == other);
 		}
 
+		public int CompareTo(IVersionNo other)
+		{
+			if (other == null)
+				return 1;
+			if (Major != other.Major)
+				return Major.CompareTo(other.Major);
+			if (Minor != other.Minor)
+				return Minor.CompareTo(other.Minor);
+			return Build.CompareTo(other.Build);
+		}
+
 		public override bool Equals(object obj)
 		{
 			return obj is VersionNo other && other.Major == Major && other.Minor == Minor && other.Build == Build;

@@ -7,6 +7,11 @@ namespace Torverex.Devices.Rdm.Model
 	{
 		Added,
 		Changed,
-		Removed
+		Removed,
+
+		/// <summary>
+		/// A property of an element (not one of its RDM attributes) changed.
+		/// </summary>
+		PropertyChanged
 	}
 }

@@ -15,6 +15,14 @@ namespace Torverex.License.Contracts.Internal
         Hardware2D3D,
         FeatureLevel1,
         FeatureLevel2,
-        FeatureLevel3
+        FeatureLevel3,
+        // the Direct3D versions the licence view names (none, 9 compatible, 10, 11, 10 and 11
+        // with shader model 5.0)
+        None,
+        V9Compat,
+        V10,
+        V11,
+        V10WithSm50,
+        V11WithSm50
     }
 }

@@ -19,6 +19,15 @@ namespace Torverex.OldRenderEngine.Engine.Core
         private Thread _thread;
         private volatile bool _running;
         private volatile bool _paused;
+        private static readonly log4net.ILog Log = log4net.LogManager.GetLogger(typeof(EngineCore));
+
+        /// <summary>
+        /// Failures closer together than this (microseconds of engine time) count as recurring.
+        /// </summary>
+        private const long RecurringErrorWindow = 10000000;
+
+        private long _lastFailure = -1;
+        private bool _failing;
 
         public EngineCore(DesignTimeContent designTimeContent)
         {
@@ -53,6 +62,36 @@ namespace Torverex.OldRenderEngine.Engine.Core
         /// When the engine was started, in UTC ticks; 0 before.
         /// </summary>
         public long StartTime { get; private set; }
+
+        /// <summary>
+        /// Where the engine's cycle stands: not started, running, paused (open) or stopped.
+        /// </summary>
+        public EngineState State
+        {
+            get
+            {
+                if (_running)
+                {
+                    return _paused ? EngineState.Open : EngineState.Running;
+                }
+                return StartTime == 0 ? EngineState.NotInitialized : EngineState.Closed;
+            }
+        }
+
+        /// <summary>
+        /// True when the show is to be unloaded after recurring errors of the engine's cycle.
+        /// </summary>
+        public bool UnloadShowOnError { get; set; }
+
+        /// <summary>
+        /// Raised when a cycle failed for the first time (the show is then reloaded).
+        /// </summary>
+        public event EventHandler Failed;
+
+        /// <summary>
+        /// Raised when a cycle failed again within ten seconds of the last failure.
+        /// </summary>
+        public event EventHandler RecurringErrorOccurred;
 
         /// <summary>
         /// Raised when the engine's cycle has started.
@@ -101,6 +140,34 @@ namespace Torverex.OldRenderEngine.Engine.Core
             _paused = false;
         }
 
+        /// <summary>
+        /// One engine cycle: moves the sequences on by <paramref name="elapsed"/> microseconds; a
+        /// failing cycle raises Failed, or RecurringErrorOccurred when the last failure was less
+        /// than ten seconds (of engine time <paramref name="now"/>) ago; further failing cycles in
+        /// a row raise nothing more.
+        /// </summary>
+        internal void Cycle(long elapsed, long now)
+        {
+            try
+            {
+                Sequencer.Update(elapsed);
+                _failing = false;
+            }
+            catch (Exception ex)
+            {
+                // Cycles that keep failing one after the other are reported once.
+                if (_failing)
+                {
+                    return;
+                }
+                _failing = true;
+                Log.Error("Engine cycle failed", ex);
+                bool recurring = _lastFailure >= 0 && now - _lastFailure < RecurringErrorWindow;
+                _lastFailure = now;
+                (recurring ? RecurringErrorOccurred : Failed)?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
         private void Run()
         {
             var clock = Stopwatch.StartNew();
@@ -110,7 +177,7 @@ namespace Torverex.OldRenderEngine.Engine.Core
                 long now = clock.ElapsedTicks * 1000000 / Stopwatch.Frequency;
                 if (!_paused)
                 {
-                    Sequencer.Update(now - last);
+                    Cycle(now - last, now);
                 }
                 last = now;
 

@@ -16,7 +16,7 @@ namespace Torverex.OldRenderEngine.Sequencer.Engine
 
         public override RuntimeContentObject CreateInstance(RuntimeContent owner, Guid id, object designTimeObjectIdentificator)
         {
-            return new CueImpl(owner, id, designTimeObjectIdentificator);
+            return new SequenceCueImpl(owner, id, designTimeObjectIdentificator);
         }
     }
 }

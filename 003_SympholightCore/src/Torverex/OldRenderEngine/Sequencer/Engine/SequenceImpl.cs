@@ -71,6 +71,14 @@ namespace Torverex.OldRenderEngine.Sequencer.Engine
             set { SetPropertyValue(Torverex.Content.Model.Sequence.PropertyLoop, value); }
         }
 
+        /// <summary>
+        /// Sequences of higher priority are rendered over those of lower priority.
+        /// </summary>
+        public int Priority
+        {
+            get { return GetPropertyValue(Torverex.Content.Model.Sequence.PropertyPriority); }
+        }
+
         public float Opacity
         {
             get { return GetPropertyValue(Torverex.Content.Model.Sequence.PropertyOpacity); }
@@ -80,12 +88,12 @@ namespace Torverex.OldRenderEngine.Sequencer.Engine
         /// <summary>
         /// The cues in playing order.
         /// </summary>
-        public IList<CueImpl> CueList
+        public IList<SequenceCueImpl> CueList
         {
             get
             {
                 var cues = GetPropertyValue(Torverex.Content.Model.Sequence.PropertyCues);
-                return cues == null ? new List<CueImpl>() : cues.OfType<CueImpl>().ToList();
+                return cues == null ? new List<SequenceCueImpl>() : cues.OfType<SequenceCueImpl>().ToList();
             }
         }
 
@@ -147,7 +155,7 @@ namespace Torverex.OldRenderEngine.Sequencer.Engine
             }
         }
 
-        public CueImpl CurrentCueObject
+        public SequenceCueImpl CurrentCueObject
         {
             get
             {
@@ -232,7 +240,7 @@ namespace Torverex.OldRenderEngine.Sequencer.Engine
 
         public void GoToCue(RuntimeContentObject cue)
         {
-            int index = CueList.IndexOf(cue as CueImpl);
+            int index = CueList.IndexOf(cue as SequenceCueImpl);
             if (index >= 0)
             {
                 GoToCueIndex(index);
@@ -482,7 +490,7 @@ namespace Torverex.OldRenderEngine.Sequencer.Engine
             return GetCueStart(CueList, index);
         }
 
-        private static long GetCueStart(IList<CueImpl> cues, int index)
+        private static long GetCueStart(IList<SequenceCueImpl> cues, int index)
         {
             long start = 0L;
             for (int i = 0; i < index && i < cues.Count; i++)
@@ -492,7 +500,7 @@ namespace Torverex.OldRenderEngine.Sequencer.Engine
             return start;
         }
 
-        private static int IndexOfCueAt(IList<CueImpl> cues, long position)
+        private static int IndexOfCueAt(IList<SequenceCueImpl> cues, long position)
         {
             long start = 0L;
             for (int i = 0; i < cues.Count; i++)

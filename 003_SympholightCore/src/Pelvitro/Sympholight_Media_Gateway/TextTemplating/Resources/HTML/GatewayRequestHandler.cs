@@ -3,6 +3,7 @@ namespace Pelvitro.Sympholight_Media_Gateway.TextTemplating.Resources.HTML;
 using System;
 
 using SympholightCore.Http.Core;
+using Torverex.Base.Utils;
 
 
 

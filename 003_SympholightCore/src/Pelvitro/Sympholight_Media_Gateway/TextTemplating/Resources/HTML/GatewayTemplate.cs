@@ -4,14 +4,14 @@ using System.CodeDom.Compiler;
 using System.IO.Compression;
 
 [GeneratedCode("Microsoft.VisualStudio.TextTemplating", "16.0.0.0")]
-internal class GatewayTemplate : VWW
+internal class GatewayTemplate : ErrorPageTemplateBase
 {
     public GatewayTemplate()
     {
     }
     public virtual string TransformText()
     {
-        this.S(@"{
+        this.Write(@"{
    ""io"":[{
 		""bo"":5,
       ""ir"":false,
@@ -823,6 +823,6 @@ internal class GatewayTemplate : VWW
    ]
 	}
 }");
-        return this.get_W().ToString();
+        return this.GenerationEnvironment.ToString();
     }
 }

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using Torverex.Base;
 using Torverex.Contracts.Internal.Threading;
 using Mathos.Parser;
-using SympholightCore.Workflow.DataTypes;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.DataTypes;
 using SympholightCore.Workflow.Model.Descriptors;
-using SympholightCore.Workflow.Model.Serialization;
 using SympholightCore.Workflow.Model.StaticFactories;
 
 namespace SympholightCore.Workflow.Blocks.Math.Model
@@ -170,7 +168,7 @@ namespace SympholightCore.Workflow.Blocks.Math.Model
                 interchangeableInputsDescriptors.Add(new InterchangeableInputDescriptor(
                     new DoublePortDescriptor(newVariable, newVariable, PortDirection.In, AllowedPortModes.Both),
                     new DoubleBlockPropertyDescriptor(newVariable, newVariable, 0,
-                        WorkflowPropertyAccess.DesignTimeRuntimeReadable, BlockCategoryNames.General, null, LongDataType.Instance),
+                        WorkflowPropertyAccess.DesignTimeRuntimeReadable, BlockCategoryNames.General, null, Workflow.Model.Descriptors.Int64BlockProperty.Type),
                     InterchangeableInputType.Port));
             }
             // Only the given names are added, so names that are kept must not be passed in, or

@@ -1,5 +1,4 @@
 using System;
-using SympholightCore.Workflow.Blocks.Math.Preview;
 using SympholightCore.Workflow.Blocks.Math.Runtime;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;

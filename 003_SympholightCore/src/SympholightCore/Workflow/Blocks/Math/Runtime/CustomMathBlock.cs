@@ -1,7 +1,8 @@
 using Torverex.Contracts;
 using Mathos.Parser;
 using SympholightCore.Workflow.Blocks.Math.Model;
-using SympholightCore.Workflow.DataTypes;
+using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Model.DataTypes;
 using SympholightCore.Workflow.Engine;
 using System;
 using System.Collections.Generic;
@@ -23,6 +24,16 @@ namespace SympholightCore.Workflow.Blocks.Math.Runtime
         private RuntimeDataPort outputPort;
         private string mathExpression;
         private HashSet<string> mathExpressionVars;
+
+        public CustomMathBlock(RuntimeWorkflowModel model, INotifyInitialized notifyInitialized, Guid cloningToken,
+            object registrationModelIdentifier, WorkflowScheduleModes scheduleModes, Guid id)
+            : base(model, notifyInitialized, CustomMathBlockDescriptor.Type, cloningToken, registrationModelIdentifier, scheduleModes, id)
+        {
+            mathParser = new MathParser(true, true, true);
+            mathExpressionVars = new HashSet<string>();
+            outputPort = GetPort(CustomMathBlockDescriptor.Outport) as RuntimeDataPort;
+            mathExpression = (string)GetProperty(CustomMathBlockDescriptor.ExpressionProperty)?.Value;
+        }
 
 		/// <summary>
 		/// Fills the parser variables from properties and connected ports, then writes the result.
@@ -92,11 +103,9 @@ namespace SympholightCore.Workflow.Blocks.Math.Runtime
 
                 // The result is cast to the output type. Convert.ToInt64 rounds half to even, so
                 // 2.5 becomes 2; an output type not listed here gets no value.
-                if (port.DataType == SingleDataType.Instance)
-                    port.SetValueFromOwner(this,  (float) result);
-                else if (port.DataType == DoubleDataType.Instance)
+                if (port.DataType == Workflow.Model.Descriptors.DoubleBlockProperty.Type)
                     port.SetValueFromOwner(this, (double)result);
-                else if (port.DataType == LongDataType.Instance)
+                else if (port.DataType == Workflow.Model.Descriptors.Int64BlockProperty.Type)
                     port.SetValueFromOwner(this,Convert.ToInt64(result));
             }
             return true;

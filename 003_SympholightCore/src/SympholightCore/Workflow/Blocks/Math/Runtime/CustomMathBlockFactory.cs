@@ -2,9 +2,8 @@ using System;
 using Torverex.Contracts;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
-using SympholightCore.Workflow.DataTypes;
+using SympholightCore.Workflow.Model.DataTypes;
 using SympholightCore.Workflow.Blocks.Math.Model;
-using SympholightCore.Workflow.Blocks.Math.Preview;
 using SympholightCore.Workflow.Model.Descriptors;
 
 namespace SympholightCore.Workflow.Blocks.Math.Runtime

@@ -29,10 +29,28 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
         private readonly RuntimeDataPort<Boolean> _fadeDownBoolInPort;
         private readonly RuntimeDataPort<Boolean> _fadeUpBoolOutPort;
         private readonly RuntimeDataPort<Boolean> _fadeDownBoolOutPort;
-        private readonly RuntimeEvent _fadeUpStoppedEventPort;
-        private readonly RuntimeEvent _fadeDownStoppedEventPort;
+        private readonly RuntimeEventOutPort _fadeUpStoppedEventPort;
+        private readonly RuntimeEventOutPort _fadeDownStoppedEventPort;
         private readonly RuntimeDataPort _currentValueOutPort;
         private readonly RuntimeDataPort _invCurrentValueOutPort;
+
+        public TimeFadeRuntimeBlockWotKeyframes(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, SympholightCore.Workflow.Model.IBlockType type, Guid blockId,
+            Object designTimeBlockIdentifier, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid scheduleInstance, string targetId)
+            : base(owner, notifyInitialized, type, blockId, designTimeBlockIdentifier, scheduleMode, scheduleInstance, targetId)
+        {
+            _eventAndConditionsPorts = (RuntimeBlockProperty<FadeTriggerPortSet>)GetProperty(TimeFadeBlock.TriggerPortSetProperty);
+            _retriggerBehavior = (RuntimeBlockProperty<FadeRetriggerBehavior>)GetProperty(TimeFadeBlock.RetriggerBehaviorProperty);
+            _oppositeDirectionBehavior = (RuntimeBlockProperty<FadeToOppositeDirectionBehavior>)GetProperty(TimeFadeBlock.FadeToOppositeDirectionBehaviorProperty);
+            _fadeUpBoolInPort = GetPort<Boolean, Boolean>(TimeFadeBlock.FadeUpBoolInPort);
+            _fadeDownBoolInPort = GetPort<Boolean, Boolean>(TimeFadeBlock.FadeDownBoolInPort);
+            _fadeUpBoolOutPort = GetPort<Boolean, Boolean>(TimeFadeBlock.IsFadingUpPort);
+            _fadeDownBoolOutPort = GetPort<Boolean, Boolean>(TimeFadeBlock.IsFadingDownPort);
+            _fadeUpStoppedEventPort = (RuntimeEventOutPort)GetPort(TimeFadeBlock.FadeUpStoppedEventPort);
+            _fadeDownStoppedEventPort = (RuntimeEventOutPort)GetPort(TimeFadeBlock.FadeDownStoppedEventPort);
+            _currentValueOutPort = GetPort(TimeFadeBlock.ResultValuePort) as RuntimeDataPort;
+            _invCurrentValueOutPort = GetPort(TimeFadeBlock.InvertedResultValuePort) as RuntimeDataPort;
+        }
+
         private double _minValue;
         private double _maxValue;
         private double _timeValue;
@@ -137,7 +155,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
             }
             else if ((initiatorDescriptor == TimeFadeBlock.FadeUpBoolInPort ||
                       initiatorDescriptor == TimeFadeBlock.FadeDownBoolInPort) &&
-                     (_eventAndConditionsPorts.Value == FadeTriggerPortSet.ConditionsAndEvents ||
+                     (_eventAndConditionsPorts.Value == FadeTriggerPortSet.BoolDataPorts ||
                       _eventAndConditionsPorts.Value == FadeTriggerPortSet.All))
             {
                 // Up only when up alone is true, down only when down alone is true; both true or
@@ -503,11 +521,11 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
                         break;
                     case FadeMode.UP:
                         _fadeUpBoolOutPort.SetValueFromOwner(this, false);
-                        _fadeUpStoppedEventPort.Raise();
+                        _fadeUpStoppedEventPort.Trigger();
                         break;
                     case FadeMode.DOWN:
                         _fadeDownBoolOutPort.SetValueFromOwner(this, false);
-                        _fadeDownStoppedEventPort.Raise();
+                        _fadeDownStoppedEventPort.Trigger();
                         break;
                     default:
                         throw new ArgumentOutOfRangeException();

@@ -1,7 +1,7 @@
 using System;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
-using SympholightCore.Workflow.Model.Serialization;
+
 
 namespace SympholightCore.Workflow.Blocks.Misc.Model
 {

@@ -1,9 +1,7 @@
 using System;
-using SympholightCore.Workflow.Blocks.Types;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
-using SympholightCore.Workflow.Model.Dispatching;
-using SympholightCore.Workflow.Model.InteractiveCommands;
+using SympholightCore.Workflow.Model.DataTypes;
 
 namespace SympholightCore.Workflow.Blocks.Misc.Model
 {
@@ -84,21 +82,20 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         static TimeFadeBlock()
         {
             Type = new BlockType("TimeFadeBlock", "Time Fader",
-                allowStaticConfigurationChanges: true,
+                fetchAndPropagatePortValuesOnConnect: true,
                 ports: new IPortDescriptor[]
                 {
-                    BlockBasePorts.BlockEntered, BlockBasePorts.BlockLeaveOnExit,
                     FadeUpBoolInPort.AddAttributes(new PortHiddenAttribute(true)), FadeDownBoolInPort.AddAttributes(new PortHiddenAttribute(true)),
                     FadeUpEventPort.AddAttributes(new PortHiddenAttribute(false)), FadeDownEventPort.AddAttributes(new PortHiddenAttribute(false)),
                     PauseEventPort.AddAttributes(new PortHiddenAttribute(false)), SingleFadeEventPort.AddAttributes(new PortHiddenAttribute(true)),
                     ResetEventPort, ImmediateUpEventPort, ImmediateDownEventPort,
                     IsFadingUpPort, IsFadingDownPort, FadeUpStoppedEventPort, FadeDownStoppedEventPort, ResultValuePort, InvertedResultValuePort
                 },
-                propertyDescriptors: new BlockPropertyDescriptor[]
+                properties: new BlockPropertyDescriptor[]
                 {
                     TriggerPortSetProperty, RetriggerBehaviorProperty, FadeToOppositeDirectionBehaviorProperty
                 },
-                interchangeableInputDescriptors: new[]{
+                interchangableInputs: new[]{
                     MinValueInterchangeableInput, MaxValueInterchangeableInput, FadeTimeInterchangeableInput, ExternalValueInterchangeableInput
                 }
             );
@@ -114,7 +111,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         public TimeFadeDesignTimeBlock(IDesignTimeWorkflowModel owner,
             IBlockType type, double posX, double posY, Guid tabView, Guid blockId,
             WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
-            : base(owner, type, posX, posY, tabView, blockId, scheduleMode, scheduleInstance, defaultWidth: 80)
+            : base(owner, type, posX, posY, tabView, blockId, scheduleMode, scheduleInstance, connectorNameMinWidth: 80)
         {
         }
 

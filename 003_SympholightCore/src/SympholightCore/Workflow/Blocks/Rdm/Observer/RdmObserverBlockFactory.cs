@@ -3,6 +3,7 @@ using System;
 using Torverex.Devices.Arrangement;
 using Torverex.Devices.Interfaces.Rdm;
 
+using SympholightCore.Workflow.Blocks.Rdm.Engine;
 using SympholightCore.Workflow.Blocks.Rdm.Model;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
@@ -18,7 +19,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Observer
         /// <summary>
         /// The manager of the observer targets.
         /// </summary>
-        private readonly RdmObserverTargetsManager _observerTargetsManager;
+        private readonly RdmObserverBlockUpdaterManager _observerTargetsManager;
         /// <summary>
         /// The layout model.
         /// </summary>
@@ -32,7 +33,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Observer
         /// One factory serves every observer block instance, and they all share the same targets
         /// manager, layout model and RDM manager.
         /// </summary>
-        public RdmObserverBlockFactory(RdmObserverTargetsManager observerTargetsManager, LayoutModel trackModel,
+        public RdmObserverBlockFactory(RdmObserverBlockUpdaterManager observerTargetsManager, LayoutModel trackModel,
             SympholightRdmManager sympholightRdmManager)
             : base(RuntimeBlockTypeIds.RdmObserver)
         {

@@ -12,6 +12,7 @@ using Torverex.Devices.Rdm.Enum;
 using Torverex.Devices.Rdm.Logic.Args;
 using Torverex.Devices.Rdm.Model;
 using Torverex.Devices.Rdm.Model.RunTimeModel;
+using SympholightCore.Workflow.Blocks.Rdm.Engine;
 using SympholightCore.Workflow.Blocks.Rdm.Model;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
@@ -852,7 +853,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Observer
         /// <summary>
         /// The layout group proxy manager.
         /// </summary>
-        private readonly RdmObserverTargetsManager _pcmLayoutGroupProxies;
+        private readonly RdmObserverBlockUpdaterManager _pcmLayoutGroupProxies;
 
         /// <summary>
         /// A cache of the previous RDM sensor values.

@@ -7,16 +7,16 @@ using System;
 namespace Torverex.Content.ActionPad.Controls.ContentModel
 {
     /// <summary>
-    /// Produces ApToggleButtonImpl objects for the ApToggleButton type, handing each one the same
+    /// Produces ApToggleButtonImpl objects (named after them; its file keeps the name it had) for the ApToggleButton type, handing each one the same
     /// handler and show-file manager.
     /// </summary>
-    internal class ContentObjectFactory:Torverex.Content.Model.ContentObjectFactory
+    internal class ApToggleButtonFactory:Torverex.Content.Model.ContentObjectFactory
     {
-        private static ContentObjectFactory _instance;
+        private static ApToggleButtonFactory _instance;
         private readonly IActionPadHandler _actionPadHandler;
         private readonly IShowFileManager _showFileManager;
 
-        public ContentObjectFactory(IActionPadHandler actionPadHandler, IShowFileManager showFileManger) :
+        public ApToggleButtonFactory(IActionPadHandler actionPadHandler, IShowFileManager showFileManger) :
                         base(ApToggleButton.Type)
         {
             this._actionPadHandler = actionPadHandler;
@@ -27,12 +27,12 @@ namespace Torverex.Content.ActionPad.Controls.ContentModel
          /// Arguments are only used on the first call; later calls return the first instance and
          /// ignore what is passed. The null check and assignment are not synchronised.
          /// </summary>
-         public static ContentObjectFactory Instance(IActionPadHandler actionPadHandler, IShowFileManager showFileManger)
+         public static ApToggleButtonFactory Instance(IActionPadHandler actionPadHandler, IShowFileManager showFileManger)
         {
             if (_instance != null)
                 return _instance;
 
-            _instance = new ContentObjectFactory(actionPadHandler, showFileManger);
+            _instance = new ApToggleButtonFactory(actionPadHandler, showFileManger);
             return _instance;
         }
 

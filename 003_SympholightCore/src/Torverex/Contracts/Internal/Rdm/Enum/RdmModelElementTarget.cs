@@ -12,6 +12,11 @@ namespace Torverex.Contracts.Internal.Rdm.Enum
 		DeviceRootElement,
 		Subdevice,
 		VirtualSubdevice,
-		SensorRootElement
+		SensorRootElement,
+
+		/// <summary>
+		/// Another name of <see cref="DeviceRootElement"/>: the element of a fixture.
+		/// </summary>
+		Fixture = DeviceRootElement
 	}
 }

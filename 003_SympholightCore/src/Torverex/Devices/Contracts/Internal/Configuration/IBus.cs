@@ -19,5 +19,10 @@ namespace Torverex.Devices.Contracts.Internal.Configuration
         ReadOnlyCollection<IBusRole> Roles { get; }
 
         IBusRole FindRole(string name);
+
+        /// <summary>
+        /// The role of the bus that the descriptor describes; null when the bus has none of it.
+        /// </summary>
+        IBusRole GetRole(Descriptors.IBusRoleDescriptor role);
     }
 }

@@ -14,6 +14,22 @@ namespace Torverex.Devices.Contracts.Internal.Configuration
         IBusInterfaceDescriptor Descriptor { get; }
 
         /// <summary>
+        /// The kind of the interface (its descriptor's kind).
+        /// </summary>
+        Types.IBusInterfaceType Type { get; }
+
+        /// <summary>
+        /// The value of one of the interface's attributes; the descriptor's default when it has none
+        /// of it.
+        /// </summary>
+        T GetAttributeValue<T>(Torverex.Devices.Configuration.Attributes.AttributeDescriptor<T> descriptor);
+
+        /// <summary>
+        /// One of the interface's attributes; null when it has none of it.
+        /// </summary>
+        Torverex.Devices.Configuration.AttributeAccessor<T> GetAttribute<T>(Torverex.Devices.Configuration.Attributes.AttributeDescriptor<T> descriptor);
+
+        /// <summary>
         /// Gets or sets the bus role the interface is connected to; null when it is not connected.
         /// </summary>
         IBusRole BusConnection { get; set; }

@@ -22,5 +22,16 @@ namespace Torverex.Devices.Contracts.Internal.Configuration
         /// Finds the bus interface with the descriptor name <paramref name="name"/>; null if there is none.
         /// </summary>
         IBusInterface FindBusInterface(string name);
+
+        /// <summary>
+        /// The one bus interface of the device of the given kind; null when it has none or more
+        /// than one.
+        /// </summary>
+        IBusInterface FindSoleInterface(IBusInterfaceType type);
+
+        /// <summary>
+        /// The bus interfaces of the device of the given kind.
+        /// </summary>
+        ReadOnlyCollection<IBusInterface> GetInterfaces(IBusInterfaceType type);
     }
 }

@@ -24,6 +24,16 @@ namespace Torverex.Devices.Contracts.Internal.Configuration
 
         event EventHandler Cleared;
 
+        /// <summary>
+        /// Raised when the outermost update ends, with the caller that ended it.
+        /// </summary>
+        event EventHandler<Torverex.Contracts.Internal.Common.ValueEventArgs<UpdateCallerType>> UpdateEnded;
+
+        /// <summary>
+        /// Gets a value indicating whether devices were created or deleted during the last update.
+        /// </summary>
+        bool DeviceListChangedDuringSilentUpdate { get; }
+
         bool IsDirty { get; set; }
 
         bool BussesLocked { get; set; }

@@ -29,6 +29,11 @@ namespace Torverex.Devices.Contracts.Internal.DeviceManagement
 
 		event EventHandler<ValueEventArgs<ILiveDevice>> LiveDeviceRemoved;
 
+		/// <summary>
+		/// The other Sympholight instances on the network changed.
+		/// </summary>
+		event EventHandler SympholightInstancesChanged;
+
 		IManagedInterface[] GetInterfaces();
 
 		IManagedDevice[] GetEndpointDevices();

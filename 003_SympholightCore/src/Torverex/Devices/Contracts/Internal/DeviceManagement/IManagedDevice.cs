@@ -30,6 +30,11 @@ namespace Torverex.Devices.Contracts.Internal.DeviceManagement
 		string DisplayName { get; }
 
 		/// <summary>
+		/// The name the live device reports; null without a live device.
+		/// </summary>
+		string LiveName { get; }
+
+		/// <summary>
 		/// True when the device belongs to the show (has a system device).
 		/// </summary>
 		bool IsShowElement { get; }
@@ -51,7 +56,7 @@ namespace Torverex.Devices.Contracts.Internal.DeviceManagement
 
 		event EventHandler IsAvailableChanged;
 
-		event EventHandler DisplayNameChanged;
+		event EventHandler<ValueChangedEventArgs<string>> DisplayNameChanged;
 
 		/// <summary>
 		/// The live device asked for attention (its select button was pressed).

@@ -76,6 +76,15 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 			return null;
 		}
 
+		/// <summary>
+		/// The attribute of that identifier in the element of that identifier; null if either is
+		/// not there.
+		/// </summary>
+		public RdmAttributeBase GetAttribute(string elementIdentifier, string attributeIdentifier)
+		{
+			return GetElement(elementIdentifier)?.GetAttribute(attributeIdentifier);
+		}
+
 		internal RdmElement GetOrAddElement(string identifier)
 		{
 			lock (elements)

@@ -9,8 +9,18 @@ namespace Torverex.Devices.Contracts.Internal.Configuration.Accessors
     {
         IAttributeDescriptorBase Descriptor { get; }
 
+        /// <summary>
+        /// The element the attribute belongs to.
+        /// </summary>
+        Attributes.IAttributedElement Owner { get; }
+
         string TextValue { get; }
 
         bool TryParse(string textValue);
+
+        /// <summary>
+        /// The attribute's value.
+        /// </summary>
+        object GetValue();
     }
 }

@@ -9,6 +9,22 @@ namespace Torverex.Devices.Contracts.Internal.Configuration.Attributes
     /// </summary>
     public interface IAttributedElement
     {
+        /// <summary>
+        /// The ID of the element (of a bus interface: of its device).
+        /// </summary>
+        System.Guid ID { get; }
+
+        /// <summary>
+        /// The element's type (a device type, bus type or bus interface type).
+        /// </summary>
+        object Type { get; }
+
+        /// <summary>
+        /// The descriptor of the attribute that holds the element's name; null for an element
+        /// without a name.
+        /// </summary>
+        Descriptors.IAttributeDescriptorBase NameAttributeDescriptor { get; }
+
         IReadOnlyList<IAttributeAccessorBase> Attributes { get; }
 
         /// <summary>

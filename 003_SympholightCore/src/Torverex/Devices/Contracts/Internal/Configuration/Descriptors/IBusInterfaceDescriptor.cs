@@ -7,5 +7,10 @@ namespace Torverex.Devices.Contracts.Internal.Configuration.Descriptors
     public interface IBusInterfaceDescriptor
     {
         string Name { get; }
+
+        /// <summary>
+        /// The kind of the interface.
+        /// </summary>
+        Types.IBusInterfaceType Type { get; }
     }
 }

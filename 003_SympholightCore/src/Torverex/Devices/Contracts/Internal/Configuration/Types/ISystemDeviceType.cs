@@ -5,7 +5,7 @@ namespace Torverex.Devices.Contracts.Internal.Configuration.Types
 	/// <summary>
 	/// The type of a device of the system model.
 	/// </summary>
-	public interface ISystemDeviceType
+	public interface ISystemDeviceType : IAttributedElementType
 	{
 		string Name { get; }
 
@@ -17,5 +17,15 @@ namespace Torverex.Devices.Contracts.Internal.Configuration.Types
 		/// How devices of the type are drawn on a layout; null for a type that has no place there.
 		/// </summary>
 		ILayoutDescriptor LayoutDescriptor { get; }
+
+		/// <summary>
+		/// The function classes of the functions devices of the type have.
+		/// </summary>
+		Torverex.Devices.Configuration.DeviceFunctionClassCollection ConnectedFunctionClasses { get; }
+
+		/// <summary>
+		/// The bus interfaces each device of the type has.
+		/// </summary>
+		System.Collections.Generic.IEnumerable<IBusInterfaceDescriptor> BusInterfaces { get; }
 	}
 }

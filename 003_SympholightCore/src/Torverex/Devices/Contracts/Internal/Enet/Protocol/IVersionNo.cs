@@ -10,5 +10,10 @@ namespace Torverex.Devices.Contracts.Internal.Enet.Protocol
 		byte Minor { get; }
 
 		ushort Build { get; }
+
+		/// <summary>
+		/// Orders versions by major, minor and build number; a null version comes first.
+		/// </summary>
+		int CompareTo(IVersionNo other);
 	}
 }

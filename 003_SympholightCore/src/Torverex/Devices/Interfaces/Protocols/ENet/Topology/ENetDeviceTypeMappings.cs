@@ -1,3 +1,4 @@
+using System.Linq;
 using Torverex.Devices.Contracts.Internal.Configuration.Types;
 using Torverex.Devices.ENet.Protocol;
 
@@ -16,7 +17,9 @@ namespace Torverex.Devices.Interfaces.Protocols.ENet.Topology
 		}
 
 		/// <summary>
-		/// True for the system device types that stand for ENet device types (controllers).
+		/// True for the system device types that stand for ENet device types (controllers): the
+		/// types named after an ENet device type and the controller models (Sympl nodes and the
+		/// older ENet controllers).
 		/// </summary>
 		public static bool IsENetDeviceType(ISystemDeviceType systemDeviceType)
 		{
@@ -24,10 +27,21 @@ namespace Torverex.Devices.Interfaces.Protocols.ENet.Topology
 			if (string.IsNullOrEmpty(name))
 				return false;
 
+			if (ControllerModels.Value.Contains(systemDeviceType))
+				return true;
+
 			var dot = name.IndexOf('.');
 			return System.Enum.TryParse<ENetDeviceType>(dot < 0 ? name : name.Substring(0, dot), out var deviceType)
 			       && deviceType != ENetDeviceType.Unspecified;
 		}
+
+		private static readonly System.Lazy<System.Collections.Generic.HashSet<ISystemDeviceType>> ControllerModels =
+			new System.Lazy<System.Collections.Generic.HashSet<ISystemDeviceType>>(() =>
+				new System.Collections.Generic.HashSet<ISystemDeviceType>(
+					new[] { typeof(SymplNodeTypes), typeof(LegacyENetControllerTypes) }
+						.SelectMany(holder => holder.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public))
+						.Where(field => typeof(ISystemDeviceType).IsAssignableFrom(field.FieldType))
+						.Select(field => (ISystemDeviceType) field.GetValue(null))));
 
 		private sealed class ENetSystemDeviceType : ISystemDeviceType
 		{
@@ -43,6 +57,15 @@ namespace Torverex.Devices.Interfaces.Protocols.ENet.Topology
 			public string DisplayName => Name;
 
 			public Torverex.Devices.Contracts.Internal.Configuration.Descriptors.ILayoutDescriptor LayoutDescriptor => null;
+
+			/// <summary>
+			/// Controllers have no functions of a function class of their own.
+			/// </summary>
+			public System.Collections.Generic.IEnumerable<Torverex.Devices.Contracts.Internal.Configuration.Descriptors.IBusInterfaceDescriptor> BusInterfaces =>
+				new Torverex.Devices.Contracts.Internal.Configuration.Descriptors.IBusInterfaceDescriptor[0];
+
+			public Torverex.Devices.Configuration.DeviceFunctionClassCollection ConnectedFunctionClasses { get; } =
+				new Torverex.Devices.Configuration.DeviceFunctionClassCollection(new Torverex.Devices.Configuration.DeviceFunctionClass[0]);
 		}
 	}
 }

@@ -1,0 +1,15 @@
+// Stand-in: the Calendar block is not in this source tree; this factory registers its type so the
+// program starts and shows holding it load; the block does nothing.
+namespace SympholightCore.Workflow.Blocks.Commons.Engine
+{
+    internal sealed class CalendarRuntimeBlockFactory : global::SympholightCore.Workflow.Engine.StandInRuntimeBlockFactory
+    {
+        /// <summary>
+        /// Takes what CoreLifetimeManager passes to the block's factory; the stand-in uses none of it.
+        /// </summary>
+        public CalendarRuntimeBlockFactory(params object[] services)
+            : base("Calendar")
+        {
+        }
+    }
+}

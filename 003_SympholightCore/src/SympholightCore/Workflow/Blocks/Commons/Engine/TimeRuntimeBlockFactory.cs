@@ -1,0 +1,15 @@
+// Stand-in: the Time block is not in this source tree; this factory registers its type so the
+// program starts and shows holding it load; the block does nothing.
+namespace SympholightCore.Workflow.Blocks.Commons.Engine
+{
+    internal sealed class TimeRuntimeBlockFactory : global::SympholightCore.Workflow.Engine.StandInRuntimeBlockFactory
+    {
+        /// <summary>
+        /// Takes what CoreLifetimeManager passes to the block's factory; the stand-in uses none of it.
+        /// </summary>
+        public TimeRuntimeBlockFactory(params object[] services)
+            : base("Time")
+        {
+        }
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in: the Scene block is not in this source tree; this factory registers its type so the
+// program starts and shows holding it load; the block does nothing.
+namespace SympholightCore.Workflow.Blocks.Content.Model
+{
+    internal sealed class SceneDesignTimeBlockFactory : global::SympholightCore.Workflow.Model.StandInBlockFactory
+    {
+        /// <summary>
+        /// Takes what CoreLifetimeManager passes to the block's factory; the stand-in uses none of it.
+        /// </summary>
+        public SceneDesignTimeBlockFactory(params object[] services)
+            : base("Scene")
+        {
+        }
+    }
+}

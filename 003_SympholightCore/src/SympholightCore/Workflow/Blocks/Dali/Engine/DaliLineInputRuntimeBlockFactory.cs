@@ -1,0 +1,15 @@
+// Stand-in: the DaliLineInput block is not in this source tree; this factory registers its type so the
+// program starts and shows holding it load; the block does nothing.
+namespace SympholightCore.Workflow.Blocks.Dali.Engine
+{
+    internal sealed class DaliLineInputRuntimeBlockFactory : global::SympholightCore.Workflow.Engine.StandInRuntimeBlockFactory
+    {
+        /// <summary>
+        /// Takes what CoreLifetimeManager passes to the block's factory; the stand-in uses none of it.
+        /// </summary>
+        public DaliLineInputRuntimeBlockFactory(params object[] services)
+            : base("DaliLineInput")
+        {
+        }
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in: the DaliTriggerSender block is not in this source tree; this factory registers its type so the
+// program starts and shows holding it load; the block does nothing.
+namespace SympholightCore.Workflow.Blocks.Dali.Model
+{
+    internal sealed class DaliTriggerSenderDesignTimeBlockFactory : global::SympholightCore.Workflow.Model.StandInBlockFactory
+    {
+        /// <summary>
+        /// Takes what CoreLifetimeManager passes to the block's factory; the stand-in uses none of it.
+        /// </summary>
+        public DaliTriggerSenderDesignTimeBlockFactory(params object[] services)
+            : base("DaliTriggerSender")
+        {
+        }
+    }
+}

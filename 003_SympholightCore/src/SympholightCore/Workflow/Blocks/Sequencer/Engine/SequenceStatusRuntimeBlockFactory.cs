@@ -1,0 +1,15 @@
+// Stand-in: the SequenceStatus block is not in this source tree; this factory registers its type so the
+// program starts and shows holding it load; the block does nothing.
+namespace SympholightCore.Workflow.Blocks.Sequencer.Engine
+{
+    internal sealed class SequenceStatusRuntimeBlockFactory : global::SympholightCore.Workflow.Engine.StandInRuntimeBlockFactory
+    {
+        /// <summary>
+        /// Takes what CoreLifetimeManager passes to the block's factory; the stand-in uses none of it.
+        /// </summary>
+        public SequenceStatusRuntimeBlockFactory(params object[] services)
+            : base("SequenceStatus")
+        {
+        }
+    }
+}

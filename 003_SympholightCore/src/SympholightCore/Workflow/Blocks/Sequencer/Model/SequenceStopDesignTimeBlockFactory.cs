@@ -1,0 +1,15 @@
+// Stand-in: the SequenceStop block is not in this source tree; this factory registers its type so the
+// program starts and shows holding it load; the block does nothing.
+namespace SympholightCore.Workflow.Blocks.Sequencer.Model
+{
+    internal sealed class SequenceStopDesignTimeBlockFactory : global::SympholightCore.Workflow.Model.StandInBlockFactory
+    {
+        /// <summary>
+        /// Takes what CoreLifetimeManager passes to the block's factory; the stand-in uses none of it.
+        /// </summary>
+        public SequenceStopDesignTimeBlockFactory(params object[] services)
+            : base("SequenceStop")
+        {
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using Torverex.Devices.Contracts.Internal.Configuration.Accessors;
+using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
+using Torverex.Devices.Contracts.Internal.Configuration.Descriptors;
+
+namespace Torverex.Devices.Configuration
+{
+    /// <summary>
+    /// The value of one attribute of one element of the system model (device, bus interface,
+    /// bus).
+    /// </summary>
+    public abstract class AttributeAccessorBase : IAttributeAccessorBase
+    {
+        protected AttributeAccessorBase(IAttributeDescriptorBase descriptor, IAttributedElement owner)
+        {
+            Descriptor = descriptor;
+            Owner = owner;
+        }
+
+        public IAttributeDescriptorBase Descriptor { get; }
+
+        /// <summary>
+        /// The element the attribute belongs to.
+        /// </summary>
+        public IAttributedElement Owner { get; }
+
+        public abstract object ObjectValue { get; }
+
+        public object GetValue() => ObjectValue;
+
+        public abstract string TextValue { get; }
+
+        public abstract bool TryParse(string textValue);
+
+        public override string ToString() => Descriptor.Identifier + "=" + TextValue;
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+
+namespace Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management
+{
+	/// <summary>
+	/// Another Sympholight instance found on the network through ENet 2, with the state of the
+	/// controllers of its show as it reports them.
+	/// </summary>
+	public interface ILiveENet2InterfaceSympholight : IManagedENetInterface
+	{
+		Guid Identifier { get; }
+
+		bool IsMuted { get; }
+
+		int ControllersInShow { get; }
+
+		int ConnectedControllers { get; }
+	}
+}

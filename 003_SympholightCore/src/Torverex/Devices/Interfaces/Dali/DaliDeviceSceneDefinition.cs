@@ -1,0 +1,21 @@
+using System.Linq;
+
+namespace Torverex.Devices.Interfaces.Dali
+{
+	/// <summary>
+	/// The scenes of a DALI ballast: for each scene the light output in percent, or -1 where the
+	/// ballast takes no part in the scene (MASK).
+	/// </summary>
+	public sealed class DaliDeviceSceneDefinition
+	{
+		/// <summary>
+		/// A definition of <paramref name="sceneCount"/> scenes the ballast takes no part in.
+		/// </summary>
+		public DaliDeviceSceneDefinition(int sceneCount)
+		{
+			SceneValues = Enumerable.Repeat(-1.0, sceneCount).ToArray();
+		}
+
+		public double[] SceneValues { get; }
+	}
+}

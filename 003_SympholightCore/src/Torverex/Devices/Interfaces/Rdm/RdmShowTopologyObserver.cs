@@ -1,0 +1,30 @@
+using System;
+using Torverex.Contracts.Internal.Rdm.Enum;
+using Torverex.Devices.Configuration;
+using Torverex.Devices.Contracts.Internal.Configuration;
+using Torverex.Devices.Rdm.Model;
+
+namespace Torverex.Devices.Interfaces.Rdm
+{
+	/// <summary>
+	/// Follows the show's topology for RDM: a controller deleted from the show takes what was
+	/// discovered behind its ports out of the RDM run-time model. A new show keeps what was
+	/// discovered (the devices on the ports do not change with the show).
+	/// </summary>
+	public sealed class RdmShowTopologyObserver : ShowTopologyObserver
+	{
+		private readonly SympholightRdmManager _rdmManager;
+
+		public RdmShowTopologyObserver(ISystemModel systemModel, SympholightRdmManager rdmManager)
+			: base(systemModel)
+		{
+			_rdmManager = rdmManager ?? throw new ArgumentNullException(nameof(rdmManager));
+		}
+
+		protected override void OnDevicesDeleted(ISystemDevice[] devices)
+		{
+			foreach (var device in devices)
+				_rdmManager.ModelManager.RunTimeModel.RemoveTopologyElement(new RdmModelElementId(device.ID, RdmModelElementTarget.Controller));
+		}
+	}
+}

@@ -1,0 +1,64 @@
+// Stand-in for the product's renderer (Torverex.OldRenderEngine): merges the universes of its
+// sources highest-value-per-slot and hands the frame to the DMX dispatcher.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Torverex.Fundamentals.DependencyInjection;
+
+namespace Torverex.OldRenderEngine.Dmx
+{
+    [SingletonService(typeof(IDmxUniverseMerger))]
+    public sealed class DmxUniverseMerger : IDmxUniverseMerger
+    {
+        private readonly DmxDispatcher _dispatcher;
+        private readonly Dictionary<object, IReadOnlyDictionary<int, byte[]>> _sources = new Dictionary<object, IReadOnlyDictionary<int, byte[]>>();
+
+        public DmxUniverseMerger(DmxDispatcher dispatcher)
+        {
+            _dispatcher = dispatcher;
+        }
+
+        /// <summary>
+        /// Raised after each merged frame was handed on.
+        /// </summary>
+        public event EventHandler Rendered;
+
+        public void SetSource(object source, IReadOnlyDictionary<int, byte[]> universes)
+        {
+            lock (_sources)
+            {
+                if (universes == null || universes.Count == 0)
+                {
+                    _sources.Remove(source);
+                }
+                else
+                {
+                    _sources[source] = universes;
+                }
+            }
+        }
+
+        public IReadOnlyDictionary<int, byte[]> Merge(long timestamp)
+        {
+            var frame = new Dictionary<int, byte[]>();
+            lock (_sources)
+            {
+                foreach (var universe in _sources.Values.SelectMany(s => s))
+                {
+                    byte[] slots;
+                    if (!frame.TryGetValue(universe.Key, out slots))
+                    {
+                        frame[universe.Key] = slots = new byte[512];
+                    }
+                    for (int i = 0; i < Math.Min(universe.Value.Length, slots.Length); i++)
+                    {
+                        slots[i] = Math.Max(slots[i], universe.Value[i]);
+                    }
+                }
+            }
+            _dispatcher?.Dispatch(frame, timestamp);
+            Rendered?.Invoke(this, EventArgs.Empty);
+            return frame;
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using Torverex.Contracts.Internal.Rdm.Enum;
+using Torverex.Controllers.DeviceManagement;
+using Torverex.Controllers.Dmx;
+using Torverex.Devices.Configuration;
+using Torverex.Devices.DeviceManagement;
+using Torverex.Devices.ENet.Protocol;
+using Torverex.Devices.Interfaces;
+using Torverex.Devices.Interfaces.Dmx;
+using Torverex.Devices.Interfaces.Protocols.ENet.Topology;
+using Torverex.Devices.Interfaces.Rdm;
+using Torverex.Devices.Rdm.Model;
+using Torverex.DistributedData;
+using Xunit;
+
+namespace Sympholight.Tests.Protocols
+{
+    public class RdmShowTopologyTests
+    {
+        [Fact]
+        public void AControllerDeletedFromTheShowTakesItsDiscoveredFixturesAlong()
+        {
+            var pool = new InstanceRepositoryPool();
+            var configured = new ConfiguredDeviceRepository(pool, new FunctionRepository[0]);
+            var systemModel = new SystemModel();
+            var manager = new DevicesManager(systemModel, configured, new ManagedLiveDeviceRepository(pool, configured, new FunctionRepository[0]));
+            var type = ENetDeviceTypeMappings.FindSystemDeviceType(ENetDeviceType.DmxController, 0);
+            var deleted = systemModel.Create(type, Guid.NewGuid());
+            var kept = systemModel.Create(type, Guid.NewGuid());
+            using (var dmxInterfaces = new DmxInterfaceRepository(manager, new FunctionalInterfaceProvider(), new DiscardingDmxInReceiver()))
+            using (var rdm = new SympholightRdmManager(dmxInterfaces, new RdmModelManager()))
+            {
+                var model = rdm.ModelManager.RunTimeModel;
+                RdmModelElementId Fixture(Guid controller) =>
+                    new RdmModelElementId(controller, RdmModelElementTarget.DeviceRootElement) { PortId = 0, ManufacturerId = 0x4C55, DeviceId = 0x10 };
+                model.GetOrAddTopologyElement(Fixture(deleted.ID));
+                model.GetOrAddTopologyElement(Fixture(kept.ID));
+
+                var observer = new RdmShowTopologyObserver(systemModel, rdm);
+                observer.Activate();
+                systemModel.Delete(new[] { deleted });
+
+                Assert.Null(model.GetTopologyElement(Fixture(deleted.ID)));
+                Assert.Null(model.GetTopologyElement(new RdmModelElementId(deleted.ID, RdmModelElementTarget.Controller)));
+                Assert.NotNull(model.GetTopologyElement(Fixture(kept.ID)));
+            }
+        }
+    }
+}
