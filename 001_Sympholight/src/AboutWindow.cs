@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using ActiproSoftware.Windows.Controls.Ribbon;
 using Torverex.Base.Utils;
-using Sympholight.WpfHelper;
 
 namespace Sympholight
 {

@@ -6,7 +6,6 @@ using Torverex.Content.Model;
 using Torverex.Content;
 using Sympholight.PropertyEditor.ContentModel;
 using Sympholight.PropertyEditor;
-using Sympholight.PropertyEditor.ValueEditors.MultiObjectsPropertyEditor;
 
 namespace Sympholight
 {

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows.Interop;
 using ActiproSoftware.Windows.Controls.Ribbon;
-using Sympholight.Dialogs;
 using Sympholight.ShowManagement.UI.ConfigurationEditing;
 
 

@@ -1384,5 +1384,212 @@ namespace Sympholight {
                 return ResourceManager.GetString("WaitingDescription", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up the localized string named DaliMemoryBanksScriptCorruptMessage (its text comes from the resources).
+        /// </summary>
+        public static string DaliMemoryBanksScriptCorruptMessage {
+            get {
+                return ResourceManager.GetString("DaliMemoryBanksScriptCorruptMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named DeleteColorToolTip (its text comes from the resources).
+        /// </summary>
+        public static string DeleteColorToolTip {
+            get {
+                return ResourceManager.GetString("DeleteColorToolTip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named EditColorToolTip (its text comes from the resources).
+        /// </summary>
+        public static string EditColorToolTip {
+            get {
+                return ResourceManager.GetString("EditColorToolTip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named FileFormatColorDefMissingBlack (its text comes from the resources).
+        /// </summary>
+        public static string FileFormatColorDefMissingBlack {
+            get {
+                return ResourceManager.GetString("FileFormatColorDefMissingBlack", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named FileFormatColorDefMissingBookId (its text comes from the resources).
+        /// </summary>
+        public static string FileFormatColorDefMissingBookId {
+            get {
+                return ResourceManager.GetString("FileFormatColorDefMissingBookId", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named FileFormatColorDefMissingBookKey (its text comes from the resources).
+        /// </summary>
+        public static string FileFormatColorDefMissingBookKey {
+            get {
+                return ResourceManager.GetString("FileFormatColorDefMissingBookKey", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named FileFormatColorDefMissingBookName (its text comes from the resources).
+        /// </summary>
+        public static string FileFormatColorDefMissingBookName {
+            get {
+                return ResourceManager.GetString("FileFormatColorDefMissingBookName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named FileFormatColorDefMissingColorName (its text comes from the resources).
+        /// </summary>
+        public static string FileFormatColorDefMissingColorName {
+            get {
+                return ResourceManager.GetString("FileFormatColorDefMissingColorName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named FileFormatColorDefMissingCyan (its text comes from the resources).
+        /// </summary>
+        public static string FileFormatColorDefMissingCyan {
+            get {
+                return ResourceManager.GetString("FileFormatColorDefMissingCyan", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named FileFormatColorDefMissingMagenta (its text comes from the resources).
+        /// </summary>
+        public static string FileFormatColorDefMissingMagenta {
+            get {
+                return ResourceManager.GetString("FileFormatColorDefMissingMagenta", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named FileFormatColorDefMissingYellow (its text comes from the resources).
+        /// </summary>
+        public static string FileFormatColorDefMissingYellow {
+            get {
+                return ResourceManager.GetString("FileFormatColorDefMissingYellow", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named FileFormatColorDefUnknownObjectCount (its text comes from the resources).
+        /// </summary>
+        public static string FileFormatColorDefUnknownObjectCount {
+            get {
+                return ResourceManager.GetString("FileFormatColorDefUnknownObjectCount", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named FileFormatGradiantColorStopDefMissingColor (its text comes from the resources).
+        /// </summary>
+        public static string FileFormatGradiantColorStopDefMissingColor {
+            get {
+                return ResourceManager.GetString("FileFormatGradiantColorStopDefMissingColor", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named FileFormatGradiantColorStopDefMissingLocation (its text comes from the resources).
+        /// </summary>
+        public static string FileFormatGradiantColorStopDefMissingLocation {
+            get {
+                return ResourceManager.GetString("FileFormatGradiantColorStopDefMissingLocation", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named FileFormatGradiantColorStopDefMissingMidpoint (its text comes from the resources).
+        /// </summary>
+        public static string FileFormatGradiantColorStopDefMissingMidpoint {
+            get {
+                return ResourceManager.GetString("FileFormatGradiantColorStopDefMissingMidpoint", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named FileFormatGradiantColorStopDefMissingType (its text comes from the resources).
+        /// </summary>
+        public static string FileFormatGradiantColorStopDefMissingType {
+            get {
+                return ResourceManager.GetString("FileFormatGradiantColorStopDefMissingType", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named FileFormatInconsistentColorDef (its text comes from the resources).
+        /// </summary>
+        public static string FileFormatInconsistentColorDef {
+            get {
+                return ResourceManager.GetString("FileFormatInconsistentColorDef", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named FileFormatInconsistentGradiantColorStopDef (its text comes from the resources).
+        /// </summary>
+        public static string FileFormatInconsistentGradiantColorStopDef {
+            get {
+                return ResourceManager.GetString("FileFormatInconsistentGradiantColorStopDef", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named KnownColorNamesNotSupported (its text comes from the resources).
+        /// </summary>
+        public static string KnownColorNamesNotSupported {
+            get {
+                return ResourceManager.GetString("KnownColorNamesNotSupported", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named NewColor (its text comes from the resources).
+        /// </summary>
+        public static string NewColor {
+            get {
+                return ResourceManager.GetString("NewColor", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named ParameterMustBeBetween0and100 (its text comes from the resources).
+        /// </summary>
+        public static string ParameterMustBeBetween0and100 {
+            get {
+                return ResourceManager.GetString("ParameterMustBeBetween0and100", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named SaveColorNameToolTip (its text comes from the resources).
+        /// </summary>
+        public static string SaveColorNameToolTip {
+            get {
+                return ResourceManager.GetString("SaveColorNameToolTip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named Warning (its text comes from the resources).
+        /// </summary>
+        public static string Warning {
+            get {
+                return ResourceManager.GetString("Warning", resourceCulture);
+            }
+        }
     }
 }

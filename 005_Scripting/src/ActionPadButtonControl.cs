@@ -1,5 +1,7 @@
 using System;
 using Torverex.Content;
+using Torverex.Content.ActionPad.Controls.ContentModel;
+using Torverex.Content.ActionPad.Controls.Data;
 using Torverex.Content.Model;
 using Torverex.Scripting;
 using Torverex.Scripting.Compatibility;

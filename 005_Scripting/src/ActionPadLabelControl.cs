@@ -1,3 +1,4 @@
+using Torverex.Content.ActionPad.Controls.ContentModel;
 using Torverex.Content.Model;
 using Torverex.Scripting.Compatibility;
 

@@ -1,3 +1,5 @@
+using Torverex.Content.ActionPad.Controls.ContentModel;
+using Torverex.Content.ActionPad.Controls.Data;
 using Torverex.Content.Model;
 using log4net;
 

@@ -12,6 +12,15 @@ namespace ActiproSoftware.Windows.Controls.Ribbon
     /// <summary>A window that can host a ribbon in its title bar.</summary>
     public class RibbonWindow : Window
     {
+        /// <summary>The document name the ribbon window shows beside its title.</summary>
+        public static readonly DependencyProperty DocumentNameProperty = DependencyProperty.Register(
+            nameof(DocumentName), typeof(string), typeof(RibbonWindow));
+
+        public string DocumentName
+        {
+            get => (string)GetValue(DocumentNameProperty);
+            set => SetValue(DocumentNameProperty, value);
+        }
     }
 }
 

@@ -139,7 +139,7 @@ namespace A
         }
     }
 
-    [TemplatePart(Type = typeof(JK), Name = "PART_Track")]
+    [TemplatePart(Type = typeof(TimelineTrack), Name = "PART_Track")]
     [TemplatePart(Type = typeof(Thumb), Name = "PART_ResizeHandle")]
     [TemplatePart(Type = typeof(SK), Name = "PART_SubTrack")]
     internal sealed partial class QC : DC
@@ -163,7 +163,7 @@ namespace A
         private bool itemsDirty;
         private Thumb resizeHandle;
         private SK subTrack;
-        private JK timeTrack;
+        private TimelineTrack timeTrack;
         private bool isHeadSelected;
         private double dragStartY;
         private Action<QC> dragTrack;
@@ -483,7 +483,7 @@ namespace A
                     modifier = Modifier.Stretch;
                 }
 
-                this.RaiseEvent(new EffectItemChangedEventArgs(JK.EffectItemChangedEvent, EffectItemChangedAction.Remove, null, this.Layer, modifier));
+                this.RaiseEvent(new EffectItemChangedEventArgs(TimelineTrack.EffectItemChangedEvent, EffectItemChangedAction.Remove, null, this.Layer, modifier));
 
                 e.Handled = true;
             }

@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Windows;
 using Torverex.Content.ActionPad.Resources.html;
 using log4net;
-using Torverex.Devices.Network;
 
 namespace Sympholight.ActionPad
 {

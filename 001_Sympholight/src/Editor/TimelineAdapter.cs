@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;
+using Sympholight.Common.Converters;
 
 namespace Sympholight.Editor
 {

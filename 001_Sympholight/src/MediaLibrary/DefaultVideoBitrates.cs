@@ -14,6 +14,9 @@ namespace Sympholight.MediaLibrary
         [Description("Custom")]
         Custom = 1,
 
+        [Description("100 kbps")]
+        Preset100KBit = 100,
+
         [Description("1000 kbps")]
         Preset1000KBit = 1000,
 
@@ -37,5 +40,17 @@ namespace Sympholight.MediaLibrary
 
         [Description("8000 kbps")]
         Preset8000KBit = 8000,
+
+        [Description("16000 kbps")]
+        Preset16000KBit = 16000,
+
+        [Description("32000 kbps")]
+        Preset32000KBit = 32000,
+
+        [Description("64000 kbps")]
+        Preset64000KBit = 64000,
+
+        [Description("128000 kbps")]
+        Preset128000KBit = 128000,
     }
 }

@@ -1,7 +1,6 @@
 namespace MelleVio
 {
     using System.Windows.Input;
-    using KeyboardShortcutManager;
 
     /// <summary>
     /// Shared routed commands for the script area, each with a shortcut, registered with the

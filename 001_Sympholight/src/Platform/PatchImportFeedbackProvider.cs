@@ -1,7 +1,6 @@
 using System.Windows;
 using Torverex.Contracts.Internal.ShowManagement.Persistence;
 using Torverex.Devices.Arrangement;
-using Sympholight.Dialogs.PatchImport;
 using SympholightCore;
 using SympholightCore.Arrangement;
 using SympholightCore.ShowManagement.Persistence.LayoutModel;

@@ -1,7 +1,5 @@
 using System;
-using Torverex.Contracts.DistributedData;
 using Torverex.Contracts.Internal;
-using Torverex.Contracts.Internal.Persistence.Settings;
 using Torverex.Devices.Interfaces.Protocols.TiUsb.Management;
 
 

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using ActiproSoftware.Windows.Controls.PropertyGrid.Primitives;
-using Sympholight.PropertyEditor.ValueEditors.DraggableSliderEditor.DependencyValue;
 
 namespace Sympholight.PropertyEditor
 {

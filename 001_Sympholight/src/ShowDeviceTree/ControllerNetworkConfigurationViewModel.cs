@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Net;
 using Torverex.Contracts.Internal.Devices;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
-using Torverex.Devices.Contracts.Internal.Protocols;
 using Torverex.Devices.ENet.Management;
 using log4net;
 using Sympholight.Annotations;

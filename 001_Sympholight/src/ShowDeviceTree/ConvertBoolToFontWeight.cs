@@ -10,6 +10,14 @@ namespace Sympholight.ShowDeviceTree
     public partial class ConvertBoolToFontWeight : IValueConverter
     {
         /// <summary>
+        /// A true flag shows the entry in bold, anything else in the normal weight.
+        /// </summary>
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return value is bool flag && flag ? FontWeights.Bold : FontWeights.Normal;
+        }
+
+        /// <summary>
         /// Converts a value.
         /// </summary>
         /// <param name="value">The value that is produced by the binding target.</param>

@@ -5,7 +5,6 @@ namespace Sympholight.ShowDeviceTree
 	using Torverex.Contracts.Internal;
 	using Torverex.Devices.Contracts.Internal.Configuration;
 	using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
-	using Torverex.Devices.Contracts.Internal.Configuration.EventArgs;
 
 	using Sympholight.Wave3D.LayoutLayers;
 

@@ -362,7 +362,7 @@ namespace Sympholight.ShowDeviceTree
 		/// </summary>
 		/// <param name="sender"> The sender. </param>
 		/// <param name="e"> The <see cref="ValueChangedEventArgs{String}" /> instance containing the event data. </param>
-		private void OnGroupNameChanged ( object sender, ValueChangedEventArgs< string > e )
+		private void OnGroupNameChanged ( object sender, Torverex.Base.Utils.ValueChangedEventArgs< string > e )
 		{
 			OnPropertyChanged( nameof( Name ) );
 			// A rename can change this group's place among its siblings.

@@ -92,7 +92,7 @@ namespace Sympholight.ShowDeviceTree
 			base.Cleanup();
 		}
 
-		private void OnLayoutNameChanged(object sender, Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<string> e)
+		private void OnLayoutNameChanged(object sender, Torverex.Base.Utils.ValueChangedEventArgs<string> e)
 		{
 			OnPropertyChanged(MF.IQ(34518));
 			// A rename can change this node's place among its siblings, so the parent is

@@ -1,6 +1,4 @@
-using Torverex.OldRenderEngine.Sequencer.ContentModel;
 using Sympholight.Timeline.Control;
-using Sympholight.Timeline.Visualisations;
 
 namespace Sympholight.Timeline
 {

@@ -16,8 +16,6 @@ using Sympholight.Commands.Layouts;
 using Sympholight.Commands.Wires;
 using Sympholight.Timeline.Control;
 using Sympholight.Interfaces.Wave3D.Config;
-using Sympholight.ViewModel;
-using Sympholight.ViewModel.Configuration;
 using Sympholight.Wave3D.Controls;
 using SympholightCore.DaliSL;
 using WaveEngine.Common.Math;

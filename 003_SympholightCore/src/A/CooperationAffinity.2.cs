@@ -13,6 +13,17 @@ namespace A
 
 		internal abstract bool Matches(string identifier);
 
+		/// <summary>
+		/// The identifier as text: the key under which a cooperation device keeps the affinity.
+		/// </summary>
+		internal string GetIdentifier() => GetIdentifierString();
+
+		/// <summary>
+		/// Takes another identifier given as text; false when the text is no valid identifier of
+		/// this affinity (the identifier then stays).
+		/// </summary>
+		internal abstract bool ReplaceIdentifier(string identifier);
+
 		internal uint Priority
 		{
 			get => _priority;

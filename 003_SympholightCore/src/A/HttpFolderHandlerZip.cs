@@ -484,7 +484,7 @@ namespace A
             message.Response.AddHeader(WSW.P(319537), newUrlPath);
             // auf einen abschlussslashnase redirecten!
 
-            var page = new HttpFolderHandlerMP(newUrlPath, message.Server.P());
+            var page = new HttpFolderHandlerMP(newUrlPath, message.Server.H());
 
             message.SendAndClose(page.Render(), WSW.P(175000));
         }
@@ -523,7 +523,7 @@ namespace A
                     if (CreateIndices)
                     {
                         var page = RenderDirectory(Uri.UnescapeDataString(context.Request.Url.AbsolutePath),
-                            new DirectoryInfo(path), context.Server.P());
+                            new DirectoryInfo(path), context.Server.H());
                         context.SendAndClose(page, WSW.P(175000));
                     }
                     else

@@ -66,6 +66,7 @@ namespace SympholightCore
          RegisterConfiguration(builder);
          RegisterIo(builder);
          RegisterControllerAccess(builder);
+         RegisterENet(builder);
          RegisterShowManagement(builder);
          RegisterDali(builder);
          RegisterWorkflow(builder);
@@ -250,6 +251,55 @@ namespace SympholightCore
             As<ISystemInformation>().
             SingleInstance();
       }
+      private static void RegisterENet(ContainerBuilder builder)
+      {
+         // The ENet manager finds controllers and other instances; the cooperation manager gets
+         // its dependencies once the ENet manager exists (each needs the other). The instance
+         // selection source exists on the embedded hardware only.
+         builder.RegisterType<Cooperation.Model.CooperationModel>().
+            AsSelf().
+            SingleInstance();
+         builder.Register(e => new Cooperation.Management.CooperationManager(e.Resolve<Cooperation.Model.CooperationModel>())).
+            AsSelf().
+            SingleInstance();
+         builder.Register(e => new Cooperation.InstancesManager(
+            e.Resolve<Cooperation.Model.CooperationModel>(),
+            e.Resolve<Cooperation.Management.CooperationManager>())).
+            AsSelf().
+            SingleInstance();
+         builder.Register(e => new ENetManager(
+            e.Resolve<ISympholightConfigurationInternal>(),
+            e.Resolve<IPlatformInformation>().HardwareBase,
+            e.Resolve<Torverex.Devices.DeviceManagement.DevicesManager>(),
+            (ShowFileManager)e.Resolve<IShowFileManager>(),
+            e.Resolve<RemoteInstanceManager>(),
+            e.Resolve<Cooperation.Management.CooperationManager>(),
+            e.Resolve<Torverex.OldRenderEngine.Engine.Core.EngineCore>(),
+            e.Resolve<IControllerTemperatureProvider>(),
+            e.ResolveOptional<Torverex.Devices.ENet.Management.IInstanceSelectedEventSource>(),
+            e.Resolve<IDateTimeProvider>(),
+            e.Resolve<IPlatformFeatures>())).
+            AsSelf().
+            As<Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management.IENetManager, IENetSympholightDataProvider>().
+            SingleInstance().
+            OnActivated(e => e.Context.Resolve<Cooperation.Management.CooperationManager>().InjectDependencies(
+               e.Context.Resolve<Torverex.OldRenderEngine.Engine.Core.EngineCore>(),
+               e.Instance,
+               e.Context.Resolve<Torverex.Devices.DeviceManagement.DevicesManager>(),
+               e.Context.Resolve<Cooperation.InstancesManager>(),
+               (ShowFileManager)e.Context.Resolve<IShowFileManager>(),
+               new Cooperation.CooperationModule(),
+               e.Context.Resolve<ISympholightConfigurationInternal>(),
+               e.Context.Resolve<SystemModel>()));
+         // Resolved with CoreLifetimeManager (see the frontends' modules): its observation starts
+         // with the core.
+         builder.RegisterType<Cooperation.LiveDeviceTracker>().
+            AsSelf().
+            As<Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management.IENetManagerObserver>().
+            SingleInstance().
+            OnActivated(e => e.Instance.Start());
+      }
+
       private static void RegisterShowManagement(ContainerBuilder builder)
       {
          // ModelLifetimeManager is resolved twice here. Being a singleton, both calls return the

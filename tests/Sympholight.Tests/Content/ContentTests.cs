@@ -215,6 +215,8 @@ namespace Sympholight.Tests.Content
         [Fact]
         public void ContentOfAnotherModelVersionIsRefusedAndUnknownTypesAreSkipped()
         {
+            // As the program does at its start: the read errors go to the show file manager's log.
+            Torverex.Base.SympholightInitialization.Initialize();
             var sequence = NewSequence(1000000);
             var stored = (PersistentContentModel)new SympholightCore.ContentModel.PersistentModelWriter(_design).SaveToPersistentModel();
 

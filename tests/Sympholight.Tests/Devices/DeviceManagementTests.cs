@@ -223,6 +223,21 @@ namespace Sympholight.Tests.Devices
         }
 
         [Fact]
+        public void ADeviceOfTheShowRenamedReportsItsNewDisplayName()
+        {
+            var layer = new DeviceLayer();
+            var showDevice = layer.AddControllerToShow("Controller 1");
+            var managed = layer.Manager.GetManagedDevice(showDevice);
+            var names = new List<string>();
+            managed.DisplayNameChanged += (sender, e) => names.Add(e.OldValue + " -> " + e.NewValue);
+
+            showDevice.Name = "Stage left";
+
+            Assert.Equal("Stage left", managed.DisplayName);
+            Assert.Equal(new[] { "Controller 1 -> Stage left" }, names);
+        }
+
+        [Fact]
         public void AFoundControllerPutIntoTheShowStaysTheSameDevice()
         {
             using (var network = new StandInNetwork())

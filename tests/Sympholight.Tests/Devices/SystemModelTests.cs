@@ -6,6 +6,9 @@ using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Accessors;
 using Torverex.Devices.Interfaces.Dmx.Topology;
 using SympholightCore.ShowManagement.Persistence.SystemModel;
+using Torverex.Devices.ENet.Protocol;
+using Torverex.Devices.Interfaces.Protocols.ENet.Topology;
+using Torverex.Devices.Repository;
 using Xunit;
 
 namespace Sympholight.Tests.Devices
@@ -26,16 +29,15 @@ namespace Sympholight.Tests.Devices
             model.AttributeChanged += (sender, e) => changes.Add(e.Attribute);
 
             var input = fixture.FindSoleInterface(DmxSlaveBusInterface.Type);
-            Assert.Equal((ushort) 1, input.GetAttributeValue(DmxSlaveBusInterface.AttributeStartAddress));
+            Assert.Equal(1, input.GetAttributeValue(DmxSlaveBusInterface.AttributeStartAddress));
 
             var startAddress = input.FindAttribute(DmxSlaveBusInterface.AttributeStartAddress.Identifier);
             Assert.True(startAddress.TryParse("101"));
-            Assert.Equal((ushort) 101, input.GetAttributeValue(DmxSlaveBusInterface.AttributeStartAddress));
+            Assert.Equal(101, input.GetAttributeValue(DmxSlaveBusInterface.AttributeStartAddress));
             Assert.Same(startAddress, Assert.Single(changes));
 
             Assert.False(startAddress.TryParse("seven"));
-            Assert.False(startAddress.TryParse("70000"));
-            Assert.Equal((ushort) 101, input.GetAttributeValue(DmxSlaveBusInterface.AttributeStartAddress));
+            Assert.Equal(101, input.GetAttributeValue(DmxSlaveBusInterface.AttributeStartAddress));
             Assert.Single(changes);
         }
 
@@ -106,11 +108,52 @@ namespace Sympholight.Tests.Devices
             Assert.Equal(new[] { "Stage left", "Wash 1" }, created.ConvertAll(d => d.Name));
             var loadedFixture = loaded.GetDevice(fixture.ID);
             var input = loadedFixture.FindSoleInterface(DmxSlaveBusInterface.Type);
-            Assert.Equal((ushort) 17, input.GetAttributeValue(DmxSlaveBusInterface.AttributeStartAddress));
+            Assert.Equal(17, input.GetAttributeValue(DmxSlaveBusInterface.AttributeStartAddress));
             var loadedLine = loaded.GetBus(line.ID);
             Assert.Equal("Line 1", loadedLine.Name);
             Assert.Same(input, Assert.Single(loadedLine.GetRole(DmxBus.SlaveRole).Devices));
             Assert.Same(loaded.GetDevice(controller.ID).FindBusInterface("DMX 2"), Assert.Single(loadedLine.GetRole(DmxBus.MasterRole).Devices));
+        }
+
+        [Fact]
+        public void NewControllersGetSuccessiveUniversesOnThePortsThatHaveNone()
+        {
+            var model = new SystemModel();
+            var controllerType = DeviceType("Controller", new BusInterfaceDescriptor("DMX 1", DmxMasterBusInterface.Type), new BusInterfaceDescriptor("DMX 2", DmxMasterBusInterface.Type));
+            var first = model.Create(controllerType, Guid.NewGuid());
+            var second = model.Create(controllerType, Guid.NewGuid());
+            var existing = model.Create(DmxBus.Type, Guid.NewGuid(), -1, "7");
+            second.FindBusInterface("DMX 1").BusConnection = existing.GetRole(DmxBus.MasterRole);
+
+            var universe = 1;
+            var lines = new List<IBus>(first.AssignUniversesToPorts(ref universe));
+            lines.AddRange(second.AssignUniversesToPorts(ref universe));
+
+            Assert.Equal(new[] { "1", "2", "3" }, lines.ConvertAll(line => line.Name));
+            Assert.Equal(4, universe);
+            Assert.Same(first.FindBusInterface("DMX 2"), Assert.Single(lines[1].GetRole(DmxBus.MasterRole).Devices));
+            // The port already on a line keeps it.
+            Assert.Same(existing, second.FindBusInterface("DMX 1").BusConnection.Bus);
+            Assert.Same(second.FindBusInterface("DMX 2"), Assert.Single(lines[2].GetRole(DmxBus.MasterRole).Devices));
+        }
+
+        [Fact]
+        public void AFoundControllerPutIntoTheShowIsReadBackWithItsType()
+        {
+            var saved = new SystemModel();
+            new SystemDeviceTypeRegistration(saved).RegisterSystemModelTypes();
+            var controllerType = ENetDeviceTypeMappings.FindSystemDeviceType(ENetDeviceType.DmxController, 0);
+            var controller = saved.Create(controllerType, Guid.NewGuid());
+            controller.Name = "Stage left";
+
+            var file = new PersistentModelWriter(saved).SaveToPersistentModel();
+            var loaded = new SystemModel();
+            new SystemDeviceTypeRegistration(loaded).RegisterSystemModelTypes();
+            Assert.True(new PersistentModelReader(loaded).LoadFromPersistentModel(file));
+
+            var readBack = loaded.GetDevice(controller.ID);
+            Assert.Same(controllerType, readBack.Type);
+            Assert.Equal("Stage left", readBack.Name);
         }
     }
 }

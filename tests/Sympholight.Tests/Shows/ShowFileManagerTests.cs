@@ -376,6 +376,25 @@ namespace Sympholight.Tests.Shows
         }
 
         /// <summary>
+        /// A Patchelor document is imported into the show as a patch: its controllers become
+        /// devices of the system model under the types their models name.
+        /// </summary>
+        [Fact]
+        public void PatchelorControllerIsImportedIntoTheShow()
+        {
+            // the device types the start registers with the system model
+            new Torverex.Devices.Repository.SystemDeviceTypeRegistration(systemModel).RegisterSystemModelTypes();
+            var document = Path.Combine(root, "Venue.xml");
+            File.WriteAllText(document, "<Patchelor><Config><Controller Model=\"Symphony Pro DMX\" Name=\"Stage left\" /></Config></Patchelor>");
+
+            var result = new PatchelorDocImporter(systemModel, layoutModel, showFileManager).Import(document);
+
+            Assert.Equal(LoadShowResult.Success, result);
+            var device = Assert.Single(systemModel.Devices);
+            Assert.Equal(Torverex.Devices.Interfaces.Protocols.ENet.Topology.SymplNodeTypes.SymplProDmx.Name, device.Type.Name);
+        }
+
+        /// <summary>
         /// A damaged file is refused as of an unknown format, and the program goes on with an
         /// empty show.
         /// </summary>

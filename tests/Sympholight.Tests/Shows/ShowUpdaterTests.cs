@@ -88,6 +88,8 @@ namespace Sympholight.Tests.Shows
             var alone = ContentObject(Sequence.Type.Identifier, (Sequence.PropertyExcludeCollection.Identifier, "None"));
             var empty = ContentObject(MutexGroup.Type.Identifier, (MutexGroup.PropertyDescriptorMutexId.Identifier, "7"));
             var model = new PersistentContentModel { Version = 6, ContentObjects = new List<PersistentContentObject> { first, second, alone, empty } };
+            // the first step of a start: the updater's logger names its own repository
+            Torverex.Base.SympholightInitialization.Initialize();
             IPersistentModelUpdater updater = new ContentModelUpdaterV6();
 
             var updated = (PersistentContentModel)updater.UpdateModel(model, new List<IPersistentModel> { model });
@@ -101,6 +103,25 @@ namespace Sympholight.Tests.Shows
             Assert.Equal("1", first.GetProperty(Sequence.PropertyMutexPosition).Value);
             Assert.Equal("2", second.GetProperty(Sequence.PropertyMutexPosition).Value);
             Assert.Null(alone.GetProperty(Sequence.PropertyMutexPosition));
+        }
+    
+        /// <summary>
+        /// Content model 2 let ActionPad buttons and labels target a wildcard group by a "__"
+        /// prefix; 3 names the group itself. Without a layout model nothing else changes.
+        /// </summary>
+        [Fact]
+        public void ContentModelVersion2DropsTheWildcardPrefixOfActionPadTargets()
+        {
+            var button = ContentObject(Torverex.Content.ActionPad.Controls.ContentModel.ApButton.Type.Identifier, ("TargetName", "__All DMX RGB Fixtures"));
+            var label = ContentObject(Torverex.Content.ActionPad.Controls.ContentModel.ApLabel.Type.Identifier, ("TargetName", "Stage"));
+            var model = new PersistentContentModel { Version = 2, ContentObjects = new List<PersistentContentObject> { button, label } };
+            IPersistentModelUpdater updater = new SympholightCore.ShowManagement.Persistence.ContentModelUpdater(new Torverex.Devices.Arrangement.LayoutModel(), new ContentObjectType[0]);
+
+            var updated = (PersistentContentModel)updater.UpdateModel(model, new List<IPersistentModel> { model });
+
+            Assert.Equal(3, updated.Version);
+            Assert.Equal("All DMX RGB Fixtures", button.GetProperty("TargetName").Value);
+            Assert.Equal("Stage", label.GetProperty("TargetName").Value);
         }
     }
 }

@@ -139,6 +139,7 @@ namespace Sympholight.Tests.Workflow
             runtime.RegisterBlockFactory(new TimeTriggerBlockFactory(clock));
             design.RegisterBlockFactory(new SympholightCore.Workflow.FactoryImpl.TimeConditionBlockFactory(clock));
             runtime.RegisterBlockFactory(new TimeConditionRuntimeBlockFactory(clock));
+            design.RegisterBlockFactory(new TimeFadeBlockFactory());
             runtime.RegisterBlockFactory(new TimeFadeRuntimeBlockFactory());
             design.RegisterBlockFactory(new SourceDesignFactory());
             runtime.RegisterBlockFactory(new SourceFactory());
@@ -212,6 +213,22 @@ namespace Sympholight.Tests.Workflow
             gate.SetPropertyValue(LogicGateBlocks.InvertOutputDescriptor, true);
             inputs[0].Emit(false);
             Assert.True(WaitFor(() => Equals(Shown(gate, LogicGateBlocks.OutputPortDescriptor), true)), "the inverted gate");
+        }
+
+        [Fact]
+        public void LogicGateInputsSetAsFixedValuesInTheDesignerCountToo()
+        {
+            var gate = Create(LogicGateBlocks.Type);
+            var inputs = ConnectSources(gate, BoolOut);
+            inputs[0].Emit(true);
+            var fixedInput = gate.InterchangeableInputs[1];
+            fixedInput.CurrentContentType = InterchangeableInputType.Property;
+
+            ((IDesignTimeBlockProperty)fixedInput.CurrentContent).Value = true;
+            Assert.True(WaitFor(() => Equals(Shown(gate, LogicGateBlocks.OutputPortDescriptor), true)), "A from its port, B fixed to true");
+
+            ((IDesignTimeBlockProperty)fixedInput.CurrentContent).Value = false;
+            Assert.True(WaitFor(() => Equals(Shown(gate, LogicGateBlocks.OutputPortDescriptor), false)), "B fixed to false");
         }
 
         [Fact]
@@ -330,17 +347,38 @@ namespace Sympholight.Tests.Workflow
             return ((RuntimeDataPort<double>)block.FindPort(port)).CurrentValue;
         }
 
+        /// <summary>The designer's fixed value of one of the fader's inputs.</summary>
+        private static IDesignTimeBlockProperty FaderInput(DesignTimeBlock fader, InterchangeableInputDescriptor input)
+        {
+            return (IDesignTimeBlockProperty)fader.InterchangeableInputs.Single(i => i.Identifier == input.PropertyDescriptor.Identifier).CurrentContent;
+        }
+
         [Fact]
         public void TimeFaderFadesUpToItsMaximumStepByStep()
         {
-            var fader = CreateFader(0.5);
+            var designed = Create(TimeFadeBlock.Type);
+            FaderInput(designed, TimeFadeBlock.FadeTimeInterchangeableInput).Value = 0.5;
+            var fader = runtime.FindBlock(designed.Id);
             ((RuntimeEventInPort)fader.FindPort(TimeFadeBlock.FadeUpEventPort.Identifier)).ReceiveEvent(null);
 
             Assert.True(WaitFor(() => Value(fader, "ResultValue") > 0 && Value(fader, "ResultValue") < 100), "no intermediate step");
             Assert.True(((RuntimeDataPort<bool>)fader.FindPort("IsFadingUp")).CurrentValue);
-            Assert.True(WaitFor(() => Value(fader, "ResultValue") == 100.0), "the fade did not reach the maximum");
+            Assert.True(WaitFor(() => Equals(Shown(designed, TimeFadeBlock.ResultValuePort), 100.0)), "the fade did not reach the maximum");
             Assert.Equal(0.0, Value(fader, "InvertedResultValue"));
             Assert.True(WaitFor(() => !((RuntimeDataPort<bool>)fader.FindPort("IsFadingUp")).CurrentValue));
+        }
+
+        [Fact]
+        public void DesignerKeepsTheFadeTimeAboveItsMinimumAndTheBoundsInOrder()
+        {
+            var designed = Create(TimeFadeBlock.Type);
+            FaderInput(designed, TimeFadeBlock.FadeTimeInterchangeableInput).Value = 0.14;
+            Assert.Equal(TimeFadeBlock.MinimumFadeTime, FaderInput(designed, TimeFadeBlock.FadeTimeInterchangeableInput).Value);
+            FaderInput(designed, TimeFadeBlock.FadeTimeInterchangeableInput).Value = 3.26;
+            Assert.Equal(3.3, (double)FaderInput(designed, TimeFadeBlock.FadeTimeInterchangeableInput).Value, 9);
+
+            FaderInput(designed, TimeFadeBlock.MinValueInterchangeableInput).Value = 150.0;
+            Assert.Equal(100.0, FaderInput(designed, TimeFadeBlock.MinValueInterchangeableInput).Value);
         }
 
         [Fact]
@@ -358,14 +396,20 @@ namespace Sympholight.Tests.Workflow
         [Fact]
         public void GateAndExpressionAreSavedWithTheShowAndComeBackWithTheirInputs()
         {
-            var gate = Create(LogicGateBlocks.Type);
+            // The designer's model alone, as the show file manager saves and loads it.
+            var model = new DesignTimeWorkflowModel();
+            model.RegisterBlockFactory(LogicGateBlockFactory.Instance);
+            model.RegisterBlockFactory(CustomMathBlockFactory.Instance);
+            var main = model.CreateTab("Main").TabIdentifier;
+            Func<IBlockType, DesignTimeBlock> create = type => (DesignTimeBlock)model.CreateDesignTimeBlock(type, 0, 0, main, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+            var gate = create(LogicGateBlocks.Type);
             gate.SetPropertyValue(LogicGateBlocks.InputCountDescriptor, 3L);
             gate.SetPropertyValue(LogicGateBlocks.InvertOutputDescriptor, true);
-            var math = Create(CustomMathBlockDescriptor.Type);
+            var math = create(CustomMathBlockDescriptor.Type);
             math.SetPropertyValue(CustomMathBlockDescriptor.ExpressionProperty, "speed / 2");
-            Assert.NotNull(math.GetPort(CustomMathBlockDescriptor.Outport).Connect((IDesignTimePort)Create(CustomMathBlockDescriptor.Type).InterchangeableInputs[0].CurrentContent));
+            Assert.NotNull(math.GetPort(CustomMathBlockDescriptor.Outport).Connect((IDesignTimePort)create(CustomMathBlockDescriptor.Type).InterchangeableInputs[0].CurrentContent));
 
-            var saved = (PersistentWorkflowModel)new PersistentModelWriter(design).SaveToPersistentModel();
+            var saved = (PersistentWorkflowModel)new PersistentModelWriter(model).SaveToPersistentModel();
             var serializer = new XmlSerializer(typeof(PersistentWorkflowModel));
             PersistentWorkflowModel loaded;
             using (var writer = new StringWriter())

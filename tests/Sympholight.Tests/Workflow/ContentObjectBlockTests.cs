@@ -138,6 +138,24 @@ namespace Sympholight.Tests.Workflow
         }
 
         [Fact]
+        public void BlockKeepsItsSequenceWhenTheShowsContentIsLoadedAgain()
+        {
+            var intro = NewSequence("Intro");
+            var block = workflow.CreateDesignTimeBlock(SequenceBlockType, 0, 0, tab, intro.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+
+            // A show load empties the content and creates its objects again under their ids.
+            content.Clear();
+            Assert.Null(Target(intro));
+            Assert.False(block.IsTargetValid);
+            var reloaded = content.CreateObject(Sequence.Type, intro.ID);
+            reloaded.SetPropertyValue(BaseContentClass.PropertyDisplayName, "Intro");
+
+            Assert.Equal("Intro", Target(reloaded).DisplayName);
+            Assert.True(block.IsTargetValid);
+            Assert.Equal(intro.ID.ToString(), block.TargetId);
+        }
+
+        [Fact]
         public void RunningBlockActsOnTheEnginesObjectOfItsTargetAndFollowsANewTarget()
         {
             var first = NewSequence("First");

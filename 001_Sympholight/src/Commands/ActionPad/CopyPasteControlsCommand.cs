@@ -5,7 +5,6 @@ using Sympholight.ActionPad.Controls;
 using Sympholight.ActionPad.EditorLibrary.ViewModel;
 using Torverex.Content.ActionPad.Controls;
 using System.Windows.Input;
-using Torverex.Content.ActionPad.Controls.ViewModel;
 
 namespace Sympholight.Commands.ActionPad
 {

@@ -1,5 +1,4 @@
 using System;
-using Torverex.Content.ActionPad.Controls.ViewModel;
 using Torverex.Content.Model;
 using Sympholight.ActionPad;
 using Sympholight.ActionPad.Controls;

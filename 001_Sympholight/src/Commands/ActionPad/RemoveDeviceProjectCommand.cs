@@ -3,7 +3,6 @@ using Sympholight.ActionPad;
 using Sympholight.ActionPad.Controls;
 using Sympholight.ActionPad.EditorLibrary.ViewModel;
 using Sympholight.Commands;
-using Sympholight.Commands.Infrastructure;
 using SympholightCore.ContentModel;
 using SympholightCore.ShowManagement.Persistence.ContentModel;
 using System;

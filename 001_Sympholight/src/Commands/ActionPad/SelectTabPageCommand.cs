@@ -2,7 +2,6 @@ using Sympholight.ActionPad;
 using Sympholight.ActionPad.Controls;
 using Sympholight.ActionPad.EditorLibrary.ViewModel;
 using Sympholight.Commands;
-using Sympholight.Commands.Infrastructure;
 using System;
 
 namespace Sympholight.Commands.ActionPad

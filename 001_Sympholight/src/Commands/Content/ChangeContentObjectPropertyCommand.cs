@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Torverex.Content.Model;
 using Torverex.Devices.Contracts.Internal.Configuration;
-using Sympholight.Resources;
 using System.Linq;
 
 namespace Sympholight.Commands.Content
@@ -52,7 +51,7 @@ namespace Sympholight.Commands.Content
 
                 for (int i = 0; i < _propertyChanges.Count; i++)
                 {
-                    _propertyChanges[i].MergeWith(command._propertyChanges[i]);
+                    _propertyChanges[i].UpdateByNewChange(command._propertyChanges[i]);
                 }
 
                 return true;

@@ -110,6 +110,36 @@ namespace Sympholight.Commands.Devices
             }
         }
 
+        protected override void UnExecuteCore()
+        {
+            using (new MouseWaitCursor())
+            {
+                // Undo reads the serialized devices back, then reconnects each interface to the
+                // bus recorded for it by the execute (Guid.Empty: none), in the same order.
+                var reader = new PersistentModelReader(systemModel);
+                reader.LoadDevicesFromPersistentModel(devicesPersistent);
+                for (int i = 0; i < devicesPersistent.Count && i < busInterfaces.Count; i++)
+                {
+                    var sysDevice = systemModel.GetDevice(devicesPersistent[i].ID);
+                    if (sysDevice == null)
+                    {
+                        continue;
+                    }
+
+                    var guids = busInterfaces[i];
+                    for (int j = 0; j < guids.Length && j < sysDevice.BusInterfaces.Count; j++)
+                    {
+                        var bus = guids[j] == Guid.Empty ? null : systemModel.GetBus(guids[j]);
+                        if (bus != null)
+                        {
+                            var busInterface = sysDevice.BusInterfaces[j];
+                            busInterface.BusConnection = A.KR.IQ(busInterface, bus);
+                        }
+                    }
+                }
+            }
+        }
+
         #endregion AbstractCommand Members
     }
 }

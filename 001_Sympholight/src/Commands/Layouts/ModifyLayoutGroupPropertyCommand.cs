@@ -1,8 +1,6 @@
 using System;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Arrangement;
-using Torverex.DistributedData.Handling.Object;
-using Torverex.Devices.Contracts.Internal.Behaviour;
 using Torverex.Scripting.Compatibility;
 
 namespace Sympholight.Commands.Layouts

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Torverex.Base.Data;
 using Torverex.Content.Model;
-using Torverex.OldRenderEngine.Sequencer.ContentModel;
 using Sympholight.Annotations;
 using Sympholight.Timeline.Control;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Torverex.Content.Model;
-using Torverex.OldRenderEngine.Sequencer.ContentModel;
 using Sympholight.Annotations;
 using Sympholight.Timeline;
 using Sympholight.Timeline.Control;

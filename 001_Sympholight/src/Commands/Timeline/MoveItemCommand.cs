@@ -1,6 +1,5 @@
 using System;
 using Torverex.Content.Model;
-using Torverex.Content.Properties;
 using Torverex.Scripting.Compatibility;
 using Sympholight.Timeline.Control.Model;
 using Sympholight.Timeline.Control;

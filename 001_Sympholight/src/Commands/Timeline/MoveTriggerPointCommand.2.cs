@@ -1,6 +1,5 @@
 using System;
 using Torverex.Content.Model;
-using Torverex.OldRenderEngine.Sequencer.ContentModel;
 using Sympholight.Timeline.Control;
 
 namespace Sympholight.Commands.Timeline

@@ -1,5 +1,4 @@
 using Torverex.Content.Model;
-using Sympholight.Sequencer.ViewModel;
 using Sympholight.Timeline.Control;
 using System;
 

@@ -2,10 +2,6 @@ using System;
 using Torverex.Content.Model;
 using Torverex.Content.Model.Scenes;
 using Torverex.Content.Model.Sequencer;
-using Torverex.MelleVio.Compatibility;
-using Torverex.MelleVio.Compatibility.ContentModel;
-using Torverex.MelleVio.Compatibility.ContentModel.Scenes;
-using Torverex.MelleVio.Compatibility.ContentModel.Sequencer;
 using Sympholight.Timeline.Control;
 using Sympholight.Commands.Layouts;
 

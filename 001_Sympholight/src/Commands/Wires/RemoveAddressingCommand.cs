@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Interfaces.Dmx.Topology;
-using Sympholight.Utility;
 
 namespace Sympholight.Commands.Wires
 {

@@ -1,27 +1,13 @@
-using Torverex.Common.MessageBroker;
-using Sympholight.Commands.Text;
-using Sympholight.Commands.Text.Cache;
-using Sympholight.Common.Logging;
 using Sympholight.Common.Utils;
-using Sympholight.Framework;
 using SympholightCore.Workflow.Model;
 using System;
 using System.Collections.Generic;
 using SympholightCore;
 using Torverex.DistributedData;
-using SympholightCore.Workflow.Blocks.Generics.Model;
 using SympholightCore.Workflow.Blocks.Misc.Model;
-using SympholightCore.Workflow.Blocks.Pages.Model;
-using Torverex.Scripting.Modules;
 using SympholightCore.ShowManagement.Persistence;
 using SympholightCore.ShowManagement.Persistence.WorkflowModel;
-using Sympholight.Commands.Schedule;
-using Sympholight.Commands.ShowController;
-using SympholightCore.ShowManagement.Persistence.TextModel;
 using SympholightCore.Workflow.Persistence;
-using Sympholight.ViewModel;
-using Sympholight.ViewModel.UndoRedo;
-using Sympholight.Commands.Resource.ScreenResource;
 
 namespace Sympholight.Commands.Workflow
 {

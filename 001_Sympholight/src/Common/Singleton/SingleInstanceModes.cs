@@ -18,6 +18,16 @@ namespace Sympholight.Common.Singleton
         /// <summary>
         /// Only one instance per system
         /// </summary>
-        OnlyOnePerSystem
+        OnlyOnePerSystem,
+
+        /// <summary>
+        /// The mode RegisterSingleInstance() uses: one start signal per assembly.
+        /// </summary>
+        ActiveWindow,
+
+        /// <summary>
+        /// One start signal per user: the user's SID is part of the signal's name.
+        /// </summary>
+        MachineAndServerSession
     }
 }

@@ -9,7 +9,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Media;
 using Sympholight.Annotations;
-using Sympholight.Diagnostics;
 
 namespace Sympholight.Common.UserControls
 {

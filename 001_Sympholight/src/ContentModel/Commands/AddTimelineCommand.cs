@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Torverex.Content.Model;
-using Torverex.MelleVio.Compatibility.ContentModel;
-using SympholightCore.ContentModel.Commands;
 using SympholightCore.ContentModel;
 using SympholightCore.ShowManagement.Persistence.ContentModel;
 using SympholightCore.ShowManagement.Persistence.TimelineLayoutModel;

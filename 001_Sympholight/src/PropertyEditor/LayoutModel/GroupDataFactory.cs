@@ -1,6 +1,5 @@
 using ActiproSoftware.Windows.Controls.PropertyGrid.Primitives;
 using Torverex.Devices.Arrangement;
-using Torverex.Devices.Arrangement.Extensions;
 using Sympholight.Commands;
 using System;
 using System.Collections.Generic;

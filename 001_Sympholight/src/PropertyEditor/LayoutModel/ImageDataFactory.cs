@@ -1,7 +1,6 @@
 using ActiproSoftware.Windows.Controls.PropertyGrid.Primitives;
 using Torverex.Devices.Arrangement;
 using Sympholight.Commands;
-using Sympholight.PropertyEditor.ValueEditors.FilePathEditor;
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;

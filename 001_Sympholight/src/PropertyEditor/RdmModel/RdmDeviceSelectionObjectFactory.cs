@@ -7,9 +7,7 @@ using Torverex.Devices.Contracts.Internal.Interfaces.Rdm;
 using Torverex.Devices.Rdm.Enum;
 using Torverex.Devices.Rdm.Logic;
 using Torverex.Devices.Rdm.Model;
-using Torverex.Devices.Rdm.Model.AttributeDefinitions;
 using Torverex.Devices.Rdm.Model.RunTimeModel;
-using Torverex.Devices.Rdm.Structs;
 using Sympholight.PropertyEditor.RdmModel.Converter;
 using Sympholight.PropertyEditor.RdmModel.Properties;
 

@@ -4,8 +4,6 @@ using ActiproSoftware.Windows.Controls.PropertyGrid;
 using ActiproSoftware.Windows.Controls.PropertyGrid.Primitives;
 using Torverex.Devices.Contracts.Internal.Interfaces.Rdm;
 using Torverex.Devices.Rdm.Enum;
-using Torverex.Devices.Rdm.Model.AttributeDefinitions;
-using Torverex.Devices.Rdm.Structs;
 using Sympholight.PropertyEditor.RdmModel.DataAccessors;
 using Sympholight.PropertyEditor.RdmModel.Properties;
 

@@ -13,24 +13,15 @@ using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
 using Torverex.Devices.Contracts.Internal.Configuration.Descriptors;
 using Torverex.Devices.ENet.Management;
 using Torverex.Devices.ENet.Protocol;
-using Torverex.Devices.Interfaces.AnalogIo.Topology;
 using Torverex.Devices.Interfaces.Modbus.Topology;
 using Torverex.Devices.Interfaces.Protocols.ENet.Topology;
-using Torverex.Devices.Interfaces.Relay.Topology;
 using Torverex.Devices.Interfaces.Serial.Local;
 using Torverex.Devices.Interfaces.Serial.Topology;
 using Torverex.Devices.Interfaces.SymplTrace.Topology;
 using Torverex.Modbus.Configs;
 using Sympholight.Commands;
-using Sympholight.PropertyEditor.Controls;
-using Sympholight.PropertyEditor.Controls.PropertyEditors;
-using Sympholight.PropertyEditor.PropertyEditorModels.Contracts;
-using Sympholight.PropertyEditor.PropertyEditorModels.Data;
-using Sympholight.PropertyEditor.PropertyEditorModels.Data.DataAccessors;
 using Sympholight.PropertyEditor.SystemModel.DataAccessors;
-using Sympholight.PropertyEditor.SystemModel.Localization;
 using Sympholight.Properties;
-using Sympholight.Systems.DeviceConfig.Configurator;
 using SympholightCore.Modbus;
 
 namespace Sympholight.PropertyEditor.SystemModel {

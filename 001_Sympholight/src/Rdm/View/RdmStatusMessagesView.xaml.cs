@@ -5,7 +5,6 @@ namespace Sympholight.Rdm.View
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;
     using Sympholight.Rdm.ViewModel;
-    using Sympholight.Rdm.ViewModel.Contracts;
 
     /// <summary>
     /// Interaction logic for RdmStatusMessagesView.xaml

@@ -1,6 +1,5 @@
 using System;
 using Torverex.Content.Model;
-using Sympholight.Common.Context;
 using Sympholight.Timeline.Control.Model;
 using System.Collections.Generic;
 using Torverex.Base.Utils;

@@ -593,7 +593,7 @@ namespace Sympholight.Timeline.Control
             }
         }
 
-        private void TimelineView_TrackIndexChanged(object sender, HC e)
+        private void TimelineView_TrackIndexChanged(object sender, global::A.HC e)
         {
             var track = e.Layer as TrackVM;
             if (track != null)

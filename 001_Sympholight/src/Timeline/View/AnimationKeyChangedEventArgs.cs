@@ -1,9 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using Sympholight.Timeline.Animation;
-using Sympholight.Timeline.Animation.KeyImplementation;
-using Sympholight.Timeline.Demo;
 
 namespace Sympholight.Timeline.View
 {

@@ -293,7 +293,7 @@ namespace Sympholight.Timeline.View
  /// Creates the animation item.
  /// </summary>
  /// <returns>The new top-level TimelineBitem</returns>
- internal override TimelineTrackItem CreateAnimationItem()
+ internal override TimelineTrackItem CreateTrackItem()
  {
  Animation.TimelineChart chart = new Animation.TimelineChart(this, ChartType);
  AddElement(chart);

@@ -1,5 +1,4 @@
 using System.Windows;
-using Torverex.Content.Extensions;
 
 namespace Sympholight.Timeline.View
 {

@@ -370,7 +370,7 @@ namespace Sympholight.Timeline.View
 			{
 				// Each snap candidate yields a corrected offset; the one closest to the requested
 				// offset wins.
-				foreach (long current2 in current.EffectItem.VQ(0))
+				foreach (long current2 in current.EffectItem.GetStopPositionsForVerticalLine(0))
 				{
 					long num2 = SnapUtility.GetSnapPosition(current2 + offset, snapPositions);
 					if (num2 >= 0L)

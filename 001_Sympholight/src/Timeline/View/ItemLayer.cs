@@ -92,10 +92,10 @@ namespace Sympholight.Timeline.View
 		/// Keeps only lines strictly inside this layer's span and makes them relative to its start,
 		/// e.g. start 2000, length 5000, line 3000 gives 1000; lines at 2000 or 7000 are dropped.
 		/// </summary>
-		internal override System.Collections.Generic.List<long> QQ()
+		internal override System.Collections.Generic.List<long> CollectTimelinePositions()
 		{
-			List<long> linesPosition = base.QQ();
-			long relativeStartFromParentLayers = this.DQ();
+			List<long> linesPosition = base.CollectTimelinePositions();
+			long relativeStartFromParentLayers = this.GetPositionOffset();
 			long relativeEndFromParentLayers = relativeStartFromParentLayers + this.Length;
 			List<long> list = new List<long>();
 			foreach (long item in linesPosition)
@@ -111,11 +111,11 @@ namespace Sympholight.Timeline.View
 		/// <summary>
 		/// Absolute start adds up parent item starts through every enclosing layer.
 		/// </summary>
-		internal override long DQ()
+		internal override long GetPositionOffset()
 		{
 			if (this.ParentLayer != null)
 			{
-				return this.ParentLayer.DQ() + this.ParentItem.Start;
+				return this.ParentLayer.GetPositionOffset() + this.ParentItem.Start;
 			}
 			return this.ParentItem.Start;
 		}

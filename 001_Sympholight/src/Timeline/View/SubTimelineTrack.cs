@@ -25,7 +25,7 @@ namespace Sympholight.Timeline.View
 
         public SubTimelineTrack() : base(OF.iqe(46618))
         {
-            base.AddHandler(JK.EffectItemChangedEvent, new EffectItemChangedEventHandler(this.OnItemEvent));
+            base.AddHandler(TimelineTrack.EffectItemChangedEvent, new EffectItemChangedEventHandler(this.OnItemEvent));
             base.AddHandler(BK.SelectionEvent, new RoutedEventHandler(this.OnAnimationSelection));
         }
 
@@ -38,7 +38,7 @@ namespace Sympholight.Timeline.View
             base.AddItem(item);
             item.TimeUnitsPerPixel = base.TimeUnitsPerPixel;
             this.InvalidateVisual();
-            base.RaiseEvent(new RoutedEventArgs(JK.RebuildSubTreeEvent, this));
+            base.RaiseEvent(new RoutedEventArgs(TimelineTrack.RebuildSubTreeEvent, this));
             return OF.IQ(46594) != 0;
         }
 

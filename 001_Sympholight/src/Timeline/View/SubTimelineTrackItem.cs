@@ -76,7 +76,7 @@ namespace Sympholight.Timeline.View
                     }
                     // The new child track item joins both this layer and this track, so the two
                     // stay in step.
-                    TimelineTrackItem timelineTrackItem = itemLayer.IQ();
+                    TimelineTrackItem timelineTrackItem = itemLayer.CreateTrackItem();
                     base.Layer.AddItem(timelineTrackItem);
                     this.Track.AddTrackItem(timelineTrackItem);
                 }

@@ -1,4 +1,3 @@
-using Sympholight.Timeline.Modes.TimeRuler;
 
 namespace Sympholight.Timeline.View
 {

@@ -913,7 +913,7 @@ namespace Sympholight.Timeline.View
             }
             if(ParentLayer != null)
             {
-                foreach(var ptl in ParentLayer.QQ())
+                foreach(var ptl in ParentLayer.CollectTimelinePositions())
                 {
                     // Stops at the first parent point at or past End; this relies on QQ returning
                     // points in ascending order.
@@ -928,7 +928,7 @@ namespace Sympholight.Timeline.View
         }
 	    
         /// <inheritdoc/>
-        internal override List<long> VQ(long a)
+        internal override List<long> GetStopPositionsForVerticalLine(long a)
         {
             List<long> points = new List<long>();
             foreach (var il in _layers)

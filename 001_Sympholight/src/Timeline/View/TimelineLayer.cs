@@ -25,7 +25,7 @@ public class TimelineLayer : INotifyPropertyChanged
         /// </summary>
         private bool isCollectingPositions;
         private double trackHeight;
-    internal global::A.JK layerData;
+    internal TimelineTrack layerData;
 
     private System.Collections.ObjectModel.ObservableCollection<TimelineBaseItem> items;
     private bool isSolo;
@@ -304,7 +304,7 @@ public class TimelineLayer : INotifyPropertyChanged
             {
                 foreach (var item in this.Items)
                 {
-                    poss.AddRange(item.VQ(offset));
+                    poss.AddRange(item.GetStopPositionsForVerticalLine(offset));
                 }
             }
             else

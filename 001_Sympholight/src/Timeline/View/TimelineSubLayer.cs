@@ -41,12 +41,12 @@ namespace Sympholight.Timeline.View
         /// <summary>
         /// Builds the track item that displays this sub-layer, numbered with the layer's index.
         /// </summary>
-        internal override TimelineTrackItem IQ()
+        internal override TimelineTrackItem CreateTrackItem()
         {
             TimelineTrackItem timelineTrackItem = new SubTimelineTrackItem(this);
             timelineTrackItem.Number = this.Index;
-            this.VQ(timelineTrackItem);
-            this.KQ(timelineTrackItem);
+            this.BindTrackItem(timelineTrackItem);
+            this.SetTrackItem(timelineTrackItem);
             return timelineTrackItem;
         }
 

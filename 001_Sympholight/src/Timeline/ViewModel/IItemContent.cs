@@ -1,4 +1,3 @@
-using Torverex.Contracts.Internal.Interaction.ContentDescriptor;
 using Sympholight.Timeline.View;
 
 namespace Sympholight.Timeline.ViewModel

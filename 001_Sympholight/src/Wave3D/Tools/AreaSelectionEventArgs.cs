@@ -8,7 +8,6 @@ using WaveEngine.Common.Input;
 using WaveEngine.Common.Math;
 using WaveEngine.Framework;
 using WaveEngine.Framework.Graphics;
-using PrimitiveType = Torverex.Base.Data.Primitives.PrimitiveType;
 
 namespace Sympholight.Wave3D.Tools
 {

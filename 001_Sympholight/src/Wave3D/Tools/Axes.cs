@@ -3,8 +3,8 @@ using System;
 namespace Sympholight.Wave3D.Tools
 {
     /// <summary>
-    /// One bit per axis: X = 1, Y = 2, Z = 4; the combined members are bitwise ORs, e.g. AxisXZ = 1
-    /// | 4 = 5 and AxisXYZ = 7. Test for a single axis with HasFlag.
+    /// One bit per axis: X = 1, Y = 2, Z = 4; the combined members are bitwise ORs, e.g. XZ = 1
+    /// | 4 = 5 and XYZ = 7. Test for a single axis with HasFlag.
     /// </summary>
     [Flags]
     public enum Axes
@@ -17,36 +17,36 @@ namespace Sympholight.Wave3D.Tools
         /// <summary>
         /// Axis X 
         /// </summary>
-        AxisX = 0x00000001,
+        X = 0x00000001,
 
         /// <summary>
         /// Axis Y 
         /// </summary>
-        AxisY = 0x00000002,
+        Y = 0x00000002,
 
         /// <summary>
         /// Axis X and Y together. 
         /// </summary>
-        AxisXY = AxisX | AxisY,
+        XY = X | Y,
 
         /// <summary>
         /// Axis Z 
         /// </summary>
-        AxisZ = 0x00000004,
+        Z = 0x00000004,
 
         /// <summary>
         /// Axis X and Z together.
         /// </summary>
-        AxisXZ = AxisX | AxisZ,
+        XZ = X | Z,
 
         /// <summary>
         /// Axis Y and Z together.
         /// </summary>
-        AxisYZ = AxisY | AxisZ,
+        YZ = Y | Z,
 
         /// <summary>
         /// All the axis. X, Y and Z.
         /// </summary>
-        AxisXYZ = AxisXY | AxisZ
+        XYZ = XY | Z
     }
 }

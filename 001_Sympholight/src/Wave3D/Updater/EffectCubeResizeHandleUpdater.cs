@@ -1,6 +1,5 @@
 using Torverex.Base.Data.Arrangement;
 using Torverex.Content.Model;
-using Torverex.OldRenderEngine.Effects.Model.Sequencer;
 using Sympholight.Commands.Timeline;
 using Sympholight.Interfaces.Wave3D.Config;
 using WaveEngine.Common.Math;

@@ -1,4 +1,3 @@
-using Torverex.OldRenderEngine.Effects.Model.Sequencer;
 using Sympholight.Commands.Timeline;
 using Sympholight.Timeline.Control;
 using WaveEngine.Common.Math;

@@ -1,4 +1,3 @@
-using Torverex.Base.Data.Sequencer;
 using Torverex.Content.Model;
 using Torverex.Content.Model.Sequencer;
 using Torverex.Scripting.Compatibility;

@@ -1,7 +1,6 @@
 using ActiproSoftware.Windows.Controls.Ribbon;
 using Sympholight.Commands;
 using Sympholight.Workflow.ViewModel;
-using SympholightCore.Workflow.Blocks.Endpoints.Model;
 using SympholightCore.Workflow.Model;
 using System.Windows;
 

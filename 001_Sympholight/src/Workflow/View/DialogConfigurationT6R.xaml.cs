@@ -1,10 +1,8 @@
 using ActiproSoftware.Windows.Controls.Ribbon;
 using Sympholight.Commands;
-using Sympholight.Workflow.Blocks.Endpoints.View;
 using Sympholight.Workflow.ViewModel;
 using System.Windows;
 
-using SympholightCore.Workflow.Blocks.Endpoints.Model;
 using SympholightCore.Workflow.Model;
 namespace Sympholight.Workflow.View
 {

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Sympholight.Commands;
 using SympholightCore.Workflow.Model;
-using SympholightDevices.Workflow;
 using Sympholight.Workflow.ViewModel;
 using Sympholight.Common.Utils;
 

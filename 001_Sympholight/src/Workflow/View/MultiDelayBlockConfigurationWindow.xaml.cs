@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using Sympholight.Commands;
-using SympholightDevices.Workflow;
 using Sympholight.Workflow.ViewModel;
 using SympholightCore.Workflow.Model;
 

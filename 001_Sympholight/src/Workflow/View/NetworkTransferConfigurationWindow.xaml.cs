@@ -3,7 +3,6 @@ using System.Windows;
 using Microsoft.Win32;
 using Sympholight.Commands;
 using SympholightCore.Workflow.Model;
-using SympholightDevices.Workflow;
 using MessageBox = Sympholight.MessageBoxThemed.MessageBox;
 using Sympholight.Workflow.ViewModel;
 

@@ -3,10 +3,8 @@ using ActiproSoftware.Windows.Controls.Ribbon;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Sympholight.DomainServices.Utils;
 using Sympholight.Workflow.ViewModel;
 using SympholightCore.Workflow.Model;
-using SympholightCore.Workflow.Blocks.Hardware.Model;
 
 namespace Sympholight.Workflow.View
 {

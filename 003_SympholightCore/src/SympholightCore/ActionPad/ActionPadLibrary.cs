@@ -8,8 +8,8 @@ namespace SympholightCore.ActionPad
 	/// runtime content they run in, and the working folder their files are unpacked to (the one
 	/// WebTouch serves "/webtouch/objectmedia" from). The action triggers and the editor's
 	/// control factories are given the library. The runtime content gets the factories of the
-	/// pads, their tabs and the image, frame, slider and label controls from it, so that the
-	/// show's pads run (and WebTouch finds them).
+	/// pads, their tabs and the image, frame, slider, page information and label controls from
+	/// it, so that the show's pads run (and WebTouch finds them).
 	/// </summary>
 	public sealed class ActionPadLibrary
 	{
@@ -32,6 +32,7 @@ namespace SympholightCore.ActionPad
 			runTimeContent.Register(Torverex.Content.ActionPad.Controls.ImageControlFactory.Instance);
 			runTimeContent.Register(ApIFrameFactory.Default);
 			runTimeContent.Register(A.NLS.K);
+			runTimeContent.Register(A.FLS.K);
 			// The label's runtime object resolves no tab pages, so it needs no handler.
 			runTimeContent.Register(Torverex.Content.ActionPad.Controls.LabelControlFactory.GetInstance(null));
 		}

@@ -456,7 +456,7 @@ namespace SympholightCore.Backup
 			// fit IVersionNo, so for example 2.5.1234 becomes (2, 5, 1234).
 			var currentVersion = Assembly.GetExecutingAssembly().GetName().Version;
 			IVersionNo localVersion = new VersionNo((byte)currentVersion.Major, (byte)currentVersion.Minor, (ushort)currentVersion.Build);
-			var slaveVersion = enet2Device.Device.DeviceConfiguration.GetPropertyValue<IVersionNo>(ENet2DeviceConfigurationSympholight.SoftwareVersionProperty);
+			var slaveVersion = enet2Device.Device.DeviceConfiguration.GetPropertyValue<VersionNo>(ENet2DeviceConfigurationSympholight.SoftwareVersionProperty);
 			var backupEnabled = enet2Device.Device.DeviceConfiguration.GetPropertyValue<bool>(ENet2DeviceConfigurationSympholight.BackupEnabledProperty);
 			var slaveIp = enet2Device.Device.DeviceConfiguration.GetPropertyValue<IPAddress>(ENet2DeviceConfigurationSympholight.BackupPartnerAddressProperty);
 

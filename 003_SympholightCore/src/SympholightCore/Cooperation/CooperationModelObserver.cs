@@ -29,13 +29,13 @@ internal sealed class CooperationModelObserver : IModelObserver
 
     // Nothing is removed or reset while cooperation is disabled, so the device list survives the
     // model change untouched in that case.
-    if (_instancesManager.clh.IsCooperationEnabled)
+    if (_instancesManager.cooperationManager.IsCooperationEnabled)
     {
       // Devices are removed before the model is reset, because removal reads the model's current
       // CooperationDevices list.
       _instancesManager.RemoveShowDeviceSympholight(_model.CooperationDevices);
       _model.Reset();
-      _instancesManager.clh.Reset();
+      _instancesManager.cooperationManager.Reset();
     }
   }
 

@@ -153,9 +153,9 @@ namespace SympholightCore.Cooperation
 			List<ManagedCooperationDevice> list2 = new List<ManagedCooperationDevice>();
 			foreach (CooperationDevice device in devices)
 			{
-				device.OnDeviceCreated(cooperationManager);
-				device.DeviceOnNewCommand += DeviceOnNewCommand;
-				device.ReceivedNewCommand += ReceivedNewCommand;
+				device.SetManager(cooperationManager);
+				device.DeviceConnectedFirst += DeviceOnNewCommand;
+				device.DeviceConnected += ReceivedNewCommand;
 				matcher.AddSystemDevice(device, list, list2);
 			}
 			if (list.Count > 0)
@@ -201,8 +201,8 @@ namespace SympholightCore.Cooperation
 			{
 				foreach (CooperationDevice device in devices)
 				{
-					device.DeviceOnNewCommand -= DeviceOnNewCommand;
-					device.ReceivedNewCommand -= ReceivedNewCommand;
+					device.DeviceConnectedFirst -= DeviceOnNewCommand;
+					device.DeviceConnected -= ReceivedNewCommand;
 					matcher.RemoveShowDevice(device, list, list2);
 				}
 			}
@@ -331,7 +331,7 @@ namespace SympholightCore.Cooperation
 			CooperationDevice cooperationDevice;
 			if (managedCooperationDevice.IsSelf)
 			{
-				cooperationDevice = cooperationModel.CreateSelf(Guid.NewGuid(), persist: true, cooperationManager);
+				cooperationDevice = cooperationModel.CreateWithUid(Guid.NewGuid(), true, cooperationManager);
 				cooperationDevice.Name = managedCooperationDevice.Name;
 			}
 			else

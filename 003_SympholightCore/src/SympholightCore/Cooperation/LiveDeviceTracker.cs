@@ -120,7 +120,10 @@ namespace SympholightCore.Cooperation
                     // manager entry, and only when both the reported type and the runtime type
                     // agree.
                     if (device.ENetDeviceType == ENetDeviceType.Sympholight && sympholight != null)
-                        _instanceManager.H(sympholight);
+                    {
+                        _instanceManager.LiveDeviceAdded(sympholight);
+                        (_devicesManager as DevicesManager)?.SetSympholightInstanceFound(sympholight, true);
+                    }
                 }
             }
         }
@@ -152,7 +155,10 @@ namespace SympholightCore.Cooperation
                         _distributedLightingSystem?.AddLiveRenderEngine(liveRenderEngine);
 
                     if (device.ENetDeviceType == ENetDeviceType.Sympholight && sympholight != null)
-                        _instanceManager.H(sympholight);
+                    {
+                        _instanceManager.LiveDeviceAdded(sympholight);
+                        (_devicesManager as DevicesManager)?.SetSympholightInstanceFound(sympholight, true);
+                    }
                 }
             }
         }
@@ -182,7 +188,10 @@ namespace SympholightCore.Cooperation
 
                 // Dereferences eventArgs.Device without a null check, unlike HandleDeviceFound.
                 if (eventArgs.Device.ENetDeviceType == ENetDeviceType.Sympholight && sympholight != null)
-                    _instanceManager.E(sympholight);
+                {
+                    _instanceManager.LiveDeviceRemoved(sympholight);
+                    (_devicesManager as DevicesManager)?.SetSympholightInstanceFound(sympholight, false);
+                }
             }
         }
 

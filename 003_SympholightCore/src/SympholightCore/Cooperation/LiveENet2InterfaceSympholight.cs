@@ -8,6 +8,8 @@ using Torverex.Contracts.Internal;
 using Torverex.Contracts.Internal.Common;
 using Torverex.Contracts.Internal.Devices;
 using Torverex.Devices.Configuration;
+using Torverex.Devices.Contracts.Internal.Configuration;
+using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.DeviceManagement;
 using Torverex.Devices.ENet.Management;
 using Torverex.Devices.ENet.Protocol;
@@ -44,7 +46,7 @@ namespace SympholightCore.Cooperation
 			CooperationManager cooperationManager,
 			SympholightRemoteENet2Device discoveryDevice)
 			: base(devicesManager, discoveryDevice,
-				LiveDeviceType.ExistingRemoteDevice)
+				LiveDeviceType.ENet2Sympholight)
 		{
 			// Alternative devices share this instance id; their messages are forwarded like the
 			// main device's until the main device is replaced.
@@ -123,6 +125,35 @@ namespace SympholightCore.Cooperation
 		/// message.
 		/// </summary>
 		internal event EventHandler<ENet2MessageReceivedEventArgs> MessageReceived;
+
+		/// <summary>
+		/// Raised when the instance's name changes (old and new name).
+		/// </summary>
+		public event EventHandler<ValueChangedEventArgs<string>> DeviceNameChanged;
+
+		/// <summary>
+		/// Raised when the instance's notification button is pressed.
+		/// </summary>
+		public event EventHandler DeviceNotificationOccurred
+		{
+			add => NotificationButtonPressed += value;
+			remove => NotificationButtonPressed -= value;
+		}
+
+		/// <summary>
+		/// Whether the instance shows its notification (blinks); setting it tells the device.
+		/// </summary>
+		public bool IsDeviceNotificationEnabled
+		{
+			get => _isDeviceNotificationEnabled;
+			set
+			{
+				_isDeviceNotificationEnabled = value;
+				SetEnableDeviceNotification(value);
+			}
+		}
+
+		private bool _isDeviceNotificationEnabled;
 		/// <summary>
 		/// Item1 of the status tuple; -1 until the first configuration change.
 		/// </summary>
@@ -139,13 +170,19 @@ namespace SympholightCore.Cooperation
 		public bool IsMuted => _deviceStatus.Item3;
 
 		/// <summary>
+		/// Always false: the ENet layer drops this instance's own datagrams, so an instance found
+		/// on the network is another one.
+		/// </summary>
+		public bool IsSelf => false;
+
+		/// <summary>
 		/// Returns whether the device supports HTTP file uploads.
 		/// </summary>
 		/// <returns>
 		/// <see langword="False" /> if device does not, <see langword="true" />
 		/// otherwise.
 		/// </returns>
-		public override bool SupportsFileUpload()
+		public bool SupportsFileUpload()
 		{
 			return false;
 		}
@@ -271,7 +308,7 @@ namespace SympholightCore.Cooperation
 		/// <returns>
 		/// The file upload instance for this device.
 		/// </returns>
-		protected override ENetFileTransfer CreateFileUpload(object token,
+		protected ENetFileTransfer CreateFileUpload(object token,
 			string displayName, string fileName,
 			ENetRunlevel requiredRunlevel, bool retryOnError,
 			byte[] data, int initialWaitTime)
@@ -285,7 +322,7 @@ namespace SympholightCore.Cooperation
 		/// <returns>
 		/// Password for sending a firmware.
 		/// </returns>
-		protected override string GetFirmwarePassword()
+		protected string GetFirmwarePassword()
 		{
 			return null;
 		}
@@ -305,15 +342,15 @@ namespace SympholightCore.Cooperation
 			{
 				// Every handler attached on assignment is detached here, so the old device no
 				// longer calls back into this instance.
-				remoteCore.ConnectedToChanged -= OnConnectedToChanged;
+				remoteCore.DeviceConnectedToChanged -= OnConnectedToChanged;
 				remoteCore.DeviceConfiguration.Changed -= OnDeviceConfigurationChanged;
 				remoteCore.ENet2MessageReceived -= OnENet2MessageReceived;
 				if (remoteCore.DeviceConfiguration is ENet2DeviceConfigurationSympholight ext)
-					ext.I = null;
+					ext.OperationInterface = null;
 
 				// Registration with the remote instance manager is undone for the old device
 				// before a new one may be registered.
-				_remoteInstanceManager.efg(this);
+				_remoteInstanceManager.RemoveClient(_remoteInstanceManager.GetRemoteControl(this));
 				// Alternative devices belong to the old device and are dropped with it; the new
 				// device starts with none.
 				for (var index = 0; index < _alternativeDevices.Count; index++)
@@ -322,10 +359,10 @@ namespace SympholightCore.Cooperation
 			}
 
 			// Assign new device
-			SetDevice(device);
+			SetRemoteDevice(device);
 			if (device != null)
 			{
-				device.ConnectedToChanged += OnConnectedToChanged;
+				device.DeviceConnectedToChanged += OnConnectedToChanged;
 				device.DeviceConfiguration.Changed += OnDeviceConfigurationChanged;
 				device.ENet2MessageReceived += OnENet2MessageReceived;
 				
@@ -334,7 +371,11 @@ namespace SympholightCore.Cooperation
 				if (device.DeviceConfiguration is ENet2DeviceConfigurationSympholight sym 
 					&& device.DeviceConfiguration.GetPropertyValue<SympholightHardwareBase>(ENet2DeviceConfigurationSympholight.HardwareBaseProperty) is 
 					SympholightHardwareBase.WiFiController or SympholightHardwareBase.RcX)
-					sym.I = _remoteInstanceManager.H(this);
+				{
+					var client = new RemoteControlClient(_remoteInstanceManager.SessionIdentifier, this, Torverex.Base.IoC.Get<IUserAuthorization>());
+					_remoteInstanceManager.AddClient(client);
+					sym.OperationInterface = client;
+				}
 			}
 		}
 
@@ -355,7 +396,7 @@ namespace SympholightCore.Cooperation
 		}
 
 		/// <inheritdoc />
-		public override bool RepresentsInternal(RemoteENetDevice device)
+		public override bool Represents(RemoteENetDevice device)
 		{
 			return device is SympholightRemoteENet2Device d && d.InstanceId == Identifier;
 		}
@@ -364,8 +405,8 @@ namespace SympholightCore.Cooperation
 		{
 			// Order matters: the managers see each message before outside MessageReceived
 			// subscribers.
-			this._remoteInstanceManager.H(this, e.Message);
-			this._cooperationManager.H(this, e.Message);
+			(_remoteInstanceManager.GetRemoteControl(this) as RemoteControlClient)?.HandleMessage(e.Message);
+			this._cooperationManager.OnMessageReceived(this, e.Message);
 			MessageReceived?.Invoke(this, e);
 		}
 
@@ -381,7 +422,7 @@ namespace SympholightCore.Cooperation
 			// Name Change
 			if (string.Compare(_lastName, Name, StringComparison.InvariantCulture) != 0)
 			{
-				FireDeviceNameChanged(new ValueChangedEventArgs<string>(_lastName, Name));
+				DeviceNameChanged?.Invoke(this, new ValueChangedEventArgs<string>(_lastName, Name));
 				_lastName = Name;
 			}
 			// PerformanceIndex Change
@@ -427,7 +468,7 @@ namespace SympholightCore.Cooperation
 		private void OnConnectedToChanged(object sender, ENetDeviceConnectedToChangedEventArgs e)
 		{
 			// Connection changes are passed on as availability changes.
-			FireIsAvailableChanged(e);
+			RaiseIsOnlineChanged();
 		}
 
 		#endregion

@@ -54,8 +54,8 @@ namespace SympholightCore.WebTouch
                 throw new InvalidOperationException("The content resource namespace was not found.");
             }
 
-            // One generator is shared by all api.json requests; GenerateOptions and
-            // GenerateJsonApi are called back to back on it, so the options set for one request
+            // One generator is shared by all api.json requests; Set and
+            // PrepareScript are called back to back on it, so the options set for one request
             // are what its JSON is built from.
             generator = new ActionPadScriptBuilder(this.runtimeContent);
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Torverex.Content.Model;
-using Torverex.Content.Model.Properties;
 using Sympholight.ActionPad.EditorLibrary.ViewModel;
 
 namespace Sympholight.ActionPad.Controls.Assimilation

@@ -5,7 +5,6 @@ using Torverex.Content.ActionPad.Controls;
 using Torverex.Content.Model;
 using Sympholight.ActionPad.EditorLibrary.ViewModel;
 using Torverex.Content.Model.Attributes;
-using Torverex.Content.Model.Properties;
 
 namespace Sympholight.ActionPad.Controls.StateViewModel
 {

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using Torverex.Content.ActionPad.Controls;
 using Torverex.Content.Model;
 using Sympholight.ActionPad.EditorLibrary.ViewModel;
-using Torverex.Content.Model.Properties;
 
 namespace Sympholight.ActionPad.Controls.StateViewModel
 {

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using Torverex.Content.ActionPad.Controls;
 using Torverex.Content.Model;
-using Torverex.Content.Model.Properties;
 using Sympholight.ActionPad.EditorLibrary.ViewModel;
 
 namespace Sympholight.ActionPad.Controls.StateViewModel

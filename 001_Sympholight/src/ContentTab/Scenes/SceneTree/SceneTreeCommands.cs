@@ -1,6 +1,5 @@
 using Sympholight.KeyboardShortcutManager;
 using System.Windows.Input;
-using static Sympholight.ContentTab.Languages;
 
 namespace Sympholight.ContentTab.Scenes.SceneTree;
 

@@ -5,7 +5,6 @@ namespace Sympholight.PropertyEditor.ContentModel.DataAccessors
   using System.Windows.Media;
   using ActiproSoftware.Windows.Controls.PropertyGrid.Primitives;
   using Torverex.Content.Model;
-  using Renderer.Shared.Model;
   using Sympholight.Commands;
   using Sympholight.Commands.Content;
 

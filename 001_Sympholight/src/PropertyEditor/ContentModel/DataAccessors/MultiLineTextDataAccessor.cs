@@ -4,7 +4,6 @@ namespace Sympholight.PropertyEditor.ContentModel.DataAccessors
   using System.ComponentModel;
   using Torverex.Content.Model;
   using Torverex.Content.Model.Attributes;
-  using Renderer.Shared.Model;
   using Sympholight.Commands;
   using Sympholight.Commands.Content;
   using Sympholight.PropertyEditor.ValueEditors.SimpleMultiLineTextEditor;

@@ -1,5 +1,4 @@
 using Torverex.Content.Model;
-using Renderer.Shared.Model;
 using Sympholight.Commands;
 using Sympholight.Common;
 using Sympholight.Timeline.Control;

@@ -4,7 +4,6 @@ namespace Sympholight.PropertyEditor.ContentModel.DataAccessors
   using System.ComponentModel;
   using System.Windows;
   using Torverex.Content.Model;
-  using Renderer.Shared.Model;
   using Sympholight.Commands;
   using Sympholight.Timeline.Control;
 

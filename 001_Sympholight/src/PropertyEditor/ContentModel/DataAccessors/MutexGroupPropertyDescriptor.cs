@@ -2,7 +2,6 @@ namespace Sympholight.PropertyEditor.ContentModel.DataAccessors
 {
   using System.ComponentModel;
   using Torverex.Content.Model;
-  using Renderer.Shared.Model;
   using Sympholight.Commands;
   using Sympholight.Commands.Content;
   using Sympholight.Timeline.Control;

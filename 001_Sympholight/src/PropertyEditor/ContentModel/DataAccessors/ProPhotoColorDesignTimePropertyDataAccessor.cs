@@ -1,5 +1,4 @@
 using Torverex.Content.Model.Attributes;
-using Renderer.Shared.Model;
 using Sympholight.Commands;
 using Sympholight.Common.Utils;
 using System;

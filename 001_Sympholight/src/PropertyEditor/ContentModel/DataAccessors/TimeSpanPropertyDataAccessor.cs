@@ -2,7 +2,6 @@ namespace Sympholight.PropertyEditor.ContentModel.DataAccessors
 {
     using System;
     using Torverex.Content.Model;
-    using Renderer.Shared.Model;
     using Sympholight.Commands;
     using Sympholight.Timeline.Control;
     using LogManager = log4net.LogManager;

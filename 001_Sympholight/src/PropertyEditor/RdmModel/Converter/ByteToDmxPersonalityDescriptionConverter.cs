@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Security.Cryptography;
-using Torverex.Devices.Roof.Device;
 using Torverex.Devices.Rdm.Model.RunTimeModel;
 using Sympholight.PropertyEditor.RdmModel.Properties;
 

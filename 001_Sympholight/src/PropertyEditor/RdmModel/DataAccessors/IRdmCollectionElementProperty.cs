@@ -4,10 +4,6 @@ using Sympholight.PropertyEditor;
 using Sympholight.PropertyEditor.RdmModel;
 using System.Collections.ObjectModel;
 using Sympholight.PropertyEditor.RdmModel.Properties;
-using Torverex.Devices.Contracts.ExternalSensor.Reporting.DataModel;
-using Torverex.Devices.Contracts.Rdm;
-using Torverex.Devices.Contracts.Rdm.DataModel;
-using Torverex.Devices.Rdm.DataModel;
 
 namespace Sympholight.PropertyEditor.RdmModel.DataAccessors
 {

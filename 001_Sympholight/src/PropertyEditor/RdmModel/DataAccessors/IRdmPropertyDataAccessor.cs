@@ -1,9 +1,6 @@
 using Sympholight.Properties;
 using Sympholight.PropertyEditor.RdmModel;
 using Sympholight.PropertyEditor.RdmModel.Properties;
-using Torverex.Devices.Contracts.Rdm;
-using Torverex.Devices.Contracts.Rdm.DataModel;
-using Torverex.Devices.Rdm.DataModel;
 
 namespace Sympholight.PropertyEditor.RdmModel.DataAccessors 
 {

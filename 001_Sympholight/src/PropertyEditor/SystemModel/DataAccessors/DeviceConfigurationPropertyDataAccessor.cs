@@ -7,7 +7,6 @@ using ActiproSoftware.Windows.Controls.PropertyGrid.Primitives;
 using Torverex.Contracts.Internal.Common;
 using Torverex.Contracts.Internal.Devices;
 using Sympholight.Commands;
-using Sympholight.PropertyEditor.SystemModel.Utils;
 
 namespace Sympholight.PropertyEditor.SystemModel.DataAccessors
 {

@@ -10,7 +10,6 @@ using ActiproSoftware.Windows.Controls.PropertyGrid.Primitives;
 
 using Sympholight.Commands;
 using Sympholight.Commands.Devices;
-using Sympholight.PropertyEditor.Properties;
 
 using Torverex.Base.Data;
 using Torverex.Devices.Contracts.Internal.Configuration.Accessors;

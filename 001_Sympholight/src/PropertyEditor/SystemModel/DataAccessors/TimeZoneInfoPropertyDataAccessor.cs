@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using Torverex.Contracts.Internal.Devices;
 
 using Sympholight.Commands;
-using Sympholight.PropertyEditor.Utilities.PropertyGridUtilities;
-using Sympholight.PropertyEditor.Utilities.ValueConverters;
 using SympholightCore.AppConfiguration;
 
 namespace Sympholight.PropertyEditor.SystemModel.DataAccessors

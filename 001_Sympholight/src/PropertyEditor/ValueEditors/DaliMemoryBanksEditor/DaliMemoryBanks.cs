@@ -1,5 +1,4 @@
 using System.Collections;
-using Sympholight.LocalizedResource.Localization.View;
 
 // ReSharper disable PossibleNullReferenceException
 

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Torverex.Dali;
 using Torverex.Dali.Annotations;
-using Sympholight.LocalizedResource.Localization.View;
 
 namespace Sympholight.PropertyEditor.ValueEditors.DaliMemoryBanksEditor
 {

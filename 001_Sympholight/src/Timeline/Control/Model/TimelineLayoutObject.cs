@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Torverex.Devices.Arrangement;
 using Torverex.Content.Model;
-using Sympholight.Common.Context;
 
 namespace Sympholight.Timeline.Control.Model
 {

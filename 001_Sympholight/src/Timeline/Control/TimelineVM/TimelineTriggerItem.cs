@@ -1,6 +1,5 @@
 using Torverex.Content.Model;
 using Torverex.Contracts;
-using Torverex.Utils;
 using System;
 using System.ComponentModel;
 using Sympholight.Timeline.View;

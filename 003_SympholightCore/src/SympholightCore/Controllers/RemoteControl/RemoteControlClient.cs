@@ -266,6 +266,29 @@ namespace SympholightCore.Controllers.RemoteControl
         }
 
         /// <summary>
+        /// Takes a message of the peer instance: a challenge, a command result or a licence share
+        /// answer goes to its handler; other messages are not for the remote control.
+        /// </summary>
+        internal void HandleMessage(IENet2Message message)
+        {
+            switch (message)
+            {
+                case ENetSympholightChallengeResponse challengeResponse:
+                    HandleChallenge(challengeResponse.Challenge);
+                    break;
+                case ENetSympholightCommandResponse commandResponse:
+                    HandleCommandResult(commandResponse.CommandType, commandResponse.Result);
+                    break;
+                case ENetSympholightShareLicenseResponse shareLicenseResponse:
+                    HandleShareLicenseResponse(shareLicenseResponse);
+                    break;
+                case ENetSympholightShareLicenseRefreshResponse shareLicenseRefreshResponse:
+                    HandleShareLicenseRefreshResponse(shareLicenseRefreshResponse);
+                    break;
+            }
+        }
+
+        /// <summary>
         /// Replaces the challenge before signing, because tokens built from an older challenge
         /// would not match what the engine now expects.
         /// </summary>
@@ -508,7 +531,7 @@ namespace SympholightCore.Controllers.RemoteControl
                 restartCommand.AccessToken2 = accessToken2;
                 restartCommand.AccessToken3 = accessToken3;
                 restartCommand.AccessToken4 = accessToken4;
-                ((Peer.Device as SympholightCore.ENet.Management.ENet2DeviceSympholight))?.SendMessage(restartCommand, null);
+                ((Peer.Device as A.SympholightRemoteENet2Device))?.SendMessage(restartCommand, null);
             }
 
             if (triggerUpdateCommand != null)
@@ -517,7 +540,7 @@ namespace SympholightCore.Controllers.RemoteControl
                 triggerUpdateCommand.AccessToken2 = accessToken2;
                 triggerUpdateCommand.AccessToken3 = accessToken3;
                 triggerUpdateCommand.AccessToken4 = accessToken4;
-                ((Peer.Device as SympholightCore.ENet.Management.ENet2DeviceSympholight))?.SendMessage(triggerUpdateCommand, null);
+                ((Peer.Device as A.SympholightRemoteENet2Device))?.SendMessage(triggerUpdateCommand, null);
             }
             if (resetToDefaultsCommand != null)
             {
@@ -525,7 +548,7 @@ namespace SympholightCore.Controllers.RemoteControl
                 resetToDefaultsCommand.AccessToken2 = accessToken2;
                 resetToDefaultsCommand.AccessToken3 = accessToken3;
                 resetToDefaultsCommand.AccessToken4 = accessToken4;
-                ((Peer.Device as SympholightCore.ENet.Management.ENet2DeviceSympholight))?.SendMessage(resetToDefaultsCommand, null);
+                ((Peer.Device as A.SympholightRemoteENet2Device))?.SendMessage(resetToDefaultsCommand, null);
             }
 
             if (muteCommand != null)
@@ -534,7 +557,7 @@ namespace SympholightCore.Controllers.RemoteControl
                 muteCommand.AccessToken2 = accessToken2;
                 muteCommand.AccessToken3 = accessToken3;
                 muteCommand.AccessToken4 = accessToken4;
-                ((Peer.Device as SympholightCore.ENet.Management.ENet2DeviceSympholight))?.SendMessage(muteCommand, null);
+                ((Peer.Device as A.SympholightRemoteENet2Device))?.SendMessage(muteCommand, null);
             }
 
             if (unloadShowCommand != null)
@@ -543,7 +566,7 @@ namespace SympholightCore.Controllers.RemoteControl
                 unloadShowCommand.AccessToken2 = accessToken2;
                 unloadShowCommand.AccessToken3 = accessToken3;
                 unloadShowCommand.AccessToken4 = accessToken4;
-                ((Peer.Device as SympholightCore.ENet.Management.ENet2DeviceSympholight))?.SendMessage(unloadShowCommand, null);
+                ((Peer.Device as A.SympholightRemoteENet2Device))?.SendMessage(unloadShowCommand, null);
             }
 
             if (setConfigurationCommand != null)
@@ -552,7 +575,7 @@ namespace SympholightCore.Controllers.RemoteControl
                 setConfigurationCommand.AccessToken2 = accessToken2;
                 setConfigurationCommand.AccessToken3 = accessToken3;
                 setConfigurationCommand.AccessToken4 = accessToken4;
-                ((Peer.Device as SympholightCore.ENet.Management.ENet2DeviceSympholight))?.SendMessage(setConfigurationCommand, null);
+                ((Peer.Device as A.SympholightRemoteENet2Device))?.SendMessage(setConfigurationCommand, null);
             }
 
             if (setNameCommand != null)
@@ -561,7 +584,7 @@ namespace SympholightCore.Controllers.RemoteControl
                 setNameCommand.AccessToken2 = accessToken2;
                 setNameCommand.AccessToken3 = accessToken3;
                 setNameCommand.AccessToken4 = accessToken4;
-                ((Peer.Device as SympholightCore.ENet.Management.ENet2DeviceSympholight))?.SendMessage(setNameCommand, null);
+                ((Peer.Device as A.SympholightRemoteENet2Device))?.SendMessage(setNameCommand, null);
             }
 
             if (setNetworkCommand != null)
@@ -570,7 +593,7 @@ namespace SympholightCore.Controllers.RemoteControl
                 setNetworkCommand.AccessToken2 = accessToken2;
                 setNetworkCommand.AccessToken3 = accessToken3;
                 setNetworkCommand.AccessToken4 = accessToken4;
-                ((Peer.Device as SympholightCore.ENet.Management.ENet2DeviceSympholight))?.SendMessage(setNetworkCommand, null);
+                ((Peer.Device as A.SympholightRemoteENet2Device))?.SendMessage(setNetworkCommand, null);
             }
 
             // License request and refresh carry hash values instead of access tokens. They hash
@@ -604,7 +627,7 @@ namespace SympholightCore.Controllers.RemoteControl
                 shareLicenseRequest.HashValue3 = BitConverter.ToInt64(licenseHash, 16);
                 shareLicenseRequest.HashValue4 = BitConverter.ToInt64(licenseHash, 24);
 
-                ((Peer.Device as SympholightCore.ENet.Management.ENet2DeviceSympholight))?.SendMessage(shareLicenseRequest, null);
+                ((Peer.Device as A.SympholightRemoteENet2Device))?.SendMessage(shareLicenseRequest, null);
             }
 
             if (shareLicenseRefresh != null)
@@ -632,7 +655,7 @@ namespace SympholightCore.Controllers.RemoteControl
                 shareLicenseRefresh.HashValue3 = BitConverter.ToInt64(licenseHash, 16);
                 shareLicenseRefresh.HashValue4 = BitConverter.ToInt64(licenseHash, 24);
 
-                ((Peer.Device as SympholightCore.ENet.Management.ENet2DeviceSympholight))?.SendMessage(shareLicenseRefresh, null);
+                ((Peer.Device as A.SympholightRemoteENet2Device))?.SendMessage(shareLicenseRefresh, null);
             }
 
             if (shareLicenseRelease != null)
@@ -641,14 +664,14 @@ namespace SympholightCore.Controllers.RemoteControl
                 shareLicenseRelease.AccessToken2 = accessToken2;
                 shareLicenseRelease.AccessToken3 = accessToken3;
                 shareLicenseRelease.AccessToken4 = accessToken4;
-                ((Peer.Device as SympholightCore.ENet.Management.ENet2DeviceSympholight))?.SendMessage(shareLicenseRelease, null);
+                ((Peer.Device as A.SympholightRemoteENet2Device))?.SendMessage(shareLicenseRelease, null);
             }
         }
 
         private void SendChallengeRequest()
         {
             var challengeRequest = Torverex.Devices.ENet.Management.ENet2MessageCreator.CreateENetSympholightChallengeRequest(sessionIdentifier, ((Torverex.Devices.DeviceManagement.LiveDevice<Guid>)Peer).Identifier);
-            ((Peer.Device as SympholightCore.ENet.Management.ENet2DeviceSympholight))?.SendMessage(challengeRequest, null);
+            ((Peer.Device as A.SympholightRemoteENet2Device))?.SendMessage(challengeRequest, null);
         }
 
         /// <summary>

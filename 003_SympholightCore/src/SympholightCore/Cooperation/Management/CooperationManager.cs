@@ -5,23 +5,19 @@ using System.Collections.ObjectModel;
 using System.Runtime.ExceptionServices;
 using Autofac;
 using Autofac.Core;
-using Torverex.Base.Log;
 using Torverex.Base.Utils;
 using Torverex.Contracts.Internal.EventArgs;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.DeviceManagement;
+using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.ENet;
-using Torverex.Devices.ENet.Base;
 using Torverex.Devices.ENet.Protocol;
 using Torverex.OldRenderEngine.Engine.Core;
-using SympholightCore.Cooperation.AutoDeviceActivation;
 using SympholightCore.Cooperation.DataSynchronization;
 using SympholightCore.Cooperation.DataSynchronization.Handler.FeatureHandler;
-using SympholightCore.Cooperation.Hardware;
 using SympholightCore.Cooperation.Management.Model.DataSynchronization;
 using SympholightCore.Cooperation.Model;
 using SympholightCore.Cooperation.TimeSynchronization;
-using SympholightCore.Cooperation.Utils;
 using SympholightCore.ENet.Management;
 using SympholightCore.ShowManagement.Persistence;
 using Torverex.Contracts;
@@ -272,6 +268,12 @@ namespace SympholightCore.Cooperation.Management
         /// Returns the number of microseconds since the last time the timer was reset
         /// </summary>
         internal long Micros => HighResolutionCounter.MicrosValue - Core.StartTime;
+
+        /// <summary>
+        /// Distance of this instance to the time master in hops, sent in the device info;
+        /// ushort.MaxValue while no master is known, 0 when this instance is the master.
+        /// </summary>
+        internal ushort MasterClockDistance { get; set; } = ushort.MaxValue;
 
         /// <summary>
         /// Returns the current version of the cooperation manager

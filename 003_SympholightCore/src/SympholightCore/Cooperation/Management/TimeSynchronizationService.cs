@@ -1,5 +1,6 @@
 using Torverex.Base.Collections.PriorityList;
 using Torverex.Base.Utils;
+using SympholightCore.Common;
 using Torverex.Contracts.Internal.EventArgs;
 using Torverex.Devices.ENet.Management;
 using Torverex.Devices.ENet.Protocol;
@@ -44,7 +45,7 @@ namespace SympholightCore.Cooperation.Management
         /// </summary>
         private bool isEngineRunning;
         private bool disposed = false;
-        private readonly TransactionNumberProvider transactionNumberProvider;
+        private readonly CooperativeRendering.TransactionNumberGenerator transactionNumberProvider;
         internal TimeSynchronizationService(CooperationManager manager, ShowManagement.Persistence.ShowFileManager fileManager)
         {
             cooperationManager = manager;
@@ -68,7 +69,7 @@ namespace SympholightCore.Cooperation.Management
             this.supervisionTimer.Elapsed += this.OnSupervisionTimerElapsed;
             // Starts transaction numbers from a random value, so responses that belong to another
             // instance's requests do not match.
-            this.transactionNumberProvider = new TransactionNumberProvider(random.Next());
+            this.transactionNumberProvider = new CooperativeRendering.TransactionNumberGenerator(random.Next());
             queue = new TimeSynchronizationQueue();
             // Set before any timer starts, so the first supervision check reports only real
             // changes.
@@ -135,7 +136,7 @@ namespace SympholightCore.Cooperation.Management
             }
         }
 
-        internal TransactionNumberProvider TimeTransactionNumberProvider
+        internal CooperativeRendering.TransactionNumberGenerator TimeTransactionNumberProvider
         {
             get { return transactionNumberProvider; }
         }
@@ -150,7 +151,7 @@ namespace SympholightCore.Cooperation.Management
             queue?.Enqueue(new TimeSynchronizationWorkItem(this, liveInterface, message));
         }
 
-        public void OnManagedDevicesChanged(object sender, ListChangedEventArgs<Model.ManagedCooperationDevice> args)
+        public void OnManagedDevicesChanged(object sender, ListChangedEventArgs<SympholightCore.Cooperation.Model.ManagedCooperationDevice> args)
         {
         }
 
@@ -223,11 +224,11 @@ namespace SympholightCore.Cooperation.Management
         /// </summary>
         private void SendSyncRequest(LiveENet2InterfaceSympholight liveInterface)
         {
-            ENetSympholightSyncRequest syncRequest = ENet2MessageCreator.CreateENetSympholightSyncRequest(this.instanceUid, ((Torverex.Devices.DeviceManagement.LiveDevice<Guid>)liveInterface).Identifier, this.TimeTransactionNumberProvider.NextTransactionNumber(), Torverex.Base.Utils.HighResolutionCounter.MicrosValue);
+            ENetSympholightSyncRequest syncRequest = ENet2MessageCreator.CreateENetSympholightSyncRequest(this.instanceUid, ((Torverex.Devices.DeviceManagement.LiveDevice<Guid>)liveInterface).Identifier, this.TimeTransactionNumberProvider.Next(), Torverex.Base.Utils.HighResolutionCounter.MicrosValue);
             RemoteENet2Device remoteDevice = liveInterface.Device as RemoteENet2Device;
             if (remoteDevice != null)
             {
-                remoteDevice.SendMessage(syncRequest);
+                remoteDevice.SendMessage(syncRequest, null);
             }
         }
         /// <summary>
@@ -239,7 +240,7 @@ namespace SympholightCore.Cooperation.Management
         {
             // Only the response to the most recent request is accepted, so late replies to older
             // requests are discarded.
-            if (this.TimeTransactionNumberProvider.CurrentTransactionNumber() == syncResponse.TransactionNumber)
+            if (this.TimeTransactionNumberProvider.Current() == syncResponse.TransactionNumber)
             { // Die Antwort muss zu einer abgeschickten Anfrage gehören.
                 this.ApplySynchronization(syncResponse.EngineStartTime, syncResponse.Clock, (ushort)syncResponse.MasterClockDistance, syncResponse.RequestTimestamp, liveInterface);
             }
@@ -257,7 +258,7 @@ namespace SympholightCore.Cooperation.Management
             RemoteENet2Device remoteDevice = liveInterface.Device as RemoteENet2Device;
             if (remoteDevice != null)
             {
-                remoteDevice.SendMessage(syncResponse);
+                remoteDevice.SendMessage(syncResponse, null);
             }
             // Answering a request also counts as being in sync for the supervision timer.
             this.lastSyncTime = DateTime.Now;
@@ -275,7 +276,7 @@ namespace SympholightCore.Cooperation.Management
             // and the same saved show.
             if (this.cooperationManager.CooperationManagement.IsCooperationPartner(((Torverex.Devices.DeviceManagement.LiveDevice<Guid>)liveInterface).Identifier) && deviceInfo.ShowSessionId == this.showFileManager.GetShowSessionId() && deviceInfo.ShowSaveId == this.showFileManager.ShowSavedId)
             {
-                Model.ManagedCooperationDevice managedCooperationDevice = this.cooperationManager.InstancesManager.GetManagedDevice(liveInterface);
+                SympholightCore.Cooperation.Model.ManagedCooperationDevice managedCooperationDevice = this.cooperationManager.InstancesManager.GetManagedDevice(liveInterface);
                 if (managedCooperationDevice != null && managedCooperationDevice.IsAvailable && (managedCooperationDevice.IsOnline && managedCooperationDevice.IsShowElement) && deviceInfo.MasterClockDistance <= this.dataProvider.MasterClockDistance)
                 {
                     // Candidates build up between request timer ticks and are cleared every time a
@@ -320,7 +321,7 @@ namespace SympholightCore.Cooperation.Management
             // Synchronized means synced within 8 s, cooperation on with at least one partner, this
             // device being a show element with its engine running, and a known master clock
             // distance.
-            this.IsSynchronized = System.DateTime.Now - this.lastSyncTime <= new System.TimeSpan(0, 0, 0, 8) && (this.cooperationManager.IsCooperationEnabled && !(this.cooperationManager.CooperationManagement.CooperationPartners.Length == 0)
+            this.IsSynchronized = System.DateTime.Now - this.lastSyncTime <= new System.TimeSpan(0, 0, 0, 8) && (this.cooperationManager.IsCooperationEnabled && !(this.cooperationManager.CooperationManagement.CooperationPartnerIds.Length == 0)
 && (this.cooperationManager.ManagedCooperationDevice != null && this.cooperationManager.ManagedCooperationDevice.IsShowElement && this.isEngineRunning)) && !(this.cooperationManager.MasterClockDistance == ushort.MaxValue);
         }
 

@@ -7,6 +7,7 @@ using Torverex.Base.Utils;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.DeviceManagement;
 using Torverex.Devices.Contracts.Internal.Configuration;
+using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Scripting.Compatibility;
 using SympholightCore.Cooperation.Management;
@@ -63,7 +64,7 @@ namespace SympholightCore.Cooperation.Model
 		{
 			// With no cooperation devices every device counts as having affinity; otherwise only
 			// the first device decides.
-			return CooperationDevices.Count <= 0 || CooperationDevices[0].E(deviceId.ToString());
+			return CooperationDevices.Count <= 0 || CooperationDevices[0].ContainsAffinity(deviceId.ToString());
 		}
 
 		/// <summary>
@@ -80,7 +81,7 @@ namespace SympholightCore.Cooperation.Model
 				{
 					EHC.H(312354)
 				};
-				var list3 = CooperationDevices[0].E();
+				var list3 = CooperationDevices[0].GetIdentifiers();
 				// Column 0 holds labels; device k fills column k + 1. Example: 3 labels and 2
 				// devices give a 3 by 3 array.
 				var array = new object[list3.Count, CooperationDevices.Count + 1];
@@ -92,7 +93,7 @@ namespace SympholightCore.Cooperation.Model
 				for (var k = 0; k < CooperationDevices.Count; k++)
 				{
 					list2.Add(CooperationDevices[k].Name);
-					var list4 = CooperationDevices[k].H();
+					var list4 = CooperationDevices[k].GetPriorities();
 					var num = 0;
 					foreach (var item in list4)
 					{
@@ -128,7 +129,7 @@ namespace SympholightCore.Cooperation.Model
 				{
 					EHC.H(271032)
 				};
-				var list3 = CooperationDevices[0].K();
+				var list3 = CooperationDevices[0].GetDeviceNames();
 				var array = new object[list3.Count, CooperationDevices.Count + 1];
 				for (var i = 0; i < list3.Count; i++)
 				{
@@ -138,7 +139,7 @@ namespace SympholightCore.Cooperation.Model
 				for (var j = 0; j < CooperationDevices.Count; j++)
 				{
 					list2.Add(CooperationDevices[j].Name);
-					var list4 = CooperationDevices[j].I();
+					var list4 = CooperationDevices[j].GetDevicePriorities();
 					var num = 0;
 					foreach (var item in list4)
 					{
@@ -203,7 +204,7 @@ namespace SympholightCore.Cooperation.Model
 					continue;
 				}
 
-				list.Add(new IJB(((IAttributedElement)managedDevice.SystemDevice).ID)
+				list.Add(new DeviceAffinity(((IAttributedElement)managedDevice.SystemDevice).ID)
 				{
 					// Default affinities use priority 100, above the base default of 1.
 					Priority = 100u
@@ -216,7 +217,7 @@ namespace SympholightCore.Cooperation.Model
 			{
 				foreach (var cooperationDevice in _devices.Values)
 				{
-					cooperationDevice.H(list);
+					cooperationDevice.AddAffinities(list);
 				}
 			}
 		}
@@ -238,7 +239,7 @@ namespace SympholightCore.Cooperation.Model
 				{
 					foreach (var cooperationDevice in _devices.Values)
 					{
-						cooperationDevice.H(((IAttributedElement)managedDevice.SystemDevice).ID.ToString());
+						cooperationDevice.RemoveAffinity(((IAttributedElement)managedDevice.SystemDevice).ID.ToString());
 					}
 				}
 			}
@@ -298,7 +299,7 @@ namespace SympholightCore.Cooperation.Model
 			}
 		}
 
-		private void OnSystemDeviceChanged(object sender, ValueChangedEventArgs<ISystemDevice> e)
+		private void OnSystemDeviceChanged(object sender, Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<ISystemDevice> e)
 		{
 			// A null new value removes the old system device's affinity; otherwise the affinity is
 			// renamed from the old ID to the new one.
@@ -308,7 +309,7 @@ namespace SympholightCore.Cooperation.Model
 				{
 					foreach (var cooperationDevice in _devices.Values)
 					{
-						cooperationDevice.H(((IAttributedElement)e.OldValue).ID.ToString());
+						cooperationDevice.RemoveAffinity(((IAttributedElement)e.OldValue).ID.ToString());
 					}
 				}
 			}
@@ -318,7 +319,7 @@ namespace SympholightCore.Cooperation.Model
 				{
 					foreach (var cooperationDevice in _devices.Values)
 					{
-						cooperationDevice.H(((IAttributedElement)e.OldValue).ID.ToString(),
+						cooperationDevice.ReplaceAffinity(((IAttributedElement)e.OldValue).ID.ToString(),
 							((IAttributedElement)e.NewValue).ID.ToString());
 					}
 				}
@@ -337,7 +338,7 @@ namespace SympholightCore.Cooperation.Model
 			{
 				if (managedInterface.IsShowElement)
 				{
-					device.H(new IJB(((IAttributedElement)managedInterface.SystemDevice).ID)
+					device.AddAffinity(new DeviceAffinity(((IAttributedElement)managedInterface.SystemDevice).ID)
 					{
 						Priority = 100u
 					});
@@ -350,9 +351,9 @@ namespace SympholightCore.Cooperation.Model
 
 		private static void AddManagerAffinities(CooperationDevice device, CooperationManager cooperationManager)
 		{
-			for (var i = 0; i < cooperationManager.cns.Count; i++)
+			for (var i = 0; i < cooperationManager.FeaturesToHandle.Count; i++)
 			{
-				device.H(new XJB(cooperationManager.cns[i].ToString())
+				device.AddAffinity(new FeatureAffinity(cooperationManager.FeaturesToHandle[i].ToString())
 				{
 					Priority = 100u
 				});

@@ -6,8 +6,6 @@ using Torverex.Contracts.Internal;
 using Torverex.Devices;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.DeviceManagement;
-using Torverex.Devices.Exceptions;
-using Torverex.Devices.Interfaces.Manager;
 using Torverex.Devices.Interfaces.Protocols.ENet.Topology;
 using SympholightCore.Cooperation.Management;
 
@@ -320,12 +318,12 @@ public class ManagedCooperationDevice : IComparable<ManagedCooperationDevice>
       {
         if (CooperationDevice != null)
         {
-          _instancesManager.H(this);
+          _instancesManager.SympholightRemoved(this);
         }
       }
       else if (CooperationDevice == null)
       {
-        _instancesManager.E(this);
+        _instancesManager.SympholightAdded(this);
       }
     }
   }
@@ -374,7 +372,7 @@ public class ManagedCooperationDevice : IComparable<ManagedCooperationDevice>
   public LocalDeviceConfigurationSympholight GetLocalDeviceConfiguration()
   {
     // Any missing link in the chain yields null instead of throwing.
-    return _instancesManager?.clh?.ENetManager?.eep();
+    return _instancesManager?.cooperationManager?.ENetManager?.GetLocalDeviceConfiguration();
   }
 
   /// <summary>
@@ -428,9 +426,9 @@ public class ManagedCooperationDevice : IComparable<ManagedCooperationDevice>
   {
     // The live performance index is copied to the configured device only when it differs, before
     // listeners are told.
-    if (CooperationDevice != null && CooperationDevice.H != args.NewValue)
+    if (CooperationDevice != null && CooperationDevice.PriorityIndex != args.NewValue)
     {
-      CooperationDevice.H = args.NewValue;
+      CooperationDevice.PriorityIndex = args.NewValue;
     }
 
     PerformanceIndexChanged?.Invoke(this, args);

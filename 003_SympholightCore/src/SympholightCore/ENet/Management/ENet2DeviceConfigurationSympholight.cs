@@ -136,22 +136,22 @@ namespace SympholightCore.ENet.Management
         internal RemoteControlClient OperationInterface
         {
             get => operationInterface;
-            private set
+            set
             {
                 // Unsubscribe before replacing the field. Otherwise the old client keeps a
                 // reference to this instance and its events keep clearing flags here.
                 if (operationInterface != null)
                 {
-                    operationInterface.ConnectionLost -= NETOperationInterfaceConnectionLost;
-                    operationInterface.DevicePasswordReportReceived -= NETOperationInterfaceDevicePasswordReportReceived;
-                    operationInterface.DevicePortSettingsChanged -= NETOicDevicePortSettingsChanged;
+                    operationInterface.ConfigurationApplied -= NETOperationInterfaceConnectionLost;
+                    operationInterface.NameApplied -= NETOperationInterfaceDevicePasswordReportReceived;
+                    operationInterface.NetworkSettingsDone -= NETOicDevicePortSettingsChanged;
                 }
                 operationInterface = value;
                 if (operationInterface != null)
                 {
-                    operationInterface.ConnectionLost += NETOperationInterfaceConnectionLost;
-                    operationInterface.DevicePasswordReportReceived += NETOperationInterfaceDevicePasswordReportReceived;
-                    operationInterface.DevicePortSettingsChanged += NETOicDevicePortSettingsChanged;
+                    operationInterface.ConfigurationApplied += NETOperationInterfaceConnectionLost;
+                    operationInterface.NameApplied += NETOperationInterfaceDevicePasswordReportReceived;
+                    operationInterface.NetworkSettingsDone += NETOicDevicePortSettingsChanged;
                 }
             }
         }
@@ -168,7 +168,7 @@ namespace SympholightCore.ENet.Management
         /// <inheritdoc />
         public override void StartSaveConfiguration()
         {
-            OperationInterface?.SaveDeviceConfiguration(this, dateTimeProvider);
+            OperationInterface?.ApplyConfiguration(this, dateTimeProvider);
         }
 
         /// <summary>

@@ -709,11 +709,11 @@ namespace SympholightCore.ENet.Management
 				if (remoteSympholightDevice != null)
 				{
 					device?.DiscoveryDevice.ForceDispose(device);
-					liveENet2InterfaceSympholight.SetDevice((RemoteENet2Device)remoteSympholightDevice);
+					liveENet2InterfaceSympholight.UpdateDevice((RemoteENet2Device)remoteSympholightDevice);
 					return true;
 				}
 
-				liveENet2InterfaceSympholight.SetDevice((RemoteENet2Device)null);
+				liveENet2InterfaceSympholight.UpdateDevice((RemoteENet2Device)null);
 				device?.DiscoveryDevice.ForceDispose(device);
 				return true;
 			}
@@ -751,7 +751,7 @@ namespace SympholightCore.ENet.Management
 									newDevice.DiscoveryDevice.Port.NetworkDescription, newDevice.IpAddress);
 								var liveENet2InterfaceSympholight = managedENetInterface as LiveENet2InterfaceSympholight;
 								if (liveENet2InterfaceSympholight != null)
-									liveENet2InterfaceSympholight.SetDevice(remoteSympholightDevice);
+									liveENet2InterfaceSympholight.UpdateDevice(remoteSympholightDevice);
 								managedENetInterface = null;
 							}
 							else if (device.ConnectionUnreliable)

@@ -15,6 +15,15 @@ namespace SympholightCore.Workflow.Engine
         {
         }
 
+        /// <summary>
+        /// For a block whose design-time type is in the tree but whose runtime block is not: saved
+        /// blocks of that type get a runtime block that does nothing.
+        /// </summary>
+        protected StandInRuntimeBlockFactory(IBlockType blockType)
+            : base(blockType)
+        {
+        }
+
         internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized initializationTarget, Guid blockId, object configuration, WorkflowScheduleModes scheduleMode, Guid parentId)
         {
             return new StandInRuntimeBlock(workflowModel, initializationTarget, ManufacturedType, blockId, configuration, scheduleMode, parentId);

@@ -8,19 +8,42 @@ namespace Torverex.Content.Model
     {
         public static readonly ObjectRefPropertyDescriptor PropertyEffect = new ObjectRefPropertyDescriptor("Effect", "Effect", ContentObjectPropertyAccess.InspectableForReadingAndWriting, Effect.Class, "The effect the item plays.");
 
+        /// <summary>
+        /// The channel group (the ID of its layout group) the item plays on.
+        /// </summary>
+        public static readonly StringPropertyDescriptor PropertyTarget = new StringPropertyDescriptor("Target", "Target", ContentObjectPropertyAccess.DesignTimeRead | ContentObjectPropertyAccess.DesignTimeWrite | ContentObjectPropertyAccess.RuntimeRead, null, "The channel group the item plays on.");
+
         public static readonly ContentClass Class = new ContentClass("ChannelGroupEffectSequenceItem", "Effect Item", "A sequence item playing an effect on a channel group.", SequenceItem.Class,
-            new ContentObjectPropertyDescriptor[] { PropertyEffect }, null);
+            new ContentObjectPropertyDescriptor[] { PropertyEffect, PropertyTarget }, null);
 
-        public static readonly ContentObjectType ColorType2D = new ContentObjectType("ColorEffect2DSequenceItem", "ColorEffect2DSequenceItem", new ContentClass("ColorEffect2DSequenceItem", "ColorEffect2DSequenceItem", "A sequence item playing a 2D colour effect.", Class, null, null));
+        public static ContentObjectType ColorType2D
+        {
+            get { return ColorEffect2DSequenceItem.Type; }
+        }
 
-        public static readonly ContentObjectType ColorType3D = new ContentObjectType("ColorEffect3DSequenceItem", "ColorEffect3DSequenceItem", new ContentClass("ColorEffect3DSequenceItem", "ColorEffect3DSequenceItem", "A sequence item playing a 3D colour effect.", Class, null, null));
+        public static ContentObjectType ColorType3D
+        {
+            get { return ColorEffect3DSequenceItem.Type; }
+        }
 
-        public static readonly ContentObjectType IntensityType2D = new ContentObjectType("IntensityEffect2DSequenceItem", "IntensityEffect2DSequenceItem", new ContentClass("IntensityEffect2DSequenceItem", "IntensityEffect2DSequenceItem", "A sequence item playing a 2D intensity effect.", Class, null, null));
+        public static ContentObjectType IntensityType2D
+        {
+            get { return IntensityEffect2DSequenceItem.Type; }
+        }
 
-        public static readonly ContentObjectType IntensityType3D = new ContentObjectType("IntensityEffect3DSequenceItem", "IntensityEffect3DSequenceItem", new ContentClass("IntensityEffect3DSequenceItem", "IntensityEffect3DSequenceItem", "A sequence item playing a 3D intensity effect.", Class, null, null));
+        public static ContentObjectType IntensityType3D
+        {
+            get { return IntensityEffect3DSequenceItem.Type; }
+        }
 
-        public static readonly ContentObjectType RgbwType2D = new ContentObjectType("RGBWEffect2DSequenceItem", "RGBWEffect2DSequenceItem", new ContentClass("RGBWEffect2DSequenceItem", "RGBWEffect2DSequenceItem", "A sequence item playing a 2D RGBW effect.", Class, null, null));
+        public static ContentObjectType RgbwType2D
+        {
+            get { return RgbwEffect2DSequenceItem.Type; }
+        }
 
-        public static readonly ContentObjectType RgbwType3D = new ContentObjectType("RGBWEffect3DSequenceItem", "RGBWEffect3DSequenceItem", new ContentClass("RGBWEffect3DSequenceItem", "RGBWEffect3DSequenceItem", "A sequence item playing a 3D RGBW effect.", Class, null, null));
+        public static ContentObjectType RgbwType3D
+        {
+            get { return RgbwEffect3DSequenceItem.Type; }
+        }
     }
 }

@@ -23,6 +23,28 @@ namespace Torverex.Content.Model
             _items = items == null ? new T[0] : items.ToArray();
         }
 
+        public CollectionPropertyValue(params T[] items)
+            : this((IEnumerable<T>)items)
+        {
+        }
+
+        /// <summary>
+        /// A new list holding this one's values and then <paramref name="item"/>; this list stays
+        /// as it is.
+        /// </summary>
+        public CollectionPropertyValue<T> Add(T item)
+        {
+            return new CollectionPropertyValue<T>(_items.Concat(new[] { item }));
+        }
+
+        /// <summary>
+        /// The position of the first value equal to <paramref name="item"/>, or -1.
+        /// </summary>
+        public int IndexOf(T item)
+        {
+            return Array.IndexOf(_items, item);
+        }
+
         public IList<T> Elements
         {
             get { return Array.AsReadOnly(_items); }

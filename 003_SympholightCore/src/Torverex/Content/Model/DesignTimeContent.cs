@@ -131,9 +131,9 @@ namespace Torverex.Content.Model
             return _elements.FirstOrDefault(e => e.GetPropertyValue(BaseContentClass.PropertyIdentifier) == identifier);
         }
 
-        public IList<DesignTimeContentObject> GetElementsByClass(ContentClass contentClass)
+        public ReadOnlyCollection<DesignTimeContentObject> GetElementsByClass(ContentClass contentClass)
         {
-            return _elements.Where(e => e.Type.ContentClass.IsKindOf(contentClass)).ToList();
+            return _elements.Where(e => e.Type.ContentClass.IsKindOf(contentClass)).ToList().AsReadOnly();
         }
 
         /// <summary>

@@ -152,6 +152,26 @@ namespace Torverex.Devices.Arrangement
         /// <summary>
         /// Removes the elements at <paramref name="indices"/>; the groups follow.
         /// </summary>
+        /// <summary>
+        /// The indices of the given elements in the layout, in their order; elements not in the
+        /// layout are left out.
+        /// </summary>
+        public int[] LayoutElementsToIndices(params LayoutElement[] elements)
+        {
+            var indices = new List<int>();
+            if (elements == null)
+                return indices.ToArray();
+
+            foreach (var element in elements)
+            {
+                var index = Elements.IndexOf(element);
+                if (index >= 0)
+                    indices.Add(index);
+            }
+
+            return indices.ToArray();
+        }
+
         public void RemoveItems(int[] indices)
         {
             var removed = indices.Where(index => index >= 0 && index < elements.Count).Distinct().OrderByDescending(index => index).ToArray();
@@ -243,6 +263,23 @@ namespace Torverex.Devices.Arrangement
             }
 
             return left > right ? new Rect2D() : new Rect2D(left, bottom, right - left, top - bottom);
+        }
+
+        /// <summary>
+        /// The box around the elements at <paramref name="items"/>: across X and Y as
+        /// <see cref="GetFullBoundingBox2D"/>; the layout descriptors give no depth, so along Z the
+        /// box spans the elements' positions. Without elements the box is empty at the origin.
+        /// </summary>
+        public Cube3D GetFullBoundingBox3D(IEnumerable<int> items)
+        {
+            var indices = items.Where(i => i >= 0 && i < elements.Count).ToList();
+            if (indices.Count == 0)
+                return new Cube3D();
+
+            var rect = GetFullBoundingBox2D(indices);
+            double back = indices.Min(i => elements[i].PosZ);
+            double front = indices.Max(i => elements[i].PosZ);
+            return new Cube3D(rect.Left, rect.Bottom, back, rect.Width, rect.Height, front - back);
         }
 
         /// <summary>

@@ -78,6 +78,32 @@ namespace Torverex.Devices.Configuration
             return Roles.FirstOrDefault(role => role.Description.Name == name);
         }
 
+        public AttributeAccessor<T> GetAttribute<T>(Torverex.Devices.Configuration.Attributes.AttributeDescriptor<T> descriptor)
+        {
+            return Attributes.OfType<AttributeAccessor<T>>().FirstOrDefault(attribute => ReferenceEquals(attribute.Descriptor, descriptor))
+                   ?? Attributes.OfType<AttributeAccessor<T>>().FirstOrDefault(attribute => attribute.Descriptor.Identifier == descriptor?.Identifier);
+        }
+
+        public T GetAttributeValue<T>(Torverex.Devices.Configuration.Attributes.AttributeDescriptor<T> descriptor)
+        {
+            var attribute = GetAttribute(descriptor);
+            return attribute != null ? attribute.Value : descriptor.Default;
+        }
+
+        public void SetAttributeValue<T>(Torverex.Devices.Configuration.Attributes.AttributeDescriptor<T> descriptor, T value)
+        {
+            var attribute = GetAttribute(descriptor);
+            if (attribute != null)
+                attribute.Value = value;
+        }
+
+        public bool TryGetAttributeValue<T>(Torverex.Devices.Configuration.Attributes.AttributeDescriptor<T> descriptor, out T value)
+        {
+            var attribute = GetAttribute(descriptor);
+            value = attribute != null ? attribute.Value : default(T);
+            return attribute != null;
+        }
+
         public IBusRole GetRole(Torverex.Devices.Contracts.Internal.Configuration.Descriptors.IBusRoleDescriptor role)
         {
             return Roles.FirstOrDefault(busRole => ReferenceEquals(busRole.Description, role))

@@ -99,6 +99,20 @@ namespace Torverex.Devices.Configuration
             return attribute != null ? attribute.Value : descriptor.Default;
         }
 
+        public void SetAttributeValue<T>(AttributeDescriptor<T> descriptor, T value)
+        {
+            var attribute = GetAttribute(descriptor);
+            if (attribute != null)
+                attribute.Value = value;
+        }
+
+        public bool TryGetAttributeValue<T>(AttributeDescriptor<T> descriptor, out T value)
+        {
+            var attribute = GetAttribute(descriptor);
+            value = attribute != null ? attribute.Value : default(T);
+            return attribute != null;
+        }
+
         public override string ToString() => Descriptor.Name;
 
         private void OnAttributeChanged(AttributeAccessorBase attribute)

@@ -50,6 +50,7 @@ namespace Torverex.Devices.DeviceManagement
 			_systemModel.DevicesCreated += OnSystemDevicesCreated;
 			_systemModel.DeviceDeleted  += OnSystemDeviceDeleted;
 			_systemModel.Cleared        += OnSystemModelCleared;
+			_systemModel.AttributeChanged += OnSystemAttributeChanged;
 			AddSystemDevices(_systemModel.Devices);
 		}
 
@@ -68,10 +69,40 @@ namespace Torverex.Devices.DeviceManagement
 		public event EventHandler<ValueEventArgs<ILiveDevice>> LiveDeviceRemoved;
 
 		/// <summary>
-		/// Raised by the cooperation layer that keeps the other Sympholight instances
-		/// (SympholightCore/Cooperation, not in the build yet); nothing raises it before.
+		/// Raised when the cooperation layer (LiveDeviceTracker) reports another Sympholight
+		/// instance found or lost.
 		/// </summary>
 		public event EventHandler SympholightInstancesChanged;
+
+		private readonly List<Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management.ILiveENet2InterfaceSympholight> _sympholightInstances =
+			new List<Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management.ILiveENet2InterfaceSympholight>();
+
+		public Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management.ILiveENet2InterfaceSympholight[] GetSympholightInstances()
+		{
+			lock (_sync)
+			{
+				return _sympholightInstances.ToArray();
+			}
+		}
+
+		/// <summary>
+		/// The cooperation layer reports an instance it found (true: added) or lost (false);
+		/// SympholightInstancesChanged is raised when the list changed.
+		/// </summary>
+		internal void SetSympholightInstanceFound(Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management.ILiveENet2InterfaceSympholight instance, bool found)
+		{
+			lock (_sync)
+			{
+				if (found == _sympholightInstances.Contains(instance))
+					return;
+				if (found)
+					_sympholightInstances.Add(instance);
+				else
+					_sympholightInstances.Remove(instance);
+			}
+
+			SympholightInstancesChanged?.Invoke(this, EventArgs.Empty);
+		}
 
 		public IManagedInterface[] GetInterfaces()
 		{
@@ -415,6 +446,16 @@ namespace Torverex.Devices.DeviceManagement
 		private void OnSystemDeviceDeleted(object sender, SystemDeviceEventArgs e)
 		{
 			RemoveSystemDevices(e.Devices);
+		}
+
+		/// <summary>
+		/// A device of the show renamed: its managed device reports its new display name.
+		/// </summary>
+		private void OnSystemAttributeChanged(object sender, AttributeEventArgs e)
+		{
+			var attribute = e.Attribute;
+			if (attribute?.Owner is ISystemDevice systemDevice && ReferenceEquals(attribute.Descriptor, systemDevice.NameAttributeDescriptor))
+				(GetManagedDevice(systemDevice) as ManagedDevice)?.OnSystemDeviceRenamed();
 		}
 
 		private void OnSystemModelCleared(object sender, EventArgs e)

@@ -163,6 +163,11 @@ namespace Torverex.Devices.DeviceManagement
 
 		private string _reportedDisplayName;
 
+		internal void OnSystemDeviceRenamed()
+		{
+			RaiseDisplayNameChanged();
+		}
+
 		private void OnLiveDeviceNameChanged(object sender, EventArgs e)
 		{
 			if (_systemDevice == null)

@@ -41,6 +41,8 @@ namespace Torverex.Devices.Repository
 		{
 			foreach (var deviceType in GetKnownDeviceTypes())
 				systemModel.RegisterDeviceType(deviceType);
+			foreach (var deviceType in ENetDeviceTypeMappings.GetSystemDeviceTypes())
+				systemModel.RegisterDeviceType(deviceType);
 		}
 
 		internal static IEnumerable<SystemDeviceType> GetKnownDeviceTypes()

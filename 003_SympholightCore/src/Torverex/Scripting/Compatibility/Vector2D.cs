@@ -75,6 +75,16 @@ namespace Torverex.Scripting.Compatibility
             return string.Format(CultureInfo.InvariantCulture, "{0};{1}", X, Y);
         }
 
+        public static Vector2D operator +(Vector2D left, Vector2D right)
+        {
+            return new Vector2D(left.X + right.X, left.Y + right.Y);
+        }
+
+        public static Vector2D operator /(Vector2D vector, double divisor)
+        {
+            return new Vector2D(vector.X / divisor, vector.Y / divisor);
+        }
+
         public static bool operator ==(Vector2D left, Vector2D right)
         {
             return left.Equals(right);

@@ -78,6 +78,16 @@ namespace Torverex.Scripting.Compatibility
             return string.Format(CultureInfo.InvariantCulture, "{0};{1};{2}", X, Y, Z);
         }
 
+        public static Vector3D operator +(Vector3D left, Vector3D right)
+        {
+            return new Vector3D(left.X + right.X, left.Y + right.Y, left.Z + right.Z);
+        }
+
+        public static Vector3D operator /(Vector3D vector, double divisor)
+        {
+            return new Vector3D(vector.X / divisor, vector.Y / divisor, vector.Z / divisor);
+        }
+
         public static bool operator ==(Vector3D left, Vector3D right)
         {
             return left.Equals(right);

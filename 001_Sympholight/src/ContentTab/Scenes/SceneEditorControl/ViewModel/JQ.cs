@@ -126,7 +126,7 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
 
 		#region private methods
 
-		private void Group_NameChanged(object sender, ValueChangedEventArgs<string> e)
+		private void Group_NameChanged(object sender, Torverex.Base.Utils.ValueChangedEventArgs<string> e)
 		{
 			RaisePropertyChanged("DisplayName");
 			// Sorting is paused around Parent.Sort so the parent raises a single Children change.
@@ -181,7 +181,7 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
 
 		#region private methods
 
-		private void Layout_NameChanged(object sender, ValueChangedEventArgs<string> e)
+		private void Layout_NameChanged(object sender, Torverex.Base.Utils.ValueChangedEventArgs<string> e)
 		{
 			RaisePropertyChanged("DisplayName");
 		}

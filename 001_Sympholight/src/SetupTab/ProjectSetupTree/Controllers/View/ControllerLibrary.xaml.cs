@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Sympholight.SetupTab.ProjectSetupTree.Controllers.Interfaces;
 using Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel;
 
 namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.View

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using MultiSelectTreeViewLib.Controls;
-using Sympholight.Common.CommandManagement;
 using Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel;
 using Torverex.Devices.Contracts.Internal;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;

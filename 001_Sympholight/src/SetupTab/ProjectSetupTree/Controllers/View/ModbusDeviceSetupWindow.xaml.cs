@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using System.Windows.Windows7.AeroSpace;
 using ActiproSoftware.Windows.Controls.Ribbon;
 using Torverex.Dali;
 using Torverex.Dali.Annotations;

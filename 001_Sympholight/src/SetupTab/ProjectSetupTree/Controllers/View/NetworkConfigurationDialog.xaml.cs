@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using System.Windows.Windows7.AeroSpace;
 using ActiproSoftware.Windows.Controls.Ribbon;
 
 namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.View

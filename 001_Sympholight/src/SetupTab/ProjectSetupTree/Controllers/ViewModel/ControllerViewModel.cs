@@ -8,7 +8,6 @@ using ICommand = System.Windows.Input.ICommand;
 using Torverex.Contracts.Internal.Common;
 using Torverex.Contracts.Internal.Devices;
 using Torverex.Devices.Contracts.Internal.Configuration;
-using Torverex.Devices.Contracts.Internal.Configuration.Bus;
 using Torverex.Devices.Contracts.Internal.Configuration.Types;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Contracts.Internal.Enet.Protocol;
@@ -24,8 +23,6 @@ using Torverex.Devices.Interfaces.SymplTrace.Topology;
 using Sympholight.Common;
 using Sympholight.Common.Commands;
 using Sympholight.Commands;
-using Sympholight.Resources;
-using Sympholight.Sympholight.Dialogs;
 
 namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 {

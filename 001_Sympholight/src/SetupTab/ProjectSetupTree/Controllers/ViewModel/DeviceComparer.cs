@@ -1,5 +1,4 @@
 using System.Collections;
-using Sympholight.Resources;
 using Torverex.Base.Utils;
 
 namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Media.Imaging;
-using Torverex.Base.Contracts.Resources;
-using Torverex.Base.IO.ResourceManagement;
 
 namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 {

@@ -473,7 +473,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
         /// <param name="eventArgs">
         /// Provides a device which could be null or not, if the ui is not active.
         /// </param>
-        private void PausedControllers(object sender, ValueChangedEventArgs<ILiveDevice> eventArgs)
+        private void PausedControllers(object sender, Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<ILiveDevice> eventArgs)
         {
             // LiveDeviceChanged can be raised off the UI thread. The change to the bound
             // collections is therefore sent to the dispatcher.
@@ -489,7 +489,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
         /// <param name="eventArgs">
         /// Provides a device which could be null or not, if the ui is not active.
         /// </param>
-        private void RemoveControllers(object sender, ValueChangedEventArgs<ILiveDevice> eventArgs)
+        private void RemoveControllers(object sender, Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<ILiveDevice> eventArgs)
         {
             // Only the change from a live device to none counts, which means the interface now
             // runs in the real show. The dictionary lookup makes a second or late event a no-op.

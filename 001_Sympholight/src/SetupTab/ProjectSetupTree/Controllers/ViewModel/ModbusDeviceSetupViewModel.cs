@@ -4,13 +4,11 @@ using System.Collections.ObjectModel;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
 using Torverex.Devices.Contracts.Internal.Configuration.Descriptors;
-using Torverex.Devices.Contracts.Internal.Configuration.Interfaces;
 using Torverex.Devices.Interfaces.Modbus.Topology;
 using Torverex.Modbus.Configs;
 using SympholightCore.Modbus;
 using Sympholight.Commands;
 using Sympholight.Commands.Devices;
-using Sympholight.ExternalDataExchange.ViewModel;
 using Sympholight.Workflow.ViewModel;
 
 namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel

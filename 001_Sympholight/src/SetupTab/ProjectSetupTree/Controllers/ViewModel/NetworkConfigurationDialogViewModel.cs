@@ -6,7 +6,6 @@ using System.Windows.Input;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Sympholight.Annotations;
 using Sympholight.Common.Commands;
-using Sympholight.DeviceManagement.DialogNetworkParameters.ViewModel;
 using log4net;
 
 namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using Torverex.Base.Logging.ExtensionMethods;
 using Torverex.Devices.Contracts.Internal;
 using Torverex.Devices.Contracts.Internal.Enet.Protocol;
 using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management;

@@ -8,7 +8,6 @@ using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Contracts.Internal.Interfaces.RemoteControl;
 using Torverex.Devices.ENet.Management;
 using Torverex.Devices.Interfaces.Protocols.ENet.Management;
-using Torverex.Devices.Interfaces.RemoteControl;
 
 namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel
 {

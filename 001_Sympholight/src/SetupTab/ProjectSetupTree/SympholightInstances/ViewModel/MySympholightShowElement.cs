@@ -9,7 +9,6 @@ using Torverex.Contracts.Internal;
 using Torverex.Contracts.Internal.EventArgs;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Sympholight.Common.Commands;
-using Torverex.Sympholight.Common.Common.ExtensionMethods;
 
 namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel
 {

@@ -88,7 +88,7 @@ namespace SympholightCore.Cooperation.Persistence.CooperationModel
                 {
                     device.AddAffinities(affinities);
                 }
-                this.cooperationModel.AddCooperationDevice(device);
+                this.cooperationModel.Add(device);
             }
 
             return true;
@@ -189,7 +189,7 @@ namespace SympholightCore.Cooperation.Persistence.CooperationModel
             List<PersistentCooperationAffinity> persistentAffinities = new List<PersistentCooperationAffinity>();
             foreach (var affinity in device.Affinities.Values)
             {
-                persistentAffinities.Add(affinity.GetPersistentAffinity());
+                persistentAffinities.Add(affinity.ToPersistent());
             }
             return persistentAffinities;
         }

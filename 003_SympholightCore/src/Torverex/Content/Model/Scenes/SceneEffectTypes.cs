@@ -13,7 +13,7 @@ namespace Torverex.Content.Model.Scenes
         /// </summary>
         public const string ElementsProperty = "Values";
 
-        public static readonly ContentClass Class = new ContentClass("SceneEffect", "Scene Effect", "An effect playing a scene.", RenderEffect.Class, null, null);
+        public static readonly ContentClass Class = new ContentClass("SceneEffect", "Scene Effect", "An effect playing a scene.", RenderEffect.Class, new ContentObjectPropertyDescriptor[] { SceneEffect.PropertyScene }, null);
 
         public static readonly ContentObjectType ColorType = new ContentObjectType("ColorSceneEffect", "ColorSceneEffect", new ContentClass("ColorSceneEffect", "ColorSceneEffect", "A colour effect playing a scene.", Class, null, null));
 

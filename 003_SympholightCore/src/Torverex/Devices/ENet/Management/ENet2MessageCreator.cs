@@ -71,5 +71,52 @@ namespace Torverex.Devices.ENet.Management
 				Data             = data
 			};
 		}
+	
+		public static ENetSympholightChallengeRequest CreateENetSympholightChallengeRequest(System.Guid sessionIdentifier, System.Guid instanceId)
+			=> new ENetSympholightChallengeRequest { SessionIdentifier = sessionIdentifier, InstanceId = instanceId };
+
+		public static ENetSympholightRestartCommand CreateENetSympholightRestartCommand(System.Guid sessionIdentifier, System.Guid instanceId)
+			=> new ENetSympholightRestartCommand { SessionIdentifier = sessionIdentifier, InstanceId = instanceId };
+
+		public static ENetSympholightTriggerUpdateCommand CreateENetSympholightTriggerUpdateCommand(System.Guid sessionIdentifier, System.Guid instanceId)
+			=> new ENetSympholightTriggerUpdateCommand { SessionIdentifier = sessionIdentifier, InstanceId = instanceId };
+
+		public static ENetSympholightResetToDefaultsCommand CreateENetSympholightResetToDefaultsCommand(System.Guid sessionIdentifier, System.Guid instanceId)
+			=> new ENetSympholightResetToDefaultsCommand { SessionIdentifier = sessionIdentifier, InstanceId = instanceId };
+
+		public static ENetSympholightMuteCommand CreateENetSympholightMuteCommand(System.Guid sessionIdentifier, System.Guid instanceId, bool doMute)
+			=> new ENetSympholightMuteCommand { SessionIdentifier = sessionIdentifier, InstanceId = instanceId, DoMute = doMute ? (byte) 1 : (byte) 0 };
+
+		public static ENetSympholightUnloadShowCommand CreateENetSympholightUnloadShowCommand(System.Guid sessionIdentifier, System.Guid instanceId)
+			=> new ENetSympholightUnloadShowCommand { SessionIdentifier = sessionIdentifier, InstanceId = instanceId };
+
+		public static ENetSympholightSetConfiguration CreateENetSympholightSetConfiguration(System.Guid sessionIdentifier, System.Guid instanceId)
+			=> new ENetSympholightSetConfiguration { SessionIdentifier = sessionIdentifier, InstanceId = instanceId };
+
+		public static ENetSympholightSetName CreateENetSympholightSetName(System.Guid sessionIdentifier, System.Guid instanceId)
+			=> new ENetSympholightSetName { SessionIdentifier = sessionIdentifier, InstanceId = instanceId };
+
+		public static ENetSympholightSetNetwork CreateENetSympholightSetNetwork(System.Guid sessionIdentifier, System.Guid instanceId)
+			=> new ENetSympholightSetNetwork { SessionIdentifier = sessionIdentifier, InstanceId = instanceId };
+
+		public static ENetSympholightShareLicenseRequest CreateENet2ShareLicenseRequest(System.Guid sessionIdentifier, System.Guid instanceId, int licenseLevel)
+			=> new ENetSympholightShareLicenseRequest { SessionIdentifier = sessionIdentifier, InstanceId = instanceId, LicenseLevel = licenseLevel };
+
+		public static ENetSympholightShareLicenseRefresh CreateENet2ShareLicenseRefresh(System.Guid sessionIdentifier, System.Guid instanceId, int licenseLevel)
+			=> new ENetSympholightShareLicenseRefresh { SessionIdentifier = sessionIdentifier, InstanceId = instanceId, LicenseLevel = licenseLevel };
+
+		public static ENetSympholightShareLicenseRelease CreateENet2ShareLicenseRelease(System.Guid sessionIdentifier, System.Guid instanceId)
+			=> new ENetSympholightShareLicenseRelease { SessionIdentifier = sessionIdentifier, InstanceId = instanceId };
+
+		public static ENetSympholightSyncRequest CreateENetSympholightSyncRequest(System.Guid sessionIdentifier, System.Guid instanceId, uint transactionNumber, long requestTimestamp)
+			=> new ENetSympholightSyncRequest { SessionIdentifier = sessionIdentifier, InstanceId = instanceId, TransactionNumber = transactionNumber, RequestTimestamp = requestTimestamp };
+
+		public static ENetSympholightSyncResponse CreateENetSympholightSyncResponse(System.Guid sessionIdentifier, System.Guid instanceId, uint transactionNumber, long clock,
+			long engineStartTime, long requestTimestamp, ushort masterClockDistance)
+			=> new ENetSympholightSyncResponse
+			{
+				SessionIdentifier = sessionIdentifier, InstanceId = instanceId, TransactionNumber = transactionNumber, Clock = clock,
+				EngineStartTime = engineStartTime, RequestTimestamp = requestTimestamp, MasterClockDistance = masterClockDistance
+			};
 	}
 }

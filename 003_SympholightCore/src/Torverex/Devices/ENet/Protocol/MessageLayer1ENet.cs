@@ -11,6 +11,7 @@ namespace Torverex.Devices.ENet.Protocol
 		Configuration = 4,
 		Device = 5,
 		Dali = 6,
-		Serial = 7
+		Serial = 7,
+		Sympholight = 8
 	}
 }

@@ -64,6 +64,12 @@ namespace Torverex.OldRenderEngine.Engine.Core
         public long StartTime { get; private set; }
 
         /// <summary>
+        /// How far the engine's cycles have played, in microseconds of engine time (paused cycles
+        /// do not count); 0 before the first cycle.
+        /// </summary>
+        public long Position { get; private set; }
+
+        /// <summary>
         /// Where the engine's cycle stands: not started, running, paused (open) or stopped.
         /// </summary>
         public EngineState State
@@ -98,6 +104,20 @@ namespace Torverex.OldRenderEngine.Engine.Core
         /// </summary>
         public event EventHandler Started;
 
+        /// <summary>
+        /// Raised when the engine's cycle has stopped.
+        /// </summary>
+        public event EventHandler Stopped;
+
+        /// <summary>
+        /// Moves the engine's start to the given time, so that its clock runs with the time master
+        /// of the cooperating instances.
+        /// </summary>
+        public void SetSynchronisationStart(long startTime)
+        {
+            StartTime = startTime;
+        }
+
         public void Start()
         {
             lock (_sync)
@@ -127,6 +147,10 @@ namespace Torverex.OldRenderEngine.Engine.Core
             if (thread != null && thread != Thread.CurrentThread)
             {
                 thread.Join();
+            }
+            if (thread != null)
+            {
+                Stopped?.Invoke(this, EventArgs.Empty);
             }
         }
 
@@ -178,6 +202,7 @@ namespace Torverex.OldRenderEngine.Engine.Core
                 if (!_paused)
                 {
                     Cycle(now - last, now);
+                    Position += now - last;
                 }
                 last = now;
 

@@ -1,11 +1,9 @@
 using Torverex.Content.MediaLibrary;
 using Torverex.Contracts.Internal;
-using Torverex.Contracts.Internal.ClientManagement.Access;
 using Torverex.Contracts.Internal.ShowManagement.Persistence;
 using Torverex.Contracts.Internal.Threading;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management;
-using Torverex.Devices.Contracts.Internal.Interfaces.RemoteControl.V2;
 using Torverex.Devices.Interfaces.Protocols.ENet.Management;
 using Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.View;
 using System.Net;

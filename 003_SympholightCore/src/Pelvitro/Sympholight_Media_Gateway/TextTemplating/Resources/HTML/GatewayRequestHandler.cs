@@ -43,7 +43,8 @@ internal sealed class GatewayRequestHandler : IHttpRequestHandler
     {
         // The server routes only URLs under this key here, so removing Key.Length characters
         // leaves a path such as \data or \.
-        var url = System.Uri.UnescapeDataString(context.Request.Url.AbsolutePath.Replace('/', System.IO.Path.DirectorySeparatorChar)).Remove(0, Key.Length);
+        // The paths below are written with '\'; under Mono that is no directory separator.
+        var url = System.Uri.UnescapeDataString(context.Request.Url.AbsolutePath.Replace('/', '\\')).Remove(0, Key.Length);
 
         // The bare key path redirects the browser to the web UI start page.
         if (url == @"\")

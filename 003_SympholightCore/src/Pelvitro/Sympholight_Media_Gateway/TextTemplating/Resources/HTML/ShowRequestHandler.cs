@@ -146,10 +146,10 @@ internal sealed class ShowRequestHandler : IHttpRequestHandler
 
         string urlPath = null;
 
-        // Slashes become the platform separator before percent-decoding, so the branches below
-        // compare paths such as \data and \html\.
+        // Slashes become '\' (not the platform separator, which under Mono is '/') before
+        // percent-decoding, so the branches below compare paths such as \data and \html\.
         urlPath = Uri.UnescapeDataString(
-                    absolutePath.Replace('/', Path.DirectorySeparatorChar)).Remove(0, Key.Length);
+                    absolutePath.Replace('/', '\\')).Remove(0, Key.Length);
 
         if (urlPath == @"\")
         {

@@ -8,18 +8,10 @@ using log4net;
 using SympholightCore.Cooperation;
 using SympholightCore.Cooperation.DataSynchronization;
 using SympholightCore.Cooperation.DataSynchronization.Handler.FeatureHandler;
-using SympholightCore.Cooperation.Internal;
 using SympholightCore.Cooperation.Management;
 using SympholightCore.Cooperation.Model;
-using SympholightCore.Cooperation.Utils;
 using System.Linq;
-using Torverex.Base.Log;
 using Torverex.Contracts.Internal.Engine;
-using Torverex.Contracts.Engine;
-using Torverex.Sympholight.Engine.Management.Event;
-using Torverex.Sympholight.Engine.Management.Event.Args;
-using Torverex.Sympholight.Engine.Management.Event.Channel;
-using Torverex.Sympholight.Engine.Management.Event.Core;
 
 namespace SympholightCore.Cooperation.Management.Model.DataSynchronization
 {

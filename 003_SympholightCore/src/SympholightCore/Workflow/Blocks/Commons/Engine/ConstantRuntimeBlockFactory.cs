@@ -1,5 +1,6 @@
-// Stand-in: the Constant block is not in this source tree; this factory registers its type so the
-// program starts and shows holding it load; the block does nothing.
+// Stand-in: the Constant block's runtime side is not in this source tree; this factory registers a
+// runtime block for the constant's design-time type (A.YAM.agb) so shows holding constants load and
+// run; the runtime block does nothing (its outputs keep their defaults).
 namespace SympholightCore.Workflow.Blocks.Commons.Engine
 {
     internal sealed class ConstantRuntimeBlockFactory : global::SympholightCore.Workflow.Engine.StandInRuntimeBlockFactory
@@ -7,7 +8,7 @@ namespace SympholightCore.Workflow.Blocks.Commons.Engine
         public static readonly ConstantRuntimeBlockFactory Instance = new ConstantRuntimeBlockFactory();
 
         private ConstantRuntimeBlockFactory()
-            : base("Constant")
+            : base(global::A.YAM.agb)
         {
         }
     }

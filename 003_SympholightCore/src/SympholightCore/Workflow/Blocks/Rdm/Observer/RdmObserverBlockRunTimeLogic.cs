@@ -12,6 +12,7 @@ using Torverex.Devices.Rdm.Enum;
 using Torverex.Devices.Rdm.Logic.Args;
 using Torverex.Devices.Rdm.Model;
 using Torverex.Devices.Rdm.Model.RunTimeModel;
+using Sympholight.Core;
 using SympholightCore.Workflow.Blocks.Rdm.Engine;
 using SympholightCore.Workflow.Blocks.Rdm.Model;
 using SympholightCore.Workflow.Engine;
@@ -837,7 +838,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Observer
         /// <summary>
         /// The layout group manager that is used by the RDM observer block.
         /// </summary>
-        private LayoutModelObserverTargetsManager _selectedLayoutGroupManager;
+        private SHM _selectedLayoutGroupManager;
 
         /// <summary>
         /// A concurrent collection that enqueues input RDM sensor events.
@@ -903,7 +904,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Observer
             if (_selectedLayoutGroupManager != null)
             {
                 _selectedLayoutGroupManager.Identifiers.CollectionChanged += IdentifierCollection_CollectionChanged;
-                _selectedLayoutGroupManager.Initialize();
+                _selectedLayoutGroupManager.K();
             }
         }
 

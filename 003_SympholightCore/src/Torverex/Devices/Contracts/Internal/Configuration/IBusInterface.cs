@@ -30,6 +30,16 @@ namespace Torverex.Devices.Contracts.Internal.Configuration
         Torverex.Devices.Configuration.AttributeAccessor<T> GetAttribute<T>(Torverex.Devices.Configuration.Attributes.AttributeDescriptor<T> descriptor);
 
         /// <summary>
+        /// Sets one of the element's attributes; an attribute the element does not have is not set.
+        /// </summary>
+        void SetAttributeValue<T>(Torverex.Devices.Configuration.Attributes.AttributeDescriptor<T> descriptor, T value);
+
+        /// <summary>
+        /// Reads one of the element's attributes; false when the element does not have it.
+        /// </summary>
+        bool TryGetAttributeValue<T>(Torverex.Devices.Configuration.Attributes.AttributeDescriptor<T> descriptor, out T value);
+
+        /// <summary>
         /// Gets or sets the bus role the interface is connected to; null when it is not connected.
         /// </summary>
         IBusRole BusConnection { get; set; }

@@ -34,6 +34,11 @@ namespace Torverex.Devices.Contracts.Internal.DeviceManagement
 		/// </summary>
 		event EventHandler SympholightInstancesChanged;
 
+		/// <summary>
+		/// The other Sympholight instances found on the network.
+		/// </summary>
+		Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management.ILiveENet2InterfaceSympholight[] GetSympholightInstances();
+
 		IManagedInterface[] GetInterfaces();
 
 		IManagedDevice[] GetEndpointDevices();

@@ -10,7 +10,7 @@ namespace Torverex.Devices.Interfaces.Dmx.Topology
     public static class DmxSlaveBusInterface
     {
         // The attributes are made before the type that lists them.
-        public static readonly AttributeDescriptor<ushort> AttributeStartAddress = new AttributeDescriptor<ushort>("StartAddress", 1);
+        public static readonly AttributeDescriptor<int> AttributeStartAddress = new AttributeDescriptor<int>("StartAddress", 1);
 
         public static readonly AttributeDescriptor<int> Footprint = new AttributeDescriptor<int>("Footprint", 0);
 

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
+using Torverex.Devices.Rdm.Enum;
+using Torverex.Devices.Rdm.Model.RunTimeModel;
 using Torverex.Fundamentals;
 using Torverex.Fundamentals.DependencyInjection;
 using Torverex.Scripting.Compatibility;
@@ -25,6 +28,15 @@ namespace Torverex.Devices.Rdm.Model.DesignTimeModel
         public event EventHandler IsDirtyChanged;
 
         public ReadOnlyCollection<RdmDesignTimeDevice> Devices { get; }
+
+        /// <summary>
+        /// The parameters the program reads (all but those of discovery), by the identifier of
+        /// their element in the run-time model ("DmxStartAddress.1"); the show stores a priority
+        /// only where it differs from the one here.
+        /// </summary>
+        public IReadOnlyDictionary<string, RdmParameterDefinition> LookupTable { get; } = System.Enum.GetValues(typeof(RdmParameterId)).Cast<RdmParameterId>()
+            .Where(parameterId => parameterId != RdmParameterId.DiscUniqueBranch && parameterId != RdmParameterId.DiscMute && parameterId != RdmParameterId.DiscUnMute)
+            .ToDictionary(RdmElement.GetIdentifier, parameterId => new RdmParameterDefinition(parameterId, RdmParameterPriority.Default));
 
         public bool IsDirty
         {

@@ -8,7 +8,7 @@ namespace Torverex.Devices.Interfaces.Protocols.ENet.Management
 	/// <summary>
 	/// A render engine working for Sympholight instances, known by its instance id.
 	/// </summary>
-	public class LiveENet2InterfaceRenderEngine : LiveENetInterface<Guid>
+	public class LiveENet2InterfaceRenderEngine : LiveENetInterface<Guid>, Torverex.Contracts.Internal.ILiveEngineENetInterface
 	{
 		public LiveENet2InterfaceRenderEngine(DevicesManager devicesManager, RemoteENet2DeviceRenderEngine device)
 			: base(devicesManager, device, LiveDeviceType.ENet2RenderEngine)
@@ -16,6 +16,11 @@ namespace Torverex.Devices.Interfaces.Protocols.ENet.Management
 			Identifier = device.InstanceId;
 			SetRemoteDevice(device);
 		}
+
+		/// <summary>
+		/// The engine's id for the distributed lighting system: its instance id.
+		/// </summary>
+		public Torverex.Contracts.Internal.IEngineInstanceId EngineId => new RenderEngineInstanceId(Identifier);
 
 		public override bool Represents(RemoteENetDevice device)
 		{

@@ -13,8 +13,25 @@ namespace Torverex.Devices.Interfaces.Protocols.ENet.Topology
 		public static ISystemDeviceType FindSystemDeviceType(ENetDeviceType deviceType, int hardwareType)
 		{
 			var name = hardwareType == 0 ? deviceType.ToString() : deviceType + "." + hardwareType;
-			return new ENetSystemDeviceType(name);
+			// One type object per name, so that the type a show names (and the system model has
+			// registered) is the one found devices get.
+			return KnownTypes.GetOrAdd(name, typeName => new ENetSystemDeviceType(typeName));
 		}
+
+		/// <summary>
+		/// The system device types of the ENet device types (hardware type 0), for the system model
+		/// to register.
+		/// </summary>
+		public static System.Collections.Generic.IEnumerable<ISystemDeviceType> GetSystemDeviceTypes()
+		{
+			return System.Enum.GetValues(typeof(ENetDeviceType)).Cast<ENetDeviceType>()
+				.Where(deviceType => deviceType != ENetDeviceType.Unspecified)
+				.Select(deviceType => FindSystemDeviceType(deviceType, 0))
+				.ToArray();
+		}
+
+		private static readonly System.Collections.Concurrent.ConcurrentDictionary<string, ISystemDeviceType> KnownTypes =
+			new System.Collections.Concurrent.ConcurrentDictionary<string, ISystemDeviceType>();
 
 		/// <summary>
 		/// True for the system device types that stand for ENet device types (controllers): the

@@ -8,19 +8,19 @@ namespace Torverex.Devices.Interfaces.Protocols.ENet.Topology
 	/// </summary>
 	public static class LegacyENetControllerTypes
 	{
-		public static readonly SystemDeviceType ButlerClassic = Create("ButlerClassic", "Butler Classic");
+		public static readonly SystemDeviceType ButlerClassic = new eNetControllerType();
 
-		public static readonly SystemDeviceType ButlerPro = Create("ButlerPro", "Butler Pro");
+		public static readonly SystemDeviceType ButlerPro = new eNetControllerProType();
 
-		public static readonly SystemDeviceType ButlerProepix = Create("ButlerProepix", "Butler Pro ePix");
+		public static readonly SystemDeviceType ButlerProepix = new eNetControllerProEpixType();
 
-		public static readonly SystemDeviceType ButlerS2 = Create("ButlerS2", "Butler S2");
+		public static readonly SystemDeviceType ButlerS2 = new eNetControllerS2Type();
 
-		public static readonly SystemDeviceType ButlerXt = Create("ButlerXt", "Butler XT");
+		public static readonly SystemDeviceType ButlerXt = new eNetControllerXtType();
 
-		public static readonly SystemDeviceType ButlerXt2 = Create("ButlerXt2", "Butler XT2");
+		public static readonly SystemDeviceType ButlerXt2 = new eNetController2XtType();
 
-		public static readonly SystemDeviceType Eth2Dali = Create("Eth2Dali", "Eth2Dali");
+		public static readonly SystemDeviceType Eth2Dali = new Eth2DaliType();
 
 		private static SystemDeviceType Create(string modelId, string displayName)
 		{

@@ -1,4 +1,5 @@
 using Torverex.Devices.Configuration;
+using Torverex.Devices.Interfaces.Dmx.Devices;
 
 namespace Torverex.Devices.Interfaces.Protocols.ENet.Topology
 {
@@ -8,29 +9,29 @@ namespace Torverex.Devices.Interfaces.Protocols.ENet.Topology
 	/// </summary>
 	public static class SymplNodeTypes
 	{
-		public static readonly SystemDeviceType SymplBridge = Create("SymplBridge", "Sympl Bridge");
+		public static readonly SystemDeviceType SymplBridge = new SymphonyBridgeNodeType();
 
 		public static readonly SystemDeviceType SymplDali = Create("SymplDali", "Sympl DALI");
 
-		public static readonly SystemDeviceType SymplDmx = Create("SymplDmx", "Sympl DMX");
+		public static readonly SystemDeviceType SymplDmx = new SymphonyDmxNodeType();
 
-		public static readonly SystemDeviceType SymplEpix = Create("SymplEpix", "Sympl ePix");
+		public static readonly SystemDeviceType SymplEpix = new SymphonyEpixNodeType();
 
-		public static readonly SystemDeviceType SymplEssential = Create("SymplEssential", "Sympl Essential");
+		public static readonly SystemDeviceType SymplEssential = new SymphonyEssentialNodeType();
 
-		public static readonly SystemDeviceType SymplEssential2 = Create("SymplEssential2", "Sympl Essential 2");
+		public static readonly SystemDeviceType SymplEssential2 = new SymphonyEssential2NodeType();
 
-		public static readonly SystemDeviceType SymplFastDmx = Create("SymplFastDmx", "Sympl Fast DMX");
+		public static readonly SystemDeviceType SymplFastDmx = new SymphonyFastDmxNodeType();
 
 		public static readonly SystemDeviceType SymplInput = Create("SymplInput", "Sympl Input");
 
-		public static readonly SystemDeviceType SymplPixel = Create("SymplPixel", "Sympl Pixel");
+		public static readonly SystemDeviceType SymplPixel = new SymphonyPixelNodeType();
 
-		public static readonly SystemDeviceType SymplProDmx = Create("SymplProDmx", "Sympl Pro DMX");
+		public static readonly SystemDeviceType SymplProDmx = new SymphonyProDmxNodeType();
 
-		public static readonly SystemDeviceType SymplProEpix = Create("SymplProEpix", "Sympl Pro ePix");
+		public static readonly SystemDeviceType SymplProEpix = new SymphonyProEpixNodeType();
 
-		public static readonly SystemDeviceType SymplPure = Create("SymplPure", "Sympl Pure");
+		public static readonly SystemDeviceType SymplPure = new SymphonyPureNodeType();
 
 		public static readonly SystemDeviceType SymplPureSalesSample = Create("SymplPureSalesSample", "Sympl Pure (sales sample)");
 

@@ -7,9 +7,9 @@ namespace Torverex.Devices.Interfaces.Protocols.TiUsb.Topology
 	/// </summary>
 	public static class TiUsbInterfaceTypes
 	{
-		public static readonly SystemDeviceType Lce2 = Create("Lce2", "LCE2");
+		public static readonly SystemDeviceType Lce2 = new Lce2Type();
 
-		public static readonly SystemDeviceType Lce3 = Create("Lce3", "LCE3");
+		public static readonly SystemDeviceType Lce3 = new Lce3Type();
 
 		private static SystemDeviceType Create(string modelId, string displayName)
 		{

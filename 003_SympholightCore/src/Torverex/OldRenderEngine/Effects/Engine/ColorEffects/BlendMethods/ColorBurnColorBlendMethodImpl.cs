@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.ColorEffects.BlendMethods
     /// </summary>
     public static class ColorBurnColorBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("ColorBurnColorBlending", "ColorBurnColorBlending", new ContentClass("ColorBurnColorBlending", "ColorBurn", "The ColorBurn blend method of color effects.", ColorBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = ColorBurnColorBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

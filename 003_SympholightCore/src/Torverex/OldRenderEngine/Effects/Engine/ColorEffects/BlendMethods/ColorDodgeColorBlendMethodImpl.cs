@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.ColorEffects.BlendMethods
     /// </summary>
     public static class ColorDodgeColorBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("ColorDodgeColorBlending", "ColorDodgeColorBlending", new ContentClass("ColorDodgeColorBlending", "ColorDodge", "The ColorDodge blend method of color effects.", ColorBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = ColorDodgeColorBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.ColorEffects.BlendMethods
     /// </summary>
     public static class DarkenColorBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("DarkenColorBlending", "DarkenColorBlending", new ContentClass("DarkenColorBlending", "Darken", "The Darken blend method of color effects.", ColorBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = DarkenColorBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.ColorEffects.BlendMethods
     /// </summary>
     public static class DifferenceColorBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("DifferenceColorBlending", "DifferenceColorBlending", new ContentClass("DifferenceColorBlending", "Difference", "The Difference blend method of color effects.", ColorBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = DifferenceColorBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.ColorEffects.BlendMethods
     /// </summary>
     public static class DivideColorBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("DivideColorBlending", "DivideColorBlending", new ContentClass("DivideColorBlending", "Divide", "The Divide blend method of color effects.", ColorBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = DivideColorBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.ColorEffects.BlendMethods
     /// </summary>
     public static class ExclusionColorBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("ExclusionColorBlending", "ExclusionColorBlending", new ContentClass("ExclusionColorBlending", "Exclusion", "The Exclusion blend method of color effects.", ColorBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = ExclusionColorBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.ColorEffects.BlendMethods
     /// </summary>
     public static class HardLightColorBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("HardLightColorBlending", "HardLightColorBlending", new ContentClass("HardLightColorBlending", "HardLight", "The HardLight blend method of color effects.", ColorBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = HardLightColorBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

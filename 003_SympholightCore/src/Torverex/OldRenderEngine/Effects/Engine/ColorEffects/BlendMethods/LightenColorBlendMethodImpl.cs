@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.ColorEffects.BlendMethods
     /// </summary>
     public static class LightenColorBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("LightenColorBlending", "LightenColorBlending", new ContentClass("LightenColorBlending", "Lighten", "The Lighten blend method of color effects.", ColorBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = LightenColorBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.ColorEffects.BlendMethods
     /// </summary>
     public static class MultiplyColorBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("MultiplyColorBlending", "MultiplyColorBlending", new ContentClass("MultiplyColorBlending", "Multiply", "The Multiply blend method of color effects.", ColorBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = MultiplyColorBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.ColorEffects.BlendMethods
     /// </summary>
     public static class OverlayColorBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("OverlayColorBlending", "OverlayColorBlending", new ContentClass("OverlayColorBlending", "Overlay", "The Overlay blend method of color effects.", ColorBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = OverlayColorBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.ColorEffects.BlendMethods
     /// </summary>
     public static class ScreenColorBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("ScreenColorBlending", "ScreenColorBlending", new ContentClass("ScreenColorBlending", "Screen", "The Screen blend method of color effects.", ColorBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = ScreenColorBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

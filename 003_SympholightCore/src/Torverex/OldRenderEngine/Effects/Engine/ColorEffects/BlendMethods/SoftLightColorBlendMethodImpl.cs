@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.ColorEffects.BlendMethods
     /// </summary>
     public static class SoftLightColorBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("SoftLightColorBlending", "SoftLightColorBlending", new ContentClass("SoftLightColorBlending", "SoftLight", "The SoftLight blend method of color effects.", ColorBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = SoftLightColorBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

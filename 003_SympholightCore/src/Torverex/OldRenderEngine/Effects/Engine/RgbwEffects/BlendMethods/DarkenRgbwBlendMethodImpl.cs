@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.RgbwEffects.BlendMethods
     /// </summary>
     public static class DarkenRgbwBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("DarkenRgbwBlending", "DarkenRgbwBlending", new ContentClass("DarkenRgbwBlending", "Darken", "The Darken blend method of rgbw effects.", RgbwBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = DarkenRgbwBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.RgbwEffects.BlendMethods
     /// </summary>
     public static class DifferenceRgbwBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("DifferenceRgbwBlending", "DifferenceRgbwBlending", new ContentClass("DifferenceRgbwBlending", "Difference", "The Difference blend method of rgbw effects.", RgbwBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = DifferenceRgbwBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.RgbwEffects.BlendMethods
     /// </summary>
     public static class DivideRgbwBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("DivideRgbwBlending", "DivideRgbwBlending", new ContentClass("DivideRgbwBlending", "Divide", "The Divide blend method of rgbw effects.", RgbwBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = DivideRgbwBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

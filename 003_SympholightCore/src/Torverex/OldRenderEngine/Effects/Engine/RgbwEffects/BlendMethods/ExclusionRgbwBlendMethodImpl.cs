@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.RgbwEffects.BlendMethods
     /// </summary>
     public static class ExclusionRgbwBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("ExclusionRgbwBlending", "ExclusionRgbwBlending", new ContentClass("ExclusionRgbwBlending", "Exclusion", "The Exclusion blend method of rgbw effects.", RgbwBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = ExclusionRgbwBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.RgbwEffects.BlendMethods
     /// </summary>
     public static class HardLightRgbwBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("HardLightRgbwBlending", "HardLightRgbwBlending", new ContentClass("HardLightRgbwBlending", "HardLight", "The HardLight blend method of rgbw effects.", RgbwBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = HardLightRgbwBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.RgbwEffects.BlendMethods
     /// </summary>
     public static class LightenRgbwBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("LightenRgbwBlending", "LightenRgbwBlending", new ContentClass("LightenRgbwBlending", "Lighten", "The Lighten blend method of rgbw effects.", RgbwBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = LightenRgbwBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

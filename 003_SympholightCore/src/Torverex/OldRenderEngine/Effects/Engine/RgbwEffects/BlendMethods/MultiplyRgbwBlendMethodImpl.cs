@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.RgbwEffects.BlendMethods
     /// </summary>
     public static class MultiplyRgbwBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("MultiplyRgbwBlending", "MultiplyRgbwBlending", new ContentClass("MultiplyRgbwBlending", "Multiply", "The Multiply blend method of rgbw effects.", RgbwBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = MultiplyRgbwBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

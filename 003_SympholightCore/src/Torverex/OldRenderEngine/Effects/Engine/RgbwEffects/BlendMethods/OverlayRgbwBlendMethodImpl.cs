@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.RgbwEffects.BlendMethods
     /// </summary>
     public static class OverlayRgbwBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("OverlayRgbwBlending", "OverlayRgbwBlending", new ContentClass("OverlayRgbwBlending", "Overlay", "The Overlay blend method of rgbw effects.", RgbwBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = OverlayRgbwBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

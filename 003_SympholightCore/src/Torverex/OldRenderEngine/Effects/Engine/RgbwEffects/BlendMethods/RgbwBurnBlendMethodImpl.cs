@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.RgbwEffects.BlendMethods
     /// </summary>
     public static class RgbwBurnBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("BurnRgbwBlending", "BurnRgbwBlending", new ContentClass("BurnRgbwBlending", "RgbwBurn", "The RgbwBurn blend method of rgbw effects.", RgbwBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = RgbwBurnBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

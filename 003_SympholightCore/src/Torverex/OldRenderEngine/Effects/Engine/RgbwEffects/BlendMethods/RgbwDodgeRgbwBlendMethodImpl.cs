@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.RgbwEffects.BlendMethods
     /// </summary>
     public static class RgbwDodgeRgbwBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("RgbwDodgeRgbwBlending", "RgbwDodgeRgbwBlending", new ContentClass("RgbwDodgeRgbwBlending", "RgbwDodge", "The RgbwDodge blend method of rgbw effects.", RgbwBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = RgbwDodgeRgbwBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

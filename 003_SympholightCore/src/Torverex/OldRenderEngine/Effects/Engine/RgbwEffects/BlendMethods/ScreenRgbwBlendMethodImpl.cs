@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.RgbwEffects.BlendMethods
     /// </summary>
     public static class ScreenRgbwBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("ScreenRgbwBlending", "ScreenRgbwBlending", new ContentClass("ScreenRgbwBlending", "Screen", "The Screen blend method of rgbw effects.", RgbwBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = ScreenRgbwBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

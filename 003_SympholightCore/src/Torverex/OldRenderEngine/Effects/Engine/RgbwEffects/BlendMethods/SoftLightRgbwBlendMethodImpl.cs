@@ -11,7 +11,7 @@ namespace Torverex.OldRenderEngine.Effects.Engine.RgbwEffects.BlendMethods
     /// </summary>
     public static class SoftLightRgbwBlendMethodImpl
     {
-        public static readonly ContentObjectType Type = new ContentObjectType("SoftLightRgbwBlending", "SoftLightRgbwBlending", new ContentClass("SoftLightRgbwBlending", "SoftLight", "The SoftLight blend method of rgbw effects.", RgbwBlendMethod.Class, null, null));
+        public static readonly ContentObjectType Type = SoftLightRgbwBlendMethod.Type;
 
         public static readonly ContentObjectFactory Factory = new PlainContentObjectFactory(Type);
     }

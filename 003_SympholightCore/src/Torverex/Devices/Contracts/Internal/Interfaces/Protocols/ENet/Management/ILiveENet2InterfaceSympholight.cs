@@ -15,5 +15,10 @@ namespace Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Manageme
 		int ControllersInShow { get; }
 
 		int ConnectedControllers { get; }
+
+		/// <summary>
+		/// True for the entry that stands for this instance itself.
+		/// </summary>
+		bool IsSelf { get; }
 	}
 }

@@ -1,0 +1,20 @@
+namespace A
+{
+    using System;
+
+    /// <summary>
+    /// A device of the show was renamed: its ID and its new name.
+    /// </summary>
+    internal sealed class BXM : EventArgs
+    {
+        public BXM(Guid id, string name)
+        {
+            this.Id = id;
+            this.Name = name;
+        }
+
+        public Guid Id { get; }
+
+        public string Name { get; }
+    }
+}

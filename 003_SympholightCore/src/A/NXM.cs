@@ -1,0 +1,18 @@
+namespace A
+{
+    using System;
+    using Torverex.Devices.Contracts.Internal.Configuration.Accessors;
+
+    /// <summary>
+    /// An attribute of a device of the show other than its name changed.
+    /// </summary>
+    internal sealed class NXM : EventArgs
+    {
+        public NXM(IAttributeAccessorBase attribute)
+        {
+            this.Attribute = attribute;
+        }
+
+        public IAttributeAccessorBase Attribute { get; }
+    }
+}

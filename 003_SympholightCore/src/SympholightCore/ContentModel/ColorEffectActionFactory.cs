@@ -1,0 +1,11 @@
+// Stand-in: the ColorEffectAction content object is not in this source tree; this factory registers its type
+// so the program starts and shows holding it load; it does nothing.
+using Torverex.Content.Model;
+
+namespace SympholightCore.ContentModel
+{
+    internal static class ColorEffectActionFactory
+    {
+        public static ContentObjectFactory Instance { get; } = new StandInContentObjectFactory("ColorEffectAction");
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in: the JitterActionTrigger content object is not in this source tree; this factory registers its type
+// so the program starts and shows holding it load; it does nothing.
+using Torverex.Content.Model;
+
+namespace SympholightCore.ContentModel
+{
+    internal static class JitterActionTriggerFactory
+    {
+        public static ContentObjectFactory Instance { get; } = new StandInContentObjectFactory("JitterActionTrigger");
+    }
+}

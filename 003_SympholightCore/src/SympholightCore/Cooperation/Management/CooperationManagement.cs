@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Torverex.Contracts.Internal.EventArgs;
+using Torverex.Devices.ENet.Protocol;
+using SympholightCore.Cooperation.Model;
+
+namespace SympholightCore.Cooperation.Management
+{
+    /// <summary>
+    /// Keeps the cooperation partners of this instance: the other Sympholight instances of the
+    /// show that are online. Changes of the partner list are reported by their cooperation device
+    /// ids through CooperationManagementChanged.
+    /// </summary>
+    internal class CooperationManagement : IDisposable
+    {
+        private readonly CooperationManager _cooperationManager;
+        private readonly object _lock = new object();
+        private readonly List<CooperationDevice> _partners = new List<CooperationDevice>();
+        private bool _isDisposed;
+
+        internal CooperationManagement(CooperationManager cooperationManager)
+        {
+            _cooperationManager = cooperationManager;
+        }
+
+        /// <summary>
+        /// Raised with the ids of the partners that were added (NewItems) or removed (OldItems).
+        /// </summary>
+        internal event EventHandler<ListChangedEventArgs<Guid>> CooperationManagementChanged;
+
+        /// <summary>
+        /// The ids of the current cooperation partners.
+        /// </summary>
+        internal Guid[] CooperationPartnerIds
+        {
+            get
+            {
+                lock (_lock)
+                {
+                    return _partners.Select(p => p.Guid).ToArray();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The cooperation models of the partners; empty while this instance cooperates with none.
+        /// </summary>
+        internal CooperationDevice[] GetAllCoopModels()
+        {
+            lock (_lock)
+            {
+                return _partners.ToArray();
+            }
+        }
+
+        internal bool IsCooperationPartner(Guid id)
+        {
+            lock (_lock)
+            {
+                return _partners.Any(p => p.Guid == id);
+            }
+        }
+
+        /// <summary>
+        /// Takes over the instances list: every other instance that is online and part of the show
+        /// and has a cooperation device becomes a partner, the others stop being one.
+        /// </summary>
+        internal void CooperationInstancesChanged(object sender, ListChangedEventArgs<ManagedCooperationDevice> e)
+        {
+            var instances = _cooperationManager.InstancesManager?.GetSympholightInstances() ?? new ManagedCooperationDevice[0];
+            var current = instances.Where(i => !i.IsSelf && i.IsOnline && i.IsShowElement && i.CooperationDevice != null)
+                .Select(i => i.CooperationDevice).Distinct().ToList();
+            List<Guid> added;
+            List<Guid> removed;
+            lock (_lock)
+            {
+                added = current.Where(c => !_partners.Contains(c)).Select(c => c.Guid).ToList();
+                removed = _partners.Where(p => !current.Contains(p)).Select(p => p.Guid).ToList();
+                _partners.Clear();
+                _partners.AddRange(current);
+            }
+
+            if (removed.Count > 0)
+                CooperationManagementChanged?.Invoke(this, new ListChangedEventArgs<Guid>(removed, null, ListAction.Remove));
+            if (added.Count > 0)
+                CooperationManagementChanged?.Invoke(this, new ListChangedEventArgs<Guid>(null, added, ListAction.Add));
+        }
+
+        /// <summary>
+        /// No cooperation management message is registered for this instance, so nothing arrives
+        /// here yet.
+        /// </summary>
+        internal void OnMessageReceived(LiveENet2InterfaceSympholight sender, IENet2Message message)
+        {
+        }
+
+        internal void Reset()
+        {
+            Guid[] removed;
+            lock (_lock)
+            {
+                removed = _partners.Select(p => p.Guid).ToArray();
+                _partners.Clear();
+            }
+
+            if (removed.Length > 0)
+                CooperationManagementChanged?.Invoke(this, new ListChangedEventArgs<Guid>(removed, null, ListAction.Remove));
+        }
+
+        public void Dispose()
+        {
+            if (_isDisposed) return;
+            lock (_lock)
+            {
+                _partners.Clear();
+            }
+            _isDisposed = true;
+        }
+    }
+}

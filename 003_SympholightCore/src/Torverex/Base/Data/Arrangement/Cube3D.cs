@@ -1,0 +1,30 @@
+namespace Torverex.Base.Data.Arrangement
+{
+    /// <summary>
+    /// A box of a 3D layout: Left, Bottom and Back are its lowest X, Y and Z.
+    /// </summary>
+    public struct Cube3D
+    {
+        public Cube3D(double left, double bottom, double back, double sizeX, double sizeY, double sizeZ)
+        {
+            Left = left;
+            Bottom = bottom;
+            Back = back;
+            SizeX = sizeX;
+            SizeY = sizeY;
+            SizeZ = sizeZ;
+        }
+
+        public double Left { get; }
+
+        public double Bottom { get; }
+
+        public double Back { get; }
+
+        public double SizeX { get; }
+
+        public double SizeY { get; }
+
+        public double SizeZ { get; }
+    }
+}
