@@ -21,6 +21,7 @@ using SympholightCore.Backup;
 using SympholightCore.Http.Core;
 using A;
 using SympholightCore.ShowManagement.Persistence;
+using SympholightCore.ENet.Management;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Interfaces.Dmx.Topology;
 using Torverex.Devices.Contracts.Internal.Configuration.Descriptors;
@@ -861,7 +862,7 @@ namespace SympholightCore.Http.Handlers.Pages
 
 					var softwareVersion = devicesNotSelf[index].DeviceConfiguration.GetPropertyValueOrDefault(
 						ENet2DeviceConfigurationSympholight.SoftwareVersionProperty,
-						(IVersionNo)new VersionNo(2, 0, 0));
+						new VersionNo(2, 0, 0));
 					var softwareVersionString = String.Format(OPS.K(322918), softwareVersion.Major, softwareVersion.Minor, softwareVersion);
 
 					var hardwareString = GetDescriptionOrString(hardwareBase);
