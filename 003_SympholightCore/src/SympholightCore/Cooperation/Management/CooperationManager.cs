@@ -17,7 +17,6 @@ using SympholightCore.Cooperation.DataSynchronization;
 using SympholightCore.Cooperation.DataSynchronization.Handler.FeatureHandler;
 using SympholightCore.Cooperation.Management.Model.DataSynchronization;
 using SympholightCore.Cooperation.Model;
-using SympholightCore.Cooperation.TimeSynchronization;
 using SympholightCore.ENet.Management;
 using SympholightCore.ShowManagement.Persistence;
 using Torverex.Contracts;
@@ -98,7 +97,7 @@ namespace SympholightCore.Cooperation.Management
         /// <summary>
         /// The time synchronization
         /// </summary>
-        internal TimeSynchronizationManagement TimeSynchronization { get; private set; }
+        internal TimeSynchronizationService TimeSynchronization { get; private set; }
 
         /// <summary>
         /// The data synchronization
@@ -307,7 +306,7 @@ namespace SympholightCore.Cooperation.Management
             // Reset needs InjectDependencies first.
             CooperationEngineModule.Deinitialize();
             CooperationManagement?.Reset();
-            TimeSynchronization?.Reset();
+            TimeSynchronization?.Restart();
             DataSynchronization?.Reset();
         }
 
@@ -329,7 +328,7 @@ namespace SympholightCore.Cooperation.Management
             // The sub-managers get this instance, so all dependencies above are assigned before
             // they are built.
             CooperationManagement = new CooperationManagement(this);
-            TimeSynchronization = new TimeSynchronizationManagement(this, _showFileManager);
+            TimeSynchronization = new TimeSynchronizationService(this, _showFileManager);
             DataSynchronization = new DataSynchronizationManagement(this);
 
             // Subscriptions come after the sub-managers exist because the handlers forward
@@ -472,7 +471,7 @@ namespace SympholightCore.Cooperation.Management
         {
             // Every sub-manager is told about instance changes in this fixed order.
             CooperationManagement.CooperationInstancesChanged(this, e);
-            TimeSynchronization.CooperationInstancesChanged(this, e);
+            TimeSynchronization.OnManagedDevicesChanged(this, e);
             DataSynchronization.CooperationInstancesChanged(this, e);
         }
 
@@ -513,7 +512,7 @@ namespace SympholightCore.Cooperation.Management
                 {
                     case CooperationTask.TimeSynchronization:
                         {
-                            TimeSynchronization.OnMessageReceived(sender, receivedMessage);
+                            TimeSynchronization.EnqueueMessage(sender, receivedMessage);
                             break;
                         }
                     case CooperationTask.DataSynchronization:
