@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using SympholightCore.AppConfiguration;
+using Torverex.Contracts.Internal;
 
 namespace Sympholight
 {

@@ -29,6 +29,7 @@ namespace SympholightWebApi
         private readonly ILifetimeScope _applicationContainer;
         private CancellationTokenSource _serverCancellationTokenSource;
         private IWebHost _webHost;
+        private Task _run;
 
         public RestWebserver(ILog logger, ISympholightConfigurationInternal sympholightConfigurationInternal, ILifetimeScope applicationContainer)
         {
@@ -48,7 +49,7 @@ namespace SympholightWebApi
             var token = _serverCancellationTokenSource.Token;
             _webHost = CreateWebHostBuilder(args).Build();
             IsRunning = true;
-            _ = Task.Run(async () =>
+            _run = Task.Run(async () =>
             {
                 try
                 {
@@ -64,8 +65,11 @@ namespace SympholightWebApi
 
         public void Stop()
         {
-            _webHost.StopAsync(_serverCancellationTokenSource.Token);
+            // The run stops the host when the token is cancelled. The host's services are a scope
+            // of the program's container: the run ends, and that scope with it, before the program
+            // disposes its container.
             _serverCancellationTokenSource.Cancel();
+            _run.Wait();
             _serverCancellationTokenSource.Dispose();
             IsRunning = false;
         }

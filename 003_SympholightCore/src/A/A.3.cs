@@ -19,21 +19,21 @@ namespace A
         public event EventHandler StateChanged;
 
         private readonly Torverex.Base.Utils.IDateTimeProvider dateTimeProvider;
-        private readonly IEM triggerPort;
+        private readonly RuntimeEventOutPort triggerPort;
         private readonly RuntimeObjectDataPort objectPort;
-        private readonly EEM<Period> periodProperty;
-        private readonly NEM onceDateProperty;
-        private readonly TEM dailyIntervalProperty;
-        private readonly NEM startDateProperty;
-        private readonly TEM weeklyIntervalProperty;
-        private readonly TEM weeklyDaysProperty;
-        private readonly TEM monthsProperty;
-        private readonly REM useDaysOfMonthProperty;
-        private readonly TEM monthlyWeeksProperty;
-        private readonly TEM daysOfMonthProperty;
-        private readonly TEM monthlyDaysProperty;
-        private readonly VEM startTimeProperty;
-        private readonly VEM endTimeProperty;
+        private readonly SympholightCore.Workflow.Model.EnumRuntimeBlockProperty<Period> periodProperty;
+        private readonly SympholightCore.Workflow.Model.DateTimeRuntimeBlockProperty onceDateProperty;
+        private readonly SympholightCore.Workflow.Engine.Int64BlockProperty dailyIntervalProperty;
+        private readonly SympholightCore.Workflow.Model.DateTimeRuntimeBlockProperty startDateProperty;
+        private readonly SympholightCore.Workflow.Engine.Int64BlockProperty weeklyIntervalProperty;
+        private readonly SympholightCore.Workflow.Engine.Int64BlockProperty weeklyDaysProperty;
+        private readonly SympholightCore.Workflow.Engine.Int64BlockProperty monthsProperty;
+        private readonly SympholightCore.Workflow.Engine.BooleanBlockProperty useDaysOfMonthProperty;
+        private readonly SympholightCore.Workflow.Engine.Int64BlockProperty monthlyWeeksProperty;
+        private readonly SympholightCore.Workflow.Engine.Int64BlockProperty daysOfMonthProperty;
+        private readonly SympholightCore.Workflow.Engine.Int64BlockProperty monthlyDaysProperty;
+        private readonly SympholightCore.Workflow.Model.DateTimeRuntimeBlockProperty startTimeProperty;
+        private readonly SympholightCore.Workflow.Model.DateTimeRuntimeBlockProperty endTimeProperty;
 
         /// <summary>
         /// Waiting moves to Armed on entering the window, and Armed moves to Fired when the trigger
@@ -68,11 +68,11 @@ namespace A
         /// </summary>
         private void TryTrigger()
         {
-            bool? enabled = this.GetPort<bool, bool>(FXM.xn)?.CurrentValue;
+            bool? enabled = this.GetPort((SympholightCore.Workflow.Model.Descriptors.DataPortDescriptor<bool, bool>)SympholightCore.Workflow.Model.Descriptors.CommonDescriptors.EnablePort)?.CurrentValue;
             if (this.state == TriggerState.Armed && enabled.HasValue && enabled.Value)
             {
                 this.state = TriggerState.Fired;
-                this.triggerPort.K();
+                this.triggerPort.Trigger();
                 this.StateChanged?.Invoke(this, EventArgs.Empty);
             }
         }
@@ -328,15 +328,15 @@ namespace A
     internal sealed partial class RuntimeFlipFlopBlock : RuntimeBlock
     {
         private readonly RuntimeDataPort<bool> statePort;
-        private readonly IEM onPort;
-        private readonly IEM offPort;
+        private readonly RuntimeEventOutPort onPort;
+        private readonly RuntimeEventOutPort offPort;
 
         public RuntimeFlipFlopBlock(RuntimeWorkflowModel model, INotifyInitialized initializer, Guid id, object data, WorkflowScheduleModes scheduleMode, Guid parentId, string name = null)
-            : base(model, initializer, XPM.K, id, data, scheduleMode, parentId, name)
+            : base(model, initializer, ToggleBlockDefinition.Type, id, data, scheduleMode, parentId, name)
         {
-            this.statePort = this.GetPort<bool, bool>(XPM.aff);
-            this.onPort = (IEM)this.GetPort(XPM.afh);
-            this.offPort = (IEM)this.GetPort(XPM.D);
+            this.statePort = this.GetPort<bool, bool>(ToggleBlockDefinition.aff);
+            this.onPort = (RuntimeEventOutPort)this.GetPort(ToggleBlockDefinition.FirstOutputEventPort);
+            this.offPort = (RuntimeEventOutPort)this.GetPort(ToggleBlockDefinition.SecondOutputEventPort);
         }
 
         protected override bool RunInternal(object initiator, object initiatorDescriptor, RuntimePort remoteInitiator, out List<RuntimeBlock> waitingForBlocks, ref bool blockRequestedReschedule)
@@ -344,17 +344,17 @@ namespace A
             waitingForBlocks = null;
             // Only the toggle input flips the state. Runs started by any other port leave the
             // state and outputs unchanged.
-            if (ReferenceEquals(initiatorDescriptor, XPM.afg))
+            if (ReferenceEquals(initiatorDescriptor, ToggleBlockDefinition.InputEventPort))
             {
                 bool newState = !this.statePort.CurrentValue;
                 this.statePort.SetValueFromOwner(this, newState);
                 if (newState)
                 {
-                    this.onPort.K();
+                    this.onPort.Trigger();
                 }
                 else
                 {
-                    this.offPort.K();
+                    this.offPort.Trigger();
                 }
             }
 
@@ -365,22 +365,22 @@ namespace A
         {
             // Setting the state property writes that value directly and fires the matching output,
             // even if the value is unchanged.
-            if (property.Descriptor.Identifier == XPM.afi.Identifier)
+            if (property.Descriptor.Identifier == ToggleBlockDefinition.BoolProperty.Identifier)
             {
                 bool newState = ((RuntimeBlockProperty<bool>)property).Value;
                 this.statePort.SetValueFromOwner(this, newState);
                 if (newState)
                 {
-                    this.onPort.K();
+                    this.onPort.Trigger();
                 }
                 else
                 {
-                    this.offPort.K();
+                    this.offPort.Trigger();
                 }
             }
 
             // The property is passed on after the state has been applied.
-            this.OY(property);
+            base.OnPropertyChanged(property);
         }
     }
 
@@ -389,7 +389,7 @@ namespace A
         public static RuntimeFlipFlopBlockFactory Instance = new RuntimeFlipFlopBlockFactory();
 
         private RuntimeFlipFlopBlockFactory()
-            : base(XPM.K)
+            : base(ToggleBlockDefinition.Type)
         {
         }
 
@@ -619,7 +619,7 @@ namespace A
         private readonly RuntimeDataPort<string> messagePort;
         private readonly RuntimeDataPort<string> senderAddressPort;
         private readonly RuntimeDataPort<long> senderPortPort;
-        private readonly IEM receivedPort;
+        private readonly RuntimeEventOutPort receivedPort;
 
         protected override void OnDestroy()
         {
@@ -640,12 +640,12 @@ namespace A
 
         protected override void OnPropertyChanged(RuntimeBlockProperty property)
         {
-            if (property.Descriptor == PPM.afq)
+            if (property.Descriptor == UdpReceiverBlockDefinition.AddressProperty)
             {
                 // The block always unsubscribes before rebinding. An address that does not parse
                 // leaves the block with no socket until a valid address is set.
                 this.socketPool.Unsubscribe(this);
-                if (!IPAddress.TryParse(((MCM)property).Value, out this.address))
+                if (!IPAddress.TryParse(((RuntimeBlockProperty<string>)property).Value, out this.address))
                 {
                     this.address = null;
                     return;
@@ -653,27 +653,27 @@ namespace A
 
                 this.socketPool.Subscribe(this, this.address, this.port);
             }
-            else if (property.Descriptor == PPM.afr)
+            else if (property.Descriptor == UdpReceiverBlockDefinition.PortProperty)
             {
                 this.socketPool.Unsubscribe(this);
                 // The port is clamped to 0 to 65535. It only rebinds when an address is already
                 // known.
-                this.port = Math.Max(0, Math.Min(65535, (int)((TEM)property).Value));
+                this.port = Math.Max(0, Math.Min(65535, (int)((SympholightCore.Workflow.Engine.Int64BlockProperty)property).Value));
                 if (this.address != null)
                 {
                     this.socketPool.Subscribe(this, this.address, this.port);
                 }
             }
-            else if (property.Descriptor == PPM.afp)
+            else if (property.Descriptor == UdpReceiverBlockDefinition.EncodingProperty)
             {
-                this.encoding = ((EEM<StringEncoding>)property).Value;
+                this.encoding = ((SympholightCore.Workflow.Model.EnumRuntimeBlockProperty<StringEncoding>)property).Value;
                 // The delimiter bytes depend on both the delimiter and the encoding, so they are
                 // recomputed when either one changes.
                 this.delimiterBytes = this.delimiter != null ? BinUtils.StringToBin(this.delimiter, this.encoding) : null;
             }
-            else if (property.Descriptor == PPM.afo)
+            else if (property.Descriptor == UdpReceiverBlockDefinition.TextProperty)
             {
-                this.delimiter = ((MCM)property).Value;
+                this.delimiter = ((RuntimeBlockProperty<string>)property).Value;
                 this.delimiterBytes = this.delimiter != null ? BinUtils.StringToBin(this.delimiter, this.encoding) : null;
             }
         }
@@ -718,7 +718,7 @@ namespace A
                 this.messagePort.SetValueFromOwner(this, message);
                 ((RuntimeDataPort)this.senderAddressPort).SetValueFromOwner(this, sender.Address);
                 this.senderPortPort.SetValueFromOwner(this, sender.Port);
-                this.receivedPort.K();
+                this.receivedPort.Trigger();
             }
             else
             {
@@ -735,7 +735,7 @@ namespace A
                 while (index > -1)
                 {
                     this.messagePort.SetValueFromOwner(this, message);
-                    this.receivedPort.K();
+                    this.receivedPort.Trigger();
                     index = BinUtils.IndexOf(data, this.delimiterBytes, out noMatch, index + this.delimiterBytes.Length);
                     if (noMatch)
                     {
@@ -751,7 +751,7 @@ namespace A
         private readonly UdpSocketPool socketPool;
 
         public RuntimeUdpReceiveBlockFactory(UdpSocketPool socketPool)
-            : base(PPM.K)
+            : base(UdpReceiverBlockDefinition.Type)
         {
             this.socketPool = socketPool;
         }
@@ -766,7 +766,7 @@ namespace A
     {
         private readonly UdpSocketPool socketPool;
         private readonly UdpClient client;
-        private readonly IEM sentPort;
+        private readonly RuntimeEventOutPort sentPort;
         private JIM sharedSocket;
         private StringEncoding encoding;
         private IPAddress address;
@@ -795,9 +795,9 @@ namespace A
 
         protected override void OnPropertyChanged(RuntimeBlockProperty property)
         {
-            if (property.Descriptor == WPM.afx)
+            if (property.Descriptor == UdpSenderBlockDefinition.AddressProperty)
             {
-                if (!IPAddress.TryParse(((MCM)property).Value, out this.address))
+                if (!IPAddress.TryParse(((RuntimeBlockProperty<string>)property).Value, out this.address))
                 {
                     this.address = null;
                 }
@@ -806,23 +806,23 @@ namespace A
                 // while the address is invalid, and sends fail in that case.
                 this.endPoint = this.address != null ? new IPEndPoint(this.address, this.port) : null;
             }
-            else if (property.Descriptor == WPM.afy)
+            else if (property.Descriptor == UdpSenderBlockDefinition.PortProperty)
             {
-                this.port = Math.Max(0, Math.Min(65535, (int)((TEM)property).Value));
+                this.port = Math.Max(0, Math.Min(65535, (int)((SympholightCore.Workflow.Engine.Int64BlockProperty)property).Value));
                 this.endPoint = this.address != null ? new IPEndPoint(this.address, this.port) : null;
             }
-            else if (property.Descriptor == WPM.afw)
+            else if (property.Descriptor == UdpSenderBlockDefinition.EncodingProperty)
             {
-                this.encoding = ((EEM<StringEncoding>)property).Value;
+                this.encoding = ((SympholightCore.Workflow.Model.EnumRuntimeBlockProperty<StringEncoding>)property).Value;
             }
-            else if (property.Descriptor == WPM.D)
+            else if (property.Descriptor == UdpSenderBlockDefinition.LocalPortProperty)
             {
                 this.socketPool.Unsubscribe(this);
                 this.sharedSocket = null;
                 // A local port of -1 means the block has no shared socket and sends from its own
                 // client. A value from 0 to 65535 sends from a pooled socket bound on all
                 // interfaces at that port, so replies can come back to it.
-                this.localPort = Math.Max(-1, Math.Min(65535, (int)((TEM)property).Value));
+                this.localPort = Math.Max(-1, Math.Min(65535, (int)((SympholightCore.Workflow.Engine.Int64BlockProperty)property).Value));
                 if (this.localPort >= 0)
                 {
                     this.sharedSocket = this.socketPool.Subscribe(this, IPAddress.Any, this.localPort);
@@ -860,7 +860,7 @@ namespace A
                             // shared socket returns 0, which counts as failure.
                             if (socket.K(data, data.Length, target) == data.Length)
                             {
-                                this.sentPort.K();
+                                this.sentPort.Trigger();
                                 success = true;
                             }
                         }
@@ -868,7 +868,7 @@ namespace A
                         {
                             if (this.client.Send(data, data.Length, target) == data.Length)
                             {
-                                this.sentPort.K();
+                                this.sentPort.Trigger();
                                 success = true;
                             }
                         }
@@ -890,7 +890,7 @@ namespace A
         private readonly UdpSocketPool socketPool;
 
         public RuntimeUdpSendBlockFactory(UdpSocketPool socketPool)
-            : base(WPM.K)
+            : base(UdpSenderBlockDefinition.Type)
         {
             this.socketPool = socketPool;
         }

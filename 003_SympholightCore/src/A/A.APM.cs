@@ -1,8 +1,6 @@
 using System;
-using Torverex.Base.Exceptions;
 using Torverex.Base.Logging;
 using Torverex.Contracts.Internal.Data;
-using Torverex.DistributedData.Properties;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
 using Point = System.Windows.Point;

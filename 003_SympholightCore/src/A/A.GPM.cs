@@ -1,6 +1,4 @@
 using System;
-using Torverex.Base.Exceptions;
-using Torverex.DistributedData.Properties;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
 using Point = System.Windows.Point;

@@ -1,5 +1,4 @@
 using System;
-using SympholightCore.Workflow.Blocks.Udp.Model;
 using SympholightCore.Workflow.Model;
 
 namespace A

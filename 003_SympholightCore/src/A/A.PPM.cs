@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Torverex.Base.Exceptions;
 using Torverex.Base.Logging;
 using Torverex.Contracts.Internal.Data;
-using Torverex.Content.Properties;
-using Torverex.DistributedData.Properties;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.DataTypes;
 using SympholightCore.Workflow.Model.Descriptors;
@@ -21,6 +18,10 @@ namespace A
         public static readonly EnumBlockPropertyDescriptor<StringEncoding> EncodingProperty;
         public static readonly StringBlockPropertyDescriptor AddressProperty;
         public static readonly Int64BlockPropertyDescriptor PortProperty;
+        // The received text, the sender's address and the sender's port.
+        public static readonly StringPortDescriptor afl;
+        public static readonly StringPortDescriptor D;
+        public static readonly Int64PortDescriptor afm;
         /// <summary>
         /// All descriptors must exist before the port and property arrays below read them, or those
         /// arrays would hold nulls.
@@ -35,7 +36,7 @@ namespace A
             UdpReceiverBlockDefinition.ReceivedEventPort = new EventOutPortDescriptor(OPS.K(101599), OPS.K(101628), (string)null);
             UdpReceiverBlockDefinition.TextProperty = new StringBlockPropertyDescriptor(OPS.K(101659), OPS.K(101684), (string)null, global::SympholightCore.Workflow.Model.WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(101697), OPS.K(101812), Array.Empty<IBlockDataType>());
             // Encoding defaults to UTF8.
-            UdpReceiverBlockDefinition.EncodingProperty = new EnumBlockPropertyDescriptor<StringEncoding>(OPS.K(101839), OPS.K(101870), StringEncoding.UTF8, global::SympholightCore.Workflow.Model.WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(101887), OPS.K(101986), (IBlockDataType[])Array.Empty<IBlockDataType>());
+            UdpReceiverBlockDefinition.EncodingProperty = new EnumBlockPropertyDescriptor<StringEncoding>(OPS.K(101839), OPS.K(101870), StringEncoding.Utf8, global::SympholightCore.Workflow.Model.WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(101887), OPS.K(101986), (IBlockDataType[])Array.Empty<IBlockDataType>());
             // Default address is IPAddress.Any in text form, 0.0.0.0.
             UdpReceiverBlockDefinition.AddressProperty = new StringBlockPropertyDescriptor(OPS.K(79845), OPS.K(102011), IPAddress.Any.ToString(), global::SympholightCore.Workflow.Model.WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(102032), OPS.K(101986), (IBlockDataType[])Array.Empty<IBlockDataType>());
             // Default port 1337; the range attribute added below limits it to 0 through 65535.
@@ -43,7 +44,7 @@ namespace A
             // The shared FXM ports come first, then this block's outputs in fixed order.
             var descriptors = new IPortDescriptor[]
               {
-                FXM.xn, FXM.xo, UdpReceiverBlockDefinition.afl, UdpReceiverBlockDefinition.D, UdpReceiverBlockDefinition.afm, UdpReceiverBlockDefinition.ReceivedEventPort
+                CommonDescriptors.EnablePort, CommonDescriptors.IsEnabledPort, UdpReceiverBlockDefinition.afl, UdpReceiverBlockDefinition.D, UdpReceiverBlockDefinition.afm, UdpReceiverBlockDefinition.ReceivedEventPort
             };
             var propertyDescriptors = new BlockPropertyDescriptor[]
                 {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using Torverex.Base.Exceptions;
 using Torverex.Contracts.Internal.Data;
-using Torverex.DistributedData.Properties;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.DataTypes;
 using SympholightCore.Workflow.Model.Descriptors;
@@ -19,6 +17,8 @@ namespace A
         public static readonly StringBlockPropertyDescriptor AddressProperty;
         public static readonly Int64BlockPropertyDescriptor PortProperty;
         public static readonly Int64BlockPropertyDescriptor LocalPortProperty;
+        // The text to send.
+        public static readonly StringPortDescriptor afu;
         /// <summary>
         /// Descriptors are created before the arrays that list them.
         /// </summary>
@@ -28,7 +28,7 @@ namespace A
             // active output.
             afu = new StringPortDescriptor(OPS.K(101463), OPS.K(101476), PortDirection.In, AllowedPortModes.Passive, (string)null, 1, 1);
             SentEventPort = new EventOutPortDescriptor(OPS.K(102466), OPS.K(102487), (string)null);
-            EncodingProperty = new EnumBlockPropertyDescriptor<StringEncoding>(OPS.K(101839), OPS.K(101870), StringEncoding.UTF8, global::SympholightCore.Workflow.Model.WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(101887), OPS.K(101986), (IBlockDataType[])Array.Empty<IBlockDataType>());
+            EncodingProperty = new EnumBlockPropertyDescriptor<StringEncoding>(OPS.K(101839), OPS.K(101870), StringEncoding.Utf8, global::SympholightCore.Workflow.Model.WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(101887), OPS.K(101986), (IBlockDataType[])Array.Empty<IBlockDataType>());
             // Default target is the loopback address, 127.0.0.1.
             AddressProperty = new StringBlockPropertyDescriptor(OPS.K(79845), OPS.K(102011), IPAddress.Loopback.ToString(), global::SympholightCore.Workflow.Model.WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(102510), OPS.K(101986), (IBlockDataType[])Array.Empty<IBlockDataType>());
             PortProperty = new Int64BlockPropertyDescriptor(OPS.K(51798), OPS.K(51798), 1337L, global::SympholightCore.Workflow.Model.WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(102563), OPS.K(101986), (IBlockDataType[])Array.Empty<IBlockDataType>());
@@ -38,7 +38,7 @@ namespace A
             // Ports are the shared FXM pair, the text input, then the sent event.
             var descriptors = new IPortDescriptor[]
               {
-                FXM.xn, FXM.xo, UdpSenderBlockDefinition.afu, UdpSenderBlockDefinition.SentEventPort
+                CommonDescriptors.EnablePort, CommonDescriptors.IsEnabledPort, UdpSenderBlockDefinition.afu, UdpSenderBlockDefinition.SentEventPort
             };
             var propertyDescriptors = new BlockPropertyDescriptor[]
                 {

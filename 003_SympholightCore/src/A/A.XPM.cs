@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Torverex.DistributedData.Properties;
 using SympholightCore.Workflow.Blocks.Misc.Model;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.DataTypes;
@@ -20,6 +19,8 @@ namespace A
         public static readonly EventOutPortDescriptor FirstOutputEventPort;
         public static readonly EventOutPortDescriptor SecondOutputEventPort;
         public static readonly BoolBlockPropertyDescriptor BoolProperty;
+        // The state output.
+        public static readonly BoolPortDescriptor aff;
         static ToggleBlockDefinition()
         {
             // Bool output port with at most one connection (the trailing 1, 1), listed first among

@@ -2,19 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Torverex.Devices.Configuration;
-using Torverex.Devices.Contracts.Configuration;
-using Torverex.Devices.Contracts.Configuration.Accessors;
-using Torverex.Devices.Contracts.Configuration.Attributes;
-using Torverex.Devices.Contracts.Configuration.Descriptors;
-using Torverex.Devices.Contracts.Configuration.Enums;
-using Torverex.Devices.Contracts.Configuration.Types;
+using Torverex.Devices.Contracts.Internal.Configuration;
+using Torverex.Devices.Contracts.Internal.Configuration.Accessors;
+using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
+using Torverex.Devices.Contracts.Internal.Configuration.Descriptors;
+using Torverex.Devices.Contracts.Internal.Configuration.Enums;
+using Torverex.Devices.Contracts.Internal.Configuration.Types;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Dali.Engine;
 using Torverex.Devices.Contracts.Internal.Interfaces.Dali;
 using Torverex.Devices.Interfaces.Dali.Topology;
 using Torverex.Devices.Interfaces.Protocols.ENet.Topology;
 using Torverex.Contracts.Internal.ShowManagement.Persistence;
-using Torverex.OldRenderEngine.Dali;
+using Torverex.Devices.Interfaces.Dali;
 using SympholightCore.DaliSL;
 using System.Linq;
 using Torverex.Devices.Contracts.Internal.Configuration.Accessors;
@@ -65,7 +65,7 @@ namespace A
         {
             // Order matters: the manager step first, then group updates are re-enabled, ballast
             // group membership is rebuilt, and finally the mass-initializing counter is checked.
-            daliMgr.E();
+            daliMgr.RegisterLayoutGroup();
             daliMgr.DoUpdateMemberInGroups = true;
             daliMgr.CreateBallastsMemberOfGroups();
             daliMgr.CheckWaitingForMassInitializingDeviceCounterForZero();
@@ -92,6 +92,9 @@ namespace A
             {
                 case UpdateCallerType.NewFromModel:
                 case UpdateCallerType.ResynchronizeFromModel:
+                // A show read from its file ends its update with FileOperation (no copy of the
+                // observer names it; without it a loaded show gets no DALI lines).
+                case UpdateCallerType.FileOperation:
                     // Empty and create the external dali lines.
                     daliMgr.Clear();
                     // Cleared again after Clear so no group membership updates run while lines and
@@ -103,7 +106,7 @@ namespace A
                         {
                             // The false flag is passed for bulk loading; OnBusCreated passes true
                             // for a single new bus.
-                            daliMgr.E(bus, false);
+                            daliMgr.CreateLineEngine(bus, false);
                         }
                     }
                     List<ISystemDevice> newDevices = new List<ISystemDevice>();
@@ -122,7 +125,7 @@ namespace A
                     daliMgr.ResetWaitingForMassInitializingDeviceCounter();
                     foreach (ISystemDevice newDevice in newDevices)
                     {
-                        if (DaliBallastType.IsDaliDeviceType(newDevice.Type))
+                        if (DaliBallastType.IsDaliBallastDeviceType(newDevice.Type))
                         {
                             // Only ballasts that are wired to a bus and hold a valid device
                             // address are assigned to a line and counted as waiting to initialize.
@@ -196,7 +199,7 @@ namespace A
         {
             if (bus.Type == DaliLineBus.Type)
             {
-                daliMgr.E(bus, true);
+                daliMgr.CreateLineEngine(bus, true);
             }
         }
 
@@ -204,7 +207,7 @@ namespace A
         {
             if (bus.Type == DaliLineBus.Type)
             {
-                daliMgr.E(bus.ID);
+                daliMgr.RemoveLineEngine(bus.ID);
             }
         }
 
@@ -234,15 +237,15 @@ namespace A
                 var device = (attribute.Owner as IBusInterface)?.Device;
                 if (device != null)
                 {
-                    daliMgr.E(device.ID, (DaliDeviceAddress)attribute.GetValue());
-                    daliMgr.E(device, attribute);
+                    daliMgr.UpdateDeviceAddressAtVirtualDevice(device.ID, (DaliDeviceAddress)attribute.GetValue());
+                    daliMgr.DoTestMatchDevice(device, attribute);
                 }
             }
             // Independent of the address check above; one change can trigger both updates.
             SystemDevice systemDevice = attribute.Owner as SystemDevice;
             if (systemDevice != null && DaliTypes.TypeCollection.Contains(systemDevice.Type))
             {
-                daliMgr.E((ISystemDevice)systemDevice, attribute);
+                daliMgr.DoTestMatchDevice((ISystemDevice)systemDevice, attribute);
             }
 
             if (attribute.Owner is IBus bus && DaliLineBus.Type == bus.Type)
@@ -273,9 +276,9 @@ namespace A
                     // type is ignored.
                     Collection<ISystemDeviceType> daliInputTypes = new Collection<ISystemDeviceType>
                     {
-                        DaliInputTypes.DaliLightSensor,
-                        DaliInputTypes.DaliPir,
-                        DaliInputTypes.DaliButton
+                        DaliOsmInputTypes.DaliLightSensor,
+                        DaliOsmInputTypes.DaliPir,
+                        DaliOsmInputTypes.DaliButton
                     };
                     if (daliInputTypes.Contains(devices[0].Type))
                     {
@@ -298,7 +301,7 @@ namespace A
                 {
                     // Only DALI devices are passed on, and the manager is called only when at
                     // least one remains.
-                    if (DaliBallastType.IsDaliDevice(device))
+                    if (DaliTypes.IsDaliDevice(device))
                     {
                         daliBallastList.Add(device);
                     }

@@ -1423,7 +1423,16 @@ namespace A
       // first. If a stored library carries the standard library's id, the stored one is kept and
       // the built-in one is logged and skipped as the duplicate. A fresh standard library instance
       // is built on every call.
-      libraries.Add(CreateStandardLibrary());
+      // The standard library's id is one of the assembly's hidden strings; where it can't be read,
+      // the library can't be built and only the stored libraries are registered.
+      try
+      {
+        libraries.Add(CreateStandardLibrary());
+      }
+      catch (FormatException exception)
+      {
+        _log.Error(exception.Message, exception);
+      }
       var errorCount = 0;
       // Iteration follows list order, so within a set of libraries sharing one id the first one
       // wins and every later one is rejected.

@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Torverex.Devices.Rdm.Enum;
+using Torverex.Contracts.Internal.Rdm.Enum;
 using Torverex.Devices.Rdm.Model;
 using Torverex.Devices.Rdm.Model.RunTimeModel;
-using Torverex.Devices.Rdm.Structs;
+using Torverex.Devices.Contracts.Internal.Interfaces.Rdm;
 using SympholightCore.Workflow.Blocks.Rdm.Model;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.DataTypes;
@@ -164,6 +165,9 @@ namespace A
 
         public static readonly GuidDescriptionPairBlockPropertyDescriptor DeviceProperty;
 
+        // The RDM device id put out.
+        public static readonly ObjectPortDescriptor wd;
+
         /// <summary>
         /// Both properties are readable at design time and run time; the single output port is
         /// created here and listed before the block type is built from these descriptors.
@@ -182,7 +186,7 @@ namespace A
                 ControllerProperty,
                 DeviceProperty
             };
-            BlockType = new JME(EHC.H(55387), EHC.H(55432), true, portDescriptors, blockPropertyDescriptors, null);
+            BlockType = new RNM(EHC.H(55387), EHC.H(55432), true, portDescriptors, blockPropertyDescriptors, null);
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 using Torverex.Contracts.Internal.Threading;
 using Torverex.Devices.Interfaces.Rdm;
 using SympholightCore.Workflow.Model;
-using SympholightCore.Workflow.Model.Design;
+using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using System;
 
 namespace A
@@ -13,11 +13,11 @@ namespace A
     /// </summary>
     private static readonly HierarchyElement Hierarchy = new HierarchyElement("RDM", "Receiver", 95, 12, string.Empty, "Receiver", true, true, false);
     private readonly SympholightRdmManager rdmManager;
-    private readonly XAB systemModelProvider;
+    private readonly WorkflowModelReferenceObserver systemModelProvider;
     private readonly ISynchronizationTarget synchronizationTarget;
 
-    public RdmReceiverBlockFactory(SympholightRdmManager rdmManager, XAB systemModelProvider, ISynchronizationTarget synchronizationTarget)
-      : base(TOE.we, RdmReceiverBlockFactory.Hierarchy)
+    public RdmReceiverBlockFactory(SympholightRdmManager rdmManager, WorkflowModelReferenceObserver systemModelProvider, ISynchronizationTarget synchronizationTarget)
+      : base(RdmSenderBlockType.BlockType, RdmReceiverBlockFactory.Hierarchy)
     {
       this.rdmManager = rdmManager;
       this.systemModelProvider = systemModelProvider;

@@ -1,9 +1,10 @@
 using Torverex.Base.Data;
-using Torverex.Base.ExtensionMethods.Data;
 using Torverex.Contracts.Internal.Threading;
 using Torverex.Base.Utils;
 using Torverex.Devices.Configuration;
-using Torverex.Devices.Interfaces.DeviceCategories;
+using Torverex.Contracts.Internal.EventArgs;
+using Torverex.Devices.Contracts.Internal.Configuration;
+using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using Torverex.Devices.Interfaces.Dmx;
 using Torverex.Devices.Interfaces.Dmx.Topology;
 using Torverex.Devices.Interfaces.Rdm;
@@ -13,14 +14,13 @@ using Torverex.Devices.Rdm.Model.RunTimeModel;
 using SympholightCore.Workflow.Blocks.Rdm.Model;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
-using SympholightCore.Workflow.Model.Design;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace A
 {
-  internal sealed class RdmReceiverDesignTimeBlock : OME
+  internal sealed class RdmReceiverDesignTimeBlock : FNM
   {
     /// <summary>
     /// Live blocks share one controller cache. The first entry in this set is the only block that
@@ -28,7 +28,7 @@ namespace A
     /// </summary>
     private static readonly HashSet<RdmReceiverDesignTimeBlock> Instances = new HashSet<RdmReceiverDesignTimeBlock>();
     private readonly SympholightRdmManager rdmManager;
-    private readonly XAB systemModelProvider;
+    private readonly WorkflowModelReferenceObserver systemModelProvider;
     private readonly ISynchronizationTarget synchronizationTarget;
     private readonly List<IDesignTimeBlockProperty> baseProperties;
     private readonly SystemModel systemModel;
@@ -48,24 +48,24 @@ namespace A
       WorkflowScheduleModes scheduleMode,
       Guid groupId,
       SympholightRdmManager rdmManager,
-      XAB systemModelProvider,
+      WorkflowModelReferenceObserver systemModelProvider,
       ISynchronizationTarget synchronizationTarget)
-      : base(workflowModel, TOE.we, x, y, id, parentId, scheduleMode, groupId, "RdmSenderBlock")
+      : base(workflowModel, RdmSenderBlockType.BlockType, x, y, id, parentId, scheduleMode, groupId, "RdmSenderBlock")
     {
       Instances.Add(this);
       this.rdmManager = rdmManager;
       this.systemModelProvider = systemModelProvider;
       this.synchronizationTarget = synchronizationTarget;
-      this.systemModel = systemModelProvider.Model;
+      this.systemModel = (SystemModel) systemModelProvider.Model;
       // Snapshot of the properties from the base class. BuildProperties starts from this list each
       // time, so target-specific properties that no longer apply are dropped when the property set
       // is replaced.
       this.baseProperties = new List<IDesignTimeBlockProperty>(this.Properties.ToList<IDesignTimeBlockProperty>());
       this.rdmManager.ModelManager.RunTimeModel.TopologyElementChanged += new EventHandler<RdmModelTopologyElementChangedEventArgs>(this.OnTopologyElementChanged);
       this.rdmManager.RdmDeviceDiscoveryEvent += new EventHandler<RdmDeviceDiscoveryEventArgs>(this.OnRdmDeviceDiscovery);
-      systemModelProvider.F += new EventHandler<ListChangedEventArgs<ISystemDevice>>(this.OnDevicesChanged);
-      systemModelProvider.F += new EventHandler<VNE>(this.OnDeviceRenamed);
-      this.SetPropertyValue<bool, bool>(WME.dx, true);
+      systemModelProvider.DevicesChanged += new EventHandler<ListChangedEventArgs<ISystemDevice>>(this.OnDevicesChanged);
+      systemModelProvider.DeviceDetailsChanged += new EventHandler<AssetNameChangedEventArgs>(this.OnDeviceRenamed);
+      this.SetPropertyValue<bool, bool>(JNM.UseOuterPort, true);
       // Only the first live block seeds the cache from the system model. Later blocks reuse the
       // controllers already collected.
       if (Instances.First<RdmReceiverDesignTimeBlock>() == this)
@@ -87,21 +87,21 @@ namespace A
       base.OnPropertyChanged(property);
       // The target is compared by descriptor reference, while the controller and port are compared
       // by identifier. Any other property changes nothing here.
-      if (property.Descriptor == TOE.wh)
+      if (property.Descriptor == RdmSenderBlockType.TargetProperty)
       {
         this.OnTargetChanged(((IDesignTimeBlockProperty<RdmSenderBlockTarget>) property).Value);
       }
       else
       {
-        if (property.Descriptor.Identifier == TOE.wj.Identifier)
+        if (property.Descriptor.Identifier == RdmSenderBlockType.ControllerProperty.Identifier)
         {
-          this.OnControllerChanged((DDE<GuidDescriptionPair>) property);
+          this.OnControllerChanged((DesignTimeBlockProperty<GuidDescriptionPair>) property);
         }
         else
         {
-          if (property.Descriptor.Identifier != TOE.wk.Identifier)
+          if (property.Descriptor.Identifier != RdmSenderBlockType.PortProperty.Identifier)
             return;
-          this.OnPortChanged((DDE<IndexDescriptionPair>) property);
+          this.OnPortChanged((DesignTimeBlockProperty<IndexDescriptionPair>) property);
         }
       }
     }
@@ -116,13 +116,13 @@ namespace A
         RdmControllers.Clear();
       this.rdmManager.ModelManager.RunTimeModel.TopologyElementChanged -= new EventHandler<RdmModelTopologyElementChangedEventArgs>(this.OnTopologyElementChanged);
       this.rdmManager.RdmDeviceDiscoveryEvent -= new EventHandler<RdmDeviceDiscoveryEventArgs>(this.OnRdmDeviceDiscovery);
-      this.systemModelProvider.F -= new EventHandler<ListChangedEventArgs<ISystemDevice>>(this.OnDevicesChanged);
-      this.systemModelProvider.F -= new EventHandler<VNE>(this.OnDeviceRenamed);
+      this.systemModelProvider.DevicesChanged -= new EventHandler<ListChangedEventArgs<ISystemDevice>>(this.OnDevicesChanged);
+      this.systemModelProvider.DeviceDetailsChanged -= new EventHandler<AssetNameChangedEventArgs>(this.OnDeviceRenamed);
     }
 
     private void OnTargetChanged(RdmSenderBlockTarget target) => this.SetProperties(this.BuildProperties());
 
-    private void OnControllerChanged(DDE<GuidDescriptionPair> controllerProperty)
+    private void OnControllerChanged(DesignTimeBlockProperty<GuidDescriptionPair> controllerProperty)
     {
       // A null value is replaced with the first choice, which is the placeholder entry inserted
       // first by UpdateControllerValues. Setting the value fires this handler again, and that
@@ -133,7 +133,7 @@ namespace A
         this.SetProperties(this.BuildProperties());
     }
 
-    private void OnPortChanged(DDE<IndexDescriptionPair> portProperty)
+    private void OnPortChanged(DesignTimeBlockProperty<IndexDescriptionPair> portProperty)
     {
       if (portProperty.Value == null)
         portProperty.Value = portProperty.AvailableValues.First<IndexDescriptionPair>();
@@ -151,17 +151,17 @@ namespace A
     {
       List<IDesignTimeBlockProperty> designTimeBlockPropertyList = new List<IDesignTimeBlockProperty>();
       designTimeBlockPropertyList.AddRange(this.baseProperties);
-      IDesignTimeBlockProperty<string> deviceProperty = this.GetProperty<string, string>(TOE.wi);
+      IDesignTimeBlockProperty<string> deviceProperty = this.GetProperty<string, string>(RdmSenderBlockType.DeviceIdProperty);
       deviceProperty.CanUnsetValue = false;
       deviceProperty.CanEditText = true;
-      IDesignTimeBlockProperty<RdmSenderBlockTarget> targetProperty = this.GetProperty<RdmSenderBlockTarget, RdmSenderBlockTarget>(TOE.wh);
+      IDesignTimeBlockProperty<RdmSenderBlockTarget> targetProperty = this.GetProperty<RdmSenderBlockTarget, RdmSenderBlockTarget>(RdmSenderBlockType.TargetProperty);
       if (targetProperty != null)
       {
         switch (targetProperty.Value)
         {
           case RdmSenderBlockTarget.ControllerPorts:
-            IDesignTimeBlockProperty controllerProperty = this.GetProperty<GuidDescriptionPair, GuidDescriptionPair>(TOE.wj) ?? TOE.wj.CreateDesignTimeInstance(this);
-            if (controllerProperty is DDE<GuidDescriptionPair> controllerDropDown)
+            IDesignTimeBlockProperty controllerProperty = this.GetProperty<GuidDescriptionPair, GuidDescriptionPair>(RdmSenderBlockType.ControllerProperty) ?? RdmSenderBlockType.ControllerProperty.CreateDesignTimeInstance(this);
+            if (controllerProperty is DesignTimeBlockProperty<GuidDescriptionPair> controllerDropDown)
             {
               controllerDropDown.CanUnsetValue = false;
               UpdateControllerValues(controllerDropDown);
@@ -169,21 +169,21 @@ namespace A
             }
             break;
           case RdmSenderBlockTarget.SinglePort:
-            IDesignTimeBlockProperty singlePortControllerProperty = this.GetProperty<GuidDescriptionPair, GuidDescriptionPair>(TOE.wj) ?? TOE.wj.CreateDesignTimeInstance(this);
-            if (singlePortControllerProperty is DDE<GuidDescriptionPair> singlePortControllerDropDown)
+            IDesignTimeBlockProperty singlePortControllerProperty = this.GetProperty<GuidDescriptionPair, GuidDescriptionPair>(RdmSenderBlockType.ControllerProperty) ?? RdmSenderBlockType.ControllerProperty.CreateDesignTimeInstance(this);
+            if (singlePortControllerProperty is DesignTimeBlockProperty<GuidDescriptionPair> singlePortControllerDropDown)
             {
               singlePortControllerDropDown.CanUnsetValue = false;
               UpdateControllerValues(singlePortControllerDropDown);
               designTimeBlockPropertyList.Add(singlePortControllerDropDown);
               // A port list only makes sense for a real controller, so the placeholder choice
               // shows no port drop-down.
-              if (singlePortControllerDropDown.Value != TOE.wf)
+              if (singlePortControllerDropDown.Value != RdmSenderBlockType.NoControllerPair)
               {
                 try
                 {
                   this.isUpdatingPortProperty = true;
-                  IDesignTimeBlockProperty portProperty = this.GetProperty<IndexDescriptionPair, IndexDescriptionPair>(TOE.wk) ?? TOE.wk.CreateDesignTimeInstance(this);
-                  if (portProperty is DDE<IndexDescriptionPair> portDropDown)
+                  IDesignTimeBlockProperty portProperty = this.GetProperty<IndexDescriptionPair, IndexDescriptionPair>(RdmSenderBlockType.PortProperty) ?? RdmSenderBlockType.PortProperty.CreateDesignTimeInstance(this);
+                  if (portProperty is DesignTimeBlockProperty<IndexDescriptionPair> portDropDown)
                   {
                     portDropDown.CanUnsetValue = false;
                     this.UpdatePortValues(portDropDown);
@@ -205,10 +205,10 @@ namespace A
       return designTimeBlockPropertyList;
     }
 
-    private void UpdatePortValues(DDE<IndexDescriptionPair> portProperty)
+    private void UpdatePortValues(DesignTimeBlockProperty<IndexDescriptionPair> portProperty)
     {
       // Returns when there is no controller drop-down to read the controller from.
-      if (!(this.GetProperty<GuidDescriptionPair, GuidDescriptionPair>(TOE.wj) is DDE<GuidDescriptionPair> controllerProperty) || portProperty == null)
+      if (!(this.GetProperty<GuidDescriptionPair, GuidDescriptionPair>(RdmSenderBlockType.ControllerProperty) is DesignTimeBlockProperty<GuidDescriptionPair> controllerProperty) || portProperty == null)
         return;
       List<IndexDescriptionPair> values = new List<IndexDescriptionPair>();
       ISystemDevice device = this.systemModel.GetDevice(controllerProperty.Value.Id);
@@ -223,22 +223,22 @@ namespace A
             values.Add(new IndexDescriptionPair(dmxOutputIndex, string.Format("Port {0}", dmxOutputIndex + 1)));
         }
       }
-      portProperty.E(values);
+      portProperty.UpdateAvailableValues(values);
       if (portProperty.Value != null)
         return;
       // If the controller has no usable outputs, the list is empty and First throws.
       portProperty.Value = values.First<IndexDescriptionPair>();
     }
 
-    private static void UpdateControllerValues(DDE<GuidDescriptionPair> controllerProperty)
+    private static void UpdateControllerValues(DesignTimeBlockProperty<GuidDescriptionPair> controllerProperty)
     {
       if (controllerProperty == null)
         return;
       List<GuidDescriptionPair> list = RdmControllers.Values.ToList<GuidDescriptionPair>();
       // The placeholder is always the first choice. It is also the fallback when the current value
       // is null or its controller has left the cache.
-      list.Insert(0, TOE.wf);
-      controllerProperty.E(list);
+      list.Insert(0, RdmSenderBlockType.NoControllerPair);
+      controllerProperty.UpdateAvailableValues(list);
       if (controllerProperty.Value != null && RdmControllers.ContainsKey(controllerProperty.Value.Id))
         return;
       controllerProperty.Value = list.First<GuidDescriptionPair>();
@@ -246,33 +246,33 @@ namespace A
 
     private void UpdateDeviceList()
     {
-      IDesignTimeBlockProperty<RdmSenderBlockTarget> targetProperty = this.GetProperty<RdmSenderBlockTarget, RdmSenderBlockTarget>(TOE.wh);
-      if (!(this.GetProperty<string, string>(TOE.wi) is MDE deviceProperty) || targetProperty == null)
+      IDesignTimeBlockProperty<RdmSenderBlockTarget> targetProperty = this.GetProperty<RdmSenderBlockTarget, RdmSenderBlockTarget>(RdmSenderBlockType.TargetProperty);
+      if (!(this.GetProperty<string, string>(RdmSenderBlockType.DeviceIdProperty) is DesignTimeBlockProperty<string> deviceProperty) || targetProperty == null)
         return;
       // The first entry is always the placeholder, followed by the devices within the current
       // target.
       List<string> stringList = new List<string>()
       {
-        TOE.wg.ToString()
+        RdmSenderBlockType.BroadcastDeviceId.ToString()
       };
       switch (targetProperty.Value)
       {
         case RdmSenderBlockTarget.AllControllers:
-          stringList.AddRange(GOE.H(this.rdmManager.ModelManager, new Guid?()));
+          stringList.AddRange(RdmDeviceIdHelper.GetDeviceIds(this.rdmManager.ModelManager));
           break;
         case RdmSenderBlockTarget.ControllerPorts:
-          IDesignTimeBlockProperty<GuidDescriptionPair> controllerProperty = this.GetProperty<GuidDescriptionPair, GuidDescriptionPair>(TOE.wj);
+          IDesignTimeBlockProperty<GuidDescriptionPair> controllerProperty = this.GetProperty<GuidDescriptionPair, GuidDescriptionPair>(RdmSenderBlockType.ControllerProperty);
           if (controllerProperty != null)
-            stringList.AddRange(GOE.H(this.rdmManager.ModelManager, new Guid?(controllerProperty.Value.Id)));
+            stringList.AddRange(RdmDeviceIdHelper.GetPortDeviceIds(this.rdmManager.ModelManager, controllerProperty.Value.Id));
           break;
         case RdmSenderBlockTarget.SinglePort:
-          IDesignTimeBlockProperty<IndexDescriptionPair> portProperty = this.GetProperty<IndexDescriptionPair, IndexDescriptionPair>(TOE.wk);
-          IDesignTimeBlockProperty<GuidDescriptionPair> portControllerProperty = this.GetProperty<GuidDescriptionPair, GuidDescriptionPair>(TOE.wj);
+          IDesignTimeBlockProperty<IndexDescriptionPair> portProperty = this.GetProperty<IndexDescriptionPair, IndexDescriptionPair>(RdmSenderBlockType.PortProperty);
+          IDesignTimeBlockProperty<GuidDescriptionPair> portControllerProperty = this.GetProperty<GuidDescriptionPair, GuidDescriptionPair>(RdmSenderBlockType.ControllerProperty);
           if (portProperty != null && portControllerProperty != null)
-            stringList.AddRange(GOE.H(this.rdmManager.ModelManager, portControllerProperty.Value.Id, portProperty.Value.Index));
+            stringList.AddRange(RdmDeviceIdHelper.GetPortDeviceIds(this.rdmManager.ModelManager, portControllerProperty.Value.Id, portProperty.Value.Index));
           break;
       }
-      deviceProperty.E(stringList);
+      deviceProperty.UpdateAvailableValues(stringList);
     }
 
     private void OnTopologyElementChanged(object sender, RdmModelTopologyElementChangedEventArgs args)
@@ -286,19 +286,19 @@ namespace A
     private bool IsInTarget(RdmModelElementId elementId)
     {
       bool flag = false;
-      switch (this.GetProperty<RdmSenderBlockTarget, RdmSenderBlockTarget>(TOE.wh).Value)
+      switch (this.GetProperty<RdmSenderBlockTarget, RdmSenderBlockTarget>(RdmSenderBlockType.TargetProperty).Value)
       {
         case RdmSenderBlockTarget.AllControllers:
           flag = true;
           break;
         case RdmSenderBlockTarget.ControllerPorts:
-          IDesignTimeBlockProperty<GuidDescriptionPair> controllerProperty = this.GetProperty<GuidDescriptionPair, GuidDescriptionPair>(TOE.wj);
+          IDesignTimeBlockProperty<GuidDescriptionPair> controllerProperty = this.GetProperty<GuidDescriptionPair, GuidDescriptionPair>(RdmSenderBlockType.ControllerProperty);
           if (controllerProperty != null)
             flag = elementId.ControllerGuid == controllerProperty.Value.Id;
           break;
         case RdmSenderBlockTarget.SinglePort:
-          IDesignTimeBlockProperty<IndexDescriptionPair> portProperty = this.GetProperty<IndexDescriptionPair, IndexDescriptionPair>(TOE.wk);
-          IDesignTimeBlockProperty<GuidDescriptionPair> portControllerProperty = this.GetProperty<GuidDescriptionPair, GuidDescriptionPair>(TOE.wj);
+          IDesignTimeBlockProperty<IndexDescriptionPair> portProperty = this.GetProperty<IndexDescriptionPair, IndexDescriptionPair>(RdmSenderBlockType.PortProperty);
+          IDesignTimeBlockProperty<GuidDescriptionPair> portControllerProperty = this.GetProperty<GuidDescriptionPair, GuidDescriptionPair>(RdmSenderBlockType.ControllerProperty);
           if (portProperty != null && portControllerProperty != null)
           {
             // A port match needs a port ID on the element, and that ID must equal the selected
@@ -316,7 +316,7 @@ namespace A
     {
       // Only additions inside the target are handled here. Removals arrive through
       // OnTopologyElementChanged.
-      if (args.EventType != RdmDeviceDiscoveryEventType.Added || !this.IsInTarget(args.Element.RdmModelElementId))
+      if (args.EventType != RdmDeviceDiscoveryEventType.Discovered || !this.IsInTarget(args.Element.RdmModelElementId))
         return;
       this.synchronizationTarget.ExecuteSynchronized(new Action(this.UpdateDeviceList));
     }
@@ -362,7 +362,7 @@ namespace A
       this.UpdateAllControllerValues();
     }
 
-    private void OnDeviceRenamed(object sender, VNE args)
+    private void OnDeviceRenamed(object sender, AssetNameChangedEventArgs args)
     {
       if (Instances.First<RdmReceiverDesignTimeBlock>() != this || !RdmControllers.TryGetValue(args.Id, out GuidDescriptionPair descriptionPair))
         return;
@@ -376,7 +376,7 @@ namespace A
       // Every live block gets its controller drop-down rebuilt, because they all read from the
       // shared cache.
       foreach (RdmReceiverDesignTimeBlock block in Instances)
-        this.synchronizationTarget.ExecuteSynchronized((Action) (() => UpdateControllerValues(block.GetProperty<GuidDescriptionPair, GuidDescriptionPair>(TOE.wj) as DDE<GuidDescriptionPair>)));
+        this.synchronizationTarget.ExecuteSynchronized((Action) (() => UpdateControllerValues(block.GetProperty<GuidDescriptionPair, GuidDescriptionPair>(RdmSenderBlockType.ControllerProperty) as DesignTimeBlockProperty<GuidDescriptionPair>)));
     }
 
     private static bool AddControllers(IList<ISystemDevice> devices)

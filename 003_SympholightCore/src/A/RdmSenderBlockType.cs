@@ -1,6 +1,6 @@
 using System;
 using Torverex.Base.Data;
-using Torverex.Devices.Rdm.Structs;
+using Torverex.Devices.Contracts.Internal.Interfaces.Rdm;
 using SympholightCore.Workflow.Blocks.Rdm.Model;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.DataTypes;
@@ -28,6 +28,9 @@ namespace A
 
         public static readonly IndexDescriptionPairBlockPropertyDescriptor PortProperty;
 
+        // The RDM command to send.
+        public static readonly ObjectPortDescriptor wl;
+
         static RdmSenderBlockType()
         {
             // Guid.Empty stands for "no controller chosen" and is the default of
@@ -53,7 +56,7 @@ namespace A
                 TargetProperty,
                 DeviceIdProperty
             };
-            BlockType = new JME(EHC.H(56496), EHC.H(56525), true, portDescriptors, blockPropertyDescriptors, null);
+            BlockType = new RNM(EHC.H(56496), EHC.H(56525), true, portDescriptors, blockPropertyDescriptors, null);
         }
     }
 }

@@ -182,8 +182,8 @@ namespace A
         {
             workflowModel = multicastHandler;
             daliManager = externalDaliManager;
-            daliManager.M += new System.EventHandler<EXS>(OnLineRemoved);
-            daliManager.D += new System.EventHandler<EXS>(OnLineAdded);
+            daliManager.ExternalLineRemoved += new System.EventHandler<ExternalDaliLineEventArgs>(OnLineRemoved);
+            daliManager.ExternalLineAdded += new System.EventHandler<ExternalDaliLineEventArgs>(OnLineAdded);
         }
 
         static readonly SympholightCore.Workflow.Model.HierarchyElement HierarchyTemplate = new SympholightCore.Workflow.Model.HierarchyElement(OPS.K(122427), OPS.K(131410), 90, 5, string.Empty, OPS.K(131435), true, true, false);
@@ -202,12 +202,12 @@ namespace A
             }
         }
 
-        internal override SympholightCore.Workflow.Model.IDesignTimeBlock K(SympholightCore.Workflow.Model.IDesignTimeWorkflowModel model, string id, double x, double y, System.Guid firstId, System.Guid secondId, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleModes, System.Guid thirdId)
+        internal override SympholightCore.Workflow.Model.IDesignTimeBlock CreateBlockCore(SympholightCore.Workflow.Model.IDesignTimeWorkflowModel model, string id, double x, double y, System.Guid firstId, System.Guid secondId, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleModes, System.Guid thirdId)
         {
             return new DaliBallastConfigurationDesignTimeBlock(model, DaliBallastConfigurationBlockDefinition.BlockDefinition, id, x, y, firstId, secondId, scheduleModes, thirdId);
         }
 
-        void OnLineAdded(object sender, EXS e)
+        void OnLineAdded(object sender, ExternalDaliLineEventArgs e)
         {
             // Each line gets its own copy of the shared template with the line's name, so renaming
             // one line never changes the template or another line's entry.
@@ -274,7 +274,7 @@ namespace A
             }
         }
 
-        void OnLineRemoved(object sender, EXS e)
+        void OnLineRemoved(object sender, ExternalDaliLineEventArgs e)
         {
             // Detaching before removing the target stops a late rename on a removed line from
             // being handled; the handler is an instance method, so a fresh delegate still
@@ -291,8 +291,8 @@ namespace A
         /// </summary>
         public void Dispose()
         {
-            daliManager.M -= new System.EventHandler<EXS>(OnLineRemoved);
-            daliManager.D -= new System.EventHandler<EXS>(OnLineAdded);
+            daliManager.ExternalLineRemoved -= new System.EventHandler<ExternalDaliLineEventArgs>(OnLineRemoved);
+            daliManager.ExternalLineAdded -= new System.EventHandler<ExternalDaliLineEventArgs>(OnLineAdded);
         }
     }
 
@@ -414,7 +414,7 @@ namespace A
     }
 }
 
-namespace SympholightCore.Workflow.Blocks.Dali.Model
+namespace A
 {
     public sealed class DaliLineInputGenericDesignTimeBlockFactory : SympholightCore.Workflow.Model.DesignTimeBlockFactory, System.IDisposable
     {
@@ -425,8 +425,8 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
         {
             epsionHandler = multicastHandler;
             this.dsipService = dsipService;
-            this.dsipService.M += new System.EventHandler<A.EXS>(OnLineRemoved);
-            this.dsipService.D += new System.EventHandler<A.EXS>(OnLineAdded);
+            this.dsipService.ExternalLineRemoved += new System.EventHandler<A.ExternalDaliLineEventArgs>(OnLineRemoved);
+            this.dsipService.ExternalLineAdded += new System.EventHandler<A.ExternalDaliLineEventArgs>(OnLineAdded);
         }
 
         readonly SympholightCore.Workflow.Model.IDesignTimeWorkflowModel epsionHandler;
@@ -437,8 +437,8 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
 
         public void Dispose()
         {
-            dsipService.M -= new System.EventHandler<A.EXS>(OnLineRemoved);
-            dsipService.D -= new System.EventHandler<A.EXS>(OnLineAdded);
+            dsipService.ExternalLineRemoved -= new System.EventHandler<A.ExternalDaliLineEventArgs>(OnLineRemoved);
+            dsipService.ExternalLineAdded -= new System.EventHandler<A.ExternalDaliLineEventArgs>(OnLineAdded);
         }
 
         public override bool CreatesInstanceBasedBlocks
@@ -449,12 +449,12 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
             }
         }
 
-        internal override SympholightCore.Workflow.Model.IDesignTimeBlock K(SympholightCore.Workflow.Model.IDesignTimeWorkflowModel model, string id, double x, double y, System.Guid firstId, System.Guid secondId, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleModes, System.Guid thirdId)
+        internal override SympholightCore.Workflow.Model.IDesignTimeBlock CreateBlockCore(SympholightCore.Workflow.Model.IDesignTimeWorkflowModel model, string id, double x, double y, System.Guid firstId, System.Guid secondId, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleModes, System.Guid thirdId)
         {
             return new A.DaliLineInputGenericDesignTimeBlock(model, A.DaliLineInputGenericBlockDefinition.BlockDefinition, id, x, y, firstId, secondId, scheduleModes, thirdId);
         }
 
-        void OnLineAdded(object sender, A.EXS e)
+        void OnLineAdded(object sender, A.ExternalDaliLineEventArgs e)
         {
             SympholightCore.Workflow.Model.HierarchyElement emptyHierarchy = new SympholightCore.Workflow.Model.HierarchyElement(HierarchyTemplate)
             {
@@ -505,7 +505,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
             }
         }
 
-        void OnLineRemoved(object sender, A.EXS e)
+        void OnLineRemoved(object sender, A.ExternalDaliLineEventArgs e)
         {
             // Detach before removing so that later renames of this line are no longer handled.
             e.ExternalLineEngine.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(OnLinePropertyChanged);

@@ -258,6 +258,7 @@ namespace SympholightCore
          // selection source exists on the embedded hardware only.
          builder.RegisterType<Cooperation.Model.CooperationModel>().
             AsSelf().
+            OnActivated(e => e.Instance.InstanceUid = e.Context.Resolve<ISympholightConfigurationInternal>().InstanceId).
             SingleInstance();
          builder.Register(e => new Cooperation.Management.CooperationManager(e.Resolve<Cooperation.Model.CooperationModel>())).
             AsSelf().
@@ -326,7 +327,7 @@ namespace SympholightCore
             AsSelf().
             As<IExternalDaliManager>().
             SingleInstance();
-         builder.RegisterType<DaliAccessProviderSympholight>().
+         builder.RegisterType<DaliAccessProvider>().
             AsSelf().
             As<IDaliAccessProvider>().
             SingleInstance();

@@ -45,8 +45,10 @@ namespace Sympholight.Tests.Protocols
                     line.TaskManageMode = TaskManageType.Query;
 
                     Assert.True(ready.Wait(10000));
-                    Assert.Equal(new byte[] { 3, 17, 63 }, devices.Select(d => d.ShortAddress).OrderBy(a => a));
-                    Assert.All(devices, d => Assert.Equal(DaliDevicesEventArgs.DevicesEventType.DeviceFound, d.EventType));
+                    // Each ballast found is reported as found, then addressed (its live device is made) and online.
+                    Assert.Equal(new byte[] { 3, 17, 63 }, devices.Where(d => d.EventType == DaliDevicesEventArgs.DevicesEventType.DeviceFound).Select(d => d.ShortAddress).OrderBy(a => a));
+                    Assert.Equal(3, devices.Count(d => d.EventType == DaliDevicesEventArgs.DevicesEventType.DeviceAddressed));
+                    Assert.Equal(3, devices.Count(d => d.EventType == DaliDevicesEventArgs.DevicesEventType.DeviceOnline));
                     Assert.All(devices, d => Assert.Equal(DaliProtocolType.Ballast, d.ProtocolType));
 
                     line.ExecuteDeviceInstantCommand(new DaliInstantDeviceCommand(DaliProtocolType.Ballast, DaliAddressType.Short, 17, Command.Direct, 200));

@@ -13,6 +13,7 @@ using Xunit;
 
 namespace Sympholight.Tests.Start
 {
+    [Collection(Workflow.WorkflowEngineCollection.Name)]
     public class StartTests
     {
         /// <summary>

@@ -22,8 +22,8 @@ namespace Sympholight.ActionPad.Controls
             _boolStrings.Add("False");
             // Bools only support equality and inequality.
             _ops.Clear();
-            _ops.Add(OperatorModes.Equals);
-            _ops.Add(OperatorModes.NotEquals);
+            _ops.Add(OperatorModes.Eq);
+            _ops.Add(OperatorModes.NEq);
         }
 
         public ReadOnlyCollection<string> EnumNames

@@ -59,7 +59,7 @@ namespace Sympholight.Commands.Content
 					var array = removedPersistentObjects;
 					foreach (var item in array)
 					{
-						ModelReader.ReadContentObject(item, out contentObject, disableInstanceTracking: false);
+						ModelReader.ReadContentObject(item, out contentObject);
 						list.Add(contentObject);
 					}
 					// Read objects can refer to each other, so references are resolved only after

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Torverex.Devices.Interfaces.Dali.Topology;
 using Torverex.Devices.Interfaces.Dmx.Topology;
-using Torverex.Devices.Configuration.Types;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Types;
 using Torverex.Devices.Configuration;
@@ -14,7 +13,7 @@ namespace Sympholight.Commands.Devices
     /// </summary>
     public class CreateBusCommand : AbstractCommand
     {
-        public CreateBusCommand(ISystemModel systemModel, Torverex.Devices.Configuration.Types.BusType type, CommandManager.FocusDelegate focus,
+        public CreateBusCommand(ISystemModel systemModel, Torverex.Devices.Configuration.BusType type, CommandManager.FocusDelegate focus,
                                 Guid busId)
             : base(focus)
         {
@@ -72,7 +71,7 @@ namespace Sympholight.Commands.Devices
         /// <summary>
         /// The type.
         /// </summary>
-        private readonly Torverex.Devices.Configuration.Types.BusType _type;
+        private readonly Torverex.Devices.Configuration.BusType _type;
         
         /// <summary>
         /// The id of the bus.

@@ -48,7 +48,7 @@ namespace Sympholight.Commands.Workflow
             this._oldPersistentInput = PersistentModelWriter.SavePersistentInput(input);
 
             this._oldPersistentOutPutConnections = new List<PersistentWorkflowConnection>();
-            if (input.CurrentContentType == InterchangeableInputType.DataPort)
+            if (input.CurrentContentType == InterchangeableInputType.Port)
             {
                 // Assumes a content of type DataPort is an IDesignTimePort; otherwise the loop
                 // below fails with a null reference.
@@ -83,7 +83,7 @@ namespace Sympholight.Commands.Workflow
             input.LoadPersistentInput(_oldPersistentInput, input.CurrentContent.Owner, null);
 
             // Adding connections to Output port
-            if (input.CurrentContentType == InterchangeableInputType.DataPort)
+            if (input.CurrentContentType == InterchangeableInputType.Port)
             {
                 IDesignTimePort port = input.CurrentContent as IDesignTimePort;
                

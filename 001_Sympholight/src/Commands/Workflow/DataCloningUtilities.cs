@@ -130,7 +130,7 @@ namespace Sympholight.Commands.Workflow
         {
             PersistentWorkflowInterchangeableInput copy = new PersistentWorkflowInterchangeableInput { Type = input.Type };
             // Only the member matching Type is copied. The other member keeps its default.
-            if (input.Type == InterchangeableInputTypes.Port)
+            if (input.Type == SympholightCore.Workflow.Model.InterchangeableInputType.Port)
             {
                 copy.Port = Clone(input.Port);
             }

@@ -128,7 +128,7 @@ namespace Sympholight.Commands.Workflow
                     {
                         var port = b.Ports[i];
                         // Only output ports are checked, and only their first flag id is saved.
-                        if (port.Direction == WorkflowPortDirection.Output && port.SignalFlags.Count > 0)
+                        if (port.Direction == PortDirection.Out && port.SignalFlags.Count > 0)
                         {
                             var sf = _glm.GetSignalFlag(port.SignalFlags[0]);
                             _persistentWorkflowModel.SignalFlags.Add(PersistentModelWriter.SavePersistentSignalFlag(sf));

@@ -157,7 +157,7 @@ namespace Sympholight.Commands.Workflow
 
                     for (int j = 0; j < block.InterchangeableInputs.Count; j++)
                     {
-                        if (block.InterchangeableInputs[j].Type == InterchangeableInputTypes.Port)
+                        if (block.InterchangeableInputs[j].Type == SympholightCore.Workflow.Model.InterchangeableInputType.Port)
                         {
                             RemapSignalFlags(block.InterchangeableInputs[j].Port, signalFlagRenameMap);
                         }
@@ -188,7 +188,7 @@ namespace Sympholight.Commands.Workflow
 
             for (int i = 0; i < newTemplateBlock.InterchangeableInputs.Count; i++)
             {
-                if (newTemplateBlock.InterchangeableInputs[i].Type == InterchangeableInputTypes.Port)
+                if (newTemplateBlock.InterchangeableInputs[i].Type == SympholightCore.Workflow.Model.InterchangeableInputType.Port)
                 {
                     ChangeConnectionPortIdsFromRenameMap(ref newTemplateBlock.InterchangeableInputs[i].Port.Identifier, blockRenameMap);
                 }

@@ -30,7 +30,7 @@ namespace Sympholight.Editor.AddressMapping
             {
                 ISystemDevice systemDevice = devices[i];
                 // Devices for which no sole interface of this type is found are skipped.
-                IBusInterfaceType soleInterface = systemDevice.FindSoleInterface(this.interfaceType);
+                IBusInterface soleInterface = systemDevice.FindSoleInterface(this.interfaceType);
                 if (soleInterface != null)
                 {
                     Guid id = systemDevice.ID;

@@ -32,7 +32,7 @@ namespace Sympholight.Undo.Workflow
         public bool Execute(DesignTimeWorkflowModel model, DesignTimeBlock block)
         {
             bool handled = false;
-            DesignTimeBlockProperty p = block.FindPropertyByIdentifier(this.Identifier);
+            IDesignTimeBlockProperty p = block.FindPropertyByIdentifier(this.Identifier);
 
             if (p != null)
             {
@@ -47,7 +47,7 @@ namespace Sympholight.Undo.Workflow
         public bool Unexecute(DesignTimeWorkflowModel model, DesignTimeBlock block)
         {
             bool handled = false;
-            DesignTimeBlockProperty p = block.FindPropertyByIdentifier(this.Identifier);
+            IDesignTimeBlockProperty p = block.FindPropertyByIdentifier(this.Identifier);
 
             if (p != null)
             {

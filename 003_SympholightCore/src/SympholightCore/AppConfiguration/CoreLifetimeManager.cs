@@ -50,6 +50,7 @@ using Torverex.Devices.Contracts.Internal.Interfaces.SymplTrace;
 using Torverex.Devices.DataCollection;
 using Torverex.Devices.Interfaces;
 using Torverex.Devices.Interfaces.Dali;
+using Torverex.Devices.Interfaces.Dali.Faders;
 using Torverex.Devices.Interfaces.Dmx;
 using Torverex.Devices.Interfaces.EBus.Topology;
 using Torverex.Devices.Interfaces.Protocols.ENet.Management;
@@ -409,6 +410,7 @@ namespace SympholightCore.AppConfiguration
 		internal WorkflowScheduler WorkflowScheduler { get; private set; }
 		internal EngineRuntimeAdapter WorkflowRuntimeUpdater { get; private set; }
 		internal UdpClientManager UdpClientManager { get; private set; }
+		internal A.UdpSocketPool UdpSocketPool { get; private set; }
 		internal RdmObserverBlockUpdaterManager RdmObserverBlockUpdaterManager { get; private set; }
 		internal IRepositoryContainer RepositoryContainer { get; private set; }
 
@@ -655,6 +657,13 @@ namespace SympholightCore.AppConfiguration
 			ShowFileManager.RegisterModelReader(new DistributedDataModelReader(dataHubClient));
 			ShowFileManager.RegisterModelWriter(new PersistentDistributedDataWriter(dataHubClient));
 
+			// The other instances of the show (cooperation)
+			var cooperationModel = IoC.Get<SympholightCore.Cooperation.Model.CooperationModel>();
+			ShowFileManager.RegisterModel(cooperationModel);
+			ShowFileManager.RegisterModelReader(new SympholightCore.Cooperation.Persistence.CooperationModel.CooperationModelPersistenceReader(cooperationModel));
+			ShowFileManager.RegisterModelWriter(new SympholightCore.Cooperation.Persistence.CooperationModel.CooperationModelPersistenceWriter(cooperationModel));
+			ShowFileManager.RegisterModelObserver(new SympholightCore.Cooperation.CooperationModelObserver(cooperationModel, IoC.Get<SympholightCore.Cooperation.InstancesManager>()));
+
 			// Register batch update handlers
 			ShowFileManager.RegisterModelUpdater(new PersistentSystemModelUpdaterFromModel1To2(m_showSettingsContainer));
             ShowFileManager.RegisterModelUpdater(new PersistentSystemModelUpdaterFromModel2To3(m_showSettingsContainer));
@@ -729,6 +738,11 @@ namespace SympholightCore.AppConfiguration
 			OutputSequencer = new LiveModelSequencer(OutputPipeline.Sequencer, m_modelLifetimeManager.DesignTimeContent, ((EngineCore)Engine).RuntimeContent, false);
 			DmxRenderer = new DmxRenderer(_dmxUniverseMerger);
 			TestingToolDmxRenderer = new TestingToolDmxRenderer(_dmxUniverseMerger);
+
+			SetupPipeline = new ContentRenderPipeline("Setup", (EngineCore)Engine);
+			DaliEngineModule = new DaliEngineModule(SetupPipeline, OutputPipeline, m_modelLifetimeManager.SystemModel, new ChannelSpecsManager(m_modelLifetimeManager.SystemModel, DaliBallastFuncSpec.Class), new ChannelSpecsManager(m_modelLifetimeManager.SystemModel, DaliOsmInputFuncSpec.Class));
+			// The engine runs no modules of its own, so the DALI module is started here.
+			DaliEngineModule.Initialize();
 
 			// ChannelGroupsManager and DaliEngineModule are passed as they currently stand.
 			SympholightDaliManager = new ExternalDaliManager(m_modelLifetimeManager.SystemModel, m_modelLifetimeManager.LayoutModel, DaliInterfaceRepository, DevicesManager, ChannelGroupsManager, DaliEngineModule, ShowFileManager, DataCollector, DateTimeProvider);
@@ -887,6 +901,12 @@ namespace SympholightCore.AppConfiguration
 				UdpClientManager = null;
 			}
 
+			if(UdpSocketPool != null)
+			{
+				UdpSocketPool.Dispose();
+				UdpSocketPool = null;
+			}
+
 			ScriptManager = null;
 
 			// The channel manager factories are static, so they are cleared explicitly.
@@ -969,6 +989,7 @@ namespace SympholightCore.AppConfiguration
 				DaliInterfaceRepository = null;
 			}
 
+			DaliEngineModule?.Deinitialize();
 			DaliEngineModule = null;
 			if(SympholightDaliManager != null)
 			{
@@ -1801,6 +1822,7 @@ namespace SympholightCore.AppConfiguration
 			RdmObserverBlockUpdaterManager = new RdmObserverBlockUpdaterManager(m_modelLifetimeManager.SystemModel, RdmModelManager);
 			WorkflowRuntimeUpdater = new EngineRuntimeAdapter(m_modelLifetimeManager.DesignTimeWorkflowModel, RuntimeWorkflowModel, true); // Last is debug indication
 			UdpClientManager = new UdpClientManager();
+			UdpSocketPool = new A.UdpSocketPool();
 
 			var workflowModelObserver = new WorkflowModelReferenceObserver(m_modelLifetimeManager.SystemModel, ShowFileManager);
 			workflowModelObserver.Activate();
@@ -1859,6 +1881,7 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.LogicGateBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Model.CustomMathBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Model.TimeFadeBlockFactory());
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Model.MultiDelayBlockModelFactory.Default);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.ContentSourcePreprocessorDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.ItemPreprocessorDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.ContentConverterDesignTimeBlockFactory.Instance);
@@ -1970,6 +1993,8 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.EnOcean.Engine.EnOceanCommandSenderRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.UdpIp.Engine.UdpIpSenderRuntimeBlockFactory(UdpClientManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.UdpIp.Engine.UdpIpReceiverRuntimeBlockFactory(UdpClientManager));
+			RuntimeWorkflowModel.RegisterBlockFactory(new A.RuntimeUdpSendBlockFactory(UdpSocketPool));
+			RuntimeWorkflowModel.RegisterBlockFactory(new A.RuntimeUdpReceiveBlockFactory(UdpSocketPool));
             RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Engine.MqttSenderRuntimeBlockFactory());
             RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Engine.MqttReceiverRuntimeBlockFactory());
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Serial.Engine.SerialSenderRuntimeBlockFactory.Instance);
@@ -2010,6 +2035,7 @@ namespace SympholightCore.AppConfiguration
             RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.LedNet.Engine.LedNetSenderPushPixelRuntimeBlockFactory(m_configuration, m_hardwareBase, DevicesManager, (EngineCore)Engine, PlatformFeatures, ShowFileManager, runtimeContent));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Engine.ContentGeneratorRuntimeBlockFactory());
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Engine.TimeFadeRuntimeBlockFactory());
+			RuntimeWorkflowModel.RegisterBlockFactory(A.MultiDelayRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Engine.UdpDmxRuntimeBlockFactory(UdpClientManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.RootControlRuntimeBlockFactory.Instance);
 

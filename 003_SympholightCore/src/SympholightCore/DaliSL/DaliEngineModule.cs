@@ -11,7 +11,7 @@ using Torverex.Contracts.Internal.Engine;
 using Torverex.Contracts.Internal.EventArgs;
 using Torverex.Dali;
 using Torverex.Devices.Contracts.Internal.Configuration;
-using Torverex.Devices.Contracts.Internal.Configuration.EventArgs;
+using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Dali.Engine;
 using Torverex.Devices.Interfaces.Dali.Faders;
 using Torverex.Devices.Interfaces.Dali.Topology;
@@ -132,16 +132,16 @@ namespace SympholightCore.DaliSL {
             // already present are subscribed at once, and later ones through the added event.
             set {
                 if (externalDaliManager != null) {
-                    externalDaliManager.ExternalLineEngineAdded -= ExternalLineEngineAdded;
-                    externalDaliManager.ExternalLineEngineRemoved -= ExternalLineEngineRemoved;
+                    externalDaliManager.ExternalLineAdded -= ExternalLineEngineAdded;
+                    externalDaliManager.ExternalLineRemoved -= ExternalLineEngineRemoved;
                 }
 
                 externalDaliManager = value;
 
                 if (externalDaliManager != null) {
                     SubscribeToDaliLineEngine();
-                    externalDaliManager.ExternalLineEngineAdded += ExternalLineEngineAdded;
-                    externalDaliManager.ExternalLineEngineRemoved += ExternalLineEngineRemoved;
+                    externalDaliManager.ExternalLineAdded += ExternalLineEngineAdded;
+                    externalDaliManager.ExternalLineRemoved += ExternalLineEngineRemoved;
                 }
             }
         }
@@ -317,7 +317,7 @@ namespace SympholightCore.DaliSL {
         /// Ignored unless ArgbSource is SetByExternalSource, so external values and line engine
         /// values never both drive the preview.
         /// </summary>
-        internal void SetExternalArgb(Guid deviceId, uint argb) {
+        internal void UpdateSymphonyValues(Guid deviceId, uint argb) {
             if (ArgbSource != ArgbValueSource.SetByExternalSource) {
                 return;
             }
@@ -547,11 +547,11 @@ namespace SympholightCore.DaliSL {
             }
         }
 
-        private void ExternalLineEngineAdded(object sender, ExternalLineEngineEventArgs e) {
+        private void ExternalLineEngineAdded(object sender, A.ExternalDaliLineEventArgs e) {
             SubscribeToDaliLineEngine(e.ExternalLineEngine.LineEngine);
         }
 
-        private void ExternalLineEngineRemoved(object sender, ExternalLineEngineEventArgs e) {
+        private void ExternalLineEngineRemoved(object sender, A.ExternalDaliLineEventArgs e) {
             UnsubscribeToDaliLineEngine(e.ExternalLineEngine.LineEngine);
         }
 

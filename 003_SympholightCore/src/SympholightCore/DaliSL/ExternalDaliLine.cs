@@ -904,13 +904,12 @@ namespace SympholightCore.DaliSL
             // Only the first three data bytes of the frame are copied, so longer frames are cut
             // off.
             IDaliCommandFrame cmd = DaliInterfaceCommandFrame.CreateToControllerFrame(
-                (byte)LineNo, cmdFrame.Data[0], cmdFrame.Data[1], cmdFrame.Data[2], cmdFrame.BitCount,
-                cmdFrame.SendTwice, (byte)cmdFrame.CommandPriority);
+                (byte)LineNo, cmdFrame);
 
             Interface.SendDaliCommandFrame(cmd);
         }
 
-        internal void UpdateScanStart()
+        internal void StartScan()
         {
             if (Interface.LiveInterface is { IsOnline: true })
             {

@@ -20,7 +20,6 @@ using Torverex.Devices.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Accessors;
 using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
-using Torverex.Devices.Contracts.Internal.Configuration.EventArgs;
 using Torverex.Devices.Contracts.Internal.Configuration.Types;
 using Torverex.Devices.Contracts.Internal.Dali.Engine;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
@@ -34,12 +33,16 @@ using Torverex.Devices.Interfaces.Dali.Topology;
 using Torverex.Devices.Interfaces.Protocols.ENet.Topology;
 using Torverex.OldRenderEngine.Engine.Channels.Specification;
 using log4net;
-using DaliDevice = Torverex.Dali.DaliDevice;
 using DaliGeneric = Torverex.Dali.DaliGeneric;
+using DaliInstantDeviceCommand = Torverex.Dali.DaliInstantDeviceCommand;
 using DaliInstantGroupCommand = Torverex.Dali.DaliInstantGroupCommand;
 using DaliLineEventArgs = Torverex.Devices.Interfaces.Dali.DaliLineEventArgs;
+using DaliDeviceType = Torverex.Contracts.Internal.Devices.DaliDeviceType;
 using DaliManager = Torverex.Dali.DaliManager;
+using ExternalDaliLineEventArgs = A.ExternalDaliLineEventArgs;
 using Debug = System.Diagnostics.Debug;
+// Group members are the device functions of the channel group; no class of its own implements them.
+using DeviceFunction = Torverex.Devices.Contracts.Internal.Configuration.IDeviceFunction;
 
 namespace SympholightCore.DaliSL
 {
@@ -217,8 +220,8 @@ namespace SympholightCore.DaliSL
 
         public event EventHandler<DaliDeviceStateEventArgs> DeviceStateChanged;
 
-        internal event EventHandler<ExternalDaliLineEventArgs> BusInstanceCreated;
-        internal event EventHandler<ExternalDaliLineEventArgs> BusInstanceWillBeRemoved;
+        internal event EventHandler<ExternalDaliLineEventArgs> ExternalLineAdded;
+        internal event EventHandler<ExternalDaliLineEventArgs> ExternalLineRemoved;
 
         public event EventHandler<DaliManagerStateProgress> DaliManagerStateChanged;
 
@@ -540,7 +543,7 @@ namespace SympholightCore.DaliSL
                     : 0;
                 DaliBallastColorType ballastColorType = DaliBallastColorConvert.ConvertToDaliBallastColorType(color);
 
-                _externalDaliManager.AddVirtualDevice(((IAttributedElement)device).ID, da.LineEngineId, ballastColorType, da.ProtocolType, da.ShortAddress, ((IAttributedElement)device).Name, DoUpdateMemberInGroups);
+                _externalDaliManager.AddVirtualDevice(((IAttributedElement)device).ID, da.LineEngineId, ballastColorType, da.ProtocolType, da.ShortAddress, device.Name, DoUpdateMemberInGroups);
             }
 
             foreach (ISystemDevice systemDevice in devices)
@@ -1324,7 +1327,7 @@ namespace SympholightCore.DaliSL
                     lineEngine,
                     _deviceManager,
                     _externalDaliManager,
-                    ((IAttributedElement)bus).Name,
+                    bus.Name,
                     DecWaitingForMassInitializingDeviceCounter,
                     _dataCollector,
                     _dateTimeProvider);
@@ -1336,7 +1339,7 @@ namespace SympholightCore.DaliSL
 
             _externalLinesInt.Add(lineEngine.Id, line);
 
-            BusInstanceCreated?.Invoke(this, new ExternalDaliLineEventArgs(ExternalDaliLineEventArgs.LineChange.Created, line));
+            ExternalLineAdded?.Invoke(this, new ExternalDaliLineEventArgs(ExternalDaliLineEventArgs.EventKind.Added, line));
 
             // The thread starts last, after the line is registered, so that its first events find
             // the line in _externalLinesInt.
@@ -1434,7 +1437,7 @@ namespace SympholightCore.DaliSL
 
             if (line?.LineEngine != null)
             {
-                BusInstanceWillBeRemoved?.Invoke(this, new ExternalDaliLineEventArgs(ExternalDaliLineEventArgs.LineChange.Removed, line));
+                ExternalLineRemoved?.Invoke(this, new ExternalDaliLineEventArgs(ExternalDaliLineEventArgs.EventKind.Removed, line));
             }
         }
 
@@ -1514,6 +1517,17 @@ namespace SympholightCore.DaliSL
             {
                 UnMatchDevice(systemDevice);
             }
+        }
+
+        private string ExportXML()
+        {
+            string xml = string.Empty;
+            foreach (ExternalDaliLine line in GetDaliLines())
+            {
+                xml += ExportLine(line);
+            }
+
+            return xml;
         }
 
         private static string ExportLine(ExternalDaliLine line)

@@ -12,7 +12,7 @@ namespace SympholightCore.Properties {
 	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "15.0.0.0")]
 	[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
 	[global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-	public class Resources {
+	public partial class Resources {
 
 		private static global::System.Resources.ResourceManager resourceMan;
 		
@@ -47,6 +47,15 @@ namespace SympholightCore.Properties {
 			}
 			set {
 				resourceCulture = value;
+			}
+		}
+		
+		/// <summary>
+		///   Looks up the localized display name of the human-centric lighting block.
+		/// </summary>
+		public static string HumanCentricLighting_Name {
+			get {
+				return ResourceManager.GetString("HumanCentricLighting_Name", resourceCulture);
 			}
 		}
 		

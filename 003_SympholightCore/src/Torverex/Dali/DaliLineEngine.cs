@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Threading;
 using log4net;
 using Torverex.Contracts.Internal.Devices;
 using Torverex.Devices.Contracts.Internal.Dali.Engine;
 using Torverex.Devices.Contracts.Internal.Interfaces.Dali;
+using Torverex.Devices.Contracts.Internal.Interfaces.Dali.Model;
 using Torverex.Devices.ENet.Protocol;
 
 namespace Torverex.Dali
@@ -21,12 +23,19 @@ namespace Torverex.Dali
 	{
 		private const byte QueryControlGearPresent = 0x91;
 		private const byte QueryDeviceType = 0x99;
+		private const byte QueryActualLevel = 0xA0, QueryGroups0To7 = 0xC0, QueryGroups8To15 = 0xC1;
 		private const byte Terminate = 0xA1, Initialise = 0xA5, Randomise = 0xA7, Compare = 0xA9, Withdraw = 0xAB;
 		private const byte SearchAddressH = 0xB1, SearchAddressM = 0xB3, SearchAddressL = 0xB5, ProgramShortAddress = 0xB7, VerifyShortAddress = 0xB9;
+		private const byte SetDtr0 = 0xA3, EnableDeviceType = 0xC1, Reset = 0x20, StoreDtrAsShortAddress = 0x80, SelectDimmingCurve = 0xE3;
+		private const byte StoreDtrAsMaxLevel = 0x2A, StoreDtrAsMinLevel = 0x2B, StoreDtrAsSystemFailureLevel = 0x2C, StoreDtrAsPowerOnLevel = 0x2D;
+		private const byte StoreDtrAsFadeTime = 0x2E, StoreDtrAsFadeRate = 0x2F, StoreDtrAsScene = 0x40, RemoveFromScene = 0x50;
+		private const string SceneValueKey = "BallastSceneValue";
 		private static readonly ILog Log = LogManager.GetLogger(typeof(DaliLineEngine));
 
 		private readonly BlockingCollection<Action> _jobs = new BlockingCollection<Action>();
 		private readonly HashSet<byte> _ballasts = new HashSet<byte>();
+		private readonly HashSet<byte> _online = new HashSet<byte>();
+		private readonly Dictionary<uint, DeviceConfig> _configs = new Dictionary<uint, DeviceConfig>();
 		private Thread _thread;
 		private TaskManageType _taskManageMode;
 		private volatile bool _stopTask;
@@ -60,15 +69,33 @@ namespace Torverex.Dali
 					return;
 
 				if (value == TaskManageType.Query)
-					_jobs.Add(Scan);
+					Enqueue(Scan);
 				else if (value == TaskManageType.AddressAll || value == TaskManageType.AddressUnaddressed)
-					_jobs.Add(() => Address(value == TaskManageType.AddressAll));
+					Enqueue(() => Address(value == TaskManageType.AddressAll));
 			}
 		}
 
 		public event EventHandler<DaliDevicesEventArgs> DevicesChanged;
 
 		public event EventHandler<DaliLineEngineEventArgs> LineEngineChanged;
+
+		public event EventHandler<DaliDevicePropertyEventArgs> DevicePropertyChanged;
+
+		public event EventHandler<bool> UnaddressedDevicesPresentChanged;
+
+		/// <summary>
+		/// Never raised: this engine polls the ballasts of its line, no input devices.
+		/// </summary>
+		public event EventHandler<DaliInputSignalEventArgs> DeviceInputSignal;
+
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		/// <summary>
+		/// This engine polls no input devices, so it finds none it can't use.
+		/// </summary>
+		public bool HasInvalidInputDevices => false;
+
+		public DaliThreadState ThreadState => _thread != null && _thread.IsAlive ? DaliThreadState.Running : DaliThreadState.Stopped;
 
 		public void StartEngineThread()
 		{
@@ -99,11 +126,127 @@ namespace Torverex.Dali
 
 		public void ExecuteDeviceInstantCommand(DaliInstantDeviceCommand command)
 		{
-			_jobs.Add(() =>
+			Enqueue(() =>
 			{
 				foreach (var frame in command.ToFrames())
 					Send(frame);
 			});
+		}
+
+		/// <summary>
+		/// Keeps the settings of the device (later ones replace earlier ones of the same key) and,
+		/// for a ballast, writes them to it.
+		/// </summary>
+		public void AssignDeviceConfig(DaliProtocolType protocolType, byte shortAddress, byte instanceNo, Guid deviceId, DaliDeviceType deviceType,
+			Dictionary<byte, Tuple<DaliInputInstanceType, Guid>> inputInstances, List<DaliKeyValuePair> keyValues)
+		{
+			var key = DaliDevicesEventArgs.ToDeviceAddressKey(protocolType, shortAddress, instanceNo);
+			DeviceConfig config;
+			lock (_configs)
+			{
+				if (!_configs.TryGetValue(key, out config))
+					_configs[key] = config = new DeviceConfig();
+				config.DeviceId = deviceId;
+				config.DeviceType = deviceType;
+				if (inputInstances != null)
+					foreach (var instance in inputInstances)
+						config.InputInstances[instance.Key] = instance.Value;
+				if (keyValues != null)
+					foreach (var keyValue in keyValues)
+						config.Values[keyValue.Key] = keyValue.Value;
+			}
+
+			if (protocolType == DaliProtocolType.Ballast && shortAddress < 64 && keyValues != null && keyValues.Count > 0)
+				Enqueue(() => WriteBallastConfig(shortAddress, keyValues));
+		}
+
+		public void RemoveDeviceConfig(DaliProtocolType protocolType, byte shortAddress, byte instanceNo)
+		{
+			lock (_configs)
+				_configs.Remove(DaliDevicesEventArgs.ToDeviceAddressKey(protocolType, shortAddress, instanceNo));
+		}
+
+		public void DeleteRealDeviceShortAddress(DaliProtocolType protocolType, byte shortAddress)
+		{
+			if (protocolType != DaliProtocolType.Ballast || shortAddress >= 64)
+				return;
+
+			Enqueue(() =>
+			{
+				Special(SetDtr0, 0xFF);
+				SendToDevice(shortAddress, StoreDtrAsShortAddress, true);
+				Forget(shortAddress);
+			});
+		}
+
+		public void ModifyRealDeviceShortAddress(DaliProtocolType protocolType, byte oldShortAddress, byte newShortAddress)
+		{
+			if (protocolType != DaliProtocolType.Ballast || oldShortAddress >= 64 || newShortAddress >= 64)
+				return;
+
+			Enqueue(() =>
+			{
+				Special(SetDtr0, (byte) (newShortAddress << 1 | 1));
+				SendToDevice(oldShortAddress, StoreDtrAsShortAddress, true);
+				Forget(oldShortAddress);
+				if (Query(newShortAddress, QueryControlGearPresent, out _) == ENetLineStatus.NoAnswer)
+					return;
+
+				_ballasts.Add(newShortAddress);
+				ReportPresent(newShortAddress, false);
+			});
+		}
+
+		public void RescanRealDevice(DaliProtocolType protocolType, byte shortAddress)
+		{
+			if (protocolType != DaliProtocolType.Ballast || shortAddress >= 64)
+				return;
+
+			Enqueue(() =>
+			{
+				var status = Query(shortAddress, QueryControlGearPresent, out _);
+				if (status == ENetLineStatus.NoAnswer)
+				{
+					if (_ballasts.Remove(shortAddress))
+					{
+						_online.Remove(shortAddress);
+						OnDevicesChanged(DaliDevicesEventArgs.DevicesEventType.DeviceLose, shortAddress, false);
+					}
+
+					return;
+				}
+
+				_ballasts.Add(shortAddress);
+				_online.Remove(shortAddress);
+				ReportPresent(shortAddress, status == ENetLineStatus.Collision);
+			});
+		}
+
+		public void ResetRealDevice(DaliProtocolType protocolType, byte shortAddress)
+		{
+			if (protocolType == DaliProtocolType.Ballast && shortAddress < 64)
+				Enqueue(() => SendToDevice(shortAddress, Reset, true));
+		}
+
+		public void RemoveRealDevice(DaliProtocolType protocolType, byte shortAddress)
+		{
+			if (protocolType == DaliProtocolType.Ballast && shortAddress < 64)
+				Enqueue(() => Forget(shortAddress));
+		}
+
+		/// <summary>
+		/// Queues a job for the engine thread; once the engine is stopped, jobs are dropped.
+		/// </summary>
+		private void Enqueue(Action job)
+		{
+			try
+			{
+				_jobs.Add(job);
+			}
+			catch (InvalidOperationException)
+			{
+				Log.Debug("DALI line " + DisplayName + " is stopped; job dropped.");
+			}
 		}
 
 		private void Run()
@@ -159,7 +302,12 @@ namespace Torverex.Dali
 				found.Add(address);
 				var collision = Query(address, QueryDeviceType, out _) == ENetLineStatus.Collision;
 				if (_ballasts.Add(address) || collision)
+				{
 					OnDevicesChanged(collision ? DaliDevicesEventArgs.DevicesEventType.DeviceCollision : DaliDevicesEventArgs.DevicesEventType.DeviceFound, address, collision);
+					ReportPresent(address, collision);
+				}
+				else if (_online.Add(address))
+					OnDevicesChanged(DaliDevicesEventArgs.DevicesEventType.DeviceOnline, address, false);
 			}
 
 			if (!_stopTask)
@@ -170,6 +318,7 @@ namespace Torverex.Dali
 						continue;
 
 					_ballasts.Remove(lost);
+					_online.Remove(lost);
 					OnDevicesChanged(DaliDevicesEventArgs.DevicesEventType.DeviceLose, lost, false);
 				}
 			}
@@ -189,7 +338,10 @@ namespace Torverex.Dali
 			LineEngineChanged?.Invoke(this, new DaliLineEngineEventArgs(DaliLineEngineEventArgs.DaliLineEngineEventType.Addressing));
 			var used = new HashSet<byte>();
 			if (all)
+			{
 				_ballasts.Clear();
+				_online.Clear();
+			}
 			else
 				for (byte address = 0; address < 64; address++)
 					if (Query(address, QueryControlGearPresent, out _) != ENetLineStatus.NoAnswer)
@@ -270,7 +422,148 @@ namespace Torverex.Dali
 
 		private void OnDevicesChanged(DaliDevicesEventArgs.DevicesEventType eventType, byte shortAddress, bool collision)
 		{
-			DevicesChanged?.Invoke(this, new DaliDevicesEventArgs(eventType, Id, DaliProtocolType.Ballast, shortAddress, 255, DaliDeviceType.Ballast, collision));
+			DeviceConfig config;
+			lock (_configs)
+				_configs.TryGetValue(DaliDevicesEventArgs.ToDeviceAddressKey(DaliProtocolType.Ballast, shortAddress, 255), out config);
+			DevicesChanged?.Invoke(this, new DaliDevicesEventArgs(eventType, Id, DaliProtocolType.Ballast, shortAddress, 255, DaliDeviceType.BallastPowerSupply, collision,
+				config?.DeviceId ?? Guid.Empty));
+		}
+
+		/// <summary>
+		/// A ballast found by the scan (or asked again) is reported as addressed, which makes its
+		/// live device, and then as online; a collision on its address is reported with both.
+		/// </summary>
+		private void ReportPresent(byte shortAddress, bool collision)
+		{
+			OnDevicesChanged(DaliDevicesEventArgs.DevicesEventType.DeviceAddressed, shortAddress, collision);
+			_online.Add(shortAddress);
+			OnDevicesChanged(DaliDevicesEventArgs.DevicesEventType.DeviceOnline, shortAddress, collision);
+			if (!collision)
+				ReadBallastValues(shortAddress);
+		}
+
+		/// <summary>
+		/// Reads the actual level and the groups of a ballast and reports them as changed
+		/// properties (the level as its arc power byte, the groups one bit per group).
+		/// </summary>
+		private void ReadBallastValues(byte shortAddress)
+		{
+			if (Query(shortAddress, QueryActualLevel, out var level) == ENetLineStatus.Answer)
+				OnDevicePropertyChanged(shortAddress, DaliDevicePropertyIds.PropIdTargetLevel, DaliDevicePropertyEventArgs.PropertyValueType.Uint16, level);
+
+			if (Query(shortAddress, QueryGroups0To7, out var low) == ENetLineStatus.Answer &&
+			    Query(shortAddress, QueryGroups8To15, out var high) == ENetLineStatus.Answer)
+				OnDevicePropertyChanged(shortAddress, DaliDevicePropertyIds.PropIdMemberOfGroups, DaliDevicePropertyEventArgs.PropertyValueType.Uint32,
+					(uint) (high << 8 | low));
+		}
+
+		private void OnDevicePropertyChanged(byte shortAddress, string propertyId, DaliDevicePropertyEventArgs.PropertyValueType valueType, object value)
+		{
+			DeviceConfig config;
+			lock (_configs)
+				_configs.TryGetValue(DaliDevicesEventArgs.ToDeviceAddressKey(DaliProtocolType.Ballast, shortAddress, 255), out config);
+			DevicePropertyChanged?.Invoke(this, new DaliDevicePropertyEventArgs(DaliDevicePropertyEventArgs.PropertyEventType.EventOnChange, Id,
+				config?.DeviceId ?? Guid.Empty, DaliProtocolType.Ballast, shortAddress, 255, propertyId, valueType, value));
+		}
+
+		private void Forget(byte shortAddress)
+		{
+			_online.Remove(shortAddress);
+			if (_ballasts.Remove(shortAddress))
+				OnDevicesChanged(DaliDevicesEventArgs.DevicesEventType.DeviceLose, shortAddress, false);
+		}
+
+		/// <summary>
+		/// Writes the settings of a ballast: each value goes to the data transfer register and is
+		/// stored by its configuration command (sent twice). Levels are percent of the ballast's
+		/// dimming curve; a scene value below 0 takes the ballast out of the scene.
+		/// </summary>
+		private void WriteBallastConfig(byte shortAddress, List<DaliKeyValuePair> keyValues)
+		{
+			var curve = DaliBallastDimmingCurveType.Logarithmic;
+			lock (_configs)
+			{
+				if (_configs.TryGetValue(DaliDevicesEventArgs.ToDeviceAddressKey(DaliProtocolType.Ballast, shortAddress, 255), out var config) &&
+				    config.Values.TryGetValue("BallastDimmingCurveType", out var stored) && stored is byte storedCurve)
+					curve = (DaliBallastDimmingCurveType) storedCurve;
+			}
+
+			foreach (var keyValue in keyValues)
+			{
+				switch (keyValue.Key)
+				{
+					case "BallastMaxLevel":
+						StoreLevel(shortAddress, StoreDtrAsMaxLevel, curve, keyValue.Value, false);
+						break;
+					case "BallastMinLevel":
+						StoreLevel(shortAddress, StoreDtrAsMinLevel, curve, keyValue.Value, false);
+						break;
+					case "BallastSystemFailureLevel":
+						StoreLevel(shortAddress, StoreDtrAsSystemFailureLevel, curve, keyValue.Value, true);
+						break;
+					case "BallastPowerOnLevel":
+						StoreLevel(shortAddress, StoreDtrAsPowerOnLevel, curve, keyValue.Value, true);
+						break;
+					case "BallastFadeTime":
+						Store(shortAddress, StoreDtrAsFadeTime, Convert.ToByte(keyValue.Value));
+						break;
+					case "BallastFadeRate":
+						Store(shortAddress, StoreDtrAsFadeRate, Convert.ToByte(keyValue.Value));
+						break;
+					case "BallastDimmingCurveType":
+						curve = (DaliBallastDimmingCurveType) Convert.ToByte(keyValue.Value);
+						Special(SetDtr0, (byte) curve);
+						Special(EnableDeviceType, 6);
+						SendToDevice(shortAddress, SelectDimmingCurve, true);
+						break;
+					default:
+						// Scene levels are doubles; the colour values of a scene (integers) go
+						// with the colour commands, not here.
+						if (keyValue.Key.StartsWith(SceneValueKey, StringComparison.Ordinal) && keyValue.Value is double level &&
+						    byte.TryParse(keyValue.Key.Substring(SceneValueKey.Length), out var scene) && scene < 16)
+						{
+							if (level < 0)
+								SendToDevice(shortAddress, (byte) (RemoveFromScene + scene), true);
+							else
+								StoreLevel(shortAddress, (byte) (StoreDtrAsScene + scene), curve, level, false);
+						}
+
+						break;
+				}
+			}
+		}
+
+		private void StoreLevel(byte shortAddress, byte storeCommand, DaliBallastDimmingCurveType curve, object percent, bool maskIsNoLevel)
+		{
+			Store(shortAddress, storeCommand, DaliGeneric.ConvertArcPercentToByte(curve, Convert.ToDouble(percent), maskIsNoLevel));
+		}
+
+		private void Store(byte shortAddress, byte storeCommand, byte value)
+		{
+			Special(SetDtr0, value);
+			SendToDevice(shortAddress, storeCommand, true);
+		}
+
+		private void SendToDevice(byte shortAddress, byte opcode, bool sendTwice = false)
+		{
+			var lineNo = _lineNo;
+			var daliInterface = Interface;
+			if (lineNo == null || daliInterface == null)
+				return;
+
+			daliInterface.SendDaliCommandFrame(DaliInterfaceCommandFrame.CreateToControllerFrame(lineNo.Value,
+				DaliInstantDeviceCommand.AddressByte(DaliAddressType.Short, shortAddress, true), opcode, 0, 16, sendTwice, (byte) DaliCommandPriority.Normal));
+		}
+
+		/// <summary>
+		/// What the line knows of a device: the system device it is and its settings.
+		/// </summary>
+		private sealed class DeviceConfig
+		{
+			public Guid DeviceId;
+			public DaliDeviceType DeviceType;
+			public readonly Dictionary<byte, Tuple<DaliInputInstanceType, Guid>> InputInstances = new Dictionary<byte, Tuple<DaliInputInstanceType, Guid>>();
+			public readonly Dictionary<string, object> Values = new Dictionary<string, object>();
 		}
 	}
 }

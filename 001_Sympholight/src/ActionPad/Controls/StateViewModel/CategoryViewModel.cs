@@ -66,7 +66,7 @@ namespace Sympholight.ActionPad.Controls.StateViewModel
             {
                 return new EnumPropertyViewModel(name, prp);
             }
-            else if (prp.Description.Type == BoolPropertyType.Instance)
+            else if (prp.Description.Type == BoolProperty.Type)
             {
                 return new BoolPropertyViewModel(name, prp);
             }

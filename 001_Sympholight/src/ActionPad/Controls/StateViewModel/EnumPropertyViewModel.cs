@@ -42,8 +42,8 @@ namespace Sympholight.ActionPad.Controls.StateViewModel
             }
             // Enums only allow equality tests, replacing the base list of six operators.
             _ops.Clear();
-            _ops.Add(OperatorModes.Equals);
-            _ops.Add(OperatorModes.NotEquals);
+            _ops.Add(OperatorModes.Eq);
+            _ops.Add(OperatorModes.NEq);
         }
 
         #endregion

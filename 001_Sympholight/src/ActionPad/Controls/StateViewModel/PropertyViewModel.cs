@@ -48,12 +48,12 @@ namespace Sympholight.ActionPad.Controls.StateViewModel
             // this constructor runs.
             _ops = new List<OperatorModes>
             {
-                OperatorModes.Equals,
-                OperatorModes.NotEquals,
-                OperatorModes.LessThan,
-                OperatorModes.GreaterThan,
-                OperatorModes.LessThanOrEquals,
-                OperatorModes.GreaterThanOrEquals,
+                OperatorModes.Eq,
+                OperatorModes.NEq,
+                OperatorModes.St,
+                OperatorModes.Gt,
+                OperatorModes.StEq,
+                OperatorModes.GtEq,
             };
 
             _runtimeProperty = runtimeproperty;

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Torverex.Content.ActionPad.Controls;
 using Torverex.Content.Model;
-using Torverex.Content.Model.Properties;
+using Torverex.Content.ActionPad.Controls.Data;
 
 namespace Sympholight.ActionPad.Controls.StateViewModel
 {
@@ -180,22 +180,22 @@ namespace Sympholight.ActionPad.Controls.StateViewModel
             string ret;
             switch (rt)
             {
-                case OperatorModes.Equals:
+                case OperatorModes.Eq:
                     ret = "==";
                     break;
-                case OperatorModes.NotEquals:
+                case OperatorModes.NEq:
                     ret = "!=";
                     break;
-                case OperatorModes.LessThan:
+                case OperatorModes.St:
                     ret = "<";
                     break;
-                case OperatorModes.GreaterThan:
+                case OperatorModes.Gt:
                     ret = ">";
                     break;
-                case OperatorModes.LessThanOrEquals:
+                case OperatorModes.StEq:
                     ret = "<=";
                     break;
-                case OperatorModes.GreaterThanOrEquals:
+                case OperatorModes.GtEq:
                     ret = ">=";
                     break;
                 default:
@@ -219,7 +219,7 @@ namespace Sympholight.ActionPad.Controls.StateViewModel
             this.PropertyComboBox.SelectedItem = null;
             this.OpComboBox.SelectedItem = null;
             ResultRuntimeProperty = null;
-            ResultOp = OperatorModes.Equals;
+            ResultOp = OperatorModes.Eq;
             ResultValue = null;
             ResultInfo = "";
             DialogResult = true;

@@ -1,4 +1,4 @@
-using Torverex.Devices.Configuration.Types;
+using Torverex.Devices.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.EventArgs;
 using Sympholight.Editor;

@@ -102,7 +102,7 @@ namespace Sympholight.PropertyEditor.SystemModel.DataAccessors
                     return;
                 }
 
-                _undoRedoManager.RecordCommand(new ChangeDeviceConfigurationPropertyCommand<TValueType>(_deviceConfiguration, _valueDescriptor, _valueDescriptor.InitialValue, _focusDelegate));
+                _undoRedoManager.RecordCommand(new ChangeDeviceConfigurationPropertyCommand<TValueType>(_deviceConfiguration, _valueDescriptor, _valueDescriptor.DefaultValue, _focusDelegate));
             }
             else
             {

@@ -9,8 +9,10 @@ namespace SympholightCore.Cooperation.Management
 {
     /// <summary>
     /// Keeps the cooperation partners of this instance: the other Sympholight instances of the
-    /// show that are online. Changes of the partner list are reported by their cooperation device
-    /// ids through CooperationManagementChanged.
+    /// show that are online. Partners are named by their instance id (the cooperation device's
+    /// HardwareId, the Identifier of the instance's live interface and the sender id of its
+    /// messages); changes of the partner list are reported by these ids through
+    /// CooperationManagementChanged.
     /// </summary>
     internal class CooperationManagement : IDisposable
     {
@@ -30,7 +32,7 @@ namespace SympholightCore.Cooperation.Management
         internal event EventHandler<ListChangedEventArgs<Guid>> CooperationManagementChanged;
 
         /// <summary>
-        /// The ids of the current cooperation partners.
+        /// The instance ids of the current cooperation partners.
         /// </summary>
         internal Guid[] CooperationPartnerIds
         {
@@ -38,7 +40,7 @@ namespace SympholightCore.Cooperation.Management
             {
                 lock (_lock)
                 {
-                    return _partners.Select(p => p.Guid).ToArray();
+                    return _partners.Select(p => p.HardwareId).ToArray();
                 }
             }
         }
@@ -58,7 +60,7 @@ namespace SympholightCore.Cooperation.Management
         {
             lock (_lock)
             {
-                return _partners.Any(p => p.Guid == id);
+                return _partners.Any(p => p.HardwareId == id);
             }
         }
 
@@ -75,8 +77,8 @@ namespace SympholightCore.Cooperation.Management
             List<Guid> removed;
             lock (_lock)
             {
-                added = current.Where(c => !_partners.Contains(c)).Select(c => c.Guid).ToList();
-                removed = _partners.Where(p => !current.Contains(p)).Select(p => p.Guid).ToList();
+                added = current.Where(c => !_partners.Contains(c)).Select(c => c.HardwareId).ToList();
+                removed = _partners.Where(p => !current.Contains(p)).Select(p => p.HardwareId).ToList();
                 _partners.Clear();
                 _partners.AddRange(current);
             }
@@ -100,7 +102,7 @@ namespace SympholightCore.Cooperation.Management
             Guid[] removed;
             lock (_lock)
             {
-                removed = _partners.Select(p => p.Guid).ToArray();
+                removed = _partners.Select(p => p.HardwareId).ToArray();
                 _partners.Clear();
             }
 

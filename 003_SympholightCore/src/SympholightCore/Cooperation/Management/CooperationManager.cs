@@ -330,6 +330,11 @@ namespace SympholightCore.Cooperation.Management
             CooperationManagement = new CooperationManagement(this);
             TimeSynchronization = new TimeSynchronizationService(this, _showFileManager);
             DataSynchronization = new DataSynchronizationManagement(this);
+            // The messages the time synchronization handles (TimeSynchronizationService.ProcessMessage).
+            var timeSynchronizationTasks = new List<CooperationTask> { CooperationTask.TimeSynchronization };
+            RegisterCooperationTask(typeof(ENetDeviceInfoSympholight), timeSynchronizationTasks);
+            RegisterCooperationTask(typeof(ENetSympholightSyncRequest), timeSynchronizationTasks);
+            RegisterCooperationTask(typeof(ENetSympholightSyncResponse), timeSynchronizationTasks);
 
             // Subscriptions come after the sub-managers exist because the handlers forward
             // straight to them.
@@ -337,6 +342,8 @@ namespace SympholightCore.Cooperation.Management
             DevicesManager.InterfacesChanged += OnDevicesChanged;
             CooperationManagement.CooperationManagementChanged += OnCooperationManagementChanged;
             _configuration.ConfigurationChanged += OnConfigurationChanged;
+            // The configured state at start; OnConfigurationChanged follows later changes.
+            IsCooperationEnabled = _configuration.CooperationEnabled;
 
             // Set last so that message handling and Dispose see initialization only once every
             // handler is attached.

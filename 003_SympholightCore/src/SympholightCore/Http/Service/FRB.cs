@@ -66,7 +66,7 @@ namespace SympholightCore.Http.Service
             }
 
             // add the interfaces
-            var interfaceList = new ALB();
+            var interfaceList = new UES();
             foreach (NetworkInterface nic in NetworkInterface.GetAllNetworkInterfaces())
             {
                 // ignore nics which we don't need to bother with
@@ -117,13 +117,13 @@ namespace SympholightCore.Http.Service
                 }
 
                 // add the interface
-                interfaceList.bxh.Add(new ALB.HLB(nic.Name, nic.Description, mac, nic.OperationalStatus.ToString(), ipString, maskString));
+                interfaceList.bzv.Add(new UES.CES(nic.Name, nic.Description, mac, nic.OperationalStatus.ToString(), ipString, maskString));
             }
 
-            interfaceList.Q(EHC.H(270633)); // "\r\n"
+            interfaceList.N(EHC.H(270633)); // "\r\n"
 
             // generate text and return the result
-            var text = interfaceList.H();
+            var text = interfaceList.K();
             return new YDB[] { new PageResult(EHC.H(283963), text, HttpStatusCode.OK, null) }; // Network device summary
         }
     }

@@ -108,8 +108,8 @@ namespace SympholightCore.Http.Service
                 {
                     // return raw status value
                     var data = !loadedSuccessfully
-                        ? new RDB(responseString, errorMessage).H()
-                        : new ODB(responseString, statusMessage).H();
+                        ? new OBS(responseString, errorMessage).K()
+                        : new RBS(responseString, statusMessage).K();
 
                     httpContext.SendAndClose(data, EHC.H(285015));
                     return ContentManager.HandledResults;
@@ -117,10 +117,10 @@ namespace SympholightCore.Http.Service
             }
 
             // generate the actual status page
-            var status = new GLB(this.lifetimeManager.IsDirty, errorMessage, statusMessage);
+            var status = new YUS(this.lifetimeManager.IsDirty, errorMessage, statusMessage);
 
             // add it
-            var result = new PageResult(this.Title, status.H(), HttpStatusCode.OK, null);
+            var result = new PageResult(this.Title, status.K(), HttpStatusCode.OK, null);
 
             return new YDB[] { result };
         }

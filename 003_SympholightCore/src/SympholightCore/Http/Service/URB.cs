@@ -95,10 +95,10 @@ namespace SympholightCore.Http.Service
             }
 
             // generate the actual status page
-            var status = new AZB(this.lifetimeManager.IsDirty);
+            var status = new PCS(this.lifetimeManager.IsDirty);
 
             // add it
-            var result = new PageResult(this.Title, status.H(), HttpStatusCode.OK, null);
+            var result = new PageResult(this.Title, status.K(), HttpStatusCode.OK, null);
 
             return new YDB[] { result };
         }

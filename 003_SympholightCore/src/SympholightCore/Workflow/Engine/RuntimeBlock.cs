@@ -633,6 +633,19 @@ namespace SympholightCore.Workflow.Engine
             return null;
         }
 
+        /// <summary>
+        /// Reads the value of the block's data port of <paramref name="descriptor"/>; when the value
+        /// depends on blocks that have not run yet, they are returned in <paramref name="waitingForBlocks"/>.
+        /// </summary>
+        protected TRuntimeValueType GetValue<TDesignTimeValueType, TRuntimeValueType>(
+            DataPortDescriptor<TDesignTimeValueType, TRuntimeValueType> descriptor, out List<RuntimeBlock> waitingForBlocks)
+        {
+            TRuntimeValueType value;
+            var port = this.GetPort(descriptor);
+            port.GetValue(port, out value, out waitingForBlocks);
+            return value;
+        }
+
         protected RuntimePort GetPort(string identifier)
         {
             for (int i = 0; i < this.ports.Count; i++)

@@ -6,7 +6,7 @@ namespace SympholightCore.Workflow.Engine
     /// <summary>
     /// Describes an event sending port, which may only be connected to <see cref="RuntimeEventInPort" />.
     /// </summary>
-    internal sealed class RuntimeEventOutPort : RuntimePort
+    internal sealed class RuntimeEventOutPort : RuntimePort, IRuntimeEventPort
     {
         /// <summary>
         /// Serializes concurrent Fire calls on this port so that one send over all connections
@@ -43,6 +43,11 @@ namespace SympholightCore.Workflow.Engine
                     flag = this.SendToConnections();
             }
             return flag;
+        }
+
+        bool IRuntimeEventPort.TriggerEvent()
+        {
+            return this.Trigger();
         }
 
         /// <summary>

@@ -53,6 +53,15 @@ namespace SympholightCore.Workflow.Model
             }
         }
 
+        /// <summary>
+        /// The template's version, kept by its block.
+        /// </summary>
+        public int Version
+        {
+            get { return templateBlock.Version; }
+            set { templateBlock.Version = value; }
+        }
+
         public Guid TabIdentifier
         {
             get { return templateBlock.Id; }

@@ -22,5 +22,10 @@ namespace Torverex.Base.Data
         public string Id { get; set; }
 
         protected override object PairValue => Id;
+
+        /// <summary>
+        /// The pair in the text form its data type stores (see StringDescriptionPairSerializer).
+        /// </summary>
+        public string ToTextValue() => Serialization.StringDescriptionPairSerializer.Instance.GetTextValue(this);
     }
 }

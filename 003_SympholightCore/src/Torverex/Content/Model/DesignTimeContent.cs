@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Globalization;
 using System.Linq;
-using Torverex.Devices.Configuration;
+using Torverex.Base.Data;
 using Torverex.Scripting.Compatibility;
 
 namespace Torverex.Content.Model
@@ -36,7 +36,7 @@ namespace Torverex.Content.Model
         /// Names reserved for objects that are created later (ActionPad controls); unique
         /// identifiers don't take them.
         /// </summary>
-        internal UniqueNameComponent UniqueNameComponent
+        public UniqueNameComponent UniqueNameComponent
         {
             get { return _uniqueNameComponent; }
         }
@@ -144,11 +144,20 @@ namespace Torverex.Content.Model
         {
             var used = new HashSet<string>(_elements.Select(e => e.GetPropertyValue(BaseContentClass.PropertyIdentifier)).Where(i => i != null));
             string candidate = identifier;
-            for (int number = 1; used.Contains(candidate) || _uniqueNameComponent.SuggestName(candidate, false) != candidate; number++)
+            for (int number = 1; used.Contains(candidate) || _uniqueNameComponent.Contains(candidate); number++)
             {
                 candidate = identifier + number.ToString(CultureInfo.InvariantCulture);
             }
             return candidate;
+        }
+
+        /// <summary>
+        /// A free identifier for a copy of <paramref name="contentObject"/>, made from
+        /// <paramref name="identifier"/>.
+        /// </summary>
+        public string GetUniqueId(DesignTimeContentObject contentObject, string identifier)
+        {
+            return GetUniqueIdentifier(contentObject.Type, identifier);
         }
 
         /// <summary>
@@ -217,6 +226,17 @@ namespace Torverex.Content.Model
             }
             ElementsChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, contentObject, _elements.Count - 1));
             return contentObject;
+        }
+
+        /// <summary>
+        /// The first object that holds <paramref name="child"/> in one of its object reference
+        /// properties (a cue's sequence, for example); null when no object refers to it.
+        /// </summary>
+        public DesignTimeContentObject GetFirstParentObject(DesignTimeContentObject child)
+        {
+            return _elements.FirstOrDefault(element => element.Properties.Any(property =>
+                (property as ObjectRefDesignTimeProperty)?.Value == child ||
+                ((property as ObjectRefCollectionDesignTimeProperty)?.Value?.Contains(child) ?? false)));
         }
 
         private static void ReleaseReferencedObjects(DesignTimeContentObject contentObject)

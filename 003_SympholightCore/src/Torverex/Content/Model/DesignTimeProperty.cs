@@ -24,6 +24,14 @@ namespace Torverex.Content.Model
         protected abstract object ValueObject { get; set; }
 
         /// <summary>
+        /// Sets the value the property starts with again (its descriptor's initial value).
+        /// </summary>
+        public void ResetToInitialValue()
+        {
+            Value = Description.GetInitialValue();
+        }
+
+        /// <summary>
         /// Reads the value from a show file. A value referring to other objects is kept and read
         /// by <see cref="ResolveValueString"/> once every object is loaded; then
         /// <paramref name="pending"/> is true.

@@ -1,10 +1,16 @@
 namespace Torverex.Content.Model
 {
     /// <summary>
-    /// The class of the layers of a layered effect.
+    /// The class of the layers of a layered effect; a layer runs for a while within its effect,
+    /// as an item does within its sequence.
     /// </summary>
     public static class EffectLayer
     {
-        public static readonly ContentClass Class = new ContentClass("EffectLayer", "Effect Layer", "A layer of a layered effect.", PropertyAnimator.Class, null, null);
+        public static readonly TimePropertyDescriptor PropertyStart = new TimePropertyDescriptor("Start", "Start", ContentObjectPropertyAccess.InspectableForReadingAndWriting, 0L, "Where the layer starts in its effect, in microseconds.");
+
+        public static readonly TimePropertyDescriptor PropertyLength = new TimePropertyDescriptor("Length", "Length", ContentObjectPropertyAccess.InspectableForReadingAndWriting, 0L, "The length of the layer in microseconds.");
+
+        public static readonly ContentClass Class = new ContentClass("EffectLayer", "Effect Layer", "A layer of a layered effect.", PropertyAnimator.Class,
+            new ContentObjectPropertyDescriptor[] { PropertyStart, PropertyLength }, null);
     }
 }

@@ -164,9 +164,15 @@ namespace Torverex.Content.Model
         {
         }
 
+        /// <summary>
+        /// Raised after a property of this object took a new value (after <see cref="OnPropertyChanged"/>).
+        /// </summary>
+        public event EventHandler<Torverex.Contracts.Internal.Common.ValueEventArgs<RuntimeProperty>> PropertyChanged;
+
         internal void NotifyPropertyChanged(RuntimeProperty property)
         {
             OnPropertyChanged(property);
+            PropertyChanged?.Invoke(this, new Torverex.Contracts.Internal.Common.ValueEventArgs<RuntimeProperty>(property));
             if (Owner != null)
             {
                 Owner.OnPropertyChanged(property);

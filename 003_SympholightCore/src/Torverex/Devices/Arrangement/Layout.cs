@@ -192,6 +192,26 @@ namespace Torverex.Devices.Arrangement
         }
 
         /// <summary>
+        /// Turns each of the elements at <paramref name="items"/> to its pan (about Z), tilt
+        /// (about Y) and roll (about X).
+        /// </summary>
+        public void RotateAbsolute(int[] items, double[] pan, double[] tilt, double[] roll)
+        {
+            var rotated = new List<LayoutElement>(items.Length);
+            for (var i = 0; i < items.Length; i++)
+            {
+                var element = elements[items[i]];
+                element.RotZ = pan[i];
+                element.RotY = tilt[i];
+                element.RotX = roll[i];
+                rotated.Add(element);
+            }
+
+            LayoutElementsRotated?.Invoke(this, new LayoutElementsChangedEventArgs(rotated));
+            model?.OnLayoutChanged();
+        }
+
+        /// <summary>
         /// Adds the groups that are not on the layout yet. With <paramref name="fillWildcardGroups"/>
         /// set, a wildcard group gets every element with functions of its class.
         /// </summary>

@@ -47,6 +47,14 @@ namespace Torverex.Devices.Configuration
 
         public override object ObjectValue => value;
 
+        public override void SetValue(object newValue) => Value = (T) newValue;
+
+        public override void SetValueForceUpdate(object newValue)
+        {
+            value = (T) newValue;
+            changed?.Invoke(this);
+        }
+
         public override string TextValue => value == null ? string.Empty : Convert.ToString(value, CultureInfo.InvariantCulture);
 
         public override bool TryParse(string textValue)

@@ -1,3 +1,4 @@
+using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Accessors;
 using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
 using Torverex.Devices.Contracts.Internal.Configuration.Descriptors;
@@ -26,6 +27,15 @@ namespace Torverex.Devices.Configuration
         public abstract object ObjectValue { get; }
 
         public object GetValue() => ObjectValue;
+
+        /// <summary>
+        /// Sets the value (of the attribute's type; another type throws InvalidCastException).
+        /// </summary>
+        public abstract void SetValue(object value);
+
+        public abstract void SetValueForceUpdate(object value);
+
+        public ISystemModel Model => (Owner as ISystemDevice)?.Model ?? (Owner as IBus)?.Model ?? (Owner as IBusInterface)?.Device?.Model ?? (Owner as IDeviceFunction)?.BusInterface?.Device?.Model;
 
         public abstract string TextValue { get; }
 

@@ -47,6 +47,8 @@ namespace Torverex.Devices.Configuration
 
         public SystemModel Model { get; }
 
+        ISystemModel IBus.Model => Model;
+
         public Guid ID { get; }
 
         /// <summary>

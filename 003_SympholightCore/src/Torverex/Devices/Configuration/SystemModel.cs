@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using Torverex.Base.Data;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Accessors;
 using Torverex.Devices.Contracts.Internal.Configuration.Enums;
@@ -182,7 +183,7 @@ namespace Torverex.Devices.Configuration
             return bus;
         }
 
-        public void Delete(ISystemDevice[] devicesToDelete)
+        public void Delete(params ISystemDevice[] devicesToDelete)
         {
             var deleted = devicesToDelete.Where(device => devices.Remove(device)).ToArray();
             if (deleted.Length == 0)
@@ -195,6 +196,21 @@ namespace Torverex.Devices.Configuration
             if (updateDepth > 0)
                 DeviceListChangedDuringSilentUpdate = true;
             DeviceDeleted?.Invoke(this, new SystemDeviceEventArgs(deleted));
+        }
+
+        /// <summary>
+        /// Removes a bus; the interfaces connected to it are disconnected first.
+        /// </summary>
+        public void Delete(IBus bus)
+        {
+            if (bus == null || !busses.Contains(bus))
+                return;
+
+            foreach (var busInterface in bus.Roles.SelectMany(role => role.Devices).ToArray())
+                busInterface.BusConnection = null;
+            busses.Remove(bus);
+            FindUniqueNameComponent(bus.Type)?.ReleaseName(bus.Name);
+            IsDirty = true;
         }
 
         public void BeginUpdate()

@@ -7,6 +7,7 @@ using log4net;
 using Newtonsoft.Json.Linq;
 using Torverex.Base.Utils;
 using Torverex.Devices.Arrangement;
+using Torverex.Devices.Description;
 using Torverex.Fundamentals.DependencyInjection;
 
 namespace Torverex.Devices.DataCollection
@@ -53,6 +54,20 @@ namespace Torverex.Devices.DataCollection
 					["groups"] = new JArray(layout.Groups.Select(group => group.Name)),
 					["elements"] = layout.Elements.Count
 				}))
+			};
+			Collect(dataSet);
+		}
+
+		public void PushSensorData(Guid deviceId, TorverexSensorType sensorType, int channel, DateTime time, double value)
+		{
+			var dataSet = new JObject
+			{
+				["type"] = "sensor",
+				["device"] = deviceId.ToString(),
+				["sensor"] = sensorType.ToString(),
+				["channel"] = channel,
+				["measured"] = time.ToString("o"),
+				["value"] = value
 			};
 			Collect(dataSet);
 		}

@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using Torverex.Base.Utils;
 using Torverex.Devices.Arrangement;
+using Torverex.Devices.Description;
 
 namespace Torverex.Devices.DataCollection
 {
@@ -27,5 +29,11 @@ namespace Torverex.Devices.DataCollection
 		/// Collects the layouts of the show as a configuration data set.
 		/// </summary>
 		void PushConfiguration(IEnumerable<Layout> layouts);
+
+		/// <summary>
+		/// A value measured by a sensor of the device (channel 0 for its only one) at the given
+		/// time.
+		/// </summary>
+		void PushSensorData(Guid deviceId, TorverexSensorType sensorType, int channel, DateTime time, double value);
 	}
 }

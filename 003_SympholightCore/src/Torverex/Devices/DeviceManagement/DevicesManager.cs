@@ -6,6 +6,7 @@ using Torverex.Contracts.Internal.Common;
 using Torverex.Contracts.Internal.EventArgs;
 using Torverex.Controllers.DeviceManagement;
 using Torverex.Devices.Contracts.Internal.Configuration;
+using Torverex.Devices.Contracts.Internal.Configuration.Accessors;
 using Torverex.Devices.Contracts.Internal.Configuration.Types;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Interfaces.Protocols.ENet.Topology;
@@ -145,6 +146,52 @@ namespace Torverex.Devices.DeviceManagement
 			{
 				return _interfaces.FirstOrDefault(d => ReferenceEquals(d.LiveDevice, liveDevice));
 			}
+		}
+
+		public IManagedDevice GetManagedEndpointDevice(ILiveDevice liveDevice)
+		{
+			if (liveDevice == null)
+				return null;
+
+			lock (_sync)
+			{
+				return _endpoints.Concat(_interfaces).FirstOrDefault(d => ReferenceEquals(d.LiveDevice, liveDevice));
+			}
+		}
+
+		public IManagedDevice GetManagedAvailableEndpointDevice(ILiveDevice liveDevice)
+		{
+			var managedDevice = GetManagedEndpointDevice(liveDevice);
+			return managedDevice == null || managedDevice.IsShowElement ? null : managedDevice;
+		}
+
+		/// <summary>
+		/// The first attribute named "...Address" of the device's bus interfaces, else of the device.
+		/// </summary>
+		public IAttributeAccessorBase GetAddressAttributeForSystemDevice(ISystemDevice systemDevice)
+		{
+			if (systemDevice == null)
+				return null;
+
+			return systemDevice.BusInterfaces.SelectMany(i => i.Attributes).Concat(systemDevice.Attributes)
+				.FirstOrDefault(a => a.Descriptor.Identifier.EndsWith("Address", StringComparison.Ordinal));
+		}
+
+		public bool GetEmptyAddress(ISystemDevice systemDevice, out object address)
+		{
+			address = null;
+			var type = GetAddressAttributeForSystemDevice(systemDevice)?.GetValue()?.GetType();
+			if (type == null)
+				return false;
+
+			if (type == typeof(string))
+				address = string.Empty;
+			else if (type.IsValueType)
+				address = Activator.CreateInstance(type);
+			else
+				return false;
+
+			return true;
 		}
 
 		/// <summary>

@@ -108,7 +108,19 @@ namespace Torverex.Devices.DeviceManagement
 		/// </summary>
 		public string Name => _systemDevice?.Name ?? _liveDevice?.Name ?? string.Empty;
 
-		public string DisplayName => Name;
+		/// <summary>
+		/// The name shown; setting it renames the device in the show (a device not in the show
+		/// keeps its name).
+		/// </summary>
+		public string DisplayName
+		{
+			get => Name;
+			set
+			{
+				if (_systemDevice != null)
+					_systemDevice.Name = value;
+			}
+		}
 
 		public string LiveName => _liveDevice?.Name;
 

@@ -10,5 +10,7 @@ namespace Torverex.Modbus.Configs
 		string Identifier { get; }
 
 		IReadOnlyList<string> ValueIdentifiers { get; }
+
+		bool IsValueIdentifierInGroup(string valueIdentifier);
 	}
 }

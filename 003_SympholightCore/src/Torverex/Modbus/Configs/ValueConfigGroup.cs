@@ -13,5 +13,15 @@ namespace Torverex.Modbus.Configs
 		public string Identifier { get; }
 
 		public IReadOnlyList<string> ValueIdentifiers { get; }
+
+		public bool IsValueIdentifierInGroup(string valueIdentifier)
+		{
+			foreach (var identifier in ValueIdentifiers)
+			{
+				if (identifier == valueIdentifier)
+					return true;
+			}
+			return false;
+		}
 	}
 }

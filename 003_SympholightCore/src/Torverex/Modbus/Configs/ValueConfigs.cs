@@ -40,5 +40,13 @@ namespace Torverex.Modbus.Configs
 		{
 			_groups.Add(group);
 		}
+
+		/// <summary>
+		/// The group named by DefaultGroupIdentifier, or null when there is none of that name.
+		/// </summary>
+		public IValueConfigGroup GetDefaultGroup()
+		{
+			return _groups.FirstOrDefault(g => g.Identifier == DefaultGroupIdentifier);
+		}
 	}
 }

@@ -21,6 +21,11 @@ namespace Torverex.Modbus.Devices
 		event EventHandler<IModbusValueChangedEventArgs> ModbusValueChanged;
 
 		/// <summary>
+		/// Reads every readable value again at the next poll, whatever its refresh time.
+		/// </summary>
+		void ReUpdateAllValues();
+
+		/// <summary>
 		/// Switches the reading and writing of values on or off; overrideRefreshTimeInMilliseconds,
 		/// when above 0, is used for the values otherwise read once a minute or less often.
 		/// </summary>

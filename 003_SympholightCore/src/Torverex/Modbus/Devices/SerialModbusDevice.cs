@@ -59,6 +59,15 @@ namespace Torverex.Modbus.Devices
 			_overrideRefreshTime = overrideRefreshTimeInMilliseconds;
 		}
 
+		public void ReUpdateAllValues()
+		{
+			lock (_sync)
+			{
+				foreach (var value in _values)
+					value.NextRead = 0;
+			}
+		}
+
 		/// <summary>
 		/// Sends the next job if the device is active and nothing is awaited.
 		/// </summary>

@@ -7,7 +7,7 @@ namespace Torverex.Scripting.Compatibility
     /// An intensity value: the brightness <see cref="I"/> and the factor (opacity) <see cref="A"/> it is applied with.
     /// </summary>
     [Serializable]
-    public struct HdrIntensity : IEquatable<HdrIntensity>
+    public struct HdrIntensity : IEquatable<HdrIntensity>, IComparable<HdrIntensity>
     {
         /// <summary>
         /// No light, applied with factor 0.
@@ -26,6 +26,15 @@ namespace Torverex.Scripting.Compatibility
         public bool Equals(HdrIntensity other)
         {
             return I == other.I && A == other.A;
+        }
+
+        /// <summary>
+        /// Orders by brightness, then by factor.
+        /// </summary>
+        public int CompareTo(HdrIntensity other)
+        {
+            var result = I.CompareTo(other.I);
+            return result != 0 ? result : A.CompareTo(other.A);
         }
 
         public override bool Equals(object obj)

@@ -2,7 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using ActiproSoftware.Windows.Extensions;
-using Torverex.Devices.Configuration.Types;
+using Torverex.Devices.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Descriptors;
 using Torverex.Devices.Contracts.Internal.Configuration.Types;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;

@@ -16,7 +16,7 @@ using Torverex.Contracts.Internal;
 using Torverex.Contracts.Internal.EventArgs;
 using Torverex.Contracts.Internal.ShowManagement.Persistence;
 using Torverex.Devices.Configuration.Descriptors;
-using Torverex.Devices.Configuration.Types;
+using Torverex.Devices.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
 using Torverex.Devices.Contracts.Internal.Configuration.EventArgs;

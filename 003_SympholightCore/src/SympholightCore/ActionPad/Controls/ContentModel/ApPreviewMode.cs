@@ -8,6 +8,11 @@ namespace Torverex.Content.ActionPad.Controls.ContentModel
     public enum ApPreviewMode
     {
         [Description("Inactive")] Inactive,
-        [Description("Active")] Active
+        [Description("Active")] Active,
+        /// <summary>
+        /// Shows saved before content model version 4 stored it as "Button..."; ContentModelUpdaterV3
+        /// renames those values to it.
+        /// </summary>
+        [Description("Button")] ApButton
     }
 }

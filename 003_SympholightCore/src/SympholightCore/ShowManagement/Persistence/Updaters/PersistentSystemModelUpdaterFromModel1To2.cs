@@ -46,7 +46,8 @@ namespace SympholightCore.ShowManagement.Persistence.Updaters
 
             model.Version = 2; // upgrade Version
 
-            foreach (var attr in model.UnknownAttributes)
+            // A model with no attributes besides its own has no unknown attributes (null).
+            foreach (var attr in model.UnknownAttributes ?? new System.Xml.XmlAttribute[0])
             {
                 if (attr.Name.Equals("AffectedMaxValue"))
                     m_Project.SaveSetting(ModelConstants.PRODUCT_PROJECT_FILE_DALI_AFFECTEDMAXVALUE, attr.Value);

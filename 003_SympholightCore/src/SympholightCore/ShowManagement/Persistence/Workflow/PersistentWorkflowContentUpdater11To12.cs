@@ -1,15 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Torverex.Base.Data;
-using Torverex.Scripting.Webservice;
-using Torverex.Scripting.Webservice.Model;
 using SympholightCore.ShowManagement.Persistence.WorkflowModel;
-using SympholightCore.Workflow.Blocks.Action.Blinds;
-using SympholightCore.Workflow.Blocks.Action.Devices.Switch;
-using SympholightCore.Workflow.Blocks.Action.System;
-using SympholightCore.Workflow.Blocks.Action.Wait;
-using SympholightCore.Workflow.Blocks.Data.Lists;
-using SympholightCore.Workflow.Blocks.Device.Button;
+using SympholightCore.Workflow.Blocks.Misc.Model;
+using SympholightCore.Workflow.Model.Descriptors;
 
 // Конвертирует контент нодового редактора из версии 11 в версию 12.
 namespace SympholightCore.ShowManagement.Persistence.Workflow
@@ -60,7 +54,7 @@ namespace SympholightCore.ShowManagement.Persistence.Workflow
                     {
                         Identifier = "t3gLZwxigPGCkbfoJoru9ms2JPCvfMhh",
                         DisplayName = "5Q635rvnnT5WcrgB4k95Xad3Z0J1XmA6",
-                        ValueType = BooleanProperty.Name,
+                        ValueType = BoolBlockProperty.Type.Name,
                         Value = nameProvided ? "True" : "False"
                     };
                     // Inserted at index 0 so the new property comes first in the block's property
@@ -76,7 +70,7 @@ namespace SympholightCore.ShowManagement.Persistence.Workflow
                     {
                         Identifier = "t3gLZwxigPGCkbfoJoru9ms2JPCvfMhh",
                         DisplayName = "5Q635rvnnT5WcrgB4k95Xad3Z0J1XmA6",
-                        ValueType = BooleanProperty.Name,
+                        ValueType = BoolBlockProperty.Type.Name,
                         Value = "False"
                     };
                     block.Properties.Insert(0, property);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using SympholightCore.Workflow.Blocks.Identifiers.Timestamps;
-using SympholightCore.Workflow.Blocks.System.DesignTime;
-using SympholightCore.Workflow.Blocks.System.Keyboard;
+using SympholightCore.Workflow.Blocks.Misc.Model;
 using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 
 // Конвертирует контент нодового редактора из версии 9 в версию 10.

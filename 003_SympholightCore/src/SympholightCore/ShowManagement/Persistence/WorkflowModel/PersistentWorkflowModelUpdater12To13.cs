@@ -6,6 +6,7 @@ namespace SympholightCore.ShowManagement.Persistence.WorkflowModel {
   using Torverex.Contracts.Internal.ShowManagement.Persistence;
 
   using SympholightCore.ShowManagement.Persistence.Workflow;
+  using SympholightCore.Workflow.Blocks.Http;
   using SympholightCore.Workflow.Model.Descriptors;
 
   /// <summary>

@@ -81,7 +81,7 @@ namespace SympholightCore.ShowManagement.Persistence.WorkflowModel
                         {
                             Identifier = string.Format(DdsPropertyMigrateHelper.DdsFieldIdentifierTemplate,
                                 DdsAssemblingBlock.Ddstype.Identifier, index),
-                            Value = DdsAssemblingBlock.Ddstype.Type.DefaultValue.ToString(),
+                            Value = DdsAssemblingBlock.Ddstype.InitialValue,
                             ValueType = typeof(string).Name
                         });
                         block.Properties.Add(new PersistentWorkflowProperty
@@ -297,7 +297,7 @@ namespace SympholightCore.ShowManagement.Persistence.WorkflowModel
             {
                 if (i == 0)
                 {
-                    upwardsConn = Showrail.Deviceprops.DefaultValueString;
+                    upwardsConn = Showrail.Deviceprops.InitialValue;
                 }
 
                 if (inWfConnection[i] == '*')

@@ -4,8 +4,6 @@ using System.Collections.ObjectModel;
 using SympholightCore.Workflow.Blocks.Misc;
 using SympholightCore.Workflow.Blocks.Misc.DynamicSignal;
 using SympholightCore.Workflow.Blocks.Misc.Model;
-using SympholightCore.Workflow.Blocks.Network;
-using SympholightCore.Workflow.Blocks.Network.Model;
 using SympholightCore.Workflow.Model.Descriptors;
 using SympholightCore.Workflow.Model;
 using Torverex.Contracts.Internal.ShowManagement.Persistence;

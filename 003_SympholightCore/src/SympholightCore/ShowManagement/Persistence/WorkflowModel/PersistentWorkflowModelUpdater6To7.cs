@@ -5,7 +5,7 @@ using SympholightCore.Workflow.Blocks.Device.DigitalMediaPlayer;
 using SympholightCore.Workflow.Blocks.Misc;
 using SympholightCore.Workflow.Blocks.Misc.DynamicSignal;
 using SympholightCore.Workflow.Blocks.Misc.Model;
-using SympholightCore.Workflow.Blocks.Network;
+using SympholightCore.Workflow.Model.DataTypes;
 using Torverex.Contracts.Internal.ShowManagement.Persistence;
 
 namespace SympholightCore.ShowManagement.Persistence.WorkflowModel
@@ -71,7 +71,7 @@ namespace SympholightCore.ShowManagement.Persistence.WorkflowModel
                 {
                     foreach (var property in block.Properties)
                     {
-                        if (property.ValueType == HumanCentricLightingZoneData.Type.Name)
+                        if (property.ValueType == TimeValuePairArrayDataType.Instance.Name)
                         {
                             if (property.Values != null)
                             {

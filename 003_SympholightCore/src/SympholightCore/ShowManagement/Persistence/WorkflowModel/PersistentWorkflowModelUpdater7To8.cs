@@ -6,7 +6,6 @@ using SympholightCore.Workflow.Blocks.Misc.DynamicSignal;
 using SympholightCore.Workflow.Blocks.Misc.Model;
 using Torverex.Contracts.Internal.ShowManagement.Persistence;
 using Torverex.Contracts.Workflow;
-using Sympholight.Workflow.Blocks.SypholightV5XBlocks.Misc;
 
 namespace SympholightCore.ShowManagement.Persistence.WorkflowModel
 {

@@ -47,6 +47,11 @@ namespace SympholightCore.ShowManagement.Persistence.WorkflowModel
         /// </summary>
         public event EventHandler<AttributeEventArgs> AttributeChanged;
 
+        /// <summary>
+        /// A device in the system model was renamed.
+        /// </summary>
+        public event EventHandler<AssetNameChangedEventArgs> DeviceDetailsChanged;
+
         public void Activate()
         {
             if (IsActive)
@@ -128,6 +133,10 @@ namespace SympholightCore.ShowManagement.Persistence.WorkflowModel
             if (!loading)
             {
                 AttributeChanged?.Invoke(this, e);
+                if (e.Attribute.Owner is ISystemDevice device && ReferenceEquals(e.Attribute.Descriptor, Torverex.Devices.Configuration.SystemDevice.NameAttribute))
+                {
+                    DeviceDetailsChanged?.Invoke(this, new AssetNameChangedEventArgs(device.ID, device.Name));
+                }
             }
         }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Linq;
+using SympholightCore.Blocks;
 using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using SympholightCore.Workflow.Persistence;
 

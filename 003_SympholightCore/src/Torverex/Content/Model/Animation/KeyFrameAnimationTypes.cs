@@ -1,4 +1,5 @@
 using Torverex.Content.Model;
+using Keyframing = Torverex.Content.Model.Animation.PropertyKeyframing;
 
 namespace Torverex.Content.Model.Animation
 {
@@ -9,7 +10,8 @@ namespace Torverex.Content.Model.Animation
     {
         public static readonly ContentClass AnimationDescriptionClass = new ContentClass("AnimationDescription", "Animation", "An animation of a property.", null, null);
 
-        public static readonly ContentClass PropertyKeyframingClass = new ContentClass("PropertyKeyframing", "Property Key Framing", "The animation of one property of an object.", AnimationDescriptionClass, null, null);
+        public static readonly ContentClass PropertyKeyframingClass = new ContentClass("PropertyKeyframing", "Property Key Framing", "The animation of one property of an object.", AnimationDescriptionClass,
+            new ContentObjectPropertyDescriptor[] { Keyframing.PropertyTarget, Keyframing.PropertyTargetPropertyId, Keyframing.PropertyAnimationSpec, Keyframing.PropertyIsEnabled }, null);
 
         public static readonly ContentObjectType PropertyKeyframing = new ContentObjectType("PropertyKeyframing", "PropertyKeyframing", PropertyKeyframingClass);
 

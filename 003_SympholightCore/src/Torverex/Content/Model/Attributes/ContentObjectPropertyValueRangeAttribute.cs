@@ -17,5 +17,13 @@ namespace Torverex.Content.Model.Attributes
         public double Minimum { get; }
 
         public double Maximum { get; }
+
+        /// <summary>
+        /// The same limits as <see cref="Minimum"/> and <see cref="Maximum"/>, under the names the
+        /// property editors read.
+        /// </summary>
+        public double Min => Minimum;
+
+        public double Max => Maximum;
     }
 }

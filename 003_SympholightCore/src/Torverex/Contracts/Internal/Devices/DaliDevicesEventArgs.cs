@@ -18,7 +18,7 @@ namespace Torverex.Contracts.Internal.Devices
 			DeviceIndexCollision
 		}
 
-		public DaliDevicesEventArgs(DevicesEventType eventType, Guid lineEngineId, DaliProtocolType protocolType, byte shortAddress, byte instanceNo, DaliDeviceType deviceType, bool isCollisionDetected)
+		public DaliDevicesEventArgs(DevicesEventType eventType, Guid lineEngineId, DaliProtocolType protocolType, byte shortAddress, byte instanceNo, DaliDeviceType deviceType, bool isCollisionDetected, Guid deviceId = default(Guid))
 		{
 			EventType = eventType;
 			LineEngineId = lineEngineId;
@@ -27,6 +27,7 @@ namespace Torverex.Contracts.Internal.Devices
 			InstanceNo = instanceNo;
 			DeviceType = deviceType;
 			IsCollisionDetected = isCollisionDetected;
+			DeviceId = deviceId;
 		}
 
 		public DevicesEventType EventType { get; }
@@ -45,6 +46,11 @@ namespace Torverex.Contracts.Internal.Devices
 		public DaliDeviceType DeviceType { get; }
 
 		public bool IsCollisionDetected { get; }
+
+		/// <summary>
+		/// The system device assigned to the device (Guid.Empty if none).
+		/// </summary>
+		public Guid DeviceId { get; }
 
 		public uint DeviceAddressKey => ToDeviceAddressKey(ProtocolType, ShortAddress, InstanceNo);
 

@@ -18,5 +18,17 @@ namespace Torverex.Contracts.Internal.Devices
 		/// The value, or defaultValue when the configuration has no such property.
 		/// </summary>
 		T GetPropertyValueOrDefault<T>(PropertyDescriptor<T> descriptor, T defaultValue);
+
+		/// <summary>
+		/// An edit made here; false when the property cannot be written.
+		/// </summary>
+		bool SetPropertyValue<T>(PropertyDescriptor<T> descriptor, T value);
+
+		bool CanWrite(PropertyDescriptorBase descriptor);
+
+		/// <summary>
+		/// Sends the edited values to the device.
+		/// </summary>
+		void StartSaveConfiguration();
 	}
 }

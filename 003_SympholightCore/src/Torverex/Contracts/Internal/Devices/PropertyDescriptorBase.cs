@@ -18,6 +18,11 @@ namespace Torverex.Contracts.Internal.Devices
 
 		public string Name { get; }
 
+		/// <summary>
+		/// The name, as the property is identified by.
+		/// </summary>
+		public string Identifier => Name;
+
 		public PropertyAccess Access { get; }
 
 		/// <summary>

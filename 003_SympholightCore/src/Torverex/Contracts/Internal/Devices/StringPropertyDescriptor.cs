@@ -5,7 +5,7 @@ namespace Torverex.Contracts.Internal.Devices
 	/// </summary>
 	public class StringPropertyDescriptor : PropertyDescriptor<string>
 	{
-		public StringPropertyDescriptor(string name, PropertyAccess access, bool isPrimary, string editor, string defaultValue, int maxLength)
+		public StringPropertyDescriptor(string name, PropertyAccess access, bool isPrimary, string editor, string defaultValue, int maxLength = int.MaxValue)
 			: base(name, access, isPrimary, editor, defaultValue)
 		{
 			MaxLength = maxLength;

@@ -37,7 +37,7 @@ namespace Torverex.Devices.Configuration.Attributes
     /// <summary>
     /// An attribute with a value of type <typeparamref name="T"/>.
     /// </summary>
-    public sealed class AttributeDescriptor<T> : AttributeDescriptor
+    public class AttributeDescriptor<T> : AttributeDescriptor
     {
         public AttributeDescriptor(string identifier, T defaultValue)
             : base(identifier, typeof(T), defaultValue)

@@ -7,12 +7,18 @@ namespace Torverex.Devices.Configuration.Descriptors
     /// </summary>
     public sealed class BusRoleDescriptor : IBusRoleDescriptor
     {
-        public BusRoleDescriptor(string name)
+        public BusRoleDescriptor(string name, BusInterfaceType interfaceType = null)
         {
             Name = name;
+            InterfaceType = interfaceType;
         }
 
         public string Name { get; }
+
+        /// <summary>
+        /// The kind of bus interface that takes the role (null where none is named).
+        /// </summary>
+        public BusInterfaceType InterfaceType { get; }
 
         public override string ToString() => Name;
     }

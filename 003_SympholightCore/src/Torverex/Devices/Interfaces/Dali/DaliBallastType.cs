@@ -1,6 +1,7 @@
 using Torverex.Dali;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.Configuration.Attributes;
+using Torverex.Devices.Contracts.Internal.Interfaces.Dali.Model;
 
 namespace Torverex.Devices.Interfaces.Dali
 {
@@ -20,10 +21,44 @@ namespace Torverex.Devices.Interfaces.Dali
 		public static readonly AttributeDescriptor<double> AttributeSystemFailureLevel = new AttributeDescriptor<double>("SystemFailureLevel", DaliGeneric.ConvertArcLogarithmicByteToPercent(254, true));
 
 		/// <summary>
+		/// The dimming curve (DaliBallastDimmingCurveType), the fade time and rate of the ballast.
+		/// </summary>
+		public static readonly AttributeDescriptor<DaliBallastDimmingCurveType> AttributeDimmingCurve = new AttributeDescriptor<DaliBallastDimmingCurveType>("DimmingCurve", DaliBallastDimmingCurveType.Logarithmic);
+
+		public static readonly AttributeDescriptor<DaliBallastFadeTime> AttributeFadeTime = new AttributeDescriptor<DaliBallastFadeTime>("FadeTime", DaliBallastFadeTime.NoFade);
+
+		public static readonly AttributeDescriptor<DaliBallastFadeRate> AttributeFadeRate = new AttributeDescriptor<DaliBallastFadeRate>("FadeRate", DaliBallastFadeRate.Rate45);
+
+		/// <summary>
+		/// Electric power of the ballast in watts with the light off, at minimum and at maximum
+		/// level.
+		/// </summary>
+		public static readonly AttributeDescriptor<double> AttributeElectricPowerLightOff = new AttributeDescriptor<double>("ElectricPowerLightOff", 0.0);
+
+		public static readonly AttributeDescriptor<double> AttributeElectricPowerMin = new AttributeDescriptor<double>("ElectricPowerMin", 0.0);
+
+		public static readonly AttributeDescriptor<double> AttributeElectricPowerMax = new AttributeDescriptor<double>("ElectricPowerMax", 0.0);
+
+		/// <summary>
+		/// How the colour of the ballast is controlled, and its colour temperature range in Kelvin.
+		/// </summary>
+		public static readonly AttributeDescriptor<DaliBallastColor> AttributeColorType = new AttributeDescriptor<DaliBallastColor>("ColorType", DaliBallastColor.None);
+
+		public static readonly AttributeDescriptor<int> AttributeColorTemperatureMin = new AttributeDescriptor<int>("ColorTemperatureMin", 2700);
+
+		public static readonly AttributeDescriptor<int> AttributeColorTemperatureMax = new AttributeDescriptor<int>("ColorTemperatureMax", 6500);
+
+		/// <summary>
 		/// The 16 scenes of the ballast.
 		/// </summary>
 		public static readonly AttributeDescriptor<DaliDeviceSceneDefinition> AttributeSceneDefinition = new AttributeDescriptor<DaliDeviceSceneDefinition>("SceneDefinition", null);
 
-		public static readonly SystemDeviceType DaliBallast = new SystemDeviceType("Torverex", null, "DALI Ballast", null, nameof(DaliBallast), false, null, null);
+		public static readonly SystemDeviceType DaliBallast = new SystemDeviceType("Torverex", null, "DALI Ballast", null, nameof(DaliBallast), false,
+			new object[] { new Torverex.Devices.Configuration.Descriptors.BusInterfaceDescriptor("DALI", Topology.DaliLineInputBusInterface.Type) }, null);
+
+		public static bool IsDaliBallastDeviceType(Torverex.Devices.Contracts.Internal.Configuration.Types.ISystemDeviceType type)
+		{
+			return type == DaliBallast;
+		}
 	}
 }

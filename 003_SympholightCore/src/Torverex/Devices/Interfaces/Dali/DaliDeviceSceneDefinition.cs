@@ -4,7 +4,8 @@ namespace Torverex.Devices.Interfaces.Dali
 {
 	/// <summary>
 	/// The scenes of a DALI ballast: for each scene the light output in percent, or -1 where the
-	/// ballast takes no part in the scene (MASK).
+	/// ballast takes no part in the scene (MASK); for colour ballasts also the scene's hue (degrees),
+	/// saturation (percent) and colour temperature (kelvin).
 	/// </summary>
 	public sealed class DaliDeviceSceneDefinition
 	{
@@ -14,8 +15,17 @@ namespace Torverex.Devices.Interfaces.Dali
 		public DaliDeviceSceneDefinition(int sceneCount)
 		{
 			SceneValues = Enumerable.Repeat(-1.0, sceneCount).ToArray();
+			SceneHues = new double[sceneCount];
+			SceneSaturations = new double[sceneCount];
+			SceneTemperatures = new uint[sceneCount];
 		}
 
 		public double[] SceneValues { get; }
+
+		public double[] SceneHues { get; }
+
+		public double[] SceneSaturations { get; }
+
+		public uint[] SceneTemperatures { get; }
 	}
 }

@@ -1,4 +1,5 @@
 using Torverex.Devices.Configuration;
+using Torverex.Devices.Contracts.Internal.Configuration;
 
 namespace Torverex.Devices.Interfaces.Dali
 {
@@ -8,6 +9,11 @@ namespace Torverex.Devices.Interfaces.Dali
 	/// </summary>
 	public static class DaliStdInputTypes
 	{
+		/// <summary>
+		/// The DALI-2 input device as a whole, the parent of its instances.
+		/// </summary>
+		public static readonly SystemDeviceType DaliStdInputDevice = Create(nameof(DaliStdInputDevice), "DALI-2 Input Device");
+
 		public static readonly SystemDeviceType DaliStdInputGeneric = Create(nameof(DaliStdInputGeneric), "DALI-2 Generic Input");
 
 		public static readonly SystemDeviceType DaliStdInputPushButton = Create(nameof(DaliStdInputPushButton), "DALI-2 Push Button");
@@ -18,9 +24,21 @@ namespace Torverex.Devices.Interfaces.Dali
 
 		public static readonly SystemDeviceType DaliStdInputLightSensor = Create(nameof(DaliStdInputLightSensor), "DALI-2 Light Sensor");
 
+		/// <summary>
+		/// The device is a DALI-2 input device or one of its instances.
+		/// </summary>
+		public static bool IsDaliStdInputDevice(ISystemDevice systemDevice)
+		{
+			var type = systemDevice?.Type;
+			return type == DaliStdInputDevice || type == DaliStdInputGeneric || type == DaliStdInputPushButton || type == DaliStdInputAbsolute ||
+			       type == DaliStdInputOccupancySensor || type == DaliStdInputLightSensor;
+		}
+
 		private static SystemDeviceType Create(string modelId, string displayName)
 		{
-			return new SystemDeviceType("Torverex", null, displayName, null, modelId, false, null, null);
+			// The device is on its line through its DALI input, whose DeviceAddress says where it answers.
+			return new SystemDeviceType("Torverex", null, displayName, null, modelId, false,
+				new object[] { new Torverex.Devices.Configuration.Descriptors.BusInterfaceDescriptor("DALI", Topology.DaliLineInputBusInterface.Type) }, null);
 		}
 	}
 }

@@ -20,9 +20,10 @@ namespace Torverex.Modbus.Devices.Values
 		object Value { get; set; }
 
 		/// <summary>
-		/// The value times the scale factor of its config.
+		/// The value times the scale factor of its config; setting it writes the value divided by
+		/// the scale factor.
 		/// </summary>
-		double ScaledValue { get; }
+		double ScaledValue { get; set; }
 
 		/// <summary>
 		/// How often the value is read, in seconds; 0 reads it as often as its config says.

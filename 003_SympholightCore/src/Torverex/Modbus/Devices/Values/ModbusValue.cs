@@ -37,7 +37,11 @@ namespace Torverex.Modbus.Devices.Values
 			}
 		}
 
-		public double ScaledValue => _value == null ? 0 : Convert.ToDouble(_value) * ValueConfig.ScaleFactor;
+		public double ScaledValue
+		{
+			get => _value == null ? 0 : Convert.ToDouble(_value) * ValueConfig.ScaleFactor;
+			set => Value = ValueConfig.ScaleFactor == 0 ? value : value / ValueConfig.ScaleFactor;
+		}
 
 		public int RefreshTimeInSeconds { get; set; }
 

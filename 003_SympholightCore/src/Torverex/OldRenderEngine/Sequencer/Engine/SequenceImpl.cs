@@ -37,6 +37,26 @@ namespace Torverex.OldRenderEngine.Sequencer.Engine
         /// </summary>
         public event EventHandler CueCompleted;
 
+        /// <summary>
+        /// Raised when the sequence starts from its start position (not when a pause ends).
+        /// </summary>
+        public event EventHandler Started;
+
+        /// <summary>
+        /// Raised when an active (playing or paused) sequence is stopped.
+        /// </summary>
+        public event EventHandler Stopped;
+
+        public event EventHandler Paused;
+
+        public event EventHandler Resumed;
+
+        /// <summary>
+        /// Raised when the sequence ran to its end, or to the end of its cue while finishing, and
+        /// stops there by itself.
+        /// </summary>
+        public event EventHandler Completed;
+
         public PlaybackState PlaybackState
         {
             get { return GetPropertyValue(Torverex.Content.Model.Sequence.PropertyPlaybackState); }
@@ -197,6 +217,7 @@ namespace Torverex.OldRenderEngine.Sequencer.Engine
             SetPropertyValueInternal(Torverex.Content.Model.Sequence.PropertyPlaybackState, PlaybackState.Playing);
             UpdatePositionProperties();
             UpdateCurrentCue();
+            Started?.Invoke(this, EventArgs.Empty);
         }
 
         public void Pause()
@@ -204,6 +225,7 @@ namespace Torverex.OldRenderEngine.Sequencer.Engine
             if (IsPlaying)
             {
                 SetPropertyValueInternal(Torverex.Content.Model.Sequence.PropertyPlaybackState, PlaybackState.Paused);
+                Paused?.Invoke(this, EventArgs.Empty);
             }
         }
 
@@ -213,11 +235,13 @@ namespace Torverex.OldRenderEngine.Sequencer.Engine
             {
                 StopOtherSequencesOfMutexGroup();
                 SetPropertyValueInternal(Torverex.Content.Model.Sequence.PropertyPlaybackState, PlaybackState.Playing);
+                Resumed?.Invoke(this, EventArgs.Empty);
             }
         }
 
         public void Stop()
         {
+            bool wasActive = IsActive;
             lock (_sync)
             {
                 _position = 0L;
@@ -228,6 +252,10 @@ namespace Torverex.OldRenderEngine.Sequencer.Engine
             SetPropertyValueInternal(Torverex.Content.Model.Sequence.PropertyIsStopping, false);
             SetPropertyValueInternal(Torverex.Content.Model.Sequence.PropertyPlaybackState, PlaybackState.NotPlaying);
             UpdatePositionProperties();
+            if (wasActive)
+            {
+                Stopped?.Invoke(this, EventArgs.Empty);
+            }
         }
 
         /// <summary>
@@ -352,6 +380,7 @@ namespace Torverex.OldRenderEngine.Sequencer.Engine
             if (stop)
             {
                 Stop();
+                Completed?.Invoke(this, EventArgs.Empty);
             }
         }
 

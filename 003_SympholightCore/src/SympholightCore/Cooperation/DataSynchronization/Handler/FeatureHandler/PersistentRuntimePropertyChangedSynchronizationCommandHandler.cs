@@ -1,6 +1,6 @@
 using System;
 using Torverex.Content.Model;
-using Torverex.Scripting.Blocks;
+// using Torverex.Scripting.Blocks; -- no file of the tree holds this namespace; nothing here uses it (only the doc comment names WorkflowRuntimeParameterProperty)
 
 namespace SympholightCore.Cooperation.DataSynchronization.Handler.FeatureHandler
 {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using Torverex.Contracts.Internal;
 using SympholightCore.Backup;
+using A;
 
 namespace SympholightCore.Http.Modules.UserInterface.Pages
 {

@@ -6,7 +6,7 @@ using System;
 
 namespace SympholightCore.Workflow.Blocks.Dali.Engine {
     /// <summary>
-    /// Builds the generic DALI input runtime block for blocks whose design-time model is a KOS;
+    /// Builds the generic DALI input runtime block for blocks whose design-time model is a DaliLineInputGenericDesignTimeBlock;
     /// returns null when the block id is not found or has another model type.
     /// </summary>
     public class DaliLineInputGenericRuntimeBlockFactory : RuntimeBlockFactory {
@@ -17,7 +17,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine {
             S_mWorkflow;
 
         internal DaliLineInputGenericRuntimeBlockFactory(IDesignTimeWorkflowModel iWorkflow, ExternalDaliManager daliManager)
-            : base(GSS.aza) {
+            : base(DaliLineInputGenericBlockDefinition.BlockDefinition) {
             M_daliManager = daliManager;
             S_mWorkflow = iWorkflow;
         }
@@ -25,12 +25,12 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine {
         internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized
             notifier, Guid id, object groupObject, WorkflowScheduleModes scheduleMode, Guid guid) {
             RuntimeBlock blockRef = null;
-            KOS blockModel = S_mWorkflow.FindBlockByBlockId(id) as KOS;
+            DaliLineInputGenericDesignTimeBlock blockModel = S_mWorkflow.FindBlockByBlockId(id) as DaliLineInputGenericDesignTimeBlock;
             if (blockModel != null) {
                 // An empty TargetId maps to Guid.Empty so the block starts detached from any line;
                 // a non-empty value that is not a valid Guid throws here.
                 Guid blockTargetId = String.IsNullOrEmpty(blockModel.TargetId)?Guid.Empty:new Guid(blockModel.TargetId);
-                blockRef = new DaliLineInputRuntimeBlock(model, notifier, GSS.aza, id, groupObject, scheduleMode, guid, blockTargetId, M_daliManager);
+                blockRef = new DaliLineInputRuntimeBlock(model, notifier, DaliLineInputGenericBlockDefinition.BlockDefinition, id, groupObject, scheduleMode, guid, blockTargetId, M_daliManager);
             }
             return blockRef;
         }

@@ -2,6 +2,7 @@ using A;
 using Torverex.Dali;
 using Torverex.Devices.Contracts.Internal.Dali.Engine;
 using SympholightCore.DaliSL;
+using SympholightCore.Workflow.Blocks.Dali.Model;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using System;
@@ -16,7 +17,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine {
 
         public DaliLineInputOccupancyRuntimeBlock(RuntimeWorkflowModel context, INotifyInitialized
             notifier, Guid id, object groupObject, WorkflowScheduleModes scheduleMode, Guid guid, Guid target, ExternalDaliManager daliManager)
-            : base(context, notifier, YOS.azs, id, groupObject, scheduleMode, guid, target,daliManager) {
+            : base(context, notifier, DaliLineInputOccupancyBlock.BlockDefinition, id, groupObject, scheduleMode, guid, target,daliManager) {
         }
 
         public override void ProcessInputSignal(DaliStdInputSignalEventArgs
@@ -29,33 +30,33 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine {
                 daliOccupancy_StatusLampFailure, out bool daliOccupancy_StatusBallastFailure, out bool
                 daliOccupancy_StatusMissingShortAddress, out bool daliOccupancy_StatusNotPresent, out bool
                 daliOccupancy_IgnoredHoldTime);
-            this.OY < bool, bool > (YOS.azy, daliOccupancy_IsOccupied);
-            this.OY < bool, bool > (YOS.azz, daliOccupancy_StatusFunctional);
-            this.OY < bool, bool > (YOS.baa, daliOccupancy_StatusLampFailure);
-            this.OY < bool, bool > (YOS.bab, daliOccupancy_StatusBallastFailure);
-            this.OY < bool, bool > (YOS.bac, daliOccupancy_StatusMissingShortAddress);
-            this.OY < bool, bool > (YOS.bad, daliOccupancy_StatusNotPresent);
-            this.OY < bool, bool > (YOS.bae, daliOccupancy_IgnoredHoldTime);
+            GetPort < bool, bool > (DaliLineInputOccupancyBlock.OccupiedStatePort)?.SetValueFromOwner(this, daliOccupancy_IsOccupied);
+            GetPort < bool, bool > (DaliLineInputOccupancyBlock.VacantStatePort)?.SetValueFromOwner(this, daliOccupancy_StatusFunctional);
+            GetPort < bool, bool > (DaliLineInputOccupancyBlock.OnlineStatePort)?.SetValueFromOwner(this, daliOccupancy_StatusLampFailure);
+            GetPort < bool, bool > (DaliLineInputOccupancyBlock.OfflineStatePort)?.SetValueFromOwner(this, daliOccupancy_StatusBallastFailure);
+            GetPort < bool, bool > (DaliLineInputOccupancyBlock.MovementStatePort)?.SetValueFromOwner(this, daliOccupancy_StatusMissingShortAddress);
+            GetPort < bool, bool > (DaliLineInputOccupancyBlock.ErrorStatePort)?.SetValueFromOwner(this, daliOccupancy_StatusNotPresent);
+            GetPort < bool, bool > (DaliLineInputOccupancyBlock.WarningStatePort)?.SetValueFromOwner(this, daliOccupancy_IgnoredHoldTime);
             // Exactly one of the occupied or vacant events fires for every signal.
             if (daliOccupancy_IsOccupied) {
-                (GetPort(YOS.azu) as IEM)?.K();
+                (GetPort(DaliLineInputOccupancyBlock.OccupiedEventPort) as RuntimeEventOutPort)?.Trigger();
             }
             else {
-                (GetPort(YOS.azt) as IEM)?.K();
+                (GetPort(DaliLineInputOccupancyBlock.MovementEventPort) as RuntimeEventOutPort)?.Trigger();
             }
             if (daliOccupancy_StatusBallastFailure) {
-                (GetPort(YOS.azx) as IEM)?.K();
+                (GetPort(DaliLineInputOccupancyBlock.OfflineEventPort) as RuntimeEventOutPort)?.Trigger();
             }
             if (daliOccupancy_StatusFunctional) {
-                (GetPort(YOS.azv) as IEM)?.K();
+                (GetPort(DaliLineInputOccupancyBlock.VacantEventPort) as RuntimeEventOutPort)?.Trigger();
             }
             // The same event covers both missing short address and lamp failure, so either flag
             // fires it once.
             if (daliOccupancy_StatusMissingShortAddress | daliOccupancy_StatusLampFailure) {
-                (GetPort(YOS.azw) as IEM)?.K();
+                (GetPort(DaliLineInputOccupancyBlock.RepeatEventPort) as RuntimeEventOutPort)?.Trigger();
             }
             if (sendEvent)
-                _eventPort?.K();
+                _eventPort?.Trigger();
         }
     }
 }

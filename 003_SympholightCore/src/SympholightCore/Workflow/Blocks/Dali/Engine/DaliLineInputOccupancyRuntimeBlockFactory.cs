@@ -1,12 +1,13 @@
 using A;
 using SympholightCore.DaliSL;
+using SympholightCore.Workflow.Blocks.Dali.Model;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using System;
 
 namespace SympholightCore.Workflow.Blocks.Dali.Engine {
     /// <summary>
-    /// Builds the occupancy runtime block for blocks whose design-time model is a DOS; the cast
+    /// Builds the occupancy runtime block for blocks whose design-time model is a DaliLineInputOccupancyDesignTimeBlock; the cast
     /// throws if the model found has another type.
     /// </summary>
     public class DaliLineInputOccupancyRuntimeBlockFactory : RuntimeBlockFactory {
@@ -17,7 +18,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine {
             _workflow;
 
         internal DaliLineInputOccupancyRuntimeBlockFactory(IDesignTimeWorkflowModel workflow, ExternalDaliManager daliManager)
-            : base(YOS.azs) {
+            : base(DaliLineInputOccupancyBlock.BlockDefinition) {
             _daliManager = daliManager;
             _workflow = workflow;
         }
@@ -25,7 +26,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine {
         internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized
             notifier, Guid id, object groupObject, WorkflowScheduleModes scheduleMode, Guid guid) {
             RuntimeBlock blockRef = null;
-            DOS blockModel = (DOS)
+            DaliLineInputOccupancyDesignTimeBlock blockModel = (DaliLineInputOccupancyDesignTimeBlock)
                 _workflow.FindBlockByBlockId(id);
             if (blockModel != null) {
                 // An empty TargetId means no line is attached yet, and a malformed one throws.

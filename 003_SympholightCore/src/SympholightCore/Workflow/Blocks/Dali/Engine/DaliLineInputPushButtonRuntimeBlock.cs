@@ -21,7 +21,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine {
             id, object groupObject, WorkflowScheduleModes scheduleMode, Guid
             guid, Guid
             target, ExternalDaliManager daliManager)
-            : base(model, notifier, DaliLineInputPushButtonBlock.bai, id, groupObject, scheduleMode, guid, target, daliManager) {
+            : base(model, notifier, DaliLineInputPushButtonBlock.BlockDefinition, id, groupObject, scheduleMode, guid, target, daliManager) {
         }
 
         public override void ProcessInputSignal(DaliStdInputSignalEventArgs
@@ -40,33 +40,33 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine {
 
             // Toggle mode and active state are published as level values on every signal; press
             // actions are only published as events.
-            this.OY < bool, bool > (DaliLineInputPushButtonBlock.bak, daliPushButtonType_IsToggleMode);
-            this.OY < bool, bool > (DaliLineInputPushButtonBlock.baj, daliPushButtonType_IsActive);
+            GetPort < bool, bool > (DaliLineInputPushButtonBlock.StuckStatePort)?.SetValueFromOwner(this, daliPushButtonType_IsToggleMode);
+            GetPort < bool, bool > (DaliLineInputPushButtonBlock.PressedStatePort)?.SetValueFromOwner(this, daliPushButtonType_IsActive);
             if (daliPushButtonType_IsDoubleClickDetected) {
-                (GetPort(DaliLineInputPushButtonBlock.bal) as IEM)?.K();
+                (GetPort(DaliLineInputPushButtonBlock.DoublePressPort) as RuntimeEventOutPort)?.Trigger();
             }
             if (daliPushButtonType_IsShortPressDetected) {
-                (GetPort(DaliLineInputPushButtonBlock.bam) as IEM)?.K();
+                (GetPort(DaliLineInputPushButtonBlock.ShortPressPort) as RuntimeEventOutPort)?.Trigger();
             }
             if (daliPushButtonType_IsLongPressDetected) {
-                (GetPort(DaliLineInputPushButtonBlock.ban) as IEM)?.K();
+                (GetPort(DaliLineInputPushButtonBlock.LongPressStartPort) as RuntimeEventOutPort)?.Trigger();
             }
             if (daliPushButtonType_IsLongPressFinished) {
-                (GetPort(DaliLineInputPushButtonBlock.bao) as IEM)?.K();
+                (GetPort(DaliLineInputPushButtonBlock.LongPressStopPort) as RuntimeEventOutPort)?.Trigger();
             }
             if (daliPushButtonType_IsLongRepeatTimerExpired) {
-                (GetPort(DaliLineInputPushButtonBlock.bap) as IEM)?.K();
+                (GetPort(DaliLineInputPushButtonBlock.LongPressRepeatPort) as RuntimeEventOutPort)?.Trigger();
             }
             if (daliPushButtonType_IsFreeProgrammableExpired) {
-                (GetPort(DaliLineInputPushButtonBlock.baq) as IEM)?.K();
+                (GetPort(DaliLineInputPushButtonBlock.ReleasedPort) as RuntimeEventOutPort)?.Trigger();
             }
             if (daliPushButtonType_IsPresent) {
-                (GetPort(DaliLineInputPushButtonBlock.bar) as IEM)?.K();
+                (GetPort(DaliLineInputPushButtonBlock.PressedPort) as RuntimeEventOutPort)?.Trigger();
             }
             // The generic event fires last, after the specific action events and level ports are
             // updated.
             if (sendEvent)
-                _eventPort?.K();
+                _eventPort?.Trigger();
         }
     }
 }

@@ -7,7 +7,7 @@ using System;
 
 namespace SympholightCore.Workflow.Blocks.Dali.Engine {
     /// <summary>
-    /// Builds the push-button runtime block from a MOS design-time model; a block of another model
+    /// Builds the push-button runtime block from a DaliLineInputPushButtonDesignTimeBlock design-time model; a block of another model
     /// type makes the cast throw.
     /// </summary>
     public class DaliLineInputPushButtonRuntimeBlockFactory : RuntimeBlockFactory {
@@ -18,7 +18,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine {
             _workflow;
 
         internal DaliLineInputPushButtonRuntimeBlockFactory(IDesignTimeWorkflowModel workflow, ExternalDaliManager daliManager)
-            : base(DaliLineInputPushButtonBlock.bai) {
+            : base(DaliLineInputPushButtonBlock.BlockDefinition) {
             _daliManager = daliManager;
             _workflow = workflow;
         }
@@ -26,7 +26,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine {
         internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized
             notifier, Guid id, object groupObject, WorkflowScheduleModes scheduleMode, Guid guid) {
             RuntimeBlock blockRef = null;
-            MOS blockModel = (MOS)
+            DaliLineInputPushButtonDesignTimeBlock blockModel = (DaliLineInputPushButtonDesignTimeBlock)
                 _workflow.FindBlockByBlockId(id);
             if (blockModel != null) {
                 // An empty TargetId leaves the block unattached, and a non-Guid string throws.

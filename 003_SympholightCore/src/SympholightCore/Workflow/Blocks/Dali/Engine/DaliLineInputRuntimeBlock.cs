@@ -18,7 +18,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine {
 
         private readonly ExternalDaliManager
             _daliManager;
-        protected readonly IEM
+        protected readonly RuntimeEventOutPort
             _eventPort;
         bool
             _scaleToPercent,
@@ -62,17 +62,17 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine {
             // 32 is the "any type" sentinel checked in IsInstanceTypeSelected; occupancy blocks
             // are pinned to type 3 and push buttons to type 1.
             _instanceTypeFilter = 32;
-            if (Type == YOS.azs) {
+            if (Type == DaliLineInputOccupancyBlock.BlockDefinition) {
                 _instanceTypeFilter = 3;
             }
-            else if (Type == DaliLineInputPushButtonBlock.bai) {
+            else if (Type == DaliLineInputPushButtonBlock.BlockDefinition) {
                 _instanceTypeFilter = 1;
             }
             // Values must be cleared before attaching, because a signal can arrive as soon as
             // AttachToLine subscribes.
             ResetValues();
             _lineEngine = null;
-            _eventPort = GetPort(GSS.azo) as IEM;
+            _eventPort = GetPort(DaliLineInputGenericBlockDefinition.EventOutput) as RuntimeEventOutPort;
             AttachToLine(target.ToString());
         }
 
@@ -101,9 +101,9 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine {
             waitingForBlocks = null;
             // Filters can be set either from a connected data port or from the block property; a
             // port read that is still waiting on upstream blocks leaves the filter unchanged.
-            if (initiatorDescriptor == GSS.azd.PortDescriptor) {
+            if (initiatorDescriptor == DaliLineInputGenericBlockDefinition.AddressInput.PortDescriptor) {
                 RuntimeDataPort < string >
-                    port = GetPort < string, string > (GSS.azd.PortDescriptor);
+                    port = GetPort(DaliLineInputGenericBlockDefinition.AddressInput.PortDescriptor) as RuntimeDataPort < string >;
                 string 
                     value;
                 result = port.GetValue(port, out value, out waitingForBlocks);
@@ -111,18 +111,18 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine {
                     if (result)
                         SetShortAddressFilter(value);
             }
-            else if (initiatorDescriptor == GSS.azd.PropertyDescriptor) {
+            else if (initiatorDescriptor == DaliLineInputGenericBlockDefinition.AddressInput.PropertyDescriptor) {
                 RuntimeBlockProperty < string >
-                    property = (RuntimeBlockProperty < string >)ZY(GSS.azd.PropertyDescriptor);
+                    property = (RuntimeBlockProperty < string >)GetProperty(DaliLineInputGenericBlockDefinition.AddressInput.PropertyDescriptor);
                 if (property != null) {
                     string 
                         value = property.Value;
                     SetShortAddressFilter(value);
                 }
             }
-            if (initiatorDescriptor == GSS.aze.PortDescriptor) {
+            if (initiatorDescriptor == DaliLineInputGenericBlockDefinition.SecondaryAddressInput.PortDescriptor) {
                 RuntimeDataPort < string >
-                    port = GetPort < string, string > (GSS.aze.PortDescriptor);
+                    port = GetPort(DaliLineInputGenericBlockDefinition.SecondaryAddressInput.PortDescriptor) as RuntimeDataPort < string >;
                 string 
                     value;
                 result = port.GetValue(port, out value, out waitingForBlocks);
@@ -130,9 +130,9 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine {
                     if (result)
                         SetInstanceNoFilter(value);
             }
-            else if (initiatorDescriptor == GSS.aze.PropertyDescriptor) {
+            else if (initiatorDescriptor == DaliLineInputGenericBlockDefinition.SecondaryAddressInput.PropertyDescriptor) {
                 RuntimeBlockProperty < string >
-                    property = (RuntimeBlockProperty < string >)ZY(GSS.aze.PropertyDescriptor);
+                    property = (RuntimeBlockProperty < string >)GetProperty(DaliLineInputGenericBlockDefinition.SecondaryAddressInput.PropertyDescriptor);
                 if (property != null) {
                     string 
                         value = property.Value;
@@ -141,9 +141,9 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine {
             }
             // Only the generic block type accepts an instance type filter; the type stays fixed
             // for occupancy and push-button blocks.
-            if (initiatorDescriptor == GSS.azf.PortDescriptor && Type == GSS.aza) {
+            if (initiatorDescriptor == DaliLineInputGenericBlockDefinition.InstanceTypeFilterInput.PortDescriptor && Type == DaliLineInputGenericBlockDefinition.BlockDefinition) {
                 RuntimeDataPort < Int64 >
-                    port = GetPort < Int64, Int64 > (GSS.azf.PortDescriptor);
+                    port = GetPort(DaliLineInputGenericBlockDefinition.InstanceTypeFilterInput.PortDescriptor) as RuntimeDataPort < Int64 >;
                 Int64 
                     value;
                 result = port.GetValue(port, out value, out waitingForBlocks);
@@ -151,9 +151,9 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine {
                     if (result)
                         _instanceTypeFilter = (byte)((Int64)value & 0x3f);
             }
-            else if (initiatorDescriptor == GSS.azf.PropertyDescriptor && Type == GSS.aza) {
+            else if (initiatorDescriptor == DaliLineInputGenericBlockDefinition.InstanceTypeFilterInput.PropertyDescriptor && Type == DaliLineInputGenericBlockDefinition.BlockDefinition) {
                 RuntimeBlockProperty < long >
-                    property = (RuntimeBlockProperty < long >)ZY(GSS.azf.PropertyDescriptor);
+                    property = (RuntimeBlockProperty < long >)GetProperty(DaliLineInputGenericBlockDefinition.InstanceTypeFilterInput.PropertyDescriptor);
                 if (property != null) {
                     Int64 
                         value = (Int64)(property.Value);
@@ -166,22 +166,22 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine {
         protected override void OnPropertyChanged(RuntimeBlockProperty
             property) {
             base.OnPropertyChanged(property);
-            if (property.Descriptor.Identifier == GSS.aze.PropertyDescriptor.Identifier) {
+            if (property.Descriptor.Identifier == DaliLineInputGenericBlockDefinition.SecondaryAddressInput.PropertyDescriptor.Identifier) {
                 SetInstanceNoFilter(((RuntimeBlockProperty < string >)(object)property).Value);
             }
-            else if (property.Descriptor.Identifier == GSS.azf.PropertyDescriptor.Identifier && Type == GSS.aza) {
+            else if (property.Descriptor.Identifier == DaliLineInputGenericBlockDefinition.InstanceTypeFilterInput.PropertyDescriptor.Identifier && Type == DaliLineInputGenericBlockDefinition.BlockDefinition) {
                 _instanceTypeFilter = (byte)((RuntimeBlockProperty < DaliInputInstanceTypeFilter >)(object)property).Value;
             }
-            else if (property.Descriptor.Identifier == GSS.azd.PropertyDescriptor.Identifier) {
+            else if (property.Descriptor.Identifier == DaliLineInputGenericBlockDefinition.AddressInput.PropertyDescriptor.Identifier) {
                 SetShortAddressFilter(((RuntimeBlockProperty < string >)(object)property).Value);
             }
-            else if (property.Descriptor.Identifier == GSS.azb.Identifier) {
+            else if (property.Descriptor.Identifier == DaliLineInputGenericBlockDefinition.FirstOption.Identifier) {
                 _scaleToPercent = ((RuntimeBlockProperty < bool >)(object)property).Value;
             }
-            else if (property.Descriptor.Identifier == GSS.azc.Identifier) {
+            else if (property.Descriptor.Identifier == DaliLineInputGenericBlockDefinition.SecondOption.Identifier) {
                 _sendOnlyOnChange = ((RuntimeBlockProperty < bool >)(object)property).Value;
             }
-            else if (property.Descriptor.Identifier == GSS.azb.Identifier) {
+            else if (property.Descriptor.Identifier == DaliLineInputGenericBlockDefinition.FirstOption.Identifier) {
                 _scaleToPercent = ((RuntimeBlockProperty < bool >)(object)property).Value;
                 PublishValues(true);
             }
@@ -301,10 +301,10 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine {
                     // With send-only-on-change off, every matching signal fires the event, even a
                     // repeat.
                     bool sendEvent = !_sendOnlyOnChange || isValueChangeNecessary;
-                    this.OY < Int64, Int64 > (GSS.azk, dali2StdEventInfo.ShortAddress);
-                    this.OY < Int64, Int64 > (GSS.azl, dali2StdEventInfo.InstanceNo);
-                    this.OY < Int64, Int64 > (GSS.azg, _eventValue);
-                    if (Type == GSS.aza) {
+                    GetPort < Int64, Int64 > (DaliLineInputGenericBlockDefinition.AddressOutput)?.SetValueFromOwner(this, dali2StdEventInfo.ShortAddress);
+                    GetPort < Int64, Int64 > (DaliLineInputGenericBlockDefinition.SecondaryAddressOutput)?.SetValueFromOwner(this, dali2StdEventInfo.InstanceNo);
+                    GetPort < Int64, Int64 > (DaliLineInputGenericBlockDefinition.IntegerOutput1)?.SetValueFromOwner(this, _eventValue);
+                    if (Type == DaliLineInputGenericBlockDefinition.BlockDefinition) {
                         PublishValues(sendEvent);
                     } else {
                         // Specialised blocks always get sendEvent true here, so _sendOnlyOnChange
@@ -355,27 +355,27 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine {
             if (!_hasValue) {
                 return;
             }
-            this.OY < Int64, Int64 > (GSS.azg, _eventValue);
-            this.OY < Int64, Int64 > (GSS.azn, _resolution);
+            GetPort < Int64, Int64 > (DaliLineInputGenericBlockDefinition.IntegerOutput1)?.SetValueFromOwner(this, _eventValue);
+            GetPort < Int64, Int64 > (DaliLineInputGenericBlockDefinition.IntegerOutput2)?.SetValueFromOwner(this, _resolution);
             if (_scaleToPercent) {
                 // A zero maximum would divide by zero, so percent is forced to 0. Otherwise value
                 // 128 with max 255 gives about 50.2 percent, and the range becomes 0..100.
                 if (_valueMax == 0) {
-                    this.OY < double, double > (GSS.azh, 0);
+                    GetPort < double, double > (DaliLineInputGenericBlockDefinition.DoubleOutput1)?.SetValueFromOwner(this, 0);
                 }
                 else {
-                    this.OY < double, double > (GSS.azh, (double)_value / _valueMax * 100);
+                    GetPort < double, double > (DaliLineInputGenericBlockDefinition.DoubleOutput1)?.SetValueFromOwner(this, (double)_value / _valueMax * 100);
                 }
-                this.OY < double, double > (GSS.azi, 0);
-                this.OY < double, double > (GSS.azj, 100);
+                GetPort < double, double > (DaliLineInputGenericBlockDefinition.DoubleOutput2)?.SetValueFromOwner(this, 0);
+                GetPort < double, double > (DaliLineInputGenericBlockDefinition.DoubleOutput3)?.SetValueFromOwner(this, 100);
             }
             else {
-                this.OY < double, double > (GSS.azh, (double)_value);
-                this.OY < double, double > (GSS.azi, (double)_valueMin);
-                this.OY < double, double > (GSS.azj, (double)_valueMax);
+                GetPort < double, double > (DaliLineInputGenericBlockDefinition.DoubleOutput1)?.SetValueFromOwner(this, (double)_value);
+                GetPort < double, double > (DaliLineInputGenericBlockDefinition.DoubleOutput2)?.SetValueFromOwner(this, (double)_valueMin);
+                GetPort < double, double > (DaliLineInputGenericBlockDefinition.DoubleOutput3)?.SetValueFromOwner(this, (double)_valueMax);
             }
             if (generateEvent) {
-                    _eventPort?.K();
+                    _eventPort?.Trigger();
             }
         }
     }

@@ -28,6 +28,13 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
         internal static readonly EventOutPortDescriptor VacantEventPort;
         internal static readonly EventOutPortDescriptor RepeatEventPort;
         internal static readonly EventOutPortDescriptor OfflineEventPort;
+        internal static readonly BoolPortDescriptor OccupiedStatePort;
+        internal static readonly BoolPortDescriptor VacantStatePort;
+        internal static readonly BoolPortDescriptor OnlineStatePort;
+        internal static readonly BoolPortDescriptor OfflineStatePort;
+        internal static readonly BoolPortDescriptor MovementStatePort;
+        internal static readonly BoolPortDescriptor ErrorStatePort;
+        internal static readonly BoolPortDescriptor WarningStatePort;
 
         /// <summary>
         /// Static constructor order matters: every name is assigned before the descriptors that

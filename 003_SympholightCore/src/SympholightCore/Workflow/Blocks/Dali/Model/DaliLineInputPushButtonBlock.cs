@@ -26,6 +26,8 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
         internal static readonly EventOutPortDescriptor LongPressStartPort;
         internal static readonly EventOutPortDescriptor LongPressRepeatPort;
         internal static readonly EventOutPortDescriptor LongPressStopPort;
+        internal static readonly BoolPortDescriptor PressedStatePort;
+        internal static readonly BoolPortDescriptor StuckStatePort;
 
         /// <summary>
         /// Names are assigned before the descriptors that use them, and descriptors before the

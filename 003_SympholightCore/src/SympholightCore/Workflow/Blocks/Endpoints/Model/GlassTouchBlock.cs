@@ -1,4 +1,6 @@
 using System;
+using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Model.Descriptors;
 
 namespace SympholightCore.Workflow.Blocks.Endpoints.Model;
 

@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
 using Newtonsoft.Json;
-using SympholightCore.Workflow.Events;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
-using SympholightCore.Workflow.Model.States.Interfaces;
 
 namespace SympholightCore.Workflow.Blocks.Endpoints.Model
 {

@@ -14,12 +14,12 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
     private readonly List<RuntimeDataPort<bool>> caseBooleanPorts=new List<RuntimeDataPort<bool>>();
     private List<string> ignoredCases;
     private RuntimeDataPort<bool> defaultBooleanPort;
-    private IEventFirePort defaultEventPort;
+    private IRuntimeEventPort defaultEventPort;
     public SwitchBlock(RuntimeWorkflowModel owner,INotifyInitialized notifyInitializedOwner,Guid instanceId,object instanceData,WorkflowScheduleModes scheduleMode,Guid metadataObjectInstanceId,string identifier=null)
       :base(owner,notifyInitializedOwner,SwitchCaseBlock.Type,instanceId,instanceData,scheduleMode,metadataObjectInstanceId,identifier)
     {
       defaultBooleanPort=GetPort<bool,bool>(SwitchCaseBlock.DefaultBooleanPort);
-      defaultEventPort=GetPort(SwitchCaseBlock.DefaultEventPort) as IEventFirePort;
+      defaultEventPort=GetPort(SwitchCaseBlock.DefaultEventPort) as IRuntimeEventPort;
     }
 
     protected override bool RunInternal(object initiator,object initiatorDescriptor,RuntimePort remoteInitiator,out List<RuntimeBlock> waitingForBlocks,ref bool blockRequestedReschedule)
@@ -64,7 +64,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
       }
       else if(port.Identifier==SwitchCaseBlock.DefaultEventPort.Identifier)
       {
-        defaultEventPort=(IEventFirePort)port;
+        defaultEventPort=(IRuntimeEventPort)port;
       }
       else if(SwitchCaseBlock.IsCasePort(port.Identifier,out string caseName))
       {
@@ -129,7 +129,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
             }
             else
             {
-              (item as IEventFirePort)?.FireEvent();
+              (item as IRuntimeEventPort)?.TriggerEvent();
             }
           }
 
@@ -151,7 +151,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
           if(!ignoredCases.Contains(switchValue))
           {
             defaultBooleanPort?.SetValueFromOwner(this,true); 
-            defaultEventPort?.FireEvent();
+            defaultEventPort?.TriggerEvent();
           }
         }
       }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SympholightCore.Messaging;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.DataTypes;
 using SympholightCore.Workflow.Model.Descriptors;
@@ -46,12 +45,12 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
             this.InputPort = (IDesignTimeDataPort)this.GetPort(ConverterBlock.StringPortIn);
             this.OutputPort = (IDesignTimeDataPort)this.GetPort(ConverterBlock.StringPortOut);
             this.TargetDisplayName = this.InputPort.CurrentDataType.Name + " -> " + this.OutputPort.CurrentDataType.Name;
-            var inputDescr = ((StringBlockProperty)this.GetProperty(ConverterBlock.InputPortTypes));
+            var inputDescr = ((DesignTimeBlockProperty<string>)this.GetProperty(ConverterBlock.InputPortTypes));
             // Both lists start full because neither side constrains the other yet.
-            inputDescr.SetAvailableValues(ConverterBlock.CreateBackwardConversionList(null));
+            inputDescr.UpdateAvailableValues(ConverterBlock.CreateBackwardConversionList(null));
 
-            var outputDescr = ((StringBlockProperty)this.GetProperty(ConverterBlock.OutputPortTypes));
-            outputDescr.SetAvailableValues(ConverterBlock.CreateForwardConversionList(null));
+            var outputDescr = ((DesignTimeBlockProperty<string>)this.GetProperty(ConverterBlock.OutputPortTypes));
+            outputDescr.UpdateAvailableValues(ConverterBlock.CreateForwardConversionList(null));
             
             this.IsValid = true;
         }
@@ -102,8 +101,8 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
                 // survive only in the copied list above.
                 this.RemovePorts(new List<IDesignTimePort>() { this.InputPort });
 
-                var selectedInput = (StringBlockProperty)property;
-                var outProp = (StringBlockProperty)this.GetProperty(ConverterBlock.OutputPortTypes);
+                var selectedInput = (DesignTimeBlockProperty<string>)property;
+                var outProp = (DesignTimeBlockProperty<string>)this.GetProperty(ConverterBlock.OutputPortTypes);
 
                 List<IDesignTimePort> dtPorts = null;
                 // A null, Object or Any input all map to the Object port, and the rounding rule is
@@ -158,7 +157,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
                 {
                     this.InputPort = (IDesignTimeDataPort)dtPorts[0];
                     // The output choices are narrowed to what the new input type can convert to.
-                    outProp.SetAvailableValues(ConverterBlock.CreateForwardConversionList(selectedInput.Value));
+                    outProp.UpdateAvailableValues(ConverterBlock.CreateForwardConversionList(selectedInput.Value));
 
                     this.AddPorts(dtPorts);
 
@@ -198,8 +197,8 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 
                 this.RemovePorts(new List<IDesignTimePort>() { this.OutputPort });
 
-                var inProp = (StringBlockProperty)this.GetProperty(ConverterBlock.InputPortTypes);
-                var selectedOutput = (StringBlockProperty)property;
+                var inProp = (DesignTimeBlockProperty<string>)this.GetProperty(ConverterBlock.InputPortTypes);
+                var selectedOutput = (DesignTimeBlockProperty<string>)property;
 
                 List<IDesignTimePort> dtPorts = null;
                 // A null, Object or Any output maps to the Object port.
@@ -244,7 +243,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
                 {
                     this.OutputPort = (IDesignTimeDataPort)dtPorts[0];
                     // The input choices are narrowed to what can convert to the new output type.
-                    inProp.SetAvailableValues(ConverterBlock.CreateBackwardConversionList(selectedOutput.Value));
+                    inProp.UpdateAvailableValues(ConverterBlock.CreateBackwardConversionList(selectedOutput.Value));
 
                     this.AddPorts(dtPorts);
 

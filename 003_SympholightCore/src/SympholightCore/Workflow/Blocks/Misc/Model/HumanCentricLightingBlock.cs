@@ -1,11 +1,9 @@
 using System;
 using Torverex.Scripting.Compatibility;
 using SympholightCore.Properties;
-using SympholightCore.Workflow.Blocks.HumanCentricLighting;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.DataTypes;
 using SympholightCore.Workflow.Model.Descriptors;
-using Twilight = SympholightCore.Workflow.Blocks.HumanCentricLighting.Twilight;
 
 
 namespace SympholightCore.Workflow.Blocks.Misc.Model

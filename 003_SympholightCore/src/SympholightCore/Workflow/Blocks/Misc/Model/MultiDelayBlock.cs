@@ -26,7 +26,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         /// Value out port.
         /// </summary>
         public static readonly DynamicPortDescriptor ValueOutPort = new DynamicPortDescriptor("ValueOut", "ValueOut", PortDirection.Out, AllowedPortModes.Both, null,
-            new[] { DynamicBlockDataType.Type, DoubleBlockProperty.Type, GenericBlockDataType.Type });
+            new IBlockDataType[] { Int64BlockProperty.Type, DoubleBlockProperty.Type, StringBlockProperty.Type });
         #endregion
 
         #region Property Descriptors
@@ -67,7 +67,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         static MultiDelayBlock()
         {
             // Fixed ports are always present and are not part of the interchangeable inputs that change based on property changes.
-            IPortDescriptor[] fixedPorts = { CommonPortDescriptors.InPort, CommonPortDescriptors.OutPort, TriggerPort, ElapsedPort, ValueOutPort };
+            IPortDescriptor[] fixedPorts = { CommonDescriptors.EnablePort, CommonDescriptors.IsEnabledPort, TriggerPort, ElapsedPort, ValueOutPort };
 
             // Hidden from the grid because the outputs are edited as a list rather than as a raw
             // int array.
@@ -157,7 +157,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
             // Passive port taking exactly one connection; the input starts as a property with a
             // default of 1.0.
             InterchangeableInputDescriptor holdTimeInput = new InterchangeableInputDescriptor(
-                new DoublePortDescriptor(identifier, displayName, PortDirection.In, AllowedPortModes.Passive, null, minConnections: 1, maxConnections: 1),
+                new DoublePortDescriptor(identifier, displayName, PortDirection.In, AllowedPortModes.Passive, null, 1, 1),
                 holdTimeProperty,
                 InterchangeableInputType.Property);
 
@@ -184,9 +184,9 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 
             InterchangeableInputDescriptor inputDescriptor = new InterchangeableInputDescriptor(
                 new DynamicPortDescriptor(identifier, displayName, PortDirection.In, AllowedPortModes.Passive, null, 1, 1,
-                    new IBlockDataType[] { DynamicBlockDataType.Type, DoubleBlockProperty.Type, GenericBlockDataType.Type }),
+                    new IBlockDataType[] { Int64BlockProperty.Type, DoubleBlockProperty.Type, StringBlockProperty.Type }),
                 new Int64BlockPropertyDescriptor(identifier, displayName, defaultinputValue, WorkflowPropertyAccess.DesignTimeRuntimeReadable, description,
-                    null, new IBlockDataType[] { DynamicBlockDataType.Type, DoubleBlockProperty.Type, GenericBlockDataType.Type }),
+                    null, new IBlockDataType[] { Int64BlockProperty.Type, DoubleBlockProperty.Type, StringBlockProperty.Type }),
                 InterchangeableInputType.Property);
 
             inputDescriptor.PropertyDescriptor.AddAttributes(new BlockPropertyAttribute[] { new BlockPropertyPropertyGridVisibleAttribute(false) });

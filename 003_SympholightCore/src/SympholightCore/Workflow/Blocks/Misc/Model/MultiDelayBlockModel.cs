@@ -55,7 +55,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
             {
                 // The whole index list is handled at once; the return keeps the identifier-prefix
                 // check below from running.
-                HandleTriggerIndicesPropertyChanged((IReadOnlyList<int>)((IntArrayBlockPropertyEditor)property).Value);
+                HandleTriggerIndicesPropertyChanged((IReadOnlyList<int>)((IDesignTimeBlockProperty<int[]>)property).Value);
                 return;
             }
 
@@ -67,7 +67,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 
                 // If the Enabled property was changed to true then we must add a started output port
                 // Otherwise we must remove the started output port
-                if (((BoolBlockPropertyEditor)property).Value)
+                if (((IDesignTimeBlockProperty<bool>)property).Value)
                 {
                     // Get the start index
                     int startIndex = int.Parse(indexString);

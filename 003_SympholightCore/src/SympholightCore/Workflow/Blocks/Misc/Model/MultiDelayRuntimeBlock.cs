@@ -20,7 +20,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         /// Shares its identifier with the design-time ValueOut port, so the two identifiers must
         /// match.
         /// </summary>
-        public static readonly DoublePortDescriptor OutputPort = new DoublePortDescriptor(MultiDelayBlock.ValueOutPort.Identifier, "Output", PortDirection.Out, AllowedPortModes.Both, null, minConnections: 1, maxConnections: 1);
+        public static readonly DoublePortDescriptor OutputPort = new DoublePortDescriptor(MultiDelayBlock.ValueOutPort.Identifier, "Output", PortDirection.Out, AllowedPortModes.Both, null, 1, 1);
         /// <summary>
         /// The display name and description reuse the hold-time prefix string, and the default
         /// value is "3".

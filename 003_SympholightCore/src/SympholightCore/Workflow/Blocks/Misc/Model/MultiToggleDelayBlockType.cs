@@ -1,5 +1,4 @@
 using System;
-using StaticContentHandlers;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.DataTypes;
 using SympholightCore.Workflow.Model.Descriptors;

@@ -1,3 +1,4 @@
+using Torverex.Modbus.Configs;
 using Torverex.Modbus.Devices;
 using Torverex.Modbus.Devices.Values;
 using SympholightCore.Modbus;
@@ -75,7 +76,7 @@ namespace SympholightCore.Workflow.Blocks.Modbus.Engine
 
             // The descriptor is compared by reference, so only the rescan port's own descriptor
             // instance triggers a full re-read; every other initiator is handled as a data input.
-            if (initiatorDescriptor == ModbusDeviceBlock.RescanTriggerPortDescriptor)
+            if (initiatorDescriptor == ModbusDeviceBlock.ExecutePort)
             {
                 lock (_lockObj)
                 {
@@ -287,7 +288,7 @@ namespace SympholightCore.Workflow.Blocks.Modbus.Engine
                 return;
 
             // get port and check if it's about an output entry
-            var dataPort = (RuntimeDataPort)FindPortByIdentifier(ModbusDeviceBlock.OutputPortIdentifierPrefix + modbusValue.Identifier);
+            var dataPort = (RuntimeDataPort)GetPort(ModbusDeviceBlock.OutputPortIdentifierPrefix + modbusValue.Identifier);
             if (dataPort == null)
                 return;
 

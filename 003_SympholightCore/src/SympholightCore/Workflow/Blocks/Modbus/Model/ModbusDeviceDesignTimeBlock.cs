@@ -7,6 +7,7 @@ using SympholightCore.Modbus;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.DataTypes;
 using SympholightCore.Workflow.Model.Descriptors;
+using SympholightCore.Workflow.Properties;
 
 namespace SympholightCore.Workflow.Blocks.Modbus.Model
 {
@@ -77,7 +78,7 @@ namespace SympholightCore.Workflow.Blocks.Modbus.Model
             else
             {
                 // If this is a new block or previous loaded block, initialize the value setups with default ModbusDeviceConfig
-                _modbusValueSetups = ModbusDeviceBlockValueSetupList.Create(GetCurrentModbusDeviceConfig());
+                _modbusValueSetups = ModbusDeviceBlockValueSetupList.FromDeviceConfig(GetCurrentModbusDeviceConfig());
                 // update Active values based on default value group
                 UpdateActiveValueSetupFromDefaultValueGroup();
                 // Storing the new setups does not rebuild ports here because _initialized is still
@@ -206,7 +207,7 @@ namespace SympholightCore.Workflow.Blocks.Modbus.Model
 
                 UpdatePortsFromModbusValueSetups();
             }
-            else if (property.Descriptor == ModbusDeviceBlock.TargetId)
+            else if (property.Descriptor == ScriptingBlockPropertyManager.TargetId)
             {
                 // A non-Guid target is ignored, so the old device, setups and ports stay as they
                 // were.
@@ -216,7 +217,7 @@ namespace SympholightCore.Workflow.Blocks.Modbus.Model
                     UpdateCurrentModbusDevice(targetGuid);
                     // A new target throws away all earlier setups and rebuilds them from the new
                     // device's config.
-                    _modbusValueSetups = ModbusDeviceBlockValueSetupList.Create(GetCurrentModbusDeviceConfig());
+                    _modbusValueSetups = ModbusDeviceBlockValueSetupList.FromDeviceConfig(GetCurrentModbusDeviceConfig());
                     UpdateActiveValueSetupFromDefaultValueGroup();
                     // While _initialized is true this raises OnPropertyChanged again and rebuilds
                     // the ports there, so the explicit update below runs the same work a second

@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using SympholightCore.Modbus;
 using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Properties;
 
 namespace SympholightCore.Workflow.Blocks.Modbus.Model
 {

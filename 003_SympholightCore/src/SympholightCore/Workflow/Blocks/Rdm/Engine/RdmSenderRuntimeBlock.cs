@@ -5,6 +5,7 @@ using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
 using System;
+using System.Collections.Generic;
 
 namespace SympholightCore.Workflow.Blocks.Rdm.Engine
 {
@@ -42,11 +43,11 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Engine
         {
             // Descriptors are static singletons, so an identity comparison selects the property. A
             // property that matches none of them is ignored.
-            if (ReferenceEquals(property.Descriptor, RdmSenderBlock.RdmSenderBlockTarget))
+            if (ReferenceEquals(property.Descriptor, A.RdmSenderBlockType.TargetProperty))
             {
                 _senderBlockTarget = (RdmSenderBlockTarget) property.Value;
             }
-            else if (ReferenceEquals(property.Descriptor, RdmSenderBlock.RdmDeviceId))
+            else if (ReferenceEquals(property.Descriptor, A.RdmSenderBlockType.DeviceIdProperty))
             {
                 // A missing or unparsable device id clears the target to null rather than keeping
                 // the previous one. Sends after that pass a null device id.
@@ -65,11 +66,11 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Engine
                     _rdmDeviceId = null;
                 }
             }
-            else if (ReferenceEquals(property.Descriptor, RdmSenderBlock.ControllerOrPortId))
+            else if (ReferenceEquals(property.Descriptor, A.RdmSenderBlockType.ControllerProperty))
             {
                 _portId = ((Torverex.Base.Data.GuidDescriptionPair) property.Value).Id;
             }
-            else if (ReferenceEquals(property.Descriptor, RdmSenderBlock.ControllerOrPortIndex))
+            else if (ReferenceEquals(property.Descriptor, A.RdmSenderBlockType.PortProperty))
             {
                 _portIndex = ((Torverex.Base.Data.IndexDescriptionPair) property.Value).Index;
                 // The value is stored before this check, so after the throw the cached index is
@@ -82,6 +83,31 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Engine
             else if (ReferenceEquals(property.Descriptor, GeneralBlockDescriptors.IsRdmSubDeviceIndexToBeIncremented))
             {
                 _isSubDeviceIndexToBeIncremented = (bool) property.Value;
+            }
+        }
+
+        protected override bool RunInternal(object initiator, object initiatorDescriptor, RuntimePort remoteInitiator, out List<RuntimeBlock> waitingForBlocks, ref bool blockRequestedReschedule)
+        {
+            waitingForBlocks = null;
+            // Only a command arriving at the input is sent; any other run sends nothing.
+            if (!(initiator is RuntimeDataPort<object> commandPort))
+            {
+                return true;
+            }
+
+            if (!(commandPort.CurrentValue is IRdmCommand rdmCommand))
+            {
+                return false;
+            }
+
+            switch (_senderBlockTarget)
+            {
+                case RdmSenderBlockTarget.SinglePort:
+                    return SendToSpecificPort(rdmCommand);
+                case RdmSenderBlockTarget.ControllerPorts:
+                    return SendToSpecificController(rdmCommand);
+                default:
+                    return SendToAllController(rdmCommand);
             }
         }
 

@@ -7,7 +7,7 @@ using System;
 namespace SympholightCore.Workflow.Blocks.Rdm.Engine
 {
     /// <summary>
-    /// Builds RdmSenderRuntimeBlock instances for RdmSenderBlock.Type. Every block it builds shares
+    /// Builds RdmSenderRuntimeBlock instances for RdmSenderBlockType.BlockType. Every block it builds shares
     /// the same command builder and the same IRdm instance.
     /// </summary>
     public sealed class RdmSenderRuntimeBlockFactory : RuntimeBlockFactory
@@ -16,7 +16,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Engine
         private readonly IRdm _rdm;
 
         public RdmSenderRuntimeBlockFactory(IRdmCommandBuilder rdmCommandBuilder, IRdm rdm)
-            : base(RdmSenderBlock.Type)
+            : base(A.RdmSenderBlockType.BlockType)
         {
             _rdmCommandBuilder = rdmCommandBuilder;
             _rdm = rdm;

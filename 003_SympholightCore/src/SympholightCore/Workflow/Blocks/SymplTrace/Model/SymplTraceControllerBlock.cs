@@ -1,5 +1,4 @@
 using Torverex.Contracts.Content;
-using Torverex.Content.TextContent;
 using System;
 using System.Linq;
 using SympholightCore.Workflow.Model.Descriptors;
@@ -24,8 +23,8 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace.Model
         /// Light Control
         /// </summary>
         public static readonly DoublePortDescriptor PortLightControl = new DoublePortDescriptor(
-                id: "LightControl",
-                title: "Light Control",
+                identifier: "LightControl",
+                displayName: "Light Control",
                 PortDirection.In,
                 AllowedPortModes.Passive);
 
@@ -33,23 +32,23 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace.Model
         /// Close Relay
         /// </summary>
         public static readonly EventInPortDescriptor PortCloseRelay = new EventInPortDescriptor(
-            id: "CloseRelay",
-            title: "Close Relay");
+            identifier: "CloseRelay",
+            displayName: "Close Relay");
 
         /// <summary>
         /// Open Relay
         /// </summary>
         public static readonly EventInPortDescriptor PortOpenRelay = new EventInPortDescriptor(
-            id: "OpenRelay",
-            title: "Open Relay");
+            identifier: "OpenRelay",
+            displayName: "Open Relay");
 
 
         /// <summary>
         /// Current LightState
         /// </summary>
         public static readonly DoublePortDescriptor PortCurrentLightState = new DoublePortDescriptor(
-                id: "CurrentLightState",
-                title: "Current Light State",
+                identifier: "CurrentLightState",
+                displayName: "Current Light State",
                 PortDirection.Out,
                 AllowedPortModes.Active);
 
@@ -57,8 +56,8 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace.Model
         /// Current Relay State
         /// </summary>
         public static readonly BoolPortDescriptor PortCurrentRelayState = new BoolPortDescriptor(
-                id: "CurrentRelayState",
-                title: "Current Realy State",
+                identifier: "CurrentRelayState",
+                displayName: "Current Realy State",
                 PortDirection.Out,
                 AllowedPortModes.Active);
 
@@ -67,8 +66,8 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace.Model
         /// The value read from the ProximitySensor.
         /// </summary>
         public static readonly DoublePortDescriptor PortProximitySensor = new DoublePortDescriptor(
-            id: "ProximitySensor",
-            title: A.OPS.K(30802),
+            identifier: "ProximitySensor",
+            displayName: A.OPS.K(30802),
             PortDirection.Out,
             AllowedPortModes.Active);
 
@@ -77,8 +76,8 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace.Model
         /// The value read from the PowerMeter.
         /// </summary>
         public static readonly DoublePortDescriptor PortPowerMeter = new DoublePortDescriptor(
-            id: "PowerMeter",
-            title: A.OPS.K(30878),
+            identifier: "PowerMeter",
+            displayName: A.OPS.K(30878),
             PortDirection.Out,
             AllowedPortModes.Active);
 
@@ -86,8 +85,8 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace.Model
         /// The value read from the VoltageMeter.
         /// </summary>
         public static readonly DoublePortDescriptor PortVoltageMeter = new DoublePortDescriptor(
-            id: "VoltageMeter",
-            title: A.OPS.K(30969),
+            identifier: "VoltageMeter",
+            displayName: A.OPS.K(30969),
             PortDirection.Out,
             AllowedPortModes.Active);
 
@@ -96,8 +95,8 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace.Model
         /// The value read from the AmpereMeter.
         /// </summary>
         public static readonly DoublePortDescriptor PortAmpereMeter = new DoublePortDescriptor(
-            id: "AmpereMeter",
-            title: A.OPS.K(31074),
+            identifier: "AmpereMeter",
+            displayName: A.OPS.K(31074),
             PortDirection.Out,
             AllowedPortModes.Active);
 
@@ -108,8 +107,8 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace.Model
         /// The IL type object of this block.
         /// </summary>
         public static readonly IBlockType Type = new DataflowBlockType(
-            nameof(T.tx_sympltraceControllerBlockName),
-            nameof(T.tx_sympltraceControllerBlockDescription),
+            "tx_sympltraceControllerBlockName",
+            "tx_sympltraceControllerBlockDescription",
             isImported: false,
             false,
             ports: new IPortDescriptor[]

@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using Torverex.Contracts.Internal.Threading;
 using Torverex.Devices.Configuration;
+using Torverex.Devices.Contracts.Internal.Configuration.Types;
+using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.DeviceManagement;
+using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using SympholightCore.Workflow.Model;
 
 namespace SympholightCore.Workflow.Blocks.SymplTrace.Model
@@ -14,9 +17,9 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace.Model
     internal sealed class SymplTraceControllerBlockFactory : DeviceTargetBlockFactory
     {
         public SymplTraceControllerBlockFactory(
-            DevicesManager devicesManager,
-            DeviceModelProvider deviceModelProvider,
-            IEnumerable<SystemDeviceType> deviceTypes,
+            IDevicesManager devicesManager,
+            WorkflowModelReferenceObserver deviceModelProvider,
+            IEnumerable<ISystemDeviceType> deviceTypes,
             IDesignTimeWorkflowModel model,
             ISynchronizationTarget synchronizationTarget)
             : base(SymplTraceControllerBlock.Type, devicesManager, deviceModelProvider, deviceTypes, model,

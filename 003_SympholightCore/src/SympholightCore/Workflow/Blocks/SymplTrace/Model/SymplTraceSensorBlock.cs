@@ -1,5 +1,4 @@
 using Torverex.Contracts.Content;
-using Torverex.Content.TextContent;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
 
@@ -20,8 +19,8 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace.Model
         /// Temperature read from the sensor.
         /// </summary>
         public static readonly DoublePortDescriptor PortTemperatureSensor = new DoublePortDescriptor(
-            id: nameof(PortTemperatureSensor),
-            title: A.OPS.K(30201),
+            identifier: nameof(PortTemperatureSensor),
+            displayName: A.OPS.K(30201),
             PortDirection.Out,
             AllowedPortModes.Active);
 
@@ -29,8 +28,8 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace.Model
         /// The value read from the HumiditySensor.
         /// </summary>
         public static readonly DoublePortDescriptor PortHumiditySensor = new DoublePortDescriptor(
-            id: nameof(PortHumiditySensor),
-            title: A.OPS.K(30334),
+            identifier: nameof(PortHumiditySensor),
+            displayName: A.OPS.K(30334),
             PortDirection.Out,
             AllowedPortModes.Active);
 
@@ -39,8 +38,8 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace.Model
         /// The value read from the LightIntensitySensor.
         /// </summary>
         public static readonly DoublePortDescriptor PortLightIntensitySensor = new DoublePortDescriptor(
-            id: nameof(PortLightIntensitySensor),
-            title: A.OPS.K(30469),
+            identifier: nameof(PortLightIntensitySensor),
+            displayName: A.OPS.K(30469),
             PortDirection.Out,
             AllowedPortModes.Active);
 
@@ -49,8 +48,8 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace.Model
         /// The value read from the MotionCounter.
         /// </summary>
         public static readonly DoublePortDescriptor PortMotionCounter = new DoublePortDescriptor(
-            id: nameof(PortMotionCounter),
-            title: A.OPS.K(30601),
+            identifier: nameof(PortMotionCounter),
+            displayName: A.OPS.K(30601),
             PortDirection.Out,
             AllowedPortModes.Active);
 
@@ -59,16 +58,16 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace.Model
         /// Indication of a raising flank of presence detection.
         /// </summary>
         public static readonly EventOutPortDescriptor PortPresenceDetected = new EventOutPortDescriptor(
-            id: nameof(PortPresenceDetected),
-            title: A.OPS.K(30726));
+            identifier: nameof(PortPresenceDetected),
+            displayName: A.OPS.K(30726));
 
         /// <summary>
         /// The last detected flank was the raise of presence 
         /// or the timeout occurred after PresenceTimeout seconds.
         /// </summary>
         public static readonly EventOutPortDescriptor PortPresenceTimeout = new EventOutPortDescriptor(
-            id: nameof(PortPresenceTimeout),
-            title: A.OPS.K(30796));
+            identifier: nameof(PortPresenceTimeout),
+            displayName: A.OPS.K(30796));
 
 
         /// <summary>
@@ -77,19 +76,19 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace.Model
         /// before signalling PortPresenceTimeout.
         /// </summary>
         public static readonly Int64BlockPropertyDescriptor PresenceTimeoutProperty = new Int64BlockPropertyDescriptor(
-            id: nameof(PortPresenceTimeout),
-            title: A.OPS.K(30796),
-            defaultValue: 30L,
+            identifier: nameof(PortPresenceTimeout),
+            displayName: A.OPS.K(30796),
+            value: 30L,
             access: WorkflowPropertyAccess.DesignTimeRuntimeReadable,
-            memberName: A.OPS.K(30890)
+            description: A.OPS.K(30890)
         );
 
         /// <summary>
         /// The IL type object of this block.
         /// </summary>
         public static readonly IBlockType Type = new DataflowBlockType(
-            nameof(T.tx_sympletraceSensorBlockName),
-            nameof(T.tx_sympletraceSensorBlockDescription), isImported : false, isDeprecated : false,
+            "tx_sympletraceSensorBlockName",
+            "tx_sympletraceSensorBlockDescription", isImported : false, isDeprecated : false,
             ports: new IPortDescriptor[]
             {
                 StandardInPorts.ExecutionRequest,

@@ -12,7 +12,12 @@ namespace Torverex.Devices.Contracts.Internal.Configuration
     {
         Guid ID { get; }
 
-        string Name { get; }
+        string Name { get; set; }
+
+        /// <summary>
+        /// The system model the bus belongs to.
+        /// </summary>
+        ISystemModel Model { get; }
 
         IBusType Type { get; }
 

@@ -16,6 +16,11 @@ namespace Torverex.Devices.Contracts.Internal.Configuration
 
         ISystemDeviceType Type { get; }
 
+        /// <summary>
+        /// The system model the device belongs to.
+        /// </summary>
+        Torverex.Devices.Configuration.SystemModel Model { get; }
+
         ReadOnlyCollection<IBusInterface> BusInterfaces { get; }
 
         /// <summary>

@@ -63,7 +63,9 @@ namespace Torverex.Devices.Contracts.Internal.Configuration
 
         IBus Create(IBusType busType, Guid busId, int index, string name);
 
-        void Delete(ISystemDevice[] devices);
+        void Delete(params ISystemDevice[] devices);
+
+        void Delete(IBus bus);
 
         void BeginUpdate();
 

@@ -6,10 +6,12 @@ namespace Torverex.Devices.Contracts.Internal.Configuration
     public interface IUniqueNameComponent
     {
         /// <summary>
-        /// Suggests a name that is not taken yet, made from <paramref name="name"/>; with
-        /// <paramref name="register"/> set, the suggested name is taken at once.
+        /// Suggests a name that is not taken yet, made from <paramref name="name"/>, and takes it;
+        /// with <paramref name="allowFreeNames"/> a number given back is used again.
         /// </summary>
-        string SuggestName(string name, bool register);
+        string SuggestName(string name, bool allowFreeNames = false);
+
+        string ChangeName(string oldName, string newName);
 
         void RegisterNameWithoutCheck(string name);
 

@@ -49,6 +49,29 @@ namespace Torverex.Devices.Contracts.Internal.DeviceManagement
 
 		IManagedInterface GetManagedInterface(ILiveDevice liveDevice);
 
+		/// <summary>
+		/// The managed device that holds the live device (matched to the show or not).
+		/// </summary>
+		IManagedDevice GetManagedEndpointDevice(ILiveDevice liveDevice);
+
+		/// <summary>
+		/// The managed device of the live device while it is not matched to a device of the show
+		/// (null once it is).
+		/// </summary>
+		IManagedDevice GetManagedAvailableEndpointDevice(ILiveDevice liveDevice);
+
+		/// <summary>
+		/// The attribute that holds the address of the device of the show (on the device or one of
+		/// its bus interfaces), or null.
+		/// </summary>
+		Torverex.Devices.Contracts.Internal.Configuration.Accessors.IAttributeAccessorBase GetAddressAttributeForSystemDevice(ISystemDevice systemDevice);
+
+		/// <summary>
+		/// The value of the device's address attribute that stands for "no address" (the empty value
+		/// of its type); false when the device has no address attribute.
+		/// </summary>
+		bool GetEmptyAddress(ISystemDevice systemDevice, out object address);
+
 		void AddLiveDevice(ILiveDevice liveDevice, ISystemDeviceType systemDeviceType);
 
 		void RemoveLiveDevice(ILiveDevice liveDevice);

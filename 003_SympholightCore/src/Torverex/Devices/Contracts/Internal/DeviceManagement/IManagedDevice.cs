@@ -27,7 +27,7 @@ namespace Torverex.Devices.Contracts.Internal.DeviceManagement
 
 		string Name { get; }
 
-		string DisplayName { get; }
+		string DisplayName { get; set; }
 
 		/// <summary>
 		/// The name the live device reports; null without a live device.

@@ -11,6 +11,12 @@ namespace Torverex.Devices.Contracts.Internal.DeviceManagement
 		ENet2Sympl,
 		ENET2,
 		ENet2Sympholight = ENET2,
-		ENet2RenderEngine
+		ENet2RenderEngine,
+
+		/// <summary>
+		/// A device on a DALI line (ballast or input device).
+		/// </summary>
+		Dali,
+		DaliDevice = Dali
 	}
 }

@@ -9,7 +9,7 @@ namespace Torverex.Devices.Interfaces.Dali.Topology
 	/// </summary>
 	public struct DaliDeviceAddress : IEquatable<DaliDeviceAddress>
 	{
-		public DaliDeviceAddress(Guid lineEngineId, DaliProtocolType protocolType, byte shortAddress, byte instanceNo)
+		public DaliDeviceAddress(Guid lineEngineId, DaliProtocolType protocolType, byte shortAddress, byte instanceNo = 255)
 		{
 			LineEngineId = lineEngineId;
 			ProtocolType = protocolType;
@@ -17,11 +17,11 @@ namespace Torverex.Devices.Interfaces.Dali.Topology
 			InstanceNo = instanceNo;
 		}
 
-		public Guid LineEngineId { get; }
+		public Guid LineEngineId { get; set; }
 
 		public DaliProtocolType ProtocolType { get; }
 
-		public byte ShortAddress { get; }
+		public byte ShortAddress { get; set; }
 
 		public byte InstanceNo { get; }
 

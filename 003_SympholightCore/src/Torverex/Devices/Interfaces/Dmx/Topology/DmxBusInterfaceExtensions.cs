@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Torverex.Devices.Contracts.Internal.Configuration;
 
@@ -15,6 +16,14 @@ namespace Torverex.Devices.Interfaces.Dmx.Topology
                 return -1;
 
             return busInterface.Device.GetInterfaces(DmxMasterBusInterface.Type).ToList().IndexOf(busInterface);
+        }
+
+        /// <summary>
+        /// The DMX ports of a device, in the order GetDmxOutputIndex counts them.
+        /// </summary>
+        public static IEnumerable<IBusInterface> FindDmxOutputs(this ISystemDevice device)
+        {
+            return device.GetInterfaces(DmxMasterBusInterface.Type);
         }
     }
 }

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Specialized;
 using System.Net;
 using Torverex.Base;
-using Torverex.Base.Services;
-using Torverex.Base.Services.Extensions;
+using Torverex.Devices.Contracts.Internal.DeviceManagement;
+using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management;
 using Torverex.Devices.DeviceManagement;
 using Torverex.Devices.ENet.Management;
 using Torverex.Devices.ENet.Protocol;
@@ -145,12 +145,12 @@ namespace SympholightCore.Http.Actions.Pages.Settings.DeviceInformation
 
                 if (liveDevice != null) {
                     switch (liveDevice.DeviceType) {
-                        case LiveDeviceType.Butler:
+                        case LiveDeviceType.ENet1:
                             version = liveDevice.DeviceConfiguration.GetPropertyValueOrDefault<string>(ENet1DeviceConfiguration.SoftwareVersionProperty, null);
                             ipAddress = liveDevice.DeviceConfiguration.GetPropertyValueOrDefault<IPAddress>(ENet1DeviceConfiguration.IpAddressProperty, null);
                             break;
 
-                        case LiveDeviceType.ENetLegacy:
+                        case LiveDeviceType.ENet2Legacy:
                             // VersionNo.Empty is the "unknown" marker, so version stays null and
                             // the template shows no version.
                             var versionLegacy = liveDevice.DeviceConfiguration.GetPropertyValueOrDefault<VersionNo>(ENet2DeviceConfigurationLegacy.SoftwareVersionProperty, VersionNo.Empty);
@@ -172,7 +172,7 @@ namespace SympholightCore.Http.Actions.Pages.Settings.DeviceInformation
                             }
                             break;
 
-                        case LiveDeviceType.ENetSympholight:
+                        case LiveDeviceType.ENet2Sympl:
                             var version2 = liveDevice.DeviceConfiguration.GetPropertyValueOrDefault<VersionNo>(ENet2DeviceConfigurationSympl.SoftwareVersionProperty, VersionNo.Empty);
                             if (version2 != VersionNo.Empty) {
                                 version = version2.ToString();

@@ -3,14 +3,10 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
 using Torverex.Base;
-using Torverex.Base.Configuration;
-using Torverex.Base.Services;
-using Torverex.Base.Services.Extensions;
 using Torverex.Contracts;
 using Torverex.Contracts.Internal;
 using Torverex.Devices.DataCollection;
 using Torverex.Devices.DeviceManagement;
-using Torverex.Devices.Interfaces.DataCollection;
 using Torverex.OldRenderEngine.Engine.Core;
 using HttpMultipartParser;
 using log4net;
@@ -19,7 +15,6 @@ using SympholightWebApi;
 using System.IO;
 using System.Text;
 using Autofac.Features.Indexed;
-using Torverex.Base.Configuration.Plugins;
 using A;
 
 namespace SympholightCore.Http.Actions.Pages.Settings.General

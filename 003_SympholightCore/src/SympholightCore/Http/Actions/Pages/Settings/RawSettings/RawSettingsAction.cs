@@ -4,13 +4,11 @@ using System.Linq;
 using System.Net;
 using Autofac;
 using SympholightCore.Backup;
-using Torverex.Base.Services;
 using log4net;
 using SympholightCore.Http.Core;
 using Torverex.Contracts.Internal.Threading;
 using Torverex.Contracts;
 using Torverex.Contracts.Internal;
-using Torverex.Base.Services.Higher;
 using A;
 
 namespace SympholightCore.Http.Actions.Pages.Settings.RawSettings {

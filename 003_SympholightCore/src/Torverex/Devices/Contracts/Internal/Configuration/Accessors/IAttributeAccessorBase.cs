@@ -22,5 +22,17 @@ namespace Torverex.Devices.Contracts.Internal.Configuration.Accessors
         /// The attribute's value.
         /// </summary>
         object GetValue();
+
+        void SetValue(object value);
+
+        /// <summary>
+        /// Sets the value and reports the change even when the value is the same.
+        /// </summary>
+        void SetValueForceUpdate(object value);
+
+        /// <summary>
+        /// The system model the owner belongs to (null for an owner outside one).
+        /// </summary>
+        ISystemModel Model { get; }
     }
 }

@@ -9,11 +9,7 @@ namespace Torverex.Devices.Contracts.Internal.Configuration.Enums
         Internal,
         FileOperation,
         ShowFile,
-        FromStream,
         OpenShowEvent,
-        ModelLoaded,
-        ModelChanged,
-        ModelReset,
         NewFromModel,
         ResynchronizeFromModel,
         UpdateCallerLoad,
@@ -22,6 +18,13 @@ namespace Torverex.Devices.Contracts.Internal.Configuration.Enums
         DataView,
         Plugin,
         Undo,
-        Dali
+        Dali,
+
+        // The three copies of the DALI model observer name the same two calls differently (same
+        // switch, same place): a new model and a model loaded again.
+        ModelReset = NewFromModel,
+        ModelChanged = NewFromModel,
+        FromStream = ResynchronizeFromModel,
+        ModelLoaded = ResynchronizeFromModel
     }
 }

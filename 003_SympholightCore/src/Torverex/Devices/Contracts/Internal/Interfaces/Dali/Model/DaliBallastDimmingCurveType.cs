@@ -5,7 +5,7 @@ namespace Torverex.Devices.Contracts.Internal.Interfaces.Dali.Model
 	/// logarithmic curve of IEC 62386-102 (the number is the ballast's DIMMING CURVE value) or the
 	/// linear one.
 	/// </summary>
-	public enum DaliBallastDimmingCurveType
+	public enum DaliBallastDimmingCurveType : byte
 	{
 		Logarithmic = 0,
 		Linear = 1,

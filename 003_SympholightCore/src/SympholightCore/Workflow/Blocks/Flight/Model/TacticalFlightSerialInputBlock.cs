@@ -1,0 +1,14 @@
+using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Model.Descriptors;
+
+namespace SympholightCore.Workflow.Blocks.Flight.Model;
+
+/// <summary>
+/// Descriptor of the tactical flight serial input block; PersistentWorkflowModelUpdater3To4 makes its port types explicit.
+/// Holds only what the workflow model updaters read. The block's own identifiers are not in the
+/// repository, so the class and member names stand in for them.
+/// </summary>
+public static class TacticalFlightSerialInputBlock
+{
+    public static readonly IBlockType Type = new BlockType("TacticalFlightSerialInputBlock", "TacticalFlightSerialInputBlock", false);
+}

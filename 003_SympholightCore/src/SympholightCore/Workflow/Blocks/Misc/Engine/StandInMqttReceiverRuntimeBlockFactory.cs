@@ -1,0 +1,14 @@
+// Stand-in: stands in for SympholightCore.Workflow.Blocks.Misc.Engine.MqttReceiverRuntimeBlockFactory while its real file
+// (src/SympholightCore/Workflow/Blocks/Misc/Engine/MqttReceiverRuntimeBlock.cs) is out of the build: the dongle feature service and feature flags its licence check reads exist nowhere in the tree.
+// This factory registers the block's type so the program starts and shows holding it load; the
+// block does nothing.
+namespace SympholightCore.Workflow.Blocks.Misc.Engine
+{
+    internal sealed class MqttReceiverRuntimeBlockFactory : global::SympholightCore.Workflow.Engine.StandInRuntimeBlockFactory
+    {
+        public MqttReceiverRuntimeBlockFactory()
+            : base("MqttReceiver")
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace SympholightCore.Workflow.Model.Runtime;
+
+/// <summary>
+/// Marks the Object port type of the converter block. Only its type name is used: it is the value
+/// saved in the converter's port type properties and the key of its conversion lists.
+/// </summary>
+public sealed class ObjectType
+{
+}

@@ -1,0 +1,193 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
+using System.Threading;
+using SympholightCore.AppConfiguration;
+using SympholightCore.AppConfiguration.Overrides;
+using SympholightCore.Cooperation;
+using SympholightCore.Cooperation.Management;
+using SympholightCore.Cooperation.Model;
+using SympholightCore.ENet.Management;
+using SympholightCore.Scripting.Model;
+using SympholightCore.ShowManagement.Persistence;
+using SympholightCore.Workflow.Engine;
+using Sympholight.Tests.Devices;
+using Torverex.Base;
+using Torverex.Content.MediaLibrary;
+using Torverex.Content.Model;
+using Torverex.Contracts.Internal;
+using Torverex.Controllers.DeviceManagement;
+using Torverex.Devices.Arrangement;
+using Torverex.Devices.Configuration;
+using Torverex.Devices.DeviceManagement;
+using Torverex.Devices.Interfaces.Protocols.ENet.Management;
+using Torverex.Devices.Rdm.Model.DesignTimeModel;
+using Torverex.Devices.Repository;
+using Torverex.DistributedData;
+using Torverex.EDmx;
+using Torverex.OldRenderEngine.Engine.Core;
+using Torverex.Scripting.Compatibility;
+using Torverex.Sympholight.EDmx;
+using Xunit;
+
+namespace Sympholight.Tests.Cooperation
+{
+    /// <summary>
+    /// Two instances of the program in one show, each with its own ENet manager on its own
+    /// address of a veth adapter of this machine (addresses from Devices/standin-network.settings):
+    /// they find each other over ENet and one takes over the other's engine start time.
+    /// </summary>
+    [Collection(nameof(StandInNetwork))]
+    public sealed class TimeSynchronizationTests : IDisposable
+    {
+        private static int counter;
+        private readonly string root = Path.Combine(Path.GetTempPath(), "SympholightCooperation" + Guid.NewGuid().ToString("N"));
+        private readonly string adapter;
+
+        public TimeSynchronizationTests()
+        {
+            Directory.CreateDirectory(root);
+            SympholightInitialization.Initialize();
+            IoC.BootstrapApplication();
+            var id = Process.GetCurrentProcess().Id % 100000 + "x" + Interlocked.Increment(ref counter);
+            adapter = "sltk" + id;
+            Ip($"link add {adapter} type veth peer name sltl{id}");
+        }
+
+        public void Dispose()
+        {
+            Ip("link del " + adapter);
+            IoC.Dispose();
+            Directory.Delete(root, true);
+        }
+
+        private static void Ip(string arguments)
+        {
+            using (var process = Process.Start(new ProcessStartInfo("ip", arguments) { UseShellExecute = false, RedirectStandardError = true }))
+            {
+                var error = process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                if (process.ExitCode != 0)
+                    throw new InvalidOperationException("ip " + arguments + ": " + error);
+            }
+        }
+
+        /// <summary>
+        /// One instance as the program's container joins it (SympholightCoreModule.RegisterENet).
+        /// </summary>
+        private sealed class Instance : IDisposable
+        {
+            internal readonly SympholightConfiguration Configuration = new SympholightConfiguration { InstanceId = Guid.NewGuid(), CooperationEnabled = true };
+            internal readonly EngineCore Engine = new EngineCore(new DesignTimeContent("Content"));
+            internal readonly CooperationManager Cooperation;
+            internal readonly InstancesManager Instances;
+            internal readonly ENetManager ENet;
+            private readonly LiveDeviceTracker tracker;
+
+            internal Instance(string root)
+            {
+                var pool = new InstanceRepositoryPool();
+                var systemModel = new SystemModel();
+                var models = new ModelLifetimeManager(systemModel, new RdmDesignTimeModel(), new ScriptModel(), new LayoutModel(),
+                    new ArtNetUniverseRepositorySympholight(pool), new StreamingAcnUniverseRepositorySympholight(pool), new SequenceRepositorySympholight(pool), false);
+                Directory.CreateDirectory(root);
+                var pathHelper = new PathHelper(root, root, root);
+                var mediaManager = new MediaManager(pathHelper);
+                var platform = new PlatformFeaturesPi();
+                var scheduler = new WorkflowScheduler();
+                var dateTime = new DateTimeProvider(Configuration);
+                var showFileManager = new ShowFileManager(models, pathHelper, models.DesignTimeContent, new PackageManager(mediaManager), mediaManager,
+                    dateTime, platform, scheduler, new RuntimeWorkflowModel(scheduler, platform), null);
+                var configured = new ConfiguredDeviceRepository(pool, new FunctionRepository[0]);
+                var devicesManager = new DevicesManager(systemModel, configured, new ManagedLiveDeviceRepository(pool, configured, new FunctionRepository[0]));
+                var model = new CooperationModel { InstanceUid = Configuration.InstanceId };
+                Cooperation = new CooperationManager(model);
+                Instances = new InstancesManager(model, Cooperation);
+                ENet = new ENetManager(Configuration, SympholightHardwareBase.PC, devicesManager, showFileManager, new RemoteInstanceManager(),
+                    Cooperation, Engine, new A.ControllerTemperatureProvider(), null, dateTime, platform);
+                Cooperation.InjectDependencies(Engine, ENet, devicesManager, Instances, showFileManager, new CooperationModule(), Configuration, systemModel);
+                tracker = new LiveDeviceTracker(ENet, devicesManager, Instances, Configuration);
+                tracker.Start();
+            }
+
+            /// <summary>
+            /// The other instance, once found on ENet, is added to this instance's show as the
+            /// user adds it (its entry's IsShowElement).
+            /// </summary>
+            internal void AddFoundInstanceToShow()
+            {
+                var watch = Stopwatch.StartNew();
+                ManagedCooperationDevice found;
+                while ((found = Instances.GetSympholightInstances().FirstOrDefault(i => !i.IsSelf && i.IsOnline)) == null && watch.ElapsedMilliseconds < 10000)
+                    Thread.Sleep(100);
+                Assert.True(found != null, "the other instance was not found on ENet");
+                found.IsShowElement = true;
+            }
+
+            internal void Enable(IPAddress own)
+            {
+                ENet.InterfaceFilter = NetworkInterface.GetAllNetworkInterfaces().SelectMany(n => n.GetIPProperties().UnicastAddresses)
+                    .Select(a => a.Address).Where(a => a.AddressFamily == AddressFamily.InterNetwork && !a.Equals(own)).Select(a => a.ToString()).ToArray();
+                ENet.Enable();
+                Assert.Equal(new[] { own }, ENet.LocalIPsWithEnet.ToArray());
+            }
+
+            public void Dispose()
+            {
+                tracker.Stop();
+                ENet.Disable();
+                Cooperation.Dispose();
+                Engine.Stop();
+            }
+        }
+
+        [Fact]
+        public void OneInstanceBecomesTheTimeMasterAndTheOtherTakesOverItsEngineStart()
+        {
+            var settings = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices", "standin-network.settings"))
+                .Where(l => l.StartsWith("subnetRange=")).Select(l => l.Substring("subnetRange=".Length).Trim()).Single();
+            var range = (Environment.GetEnvironmentVariable("SYMPHOLIGHT_STANDIN_SUBNET_RANGE") ?? settings).Split('/');
+            var start = IPAddress.Parse(range[0]).GetAddressBytes();
+            // The second /24 of this process's pair (the first is the stand-in network's).
+            var subnet = ((long) start[0] << 24 | (long) start[1] << 16 | (long) start[2] << 8) + Process.GetCurrentProcess().Id % ((1L << (32 - int.Parse(range[1]))) / 512) * 512 + 256;
+            Func<int, IPAddress> address = host => new IPAddress(new[] { (byte) (subnet >> 24), (byte) (subnet >> 16), (byte) (subnet >> 8), (byte) host });
+            Ip($"addr add {address(1)}/24 dev {adapter}");
+            Ip($"addr add {address(2)}/24 dev {adapter}");
+            Ip($"link set {adapter} up");
+            Ip($"link set sltl{adapter.Substring(4)} up");
+            Thread.Sleep(200);
+
+            using (var first = new Instance(Path.Combine(root, "first")))
+            using (var second = new Instance(Path.Combine(root, "second")))
+            {
+                first.Engine.Start();
+                Thread.Sleep(100);
+                second.Engine.Start();
+                var firstStart = first.Engine.StartTime;
+                var secondStart = second.Engine.StartTime;
+                first.Enable(address(1));
+                second.Enable(address(2));
+                first.AddFoundInstanceToShow();
+                second.AddFoundInstanceToShow();
+
+                // The instance whose id hashes lower asks the other for its time.
+                var follower = first.Configuration.InstanceId.GetHashCode() < second.Configuration.InstanceId.GetHashCode() ? first : second;
+                var master = follower == first ? second : first;
+                var masterStart = master == first ? firstStart : secondStart;
+                var watch = Stopwatch.StartNew();
+                while (follower.Cooperation.MasterClockDistance != 1 && watch.ElapsedMilliseconds < 20000)
+                    Thread.Sleep(100);
+
+                Assert.Equal(1, follower.Cooperation.MasterClockDistance);
+                Assert.Equal(0, master.Cooperation.MasterClockDistance);
+                Assert.Equal(masterStart, master.Engine.StartTime);
+                // t0 of the master, less half a round trip on this machine.
+                Assert.InRange(follower.Engine.StartTime, masterStart - 50000, masterStart + 50000);
+            }
+        }
+    }
+}

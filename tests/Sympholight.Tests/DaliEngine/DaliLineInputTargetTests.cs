@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using SympholightCore.DaliSL;
+using SympholightCore.ShowManagement.Persistence;
+using SympholightCore.Workflow.Blocks.Dali.Model;
+using SympholightCore.Workflow.Model;
+using Torverex.Base;
+using Torverex.Content.Model;
+using Torverex.Contracts.Internal.Content;
+using Torverex.Contracts.Internal.ShowManagement.Persistence;
+using Torverex.Contracts.Internal.ShowManagement.Persistence.FixtureLibrary;
+using Torverex.Controllers.DeviceManagement;
+using Torverex.Devices.Arrangement;
+using Torverex.Devices.Configuration;
+using Torverex.Devices.DataCollection;
+using Torverex.Devices.DeviceManagement;
+using Torverex.Devices.Interfaces;
+using Torverex.Devices.Interfaces.Dali;
+using Torverex.Devices.Interfaces.Dali.Faders;
+using Torverex.Devices.Interfaces.Dali.Topology;
+using Torverex.DistributedData;
+using Torverex.OldRenderEngine.Engine;
+using Torverex.OldRenderEngine.Engine.Channels.Specification;
+using Torverex.OldRenderEngine.Engine.Core;
+using Torverex.Scripting.Compatibility;
+using Xunit;
+
+namespace Sympholight.Tests.DaliEngine
+{
+    /// <summary>
+    /// The DALI line input blocks (generic, occupancy, push button): each DALI line of the show
+    /// that the DALI manager runs is offered as their target, and goes when the line goes.
+    /// </summary>
+    public class DaliLineInputTargetTests
+    {
+        /// <summary>The show file manager's events only (test double).</summary>
+        private sealed class NoShows : IShowFileManager
+        {
+            public event EventHandler FixtureLibraryImported { add { } remove { } }
+            public event EventHandler PrepareLoad { add { } remove { } }
+            public event EventHandler FinishLoad { add { } remove { } }
+            public event EventHandler MediaImported { add { } remove { } }
+            public event EventHandler PatchImported { add { } remove { } }
+            public event CancelEventHandler ShowCreating { add { } remove { } }
+            public event EventHandler ShowLoaded { add { } remove { } }
+            public event CancelEventHandler ShowOpening { add { } remove { } }
+            public event EventHandler ShowSaved { add { } remove { } }
+            public string AutoSaveDirectory => null;
+            public bool IsMigratedShow => false;
+            public IFixtureLibraryManager LibraryManager => null;
+            public Guid ShowId => Guid.Empty;
+            public string ShowName => null;
+            public Guid ShowSavedId => Guid.Empty;
+            public DateTime ShowSaveTimestamp => DateTime.MinValue;
+            public void CreateNewShow(bool deleteAutoLoadShow = true) { }
+            public void FinishImport() { }
+            public uint GetShowSessionId() => 0;
+            public IList<IMediaLibraryImageItemInternal> GetUsedMediaItems() => null;
+            public LoadShowResult LoadFromFile(string filePath) => default(LoadShowResult);
+            public LoadShowResult LoadFromStream(Stream stream, bool isShowWithMedia, bool isPatchOnly, string filePath) => default(LoadShowResult);
+            public void PrepareForImport() { }
+            public void RegisterModel(IEditableModel model) { }
+            public void RegisterModelObserver(IModelObserver modelObserver) { }
+            public void RegisterModelReader(IPersistentModelReader modelReader) { }
+            public void RegisterModelUpdater(IPersistentModelUpdater modelUpdater) { }
+            public void RegisterModelWriter(IPersistentModelWriter modelWriter) { }
+            public void RegisterShowUpdater(IShowFileUpdater showUpdater) { }
+            public bool ReloadShow() => false;
+            public bool SaveToStream(Stream stream, bool includeMedia, bool resetShowMigration, IList<object> additionalObjects = null, IList<IEditableModel> modelsToInclude = null, string showFileName = null) => false;
+            public void UnregisterModelObserver(IModelObserver modelObserver) { }
+            public LoadShowResult ImportPatch(IPersistentShowFile persistentShowFileContent) => default(LoadShowResult);
+            public bool UpdatePersistentTemplateModelVersion(int expectedPersistentModelVersion, Type expectedPersistentModelType, ref IPersistentModel persistentModel) => false;
+        }
+
+        [Fact]
+        public void EachDaliLineIsATargetOfTheLineInputBlocksUntilItIsRemoved()
+        {
+            SympholightInitialization.Initialize();
+            var pool = new InstanceRepositoryPool();
+            var configured = new ConfiguredDeviceRepository(pool, new FunctionRepository[0]);
+            var systemModel = new SystemModel();
+            var layoutModel = new LayoutModel();
+            var devices = new DevicesManager(systemModel, configured, new ManagedLiveDeviceRepository(pool, configured, new FunctionRepository[0]));
+            var engine = new EngineCore(new DesignTimeContent("Content"));
+            // As CoreLifetimeManager wires them: the DALI engine module on the set-up and output
+            // pipelines, handed to the DALI manager, which it then follows.
+            var daliEngine = new DaliEngineModule(new ContentRenderPipeline("Setup", engine), new ContentRenderPipeline("Output", engine), systemModel,
+                new ChannelSpecsManager(systemModel, DaliBallastFuncSpec.Class), new ChannelSpecsManager(systemModel, DaliOsmInputFuncSpec.Class));
+            using (var daliInterfaces = new DaliInterfaceRepository(devices, new FunctionalInterfaceProvider()))
+            using (var groups = new ChannelGroupSpecsManager(layoutModel))
+            {
+                var manager = new ExternalDaliManager(systemModel, layoutModel, daliInterfaces, devices, groups, daliEngine, new NoShows(), new DataCollector(), new SympholightCore.AppConfiguration.DateTimeProvider(null, true));
+                daliEngine.ExternalDaliManager = manager;
+                var workflow = new DesignTimeWorkflowModel();
+                var factories = new DesignTimeBlockFactory[]
+                {
+                    new A.DaliLineInputGenericDesignTimeBlockFactory(workflow, manager),
+                    new DaliLineInputOccupancyDesignTimeBlockFactory(workflow, manager),
+                    new DaliLineInputPushButtonDesignTimeBlockFactory(workflow, manager)
+                };
+                foreach (var factory in factories)
+                    workflow.RegisterBlockFactory(factory);
+
+                var bus = systemModel.Create(DaliLineBus.Type, Guid.NewGuid(), -1, "Line 2");
+                manager.CreateLineEngine(bus, false);
+
+                foreach (var factory in factories)
+                {
+                    var target = Assert.Single(workflow.AvailableTargetInstances[factory.ManufacturedType]);
+                    Assert.Equal(bus.ID.ToString(), target.Id);
+                    Assert.Equal("Line 2", target.DisplayName);
+                }
+
+                manager.RemoveLineEngine(bus.ID);
+
+                foreach (var factory in factories)
+                    Assert.Empty(workflow.AvailableTargetInstances.TryGetValue(factory.ManufacturedType, out var left) ? left : new List<TargetInstance>());
+            }
+        }
+    }
+}

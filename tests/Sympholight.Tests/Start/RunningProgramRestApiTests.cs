@@ -1,0 +1,107 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Autofac;
+using Newtonsoft.Json.Linq;
+using SympholightCore.AppConfiguration;
+using SympholightServer;
+using Torverex.Base;
+using Torverex.Contracts.Internal;
+using Xunit;
+
+namespace Sympholight.Tests.Start
+{
+    [Collection(Workflow.WorkflowEngineCollection.Name)]
+    public class RunningProgramRestApiTests
+    {
+        /// <summary>
+        /// The running program's REST API, over HTTP on its port 5000: the configured user logs in
+        /// and reads the configuration with the token.
+        /// </summary>
+        [Fact]
+        public void TheRunningProgramServesTheRestApi()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "SympholightRest" + Guid.NewGuid().ToString("N"));
+            SympholightInitialization.Initialize();
+            ILifetimeScope ioc = IoC.BootstrapApplication();
+            try
+            {
+                var pathHelper = ioc.Resolve<IPathHelper>(new NamedParameter("LocalAppRoot", root), new NamedParameter("RoamingAppRoot", ""), new NamedParameter("CommonAppRoot", ""));
+                string logs = pathHelper.GetPath(RootPathKind.UserProfile, VersionedPath.Versioned, "Logs");
+                Directory.CreateDirectory(logs);
+                ioc.ResolveNamed<IPlatformInformation>(Program.PlatformInformationName, new NamedParameter("userDocumentsLogs", logs));
+                var configuration = ioc.Resolve<ISympholightConfigurationBuilder>().Build();
+                configuration.InstanceId = CoreLifetimeManager.GetInstanceId(pathHelper);
+                // the built-in HTTPS certificate is a hidden resource: the API serves HTTP here
+                configuration.EnableRestHttp = true;
+                configuration.EnableRestHttps = false;
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                configuration.WebserverPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+                configuration.Password = ioc.Resolve<IUserAuthorization>().CalculatePasswordHash("secret");
+
+                var backend = ioc.Resolve<SympholightInstance>(new NamedParameter("args", new string[0]));
+                // the server runs until the end of its input
+                var input = new OpenInput();
+                Console.SetIn(input);
+                var run = Task.Run(() => backend.Run());
+                Assert.True(SpinWait.SpinUntil(() => Listens(5000), 60000));
+
+                using (var client = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:5000/"), Timeout = TimeSpan.FromSeconds(30) })
+                {
+                    var login = client.PostAsync("api/auth/login", new StringContent("{\"username\":\"" + configuration.Username + "\",\"password\":\"secret\"}", Encoding.UTF8, "application/json")).Result;
+                    Assert.Equal(HttpStatusCode.OK, login.StatusCode);
+                    string token = (string)JObject.Parse(login.Content.ReadAsStringAsync().Result)["token"];
+
+                    var request = new HttpRequestMessage(HttpMethod.Get, "api/configuration");
+                    request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
+                    var read = client.SendAsync(request).Result;
+                    Assert.Equal(HttpStatusCode.OK, read.StatusCode);
+                    Assert.Equal(configuration.InstanceId.ToString(), (string)JObject.Parse(read.Content.ReadAsStringAsync().Result)["instanceId"]);
+                }
+
+                input.Closed.Set();
+                Assert.Equal(0, run.Result);
+                backend.Dispose();
+            }
+            finally
+            {
+                Console.SetIn(TextReader.Null);
+                IoC.Dispose();
+                Directory.Delete(root, true);
+            }
+        }
+
+        private static bool Listens(int port)
+        {
+            try
+            {
+                using (new TcpClient("127.0.0.1", port))
+                {
+                    return true;
+                }
+            }
+            catch (SocketException)
+            {
+                return false;
+            }
+        }
+
+        private sealed class OpenInput : TextReader
+        {
+            public readonly ManualResetEvent Closed = new ManualResetEvent(false);
+
+            public override string ReadLine()
+            {
+                Closed.WaitOne();
+                return null;
+            }
+        }
+    }
+}
