@@ -17,6 +17,14 @@ namespace Torverex.Devices.Contracts.Internal.Configuration.Attributes
         }
 
         /// <summary>
+        /// The attribute of the element that the descriptor describes; null when it has none.
+        /// </summary>
+        public static IAttributeAccessorBase GetAttribute(this IAttributedElement element, IAttributeDescriptorBase descriptor)
+        {
+            return element.FindAttribute(descriptor);
+        }
+
+        /// <summary>
         /// The attribute of the element that the descriptor describes (the same descriptor, else
         /// one of the same identifier); null when it has none.
         /// </summary>
