@@ -3,6 +3,7 @@ namespace Scripting
     using System;
     using System.Collections.Generic;
 
+    using Torverex.Content.ActionPad.Controls.ContentModel;
     using Torverex.Content.Model;
     using Torverex.Scripting.Compatibility;
 

@@ -18,7 +18,10 @@ using Torverex.Devices.Repository;
 using Torverex.DistributedData;
 using Torverex.Fundamentals;
 using Torverex.Fundamentals.Timing;
+using Torverex.Content.Model;
 using Torverex.OldRenderEngine.Dmx;
+using Torverex.OldRenderEngine.Engine.Core;
+using Torverex.OldRenderEngine.Engine.TestingTool;
 using Xunit;
 
 namespace Sympholight.Tests.Devices
@@ -300,6 +303,46 @@ namespace Sympholight.Tests.Devices
                 }
                 finally
                 {
+                    ControllerDiscoveryTests.Stop(local);
+                }
+            }
+        }
+
+        [Fact]
+        public void ASlotSetOnTheRenderersGoesOutOnTheNextEngineCycleToThePatchedPort()
+        {
+            using (var network = new StandInNetwork())
+            using (var standIn = network.StartController("Stage left"))
+            {
+                var layer = new DeviceLayer();
+                var showDevice = layer.AddControllerToShow("Controller 1");
+                layer.Manager.GetDmxUniverses(showDevice).Value = new[] { 5, 9 };
+                // As the program joins them: the merger on the engine's cycle, both renderers on it.
+                var engine = new EngineCore(new DesignTimeContent("Content"));
+                var merger = new DmxUniverseMerger(layer.Dispatcher, engine);
+                var renderer = new DmxRenderer(merger);
+                var testingTool = new TestingToolDmxRenderer(merger);
+                var events = new BlockingCollection<ENetPortDiscoveryEventArgs>();
+                var local = ControllerDiscoveryTests.StartLocalDevice(network, events);
+                try
+                {
+                    Discover(layer, events);
+                    layer.Manager.MatchLiveDeviceToSystemDevice(layer.Manager.GetInterfaces().Single(d => !d.IsShowElement), showDevice);
+                    renderer.SetSlot(9, 3, 100);
+                    testingTool.SetSlot(9, 3, 200);
+                    renderer.SetSlot(9, 4, 7);
+                    Assert.Empty(WaitForFrames(standIn, 1));
+
+                    engine.Start();
+                    ReceivedFrame frame = null;
+                    for (var i = 0; i < 100 && frame == null; i++, Thread.Sleep(20))
+                        frame = WaitForFrames(standIn, 0).FirstOrDefault(f => f.Port == 1);
+                    Assert.NotNull(frame);
+                    Assert.Equal(new byte[] { 0, 0, 0, 200, 7, 0 }, frame.Data.Take(6));
+                }
+                finally
+                {
+                    engine.Stop();
                     ControllerDiscoveryTests.Stop(local);
                 }
             }

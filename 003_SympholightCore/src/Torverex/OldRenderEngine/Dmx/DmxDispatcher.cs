@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -10,6 +11,8 @@ namespace Torverex.OldRenderEngine.Dmx
 	{
 		private IDmxProcessor[] _processors = new IDmxProcessor[0];
 		private uint _frameId;
+		private readonly HashSet<IDmxProcessor> _failing = new HashSet<IDmxProcessor>();
+		private static readonly log4net.ILog Log = log4net.LogManager.GetLogger(typeof(DmxDispatcher));
 
 		public void RegisterDmxProcessors(IEnumerable<IDmxProcessor> processors)
 		{
@@ -23,7 +26,20 @@ namespace Torverex.OldRenderEngine.Dmx
 		{
 			var frameId = ++_frameId;
 			foreach (var processor in _processors)
-				processor.ProcessDmxFrame(universes, timestamp, frameId);
+			{
+				// A failing output keeps neither the others nor the engine's cycle from running; it
+				// is logged once until it works again.
+				try
+				{
+					processor.ProcessDmxFrame(universes, timestamp, frameId);
+					_failing.Remove(processor);
+				}
+				catch (Exception ex)
+				{
+					if (_failing.Add(processor))
+						Log.Error("DMX output " + processor.GetType().Name + " failed", ex);
+				}
+			}
 		}
 	}
 }

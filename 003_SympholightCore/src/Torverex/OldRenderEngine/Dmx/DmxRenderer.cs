@@ -1,6 +1,6 @@
 // Stand-in for the product's renderer (Torverex.OldRenderEngine): the show output's DMX source.
-// It hands the slot values it holds to the universe merger; rendering effects into those slots
-// is not rebuilt here.
+// It hands the slot values it holds to the universe merger whenever they change; rendering
+// effects into those slots is not rebuilt here.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -33,6 +33,7 @@ namespace Torverex.OldRenderEngine.Dmx
                 }
                 slots[slot] = value;
             }
+            Render();
         }
 
         /// <summary>
@@ -44,6 +45,7 @@ namespace Torverex.OldRenderEngine.Dmx
             {
                 _universes.Clear();
             }
+            Render();
         }
 
         /// <summary>

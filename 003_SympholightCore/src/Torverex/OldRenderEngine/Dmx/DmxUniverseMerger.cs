@@ -1,9 +1,10 @@
 // Stand-in for the product's renderer (Torverex.OldRenderEngine): merges the universes of its
-// sources highest-value-per-slot and hands the frame to the DMX dispatcher.
+// sources highest-value-per-slot and hands the frame to the DMX dispatcher on each engine cycle.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Torverex.Fundamentals.DependencyInjection;
+using Torverex.OldRenderEngine.Engine.Core;
 
 namespace Torverex.OldRenderEngine.Dmx
 {
@@ -13,9 +14,10 @@ namespace Torverex.OldRenderEngine.Dmx
         private readonly DmxDispatcher _dispatcher;
         private readonly Dictionary<object, IReadOnlyDictionary<int, byte[]>> _sources = new Dictionary<object, IReadOnlyDictionary<int, byte[]>>();
 
-        public DmxUniverseMerger(DmxDispatcher dispatcher)
+        public DmxUniverseMerger(DmxDispatcher dispatcher, EngineCore engine)
         {
             _dispatcher = dispatcher;
+            engine.Cycled += (sender, timestamp) => Merge(timestamp);
         }
 
         /// <summary>

@@ -110,6 +110,12 @@ namespace Torverex.OldRenderEngine.Engine.Core
         public event EventHandler Stopped;
 
         /// <summary>
+        /// Raised after each cycle of the running engine, paused or not, with the time of the high
+        /// resolution counter (microseconds): the output of the cycle goes out then.
+        /// </summary>
+        public event EventHandler<long> Cycled;
+
+        /// <summary>
         /// Moves the engine's start to the given time, so that its clock runs with the time master
         /// of the cooperating instances.
         /// </summary>
@@ -205,6 +211,7 @@ namespace Torverex.OldRenderEngine.Engine.Core
                     Position += now - last;
                 }
                 last = now;
+                Cycled?.Invoke(this, Torverex.Fundamentals.HighResolutionCounter.Microseconds);
 
                 long sleep = Math.Max(1L, UpdateInterval / 1000);
                 Thread.Sleep((int)Math.Min(sleep, int.MaxValue));
