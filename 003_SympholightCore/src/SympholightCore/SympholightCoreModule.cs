@@ -381,7 +381,7 @@ namespace SympholightCore
          }
          else
          {
-             builder.RegisterType<AdditionalScriptingAssembliesCollectionProviderWindows>().
+             builder.RegisterType<ScriptingAssembliesCollectionProvider>().
                  As<IAdditionalScriptingAssembliesCollectionProvider>().
                  SingleInstance();
          }

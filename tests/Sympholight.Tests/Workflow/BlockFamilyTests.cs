@@ -11,7 +11,6 @@ using SympholightCore.Workflow.Blocks.Data;
 using SympholightCore.Workflow.Blocks.Misc;
 using SympholightCore.Workflow.Blocks.Misc.Engine;
 using SympholightCore.Workflow.Blocks.Misc.Model;
-using SympholightCore.Workflow.Blocks.Runtime;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
@@ -136,7 +135,7 @@ namespace Sympholight.Tests.Workflow
             design.RegisterBlockFactory(CustomMathBlockFactory.Instance);
             runtime.RegisterBlockFactory(SympholightCore.Workflow.Blocks.Math.Runtime.CustomMathBlockFactory.Instance);
             design.RegisterBlockFactory(new A.TimeTriggerDesignTimeBlockFactory(clock));
-            runtime.RegisterBlockFactory(new TimeTriggerBlockFactory(clock));
+            runtime.RegisterBlockFactory(new A.RuntimeTimeTriggerBlockFactory(clock));
             design.RegisterBlockFactory(new SympholightCore.Workflow.FactoryImpl.TimeConditionBlockFactory(clock));
             runtime.RegisterBlockFactory(new TimeConditionRuntimeBlockFactory(clock));
             design.RegisterBlockFactory(new TimeFadeBlockFactory());

@@ -1944,7 +1944,7 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.SubroutineRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.TriggerNotificationRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Engine.TimeSpanDetectorRuntimeBlockFactory(DateTimeProvider));
-			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Runtime.TimeTriggerBlockFactory(DateTimeProvider));
+			RuntimeWorkflowModel.RegisterBlockFactory(new A.RuntimeTimeTriggerBlockFactory(DateTimeProvider));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Engine.TimeConditionRuntimeBlockFactory(DateTimeProvider));
 			RuntimeWorkflowModel.RegisterBlockFactory(A.AndGateRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Runtime.CustomMathBlockFactory.Instance);

@@ -3,7 +3,6 @@
 // itself is not part of this tree.
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Linq;
 using Torverex.Devices.Arrangement;
 
@@ -12,65 +11,16 @@ namespace Torverex.OldRenderEngine.Repository
     /// <summary>
     /// Follows the layouts of the layout model into the new engine's repository.
     /// </summary>
-    public sealed class LayoutRepositoryLayoutModelObserver
+    public sealed class LayoutRepositoryLayoutModelObserver : LayoutModelRepositoryObserver
     {
-        private readonly LayoutModel _layoutModel;
-        private readonly HashSet<Guid> _ids = new HashSet<Guid>();
-
         public LayoutRepositoryLayoutModelObserver(LayoutModel layoutModel)
+            : base(layoutModel)
         {
-            _layoutModel = layoutModel;
         }
 
-        public bool IsActive { get; private set; }
-
-        /// <summary>
-        /// The ids of the layouts the repository holds.
-        /// </summary>
-        public IReadOnlyCollection<Guid> Ids
+        protected override IEnumerable<Guid> ReadIds(LayoutModel layoutModel)
         {
-            get { lock (_ids) { return _ids.ToArray(); } }
-        }
-
-        public void Activate()
-        {
-            if (IsActive)
-            {
-                return;
-            }
-            IsActive = true;
-            _layoutModel.LayoutGroupsListChanged += OnChanged;
-            ((INotifyCollectionChanged)_layoutModel.Layouts).CollectionChanged += OnChanged;
-            Refresh();
-        }
-
-        public void Deactivate()
-        {
-            if (!IsActive)
-            {
-                return;
-            }
-            IsActive = false;
-            _layoutModel.LayoutGroupsListChanged -= OnChanged;
-            ((INotifyCollectionChanged)_layoutModel.Layouts).CollectionChanged -= OnChanged;
-            lock (_ids)
-            {
-                _ids.Clear();
-            }
-        }
-
-        private void OnChanged(object sender, NotifyCollectionChangedEventArgs e)
-        {
-            Refresh();
-        }
-
-        private void Refresh()
-        {
-            lock (_ids)
-            {
-                _ids.Clear();
-                _ids.UnionWith(_layoutModel.Layouts.Select(l => l.ID));
-            }
+            return layoutModel.Layouts.Select(l => l.ID);
         }
     }
 }
