@@ -31,6 +31,7 @@ namespace Sympholight.Tests.Cooperation
     /// instances manager when the show is loaded (cooperation model, its reader, writer and
     /// observer registered on the show file manager).
     /// </summary>
+    [Collection(Workflow.WorkflowEngineCollection.Name)]
     public sealed class CooperationShowTests : IDisposable
     {
         private readonly string root = Path.Combine(Path.GetTempPath(), "SympholightCooperationShow" + Guid.NewGuid().ToString("N"));

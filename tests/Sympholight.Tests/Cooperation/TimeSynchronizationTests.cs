@@ -41,7 +41,7 @@ namespace Sympholight.Tests.Cooperation
     /// address of a veth adapter of this machine (addresses from Devices/standin-network.settings):
     /// they find each other over ENet and one takes over the other's engine start time.
     /// </summary>
-    [Collection(nameof(StandInNetwork))]
+    [Collection(Workflow.WorkflowEngineCollection.Name)]
     public sealed class TimeSynchronizationTests : IDisposable
     {
         private static int counter;

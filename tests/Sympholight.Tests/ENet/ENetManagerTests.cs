@@ -54,7 +54,7 @@ namespace Sympholight.Tests.ENet
     /// The program's ENet manager on this machine's side of a stand-in network: it opens its
     /// port on the adapter address and finds the stand-in controller.
     /// </summary>
-    [Collection(nameof(StandInNetwork))]
+    [Collection(Workflow.WorkflowEngineCollection.Name)]
     public sealed class ENetManagerTests : IDisposable
     {
         private readonly string root = Path.Combine(Path.GetTempPath(), "SympholightENet" + Guid.NewGuid().ToString("N"));

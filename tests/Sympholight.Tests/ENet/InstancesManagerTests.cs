@@ -41,6 +41,7 @@ namespace Sympholight.Tests.ENet
     /// The instances manager pairs another Sympholight instance found on the network with its
     /// entry in the show (the cooperation device with its instance id as hardware id).
     /// </summary>
+    [Collection(Workflow.WorkflowEngineCollection.Name)]
     public sealed class InstancesManagerTests : IDisposable
     {
         private readonly string root = Path.Combine(Path.GetTempPath(), "SympholightInstances" + Guid.NewGuid().ToString("N"));

@@ -35,6 +35,7 @@ namespace Sympholight.Tests.ShowManagement
     /// The workflow model updaters registered with the ShowFileManager as CoreLifetimeManager
     /// registers them, and applied by the ShowFileManager's own update chain.
     /// </summary>
+    [Collection(Workflow.WorkflowEngineCollection.Name)]
     public sealed class WorkflowModelUpdaterTests : IDisposable
     {
         private readonly string root = Path.Combine(Path.GetTempPath(), "SympholightWorkflowUpdate" + Guid.NewGuid().ToString("N"));

@@ -56,6 +56,7 @@ namespace Sympholight.Tests.Shows
     /// The show file through the real ShowFileManager, with the models, readers and writers
     /// registered as CoreLifetimeManager registers them.
     /// </summary>
+    [Collection(Workflow.WorkflowEngineCollection.Name)]
     public sealed class ShowFileManagerTests : IDisposable
     {
         /// <summary>

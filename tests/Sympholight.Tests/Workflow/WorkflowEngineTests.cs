@@ -17,7 +17,8 @@ namespace Sympholight.Tests.Workflow
     [CollectionDefinition(Name, DisableParallelization = true)]
     public class WorkflowEngineCollection
     {
-        // The engine resolves its timer from the program's container, which is static.
+        // The program's container is static (the engine resolves its timer from it): the tests
+        // that build it run here, one at a time.
         public const string Name = "Workflow engine";
     }
 
