@@ -158,15 +158,19 @@ namespace Torverex.Sympholight.EDmx
 				device = _devices.FirstOrDefault(d => d.UnicastIp == ip && d.BindIndex == bindIndex);
 				added = device == null;
 				if (added)
-				{
 					device = new ArtNetDeviceSympholight(ip, bindIndex, (data, to) => client.Send(data, data.Length, to));
-					_devices = new List<ArtNetDeviceSympholight>(_devices) { device };
-				}
 
 				_lastSeen[device] = DateTime.UtcNow;
 			}
 
 			var changed = device.Update(reply);
+			// a new node joins the list once it holds what its reply says
+			if (added)
+			{
+				lock (_sync)
+					_devices = new List<ArtNetDeviceSympholight>(_devices) { device };
+			}
+
 			if (added || changed)
 				DeviceListChanged?.Invoke(this, EventArgs.Empty);
 		}
