@@ -3,7 +3,8 @@
 // mute, un-mute) and GET/SET of labels and DMX start address; DALI ballasts on the DALI lines
 // take arc power levels and answer queries; Modbus slaves on the serial ports answer register
 // reads (RTU, functions 3, 4 and 6). The controller answers every RDM and DALI request with what
-// its line received: an answer, nothing, or a collision when several devices answered.
+// its line received: an answer, nothing, or a collision when several devices answered. Input
+// devices on the DALI lines send event messages (SendDaliInputEvent), passed on unasked.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -94,6 +95,33 @@ namespace ENetControllerStandIn
         public IReadOnlyList<ReceivedDaliFrame> DaliFrames
         {
             get { lock (_sync) return _daliFrames.ToArray(); }
+        }
+
+        /// <summary>
+        /// An input device on a DALI line (a push button, an occupancy sensor, ...) sends an event
+        /// message: the 24-bit forward frame naming the device by its short address and the instance
+        /// by its type, and the 10 bits of event information. The controller passes it on to the
+        /// program that last asked who is there; false when none has asked yet.
+        /// </summary>
+        public bool SendDaliInputEvent(int line, byte shortAddress, byte instanceType, ushort eventInfo)
+        {
+            var requester = _requester;
+            if (requester == null)
+                return false;
+
+            var frame = new[] { (byte) ((shortAddress & 0x3F) << 1), (byte) ((instanceType & 0x1F) << 2 | (eventInfo >> 8 & 0x03)), (byte) eventInfo };
+            Reply(requester, LayerDali, DaliFrame, w =>
+            {
+                w.Write(new byte[6]); // target: the program
+                w.Write((byte) line);
+                w.Write((byte) 24);
+                w.Write((byte) 0);    // send twice
+                w.Write((byte) 0);    // priority
+                w.Write(StatusAnswer);
+                w.Write((byte) frame.Length);
+                w.Write(frame);
+            });
+            return true;
         }
 
         private void HandleLine(ushort layer1, ushort layer2, BinaryReader reader, IPEndPoint sender)

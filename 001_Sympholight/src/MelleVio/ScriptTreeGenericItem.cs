@@ -3,7 +3,7 @@ namespace MelleVio
     using System.Collections.ObjectModel;
     using System.ComponentModel;
     using System.Runtime.CompilerServices;
-    using Annotations;
+    using Sympholight.Annotations;
 
     /// <summary>
     /// Node of the script tree; the label raises PropertyChanged so bindings refresh when it is

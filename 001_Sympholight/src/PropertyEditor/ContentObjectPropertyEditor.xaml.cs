@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -135,7 +136,7 @@ namespace Sympholight.PropertyEditor
                 _dataFactory.SetMainSubject(null);
                 PropGrid.SelectedObject = null;
                 _dataFactory.SetMainSubjects(value);
-                PropGrid.SelectedObjects = value;
+                PropGrid.SelectedObjects = value as IList ?? value?.Cast<object>().ToList();
             }
         }
 

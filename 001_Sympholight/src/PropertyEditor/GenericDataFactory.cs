@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using ActiproSoftware.Windows.Controls.PropertyGrid.Primitives;
+using ActiproSoftware.Windows.Controls.PropertyGrid;
 using Sympholight.PropertyEditor.SystemModel;
 
 namespace Sympholight.PropertyEditor

@@ -1,3 +1,5 @@
+using Sympholight.Timeline.View;
+
 namespace Sympholight.Timeline
 {
     /// <summary>

@@ -1,3 +1,4 @@
+using Sympholight.Timeline.View;
 using Sympholight.Timeline.Control;
 
 namespace Sympholight.Timeline

@@ -34,7 +34,7 @@ internal sealed class BitArrayBlockDataType : ZEM<BitArray>
     public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor description)
     {
         SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor<BitArray, BitArray> obj = (SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor<BitArray, BitArray>)description;
-        return new HFM(obj, owner, obj.InitialValue);
+        return new BitArrayDesignTimeBlockProperty(obj, owner, obj.InitialValue);
     }
 
     /// <summary>
@@ -59,7 +59,7 @@ internal sealed class BitArrayBlockDataType : ZEM<BitArray>
     public override RuntimeBlockProperty CreateRuntimeInstance(RuntimeBlock owner, SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor description)
     {
         SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor<BitArray, BitArray> blockPropertyDescriptor = (SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor<BitArray, BitArray>)description;
-        return new JEM(owner, blockPropertyDescriptor, blockPropertyDescriptor.InitialValue);
+        return new SympholightCore.Workflow.Model.JobCodeRuntimeBlockProperty(owner, blockPropertyDescriptor, blockPropertyDescriptor.InitialValue);
     }
 
     /// <summary>

@@ -23,7 +23,7 @@ namespace A
         /// </summary>
         private readonly Dictionary<SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor, List<Torverex.Base.Data.ValueDescriptionPair>> _comboboxValues = new Dictionary<SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor, List<Torverex.Base.Data.ValueDescriptionPair>>();
 
-        public PersistentRdmCommandBlock(SympholightCore.Workflow.Model.IDesignTimeWorkflowModel model, double x, double y, Guid parentId, Guid pageId, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid id, Torverex.Contracts.Internal.RdmCommand.IRdmCommandTemplateLibraryManager libraryManager) : base(model, DTM.ru, x, y, parentId, pageId, scheduleMode, id, OPS.K(46550))
+        public PersistentRdmCommandBlock(SympholightCore.Workflow.Model.IDesignTimeWorkflowModel model, double x, double y, Guid parentId, Guid pageId, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid id, Torverex.Contracts.Internal.RdmCommand.IRdmCommandTemplateLibraryManager libraryManager) : base(model, SympholightCore.Workflow.Blocks.Rdm.PersistentCommand.RdmPersistentCommandBlockDescriptors.ManufacturedBlockType, x, y, parentId, pageId, scheduleMode, id, OPS.K(46550))
         {
             _libraryManager = libraryManager;
             // The flag is set before the libraries are loaded so that it is already in place when
@@ -40,17 +40,17 @@ namespace A
             // Choosing a library refills the command list. Choosing a command rebuilds the inputs.
             // Setting the command value inside FillCommands raises a property change that comes
             // back here.
-            if (property.Descriptor == DTM.rv)
+            if (property.Descriptor == SympholightCore.Workflow.Blocks.Rdm.PersistentCommand.RdmPersistentCommandBlockDescriptors.CommandLibraryDescriptor)
             {
                 OnLibraryChanged(
-                    (OVM<Torverex.Base.Data.GuidDescriptionPair>)(object)property);
+                    (JNX<Torverex.Base.Data.GuidDescriptionPair>)(object)property);
             }
             else
             {
-                if (property.Descriptor == DTM.rw)
+                if (property.Descriptor == SympholightCore.Workflow.Blocks.Rdm.PersistentCommand.RdmPersistentCommandBlockDescriptors.CommandDescriptor)
                 {
                     OnCommandChanged(
-                        (OVM<
+                        (JNX<
                             Torverex.Base.Data.GuidDescriptionPair>)(object)property);
                 }
             }
@@ -59,7 +59,7 @@ namespace A
         protected override void OnInterchangeableInputTypeChanged(SympholightCore.Workflow.Model.IDesignTimeInterchangeableInput interchangeableInput, SympholightCore.Workflow.Model.IInterchangeableInputContent oldContent)
         {
             base.OnInterchangeableInputTypeChanged(interchangeableInput, oldContent);
-            if (interchangeableInput.CurrentContentType == InterchangeableContentType.Data)
+            if (interchangeableInput.CurrentContentType == InterchangeableInputType.Property)
             {
                 SympholightCore.Workflow.Model.DesignTimeBlockProperty property = (SympholightCore.Workflow.Model.DesignTimeBlockProperty)(object)interchangeableInput.CurrentContent;
                 // This repeats the pick-list setup from BuildCommandInputs. It runs because
@@ -73,20 +73,20 @@ namespace A
                     // The descriptor decides which of the two pair types the content is. Ushort
                     // and byte comboboxes give index pairs, and string comboboxes give string
                     // pairs, so the matching cast of the stored values succeeds.
-                    OVM<Torverex.Base.Data.IndexDescriptionPair> indexProperty = property as OVM<Torverex.Base.Data.IndexDescriptionPair>;
+                    JNX<Torverex.Base.Data.IndexDescriptionPair> indexProperty = property as JNX<Torverex.Base.Data.IndexDescriptionPair>;
                     if (indexProperty != null)
                     {
-                        indexProperty.D(
+                        indexProperty.UpdateAvailableValues(
                             values.Cast<Torverex.Base.Data.IndexDescriptionPair>()
                                 .ToList());
                     }
                     else
                     {
-                        OVM<Torverex.Base.Data.StringDescriptionPair> stringProperty = property
-                            as OVM<Torverex.Base.Data.StringDescriptionPair>;
+                        JNX<Torverex.Base.Data.StringDescriptionPair> stringProperty = property
+                            as JNX<Torverex.Base.Data.StringDescriptionPair>;
                         if (stringProperty != null)
                         {
-                            stringProperty.D(
+                            stringProperty.UpdateAvailableValues(
                                 values.Cast<Torverex.Base.Data.StringDescriptionPair>()
                                     .ToList());
                         }
@@ -101,7 +101,7 @@ namespace A
         }
 
         private void OnLibraryChanged(
-            OVM<Torverex.Base.Data.GuidDescriptionPair> libraryProperty)
+            JNX<Torverex.Base.Data.GuidDescriptionPair> libraryProperty)
         {
             // A cleared selection is replaced with the first available entry. Setting Value raises
             // this handler again, this time with a value, which then runs the else branch. An
@@ -129,7 +129,7 @@ namespace A
         }
 
         private void OnCommandChanged(
-            OVM<Torverex.Base.Data.GuidDescriptionPair> commandProperty)
+            JNX<Torverex.Base.Data.GuidDescriptionPair> commandProperty)
         {
             // As with the library, a cleared command falls back to the first entry, and the change
             // comes back through OnPropertyChanged.
@@ -145,7 +145,7 @@ namespace A
                 // assumes a library is already selected whenever a command is chosen.
                 Guid libraryId =
                     GetPropertyValue<Torverex.Base.Data.GuidDescriptionPair, Torverex.Base
-                            .Data.GuidDescriptionPair>(DTM.rv)
+                            .Data.GuidDescriptionPair>(SympholightCore.Workflow.Blocks.Rdm.PersistentCommand.RdmPersistentCommandBlockDescriptors.CommandLibraryDescriptor)
                         .Id;
                 Guid commandId = commandProperty.Value.Id;
                 BuildCommandInputs(libraryId, commandId);
@@ -191,17 +191,17 @@ namespace A
                 for (int index = 0; index < properties.Count; index++)
                 {
                     inputs.AddRange(
-                        CreateDesignTimeInterchangableInputs(
+                        CreateDesignTimeInterchangableInputs(new[] {
                             new SympholightCore.Workflow.Model.Descriptors.InterchangeableInputDescriptor(
                                 ports[index], properties[index],
-                                SympholightCore.Workflow.Model.InterchangeableInputType.Property)));
+                                SympholightCore.Workflow.Model.InterchangeableInputType.Property) }));
                     // CreateDesignTimeInterchangableInputs may return more than one input. The
                     // input taken here is the last one added, which is assumed to belong to
                     // properties[index].
                     SympholightCore.Workflow.Model.IDesignTimeInterchangeableInput input = inputs.Last();
                     // Pick lists apply only while the input shows its property; when it is
                     // switched to port mode there is no editable value to restrict.
-                    if (input.CurrentContentType == InterchangeableContentType.Data &&
+                    if (input.CurrentContentType == InterchangeableInputType.Property &&
                         _comboboxValues.TryGetValue(properties[index], out List<Torverex.Base.Data.ValueDescriptionPair> values))
                     {
                         var property =
@@ -212,21 +212,21 @@ namespace A
                         {
                             property.CanEditText = false;
                             property.CanUnsetValue = false;
-                            OVM<Torverex.Base.Data.IndexDescriptionPair> indexProperty = property
-                                as OVM<Torverex.Base.Data.IndexDescriptionPair>;
+                            JNX<Torverex.Base.Data.IndexDescriptionPair> indexProperty = property
+                                as JNX<Torverex.Base.Data.IndexDescriptionPair>;
                             if (indexProperty != null)
                             {
-                                indexProperty.D(
+                                indexProperty.UpdateAvailableValues(
                                     values.Cast<Torverex.Base.Data.IndexDescriptionPair>()
                                         .ToList());
                             }
                             else
                             {
-                                OVM<Torverex.Base.Data.StringDescriptionPair> stringProperty = property
-                                    as OVM<Torverex.Base.Data.StringDescriptionPair>;
+                                JNX<Torverex.Base.Data.StringDescriptionPair> stringProperty = property
+                                    as JNX<Torverex.Base.Data.StringDescriptionPair>;
                                 if (stringProperty != null)
                                 {
-                                    stringProperty.D(
+                                    stringProperty.UpdateAvailableValues(
                                         values.Cast<Torverex.Base.Data.StringDescriptionPair>()
                                             .ToList());
                                 }
@@ -268,7 +268,7 @@ namespace A
                         new Torverex.Base.Data.StringDescriptionPair(typedEntry.Value as string, typedEntry.DisplayName);
                     // The default is the entry whose value matches combobox.Default. If several
                     // entries match, the last one wins.
-                    if (stringPair.Value == combobox.Default as string)
+                    if (stringPair.Id == combobox.Default as string)
                     {
                         defaultValue = stringPair;
                     }
@@ -387,7 +387,7 @@ namespace A
         {
             // Property names are numbered from 1 by the count of properties already added, so they
             // stay unique within one command. A skipped item does not use up a number.
-            string name = DTM.K(OPS.K(46539), properties.Count + 1);
+            string name = SympholightCore.Workflow.Blocks.Rdm.PersistentCommand.RdmPersistentCommandBlockDescriptors.PropertyId(OPS.K(46539), properties.Count + 1);
             string displayName = item.DisplayName;
             var description = item.Description;
             // The count before adding lets the return value detect an item that matched a type but
@@ -593,14 +593,14 @@ namespace A
                 libraries.Add(new Torverex.Base.Data.GuidDescriptionPair(library.Id, library.DisplayName));
             }
 
-            OVM<Torverex.Base.Data.GuidDescriptionPair> libraryProperty =
+            JNX<Torverex.Base.Data.GuidDescriptionPair> libraryProperty =
                 GetProperty<Torverex.Base.Data.GuidDescriptionPair, Torverex.Base.Data.GuidDescriptionPair>(
-                    DTM.rv) as OVM<Torverex.Base.Data.GuidDescriptionPair>;
+                    SympholightCore.Workflow.Blocks.Rdm.PersistentCommand.RdmPersistentCommandBlockDescriptors.CommandLibraryDescriptor) as JNX<Torverex.Base.Data.GuidDescriptionPair>;
             if (libraryProperty != null)
             {
                 libraryProperty.CanUnsetValue = false;
                 libraryProperty.CanEditText = false;
-                libraryProperty.D(libraries);
+                libraryProperty.UpdateAvailableValues(libraries);
                 if (libraryProperty.Value == null)
                 {
                     // An empty library list makes First throw when the fixed id is not present
@@ -622,14 +622,14 @@ namespace A
                 commands.Add(new Torverex.Base.Data.GuidDescriptionPair(command.Id, command.DisplayName));
             }
 
-            OVM<Torverex.Base.Data.GuidDescriptionPair> commandProperty =
+            JNX<Torverex.Base.Data.GuidDescriptionPair> commandProperty =
                 GetProperty<Torverex.Base.Data.GuidDescriptionPair, Torverex.Base.Data.GuidDescriptionPair>(
-                    DTM.rw) as OVM<Torverex.Base.Data.GuidDescriptionPair>;
+                    SympholightCore.Workflow.Blocks.Rdm.PersistentCommand.RdmPersistentCommandBlockDescriptors.CommandDescriptor) as JNX<Torverex.Base.Data.GuidDescriptionPair>;
             if (commandProperty != null)
             {
                 commandProperty.CanUnsetValue = false;
                 commandProperty.CanEditText = false;
-                commandProperty.D(commands);
+                commandProperty.UpdateAvailableValues(commands);
                 // This assumes the library has at least one command, because First throws on an
                 // empty list.
                 commandProperty.Value = commands.First();

@@ -1,6 +1,5 @@
 using Torverex.Contracts.Internal.RdmCommand;
 using SympholightCore.Workflow.Model;
-using SympholightCore.Workflow.Model.Design;
 using System;
 
 namespace A
@@ -14,7 +13,7 @@ namespace A
     private readonly IRdmCommandTemplateLibraryManager templateLibraryManager;
 
     public RdmSenderBlockFactory(IRdmCommandTemplateLibraryManager templateLibraryManager)
-      : base(UOE.wa, RdmSenderBlockFactory.Hierarchy)
+      : base(SympholightCore.Workflow.Blocks.Rdm.PersistentCommand.RdmPersistentCommandBlockDescriptors.ManufacturedBlockType, RdmSenderBlockFactory.Hierarchy)
     {
       this.templateLibraryManager = templateLibraryManager;
     }
@@ -34,7 +33,7 @@ namespace A
       WorkflowScheduleModes scheduleMode,
       Guid groupId)
     {
-      return new DOE(workflowModel, x, y, id, parentId, scheduleMode, groupId, this.templateLibraryManager);
+      return new PersistentRdmCommandBlock(workflowModel, x, y, id, parentId, scheduleMode, groupId, this.templateLibraryManager);
     }
   }
 }

@@ -77,5 +77,17 @@ namespace SympholightCore
         /// Logger for messages meant for the user.
         /// </summary>
         public const string NotifyLogger = "Notify";
+
+        /// <summary>
+        /// What an ActionPad button writes into its GoToSpecialPage property for the page the pad
+        /// shows next (previous, home, jump, clear); DEFAULT_PAGE separates the pad's name from the
+        /// page number in GoToPage. The browser page that reads them is not in this source tree,
+        /// so these values are this tree's own.
+        /// </summary>
+        public const string SPEICAL_PAGE_DEFAULT_PREV = "prev";
+        public const string SPEICAL_PAGE_DEFAULT_HOME = "home";
+        public const string SPEICAL_PAGE_JUMP = "jump";
+        public const string SPEICAL_PAGE_DEFAULT_CLEAR = "clear";
+        public const string SPEICAL_PAGE_DEFAULT_PAGE = SEPARATOR;
     }
 }

@@ -120,12 +120,17 @@ namespace Sympholight.Tests.Cooperation
             /// </summary>
             internal void AddFoundInstanceToShow()
             {
+                FoundInstance().IsShowElement = true;
+            }
+
+            internal ManagedCooperationDevice FoundInstance()
+            {
                 var watch = Stopwatch.StartNew();
                 ManagedCooperationDevice found;
                 while ((found = Instances.GetSympholightInstances().FirstOrDefault(i => !i.IsSelf && i.IsOnline)) == null && watch.ElapsedMilliseconds < 10000)
                     Thread.Sleep(100);
                 Assert.True(found != null, "the other instance was not found on ENet");
-                found.IsShowElement = true;
+                return found;
             }
 
             internal void Enable(IPAddress own)
@@ -145,8 +150,10 @@ namespace Sympholight.Tests.Cooperation
             }
         }
 
-        [Fact]
-        public void OneInstanceBecomesTheTimeMasterAndTheOtherTakesOverItsEngineStart()
+        /// <summary>
+        /// Two addresses of this process's own /24 on the veth adapter, which is then up.
+        /// </summary>
+        private Func<int, IPAddress> SetUpAddresses()
         {
             var settings = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices", "standin-network.settings"))
                 .Where(l => l.StartsWith("subnetRange=")).Select(l => l.Substring("subnetRange=".Length).Trim()).Single();
@@ -160,7 +167,13 @@ namespace Sympholight.Tests.Cooperation
             Ip($"link set {adapter} up");
             Ip($"link set sltl{adapter.Substring(4)} up");
             Thread.Sleep(200);
+            return address;
+        }
 
+        [Fact]
+        public void OneInstanceBecomesTheTimeMasterAndTheOtherTakesOverItsEngineStart()
+        {
+            var address = SetUpAddresses();
             using (var first = new Instance(Path.Combine(root, "first")))
             using (var second = new Instance(Path.Combine(root, "second")))
             {
@@ -187,6 +200,29 @@ namespace Sympholight.Tests.Cooperation
                 Assert.Equal(masterStart, master.Engine.StartTime);
                 // t0 of the master, less half a round trip on this machine.
                 Assert.InRange(follower.Engine.StartTime, masterStart - 50000, masterStart + 50000);
+            }
+        }
+
+        [Fact]
+        public void EachInstanceLearnsTheOtherFromTheKnownInstancesExchange()
+        {
+            var address = SetUpAddresses();
+            using (var first = new Instance(Path.Combine(root, "first")))
+            using (var second = new Instance(Path.Combine(root, "second")))
+            {
+                first.Enable(address(1));
+                second.Enable(address(2));
+                // Both are added at once: each asks the other once, on the other's next device info.
+                var foundByFirst = first.FoundInstance();
+                var foundBySecond = second.FoundInstance();
+                foundByFirst.IsShowElement = true;
+                foundBySecond.IsShowElement = true;
+
+                Func<Instance, Guid[]> known = i => i.Cooperation.CooperationManagement.DistributionProvider.DistributedInstanceUids.ToArray();
+                SpinWait.SpinUntil(() => known(first).Length > 0 && known(second).Length > 0, 20000);
+
+                Assert.Equal(new[] { second.Configuration.InstanceId }, known(first));
+                Assert.Equal(new[] { first.Configuration.InstanceId }, known(second));
             }
         }
     }

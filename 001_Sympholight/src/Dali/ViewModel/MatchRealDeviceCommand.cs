@@ -21,7 +21,7 @@ namespace Sympholight.Dali.ViewModel
             ExternalDaliManager extDaliManger,
             ISystemDevice systemDevice,
             ILiveDaliDevice liveDaliDevice)
-            : base(extDaliManger, Guid.Empty, DaliProtocolType.Dali1, 255, 255)
+            : base(extDaliManger, Guid.Empty, DaliProtocolType.None, 255, 255)
         {
             _systemDevice = systemDevice;
             _liveDaliDevice = liveDaliDevice;

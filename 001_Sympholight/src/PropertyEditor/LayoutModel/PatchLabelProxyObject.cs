@@ -1,5 +1,6 @@
 using System;
 using Torverex.Contracts.Internal.EventArgs;
+using Torverex.Base.Data.Arrangement;
 using Torverex.Devices.Arrangement;
 using Torverex.Scripting.Compatibility;
 using Sympholight.Common.Utils;

@@ -117,7 +117,7 @@ namespace Sympholight.Timeline.View
  /// Gets the drawing.
  /// </summary>
  /// <returns>The UiElement to draw.</returns>
- internal override UIElement GetDrawing()
+ internal override UIElement GetTriangle()
  {
  // Drawing is built once and cached until the caption or brush changes.
  if (_drawing == null)
@@ -125,8 +125,8 @@ namespace Sympholight.Timeline.View
  Canvas c = new Canvas();
 
  Rectangle rect = new Rectangle();
- rect.Width = StopPosition._maxWidth * 2;
- rect.Height = StopPosition._height;
+ rect.Width = StopPosition.LineWidth * 2;
+ rect.Height = StopPosition.CursorSize;
  // Alpha 128 of 255 makes the band about half transparent in the brush colour.
  rect.Fill = new SolidColorBrush(Color.FromArgb(128, _brush.Color.R, _brush.Color.G, _brush.Color.B));
  rect.Stroke = _brush;

@@ -8,7 +8,7 @@ namespace SympholightCore.ActionPad
 	/// runtime content they run in, and the working folder their files are unpacked to (the one
 	/// WebTouch serves "/webtouch/objectmedia" from). The action triggers and the editor's
 	/// control factories are given the library. The runtime content gets the factories of the
-	/// pads, their tabs and the image, frame, slider, page information and label controls from
+	/// pads, their tabs and the image, frame, slider, page information, color picker and label controls from
 	/// it, so that the show's pads run (and WebTouch finds them).
 	/// </summary>
 	public sealed class ActionPadLibrary
@@ -33,6 +33,8 @@ namespace SympholightCore.ActionPad
 			runTimeContent.Register(ApIFrameFactory.Default);
 			runTimeContent.Register(A.NLS.K);
 			runTimeContent.Register(A.FLS.K);
+			runTimeContent.Register(ApColorPickerFactory.K);
+			runTimeContent.Register(ApColorPickerWheelFactory.K);
 			// The label's runtime object resolves no tab pages, so it needs no handler.
 			runTimeContent.Register(Torverex.Content.ActionPad.Controls.LabelControlFactory.GetInstance(null));
 		}

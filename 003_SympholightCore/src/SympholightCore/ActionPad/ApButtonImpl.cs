@@ -12,6 +12,8 @@ using Torverex.Contracts.Internal.ShowManagement.Persistence;
 
 namespace SympholightCore.ActionPad
 {
+    using ContentModel = Torverex.Content.ActionPad.Controls.ContentModel;
+
     /// <summary>
     /// Provides all run-time properties, methods, and events for the ApButton control.
     /// </summary>

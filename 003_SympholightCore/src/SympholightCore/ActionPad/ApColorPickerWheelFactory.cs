@@ -20,7 +20,7 @@ namespace SympholightCore.ActionPad
 
         public override RuntimeContentObject CreateInstance(RuntimeContent owner, Guid id, object designTimeObjectIdentificator)
         {
-            return new ApWheelImpl(owner, ManufacturedType, id, designTimeObjectIdentificator);
+            return new ApColorPickerWheelImpl(owner, ManufacturedType, id, designTimeObjectIdentificator);
         }
     }
 

@@ -3,7 +3,7 @@ using Torverex.Content;
 using Torverex.Content.ActionPad;
 using Torverex.Content.ActionPad.Controls.ContentModel;
 using Torverex.Content.Model;
-using SympholightCore.ShowManagement.Persistence;
+using Torverex.Contracts.Internal.ShowManagement.Persistence;
 
 namespace SympholightCore.ActionPad {
 	/// <summary>
@@ -15,9 +15,9 @@ namespace SympholightCore.ActionPad {
 
 		private readonly IActionPadHandler actionPadHandler;
 
-		private readonly ShowFileManager showFileManager;
+		private readonly IShowFileManager showFileManager;
 
-		public ButtonObjectFactory(IActionPadHandler actionPadHandler, ShowFileManager showFileManager) : base(ApButton.Type)
+		public ButtonObjectFactory(IActionPadHandler actionPadHandler, IShowFileManager showFileManager) : base(ApButton.Type)
 		{
 			this.actionPadHandler = actionPadHandler;
 			this.showFileManager = showFileManager;
@@ -28,7 +28,7 @@ namespace SympholightCore.ActionPad {
         /// caller shares the handler and show-file manager passed first. Not locked, so two threads
         /// calling first at once can each build one.
         /// </summary>
-        public static ButtonObjectFactory GetInstance(IActionPadHandler actionPadHandler, ShowFileManager showFileManager)
+        public static ButtonObjectFactory GetInstance(IActionPadHandler actionPadHandler, IShowFileManager showFileManager)
         {
             if (ButtonObjectFactory.instance != null)
             {
@@ -41,7 +41,7 @@ namespace SympholightCore.ActionPad {
 		public override RuntimeContentObject CreateInstance(RuntimeContent owner, Guid id, object designTimeObjectIdentificator)
 		{
 			// Each button gets the shared handler and manager.
-			return new ButtonObject(owner, base.ManufacturedType, id, this.actionPadHandler, this.showFileManager, designTimeObjectIdentificator);
+			return new ApButtonImpl(owner, base.ManufacturedType, id, this.actionPadHandler, this.showFileManager, designTimeObjectIdentificator);
 		}
 	}
 }

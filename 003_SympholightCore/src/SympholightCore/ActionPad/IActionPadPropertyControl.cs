@@ -1,6 +1,6 @@
 using Torverex.Content.ActionPad.Controls.Data;
 
-namespace SympholightCore.ActionPad
+namespace Torverex.Content.ActionPad.Controls.ViewModel
 {
     public interface IActionPadPropertyControl
     {

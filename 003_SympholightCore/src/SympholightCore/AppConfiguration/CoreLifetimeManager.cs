@@ -1882,6 +1882,8 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Model.CustomMathBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Model.TimeFadeBlockFactory());
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Model.MultiDelayBlockModelFactory.Default);
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.ConverterBlockFactory.Instance);
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Model.SwitchCaseBlockFactory.SwitchCase);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.ContentSourcePreprocessorDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.ItemPreprocessorDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.ContentConverterDesignTimeBlockFactory.Instance);
@@ -1939,6 +1941,7 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Rdm.Observer.RdmObserverBlockFactory(RdmObserverBlockUpdaterManager, m_modelLifetimeManager.LayoutModel, SympholightRdmManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new RdmSenderRuntimeBlockFactory(m_rdmCommandBuilder, m_rdm));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Rdm.Engine.RdmCommandBuilderRuntimeBlockFactory(m_rdmCommandTemplateLibraryManager));
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Rdm.PersistentCommand.RdmPersistentCommandBlockFactory(m_rdmCommandTemplateLibraryManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.JumpDestinationRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.LogNotificationRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.SubroutineRuntimeBlockFactory.Instance);
@@ -1966,6 +1969,8 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.ItemPreprocessorRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.ContentConverterRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Render.SequenceControl.SequenceControlRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Outputs.SequenceRendererFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequence.SequenceControl.SequenceControlRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Engine.SequenceStopRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Engine.SequencePauseRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Engine.SequenceStatusRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
@@ -2001,6 +2006,9 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Engine.ContentQueryRuntimeBlockFactory(runtimeContent));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Engine.ContentUpdateRuntimeBlockFactory(runtimeContent));
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Engine.MergeWithConditionBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Engine.TypeConverterBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Engine.SwitchBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(new SympholightCore.Model.ScriptBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, m_modelLifetimeManager.ScriptModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Content.Engine.EffectPropertyRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Content.Engine.EffectParameterRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Content.Engine.SceneRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
@@ -2054,6 +2062,8 @@ namespace SympholightCore.AppConfiguration
 			engine.RuntimeContent.Register(NullPixelContentObject.Factory);
 			engine.RuntimeContent.Register(MediaImageActionTriggerFactory.Create(ActionPadLibrary, ShowFileManager));
 			engine.RuntimeContent.Register(MediaVideoActionTriggerFactory.Create(ActionPadLibrary, ShowFileManager));
+			engine.RuntimeContent.Register(SympholightCore.ActionPad.ButtonObjectFactory.GetInstance(null, ShowFileManager));
+			engine.RuntimeContent.Register(Torverex.Content.ActionPad.Controls.ContentModel.ApToggleButtonFactory.Instance(null, ShowFileManager));
 			engine.RuntimeContent.Register(JitterActionTriggerFactory.Instance);
 			engine.RuntimeContent.Register(ActionPadTriggerFactory.Create(ActionPadLibrary));
 			engine.RuntimeContent.Register(MediaImageActionFactory.Instance);

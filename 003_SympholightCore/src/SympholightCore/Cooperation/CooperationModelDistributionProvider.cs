@@ -157,12 +157,12 @@ namespace SympholightCore.Cooperation
         private void SendCooperationDeviceInfoRequest(LiveENet2InterfaceSympholight remoteDevice)
         {
             ENetSympholightKnownInstancesRequest message = ENet2MessageCreator.CreateENetSympholightKnownInstancesRequest(this.localInstanceUid, remoteDevice.Identifier);
-            (remoteDevice.Device as ConnectionlessReceivingLiveDevice)?.SendMessage(message);
+            (remoteDevice.Device as RemoteENet2Device)?.SendMessage(message, null);
         }
 
         private void OnENetDeviceInfoSympholightReceived(LiveENet2InterfaceSympholight sender, ENetDeviceInfoSympholight arguments)
         {
-            if (this.cooperationManager.OnDeviceSympholightReceived(sender, arguments))
+            if (this.cooperationManager.IsCoopObjectWithCurrentShowSaveId(sender, arguments))
             {
                 // Each instance id triggers only one known-instances request until Reset clears
                 // the pinged list.
@@ -213,10 +213,10 @@ namespace SympholightCore.Cooperation
             (
                 this.cooperationManager.InstanceUid,
                 senderDevice.Identifier,
-                this.cooperationManager.TimeSynchronization.TimeTransactionNumberProvider.GetNextTimeTransactionNumber(),
+                this.cooperationManager.TimeSynchronization.TimeTransactionNumberProvider.Next(),
                 HighResolutionCounter.MicrosValue
             );
-            (senderDevice.Device as ConnectionlessReceivingLiveDevice)?.SendMessage(message);
+            (senderDevice.Device as RemoteENet2Device)?.SendMessage(message, null);
         }
         private void OnENetSympholightKnownInstancesRequestReceived(LiveENet2InterfaceSympholight senderDevice)
         {
@@ -227,7 +227,7 @@ namespace SympholightCore.Cooperation
                 this.GetInstanceUidsAsArray()
             );
 
-            (senderDevice.Device as ConnectionlessReceivingLiveDevice)?.SendMessage(message);
+            (senderDevice.Device as RemoteENet2Device)?.SendMessage(message, null);
         }
 
         private Guid[] GetInstanceUidsAsArray()

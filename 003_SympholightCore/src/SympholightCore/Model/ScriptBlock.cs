@@ -68,7 +68,7 @@ namespace SympholightCore.Model
 
             if (property.Descriptor == ScriptDescriptors.Timeout)
             {
-                _Timeout = (int)((IntegerBlockProperty)property).Value;
+                _Timeout = (int)((Int64BlockProperty)property).Value;
             }
 				
         }
@@ -326,7 +326,7 @@ namespace SympholightCore.Model
                                     }
 
                                     TypeCode dest = _TypeCodeMapping[j];
-                                    TypeCode src = v != null ? Type.GetTypeCode(v.GetType()) : TypeCode.Empty;
+                                    TypeCode src = v != null ? System.Type.GetTypeCode(v.GetType()) : TypeCode.Empty;
                                     // Null, an instance of the parameter type, or a widening
                                     // conversion (see CanConvert) is passed through unchanged.
                                     // Anything else goes through Convert.ChangeType.
@@ -396,7 +396,7 @@ namespace SympholightCore.Model
                                         // parameter plus "_out". Parameters without such a port
                                         // are dropped.
                                         if (!(GetPort(paramType.Name + "_out") is RuntimeDataPort port)) continue;
-                                        TypeCode dest = Type.GetTypeCode(port.DataType.RuntimeValueType);
+                                        TypeCode dest = System.Type.GetTypeCode(port.DataType.RuntimeValueType);
                                         try
                                         {
                                             // Out and ref parameter types are by-ref, so the
@@ -418,8 +418,8 @@ namespace SympholightCore.Model
                                         if (GetPort("Return") is RuntimeDataPort returnPort)
                                         {
                                             if (returnPort.DataType.RuntimeValueType.IsAssignableFrom(method.ReturnType) ||
-                                                CanConvert(Type.GetTypeCode(method.ReturnType),
-                                                    Type.GetTypeCode(returnPort.DataType.RuntimeValueType)))
+                                                CanConvert(System.Type.GetTypeCode(method.ReturnType),
+                                                    System.Type.GetTypeCode(returnPort.DataType.RuntimeValueType)))
                                             {
                                                 returnPort.SetValueFromOwner(this, res);
                                             }
@@ -592,7 +592,7 @@ namespace SympholightCore.Model
         /// </summary>
         private TypeCode GetTypeCode(Type type)
         {
-            TypeCode code = Type.GetTypeCode(type);
+            TypeCode code = System.Type.GetTypeCode(type);
             if (code == TypeCode.Object)
             {
                 if (!_TypeMapping.TryGetValue(type.Name, out code))

@@ -31,6 +31,8 @@ namespace SympholightCore.Workflow
 
         private readonly IDevicesManager m_devicesManager;
 
+        private readonly object m_invokeLock = new object();
+
         #endregion Private Fields
 
         #region Public/Protected Constructors
@@ -208,9 +210,9 @@ namespace SympholightCore.Workflow
 
         #region Protected Methods
 
-        internal override void OnValidate()
+        protected override void OnInitialized()
         {
-            base.OnValidate();
+            base.OnInitialized();
 
             // Pushes the current value again on validation, even when it has not changed.
             this.m_outputPort?.SetValueFromOwner(this, this.m_outputPort.CurrentValue);
@@ -221,6 +223,18 @@ namespace SympholightCore.Workflow
         #endregion Internal Methods and Operators
 
         #region Private Methods
+
+        /// <summary>
+        /// Runs <paramref name="action"/> under the block's lock: device events and the scheduler
+        /// reach the block's state from different threads.
+        /// </summary>
+        protected void InvokeRequired(Action action)
+        {
+            lock (this.m_invokeLock)
+            {
+                action();
+            }
+        }
 
         /// <summary>
         /// Writes only on a real change, so repeated events with the same status do not

@@ -17,7 +17,8 @@ namespace Torverex.Dali
 	/// for its devices and the tasks set through TaskManageMode. The query task (scan) asks every
 	/// short address whether control gear is present (an answer or a collision means yes) and of
 	/// what device type, and reports the devices found and those no longer there; the addressing
-	/// tasks give short addresses to the gear.
+	/// tasks give short addresses to the gear. The event messages the input devices of the line
+	/// send reach it as input signals.
 	/// </summary>
 	public sealed class DaliLineEngine : IDaliLineEngine
 	{
@@ -40,6 +41,7 @@ namespace Torverex.Dali
 		private TaskManageType _taskManageMode;
 		private volatile bool _stopTask;
 		private byte? _lineNo;
+		private IDaliInterface _interface;
 
 		public DaliLineEngine(Guid id, DaliLineInputType lineInputType, TaskManageType taskManageMode)
 		{
@@ -54,7 +56,18 @@ namespace Torverex.Dali
 
 		public DaliLineInputType LineInputType { get; set; }
 
-		public IDaliInterface Interface { get; set; }
+		public IDaliInterface Interface
+		{
+			get => _interface;
+			set
+			{
+				if (_interface != null)
+					_interface.DaliFrameReceived -= OnDaliFrameReceived;
+				_interface = value;
+				if (_interface != null)
+					_interface.DaliFrameReceived += OnDaliFrameReceived;
+			}
+		}
 
 		public bool IsConnected => _lineNo != null && Interface != null;
 
@@ -84,7 +97,7 @@ namespace Torverex.Dali
 		public event EventHandler<bool> UnaddressedDevicesPresentChanged;
 
 		/// <summary>
-		/// Never raised: this engine polls the ballasts of its line, no input devices.
+		/// An event message of an input device of the line (see OnDaliFrameReceived).
 		/// </summary>
 		public event EventHandler<DaliInputSignalEventArgs> DeviceInputSignal;
 
@@ -553,6 +566,60 @@ namespace Torverex.Dali
 
 			daliInterface.SendDaliCommandFrame(DaliInterfaceCommandFrame.CreateToControllerFrame(lineNo.Value,
 				DaliInstantDeviceCommand.AddressByte(DaliAddressType.Short, shortAddress, true), opcode, 0, 16, sendTwice, (byte) DaliCommandPriority.Normal));
+		}
+
+		/// <summary>
+		/// An event message (IEC 62386-103) of an input device of this line: bit 23 and bit 16 clear
+		/// name the device by its short address (bits 22-17); bit 15 clear gives the instance type
+		/// in bits 14-10, set the instance number; bits 9-0 are the event information. Messages of
+		/// the group and instance addressing schemes name no device and are left out. The device
+		/// and its instances come from the configuration the line was given.
+		/// </summary>
+		private void OnDaliFrameReceived(object sender, IDaliCommandFrame frame)
+		{
+			var data = frame.Data;
+			if (!(frame is DaliInterfaceCommandFrame lineFrame) || lineFrame.LineNo != _lineNo || frame.BitCount != 24 || data.Length < 3
+				|| (data[0] & 0x81) != 0)
+				return;
+
+			var shortAddress = (byte) (data[0] >> 1);
+			var instanceField = (byte) ((data[1] >> 2) & 0x1F);
+			var eventInfo = (ushort) (((data[1] & 0x03) << 8) | data[2]);
+			var byInstanceNumber = (data[1] & 0x80) != 0;
+			// The device's own configuration (instance 255) lists its instances; an instance that is a
+			// system device of its own has a configuration under its instance number.
+			var config = FindInputConfig(shortAddress, 255);
+			byte instanceNo = byInstanceNumber ? instanceField : (byte) 0;
+			var instanceType = byInstanceNumber ? (byte) 32 : instanceField;
+			var instanceId = Guid.Empty;
+			if (config != null)
+			{
+				foreach (var instance in config.InputInstances)
+				{
+					if (byInstanceNumber ? instance.Key == instanceField : (byte) instance.Value.Item1 == instanceField)
+					{
+						instanceNo = instance.Key;
+						instanceType = (byte) instance.Value.Item1;
+						instanceId = instance.Value.Item2;
+						break;
+					}
+				}
+			}
+			var instanceConfig = FindInputConfig(shortAddress, instanceNo);
+			var deviceId = instanceConfig?.DeviceId ?? config?.DeviceId ?? Guid.Empty;
+
+			var signal = new DaliStdInputSignalEventArgs(Id, deviceId, DaliProtocolType.Input, shortAddress, instanceNo, instanceType, instanceId,
+				eventInfo, eventInfo, 0, 0x3FF, 10, DaliInputSignalEventArgs.PushValueType.None);
+			Enqueue(() => DeviceInputSignal?.Invoke(this, signal));
+		}
+
+		private DeviceConfig FindInputConfig(byte shortAddress, byte instanceNo)
+		{
+			DeviceConfig config;
+			lock (_configs)
+				if (!_configs.TryGetValue(DaliDevicesEventArgs.ToDeviceAddressKey(DaliProtocolType.Input, shortAddress, instanceNo), out config))
+					_configs.TryGetValue(DaliDevicesEventArgs.ToDeviceAddressKey(DaliProtocolType.DaliPoll, shortAddress, instanceNo), out config);
+			return config;
 		}
 
 		/// <summary>

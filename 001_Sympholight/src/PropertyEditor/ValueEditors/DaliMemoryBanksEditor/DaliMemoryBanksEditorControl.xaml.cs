@@ -38,7 +38,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.DaliMemoryBanksEditor
 		private void HandleEditScriptButtonClick(object sender, RoutedEventArgs e)
 		{
 			var scriptContent = DaliMemoryBanks.Content;
-			var daliMemoryBanksScriptDialog = new DaliMemoryBanksScriptDialog(scriptContent);
+			var daliMemoryBanksScriptDialog = new DaliMemoryBanksScriptDialog(scriptContent, false);
 			var dialogResult = daliMemoryBanksScriptDialog.ShowDialog();
 			// A cancelled or closed dialog leaves the current value untouched.
 			if (dialogResult != true)

@@ -3,6 +3,7 @@ using Torverex.Contracts;
 using System;
 using System.ComponentModel;
 using Sympholight.Timeline.View;
+using A;
 
 namespace Sympholight.Timeline.Control.TimelineVM
 {

@@ -10,6 +10,7 @@ using Torverex.Devices.ENet.Protocol;
 using SympholightCore.Cooperation;
 using SympholightCore.Cooperation.DataSynchronization.Persistence;
 using SympholightCore.Cooperation.Management;
+using SympholightCore.Cooperation.Management.Model.DataSynchronization;
 using SympholightCore.Cooperation.Model;
 
 namespace SympholightCore.Cooperation.CooperativeRendering

@@ -12,7 +12,8 @@ namespace SympholightCore.Cooperation.Management
     /// show that are online. Partners are named by their instance id (the cooperation device's
     /// HardwareId, the Identifier of the instance's live interface and the sender id of its
     /// messages); changes of the partner list are reported by these ids through
-    /// CooperationManagementChanged.
+    /// CooperationManagementChanged. The ids of all instances known across the network are kept
+    /// by the distribution provider, which exchanges them with each partner over ENet.
     /// </summary>
     internal class CooperationManagement : IDisposable
     {
@@ -24,7 +25,13 @@ namespace SympholightCore.Cooperation.Management
         internal CooperationManagement(CooperationManager cooperationManager)
         {
             _cooperationManager = cooperationManager;
+            DistributionProvider = new CooperationModelDistributionProvider(cooperationManager);
         }
+
+        /// <summary>
+        /// The instance ids known across the network (device infos and known-instances messages).
+        /// </summary>
+        internal CooperationModelDistributionProvider DistributionProvider { get; }
 
         /// <summary>
         /// Raised with the ids of the partners that were added (NewItems) or removed (OldItems).
@@ -87,14 +94,16 @@ namespace SympholightCore.Cooperation.Management
                 CooperationManagementChanged?.Invoke(this, new ListChangedEventArgs<Guid>(removed, null, ListAction.Remove));
             if (added.Count > 0)
                 CooperationManagementChanged?.Invoke(this, new ListChangedEventArgs<Guid>(null, added, ListAction.Add));
+            DistributionProvider.OnEnterpriseModelListChanged(sender, e);
         }
 
         /// <summary>
-        /// No cooperation management message is registered for this instance, so nothing arrives
-        /// here yet.
+        /// Device infos and known-instances messages (registered by the cooperation manager) go to
+        /// the distribution provider.
         /// </summary>
         internal void OnMessageReceived(LiveENet2InterfaceSympholight sender, IENet2Message message)
         {
+            DistributionProvider.OnENetMessageReceived(sender, message);
         }
 
         internal void Reset()
@@ -105,6 +114,7 @@ namespace SympholightCore.Cooperation.Management
                 removed = _partners.Select(p => p.HardwareId).ToArray();
                 _partners.Clear();
             }
+            DistributionProvider.Reset();
 
             if (removed.Length > 0)
                 CooperationManagementChanged?.Invoke(this, new ListChangedEventArgs<Guid>(removed, null, ListAction.Remove));
@@ -117,6 +127,7 @@ namespace SympholightCore.Cooperation.Management
             {
                 _partners.Clear();
             }
+            DistributionProvider.Dispose();
             _isDisposed = true;
         }
     }

@@ -332,7 +332,11 @@ namespace SympholightCore.Cooperation.Management
             DataSynchronization = new DataSynchronizationManagement(this);
             // The messages the time synchronization handles (TimeSynchronizationService.ProcessMessage).
             var timeSynchronizationTasks = new List<CooperationTask> { CooperationTask.TimeSynchronization };
-            RegisterCooperationTask(typeof(ENetDeviceInfoSympholight), timeSynchronizationTasks);
+            // Device infos also reach the cooperation management, which asks new partners for the
+            // instances they know.
+            RegisterCooperationTask(typeof(ENetDeviceInfoSympholight), new List<CooperationTask> { CooperationTask.TimeSynchronization, CooperationTask.CooperationManagement });
+            RegisterCooperationTask(typeof(ENetSympholightKnownInstancesRequest), new List<CooperationTask> { CooperationTask.CooperationManagement });
+            RegisterCooperationTask(typeof(ENetSympholightKnownInstancesResponse), new List<CooperationTask> { CooperationTask.CooperationManagement });
             RegisterCooperationTask(typeof(ENetSympholightSyncRequest), timeSynchronizationTasks);
             RegisterCooperationTask(typeof(ENetSympholightSyncResponse), timeSynchronizationTasks);
 

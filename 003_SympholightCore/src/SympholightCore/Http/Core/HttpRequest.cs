@@ -59,10 +59,35 @@ namespace SympholightCore.Http.Core
             get { return this.request.ContentType; }
         }
 
+        /// <summary>
+        /// The posted body. A body up to <see cref="KeptBodyLimit"/> bytes is kept, and each reader
+        /// gets it from its start: the admin UI's menu reads a posted form before its pages see the
+        /// request, and an upload page (a licence file, a certificate) then reads the same body.
+        /// </summary>
         public Stream InputStream
         {
-            get { return this.request.InputStream; }
+            get
+            {
+                long length = this.request.ContentLength64;
+                if (length < 0 || length > KeptBodyLimit)
+                {
+                    return this.request.InputStream;
+                }
+                if (this.body == null)
+                {
+                    using (var copy = new MemoryStream())
+                    {
+                        this.request.InputStream.CopyTo(copy);
+                        this.body = copy.ToArray();
+                    }
+                }
+                return new MemoryStream(this.body, false);
+            }
         }
+
+        private const long KeptBodyLimit = 16 * 1024 * 1024;
+
+        private byte[] body;
 
         private static HttpMethod ParseMethod(string method)
         {

@@ -6,7 +6,7 @@ namespace SympholightCore.Workflow.Engine
     /// <summary>
     /// Describes an event receiving port, which may only be connected to <see cref="RuntimeEventOutPort" />.
     /// </summary>
-    internal sealed class RuntimeEventInPort : RuntimePort
+    internal sealed class RuntimeEventInPort : RuntimePort, IScriptInterpretation
     {
         /// <summary>
         /// Creates a new instance of <see cref="RuntimeEventInPort" />.

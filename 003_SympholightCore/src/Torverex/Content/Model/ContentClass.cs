@@ -12,6 +12,12 @@ namespace Torverex.Content.Model
     /// </summary>
     public class ContentClass
     {
+        /// <summary>
+        /// The identifier of the color property of the objects a color picker is mapped to (its
+        /// action key ends with it).
+        /// </summary>
+        public const string PropertyActionColorIdentifier = "actionColor";
+
         private readonly ReadOnlyCollection<ContentClass> _parents;
         private readonly ReadOnlyCollection<ContentObjectPropertyDescriptor> _properties;
         private readonly ReadOnlyCollection<ContentObjectMethodDescriptor> _methods;

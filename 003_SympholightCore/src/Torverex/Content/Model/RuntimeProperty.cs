@@ -30,6 +30,14 @@ namespace Torverex.Content.Model
         }
 
         /// <summary>
+        /// The value as the type the caller knows it to have.
+        /// </summary>
+        public T GetValue<T>()
+        {
+            return (T)Value;
+        }
+
+        /// <summary>
         /// The value as text for clients outside the engine (the UPnP value service), in the
         /// invariant culture; null for no value.
         /// </summary>

@@ -141,7 +141,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.Common.Palette
             PaletteLibraryItem p = name == null ? new PaletteLibraryItem(color) : new PaletteLibraryItem(name, color);
 
             // Moves the reader past this element so the caller can continue with the next sibling.
-            reader.ReadToElementEnd();
+            reader.Skip();
             return p;
         }
 

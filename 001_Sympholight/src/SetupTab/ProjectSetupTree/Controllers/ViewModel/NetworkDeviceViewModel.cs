@@ -7,7 +7,7 @@ using Torverex.Contracts.Internal.EventArgs;
 using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
 using Torverex.Devices.Contracts.Internal.Configuration.Types;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
-using Torverex.Devices.Contracts.Internal.Enet.Management;
+using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management;
 using Torverex.Devices.Description;
 using Torverex.Devices.Interfaces.EBus.Topology;
 using Torverex.Devices.Interfaces.Serial.Topology;

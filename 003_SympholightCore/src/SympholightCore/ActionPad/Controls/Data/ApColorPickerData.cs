@@ -60,6 +60,33 @@ namespace Torverex.Content.ActionPad.Controls.Data
             set { colorRequest = value; }
         }
 
+        string hsvColor;
+        /// <summary>
+        /// The picked color as HSV text, as the ActionPad page sends it.
+        /// </summary>
+        [DataMember]
+        public string HsvColor
+        {
+            get { return hsvColor; }
+            set { hsvColor = value; }
+        }
+
+        string hsvRequest;
+        [DataMember]
+        public string HsvRequest
+        {
+            get { return hsvRequest; }
+            set { hsvRequest = value; }
+        }
+
+        /// <summary>
+        /// Whether the picker is mapped to a content object (both link fields are set).
+        /// </summary>
+        public bool IsMappedToContentObject()
+        {
+            return !String.IsNullOrEmpty(ActionGuidRgb) && !String.IsNullOrEmpty(ActionKeyRgb);
+        }
+
         ApColorPickerShapeMode shapeMode;
         /// <summary>
         /// シェイプ

@@ -17,7 +17,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
     internal class DaliGenericInputBlock : AbstractTargetBlock
     {
 
-        private readonly IEventSourcePortImplementation _targetUpdate;
+        private readonly IRuntimeEventPort _targetUpdate;
         private bool _percentModeProperty;        // current status of the percent mode property
         private ulong _valueCurrent;
         private ulong _valueMin;
@@ -35,7 +35,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
         {
             // The status starts invalid, so nothing is published before the first accepted signal.
             InitialiseStatusValue();
-            _targetUpdate = GetPort(USS.UpdatePort) as IEventSourcePortImplementation;
+            _targetUpdate = GetPort(USS.UpdatePort) as IRuntimeEventPort;
         }
 
         public override bool IsTargetType(ISystemDeviceType instanceType)
@@ -85,12 +85,12 @@ namespace SympholightCore.Workflow.Blocks.Dali
             {
                 if (statusChanged)
                 {
-                    _targetUpdate?.FireEvent();
+                    _targetUpdate?.TriggerEvent();
                 }
             }
             else
             {
-                _targetUpdate?.FireEvent();
+                _targetUpdate?.TriggerEvent();
             }
 
             // With RequestUpdate off, SetOutPortUint32Value fires Update a second time for the
@@ -161,7 +161,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
 
             if (updateEvent)
             {
-                _targetUpdate?.FireEvent();
+                _targetUpdate?.TriggerEvent();
             }
         }
 

@@ -143,8 +143,8 @@ namespace SympholightCore.Workflow.Blocks.Dali
         private void HandleButtonPressEvent()
         {
             HandleButtonPressEvent(true);
-            var pressPort = GetPort(BSS.ResultPort) as IEventSourcePortImplementation;
-            pressPort?.FireEvent();
+            var pressPort = GetPort(BSS.ResultPort) as IRuntimeEventPort;
+            pressPort?.TriggerEvent();
 
             HandleButtonPressEvent(false);
         }
@@ -154,8 +154,8 @@ namespace SympholightCore.Workflow.Blocks.Dali
         private void HandleButtonReleaseEvent()
         {
             HandleButtonPressEvent(true);
-            var releasePort = GetPort(BSS.ErrorPort) as IEventSourcePortImplementation;
-            releasePort?.FireEvent();
+            var releasePort = GetPort(BSS.ErrorPort) as IRuntimeEventPort;
+            releasePort?.TriggerEvent();
         }
         /// <summary>
         /// Sets the on-value to false, then fires the short-press port.
@@ -163,8 +163,8 @@ namespace SympholightCore.Workflow.Blocks.Dali
         private void HandleButtonShortPressEvent()
         {
             HandleButtonPressEvent(false);
-            var shortPressPort = GetPort(BSS.ShortButtonPressPort) as IEventSourcePortImplementation;
-            shortPressPort?.FireEvent();
+            var shortPressPort = GetPort(BSS.ShortButtonPressPort) as IRuntimeEventPort;
+            shortPressPort?.TriggerEvent();
         }
         /// <summary>
         /// The same pulse as a press, but it fires the Timeout port instead.
@@ -172,19 +172,19 @@ namespace SympholightCore.Workflow.Blocks.Dali
         private void HandleButtonPressReleasedEvent()
         {
             HandleButtonPressEvent(true);
-            var pressReleasedPort = GetPort(BSS.TimeoutPort) as IEventSourcePortImplementation;
-            pressReleasedPort?.FireEvent();
+            var pressReleasedPort = GetPort(BSS.TimeoutPort) as IRuntimeEventPort;
+            pressReleasedPort?.TriggerEvent();
             HandleButtonPressEvent(false);
         }
         private void HandleButtonStopHoldEvent()
         {
-            var stopHoldPort = GetPort(BSS.StopHoldPort) as IEventSourcePortImplementation;
-            stopHoldPort?.FireEvent();
+            var stopHoldPort = GetPort(BSS.StopHoldPort) as IRuntimeEventPort;
+            stopHoldPort?.TriggerEvent();
         }
         private void HandleButtonHoldEvent()
         {
-            var holdPort = GetPort(BSS.HoldPort) as IEventSourcePortImplementation;
-            holdPort?.FireEvent();
+            var holdPort = GetPort(BSS.HoldPort) as IRuntimeEventPort;
+            holdPort?.TriggerEvent();
         }
     }
 }

@@ -47,7 +47,7 @@ namespace SympholightCore.Workflow.Blocks.Outputs
                         var collectionPort = (RuntimeDataPort<long>)initiator;
                         // The long port value is narrowed to int; values outside the int range
                         // wrap silently.
-                        sequence.SetPropertyValue(Sequence.PropertyExcludeCollection, (int)collectionPort.CurrentValue);
+                        sequence.SetPropertyValue(Torverex.Content.Model.Sequence.PropertyExcludeCollection, (int)collectionPort.CurrentValue);
                     }
                     else if (initiatorDescriptor == SequenceRendererType.iosInPriority)
                     {

@@ -14,19 +14,19 @@ namespace SympholightCore.Workflow.Blocks.Outputs
         /// Position and start position are both scaled by 1000 when applied, so they share the same
         /// input unit.
         /// </summary>
-        public static readonly Int64PortDescriptor iosInPosition = new Int64PortDescriptor(name: "Position", displayName: "Position");
-        public static readonly Int64PortDescriptor iosInExcludeCollection = new Int64PortDescriptor(name: "ExcludeCollection", displayName: "Exclude collection");
-        public static readonly Int64PortDescriptor iosInPriority = new Int64PortDescriptor(name: "Priority", displayName: "Priority");
-        public static readonly BoolPortDescriptor iosInLoop = new BoolPortDescriptor(name: "Loop", displayName: "Loop");
-        public static readonly Int64PortDescriptor iosInSetStartPosition = new Int64PortDescriptor(name: "SetStartPosition", displayName: "Set start position");
+        public static readonly Int64PortDescriptor iosInPosition = new Int64PortDescriptor("Position", "Position", PortDirection.In);
+        public static readonly Int64PortDescriptor iosInExcludeCollection = new Int64PortDescriptor("ExcludeCollection", "Exclude collection", PortDirection.In);
+        public static readonly Int64PortDescriptor iosInPriority = new Int64PortDescriptor("Priority", "Priority", PortDirection.In);
+        public static readonly BoolPortDescriptor iosInLoop = new BoolPortDescriptor("Loop", "Loop", PortDirection.In);
+        public static readonly Int64PortDescriptor iosInSetStartPosition = new Int64PortDescriptor("SetStartPosition", "Set start position", PortDirection.In);
 
         /// <summary>
         /// Not immutable, so the block's ports can be edited after creation.
         /// </summary>
         public static readonly IBlockType Type = new BlockType(
-            name: "SequenceRenderer",
-            displayName: "Sequence renderer",
-            immutable: false,
+            "SequenceRenderer",
+            "Sequence renderer",
+            fetchAndPropagatePortValuesOnConnect: false,
             ports: new IPortDescriptor[]
             {
                 iosInPosition,

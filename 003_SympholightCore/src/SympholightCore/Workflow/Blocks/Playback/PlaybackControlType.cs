@@ -1,3 +1,4 @@
+using A;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
 
@@ -58,9 +59,9 @@ namespace SympholightCore.Workflow.Blocks.Playback
 
             // Port order in this array fixes the order ports are listed on the block.
             Type = new BlockType(
-                name: StringTable.Get(20084),
-                displayName: StringTable.Get(20121),
-                immutable: false,
+                StringTable.Get(20084),
+                StringTable.Get(20121),
+                fetchAndPropagatePortValuesOnConnect: false,
                 ports: new IPortDescriptor[]
                 {
                     iosInEvent1,

@@ -1,3 +1,4 @@
+using A;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
 
@@ -33,9 +34,9 @@ namespace SympholightCore.Workflow.Blocks.Playback
             iosOutValue.AddAttributes(new IPortAttribute[] { new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.PushPortValue) });
 
             Type = new BlockType(
-                name: StringTable.Get(20702),
-                displayName: StringTable.Get(20749),
-                immutable: false,
+                StringTable.Get(20702),
+                StringTable.Get(20749),
+                fetchAndPropagatePortValuesOnConnect: false,
                 ports: new IPortDescriptor[]
                 {
                     iosInEvent1,

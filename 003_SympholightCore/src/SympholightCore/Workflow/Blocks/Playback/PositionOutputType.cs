@@ -1,3 +1,4 @@
+using A;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
 
@@ -22,9 +23,9 @@ namespace SympholightCore.Workflow.Blocks.Playback
             iosOutPosition.AddAttributes(new IPortAttribute[] { new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.PushPortValue) });
 
             Type = new BlockType(
-                name: StringTable.Get(22105),
-                displayName: StringTable.Get(22170),
-                immutable: false,
+                StringTable.Get(22105),
+                StringTable.Get(22170),
+                fetchAndPropagatePortValuesOnConnect: false,
                 ports: new IPortDescriptor[]
                 {
                     iosOutPosition,

@@ -29,8 +29,8 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace
         private readonly HashSet<RuntimePort> _repositoryLostDevice;
 
         private readonly RuntimeDataPort<double> _portLightControl;
-        private readonly RuntimeActionPort _portCloseRelay;
-        private readonly RuntimeActionPort _portOpenRelay;
+        private readonly RuntimeEventInPort _portCloseRelay;
+        private readonly RuntimeEventInPort _portOpenRelay;
         private readonly RuntimeDataPort<double> _portCurrentLightState;
         private readonly RuntimeDataPort<bool> _portCurrentRelayState;
         private readonly RuntimeDataPort<double> _portProximitySensor;
@@ -71,8 +71,8 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace
             _repositoryLostDevice = new HashSet<RuntimePort>();
 
             _portLightControl = GetPort(SymplTraceControllerBlock.PortLightControl);
-            _portCloseRelay = (RuntimeActionPort)GetPort(SymplTraceControllerBlock.PortCloseRelay);
-            _portOpenRelay = (RuntimeActionPort)GetPort(SymplTraceControllerBlock.PortOpenRelay);
+            _portCloseRelay = (RuntimeEventInPort)GetPort(SymplTraceControllerBlock.PortCloseRelay);
+            _portOpenRelay = (RuntimeEventInPort)GetPort(SymplTraceControllerBlock.PortOpenRelay);
             _portCurrentLightState = GetPort(SymplTraceControllerBlock.PortCurrentLightState);
             _portCurrentRelayState = GetPort(SymplTraceControllerBlock.PortCurrentRelayState);
             _portProximitySensor = GetPort(SymplTraceControllerBlock.PortProximitySensor);
@@ -284,7 +284,7 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace
                 SetTargetDevice(null);
             }
 
-            var liveDevice = ((DeviceListRuntimeBlock)this).GetTargetDevice()?.LiveDevice;
+            var liveDevice = SourceDevice?.LiveDevice;
 
             if (liveDevice is null)
             {

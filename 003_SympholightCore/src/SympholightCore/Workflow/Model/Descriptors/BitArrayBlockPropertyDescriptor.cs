@@ -10,7 +10,7 @@ namespace SympholightCore.Workflow.Model.Descriptors
 	/// </summary>
 	internal static class BitArrayBlockProperty
 	{
-		public static readonly ValueTypeBlockDataType<BitArray> Type = BitArrayBlockDataType.Instance;
+		public static readonly IBlockDataType<BitArray, BitArray> Type = A.BitArrayBlockDataType.Instance;
 	}
 
 	/// <summary>

@@ -118,5 +118,11 @@ namespace Torverex.Devices.ENet.Management
 				SessionIdentifier = sessionIdentifier, InstanceId = instanceId, TransactionNumber = transactionNumber, Clock = clock,
 				EngineStartTime = engineStartTime, RequestTimestamp = requestTimestamp, MasterClockDistance = masterClockDistance
 			};
+
+		public static ENetSympholightKnownInstancesRequest CreateENetSympholightKnownInstancesRequest(System.Guid sessionIdentifier, System.Guid instanceId)
+			=> new ENetSympholightKnownInstancesRequest { SessionIdentifier = sessionIdentifier, InstanceId = instanceId };
+
+		public static ENetSympholightKnownInstancesResponse CreateENetSympholightKnownInstancesResponse(System.Guid sessionIdentifier, System.Guid instanceId, System.Guid[] instances)
+			=> new ENetSympholightKnownInstancesResponse { SessionIdentifier = sessionIdentifier, InstanceId = instanceId, Instances = instances };
 	}
 }

@@ -41,6 +41,8 @@ namespace Torverex.Devices.ENet.Protocol
 				case MessageLayer2Sympholight.SympholightCommandResponse: return new ENetSympholightCommandResponse();
 				case MessageLayer2Sympholight.SympholightSyncRequest: return new ENetSympholightSyncRequest();
 				case MessageLayer2Sympholight.SympholightSyncResponse: return new ENetSympholightSyncResponse();
+				case MessageLayer2Sympholight.SympholightKnownInstancesRequest: return new ENetSympholightKnownInstancesRequest();
+				case MessageLayer2Sympholight.SympholightKnownInstancesResponse: return new ENetSympholightKnownInstancesResponse();
 				default: return null;
 			}
 		}

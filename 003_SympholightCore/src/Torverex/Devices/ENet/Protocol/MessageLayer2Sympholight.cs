@@ -24,6 +24,8 @@ namespace Torverex.Devices.ENet.Protocol
 		SympholightChallengeResponse = 15,
 		SympholightCommandResponse = 16,
 		SympholightSyncRequest = 17,
-		SympholightSyncResponse = 18
+		SympholightSyncResponse = 18,
+		SympholightKnownInstancesRequest = 19,
+		SympholightKnownInstancesResponse = 20
 	}
 }

@@ -1,3 +1,4 @@
+using System;
 using Torverex.Contracts.Internal.Devices;
 using Torverex.Dali;
 using Torverex.Devices.Contracts.Internal.Configuration;
@@ -11,10 +12,13 @@ namespace Torverex.Devices.Interfaces.Dali
 {
 	/// <summary>
 	/// The DALI lines of an ENet controller of the show: forward frames go to the controller,
-	/// which answers each with what its line received. One frame at a time.
+	/// which answers each with what its line received. One frame at a time. The 24-bit frames
+	/// input devices send on a line come from the controller unasked.
 	/// </summary>
 	public sealed class ENetDaliInterface : IDaliInterface
 	{
+		private const byte EventFrameBitCount = 24;
+
 		/// <summary>
 		/// How long the controller may take to answer (a backward frame comes within 22 ms of the
 		/// line; the rest is the network).
@@ -23,12 +27,17 @@ namespace Torverex.Devices.Interfaces.Dali
 
 		private readonly LiveENet2InterfaceLegacy _controller;
 		private readonly object _sync = new object();
+		private RemoteENetDevice _remoteDevice;
 
 		public ENetDaliInterface(ISystemDevice device, LiveENet2InterfaceLegacy controller)
 		{
 			Device = device;
 			_controller = controller;
+			_controller.IsOnlineChanged += (sender, e) => Attach(_controller.Device);
+			Attach(_controller.Device);
 		}
+
+		public event EventHandler<IDaliCommandFrame> DaliFrameReceived;
 
 		public ISystemDevice Device { get; }
 
@@ -58,7 +67,7 @@ namespace Torverex.Devices.Interfaces.Dali
 			};
 			lock (_sync)
 			{
-				var response = ENetLineRequest.Send<ENetDaliFrame>(device, message, m => m.Line == line, TimeoutMilliseconds);
+				var response = ENetLineRequest.Send<ENetDaliFrame>(device, message, m => m.Line == line && m.BitCount != EventFrameBitCount, TimeoutMilliseconds);
 				if (response == null)
 					return ENetLineStatus.NoAnswer;
 
@@ -66,6 +75,27 @@ namespace Torverex.Devices.Interfaces.Dali
 					answer = response.Data[0];
 				return response.Status;
 			}
+		}
+
+		private void Attach(RemoteENetDevice remoteDevice)
+		{
+			if (ReferenceEquals(_remoteDevice, remoteDevice))
+				return;
+
+			if (_remoteDevice != null)
+				_remoteDevice.ENet2MessageReceived -= OnMessageReceived;
+			_remoteDevice = remoteDevice;
+			if (_remoteDevice != null)
+				_remoteDevice.ENet2MessageReceived += OnMessageReceived;
+		}
+
+		private void OnMessageReceived(object sender, ENet2MessageReceivedEventArgs e)
+		{
+			if (!(e.Message is ENetDaliFrame frame) || frame.BitCount != EventFrameBitCount || frame.Data.Length < 3)
+				return;
+
+			DaliFrameReceived?.Invoke(this, DaliInterfaceCommandFrame.CreateToControllerFrame(frame.Line, frame.Data[0], frame.Data[1], frame.Data[2],
+				EventFrameBitCount, false, frame.Priority));
 		}
 	}
 }

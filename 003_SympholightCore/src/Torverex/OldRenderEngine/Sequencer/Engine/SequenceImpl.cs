@@ -97,6 +97,16 @@ namespace Torverex.OldRenderEngine.Sequencer.Engine
         public int Priority
         {
             get { return GetPropertyValue(Torverex.Content.Model.Sequence.PropertyPriority); }
+            set { SetPropertyValue(Torverex.Content.Model.Sequence.PropertyPriority, value); }
+        }
+
+        /// <summary>
+        /// Where the sequence starts playing, in microseconds.
+        /// </summary>
+        public long StartPosition
+        {
+            get { return GetPropertyValue(Torverex.Content.Model.Sequence.PropertyStart); }
+            set { SetPropertyValue(Torverex.Content.Model.Sequence.PropertyStart, value); }
         }
 
         public float Opacity

@@ -22,7 +22,7 @@ namespace SympholightCore.Cooperation.Management.Model.DataSynchronization
     {
         private readonly Dictionary<FeatureHandlerType, DataSyncStore> _dataStores;
         private bool _isDisposed;
-        private readonly SyncModelManager _manager;
+        private readonly SynchronizationModelManager _manager;
         private readonly CooperationManager _cooperationManager;
         /// <summary>
         /// Logger for this class from the CooperationLogger repository.
@@ -35,7 +35,7 @@ namespace SympholightCore.Cooperation.Management.Model.DataSynchronization
         internal DataSynchronizationManagement(CooperationManager manager)
         {
             _cooperationManager = manager;
-            _manager = new SyncModelManager();
+            _manager = new SynchronizationModelManager();
             _dataStores = new Dictionary<FeatureHandlerType, DataSyncStore>();
         }
 
@@ -73,7 +73,7 @@ namespace SympholightCore.Cooperation.Management.Model.DataSynchronization
         /// <summary>
         /// Model Manager
         /// </summary>
-        internal SyncModelManager ModelManager
+        internal SynchronizationModelManager ModelManager
         {
             get { return _manager; }
         }

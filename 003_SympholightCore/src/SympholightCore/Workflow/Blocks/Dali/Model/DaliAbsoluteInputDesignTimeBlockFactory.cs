@@ -1,15 +1,39 @@
-// Stand-in: the DaliAbsoluteInput block is not in this source tree; this factory registers its type so the
-// program starts and shows holding it load; the block does nothing.
+using System;
+using System.Collections.Generic;
+using Torverex.Contracts.Internal.Threading;
+using Torverex.Devices.Contracts.Internal.Configuration.Types;
+using Torverex.Devices.Contracts.Internal.DeviceManagement;
+using SympholightCore.ShowManagement.Persistence.WorkflowModel;
+using SympholightCore.Workflow.Model;
+
 namespace SympholightCore.Workflow.Blocks.Dali.Model
 {
-    internal sealed class DaliAbsoluteInputDesignTimeBlockFactory : global::SympholightCore.Workflow.Model.StandInBlockFactory
+    /// <summary>
+    /// Offers an absolute input block for each DALI input device of the given types in the show.
+    /// </summary>
+    internal sealed class DaliAbsoluteInputDesignTimeBlockFactory : DeviceTargetBlockFactory
     {
-        /// <summary>
-        /// Takes what CoreLifetimeManager passes to the block's factory; the stand-in uses none of it.
-        /// </summary>
-        public DaliAbsoluteInputDesignTimeBlockFactory(params object[] services)
-            : base("DaliAbsoluteInput")
+        private static readonly HierarchyElement hierarchy = new HierarchyElement(
+            "DALI",
+            "DaliAbsoluteInput",
+            95, 22,
+            string.Empty, "DaliAbsoluteInput",
+            true, true, false);
+
+        public DaliAbsoluteInputDesignTimeBlockFactory(
+            IDevicesManager devicesManager,
+            WorkflowModelReferenceObserver deviceModelProvider,
+            IEnumerable<ISystemDeviceType> deviceTypes,
+            IDesignTimeWorkflowModel model,
+            ISynchronizationTarget synchronizationTarget)
+            : base(FSS.BlockType, devicesManager, deviceModelProvider, deviceTypes, model, synchronizationTarget, hierarchy)
         {
+        }
+
+        protected override IDesignTimeBlock CreateTargetBlock(IDesignTimeWorkflowModel model, string target, double modelX, double modelY,
+            Guid registrationModelIdentifier, Guid cloningToken, WorkflowScheduleModes scheduleMode, Guid id)
+        {
+            return new NSS(model, target, modelX, modelY, registrationModelIdentifier, cloningToken, scheduleMode, id);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.Net;
 using Torverex.Base.Data;
+using Torverex.Contracts.Internal.Data;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
 

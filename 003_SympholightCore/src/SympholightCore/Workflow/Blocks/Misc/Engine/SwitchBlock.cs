@@ -107,6 +107,18 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
     }
 
     /// <summary>
+    /// Reads the ignored cases again (the IgnoredCases text split at the separator, as the design
+    /// block stores them) and evaluates the current input with them.
+    /// </summary>
+    private void EvalSwitch()
+    {
+      string ignored=GetProperty(SwitchCaseBlock.IgnoredCases)?.GetValue() as string;
+      string seperator=GetProperty(SwitchCaseBlock.Seperator)?.GetValue() as string;
+      ignoredCases=string.IsNullOrEmpty(ignored)?new List<string>():new List<string>(string.IsNullOrEmpty(seperator)?new[]{ignored}:ignored.Split(new[]{seperator},StringSplitOptions.None));
+      EvalSwitch((GetPort(SwitchCaseBlock.InputPort.Identifier) as RuntimeDataPort<string>)?.CurrentValue);
+    }
+
+    /// <summary>
     /// Empty or null input changes no output; a match sets that case's boolean ports to true and
     /// every other case boolean to false, then fires its events.
     /// </summary>

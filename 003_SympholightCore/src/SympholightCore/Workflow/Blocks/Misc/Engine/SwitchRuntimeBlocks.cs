@@ -5,6 +5,11 @@ using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using System;
 using System.Collections.Generic;
+using BooleanDataType = A.BoolBlockDataType;
+using NumberDataType = SympholightCore.Workflow.Model.DataTypes.DoubleBlockDataType;
+using IntegerDataType = A.Int64BlockDataType;
+using TextDataType = SympholightCore.Workflow.Model.DataTypes.StringBlockDataType;
+using DateDataType = SympholightCore.Content.Workflow.DateTimeDataType;
 
 namespace SympholightCore.Workflow.Blocks.Misc.Engine
 {
@@ -101,7 +106,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
       /// exists, when either input is still waiting on upstream blocks (they are returned in
       /// remoteBlockList), or when the compare value cannot be converted.
       /// </summary>
-      private bool Evaluate(ref List<RuntimeBlock> remoteBlockList, RuntimeDataPort source)
+      protected override bool Evaluate(ref List<RuntimeBlock> remoteBlockList, RuntimeDataPort source)
       {
          RuntimeDataPort compareValuePort = this.GetPort(MergeWithConditionBlock.OptionCompareValue.Identifier) as RuntimeDataPort;
          RuntimeBlockProperty compareValueProperty = this.GetProperty(MergeWithConditionBlock.OptionCompareValue.PropertyDescriptor);
@@ -323,7 +328,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
       {
          base.OnPortCreated(port);
          
-         if (port.PortDescriptor.Identifier == SympholightCore.Properties.ProvidentiaLumenResources.MergeWithConditionBlock_OptionCompareValue_DisplayName)
+         if (port.PortDescriptor.Identifier == MergeWithConditionBlock.OptionCompareValue.Identifier)
          {
             this.RecheckIntegrity(port, null);
          }
@@ -352,6 +357,42 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
          {
             this.RecheckIntegrity(property);
          }
+      }
+
+      /// <summary>
+      /// Runs the block again when a port or property the conversion depends on changed.
+      /// </summary>
+      private void RecheckIntegrity(RuntimePort port, RuntimeBlockProperty property)
+      {
+         this.Owner.ScheduleBlock(this);
+      }
+
+      private void RecheckIntegrity(RuntimeBlockProperty property)
+      {
+         this.RecheckIntegrity(null, property);
+      }
+
+      /// <summary>
+      /// Converts the value of the input port the block holds into its boolean or number output.
+      /// </summary>
+      protected override bool RunInternal(object initiator, object initiatorDescriptor, RuntimePort remoteInitiator, out List<RuntimeBlock> waitingForBlocks, ref bool blockRequestedReschedule)
+      {
+         waitingForBlocks = null;
+         RuntimeDataPort input = (this.GetPort(ConverterBlock.DoublePortIn.Identifier) ?? this.GetPort(ConverterBlock.Int64PortIn.Identifier) ?? this.GetPort(ConverterBlock.StringPortIn.Identifier) ?? this.GetPort(ConverterBlock.BoolPortIn.Identifier)) as RuntimeDataPort;
+         if (input == null || input.CurrentValue == null)
+         {
+            return true;
+         }
+
+         if (this.GetPort(ConverterBlock.BoolPortOut.Identifier) is RuntimeDataPort<bool> boolOutput)
+         {
+            this.Convert(input, boolOutput);
+         }
+         else if (this.GetPort(ConverterBlock.DoublePortOut.Identifier) is RuntimeDataPort<double> doubleOutput)
+         {
+            this.Convert(input, doubleOutput);
+         }
+         return true;
       }
 
       #endregion

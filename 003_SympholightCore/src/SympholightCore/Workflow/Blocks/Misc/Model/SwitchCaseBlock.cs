@@ -9,7 +9,9 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
     public static partial class SwitchCaseBlock
     {
         public static readonly IBlockType Type;
+        public static readonly StringPortDescriptor InputPort;
         public static readonly EventOutPortDescriptor DefaultEventPort;
+        public static readonly BoolPortDescriptor DefaultBooleanPort;
         public static readonly EnumBlockPropertyDescriptor<SwitchCaseOutputTypes> DefaultPortModeProperty;
         public static readonly StringBlockPropertyDescriptor IgnoredCases;
         public static readonly StringBlockPropertyDescriptor Seperator;
@@ -36,9 +38,10 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         }
 
         /// <summary>
-        /// Builds the id as "switch-" + name + "{case}" + "evt" or "bool". For example, name "Red"
-        /// with EventOut gives "switch-Red{case}evt". Both and None do not name a single port kind,
-        /// so they are rejected.
+        /// Builds the id as "switch-output-{" + name + "{case}:" + "evt" or "bool", the form the
+        /// parsers below read back. For example, name "Red" with EventOut gives
+        /// "switch-output-{Red{case}:evt". Both and None do not name a single port kind, so they
+        /// are rejected.
         /// </summary>
         internal static string GenerateSwitchCaseDynamicOutputPortGuid(string portName, SwitchCaseOutputTypes type)
         {
@@ -46,7 +49,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
             {
                 throw new ArgumentException("SwitchCaseCannotCreatePortWithGenerateDynamicOutputPortGuidError", nameof(type));
             }
-            return "switch-" + portName + "{case}" + (type == SwitchCaseOutputTypes.EventOut ? "evt" : "bool");
+            return "switch-output-{" + portName + "{case}:" + (type == SwitchCaseOutputTypes.EventOut ? "evt" : "bool");
         }
 
         /// <summary>
@@ -95,6 +98,25 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
             name = guid.Substring(indexOfFirstCurlyBraceOpen + 1, indexOfClosingCurlyBraceBeforePortType - indexOfFirstCurlyBraceOpen - 1);
 
             return !string.IsNullOrEmpty(name);
+        }
+
+        internal static string GetPortIdentifier(string portName, SwitchCaseOutputTypes type) => GenerateSwitchCaseDynamicOutputPortGuid(portName, type);
+
+        internal static IPortDescriptor GetEventPortDescriptors(string portName, SwitchCaseOutputTypes type, string portDescription) => GenerateDynamicPort(portName, type, portDescription);
+
+        internal static IPortDescriptor GetEventPortDescriptors(string guid, string portDescription) => GenerateDynamicPort(guid, portDescription);
+
+        internal static string GetEventNameFromIdentifier(string guid) => GetNameFromGuid(guid);
+
+        internal static SwitchCaseOutputTypes GetOutputTypeFromIdentifier(string guid) => GetPortTypeFromGuid(guid);
+
+        /// <summary>
+        /// A case port is an output port whose id carries a case name.
+        /// </summary>
+        internal static bool IsCasePort(string portGuid, out string caseName)
+        {
+            caseName = string.Empty;
+            return CheckIfIsOutputPort(portGuid) && TryGetNameFromGuid(portGuid, out caseName);
         }
 
         internal static string GetNameFromGuid(string guid)

@@ -2,7 +2,6 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 {
     using System;
 
-    using SympholightCore.Language.Resources;
     using SympholightCore.Workflow.Model;
     using SympholightCore.Workflow.Model.Descriptors;
 
@@ -14,13 +13,13 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
     {
         private static readonly HierarchyElement HIERARCHY_ELEMENT = new HierarchyElement(
             string.Empty,
-            SwitchCaseBlock.Type.FriendlyName,
+            SwitchCaseBlock.Type.DisplayName,
             30,
             10,
             string.Empty,
-            BlockResources.DescriptionSwitchCase,
-            showInPalette: true,
-            isEngineVisible: true);
+            "DescriptionSwitchCase",
+            isVisible: true,
+            showCheckBoxOnLeafItem: true);
 
         public static SwitchCaseBlockFactory SwitchCase = new SwitchCaseBlockFactory();
 

@@ -4,6 +4,8 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
 
+    using A;
+
     using SympholightCore.Workflow.Blocks.Data;
     using SympholightCore.Workflow.Model;
     using SympholightCore.Workflow.Model.Descriptors;

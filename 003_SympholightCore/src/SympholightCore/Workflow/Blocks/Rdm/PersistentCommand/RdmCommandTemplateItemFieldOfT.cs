@@ -9,7 +9,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm.PersistentCommand
     /// type <typeparamref name="T"/> with its range and default.
     /// </summary>
     [Serializable]
-    public abstract class RdmCommandTemplateItemField<T> : IRdmCommandTemplateItem
+    public abstract class RdmCommandTemplateItemField<T> : IRdmCommandTemplateItemField<T>
     {
         protected RdmCommandTemplateItemField()
         {

@@ -181,7 +181,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm.PersistentCommand
                         byteList.AddRange(itemInStrBytes);
                         break;
                     case RdmCommandTemplateItemStringCombobox _:
-                        var itemDesc = ((StringDescriptionPair)items[i]).Value;
+                        var itemDesc = ((StringDescriptionPair)items[i]).Id;
                         var itemBytes = GetBytes(Convert.ToString(itemDesc));
                         if (itemBytes.Length > 32)
                         {

@@ -7,7 +7,7 @@ namespace Torverex.Content.ActionPad.Controls.ContentModel
 	/// </summary>
 	public static class ApColorPicker
 	{
-		public static readonly ContentClass Class = new ContentClass("ApColorPicker", "ColorPicker", ApControls.ClassGroup, ApControl.Class,
+		public static readonly ContentClass Class = new ContentClass("ApColorPicker", "ColorPicker", ApControls.ClassGroup, ApAdvanceColorPicker.Class,
 			new ContentObjectPropertyDescriptor[0], null);
 
 		public static readonly ContentObjectType Type = new ContentObjectType(Class.DisplayName, Class.Identifier, Class);

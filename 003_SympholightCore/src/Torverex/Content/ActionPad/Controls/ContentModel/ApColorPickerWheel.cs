@@ -7,7 +7,7 @@ namespace Torverex.Content.ActionPad.Controls.ContentModel
 	/// </summary>
 	public static class ApColorPickerWheel
 	{
-		public static readonly ContentClass Class = new ContentClass("ApColorPickerWheel", "ColorPickerWheel", ApControls.ClassGroup, ApControl.Class,
+		public static readonly ContentClass Class = new ContentClass("ApColorPickerWheel", "ColorPickerWheel", ApControls.ClassGroup, ApAdvanceColorPickerWheel.Class,
 			new ContentObjectPropertyDescriptor[0], null);
 
 		public static readonly ContentObjectType Type = new ContentObjectType(Class.DisplayName, Class.Identifier, Class);

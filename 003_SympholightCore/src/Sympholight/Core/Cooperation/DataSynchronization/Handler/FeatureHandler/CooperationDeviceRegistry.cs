@@ -399,7 +399,7 @@ namespace Sympholight.Core.Cooperation.DataSynchronization.Handler.FeatureHandle
                 managedDevice.IsShowElement = false;
 
 
-                _instancesManager.AddSystemDevices(cooperationDevice);
+                _instancesManager.AddSystemDevices(new[] { cooperationDevice });
 
 
                 return true;

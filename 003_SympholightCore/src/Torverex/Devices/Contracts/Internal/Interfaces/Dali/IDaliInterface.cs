@@ -1,3 +1,4 @@
+using System;
 using Torverex.Contracts.Internal.Devices;
 using Torverex.Devices.ENet.Protocol;
 using Torverex.Devices.Interfaces;
@@ -19,5 +20,11 @@ namespace Torverex.Devices.Contracts.Internal.Interfaces.Dali
 		/// nothing, or a collision of several answers.
 		/// </summary>
 		ENetLineStatus QueryDaliCommandFrame(IDaliCommandFrame frame, out byte answer);
+
+		/// <summary>
+		/// A 24-bit forward frame another device of a line sent (an event message of an input
+		/// device); a DaliInterfaceCommandFrame names the line.
+		/// </summary>
+		event EventHandler<IDaliCommandFrame> DaliFrameReceived;
 	}
 }

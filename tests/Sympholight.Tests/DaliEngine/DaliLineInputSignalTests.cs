@@ -1,0 +1,185 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using ENetControllerStandIn;
+using SympholightCore.AppConfiguration;
+using SympholightCore.DaliSL;
+using SympholightCore.ShowManagement.Persistence.WorkflowModel;
+using SympholightCore.Workflow.Blocks.Dali;
+using SympholightCore.Workflow.Blocks.Dali.Engine;
+using SympholightCore.Workflow.Blocks.Dali.Model;
+using SympholightCore.Workflow.Engine;
+using SympholightCore.Workflow.Model;
+using Sympholight.Tests.Devices;
+using Sympholight.Tests.Protocols;
+using Sympholight.Tests.Workflow;
+using Torverex.Base;
+using Torverex.Content.Model;
+using Torverex.Contracts.Internal.Threading;
+using Torverex.Devices.Arrangement;
+using Torverex.Devices.Configuration;
+using Torverex.Devices.Contracts.Internal.Configuration.Types;
+using Torverex.Devices.Contracts.Internal.Interfaces.Dali;
+using Torverex.Devices.DataCollection;
+using Torverex.Devices.Interfaces;
+using Torverex.Devices.Interfaces.Dali;
+using Torverex.Devices.Interfaces.Dali.Faders;
+using Torverex.Devices.Interfaces.Dali.Topology;
+using Torverex.OldRenderEngine.Engine;
+using Torverex.OldRenderEngine.Engine.Channels.Specification;
+using Torverex.OldRenderEngine.Engine.Core;
+using Xunit;
+
+namespace Sympholight.Tests.DaliEngine
+{
+    /// <summary>
+    /// Input devices on a DALI line of the show: their event messages come through the controller
+    /// to the line engine and on to the blocks of a running workflow that listen to the line or to
+    /// the device.
+    /// </summary>
+    [Collection(WorkflowEngineCollection.Name)]
+    public class DaliLineInputSignalTests
+    {
+        private sealed class CallingThread : ISynchronizationTarget
+        {
+            public void ExecuteSynchronized(Action action)
+            {
+                action();
+            }
+        }
+
+        /// <summary>
+        /// A controller stand-in with line 1 run by the DALI manager of a show, and a running workflow.
+        /// </summary>
+        private static void WithDaliLine(Action<ControllerStandIn, ControllerLayer, ExternalDaliManager, ExternalDaliLine, DesignTimeWorkflowModel, RuntimeWorkflowModel> test)
+        {
+            SympholightInitialization.Initialize();
+            IoC.BootstrapApplication();
+            var scheduler = new WorkflowScheduler();
+            scheduler.Initialize();
+            var model = new RuntimeWorkflowModel(scheduler, null);
+            try
+            {
+                using (var network = new StandInNetwork())
+                using (var standIn = network.StartController("Stage left"))
+                using (var layer = new ControllerLayer(network, 1))
+                using (var daliInterfaces = new DaliInterfaceRepository(layer.Manager, new FunctionalInterfaceProvider()))
+                using (var groups = new ChannelGroupSpecsManager(new LayoutModel()))
+                {
+                    daliInterfaces.Initialize();
+                    var systemModel = layer.SystemModel;
+                    var engine = new EngineCore(new DesignTimeContent("Content"));
+                    var daliEngine = new DaliEngineModule(new ContentRenderPipeline("Setup", engine), new ContentRenderPipeline("Output", engine), systemModel,
+                        new ChannelSpecsManager(systemModel, DaliBallastFuncSpec.Class), new ChannelSpecsManager(systemModel, DaliOsmInputFuncSpec.Class));
+                    var manager = new ExternalDaliManager(systemModel, new LayoutModel(), daliInterfaces, layer.Manager, groups, daliEngine, new NoShows(), new DataCollector(), new DateTimeProvider(null, true));
+                    daliEngine.ExternalDaliManager = manager;
+                    var bus = systemModel.Create(DaliLineBus.Type, Guid.NewGuid(), -1, "Line 2");
+                    manager.CreateLineEngine(bus, true);
+                    var line = manager.GetDaliLine(bus.ID);
+                    line.Connect(1, Assert.Single(daliInterfaces.Interfaces), null);
+                    var design = new DesignTimeWorkflowModel();
+                    using (new EngineRuntimeAdapter(design, model))
+                    {
+                        test(standIn, layer, manager, line, design, model);
+                    }
+                    line.Dispose();
+                    manager.Dispose();
+                }
+            }
+            finally
+            {
+                model.Clear();
+                model.Dispose();
+                scheduler.Deinitialize();
+                IoC.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Sends until the condition holds (at most 5 s): what the line sends before the program
+        /// has the controller online is lost, as on a real line.
+        /// </summary>
+        private static bool SendUntil(Func<bool> send, Func<bool> condition)
+        {
+            var watch = Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < 5000)
+            {
+                Assert.True(send());
+                for (var i = 0; i < 20; i++)
+                {
+                    if (condition())
+                        return true;
+                    Thread.Sleep(10);
+                }
+            }
+            return condition();
+        }
+
+        [Fact]
+        public void AButtonPressOnTheLineSetsThePressedStateOfTheLinePushButtonBlock()
+        {
+            WithDaliLine((standIn, layer, manager, line, design, model) =>
+            {
+                design.RegisterBlockFactory(new DaliLineInputPushButtonDesignTimeBlockFactory(design, manager));
+                model.RegisterBlockFactory(new DaliLineInputPushButtonRuntimeBlockFactory(design, manager));
+                var tab = design.CreateTab("Main").TabIdentifier;
+                var button = design.CreateDesignTimeBlock(DaliLineInputPushButtonBlock.BlockDefinition, 0, 0, tab, line.LineId.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                var pressed = (RuntimeDataPort<bool>) model.FindBlock(button.Id).Ports.Single(p => p.PortDescriptor == DaliLineInputPushButtonBlock.PressedStatePort);
+                Assert.False(pressed.CurrentValue);
+
+                // Event information 0x009: the button is pressed and a short press is detected.
+                Assert.True(SendUntil(() => standIn.SendDaliInputEvent(1, 9, 1, 0x009), () => pressed.CurrentValue), "the press did not reach the block");
+            });
+        }
+
+        [Fact]
+        public void APushButtonOfTheShowSwitchesTheOnValueOfItsBlock()
+        {
+            WithDaliLine((standIn, layer, manager, line, design, model) =>
+            {
+                // The push button instance 0 of the input device at short address 9, a device of the show on the line.
+                var device = layer.SystemModel.Create(DaliStdInputTypes.DaliStdInputPushButton, Guid.NewGuid());
+                ((BusInterface) device.BusInterfaces[0]).SetAttributeValue(DaliLineInputBusInterface.AttributeDeviceAddress,
+                    new DaliDeviceAddress(line.LineId, DaliProtocolType.Input, 9, 0));
+                line.AddDevice(device);
+                using (var observer = new WorkflowModelReferenceObserver(layer.SystemModel, null))
+                {
+                    design.RegisterBlockFactory(new DaliPushButtonDesignTimeBlockFactory(layer.Manager, observer, new ISystemDeviceType[] { DaliStdInputTypes.DaliStdInputPushButton }, design, new CallingThread()));
+                    model.RegisterBlockFactory(new DaliPushButtonBlockFactory(layer.Manager, design, manager));
+                    var tab = design.CreateTab("Main").TabIdentifier;
+                    var button = design.CreateDesignTimeBlock(BSS.BlockType, 0, 0, tab, device.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                    var onValue = (RuntimeDataPort<bool>) model.FindBlock(button.Id).Ports.Single(p => p.PortDescriptor == BSS.FromOnValuePort);
+
+                    Assert.False(onValue.CurrentValue);
+
+                    Assert.True(SendUntil(() => standIn.SendDaliInputEvent(1, 9, 1, 0x002), () => onValue.CurrentValue), "the press did not reach the block");
+                }
+            });
+        }
+
+        [Fact]
+        public void AnAbsoluteInputOfTheShowPublishesTheValueOfItsEvent()
+        {
+            WithDaliLine((standIn, layer, manager, line, design, model) =>
+            {
+                var device = layer.SystemModel.Create(DaliStdInputTypes.DaliStdInputAbsolute, Guid.NewGuid());
+                ((BusInterface) device.BusInterfaces[0]).SetAttributeValue(DaliLineInputBusInterface.AttributeDeviceAddress,
+                    new DaliDeviceAddress(line.LineId, DaliProtocolType.Input, 4, 0));
+                line.AddDevice(device);
+                using (var observer = new WorkflowModelReferenceObserver(layer.SystemModel, null))
+                {
+                    design.RegisterBlockFactory(new DaliAbsoluteInputDesignTimeBlockFactory(layer.Manager, observer, new ISystemDeviceType[] { DaliStdInputTypes.DaliStdInputAbsolute }, design, new CallingThread()));
+                    model.RegisterBlockFactory(new DaliAbsoluteInputBlockFactory(layer.Manager, design, manager));
+                    var tab = design.CreateTab("Main").TabIdentifier;
+                    var input = design.CreateDesignTimeBlock(FSS.BlockType, 0, 0, tab, device.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                    var value = (RuntimeDataPort<double>) model.FindBlock(input.Id).Ports.Single(p => p.PortDescriptor == USS.ValuePort);
+
+                    // Instance type 2 (absolute input), event information 512 of at most 1023.
+                    Assert.True(SendUntil(() => standIn.SendDaliInputEvent(1, 4, 2, 512), () => value.CurrentValue == 512.0), "the value did not reach the block");
+                }
+            });
+        }
+    }
+}

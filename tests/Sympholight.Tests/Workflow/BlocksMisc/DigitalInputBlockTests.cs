@@ -1,0 +1,98 @@
+using System;
+using System.Linq;
+using SympholightCore.Workflow;
+using SympholightCore.Workflow.Blocks.Devices.Engine;
+using SympholightCore.Workflow.Blocks.Devices.Model;
+using SympholightCore.Workflow.Engine;
+using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Model.Descriptors;
+using Torverex.Base;
+using Torverex.Contracts.Internal.Common;
+using Torverex.Controllers.DeviceManagement;
+using Torverex.Devices.Configuration;
+using Torverex.Devices.Contracts.Internal.Configuration;
+using Torverex.Devices.Contracts.Internal.DeviceManagement;
+using Torverex.Devices.Contracts.Internal.Interfaces.DigitalInput;
+using Torverex.Devices.DeviceManagement;
+using Torverex.Devices.Interfaces;
+using Torverex.DistributedData;
+using Xunit;
+
+namespace Sympholight.Tests.Workflow.BlocksMisc
+{
+    /// <summary>
+    /// The digital input block as CoreLifetimeManager registers it (the DigitalInputDevice block's
+    /// runtime factory): its "Input N" ports follow the digital inputs of its target device.
+    /// </summary>
+    [Collection(WorkflowEngineCollection.Name)]
+    public class DigitalInputBlockTests
+    {
+        /// <summary>The digital inputs of a device of the show (the device).</summary>
+        private sealed class Inputs : IDigitalInputInterface
+        {
+            public Inputs(ISystemDevice device) { Device = device; }
+            public ISystemDevice Device { get; }
+            public ILiveDevice LiveInterface => null;
+            public int InputCount => 4;
+            public int Bitmask { get; set; }
+            public event EventHandler<DigitalInputChangedEventArgs> DigitalInputChanged;
+            public void Change(int index, int value) => DigitalInputChanged?.Invoke(this, new DigitalInputChangedEventArgs(index, value));
+        }
+
+        private sealed class InputRepository : IDigitalInputInterfaceRepository
+        {
+            public event EventHandler<ValueEventArgs<IDigitalInputInterface>> InterfaceAdded;
+            public event EventHandler<ValueEventArgs<IDigitalInputInterface>> InterfaceRemoved { add { } remove { } }
+            public IDigitalInputInterface[] Interfaces { get; private set; } = new IDigitalInputInterface[0];
+            public void Add(IDigitalInputInterface found)
+            {
+                Interfaces = new[] { found };
+                InterfaceAdded?.Invoke(this, new ValueEventArgs<IDigitalInputInterface>(found));
+            }
+            public void Dispose() { }
+        }
+
+        [Fact]
+        public void InputPortsFollowTheDigitalInputsOfTheTargetDevice()
+        {
+            SympholightInitialization.Initialize();
+            var pool = new InstanceRepositoryPool();
+            var configured = new ConfiguredDeviceRepository(pool, new FunctionRepository[0]);
+            var systemModel = new SystemModel();
+            var devices = new DevicesManager(systemModel, configured, new ManagedLiveDeviceRepository(pool, configured, new FunctionRepository[0]));
+            var workflow = new DesignTimeWorkflowModel();
+            var tab = workflow.CreateTab("Main").TabIdentifier;
+            var scheduler = new WorkflowScheduler();
+            IoC.BootstrapApplication();
+            scheduler.Initialize();
+            var runtime = new RuntimeWorkflowModel(scheduler, null);
+            try
+            {
+                var repository = new InputRepository();
+                var factory = new DigitalInputRuntimeBlockFactory(devices, workflow, new FunctionalInterfaceProvider(), repository);
+                workflow.RegisterBlockFactory(new DigitalInputDeviceDesignTimeBlockFactory());
+                runtime.RegisterBlockFactory(factory);
+                var device = systemModel.Create(Torverex.Devices.Interfaces.Protocols.ENet.Topology.ENetDeviceTypeMappings.FindSystemDeviceType(Torverex.Devices.ENet.Protocol.ENetDeviceType.DmxController, 0), Guid.NewGuid());
+                var designed = workflow.CreateDesignTimeBlock(factory.ManufacturedType, 0, 0, tab, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                designed.TargetId = device.ID.ToString();
+
+                var block = Assert.IsType<DigitalInputDeviceSwitchRuntimeBlock>(runtime.Create(factory, null, designed.Id, null, WorkflowScheduleModes.Unspecified, Guid.Empty));
+                block.AddPortInternal(new BoolPortDescriptor("Input 2", "Input 2", PortDirection.Out), "Input 2", new IPortAttribute[0]);
+                var input2 = block.Ports.OfType<RuntimeDataPort<bool>>().Single(p => p.Identifier == "Input 2");
+
+                var inputs = new Inputs(device) { Bitmask = 0x2 };
+                repository.Add(inputs);
+                Assert.True(input2.CurrentValue);
+                inputs.Change(1, 0);
+                Assert.False(input2.CurrentValue);
+            }
+            finally
+            {
+                runtime.Clear();
+                runtime.Dispose();
+                scheduler.Deinitialize();
+                IoC.Dispose();
+            }
+        }
+    }
+}
