@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
@@ -55,7 +53,7 @@ namespace SympholightWebApi
                 {
                     await _webHost.RunAsync(token).ConfigureAwait(false);
                 }
-                catch (Exception exception) when (exception is IOException || exception is SocketException)
+                catch (Exception exception)
                 {
                     IsRunning = false;
                     _logger.Error("The REST API could not be started: " + exception.Message, exception);

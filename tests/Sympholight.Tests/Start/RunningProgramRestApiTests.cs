@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -67,6 +68,51 @@ namespace Sympholight.Tests.Start
                 }
 
                 input.Closed.Set();
+                Assert.True(run.Wait(60000));
+                Assert.Equal(0, run.Result);
+                backend.Dispose();
+            }
+            finally
+            {
+                Console.SetIn(TextReader.Null);
+                IoC.Dispose();
+                Directory.Delete(root, true);
+            }
+        }
+
+        /// <summary>
+        /// With the default HTTPS-only REST API, whose certificate is a hidden resource, the API's
+        /// host does not start: the error is logged, and the program still runs and shuts down.
+        /// </summary>
+        [Fact]
+        public void ARestApiThatCannotStartIsLoggedAndTheProgramShutsDown()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "SympholightRest" + Guid.NewGuid().ToString("N"));
+            SympholightInitialization.Initialize();
+            ILifetimeScope ioc = IoC.BootstrapApplication();
+            try
+            {
+                var pathHelper = ioc.Resolve<IPathHelper>(new NamedParameter("LocalAppRoot", root), new NamedParameter("RoamingAppRoot", ""), new NamedParameter("CommonAppRoot", ""));
+                string logs = pathHelper.GetPath(RootPathKind.UserProfile, VersionedPath.Versioned, "Logs");
+                Directory.CreateDirectory(logs);
+                ioc.ResolveNamed<IPlatformInformation>(Program.PlatformInformationName, new NamedParameter("userDocumentsLogs", logs));
+                var configuration = ioc.Resolve<ISympholightConfigurationBuilder>().Build();
+                configuration.InstanceId = CoreLifetimeManager.GetInstanceId(pathHelper);
+                Assert.True(configuration.EnableRestHttps);
+                configuration.EnableRestHttp = false;
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                configuration.WebserverPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+
+                var backend = ioc.Resolve<SympholightInstance>(new NamedParameter("args", new string[0]));
+                var input = new OpenInput();
+                Console.SetIn(input);
+                var run = Task.Run(() => backend.Run());
+                Assert.True(SpinWait.SpinUntil(() => backend.LogAccessProvider.GetEvents().Any(e => e.Message.Contains("The REST API could not be started")), 60000));
+
+                input.Closed.Set();
+                Assert.True(run.Wait(60000));
                 Assert.Equal(0, run.Result);
                 backend.Dispose();
             }
