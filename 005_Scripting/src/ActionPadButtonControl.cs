@@ -100,9 +100,9 @@ namespace Scripting
             _propertyBorderColor = _runtimeContentObject.FindPropertyByIdentifier("BorderColor");
             _propertyPreview = _runtimeContentObject.FindPropertyByIdentifier("Preview");
             _propertyEnable = _runtimeContentObject.FindPropertyByIdentifier("Enable");
-            _propertyActionPadParent = _runtimeContentObject.FindPropertyByIdentifier("ActionPadParent");
-            _propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentID");
-            _propertyID = _runtimeContentObject.FindPropertyByIdentifier("ID");
+            _propertyActionPadParent = _runtimeContentObject.FindPropertyByIdentifier("ApParent");
+            _propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentId");
+            _propertyID = _runtimeContentObject.FindPropertyByIdentifier("Id");
             _propertyTag = _runtimeContentObject.FindPropertyByIdentifier("Tag");
             _propertySettings = _runtimeContentObject.FindPropertyByIdentifier("Settings");
             _propertyLastUpdated = _runtimeContentObject.FindPropertyByIdentifier("LastUpdated");
@@ -352,11 +352,11 @@ namespace Scripting
         /// <summary>
         /// The Action Button Last Updated property.
         /// </summary>
-        public int LastUpdated
+        public DateTime LastUpdated
         {
             // This is an int like FontSize, so the same unboxing rule applies: a boxed long or a
             // null throws on read.
-            get { return ((int)_propertyLastUpdated.Value); }
+            get { return ((DateTime)_propertyLastUpdated.Value); }
             set { _propertyLastUpdated.Value = value; }
         }
         

@@ -41,9 +41,9 @@ namespace Scripting
             _propertyBackground = _runtimeContentObject.FindPropertyByIdentifier("Background");
             _propertyShape = _runtimeContentObject.FindPropertyByIdentifier("Shape");
             _propertyHsv = _runtimeContentObject.FindPropertyByIdentifier("Hsv");
-            _propertyActionPadParent = _runtimeContentObject.FindPropertyByIdentifier("ActionPadParent");
-            _propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentID");
-            _propertyID = _runtimeContentObject.FindPropertyByIdentifier("ID");
+            _propertyActionPadParent = _runtimeContentObject.FindPropertyByIdentifier("ApParent");
+            _propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentId");
+            _propertyID = _runtimeContentObject.FindPropertyByIdentifier("Id");
             _propertyTag = _runtimeContentObject.FindPropertyByIdentifier("Tag");
             _propertySettings = _runtimeContentObject.FindPropertyByIdentifier("Settings");
             _propertyLastUpdated = _runtimeContentObject.FindPropertyByIdentifier("LastUpdated");
@@ -128,11 +128,11 @@ namespace Scripting
             set { _propertySettings.Value = value; }
         }
 
-        public int LastUpdated
+        public System.DateTime LastUpdated
         {
             // Unboxing cast: a null stored value throws here instead of yielding 0. The same
             // applies to every int and bool getter in this class.
-            get { return ((int) (_propertyLastUpdated.Value)); }
+            get { return ((System.DateTime) (_propertyLastUpdated.Value)); }
             set { _propertyLastUpdated.Value = value; }
         }
 

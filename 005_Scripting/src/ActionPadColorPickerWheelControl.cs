@@ -44,9 +44,9 @@ namespace Scripting
             _propertyShowPreview = _runtimeContentObject.FindPropertyByIdentifier("ShowPreview");
             _propertyBorderColor = _runtimeContentObject.FindPropertyByIdentifier("BorderColor");
             _propertyRingWidth = _runtimeContentObject.FindPropertyByIdentifier("RingWidth");
-            _propertyActionPadParent = _runtimeContentObject.FindPropertyByIdentifier("ActionPadParent");
-            _propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentID");
-            _propertyID = _runtimeContentObject.FindPropertyByIdentifier("ID");
+            _propertyActionPadParent = _runtimeContentObject.FindPropertyByIdentifier("ApParent");
+            _propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentId");
+            _propertyID = _runtimeContentObject.FindPropertyByIdentifier("Id");
             _propertyTag = _runtimeContentObject.FindPropertyByIdentifier("Tag");
             _propertySettings = _runtimeContentObject.FindPropertyByIdentifier("Settings");
             _propertyLastUpdated = _runtimeContentObject.FindPropertyByIdentifier("LastUpdated");
@@ -151,11 +151,11 @@ namespace Scripting
             set { _propertySettings.Value = value; }
         }
 
-        public int LastUpdated
+        public System.DateTime LastUpdated
         {
             // Unboxing cast: a null stored value throws instead of giving 0. This also holds for
             // ZIndex.
-            get { return ((int) (_propertyLastUpdated.Value)); }
+            get { return ((System.DateTime) (_propertyLastUpdated.Value)); }
             set { _propertyLastUpdated.Value = value; }
         }
 

@@ -233,11 +233,11 @@ namespace Scripting
         /// <summary>
         /// A plain int. No unit is given here, and it is not updated automatically.
         /// </summary>
-        public int LastUpdated
+        public System.DateTime LastUpdated
         {
             get
             {
-                return (int)_propertyLastUpdated.Value;
+                return (System.DateTime)_propertyLastUpdated.Value;
             }
             set
             {
@@ -368,9 +368,9 @@ namespace Scripting
             _propertySliderShape = _runtimeContentObject.FindPropertyByIdentifier("SliderShape");
             _propertyTrackWidth = _runtimeContentObject.FindPropertyByIdentifier("TrackWidth");
             _propertyShowTrackBar = _runtimeContentObject.FindPropertyByIdentifier("ShowTrackBar");
-            _propertyActionPadParent = _runtimeContentObject.FindPropertyByIdentifier("ActionPadParent");
-            _propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentID");
-            _propertyID = _runtimeContentObject.FindPropertyByIdentifier("ID");
+            _propertyActionPadParent = _runtimeContentObject.FindPropertyByIdentifier("ApParent");
+            _propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentId");
+            _propertyID = _runtimeContentObject.FindPropertyByIdentifier("Id");
             _propertyTag = _runtimeContentObject.FindPropertyByIdentifier("Tag");
             _propertySettings = _runtimeContentObject.FindPropertyByIdentifier("Settings");
             _propertyLastUpdated = _runtimeContentObject.FindPropertyByIdentifier("LastUpdated");

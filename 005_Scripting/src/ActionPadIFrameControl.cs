@@ -87,11 +87,11 @@ namespace Scripting
         /// <summary>
         /// Unboxing cast, so the stored value must be a boxed int.
         /// </summary>
-        public int LastUpdated
+        public System.DateTime LastUpdated
         {
             get
             {
-                return (int)_propertyLastUpdated.Value;
+                return (System.DateTime)_propertyLastUpdated.Value;
             }
             set
             {
@@ -198,9 +198,9 @@ namespace Scripting
             _propertyIdentifier = _runtimeContentObject.FindPropertyByIdentifier("Identifier");
             _propertyDisplayName = _runtimeContentObject.FindPropertyByIdentifier("DisplayName");
             _propertyURL = _runtimeContentObject.FindPropertyByIdentifier("URL");
-            _propertyActionPadParent = _runtimeContentObject.FindPropertyByIdentifier("ActionPadParent");
-            _propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentID");
-            _propertyID = _runtimeContentObject.FindPropertyByIdentifier("ID");
+            _propertyActionPadParent = _runtimeContentObject.FindPropertyByIdentifier("ApParent");
+            _propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentId");
+            _propertyID = _runtimeContentObject.FindPropertyByIdentifier("Id");
             _propertyTag = _runtimeContentObject.FindPropertyByIdentifier("Tag");
             _propertySettings = _runtimeContentObject.FindPropertyByIdentifier("Settings");
             _propertyLastUpdated = _runtimeContentObject.FindPropertyByIdentifier("LastUpdated");

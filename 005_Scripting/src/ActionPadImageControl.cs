@@ -38,9 +38,9 @@ public class ActionPadImageControl : IActionPadImageControl, IActionPadControl, 
 		// The path handle is looked up and cached, but this class exposes no member that reads or
 		// writes it.
 		_propertyPath = _runtimeContentObject.FindPropertyByIdentifier("Path");
-		_propertyActionPadParent = _runtimeContentObject.FindPropertyByIdentifier("ActionPadParent");
-		_propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentID");
-		_propertyID = _runtimeContentObject.FindPropertyByIdentifier("ID");
+		_propertyActionPadParent = _runtimeContentObject.FindPropertyByIdentifier("ApParent");
+		_propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentId");
+		_propertyID = _runtimeContentObject.FindPropertyByIdentifier("Id");
 		_propertyTag = _runtimeContentObject.FindPropertyByIdentifier("Tag");
 		_propertySettings = _runtimeContentObject.FindPropertyByIdentifier("Settings");
 		_propertyLastUpdated = _runtimeContentObject.FindPropertyByIdentifier("LastUpdated");
@@ -94,9 +94,9 @@ public class ActionPadImageControl : IActionPadImageControl, IActionPadControl, 
 	/// <summary>
 	/// Value-type getters here throw if the stored value is null or of another type.
 	/// </summary>
-	public int LastUpdated
+	public System.DateTime LastUpdated
 	{
-		get { return (int)_propertyLastUpdated.Value; }
+		get { return (System.DateTime)_propertyLastUpdated.Value; }
 		set { _propertyLastUpdated.Value = value; }
 	}
 	/// <summary>

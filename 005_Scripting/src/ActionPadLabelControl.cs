@@ -272,11 +272,11 @@ namespace Scripting
         /// Stored and returned as a plain int. This class gives it no unit and does not update it
         /// when other properties change.
         /// </summary>
-        public int LastUpdated
+        public System.DateTime LastUpdated
         {
             get
             {
-                return (int)_propertyLastUpdated.Value;
+                return (System.DateTime)_propertyLastUpdated.Value;
             }
             set
             {
@@ -414,9 +414,9 @@ namespace Scripting
             _propertyTextPadding = _runtimeContentObject.FindPropertyByIdentifier("TextPadding");
             _propertyBackgroundColor = _runtimeContentObject.FindPropertyByIdentifier("BackgroundColor");
             _propertyBorderColor = _runtimeContentObject.FindPropertyByIdentifier("BorderColor");
-            _propertyActionPadParent = _runtimeContentObject.FindPropertyByIdentifier("ActionPadParent");
-            _propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentID");
-            _propertyID = _runtimeContentObject.FindPropertyByIdentifier("ID");
+            _propertyActionPadParent = _runtimeContentObject.FindPropertyByIdentifier("ApParent");
+            _propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentId");
+            _propertyID = _runtimeContentObject.FindPropertyByIdentifier("Id");
             _propertyTag = _runtimeContentObject.FindPropertyByIdentifier("Tag");
             _propertySettings = _runtimeContentObject.FindPropertyByIdentifier("Settings");
             _propertyLastUpdated = _runtimeContentObject.FindPropertyByIdentifier("LastUpdated");

@@ -42,7 +42,7 @@ public ActionPadTabControl(Torverex.Content.Model.RuntimeContentObject runtimeCo
 	_runtimeContentObject = runtimeContentObject;
 	_propertyIdentifier = _runtimeContentObject.FindPropertyByIdentifier("Identifier");
 	_propertyDisplayName = _runtimeContentObject.FindPropertyByIdentifier("DisplayName");
-	_propertyActionPadRoot = _runtimeContentObject.FindPropertyByIdentifier("ActionPadRoot");
+	_propertyActionPadRoot = _runtimeContentObject.FindPropertyByIdentifier("ApRoot");
 	_propertyChildItems = _runtimeContentObject.FindPropertyByIdentifier("ChildItems");
 	_propertyPageName = _runtimeContentObject.FindPropertyByIdentifier("PageName");
 	_propertyPageIcon = _runtimeContentObject.FindPropertyByIdentifier("PageIcon");
@@ -59,8 +59,8 @@ public ActionPadTabControl(Torverex.Content.Model.RuntimeContentObject runtimeCo
 	_propertyImageHorizontalAlignment = _runtimeContentObject.FindPropertyByIdentifier("ImageHorizontalAlignment");
 	_propertyImageVerticalAlignment = _runtimeContentObject.FindPropertyByIdentifier("ImageVerticalAlignment");
 	_propertyImageResolution = _runtimeContentObject.FindPropertyByIdentifier("ImageResolution");
-	_propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentID");
-	_propertyID = _runtimeContentObject.FindPropertyByIdentifier("ID");
+	_propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentId");
+	_propertyID = _runtimeContentObject.FindPropertyByIdentifier("Id");
 	_propertyTag = _runtimeContentObject.FindPropertyByIdentifier("Tag");
 	_propertySettings = _runtimeContentObject.FindPropertyByIdentifier("Settings");
 	_propertyLastUpdated = _runtimeContentObject.FindPropertyByIdentifier("LastUpdated");
@@ -104,15 +104,15 @@ public IApItems[] ChildItems
 		for (int i = 0; i < objects.Count; ++i) {
 		    // Entries that are skipped leave a null slot instead of shortening the array, so index
 		    // i here always matches index i in the stored list.
-		    if (objects[i] == (Torverex.Content.Model.RuntimeContentObject)null || !ScriptClassesInfo.BaseClasses.Contains(objects[i].Type.ContentClass.Identifier))
+		    if (objects[i] == (Torverex.Content.Model.RuntimeContentObject)null || !ScriptClassesInfo.BaseClasses.Contains(ScriptClassesInfo.GetWrapperName(objects[i].Type.ContentClass.Identifier)))
 		        continue;
-		    // The type name is built from the Torverex.Content.Model namespace plus the object's type
+		    // The type name is built from the wrappers' namespace plus the wrapper name of the type
 		    // identifier. With false as the second argument, a name that does not resolve yields
 		    // null instead of an exception.
-		    System.Type objectType = System.Type.GetType("Torverex.Content.Model." + objects[i].Type.Identifier, false);
+		    System.Type objectType = System.Type.GetType("Scripting." + ScriptClassesInfo.GetWrapperName(objects[i].Type.Identifier), false);
 		    if (objectType == (System.Type)null)
 		        continue;
-		    itemArray[i] = System.Activator.CreateInstance(objectType, new object[] { objects }) as IApItems;
+		    itemArray[i] = System.Activator.CreateInstance(objectType, new object[] { objects[i] }) as IApItems;
 		}
 		return itemArray;
 	}
@@ -251,9 +251,9 @@ public string Settings
 /// <summary>
 /// This is an int, so the cast throws if the stored value has any other boxed numeric type.
 /// </summary>
-public int LastUpdated
+public System.DateTime LastUpdated
 {
-	get { return (int)_propertyLastUpdated.Value; }
+	get { return (System.DateTime)_propertyLastUpdated.Value; }
 	set { _propertyLastUpdated.Value = value; }
 }
 

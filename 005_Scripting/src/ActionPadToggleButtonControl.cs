@@ -91,9 +91,9 @@ public class ActionPadToggleButtonControl : IActionPadToggleButtonControl, IActi
 		_propertyBorderColor = _runtimeContentObject.FindPropertyByIdentifier("BorderColor");
 		_propertyPreview = _runtimeContentObject.FindPropertyByIdentifier("Preview");
 		_propertyEnable = _runtimeContentObject.FindPropertyByIdentifier("Enable");
-		_propertyActionPadParent = _runtimeContentObject.FindPropertyByIdentifier("ActionPadParent");
-		_propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentID");
-		_propertyID = _runtimeContentObject.FindPropertyByIdentifier("ID");
+		_propertyActionPadParent = _runtimeContentObject.FindPropertyByIdentifier("ApParent");
+		_propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentId");
+		_propertyID = _runtimeContentObject.FindPropertyByIdentifier("Id");
 		_propertyTag = _runtimeContentObject.FindPropertyByIdentifier("Tag");
 		_propertySettings = _runtimeContentObject.FindPropertyByIdentifier("Settings");
 		_propertyLastUpdated = _runtimeContentObject.FindPropertyByIdentifier("LastUpdated");
@@ -257,9 +257,9 @@ public class ActionPadToggleButtonControl : IActionPadToggleButtonControl, IActi
 	/// Stored and returned as a plain int; this class neither fills it in nor updates it when other
 	/// properties change.
 	/// </summary>
-	public int LastUpdated
+	public System.DateTime LastUpdated
 	{
-		get { return (int)_propertyLastUpdated.Value; }
+		get { return (System.DateTime)_propertyLastUpdated.Value; }
 		set { _propertyLastUpdated.Value = value; }
 	}
 	/// <summary>

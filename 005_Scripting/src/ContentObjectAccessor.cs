@@ -77,7 +77,7 @@ namespace Scripting
             var declaringType = System.Reflection.MethodBase.GetCurrentMethod().DeclaringType;
             if (declaringType != null)
             {
-                string typeName = String.Format("{0}.{1}", declaringType.Namespace, obj.Type.Identifier);
+                string typeName = String.Format("{0}.{1}", declaringType.Namespace, ScriptClassesInfo.GetWrapperName(obj.Type.Identifier));
                 // Type.GetType with a name that has no assembly part searches only the calling
                 // assembly and mscorlib. This means a wrapper class has to be defined in the same
                 // assembly as this class, or it is not found.

@@ -1,10 +1,10 @@
 namespace Scripting
 {
     /// <summary>
-    /// LastUpdated is an int that scripts can both read and write.
+    /// LastUpdated is a date (when the object's settings last changed) that scripts can both read and write.
     /// </summary>
-    public interface IActionPadBasic : IRuntimeContentObject
+    public interface IActionPadBasic : IApItems
     {
-        int LastUpdated { get; set; }
+        System.DateTime LastUpdated { get; set; }
     }
 }

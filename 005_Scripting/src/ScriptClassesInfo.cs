@@ -15,6 +15,28 @@ namespace Scripting
         /// fills it with the same names, in the same order, as the base class set.
         /// </summary>
         private static readonly HashSet<string> _baseInterfaces;
+        /// <summary>
+        /// Wrapper class names of the content types whose wrapper is not named after the type: the
+        /// content model (what shows store) names the ActionPad types Ap... (ApColorPicker, ...),
+        /// their wrappers are named ActionPad...Control.
+        /// </summary>
+        private static readonly Dictionary<string, string> _wrapperNames = new Dictionary<string, string>
+        {
+            { "ApContent", "ActionPad" }, { "CodeEditorTabList", "ActionPadTabControl" }, { "ApButton", "ActionPadButtonControl" },
+            { "ApToggleButton", "ActionPadToggleButtonControl" }, { "ApImage", "ActionPadImageControl" }, { "CodeEditorLabel", "ActionPadLabelControl" },
+            { "ApSlider", "ActionPadFaderControl" }, { "ApIFrame", "ActionPadIFrameControl" }, { "ApColorPicker", "ActionPadColorPickerControl" },
+            { "ApColorPickerWheel", "ActionPadColorPickerWheelControl" }, { "ApPageInformation", "ActionPadPageInformation" }
+        };
+
+        /// <summary>
+        /// The name of the wrapper class of a content type (or class) identifier: the identifier
+        /// itself, or the ActionPad wrapper's name for an ActionPad type.
+        /// </summary>
+        public static string GetWrapperName(string identifier)
+        {
+            string name;
+            return identifier != null && _wrapperNames.TryGetValue(identifier, out name) ? name : identifier;
+        }
 
         /// <summary>
         /// Returns the live set rather than a copy, so a caller that adds or removes a name changes

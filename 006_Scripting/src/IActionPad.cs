@@ -144,13 +144,13 @@ namespace Scripting
 
                     // Only children whose content class is listed as a base scripting class are
                     // wrapped; any other child stays null in the result.
-                    if(!ScriptClassesInfo.BaseClasses.Contains(child.Type.ContentClass.Identifier))
+                    if(!ScriptClassesInfo.BaseClasses.Contains(ScriptClassesInfo.GetWrapperName(child.Type.ContentClass.Identifier)))
                         continue;
 
-                    // The wrapper type is found by name, as the model namespace plus the child's
+                    // The wrapper type is found by name, as the wrappers' namespace plus the wrapper name of the child's
                     // type identifier. The false argument makes a missing type return null instead
                     // of throwing, which also leaves a null slot.
-                    var type = Type.GetType("Torverex.Content.Model." + child.Type.Identifier, false);
+                    var type = Type.GetType("Scripting." + ScriptClassesInfo.GetWrapperName(child.Type.Identifier), false);
                     
                     if(type != null)
                         loaded[i] = Activator.CreateInstance(type, child) as IApItems;

@@ -124,11 +124,11 @@ namespace Scripting
 
             _propertyPlaceholder = _runtimeContentObject.FindPropertyByIdentifier("Placeholder");
 
-            _propertyActionPadParent = _runtimeContentObject.FindPropertyByIdentifier("ActionPadParent");
+            _propertyActionPadParent = _runtimeContentObject.FindPropertyByIdentifier("ApParent");
 
-            _propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentID");
+            _propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentId");
 
-            _propertyID = _runtimeContentObject.FindPropertyByIdentifier("ID");
+            _propertyID = _runtimeContentObject.FindPropertyByIdentifier("Id");
 
             _propertyTag = _runtimeContentObject.FindPropertyByIdentifier("Tag");
 
@@ -406,10 +406,10 @@ namespace Scripting
         /// If you do not see the identifier that you are expecting, right-click the content instance in the Manager and select Properties to reveal its PropertyNames.
         /// </remarks>
         /// 
-        public int LastUpdated
+        public System.DateTime LastUpdated
         {
             // Unboxed as int; a missing value throws rather than reading as zero.
-            get { return (int)_propertyLastUpdated.Value; }
+            get { return (System.DateTime)_propertyLastUpdated.Value; }
             set { _propertyLastUpdated.Value = value; }
         }
         /// <summary>

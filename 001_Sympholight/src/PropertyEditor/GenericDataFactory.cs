@@ -100,7 +100,7 @@ namespace Sympholight.PropertyEditor
                     if (accessors[i] is CategoryDataAccessor categoryAccessor
                         && categoryAccessor.DisplayName.Equals(DeviceDataFactory.CategoryGroupMembership))
                     {
-                        var merged = new CustomMergedAccessor(
+                        var merged = new MergedCategoryDataAccessor(
                             categoryAccessor,
                             DeviceDataFactory.CategoryGroupsDescription);
                         accessors[i] = merged;

@@ -1,6 +1,5 @@
 using System;
 using SympholightCore.Workflow.Blocks.Dali.Model;
-using SympholightCore.Workflow.Blocks.DataBlock.Model;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.DataTypes;
 using SympholightCore.Workflow.Model.Descriptors;
@@ -39,53 +38,53 @@ namespace A
    
             axu = new EnumBlockPropertyDescriptor<DaliLightSensorValueType>(
                 identifier: axt,
-                name: OPS.K(23394),
+                displayName: OPS.K(23394),
                 value: DaliLightSensorValueType.Percent,
-                propertyAccess: WorkflowPropertyAccess.DesignTimeRuntimeReadable,
+                access: WorkflowPropertyAccess.DesignTimeRuntimeReadable,
                 description: OPS.K(55902));
             axv = new BoolBlockPropertyDescriptor(
                 identifier: D,
-                name: OPS.K(123756),
+                displayName: OPS.K(123756),
                 value: true,
-                propertyAccess: WorkflowPropertyAccess.DesignTimeRuntimeReadable,
+                access: WorkflowPropertyAccess.DesignTimeRuntimeReadable,
                 description: OPS.K(129192));
             
             axw = new DoublePortDescriptor(
                 identifier: M,
-                name: OPS.K(23394),
+                displayName: OPS.K(23394),
                 direction: PortDirection.Out,
-                allowedPortModes: AllowedPortModes.Active,
-                blockDataTypes: null,
-                minConnections: 1,
-                maxConnections: 1);
+                portModes: AllowedPortModes.Active,
+                category: null,
+                minimumVectorSize: 1,
+                maximumVectorSize: 1);
             axx = new DoublePortDescriptor(
                 identifier: S,
-                name: OPS.K(124071),
+                displayName: OPS.K(124071),
                 direction: PortDirection.Out,
-                allowedPortModes: AllowedPortModes.Active,
-                blockDataTypes: null,
-                minConnections: 1,
-                maxConnections: 1);
+                portModes: AllowedPortModes.Active,
+                category: null,
+                minimumVectorSize: 1,
+                maximumVectorSize: 1);
             axy = new DoublePortDescriptor(
                 identifier: O,
-                name: OPS.K(124090),
+                displayName: OPS.K(124090),
                 direction: PortDirection.Out,
-                allowedPortModes: AllowedPortModes.Active,
-                blockDataTypes: null,
-                minConnections: 1,
-                maxConnections: 1);
+                portModes: AllowedPortModes.Active,
+                category: null,
+                minimumVectorSize: 1,
+                maximumVectorSize: 1);
             axz = new Int64PortDescriptor(
                 identifier: J,
-                name: OPS.K(124109),
+                displayName: OPS.K(124109),
                 direction: PortDirection.Out,
-                allowedPortModes: AllowedPortModes.Active,
-                dataTypes: null,
-                minConnections: 1,
-                maxConnections: 1);
+                portModes: AllowedPortModes.Active,
+                category: null,
+                minimumVectorSize: 1,
+                maximumVectorSize: 1);
             aya = new EventOutPortDescriptor(
                 identifier: F,
-                name: OPS.K(124130),
-                dataTypes: null);
+                displayName: OPS.K(124130),
+                category: null);
 
             axw.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
             axw.AddAttributes(new PortInputValuesUnqueuedAttribute());
@@ -119,12 +118,12 @@ namespace A
 
             // canWorkWithoutInputs is false although every port is an output.
             K = new BlockType(
-                workflowIdentifier: OPS.K(129606),
-                name: OPS.K(129637),
-                canWorkWithoutInputs: false,
+                identifier: OPS.K(129606),
+                displayName: OPS.K(129637),
+                fetchAndPropagatePortValuesOnConnect: false,
                 ports: ports,
-                blockProperties: blockProperties,
-                interchangeableInputs: null);
+                properties: blockProperties,
+                interchangableInputs: null);
         }
     }
 
@@ -174,7 +173,7 @@ namespace A
     }
 
 
-    internal sealed class PSS : WYS
+    internal sealed class PSS : DeviceTargetBlockFactory
     {
         /// <summary>
         /// Shared by all instances and passed to the base constructor.
@@ -192,7 +191,7 @@ namespace A
 
         public PSS(
             Torverex.Devices.Contracts.Internal.DeviceManagement.IDevicesManager devicesManager,
-            SAM cfg,
+            SympholightCore.ShowManagement.Persistence.WorkflowModel.WorkflowModelReferenceObserver cfg,
             System.Collections.Generic.IEnumerable<Torverex.Devices.Contracts.Internal.Configuration.Types.ISystemDeviceType> supportedDevices,
             IDesignTimeWorkflowModel workflowModel,
             Torverex.Contracts.Internal.Threading.ISynchronizationTarget synchronizationTarget)
@@ -210,6 +209,6 @@ namespace A
         /// <summary>
         /// Creates an LSS for the given target, taking its display name from N(target).
         /// </summary>
-        protected override IDesignTimeBlock D(IDesignTimeWorkflowModel workflowModel, string target, double positionX, double positionY, Guid id, Guid parentId, WorkflowScheduleModes scheduleModes, Guid associatedScript) => new LSS(workflowModel, target, this.N(target), positionX, positionY, id, parentId, scheduleModes, associatedScript);
+        protected override IDesignTimeBlock CreateTargetBlock(IDesignTimeWorkflowModel workflowModel, string target, double positionX, double positionY, Guid id, Guid parentId, WorkflowScheduleModes scheduleModes, Guid associatedScript) => new LSS(workflowModel, target, this.GetTargetDisplayName(target), positionX, positionY, id, parentId, scheduleModes, associatedScript);
     }
 }

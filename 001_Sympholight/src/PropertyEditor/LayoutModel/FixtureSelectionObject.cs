@@ -7,7 +7,6 @@ using System.Linq;
 using WaveEngine.Common.Math;
 
 using Torverex.Base.Data.Arrangement;
-using Torverex.Contracts.Internal.Fixture.Configuration;
 using Torverex.Devices.Arrangement;
 using Torverex.Devices.Contracts.Internal.Configuration;
 
@@ -16,6 +15,7 @@ using Sympholight.Commands.Layouts;
 using Sympholight.Common.Converters;
 using Sympholight.Wave3D;
 using Sympholight.Wave3D.Tools;
+using Sympholight.Interfaces.Wave3D.Tools;
 
 using Math = System.Math;
 
@@ -42,7 +42,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
 
         private readonly double[] m_selectedItemsInitPosition;
 
-        private readonly SceneToolManager m_sceneTools;
+        private readonly ISceneToolManager m_sceneTools;
 
         private int[] m_selectedLayoutElementIndices;
 
@@ -103,7 +103,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
         /// <param name="sceneToolManager">The scene tool manager.</param>
         /// <param name="focus">Provides a handle to the focus delegate method</param>
         /// <param name="selectedGroup">The <see cref="LayoutGroup"/> under which the layout elements are categorized</param>
-        public FixtureSelectionObject(Layout layout, IList<int> itemIndices, bool isGeneric, ICommandManager undoRedoMngr, SceneToolManager sceneToolManager, CommandManager.FocusDelegate focus, LayoutGroup selectedGroup)
+        public FixtureSelectionObject(Layout layout, IList<int> itemIndices, bool isGeneric, ICommandManager undoRedoMngr, ISceneToolManager sceneToolManager, CommandManager.FocusDelegate focus, LayoutGroup selectedGroup)
         {
             m_sceneTools = sceneToolManager;
             m_selectedGroup = selectedGroup;

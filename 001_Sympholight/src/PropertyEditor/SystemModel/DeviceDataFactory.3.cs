@@ -9,6 +9,7 @@ using Torverex.Devices.ENet.Protocol;
 using Torverex.Devices.Interfaces.Dali.Topology;
 using Torverex.Devices.Interfaces.Protocols.ENet.Management;
 using Sympholight.PropertyEditor.SystemModel.DataAccessors;
+using SympholightCore.ENet.Management;
 
 namespace Sympholight.PropertyEditor.SystemModel;
 

@@ -17,6 +17,7 @@ using Torverex.Devices.Interfaces.SymplTrace;
 using Torverex.Sympholight.EDmx;
 using Torverex.VideoInput.Contracts;
 using Sympholight.PropertyEditor.SystemModel.DataAccessors;
+using SympholightCore.ENet.Management;
 using MelleVio;
 
 namespace Sympholight.PropertyEditor.SystemModel

@@ -70,11 +70,10 @@ namespace Sympholight.Tests.Workflow.BlocksMisc
             {
                 var repository = new InputRepository();
                 var factory = new DigitalInputRuntimeBlockFactory(devices, workflow, new FunctionalInterfaceProvider(), repository);
-                workflow.RegisterBlockFactory(new DigitalInputDeviceDesignTimeBlockFactory());
+                workflow.RegisterBlockFactory(new DigitalInputDeviceDesignTimeBlockFactory(devices, null, new Torverex.Devices.Contracts.Internal.Configuration.Types.ISystemDeviceType[0], workflow, null));
                 runtime.RegisterBlockFactory(factory);
                 var device = systemModel.Create(Torverex.Devices.Interfaces.Protocols.ENet.Topology.ENetDeviceTypeMappings.FindSystemDeviceType(Torverex.Devices.ENet.Protocol.ENetDeviceType.DmxController, 0), Guid.NewGuid());
-                var designed = workflow.CreateDesignTimeBlock(factory.ManufacturedType, 0, 0, tab, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
-                designed.TargetId = device.ID.ToString();
+                var designed = workflow.CreateDesignTimeBlock(factory.ManufacturedType, 0, 0, tab, device.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
 
                 var block = Assert.IsType<DigitalInputDeviceSwitchRuntimeBlock>(runtime.Create(factory, null, designed.Id, null, WorkflowScheduleModes.Unspecified, Guid.Empty));
                 block.AddPortInternal(new BoolPortDescriptor("Input 2", "Input 2", PortDirection.Out), "Input 2", new IPortAttribute[0]);

@@ -71,11 +71,10 @@ namespace Sympholight.Tests.Workflow.BlocksMisc
             {
                 var inputs = new DmxInputs();
                 var factory = new DmxDeviceRuntimeBlockFactory(devices, workflow, new FunctionalInterfaceProvider(), inputs);
-                workflow.RegisterBlockFactory(new DmxDeviceDesignTimeBlockFactory());
+                workflow.RegisterBlockFactory(new DmxDeviceDesignTimeBlockFactory(devices, null, new Torverex.Devices.Contracts.Internal.Configuration.Types.ISystemDeviceType[0], workflow, null));
                 runtime.RegisterBlockFactory(factory);
                 var controller = systemModel.Create(Torverex.Devices.Interfaces.Protocols.ENet.Topology.ENetDeviceTypeMappings.FindSystemDeviceType(Torverex.Devices.ENet.Protocol.ENetDeviceType.DmxController, 0), Guid.NewGuid());
-                var designed = workflow.CreateDesignTimeBlock(factory.ManufacturedType, 0, 0, tab, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
-                designed.TargetId = controller.ID.ToString();
+                var designed = workflow.CreateDesignTimeBlock(factory.ManufacturedType, 0, 0, tab, controller.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
 
                 var block = Assert.IsType<DmxInDeviceSwitchRuntimeBlock>(runtime.Create(factory, null, designed.Id, null, WorkflowScheduleModes.Unspecified, Guid.Empty));
                 // A channel mapping as the designer adds it: a port, then its DMX port (1-based)
@@ -87,10 +86,14 @@ namespace Sympholight.Tests.Workflow.BlocksMisc
 
                 var input = new DmxInput(controller);
                 inputs.Add(input);
-                input.Receive(new DmxDataReceivedEventArgs(0, 0, new byte[] { 1, 2, 3 }, 3));
-                input.Receive(new DmxDataReceivedEventArgs(1, 0, new byte[] { 10, 20, 30 }, 3));
-
-                Assert.True(SpinWait.SpinUntil(() => channel.CurrentValue == 20L, 5000), "the frame did not come out of the block");
+                // a DMX input sends its frames again and again; the block binds to it on its own
+                // schedule
+                Assert.True(SpinWait.SpinUntil(() =>
+                {
+                    input.Receive(new DmxDataReceivedEventArgs(0, 0, new byte[] { 1, 2, 3 }, 3));
+                    input.Receive(new DmxDataReceivedEventArgs(1, 0, new byte[] { 10, 20, 30 }, 3));
+                    return SpinWait.SpinUntil(() => channel.CurrentValue == 20L, 25);
+                }, 5000), "the frame did not come out of the block");
             }
             finally
             {

@@ -12,7 +12,6 @@ namespace Sympholight.PropertyEditor.SystemModel.DataAccessors
 
     using Torverex.Devices.Contracts.Internal.Configuration;
     using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
-    using Torverex.Utils;
 
     using log4net;
 

@@ -9,7 +9,6 @@ namespace Sympholight.PropertyEditor.SystemModel.DataAccessors
     using Torverex.Devices.Contracts.Internal.Configuration.Accessors;
     using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
     using Torverex.Devices.Interfaces.Dmx.Topology;
-    using Torverex.Utils;
 
     using log4net;
 

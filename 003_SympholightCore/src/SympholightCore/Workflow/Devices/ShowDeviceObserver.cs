@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using Torverex.Base.Utils;
 using Torverex.Devices.Configuration;
+using Torverex.Contracts.Internal.EventArgs;
+using Torverex.Devices.Contracts.Internal.Configuration;
+using Torverex.Devices.Contracts.Internal.Configuration.Accessors;
+using Torverex.Devices.Contracts.Internal.Configuration.Enums;
 using SympholightCore.ShowManagement.Persistence;
 
 namespace SympholightCore.Workflow.Devices
@@ -90,7 +94,7 @@ namespace SympholightCore.Workflow.Devices
             }
         }
 
-        protected override void OnAttributeChanged(AttributeAccessorBase attribute)
+        protected override void OnAttributeChanged(IAttributeAccessorBase attribute)
         {
             // A change to the owner's name attribute is reported only as a rename, not also as an
             // attribute change.

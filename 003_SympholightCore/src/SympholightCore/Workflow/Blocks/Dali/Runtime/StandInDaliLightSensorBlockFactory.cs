@@ -1,7 +1,7 @@
 // Stand-in: stands in for SympholightCore.Workflow.Blocks.Dali.Runtime.DaliLightSensorBlockFactory while its real file
-// (src/SympholightCore/Workflow/Blocks/Dali/Runtime/OldicV9q_Sympholight_A.cs) is out of the build: the device block base (RuntimeDeviceBlock), the light sensor, observer and group block types and design-time blocks it uses exist nowhere in the tree, and its design-time factory is a stand-in.
-// This factory gives saved DaliLightSensor blocks a runtime block that does nothing, so the program
-// starts and shows holding them load.
+// (src/SympholightCore/Workflow/Blocks/Dali/Runtime/OldicV9q_Sympholight_A.cs) is out of the build: the device block base (RuntimeDeviceBlock), the PIR, observer and group runtime blocks it holds and their block definitions exist nowhere in the tree.
+// The design-time block is the real one (A.PSS/A.LSS, type A.QSS.K); this factory gives saved DALI
+// light sensor blocks of that type a runtime block that does nothing, so shows holding them load.
 namespace SympholightCore.Workflow.Blocks.Dali.Runtime
 {
     internal sealed class DaliLightSensorBlockFactory : global::SympholightCore.Workflow.Engine.StandInRuntimeBlockFactory
@@ -10,7 +10,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Runtime
         /// Takes what CoreLifetimeManager passes to the block's factory; the stand-in uses none of it.
         /// </summary>
         public DaliLightSensorBlockFactory(params object[] services)
-            : base("DaliLightSensor")
+            : base(global::A.QSS.K)
         {
         }
     }

@@ -9,6 +9,8 @@ using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
 using Torverex.Devices.DeviceManagement;
 using Torverex.Devices.Interfaces;
+using Torverex.Contracts.Internal.EventArgs;
+using Torverex.Devices.Contracts.Internal.DeviceManagement;
 
 // ReSharper disable PossibleNullReferenceException
 
@@ -254,7 +256,7 @@ namespace SympholightCore.Workflow.Blocks.Devices.Common
         /// </summary>
         /// <param name="sender">The sender.</param>
         /// <param name="e">The <see cref="ValueChangedEventArgs{ILiveDevice}"/> instance containing the event data.</param>
-        private void LiveDeviceChanged(object sender, ValueChangedEventArgs<ILiveDevice> e)
+        private void LiveDeviceChanged(object sender, Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<ILiveDevice> e)
         {
             // The state is taken from the new live device itself, because the observed device's
             // flags may not have updated yet.
@@ -282,9 +284,9 @@ namespace SympholightCore.Workflow.Blocks.Devices.Common
         /// <summary>
         /// Initializes the block.
         /// </summary>
-        internal override void Initialize()
+        protected override void OnInitialized()
         {
-            base.Initialize();
+            base.OnInitialized();
             // After initialization the current online state is sent again so connected blocks
             // start with a defined value.
             p_targetConnected?.SetValueFromOwner(this, p_targetConnected.CurrentValue);

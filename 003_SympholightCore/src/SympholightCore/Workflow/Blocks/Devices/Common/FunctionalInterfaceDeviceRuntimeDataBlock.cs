@@ -14,7 +14,7 @@ namespace SympholightCore.Workflow.Blocks.Devices.Common
     /// Tracks the functional interface of the observed device.
     /// </summary>
     abstract class FunctionalInterfaceDeviceRuntimeDataBlock<TInterface> : DeviceRuntimeDataBlock
-        where TInterface : IFunctionalInterface
+        where TInterface : class, IFunctionalInterface
     {
         /// <summary>
         /// Both collaborators are required; the constructor throws ArgumentNullException when

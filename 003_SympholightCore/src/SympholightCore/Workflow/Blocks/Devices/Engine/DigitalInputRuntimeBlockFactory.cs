@@ -1,6 +1,5 @@
-// The DigitalInputDevice block's design-time side is not in this source tree (its factory is a stand-in
-// that registers the type without ports); its runtime side is the digital input device switch block: it
-// follows the target device and sets its "Input N" ports from the device's digital inputs.
+// The DigitalInputDevice block's runtime side (its design-time side is Model/DigitalInputDeviceDesignTimeBlock,
+// which gives the "Input N" ports): the digital input device switch block: it follows the target device and sets its "Input N" ports from the device's digital inputs.
 using System;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Contracts.Internal.Interfaces.DigitalInput;
@@ -17,7 +16,7 @@ namespace SympholightCore.Workflow.Blocks.Devices.Engine
         /// (DigitalInputDevice).
         /// </summary>
         public DigitalInputRuntimeBlockFactory(IDevicesManager devicesManager, IDesignTimeWorkflowModel designTimeParentModel, FunctionalInterfaceProvider functionalInterfaceProvider, IDigitalInputInterfaceRepository functionalInterfaceRepository)
-            : base(StandInBlockTypes.Get("DigitalInputDevice"), devicesManager, designTimeParentModel, functionalInterfaceProvider, functionalInterfaceRepository)
+            : base(Model.DigitalInputDeviceDesignTimeBlock.Type, devicesManager, designTimeParentModel, functionalInterfaceProvider, functionalInterfaceRepository)
         {
         }
 

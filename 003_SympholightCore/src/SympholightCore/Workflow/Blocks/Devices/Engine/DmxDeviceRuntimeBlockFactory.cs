@@ -1,5 +1,5 @@
-// The DmxDevice block's design-time side is not in this source tree (its factory is a stand-in that
-// registers the type without ports); its runtime side is the DMX-in device switch block: it follows
+// The DmxDevice block's runtime side (its design-time side is Model/DmxDeviceDesignTimeBlock, which gives
+// the channel ports and their DMX port/offset properties): the DMX-in device switch block: it follows
 // the target device and takes the DMX frames its controller receives.
 using System;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
@@ -13,7 +13,7 @@ namespace SympholightCore.Workflow.Blocks.Devices.Engine
     internal sealed class DmxDeviceRuntimeBlockFactory : AbstractPhysicalDeviceSwitchRuntimeBlockFactory<IDmxInterface>
     {
         public DmxDeviceRuntimeBlockFactory(IDevicesManager devicesManager, IDesignTimeWorkflowModel designTimeParentModel, FunctionalInterfaceProvider functionalInterfaceProvider, IDmxInterfaceRepository functionalInterfaceRepository)
-            : base(StandInBlockTypes.Get("DmxDevice"), devicesManager, designTimeParentModel, functionalInterfaceProvider, functionalInterfaceRepository)
+            : base(Model.DmxDeviceDesignTimeBlock.Type, devicesManager, designTimeParentModel, functionalInterfaceProvider, functionalInterfaceRepository)
         {
         }
 

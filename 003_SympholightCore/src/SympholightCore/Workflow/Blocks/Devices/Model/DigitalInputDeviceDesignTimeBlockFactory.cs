@@ -1,15 +1,30 @@
-// Stand-in: the DigitalInputDevice block is not in this source tree; this factory registers its type so the
-// program starts and shows holding it load; the block does nothing.
+using System;
+using System.Collections.Generic;
+using Torverex.Contracts.Internal.Threading;
+using Torverex.Devices.Contracts.Internal.Configuration.Types;
+using Torverex.Devices.Contracts.Internal.DeviceManagement;
+using SympholightCore.ShowManagement.Persistence.WorkflowModel;
+using SympholightCore.Workflow.Model;
+
 namespace SympholightCore.Workflow.Blocks.Devices.Model
 {
-    internal sealed class DigitalInputDeviceDesignTimeBlockFactory : global::SympholightCore.Workflow.Model.StandInBlockFactory
+    /// <summary>
+    /// Offers the show's digital input devices (the device types CoreLifetimeManager names) as targets
+    /// of the DigitalInputDevice block and creates its design-time blocks.
+    /// </summary>
+    internal sealed class DigitalInputDeviceDesignTimeBlockFactory : DeviceDesignTimeBlockFactory
     {
-        /// <summary>
-        /// Takes what CoreLifetimeManager passes to the block's factory; the stand-in uses none of it.
-        /// </summary>
-        public DigitalInputDeviceDesignTimeBlockFactory(params object[] services)
-            : base("DigitalInputDevice")
+        private static readonly HierarchyElement Hierarchy = new HierarchyElement("Devices", "Digital Input Device", 100, 12, string.Empty, "DigitalInputDevice", true, true, false);
+
+        public DigitalInputDeviceDesignTimeBlockFactory(IDevicesManager devicesManager, WorkflowModelReferenceObserver workflowModelObserver, IEnumerable<ISystemDeviceType> deviceTypes,
+            IDesignTimeWorkflowModel owner, ISynchronizationTarget synchronizationTarget)
+            : base(DigitalInputDeviceDesignTimeBlock.Type, Hierarchy, devicesManager, deviceTypes, owner)
         {
+        }
+
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string targetId, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
+        {
+            return new DigitalInputDeviceDesignTimeBlock(model, targetId, x, y, tabView, blockId, scheduleMode, scheduleInstance);
         }
     }
 }

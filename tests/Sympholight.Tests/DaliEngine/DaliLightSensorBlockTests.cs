@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using A;
+using SympholightCore.ShowManagement.Persistence.WorkflowModel;
+using SympholightCore.Workflow.Blocks.Dali.Model;
+using SympholightCore.Workflow.Model;
+using Torverex.Base;
+using Torverex.Devices.Configuration;
+using Torverex.Devices.Contracts.Internal.Configuration.Types;
+using Torverex.Devices.Interfaces.Dali;
+using Xunit;
+
+namespace Sympholight.Tests.DaliEngine
+{
+    /// <summary>
+    /// The DALI light sensor block of the designer (factory A.PSS, block A.LSS, type A.QSS.K): each
+    /// DALI light sensor of the system model is offered as its target, and the absolute value output
+    /// shows only while the block reports absolute values.
+    /// </summary>
+    [Collection(Workflow.WorkflowEngineCollection.Name)]
+    public class DaliLightSensorBlockTests
+    {
+        [Fact]
+        public void DesignerOffersEachLightSensorAndShowsTheAbsoluteOutputOnlyForAbsoluteValues()
+        {
+            SympholightInitialization.Initialize();
+            var systemModel = new SystemModel();
+            var workflow = new DesignTimeWorkflowModel();
+            var tab = workflow.CreateTab("Main").TabIdentifier;
+            using (var observer = new WorkflowModelReferenceObserver(systemModel, null))
+            {
+                observer.Activate();
+                var sensor = systemModel.Create(DaliOsmInputTypes.DaliLightSensor, Guid.NewGuid());
+                sensor.Name = "Window";
+                var factory = new PSS(null, observer, new ISystemDeviceType[] { DaliOsmInputTypes.DaliLightSensor }, workflow, null);
+                try
+                {
+                    workflow.RegisterBlockFactory(factory);
+
+                    List<TargetInstance> targets;
+                    Assert.True(workflow.AvailableTargetInstances.TryGetValue(QSS.K, out targets));
+                    var target = Assert.Single(targets);
+                    Assert.Equal(sensor.ID.ToString(), target.Id);
+                    Assert.Equal("Window", target.DisplayName);
+
+                    var block = workflow.CreateDesignTimeBlock(QSS.K, 0, 0, tab, sensor.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                    Assert.IsType<LSS>(block);
+                    var absolute = (PortHiddenAttribute)block.GetPort(QSS.axz).GetAttribute(PortHiddenAttribute.AttributeID);
+
+                    block.GetProperty(QSS.axu).Value = DaliLightSensorValueType.Absolute;
+                    Assert.False(absolute.Hidden);
+                    block.GetProperty(QSS.axu).Value = DaliLightSensorValueType.Percent;
+                    Assert.True(absolute.Hidden);
+                }
+                finally
+                {
+                    factory.Dispose();
+                }
+            }
+        }
+    }
+}
