@@ -86,17 +86,17 @@ namespace Scripting
             // and its assignment here.
             _propertyIdentifier = _runtimeContentObject.FindPropertyByIdentifier("Identifier");
             _propertyDisplayName = _runtimeContentObject.FindPropertyByIdentifier("DisplayName");
-            _propertyPressOrRelease = _runtimeContentObject.FindPropertyByIdentifier("PressOrRelease");
+            _propertyPressOrRelease = _runtimeContentObject.FindPropertyByIdentifier("IsPressed");
             _propertyGoToSpecialPage = _runtimeContentObject.FindPropertyByIdentifier("GoToSpecialPage");
             _propertyGoToPage = _runtimeContentObject.FindPropertyByIdentifier("GoToPage");
-            _propertyButtonText = _runtimeContentObject.FindPropertyByIdentifier("ButtonText");
-            _propertyActiveButtonText = _runtimeContentObject.FindPropertyByIdentifier("ActiveButtonText");
+            _propertyButtonText = _runtimeContentObject.FindPropertyByIdentifier("Text");
+            _propertyActiveButtonText = _runtimeContentObject.FindPropertyByIdentifier("ActiveText");
             _propertyState = _runtimeContentObject.FindPropertyByIdentifier("State");
             _propertyFont = _runtimeContentObject.FindPropertyByIdentifier("Font");
             _propertyFontSize = _runtimeContentObject.FindPropertyByIdentifier("FontSize");
-            _propertyButtonShape = _runtimeContentObject.FindPropertyByIdentifier("ButtonShape");
-            _propertyActiveBackgroundColor = _runtimeContentObject.FindPropertyByIdentifier("ActiveBackgroundColor");
-            _propertyInactiveBackgroundColor = _runtimeContentObject.FindPropertyByIdentifier("InactiveBackgroundColor");
+            _propertyButtonShape = _runtimeContentObject.FindPropertyByIdentifier("Shape");
+            _propertyActiveBackgroundColor = _runtimeContentObject.FindPropertyByIdentifier("ActiveBackground");
+            _propertyInactiveBackgroundColor = _runtimeContentObject.FindPropertyByIdentifier("InactiveBackground");
             _propertyBorderColor = _runtimeContentObject.FindPropertyByIdentifier("BorderColor");
             _propertyPreview = _runtimeContentObject.FindPropertyByIdentifier("Preview");
             _propertyEnable = _runtimeContentObject.FindPropertyByIdentifier("Enable");
@@ -110,24 +110,24 @@ namespace Scripting
             _propertySize = _runtimeContentObject.FindPropertyByIdentifier("Size");
             _propertyVisible = _runtimeContentObject.FindPropertyByIdentifier("Visible");
             _propertyZIndex = _runtimeContentObject.FindPropertyByIdentifier("ZIndex");
-            _propertyBoldText = _runtimeContentObject.FindPropertyByIdentifier("BoldText");
-            _propertyItalicText = _runtimeContentObject.FindPropertyByIdentifier("ItalicText");
+            _propertyBoldText = _runtimeContentObject.FindPropertyByIdentifier("Bold");
+            _propertyItalicText = _runtimeContentObject.FindPropertyByIdentifier("Italic");
             _propertyActiveTextColor = _runtimeContentObject.FindPropertyByIdentifier("ActiveTextColor");
             _propertyInactiveTextColor = _runtimeContentObject.FindPropertyByIdentifier("InactiveTextColor");
-            _propertyTextHorizontalAlignment = _runtimeContentObject.FindPropertyByIdentifier("TextHorizontalAlignment");
-            _propertyTextVerticalAlignment = _runtimeContentObject.FindPropertyByIdentifier("TextVerticalAlignment");
-            _propertyTextLineFormat = _runtimeContentObject.FindPropertyByIdentifier("TextLineFormat");
+            _propertyTextHorizontalAlignment = _runtimeContentObject.FindPropertyByIdentifier("TextAlignH");
+            _propertyTextVerticalAlignment = _runtimeContentObject.FindPropertyByIdentifier("TextAlignV");
+            _propertyTextLineFormat = _runtimeContentObject.FindPropertyByIdentifier("LineFormat");
             _propertyTextPadding = _runtimeContentObject.FindPropertyByIdentifier("TextPadding");
             _propertyToolTip = _runtimeContentObject.FindPropertyByIdentifier("ToolTip");
-            _propertyTextEndEllipsis = _runtimeContentObject.FindPropertyByIdentifier("TextEndEllipsis");
+            _propertyTextEndEllipsis = _runtimeContentObject.FindPropertyByIdentifier("Ellipsis");
             _propertyActiveBackgroundImage = _runtimeContentObject.FindPropertyByIdentifier("ActiveBackgroundImage");
             _propertyInactiveBackgroundImage = _runtimeContentObject.FindPropertyByIdentifier("InactiveBackgroundImage");
-            _propertyActiveImageHorizontalAlignment = _runtimeContentObject.FindPropertyByIdentifier("ActiveImageHorizontalAlignment");
-            _propertyActiveImageVerticalAlignment = _runtimeContentObject.FindPropertyByIdentifier("ActiveImageVerticalAlignment");
-            _propertyActiveImageArrangement = _runtimeContentObject.FindPropertyByIdentifier("ActiveImageArrangement");
-            _propertyInactiveImageHorizontalAlignment = _runtimeContentObject.FindPropertyByIdentifier("InactiveImageHorizontalAlignment");
-            _propertyInactiveImageVerticalAlignment = _runtimeContentObject.FindPropertyByIdentifier("InactiveImageVerticalAlignment");
-            _propertyInactiveImageArrangement = _runtimeContentObject.FindPropertyByIdentifier("InactiveImageArrangement");
+            _propertyActiveImageHorizontalAlignment = _runtimeContentObject.FindPropertyByIdentifier("ActiveBackgroundImageHAlign");
+            _propertyActiveImageVerticalAlignment = _runtimeContentObject.FindPropertyByIdentifier("ActiveBackgroundImageVAlign");
+            _propertyActiveImageArrangement = _runtimeContentObject.FindPropertyByIdentifier("ActiveBackgroundImageStyle");
+            _propertyInactiveImageHorizontalAlignment = _runtimeContentObject.FindPropertyByIdentifier("InactiveBackgroundImageHAlign");
+            _propertyInactiveImageVerticalAlignment = _runtimeContentObject.FindPropertyByIdentifier("InactiveBackgroundImageVAlign");
+            _propertyInactiveImageArrangement = _runtimeContentObject.FindPropertyByIdentifier("InactiveBackgroundImageStyle");
         }
 
         /// <summary>

@@ -197,7 +197,7 @@ namespace Scripting
 
             _propertyIdentifier = _runtimeContentObject.FindPropertyByIdentifier("Identifier");
             _propertyDisplayName = _runtimeContentObject.FindPropertyByIdentifier("DisplayName");
-            _propertyURL = _runtimeContentObject.FindPropertyByIdentifier("URL");
+            _propertyURL = _runtimeContentObject.FindPropertyByIdentifier("Url");
             _propertyActionPadParent = _runtimeContentObject.FindPropertyByIdentifier("ApParent");
             _propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentId");
             _propertyID = _runtimeContentObject.FindPropertyByIdentifier("Id");

@@ -74,5 +74,54 @@ public class Pad
                 Scripting.ContentObjectAccessor.DesignTimeContent = null;
             }
         }
+
+        private const string PressScript = @"
+public class Press
+{
+    public static string Run()
+    {
+        var button = (Scripting.ActionPadButtonControl)Scripting.ContentObjectAccessor.GetObject(""Button1"");
+        var fader = (Scripting.ActionPadFaderControl)Scripting.ContentObjectAccessor.GetObject(""Fader1"");
+        button.ButtonText = ""Pressed"";
+        fader.FaderValue = fader.RangeMaximum;
+        return button.ButtonText + "" "" + fader.FaderValue;
+    }
+}";
+
+        [Fact]
+        public void AScriptSetsAButtonsTextAndAFadersValueThroughTheirWrappers()
+        {
+            SympholightInitialization.Initialize();
+            var design = new DesignTimeContent("Show");
+            var engine = new EngineCore(design);
+            new ActionPadLibrary(design, engine.RuntimeContent, Path.GetTempPath());
+            engine.RuntimeContent.Register(ButtonObjectFactory.GetInstance(null, new NoShows()));
+            var button = design.CreateObject(ApButton.Type);
+            button.SetPropertyValue(BaseContentClass.PropertyIdentifier, "Button1");
+            var fader = design.CreateObject(ApSlider.Type);
+            fader.SetPropertyValue(BaseContentClass.PropertyIdentifier, "Fader1");
+            fader.SetPropertyValue(ApSlider.PropertyMaxValue, 80d);
+            var tab = design.CreateObject(ApTab.Type);
+            tab.SetPropertyValue(ApTab.PropertyChildItems, new CollectionPropertyValue<DesignTimeContentObject>(new[] { button, fader }));
+            var pad = design.CreateObject(ApContent.Type);
+            pad.SetPropertyValue(ApContent.PropertyItems, new CollectionPropertyValue<DesignTimeContentObject>(new[] { tab }));
+            var parameters = new CompilerParameters(new[] { "System.dll", typeof(Scripting.ContentObjectAccessor).Assembly.Location, typeof(ProPhotoColor).Assembly.Location }) { GenerateInMemory = true };
+            var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(parameters, PressScript);
+            Assert.False(compiled.Errors.HasErrors, compiled.Errors.Count > 0 ? compiled.Errors[0].ToString() : null);
+
+            Scripting.ContentObjectAccessor.RuntimeContent = engine.RuntimeContent;
+            Scripting.ContentObjectAccessor.DesignTimeContent = design;
+            try
+            {
+                Assert.Equal("Pressed 80", compiled.CompiledAssembly.GetType("Press").GetMethod("Run").Invoke(null, null));
+                Assert.Equal("Pressed", engine.RuntimeContent.GetInstance(button.ID, true).GetPropertyValue(ApButtonSettings.PropertyText));
+                Assert.Equal(80d, engine.RuntimeContent.GetInstance(fader.ID, true).GetPropertyValue(ApSlider.PropertyFaderValue));
+            }
+            finally
+            {
+                Scripting.ContentObjectAccessor.RuntimeContent = null;
+                Scripting.ContentObjectAccessor.DesignTimeContent = null;
+            }
+        }
     }
 }

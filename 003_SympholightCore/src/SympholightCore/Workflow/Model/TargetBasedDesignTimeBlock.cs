@@ -146,7 +146,7 @@ namespace SympholightCore.Workflow.Model
                 (ScriptingBlockPropertyManager.TargetId);
             // Only updates the property when its id differs, which stops the property change from
             // feeding back into OnPropertyChanged without end.
-            if (targetIdProperty?.Value != null && !targetIdProperty.Value.Id.Equals(newTargetId))
+            if (targetIdProperty?.Value != null && !string.Equals(targetIdProperty.Value.Id, newTargetId))
             {
                 targetIdProperty.Value.Id = newTargetId;
                 targetIdProperty.Value.Name = TargetDisplayName;
