@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading;
+using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using SympholightCore.Workflow;
 using SympholightCore.Workflow.Blocks.Devices.Engine;
 using SympholightCore.Workflow.Blocks.Devices.Model;
@@ -111,7 +112,9 @@ namespace Sympholight.Tests.Workflow.BlocksMisc
             Run((systemModel, devices, workflow, tab, runtime) =>
             {
                 var inputs = new DmxInputs();
-                workflow.RegisterBlockFactory(new DmxDeviceDesignTimeBlockFactory(devices, null, new ISystemDeviceType[] { SymplNodeTypes.SymplDmx }, workflow, null));
+                var observer = new WorkflowModelReferenceObserver(systemModel, null);
+                observer.Activate();
+                workflow.RegisterBlockFactory(new DmxDeviceDesignTimeBlockFactory(devices, observer, new ISystemDeviceType[] { SymplNodeTypes.SymplDmx }, workflow, null));
                 runtime.RegisterBlockFactory(new DmxDeviceRuntimeBlockFactory(devices, workflow, new FunctionalInterfaceProvider(), inputs));
                 var device = systemModel.Create(SymplNodeTypes.SymplDmx, Guid.NewGuid());
                 systemModel.Create(SymplNodeTypes.SymplInput, Guid.NewGuid());
@@ -146,7 +149,9 @@ namespace Sympholight.Tests.Workflow.BlocksMisc
             Run((systemModel, devices, workflow, tab, runtime) =>
             {
                 var repository = new InputRepository();
-                workflow.RegisterBlockFactory(new DigitalInputDeviceDesignTimeBlockFactory(devices, null, new ISystemDeviceType[] { SymplNodeTypes.SymplInput }, workflow, null));
+                var observer = new WorkflowModelReferenceObserver(systemModel, null);
+                observer.Activate();
+                workflow.RegisterBlockFactory(new DigitalInputDeviceDesignTimeBlockFactory(devices, observer, new ISystemDeviceType[] { SymplNodeTypes.SymplInput }, workflow, null));
                 runtime.RegisterBlockFactory(new DigitalInputRuntimeBlockFactory(devices, workflow, new FunctionalInterfaceProvider(), repository));
                 var device = systemModel.Create(SymplNodeTypes.SymplInput, Guid.NewGuid());
 

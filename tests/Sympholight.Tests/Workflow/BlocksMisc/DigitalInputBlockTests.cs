@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using SympholightCore.Workflow;
 using SympholightCore.Workflow.Blocks.Devices.Engine;
 using SympholightCore.Workflow.Blocks.Devices.Model;
@@ -70,7 +71,9 @@ namespace Sympholight.Tests.Workflow.BlocksMisc
             {
                 var repository = new InputRepository();
                 var factory = new DigitalInputRuntimeBlockFactory(devices, workflow, new FunctionalInterfaceProvider(), repository);
-                workflow.RegisterBlockFactory(new DigitalInputDeviceDesignTimeBlockFactory(devices, null, new Torverex.Devices.Contracts.Internal.Configuration.Types.ISystemDeviceType[0], workflow, null));
+                var observer = new WorkflowModelReferenceObserver(systemModel, null);
+                observer.Activate();
+                workflow.RegisterBlockFactory(new DigitalInputDeviceDesignTimeBlockFactory(devices, observer, new Torverex.Devices.Contracts.Internal.Configuration.Types.ISystemDeviceType[0], workflow, null));
                 runtime.RegisterBlockFactory(factory);
                 var device = systemModel.Create(Torverex.Devices.Interfaces.Protocols.ENet.Topology.ENetDeviceTypeMappings.FindSystemDeviceType(Torverex.Devices.ENet.Protocol.ENetDeviceType.DmxController, 0), Guid.NewGuid());
                 var designed = workflow.CreateDesignTimeBlock(factory.ManufacturedType, 0, 0, tab, device.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);

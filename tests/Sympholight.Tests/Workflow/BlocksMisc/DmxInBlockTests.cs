@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using SympholightCore.Workflow;
 using SympholightCore.Workflow.Blocks.Devices.Engine;
 using SympholightCore.Workflow.Blocks.Devices.Model;
@@ -71,7 +72,9 @@ namespace Sympholight.Tests.Workflow.BlocksMisc
             {
                 var inputs = new DmxInputs();
                 var factory = new DmxDeviceRuntimeBlockFactory(devices, workflow, new FunctionalInterfaceProvider(), inputs);
-                workflow.RegisterBlockFactory(new DmxDeviceDesignTimeBlockFactory(devices, null, new Torverex.Devices.Contracts.Internal.Configuration.Types.ISystemDeviceType[0], workflow, null));
+                var observer = new WorkflowModelReferenceObserver(systemModel, null);
+                observer.Activate();
+                workflow.RegisterBlockFactory(new DmxDeviceDesignTimeBlockFactory(devices, observer, new Torverex.Devices.Contracts.Internal.Configuration.Types.ISystemDeviceType[0], workflow, null));
                 runtime.RegisterBlockFactory(factory);
                 var controller = systemModel.Create(Torverex.Devices.Interfaces.Protocols.ENet.Topology.ENetDeviceTypeMappings.FindSystemDeviceType(Torverex.Devices.ENet.Protocol.ENetDeviceType.DmxController, 0), Guid.NewGuid());
                 var designed = workflow.CreateDesignTimeBlock(factory.ManufacturedType, 0, 0, tab, controller.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);

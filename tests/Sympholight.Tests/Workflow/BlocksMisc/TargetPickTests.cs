@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using SympholightCore.Workflow;
 using SympholightCore.Workflow.Blocks.Devices.Model;
 using SympholightCore.Workflow.Model;
@@ -33,7 +34,9 @@ namespace Sympholight.Tests.Workflow.BlocksMisc
             var devices = new DevicesManager(systemModel, configured, new ManagedLiveDeviceRepository(pool, configured, new FunctionRepository[0]));
             var workflow = new DesignTimeWorkflowModel();
             var tab = workflow.CreateTab("Main").TabIdentifier;
-            workflow.RegisterBlockFactory(new DmxDeviceDesignTimeBlockFactory(devices, null, new ISystemDeviceType[] { SymplNodeTypes.SymplDmx }, workflow, null));
+            var observer = new WorkflowModelReferenceObserver(systemModel, null);
+            observer.Activate();
+            workflow.RegisterBlockFactory(new DmxDeviceDesignTimeBlockFactory(devices, observer, new ISystemDeviceType[] { SymplNodeTypes.SymplDmx }, workflow, null));
             var device = systemModel.Create(SymplNodeTypes.SymplDmx, Guid.NewGuid());
 
             var designed = workflow.CreateDesignTimeBlock(DmxDeviceDesignTimeBlock.Type, 0, 0, tab, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);

@@ -12,17 +12,17 @@ namespace SympholightCore.Workflow.Blocks.Devices.Model
     /// Offers the show's digital input devices (the device types CoreLifetimeManager names) as targets
     /// of the DigitalInputDevice block and creates its design-time blocks.
     /// </summary>
-    internal sealed class DigitalInputDeviceDesignTimeBlockFactory : DeviceDesignTimeBlockFactory
+    internal sealed class DigitalInputDeviceDesignTimeBlockFactory : DeviceTargetBlockFactory
     {
         private static readonly HierarchyElement Hierarchy = new HierarchyElement("Devices", "Digital Input Device", 100, 12, string.Empty, "DigitalInputDevice", true, true, false);
 
         public DigitalInputDeviceDesignTimeBlockFactory(IDevicesManager devicesManager, WorkflowModelReferenceObserver workflowModelObserver, IEnumerable<ISystemDeviceType> deviceTypes,
             IDesignTimeWorkflowModel owner, ISynchronizationTarget synchronizationTarget)
-            : base(DigitalInputDeviceDesignTimeBlock.Type, Hierarchy, devicesManager, deviceTypes, owner)
+            : base(DigitalInputDeviceDesignTimeBlock.Type, devicesManager, workflowModelObserver, deviceTypes, owner, synchronizationTarget, Hierarchy)
         {
         }
 
-        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string targetId, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
+        protected override IDesignTimeBlock CreateTargetBlock(IDesignTimeWorkflowModel model, string targetId, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
         {
             return new DigitalInputDeviceDesignTimeBlock(model, targetId, x, y, tabView, blockId, scheduleMode, scheduleInstance);
         }
