@@ -1,6 +1,7 @@
 using System.Windows;
 using Torverex.Content.Actions.ContentObjectManipulation;
 using Sympholight.Annotations;
+using Sympholight.Platform;
 using SympholightCore.Arrangement;
 
 namespace Sympholight
@@ -21,8 +22,8 @@ namespace Sympholight
         {
             _feedback = feedback;
             // Cleared before the window opens, so closing it without pressing a button leaves
-            // Undefined for the caller to detect.
-            _feedback.Action = PatchImportAction.Undefined;
+            // Unknown for the caller to detect.
+            _feedback.Action = PatchImportAction.Unknown;
             InitializeComponent();
             // Trivial solution to fill placeholder with string at runtime.
             MessageTextBlock.Inlines.Add(new System.Windows.Documents.Run(DesignContentFileResolver.GetLocalByFullName(DesignContentFileResolver.stringKeyHint)));

@@ -53,19 +53,19 @@ namespace Sympholight
 			{
 				// Uses the owner of whichever property changed. This assumes the changed event
 				// belongs to the same sequence whose changing event set the flags.
-				processNamePathSubtree(e.Property.OwnerObject, BaseContentClass.PropertyIdentifier, (string)e.Property.GetValue());
+				processNamePathSubtree(e.Property.OwnerObject, BaseContentClass.PropertyIdentifier, (string)e.Property.Value);
 				m_needIdentifierUpdate=false;
 			}
 			if(m_needNameUpdate)
 			{
-				processNamePathSubtree(e.Property.OwnerObject, BaseContentClass.PropertyDisplayName, (string)e.Property.GetValue());
+				processNamePathSubtree(e.Property.OwnerObject, BaseContentClass.PropertyDisplayName, (string)e.Property.Value);
 				m_needNameUpdate=false;
 			}
 		}
 		private void processNamePathSubtree(DesignTimeContentObject nodeElement , StringPropertyDescriptor pre, string newName)
 		{
-			processPropertyObjects(pre, newName, nodeElement.GetProperty(Sequence.PropertyTriggerPoints));
-			processPropertyObjects(pre, newName, nodeElement.GetProperty(Sequence.PropertyCues));
+			processPropertyObjects(pre, newName, nodeElement.GetProperty(Sequence.PropertyTriggerPoints) as DesignTimeProperty<CollectionPropertyValue<DesignTimeContentObject>>);
+			processPropertyObjects(pre, newName, nodeElement.GetProperty(Sequence.PropertyCues) as DesignTimeProperty<CollectionPropertyValue<DesignTimeContentObject>>);
 		}
 		private void processPropertyObjects(StringPropertyDescriptor property, string newName, DesignTimeProperty<CollectionPropertyValue<DesignTimeContentObject>> collection)
 		{

@@ -1591,5 +1591,42 @@ namespace Sympholight {
                 return ResourceManager.GetString("Warning", resourceCulture);
             }
         }
+    
+        
+        /// <summary>
+        ///   Looks up the localized string named UniverseName (its text comes from the resources).
+        /// </summary>
+        public static string UniverseName {
+            get {
+                return ResourceManager.GetString("UniverseName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named DeleteAllStreamingAcnMappings (its text comes from the resources).
+        /// </summary>
+        public static string DeleteAllStreamingAcnMappings {
+            get {
+                return ResourceManager.GetString("DeleteAllStreamingAcnMappings", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named DeleteAllStreamingAcnMappingsCaption (its text comes from the resources).
+        /// </summary>
+        public static string DeleteAllStreamingAcnMappingsCaption {
+            get {
+                return ResourceManager.GetString("DeleteAllStreamingAcnMappingsCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the localized string named WorkflowTemplateList_DefaultTemplateName (its text comes from the resources).
+        /// </summary>
+        public static string WorkflowTemplateList_DefaultTemplateName {
+            get {
+                return ResourceManager.GetString("WorkflowTemplateList_DefaultTemplateName", resourceCulture);
+            }
+        }
     }
 }

@@ -161,9 +161,24 @@ namespace ActiproSoftware.Windows.Controls.PropertyGrid.Primitives
     }
 
     /// <summary>The base of property entries.</summary>
-    public abstract class PropertyDataAccessorBase : DataAccessorBase, IPropertyDataAccessor
+    public abstract class PropertyDataAccessorBase : DataAccessorBase, IPropertyDataAccessor, ITypeDescriptorContext
     {
         public virtual object Target => null;
+
+        // The entry is the context its value converters are called with.
+        IContainer ITypeDescriptorContext.Container => null;
+
+        object ITypeDescriptorContext.Instance => Target;
+
+        PropertyDescriptor ITypeDescriptorContext.PropertyDescriptor => null;
+
+        bool ITypeDescriptorContext.OnComponentChanging() => true;
+
+        void ITypeDescriptorContext.OnComponentChanged()
+        {
+        }
+
+        object IServiceProvider.GetService(Type serviceType) => null;
 
         public virtual object Value
         {

@@ -21,6 +21,16 @@ namespace ActiproSoftware.Windows.Controls.Ribbon
             get => (string)GetValue(DocumentNameProperty);
             set => SetValue(DocumentNameProperty, value);
         }
+
+        /// <summary>The application name the ribbon window shows in its title.</summary>
+        public static readonly DependencyProperty ApplicationNameProperty = DependencyProperty.Register(
+            nameof(ApplicationName), typeof(string), typeof(RibbonWindow));
+
+        public string ApplicationName
+        {
+            get => (string)GetValue(ApplicationNameProperty);
+            set => SetValue(ApplicationNameProperty, value);
+        }
     }
 }
 

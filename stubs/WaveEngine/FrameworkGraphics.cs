@@ -240,6 +240,17 @@ namespace WaveEngine.Components.Graphics3D
     public class MeshComponent : BaseModel
     {
         public Model Model { get; set; }
+
+        /// <summary>The name of the mesh in its model.</summary>
+        public string ModelMeshName { get; set; }
+
+        /// <summary>The meshes of the model named <see cref="ModelMeshName"/>.</summary>
+        public List<Mesh> MeshGroupByName => InternalModel?.Meshes;
+
+        /// <summary>Tells the renderers that the mesh was built again.</summary>
+        protected void ThrowRefreshEvent()
+        {
+        }
     }
 
     /// <summary>An entity's material.</summary>
@@ -255,6 +266,9 @@ namespace WaveEngine.Components.Graphics3D
         }
 
         public Material Material { get; set; }
+
+        /// <summary>The name of the model material this material stands for.</summary>
+        public string AsignedTo { get; set; }
     }
 
     /// <summary>Draws an entity's mesh with its material.</summary>
@@ -283,6 +297,13 @@ namespace WaveEngine.Components.Graphics3D
         public List<Mesh> Meshes { get; } = new List<Mesh>();
 
         public List<object> MeshBonePairs { get; } = new List<object>();
+
+        /// <summary>The names of the model's materials, by material index.</summary>
+        public List<string> Materials { get; } = new List<string>();
+
+        public void Unload()
+        {
+        }
 
         public void FromPrimitive(GraphicsDevice device, Primitives.Geometric primitive)
         {

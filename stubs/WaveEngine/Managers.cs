@@ -93,7 +93,7 @@ namespace WaveEngine.Framework.Graphics
 
         public Layer FindLayer(Type type) => _layers.TryGetValue(type, out Layer layer) ? layer : null;
 
-        public void DrawMesh(Mesh mesh, Material material, ref Matrix worldTransform, bool cached = false)
+        public void DrawMesh(Mesh mesh, Material material, ref Matrix worldTransform, bool cached = false, object parameters = null)
         {
         }
     }

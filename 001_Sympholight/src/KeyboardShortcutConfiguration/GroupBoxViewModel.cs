@@ -2,6 +2,7 @@ using Torverex.Base.Collections;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;
+using Sympholight.ActionPad.EditorLibrary.ViewModel;
 
 namespace Sympholight.KeyboardShortcutConfiguration
 {

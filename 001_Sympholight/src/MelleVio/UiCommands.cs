@@ -1,6 +1,7 @@
 namespace MelleVio
 {
     using System.Windows.Input;
+    using Sympholight.KeyboardShortcutManager;
 
     /// <summary>
     /// Shared routed commands for the script area, each with a shortcut, registered with the

@@ -4929,5 +4929,74 @@ namespace Sympholight.Properties {
                 return ResourceManager.GetString(A.MF.IQ(238809), resourceCulture);
             }
         }
+    
+        
+        public static string OrderCreditsNotPossible {
+            get {
+                return ResourceManager.GetString("OrderCreditsNotPossible", resourceCulture);
+            }
+        }
+
+        public static string OrderCreditsWindow_BaseSerialNo {
+            get {
+                return ResourceManager.GetString("OrderCreditsWindow_BaseSerialNo", resourceCulture);
+            }
+        }
+    
+        
+        public static string PropertyMustHaveGetter {
+            get {
+                return ResourceManager.GetString("PropertyMustHaveGetter", resourceCulture);
+            }
+        }
+        
+        public static string ExpressionMustReferPropertyOnly {
+            get {
+                return ResourceManager.GetString("ExpressionMustReferPropertyOnly", resourceCulture);
+            }
+        }
+    
+        
+        public static string ValueProperty {
+            get {
+                return ResourceManager.GetString("ValueProperty", resourceCulture);
+            }
+        }
+        
+        public static string DesignTimePropertyChangedEvent {
+            get {
+                return ResourceManager.GetString("DesignTimePropertyChangedEvent", resourceCulture);
+            }
+        }
+        
+        public static string DescriptionForNonIdentifiedRuntimeProperty {
+            get {
+                return ResourceManager.GetString("DescriptionForNonIdentifiedRuntimeProperty", resourceCulture);
+            }
+        }
+        
+        public static string DescriptionTypePrefix {
+            get {
+                return ResourceManager.GetString("DescriptionTypePrefix", resourceCulture);
+            }
+        }
+        
+        public static string DescriptionPrefix {
+            get {
+                return ResourceManager.GetString("DescriptionPrefix", resourceCulture);
+            }
+        }
+        
+        public static string RuntimePropertyDesignInfoDisplayFormat {
+            get {
+                return ResourceManager.GetString("RuntimePropertyDesignInfoDisplayFormat", resourceCulture);
+            }
+        }
+        
+        public static string DesignTimePropertyDesignInfoDisplay {
+            get {
+                return ResourceManager.GetString("DesignTimePropertyDesignInfoDisplay", resourceCulture);
+            }
+        }
     }
 }

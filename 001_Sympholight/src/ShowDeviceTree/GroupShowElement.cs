@@ -65,9 +65,8 @@ namespace Sympholight.ShowDeviceTree
 			private set
 			{
 				groupTypeIcon = value;
-				// Raises the change for Icon rather than GroupTypeIcon, so bindings to Icon pick
-				// up the new picture.
-				OnPropertyChanged( nameof( Icon ) );
+				// Bindings to the group's icon pick up the new picture.
+				OnPropertyChanged( nameof( GroupTypeIcon ) );
 			}
 		}
 
@@ -80,9 +79,9 @@ namespace Sympholight.ShowDeviceTree
 			private set
 			{
 				groupTypeDescription = value;
-				// Also notifies Icon, so views showing the type description alongside the icon
-				// refresh together.
-				OnPropertyChanged( nameof( Icon ) );
+				// Also notifies the icon, so views showing the type description alongside the
+				// icon refresh together.
+				OnPropertyChanged( nameof( GroupTypeIcon ) );
 			}
 		}
 
@@ -118,7 +117,7 @@ namespace Sympholight.ShowDeviceTree
 				// Renaming goes through a recorded command so it can be undone; the displayed name
 				// changes only when the group raises NameChanged.
 				var modifyLayoutGroupPropertyCommand = new ModifyLayoutGroupPropertyCommand( Group.Layout.ID, Group.ID,
-					Group.Layout.Model, null, null, null, value );
+					Group.Layout.Model, null, null, null, value, null, null, null, null );
 
 				commandManager.RecordCommand( modifyLayoutGroupPropertyCommand );
 			}

@@ -17,12 +17,12 @@ internal sealed class TemplateInputRuntimeBlock : RuntimeBlock
     /// OnPortCreated. Every use checks for null first.
     /// </summary>
     private RuntimeDataPort valuePort;
-    private IEM triggerPort;
+    private RuntimeEventOutPort triggerPort;
     public TemplateInputRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
     : base(owner, notifyInitialized, JPM.K, blockId, designTimeBlockIdentifier, scheduleMode, scheduleInstance, null)
     {
         this.valuePort = (RuntimeDataPort)GetPort((IPortDescriptor)JPM.aej);
-        this.triggerPort = (IEM)GetPort((IPortDescriptor)JPM.aek);
+        this.triggerPort = (RuntimeEventOutPort)GetPort((IPortDescriptor)JPM.aek);
     }
     /// <summary>
     /// Returns false when there is no value port. T must match the port's data type, or the cast
@@ -59,7 +59,7 @@ internal sealed class TemplateInputRuntimeBlock : RuntimeBlock
         bool result = false;
         if (this.triggerPort != null)
         {
-            result = this.triggerPort.K();
+            result = this.triggerPort.Trigger();
         }
         return result;
     }
@@ -94,7 +94,7 @@ internal sealed class TemplateInputRuntimeBlock : RuntimeBlock
 
         if (port.PortDescriptor == JPM.aek)
         {
-            this.triggerPort = (IEM)port;
+            this.triggerPort = (RuntimeEventOutPort)port;
         }
     }
 }

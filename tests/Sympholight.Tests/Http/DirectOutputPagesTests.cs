@@ -26,6 +26,12 @@ namespace Sympholight.Tests.Http
                 add { }
                 remove { }
             }
+
+            public event EventHandler DeviceChanged
+            {
+                add { }
+                remove { }
+            }
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Sympholight.Commands;
+using Sympholight.Common.Utils;
 
 namespace Sympholight.Commands.Devices
 {
@@ -22,7 +23,7 @@ namespace Sympholight.Commands.Devices
 
 		public ConnectBusInterfaceCommand(IBusInterface busInterface, Guid busId, CommandManager.FocusDelegate focus) : base(focus)
 		{
-			this._systemModel = busInterface.Model;
+			this._systemModel = busInterface.Device.Model;
 			this._deviceId = busInterface.Device.ID;
 			this._busId = busId;
 			this._busInterfaceName = busInterface.Descriptor.Name;
@@ -48,7 +49,7 @@ namespace Sympholight.Commands.Devices
 			}
 			IBusInterface busInterface = device.FindBusInterface(this._busInterfaceName);
 			IBus bus = this._systemModel.GetBus(this._busId);
-			IBusRole busRole = A.KR.IQ(busInterface, bus);
+			IBusRole busRole = busInterface.GetEBusRoleOnInterface(bus);
 			// The previous bus is recorded only when a connection exists; otherwise undo uses
 			// Guid.Empty as the bus id.
 			if (busInterface.BusConnection != null)
@@ -62,7 +63,7 @@ namespace Sympholight.Commands.Devices
 		{
 			IBusInterface busInterface = this._systemModel.GetDevice(this._deviceId).FindBusInterface(this._busInterfaceName);
 			IBus bus = this._systemModel.GetBus(this._previousBusId);
-			IBusRole role = A.KR.IQ(busInterface, bus);
+			IBusRole role = busInterface.GetEBusRoleOnInterface(bus);
 			busInterface.BusConnection = role;
 		}
 

@@ -91,9 +91,10 @@ namespace Sympholight.Commands.Devices
                 {
                     for (int i = 0; i < devices.Count; i++)
                     {
-                        // The first run removes through the managed device; redo deletes directly
-                        // from the model.
-                        devices[i].RemoveFromShow();
+                        // The first run removes the managed devices' system devices; redo deletes
+                        // directly from the model.
+                        if (devices[i]?.SystemDevice != null)
+                            this.systemModel.Delete(devices[i].SystemDevice);
                     }
                 }
                 else
@@ -133,7 +134,7 @@ namespace Sympholight.Commands.Devices
                         if (bus != null)
                         {
                             var busInterface = sysDevice.BusInterfaces[j];
-                            busInterface.BusConnection = A.KR.IQ(busInterface, bus);
+                            busInterface.BusConnection = busInterface.GetEBusRoleOnInterface(bus);
                         }
                     }
                 }

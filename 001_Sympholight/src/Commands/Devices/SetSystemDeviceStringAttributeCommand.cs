@@ -21,13 +21,13 @@ namespace Sympholight.Commands.Devices
         private readonly ISystemModel systemModel;
         private readonly Guid deviceId;
         private readonly IBusInterfaceType busInterfaceType;
-        private readonly IAttributeDescriptor<TValueType> attributeDescriptor;
+        private readonly Torverex.Devices.Configuration.Attributes.AttributeDescriptor<TValueType> attributeDescriptor;
         private readonly TValueType newValue;
         private TValueType oldValue;
         #endregion
 
         #region Constructors
-        public SetSystemDeviceStringAttributeCommand(ISystemModel systemModel, Guid deviceId, IBusInterfaceType busInterfaceType, IAttributeDescriptor<TValueType> attributeDescriptor, TValueType newValue, CommandManager.FocusDelegate focus)
+        public SetSystemDeviceStringAttributeCommand(ISystemModel systemModel, Guid deviceId, IBusInterfaceType busInterfaceType, Torverex.Devices.Configuration.Attributes.AttributeDescriptor<TValueType> attributeDescriptor, TValueType newValue, CommandManager.FocusDelegate focus)
             : base(focus)
         {
             this.systemModel = systemModel;

@@ -2,9 +2,7 @@ using System;
 using Torverex.Devices.Arrangement;
 using SympholightCore.ShowManagement.Persistence.LayoutImExPort;
 using Sympholight.Common;
-using Sympholight.Common.Actipro.Windows.Input;
 using Sympholight.Common.Utils;
-using A = CodeShield.DL.Stamps._86e9a9ab;
 
 namespace Sympholight.Commands.Layouts
 {

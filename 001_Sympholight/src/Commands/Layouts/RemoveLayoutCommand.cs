@@ -1,5 +1,4 @@
 using System;
-using Torverex.Devices.Contracts.Base.Common;
 using Torverex.Devices.Arrangement;
 using Sympholight.Commands;
 using Sympholight.Common;
@@ -38,7 +37,7 @@ namespace Sympholight.Commands.Layouts
         /// <summary>コマンドを実行する(Do)。</summary>
         protected override void ExecuteCore()
         {
-            using (new Utils.MouseWaitCursor())
+            using (new Common.Utils.MouseWaitCursor())
             {
 
                 var layout = _layoutModel.GetLayout(_eliminatedLayoutId);
@@ -51,14 +50,14 @@ namespace Sympholight.Commands.Layouts
                 // The snapshot must be taken before DeleteLayout, because afterwards the layout's
                 // contents are no longer there to save.
                 _persistentLayout = PersistentLayoutModelWriter.SavePersistentLayout(layout);
-                layout.DeleteLayout();
+                _layoutModel.RemoveLayout(layout);
             }
         }
 
         /// <summary>コマンドの実行を取消す (Undo)。</summary>
         protected override void UnExecuteCore()
         {
-            using (new Utils.MouseWaitCursor())
+            using (new Common.Utils.MouseWaitCursor())
             {
                 // Undo rebuilds a new Layout object from the snapshot, so the editor is pointed at
                 // that new instance rather than the deleted one.

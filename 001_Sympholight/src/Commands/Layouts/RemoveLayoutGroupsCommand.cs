@@ -121,7 +121,7 @@ namespace Sympholight.Commands.Layouts
 					};
 				}
 
-				layout.RemoveGroups(this.layoutGroups);
+				Array.ForEach(this.layoutGroups, group => layout.RemoveGroup(group));
 				// Clearing the array makes CoreCanExecute return false until undo has rebuilt the
 				// groups.
 				Array.Clear(this.layoutGroups, 0, this.layoutGroups.Length);

@@ -4,7 +4,8 @@ namespace Sympholight.Commands.Workflow
     using Sympholight.Commands;
     using SympholightCore.Workflow.Model;
     using System;
-    using I = SympholightCore.Resources.Properties.Resources;
+    using Torverex.Devices.Contracts.Internal.Configuration;
+    using I = Sympholight.Strings;
 
     /// <summary>
     /// This class implements a command that creates an empty template

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Sympholight.Common.Behaviors;
 using Sympholight.Common.UserControls.MultiSelect;
-using Sympholight.Diagnostics;
 
 namespace Sympholight.Common.UserControls
 {

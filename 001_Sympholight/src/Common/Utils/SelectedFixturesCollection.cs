@@ -5,7 +5,8 @@ using System.Windows;
 using System.Windows.Controls;
 using Sympholight.Commands;
 using SympholightCore.Arrangement;
-using SympholightCore.Topology;
+using Torverex.Devices.Arrangement;
+using Torverex.Devices.Configuration;
 
 namespace Sympholight.Common.Utils
 {

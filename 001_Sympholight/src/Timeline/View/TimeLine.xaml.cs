@@ -12,11 +12,10 @@ namespace Sympholight.Timeline.View
     using System.Windows.Media;
     using System.Windows.Threading;
     using Torverex.Devices.Arrangement;
-    using Torverex.Sympholight.Properties;
+    using Sympholight.Properties;
     using Sympholight.Common.Utils;
     using Sympholight.Timeline.View.Controls;
     using Sympholight.Timeline.ViewModel;
-    using TimelineEffectItem = ViewModel.TimelineEffectItem;
 
     /// <summary>
     /// Interaction logic for TimeLine.xaml.

@@ -5,12 +5,12 @@ namespace Sympholight.Timeline.View
     /// <summary>
     /// Describes the gap between two neighbouring items; either side may be null.
     /// </summary>
-    internal sealed class TimelineEffectItemsConnector
+    internal sealed class ItemConnection
     {
         private readonly TimelineConnectedItem _leftItem;
         private readonly TimelineConnectedItem _rightItem;
 
-        public TimelineEffectItemsConnector(TimelineConnectedItem leftItem, TimelineConnectedItem rightItem)
+        public ItemConnection(TimelineConnectedItem leftItem, TimelineConnectedItem rightItem)
         {
             _leftItem = leftItem;
             _rightItem = rightItem;
@@ -32,7 +32,7 @@ namespace Sympholight.Timeline.View
             get { return _rightItem; }
         }
 
-        public bool IsJoined()
+        public bool IsConnected()
         {
             // Joined only when both items exist and touch with no gap.
             if (this.LeftItem != null && this.RightItem != null)
@@ -41,7 +41,7 @@ namespace Sympholight.Timeline.View
                 return false;
         }
         
-        public long GetLength()
+        public long GetSpace()
         {
             TimelineConnectedItem leftItem = this.LeftItem;
             TimelineConnectedItem rightItem = this.RightItem;

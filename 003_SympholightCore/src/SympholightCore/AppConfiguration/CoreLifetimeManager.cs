@@ -1950,7 +1950,10 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(new A.RuntimeTimeTriggerBlockFactory(DateTimeProvider));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Engine.TimeConditionRuntimeBlockFactory(DateTimeProvider));
 			RuntimeWorkflowModel.RegisterBlockFactory(A.AndGateRuntimeBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Data.Logic.NotRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Runtime.CustomMathBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Runtime.DivideBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.MultiplyRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.UnknownBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.LabelRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Engine.CoreAccessRuntimeBlockFactory(this));
@@ -2008,6 +2011,8 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Engine.MergeWithConditionBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Engine.TypeConverterBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Engine.SwitchBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Engine.ValueFromSwitchBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Runtime.PulseGeneratorBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new SympholightCore.Model.ScriptBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, m_modelLifetimeManager.ScriptModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Content.Engine.EffectPropertyRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Content.Engine.EffectParameterRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));

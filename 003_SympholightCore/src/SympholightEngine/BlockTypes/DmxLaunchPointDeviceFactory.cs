@@ -4,6 +4,8 @@ using Torverex.Contracts.Internal.Threading;
 using Torverex.Base.Utils;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.DeviceManagement;
+using Torverex.Devices.Contracts.Internal.Configuration;
+using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Interfaces.Dmx.Topology;
 using SympholightCore.Workflow.Model;
 

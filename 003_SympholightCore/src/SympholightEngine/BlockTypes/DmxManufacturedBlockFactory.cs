@@ -5,6 +5,9 @@ using Torverex.Contracts.Internal.Threading;
 using Torverex.Base.Utils;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.DeviceManagement;
+using Torverex.Devices.Contracts.Internal.Configuration;
+using Torverex.Devices.Contracts.Internal.DeviceManagement;
+using Torverex.Contracts.Internal.EventArgs;
 using SympholightCore.Workflow.Model;
 
 namespace SympholightEngine.BlockTypes

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Torverex.Devices.Configuration;
+using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Interfaces.Dmx.Topology;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.DataTypes;

@@ -21,5 +21,7 @@ namespace Torverex.Devices
         public DirectXCapabilities AvailableCaps { get; }
 
         public event EventHandler<ValueChangedEventArgs<DirectXCapabilities>> DirectXSurfaceLost;
+
+        public event EventHandler DeviceChanged;
     }
 }

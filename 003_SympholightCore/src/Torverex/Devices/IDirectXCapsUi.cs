@@ -12,5 +12,7 @@ namespace Torverex.Devices
         DirectXCapabilities AvailableCaps { get; }
 
         event EventHandler<ValueChangedEventArgs<DirectXCapabilities>> DirectXSurfaceLost;
+
+        event EventHandler DeviceChanged;
     }
 }

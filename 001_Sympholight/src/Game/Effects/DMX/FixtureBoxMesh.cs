@@ -7,6 +7,7 @@ using WaveEngine.Common.Math;
 using WaveEngine.Components.Graphics3D;
 using WaveEngine.Framework;
 using WaveEngine.Framework.Services;
+using A;
 
 #pragma warning disable CS1591
 

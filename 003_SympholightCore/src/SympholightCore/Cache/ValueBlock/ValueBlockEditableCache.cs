@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using A;
 using log4net;
 using SympholightCore.Workflow.Model.Descriptors;
+using Int64BlockProperty = SympholightCore.Workflow.Model.Descriptors.Int64BlockProperty;
+using StringBlockProperty = SympholightCore.Workflow.Model.Descriptors.StringBlockProperty;
 
 namespace SympholightCore.Cache.ValueBlock
 {
@@ -90,7 +92,7 @@ namespace SympholightCore.Cache.ValueBlock
                 // Type names are matched against the block property types; an unknown name falls
                 // through to the warning and a null result. Conversion uses the current culture,
                 // so a stored "1,5" or "1.5" parses differently by locale.
-                if (valueType == BooleanBlockProperty.Type.Name)
+                if (valueType == BoolBlockProperty.Type.Name)
                 {
                     return Convert.ToBoolean(value.Value);
                 }

@@ -15,6 +15,15 @@ namespace SympholightCore.Workflow.Model
         {
         }
 
+        /// <summary>
+        /// For a block whose type is in the tree but whose design-time block is not: saved blocks
+        /// of that type load as blocks that do nothing.
+        /// </summary>
+        protected StandInBlockFactory(IBlockType blockType)
+            : base(blockType, null)
+        {
+        }
+
         public override bool CreatesInstanceBasedBlocks
         {
             get { return false; }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Globalization;
 
 namespace Torverex.Base.Protection
@@ -16,6 +17,41 @@ namespace Torverex.Base.Protection
         public DongleFeatures(ulong features)
         {
             this.features = features;
+            for (int i = 0; i < 64; ++i)
+            {
+                FeatureList.Add(new DongleFeatureItem(i, (features & ((ulong)0x1 << i)) != 0));
+            }
+        }
+
+        /// <summary>
+        /// One entry per feature bit (0 to 63), in bit order; an entry is active when the mask has
+        /// its bit set.
+        /// </summary>
+        public ObservableCollection<DongleFeatureItem> FeatureList { get; } = new ObservableCollection<DongleFeatureItem>();
+
+        /// <summary>
+        /// The mask as read from the dongle.
+        /// </summary>
+        public ulong GetCurrentFeatures()
+        {
+            return features;
+        }
+
+        /// <summary>
+        /// The mask of the features that are ordered and that the dongle does not have yet.
+        /// </summary>
+        public ulong GetAdditionalFeatures()
+        {
+            ulong additional = 0x0UL;
+            foreach (var item in FeatureList)
+            {
+                if (item.IsOrderedFeature && !item.IsActiveFeature)
+                {
+                    additional |= (ulong)0x1 << item.BitIndex;
+                }
+            }
+
+            return additional;
         }
 
         /// <summary>
@@ -24,6 +60,10 @@ namespace Torverex.Base.Protection
         public void UpdateFeatures(ulong features)
         {
             this.features = features;
+            foreach (var item in FeatureList)
+            {
+                item.IsActiveFeature = (features & ((ulong)0x1 << item.BitIndex)) != 0;
+            }
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Linq;
 using Torverex.Base.Utils;
 using Torverex.Devices.Contracts.Internal.Configuration;
@@ -13,7 +14,7 @@ namespace Torverex.Devices.Arrangement
     /// indices of the grouped elements in the layout's element list; a wildcard group holds every
     /// element of its function class.
     /// </summary>
-    public sealed class LayoutGroup
+    public sealed class LayoutGroup : INotifyPropertyChanged
     {
         private readonly Layout layout;
         private readonly Guid id;
@@ -22,6 +23,7 @@ namespace Torverex.Devices.Arrangement
         private readonly ObservableCollection<int> items = new ObservableCollection<int>();
         private readonly ReadOnlyObservableCollection<int> readOnlyItems;
         private string name;
+        private bool isEffectFrameAutoSize;
 
         public LayoutGroup(Layout layout, string name, Guid id, IDeviceFunctionClass functionClass, bool isWildcardGroup,
             bool isVisible, bool isLocked, bool isEffectFrameAutoSize,
@@ -54,6 +56,8 @@ namespace Torverex.Devices.Arrangement
 
         public event EventHandler<ValueChangedEventArgs<string>> NameChanged;
 
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public Layout Layout => layout;
 
         public Guid ID => id;
@@ -80,7 +84,22 @@ namespace Torverex.Devices.Arrangement
 
         public bool IsLocked { get; set; }
 
-        public bool IsEffectFrameAutoSize { get; set; }
+        /// <summary>
+        /// Whether the effect frame follows the group's elements; a change is reported through
+        /// <see cref="PropertyChanged"/>.
+        /// </summary>
+        public bool IsEffectFrameAutoSize
+        {
+            get => isEffectFrameAutoSize;
+            set
+            {
+                if (isEffectFrameAutoSize == value)
+                    return;
+
+                isEffectFrameAutoSize = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsEffectFrameAutoSize)));
+            }
+        }
 
         public double EffectFramePosX { get; set; }
 

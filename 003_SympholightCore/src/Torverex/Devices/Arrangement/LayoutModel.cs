@@ -117,6 +117,24 @@ namespace Torverex.Devices.Arrangement
             return group;
         }
 
+        /// <summary>
+        /// Creates a visible, unlocked group with an automatically sized effect frame at the given
+        /// position, size and rotation, holding the elements at <paramref name="itemIndices"/>, and
+        /// adds it to <paramref name="layout"/> (a wildcard group is not filled up further).
+        /// </summary>
+        public LayoutGroup CreateGroup(Layout layout, string name, Guid groupId, IDeviceFunctionClass functionClass, bool isWildcardGroup,
+            double effectFramePosX, double effectFramePosY, double effectFramePosZ,
+            double effectFrameSizeX, double effectFrameSizeY, double effectFrameSizeZ,
+            double effectFrameRotX, double effectFrameRotY, double effectFrameRotZ, int[] itemIndices)
+        {
+            var group = new LayoutGroup(layout, name, groupId, functionClass, isWildcardGroup, true, false, true,
+                effectFramePosX, effectFramePosY, effectFramePosZ, effectFrameSizeX, effectFrameSizeY, effectFrameSizeZ,
+                effectFrameRotX, effectFrameRotY, effectFrameRotZ);
+            group.Add(itemIndices ?? new int[0]);
+            layout.AddGroups(new[] { group }, false);
+            return group;
+        }
+
         public void Reset()
         {
             IsDirtyChanged = null;

@@ -12,7 +12,7 @@ namespace Torverex.Devices.Configuration
     /// default, and each change of the value is reported to the model. Text is read and written
     /// in the invariant culture.
     /// </summary>
-    public sealed class AttributeAccessor<T> : AttributeAccessorBase
+    public sealed class AttributeAccessor<T> : AttributeAccessorBase, Contracts.Internal.Configuration.Accessors.IAttributeAccessor<T>
     {
         private readonly Action<AttributeAccessorBase> changed;
         private T value;

@@ -35,6 +35,16 @@ namespace Torverex.Devices.Configuration
 
         public abstract void SetValueForceUpdate(object value);
 
+        /// <summary>
+        /// The type of the attribute's values, as its descriptor declares it.
+        /// </summary>
+        public System.Type GetValueType() => (Descriptor as Attributes.AttributeDescriptor)?.ValueType ?? ObjectValue?.GetType() ?? typeof(object);
+
+        /// <summary>
+        /// Sets the attribute back to its descriptor's default value.
+        /// </summary>
+        public void ResetValue() => SetValue((Descriptor as Attributes.AttributeDescriptor)?.DefaultValue);
+
         public ISystemModel Model => (Owner as ISystemDevice)?.Model ?? (Owner as IBus)?.Model ?? (Owner as IBusInterface)?.Device?.Model ?? (Owner as IDeviceFunction)?.BusInterface?.Device?.Model;
 
         public abstract string TextValue { get; }

@@ -48,6 +48,10 @@ namespace Torverex.Devices.Configuration
 
         public event EventHandler<SystemDeviceEventArgs> DeviceDeleted;
 
+        public event EventHandler<BusEventArgs> BusCreated;
+
+        public event EventHandler<BusEventArgs> BusDeleted;
+
         public event EventHandler Cleared;
 
         public event EventHandler<Torverex.Contracts.Internal.Common.ValueEventArgs<UpdateCallerType>> UpdateEnded;
@@ -180,6 +184,7 @@ namespace Torverex.Devices.Configuration
                 busses.Insert(index, bus);
 
             IsDirty = true;
+            BusCreated?.Invoke(this, new BusEventArgs(bus));
             return bus;
         }
 
@@ -211,6 +216,7 @@ namespace Torverex.Devices.Configuration
             busses.Remove(bus);
             FindUniqueNameComponent(bus.Type)?.ReleaseName(bus.Name);
             IsDirty = true;
+            BusDeleted?.Invoke(this, new BusEventArgs(bus));
         }
 
         public void BeginUpdate()

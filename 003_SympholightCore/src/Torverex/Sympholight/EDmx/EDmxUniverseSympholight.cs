@@ -34,6 +34,12 @@ namespace Torverex.Sympholight.EDmx
 
         public IDistributedObjectProperty<bool> UseCredit { get; }
 
+        /// <summary>
+        /// Whether a credit of the licence covers the universe. The credits come with the licence
+        /// (<see cref="CreditManager.ExistingCredits"/>); this machine has no dongle, so none does.
+        /// </summary>
+        public bool HasCredit => false;
+
         protected override bool RequestTypeChange(string newType)
         {
             return false;

@@ -416,7 +416,7 @@ namespace SympholightCore.Http.Handlers.Pages
 				IBusInterface busInterface = device.FindSoleInterface(DmxSlaveBusInterface.Type);
 				// Only a single DMX slave interface whose footprint attribute is an integer
 				// accessor adds channels; any other shape contributes nothing.
-				var attributeAccessor = (busInterface?.FindAttribute(DmxSlaveBusInterface.Footprint)) as IAttributeAccessor<int>;
+				var attributeAccessor = (busInterface?.FindAttribute(DmxSlaveBusInterface.Footprint)) as Torverex.Devices.Contracts.Internal.Configuration.Accessors.IAttributeAccessor<int>;
 				if (attributeAccessor != null)
 				{
 					channelsInUse += attributeAccessor.Value;

@@ -7,5 +7,9 @@ namespace SympholightCore.Workflow.Blocks.Dali
     internal static class DaliResources
     {
         public static readonly string ExceptionParameterMustBeSpecified = nameof(ExceptionParameterMustBeSpecified);
+        public static readonly string DefaultSceneName = nameof(DefaultSceneName);
+        public static readonly string SceneNameIncludingNoPostFix = nameof(SceneNameIncludingNoPostFix);
+        public static readonly string GroupBlockSceneSetupDefaultFormula = nameof(GroupBlockSceneSetupDefaultFormula);
+        public static readonly string ScenesToStringAbbrevation = nameof(ScenesToStringAbbrevation);
     }
 }

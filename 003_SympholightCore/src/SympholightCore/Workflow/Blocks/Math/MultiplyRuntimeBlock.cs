@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using Torverex.Base;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model.DataTypes;
+using IntegerDataType = A.Int64BlockDataType;
+using RealDataType = SympholightCore.Workflow.Model.DataTypes.DoubleBlockDataType;
 
 namespace SympholightCore.Workflow.Blocks.Math
 {
@@ -14,6 +16,14 @@ namespace SympholightCore.Workflow.Blocks.Math
         private readonly List<Func<long, object, long>> _multiplyInteger = new List<Func<long, object, long>>();
         private readonly List<Func<double, object, double>> _multiplyReal = new List<Func<double, object, double>>();
         private IBlockDataType _multiplyingDataType = IntegerDataType.Instance;
+
+        public MultiplyRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized creator, System.Guid blockId, object lastModificationToken, Workflow.Model.WorkflowScheduleModes scheduleMode, System.Guid runtimeId)
+            : base(owner, creator, MultiplyDescriptor.Descriptor, blockId, lastModificationToken, scheduleMode, runtimeId)
+        {
+            _operatorsProperty = (RuntimeBlockProperty<string>)GetProperty(MultiplyDescriptor.Operators);
+            _operatorsCount = _operatorsProperty.Value.Length;
+            PostOperatorsChanged();
+        }
 
         private IBlockDataType MultiplyingDataType
         {

@@ -5,7 +5,6 @@ namespace SympholightCore.Workflow.Blocks.Rdm
     using SympholightCore.Workflow.Model;
     using SympholightCore.Workflow.Model.DataTypes;
     using SympholightCore.Workflow.Model.Descriptors;
-    using SympholightCore.Workflow.Model.DesignTemporal;
     using SympholightCore.Workflow.Persistence;
 
     /// <summary>
@@ -83,7 +82,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm
             IList<BlockPropertyDescriptor> blockProperties = new BlockPropertyDescriptor[] { ControllerIdDescriptor, PortIdDescriptor };
             // The block type is built once per process in the static constructor and shared by
             // every user of this class.
-            BlockType = new RdmDeviceIdGeneratorModel(BlockTypeId, FriendlyName, true, ports, blockProperties, null);
+            BlockType = new Workflow.Model.BlockType(BlockTypeId, FriendlyName, true, ports, blockProperties, null);
         }
         #endregion Static constructors
 

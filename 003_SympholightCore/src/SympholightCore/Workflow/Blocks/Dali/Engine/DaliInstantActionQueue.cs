@@ -42,7 +42,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
         {
             if (!CompressListByActionType)
             {
-                if (daliGroupBlockActionType == DaliGroupBlockActionType.NoAction)
+                if (daliGroupBlockActionType == DaliGroupBlockActionType.Ignore)
                 {
                     return;
                 }

@@ -11,6 +11,7 @@ using Torverex.Devices.DeviceManagement;
 using Torverex.Devices.Interfaces;
 using Torverex.Contracts.Internal.EventArgs;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
+using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
 
 // ReSharper disable PossibleNullReferenceException
 

@@ -7,6 +7,7 @@ using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
 using Torverex.Devices.DeviceManagement;
 using Torverex.Devices.Interfaces;
+using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
 
 namespace SympholightCore.Workflow.Blocks.Devices.Common
 {
@@ -162,7 +163,7 @@ namespace SympholightCore.Workflow.Blocks.Devices.Common
             OnDisconnectFunctionalInterface(e.Value);
         }
 
-        private void IsConnectedChanged(object sender, ValueChangedEventArgs<bool> e)
+        private void IsConnectedChanged(object sender, Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<bool> e)
         {
             // Online and offline hooks receive whatever interface is current when the event
             // arrives, which can be null.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using Torverex.Contracts;
 using SympholightCore.Workflow.Blocks.Math.Model;
-using SympholightCore.Workflow.DataTypes;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 

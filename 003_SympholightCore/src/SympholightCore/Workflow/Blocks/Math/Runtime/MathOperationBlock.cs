@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Model.Descriptors;
 
 namespace SympholightCore.Workflow.Blocks.Math.Runtime
 {
@@ -23,6 +25,31 @@ namespace SympholightCore.Workflow.Blocks.Math.Runtime
             Guid id)
             : base(model, notifyInitialized, type, cloningToken, registrationModelIdentifier, scheduleModes, id)
         {
+        }
+
+        /// <summary>
+        /// Identifier of the numbered operand inputs ("Input2" is the second operand); an operand
+        /// is a port or a property of that identifier.
+        /// </summary>
+        protected const string InputPortIdentifierFormat = "Input{0}";
+
+        /// <summary>
+        /// An operand given as a property counts as soon as it changes.
+        /// </summary>
+        protected override void OnPropertyChanged(RuntimeBlockProperty property)
+        {
+            base.OnPropertyChanged(property);
+            Evaluate(property);
+        }
+
+        /// <summary>
+        /// Reads the operand on the port of <paramref name="descriptor"/>; blocks it still waits for
+        /// are returned in <paramref name="waitingForBlocks"/>.
+        /// </summary>
+        protected TRuntimeValueType inputParseValue<TDesignTimeValueType, TRuntimeValueType>(
+            DataPortDescriptor<TDesignTimeValueType, TRuntimeValueType> descriptor, out List<RuntimeBlock> waitingForBlocks)
+        {
+            return GetValue(descriptor, out waitingForBlocks);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
         public static readonly TemplateRuntimeBlockFactory Instance = new TemplateRuntimeBlockFactory();
 
         private TemplateRuntimeBlockFactory()
-            : base("Template")
+            : base(Model.TemplateBlock.Type)
         {
         }
     }

@@ -9,7 +9,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         public static readonly TemplateBlockFactory Default = new TemplateBlockFactory();
 
         private TemplateBlockFactory()
-            : base("Template")
+            : base(TemplateBlock.Type)
         {
         }
     }

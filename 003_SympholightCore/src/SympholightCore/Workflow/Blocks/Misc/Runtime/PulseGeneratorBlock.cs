@@ -42,6 +42,13 @@ namespace SympholightCore.Workflow.Blocks.Misc.Runtime
         private bool restartAtTrigger;
         private long bypassTimer;
 
+        public PulseGeneratorRuntimeBlock(RuntimeWorkflowModel workflow, INotifyInitialized declarer, Guid instanceId, object owner, WorkflowScheduleModes scheduleModes, Guid scheduleId)
+            : base(workflow, declarer, PulseGeneratorBlock.Type, instanceId, owner, scheduleModes, scheduleId)
+        {
+            pulseOut = (RuntimeEventOutPort)GetPort(PulseGeneratorBlock.PulseOutput);
+            UpdateCycleDuration(((RuntimeBlockProperty<double>)GetProperty(PulseGeneratorBlock.DutyCycleInputDescriptor)).Value);
+        }
+
         protected override void OnPropertyChanged(RuntimeBlockProperty property)
         {
             if (property.Descriptor == PulseGeneratorBlock.DutyCycleInputDescriptor)
@@ -79,7 +86,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Runtime
                 // Later ticks always fire.
                 if (beginOfOnTimeInMicros != eventTimeInMicros || restartAtTrigger)
                 {
-                    pulseOut.Fire();
+                    pulseOut.Trigger();
                 }
             }
             bypassTimer++;

@@ -22,6 +22,10 @@ namespace Torverex.Devices.Contracts.Internal.Configuration
 
         event EventHandler<SystemDeviceEventArgs> DeviceDeleted;
 
+        event EventHandler<BusEventArgs> BusCreated;
+
+        event EventHandler<BusEventArgs> BusDeleted;
+
         event EventHandler Cleared;
 
         /// <summary>

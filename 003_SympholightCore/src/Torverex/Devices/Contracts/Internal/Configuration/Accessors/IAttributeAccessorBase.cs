@@ -30,6 +30,10 @@ namespace Torverex.Devices.Contracts.Internal.Configuration.Accessors
         /// </summary>
         void SetValueForceUpdate(object value);
 
+        System.Type GetValueType();
+
+        void ResetValue();
+
         /// <summary>
         /// The system model the owner belongs to (null for an owner outside one).
         /// </summary>
