@@ -1591,7 +1591,6 @@ namespace Sympholight {
                 return ResourceManager.GetString("Warning", resourceCulture);
             }
         }
-    
         
         /// <summary>
         ///   Looks up the localized string named UniverseName (its text comes from the resources).

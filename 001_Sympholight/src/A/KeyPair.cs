@@ -1,3 +1,5 @@
+using Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop;
+
 namespace A
 {
     /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Media;
 using Torverex.Scripting.Compatibility;
+using Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop;
 
 namespace A
 {

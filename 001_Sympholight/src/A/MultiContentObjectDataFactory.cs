@@ -44,7 +44,7 @@ namespace A
         /// Decides which accessors from different objects stand for the same property, so that they
         /// share one bucket in the merge dictionary.
         /// </summary>
-        private readonly MergableAccessorEqualityComparer _accessorComparer = new MergableAccessorEqualityComparer();
+        private readonly Sympholight.Sidebar.PatchObjects.Groups.Comparer _accessorComparer = new Sympholight.Sidebar.PatchObjects.Groups.Comparer();
 
         #endregion
 

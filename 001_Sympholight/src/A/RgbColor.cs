@@ -4,6 +4,7 @@ using System.IO;
 using System.Windows.Media;
 using Torverex.Scripting.Compatibility;
 using Sympholight.Common.Utils;
+using Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop;
 
 namespace A
 {

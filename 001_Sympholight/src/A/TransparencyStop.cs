@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop;
 
 namespace A
 {

@@ -4929,7 +4929,6 @@ namespace Sympholight.Properties {
                 return ResourceManager.GetString(A.MF.IQ(238809), resourceCulture);
             }
         }
-    
         
         public static string OrderCreditsNotPossible {
             get {
@@ -4984,18 +4983,6 @@ namespace Sympholight.Properties {
         public static string DescriptionPrefix {
             get {
                 return ResourceManager.GetString("DescriptionPrefix", resourceCulture);
-            }
-        }
-        
-        public static string RuntimePropertyDesignInfoDisplayFormat {
-            get {
-                return ResourceManager.GetString("RuntimePropertyDesignInfoDisplayFormat", resourceCulture);
-            }
-        }
-        
-        public static string DesignTimePropertyDesignInfoDisplay {
-            get {
-                return ResourceManager.GetString("DesignTimePropertyDesignInfoDisplay", resourceCulture);
             }
         }
     }

@@ -49,7 +49,7 @@ namespace Sympholight.EDmx.View
             if (dongleId == 0 ||
                 !dongleAccess.GetCurrentInformation(out _, out _, out _, out _, out var currentCredits, out var maxCredits, out _))
             {
-                MessageBoxThemed.MessageBox.Show(Application.Current.MainWindow, EDmx.Properties.Resources.OrderCreditsNotPossible,
+                MessageBoxThemed.MessageBox.Show(Application.Current.MainWindow, Sympholight.Properties.Resources.OrderCreditsNotPossible,
                     Sympholight.Properties.Resources.OrderCreditsWindow_Title, MessageBoxButton.OK, MessageBoxImage.Information);
 
                 return;

@@ -138,13 +138,13 @@ namespace Sympholight.EDmx.View
             {
                 if (this.direction == ListSortDirection.Ascending)
                 {
-                    return Utils.StringLogicalComparer.Compare(
+                    return Torverex.Base.Utils.StringLogicalComparer.Compare(
                         ((StreamingAcnUniverseMappingViewModel)x).MappedUniverse,
                         ((StreamingAcnUniverseMappingViewModel)y).MappedUniverse);
                 }
 
                 // Descending order is the negated ascending result; equal items stay equal.
-                return -Utils.StringLogicalComparer.Compare(
+                return -Torverex.Base.Utils.StringLogicalComparer.Compare(
                            ((StreamingAcnUniverseMappingViewModel)x).MappedUniverse,
                            ((StreamingAcnUniverseMappingViewModel)y).MappedUniverse);
             }

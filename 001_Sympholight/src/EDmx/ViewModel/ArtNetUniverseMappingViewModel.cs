@@ -51,7 +51,6 @@ public sealed class ArtNetUniverseMappingViewModel : INotifyPropertyChanged, IDi
 			if (_universeConfiguration.UseCredit.Value != value)
 			{
 				_universeConfiguration.UseCredit.Value = value;
-				_universeConfiguration.Commit();
 				_model.IsDirty = true;
 			}
 		}
@@ -82,7 +81,6 @@ public sealed class ArtNetUniverseMappingViewModel : INotifyPropertyChanged, IDi
 			if (value < Math.Pow(2.0, 15.0))
 			{
 				_universeConfiguration.UniverseId.Value = value;
-				_universeConfiguration.Commit();
 				_model.IsDirty = true;
 			}
 		}
@@ -108,7 +106,7 @@ public sealed class ArtNetUniverseMappingViewModel : INotifyPropertyChanged, IDi
 			}
 			// An unknown name, including null, matches no bus and clears the mapping to Guid.Empty
 			// instead of keeping a stale ID.
-			IBus val = _systemModel.Busses.FirstOrDefault((IBus b) => ((IAttributedElement)b).Name.Equals(value));
+			IBus val = _systemModel.Busses.FirstOrDefault((IBus b) => b.Name.Equals(value));
 			if (val == null)
 			{
 				_universeConfiguration.SympholightUniverse.Value = Guid.Empty;
@@ -119,7 +117,6 @@ public sealed class ArtNetUniverseMappingViewModel : INotifyPropertyChanged, IDi
 				_universeConfiguration.SympholightUniverse.Value = ((IAttributedElement)val).ID;
 				_mappedUniverse = value;
 			}
-			((DistributedObject)_universeConfiguration).Commit();
 			_model.IsDirty = true;
 			OnPropertyChanged("IsUniverseIdSet");
 		}
@@ -136,7 +133,6 @@ public sealed class ArtNetUniverseMappingViewModel : INotifyPropertyChanged, IDi
 		set
 		{
 			_universeConfiguration.UnicastIp.Value = value;
-			((DistributedObject)_universeConfiguration).Commit();
 			_model.IsDirty = true;
 		}
 	}
@@ -184,12 +180,12 @@ public sealed class ArtNetUniverseMappingViewModel : INotifyPropertyChanged, IDi
 		// to the bus named "ArtNet Universe 3" when that bus exists.
 		if (MappedUniverseId == Guid.Empty)
 		{
-			IBus val = systemModel.Busses.FirstOrDefault((IBus b) => ((IAttributedElement)b).Name.Equals($"ArtNet Universe {_universeConfiguration.UniverseId.Value}"));
+			IBus val = systemModel.Busses.FirstOrDefault((IBus b) => b.Name.Equals($"ArtNet Universe {_universeConfiguration.UniverseId.Value}"));
 			if (val != null)
 			{
 				// The mapping is set through the property, so the matching bus ID is committed and
 				// the model is marked dirty during construction.
-				MappedUniverse = ((IAttributedElement)val).Name;
+				MappedUniverse = val.Name;
 			}
 		}
 		else
@@ -197,7 +193,7 @@ public sealed class ArtNetUniverseMappingViewModel : INotifyPropertyChanged, IDi
 			IBus bus = systemModel.GetBus(MappedUniverseId);
 			if (bus != null)
 			{
-				MappedUniverse = ((IAttributedElement)bus).Name;
+				MappedUniverse = bus.Name;
 			}
 		}
 		universeConfiguration.PropertyChanged += Configuration_PropertyChanged;
@@ -221,14 +217,14 @@ public sealed class ArtNetUniverseMappingViewModel : INotifyPropertyChanged, IDi
 		IBus val = null;
 		if (_mappedUniverse != null)
 		{
-			val = _systemModel.Busses.FirstOrDefault((IBus b) => ((IAttributedElement)b).Name.Equals(_mappedUniverse));
+			val = _systemModel.Busses.FirstOrDefault((IBus b) => b.Name.Equals(_mappedUniverse));
 		}
 		if (val == null && _lastMappedUniverse != null)
 		{
 			// The fallback name is taken back even when no bus matches it; it is cleared just
 			// below in that case.
 			_mappedUniverse = _lastMappedUniverse;
-			val = _systemModel.Busses.FirstOrDefault((IBus b) => ((IAttributedElement)b).Name.Equals(_lastMappedUniverse));
+			val = _systemModel.Busses.FirstOrDefault((IBus b) => b.Name.Equals(_lastMappedUniverse));
 		}
 		if (val == null)
 		{
@@ -239,7 +235,6 @@ public sealed class ArtNetUniverseMappingViewModel : INotifyPropertyChanged, IDi
 		{
 			_universeConfiguration.SympholightUniverse.Value = ((IAttributedElement)val).ID;
 		}
-		((DistributedObject)_universeConfiguration).Commit();
 		_model.IsDirty = true;
 		OnPropertyChanged("IsUniverseIdSet");
 	}

@@ -1,11 +1,9 @@
 using Torverex.Base.Collections;
 using Torverex.Devices.Contracts.Internal.Configuration;
-using Torverex.Devices.Contracts.Internal.Configuration.EventArgs;
 using Torverex.Devices.Interfaces.Dmx.Topology;
 using Torverex.DistributedData;
 using Torverex.Sympholight.EDmx;
 using Sympholight.Common.Commands;
-using Sympholight.ViewHelper;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -102,9 +100,8 @@ namespace Sympholight.EDmx.ViewModel
 
             this.systemModel.BusCreated += this.SystemModel_BusCreated;
             this.systemModel.BusDeleted += this.SystemModel_BusDeleted;
-            this.systemModel.AttributeChanging += this.SystemModel_AttributeChanging;
             this.systemModel.AttributeChanged += this.SystemModel_AttributeChanged;
-            this.systemModel.Loaded += this.SystemModel_Loaded;
+            this.systemModel.UpdateEnded += this.SystemModel_Loaded;
             this.systemModel.Cleared += this.SystemModel_Cleared;
         }
 
@@ -292,9 +289,8 @@ namespace Sympholight.EDmx.ViewModel
 
             this.systemModel.BusCreated -= this.SystemModel_BusCreated;
             this.systemModel.BusDeleted -= this.SystemModel_BusDeleted;
-            this.systemModel.AttributeChanging -= this.SystemModel_AttributeChanging;
             this.systemModel.AttributeChanged -= this.SystemModel_AttributeChanged;
-            this.systemModel.Loaded -= this.SystemModel_Loaded;
+            this.systemModel.UpdateEnded -= this.SystemModel_Loaded;
             this.systemModel.Cleared -= this.SystemModel_Cleared;
         }
 
@@ -319,7 +315,7 @@ namespace Sympholight.EDmx.ViewModel
             {
                 // Rows are refreshed after the replacement so they check against the new bus name
                 // list.
-                mapping.SetMappingAvailability();
+                mapping.Refresh();
             }
         }
 
@@ -328,7 +324,7 @@ namespace Sympholight.EDmx.ViewModel
             this.SetAvailableMappings();
         }
 
-        private void SystemModel_Loaded(object sender, LoadedTopologyObserverEventArgs e)
+        private void SystemModel_Loaded(object sender, Torverex.Contracts.Internal.Common.ValueEventArgs<Torverex.Devices.Contracts.Internal.Configuration.Enums.UpdateCallerType> e)
         {
             this.SetAvailableMappings();
         }
@@ -359,7 +355,7 @@ namespace Sympholight.EDmx.ViewModel
         private void SystemModel_AttributeChanging(object sender, AttributeEventArgs e)
         {
             // The bus name is about to change, so we need to keep track of the old mapping.
-            if (e.Attribute.Descriptor == DmxBus.Type.NameAttributeDescriptor && e.Attribute.Owner.Type == DmxBus.Type)
+            if (e.Attribute.Descriptor == Torverex.Devices.Configuration.Bus.NameAttribute && e.Attribute.Owner.Type == DmxBus.Type)
             {
                 // TextValue still holds the old name here because the change has not been applied
                 // yet.
@@ -369,8 +365,10 @@ namespace Sympholight.EDmx.ViewModel
 
         private void SystemModel_AttributeChanged(object sender, AttributeEventArgs e)
         {
-            if (e.Attribute.Descriptor == DmxBus.Type.NameAttributeDescriptor && e.Attribute.Owner.Type == DmxBus.Type)
+            if (e.Attribute.Descriptor == Torverex.Devices.Configuration.Bus.NameAttribute && e.Attribute.Owner.Type == DmxBus.Type)
             {
+                // The system model reports the rename once done: the old name is the listed one no DMX bus has now.
+                this.oldMappedUniverse = this.AvailableMappings.FirstOrDefault(name => !this.systemModel.Busses.Any(bus => bus.Type == DmxBus.Type && bus.Name == name));
                 // The affected rows are copied into a list before anything is renamed. Once a
                 // row's MappedUniverse changes, GetMapping would no longer match it.
                 List<ArtNetUniverseMappingViewModel> affectedUniverses = new List<ArtNetUniverseMappingViewModel>(

@@ -6,7 +6,6 @@ using Torverex.Devices.Interfaces.Dmx.Topology;
 using Torverex.DistributedData;
 using Torverex.Sympholight.EDmx;
 using Sympholight.Common.Commands;
-using Sympholight.ViewHelper;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -10,7 +10,6 @@ using Torverex.Base.Collections;
 using Torverex.Devices.Configuration.Attributes;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
-using Torverex.Devices.Contracts.Internal.Configuration.EventArgs;
 using Torverex.Devices.Interfaces.Dmx.Topology;
 using Torverex.Sympholight.EDmx;
 
@@ -86,7 +85,6 @@ namespace Sympholight.EDmx.ViewModel
                 if (this.universeConfiguration.UseCredit.Value != value)
                 {
                     this.universeConfiguration.UseCredit.Value = value;
-                    this.universeConfiguration.Commit();
                     this.model.IsDirty = true;
                 }
             }
@@ -119,7 +117,6 @@ namespace Sympholight.EDmx.ViewModel
                 if (value < Math.Pow(2, 16))
                 {
                     this.universeConfiguration.UniverseId.Value = value;
-                    this.universeConfiguration.Commit();
                     this.model.IsDirty = true;
                 }
             }
@@ -163,7 +160,6 @@ namespace Sympholight.EDmx.ViewModel
 
                 // Every assignment commits and marks the repository dirty, including one that
                 // keeps the same value.
-                this.universeConfiguration.Commit();
                 this.model.IsDirty = true;
 
                 this.OnPropertyChanged(nameof(this.MappedUniverse));
@@ -206,7 +202,6 @@ namespace Sympholight.EDmx.ViewModel
                 this.universeConfiguration.SympholightUniverse.Value = mapBusOld.ID;
             }
 
-            this.universeConfiguration.Commit();
             this.model.IsDirty = true;
 
             this.OnPropertyChanged(nameof(this.MappedUniverse));
@@ -219,7 +214,6 @@ namespace Sympholight.EDmx.ViewModel
             set
             {
                 this.universeConfiguration.UnicastIp.Value = value;
-                this.universeConfiguration.Commit();
                 this.model.IsDirty = true;
             }
         }
@@ -386,9 +380,8 @@ namespace Sympholight.EDmx.ViewModel
             this.creditManager.UsedCreditsChanged += OnCreditsChanged;
             this.systemModel.BusCreated += SystemModelOnBusCreated;
             this.systemModel.BusDeleted += SystemModelOnBusDeleted;
-            this.systemModel.AttributeChanging += SystemModelOnAttributeChanging;
             this.systemModel.AttributeChanged += SystemModelOnAttributeChanged;
-            this.systemModel.Loaded += OnSystemModelLoaded;
+            this.systemModel.UpdateEnded += OnSystemModelLoaded;
             this.systemModel.Cleared += OnSystemModelCleared;
         }
 
@@ -415,7 +408,7 @@ namespace Sympholight.EDmx.ViewModel
             OnMappingSourceChanged();
         }
 
-        private void OnSystemModelLoaded(object sender, LoadedTopologyObserverEventArgs args)
+        private void OnSystemModelLoaded(object sender, Torverex.Contracts.Internal.Common.ValueEventArgs<Torverex.Devices.Contracts.Internal.Configuration.Enums.UpdateCallerType> args)
         {
             OnMappingSourceChanged();
         }
@@ -447,7 +440,7 @@ namespace Sympholight.EDmx.ViewModel
         {
             // Capture the bus name before the rename. AttributeChanged needs the old name to find
             // the entries that have to follow it.
-            if (args.Attribute.Descriptor == ((AttributedElementType)DmxBus.Type).NameAttributeDescriptor && args.Attribute.Owner.Type == DmxBus.Type)
+            if (args.Attribute.Descriptor == Torverex.Devices.Configuration.Bus.NameAttribute && args.Attribute.Owner.Type == DmxBus.Type)
             {
                 this.changedTargetName = args.Attribute.TextValue;
             }
@@ -455,8 +448,10 @@ namespace Sympholight.EDmx.ViewModel
 
         private void SystemModelOnAttributeChanged(object sender, AttributeEventArgs args)
         {
-            if (args.Attribute.Descriptor == ((AttributedElementType)DmxBus.Type).NameAttributeDescriptor && args.Attribute.Owner.Type == DmxBus.Type)
+            if (args.Attribute.Descriptor == Torverex.Devices.Configuration.Bus.NameAttribute && args.Attribute.Owner.Type == DmxBus.Type)
             {
+                // The system model reports the rename once done: the old name is the listed one no DMX bus has now.
+                this.changedTargetName = this.AvailableMappings.FirstOrDefault(name => !this.systemModel.Busses.Any(bus => bus.Type == DmxBus.Type && string.Equals(bus.Name, name, StringComparison.CurrentCultureIgnoreCase)));
                 // Collect the affected rows first, while they still carry the old name.
                 // Materializing the list keeps enumeration stable while each row's MappedUniverse
                 // is reassigned below.
@@ -564,9 +559,8 @@ namespace Sympholight.EDmx.ViewModel
             this.creditManager.UsedCreditsChanged -= OnCreditsChanged;
             this.systemModel.BusCreated -= SystemModelOnBusCreated;
             this.systemModel.BusDeleted -= SystemModelOnBusDeleted;
-            this.systemModel.AttributeChanging -= SystemModelOnAttributeChanging;
             this.systemModel.AttributeChanged -= SystemModelOnAttributeChanged;
-            this.systemModel.Loaded -= OnSystemModelLoaded;
+            this.systemModel.UpdateEnded -= OnSystemModelLoaded;
             this.systemModel.Cleared -= OnSystemModelCleared;
         }
 

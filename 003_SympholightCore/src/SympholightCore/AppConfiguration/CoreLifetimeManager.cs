@@ -1953,6 +1953,9 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Data.Logic.NotRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Runtime.CustomMathBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Runtime.DivideBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Runtime.ModuloBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Runtime.PowerBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Runtime.GetAbsoluteBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.MultiplyRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.UnknownBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.LabelRuntimeBlockFactory.Instance);

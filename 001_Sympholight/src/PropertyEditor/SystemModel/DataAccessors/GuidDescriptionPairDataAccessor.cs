@@ -174,11 +174,11 @@ namespace Sympholight.PropertyEditor.SystemModel.DataAccessors
                         // GuidDescriptionPair.
                         GuidDescriptionPair data = (GuidDescriptionPair)value;
 
-                        _commandManager.RecordCommand(new ChangeAttributeCommand(data.Id, _attributeAccessor));
+                        _commandManager.RecordCommand(new ChangeAttributeCommand(data.Id, _attributeAccessor, null));
                     }
                     else
                     {
-                        _commandManager.RecordCommand(new ChangeAttributeCommand(value, _attributeAccessor));
+                        _commandManager.RecordCommand(new ChangeAttributeCommand(value, _attributeAccessor, null));
                     }
                 }
 

@@ -21,10 +21,29 @@ namespace Torverex.Devices.Arrangement
 
         public string Comment { get; set; }
 
+        private string imageSource;
+
+        /// <summary>
+        /// Raised when <see cref="ImageSource"/> took another value.
+        /// </summary>
+        public event EventHandler<Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<string>> ImageSourceChanged;
+
         /// <summary>
         /// The image data as stored in the show file.
         /// </summary>
-        public string ImageSource { get; set; }
+        public string ImageSource
+        {
+            get => imageSource;
+            set
+            {
+                if (imageSource == value)
+                    return;
+
+                var oldValue = imageSource;
+                imageSource = value;
+                ImageSourceChanged?.Invoke(this, new Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<string>(oldValue, value));
+            }
+        }
 
         public double Width { get; set; }
 

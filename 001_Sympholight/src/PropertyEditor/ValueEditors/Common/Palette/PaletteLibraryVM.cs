@@ -49,7 +49,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.Common.Palette
 
         public PaletteLibraryItemVM Add(Color color, bool userCreated)
         {
-            PaletteLibraryItem pli = new PaletteLibraryItem(color.FromColor());
+            PaletteLibraryItem pli = new PaletteLibraryItem(ProPhotoHelper.FromColor(color));
             PaletteLibraryItemVM pliVM = new PaletteLibraryItemVM(pli, userCreated);
 
             // The stored library is updated before the visible list, so both hold the same

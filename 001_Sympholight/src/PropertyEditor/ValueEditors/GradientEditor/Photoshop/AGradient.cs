@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using A;
 
 namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
 {
@@ -57,16 +58,16 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
                 // null.
                 gradient = GrdFile.ReadValue(reader) as AGradient;
             }
-            else if (attributes.ContainsKey(SM.GradientForm) && attributes[SM.GradientForm] is FM)
+            else if (attributes.ContainsKey(SM.GradientForm) && attributes[SM.GradientForm] is KeyPair)
             {
-                var form = (FM)attributes[SM.GradientForm];
+                var form = (KeyPair)attributes[SM.GradientForm];
                 // The form is an enumerated value; both its type and its value must match a
                 // supported form.
-                if (SM.GradientForm == form.TypeId && SM.CustomStops == form.Value)
+                if (SM.GradientForm == form.First && SM.CustomStops == form.Second)
                 {
                     gradient = CreateCustomStopsGradient(attributes, entryAt);
                 }
-                else if (SM.GradientForm == form.TypeId && SM.ColorNoise == form.Value)
+                else if (SM.GradientForm == form.First && SM.ColorNoise == form.Second)
                 {
                     gradient = CreateNoiseGradient(attributes, entryAt);
                 }
@@ -115,10 +116,10 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
             }
 
             var transparencyList = (List<Object>)attributes[SM.Transparency];
-            var transparencyStops = new List<UM>(transparencyList.Count);
+            var transparencyStops = new List<TransparencyStop>(transparencyList.Count);
             for (var i = 0; i < transparencyList.Count; i++)
             {
-                transparencyStops.Add(transparencyList[i] as UM);
+                transparencyStops.Add(transparencyList[i] as TransparencyStop);
             }
 
             // Interpolation is stored on a 0..4096 scale and becomes a percentage, for example
@@ -128,7 +129,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
             return new MM((String)attributes[SM.Name], interpolation, colorStops, transparencyStops);
         }
 
-        private static EM CreateNoiseGradient(Dictionary<SM, Object> attributes, Int64 entryAt)
+        private static NoiseGradient CreateNoiseGradient(Dictionary<SM, Object> attributes, Int64 entryAt)
         {
             if (!attributes.ContainsKey(SM.Name))
             {
@@ -190,7 +191,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
             var showTransparency = (Boolean)attributes[SM.ShowTransparency];
             var vectorColor = (Boolean)attributes[SM.VectorColor];
             var smoothness = (Int32)attributes[SM.Smoothness];
-            var colorModel = ((FM)attributes[SM.ColorModel]).Value;
+            var colorModel = ((KeyPair)attributes[SM.ColorModel]).Second;
 
             var minimum = new Int32[4];
             minimum[0] = (Int32)minimumList[0];
@@ -204,7 +205,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
             maximum[2] = (Int32)maximumList[2];
             maximum[3] = (Int32)maximumList[3];
 
-            return new EM(name, randomSeed, showTransparency, vectorColor, smoothness, colorModel, minimum, maximum);
+            return new NoiseGradient(name, randomSeed, showTransparency, vectorColor, smoothness, colorModel, minimum, maximum);
         }
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Text;
 
 using IO = System.IO;
+using A;
 
 namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
 {
@@ -176,11 +177,11 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
                     break;
 
                 case SM.RgbColor:
-                    value = NM.Open(reader);
+                    value = RgbColor.Read(reader);
                     break;
 
                 case SM.TransparencyStop:
-                    value = UM.Open(reader);
+                    value = TransparencyStop.Read(reader);
                     break;
 
                 case SM.CmykColor:
@@ -196,7 +197,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
                     break;
 
                 case SM.LabColor:
-                    value = ZM.Open(reader);
+                    value = LabColor.Read(reader);
                     break;
 
                 case SM.BookColor:
@@ -426,14 +427,14 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
             return ReadDouble(reader);
         }
 
-        internal static FM ReadEnumerated(BinaryReader reader)
+        internal static KeyPair ReadEnumerated(BinaryReader reader)
         {
             // An enumerated value is two keys in a row: the enumeration type, then the chosen
             // value.
             SM typeKey = ReadTypeKey(reader);
             SM valueKey = ReadTypeKey(reader);
 
-            return new FM(typeKey, valueKey);
+            return new KeyPair(typeKey, valueKey);
         }
 
         #endregion

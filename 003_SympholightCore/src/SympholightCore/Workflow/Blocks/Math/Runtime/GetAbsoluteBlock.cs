@@ -1,6 +1,5 @@
 using System;
 using Torverex.Contracts;
-using SympholightCore.Workflow.DataTypes;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;

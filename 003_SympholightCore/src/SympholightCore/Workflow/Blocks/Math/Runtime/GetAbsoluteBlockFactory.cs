@@ -1,9 +1,7 @@
 using System;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
-using SympholightCore.Workflow.DataTypes;
 using SympholightCore.Workflow.Blocks.Math.Model;
-using SympholightCore.Workflow.Blocks.Math.Preview;
 
 namespace SympholightCore.Workflow.Blocks.Math.Runtime
 {

@@ -51,5 +51,17 @@ namespace SympholightCore.Workflow.Blocks.Math.Runtime
         {
             return GetValue(descriptor, out waitingForBlocks);
         }
+
+        /// <summary>
+        /// The numbered operand <paramref name="number"/>: its property's value when it is a
+        /// property, else the current value of its port; <paramref name="defaultValue"/> when
+        /// neither holds a value.
+        /// </summary>
+        protected double operandParseValue(int number, double defaultValue)
+        {
+            string identifier = string.Format(InputPortIdentifierFormat, number);
+            object value = GetProperty(identifier)?.Value ?? (GetPort(identifier) as RuntimeDataPort)?.GetCurrentValue();
+            return value != null ? (double)value : defaultValue;
+        }
     }
 }
