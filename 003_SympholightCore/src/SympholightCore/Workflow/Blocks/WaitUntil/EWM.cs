@@ -4,7 +4,7 @@ using Torverex.Base.Utils;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
-using Torverex.Translations;
+using A;
 using System.Collections.Generic;
 
 namespace SympholightCore.Workflow.Blocks.WaitUntil
@@ -16,11 +16,11 @@ namespace SympholightCore.Workflow.Blocks.WaitUntil
     internal sealed class WaitUntilRuntimeBlock : RuntimeBlock
     {
         private readonly RuntimeDataPort<bool> isOn;
-        private readonly IEngineStartable startedPort;
-        private readonly IEngineStartable donePort;
+        private readonly IRuntimeEventPort startedPort;
+        private readonly IRuntimeEventPort donePort;
         private readonly BlockPropertyValueRangeAttribute delayProp;
         private double delay;
-        private long waitForMicroseconds;
+        private long waitForMicroseconds = long.MaxValue;
 
         public WaitUntilRuntimeBlock(
                                     RuntimeWorkflowModel owner,
@@ -40,8 +40,8 @@ namespace SympholightCore.Workflow.Blocks.WaitUntil
                    identifier)
         {
             this.isOn = this.GetPort<bool, bool>(WaitUntil.IsOnPort);
-            this.startedPort = (IEngineStartable)GetPort(WaitUntil.StartedPort);
-            this.donePort = (IEngineStartable)GetPort(WaitUntil.DonePort);
+            this.startedPort = (IRuntimeEventPort)GetPort(WaitUntil.StartedPort);
+            this.donePort = (IRuntimeEventPort)GetPort(WaitUntil.DonePort);
 
             // The default one-second delay stays in effect until a delay property or port supplies
             // a value.
@@ -68,7 +68,7 @@ namespace SympholightCore.Workflow.Blocks.WaitUntil
                 // trigger.
                 this.waitForMicroseconds = HighResolutionCounter.Microseconds + (long)(this.delay * 1e6);
                 this.isOn.SetValueFromOwner(this, true);
-                this.startedPort.TryStart();
+                this.startedPort.TriggerEvent();
             }
             else if (initiatorDescriptor == WaitUntil.DelayProperty.PortDescriptor)
             {
@@ -84,7 +84,7 @@ namespace SympholightCore.Workflow.Blocks.WaitUntil
         {
             // Values below the attribute minimum become 0.1 s, not the minimum itself, and a
             // warning is logged.
-            if (this.delayProp.Min.CompareTo(delayValue) > 0)
+            if (((IComparable)this.delayProp.Min).CompareTo(delayValue) > 0)
             {
                 // values below the minimum are unsupported - reset to 0.1 sec
                 delayValue = 0.1;
@@ -93,7 +93,7 @@ namespace SympholightCore.Workflow.Blocks.WaitUntil
 
             // Values above the maximum are clamped to the maximum and a warning states the value
             // used.
-            if (this.delayProp.Max.CompareTo(delayValue) < 0)
+            if (((IComparable)this.delayProp.Max).CompareTo(delayValue) < 0)
             {
                 delayValue = (double)this.delayProp.Max;
                 _notifier.Warn("Wait Until block '" + DisplayName +
@@ -144,7 +144,7 @@ namespace SympholightCore.Workflow.Blocks.WaitUntil
             {
                 this.waitForMicroseconds = long.MaxValue;
                 this.isOn.SetValueFromOwner(this, false);
-                this.donePort.TryStart();
+                this.donePort.TriggerEvent();
             }
         }
     }

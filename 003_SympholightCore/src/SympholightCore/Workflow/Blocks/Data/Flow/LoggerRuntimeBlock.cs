@@ -18,6 +18,40 @@ namespace SympholightCore.Workflow.Blocks.Data.Flow
             _dataOutPort = GetPort<string, string>(LoggerDescriptor.DataOut);
         }
 
+        /// <summary>
+        /// Writes the message to the block's workflow log at its level and passes the text on at
+        /// DataOut; while an input still waits for other blocks nothing is written.
+        /// </summary>
+        protected override bool RunInternal(object initiator, object initiatorDescriptor, RuntimePort remoteInitiator, out List<RuntimeBlock> waitingForBlocks, ref bool blockRequestedReschedule)
+        {
+            waitingForBlocks = null;
+            var msgText = GetMessageData(ref waitingForBlocks);
+            var level = GetMessageLevel(ref waitingForBlocks);
+            if (waitingForBlocks != null)
+            {
+                return true;
+            }
+
+            switch (level)
+            {
+                case LogLevel.Debug:
+                    _notifier.Debug(msgText);
+                    break;
+                case LogLevel.Warning:
+                    _notifier.Warn(msgText);
+                    break;
+                case LogLevel.Error:
+                    _notifier.Error(msgText);
+                    break;
+                default:
+                    _notifier.Info(msgText);
+                    break;
+            }
+
+            _dataOutPort.SetValueFromOwner(this, msgText);
+            return true;
+        }
+
         #region Properties
 
         /// <summary>

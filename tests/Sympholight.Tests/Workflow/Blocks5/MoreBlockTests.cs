@@ -1,0 +1,83 @@
+using System.Diagnostics;
+using log4net;
+using log4net.Appender;
+using log4net.Core;
+using SympholightCore.Workflow.Blocks.Data;
+using SympholightCore.Workflow.Blocks.Data.Flow;
+using SympholightCore.Workflow.Blocks.Misc.Runtime;
+using SympholightCore.Workflow.Blocks.Utility.Model;
+using SympholightCore.Workflow.Blocks.WaitUntil;
+using SympholightCore.Workflow.Engine;
+using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Model.Descriptors;
+using Torverex.Base;
+using Xunit;
+
+namespace Sympholight.Tests.Workflow.Blocks5
+{
+    /// <summary>
+    /// The logger and wait-until blocks as the program's factories make them, on the shared bench
+    /// (designer and runtime joined by the program's adapter); the program's pulse generator gives
+    /// them their events, as a trigger block would.
+    /// </summary>
+    [Collection(WorkflowEngineCollection.Name)]
+    public class MoreBlockTests
+    {
+        private static void SetInput(DesignTimeBlock block, InterchangeableInputDescriptor input, object value)
+        {
+            ((IDesignTimeBlockProperty)System.Linq.Enumerable.Single(block.InterchangeableInputs, x => x.Identifier == input.Identifier).CurrentContent).Value = value;
+        }
+
+        [Fact]
+        public void LoggerWritesTheMessageAtItsLevelAndPassesItOn()
+        {
+            using var bench = new BlockTestBench(LoggerRuntimeBlockFactory.Instance, PulseGeneratorBlockFactory.Instance);
+            var pulse = bench.Place(PulseGeneratorBlock.Type);
+            var block = bench.Place(LoggerDescriptor.Descriptor);
+            pulse.SetPropertyValue(PulseGeneratorBlock.DutyCycleInputDescriptor, 0.2);
+            SetInput(block, LoggerDescriptor.MessageText, "door opened");
+            SetInput(block, LoggerDescriptor.MessageLevel, LogLevel.Warning);
+            Assert.NotNull(pulse.GetPort(PulseGeneratorBlock.PulseOutput).Connect(block.GetPort(CommonPortDescriptors.EventInput)));
+
+            var dataOut = (RuntimeDataPort<string>)bench.Running<RuntimeBlock>(block).FindPort(LoggerDescriptor.DataOut.Identifier);
+
+            var logger = (log4net.Repository.Hierarchy.Logger)LogManager.GetLogger(typeof(RuntimeBlock).Assembly, TORVEREXConstants.WorkflowEngineLogSectionName + "." + LoggerDescriptor.Descriptor.Identifier).Logger;
+            var log = new MemoryAppender();
+            var wasConfigured = logger.Hierarchy.Configured;
+            logger.Hierarchy.Configured = true;
+            logger.AddAppender(log);
+            try
+            {
+                Assert.True(BlockTestBench.WaitFor(() => dataOut.CurrentValue == "door opened"), "the logger did not pass the message on");
+                Assert.True(BlockTestBench.WaitFor(() => System.Linq.Enumerable.Any(log.GetEvents(), e => e.Level == Level.Warn && (string)e.MessageObject == "door opened")), "the message was not logged as a warning");
+            }
+            finally
+            {
+                logger.RemoveAppender(log);
+                logger.Hierarchy.Configured = wasConfigured;
+            }
+        }
+
+        [Fact]
+        public void WaitUntilIsOnForTheDelayThenFiresDone()
+        {
+            using var bench = new BlockTestBench(WaitUntilRuntimeBlockFactory.Instance, PulseGeneratorBlockFactory.Instance);
+            var pulse = bench.Place(PulseGeneratorBlock.Type);
+            var block = bench.Place(WaitUntil.Descriptor);
+            var sinkDesign = bench.Place(BlockTestBench.SinkType);
+            pulse.SetPropertyValue(PulseGeneratorBlock.DutyCycleInputDescriptor, 1.0);
+            SetInput(block, WaitUntil.DelayProperty, 0.3);
+            Assert.NotNull(pulse.GetPort(PulseGeneratorBlock.PulseOutput).Connect(block.GetPort(WaitUntil.DoPort)));
+            Assert.NotNull(block.GetPort(WaitUntil.DonePort).Connect(sinkDesign.GetPort(BlockTestBench.EventIn)));
+
+            var sink = bench.Running<BlockTestBench.SinkBlock>(sinkDesign);
+            var isOn = (RuntimeDataPort<bool>)bench.Running<RuntimeBlock>(block).FindPort(WaitUntil.IsOnPort.Identifier);
+
+            Assert.True(BlockTestBench.WaitFor(() => isOn.CurrentValue), "Do did not switch the block on");
+            var watch = Stopwatch.StartNew();
+            Assert.True(BlockTestBench.WaitFor(() => sink.Events > 0), "Done did not fire");
+            Assert.True(watch.ElapsedMilliseconds >= 150, "Done came " + watch.ElapsedMilliseconds + " ms after Do with a 0.3 s delay");
+            Assert.False(isOn.CurrentValue);
+        }
+    }
+}
