@@ -1,53 +1,13 @@
-using System;
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
-
 namespace Sympholight.PropertyEditor.ValueEditors.Common.Palette
 {
     /// <summary>
-    /// A colour of the palette library as the palette shows it: the item, whether it is being
-    /// renamed and whether the user has just created it.
+    /// A colour of the palette library as the palette shows it.
     /// </summary>
-    public class PaletteLibraryItemVM : INotifyPropertyChanged
+    public class PaletteLibraryItemVM : PaletteLibraryItemVMBase<PaletteLibraryItem>
     {
-        private bool isEdited;
-        private bool isNew;
-
         public PaletteLibraryItemVM(PaletteLibraryItem item, bool userCreated)
+            : base(item, userCreated)
         {
-            Item = item ?? throw new ArgumentNullException(nameof(item));
-            isNew = userCreated;
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        public PaletteLibraryItem Item { get; }
-
-        public bool IsEdited
-        {
-            get => isEdited;
-            set
-            {
-                if (isEdited == value) return;
-                isEdited = value;
-                OnPropertyChanged();
-            }
-        }
-
-        public bool IsNew
-        {
-            get => isNew;
-            set
-            {
-                if (isNew == value) return;
-                isNew = value;
-                OnPropertyChanged();
-            }
-        }
-
-        private void OnPropertyChanged([CallerMemberName] string propertyName = null)
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

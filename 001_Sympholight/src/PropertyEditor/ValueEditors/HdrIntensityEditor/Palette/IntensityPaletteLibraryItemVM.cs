@@ -1,53 +1,15 @@
-using System;
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
+using Sympholight.PropertyEditor.ValueEditors.Common.Palette;
 
 namespace Sympholight.PropertyEditor.ValueEditors.HdrIntensityEditor.Palette
 {
     /// <summary>
-    /// An intensity of the intensity palette library as the palette shows it: the item, whether it
-    /// is being renamed and whether the user has just created it.
+    /// An intensity of the intensity palette library as the palette shows it.
     /// </summary>
-    public class IntensityPaletteLibraryItemVM : INotifyPropertyChanged
+    public class IntensityPaletteLibraryItemVM : PaletteLibraryItemVMBase<IntensityPaletteLibraryItem>
     {
-        private bool isEdited;
-        private bool isNew;
-
         public IntensityPaletteLibraryItemVM(IntensityPaletteLibraryItem item, bool userCreated)
+            : base(item, userCreated)
         {
-            Item = item ?? throw new ArgumentNullException(nameof(item));
-            isNew = userCreated;
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        public IntensityPaletteLibraryItem Item { get; }
-
-        public bool IsEdited
-        {
-            get => isEdited;
-            set
-            {
-                if (isEdited == value) return;
-                isEdited = value;
-                OnPropertyChanged();
-            }
-        }
-
-        public bool IsNew
-        {
-            get => isNew;
-            set
-            {
-                if (isNew == value) return;
-                isNew = value;
-                OnPropertyChanged();
-            }
-        }
-
-        private void OnPropertyChanged([CallerMemberName] string propertyName = null)
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }
