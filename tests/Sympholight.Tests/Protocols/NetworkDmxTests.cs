@@ -116,7 +116,7 @@ namespace Sympholight.Tests.Protocols
                 configuration.ArtNetEnabled = false;
                 output.ProcessDmxFrame(new Dictionary<int, byte[]> { { 0, Frame(1) }, { 1, Frame(2) } }, 0, 2);
 
-                Assert.Throws<SocketException>(() => { receiver.Client.ReceiveTimeout = 300; var from = new IPEndPoint(IPAddress.Any, 0); receiver.Receive(ref from); });
+                Assert.False(receiver.Client.Poll(300000, SelectMode.SelectRead), "a frame was sent");
             }
         }
 
