@@ -56,7 +56,8 @@ namespace Sympholight.Tests.Workflow.BlocksMisc
             public void Dispose() { }
         }
 
-        private sealed class Inputs : IDigitalInputInterface
+        /// <summary>The digital inputs of a device of the show.</summary>
+        internal sealed class Inputs : IDigitalInputInterface
         {
             public Inputs(ISystemDevice device) { Device = device; }
             public ISystemDevice Device { get; }
@@ -67,7 +68,7 @@ namespace Sympholight.Tests.Workflow.BlocksMisc
             public void Change(int index, int value) => DigitalInputChanged?.Invoke(this, new DigitalInputChangedEventArgs(index, value));
         }
 
-        private sealed class InputRepository : IDigitalInputInterfaceRepository
+        internal sealed class InputRepository : IDigitalInputInterfaceRepository
         {
             public event EventHandler<ValueEventArgs<IDigitalInputInterface>> InterfaceAdded;
             public event EventHandler<ValueEventArgs<IDigitalInputInterface>> InterfaceRemoved { add { } remove { } }

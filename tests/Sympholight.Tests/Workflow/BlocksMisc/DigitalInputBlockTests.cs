@@ -28,31 +28,6 @@ namespace Sympholight.Tests.Workflow.BlocksMisc
     [Collection(WorkflowEngineCollection.Name)]
     public class DigitalInputBlockTests
     {
-        /// <summary>The digital inputs of a device of the show (the device).</summary>
-        private sealed class Inputs : IDigitalInputInterface
-        {
-            public Inputs(ISystemDevice device) { Device = device; }
-            public ISystemDevice Device { get; }
-            public ILiveDevice LiveInterface => null;
-            public int InputCount => 4;
-            public int Bitmask { get; set; }
-            public event EventHandler<DigitalInputChangedEventArgs> DigitalInputChanged;
-            public void Change(int index, int value) => DigitalInputChanged?.Invoke(this, new DigitalInputChangedEventArgs(index, value));
-        }
-
-        private sealed class InputRepository : IDigitalInputInterfaceRepository
-        {
-            public event EventHandler<ValueEventArgs<IDigitalInputInterface>> InterfaceAdded;
-            public event EventHandler<ValueEventArgs<IDigitalInputInterface>> InterfaceRemoved { add { } remove { } }
-            public IDigitalInputInterface[] Interfaces { get; private set; } = new IDigitalInputInterface[0];
-            public void Add(IDigitalInputInterface found)
-            {
-                Interfaces = new[] { found };
-                InterfaceAdded?.Invoke(this, new ValueEventArgs<IDigitalInputInterface>(found));
-            }
-            public void Dispose() { }
-        }
-
         [Fact]
         public void InputPortsFollowTheDigitalInputsOfTheTargetDevice()
         {
@@ -69,7 +44,7 @@ namespace Sympholight.Tests.Workflow.BlocksMisc
             var runtime = new RuntimeWorkflowModel(scheduler, null);
             try
             {
-                var repository = new InputRepository();
+                var repository = new DeviceDesignTimeBlockTests.InputRepository();
                 var factory = new DigitalInputRuntimeBlockFactory(devices, workflow, new FunctionalInterfaceProvider(), repository);
                 var observer = new WorkflowModelReferenceObserver(systemModel, null);
                 observer.Activate();
@@ -82,7 +57,7 @@ namespace Sympholight.Tests.Workflow.BlocksMisc
                 block.AddPortInternal(new BoolPortDescriptor("Input 2", "Input 2", PortDirection.Out), "Input 2", new IPortAttribute[0]);
                 var input2 = block.Ports.OfType<RuntimeDataPort<bool>>().Single(p => p.Identifier == "Input 2");
 
-                var inputs = new Inputs(device) { Bitmask = 0x2 };
+                var inputs = new DeviceDesignTimeBlockTests.Inputs(device) { Bitmask = 0x2 };
                 repository.Add(inputs);
                 Assert.True(input2.CurrentValue);
                 inputs.Change(1, 0);
