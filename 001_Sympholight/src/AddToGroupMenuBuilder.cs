@@ -2,7 +2,7 @@ using System;
 using Sympholight.Common.ActiproEnhancements;
 using Sympholight.Editor;
 using Torverex.Devices.Arrangement;
-using Torverex.Contracts.Internal.EventArgs;
+using Torverex.Base.Utils;
 using ActiproSoftware.Windows.Controls.Ribbon.Controls;
 using System.Collections.Specialized;
 

@@ -82,6 +82,11 @@ namespace Sympholight
 			_refresh = true;
 		}
 
+		private void HighlightChangesButtonClick(object sender, RoutedEventArgs e)
+		{
+			this.dmxGridUc.HighlightDmxChanges = this.tbHighlightChanges.IsChecked == true;
+		}
+
 		private void Update(IReadOnlyList<byte> bytes, bool refresh)
 		{
 			// A refresh only resets the column count and shows no data until the next update.

@@ -11,7 +11,7 @@ namespace Sympholight
 	{
 		#region Methods
 
-		public static ExitCode ImportLasLibrary(PathHelper pathHelper)
+		public static ExitCode ImportLasLibrary(IPathHelper pathHelper)
 		{
 			if (pathHelper == null)
 			{
@@ -66,7 +66,11 @@ namespace Sympholight
 			Ok = 0,
 			Canceled = 1,
 			Error = 2,
-			Skipped = 3
+			Skipped = 3,
+			// the further outcomes the start reports (SympholightWpfFrontend.PrepareInitialize)
+			NoLASLibrary = 4,
+			NotAuthorized = 5,
+			NoCapturesFolder = 6
 		}
 
 		#endregion Enums

@@ -11,7 +11,7 @@ using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Interfaces.Dali;
 using Torverex.Devices.Rdm.Model;
 using Torverex.Devices.Rdm.Model.RunTimeModel;
-using Torverex.Sympholight.Light.EDmx;
+using Torverex.Sympholight.EDmx;
 using Torverex.VideoInput.Contracts;
 using Sympholight.Commands;
 using Sympholight.Editor;
@@ -115,6 +115,15 @@ namespace Sympholight
 		public ObservableCollection<object> ControllerTreeSelection => m_controllerTreeSelection;
 
 		public ObservableCollection<Tuple<int, LayoutElement>> Control3DSelection => m_control3DSelection;
+
+		/// <summary>
+		/// Shows the given objects in the property grid in place of the current selection; null
+		/// clears the property grid.
+		/// </summary>
+		public void SetPropertyGridProvider(object[] data)
+		{
+			m_propertyGridSelection.ReplaceRange(data ?? new object[0]);
+		}
 
 		public void RefreshControl3DSelection()
 		{

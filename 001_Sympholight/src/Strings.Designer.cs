@@ -964,6 +964,15 @@ namespace Sympholight {
         }
         
         /// <summary>
+        ///   Looks up a localized string placed between the block name and the port name of a new signal flag's default name.
+        /// </summary>
+        public static string PortViewModel_CreateDefaultSignalFlagName_ {
+            get {
+                return ResourceManager.GetString("PortViewModel_CreateDefaultSignalFlagName_", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Addressing.
         /// </summary>
         public static string PropertyCategoryAddressing {

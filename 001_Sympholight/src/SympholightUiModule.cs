@@ -4,6 +4,8 @@ using SympholightCore.AppConfiguration;
 using System.Windows;
 using Torverex.Base.SingleInstance;
 using Torverex.Contracts.Internal;
+using Torverex.Contracts.Internal.Logging;
+using Sympholight.Platform;
 using Torverex.Contracts.Internal.Threading;
 using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management;
 

@@ -20,6 +20,7 @@ using log4net.Repository.Hierarchy;
 using SympholightCore.AppConfiguration;
 using Sympholight.Logging;
 using Sympholight.Updates;
+using ActiproSoftware.Products;
 
 namespace Sympholight
 {
@@ -116,7 +117,7 @@ namespace Sympholight
             if (Backend.Core.MediaManager.LibraryLoadError)
             {
                 if (MessageBox.Show("Sympholight couldn't load the media library at\"" + Backend.Core.MediaManager.LibraryRootPath + "\". Ignore and continue?",
-                    Resources.SympholightName, MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.No) == MessageBoxResult.No)
+                    Properties.Resources.SympholightName, MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.No) == MessageBoxResult.No)
                 {
                     return false;
                 }
@@ -336,15 +337,15 @@ namespace Sympholight
             string amCommonApp;
             if (Environment.OSVersion.Platform == PlatformID.Unix || Environment.OSVersion.Platform == PlatformID.MacOSX)
             {
-                amLocalApp = Path.Combine("~/.config/", Resources.SympholightName);
+                amLocalApp = Path.Combine("~/.config/", Properties.Resources.SympholightName);
                 amRoamingApp = "";
                 amCommonApp = "";
             }
             else
             {
-                amLocalApp = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Resources.SympholightName);
-                amRoamingApp = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Resources.SympholightName);
-                amCommonApp = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Resources.SympholightName);
+                amLocalApp = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Properties.Resources.SympholightName);
+                amRoamingApp = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Properties.Resources.SympholightName);
+                amCommonApp = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Properties.Resources.SympholightName);
             }
             IPathHelper pathHelper = ioc.Resolve<IPathHelper>(new NamedParameter("LocalAppRoot", amLocalApp), new NamedParameter("RoamingAppRoot", amRoamingApp), new NamedParameter("CommonAppRoot", amCommonApp));
             try
@@ -413,13 +414,13 @@ namespace Sympholight
                         if (ioError != null && ioError.HResult == unchecked((int)0x80070020))
                         {
                             MessageBox.Show("The settings file of Sympholight is in use by another process. Please close all other instances and try again.",
-                                Resources.SympholightName, MessageBoxButton.OK, MessageBoxImage.Error);
+                                Properties.Resources.SympholightName, MessageBoxButton.OK, MessageBoxImage.Error);
                             Environment.Exit(-1);
                         }
                         else
                         {
                             MessageBox.Show("The settings file of Sympholight is damaged and could not be removed. Default settings will be used.",
-                                Resources.SympholightName, MessageBoxButton.OK, MessageBoxImage.Warning);
+                                Properties.Resources.SympholightName, MessageBoxButton.OK, MessageBoxImage.Warning);
                         }
                     }
                 }

@@ -247,12 +247,33 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor.Highlighting
     public class AmbientHighlightingStyleRegistry
     {
         private readonly Dictionary<string, IHighlightingStyle> _styles = new Dictionary<string, IHighlightingStyle>();
+        private readonly Dictionary<string, IClassificationType> _types = new Dictionary<string, IClassificationType>();
 
         public static AmbientHighlightingStyleRegistry Instance { get; } = new AmbientHighlightingStyleRegistry();
+
+        /// <summary>The classification types that have a style.</summary>
+        public IEnumerable<IClassificationType> ClassificationTypes => new List<IClassificationType>(_types.Values);
+
+        /// <summary>The style of a classification type; null when it has none.</summary>
+        public IHighlightingStyle this[IClassificationType classificationType]
+        {
+            get
+            {
+                IHighlightingStyle style;
+                return _styles.TryGetValue(classificationType.Key, out style) ? style : null;
+            }
+        }
 
         public void Register(IClassificationType classificationType, IHighlightingStyle style)
         {
             _styles[classificationType.Key] = style;
+            _types[classificationType.Key] = classificationType;
+        }
+
+        public void Unregister(IClassificationType classificationType)
+        {
+            _styles.Remove(classificationType.Key);
+            _types.Remove(classificationType.Key);
         }
     }
 }
@@ -262,6 +283,15 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor.Highlighting.Implementat
     /// <summary>A highlighting style.</summary>
     public class HighlightingStyle : IHighlightingStyle
     {
+        public HighlightingStyle()
+        {
+        }
+
+        public HighlightingStyle(Brush foreground)
+        {
+            Foreground = foreground;
+        }
+
         public Brush Foreground { get; set; }
 
         public Brush Background { get; set; }

@@ -93,6 +93,8 @@ namespace WaveEngine.Framework.Graphics
         public float FieldOfView { get; set; } = MathHelper.PiOver4;
 
         public float AspectRatio { get; set; } = 1f;
+
+        public Transform3D Transform { get; } = new Transform3D();
     }
 
     /// <summary>A shader technique of a material.</summary>
@@ -197,11 +199,16 @@ namespace WaveEngine.Framework.Services
     {
         public ScreenContext CurrentContext { get; private set; }
 
-        public event EventHandler OnDesactivatingScene;
+        /// <summary>Raised for each scene of the context that is left.</summary>
+        public event Action<Scene> OnDesactivatingScene;
 
         public void To(ScreenContext context, bool doDispose = true)
         {
-            OnDesactivatingScene?.Invoke(this, EventArgs.Empty);
+            foreach (var scene in CurrentContext?.Scenes ?? new Scene[0])
+            {
+                OnDesactivatingScene?.Invoke(scene);
+            }
+
             CurrentContext = context;
         }
     }

@@ -169,6 +169,8 @@ namespace WaveEngine.Common.Graphics
         public float ZOrder { get; set; }
 
         public bool DisableBatch { get; set; }
+
+        public WaveEngine.Common.Math.BoundingBox? BoundingBox { get; set; }
     }
 
     /// <summary>A texture.</summary>

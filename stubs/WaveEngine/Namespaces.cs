@@ -45,7 +45,9 @@ namespace WaveEngine.Framework.Graphics.Effects
 
 namespace WaveEngine.Framework.Threading
 {
-    internal static class NamespaceMarker
+    /// <summary>Runs work off the engine's thread.</summary>
+    public static class WaveBackgroundTask
     {
+        public static System.Threading.Tasks.Task Run(System.Action action) => System.Threading.Tasks.Task.Run(action);
     }
 }

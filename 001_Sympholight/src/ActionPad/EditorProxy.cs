@@ -96,6 +96,52 @@ namespace Sympholight.ActionPad
             return jsonStrs;
         }
 
+        /// <summary>
+        /// The controls the page passed: a JSON array text (each element kept as its own JSON text),
+        /// the text of one control, or a script array (see <see cref="GetJsonStrings"/>); null for
+        /// null.
+        /// </summary>
+        protected static List<string> JsonToControlLists(object jsonObjs)
+        {
+            if (jsonObjs == null) return null;
+            if (!(jsonObjs is string)) return GetJsonStrings(jsonObjs);
+            var list = new List<string>();
+            Deserialize(list, jsonObjs);
+            return list;
+        }
+
+        /// <summary>
+        /// Adds to <paramref name="list"/> each control of the JSON text: each element of an array,
+        /// or the text itself for a single control.
+        /// </summary>
+        protected static void Deserialize(List<string> list, object jsonText)
+        {
+            var text = jsonText as string;
+            if (string.IsNullOrWhiteSpace(text)) return;
+            var token = Newtonsoft.Json.Linq.JToken.Parse(text);
+            var array = token as Newtonsoft.Json.Linq.JArray;
+            if (array == null)
+            {
+                list.Add(text);
+                return;
+            }
+            foreach (var item in array)
+            {
+                list.Add(item.Type == Newtonsoft.Json.Linq.JTokenType.String ? (string)item : item.ToString(Newtonsoft.Json.Formatting.None));
+            }
+        }
+
+        /// <summary>
+        /// A value the page returned as JSON text, as the list of its elements' texts (an empty list
+        /// for no value).
+        /// </summary>
+        public static object FromWpfJson(object value)
+        {
+            var list = new List<string>();
+            Deserialize(list, value);
+            return list;
+        }
+
         public void StartGroupProperty()
         {
             _controlManager.StartProperty();

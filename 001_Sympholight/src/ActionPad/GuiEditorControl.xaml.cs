@@ -17,6 +17,7 @@ namespace Sympholight.ActionPad
 
     using Torverex.Content.ActionPad.Controls.ContentModel;
     using Torverex.Content.Model;
+    using SympholightCore.ActionPad;
 
     using log4net;
 
@@ -131,7 +132,7 @@ namespace Sympholight.ActionPad
             this.editorUndoRedoManager = guiEditorCore.UndoRedoManager;
             // Undo/redo changes prompt WPF to re-query CanExecute, so the Undo and Redo buttons
             // refresh their enabled state.
-            this.editorUndoRedoManager.CollectionChanged += this.GuiEditorUndoRedoManagerOnCollectionChanged;
+            this.editorUndoRedoManager.CollectionChanged += GuiEditorUndoRedoManagerOnCollectionChanged;
 
             this.InitializeComponent();
 

@@ -7,27 +7,12 @@ using System.Windows.Controls;
 using Sympholight.ActionPad.Controls;
 using Sympholight.Commands.ActionPad;
 using System.Drawing.Design;
-using Sympholight.Utility;
 using Microsoft.Win32;
-using Torverex.Content.ActionPad.PresetGenerator;
 using Torverex.Content.Model;
+using SympholightCore.ActionPad;
 using Sympholight.Core;
-using Sympholight.UiGroup;
-using Torverex.DistributedData.Data;
-using Torverex.Utility;
 using Newtonsoft.Json;
-using Torverex.Content.ActionPad.Controls.Rule;
-using Sympholight.Language;
-using Torverex.Editors.Controls.Action;
-using Torverex.Editors.Controls.Common;
-using Sympholight.Action;
-using Torverex.Editors.Controls.ActionView;
-using Torverex.Editors.ViewModel.ActionView;
 using Torverex.Content.ActionPad.Controls.ContentModel;
-using Torverex.Content.ActionPad.Controls.Common;
-using Torverex.Content.ActionPad.Controls.Conditions;
-using Torverex.Content.ActionPad.Controls.HandlingRows;
-using Sympholight.ActionPad.Controls.ActionPadTab;
 
 #pragma warning disable CS8601
 namespace Sympholight.ActionPad
@@ -171,7 +156,7 @@ namespace Sympholight.ActionPad
         /// <returns></returns>
         public string DoPaste(dynamic jsonText)
         {
-            undoRedoManager__.RecordPaste(_Id, jsonText);
+            undoRedoManager__.ProcessRecordPaste(_Id, jsonText);
 
             return "";
         }
@@ -203,7 +188,7 @@ namespace Sympholight.ActionPad
         }
         public override void NextRecordModifyControl(dynamic id, dynamic json)
         {
-            undoRedoManager__.RecordModifyControl(_Id, id, json, _controlManager);
+            undoRedoManager__.NextRecordModifyControl(_Id, id, json, _controlManager);
         }
         /// <summary>
         /// end
@@ -384,7 +369,7 @@ namespace Sympholight.ActionPad
 
         public string RecordRemoveTabPage(dynamic tabpageId, dynamic tabIndex)
         {
-            undoRedoManager__.RecordRemoveTabPage(_Id, tabpageId, tabIndex, _controlManager);
+            undoRedoManager__.RecordRemoveTabPageCommand(_Id, tabpageId, tabIndex, _controlManager);
 
             // The result is always "True", because the recording call returns nothing to report.
             return "True";

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using Autofac;
 using log4net;
 using Sympholight.Interfaces.Wave3D.Config;
-using Sympholight.Settings;
 using Sympholight.Wave3D;
 using Sympholight.Wave3D.Config;
 using Sympholight.Wave3D.Core;
@@ -22,6 +21,8 @@ namespace Sympholight.Bundles
         public WaveConfig(IWaveCanvasConfiguration root) : base(root) { }
 
         WaveApp app;
+        int backBufferWidth;
+        int backBufferHeight;
         public WaveApp App {
             // Built on first read from the current game and back-buffer size, then cached until
             // Game is set again. Back-buffer values that change after that are not picked up by

@@ -46,6 +46,15 @@ namespace Sympholight.Properties {
             }
         }
         
+        /// <summary>
+        ///   The product's name, which also names its settings folders (as the headless start names it).
+        /// </summary>
+        public static string SympholightName {
+            get {
+                return "Sympholight";
+            }
+        }
+        
         public static string AboutWindow_Contact {
             get {
                 return ResourceManager.GetString(A.MF.IQ(177154), resourceCulture);

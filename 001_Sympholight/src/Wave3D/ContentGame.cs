@@ -12,7 +12,7 @@ namespace Sympholight.Wave3D
     /// Hosts one MyScene at a time and swaps it in the screen context when the layout changes;
     /// drag-and-drop and camera calls go to whichever scene is current.
     /// </summary>
-    public class ContentGame : Game
+    public class ContentGame : WaveEngine.Framework.Game
     {
         private MyScene _scene;
         private IWaveCanvasConfiguration _configuration;

@@ -10,7 +10,6 @@ using Torverex.Devices.Contracts.Internal.Configuration;
 using log4net;
 using Sympholight.Commands;
 using Sympholight.Commands.Devices;
-using Sympholight.Commands.Fixtures;
 using Sympholight.Commands.Layouts;
 using Sympholight.Commands.Wires;
 using Sympholight.Editor;

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Engine;
+using SympholightCore.Workflow.Blocks.Misc.Model;
 
 /// <summary>
 /// Exit point of an inner workflow. It forwards values and triggers to callbacks that the outer
@@ -14,7 +15,7 @@ internal sealed class TemplateOutputRuntimeBlock : RuntimeBlock
     private Action triggerCallback;
     private Action<object> valueCallback;
     public TemplateOutputRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
-    : base(owner, notifyInitialized, NPM.K, blockId, designTimeBlockIdentifier, scheduleMode, scheduleInstance, null)
+    : base(owner, notifyInitialized, TemplateOutput.Type, blockId, designTimeBlockIdentifier, scheduleMode, scheduleInstance, null)
     {
     }
 
@@ -36,7 +37,7 @@ internal sealed class TemplateOutputRuntimeBlock : RuntimeBlock
     {
         waitingForBlocks = null;
         bool result = false;
-        if (initiatorDescriptor == NPM.aet)
+        if (initiatorDescriptor == TemplateOutput.Data)
         {
             if (this.valueCallback != null)
             {
@@ -50,7 +51,7 @@ internal sealed class TemplateOutputRuntimeBlock : RuntimeBlock
             }
         }
 
-        else if (initiatorDescriptor == NPM.aeu)
+        else if (initiatorDescriptor == TemplateOutput.Event)
         {
             if (this.triggerCallback != null)
             {
@@ -68,7 +69,7 @@ internal sealed class TemplateOutputRuntimeBlock : RuntimeBlock
 
 internal sealed class TemplateOutputRuntimeBlockFactory : RuntimeBlockFactory
 {
-    private TemplateOutputRuntimeBlockFactory() : base(NPM.K) { }
+    private TemplateOutputRuntimeBlockFactory() : base(TemplateOutput.Type) { }
     public static TemplateOutputRuntimeBlockFactory Instance = new TemplateOutputRuntimeBlockFactory();
     internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
     {

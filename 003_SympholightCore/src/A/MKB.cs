@@ -4,6 +4,7 @@ namespace A
     using System.Collections.Generic;
 
     using Torverex.Base.Data;
+    using Torverex.Contracts.Internal.Data;
 using System.Text;
 
 /// <summary>

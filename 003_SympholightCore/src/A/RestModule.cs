@@ -3,6 +3,8 @@ namespace A
     using System.CodeDom.Compiler;
     using System.Collections.Generic;
     using System;
+    // the text template's generated base: the tree's T4 runtime base
+    using RWB = A.TemplateBase;
     
     
     [GeneratedCodeAttribute("Microsoft.VisualStudio.TextTemplating", "15.0.0.0")]

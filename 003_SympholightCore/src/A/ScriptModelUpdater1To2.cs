@@ -6,7 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Xml.Linq;
-using Torverex.Base.Persistence;
+using Torverex.Contracts.Internal.ShowManagement.Persistence;
 using Torverex.Base.Utils;
 using Ionic.Zip;
 using SympholightCore.ShowManagement.Persistence.ScriptModel;

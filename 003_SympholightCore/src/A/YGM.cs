@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
 using SympholightCore.Workflow.Engine;
+using SympholightCore.Workflow.Blocks.Misc.Model;
 
 /// <summary>
 /// Entry point inside a template's inner workflow. The outer TemplateRuntimeBlock pushes values and
@@ -19,10 +20,10 @@ internal sealed class TemplateInputRuntimeBlock : RuntimeBlock
     private RuntimeDataPort valuePort;
     private RuntimeEventOutPort triggerPort;
     public TemplateInputRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
-    : base(owner, notifyInitialized, JPM.K, blockId, designTimeBlockIdentifier, scheduleMode, scheduleInstance, null)
+    : base(owner, notifyInitialized, TemplateInput.Type, blockId, designTimeBlockIdentifier, scheduleMode, scheduleInstance, null)
     {
-        this.valuePort = (RuntimeDataPort)GetPort((IPortDescriptor)JPM.aej);
-        this.triggerPort = (RuntimeEventOutPort)GetPort((IPortDescriptor)JPM.aek);
+        this.valuePort = (RuntimeDataPort)GetPort((IPortDescriptor)TemplateInput.Data);
+        this.triggerPort = (RuntimeEventOutPort)GetPort((IPortDescriptor)TemplateInput.Event);
     }
     /// <summary>
     /// Returns false when there is no value port. T must match the port's data type, or the cast
@@ -71,13 +72,13 @@ internal sealed class TemplateInputRuntimeBlock : RuntimeBlock
     protected override void OnPortRemoved(RuntimePort port)
     {
         base.OnPortRemoved(port);
-        if (port.PortDescriptor == JPM.aej)
+        if (port.PortDescriptor == TemplateInput.Data)
         {
             this.valuePort = null;
             return;
         }
 
-        if (port.PortDescriptor == JPM.aek)
+        if (port.PortDescriptor == TemplateInput.Event)
         {
             this.triggerPort = null;
         }
@@ -86,13 +87,13 @@ internal sealed class TemplateInputRuntimeBlock : RuntimeBlock
     protected override void OnPortCreated(RuntimePort port)
     {
         base.OnPortCreated(port);
-        if (port.PortDescriptor == JPM.aej)
+        if (port.PortDescriptor == TemplateInput.Data)
         {
             this.valuePort = (RuntimeDataPort)port;
             return;
         }
 
-        if (port.PortDescriptor == JPM.aek)
+        if (port.PortDescriptor == TemplateInput.Event)
         {
             this.triggerPort = (RuntimeEventOutPort)port;
         }
@@ -101,7 +102,7 @@ internal sealed class TemplateInputRuntimeBlock : RuntimeBlock
 
 internal sealed class TemplateInputRuntimeBlockFactory : RuntimeBlockFactory
 {
-    private TemplateInputRuntimeBlockFactory() : base(JPM.K) { }
+    private TemplateInputRuntimeBlockFactory() : base(TemplateInput.Type) { }
     public static TemplateInputRuntimeBlockFactory Instance = new TemplateInputRuntimeBlockFactory();
     internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
     {

@@ -1,6 +1,9 @@
 using System.CodeDom.Compiler;
 using Microsoft.CSharp;
 
+// the text template's generated base: the tree's T4 runtime base
+using SetupTransformationBase = A.TemplateBase;
+
 namespace SetupTransformation {
     partial class SetupTransformation : SetupTransformationBase {
         private readonly string _enetFilter;

@@ -1,6 +1,9 @@
 using System.CodeDom.Compiler;
 using Microsoft.CSharp;
 
+// the text template's generated base: the tree's T4 runtime base
+using SetupWebUiTransformationBase = A.TemplateBase;
+
 namespace SetupWebUiTransformation {
     partial class SetupWebUiTransformation : SetupWebUiTransformationBase {
         private readonly string _failureMessage;

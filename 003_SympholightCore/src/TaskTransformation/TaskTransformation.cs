@@ -1,6 +1,9 @@
 using System.CodeDom.Compiler;
 using Microsoft.CSharp;
   
+// the text template's generated base: the tree's T4 runtime base
+using TaskTransformationBase = A.TemplateBase;
+
 namespace TaskTransformation
 {
     partial class TaskTransformation : TaskTransformationBase

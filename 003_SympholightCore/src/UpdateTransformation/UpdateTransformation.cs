@@ -2,6 +2,9 @@ using System.CodeDom.Compiler;
 using Microsoft.CSharp;
 using System;
 
+// the text template's generated base: the tree's T4 runtime base
+using UpdateTransformationBase = A.TemplateBase;
+
 namespace UpdateTransformation {
     partial class UpdateTransformation : UpdateTransformationBase {
         private readonly string _deviceName;

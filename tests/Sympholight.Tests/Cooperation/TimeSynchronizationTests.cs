@@ -10,6 +10,7 @@ using SympholightCore.AppConfiguration;
 using SympholightCore.AppConfiguration.Overrides;
 using SympholightCore.Cooperation;
 using SympholightCore.Cooperation.Management;
+using SympholightCore.Cooperation.DataSynchronization.Handler.FeatureHandler;
 using SympholightCore.Cooperation.Model;
 using SympholightCore.ENet.Management;
 using SympholightCore.Scripting.Model;
@@ -19,6 +20,7 @@ using Sympholight.Tests.Devices;
 using Torverex.Base;
 using Torverex.Content.MediaLibrary;
 using Torverex.Content.Model;
+using Torverex.Content.Model.Attributes;
 using Torverex.Contracts.Internal;
 using Torverex.Controllers.DeviceManagement;
 using Torverex.Devices.Arrangement;
@@ -32,6 +34,7 @@ using Torverex.EDmx;
 using Torverex.OldRenderEngine.Engine.Core;
 using Torverex.Scripting.Compatibility;
 using Torverex.Sympholight.EDmx;
+using MelleVio.Management.Cooperation.Devices.ENet.ENetSympholightEndpoint;
 using Xunit;
 
 namespace Sympholight.Tests.Cooperation
@@ -39,7 +42,8 @@ namespace Sympholight.Tests.Cooperation
     /// <summary>
     /// Two instances of the program in one show, each with its own ENet manager on its own
     /// address of a veth adapter of this machine (addresses from Devices/standin-network.settings):
-    /// they find each other over ENet and one takes over the other's engine start time.
+    /// they find each other over ENet, one takes over the other's engine start time, and the
+    /// values of synchronized runtime properties are the same on both.
     /// </summary>
     [Collection(Workflow.WorkflowEngineCollection.Name)]
     public sealed class TimeSynchronizationTests : IDisposable
@@ -223,6 +227,99 @@ namespace Sympholight.Tests.Cooperation
 
                 Assert.Equal(new[] { second.Configuration.InstanceId }, known(first));
                 Assert.Equal(new[] { first.Configuration.InstanceId }, known(second));
+            }
+        }
+
+        /// <summary>
+        /// A show object with a runtime property marked as synchronized.
+        /// </summary>
+        private static readonly ContentObjectPropertyDescriptor SynchronizedLevel = new FloatPropertyDescriptor("Level", "Level", ContentObjectPropertyAccess.InspectableForReadingAndWriting, 0f, "A level all instances share.")
+            .AddAttributes(new ContentObjectPropertySynchronizedAttribute());
+
+        private static readonly ContentClass SynchronizedClass = new ContentClass("CooperationTestLevel", "Cooperation Test Level", "A level all instances share.", new[] { SynchronizedLevel }, null);
+
+        private sealed class SynchronizedLevelFactory : ContentObjectFactory
+        {
+            internal SynchronizedLevelFactory() : base(new ContentObjectType(SynchronizedClass.DisplayName, SynchronizedClass.Identifier, SynchronizedClass))
+            {
+            }
+
+            public override RuntimeContentObject CreateInstance(RuntimeContent owner, Guid id, object designTimeObjectIdentificator)
+                => new RuntimeContentObject(owner, ManufacturedType, id, designTimeObjectIdentificator);
+        }
+
+        /// <summary>
+        /// The synchronized property of the show object with this id (the same show on every
+        /// instance).
+        /// </summary>
+        private static RuntimeProperty Level(Instance instance, Guid id)
+        {
+            var factory = new SynchronizedLevelFactory();
+            instance.Engine.RuntimeContent.Register(factory);
+            instance.Engine.RuntimeContent.DesignTimeContent.CreateObject(factory.ManufacturedType, id);
+            return instance.Engine.RuntimeContent.GetInstance(id, true).FindPropertyByIdentifier("Level");
+        }
+
+        private static ENetSympholightDataSynchronizationHandlerBase Handler(Instance instance)
+            => (ENetSympholightDataSynchronizationHandlerBase) instance.Cooperation.DataSynchronization.GetStoreByModelType(FeatureHandlerType.RuntimeProperty);
+
+        [Fact]
+        public void ASynchronizedPropertySetOnOneInstanceTakesTheValueOnTheOther()
+        {
+            var address = SetUpAddresses();
+            using (var first = new Instance(Path.Combine(root, "first")))
+            using (var second = new Instance(Path.Combine(root, "second")))
+            {
+                var id = Guid.NewGuid();
+                var firstLevel = Level(first, id);
+                var secondLevel = Level(second, id);
+                first.Engine.Start();
+                second.Engine.Start();
+                first.Enable(address(1));
+                second.Enable(address(2));
+                first.AddFoundInstanceToShow();
+                second.AddFoundInstanceToShow();
+
+                // once the two agree on the master of the runtime properties, either side's change
+                // is applied on both
+                Assert.True(SpinWait.SpinUntil(() => Handler(first).MasterId != Guid.Empty && Handler(first).MasterId == Handler(second).MasterId
+                    && (Handler(first).CurrentRole is ENetSympholightDataSynchronizationHandlerSlave) != (Handler(second).CurrentRole is ENetSympholightDataSynchronizationHandlerSlave), 20000), "no common master");
+                var slave = Handler(first).MasterId == first.Configuration.InstanceId ? secondLevel : firstLevel;
+                var master = slave == firstLevel ? secondLevel : firstLevel;
+
+                slave.TryParse("42");
+                Assert.True(SpinWait.SpinUntil(() => master.GetTextValue() == slave.GetTextValue(), 10000), "the master did not take the slave's value");
+                master.TryParse("17");
+                Assert.True(SpinWait.SpinUntil(() => slave.GetTextValue() == master.GetTextValue(), 10000), "the slave did not take the master's value");
+            }
+        }
+
+        [Fact]
+        public void AnInstanceThatJoinsLaterTakesOverTheSynchronizedValuesOfTheOther()
+        {
+            var address = SetUpAddresses();
+            using (var first = new Instance(Path.Combine(root, "first")))
+            using (var second = new Instance(Path.Combine(root, "second")))
+            {
+                var id = Guid.NewGuid();
+                var firstLevel = Level(first, id);
+                var secondLevel = Level(second, id);
+                first.Engine.Start();
+                second.Engine.Start();
+                // alone, the first instance is its own master and applies its change by itself
+                Assert.True(SpinWait.SpinUntil(() => Handler(first).CurrentRole is ENetSympholightDataSynchronizationHandlerMaster, 5000), "no master alone");
+                firstLevel.TryParse("42");
+                Assert.True(SpinWait.SpinUntil(() => Handler(first).Revision == 1, 5000), "the change was not applied alone");
+
+                first.Enable(address(1));
+                second.Enable(address(2));
+                first.AddFoundInstanceToShow();
+                second.AddFoundInstanceToShow();
+
+                // the newer data wins the election: the second instance recovers the first's model
+                Assert.True(SpinWait.SpinUntil(() => secondLevel.GetTextValue() == "42", 20000), "the joining instance did not take over the value");
+                Assert.Equal(first.Configuration.InstanceId, Handler(second).MasterId);
+                Assert.Equal("42", firstLevel.GetTextValue());
             }
         }
     }

@@ -181,5 +181,54 @@ namespace Sympholight.Tests.DaliEngine
                 }
             });
         }
+
+        [Fact]
+        public void AGenericInputOfTheShowPublishesTheValueOfItsEvent()
+        {
+            WithDaliLine((standIn, layer, manager, line, design, model) =>
+            {
+                var device = layer.SystemModel.Create(DaliStdInputTypes.DaliStdInputGeneric, Guid.NewGuid());
+                ((BusInterface) device.BusInterfaces[0]).SetAttributeValue(DaliLineInputBusInterface.AttributeDeviceAddress,
+                    new DaliDeviceAddress(line.LineId, DaliProtocolType.Input, 7, 0));
+                line.AddDevice(device);
+                using (var observer = new WorkflowModelReferenceObserver(layer.SystemModel, null))
+                {
+                    design.RegisterBlockFactory(new DaliGenericInputDesignTimeBlockFactory(layer.Manager, observer, new ISystemDeviceType[] { DaliStdInputTypes.DaliStdInputGeneric }, design, new CallingThread()));
+                    model.RegisterBlockFactory(new DaliGenericInputBlockFactory(layer.Manager, design, manager));
+                    var tab = design.CreateTab("Main").TabIdentifier;
+                    var input = design.CreateDesignTimeBlock(DaliGenericInputBlockType.BlockType, 0, 0, tab, device.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                    var raw = (RuntimeDataPort<long>) model.FindBlock(input.Id).Ports.Single(p => p.PortDescriptor == USS.RawValuePort);
+
+                    // Instance type 0 (generic input), event information 300.
+                    Assert.True(SendUntil(() => standIn.SendDaliInputEvent(1, 7, 0, 300), () => raw.CurrentValue == 300), "the value did not reach the block");
+                }
+            });
+        }
+
+        [Fact]
+        public void AnOccupancySensorOfTheShowHoldsItsStateUntilTheTimeoutAfterItsDetection()
+        {
+            WithDaliLine((standIn, layer, manager, line, design, model) =>
+            {
+                var device = layer.SystemModel.Create(DaliStdInputTypes.DaliStdInputOccupancySensor, Guid.NewGuid());
+                ((BusInterface) device.BusInterfaces[0]).SetAttributeValue(DaliLineInputBusInterface.AttributeDeviceAddress,
+                    new DaliDeviceAddress(line.LineId, DaliProtocolType.Input, 6, 0));
+                line.AddDevice(device);
+                using (var observer = new WorkflowModelReferenceObserver(layer.SystemModel, null))
+                {
+                    design.RegisterBlockFactory(new DaliOccupancySensorDesignTimeBlockFactory(layer.Manager, observer, new ISystemDeviceType[] { DaliStdInputTypes.DaliStdInputOccupancySensor }, design, new CallingThread()));
+                    model.RegisterBlockFactory(new DaliInputOccupancySensorFactory(layer.Manager, design, manager));
+                    var tab = design.CreateTab("Main").TabIdentifier;
+                    var sensor = design.CreateDesignTimeBlock(DaliInputOccupancySensorBlock.RealBlockType, 0, 0, tab, device.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                    sensor.GetProperty(DaliInputOccupancySensorBlock.DaliInputOccupancySensorTimeout).Value = 0.3;
+                    sensor.GetProperty(DaliInputOccupancySensorBlock.DaliInputOccupancySensorRetriggerable).Value = true;
+                    var state = (RuntimeDataPort<bool>) model.FindBlock(sensor.Id).Ports.Single(p => p.PortDescriptor == DaliInputOccupancySensorBlock.PortDaliState);
+
+                    // Instance type 3 (occupancy sensor), event information 1: occupied.
+                    Assert.True(SendUntil(() => standIn.SendDaliInputEvent(1, 6, 3, 0x001), () => state.CurrentValue), "the detection did not reach the block");
+                    Assert.True(SpinWait.SpinUntil(() => !state.CurrentValue, 5000), "the state did not fall back after the timeout");
+                }
+            });
+        }
     }
 }

@@ -27,14 +27,17 @@ namespace Sympholight.Tests.Devices
             var range = (Environment.GetEnvironmentVariable("SYMPHOLIGHT_STANDIN_SUBNET_RANGE") ?? settings["subnetRange"]).Split('/');
             var rangeSize = 1L << (32 - int.Parse(range[1]));
             var rangeStart = ToNumber(IPAddress.Parse(range[0]));
-            var subnet = rangeStart + Process.GetCurrentProcess().Id % (rangeSize / 512) * 512;
+            // Test classes of two collections may hold a network at the same time: each network of
+            // the run takes its own pair of subnets, or both host ends would carry one address.
+            var instance = Interlocked.Increment(ref counter);
+            var subnet = rangeStart + (Process.GetCurrentProcess().Id * 4L + instance % 4) % (rangeSize / 512) * 512;
 
             SubnetMask = IPAddress.Parse("255.255.255.0");
             HostAddress = ToAddress(subnet + 1);
             ControllerAddress = ToAddress(subnet + (controllerInOtherSubnet ? 256 : 0) + 2);
             const int prefix = 24;
 
-            var id = Process.GetCurrentProcess().Id % 100000 + "x" + Interlocked.Increment(ref counter);
+            var id = Process.GetCurrentProcess().Id % 100000 + "x" + instance;
             _namespace = "slt" + id;
             _hostInterface = "slth" + id;
             var controllerInterface = "sltc" + id;

@@ -1,6 +1,7 @@
 using Torverex.Content.ActionPad.Controls.ContentModel;
 using Torverex.Content.ActionPad.Controls.ViewModel;
 using Torverex.Content.Model;
+using SympholightCore.ActionPad;
 
 namespace Sympholight.ActionPad.Controls
 {

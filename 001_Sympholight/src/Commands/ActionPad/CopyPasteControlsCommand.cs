@@ -4,6 +4,7 @@ using Sympholight.ActionPad;
 using Sympholight.ActionPad.Controls;
 using Sympholight.ActionPad.EditorLibrary.ViewModel;
 using Torverex.Content.ActionPad.Controls;
+using Torverex.Content.ActionPad.Controls.ViewModel;
 using System.Windows.Input;
 
 namespace Sympholight.Commands.ActionPad

@@ -95,7 +95,7 @@ namespace Sympholight.Commands.ActionPad
 			{
 				foreach (string idKey in dictJson.Keys) 
 				{
-					if (deviceTarget.IQ(idKey))
+					if (deviceTarget.ContainsControl(idKey))
 					{
 						return true;
 					}
@@ -115,7 +115,7 @@ namespace Sympholight.Commands.ActionPad
 			{
 				foreach (string idKey in dictJson.Keys) 
 				{
-					if (!deviceTarget.IQ(idKey))
+					if (!deviceTarget.ContainsControl(idKey))
 					{
 						return false;
 					}

@@ -36,10 +36,10 @@ namespace Sympholight.Commands.Devices
             }
             // The editor calls bracket the attribute write; the do and undo paths pass different
             // flags.
-            this._editor.IQ(true);
+            this._editor.SetBatchUpdate(true);
             if (universe != null)
                 universe.SetAttributeValue<int>(DmxBus.AttributeChannels, this._length);
-            this._editor.IQ();
+            this._editor.SetBatchUpdate();
         }
 
         /// <summary>
@@ -51,9 +51,9 @@ namespace Sympholight.Commands.Devices
             // Undo does nothing at all, not even the editor calls, when the universe is gone.
             if (universe != null)
             {
-                this._editor.IQ(false);
+                this._editor.SetBatchUpdate(false);
                 universe.SetAttributeValue<int>(DmxBus.AttributeChannels, this._oldCapacity);
-                this._editor.IQ();
+                this._editor.SetBatchUpdate();
             }
         }
 

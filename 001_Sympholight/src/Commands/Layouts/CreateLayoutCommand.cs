@@ -1,12 +1,9 @@
 using System;
 using Torverex.Devices.Arrangement;
-using Torverex.Utils;
 using SympholightCore.Arrangement;
 using SympholightCore.ShowManagement.Persistence.LayoutModel;
 using Sympholight.Common;
-using Sympholight.Common.Actipro.Windows.Input;
 using Sympholight.Editor;
-using A = CodeShield.DL.Stamps._86e9a9ab;
 
 namespace Sympholight.Commands.Layouts
 {
@@ -40,16 +37,16 @@ namespace Sympholight.Commands.Layouts
             // the grid cell size settings.
             if (_createdPersistLayout == null)
             {
-                _createdLayoutId = _layoutModel.CreateLayout(_createdLayoutId, A.a_BD2A92cd(281118), _dimensions,
+                _createdLayoutId = _layoutModel.CreateLayout(_createdLayoutId, A.MF.IQ(281118), _dimensions,
                     Properties.Settings.Default.GridCellSizeX, 
-                    Properties.Settings.Default.GridCellSizeY, A.a_BD2A92cd(94223) != 0).ID;
+                    Properties.Settings.Default.GridCellSizeY, A.OF.IQ(94223) != 0).ID;
             }
             else
             {
                 // On redo the layout is rebuilt from the snapshot taken by UnExecuteCore, so its
                 // ID comes from the restored layout.
                 Layout tempLayout;
-                _persistentLayoutModelReader.AddPersistentLayout(_createdPersistLayout, out tempLayout, A.a_BD2A92cd(94227));
+                _persistentLayoutModelReader.AddPersistentLayout(_createdPersistLayout, out tempLayout, A.OF.IQ(94227));
                 _createdLayoutId = tempLayout.ID;
             }
             _layoutEditor.CurrentLayout = _layoutModel.GetLayout(_createdLayoutId);
@@ -61,7 +58,7 @@ namespace Sympholight.Commands.Layouts
             // The snapshot must be taken before DeleteLayout, because the layout is gone
             // afterwards and redo depends on it.
             _createdPersistLayout = PersistentLayoutModelWriter.SavePersistentLayout(layout);
-            layout.DeleteLayout();
+            _layoutModel.RemoveLayout(layout);
             _createdLayoutId = Guid.Empty;
         }
     }

@@ -4,14 +4,10 @@ using System.Linq;
 using Torverex.Devices.Arrangement;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Enums;
-using Torverex.Log;
-using Torverex.Utils;
 using SympholightCore.ShowManagement.Persistence.LayoutImExPort;
 using SympholightCore.ShowManagement.Persistence.LayoutImExPort.UndoRedo;
 using Sympholight.Common;
-using Sympholight.Common.Actipro.Windows.Input;
 using Sympholight.Common.Utils;
-using A = CodeShield.DL.Stamps._86e9a9ab;
 
 namespace Sympholight.Commands.Layouts
 {
@@ -56,7 +52,7 @@ namespace Sympholight.Commands.Layouts
                 // The undo record is read first so that on redo the importer receives what an
                 // earlier run recorded.
                 UndoRedoItems areaUndoRedoItems =
-                    UndoRedoItems.ImportFromFile(GetUndoRedoFilePath(), A.a_BD2A92cd(94523) != 0);
+                    UndoRedoItems.ImportFromFile(GetUndoRedoFilePath(), A.OF.IQ(94523) != 0);
                 _layoutImExPorter.ImportFromFileToModelLayout(AreaUndoRedoFilePath(), areaUndoRedoItems);
                 // The record is written only when it did not come from a saved file, so the first
                 // execution persists what the import added for later undo.
@@ -85,16 +81,16 @@ namespace Sympholight.Commands.Layouts
             {
                 mouseWaitCursor = new MouseWaitCursor();
                 UndoRedoItems areaUndoRedoItems =
-                    UndoRedoItems.ImportFromFile(GetUndoRedoFilePath(), A.a_BD2A92cd(94527) != 0);
+                    UndoRedoItems.ImportFromFile(GetUndoRedoFilePath(), A.OF.IQ(94527) != 0);
                 // An empty or too-short record means nothing can be undone, and the method returns
                 // before BeginUpdate.
-                if (areaUndoRedoItems.Items.Count < A.a_BD2A92cd(94531))
+                if (areaUndoRedoItems.Items.Count < A.OF.IQ(94531))
                 {
                     return;
                 }
                 // The entry at this index must be the added layout; without it there is no layout
                 // to undo against.
-                UrAddLayoutItem urAddLayoutItem = areaUndoRedoItems.Items[A.a_BD2A92cd(94535)] as UrAddLayoutItem;
+                UrAddLayoutItem urAddLayoutItem = areaUndoRedoItems.Items[A.OF.IQ(94535)] as UrAddLayoutItem;
                 if (urAddLayoutItem == null)
                 {
                     return;
@@ -109,9 +105,9 @@ namespace Sympholight.Commands.Layouts
                 _systemModel.BeginUpdate(UpdateCallerType.UpdateCallerLoad);
                 // Walking backwards removes dependents before the layout itself, which is deleted
                 // last.
-                for (int i = areaUndoRedoItems.Items.Count - A.a_BD2A92cd(94543);
-                    i >= A.a_BD2A92cd(94575);
-                    i -= A.a_BD2A92cd(94571))
+                for (int i = areaUndoRedoItems.Items.Count - A.OF.IQ(94543);
+                    i >= A.OF.IQ(94575);
+                    i -= A.OF.IQ(94571))
                 {
                     UndoRedoItem undoRedoItem = areaUndoRedoItems.Items[i];
                     UrAddUiElementItem urAddUiElementItem =
@@ -125,7 +121,7 @@ namespace Sympholight.Commands.Layouts
                         UrAddSystemDeviceItem urAddSystemDeviceItem = undoRedoItem as UrAddSystemDeviceItem;
                         if (urAddSystemDeviceItem != null)
                         {
-                            _systemModel.Delete(urAddSystemDeviceItem.SystemDeviceIds.ToArray());
+                            _systemModel.Delete(urAddSystemDeviceItem.SystemDeviceIds.Select(_systemModel.GetDevice).ToArray());
                         }
                         else
                         {
@@ -142,7 +138,7 @@ namespace Sympholight.Commands.Layouts
                                     layout.GetGroupByGuid(urAddLayoutGroupItem.LayoutGroupId);
                                 if (groupByGuidAsLayoutGroup != null)
                                 {
-                                    layout.RemoveGroups(new[] { groupByGuidAsLayoutGroup });
+                                    layout.RemoveGroup(groupByGuidAsLayoutGroup);
                                 }
                             }
                             else
@@ -152,7 +148,7 @@ namespace Sympholight.Commands.Layouts
                                 {
                                     foreach (Guid busId in urAddBusItem.BusIds)
                                     {
-                                        _systemModel.DeleteBus(busId);
+                                        _systemModel.Delete(_systemModel.GetBus(busId));
                                     }
                                 }
                                 else
@@ -161,8 +157,8 @@ namespace Sympholight.Commands.Layouts
                                         undoRedoItem as UrAddControllerItem;
                                     if (urAddControllerItem != null)
                                     {
-                                        _systemModel.Delete(new[] { urAddControllerItem
-                                            .SystemDeviceId });
+                                        _systemModel.Delete(_systemModel.GetDevice(urAddControllerItem
+                                            .SystemDeviceId));
                                     }
                                     else
                                     {
@@ -177,7 +173,7 @@ namespace Sympholight.Commands.Layouts
                                             {
                                                 break;
                                             }
-                                            layout.DeleteLayout();
+                                            _layoutModel.RemoveLayout(layout);
                                         }
                                     }
                                 }
@@ -202,12 +198,12 @@ namespace Sympholight.Commands.Layouts
 
         private string AreaUndoRedoFilePath()
         {
-            return Path.Combine(GetCacheCommandPath(), A.a_BD2A92cd(281457));
+            return Path.Combine(GetCacheCommandPath(), A.MF.IQ(281457));
         }
 
         private string GetUndoRedoFilePath()
         {
-            return Path.Combine(GetCacheCommandPath(), A.a_BD2A92cd(281478));
+            return Path.Combine(GetCacheCommandPath(), A.MF.IQ(281478));
         }
     }
 }

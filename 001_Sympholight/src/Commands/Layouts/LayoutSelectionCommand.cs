@@ -4,9 +4,7 @@ using Torverex.Devices.Arrangement;
 using SympholightCore.Arrangement;
 using SympholightCore.ShowManagement.Persistence.LayoutModel;
 using Sympholight.Common;
-using Sympholight.Common.Actipro.Windows.Input;
 using Sympholight.Editor;
-using A = CodeShield.DL.Stamps._86e9a9ab;
 
 namespace Sympholight.Commands.Layouts
 {
@@ -44,9 +42,9 @@ namespace Sympholight.Commands.Layouts
         protected override void ExecuteCore()
         {
             // A non-empty 3D selection is cleared before the switch.
-            if (_selectionManager.Control3DSelection.Count > A.a_BD2A92cd(94583))
+            if (_selectionManager.Control3DSelection.Count > A.OF.IQ(94583))
             {
-                _selectionManager.UpdateSelectionThreadSafe(null, A.a_BD2A92cd(94587) != 0);
+                _selectionManager.UpdateSelectionThreadSafe(null, A.OF.IQ(94587) != 0);
             }
 
             Layout layout = _layoutModel.GetLayout(_srcPersistLayout.ID);
@@ -74,7 +72,7 @@ namespace Sympholight.Commands.Layouts
                 return;
             }
             _layoutEditor.CurrentLayout = layout;
-            _selectionManager.UpdateSelectionThreadSafe(_lastAllSelection, A.a_BD2A92cd(94591) != 0);
+            _selectionManager.UpdateSelectionThreadSafe(_lastAllSelection, A.OF.IQ(94591) != 0);
             // Clearing the snapshot makes CoreCanUnExecute false until the command runs again.
             _lastPersistLayout = null;
         }

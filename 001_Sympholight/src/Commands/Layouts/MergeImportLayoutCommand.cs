@@ -1,13 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using Torverex.Devices.Contracts.Base.Common;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Enums;
-using Torverex.Devices.Contracts.Public.Configuration;
 using Torverex.Devices.Arrangement;
-using Torverex.Devices.Contracts.Internal.Behaviour;
-using Torverex.DistributedData.Handling.Object;
 using Sympholight.Commands;
 using Sympholight.Common;
 using SympholightCore.DaliSL;

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Torverex.Devices.Contracts.Public.Configuration;
-using Torverex.Devices.Contracts.Base.Common;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Enums;
 using Torverex.Devices.Arrangement;
-using Torverex.DistributedData.Handling.Object;
 using Torverex.Devices.Interfaces.Dali;
 using Torverex.Devices.Interfaces.Dali.Topology;
 using Torverex.Devices.Interfaces.Dmx.Topology;

@@ -1,7 +1,6 @@
 using Torverex.Devices.Arrangement;
 using Sympholight.Commands.Layouts;
 using Sympholight.Editor;
-using Sympholight.Internal;
 using Sympholight.Wave3D.LayoutLayers;
 using System;
 using System.Collections.Generic;
@@ -19,7 +18,7 @@ namespace Sympholight.Commands.Tools
         private readonly ISelectionManager _selectionManager;
         private readonly LayoutEditor _layoutEditor;
         private readonly ILayoutLayerManager _layerManager;
-        private LayoutLayerSelectionCommand _layerSelectionCommand;
+        private SelectDevicesCommand _layerSelectionCommand;
         private LayoutSelectionCommand _layoutSelectionCommand;
 
         public SetLayerLockedStateCommand(ILayoutLayerElement layer, bool state, ISelectionManager selectionManager,
@@ -35,7 +34,7 @@ namespace Sympholight.Commands.Tools
         protected override void ExecuteCore()
         {
             ILayoutLayerElement layer = _layerManager.GetLayer(_layerGuid);
-            layer.Locked = _newLockState ? LayoutLayerAccess.Locked : LayoutLayerAccess.Editable;
+            layer.Locked = _newLockState ? LayoutLayerAccess.Locked : LayoutLayerAccess.Unlocked;
 
             ILayoutLayer rootLayer = layer.Parent;
             // Walks up the parent chain until the layout root; a null result means the layer is
@@ -88,7 +87,7 @@ namespace Sympholight.Commands.Tools
                 }
 
                 var layers = _layerManager.FilterSelection(guids);
-                _layerSelectionCommand = new LayoutLayerSelectionCommand(layers, layout, _selectionManager, focus: null);
+                _layerSelectionCommand = new SelectDevicesCommand(layers, layout, _selectionManager, focus: null);
                 _layerSelectionCommand.Execute();
             }
         }
@@ -96,7 +95,7 @@ namespace Sympholight.Commands.Tools
         protected override void UnExecuteCore()
         {
             ILayoutLayerElement layer = _layerManager.GetLayer(_layerGuid);
-            layer.Locked = !_newLockState ? LayoutLayerAccess.Locked : LayoutLayerAccess.Editable;
+            layer.Locked = !_newLockState ? LayoutLayerAccess.Locked : LayoutLayerAccess.Unlocked;
 
             // Selection undo runs in reverse order of execution, layer selection first, then
             // layout selection.

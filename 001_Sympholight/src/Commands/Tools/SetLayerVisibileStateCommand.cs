@@ -1,7 +1,6 @@
 using Torverex.Devices.Arrangement;
 using Sympholight.Commands.Layouts;
 using Sympholight.Editor;
-using Sympholight.Internal;
 using Sympholight.Wave3D.LayoutLayers;
 using System;
 using System.Collections.Generic;
@@ -19,7 +18,7 @@ namespace Sympholight.Commands.Tools
         private readonly ISelectionManager _selectionManager;
         private readonly ILayoutLayerManager _layerManager;
         private readonly LayoutEditor _layoutEditor;
-        private LayoutLayerSelectionCommand _layerSelectionCommand;
+        private SelectDevicesCommand _layerSelectionCommand;
         private LayoutSelectionCommand _layoutSelectionCommand;
 
         public SetLayerVisibileStateCommand(ILayoutLayerElement layoutLayer, bool state,
@@ -83,7 +82,7 @@ namespace Sympholight.Commands.Tools
                 }
 
                 var layers = _layerManager.FilterSelection(guids);
-                _layerSelectionCommand = new LayoutLayerSelectionCommand(layers, layout, _selectionManager, focus: null);
+                _layerSelectionCommand = new SelectDevicesCommand(layers, layout, _selectionManager, focus: null);
                 _layerSelectionCommand.Execute();
             }
         }

@@ -50,7 +50,7 @@ namespace Sympholight.Commands.Workflow
 
             // Ports are split by direction into the two ends of the connection; if neither
             // direction matches, both ends stay unset and CoreCanExecute reports false.
-            if (port1.Direction == PortDirection.Output)
+            if (port1.Direction == PortDirection.Out)
             {
                 // This should be prevented earlier on
                 this.inBlockId = block1.Id;
@@ -59,7 +59,7 @@ namespace Sympholight.Commands.Workflow
                 this.outBlockId = block2.Id;
                 this.outPortIdentifier = port2.Identifier;
             }
-            else if (port1.Direction == PortDirection.Input)
+            else if (port1.Direction == PortDirection.In)
             {
                 // This should be prevented earlier on as well
                 this.inBlockId = block2.Id;
@@ -103,7 +103,7 @@ namespace Sympholight.Commands.Workflow
             {
                 // When the ports refuse the connection nothing is saved, so CoreCanUnExecute stays
                 // false and undo is never offered for a connection that was not made.
-                if (inPort.RequestConnect(outPort) == PortConnectionResult.CanConnect)
+                if (inPort.RequestConnect(outPort) == Connectable.Yes)
                 {
                     IDesignTimeConnection conn = inPort.Connect(outPort);
                     // Only the RGB channels are copied; the alpha of the WPF color is not used.

@@ -69,7 +69,7 @@ namespace Sympholight.Commands.Workflow
 					for (int j = 0; j < designTimeBlock.Ports.Count; j++)
 					{
 						IDesignTimePort designTimePort = designTimeBlock.Ports[j];
-						if (designTimePort.Direction == PortDirection.Output && designTimePort.SignalFlags.Count > 0)
+						if (designTimePort.Direction == PortDirection.Out && designTimePort.SignalFlags.Count > 0)
 						{
 							// Only the first signal flag of each output port is saved.
 							ISignalFlag signalFlag = designModel.GetSignalFlag(designTimePort.SignalFlags[0]);

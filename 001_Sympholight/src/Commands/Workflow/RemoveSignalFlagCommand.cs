@@ -104,7 +104,7 @@ namespace Sympholight.Commands.Workflow
 				var iPort = this.GetDesignTimePort(this._lstBlockIdPPort[i].Item1, this._lstBlockIdPPort[i].Item2.Identifier);
 				iPort.LoadPersistentPort(this._lstBlockIdPPort[i].Item2, null);
 
-				if (iPort.Direction == WorkflowPortDirection.Output)
+				if (iPort.Direction == PortDirection.Out)
 				{
 					oPort = iPort;
 				}

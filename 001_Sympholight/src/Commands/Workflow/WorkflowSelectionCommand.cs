@@ -22,7 +22,7 @@ namespace Sympholight.Commands.Workflow
         private bool _lastFocusSelectedBlock;
 
         public WorkflowSelectionCommand(Guid currentTemplate, IDesignTimeWorkflowModel model, IList<Guid> selectedBlocks, WorkflowSelectionManager selectionManager, bool focus)
-            : base(CommandManager.FocusWorkflowDesigner)
+            : base(A.RibbonTabSwitcher.FocusWorkflowDesigner)
         {
             // Both arrays are sized from the current selection; null entries are skipped, so
             // trailing slots stay Guid.Empty.

@@ -14,14 +14,14 @@ namespace Sympholight.ContentTab.Thumbnails
        /// counts as disposed.
        /// </summary>
        private int state;
-       private readonly GW owner;
+       private readonly A.SequenceBitmapPool owner;
 
        /// <summary>
        /// Initializes a new instance of <see cref="PooledBitmap"/>.
        /// </summary>
        /// <param name="bitmap">The bitmap to wrap.</param>
        /// <param name="bitmapPool">The pool that owns this bitmap.</param>
-       internal PooledBitmap(ChannelBitmap bitmap, GW bitmapPool) : base(bitmap.ChannelType, bitmap.Size)
+       internal PooledBitmap(ChannelBitmap bitmap, A.SequenceBitmapPool bitmapPool) : base(bitmap.ChannelType, bitmap.Size)
        {
            owner = bitmapPool;
            this.bitmap = bitmap;
@@ -45,7 +45,7 @@ namespace Sympholight.ContentTab.Thumbnails
            {
                // Hands the wrapped bitmap back to the owning pool; this wrapper must not be used
                // after that.
-               Owner.IQ(bitmap);
+               Owner.Return(bitmap);
                GC.SuppressFinalize(this);
            }
            
@@ -75,6 +75,6 @@ namespace Sympholight.ContentTab.Thumbnails
        /// <summary>
        /// Gets the pool that owns this <see cref="PooledBitmap"/>.
        /// </summary>
-       internal GW Owner => owner;
+       internal A.SequenceBitmapPool Owner => owner;
    }
 }

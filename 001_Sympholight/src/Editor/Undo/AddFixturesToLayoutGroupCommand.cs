@@ -1,11 +1,11 @@
-namespace Sympholight.Editor.Undo
+namespace Sympholight.Commands.Layouts
 {
     using System;
     using System.Collections.Generic;
 
-    using SympholightCore.Arrangement;
+    using Torverex.Devices.Arrangement;
 
-    using Sympholight.Undo;
+    using Sympholight.Commands;
 
     /// <summary>
     /// Adds items to a layout group and renames it; undo restores the earlier item list and name.
@@ -75,7 +75,7 @@ namespace Sympholight.Editor.Undo
                 {
                     LayoutGroup lgToRevert = l.Groups[i];
 
-                    lgToRevert.Replace((IList<int>)this._previousItems);
+                    lgToRevert.Replace(this._previousItems);
                     lgToRevert.Name = this._previousName;
 
                     return;

@@ -1,13 +1,14 @@
+using Sympholight.Editor;
 using Sympholight.Editor.AddressMapping;
-using Sympholight.Undo;
-using SympholightCore.Arrangement;
+using Sympholight.Commands;
+using Torverex.Devices.Arrangement;
 using SympholightCore.ShowManagement.Persistence.WireModel;
-using SympholightCore.Topology;
+using Torverex.Devices.Contracts.Internal.Configuration;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Sympholight.Editor.Undo
+namespace Sympholight.Commands.Wires
 {
     /// <summary>
     /// Chains the given devices in list order and records the wires, chains, start addresses and
@@ -17,7 +18,7 @@ namespace Sympholight.Editor.Undo
     {
         private readonly AddressEditor _editor;
         private readonly List<Guid> _sortedDevices;
-        private readonly SystemModel _systemModel;
+        private readonly ISystemModel _systemModel;
         private readonly bool _lookForGap;
 
         private readonly WireModel _wireModel;
@@ -38,7 +39,7 @@ namespace Sympholight.Editor.Undo
         private int[] _oldStartAddresses;
         private Guid[] _deviceOldBuses;
 
-        public AutoAddressDevicesCommand(IEnumerable<Guid> sortedDevices, AddressEditor editor, SystemModel systemModel, Layout layout, CommandManager.FocusDelegate focus, bool lookForGap = false, int? startAddress = null)
+        public AutoAddressDevicesCommand(IEnumerable<Guid> sortedDevices, AddressEditor editor, ISystemModel systemModel, Layout layout, CommandManager.FocusDelegate focus, bool lookForGap = false, int? startAddress = null)
             : base(focus)
         {
             _sortedDevices = new List<Guid>(sortedDevices);

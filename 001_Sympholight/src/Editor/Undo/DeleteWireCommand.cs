@@ -1,10 +1,11 @@
 using System;
+using Sympholight.Editor;
 using Sympholight.Editor.AddressMapping;
-using Sympholight.Undo;
-using SympholightCore.Arrangement;
+using Sympholight.Commands;
+using Torverex.Devices.Arrangement;
 using SympholightCore.ShowManagement.Persistence.WireModel;
 
-namespace Sympholight.Editor.Undo
+namespace Sympholight.Commands.Wires
 {
 	/// <summary>
 	/// Undoable removal of a wire; undo reconnects it from the saved wire data.

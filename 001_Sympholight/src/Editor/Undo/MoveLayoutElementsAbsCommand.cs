@@ -1,8 +1,8 @@
-using SympholightCore.Arrangement;
-using Sympholight.Undo;
+using Torverex.Devices.Arrangement;
+using Sympholight.Commands;
 using System;
 
-namespace Sympholight.Editor.Undo
+namespace Sympholight.Commands.Layouts
 {
 	/// <summary>
 	/// Represents an undoable command that moves a selection of items
@@ -68,7 +68,7 @@ namespace Sympholight.Editor.Undo
 		/// <param name="posY">Y position in absolute coordinates to move the items to.</param>
 		/// <param name="posZ">Z position in absolute coordinates to move the items to.</param>
 		/// <param name="focus">The focus delegate of the parent, layout editor.</param>
-		public MoveLayoutElementsAbsCommand(Layout layout, int[] items, double posX, double posY, double posZ, Sympholight.Undo.CommandManager.FocusDelegate focus)
+		public MoveLayoutElementsAbsCommand(Layout layout, int[] items, double posX, double posY, double posZ, Sympholight.Commands.CommandManager.FocusDelegate focus)
 			: base(focus)
 		{
 			layoutID = layout.ID;
@@ -102,7 +102,7 @@ namespace Sympholight.Editor.Undo
 		/// <param name="posY">Y positions in absolute coordinates to move the items to.</param>
 		/// <param name="posZ">Z positions in absolute coordinates to move the items to.</param>
 		/// <param name="focus">The focus delegate of the parent, layout editor.</param>
-		public MoveLayoutElementsAbsCommand(Layout layout, int[] items, double[] posX, double[] posY, double[] posZ, Sympholight.Undo.CommandManager.FocusDelegate focus)
+		public MoveLayoutElementsAbsCommand(Layout layout, int[] items, double[] posX, double[] posY, double[] posZ, Sympholight.Commands.CommandManager.FocusDelegate focus)
 			: base(focus)
 		{
 			// This overload does not set localhandle, so it stays 0 and can merge only while the

@@ -1,8 +1,8 @@
-using SympholightCore.Arrangement;
-using Sympholight.Undo;
+using Torverex.Devices.Arrangement;
+using Sympholight.Commands;
 using System;
 
-namespace Sympholight.Editor.Undo
+namespace Sympholight.Commands.Layouts
 {
 	/// <summary>
 	/// Represents an undoable command that moves a selection of items
@@ -58,7 +58,7 @@ namespace Sympholight.Editor.Undo
 		/// <param name="posY">Y positions of the items to move the items to.</param>
 		/// <param name="posZ">Z positions of the items to move the items to.</param>
 		/// <param name="focus">The focus delegate of the parent, layout editor.</param>
-		public MoveSelectionCenterAbsCommand(Layout layout, int[] items, double[] posX, double[] posY, double[] posZ, Sympholight.Undo.CommandManager.FocusDelegate focus)
+		public MoveSelectionCenterAbsCommand(Layout layout, int[] items, double[] posX, double[] posY, double[] posZ, Sympholight.Commands.CommandManager.FocusDelegate focus)
 			: base(focus)
 		{
 			layoutID = layout.ID;

@@ -1,11 +1,12 @@
+using Sympholight.Editor;
 using Sympholight.Editor.AddressMapping;
-using Sympholight.Undo;
+using Sympholight.Commands;
 using SympholightCore.ShowManagement.Persistence.WireModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Sympholight.Editor.Undo
+namespace Sympholight.Commands.Wires
 {
     /// <summary>
     /// Removes every wire connection of the given devices; the wires and any chains the wire model
@@ -106,7 +107,7 @@ namespace Sympholight.Editor.Undo
             ChainAction action = e.Action;
             // Only removed chains matter for undo; other chain actions raised during the update
             // are ignored.
-            if (action == ChainAction.Remove)
+            if (action == ChainAction.Removed)
             {
                 RecordChains(e.OldChains, oldChains);
             }

@@ -1,9 +1,11 @@
-using Sympholight.Undo;
-using SympholightCore.Arrangement;
+using Sympholight.Editor;
+using AddressMapping = Sympholight.Editor.AddressMapping;
+using Sympholight.Commands;
+using Torverex.Devices.Arrangement;
 using System;
 using System.Collections.Generic;
 
-namespace Sympholight.Editor.Undo
+namespace Sympholight.Commands.Wires
 {
     /// <summary>
     /// Describes a command that, when executed, removes all incoming wires and allows undo or redo the command
@@ -22,6 +24,11 @@ namespace Sympholight.Editor.Undo
         private readonly Guid layoutID;
         private readonly LayoutModel layoutModel;
         List<AddressMapping.Wire> recordedWires;
+
+        public RemoveIncomingWire(List<Guid> devices, AddressEditor editor, AddressMapping.WireModel wireModel, CommandManager.FocusDelegate focus)
+            : this(devices, new List<Guid>(), editor, wireModel, focus)
+        {
+        }
 
         public RemoveIncomingWire(List<Guid> devices, List<Guid> externalLinkes, AddressEditor editor, AddressMapping.WireModel wireModel, CommandManager.FocusDelegate focus) : base(focus)
         {
@@ -42,7 +49,7 @@ namespace Sympholight.Editor.Undo
                 }
             }
             if (layout == null)
-                layout = editor.PatchEditor.CurrentLayout;
+                layout = editor.LayoutEditor.CurrentLayout;
 
             // Only the layout ID and model are kept, so undo looks up the layout again instead of
             // holding the instance.

@@ -11,7 +11,7 @@ using Sympholight.Commands.Devices;
 using Sympholight.Devices;
 using Sympholight.LayoutModel;
 using Sympholight.PropertyEditor.ValueEditors.DefaultEditors;
-using Sympholight.Wave3D.Tools;
+using Sympholight.Interfaces.Wave3D.Tools;
 using SympholightCore.DaliSL;
 
 namespace Sympholight.PropertyEditor.LayoutModel
@@ -402,7 +402,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
 			}
 		}
 
-		public DaliBallastSelectionObject(Layout layout, IList<int> itemIndices, bool isGeneric, ICommandManager undoRedoMngr, ExternalDaliManager daliManager, SceneToolManager sceneToolManager, CommandManager.FocusDelegate focus, LayoutGroup selectedGroup)
+		public DaliBallastSelectionObject(Layout layout, IList<int> itemIndices, bool isGeneric, ICommandManager undoRedoMngr, ExternalDaliManager daliManager, ISceneToolManager sceneToolManager, CommandManager.FocusDelegate focus, LayoutGroup selectedGroup)
 			: base(layout, itemIndices, isGeneric, undoRedoMngr, daliManager, sceneToolManager, focus, selectedGroup)
 		{
 			// Both support flags are fixed to false for every instance.

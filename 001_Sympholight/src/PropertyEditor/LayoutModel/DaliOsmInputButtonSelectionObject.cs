@@ -3,7 +3,7 @@ using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Descriptors;
 using Torverex.Devices.Interfaces.Dali;
 using Sympholight.Commands;
-using Sympholight.Wave3D.Tools;
+using Sympholight.Interfaces.Wave3D.Tools;
 using SympholightCore.DaliSL;
 using System;
 using System.Collections.Generic;
@@ -53,7 +53,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
 		[DisplayName("Switch Behavior")]
 		public bool? BtnSwitch => _BtnSwitch;
 
-		public DaliOsmInputButtonSelectionObject(Layout layout, IList<int> itemIndices, bool isGeneric, ICommandManager undoRedoMngr, ExternalDaliManager daliManager, SceneToolManager sceneToolManager, CommandManager.FocusDelegate focus, LayoutGroup selectedGroup)
+		public DaliOsmInputButtonSelectionObject(Layout layout, IList<int> itemIndices, bool isGeneric, ICommandManager undoRedoMngr, ExternalDaliManager daliManager, ISceneToolManager sceneToolManager, CommandManager.FocusDelegate focus, LayoutGroup selectedGroup)
 			: base(layout, itemIndices, isGeneric, undoRedoMngr, daliManager, sceneToolManager, focus, selectedGroup)
 		{
 		}

@@ -5,7 +5,7 @@ using Torverex.Devices.Contracts.Internal.Configuration.Descriptors;
 using Torverex.Devices.Interfaces.Dali;
 using Sympholight.Commands;
 using Sympholight.Commands.Devices;
-using Sympholight.Wave3D.Tools;
+using Sympholight.Interfaces.Wave3D.Tools;
 using SympholightCore.DaliSL;
 using System;
 using System.Collections.Generic;
@@ -57,7 +57,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
 						// The setter never writes _LsLuxMin itself. The field changes only when
 						// the command updates the devices and OnSystemModelAttributeChanged
 						// reports it back. The value is not checked against LsLuxMax here.
-						UndoRedoManager.RecordCommand(new ChangeAttributeCommand(value.Value, attributeAccessors, Focus, newForm: false));
+						UndoRedoManager.RecordCommand(new ChangeAttributeCommand(value.Value, attributeAccessors, Focus, forceValueUpdate: false));
 					}
 				}
 			}
@@ -79,7 +79,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
 					IAttributeAccessorBase[] attributeAccessors = GetAttribCollection(DaliOsmInputTypes.AttributeLsLuxMax);
 					if (value.HasValue)
 					{
-						UndoRedoManager.RecordCommand(new ChangeAttributeCommand(value.Value, attributeAccessors, Focus, newForm: false));
+						UndoRedoManager.RecordCommand(new ChangeAttributeCommand(value.Value, attributeAccessors, Focus, forceValueUpdate: false));
 					}
 				}
 			}
@@ -104,7 +104,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
 						// The value is passed on without validation, so an entry outside the
 						// described 3 to 24 percent range, or one that is not a multiple of 3,
 						// still reaches the devices.
-						UndoRedoManager.RecordCommand(new ChangeAttributeCommand(value.Value, attributeAccessors, Focus, newForm: false));
+						UndoRedoManager.RecordCommand(new ChangeAttributeCommand(value.Value, attributeAccessors, Focus, forceValueUpdate: false));
 					}
 				}
 			}
@@ -132,7 +132,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
 					{
 						// value.Value is a double here, while the other sensor setters pass an
 						// int.
-						UndoRedoManager.RecordCommand(new ChangeAttributeCommand(value.Value, attributeAccessors, Focus, newForm: false));
+						UndoRedoManager.RecordCommand(new ChangeAttributeCommand(value.Value, attributeAccessors, Focus, forceValueUpdate: false));
 					}
 				}
 			}
@@ -158,7 +158,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
 					IAttributeAccessorBase[] attributeAccessors = GetAttribCollection(DaliOsmInputTypes.AttributeLsSendTimeMax);
 					if (value.HasValue)
 					{
-						UndoRedoManager.RecordCommand(new ChangeAttributeCommand(value.Value, attributeAccessors, Focus, newForm: false));
+						UndoRedoManager.RecordCommand(new ChangeAttributeCommand(value.Value, attributeAccessors, Focus, forceValueUpdate: false));
 					}
 				}
 			}
@@ -169,7 +169,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
 		[Category("OSRAM Light Sensor")]
 		public bool? LsHighResolution => _LsHighResolution;
 
-		public DaliOsmInputLightSensorSelectionObject(Layout layout, IList<int> itemIndices, bool isGeneric, ICommandManager undoRedoMngr, ExternalDaliManager daliManager, SceneToolManager sceneToolManager, CommandManager.FocusDelegate focus, LayoutGroup selectedGroup)
+		public DaliOsmInputLightSensorSelectionObject(Layout layout, IList<int> itemIndices, bool isGeneric, ICommandManager undoRedoMngr, ExternalDaliManager daliManager, ISceneToolManager sceneToolManager, CommandManager.FocusDelegate focus, LayoutGroup selectedGroup)
 			: base(layout, itemIndices, isGeneric, undoRedoMngr, daliManager, sceneToolManager, focus, selectedGroup)
 		{
 		}

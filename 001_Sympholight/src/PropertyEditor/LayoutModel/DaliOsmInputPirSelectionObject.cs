@@ -5,7 +5,7 @@ using Torverex.Devices.Contracts.Internal.Configuration.Descriptors;
 using Torverex.Devices.Interfaces.Dali;
 using Sympholight.Commands;
 using Sympholight.Commands.Devices;
-using Sympholight.Wave3D.Tools;
+using Sympholight.Interfaces.Wave3D.Tools;
 using SympholightCore.DaliSL;
 using System;
 using System.Collections.Generic;
@@ -51,7 +51,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
 						// The field is not updated here. It is refreshed through
 						// OnSystemModelAttributeChanged once the command has changed the devices.
 						// No check keeps the minimum at or below PirBlockTimeMax.
-						UndoRedoManager.RecordCommand(new ChangeAttributeCommand(value.Value, attributeAccessors, Focus, newForm: false));
+						UndoRedoManager.RecordCommand(new ChangeAttributeCommand(value.Value, attributeAccessors, Focus, forceValueUpdate: false));
 					}
 				}
 			}
@@ -77,13 +77,13 @@ namespace Sympholight.PropertyEditor.LayoutModel
 					IAttributeAccessorBase[] attributeAccessors = GetAttribCollection(DaliOsmInputTypes.AttributePirBlockTimeMax);
 					if (value.HasValue)
 					{
-						UndoRedoManager.RecordCommand(new ChangeAttributeCommand(value.Value, attributeAccessors, Focus, newForm: false));
+						UndoRedoManager.RecordCommand(new ChangeAttributeCommand(value.Value, attributeAccessors, Focus, forceValueUpdate: false));
 					}
 				}
 			}
 		}
 
-		public DaliOsmInputPirSelectionObject(Layout layout, IList<int> itemIndices, bool isGeneric, ICommandManager undoRedoMngr, ExternalDaliManager daliManager, SceneToolManager sceneToolManager, CommandManager.FocusDelegate focus, LayoutGroup selectedGroup)
+		public DaliOsmInputPirSelectionObject(Layout layout, IList<int> itemIndices, bool isGeneric, ICommandManager undoRedoMngr, ExternalDaliManager daliManager, ISceneToolManager sceneToolManager, CommandManager.FocusDelegate focus, LayoutGroup selectedGroup)
 			: base(layout, itemIndices, isGeneric, undoRedoMngr, daliManager, sceneToolManager, focus, selectedGroup)
 		{
 		}

@@ -8,7 +8,7 @@ using Torverex.Devices.Interfaces.Dali;
 using Sympholight.Commands;
 using Sympholight.Commands.Devices;
 using Sympholight.PropertyEditor.ValueEditors.DaliMemoryBanksEditor;
-using Sympholight.Wave3D.Tools;
+using Sympholight.Interfaces.Wave3D.Tools;
 using SympholightCore.DaliSL;
 
 namespace Sympholight.PropertyEditor.LayoutModel
@@ -23,7 +23,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
         DaliMemoryBanks _memoryBank;
 
         public DaliStdInputDeviceSelectionObject(Layout layout, IList<int> itemIndices, bool isGeneric,
-            ICommandManager undoRedoMngr, ExternalDaliManager daliManager, SceneToolManager sceneToolManager,
+            ICommandManager undoRedoMngr, ExternalDaliManager daliManager, ISceneToolManager sceneToolManager,
             CommandManager.FocusDelegate focus, LayoutGroup selectedGroup)
             : base(layout, itemIndices, isGeneric, undoRedoMngr, daliManager, sceneToolManager, focus, selectedGroup)
         {

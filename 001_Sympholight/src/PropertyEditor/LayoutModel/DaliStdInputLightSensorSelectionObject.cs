@@ -6,7 +6,7 @@ using Torverex.Devices.Arrangement;
 using Torverex.Devices.Interfaces.Dali;
 using Sympholight.Commands;
 using Sympholight.Commands.Devices;
-using Sympholight.Wave3D.Tools;
+using Sympholight.Interfaces.Wave3D.Tools;
 using SympholightCore.DaliSL;
 
 namespace Sympholight.PropertyEditor.LayoutModel
@@ -25,7 +25,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
         double? DeadtimeTimerInternal;
 
         public DaliStdInputLightSensorSelectionObject(Layout layout, IList<int> itemIndices, bool isGeneric,
-            ICommandManager undoRedoMngr, ExternalDaliManager daliManager, SceneToolManager sceneToolManager,
+            ICommandManager undoRedoMngr, ExternalDaliManager daliManager, ISceneToolManager sceneToolManager,
             CommandManager.FocusDelegate focus, LayoutGroup selectedGroup)
             : base(layout, itemIndices, isGeneric, undoRedoMngr, daliManager, sceneToolManager, focus, selectedGroup)
         {

@@ -9,7 +9,7 @@ using SympholightCore.DaliSL;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Sympholight.Wave3D.Tools;
+using Sympholight.Interfaces.Wave3D.Tools;
 
 namespace Sympholight.PropertyEditor.LayoutModel
 {
@@ -36,7 +36,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
         /// its own.
         /// </summary>
         public DaliStdInputOccupancySensorSelectionObject(Layout layout, IList<Int32> itemIndices, Boolean isGeneric, ICommandManager undoRedoMngr,
-                ExternalDaliManager daliManager, SceneToolManager sceneToolManager, CommandManager.FocusDelegate focus, LayoutGroup selectedGroup) :
+                ExternalDaliManager daliManager, ISceneToolManager sceneToolManager, CommandManager.FocusDelegate focus, LayoutGroup selectedGroup) :
             base(layout, itemIndices, isGeneric, undoRedoMngr, daliManager, sceneToolManager, focus, selectedGroup)
         {
         }

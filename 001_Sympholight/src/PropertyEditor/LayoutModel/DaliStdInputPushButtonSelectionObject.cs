@@ -9,7 +9,7 @@ using SympholightCore.DaliSL;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Sympholight.Wave3D.Tools;
+using Sympholight.Interfaces.Wave3D.Tools;
 
 namespace Sympholight.PropertyEditor.LayoutModel
 {
@@ -40,7 +40,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
         /// The constructor only forwards its arguments to the base class.
         /// </summary>
         public DaliStdInputPushButtonSelectionObject(Layout layout, IList<Int32> itemIndices, Boolean isGeneric, ICommandManager undoRedoMngr,
-                ExternalDaliManager daliManager, SceneToolManager sceneToolManager, CommandManager.FocusDelegate focus, LayoutGroup selectedGroup) :
+                ExternalDaliManager daliManager, ISceneToolManager sceneToolManager, CommandManager.FocusDelegate focus, LayoutGroup selectedGroup) :
             base(layout, itemIndices, isGeneric, undoRedoMngr, daliManager, sceneToolManager, focus, selectedGroup)
         {
         }

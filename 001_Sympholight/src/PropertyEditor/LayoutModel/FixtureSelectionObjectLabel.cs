@@ -1,6 +1,6 @@
 using Torverex.Devices.Arrangement;
 using Sympholight.Commands;
-using Sympholight.Wave3D.Tools;
+using Sympholight.Interfaces.Wave3D.Tools;
 using System.Collections.Generic;
 
 namespace Sympholight.PropertyEditor.LayoutModel
@@ -15,7 +15,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
         // Public Methods (1) 
 
         public FixtureSelectionObjectLabel(Layout layout, IList<int> itemIndices, bool isGeneric,
-            ICommandManager undoRedoMngr, SceneToolManager sceneToolManager,
+            ICommandManager undoRedoMngr, ISceneToolManager sceneToolManager,
             CommandManager.FocusDelegate focus, LayoutLabel label)
             : base(layout, itemIndices, isGeneric, undoRedoMngr, sceneToolManager, focus, null)
         {

@@ -220,7 +220,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
             return RadToDegreeFactor*angleInRad;
         }
 
-        private void OnNameChanged(object sender, ValueChangedEventArgs<string> e)
+        private void OnNameChanged(object sender, Torverex.Base.Utils.ValueChangedEventArgs<string> e)
         {
            OnPropertyChanged("Name");
         }

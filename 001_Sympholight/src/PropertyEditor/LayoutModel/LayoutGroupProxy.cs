@@ -43,7 +43,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
 			{
 				// Only the name argument is non-null, so the command changes the name alone and
 				// leaves position, size and rotation untouched.
-				ModifyLayoutGroupPropertyCommand command = new ModifyLayoutGroupPropertyCommand(layoutGroup.Layout.ID, layoutGroup.ID, layoutGroup.Layout.Model, null, null, null, value, null, null, setFocus);
+				ModifyLayoutGroupPropertyCommand command = new ModifyLayoutGroupPropertyCommand(layoutGroup.Layout.ID, layoutGroup.ID, layoutGroup.Layout.Model, null, null, null, value, null, null, null, setFocus);
 				commandManager.RecordCommand(command);
 			}
 		}
@@ -66,7 +66,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
 			{
 				// A fresh vector is built from the value, so the command holds its own copy rather
 				// than the editor's instance.
-				ModifyLayoutGroupPropertyCommand command = new ModifyLayoutGroupPropertyCommand(layoutGroup.Layout.ID, layoutGroup.ID, layoutGroup.Layout.Model, null, new Vector3D(value.X, value.Y, value.Z), null, null, null, null, setFocus);
+				ModifyLayoutGroupPropertyCommand command = new ModifyLayoutGroupPropertyCommand(layoutGroup.Layout.ID, layoutGroup.ID, layoutGroup.Layout.Model, null, new Vector3D(value.X, value.Y, value.Z), null, null, null, null, null, setFocus);
 				commandManager.RecordCommand(command);
 			}
 		}
@@ -84,7 +84,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
 			{
 				// Position goes in the first vector slot; the order of the null arguments decides
 				// which property the command changes.
-				ModifyLayoutGroupPropertyCommand command = new ModifyLayoutGroupPropertyCommand(layoutGroup.Layout.ID, layoutGroup.ID, layoutGroup.Layout.Model, new Vector3D(value.X, value.Y, value.Z), null, null, null, null, null, setFocus);
+				ModifyLayoutGroupPropertyCommand command = new ModifyLayoutGroupPropertyCommand(layoutGroup.Layout.ID, layoutGroup.ID, layoutGroup.Layout.Model, new Vector3D(value.X, value.Y, value.Z), null, null, null, null, null, null, setFocus);
 				commandManager.RecordCommand(command);
 			}
 		}
@@ -102,7 +102,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
 			{
 				// Degrees from the editor are converted back to radians before recording, e.g. 180
 				// becomes about 3.1416.
-				ModifyLayoutGroupPropertyCommand command = new ModifyLayoutGroupPropertyCommand(layoutGroup.Layout.ID, layoutGroup.ID, layoutGroup.Layout.Model, null, null, new Vector3D(Deg2Rad(value.X), Deg2Rad(value.Y), Deg2Rad(value.Z)), null, null, null, setFocus);
+				ModifyLayoutGroupPropertyCommand command = new ModifyLayoutGroupPropertyCommand(layoutGroup.Layout.ID, layoutGroup.ID, layoutGroup.Layout.Model, null, null, new Vector3D(Deg2Rad(value.X), Deg2Rad(value.Y), Deg2Rad(value.Z)), null, null, null, null, setFocus);
 				commandManager.RecordCommand(command);
 			}
 		}

@@ -17,7 +17,6 @@ namespace Sympholight.PropertyEditor.SystemModel
     using Torverex.Devices.Contracts.Internal.Configuration.Descriptors;
     using Torverex.Devices.Contracts.Internal.Configuration.Accessors;
     using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
-    using Torverex.Devices.Contracts.Internal.Configuration.EventArgs;
     using Wave3D.LayoutLayers;
     using Torverex.Sympholight.EDmx;
     using Sympholight.PropertyEditor.SystemModel.DataAccessors;
@@ -250,7 +249,7 @@ namespace Sympholight.PropertyEditor.SystemModel
         /// Universe-size entry: looks up the attribute on the bus and wraps its "Value" property in
         /// the universe length accessor.
         /// </summary>
-        private void AddProperties(IBus bus, string category, List<IPropertyDataAccessor> properties, AttributeDescriptorBase attributeDescriptor, bool locked)
+        private void AddProperties(IBus bus, string category, List<IPropertyDataAccessor> properties, IAttributeDescriptorBase attributeDescriptor, bool locked)
         {
             var attribute = bus.GetAttribute(attributeDescriptor);
             if (attribute != null)

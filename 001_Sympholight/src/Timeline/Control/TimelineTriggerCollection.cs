@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Sympholight.Timeline.Control.Commands;
-using Sympholight.Timeline.Control.Model;
+using Sympholight.Timeline.Control.TimelineVM;
 using Sympholight.Timeline.View;
 using Torverex.Content.Model;
 
@@ -16,7 +15,7 @@ namespace Sympholight.Timeline.Control
     {
         private readonly HashSet<Guid> _removedTriggerPoints = new HashSet<Guid>();
         private List<DesignTimeContentObject> _loadedTriggerPoints = new List<DesignTimeContentObject>();
-        private readonly List<TimelineTrigger> _triggers = new List<TimelineTrigger>();
+        private readonly List<TimelineTriggerItem> _triggers = new List<TimelineTriggerItem>();
 
         /// <summary>
         /// One shared instance, so loading a new sequence replaces the triggers of the previous
@@ -35,7 +34,7 @@ namespace Sympholight.Timeline.Control
         /// <value>The sequence object. The sequence that belongs to this track.</value>
         public DesignTimeContentObject SequenceObject { get; private set; }
 
-        internal List<TimelineTrigger> Triggers {
+        internal List<TimelineTriggerItem> Triggers {
             get { return _triggers; }
         }
 
@@ -85,7 +84,7 @@ namespace Sympholight.Timeline.Control
 
         internal void AddTrigger(DesignTimeContentObject dtco)
         {
-            Triggers.Add(new TimelineTrigger(dtco));
+            Triggers.Add(new TimelineTriggerItem(dtco, null));
             // Re-adding a trigger point cancels its pending deletion.
             _removedTriggerPoints.Remove(dtco.ID);
         }
@@ -93,10 +92,10 @@ namespace Sympholight.Timeline.Control
         internal void RemoveTrigger(DesignTimeContentObject dtco)
         {
             // The scan runs over a snapshot, so removing from Triggers does not disturb the loop.
-            TimelineTrigger[] ttTriggers = Triggers.ToArray();
+            TimelineTriggerItem[] ttTriggers = Triggers.ToArray();
             for (int i = 0; i < ttTriggers.Length; i++)
             {
-                TimelineTrigger trigger = ttTriggers[i];
+                TimelineTriggerItem trigger = ttTriggers[i];
                 if (trigger.TriggerPoint.ID == dtco.ID) {
                     Triggers.Remove(trigger);
                     return;
@@ -107,9 +106,9 @@ namespace Sympholight.Timeline.Control
             _removedTriggerPoints.Add(dtco.ID);
         }
 
-        internal TimelineTrigger GetTrigger(DesignTimeContentObject dtco)
+        internal TimelineTriggerItem GetTrigger(DesignTimeContentObject dtco)
         {
-            foreach (TimelineTrigger trigger in Triggers)
+            foreach (TimelineTriggerItem trigger in Triggers)
             {
                 if (trigger.TriggerPoint.ID == dtco.ID)
                 {
@@ -126,7 +125,7 @@ namespace Sympholight.Timeline.Control
             Triggers.Clear();
             foreach (DesignTimeContentObject ctco in _loadedTriggerPoints)
             {
-                Triggers.Add(new TimelineTrigger(ctco));
+                Triggers.Add(new TimelineTriggerItem(ctco, null));
             }
         }
     }

@@ -1,4 +1,6 @@
 using System;
+using Sympholight.Base3DEditor.Config;
+using Sympholight.Bundles;
 using Sympholight.Interfaces.Wave3D.Config;
 
 namespace Sympholight.Wave3D.Config
@@ -48,7 +50,7 @@ namespace Sympholight.Wave3D.Config
     {
         private readonly WaveColorsConfig colors;
 
-        private readonly WaveCoreConfig core;
+        private readonly WaveConfig core;
 
         private readonly WaveEditorsConfig editors;
 
@@ -73,7 +75,7 @@ namespace Sympholight.Wave3D.Config
             this.keys = new WaveKeysConfig(this);
             this.graphics = new WaveGraphicsConfig(this);
             this.settings = new WaveSettingsConfig(this);
-            this.core = new WaveCoreConfig(this);
+            this.core = new WaveConfig(this);
         }
 
         public void Dispose()

@@ -4,16 +4,11 @@ using Torverex.Devices;
 using Torverex.OldRenderEngine;
 using Torverex.Sympholight.EDmx;
 using Sympholight.Commands;
-using Sympholight.Dynamixel;
 using Sympholight.Editor;
 using Sympholight.Interfaces.Wave3D.Config;
-using Sympholight.Interfaces.Wave3D.Scanner;
 using Sympholight.Interfaces.Wave3D.Tools;
-using Sympholight.ObjectModel;
-using Sympholight.Timeline.Control;
 using Sympholight.Wave3D.Camera;
 using Sympholight.Wave3D.LayoutLayers;
-using Sympholight.Wave3D.Scanner;
 using Sympholight.Wave3D.Tools;
 using System;
 using Xceed.Wpf.Toolkit;
@@ -34,12 +29,12 @@ namespace Sympholight.Wave3D.Config
     private LayoutEditor _layoutEditor;
     private ILayoutLayerManager _layoutLayerManager;
     private Torverex.OldRenderEngine.LayoutManager _layoutManager;
-    private SceneToolManager _sceneToolManager;
+    private ISceneToolManager _sceneToolManager;
     private ISelection3DManager _selection3DManager;
     private ISelection3DMerger _selection3DMerger;
     private ISelectionManager _selectionManager;
     private IShowFileManager _showFileManager;
-    private TimelineCloneEditor _timeLineEditor;
+    private object _timeLineEditor;
     private Wave3DClipboard _wave3DClipboard;
 
     #endregion
@@ -224,7 +219,7 @@ namespace Sympholight.Wave3D.Config
     /// <summary>
     /// The SceneToolManager property.
     /// </summary>
-    public SceneToolManager SceneToolManager
+    public ISceneToolManager SceneToolManager
     {
       get { return _sceneToolManager; }
       set
@@ -296,7 +291,7 @@ namespace Sympholight.Wave3D.Config
     /// <summary>
     /// The TimeLineEditor property.
     /// </summary>
-    public TimelineCloneEditor TimeLineEditor
+    public object TimeLineEditor
     {
       get { return _timeLineEditor; }
       set

@@ -7,6 +7,7 @@ using System.ComponentModel;
 using Sympholight.Interfaces.Wave3D.Config;
 using Torverex.Content.Model;
 using Sympholight.ShowDeviceTree;
+using Sympholight.ShowDeviceTree.DmxLibrary;
 using Sympholight.TestingTools;
 
 namespace Sympholight.Wave3D.Config

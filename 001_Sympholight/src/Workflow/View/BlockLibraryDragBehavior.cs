@@ -60,7 +60,7 @@ namespace Sympholight.Workflow.View
 					{
 						// DoDragDrop blocks until the drop ends; the payload is the item's
 						// DataContext under the library's drag format key.
-						DragDrop.DoDragDrop(AssociatedObject, new DataObject(BlockLibraryViewModel.DragDropNodePath, AssociatedObject.DataContext), DragDropEffects.Move);
+						DragDrop.DoDragDrop(AssociatedObject, new DataObject(NewBlockLibraryViewModel.DragDropNodePath, AssociatedObject.DataContext), DragDropEffects.Move);
 					}
 				}
 

@@ -6,6 +6,18 @@ namespace Sympholight.Workflow.ViewModel
     public enum ConnectorType
     {
         Input,
-        Output
+        Output,
+        /// <summary>
+        /// Data or event input port of a block (<see cref="PortViewModel" />).
+        /// </summary>
+        PortInputData,
+        /// <summary>
+        /// Data or event output port of a block (<see cref="PortViewModel" />).
+        /// </summary>
+        PortOutputData,
+        /// <summary>
+        /// Block property shown as a connector (<see cref="PropertyViewModel" />).
+        /// </summary>
+        Property
     }
 }

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Windows.Input;
 using Torverex.Base.Collections;
-using Torverex.Base.ViewModel;
 using Sympholight.Common.Commands;
 using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using SympholightCore.Workflow.Model;
@@ -19,6 +18,11 @@ namespace Sympholight.Workflow.ViewModel
     public sealed class NewBlockLibraryViewModel : AbstractModelBase
     {
         #region Fields
+
+        /// <summary>
+        /// Data format under which a dragged library node travels to the workflow view.
+        /// </summary>
+        public static readonly string DragDropNodePath = typeof(TreeNodeItemBase).FullName;
 
         /// <summary>
         /// Top-level category nodes. Exposed read-only through FilteredHeaderItems, and also passed

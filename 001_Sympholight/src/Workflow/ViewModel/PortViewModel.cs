@@ -10,7 +10,6 @@ using System.Windows.Media;
 
 using ActiproSoftware.Windows;
 using Torverex.Contracts.Internal.EventArgs;
-using Torverex.Internal;
 using Sympholight.Commands.Workflow;
 
 using Sympholight.Common.Commands;
@@ -91,7 +90,7 @@ namespace Sympholight.Workflow.ViewModel
             }
 
             // map connector type to template
-            _type = Port.Direction == PortDirection.DATA_IN
+            _type = Port.Direction == PortDirection.In
                             ? ConnectorType.PortInputData
                             : ConnectorType.PortOutputData;
 
@@ -238,11 +237,11 @@ namespace Sympholight.Workflow.ViewModel
                 {
                     switch ((port).CurrentDataType.DataTypeCategory)
                     {
-                        case BlockDataTypeCategory.PRIMITIVE:
+                        case BlockDataTypeCategory.Bool: case BlockDataTypeCategory.Number: case BlockDataTypeCategory.Text:
                             return PortDataType.SIMPLE;
-                        case BlockDataTypeCategory.ENUM:
+                        case BlockDataTypeCategory.Object when port.CurrentDataType.DesignTimeValueType.IsEnum:
                             return PortDataType.ENUM;
-                        case BlockDataTypeCategory.ARRAY:
+                        case BlockDataTypeCategory.Object when port.CurrentDataType.DesignTimeValueType.IsArray:
                             return PortDataType.ARRAY;
                     }
                 }
@@ -709,14 +708,14 @@ namespace Sympholight.Workflow.ViewModel
             Owner.Owner.UndoRedoManager.RecordCommand(new RemoveSignalFlagCommand(Owner.Owner.Owner.WorkflowModel,
                                                                                   Owner.Owner.Id,
                                                                                   Port, (Guid) param,
-                                                                                  Port.Direction == PortDirection.DATA_OUT,
+                                                                                  Port.Direction == PortDirection.Out,
                                                                                   Owner.Owner.SetFocusDelegate));
         }
 
         private void HandleFireEvent(object param)
         {
             //fire event
-            if (Port.PortClass == PortClass.EVENT)
+            if (Port.PortClass == PortClass.EventPort)
             {
                 IDesignTimeEventInPort eventInPort = Port as IDesignTimeEventInPort;
                 IDesignTimeEventOutPort eventOutPort = Port as IDesignTimeEventOutPort;
@@ -754,7 +753,7 @@ namespace Sympholight.Workflow.ViewModel
                 ConnectionViewModel newConnection = new ConnectionViewModel(Owner.Owner, connection);
                 // An output port is the destination here and the connection's OutPort is the other
                 // end. For an input port the roles swap.
-                if (Port.Direction == PortDirection.DATA_OUT)
+                if (Port.Direction == PortDirection.Out)
                 {
                     BlockViewModel ownerBlock = FindBlock(connection.OutPort.Owner.Id);
                     if (ownerBlock != null)
@@ -843,19 +842,19 @@ namespace Sympholight.Workflow.ViewModel
         private static PortViewModel FindPort(IDesignTimePort port, BlockViewModel block)
         {
             PortViewModel result;
-            if (port.Direction == PortDirection.DATA_IN)
+            if (port.Direction == PortDirection.In)
             {
                 // Ports are looked up in the block's list for their direction and class. The cast
                 // lets both list types share a single search.
                 result = FindPort(port,
-                                  port.PortClass == PortClass.DATA
+                                  port.PortClass == PortClass.DataPort
                                           ? (IList<ConnectorViewModel>) block.InputDataConnectors
                                           : block.InputEventConnectors);
             }
             else
             {
                 result = FindPort(port,
-                                  port.PortClass == PortClass.DATA
+                                  port.PortClass == PortClass.DataPort
                                           ? (IList<ConnectorViewModel>) block.OutputDataConnectors
                                           : block.OutputEventConnectors);
             }

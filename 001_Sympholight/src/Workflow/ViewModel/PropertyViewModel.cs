@@ -29,7 +29,7 @@ namespace Sympholight.Workflow.ViewModel
             // Each subscription made here is undone in RemoveEventHandler; adding a handler here
             // without removing it there keeps this view model reachable from the model.
             Property.PropertyChanged += HandlePropertyChanged;
-            ((IDesignTimeDataTypeChangable)Property).DataTypeChanged += HandleDataTypeChanged;
+            Property.DataTypeChanged += HandleDataTypeChanged;
         }
 
         public override ConnectorType Type
@@ -52,10 +52,10 @@ namespace Sympholight.Workflow.ViewModel
                         case BlockDataTypeCategory.Number:
                             dataType = PortDataType.Number;
                             break;
-                        case BlockDataTypeCategory.String:
+                        case BlockDataTypeCategory.Text:
                             dataType = PortDataType.String;
                             break;
-                        case BlockDataTypeCategory.Boolean:
+                        case BlockDataTypeCategory.Bool:
                             dataType = PortDataType.Boolean;
                             break;
                     }
@@ -94,7 +94,7 @@ namespace Sympholight.Workflow.ViewModel
             content.PrefixChanged -= HandleItemPrefixChanged;
             content.PostfixChanged -= HandleItemPostfixChanged;
             Property.PropertyChanged -= HandlePropertyChanged;
-            ((IDesignTimeDataTypeChangable)Property).DataTypeChanged -= HandleDataTypeChanged;
+            Property.DataTypeChanged -= HandleDataTypeChanged;
         }
 
         /// <summary>

@@ -4,7 +4,7 @@ using Torverex.Base.Collections;
 using Torverex.Base.Utils;
 using Sympholight.MessageBoxThemed;
 using Sympholight.Common.Commands;
-using Sympholight.Resources.DynamicStrings;
+using Sympholight.Properties;
 using SympholightCore.Workflow.Model;
 
 namespace Sympholight.Workflow.ViewModel

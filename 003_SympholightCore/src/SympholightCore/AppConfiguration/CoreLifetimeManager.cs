@@ -1882,6 +1882,7 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Model.CustomMathBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Model.TimeFadeBlockFactory());
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Model.MultiDelayBlockModelFactory.Default);
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Model.GlintRandomPulseGenWorkflowBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.ConverterBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Model.SwitchCaseBlockFactory.SwitchCase);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.ContentSourcePreprocessorDesignTimeBlockFactory.Instance);
@@ -1999,6 +2000,8 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Engine.DaliLineInputRuntimeBlockFactory(m_modelLifetimeManager.SystemModel, DevicesManager, m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Engine.DaliTriggerSenderRuntimeBlockFactory(DevicesManager, m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.DaliPushButtonBlockFactory(DevicesManager, m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.DaliGenericInputBlockFactory(DevicesManager, m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.DaliInputOccupancySensorFactory(DevicesManager, m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Modbus.Engine.ModbusDeviceRuntimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightModbusManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.EnOcean.Engine.EnOceanCommandReceiverRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.EnOcean.Engine.EnOceanCommandSenderRuntimeBlockFactory.Instance);
@@ -2016,6 +2019,7 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Engine.SwitchBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Engine.ValueFromSwitchBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Runtime.PulseGeneratorBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Runtime.GlintRandomPulseGenRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Data.Flow.LoggerRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.WaitUntil.WaitUntilRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new SympholightCore.Model.ScriptBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, m_modelLifetimeManager.ScriptModel));
@@ -2036,6 +2040,8 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Http.Engine.WebserviceResponseRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.IndexerRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(SympholightCore.Workflow.Blocks.Misc.Engine.TemplateRuntimeBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(A.TemplateInputRuntimeBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(A.TemplateOutputRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.ConstantRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Rdm.Engine.RdmReceiverRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Engine.DaliControlGearBroadcastRuntimeBlockFactory(SympholightDaliManager, m_modelLifetimeManager.LayoutModel, m_modelLifetimeManager.SystemModel));

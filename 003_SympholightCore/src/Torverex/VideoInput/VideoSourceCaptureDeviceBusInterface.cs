@@ -9,5 +9,8 @@ namespace Torverex.VideoInput
     [SingletonService(typeof(IVideoSourceCaptureDeviceBusInterface))]
     public sealed class VideoSourceCaptureDeviceBusInterface : IVideoSourceCaptureDeviceBusInterface
     {
+        public Torverex.Devices.Configuration.Attributes.AttributeDescriptor<string> AttributeIdentifier { get; } = new Torverex.Devices.Configuration.Attributes.AttributeDescriptor<string>("Identifier", null);
+
+        public Torverex.Devices.Configuration.Attributes.AttributeDescriptor<Contracts.IVideoCaptureFormat> AttributeCaptureFormat { get; } = new Torverex.Devices.Configuration.Attributes.AttributeDescriptor<Contracts.IVideoCaptureFormat>("CaptureFormat", null);
     }
 }

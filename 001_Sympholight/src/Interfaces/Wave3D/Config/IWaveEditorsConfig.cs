@@ -40,7 +40,7 @@ namespace Sympholight.Interfaces.Wave3D.Config
         /// <summary>
         /// Wave3d Canvas scene tool manager instance.
         /// </summary>
-        Sympholight.Wave3D.Tools.SceneToolManager SceneToolManager { get; set; }
+        Tools.ISceneToolManager SceneToolManager { get; set; }
 
         /// <summary>
         /// Wave3d Canvas selection3d manager instance.
@@ -65,7 +65,7 @@ namespace Sympholight.Interfaces.Wave3D.Config
         /// <summary>
         /// Wave3d Canvas time line editor instance.
         /// </summary>
-        Timeline.Control.TimelineCloneEditor TimeLineEditor { get; set; }
+        object TimeLineEditor { get; set; }
 
         /// <summary>
         /// Wave3d Canvas clipboard for wave3d.

@@ -2,6 +2,7 @@ using System;
 using Torverex.Content.Model;
 using Torverex.Devices.Arrangement;
 using Sympholight.ShowDeviceTree;
+using Sympholight.ShowDeviceTree.DmxLibrary;
 using Sympholight.TestingTools;
 using Sympholight.Wave3D;
 using Sympholight.Wave3D.Controls;

@@ -1,6 +1,5 @@
 using Torverex.Devices.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration;
-using Torverex.Devices.Contracts.Internal.Configuration.EventArgs;
 using Sympholight.Editor;
 using Sympholight.Editor.AddressMapping;
 
@@ -65,7 +64,7 @@ namespace Sympholight.PropertyEditor.SystemModel.DataAccessors
             _systemModel.DeviceDisconnected += OnBusRoleConnectionChanged;
             // After a topology load the bus connection may differ from the one seen at
             // construction, so the value is rebuilt then.
-            _systemModel.Loaded += SystemModelLoaded;
+            _systemModel.UpdateEnded += SystemModelLoaded;
 
            
             _addressEditor = addressEditor;
@@ -96,7 +95,7 @@ namespace Sympholight.PropertyEditor.SystemModel.DataAccessors
             {
                 _systemModel.DeviceConnected -= OnBusRoleConnectionChanged;
                 _systemModel.DeviceDisconnected -= OnBusRoleConnectionChanged;
-                _systemModel.Loaded -= SystemModelLoaded;
+                _systemModel.UpdateEnded -= SystemModelLoaded;
 
                 base.Dispose(true);
             }
@@ -143,7 +142,7 @@ namespace Sympholight.PropertyEditor.SystemModel.DataAccessors
 
         #region Events Handler
 
-        private void SystemModelLoaded(object sender, LoadedTopologyObserverEventArgs e)
+        private void SystemModelLoaded(object sender, Torverex.Contracts.Internal.Common.ValueEventArgs<Torverex.Devices.Contracts.Internal.Configuration.Enums.UpdateCallerType> e)
         {
             // A fresh spec is built each time rather than mutating the old one, and null means
             // "not connected".

@@ -105,7 +105,7 @@ namespace Sympholight.PropertyEditor.SystemModel.DataAccessors
                     }
                     catch (Exception ex)
                     {
-                        Log4NetLogger.GetLogger(typeof(DmxPatchUniverseSizeDataAccessor)).Error("Error While Trying to change bus size", ex);
+                        Log4NetLogger.GetLogger(typeof(DmxUniverseLengthDataAccessor)).Error("Error While Trying to change bus size", ex);
                     }
                 }
             }

@@ -158,7 +158,7 @@ namespace Sympholight.PropertyEditor.SystemModel.DataAccessors
                 // recorded command.
                 if (_attributeAccessor is not null)
                 {
-                    _commandManager.RecordCommand(new Sympholight.Commands.Devices.ChangeAttributeCommand(value, _attributeAccessor));
+                    _commandManager.RecordCommand(new Sympholight.Commands.Devices.ChangeAttributeCommand(value, _attributeAccessor, null));
                 }
             }
         }

@@ -1,11 +1,11 @@
 using Sympholight.Commands;
 using SympholightCore.ShowManagement.Persistence.SystemModel;
-using SympholightCore.Topology;
+using Torverex.Devices.Contracts.Internal.Configuration;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Renbevel.Editor.Undo
+namespace Sympholight.Commands.Wires
 {
     /// <summary>
     /// Command to remove all busses from a given list that are unused.
@@ -13,13 +13,13 @@ namespace Renbevel.Editor.Undo
     public class RemoveUnusedBussesCommand : AbstractCommand
     {
         private readonly List<Guid> m_BusList;
-        private readonly SystemModel m_SystemModel;
+        private readonly ISystemModel m_SystemModel;
         private List<PersistentSystemModelBusConnection> m_SavedBusses;
 
         /// <summary>
         /// Constructor.
         /// </summary>
-        public RemoveUnusedBussesCommand(List<Bus> bussesToCheck, SystemModel systemModel, CommandManager.FocusDelegate focus) : base(focus) {
+        public RemoveUnusedBussesCommand(List<IBus> bussesToCheck, ISystemModel systemModel, CommandManager.FocusDelegate focus) : base(focus) {
             m_BusList = new List<Guid>();
             if (bussesToCheck != null) {
                 foreach (var bus in bussesToCheck) {
@@ -48,7 +48,7 @@ namespace Renbevel.Editor.Undo
                 if (unused) {
                     // Each bus is saved before Delete, so its persistent form is taken while it is
                     // still in the model.
-                    m_SavedBusses.AddRange( writer.SaveBusses(new List<Bus> {bus}));
+                    m_SavedBusses.AddRange( PersistentModelWriter.SaveBusses(new List<IBus> {bus}));
                     m_SystemModel.Delete(bus);
                 }
             }

@@ -106,6 +106,22 @@ namespace SympholightCore.Cooperation.Management
             DistributionProvider.OnENetMessageReceived(sender, message);
         }
 
+        /// <summary>
+        /// A partner stopped answering: it is no partner any more until the instances list takes
+        /// it in again.
+        /// </summary>
+        internal void PeerDied(Guid id)
+        {
+            bool removed;
+            lock (_lock)
+            {
+                removed = _partners.RemoveAll(p => p.HardwareId == id) > 0;
+            }
+
+            if (removed)
+                CooperationManagementChanged?.Invoke(this, new ListChangedEventArgs<Guid>(new List<Guid> { id }, null, ListAction.Remove));
+        }
+
         internal void Reset()
         {
             Guid[] removed;

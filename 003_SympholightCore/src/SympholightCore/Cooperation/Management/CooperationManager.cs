@@ -269,6 +269,11 @@ namespace SympholightCore.Cooperation.Management
         internal long Micros => HighResolutionCounter.MicrosValue - Core.StartTime;
 
         /// <summary>
+        /// The cooperation's common clock (the engine time, synchronized by the time master).
+        /// </summary>
+        internal long GlobalClockTime => Micros;
+
+        /// <summary>
         /// Distance of this instance to the time master in hops, sent in the device info;
         /// ushort.MaxValue while no master is known, 0 when this instance is the master.
         /// </summary>
@@ -339,6 +344,12 @@ namespace SympholightCore.Cooperation.Management
             RegisterCooperationTask(typeof(ENetSympholightKnownInstancesResponse), new List<CooperationTask> { CooperationTask.CooperationManagement });
             RegisterCooperationTask(typeof(ENetSympholightSyncRequest), timeSynchronizationTasks);
             RegisterCooperationTask(typeof(ENetSympholightSyncResponse), timeSynchronizationTasks);
+            // The messages of the data synchronization go to the store of their feature.
+            foreach (var type in new[] { typeof(ENetSympholightPushChange), typeof(ENetSympholightPushChangeResponse), typeof(ENetSympholightPublishDataSet), typeof(ENetSympholightPublishDataSetResponse),
+                typeof(ENetSympholightSuggestTime), typeof(ENetSympholightSuggestTimeResponse), typeof(ENetSympholightApplyAccept), typeof(ENetSympholightDeclareMaster), typeof(ENetSympholightDeclareMasterResponse),
+                typeof(ENetSympholightStartMaster), typeof(ENetSympholightIdentifyMasterRequest), typeof(ENetSympholightIdentifyMasterResponse), typeof(ENetSympholightUpdateRequest),
+                typeof(ENetSympholightUpdateResponse), typeof(ENetSympholightUpdateComplete) })
+                RegisterCooperationTask(type, new List<CooperationTask> { CooperationTask.DataSynchronization });
 
             // Subscriptions come after the sub-managers exist because the handlers forward
             // straight to them.
@@ -348,6 +359,13 @@ namespace SympholightCore.Cooperation.Management
             _configuration.ConfigurationChanged += OnConfigurationChanged;
             // The configured state at start; OnConfigurationChanged follows later changes.
             IsCooperationEnabled = _configuration.CooperationEnabled;
+
+            // The runtime properties marked as synchronized are the feature the data
+            // synchronization handles; its handler elects the master with the partners.
+            RegisterFeatureHandler(FeatureHandlerType.RuntimeProperty);
+            var runtimePropertyHandler = new DataSynchronization.Handler.RuntimePropertyDataSynchronizationHandler(this, FeatureHandlerType.RuntimeProperty, renderEngine.RuntimeContent);
+            DataSynchronization.RegisterStore(runtimePropertyHandler);
+            runtimePropertyHandler.Start();
 
             // Set last so that message handling and Dispose see initialization only once every
             // handler is attached.

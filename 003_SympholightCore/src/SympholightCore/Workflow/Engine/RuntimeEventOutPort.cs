@@ -6,7 +6,7 @@ namespace SympholightCore.Workflow.Engine
     /// <summary>
     /// Describes an event sending port, which may only be connected to <see cref="RuntimeEventInPort" />.
     /// </summary>
-    internal sealed class RuntimeEventOutPort : RuntimePort, IRuntimeEventPort
+    internal sealed class RuntimeEventOutPort : RuntimePort, IRuntimeEventPort, Torverex.Utils.IEngineStartable
     {
         /// <summary>
         /// Serializes concurrent Fire calls on this port so that one send over all connections
@@ -46,6 +46,11 @@ namespace SympholightCore.Workflow.Engine
         }
 
         bool IRuntimeEventPort.TriggerEvent()
+        {
+            return this.Trigger();
+        }
+
+        bool Torverex.Utils.IEngineStartable.TryStart()
         {
             return this.Trigger();
         }

@@ -40,6 +40,14 @@ namespace SympholightCore.Workflow.Model
         }
 
         /// <summary>
+        /// The template's key in the designer's template list.
+        /// </summary>
+        public Guid TemplateId
+        {
+            get { return templateBlock.TemplateId; }
+        }
+
+        /// <summary>
         /// The template's name, kept as the display name of its block.
         /// </summary>
         public string TabName

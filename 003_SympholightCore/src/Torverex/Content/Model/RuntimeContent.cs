@@ -230,6 +230,27 @@ namespace Torverex.Content.Model
         }
 
         /// <summary>
+        /// Removes one runtime object (e.g. a renderer's private copy of an effect) and destroys
+        /// it; an object of another content, or one already removed, is left as it is.
+        /// </summary>
+        public void Remove(RuntimeContentObject instance)
+        {
+            lock (_sync)
+            {
+                if (instance == null || !_instances.TryGetValue(instance.ID, out var known) || !ReferenceEquals(known, instance))
+                {
+                    return;
+                }
+
+                _instances.Remove(instance.ID);
+                _instanceOrder.Remove(instance);
+            }
+
+            instance.Destroy();
+            ContentChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, instance));
+        }
+
+        /// <summary>
         /// Removes all runtime objects; the registered factories stay.
         /// </summary>
         public void Clear()

@@ -50,6 +50,16 @@ namespace Torverex.Devices.Arrangement
 
         public event EventHandler<LayoutElementsChangedEventArgs> LayoutElementsScaled;
 
+        /// <summary>
+        /// Raised after <see cref="Resize"/> set the size of elements.
+        /// </summary>
+        public event EventHandler<LayoutElementsChangedEventArgs> LayoutElementsResized;
+
+        /// <summary>
+        /// Raised when the layout was removed from its model.
+        /// </summary>
+        public event EventHandler LayoutDeleted;
+
         public LayoutModel Model => model;
 
         public Guid ID => id;
@@ -101,6 +111,36 @@ namespace Torverex.Devices.Arrangement
         public LayoutElement GetElementByGuid(Guid elementId)
         {
             return deviceToIndex.TryGetValue(elementId, out var index) ? elements[index] : elements.FirstOrDefault(element => element.Id == elementId);
+        }
+
+        /// <summary>
+        /// The indices of the elements with the given IDs, in the order of the IDs; IDs of no
+        /// element are left out.
+        /// </summary>
+        public IList<int> FindIndices(IEnumerable<Guid> elementIds)
+        {
+            var indices = new List<int>();
+            foreach (var id in elementIds)
+            {
+                for (var i = 0; i < elements.Count; i++)
+                {
+                    if (elements[i].Id == id)
+                    {
+                        indices.Add(i);
+                        break;
+                    }
+                }
+            }
+
+            return indices;
+        }
+
+        /// <summary>
+        /// The elements with the given IDs, in the order of the IDs; IDs of no element are left out.
+        /// </summary>
+        public IList<LayoutElement> FindElements(IEnumerable<Guid> elementIds)
+        {
+            return FindIndices(elementIds).Select(i => elements[i]).ToList();
         }
 
         public LayoutGroup GetGroupByGuid(Guid groupId)
@@ -212,6 +252,81 @@ namespace Torverex.Devices.Arrangement
         }
 
         /// <summary>
+        /// Sets the size of each of the elements at <paramref name="items"/>.
+        /// </summary>
+        public void Resize(int[] items, double[] width, double[] height, double[] depth)
+        {
+            var scaled = new List<LayoutElement>(items.Length);
+            for (var i = 0; i < items.Length; i++)
+            {
+                var element = elements[items[i]];
+                element.Width = width[i];
+                element.Height = height[i];
+                element.Depth = depth[i];
+                scaled.Add(element);
+            }
+
+            LayoutElementsScaled?.Invoke(this, new LayoutElementsChangedEventArgs(scaled));
+            LayoutElementsResized?.Invoke(this, new LayoutElementsChangedEventArgs(scaled));
+            model?.OnLayoutChanged();
+        }
+
+        /// <summary>
+        /// Turns each of the elements at <paramref name="items"/> further by pan (about Z), tilt
+        /// (about Y) and roll (about X), and its position with it about the centre.
+        /// </summary>
+        public void RotateRelativeWithCenter(int[] items, double centerX, double centerY, double centerZ, double pan, double tilt, double roll)
+        {
+            var rotated = new List<LayoutElement>(items.Length);
+            foreach (var index in items)
+            {
+                var element = elements[index];
+                double x = element.PosX - centerX, y = element.PosY - centerY, z = element.PosZ - centerZ;
+                double y1 = y * Math.Cos(roll) - z * Math.Sin(roll);
+                double z1 = y * Math.Sin(roll) + z * Math.Cos(roll);
+                double x2 = x * Math.Cos(tilt) + z1 * Math.Sin(tilt);
+                double z2 = -x * Math.Sin(tilt) + z1 * Math.Cos(tilt);
+                double x3 = x2 * Math.Cos(pan) - y1 * Math.Sin(pan);
+                double y3 = x2 * Math.Sin(pan) + y1 * Math.Cos(pan);
+                element.PosX = centerX + x3;
+                element.PosY = centerY + y3;
+                element.PosZ = centerZ + z2;
+                element.RotZ += pan;
+                element.RotY += tilt;
+                element.RotX += roll;
+                rotated.Add(element);
+            }
+
+            LayoutElementsRotated?.Invoke(this, new LayoutElementsChangedEventArgs(rotated));
+            LayoutElementsMoved?.Invoke(this, new LayoutElementsChangedEventArgs(rotated));
+            model?.OnLayoutChanged();
+        }
+
+        internal void OnDeleted()
+        {
+            LayoutDeleted?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Moves each of the elements at <paramref name="items"/> to its position.
+        /// </summary>
+        public void MoveAbs(int[] items, double[] posX, double[] posY, double[] posZ)
+        {
+            var moved = new List<LayoutElement>(items.Length);
+            for (var i = 0; i < items.Length; i++)
+            {
+                var element = elements[items[i]];
+                element.PosX = posX[i];
+                element.PosY = posY[i];
+                element.PosZ = posZ[i];
+                moved.Add(element);
+            }
+
+            LayoutElementsMoved?.Invoke(this, new LayoutElementsChangedEventArgs(moved));
+            model?.OnLayoutChanged();
+        }
+
+        /// <summary>
         /// Adds the groups that are not on the layout yet. With <paramref name="fillWildcardGroups"/>
         /// set, a wildcard group gets every element with functions of its class.
         /// </summary>
@@ -283,6 +398,47 @@ namespace Torverex.Devices.Arrangement
             }
 
             return left > right ? new Rect2D() : new Rect2D(left, bottom, right - left, top - bottom);
+        }
+
+        /// <summary>
+        /// The rectangle around the elements at <paramref name="items"/> as seen in a frame turned
+        /// by <paramref name="angle"/> (radians, about Z): its width and height are measured along
+        /// the turned axes, and it is placed around its centre in layout coordinates. Without
+        /// elements the rectangle is empty at the origin.
+        /// </summary>
+        public Rect2D GetRectangleArea2DRotationFree(IEnumerable<int> items, double angle)
+        {
+            var indices = items.Where(i => i >= 0 && i < elements.Count).ToList();
+            if (indices.Count == 0)
+                return new Rect2D();
+
+            var box = GetFullBoundingBox2D(indices);
+            double cx = box.Left + box.Width / 2, cy = box.Bottom + box.Height / 2;
+            double cosA = Math.Cos(angle), sinA = Math.Sin(angle);
+            double left = double.MaxValue, bottom = double.MaxValue, right = double.MinValue, top = double.MinValue;
+            foreach (var index in indices)
+            {
+                var element = elements[index];
+                var descriptor = (element as LayoutItem)?.Device.Type?.LayoutDescriptor;
+                double halfX = descriptor == null ? 0 : descriptor.DeviceSizeX * element.ScaleX / 2;
+                double halfY = descriptor == null ? 0 : descriptor.DeviceSizeY * element.ScaleY / 2;
+                double dx = element.PosX - cx, dy = element.PosY - cy;
+                double px = dx * cosA + dy * sinA;
+                double py = -dx * sinA + dy * cosA;
+                double cos = Math.Abs(Math.Cos(element.RotZ - angle)), sin = Math.Abs(Math.Sin(element.RotZ - angle));
+                double extentX = cos * halfX + sin * halfY;
+                double extentY = sin * halfX + cos * halfY;
+                left = Math.Min(left, px - extentX);
+                right = Math.Max(right, px + extentX);
+                bottom = Math.Min(bottom, py - extentY);
+                top = Math.Max(top, py + extentY);
+            }
+
+            double mx = (left + right) / 2, my = (bottom + top) / 2;
+            double width = right - left, height = top - bottom;
+            double centerX = cx + mx * cosA - my * sinA;
+            double centerY = cy + mx * sinA + my * cosA;
+            return new Rect2D(centerX - width / 2, centerY - height / 2, width, height);
         }
 
         /// <summary>

@@ -8,6 +8,14 @@ namespace Torverex.Devices.Arrangement
     /// </summary>
     public abstract class LayoutElement
     {
+        /// <summary>
+        /// The smallest and largest size an element can be given (as the layout's resize handles
+        /// allow).
+        /// </summary>
+        public const double MinSize = 0.01;
+
+        public const double MaxSize = 1000;
+
         private readonly Layout layout;
         private readonly Guid id;
 
@@ -48,6 +56,15 @@ namespace Torverex.Devices.Arrangement
         public double ScaleY { get; set; }
 
         public double ScaleZ { get; set; }
+
+        /// <summary>
+        /// The element's size along X, Y and Z; a fixture's size is its scale.
+        /// </summary>
+        public virtual double Width { get => ScaleX; set => ScaleX = value; }
+
+        public virtual double Height { get => ScaleY; set => ScaleY = value; }
+
+        public virtual double Depth { get => ScaleZ; set => ScaleZ = value; }
 
         public bool IsVisible { get; set; }
 

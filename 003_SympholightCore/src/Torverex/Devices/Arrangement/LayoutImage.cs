@@ -45,8 +45,8 @@ namespace Torverex.Devices.Arrangement
             }
         }
 
-        public double Width { get; set; }
+        public override double Width { get; set; }
 
-        public double Height { get; set; }
+        public override double Height { get; set; }
     }
 }

@@ -29,11 +29,11 @@ namespace Torverex.Devices.Arrangement
 
         public string Comment { get; set; }
 
-        public double Width { get; set; }
+        public override double Width { get; set; }
 
-        public double Height { get; set; }
+        public override double Height { get; set; }
 
-        public double Depth { get; set; }
+        public override double Depth { get; set; }
 
         public double FontSize { get; set; }
 

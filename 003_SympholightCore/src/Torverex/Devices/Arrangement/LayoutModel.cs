@@ -91,6 +91,7 @@ namespace Torverex.Devices.Arrangement
             if (layout.Groups.Count > 0)
                 LayoutGroupsListChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, layout.Groups.ToList()));
 
+            layout.OnDeleted();
             IsDirty = true;
             return true;
         }

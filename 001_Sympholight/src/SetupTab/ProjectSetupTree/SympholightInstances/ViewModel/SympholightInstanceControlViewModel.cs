@@ -137,7 +137,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel  
             this.DeviceManager.SympholightInstancesChanged += this.OnSympholightInstancesChanged;
             // The uploader gets the same lookup dictionary and fills the list. It must exist
             // before the reload below, which gives the initial contents.
-            runningSympholightsUploader   = new RunningSympholightsUploader(
+            runningSympholightsUploader   = new Helper.RunningSympholightsUpdater(
                                                     this,
                                                     this.DeviceManager,
                                                     this.RemoteInstanceManager,
@@ -146,7 +146,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel  
             // is not already sharing a licence can be picked.
             shareLicenseCmd               = new RelayCommand(ShowShareLicenseDlg, CanShare);
 
-            this.runningSympholightsUploader.ReloadRunningSympholights();
+            this.runningSympholightsUploader.UpdateRunningSympholightsList();
         }
 
         #region public functions
@@ -222,7 +222,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel  
 
         #region private functions
 
-        private readonly RunningSympholightsUploader runningSympholightsUploader;
+        private readonly Helper.RunningSympholightsUpdater runningSympholightsUploader;
 
         private void OnSympholightInstancesChanged(object sender, EventArgs e) {
             // When already on the UI thread the reload runs synchronously. Otherwise it is queued
@@ -235,7 +235,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel  
         }
 
         private void Action_OnSympholightInstancesChanged(EventArgs param) {
-            this.runningSympholightsUploader.ReloadRunningSympholights();
+            this.runningSympholightsUploader.UpdateRunningSympholightsList();
         }
 
         private void EnableIdentification(bool identify) {

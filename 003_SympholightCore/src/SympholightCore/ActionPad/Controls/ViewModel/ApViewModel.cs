@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Torverex.Content.MediaLibrary;
+using Torverex.Contracts.Content;
 using Torverex.Content.Model;
 using Torverex.Content.ActionPad.Controls.ContentModel;
 using Torverex.Content.ActionPad.Controls.Data;
@@ -25,6 +26,8 @@ namespace Torverex.Content.ActionPad.Controls.ViewModel
 		private readonly MediaManager _mediaManager;
 
 		private string _json;
+
+		private bool _silentUpdate;
 
 		#endregion
 		#region Constructors
@@ -116,10 +119,10 @@ namespace Torverex.Content.ActionPad.Controls.ViewModel
 			// Tabs take no position, size, z-order or visibility from the JSON.
 			if (Spec.Type != ApTab.Type)
 			{
-				Spec.SetPropertyValue(ApRect.PropertyLeftTopPosition, rectData.LeftTopPosition);
-				Spec.SetPropertyValue(ApRect.PropertyWidthHeightSize, rectData.WidthHeightSize);
+				Spec.SetPropertyValue(ApRect.PropertyPosition, rectData.LeftTopPosition);
+				Spec.SetPropertyValue(ApRect.PropertySize, rectData.WidthHeightSize);
 				Spec.SetPropertyValue(ApRect.PropertyZIndex, rectData.ZIndex);
-				Spec.SetPropertyValue(ApRect.PropertyIsVisible, rectData.IsVisible);
+				Spec.SetPropertyValue(ApRect.PropertyVisible, rectData.IsVisible);
 			}
 		}
 
@@ -132,9 +135,9 @@ namespace Torverex.Content.ActionPad.Controls.ViewModel
 		{
 			// Silent update so a change coming from the property editor is not raised back as a
 			// change.
-			Spec.Owner.BeginSilentUpdate();
+			_silentUpdate = true;
 			Spec.GetProperty(args.Descriptor).Value = args.Value;
-			Spec.Owner.EndSilentUpdate();
+			_silentUpdate = false;
 		}
 
 		public virtual void OnApPropertyAttributeUpdated(object sender, ApPropertyAttributeUpdatedEventArgs args)
@@ -161,7 +164,7 @@ namespace Torverex.Content.ActionPad.Controls.ViewModel
 		{
 			// The owner raises changes for all its objects; only changes to this spec are passed
 			// on.
-			if (designTimePropertyEventArgs.Property.OwnerObject == Spec)
+			if (!_silentUpdate && designTimePropertyEventArgs.Property.OwnerObject == Spec)
 			{
 				OnPropertyChanged(designTimePropertyEventArgs.Property);
 			}
@@ -222,7 +225,7 @@ namespace Torverex.Content.ActionPad.Controls.ViewModel
 		/// </summary>
 		private MediaLibraryImageItem MediaLibraryItemFromID(Guid reference)
 		{
-			return MediaManager.GetMediaItems().FirstOrDefault(mediaLibraryItem => mediaLibraryItem.ID == reference);
+			return MediaManager.GetMediaItems().FirstOrDefault(mediaLibraryItem => mediaLibraryItem.Id == reference) as MediaLibraryImageItem;
 		}
 
 		/// <summary>
@@ -232,13 +235,13 @@ namespace Torverex.Content.ActionPad.Controls.ViewModel
 		private MediaLibraryImageItem ImportImageToMediaLibrary(string reference)
 		{
 			MediaLibraryImageItem mediaLibraryItem =
-					MediaManager.GetMediaItems().FirstOrDefault(item => item.TranscodedFilePath == reference);
+					MediaManager.GetMediaItems().FirstOrDefault(item => item.TranscodedFilePath == reference) as MediaLibraryImageItem;
 
 			if (mediaLibraryItem == null)
 			{
 				var iamgeFolder =
 					MediaManager.Library.Elements.FirstOrDefault(
-						item => item.ItemType == MediaSpecType.Folder && item.Category == MediaCategoryType.Images);
+						item => item.ItemType == MediaTopologyType.Node && item.Category == MediaFileType.Image);
 				// Without an images folder nothing is imported and null is returned.
 				if (iamgeFolder != null)
 				{
@@ -248,7 +251,7 @@ namespace Torverex.Content.ActionPad.Controls.ViewModel
 					{
 						imageName = @"temp";
 					}
-					mediaLibraryItem = MediaManager.Add(this, imageName, reference, iamgeFolder.ID, MediaSpecType.Image, MediaCategoryType.Images) as
+					mediaLibraryItem = MediaManager.Add(this, imageName, reference, iamgeFolder.Id, MediaTopologyType.Image, MediaFileType.Image) as
 						MediaLibraryImageItem;
 				}
 			}

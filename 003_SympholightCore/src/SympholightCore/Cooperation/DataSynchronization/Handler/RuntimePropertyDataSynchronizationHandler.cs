@@ -38,6 +38,39 @@ namespace SympholightCore.Cooperation.DataSynchronization.Handler
         {
             this.cooperationManager = cooperationManager;
             this.contentEngine = contentEngine;
+            this.RegisterFeature(new PersistentRuntimePropertyChangedSynchronizationCommandHandler(contentEngine));
+            this.contentEngine.PropertyChanged += this.OnRuntimePropertyChanged;
+        }
+
+        /// <inheritdoc />
+        public override void Dispose()
+        {
+            this.contentEngine.PropertyChanged -= this.OnRuntimePropertyChanged;
+            base.Dispose();
+        }
+
+        /// <summary>
+        /// A synchronized property of this instance took a new value: the change goes to the
+        /// other instances. Values the synchronization itself sets (under the handler's lock on
+        /// this thread) are not sent back.
+        /// </summary>
+        private void OnRuntimePropertyChanged(object sender, Torverex.Contracts.Internal.Common.ValueEventArgs<RuntimeProperty> e)
+        {
+            var property = e.Value;
+            if (System.Threading.Monitor.IsEntered(this.SyncRoot) || !property.Description.HasAttribute(ContentObjectPropertySynchronizedAttribute.AttributeID))
+            {
+                return;
+            }
+
+            this.PublishChange(new PersistentRuntimePropertyChangedSynchronizationCommand()
+            {
+                NewValue = property.GetTextValue(),
+                Publisher = this.cooperationManager.InstanceUid,
+                Version = 0,
+                Timestamp = (ulong)this.cooperationManager.Core.Position,
+                RuntimeObjectGuid = property.OwnerObject.ID,
+                RuntimePropertyIdentifier = property.Description.Identifier
+            });
         }
 
         /// <summary>

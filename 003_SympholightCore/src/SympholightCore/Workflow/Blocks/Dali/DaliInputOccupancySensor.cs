@@ -19,8 +19,8 @@ namespace SympholightCore.Workflow.Blocks.Dali
     internal sealed class DaliInputOccupancySensor : DaliInput
     {
         #region Fields
-        private readonly RuntimeEventPort m_occupancyTrigger;
-        private readonly RuntimeEventPort m_timeoutTrigger;
+        private readonly RuntimeEventOutPort m_occupancyTrigger;
+        private readonly RuntimeEventOutPort m_timeoutTrigger;
         private readonly Timer m_timer;
         private bool m_retriggerable;
         /// <summary>
@@ -66,7 +66,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
         protected override void OnStdEventReceived(DaliStdInputSignalEventArgs e)
         {
             // Standard inputs of other instance types are not occupancy sensors.
-            if (e.InstanceType != StdInputDeviceInstanceType.Type3) // Only interested in sensors
+            if (e.InstanceType != (byte)DaliInputInstanceType.OccupancySensor) // Only interested in sensors
             {
                 return;
             }
@@ -94,14 +94,14 @@ namespace SympholightCore.Workflow.Blocks.Dali
                 // consistent value.
                 PropertyChanged(() =>
                 {
-                    m_retriggerable = ((RuntimeBoolProperty)property).Value;
+                    m_retriggerable = ((RuntimeBlockProperty<bool>)property).Value;
                 });
             }
             else if (ReferenceEquals(property.Descriptor, DaliInputOccupancySensorBlock.DaliInputOccupancySensorTimeout))
             {
                 PropertyChanged(() =>
                 {
-                    m_currentTimeout = ((RuntimeDoubleProperty)property).Value;
+                    m_currentTimeout = ((RuntimeBlockProperty<double>)property).Value;
                     // The property is in seconds but the timer takes milliseconds; for example 30
                     // s gives an interval of 30000 ms.
                     m_timer.Interval = m_currentTimeout * 1000d;
@@ -128,7 +128,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
             if (!accessedReTriggerable)
             {
                 // If not retriggerable just signal the occupancy and ...
-                m_occupancyTrigger.RecordValue();
+                m_occupancyTrigger.Trigger();
             }
             else
             {
@@ -137,7 +137,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
                 {
                     // First detection in retriggerable mode: fire occupancy, start the timeout and
                     // set the state output to true.
-                    m_occupancyTrigger.RecordValue();
+                    m_occupancyTrigger.Trigger();
                     m_timer.Start();
                     var daliState = GetPort<bool, bool>(DaliInputOccupancySensorBlock.PortDaliState);
                     daliState?.SetValueFromOwner(this, true);
@@ -159,7 +159,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
         /// </summary>
         private void OnTimerElapsed(object sender, ElapsedEventArgs e)
         {
-            m_timeoutTrigger.RecordValue();
+            m_timeoutTrigger.Trigger();
             var daliState = GetPort<bool, bool>(DaliInputOccupancySensorBlock.PortDaliState);
             daliState?.SetValueFromOwner(this, false);
         }
@@ -171,6 +171,8 @@ namespace SympholightCore.Workflow.Blocks.Dali
             WorkflowScheduleModes scheduleMode, Guid instanceId, Guid? deviceId)
             : base(owner, initializeDelegate, DaliInputOccupancySensorBlock.RealBlockType, blockId, deviceManager, daliManager, metaDataDescriptor, scheduleMode, instanceId, deviceId)
         {
+            m_occupancyTrigger = (RuntimeEventOutPort)GetPort(DaliInputOccupancySensorBlock.PortOccupancy);
+            m_timeoutTrigger = (RuntimeEventOutPort)GetPort(DaliInputOccupancySensorBlock.PortTimeout);
             // With AutoReset false the timer fires once per start, which gives one timeout per
             // occupancy period.
             m_timer = new Timer(m_currentTimeout * 1000.0) { AutoReset = false };

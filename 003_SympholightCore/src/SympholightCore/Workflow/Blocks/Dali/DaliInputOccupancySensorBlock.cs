@@ -16,6 +16,16 @@ namespace SympholightCore.Workflow.Blocks.Dali
         /// DALI state port.
         /// </summary>
         internal static readonly BoolPortDescriptor PortDaliState = new BoolPortDescriptor("DALIState", "DALIState", PortDirection.Out, AllowedPortModes.Active);
+
+        /// <summary>
+        /// Fires when the sensor signals occupancy.
+        /// </summary>
+        internal static readonly EventOutPortDescriptor PortOccupancy = new EventOutPortDescriptor("DALIOccupancy", "DALIOccupancy");
+
+        /// <summary>
+        /// Fires when the timeout after the last occupancy has run out (retriggerable mode).
+        /// </summary>
+        internal static readonly EventOutPortDescriptor PortTimeout = new EventOutPortDescriptor("DALITimeout", "DALITimeout");
         #endregion
 
         #region Workflow properties
@@ -29,7 +39,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
         /// <summary>
         /// Default timeout in seconds, matching the initial field value in the runtime block.
         /// </summary>
-        internal static readonly BlockPropertyDescriptor DaliInputOccupancySensorTimeout = new DoublePropertyDescriptor("DALIInputOccupancySensorTimeout", "DALIInputOccupancySensorTimeout",
+        internal static readonly BlockPropertyDescriptor DaliInputOccupancySensorTimeout = new DoubleBlockPropertyDescriptor("DALIInputOccupancySensorTimeout", "DALIInputOccupancySensorTimeout",
             DaliDevicesInfo.DaliSensorTimer * 0.001, WorkflowPropertyAccess.DesignTimeRuntimeReadable, PackManager.GetStringToken("DALIInputOccupancySensorTimeout"),
             PackManager.GetStringToken("DALIInputOccupancySensorTimeoutDescription"));
 
@@ -39,7 +49,9 @@ namespace SympholightCore.Workflow.Blocks.Dali
         /// <summary>
         /// Notes that the DALI occupancy has been signaled.
         /// </summary>
-        internal static readonly IBlockType RealBlockType = new BlockTypeModel();
+        internal static readonly IBlockType RealBlockType = new BlockType("DaliOccupancySensor", "DaliOccupancySensor", false,
+            new IPortDescriptor[] { PortDaliState, PortOccupancy, PortTimeout },
+            new[] { DaliInputOccupancySensorRetriggerable, DaliInputOccupancySensorTimeout });
         #endregion
     }
 }

@@ -10,19 +10,20 @@ using SympholightCore.Workflow.Model.Descriptors;
 using SympholightCore.Workflow.Model.DataTypes;
 using Torverex.Contracts.Internal.ShowManagement.Persistence;
 using Torverex.Utils;
+using A;
 
 namespace SympholightCore.Workflow.Blocks.SendMail
 {
     internal sealed partial class SendMailRuntimeBlock : LongExecutingRuntimeBlock
     {
-        private readonly EnumBlockProperty<SendMailEncryption> emailSendSecurityTypeProp;
-        private readonly NumberBlockProperty smtpServerPortProp;
-        private readonly BlockProperty<string> smtpServerProp;
-        private readonly BlockProperty<string> recipientsProp;
-        private readonly BlockProperty<string> emailIconPathProp;
-        private readonly BlockProperty<string> replyToEmailProp;
-        private readonly BlockProperty<string> userNameProp;
-        private readonly PasswordBlockProperty passwordProp;
+        private readonly RuntimeBlockProperty<SendMailEncryption> emailSendSecurityTypeProp;
+        private readonly RuntimeBlockProperty<long> smtpServerPortProp;
+        private readonly RuntimeBlockProperty<string> smtpServerProp;
+        private readonly RuntimeBlockProperty<string> recipientsProp;
+        private readonly RuntimeBlockProperty<string> emailIconPathProp;
+        private readonly RuntimeBlockProperty<string> replyToEmailProp;
+        private readonly RuntimeBlockProperty<string> userNameProp;
+        private readonly RuntimeBlockProperty<string> passwordProp;
         private int _isSending;
         private SmtpClient smtpClient;
         private bool invalidSmtpInfo;
@@ -71,7 +72,7 @@ namespace SympholightCore.Workflow.Blocks.SendMail
             }
             else
             {
-                BlockProperty<string> subjectProp = (BlockProperty<string>)this.GetProperty(SendMail.SubjectProperty.PropertyDescriptor);
+                RuntimeBlockProperty<string> subjectProp = (RuntimeBlockProperty<string>)this.GetProperty(SendMail.SubjectProperty.PropertyDescriptor);
                 subject = subjectProp.Value;
             }
     
@@ -95,7 +96,7 @@ namespace SympholightCore.Workflow.Blocks.SendMail
             }
             else
             {
-                BlockProperty<string> messageBodyProp = (BlockProperty<string>)this.GetProperty(SendMail.MessageProperty.PropertyDescriptor);
+                RuntimeBlockProperty<string> messageBodyProp = (RuntimeBlockProperty<string>)this.GetProperty(SendMail.MessageProperty.PropertyDescriptor);
                 messageBody = messageBodyProp.Value;
             }
 

@@ -26,5 +26,11 @@ namespace Torverex.Base.Data.Arrangement
         public double SizeY { get; }
 
         public double SizeZ { get; }
+
+        public double CenterX => Left + SizeX / 2;
+
+        public double CenterY => Bottom + SizeY / 2;
+
+        public double CenterZ => Back + SizeZ / 2;
     }
 }

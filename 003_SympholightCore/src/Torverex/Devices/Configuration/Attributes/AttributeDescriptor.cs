@@ -18,6 +18,12 @@ namespace Torverex.Devices.Configuration.Attributes
 
         public string Identifier { get; }
 
+        /// <summary>
+        /// The table of display texts is not part of this source tree, so the text is the identifier
+        /// (as <see cref="Contracts.Internal.Configuration.LocalizationStrings"/>).
+        /// </summary>
+        public string Description => Identifier;
+
         public Type ValueType { get; }
 
         public object DefaultValue { get; }

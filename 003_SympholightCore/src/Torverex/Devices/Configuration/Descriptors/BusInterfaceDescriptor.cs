@@ -25,6 +25,11 @@ namespace Torverex.Devices.Configuration.Descriptors
 
         public string Name { get; }
 
+        /// <summary>
+        /// The table of display texts is not part of this source tree, so the text is the name.
+        /// </summary>
+        public string Description => Name;
+
         public BusInterfaceType Type { get; }
 
         IBusInterfaceType IBusInterfaceDescriptor.Type => Type;

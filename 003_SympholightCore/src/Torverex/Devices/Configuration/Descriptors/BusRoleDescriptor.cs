@@ -7,13 +7,16 @@ namespace Torverex.Devices.Configuration.Descriptors
     /// </summary>
     public sealed class BusRoleDescriptor : IBusRoleDescriptor
     {
-        public BusRoleDescriptor(string name, BusInterfaceType interfaceType = null)
+        public BusRoleDescriptor(string name, BusInterfaceType interfaceType = null, int cardinality = int.MaxValue)
         {
             Name = name;
+            Cardinality = cardinality;
             InterfaceType = interfaceType;
         }
 
         public string Name { get; }
+
+        public int Cardinality { get; }
 
         /// <summary>
         /// The kind of bus interface that takes the role (null where none is named).

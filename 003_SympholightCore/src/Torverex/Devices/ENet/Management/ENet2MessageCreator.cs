@@ -124,5 +124,52 @@ namespace Torverex.Devices.ENet.Management
 
 		public static ENetSympholightKnownInstancesResponse CreateENetSympholightKnownInstancesResponse(System.Guid sessionIdentifier, System.Guid instanceId, System.Guid[] instances)
 			=> new ENetSympholightKnownInstancesResponse { SessionIdentifier = sessionIdentifier, InstanceId = instanceId, Instances = instances };
+			// The cooperation's data synchronization: sender (the session), addressed instance (empty for all), transaction, ..., feature handler type.
+		public static ENetSympholightPushChange CreateENetSympholightPushChange(System.Guid sender, System.Guid target, uint transactionNumber, uint revision, int checksum, byte[] data, ushort featureHandlerType)
+			=> new ENetSympholightPushChange { SenderInstanceId = sender, InstanceId = target, TransactionNumber = transactionNumber, Revision = revision, Checksum = checksum, Data = data, FeatureHandlerType = featureHandlerType };
+
+		public static ENetSympholightPushChangeResponse CreateENetSympholightPushChangeResponse(System.Guid sender, System.Guid target, uint transactionNumber, CooperationResponseStatus status, PushChangeResponseErrorCode errorCode, ushort featureHandlerType)
+			=> new ENetSympholightPushChangeResponse { SenderInstanceId = sender, InstanceId = target, TransactionNumber = transactionNumber, ResponseStatus = status, ErrorCode = errorCode, FeatureHandlerType = featureHandlerType };
+
+		public static ENetSympholightPublishDataSet CreateENetSympholightPublishDataSet(System.Guid sender, System.Guid target, uint transactionNumber, byte[] dataSet, int checksum, uint revision, ulong applyTime, ulong publishTime, ushort featureHandlerType)
+			=> new ENetSympholightPublishDataSet { SenderInstanceId = sender, InstanceId = target, TransactionNumber = transactionNumber, DataSet = dataSet, Checksum = checksum, Revision = revision, ApplyTime = applyTime, PublishTime = publishTime, FeatureHandlerType = featureHandlerType };
+
+		public static ENetSympholightPublishDataSetResponse CreateENetSympholightPublishDataSetResponse(System.Guid sender, System.Guid target, uint transactionNumber, CooperationResponseStatus status, PublishDataSetResponseErrorCode errorCode, long offset, ushort featureHandlerType)
+			=> new ENetSympholightPublishDataSetResponse { SenderInstanceId = sender, InstanceId = target, TransactionNumber = transactionNumber, ResponseStatus = status, ErrorCode = errorCode, Offset = offset, FeatureHandlerType = featureHandlerType };
+
+		public static ENetSympholightSuggestTime CreateENetSympholightSuggestTime(System.Guid sender, System.Guid target, uint transactionNumber, uint revision, ulong applyTime, ushort featureHandlerType)
+			=> new ENetSympholightSuggestTime { SenderInstanceId = sender, InstanceId = target, TransactionNumber = transactionNumber, Revision = revision, ApplyTime = applyTime, FeatureHandlerType = featureHandlerType };
+
+		public static ENetSympholightSuggestTimeResponse CreateENetSympholightSuggestTimeResponse(System.Guid sender, System.Guid target, uint transactionNumber, uint revision, CooperationResponseStatus status, SuggestTimeResponseErrorCode errorCode, long offset, ushort featureHandlerType)
+			=> new ENetSympholightSuggestTimeResponse { SenderInstanceId = sender, InstanceId = target, TransactionNumber = transactionNumber, Revision = revision, ResponseStatus = status, ErrorCode = errorCode, Offset = offset, FeatureHandlerType = featureHandlerType };
+
+		public static ENetSympholightApplyAccept CreateENetSympholightApplyAccept(System.Guid sender, System.Guid target, uint transactionNumber, uint revision, ulong applyTime, ushort featureHandlerType)
+			=> new ENetSympholightApplyAccept { SenderInstanceId = sender, InstanceId = target, TransactionNumber = transactionNumber, Revision = revision, ApplyTime = applyTime, FeatureHandlerType = featureHandlerType };
+
+		public static ENetSympholightDeclareMaster CreateENetSympholightDeclareMaster(System.Guid sender, System.Guid target, uint transactionNumber, uint revision, uint priority, int performanceIndicator, ushort featureHandlerType)
+			=> new ENetSympholightDeclareMaster { SenderInstanceId = sender, InstanceId = target, TransactionNumber = transactionNumber, Revision = revision, Priority = priority, PerformanceIndicator = performanceIndicator, FeatureHandlerType = featureHandlerType };
+
+		public static ENetSympholightDeclareMasterResponse CreateENetSympholightDeclareMasterResponse(System.Guid sender, System.Guid target, uint transactionNumber, CooperationResponseStatus status, DeclareMasterResponseErrorCode errorCode, ushort featureHandlerType)
+			=> new ENetSympholightDeclareMasterResponse { SenderInstanceId = sender, InstanceId = target, TransactionNumber = transactionNumber, ResponseStatus = status, ErrorCode = errorCode, FeatureHandlerType = featureHandlerType };
+
+		public static ENetSympholightStartMaster CreateENetSympholightStartMaster(System.Guid sender, System.Guid target, uint transactionNumber, uint revision, ushort featureHandlerType)
+			=> new ENetSympholightStartMaster { SenderInstanceId = sender, InstanceId = target, TransactionNumber = transactionNumber, Revision = revision, FeatureHandlerType = featureHandlerType };
+
+		public static ENetSympholightIdentifyMasterResponse CreateENetSympholightIdentifyMasterResponse(System.Guid sender, System.Guid target, uint transactionNumber, ushort featureHandlerType)
+			=> new ENetSympholightIdentifyMasterResponse { SenderInstanceId = sender, InstanceId = target, TransactionNumber = transactionNumber, FeatureHandlerType = featureHandlerType };
+
+		public static ENetSympholightUpdateRequest CreateENetSympholightUpdateRequest(System.Guid sender, System.Guid target, uint transactionNumber, int revision, int packetId, ushort featureHandlerType)
+			=> new ENetSympholightUpdateRequest { SenderInstanceId = sender, InstanceId = target, TransactionNumber = transactionNumber, Revision = revision, PacketId = packetId, FeatureHandlerType = featureHandlerType };
+
+		public static ENetSympholightUpdateResponse CreateENetSympholightUpdateResponse(System.Guid sender, System.Guid target, uint transactionNumber, int revision, uint packetId, uint packetCount, int checksum, byte[] data,
+			ushort featureHandlerType, uint packetLength, uint totalLength)
+			=> new ENetSympholightUpdateResponse
+			{
+				SenderInstanceId = sender, InstanceId = target, TransactionNumber = transactionNumber, Revision = revision, PacketId = packetId, PacketCount = packetCount, Checksum = checksum, Data = data,
+				FeatureHandlerType = featureHandlerType, PacketLength = packetLength, TotalLength = totalLength
+			};
+
+		public static ENetSympholightUpdateComplete CreateENetSympholightUpdateComplete(System.Guid sender, System.Guid target, uint transactionNumber, int revision, ushort featureHandlerType)
+			=> new ENetSympholightUpdateComplete { SenderInstanceId = sender, InstanceId = target, TransactionNumber = transactionNumber, Revision = revision, FeatureHandlerType = featureHandlerType };
 	}
 }

@@ -29,6 +29,11 @@ namespace Torverex.Devices.ENet.Management
 		public bool Available => IsOnline && !IsDisposed;
 
 		/// <summary>
+		/// Sends a message to the device without waiting for its answer.
+		/// </summary>
+		public void SendMessage(IENet2Message message) => SendMessage(message, null);
+
+		/// <summary>
 		/// Sends a message to the device; responseHandler, when given, receives the device's next
 		/// message.
 		/// </summary>

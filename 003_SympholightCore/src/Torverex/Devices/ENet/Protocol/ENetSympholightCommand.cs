@@ -43,6 +43,21 @@ namespace Torverex.Devices.ENet.Protocol
 				case MessageLayer2Sympholight.SympholightSyncResponse: return new ENetSympholightSyncResponse();
 				case MessageLayer2Sympholight.SympholightKnownInstancesRequest: return new ENetSympholightKnownInstancesRequest();
 				case MessageLayer2Sympholight.SympholightKnownInstancesResponse: return new ENetSympholightKnownInstancesResponse();
+				case MessageLayer2Sympholight.SympholightPushChange: return new ENetSympholightPushChange();
+				case MessageLayer2Sympholight.SympholightPushChangeResponse: return new ENetSympholightPushChangeResponse();
+				case MessageLayer2Sympholight.SympholightPublishDataSet: return new ENetSympholightPublishDataSet();
+				case MessageLayer2Sympholight.SympholightPublishDataSetResponse: return new ENetSympholightPublishDataSetResponse();
+				case MessageLayer2Sympholight.SympholightSuggestTime: return new ENetSympholightSuggestTime();
+				case MessageLayer2Sympholight.SympholightSuggestTimeResponse: return new ENetSympholightSuggestTimeResponse();
+				case MessageLayer2Sympholight.SympholightApplyAccept: return new ENetSympholightApplyAccept();
+				case MessageLayer2Sympholight.SympholightDeclareMaster: return new ENetSympholightDeclareMaster();
+				case MessageLayer2Sympholight.SympholightDeclareMasterResponse: return new ENetSympholightDeclareMasterResponse();
+				case MessageLayer2Sympholight.SympholightStartMaster: return new ENetSympholightStartMaster();
+				case MessageLayer2Sympholight.SympholightIdentifyMasterRequest: return new ENetSympholightIdentifyMasterRequest();
+				case MessageLayer2Sympholight.SympholightIdentifyMasterResponse: return new ENetSympholightIdentifyMasterResponse();
+				case MessageLayer2Sympholight.SympholightUpdateRequest: return new ENetSympholightUpdateRequest();
+				case MessageLayer2Sympholight.SympholightUpdateResponse: return new ENetSympholightUpdateResponse();
+				case MessageLayer2Sympholight.SympholightUpdateComplete: return new ENetSympholightUpdateComplete();
 				default: return null;
 			}
 		}

@@ -26,6 +26,22 @@ namespace Torverex.Devices.ENet.Protocol
 		SympholightSyncRequest = 17,
 		SympholightSyncResponse = 18,
 		SympholightKnownInstancesRequest = 19,
-		SympholightKnownInstancesResponse = 20
+		SympholightKnownInstancesResponse = 20,
+		// the messages of the cooperation's data synchronization (numbers of this program)
+		SympholightPushChange = 21,
+		SympholightPushChangeResponse = 22,
+		SympholightPublishDataSet = 23,
+		SympholightPublishDataSetResponse = 24,
+		SympholightSuggestTime = 25,
+		SympholightSuggestTimeResponse = 26,
+		SympholightApplyAccept = 27,
+		SympholightDeclareMaster = 28,
+		SympholightDeclareMasterResponse = 29,
+		SympholightStartMaster = 30,
+		SympholightIdentifyMasterRequest = 31,
+		SympholightIdentifyMasterResponse = 32,
+		SympholightUpdateRequest = 33,
+		SympholightUpdateResponse = 34,
+		SympholightUpdateComplete = 35
 	}
 }

@@ -8,6 +8,13 @@ namespace Torverex.Devices.Interfaces.Dali
 	public static class DaliStdInputLightSensorType
 	{
 		/// <summary>
+		/// The illuminance range in lux the sensor reports over (as the OSRAM sensor's LsLuxMin/LsLuxMax).
+		/// </summary>
+		public static readonly AttributeDescriptor<int> AttributeLuxMin = new AttributeDescriptor<int>("LuxMin", 0);
+
+		public static readonly AttributeDescriptor<int> AttributeLuxMax = new AttributeDescriptor<int>("LuxMax", 1000);
+
+		/// <summary>
 		/// Percent the illuminance must change by to be reported, and the least change in lux.
 		/// </summary>
 		public static readonly AttributeDescriptor<byte> AttributeHysteresis = new AttributeDescriptor<byte>("Hysteresis", 5);

@@ -23,6 +23,9 @@ namespace Torverex.License.Contracts.Internal
         V10,
         V11,
         V10WithSm50,
-        V11WithSm50
+        V11WithSm50,
+        // the device classes the about window names, combined as flags
+        Device6X9 = 16,
+        DeviceAbove = 32
     }
 }

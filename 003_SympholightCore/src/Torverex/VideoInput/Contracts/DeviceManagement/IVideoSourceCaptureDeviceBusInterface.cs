@@ -6,5 +6,14 @@ namespace Torverex.VideoInput.Contracts.DeviceManagement
     /// </summary>
     public interface IVideoSourceCaptureDeviceBusInterface
     {
+        /// <summary>
+        /// The identifier of the capture device on its controller.
+        /// </summary>
+        Torverex.Devices.Configuration.Attributes.AttributeDescriptor<string> AttributeIdentifier { get; }
+
+        /// <summary>
+        /// The format the device captures in.
+        /// </summary>
+        Torverex.Devices.Configuration.Attributes.AttributeDescriptor<IVideoCaptureFormat> AttributeCaptureFormat { get; }
     }
 }

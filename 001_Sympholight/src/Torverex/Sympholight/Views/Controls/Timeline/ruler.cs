@@ -36,7 +36,7 @@ namespace Torverex.Sympholight.Views.Controls.Timeline
 
         private Canvas ruler;
 
-        private NormalTrack track;
+        private TimelineBaseTrack track;
         private int tickLevel = 80;
 
         static Ruler()
@@ -84,7 +84,7 @@ namespace Torverex.Sympholight.Views.Controls.Timeline
 
         #endregion Dependency properties and .net properties
 
-        public void SetNormalTrack(NormalTrack track)
+        public void SetNormalTrack(TimelineBaseTrack track)
         {
             this.track = track;
         }

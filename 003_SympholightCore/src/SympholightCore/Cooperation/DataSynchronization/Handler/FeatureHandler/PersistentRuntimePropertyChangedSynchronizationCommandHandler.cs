@@ -18,6 +18,11 @@ namespace SympholightCore.Cooperation.DataSynchronization.Handler.FeatureHandler
         private readonly RuntimeContent contentEngine;
 
         /// <summary>
+        /// The command parsed last, applied by <see cref="ApplyCommand"/>.
+        /// </summary>
+        private Persistence.PersistentRuntimePropertyChangedSynchronizationCommand command;
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="PersistentRuntimePropertyChangedSynchronizationCommandHandler"/> class.
         /// </summary>
         /// <remarks>
@@ -27,7 +32,6 @@ namespace SympholightCore.Cooperation.DataSynchronization.Handler.FeatureHandler
         internal PersistentRuntimePropertyChangedSynchronizationCommandHandler(RuntimeContent contentEngine)
             : base()
         {
-            // The content engine is stored but not used by any member of this class.
             this.contentEngine = contentEngine;
         }
 
@@ -43,21 +47,21 @@ namespace SympholightCore.Cooperation.DataSynchronization.Handler.FeatureHandler
         /// <inheritdoc />
         public override bool ParseCommand(Persistence.PersistentSynchronizationCommand command)
         {
-            // Always returns false, and the command is not parsed or stored. ApplyCommand and
-            // Reset have empty bodies, so a command routed to this handler makes no change.
-            return false;
+            this.command = command as Persistence.PersistentRuntimePropertyChangedSynchronizationCommand;
+            return this.command != null;
         }
 
         /// <inheritdoc />
         public override void ApplyCommand()
         {
-            
+            // the property of the addressed object takes the synchronized value
+            this.contentEngine.GetInstance(this.command.RuntimeObjectGuid, true).FindPropertyByIdentifier(this.command.RuntimePropertyIdentifier)?.TryParse(this.command.NewValue);
         }
 
         /// <inheritdoc />
         public override void Reset()
         {
-            
+            this.command = null;
         }
     }
 }

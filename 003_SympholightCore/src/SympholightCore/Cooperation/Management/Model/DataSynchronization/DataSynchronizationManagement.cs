@@ -97,6 +97,11 @@ namespace SympholightCore.Cooperation.Management.Model.DataSynchronization
         /// </summary>
         public void OnMessageReceived(LiveENet2InterfaceSympholight sender, IENet2Message message)
         {
+            var cooperationMessage = message as ENetSympholightCooperation;
+            if (cooperationMessage != null)
+            {
+                GetStoreByModelType((FeatureHandlerType)cooperationMessage.FeatureHandlerType)?.DoTaskSentMessage(sender, message);
+            }
         }
 
         /// <summary>

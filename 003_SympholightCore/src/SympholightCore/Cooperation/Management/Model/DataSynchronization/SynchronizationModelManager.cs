@@ -18,5 +18,15 @@ namespace SympholightCore.Cooperation.Management.Model.DataSynchronization
         {
             serializer.ToXml(model, stream);
         }
+
+        internal void ToXml(PersistentSynchronizationModel model, Stream stream)
+        {
+            serializer.ToXml(model, stream);
+        }
+
+        internal PersistentSynchronizationModel FromXml(Stream stream)
+        {
+            return serializer.FromXml(stream);
+        }
     }
 }

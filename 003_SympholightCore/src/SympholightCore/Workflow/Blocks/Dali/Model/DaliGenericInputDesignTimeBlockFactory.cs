@@ -1,15 +1,40 @@
-// Stand-in: the DaliGenericInput block is not in this source tree; this factory registers its type so the
-// program starts and shows holding it load; the block does nothing.
+using System;
+using System.Collections.Generic;
+using Torverex.Contracts.Internal.Threading;
+using Torverex.Devices.Contracts.Internal.Configuration.Types;
+using Torverex.Devices.Contracts.Internal.DeviceManagement;
+using SympholightCore.ShowManagement.Persistence.WorkflowModel;
+using SympholightCore.Workflow.Model;
+
 namespace SympholightCore.Workflow.Blocks.Dali.Model
 {
-    internal sealed class DaliGenericInputDesignTimeBlockFactory : global::SympholightCore.Workflow.Model.StandInBlockFactory
+    /// <summary>
+    /// Offers a generic input block for each DALI input device of the given types (standard generic
+    /// inputs) in the show.
+    /// </summary>
+    internal sealed class DaliGenericInputDesignTimeBlockFactory : DeviceTargetBlockFactory
     {
-        /// <summary>
-        /// Takes what CoreLifetimeManager passes to the block's factory; the stand-in uses none of it.
-        /// </summary>
-        public DaliGenericInputDesignTimeBlockFactory(params object[] services)
-            : base("DaliGenericInput")
+        private static readonly HierarchyElement hierarchy = new HierarchyElement(
+            "DALI",
+            "DaliGenericInput",
+            95, 22,
+            string.Empty, "DaliGenericInput",
+            true, true, false);
+
+        public DaliGenericInputDesignTimeBlockFactory(
+            IDevicesManager devicesManager,
+            WorkflowModelReferenceObserver deviceModelProvider,
+            IEnumerable<ISystemDeviceType> deviceTypes,
+            IDesignTimeWorkflowModel model,
+            ISynchronizationTarget synchronizationTarget)
+            : base(DaliGenericInputBlockType.BlockType, devicesManager, deviceModelProvider, deviceTypes, model, synchronizationTarget, hierarchy)
         {
+        }
+
+        protected override IDesignTimeBlock CreateTargetBlock(IDesignTimeWorkflowModel model, string target, double modelX, double modelY,
+            Guid registrationModelIdentifier, Guid cloningToken, WorkflowScheduleModes scheduleMode, Guid id)
+        {
+            return new DaliGenericInputDesignTimeBlock(model, target, modelX, modelY, registrationModelIdentifier, cloningToken, scheduleMode, id);
         }
     }
 }

@@ -92,7 +92,7 @@ public partial class TemplateRuntimeBlock : RuntimeBlock
     protected override void OnPropertyChanged(RuntimeBlockProperty property)
     {
         base.OnPropertyChanged(property);
-        base.OY(property);
+        Attach(property);
     }
 
     /// <summary>
@@ -126,7 +126,7 @@ public partial class TemplateRuntimeBlock : RuntimeBlock
             A.TemplateInputRuntimeBlock inputBlock = block as A.TemplateInputRuntimeBlock;
             // Registers the property only when the target is an input block that has a port named
             // by the second part.
-            if (((RuntimeBlock)inputBlock)?.OY(parts[1]) != null)
+            if (((RuntimeBlock)inputBlock)?.FindPort(parts[1]) != null)
             {
                 inputBlocks[property.Identifier] = inputBlock;
                 try

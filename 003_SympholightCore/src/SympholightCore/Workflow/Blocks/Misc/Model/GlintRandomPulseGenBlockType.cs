@@ -2,7 +2,6 @@ using System;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
 using SympholightCore.Workflow.Model.DataTypes;
-using Torverex.Contracts.Extensions;
 
 namespace SympholightCore.Workflow.Blocks.Misc.Model
 {
@@ -62,7 +61,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
                 );
 
             // EnableIn gates event generation; the only output is the event port.
-            IPortDescriptor[] ports = { CommonPortDescriptors.EnableIn, EventPortDescriptor };
+            IPortDescriptor[] ports = { CommonPortDescriptors.EnableInput, EventPortDescriptor };
             BlockPropertyDescriptor[] properties = { PulsePeriodDescriptor, UseBetaDistributionDescriptor };
 
             // The type id "GlintVariableRandomPulseGen" must match the identifier of the palette

@@ -1,6 +1,5 @@
 using System;
 using SympholightCore.Workflow.Model;
-using SympholightCore.Workflow.Runtime;
 
 namespace SympholightCore.Workflow.Blocks.Misc.Model
 {

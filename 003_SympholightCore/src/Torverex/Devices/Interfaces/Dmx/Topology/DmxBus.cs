@@ -17,8 +17,13 @@ namespace Torverex.Devices.Interfaces.Dmx.Topology
         /// </summary>
         public const int DmxMaxCapacity = 512;
 
+        /// <summary>
+        /// Channels of one universe of an EPIX line.
+        /// </summary>
+        public const int EpixMaxCapacity = DmxMaxCapacity;
+
         // The roles and attributes are made before the type that lists them.
-        public static readonly BusRoleDescriptor MasterRole = new BusRoleDescriptor("Master");
+        public static readonly BusRoleDescriptor MasterRole = new BusRoleDescriptor("Master", cardinality: 1);
 
         public static readonly BusRoleDescriptor SlaveRole = new BusRoleDescriptor("Slave");
 

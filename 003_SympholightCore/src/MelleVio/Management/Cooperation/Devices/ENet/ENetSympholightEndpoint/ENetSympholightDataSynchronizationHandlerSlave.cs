@@ -15,6 +15,8 @@ using SympholightCore.Cooperation.DataSynchronization.Handler;
 using Torverex.Content.Model.Attributes;
 using SympholightCore.Cooperation.Management;
 using SympholightCore.Cooperation;
+using Torverex.Contracts.Internal.EventArgs;
+using LiveENet2EndpointSympholight = Torverex.Devices.ENet.Management.RemoteENet2Device;
 
 namespace MelleVio.Management.Cooperation.Devices.ENet.ENetSympholightEndpoint
 {

@@ -6,5 +6,10 @@ namespace Torverex.Devices.Contracts.Internal.Configuration.Descriptors
     public interface IAttributeDescriptorBase
     {
         string Identifier { get; }
+
+        /// <summary>
+        /// The text shown for the attribute.
+        /// </summary>
+        string Description { get; }
     }
 }

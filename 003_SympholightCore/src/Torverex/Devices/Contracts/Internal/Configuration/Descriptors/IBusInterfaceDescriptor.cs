@@ -9,6 +9,11 @@ namespace Torverex.Devices.Contracts.Internal.Configuration.Descriptors
         string Name { get; }
 
         /// <summary>
+        /// The text shown for the interface.
+        /// </summary>
+        string Description { get; }
+
+        /// <summary>
         /// The kind of the interface.
         /// </summary>
         Types.IBusInterfaceType Type { get; }

@@ -6,5 +6,10 @@ namespace Torverex.Devices.Contracts.Internal.Configuration.Descriptors
     public interface IBusRoleDescriptor
     {
         string Name { get; }
+
+        /// <summary>
+        /// How many bus interfaces the role takes at most.
+        /// </summary>
+        int Cardinality { get; }
     }
 }

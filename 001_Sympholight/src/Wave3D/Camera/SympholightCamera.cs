@@ -1,0 +1,13 @@
+using WaveEngine.Framework.Graphics;
+
+namespace Sympholight.Wave3D.Camera
+{
+    /// <summary>
+    /// Plain stand-in for the camera of the 3D layout view: the 3D engine is not part of this tree
+    /// and the authoring tool is compiled only. It holds a WaveEngine camera that nothing renders.
+    /// </summary>
+    public class SympholightCamera
+    {
+        public Camera3D Camera3D { get; } = new Camera3D();
+    }
+}

@@ -1,0 +1,17 @@
+using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Model.Descriptors;
+
+namespace SympholightCore.Workflow.Blocks.Dali
+{
+    /// <summary>
+    /// Block type of the generic input block of a DALI input device (a standard generic input):
+    /// the ports and properties its runtime block, <see cref="DaliGenericInputBlock"/>, writes and
+    /// reads, as the absolute input block has them.
+    /// </summary>
+    internal static class DaliGenericInputBlockType
+    {
+        public static readonly IBlockType BlockType = new BlockType("DaliGenericInput", "DaliGenericInput", false,
+            new IPortDescriptor[] { USS.ValuePort, USS.ValueMinPort, USS.ValueMaxPort, USS.RawValuePort, USS.ResolutionPort, USS.UpdatePort },
+            new BlockPropertyDescriptor[] { USS.PercentModeProperty, GSS.RequestUpdateProperty });
+    }
+}
