@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
 using Torverex.Base;
@@ -193,6 +194,59 @@ namespace Sympholight
 		public void UpdateSelection(IList<object> newSelectionList)
 		{
 			ApplySelection(newSelectionList);
+		}
+
+		/// <summary>
+		/// Sorts the new selection into the editors' selections: managed devices go to the
+		/// controller tree (their live devices to the DALI selection, which follows the identify
+		/// mode), layout elements of the current layout to the 3D selection, whose fixture object
+		/// the property grid then shows; anything else goes to the show tree and the property grid.
+		/// </summary>
+		private void ApplySelection(IList<object> newSelectionList)
+		{
+			if (m_wasDisposed)
+			{
+				return;
+			}
+			Layout layout = SelectedLayout;
+			var controllers = new List<object>();
+			var liveDevices = new List<object>();
+			var elements = new List<Tuple<int, LayoutElement>>();
+			var others = new List<object>();
+			foreach (object item in newSelectionList ?? new object[0])
+			{
+				int index = item is LayoutElement element && layout != null ? layout.Elements.IndexOf(element) : -1;
+				if (index >= 0)
+				{
+					elements.Add(Tuple.Create(index, (LayoutElement)item));
+				}
+				else if (item is IManagedDevice device)
+				{
+					controllers.Add(device);
+					if (device.LiveDevice != null)
+					{
+						liveDevices.Add(device.LiveDevice);
+					}
+				}
+				else if (item != null)
+				{
+					others.Add(item);
+				}
+			}
+			DisableDeviceNotifications();
+			m_daliSelection.ReplaceRange(liveDevices);
+			foreach (object item in liveDevices)
+			{
+				UpdateDeviceNotification(item);
+			}
+			m_controllerTreeSelection.ReplaceRange(controllers);
+			m_showTreeSelection.ReplaceRange(others);
+			m_control3DSelection.BeginUpdate();
+			m_control3DSelection.ReplaceRange(elements);
+			m_control3DSelectionIndices.ReplaceRange(elements.Select(e => e.Item1));
+			m_control3DSelection.EndUpdate();
+			FixtureSelectionObject fixtureObject = layout != null ? CreateFixtureSelectionObject(elements.Select(e => e.Item1).ToList(), layout, null, false) : null;
+			SetPropertyGridProvider(fixtureObject != null ? new object[] { fixtureObject } : controllers.Concat(others).ToArray());
 		}
 
 		/// <summary>

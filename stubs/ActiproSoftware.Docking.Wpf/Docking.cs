@@ -37,6 +37,11 @@ namespace ActiproSoftware.Windows.Controls.Docking
             get => (bool?)GetValue(CanCloseProperty);
             set => SetValue(CanCloseProperty, value);
         }
+
+        /// <summary>Closes the window (compile-only: there is no dock site that shows it).</summary>
+        public void Close()
+        {
+        }
     }
 
     /// <summary>A tool window.</summary>

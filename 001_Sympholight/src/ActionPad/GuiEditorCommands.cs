@@ -1,5 +1,6 @@
 using System.Windows.Input;
 using Sympholight.KeyboardShortcutManager;
+using Resources = Sympholight.Properties.GuiEditorResources;
 
 namespace Sympholight.ActionPad
 {

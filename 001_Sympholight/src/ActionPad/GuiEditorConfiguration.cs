@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Windows;
+using Torverex.Base.Utils;
 using Torverex.Content.ActionPad.Resources.html;
 using log4net;
 

@@ -545,6 +545,53 @@ namespace Sympholight.ActionPad
             this.editorUndoRedoManager.Redo();
         }
 
+        /// <summary>
+        /// コピーコマンド 実行: the selected controls become what the next paste copies, starting
+        /// again from no offset.
+        /// </summary>
+        /// <param name="sender">ソース.</param>
+        /// <param name="e">イベント.</param>
+        private void CopyCommandExecuted(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (this.CanCopyControls && !this.IsExistedApControl())
+            {
+                this.pasteObjectList = this.ControlManager.SelectedViewModels.Select(v => v.Spec.ID.ToString()).ToList();
+                this.pastYokoOffset = 0;
+                this.pastTateOffset = 0;
+                this.CanPasteControls = this.pasteObjectList.Count > 0;
+            }
+        }
+
+        /// <summary>
+        /// 元に戻すコマンド 有効可否.
+        /// </summary>
+        /// <param name="sender">ソース.</param>
+        /// <param name="e">イベント.</param>
+        private void UndoCommandCanExecute(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = this.ControlManager.IsEditable && this.editorUndoRedoManager.CanUndo;
+        }
+
+        /// <summary>
+        /// やり直しコマンド 有効可否.
+        /// </summary>
+        /// <param name="sender">ソース.</param>
+        /// <param name="e">イベント.</param>
+        private void RedoCommandCanExecute(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = this.ControlManager.IsEditable && this.editorUndoRedoManager.CanRedo;
+        }
+
+        /// <summary>
+        /// 選択変更: copying and deleting need at least one selected control.
+        /// </summary>
+        /// <param name="sender">ソース.</param>
+        /// <param name="e">イベント.</param>
+        private void HandleSelectionChanged(object sender, EventArgs e)
+        {
+            this.CanCopyControls = this.CanDeleteControls = this.ControlManager.SelectedViewModels.Count > 0;
+        }
+
 
         /// <summary>
         /// 左揃えコマンド 実行.
@@ -823,9 +870,9 @@ namespace Sympholight.ActionPad
             var ret = nDlg.ShowDialog();
             if (ret == true)
             {
-                if (nDlg.TBox1.Value != null)
+                if (nDlg.HoriontalOffsetEditBox.Value != null)
                 {
-                    this.RunPaste((int)nDlg.TBox1.Value);
+                    this.RunPaste((int)nDlg.HoriontalOffsetEditBox.Value);
                 }
             }
 

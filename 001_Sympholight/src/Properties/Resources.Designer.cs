@@ -55,6 +55,18 @@ namespace Sympholight.Properties {
             }
         }
         
+        public static string AssociateLayoutUndoString {
+            get {
+                return ResourceManager.GetString("AssociateLayoutUndoString", resourceCulture);
+            }
+        }
+        
+        public static string AssociateLayoutRedoString {
+            get {
+                return ResourceManager.GetString("AssociateLayoutRedoString", resourceCulture);
+            }
+        }
+        
         public static string AboutWindow_Contact {
             get {
                 return ResourceManager.GetString(A.MF.IQ(177154), resourceCulture);

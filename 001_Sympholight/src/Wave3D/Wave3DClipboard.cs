@@ -202,7 +202,7 @@ namespace Sympholight.Wave3D
                     Layout destinationLayout = m_layoutEditor.CurrentLayout;
 
                     // All commands recorded inside this block form one undoable Paste step.
-                    using (m_undoRedoManager.CreateTransaction("Paste")) //ANALYZER_SUPPRESS(An object created 'using' Statement)
+                    using (m_undoRedoManager.CreateTransaction("Paste", "Paste")) //ANALYZER_SUPPRESS(An object created 'using' Statement)
                     {
                         List<Guid> layoutItemsId = new List<Guid>();
 
@@ -321,7 +321,7 @@ namespace Sympholight.Wave3D
                             Guid newGuid = Guid.NewGuid();
 
                             pl.Id = newGuid;
-                            m_undoRedoManager.RecordCommand(new CreatePatchLabelCommand(destinationLayout, pl));
+                            m_undoRedoManager.RecordCommand(new CreatePatchLabelCommand(_layoutManager, destinationLayout, pl, ApplicationConstants.FocusSetup));
                         }
                         foreach (PersistentImage pi in m_persistentImageList)
                         {
@@ -332,7 +332,7 @@ namespace Sympholight.Wave3D
                             Guid newGuid = Guid.NewGuid();
 
                             pi.Id = newGuid;
-                            m_undoRedoManager.RecordCommand(new CreatePatchImageCommand(destinationLayout, pi));
+                            m_undoRedoManager.RecordCommand(new CreatePatchImageCommand(_layoutManager, destinationLayout, pi, ApplicationConstants.FocusSetup));
                         }
 
                         // Only pasted fixtures are selected. Labels and images are not added to

@@ -25,6 +25,7 @@ namespace Sympholight.Tests.Protocols
             public bool IsOnline => true;
             public bool IsAvailable => true;
             public IDeviceConfiguration DeviceConfiguration => null;
+            public bool IsDeviceNotificationEnabled { get; set; }
             public event EventHandler IsOnlineChanged { add { } remove { } }
             public event EventHandler IsAvailableChanged { add { } remove { } }
             public event EventHandler NameChanged { add { } remove { } }

@@ -122,8 +122,7 @@ namespace Sympholight.Commands.Devices
                             // The name and ID attributes are left out, so each copy keeps its own
                             // name and identity.
                             if (value != null && descriptor != null &&
-                                descriptor != device.Type.NameAttributeDescriptor &&
-                                descriptor != AttributedElement.IDAttributeDescriptor)
+                                descriptor != device.NameAttributeDescriptor)
                             {
                                 deviceProperties.Add(new Tuple<IAttributeDescriptorBase, object>(descriptor, value));
                             }
@@ -132,7 +131,10 @@ namespace Sympholight.Commands.Devices
                 }
 
                 // Create devices
-                var devices = this.systemModel.Create(systemDeviceType, newDeviceGuids, tags, attributeValues);
+                var devices = this.systemModel.Create(systemDeviceType, newDeviceGuids);
+                for (int i = 0; attributeValues != null && i < devices.Length; i++)
+                    foreach (var attributeValue in attributeValues[i] ?? new List<Tuple<IAttributeDescriptorBase, object>>())
+                        devices[i].FindAttribute(attributeValue.Item1.Identifier)?.SetValue(attributeValue.Item2);
                 
                 foreach (var ifd in systemDeviceType.BusInterfaces)
                 {
@@ -176,7 +178,7 @@ namespace Sympholight.Commands.Devices
             using (var mouseWaitCursor = new MouseWaitCursor())
             {
                 // Devices are deleted before the buses that universe assignment created for them.
-                systemModel.Delete(newDeviceGuids);
+                systemModel.Delete(Array.FindAll(Array.ConvertAll(newDeviceGuids, systemModel.GetDevice), device => device != null));
                 foreach (var bus in usedBusses)
                 {
                     systemModel.Delete(bus);

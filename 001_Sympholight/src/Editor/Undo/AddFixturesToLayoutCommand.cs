@@ -1,12 +1,15 @@
-namespace Sympholight.Editor.Undo
+namespace Sympholight.Commands.Layouts
 {
     using System;
 
     using SympholightCore.Arrangement;
     using SympholightCore.ShowManagement.Persistence.LayoutModel;
-    using SympholightCore.Topology;
+    using Torverex.Devices.Arrangement;
+    using Torverex.Devices.Contracts.Internal.Configuration;
+    using Torverex.OldRenderEngine;
 
-    using Sympholight.Undo;
+    using Sympholight.Commands;
+    using Sympholight.Properties;
     
     /// <summary>
     /// Places devices into one layout, each with its position, rotation and scale; undo removes
@@ -18,14 +21,15 @@ namespace Sympholight.Editor.Undo
         private readonly LayoutModel _layoutModel;
 
         private readonly PersistentLayoutItem[] _itemInformation;
-        private readonly SystemModel _systemModel;
+        private readonly ISystemModel _systemModel;
+        private readonly Guid _groupId;
 
         private readonly Guid _layoutId;
 
         private LayoutElement[] _layoutElements;
         private int[] _elementIndices;
 
-        public AddFixturesToLayoutCommand(LayoutManager layoutManager, Layout layout, PersistentLayoutItem[] itemInformation, SystemModel systemModel, CommandManager.FocusDelegate focus)
+        public AddFixturesToLayoutCommand(LayoutManager layoutManager, Layout layout, PersistentLayoutItem[] itemInformation, ISystemModel systemModel, Guid groupId, CommandManager.FocusDelegate focus)
             : base(focus)
         {
             this._layoutManager = layoutManager;
@@ -34,6 +38,7 @@ namespace Sympholight.Editor.Undo
             this._layoutId = layout.ID;
             this._itemInformation = itemInformation;
             this._systemModel = systemModel;
+            this._groupId = groupId;
 
             this._layoutModel = this._layoutManager.LayoutModel;
         }
@@ -50,7 +55,7 @@ namespace Sympholight.Editor.Undo
             for (int i = 0; i < this._layoutElements.Length; i++)
             {
                 PersistentLayoutItem persItem = this._itemInformation[i];
-                SystemDevice device = this._systemModel.GetDevice(persItem.Device);
+                ISystemDevice device = this._systemModel.GetDevice(persItem.Device);
                 if (device != null)
                 {
                     this._layoutElements[i] = new LayoutItem(device, modelLayout, persItem.PosX, persItem.PosY, persItem.PosZ, persItem.Pan, persItem.Tilt, persItem.Roll, persItem.ScaleX, persItem.ScaleY, persItem.ScaleZ);
@@ -60,7 +65,9 @@ namespace Sympholight.Editor.Undo
             }
 
             // The returned indices are what undo removes, so they must come from this add call.
-            this._elementIndices = modelLayout.AddItems(this._layoutManager, true, this._layoutElements);
+            this._elementIndices = modelLayout.AddItems(true, this._layoutElements);
+            // The items also join the layout group the canvas shows, if any.
+            modelLayout.GetGroupByGuid(this._groupId)?.Add(this._elementIndices);
         }
 
         protected override void UnExecuteCore()

@@ -1,9 +1,11 @@
 using System;
-using Sympholight.Undo;
+using Sympholight.Commands;
+using Torverex.Devices.Arrangement;
+using Torverex.OldRenderEngine;
 using SympholightCore.Arrangement;
-using ModelPackage = SympholightCore.ShowManagement.Persistence.LayoutModel;
+using ModelPackage = SympholightCore.ShowManagement.Persistence;
 
-namespace Sympholight.Editor.Undo
+namespace Sympholight.Commands.Layouts
 {
     /// <summary>
     /// Adds an image item to a layout. One constructor builds the image from parameters, the other
@@ -54,13 +56,13 @@ namespace Sympholight.Editor.Undo
         /// <summary>
         /// Prepare an existing (removed) image item to re-add.
         /// </summary>
-        public CreatePatchImageCommand(LayoutManager layoutManager, Layout layout, ModelPackage.PersistentImage persistentImage, CommandManager.FocusDelegate focus)
+        public CreatePatchImageCommand(LayoutManager layoutManager, Layout layout, ModelPackage.LayoutModel.PersistentImage persistentImage, CommandManager.FocusDelegate focus)
             : base(focus)
         {
             _layoutManager = layoutManager;
             _layoutId = layout.ID;
             _layoutModel = layout.Model;
-            Image = new LayoutImage(layout, persistentImage);
+            Image = PersistentLayoutModelReader.GetLayoutImage(layout, persistentImage);
         }
 
 
@@ -73,10 +75,10 @@ namespace Sympholight.Editor.Undo
             // The image is built only once, so redo adds back the same instance that undo removed.
             if (Image == null)
             {
-                Image = new LayoutImage(drawing, _name, _comment, _imageSource, _width, _height, _posX, _posY, _posZ, _rotationX, _rotationY, _rotationZ);
+                Image = new LayoutImage(drawing, _name, _comment, _imageSource, _width, _height, Guid.NewGuid(), _posX, _posY, _posZ, _rotationX, _rotationY, _rotationZ);
             }
 
-            drawing.AddItems(_layoutManager, true, Image);
+            drawing.AddItems(true, Image);
             // The model is marked dirty so that the change counts as unsaved.
             drawing.Model.IsDirty = true;
         }

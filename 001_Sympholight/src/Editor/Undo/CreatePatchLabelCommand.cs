@@ -1,11 +1,14 @@
 using System;
-using Sympholight.Undo;
+using Sympholight.Commands;
+using Torverex.Base.Data.Arrangement;
+using Torverex.Scripting.Compatibility;
+using Torverex.Devices.Arrangement;
+using Torverex.OldRenderEngine;
 using SympholightCore.Arrangement;
-using SympholightCore.Rendering.Data;
 using SympholightCore.ShowManagement.Persistence.LayoutModel;
-using FocusDelegate = Sympholight.Undo.CommandManager.FocusDelegate;
+using FocusDelegate = Sympholight.Commands.CommandManager.FocusDelegate;
 
-namespace Sympholight.Editor.Undo
+namespace Sympholight.Commands.Layouts
 {
 	/// <summary>
 	/// Undoable command that adds a text label to a layout; undo removes the same label instance,
@@ -84,7 +87,7 @@ namespace Sympholight.Editor.Undo
 			_layoutId = layout.ID;
 			_layoutModel = layout.Model;
 
-			Label = new LayoutLabel(layout, persistentLabel);
+			Label = PersistentLayoutModelReader.GetLayoutLabel(layout, persistentLabel);
 		}
 
 		public LayoutLabel Label
@@ -101,7 +104,7 @@ namespace Sympholight.Editor.Undo
 			// UnExecuteCore can find it again by reference.
 			if (Label == null)
 			{
-				Label = new LayoutLabel(layout, _text, _comment, _width, _height, _posX, _posY, 0, _rotation, 0, 0)
+				Label = new LayoutLabel(layout, _text, _comment, _width, _height, Guid.NewGuid(), _posX, _posY, 0, _rotation, 0, 0)
 				{
 					Text = _text,
 					FontSize = _fontSize,
@@ -117,7 +120,7 @@ namespace Sympholight.Editor.Undo
 				};
 			}
 
-			layout.AddItems(_layoutManager, false, Label);
+			layout.AddItems(false, Label);
 			// Both execute and undo set IsDirty to false on the layout's model after changing it.
 			layout.Model.IsDirty = false;
 		}

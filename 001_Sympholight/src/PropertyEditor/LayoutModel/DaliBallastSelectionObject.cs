@@ -2,14 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Torverex.Devices.Arrangement;
+using Torverex.Devices.Configuration.Attributes;
 using Torverex.Devices.Configuration.Descriptors;
 using Torverex.Devices.Contracts.Internal.Configuration.Accessors;
 using Torverex.Devices.Contracts.Internal.Interfaces.Dali.Model;
 using Torverex.Devices.Interfaces.Dali;
 using Sympholight.Commands;
 using Sympholight.Commands.Devices;
-using Sympholight.Devices;
-using Sympholight.LayoutModel;
 using Sympholight.PropertyEditor.ValueEditors.DefaultEditors;
 using Sympholight.Interfaces.Wave3D.Tools;
 using SympholightCore.DaliSL;
@@ -31,9 +30,9 @@ namespace Sympholight.PropertyEditor.LayoutModel
 
 		public readonly bool IsDt08ColorSupported;
 
-		private DaliBallastFadeRateType? fadeRate;
+		private DaliBallastFadeRate? fadeRate;
 
-		private DaliBallastFadeTimeType? fadeTime;
+		private DaliBallastFadeTime? fadeTime;
 
 		private double? minLevel;
 
@@ -57,11 +56,11 @@ namespace Sympholight.PropertyEditor.LayoutModel
 
 		private uint? temperatureMax;
 
-		[Editor(typeof(ExtendedEnumTypePropertyEditor<DaliBallastFadeTimeType>), typeof(ActiproSoftware.Windows.Controls.PropertyGrid.Editors.PropertyEditor))]
+		[Editor(typeof(ExtendedEnumTypePropertyEditor<DaliBallastFadeTime>), typeof(ActiproSoftware.Windows.Controls.PropertyGrid.Editors.PropertyEditor))]
 		[DisplayName("Fade Time")]
 		[Category("DALI Ballast")]
 		[Description("The default fade time.")]
-		public DaliBallastFadeTimeType? FadeTime
+		public DaliBallastFadeTime? FadeTime
 		{
 			get
 			{
@@ -69,8 +68,8 @@ namespace Sympholight.PropertyEditor.LayoutModel
 			}
 			set
 			{
-				DaliBallastFadeTimeType? daliBallastFadeTimeType = fadeTime;
-				DaliBallastFadeTimeType? daliBallastFadeTimeType2 = value;
+				DaliBallastFadeTime? daliBallastFadeTimeType = fadeTime;
+				DaliBallastFadeTime? daliBallastFadeTimeType2 = value;
 				bool flag = daliBallastFadeTimeType == daliBallastFadeTimeType2;
 				if (!flag)
 				{
@@ -81,11 +80,11 @@ namespace Sympholight.PropertyEditor.LayoutModel
 			}
 		}
 
-		[Editor(typeof(ExtendedEnumTypePropertyEditor<DaliBallastFadeRateType>), typeof(ActiproSoftware.Windows.Controls.PropertyGrid.Editors.PropertyEditor))]
+		[Editor(typeof(ExtendedEnumTypePropertyEditor<DaliBallastFadeRate>), typeof(ActiproSoftware.Windows.Controls.PropertyGrid.Editors.PropertyEditor))]
 		[DisplayName("Fade Rate")]
 		[Category("DALI Ballast")]
 		[Description("The number of steps in the fade run per second.")]
-		public DaliBallastFadeRateType? FadeRate
+		public DaliBallastFadeRate? FadeRate
 		{
 			get
 			{
@@ -93,8 +92,8 @@ namespace Sympholight.PropertyEditor.LayoutModel
 			}
 			set
 			{
-				DaliBallastFadeRateType? daliBallastFadeRateType = fadeRate;
-				DaliBallastFadeRateType? daliBallastFadeRateType2 = value;
+				DaliBallastFadeRate? daliBallastFadeRateType = fadeRate;
+				DaliBallastFadeRate? daliBallastFadeRateType2 = value;
 				bool flag = daliBallastFadeRateType == daliBallastFadeRateType2;
 				if (!flag)
 				{
@@ -416,8 +415,8 @@ namespace Sympholight.PropertyEditor.LayoutModel
 		/// </summary>
 		public override void OnInitializeProperties(List<Torverex.Devices.Contracts.Internal.Configuration.ISystemDevice> devices)
 		{
-			fadeRate = AreAllPropertyValueStructsUnique<DaliBallastFadeRateType>(devices, DaliBallastType.AttributeFadeRate);
-			fadeTime = AreAllPropertyValueStructsUnique<DaliBallastFadeTimeType>(devices, DaliBallastType.AttributeFadeTime);
+			fadeRate = AreAllPropertyValueStructsUnique<DaliBallastFadeRate>(devices, DaliBallastType.AttributeFadeRate);
+			fadeTime = AreAllPropertyValueStructsUnique<DaliBallastFadeTime>(devices, DaliBallastType.AttributeFadeTime);
 			minLevel = AreAllPropertyValueStructsUnique<double>(devices, DaliBallastType.AttributeMinLevel);
 			maxLevel = AreAllPropertyValueStructsUnique<double>(devices, DaliBallastType.AttributeMaxLevel);
 			systemFailureLevel = AreAllPropertyValueStructsUnique<double>(devices, DaliBallastType.AttributeSystemFailureLevel);
@@ -455,7 +454,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
 			if (flag)
 			{
 				// Unboxing requires the exact enum type, so a value boxed as int would throw.
-				fadeTime = (DaliBallastFadeTimeType)value;
+				fadeTime = (DaliBallastFadeTime)value;
 				name = "Fade Time";
 			}
 			else
@@ -463,7 +462,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
 				bool flag2 = attributeDescriptor == DaliBallastType.AttributeFadeRate;
 				if (flag2)
 				{
-					fadeRate = (DaliBallastFadeRateType)value;
+					fadeRate = (DaliBallastFadeRate)value;
 					name = "Fade Rate";
 				}
 				else

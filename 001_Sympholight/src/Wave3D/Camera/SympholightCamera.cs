@@ -8,6 +8,16 @@ namespace Sympholight.Wave3D.Camera
     /// </summary>
     public class SympholightCamera
     {
+        public SympholightCamera()
+        {
+            CameraScene = Camera3D;
+        }
+
+        /// <summary>
+        /// The camera of the scene built last, which the picking and selection geometry use.
+        /// </summary>
+        public static Camera3D CameraScene { get; private set; }
+
         public Camera3D Camera3D { get; } = new Camera3D();
     }
 }

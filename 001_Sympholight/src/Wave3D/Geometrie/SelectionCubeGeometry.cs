@@ -53,16 +53,16 @@ namespace Sympholight.Wave3D.Geometrie
 			Vector3 start = new Vector3((float)this.topLeft.X, (float)this.topLeft.Y, SympholightCamera.CameraScene.NearPlane);
 			// Each corner is unprojected at the camera's near-plane depth, so the rectangle lies
 			// on the near plane in world space.
-			SympholightCamera.CameraScene.Unproject(ref start, ref start);
+			SympholightCamera.CameraScene.Unproject(ref start, out start);
 			
 			Vector3 end1 = new Vector3((float)this.bottomRight.X, (float)this.topLeft.Y, SympholightCamera.CameraScene.NearPlane);
-			SympholightCamera.CameraScene.Unproject(ref end1, ref end1);
+			SympholightCamera.CameraScene.Unproject(ref end1, out end1);
 			
 			Vector3 vend = new Vector3((float)this.bottomRight.X, (float)this.bottomRight.Y, SympholightCamera.CameraScene.NearPlane);
-			SympholightCamera.CameraScene.Unproject(ref vend, ref vend);
+			SympholightCamera.CameraScene.Unproject(ref vend, out vend);
 
             Vector3 end2 = new Vector3((float)this.topLeft.X, (float)this.bottomRight.Y, SympholightCamera.CameraScene.NearPlane);
-			SympholightCamera.CameraScene.Unproject(ref end2, ref end2);
+			SympholightCamera.CameraScene.Unproject(ref end2, out end2);
 
 			// Normals and texture coordinates are zero because this volume is only used as
 			// geometry, not shaded. The order of these five vertices is what the index values

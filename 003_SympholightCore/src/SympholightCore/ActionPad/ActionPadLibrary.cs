@@ -11,7 +11,7 @@ namespace SympholightCore.ActionPad
 	/// pads, their tabs and the image, frame, slider, page information, color picker and label controls from
 	/// it, so that the show's pads run (and WebTouch finds them).
 	/// </summary>
-	public sealed class ActionPadLibrary
+	public sealed class ActionPadLibrary : Torverex.Content.ActionPad.Controls.ViewModel.IActionPadPropertyControl
 	{
 		public ActionPadLibrary(DesignTimeContent designTimeContent, RuntimeContent runTimeContent, string workingDirectory)
 		{
@@ -42,6 +42,25 @@ namespace SympholightCore.ActionPad
 		public DesignTimeContent DesignTimeContent { get; }
 
 		public RuntimeContent RunTimeContent { get; }
+
+		/// <summary>
+		/// Raised when the editor's property view is to show the controls' values again.
+		/// </summary>
+		public event EventHandler ApRefreshProperty;
+
+		/// <summary>
+		/// Asks the active editor page for the name of the tab page of the given ID.
+		/// </summary>
+		public event Func<string, string> ApGetTabpageName;
+
+		/// <summary>
+		/// The color action of the content object that has the identifier <paramref name="name"/>, or null.
+		/// </summary>
+		public Torverex.Content.ActionPad.Controls.Data.ColorActionObject GetColorActionObject(string name)
+		{
+			var spec = this.DesignTimeContent.GetObjectByIdentifier(name);
+			return spec == null ? null : new Torverex.Content.ActionPad.Controls.Data.ColorActionObject(spec);
+		}
 
 		private readonly string workingDirectory;
 	}

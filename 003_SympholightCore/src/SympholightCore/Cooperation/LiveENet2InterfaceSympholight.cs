@@ -143,7 +143,7 @@ namespace SympholightCore.Cooperation
 		/// <summary>
 		/// Whether the instance shows its notification (blinks); setting it tells the device.
 		/// </summary>
-		public bool IsDeviceNotificationEnabled
+		public override bool IsDeviceNotificationEnabled
 		{
 			get => _isDeviceNotificationEnabled;
 			set

@@ -94,8 +94,34 @@ namespace Torverex.Base.Collections
             return removed;
         }
 
+        private int _updateDepth;
+
+        /// <summary>
+        /// Starts a batch: the range changes until the matching EndUpdate tell nobody.
+        /// </summary>
+        public void BeginUpdate()
+        {
+            _updateDepth++;
+        }
+
+        /// <summary>
+        /// Ends a batch; the last EndUpdate tells the observers once, even when nothing changed.
+        /// </summary>
+        public void EndUpdate()
+        {
+            if (_updateDepth > 0 && --_updateDepth == 0)
+            {
+                RaiseReset();
+            }
+        }
+
         private void RaiseReset()
         {
+            if (_updateDepth > 0)
+            {
+                return;
+            }
+
             OnPropertyChanged(new PropertyChangedEventArgs(nameof(Count)));
             OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));

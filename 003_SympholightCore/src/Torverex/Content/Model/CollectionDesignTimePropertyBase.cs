@@ -48,6 +48,16 @@ namespace Torverex.Content.Model
                 ReplaceCollection(items);
         }
 
+        /// <summary>
+        /// Puts <paramref name="item"/> in the place of the value at <paramref name="index"/>.
+        /// </summary>
+        public void ReplaceCollectionValue(int index, T item)
+        {
+            var items = Items().ToList();
+            items[index] = item;
+            ReplaceCollection(items);
+        }
+
         public void RemoveCollectionValueAt(int index)
         {
             var items = Items().ToList();

@@ -102,6 +102,20 @@ namespace Torverex.Content.Model
             }
         }
 
+        /// <summary>
+        /// A new object of this type in the same content with this object's values; the objects it
+        /// refers to are shared with this object, not cloned (a changed list replaces the value).
+        /// </summary>
+        public DesignTimeContentObject ShallowClone()
+        {
+            var clone = Owner.CreateObject(Type);
+            for (int i = 0; i < Properties.Count; i++)
+            {
+                clone.Properties[i].Value = Properties[i].Value;
+            }
+            return clone;
+        }
+
         public override string ToString()
         {
             return Type.Identifier + " " + ID;

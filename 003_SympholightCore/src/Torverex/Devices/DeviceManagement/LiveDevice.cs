@@ -41,6 +41,21 @@ namespace Torverex.Devices.DeviceManagement
 
 		public abstract IDeviceConfiguration DeviceConfiguration { get; }
 
+		private bool _isDeviceNotificationEnabled;
+
+		public virtual bool IsDeviceNotificationEnabled
+		{
+			get => _isDeviceNotificationEnabled;
+			set
+			{
+				if (_isDeviceNotificationEnabled == value)
+					return;
+
+				_isDeviceNotificationEnabled = value;
+				(this as Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management.IManagedENetInterface)?.SetEnableDeviceNotification(value);
+			}
+		}
+
 		/// <summary>
 		/// The system device this live device was matched to, if any.
 		/// </summary>

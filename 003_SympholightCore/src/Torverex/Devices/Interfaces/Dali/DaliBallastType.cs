@@ -12,7 +12,7 @@ namespace Torverex.Devices.Interfaces.Dali
 	/// </summary>
 	public static class DaliBallastType
 	{
-		public static readonly AttributeDescriptor<double> AttributeMaxLevel = new AttributeDescriptor<double>("MaxLevel", DaliGeneric.ConvertArcLogarithmicByteToPercent(254, false));
+		public static readonly DoubleAttributeDescriptor AttributeMaxLevel = new DoubleAttributeDescriptor("MaxLevel", DaliGeneric.ConvertArcLogarithmicByteToPercent(254, false), DaliGeneric.ConvertArcLogarithmicByteToPercent(1, false), DaliGeneric.ConvertArcLogarithmicByteToPercent(254, false));
 
 		public static readonly AttributeDescriptor<double> AttributeMinLevel = new AttributeDescriptor<double>("MinLevel", DaliGeneric.ConvertArcLogarithmicByteToPercent(1, false));
 

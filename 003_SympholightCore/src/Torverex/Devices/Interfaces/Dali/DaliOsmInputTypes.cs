@@ -65,6 +65,12 @@ namespace Torverex.Devices.Interfaces.Dali
 			return type == DaliButton || type == DaliPir || type == DaliLightSensor || type == DaliInvalidInput;
 		}
 
+		public static bool IsDaliOsmInputButtonDeviceType(ISystemDeviceType type) => type == DaliButton;
+
+		public static bool IsDaliOsmInputLightSensorDeviceType(ISystemDeviceType type) => type == DaliLightSensor;
+
+		public static bool IsDaliOsmInputPirDeviceType(ISystemDeviceType type) => type == DaliPir;
+
 		private static SystemDeviceType Create(string modelId, string displayName)
 		{
 			// The device is on its line through its DALI input, whose DeviceAddress says where it answers.

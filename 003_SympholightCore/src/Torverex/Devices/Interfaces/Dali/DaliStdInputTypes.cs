@@ -34,6 +34,18 @@ namespace Torverex.Devices.Interfaces.Dali
 			       type == DaliStdInputOccupancySensor || type == DaliStdInputLightSensor;
 		}
 
+		public static bool IsDaliStdInputDeviceDeviceType(Torverex.Devices.Contracts.Internal.Configuration.Types.ISystemDeviceType type) => type == DaliStdInputDevice;
+
+		public static bool IsDaliStdInputGenericDeviceType(Torverex.Devices.Contracts.Internal.Configuration.Types.ISystemDeviceType type) => type == DaliStdInputGeneric;
+
+		public static bool IsDaliStdInputLightSensorDeviceType(Torverex.Devices.Contracts.Internal.Configuration.Types.ISystemDeviceType type) => type == DaliStdInputLightSensor;
+
+		public static bool IsDaliStdInputOccupancySensorDeviceType(Torverex.Devices.Contracts.Internal.Configuration.Types.ISystemDeviceType type) => type == DaliStdInputOccupancySensor;
+
+		public static bool IsDaliStdInputPushButtonDeviceType(Torverex.Devices.Contracts.Internal.Configuration.Types.ISystemDeviceType type) => type == DaliStdInputPushButton;
+
+		public static bool IsDaliStdInputAbsoluteDeviceType(Torverex.Devices.Contracts.Internal.Configuration.Types.ISystemDeviceType type) => type == DaliStdInputAbsolute;
+
 		private static SystemDeviceType Create(string modelId, string displayName)
 		{
 			// The device is on its line through its DALI input, whose DeviceAddress says where it answers.

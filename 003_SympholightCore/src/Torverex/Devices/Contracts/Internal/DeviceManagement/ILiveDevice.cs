@@ -18,6 +18,11 @@ namespace Torverex.Devices.Contracts.Internal.DeviceManagement
 
 		IDeviceConfiguration DeviceConfiguration { get; }
 
+		/// <summary>
+		/// The device shows itself (identification) while this is on.
+		/// </summary>
+		bool IsDeviceNotificationEnabled { get; set; }
+
 		event EventHandler IsOnlineChanged;
 
 		event EventHandler IsAvailableChanged;

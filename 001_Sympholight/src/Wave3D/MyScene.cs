@@ -1,0 +1,89 @@
+using System;
+using System.Threading;
+using System.Windows;
+using Sympholight.Interfaces.Wave3D.Config;
+using Sympholight.Wave3D.Camera;
+using WaveEngine.Common.Math;
+using WaveEngine.Framework;
+
+namespace Sympholight.Wave3D
+{
+    /// <summary>
+    /// Plain stand-in for the 3D layout scene (the WaveEngine scene of the layout view): the 3D
+    /// engine is not part of this tree and the authoring tool is compiled only. It keeps its
+    /// configuration and the wire flag; camera, view and drag-and-drop calls do nothing.
+    /// </summary>
+    public class MyScene : Scene
+    {
+        private static int lastId;
+
+        private IWaveCanvasConfiguration configuration;
+
+        public string Name { get; set; }
+
+        public bool RenderWires { get; set; }
+
+        public SympholightCamera Camera { get; } = new SympholightCamera();
+
+        /// <summary>
+        /// A number unique to this process, for the names of the entities the scene's parts create.
+        /// </summary>
+        public static int GetID() => Interlocked.Increment(ref lastId);
+
+        public void Choose(IWaveCanvasConfiguration configuration) => this.configuration = configuration;
+
+        public IWaveCanvasConfiguration GetConfiguration() => configuration;
+
+        public void MandatoryCleanup()
+        {
+        }
+
+        public void Cleanup()
+        {
+        }
+
+        public void CameraGoHome()
+        {
+        }
+
+        public void CameraSetHome()
+        {
+        }
+
+        public void CameraSetHome(Vector3 position, Vector3 direction)
+        {
+        }
+
+        public void OptimizeView()
+        {
+        }
+
+        public void OptimizeGroupView(Guid layoutGroupId)
+        {
+        }
+
+        public void OptimizeSingleLayoutElementView(Guid layoutElementId)
+        {
+        }
+
+        public void DragEnter(object sender, DragEventArgs e)
+        {
+        }
+
+        public void DragOver(object sender, DragEventArgs e)
+        {
+        }
+
+        public void Drop(object sender, DragEventArgs e)
+        {
+        }
+
+        public void DragLeave(object sender, DragEventArgs e)
+        {
+        }
+
+        protected override void CreateScene()
+        {
+        }
+    }
+}
