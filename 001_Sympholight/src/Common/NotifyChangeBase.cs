@@ -39,6 +39,18 @@ namespace Sympholight.Common
 			}
 		}
 
+		/// <summary>
+		/// Stores the value at once; the change is raised through the dispatcher wrapper, for values
+		/// set from device threads.
+		/// </summary>
+		protected void SetPropertyAsync<T>(ref T storage, T value, [CallerMemberName] string propertyName = null)
+		{
+			if (object.Equals(storage, value))
+				return;
+			storage = value;
+			_dispatcherWrapper.InvokeAsync(() => OnPropertyChanged(propertyName));
+		}
+
 		protected virtual void OnPropertyChanged(string propertyName)
 		{
 			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));

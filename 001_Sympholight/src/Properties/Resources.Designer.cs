@@ -55,6 +55,78 @@ namespace Sympholight.Properties {
             }
         }
         
+        public static string ClosedShowUploadDialog_HandoverToOnline {
+            get {
+                return ResourceManager.GetString("ClosedShowUploadDialog_HandoverToOnline", resourceCulture);
+            }
+        }
+        
+        public static string ProjectSetupControllers_Err {
+            get {
+                return ResourceManager.GetString("ProjectSetupControllers_Err", resourceCulture);
+            }
+        }
+        
+        public static string ShowUploadDialog_ProjectFileExt {
+            get {
+                return ResourceManager.GetString("ShowUploadDialog_ProjectFileExt", resourceCulture);
+            }
+        }
+        
+        public static string ShowUploadDialog_ProjectFileFilter {
+            get {
+                return ResourceManager.GetString("ShowUploadDialog_ProjectFileFilter", resourceCulture);
+            }
+        }
+        
+        public static string ShowUploadDialog_ShowArchiveFileExt {
+            get {
+                return ResourceManager.GetString("ShowUploadDialog_ShowArchiveFileExt", resourceCulture);
+            }
+        }
+        
+        public static string ShowUploadDialog_StartButton {
+            get {
+                return ResourceManager.GetString("ShowUploadDialog_StartButton", resourceCulture);
+            }
+        }
+        
+        public static string ShowUploadDialog_State {
+            get {
+                return ResourceManager.GetString("ShowUploadDialog_State", resourceCulture);
+            }
+        }
+        
+        public static string ShowUploadDialog_StateReady {
+            get {
+                return ResourceManager.GetString("ShowUploadDialog_StateReady", resourceCulture);
+            }
+        }
+        
+        public static string ShowUploadDialog_StateSuccess {
+            get {
+                return ResourceManager.GetString("ShowUploadDialog_StateSuccess", resourceCulture);
+            }
+        }
+        
+        public static string FileUploadWindow_SourceFileRequired {
+            get {
+                return ResourceManager.GetString("FileUploadWindow_SourceFileRequired", resourceCulture);
+            }
+        }
+        
+        public static string FileUploadWindow_ErrorHardwareUpdateFirstDeviceUpToDateOrNotReachable {
+            get {
+                return ResourceManager.GetString("FileUploadWindow_ErrorHardwareUpdateFirstDeviceUpToDateOrNotReachable", resourceCulture);
+            }
+        }
+        
+        public static string FileUploadWindow_RequiredVersion {
+            get {
+                return ResourceManager.GetString("FileUploadWindow_RequiredVersion", resourceCulture);
+            }
+        }
+        
         public static string AssociateLayoutUndoString {
             get {
                 return ResourceManager.GetString("AssociateLayoutUndoString", resourceCulture);

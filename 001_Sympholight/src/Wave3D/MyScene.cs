@@ -26,6 +26,11 @@ namespace Sympholight.Wave3D
         public SympholightCamera Camera { get; } = new SympholightCamera();
 
         /// <summary>
+        /// The scene's entities by the ID of the layout item they show; the stand-in creates none.
+        /// </summary>
+        public System.Collections.Generic.Dictionary<Guid, Entity> EntitiesLookupDictionary { get; } = new System.Collections.Generic.Dictionary<Guid, Entity>();
+
+        /// <summary>
         /// A number unique to this process, for the names of the entities the scene's parts create.
         /// </summary>
         public static int GetID() => Interlocked.Increment(ref lastId);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Torverex.Devices.Arrangement;
 using Sympholight.Wave3D.LayoutLayers;
-using SympholightCore.Entities;
 
 namespace Sympholight.Wave3D.LayoutLayers {
     /// <summary>

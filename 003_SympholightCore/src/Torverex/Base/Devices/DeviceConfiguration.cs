@@ -63,6 +63,12 @@ namespace Torverex.Base.Devices
 			}
 		}
 
+		public bool HasProperty(PropertyDescriptorBase descriptor)
+		{
+			lock (_sync)
+				return _values.ContainsKey(descriptor);
+		}
+
 		public virtual bool CanWrite(PropertyDescriptorBase descriptor)
 		{
 			lock (_sync)

@@ -65,6 +65,8 @@ namespace Torverex.Contracts.Internal
         Torverex4340 = 51,
         ULight2 = 52,
         WiFiController = 53,
+        CoreS_MMC = 54,
+        CoreS_MMCe = 55,
         Dali = 1 << 16,
         Dmx = 1 << 17,
         Enet = 1 << 18,

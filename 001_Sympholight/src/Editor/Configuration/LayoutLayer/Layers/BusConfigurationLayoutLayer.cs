@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Sympholight.Wave3D.Editor.LayoutLayers;
 using Torverex.Devices.Arrangement;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Interfaces.Dmx.Topology;

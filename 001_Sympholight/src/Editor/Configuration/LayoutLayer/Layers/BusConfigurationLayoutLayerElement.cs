@@ -1,6 +1,5 @@
 using System;
 using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
-using Sympholight.Wave3D.Editor.LayoutLayers;
 using Sympholight.Wave3D.LayoutLayers;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Descriptors;

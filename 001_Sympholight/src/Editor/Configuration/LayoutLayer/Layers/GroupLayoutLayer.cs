@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Sympholight.Wave3D.Editor.LayoutLayers;
 using Sympholight.Wave3D.LayoutLayers;
 using Torverex.Devices.Arrangement;
 

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using Torverex.Devices.Contracts.Internal;
 using Torverex.Devices.Contracts.Internal.Enet.Protocol;
 using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management;
+using Torverex.Devices.ENet.Protocol;
 using Torverex.Sympholight;
 using Microsoft.Win32;
 using log4net;
@@ -26,7 +27,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.View
             InitializeComponent();
 
             this.cbRunlevel.ItemsSource = Enum.GetValues(typeof (ENetRunlevel));
-            this.cbRunlevel.SelectedIndex = (int)ENetRunlevel.Default;
+            this.cbRunlevel.SelectedItem = ENetRunlevel.Operational;
 
             this.tbUploadVersion.Text = "1.0.0.0";
         }
@@ -45,7 +46,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.View
         {
             if (String.IsNullOrEmpty(this.SourceFilePath.Text) || !System.IO.File.Exists(this.SourceFilePath.Text))
             {
-                MessageBoxThemed.MessageBox.Show(this, SetupTab.Properties.Resources.FileUploadWindow_SourceFileRequired,
+                MessageBoxThemed.MessageBox.Show(this, Sympholight.Properties.Resources.FileUploadWindow_SourceFileRequired,
                     Title, MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
@@ -63,7 +64,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.View
                             inputFileStream))
                         {
                             //The update could not be uploaded -> report error and leave dialog
-                            MessageBoxThemed.MessageBox.Show(this, SetupTab.Properties.Resources.FileUploadWindow_ErrorHardwareUpdateFirstDeviceUpToDateOrNotReachable,
+                            MessageBoxThemed.MessageBox.Show(this, Sympholight.Properties.Resources.FileUploadWindow_ErrorHardwareUpdateFirstDeviceUpToDateOrNotReachable,
                                 Sympholight.Properties.Resources.ProjectSetupControllers_Err, MessageBoxButton.OK, MessageBoxImage.Warning);
                             return;
                         }
@@ -74,7 +75,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.View
             {
                 if (String.IsNullOrEmpty(this.tbUploadVersion.Text))
                 {
-                    MessageBoxThemed.MessageBox.Show(this, SetupTab.Properties.Resources.FileUploadWindow_RequiredVersion,
+                    MessageBoxThemed.MessageBox.Show(this, Sympholight.Properties.Resources.FileUploadWindow_RequiredVersion,
                         this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
                     return;
                 }

@@ -1,4 +1,5 @@
 using System.Windows.Controls;
+using SympholightCore.ENet.Management;
 using System.Windows.Input;
 using Torverex.Contracts.Internal;
 using Torverex.Devices.Contracts.Internal;

@@ -1,10 +1,12 @@
 using System;
+using SympholightCore.ENet.Management;
 using System.Windows;
 using Torverex.Contracts.Internal.Common;
 using Torverex.Contracts.Internal.Devices;
 using Torverex.Devices.Contracts.Internal.Enet.Protocol;
-using Torverex.Contracts.Internal.EventArgs;
+using Torverex.Base.Utils;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
+using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management;
 using Torverex.Devices.Contracts.Internal.Interfaces.RemoteControl;
 using Torverex.Devices.ENet.Management;
 using Torverex.Devices.Interfaces.Protocols.ENet.Management;
@@ -15,10 +17,10 @@ namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel
     {
         private readonly RemoteInstanceManager _remoteInstanceManager;
         private Boolean _isSharingLicense;
-        private readonly ILiveDevice _liveDevice;
+        private readonly ILiveENet2InterfaceSympholight _liveDevice;
         private readonly String _modelInfo;
 
-        public LegacySympholightShowElement(ILiveDevice liveDevice, RemoteInstanceManager remoteInstanceManager,
+        public LegacySympholightShowElement(ILiveENet2InterfaceSympholight liveDevice, RemoteInstanceManager remoteInstanceManager,
             SympholightInstanceControlViewModel parentVm) : base(parentVm)
         {
             _remoteInstanceManager = remoteInstanceManager;
@@ -27,7 +29,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel
             var deviceConfiguration = liveDevice.DeviceConfiguration;
             if (deviceConfiguration != null)
             {
-                var version = deviceConfiguration.GetPropertyValue<IVersionNo>(ENet2DeviceConfigurationLegacy.SoftwareVersionProperty);
+                var version = deviceConfiguration.GetPropertyValue(ENet2DeviceConfigurationLegacy.SoftwareVersionProperty);
                 _modelInfo = $"v{version.Major}.{version.Minor} ({version})";
             }
             else
@@ -106,8 +108,8 @@ namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel
         public override void Cleanup()
         {
             _remoteInstanceManager.ShareLicenseChanged -= OnShareLicenseChanged;
-            LiveDevice.DeviceNameChanged -= OnDeviceNameChanged;
-            LiveDevice.DeviceNotificationOccurred -= OnLiveDeviceNotificationOccurred;
+            _liveDevice.DeviceNameChanged -= OnDeviceNameChanged;
+            _liveDevice.DeviceNotificationOccurred -= OnLiveDeviceNotificationOccurred;
         }
 
         private void OnDeviceNameChanged(Object? sender, ValueChangedEventArgs<String?> e)
@@ -126,7 +128,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel
         {
             // License-sharing changes are raised for every client. Only the client responsible for
             // this device updates the flag.
-            if (e.Value.IsResponsibleFor(LiveDevice))
+            if (e.Value.IsResponsibleFor(LiveDevice as Torverex.Devices.DeviceManagement.LiveDevice))
             {
                 // Application.Current can be null here, for example during shutdown. In that case
                 // the update is dropped.

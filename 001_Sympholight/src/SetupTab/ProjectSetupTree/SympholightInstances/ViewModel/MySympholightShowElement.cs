@@ -126,7 +126,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel
             // always wins.
             if (_isMuted)
             {
-                Status = SympholightDeviceStatus.Muted;
+                Status = SympholightDeviceStatus.SearchDisabled;
                 return;
             }
 
@@ -140,17 +140,17 @@ namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel
             var onlineDevicesAndInterfacesCount = managedInterfaces.Count(_ => _.IsOnline);
             if (onlineDevicesAndInterfacesCount == 0)
             {
-                Status = SympholightDeviceStatus.Offline;
+                Status = SympholightDeviceStatus.NoDevicesConnected;
                 return;
             }
 
             if (managedInterfaces.Length == onlineDevicesAndInterfacesCount)
             {
-                Status = SympholightDeviceStatus.Online;
+                Status = SympholightDeviceStatus.AllDevicesConnected;
                 return;
             }
 
-            Status = SympholightDeviceStatus.Mixed;
+            Status = SympholightDeviceStatus.PartialDevicesConnected;
         }
 
         private void DevicesManagerOnIsMutedChanged(Object? sender, Boolean isMuted)

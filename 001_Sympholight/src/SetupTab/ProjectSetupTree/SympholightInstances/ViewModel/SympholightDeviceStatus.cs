@@ -21,5 +21,17 @@ namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel
 
         [Description("Instance is muted")]
         SearchDisabled,
+
+        NewEngine,
+
+        Unloaded,
+
+        RunningWithoutBlocks,
+
+        RunningWithOwnBlocks,
+
+        RunningWithSharedBlocks,
+
+        RunningWithShowLicenseShared,
     }
 }

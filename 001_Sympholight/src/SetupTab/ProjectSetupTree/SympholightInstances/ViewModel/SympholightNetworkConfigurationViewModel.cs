@@ -1,4 +1,5 @@
 using System;
+using SympholightCore.ENet.Management;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -149,8 +150,8 @@ namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel
             this.logger = logger;
             portConfigurations = new ObservableCollection<NetworkPortConfiguration>
                               {
-                                  NetworkPortConfiguration.NoCfg,
-                                  NetworkPortConfiguration.Dynamic,
+                                  NetworkPortConfiguration.Unconfigured,
+                                  NetworkPortConfiguration.DHCP,
                                   NetworkPortConfiguration.Static
                               };
 
@@ -763,7 +764,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel
             var flags = new bool[4];
             foreach (var t in selectedSympholights)
             {
-                if (t.Value.DeviceType == DeviceType.ETCNetwork2AddressableSympholight && t.Value.DeviceConfiguration != null)
+                if (t.Value.DeviceType == LiveDeviceType.ENet2Sympholight && t.Value.DeviceConfiguration != null)
                 {
                     byte[] addressBytes = t.Value.DeviceConfiguration.GetPropertyValue(property).GetAddressBytes();
                     if (isFirst)

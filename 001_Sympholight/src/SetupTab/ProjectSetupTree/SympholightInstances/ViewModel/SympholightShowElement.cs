@@ -1,7 +1,8 @@
 using Torverex.Contracts.Internal;
+using SympholightCore.ENet.Management;
 using Torverex.Contracts.Internal.Common;
 using Torverex.Contracts.Internal.Devices;
-using Torverex.Contracts.Internal.EventArgs;
+using Torverex.Base.Utils;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Contracts.Internal.Enet.Protocol;
 using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management;
@@ -422,7 +423,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel
         {
             // Every element receives every client's change, so it ignores clients that are not
             // responsible for its own device.
-            if (!e.Value.IsResponsibleFor(LiveDevice))
+            if (!e.Value.IsResponsibleFor(LiveDevice as Torverex.Devices.DeviceManagement.LiveDevice))
             {
                 return;
             }

@@ -1,4 +1,6 @@
 using Torverex.Contracts.Internal;
+using SympholightCore.ENet.Management;
+using SympholightCore.Cooperation.Management;
 using Torverex.Contracts.Internal.Devices;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management;

@@ -27,6 +27,11 @@ namespace Torverex.Contracts.Internal.Devices
 		bool CanWrite(PropertyDescriptorBase descriptor);
 
 		/// <summary>
+		/// Whether the configuration holds the property at all.
+		/// </summary>
+		bool HasProperty(PropertyDescriptorBase descriptor);
+
+		/// <summary>
 		/// Sends the edited values to the device.
 		/// </summary>
 		void StartSaveConfiguration();

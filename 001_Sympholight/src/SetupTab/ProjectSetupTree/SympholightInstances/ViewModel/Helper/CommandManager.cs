@@ -1,6 +1,7 @@
 namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel.Helper
 {
 	using Torverex.Contracts.Internal.Threading;
+	using SympholightCore.ENet.Management;
 	using Torverex.Devices.Contracts.Internal.DeviceManagement;
 	using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet;
 	using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management;

@@ -1,4 +1,5 @@
 using Torverex.Content.MediaLibrary;
+using SympholightCore.ENet.Management;
 using Torverex.Contracts.Internal;
 using Torverex.Contracts.Internal.ShowManagement.Persistence;
 using Torverex.Contracts.Internal.Threading;

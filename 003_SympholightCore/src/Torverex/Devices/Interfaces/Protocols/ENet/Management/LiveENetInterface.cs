@@ -79,6 +79,19 @@ namespace Torverex.Devices.Interfaces.Protocols.ENet.Management
 			return false;
 		}
 
+		/// <summary>
+		/// The remote device offers no file transfer here, so nothing is queued.
+		/// </summary>
+		public virtual bool EnqueueFirmwareUpload(object token, string description, bool clearFileSystem, System.IO.Stream data)
+		{
+			return false;
+		}
+
+		public virtual bool EnqueueFileUpload(object token, string fileName, string version, ENetRunlevel requiredRunlevel, bool clearFileSystem, byte[] data)
+		{
+			return false;
+		}
+
 		bool IManagedENetInterface.IsFirmwareUpdateAvailable(out bool isCriticalUpdate, out IVersionNo newerVersion)
 		{
 			var available = IsFirmwareUpdateAvailable(out isCriticalUpdate, out VersionNo version);

@@ -38,6 +38,8 @@ namespace Torverex.Devices.Interfaces.Protocols.ENet.Management
 				return clients.FirstOrDefault(client => client.IsResponsibleFor(liveDevice));
 		}
 
+		public IRemoteControlClient GetRemoteControl(Torverex.Devices.Contracts.Internal.DeviceManagement.ILiveDevice liveDevice) => GetRemoteControl(liveDevice as LiveDevice);
+
 		/// <summary>
 		/// Takes the client of a newly found instance; a client already kept is not added again.
 		/// </summary>

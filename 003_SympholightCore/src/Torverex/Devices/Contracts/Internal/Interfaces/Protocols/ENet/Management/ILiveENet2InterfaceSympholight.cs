@@ -20,5 +20,13 @@ namespace Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Manageme
 		/// True for the entry that stands for this instance itself.
 		/// </summary>
 		bool IsSelf { get; }
+
+		System.Collections.Generic.IEnumerable<System.Net.IPAddress> AlternativeIpAddresses { get; }
+
+		event EventHandler<Torverex.Base.Utils.ValueChangedEventArgs<string>> DeviceNameChanged;
+
+		event EventHandler DeviceNotificationOccurred;
+
+		event EventHandler<Torverex.Base.Utils.ValueChangedEventArgs<Tuple<int, int, bool>>> DeviceStatusChanged;
 	}
 }

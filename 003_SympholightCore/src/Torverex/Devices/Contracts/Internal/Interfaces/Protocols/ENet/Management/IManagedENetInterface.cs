@@ -50,5 +50,17 @@ namespace Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Manageme
 		/// Loads the newer firmware into the controller; false when there is none.
 		/// </summary>
 		bool UpdateFirmware(object token, bool retryOnError, bool ignorePreviousVersion);
+
+		/// <summary>
+		/// Queues a firmware image from the stream for upload to the controller; false when it
+		/// cannot be queued.
+		/// </summary>
+		bool EnqueueFirmwareUpload(object token, string description, bool clearFileSystem, System.IO.Stream data);
+
+		/// <summary>
+		/// Queues a file (an update bundle) for upload to the controller, to be installed in the
+		/// given run level; false when it cannot be queued.
+		/// </summary>
+		bool EnqueueFileUpload(object token, string fileName, string version, ENetRunlevel requiredRunlevel, bool clearFileSystem, byte[] data);
 	}
 }

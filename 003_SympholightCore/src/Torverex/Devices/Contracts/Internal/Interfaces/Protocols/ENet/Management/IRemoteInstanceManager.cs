@@ -21,5 +21,7 @@ namespace Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Manageme
 		/// device is no Sympholight instance.
 		/// </summary>
 		IRemoteControlClient GetRemoteControl(Torverex.Devices.DeviceManagement.LiveDevice liveDevice);
+
+		IRemoteControlClient GetRemoteControl(Torverex.Devices.Contracts.Internal.DeviceManagement.ILiveDevice liveDevice);
 	}
 }
