@@ -54,18 +54,18 @@ namespace Sympholight.PropertyEditor.LayoutModel
                 List<IPropertyDataAccessor> properties = new List<IPropertyDataAccessor>();
                 // The localized filter string limits the file dialog to PNG files.
                 properties.Add(new ValueChangeCapablePropertyDescriptorDataAccessor
-                    <PatchImageProxyObject, FilePath, ValueChangeCapablePropertyDescriptorDataAccessor>(patchImage,
+                    <PatchImageProxyObject, FilePath>(patchImage,
                     s => s.ImageSource,
                     h => patchImage.ImageSourceChanged += h, "ImageSource", "Files (*.png)|*.png".Localize(), _undoRedoManager, focus));
 
                 // Each entry subscribes to the matching change event, so the grid refreshes when
                 // undo or redo alters the value.
                 properties.Add(new ValueChangeCapablePropertyDescriptorDataAccessor
-                    <LayoutImage, string, ValueChangeCapablePropertyDescriptorDataAccessor>(image,
+                    <LayoutImage, string>(image,
                     s => s.Text,
                     h => image.TextChanged += h, "Text".Localize(), "Text".Localize(), _undoRedoManager, focus));
                 properties.Add(new ValueChangeCapablePropertyDescriptorDataAccessor
-                    <LayoutImage, string, ValueChangeCapablePropertyDescriptorDataAccessor>(image,
+                    <LayoutImage, string>(image,
                     s => s.Comment,
                     h => image.CommentChanged += h, "Comment".Localize(),
                     "Comment".Localize(), _undoRedoManager, focus));

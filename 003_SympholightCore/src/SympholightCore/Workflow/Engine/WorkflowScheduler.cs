@@ -198,8 +198,8 @@ namespace SympholightCore.Workflow.Engine
       while (_isActive)
       {
         Graph<RuntimeBlock>.GraphNode nextNode = null;
-        // Reset before checking the queue; a Set after this point keeps WaitOne from blocking, so
-        // no wake-up is lost.
+        // Reset before checking the queue; a Set after this point keeps WaitOne from blocking. A Stop
+        // whose Set came before the Reset is seen by the _isActive check, so no wake-up is lost.
         _signal.Reset();
         do
         {
@@ -207,7 +207,7 @@ namespace SympholightCore.Workflow.Engine
           {
             if (_workQueue.Roots.Count > 0) { nextNode = _workQueue.Roots[0]; }
           }
-          if (nextNode == null) { _signal.WaitOne(); }
+          if (nextNode == null && _isActive) { _signal.WaitOne(); }
           if (_isActive == false) { break; }
         } while (nextNode == null);
         while (_isActive == true && nextNode != null)

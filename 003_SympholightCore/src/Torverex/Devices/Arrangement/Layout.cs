@@ -38,11 +38,14 @@ namespace Torverex.Devices.Arrangement
             Elements = new ReadOnlyObservableCollection<LayoutElement>(elements);
             Groups = new ReadOnlyObservableCollection<LayoutGroup>(groups);
             groups.CollectionChanged += (sender, e) => LayoutGroupsListChanged?.Invoke(this, e);
+            elements.CollectionChanged += (sender, e) => LayoutElementsListChanged?.Invoke(this, e);
         }
 
         public event EventHandler<ValueChangedEventArgs<string>> NameChanged;
 
         public event NotifyCollectionChangedEventHandler LayoutGroupsListChanged;
+
+        public event NotifyCollectionChangedEventHandler LayoutElementsListChanged;
 
         public event EventHandler<LayoutElementsChangedEventArgs> LayoutElementsMoved;
 

@@ -17,9 +17,35 @@ namespace Torverex.Devices.Arrangement
             Height = height;
         }
 
-        public string Text { get; set; }
+        private string _text;
 
-        public string Comment { get; set; }
+        public string Text
+        {
+            get => _text;
+            set
+            {
+                var oldValue = _text;
+                _text = value;
+                TextChanged?.Invoke(this, new Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<string>(oldValue, value));
+            }
+        }
+
+        public event EventHandler<Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<string>> TextChanged;
+
+        private string _comment;
+
+        public string Comment
+        {
+            get => _comment;
+            set
+            {
+                var oldValue = _comment;
+                _comment = value;
+                CommentChanged?.Invoke(this, new Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<string>(oldValue, value));
+            }
+        }
+
+        public event EventHandler<Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<string>> CommentChanged;
 
         private string imageSource;
 

@@ -25,9 +25,35 @@ namespace Torverex.Devices.Arrangement
             Height = height;
         }
 
-        public string Text { get; set; }
+        private string _text;
 
-        public string Comment { get; set; }
+        public string Text
+        {
+            get => _text;
+            set
+            {
+                var oldValue = _text;
+                _text = value;
+                TextChanged?.Invoke(this, new ValueChangedEventArgs<string>(oldValue, value));
+            }
+        }
+
+        public event EventHandler<ValueChangedEventArgs<string>> TextChanged;
+
+        private string _comment;
+
+        public string Comment
+        {
+            get => _comment;
+            set
+            {
+                var oldValue = _comment;
+                _comment = value;
+                CommentChanged?.Invoke(this, new ValueChangedEventArgs<string>(oldValue, value));
+            }
+        }
+
+        public event EventHandler<ValueChangedEventArgs<string>> CommentChanged;
 
         public override double Width { get; set; }
 
@@ -35,7 +61,20 @@ namespace Torverex.Devices.Arrangement
 
         public override double Depth { get; set; }
 
-        public double FontSize { get; set; }
+        private double _fontSize;
+
+        public double FontSize
+        {
+            get => _fontSize;
+            set
+            {
+                var oldValue = _fontSize;
+                _fontSize = value;
+                FontSizeChanged?.Invoke(this, new ValueChangedEventArgs<double>(oldValue, value));
+            }
+        }
+
+        public event EventHandler<ValueChangedEventArgs<double>> FontSizeChanged;
 
         public string Font
         {
@@ -50,9 +89,35 @@ namespace Torverex.Devices.Arrangement
 
         public event EventHandler<ValueChangedEventArgs<string>> FontChanged;
 
-        public HorizontalAlignment HorizontalAlignment { get; set; }
+        private HorizontalAlignment _horizontalAlignment;
 
-        public VerticalAlignment VerticalAlignment { get; set; }
+        public HorizontalAlignment HorizontalAlignment
+        {
+            get => _horizontalAlignment;
+            set
+            {
+                var oldValue = _horizontalAlignment;
+                _horizontalAlignment = value;
+                HorizontalAlignmentChanged?.Invoke(this, new ValueChangedEventArgs<HorizontalAlignment>(oldValue, value));
+            }
+        }
+
+        public event EventHandler<ValueChangedEventArgs<HorizontalAlignment>> HorizontalAlignmentChanged;
+
+        private VerticalAlignment _verticalAlignment;
+
+        public VerticalAlignment VerticalAlignment
+        {
+            get => _verticalAlignment;
+            set
+            {
+                var oldValue = _verticalAlignment;
+                _verticalAlignment = value;
+                VerticalAlignmentChanged?.Invoke(this, new ValueChangedEventArgs<VerticalAlignment>(oldValue, value));
+            }
+        }
+
+        public event EventHandler<ValueChangedEventArgs<VerticalAlignment>> VerticalAlignmentChanged;
 
         public ProPhotoColor ForegroundColor
         {
