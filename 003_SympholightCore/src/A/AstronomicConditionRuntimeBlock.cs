@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Torverex.Base.Utils;
 using SympholightCore.AppConfiguration;
+using SympholightCore.Workflow.Blocks.Misc.Engine;
 using SympholightCore.Workflow.Blocks.Misc.Model;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
@@ -13,7 +14,7 @@ namespace A
     /// Runtime astronomic condition; OY is evaluated on init, at most once a second from the timer,
     /// and on the trigger port.
     /// </summary>
-    internal sealed class AstronomicConditionRuntimeBlock : FAM
+    internal sealed class AstronomicConditionRuntimeBlock : AstronomicRuntimeBlock
     {
         public AstronomicConditionRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized notifyInitialized, Guid id, object processIdentifier, DateTimeProvider synchronizedDateTimeProvider, WorkflowScheduleModes scheduling, Guid scriptId) : base(workflowModel, notifyInitialized, AstronomicConditionBlock.Type, id, processIdentifier, scheduling, scriptId, synchronizedDateTimeProvider)
         {
@@ -23,7 +24,7 @@ namespace A
         protected override void OnInitialized()
         {
             base.OnInitialized();
-            this.OY();
+            this.EvaluateAstronomicEvents();
         }
 
         protected override void OnTimerElapsed(long eventTimeInMicros)
@@ -34,7 +35,7 @@ namespace A
             if (microseconds >= this.lastUpdateMicros + 1000000L)
             {
                 this.lastUpdateMicros = microseconds;
-                this.OY();
+                this.EvaluateAstronomicEvents();
             }
         }
 
@@ -44,7 +45,7 @@ namespace A
             // Only a Trigger-initiated run writes the evaluated value to the result port.
             if (initiatorDescriptor == AstronomicConditionBlock.Trigger)
             {
-                bool value = this.OY();
+                bool value = this.EvaluateAstronomicEvents();
                 this.resultPort.SetValueFromOwner(this, value);
             }
             return true;

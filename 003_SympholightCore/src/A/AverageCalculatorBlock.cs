@@ -1,9 +1,7 @@
 using System;
 using SympholightCore.Workflow.Blocks.Misc.Model;
-using SympholightCore.Workflow.Blocks.SignalOperators.Nodes.Model;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
-using SympholightCore.Workflow.Model.Registration;
 
 namespace A
 {
@@ -13,6 +11,13 @@ namespace A
 		/// Standard block type
 		/// </summary>
 		public static readonly IBlockType Type;
+
+		/// <summary>
+		/// The value input and the average output.
+		/// </summary>
+		public static readonly DoublePortDescriptor Input = new DoublePortDescriptor("9750f06c510c4b35ea3e6a518d8c70b8", "da9f4aa94dcb8d17892a8066261fe37f", PortDirection.In, AllowedPortModes.Both, null, 1, 1);
+
+		public static readonly DoublePortDescriptor Output = new DoublePortDescriptor("0806a98af3225ce968331f730dcb9b28", "614654fef002c770fef25c5a85fdfc0f", PortDirection.Out, AllowedPortModes.Active, null, 1, 1);
 
 		/// <summary>
 		/// Default 0.
@@ -71,8 +76,8 @@ namespace A
 			// only.
 			IPortDescriptor[] portDescriptors =
 				{
-					new DoublePortDescriptor("9750f06c510c4b35ea3e6a518d8c70b8", "da9f4aa94dcb8d17892a8066261fe37f", PortDirection.In, AllowedPortModes.Both, null, 1, 1),
-					new DoublePortDescriptor("0806a98af3225ce968331f730dcb9b28", "614654fef002c770fef25c5a85fdfc0f", PortDirection.Out, AllowedPortModes.Active, null, 1, 1)
+					Input,
+					Output
 				};
 
 			// Registered order: CalculationMode, ResetOnOutput, SampleCount, InitialValue.

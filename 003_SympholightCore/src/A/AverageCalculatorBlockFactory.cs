@@ -1,7 +1,5 @@
 using System;
-using SympholightCore.Workflow.Blocks.SignalOperators.Nodes.Model;
 using SympholightCore.Workflow.Model;
-using SympholightCore.Workflow.Model.Registration;
 
 namespace A
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SympholightCore.Workflow.Blocks.Misc.Model;
-using SympholightCore.Workflow.Blocks.SignalOperators.Nodes.Model;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
 

@@ -6,7 +6,7 @@ namespace A {
 	using SympholightCore.Workflow.Model;
 	using SympholightCore.Workflow.Model.Descriptors;
 	
-	internal sealed partial class MovingAverageRuntimeBlock : CEM {
+	internal sealed partial class MovingAverageRuntimeBlock : RuntimeBlock {
 		private IMovingAverageCalculator _movingAverageCalculator;
 		
 		public MovingAverageRuntimeBlock (RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, IBlockType blockType, Guid blockId, object designTimeBlockIdentifier, WorkflowScheduleModes scheduleMode, Guid scheduleInstance ): base (owner, notifyInitialized, blockType, blockId, designTimeBlockIdentifier, scheduleMode, scheduleInstance ) {
@@ -18,9 +18,9 @@ namespace A {
 		/// </summary>
 		protected override bool RunInternal (object initiator, object initiatorDescriptor, RuntimePort remoteInitiator, out List<RuntimeBlock> waitingForBlocks, ref bool blockRequestedReschedule) {
 			waitingForBlocks = new List<RuntimeBlock> ();
-			_movingAverageCalculator.AddInputValue (OY (SQM.zc));
+			_movingAverageCalculator.AddInputValue (OY (AverageCalculatorBlock.Input));
 			double movingAverage = _movingAverageCalculator.GetMovingAverage ();
-			OY (SQM.D, movingAverage);
+			OY (AverageCalculatorBlock.Output, movingAverage);
 			return true;
 		}
 
@@ -36,7 +36,7 @@ namespace A {
 			base.OnPropertyCreated (property);
 			// Only these four properties affect the calculator; other properties leave its state
 			// alone.
-			if (property.Descriptor == SQM.zf || property.Descriptor == SQM.zh || property.Descriptor == SQM.zd || property.Descriptor == SQM.zg) {
+			if (property.Descriptor == AverageCalculatorBlock.CalculationMode || property.Descriptor == AverageCalculatorBlock.ResetOnOutput || property.Descriptor == AverageCalculatorBlock.SampleCount || property.Descriptor == AverageCalculatorBlock.InitialValue || property.Descriptor == AverageCalculatorBlock.ConstantValue) {
 				OY ();
 			}
 		}
@@ -45,7 +45,7 @@ namespace A {
 			base.OnPropertyChanged (property);
 			// Same filter as on creation, so a live edit rebuilds the calculator the same way the
 			// initial value did.
-			if (property.Descriptor == SQM.zf || property.Descriptor == SQM.zh || property.Descriptor == SQM.zd || property.Descriptor == SQM.zg) {
+			if (property.Descriptor == AverageCalculatorBlock.CalculationMode || property.Descriptor == AverageCalculatorBlock.ResetOnOutput || property.Descriptor == AverageCalculatorBlock.SampleCount || property.Descriptor == AverageCalculatorBlock.InitialValue || property.Descriptor == AverageCalculatorBlock.ConstantValue) {
 				OY ();
 			}
 		}

@@ -8,7 +8,7 @@ namespace A {
 	/// Singleton factory that stamps new blocks with the type it was registered for.
 	/// </summary>
 	internal sealed class MovingAverageRuntimeBlockFactory : RuntimeBlockFactory {
-		private MovingAverageRuntimeBlockFactory () : base(SQM.K)  {
+		private MovingAverageRuntimeBlockFactory () : base(AverageCalculatorBlock.Type)  {
 		}
 		
 		public static MovingAverageRuntimeBlockFactory Instance = new MovingAverageRuntimeBlockFactory();

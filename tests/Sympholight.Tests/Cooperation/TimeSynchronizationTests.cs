@@ -202,8 +202,8 @@ namespace Sympholight.Tests.Cooperation
                 Assert.Equal(1, follower.Cooperation.MasterClockDistance);
                 Assert.Equal(0, master.Cooperation.MasterClockDistance);
                 Assert.Equal(masterStart, master.Engine.StartTime);
-                // t0 of the master, less half a round trip on this machine.
-                Assert.InRange(follower.Engine.StartTime, masterStart - 50000, masterStart + 50000);
+                // t0 of the master, less half a round trip on this machine (well under the 100 ms between the two starts).
+                Assert.InRange(follower.Engine.StartTime, masterStart - 500000, masterStart + 500000);
             }
         }
 

@@ -1878,11 +1878,14 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.VariableContainerDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new A.TimeTriggerDesignTimeBlockFactory(DateTimeProvider));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.FactoryImpl.TimeConditionBlockFactory(DateTimeProvider));
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Model.AstronomicTriggerBlockFactory(m_configuration));
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Model.AstronomicConditionBlockFactory(m_configuration));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.LogicGateBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Model.CustomMathBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Model.TimeFadeBlockFactory());
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Model.MultiDelayBlockModelFactory.Default);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Model.GlintRandomPulseGenWorkflowBlockFactory.Instance);
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.AverageCalculatorBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.ConverterBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Model.SwitchCaseBlockFactory.SwitchCase);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.ContentSourcePreprocessorDesignTimeBlockFactory.Instance);
@@ -1950,6 +1953,9 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Engine.TimeSpanDetectorRuntimeBlockFactory(DateTimeProvider));
 			RuntimeWorkflowModel.RegisterBlockFactory(new A.RuntimeTimeTriggerBlockFactory(DateTimeProvider));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Engine.TimeConditionRuntimeBlockFactory(DateTimeProvider));
+			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Engine.TwilightTriggerBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Engine.AstronomicTriggerBlockFactory(DateTimeProvider));
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Engine.AstronomicConditionBlockFactory(DateTimeProvider));
 			RuntimeWorkflowModel.RegisterBlockFactory(A.AndGateRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Data.Logic.NotRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Runtime.CustomMathBlockFactory.Instance);
@@ -1958,9 +1964,11 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Runtime.PowerBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Runtime.GetAbsoluteBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.MultiplyRuntimeBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(SympholightCore.Control.PIDMusterFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.UnknownBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.LabelRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Engine.CoreAccessRuntimeBlockFactory(this));
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.RuntimeSystemInfoBlockFactory(m_configuration, m_hardwareBase, (Torverex.Devices.DeviceManagement.DevicesManager)DevicesManager, (EngineCore)Engine, PlatformFeatures, (ShowManagement.Persistence.ShowFileManager)ShowFileManager, ((EngineCore)Engine).RuntimeContent));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Devices.Engine.ExtinguishableDeviceRuntimeBlockFactory(DevicesManager, m_modelLifetimeManager.DesignTimeWorkflowModel, FunctionalInterfaceProvider, CacheManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Devices.Engine.RelayDeviceRuntimeBlockFactory(DevicesManager, m_modelLifetimeManager.DesignTimeWorkflowModel, FunctionalInterfaceProvider, RelayInterfaceRepository));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Devices.Engine.DmxDeviceRuntimeBlockFactory(DevicesManager, m_modelLifetimeManager.DesignTimeWorkflowModel, FunctionalInterfaceProvider, DmxInterfaceRepository));
@@ -2018,8 +2026,10 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Engine.TypeConverterBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Engine.SwitchBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Engine.ValueFromSwitchBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Data.Source.DuplicatorRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Runtime.PulseGeneratorBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Runtime.GlintRandomPulseGenRuntimeBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(A.MovingAverageRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Data.Flow.LoggerRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.WaitUntil.WaitUntilRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new SympholightCore.Model.ScriptBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, m_modelLifetimeManager.ScriptModel));

@@ -21,5 +21,13 @@ namespace SympholightCore.Workflow.Engine
         internal virtual void Stop()
         {
         }
+
+        /// <summary>
+        /// The current value of one of the block's data ports.
+        /// </summary>
+        protected TRuntimeValueType ReadValue<TDesignTimeValueType, TRuntimeValueType>(SympholightCore.Workflow.Model.Descriptors.DataPortDescriptor<TDesignTimeValueType, TRuntimeValueType> port)
+        {
+            return GetPort<TDesignTimeValueType, TRuntimeValueType>(port).CurrentValue;
+        }
     }
 }

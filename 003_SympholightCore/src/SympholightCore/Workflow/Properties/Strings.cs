@@ -22,5 +22,29 @@ namespace SympholightCore.Workflow.Properties
         public const string CouldNotFindDesignTimeBlock = "The device configuration of the block changed";
 
         public const string InfoBlockWarningUpdateNeeded = "the block's values need an update";
+
+        public const string CategoryKey_Schedule = "Schedule";
+
+        public const string CategoryKey_Special = "Special";
+
+        public const string PortTrigger = "Trigger";
+
+        public const string PortTriggerDescription = "Trigger";
+
+        public const string AstronomicTriggerDisplayName = "Astronomic Trigger";
+
+        public const string AstronomicTriggerDescription = "Fires at sunrise, sunset, noon or the begin or end of a twilight at a location.";
+
+        public const string PortAstronomicTriggerDateTime = "NextEventDateTime";
+
+        public const string PortAstronomicTriggerDateTimeDescription = "Next Event Date Time";
+
+        public const string AstronomicConditionDisplayName = "Astronomic Condition";
+
+        public const string AstronomicConditionDescription = "Tells on its trigger whether the astronomic event is now.";
+
+        public const string PortAstronomicConditionResult = "Result";
+
+        public const string PortAstronomicConditionResultDescription = "Result";
     }
 }

@@ -18,13 +18,13 @@ namespace SympholightCore.Workflow.Blocks.Misc
     using Torverex.Content.Model;
     using Torverex.Contracts.Internal;
     using Torverex.Contracts.Internal.Common;
+    using Torverex.Devices.Contracts.Internal.DeviceManagement;
     using Torverex.Devices.DeviceManagement;
     using Torverex.OldRenderEngine.Engine.Core;
     using Torverex.Scripting.Compatibility;
     using SympholightCore.ShowManagement.Persistence;
     using SympholightCore.Workflow.Blocks.Misc.Model;
     using SympholightCore.Workflow.Engine;
-    using SympholightCore.Workflow.Exceptions;
     using SympholightCore.Workflow.Model;
 
     #region Blockset SystemInfoPort
@@ -299,30 +299,30 @@ namespace SympholightCore.Workflow.Blocks.Misc
             this.platformFeatures = platformFeatures;
             this.showManager = showManager;
             this.runtimeContent = content;
-            this.protectionService = this.GetModel().ProtectionService;
+            this.protectionService = IoC.Get<IProtectionService>();
 
             #region PortDefinitionGetPortUse
-            this.systemNamePort = this.GetPort<string, string>(SystemInfoBlock.SystemNamePort.PortDescriptor);
-            var systemTypePort = this.GetPort<string, string>(SystemInfoBlock.SystemTypePort.PortDescriptor);
-            this.enginePortFps = this.GetPort<double, double>(SystemInfoBlock.FpsPort.PortDescriptor);
-            this.engineUptimeSeconds = this.GetPort<long, long>(SystemInfoBlock.UptimePort.PortDescriptor);
-            this.engineProcessorLoadPercent = this.GetPort<double, double>(SystemInfoBlock.ProcessorLoadPort.PortDescriptor);
-            this.memoryLoadPercent = this.GetPort<double, double>(SystemInfoBlock.MemoryLoadPort.PortDescriptor);
-            this.ipPort = this.GetPort<string, string>(SystemInfoBlock.IpPort.PortDescriptor);
-            this.gpioTypePort = this.GetPort<string, string>(SystemInfoBlock.GpioTypePort.PortDescriptor);
-            this.showNameOutput = this.GetPort<string, string>(SystemInfoBlock.ShowNameOutput.PortDescriptor);
-            this.lastShowSavedTimestampOutput = this.GetPort<string, string>(SystemInfoBlock.LastSavedTimestampOutput.PortDescriptor);
-            this.totalPlaybackSequencesOutput = this.GetPort<long, long>(SystemInfoBlock.TotalPlaybackSequencesOutput.PortDescriptor);
-            this.activePlaybackSequencesOutput = this.GetPort<long, long>(SystemInfoBlock.ActivePlaybackSequencesOutput.PortDescriptor);
-            this.totalDetectedDevicesOutput = this.GetPort<long, long>(SystemInfoBlock.DetectedDevicesCountOutput.PortDescriptor);
-            this.connectedDevicesCountOutput = this.GetPort<long, long>(SystemInfoBlock.ConnectedDevicesCountOutput.PortDescriptor);
-            this.disconnectedDevicesCountOutput = this.GetPort<long, long>(SystemInfoBlock.DisconnectedDevicesCountOutput.PortDescriptor);
-            this.lastConnectedDeviceName = this.GetPort<string, string>(SystemInfoBlock.LastConnectedDeviceOutput.PortDescriptor);
-            this.lastDisconnectedDeviceName = this.GetPort<string, string>(SystemInfoBlock.LastDisconnectedDeviceOutput.PortDescriptor);
-            this.backupEnabledPort = this.GetPort<bool, bool>(SystemInfoBlock.BackupEnabledOutput.PortDescriptor);
-            this.backupModeMasterPort = this.GetPort<bool, bool>(SystemInfoBlock.BackupModeMasterOutput.PortDescriptor);
-            this.backupModeSlavePort = this.GetPort<bool, bool>(SystemInfoBlock.BackupModeSlaveOutput.PortDescriptor);
-            var versionOutput = this.GetPort<string, string>(SystemInfoBlock.VersionOutput.PortDescriptor);
+            this.systemNamePort = this.GetPort<string, string>(SystemInfoBlock.SystemNamePort);
+            var systemTypePort = this.GetPort<string, string>(SystemInfoBlock.SystemTypePort);
+            this.enginePortFps = this.GetPort<double, double>(SystemInfoBlock.FpsPort);
+            this.engineUptimeSeconds = this.GetPort<long, long>(SystemInfoBlock.UptimePort);
+            this.engineProcessorLoadPercent = this.GetPort<double, double>(SystemInfoBlock.ProcessorLoadPort);
+            this.memoryLoadPercent = this.GetPort<double, double>(SystemInfoBlock.MemoryLoadPort);
+            this.ipPort = this.GetPort<string, string>(SystemInfoBlock.IpPort);
+            this.gpioTypePort = this.GetPort<string, string>(SystemInfoBlock.GpioTypePort);
+            this.showNameOutput = this.GetPort<string, string>(SystemInfoBlock.ShowNameOutput);
+            this.lastShowSavedTimestampOutput = this.GetPort<string, string>(SystemInfoBlock.LastSavedTimestampOutput);
+            this.totalPlaybackSequencesOutput = this.GetPort<long, long>(SystemInfoBlock.TotalPlaybackSequencesOutput);
+            this.activePlaybackSequencesOutput = this.GetPort<long, long>(SystemInfoBlock.ActivePlaybackSequencesOutput);
+            this.totalDetectedDevicesOutput = this.GetPort<long, long>(SystemInfoBlock.DetectedDevicesCountOutput);
+            this.connectedDevicesCountOutput = this.GetPort<long, long>(SystemInfoBlock.ConnectedDevicesCountOutput);
+            this.disconnectedDevicesCountOutput = this.GetPort<long, long>(SystemInfoBlock.DisconnectedDevicesCountOutput);
+            this.lastConnectedDeviceName = this.GetPort<string, string>(SystemInfoBlock.LastConnectedDeviceOutput);
+            this.lastDisconnectedDeviceName = this.GetPort<string, string>(SystemInfoBlock.LastDisconnectedDeviceOutput);
+            this.backupEnabledPort = this.GetPort<bool, bool>(SystemInfoBlock.BackupEnabledOutput);
+            this.backupModeMasterPort = this.GetPort<bool, bool>(SystemInfoBlock.BackupModeMasterOutput);
+            this.backupModeSlavePort = this.GetPort<bool, bool>(SystemInfoBlock.BackupModeSlaveOutput);
+            var versionOutput = this.GetPort<string, string>(SystemInfoBlock.VersionOutput);
             #endregion
 
             this.configuration.PropertyChanged += this.ConfigurationOnPropertyChanged;
@@ -479,7 +479,7 @@ namespace SympholightCore.Workflow.Blocks.Misc
 
         private void ConfigurationOnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            this.systemNamePort.SetValueFromOwner(this, this.configuration.Name?.Replace(SymholightWindowsLoginName, System.Environment.UserName).Replace(SymholightMachinName, System.Environment.MachineName));
+            this.systemNamePort.SetValueFromOwner(this, this.configuration.Name?.Replace(DeviceNameConstants.UserNameVariable, System.Environment.UserName).Replace(DeviceNameConstants.MachineNameVariable, System.Environment.MachineName));
 
             var isBackup = this.configuration.IsBackupEnabled && this.configuration.IsBackupMaster;
             this.backupModeMasterPort.SetValueFromOwner(this, isBackup);
@@ -552,13 +552,13 @@ namespace SympholightCore.Workflow.Blocks.Misc
             this.disconnectedDevicesCountOutput.SetValueFromOwner(this, totalInterfaces - connectedInterfaces);
         }
 
-        private void DevicesManagerOnLiveDeviceAdded(object sender, ValueEventArgs<LiveDevice> e)
+        private void DevicesManagerOnLiveDeviceAdded(object sender, ValueEventArgs<ILiveDevice> e)
         {
             var deviceName = e.Value.Name;
             this.lastConnectedDeviceName.SetValueFromOwner(this, deviceName);
         }
 
-        private void DevicesManagerOnLiveDeviceRemoved(object sender, ValueEventArgs<LiveDevice> e)
+        private void DevicesManagerOnLiveDeviceRemoved(object sender, ValueEventArgs<ILiveDevice> e)
         {
             this.lastDisconnectedDeviceName.SetValueFromOwner(this, e.Value.Name);
         }

@@ -9,5 +9,14 @@ namespace SympholightCore.Workflow.Model.Descriptors
         public static readonly IPortDescriptor EventInput = new EventInPortDescriptor("EventIn", "Event");
 
         public static readonly IPortDescriptor EnableInput = CommonDescriptors.EnablePort;
+
+        /// <summary>
+        /// The event input that sets a block back to its start (the PID controller's integral).
+        /// </summary>
+        public static readonly IPortDescriptor Reset = new EventInPortDescriptor("Reset", "Reset");
+
+        public static readonly IPortDescriptor EnabledIn = CommonDescriptors.EnablePort;
+
+        public static readonly IPortDescriptor EnabledOut = CommonDescriptors.IsEnabledPort;
     }
 }

@@ -30,11 +30,11 @@ namespace SympholightCore.Workflow.Blocks.Data.Source
             }
             else
             {
-                RuntimeEventPort ePort = GetPort(DuplicatorDescriptor.Execute.PortDescriptor) as RuntimeEventPort;
+                RuntimeEventOutPort ePort = GetPort(DuplicatorDescriptor.Execute) as RuntimeEventOutPort;
                 if (ePort != null)
                 {
                     somethingChanged = true;
-                    ePort.FireEvent();
+                    ePort.Trigger();
                 }
             }
             // Returns false only when neither port exists.

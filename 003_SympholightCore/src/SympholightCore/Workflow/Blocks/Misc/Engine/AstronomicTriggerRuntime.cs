@@ -33,7 +33,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
    /// </summary>
    internal sealed class AstronomicTriggerRuntimeBlock : AstronomicRuntimeBlock
    {
-      private readonly IEventMethod trigger;
+      private readonly RuntimeEventOutPort trigger;
       private readonly RuntimeObjectDataPort nextEventDateTime;
 
       private long nextEventTime;
@@ -43,8 +43,16 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
       public AstronomicTriggerRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid clientId, object uiNode, DateTimeProvider dateTimeProvider, WorkflowScheduleModes scheduleMode, Guid id)
          : base(owner, notifyInitialized, AstronomicTriggerBlock.Type, clientId, uiNode, scheduleMode, id, dateTimeProvider)
       {
-         this.trigger = this.GetPort(AstronomicTriggerBlock.Trigger) as IEventMethod;
+         this.trigger = this.GetPort(AstronomicTriggerBlock.Trigger) as RuntimeEventOutPort;
          this.nextEventDateTime = this.GetPort(AstronomicTriggerBlock.NextEventDateTime) as RuntimeObjectDataPort;
+      }
+
+      /// <summary>
+      /// The next event time goes out on its port whenever it changes.
+      /// </summary>
+      protected override void OnNextEventTimeChanged(DateTime eventTime)
+      {
+         this.nextEventDateTime?.SetValueFromOwner(this, eventTime);
       }
 
       #region BlockRTrelated
@@ -76,7 +84,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
                if (ticks > this.nextEventTime + step)
                {
                   this.nextEventTime = ticks;
-                  this.trigger.TriggerEvent();
+                  this.trigger.Trigger();
                }
             }
 

@@ -2,6 +2,7 @@ using Torverex.Base.Logging;
 using Torverex.Base.Utils;
 using Torverex.Contracts.Internal.Astronomy;
 using SympholightCore.AppConfiguration;
+using SympholightCore.AppConfiguration.Locations;
 using SympholightCore.Properties;
 using SympholightCore.Workflow.Blocks.Misc.Model;
 using SympholightCore.Workflow.Engine;
@@ -25,7 +26,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
 
       internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized notifyInitialized, Guid clientId, object uiNode, WorkflowScheduleModes scheduleMode, Guid id)
       {
-         return new AstronomicConditionRuntimeBlock(model, notifyInitialized, clientId, uiNode, this.dateTimeProvider, scheduleMode, id);
+         return new A.AstronomicConditionRuntimeBlock(model, notifyInitialized, clientId, uiNode, this.dateTimeProvider, scheduleMode, id);
       }
    }
 
@@ -69,9 +70,9 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
       {
          // Default location used until RetrieveDataFromProperties loads the configured one; each
          // calculator starts with a time offset of 0.0.
-         Location location = new Location(AstronomicTriggerBlock.ProvidentundLocationLongitude,
-                                          AstronomicTriggerBlock.ProvidentundLocationLatitude,
-                                          51u, 28u, LatitudeSign.North, 8u, 42u, LongitudeSign.East, AstronomicTriggerBlock.ProvidentundLocationTimeZoneStandardName, AstronomicTriggerBlock.ProvidentundLocationTimeZoneDisplayName, AstronomicTriggerBlock.ProvidentundLocationTimeZoneDaylightName);
+         Location location = new Location(string.Empty,
+                                          string.Empty,
+                                          51u, 28u, LatitudeSign.North, 8u, 42u, LongitudeSign.East, TimeZoneInfo.Local.StandardName, TimeZoneInfo.Local.DisplayName, TimeZoneInfo.Local.DaylightName);
 
          // Three calculators cover yesterday, today and tomorrow, because an event time plus
          // offset can decode into the neighbouring day.

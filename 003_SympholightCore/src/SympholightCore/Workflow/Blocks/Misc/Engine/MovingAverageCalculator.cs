@@ -5,15 +5,16 @@ using System.Linq;
 namespace SympholightCore.Workflow.Blocks.Misc.Engine
 {
    /// <summary>
-   /// Keeps at most windowSize recent values and returns their arithmetic mean.
+   /// Keeps at most windowSize recent values and returns their arithmetic mean. (The time-window
+   /// calculator of MovingAverageCalculator.2.cs keeps the name MovingAverageCalculator.)
    /// </summary>
-   class MovingAverageCalculator : IMovingAverageCalculator
+   class InputCountMovingAverageCalculator : IMovingAverageCalculator
    {
       private LinkedList<double> inputValues = new LinkedList<double>();
       private double? defaultValue;
       private long windowSize;
 
-      public MovingAverageCalculator(long windowSize, double? defaultValue = null)
+      public InputCountMovingAverageCalculator(long windowSize, double? defaultValue = null)
       {
          this.defaultValue = defaultValue;
          this.windowSize = windowSize;

@@ -544,7 +544,9 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
           }
         }
 
-        return result;
+        // A zone name this machine does not know (such as the configuration's placeholder) falls
+        // back to the machine's own zone.
+        return result??TimeZoneInfo.Local;
       }
     }
 }

@@ -1,9 +1,8 @@
-using Torverex.Contracts.Internal.Devices;
-using Torverex.Contracts.Internal.Instructions;
 using SympholightCore.Workflow.Blocks.Misc.Model;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using System;
+using System.Collections.Generic;
 
 namespace SympholightCore.Workflow.Blocks.Misc.Engine
 {
@@ -13,8 +12,8 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
    internal sealed class TwilightTriggerRuntimeBlock : RuntimeBlock
    {
       private readonly RuntimeDataPort<bool> twilight;
-      private readonly IEventMethod dayTime;
-      private readonly IEventMethod nightTime;
+      private readonly RuntimeEventOutPort dayTime;
+      private readonly RuntimeEventOutPort nightTime;
 
       private bool? isPrevDayTime;
 
@@ -22,8 +21,8 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
          : base(owner, notifyInitialized, TwilightTriggerBlock.Type, clientId, uiNode, scheduleMode, id)
       {
          this.twilight = this.GetPort<bool, bool>(TwilightTriggerBlock.DayTimeState);
-         this.dayTime = this.GetPort(TwilightTriggerBlock.DayTime) as IEventMethod;
-         this.nightTime = this.GetPort(TwilightTriggerBlock.NightTime) as IEventMethod;
+         this.dayTime = this.GetPort(TwilightTriggerBlock.DayTime) as RuntimeEventOutPort;
+         this.nightTime = this.GetPort(TwilightTriggerBlock.NightTime) as RuntimeEventOutPort;
       }
 
       #region BlockRelated
@@ -39,15 +38,36 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
          }
       }
 
+      /// <summary>
+      /// A change of the input fires the event of the new state; the first value only sets the
+      /// baseline.
+      /// </summary>
+      protected override bool RunInternal(object initiator, object initiatorDescriptor, RuntimePort remoteInitiator, out List<RuntimeBlock> waitingForBlocks, ref bool blockRequestedReschedule)
+      {
+         waitingForBlocks = null;
+         if (initiatorDescriptor == TwilightTriggerBlock.DayTimeState)
+         {
+            bool value = this.twilight.CurrentValue;
+            if (this.isPrevDayTime.HasValue && this.isPrevDayTime.Value != value)
+            {
+               this.PerformEvent((bool)this.GetProperty(TwilightTriggerBlock.OptionSwitchOnDayTime).GetValue() ? value : !value);
+            }
+
+            this.isPrevDayTime = value;
+         }
+
+         return true;
+      }
+
       private void PerformEvent(bool isDayTime)
       {
          if (isDayTime)
          {
-            this.dayTime.TriggerEvent();
+            this.dayTime.Trigger();
          }
          else
          {
-            this.nightTime.TriggerEvent();
+            this.nightTime.Trigger();
          }
       }
       

@@ -12,6 +12,11 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
     public static class AstronomicBlock
     {
         /// <summary>
+        /// The enable input that the astronomic blocks share with the time trigger.
+        /// </summary>
+        public static readonly IPortDescriptor Panel2 = CommonDescriptors.EnablePort;
+
+        /// <summary>
         /// The event defaults to sunset, and the twilight kind below defaults to nautical.
         /// </summary>
         public static readonly EnumBlockPropertyDescriptor<AstronomicEvent> PropertyAstronomicEvent =

@@ -1,6 +1,7 @@
 using Torverex.Contracts.Internal;
 
 using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Properties;
 using SympholightCore.Workflow.Model.Descriptors;
 
 using static SympholightCore.Workflow.Blocks.Misc.Model.AstronomicBlock;
@@ -15,15 +16,16 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         /// </summary>
         public static readonly IBlockType Type;
         public static readonly EventInPortDescriptor Trigger;
+        public static readonly BoolPortDescriptor Result;
 
         static AstronomicConditionBlock()
         {
             Trigger = new EventInPortDescriptor(Strings.PortTrigger, Strings.PortTriggerDescription);
-            var resultPort = new BoolPortDescriptor(Strings.PortAstronomicConditionResult, Strings.PortAstronomicConditionResultDescription, PortDirection.Out, AllowedPortModes.Active);
+            Result = new BoolPortDescriptor(Strings.PortAstronomicConditionResult, Strings.PortAstronomicConditionResultDescription, PortDirection.Out, AllowedPortModes.Active);
 
             // Panel2 comes from AstronomicBlock and is shared with the trigger block, so changing
             // it affects both block types.
-            var ports = new IPortDescriptor[] { Panel2, Trigger, resultPort };
+            var ports = new IPortDescriptor[] { Panel2, Trigger, Result };
             // Same property set, in the same order, as the astronomic trigger block, so both read
             // location, time zone and offsets identically.
             var properties = new BlockPropertyDescriptor[] { PropertyLocationLongitudeMinutes, PropertyLocationLatitudeMinutes, PropertyLocationLongitudeDegrees, PropertyLocationLatitudeDegrees,

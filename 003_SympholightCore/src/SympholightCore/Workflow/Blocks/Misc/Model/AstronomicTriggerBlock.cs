@@ -1,6 +1,7 @@
 using Torverex.Contracts.Internal;
 
 using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Properties;
 using SympholightCore.Workflow.Model.Descriptors;
 
 using static SympholightCore.Workflow.Blocks.Misc.Model.AstronomicBlock;

@@ -10,6 +10,12 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         Time,
 
         [Description("Input Count")]
-        InputCount
+        InputCount,
+
+        /// <summary>
+        /// The name the average calculator block gives the time mode (its window is a constant
+        /// number of seconds).
+        /// </summary>
+        DoubleConstant = Time
     }
 }

@@ -1,5 +1,6 @@
 using SympholightCore.Workflow.Blocks.Misc.Model;
 using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Properties;
 using Torverex.Contracts.Internal;
 
 using static SympholightCore.Workflow.Blocks.Misc.Model.AstronomicBlock;
