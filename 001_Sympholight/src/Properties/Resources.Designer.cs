@@ -3714,9 +3714,27 @@ namespace Sympholight.Properties {
             }
         }
         
+        public static string DialogNetworkParameters_NotConfigurable {
+            get {
+                return ResourceManager.GetString("DialogNetworkParameters_NotConfigurable", resourceCulture);
+            }
+        }
+        
         public static string ProjectSetupControllers_FileTransferZeroSpeed {
             get {
                 return ResourceManager.GetString(A.MF.IQ(223082), resourceCulture);
+            }
+        }
+        
+        public static string ProjectSetupControllers_FileTransferSpeedInMegaBytes {
+            get {
+                return ResourceManager.GetString("ProjectSetupControllers_FileTransferSpeedInMegaBytes", resourceCulture);
+            }
+        }
+        
+        public static string ProjectSetupControllers_FileTransferSpeedInKiloBytes {
+            get {
+                return ResourceManager.GetString("ProjectSetupControllers_FileTransferSpeedInKiloBytes", resourceCulture);
             }
         }
         

@@ -27,7 +27,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.View
                 throw new ArgumentNullException(nameof(systemModel));
             if (extModbusManager == null)
                 throw new ArgumentNullException(nameof(extModbusManager));
-            ViewModel = new ModbusDeviceSetupViewModel(undoRedoManager, HardwareArea.FocusSetup, systemModel, extModbusManager, deviceId);
+            ViewModel = new ModbusDeviceSetupViewModel(undoRedoManager, A.RibbonTabSwitcher.FocusSetup, systemModel, extModbusManager, deviceId);
             InitializeComponent();
         }
 

@@ -297,7 +297,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 
             foreach (var controller in controllers)
             {
-                if (controller.Value.DeviceType == Torverex.Devices.Contracts.Internal.DeviceType.ENet2 && controller.Value.DeviceConfiguration != null)
+                if (controller.Value.DeviceType == LiveDeviceType.ENet2Sympl && controller.Value.DeviceConfiguration != null)
                 {
                     byte[] updatedTempAddress = controller.Value.DeviceConfiguration.GetPropertyValue(propertyDescriptor).GetAddressBytes();
                     if (isFirstIp)

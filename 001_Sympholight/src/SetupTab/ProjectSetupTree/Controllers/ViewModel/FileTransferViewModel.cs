@@ -144,7 +144,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
         {
             // Runs the string overload of CleanUpAfterFiletransfer with no message text, resetting
             // the name, byte counts and speed on the dispatcher thread.
-            DispatcherWrapper.InvokeAsync(CleanUpAfterFiletransfer);
+            DispatcherWrapper.InvokeAsync(() => CleanUpAfterFiletransfer(string.Empty));
         }
 
         /// <summary>

@@ -1,4 +1,6 @@
 using System;
+using Torverex.Contracts.Internal.Common;
+using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management.EventArgs;
 using Torverex.Contracts.Internal.Devices;
 using Torverex.Contracts.Internal.EventArgs;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
@@ -90,6 +92,17 @@ namespace Torverex.Devices.Interfaces.Protocols.ENet.Management
 		public virtual bool EnqueueFileUpload(object token, string fileName, string version, ENetRunlevel requiredRunlevel, bool clearFileSystem, byte[] data)
 		{
 			return false;
+		}
+
+		// No upload is ever queued (see above), so these are never raised and there is nothing to cancel.
+		public event EventHandler<ValueEventArgs<object>> FileTransferChanged { add { } remove { } }
+
+		public event EventHandler<ENetFileTransferStateEventArgs> FileTransferStateChanged { add { } remove { } }
+
+		public event EventHandler<ENetFileTransferStatisticsEventArgs> FileTransferStatisticsChanged { add { } remove { } }
+
+		public virtual void CancelFileTransfers()
+		{
 		}
 
 		bool IManagedENetInterface.IsFirmwareUpdateAvailable(out bool isCriticalUpdate, out IVersionNo newerVersion)

@@ -1,4 +1,6 @@
 using System;
+using Torverex.Contracts.Internal.Common;
+using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management.EventArgs;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Contracts.Internal.Enet.Protocol;
 using Torverex.Devices.ENet.Management;
@@ -62,5 +64,19 @@ namespace Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Manageme
 		/// given run level; false when it cannot be queued.
 		/// </summary>
 		bool EnqueueFileUpload(object token, string fileName, string version, ENetRunlevel requiredRunlevel, bool clearFileSystem, byte[] data);
+
+		/// <summary>
+		/// The set of queued file transfers changed.
+		/// </summary>
+		event EventHandler<ValueEventArgs<object>> FileTransferChanged;
+
+		event EventHandler<ENetFileTransferStateEventArgs> FileTransferStateChanged;
+
+		event EventHandler<ENetFileTransferStatisticsEventArgs> FileTransferStatisticsChanged;
+
+		/// <summary>
+		/// Cancels the file transfers queued for the controller.
+		/// </summary>
+		void CancelFileTransfers();
 	}
 }
