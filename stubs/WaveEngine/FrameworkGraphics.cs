@@ -146,26 +146,36 @@ namespace WaveEngine.Framework.Graphics
         }
     }
 
-    /// <summary>The engine's built-in render layers.</summary>
+    /// <summary>The engine's built-in render layers, as the layer types materials are drawn in.</summary>
     public static class DefaultLayers
     {
-        public sealed class Opaque
+        public static readonly Type Opaque = typeof(OpaqueLayer);
+
+        public static readonly Type Alpha = typeof(AlphaLayer);
+
+        public static readonly Type Additive = typeof(AdditiveLayer);
+
+        public static readonly Type GUI = typeof(GUILayer);
+
+        public static readonly Type Debug = typeof(DebugLayer);
+
+        public sealed class OpaqueLayer
         {
         }
 
-        public sealed class Alpha
+        public sealed class AlphaLayer
         {
         }
 
-        public sealed class Additive
+        public sealed class AdditiveLayer
         {
         }
 
-        public sealed class GUI
+        public sealed class GUILayer
         {
         }
 
-        public sealed class Debug
+        public sealed class DebugLayer
         {
         }
     }

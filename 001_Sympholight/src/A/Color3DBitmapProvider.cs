@@ -8,7 +8,7 @@ namespace A
 	using Torverex.Scripting.Compatibility;
 	using Sympholight.ContentTab.Thumbnails;
 
-	internal sealed class Color3DBitmapRenderer : MX<ProPhotoColor>
+	internal sealed class Color3DBitmapRenderer : EffectRenderer3D<ProPhotoColor>
 	{
 		public static readonly DeviceFunctionClass ChannelType = RgbFaderFuncSpec.Class;
 		/// <summary>
@@ -21,14 +21,14 @@ namespace A
 		{
 		}
 
-		protected override ChannelBitmap<ProPhotoColor> IQ(Size2D size, int resolution)
+		protected override ChannelBitmap<ProPhotoColor> CreateBitmap(Size2D size, int resolution)
 		{
 			// The array length is resolution, not the size's area.
 			return new ColorBitmap(size, new ProPhotoColor[resolution]);
 		}
 	}
 
-	internal sealed class Color3DBitmapProvider : OX<ProPhotoColor>
+	internal sealed class Color3DBitmapProvider : RendererFactory3D<ProPhotoColor>
 	{
 		public static readonly DeviceFunctionClass ChannelType = Color3DBitmapRenderer.ChannelType;
 
@@ -39,9 +39,9 @@ namespace A
 		{
 		}
 
-		protected override IEffectRenderer IQ(IRenderEffect<Vector3D, ProPhotoColor> effect)
+		protected override IEffectRenderer Create(IRenderEffect<Vector3D, ProPhotoColor> effect)
 		{
-			return new Color3DBitmapRenderer(effect, base.fsm);
+			return new Color3DBitmapRenderer(effect, base.bufferSize);
 		}
 	}
 }

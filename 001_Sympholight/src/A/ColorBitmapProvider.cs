@@ -8,7 +8,7 @@ namespace A
 	using Torverex.Scripting.Compatibility;
 	using Sympholight.ContentTab.Thumbnails;
 
-	internal sealed class ColorBitmapRenderer : BX<ProPhotoColor>
+	internal sealed class ColorBitmapRenderer : EffectRenderer2D<ProPhotoColor>
 	{
 		/// <summary>
 		/// Same channel type and factory as the pool key, so rented bitmaps match what the renderer
@@ -21,14 +21,14 @@ namespace A
 		{
 		}
 
-		protected override ChannelBitmap<ProPhotoColor> IQ(Size2D size, int resolution)
+		protected override ChannelBitmap<ProPhotoColor> CreateBitmap(Size2D size, int resolution)
 		{
 			// The array length is resolution, not the size's area.
 			return new ColorBitmap(size, new ProPhotoColor[resolution]);
 		}
 	}
 
-	internal sealed class ColorBitmapProvider : LX<ProPhotoColor>
+	internal sealed class ColorBitmapProvider : RendererFactory2D<ProPhotoColor>
 	{
 		public static readonly DeviceFunctionClass ChannelType = ColorBitmapRenderer.ChannelType;
 
@@ -39,9 +39,9 @@ namespace A
 		{
 		}
 
-		protected override IEffectRenderer IQ(IRenderEffect<Vector2D, ProPhotoColor> effect)
+		protected override IEffectRenderer Create(IRenderEffect<Vector2D, ProPhotoColor> effect)
 		{
-			return new ColorBitmapRenderer(effect, base.fsm);
+			return new ColorBitmapRenderer(effect, base.bufferSize);
 		}
 	}
 }

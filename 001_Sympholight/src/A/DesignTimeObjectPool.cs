@@ -50,7 +50,7 @@ namespace A
         {
             // All clones live in this private collection, separate from the design-time content
             // they were copied from.
-            this.localContent = new DesignTimeContent(GeneralCons.GeneralComponentStorageFormatID);
+            this.localContent = new DesignTimeContent("DesignTimeObjectPool");
         }
 
         private EventHandler<HX> ownerChangedHandlers;
@@ -135,7 +135,7 @@ namespace A
 
             if (runtimeObject == null)
             {
-                runtimeObject = runtimeContent.Create(localClone, null);
+                runtimeObject = runtimeContent.EnforceInstance(localClone);
             }
             // RegisterClone already added one reference per clone, so this drops only the
             // reference created by the deep clone. The pool's reference keeps the clone alive

@@ -3,6 +3,7 @@ namespace A
 	using System;
 	using System.Threading;
 	using Torverex.OldRenderEngine.Engine.Core;
+	using Sympholight.ContentTab.Thumbnails;
 
 	/// <summary>
 	/// Wraps a render task as an IAsyncResult. The wait handle is created only on request, already
@@ -20,14 +21,14 @@ namespace A
 		private System.Threading.ManualResetEvent waitHandle;
 		private volatile bool isCompleted;
 
-		private readonly UX renderTask;
+		private readonly RenderTask renderTask;
 		private readonly object asyncState;
 
 		#endregion
 
 		#region External Constructors
 
-		public RenderTaskAsyncResult(UX renderTask, bool completedSynchronously, AsyncCallback callback, object state)
+		public RenderTaskAsyncResult(RenderTask renderTask, bool completedSynchronously, AsyncCallback callback, object state)
 		{
 			this.renderTask = renderTask;
 			this.completedSynchronously = completedSynchronously;
@@ -83,7 +84,7 @@ namespace A
 
 		#region IAsyncResult Members
 
-		public UX RenderTask
+		public RenderTask RenderTask
 		{
 			get
 			{
@@ -153,10 +154,10 @@ namespace A
 
 		public void Run()
 		{
-			UX task = this.RenderTask;
+			RenderTask task = this.RenderTask;
 			if (task != null)
 			{
-				task.IQ();
+				task.Run();
 			}
 
 			// Completion is set before the callback, so the callback sees IsCompleted as true. If

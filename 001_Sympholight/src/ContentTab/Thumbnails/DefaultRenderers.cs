@@ -1,12 +1,9 @@
 using System;
-using Torverex.Contracts.Internal.Device;
 using Torverex.Content.Model;
 using Torverex.Content.Model.RgbwEffects;
 using Torverex.Devices.Configuration;
 using Torverex.OldRenderEngine.Effects.Engine;
 using Torverex.OldRenderEngine.Rendering.Faders;
-using Torverex.OldRenderEngine.Rendering.SplineCreators;
-using Torverex.OldRenderEngine.Rendering.Splines;
 using Torverex.Scripting.Compatibility;
 
 namespace Sympholight.ContentTab.Thumbnails
@@ -15,7 +12,7 @@ namespace Sympholight.ContentTab.Thumbnails
     /// Renderer for two-dimensional RGBW effects; the base class does the rendering and this type
     /// only supplies the RGBW function class and bitmap type.
     /// </summary>
-    internal sealed class RgbwRenderer: RgbRendererBase<RgbwColor>
+    internal sealed class RgbwRenderer: EffectRenderer2D<RgbwColor>
     {
         public static readonly DeviceFunctionClass RgbwFuncClass = RgbwFaderFuncSpec.Class;
         /// <summary>
@@ -42,7 +39,7 @@ namespace Sympholight.ContentTab.Thumbnails
     /// Factory for 2D RGBW effect renderers; it passes on its buffer length so every renderer it
     /// makes uses the same buffer size.
     /// </summary>
-    internal sealed class RgbwFactory: RgbFactoryBase<RgbwColor>
+    internal sealed class RgbwFactory: RendererFactory2D<RgbwColor>
     {
         /// <summary>
         /// Taken from RgbwRenderer so the factory and the renderer it creates can never report
@@ -56,9 +53,9 @@ namespace Sympholight.ContentTab.Thumbnails
         {
         }
 
-        protected override IEffectRenderer CreateRenderer(IRenderEffect<Vector2D, RgbwColor> effect)
+        protected override IEffectRenderer Create(IRenderEffect<Vector2D, RgbwColor> effect)
         {
-            return new RgbwRenderer(effect, bufferLength);
+            return new RgbwRenderer(effect, bufferSize);
         }
     }
 
@@ -66,7 +63,7 @@ namespace Sympholight.ContentTab.Thumbnails
     /// Three-dimensional counterpart of RgbwRenderer, sampling effects at Vector3D positions but
     /// still drawing into a flat 2D RGBW bitmap.
     /// </summary>
-    internal sealed class Rgbw3DRenderer: Rgb3DRendererBase<RgbwColor>
+    internal sealed class Rgbw3DRenderer: EffectRenderer3D<RgbwColor>
     {
         public static readonly DeviceFunctionClass RgbwFuncClass = RgbwFaderFuncSpec.Class;
         /// <summary>
@@ -90,7 +87,7 @@ namespace Sympholight.ContentTab.Thumbnails
     /// Factory for 3D RGBW effect renderers, registered next to RgbwFactory for the same function
     /// class.
     /// </summary>
-    internal sealed class Rgbw3DFactory: Rgb3DFactoryBase<RgbwColor>
+    internal sealed class Rgbw3DFactory: RendererFactory3D<RgbwColor>
     {
         public static readonly DeviceFunctionClass RgbwFuncClass = Rgbw3DRenderer.RgbwFuncClass;
 
@@ -100,9 +97,9 @@ namespace Sympholight.ContentTab.Thumbnails
         {
         }
 
-        protected override IEffectRenderer CreateRenderer(IRenderEffect<Vector3D, RgbwColor> effect)
+        protected override IEffectRenderer Create(IRenderEffect<Vector3D, RgbwColor> effect)
         {
-            return new Rgbw3DRenderer(effect, bufferLength);
+            return new Rgbw3DRenderer(effect, bufferSize);
         }
     }
 }

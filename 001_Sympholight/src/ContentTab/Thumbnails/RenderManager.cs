@@ -4,6 +4,7 @@ using Torverex.Content.Model;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Scripting.Compatibility;
 using SympholightCore;
+using A;
 
 namespace Sympholight.ContentTab.Thumbnails
 {
@@ -50,11 +51,11 @@ namespace Sympholight.ContentTab.Thumbnails
         {
             this.content = content;
 
-            effectManager = new EffectManager();
-            effectManager.EffectCreated += OnEffectCreated;
-            effectManager.EffectReleased += OnEffectReleased;
+            effectManager = new DesignTimeObjectPool();
+            effectManager.OwnerChanged += OnEffectCreated;
+            effectManager.ObjectChanged += OnEffectReleased;
             
-            rendererManager.EffectRemoved += OnEffectRemoved;
+            rendererManager.RendererRemoved += OnEffectRemoved;
 
             // The worker is started here, so tasks can be queued as soon as the constructor
             // returns.
@@ -68,7 +69,7 @@ namespace Sympholight.ContentTab.Thumbnails
 
         public void InvalidatePool()
         {
-            bitmapManager.Invalidate();
+            bitmapManager.Clear();
         }
 
         /// <summary>
@@ -82,16 +83,16 @@ namespace Sympholight.ContentTab.Thumbnails
             IEffectRenderer renderer = Create(effect);
             if(renderer != null)
             {
-                PooledBitmap bitmap = bitmapManager.Get(renderer.FunctionClass, size);
+                PooledBitmap bitmap = bitmapManager.Rent(renderer.FunctionClass, size);
                 if(bitmap != null)
                 {
                     RenderTask renderTask = new RenderTask(renderer, time, duration, bitmap);
-                    PooledBitmapAsyncResult asyncResult = new PooledBitmapAsyncResult(renderTask, false, callback, state);
+                    RenderTaskAsyncResult asyncResult = new RenderTaskAsyncResult(renderTask, false, callback, state);
                     taskRunner.AddTask(asyncResult);
                     return asyncResult;
                 }
             }
-            PooledBitmapAsyncResult result = new PooledBitmapAsyncResult(null, true, callback, state);
+            RenderTaskAsyncResult result = new RenderTaskAsyncResult(null, true, callback, state);
             result.Run();
             return result;
         }
@@ -106,7 +107,7 @@ namespace Sympholight.ContentTab.Thumbnails
             IEffectRenderer renderer = Create(effect);
             if(renderer != null)
             {
-                PooledBitmap bitmap = bitmapManager.Get(renderer.FunctionClass, size);
+                PooledBitmap bitmap = bitmapManager.Rent(renderer.FunctionClass, size);
                 if(bitmap != null)
                 {
                     // When rendering fails the bitmap goes straight back to the pool and null is
@@ -128,7 +129,7 @@ namespace Sympholight.ContentTab.Thumbnails
         /// </summary>
         public bool EndGetImage(IAsyncResult result, out PooledBitmap resultingBitmap)
         {
-            PooledBitmapAsyncResult r = result as PooledBitmapAsyncResult;
+            RenderTaskAsyncResult r = result as RenderTaskAsyncResult;
             if(r != null)
             {
                 var eventHandler = r.AsyncWaitHandle;
@@ -171,7 +172,7 @@ namespace Sympholight.ContentTab.Thumbnails
             if(factory2D != null)
             {
                 rendererFactories.Add(factory2D);
-                bitmapManager.Register(factory2D.FunctionClass, factory2D.BitmapFactory);
+                bitmapManager.RegisterBitmapFactory(factory2D.FunctionClass, factory2D.BitmapFactory);
                 is2DOnly = true;
             }
 
@@ -179,7 +180,7 @@ namespace Sympholight.ContentTab.Thumbnails
             { 
                 rendererFactories.Add(factory3D);
                 if(!is2DOnly)
-                    bitmapManager.Register(factory3D.FunctionClass, factory3D.BitmapFactory);
+                    bitmapManager.RegisterBitmapFactory(factory3D.FunctionClass, factory3D.BitmapFactory);
             }
         }
 
@@ -187,7 +188,7 @@ namespace Sympholight.ContentTab.Thumbnails
         public void AddDefaultRenderer<TValueType>(IDeviceFunctionClass functionClass, 
             Torverex.Contracts.Internal.Utils.IValueBufferManager<TValueType> bufferManager)
         {
-            RgbFactoryBase.Create<TValueType>(functionClass, bufferManager.BufferLength, out IRendererFactory renderer, out IRendererFactory renderer3D);
+            RendererFactoryCollection.GetFactories<TValueType>(functionClass, bufferManager.BufferLength, out IRendererFactory renderer, out IRendererFactory renderer3D);
             RegisterRendererFactory(renderer, renderer3D);
         }
 
@@ -224,7 +225,7 @@ namespace Sympholight.ContentTab.Thumbnails
                 IRendererFactory rendererFactory = FindFactoryFor(type);
                 if(rendererFactory != null)
                 {
-                    RuntimeContentObject runtimeEffect = effectManager.Create(effect, content);
+                    RuntimeContentObject runtimeEffect = effectManager.Claim(effect, content);
                     if(runtimeEffect != null)
                     {
                         // The renderer is expected to keep what it needs, because the runtime
@@ -238,7 +239,7 @@ namespace Sympholight.ContentTab.Thumbnails
 
                         // Without a renderer, the runtime effect entry is removed so a later call
                         // starts again from scratch.
-                        effectManager.Remove(effect);
+                        effectManager.Release(effect);
                     }
                 }
             }
@@ -249,10 +250,10 @@ namespace Sympholight.ContentTab.Thumbnails
         /// A released effect drops its cached renderer, and listeners are told so the preview is
         /// drawn again.
         /// </summary>
-        private void OnEffectReleased(object sender, EffectEventArgs e)
+        private void OnEffectReleased(object sender, HX e)
         {
-            rendererManager.Release(e.EffectId);
-            RaiseEffectChanged(e.EffectId);
+            rendererManager.Invalidate(e.ID);
+            RaiseEffectChanged(e.ID);
         }
             
         private void RaiseEffectChanged(Guid effectId)
@@ -264,18 +265,18 @@ namespace Sympholight.ContentTab.Thumbnails
         /// <summary>
         /// A newly created runtime effect makes any cached renderer for that ID outdated.
         /// </summary>
-        private void OnEffectCreated(object sender, EffectEventArgs e)
+        private void OnEffectCreated(object sender, HX e)
         {
-            rendererManager.Remove(e.EffectId);
+            rendererManager.Remove(e.ID);
         }
 
         /// <summary>
         /// Removing a renderer also releases the runtime effect, which in turn raises
         /// EffectReleased.
         /// </summary>
-        private void OnEffectRemoved(object sender, EffectEventArgs e)
+        private void OnEffectRemoved(object sender, HX e)
         {
-            effectManager.Release(e.EffectId);
+            effectManager.Release(e.ID);
         }
 
         private IRendererFactory FindFactoryFor(ContentObjectType type)
@@ -297,24 +298,24 @@ namespace Sympholight.ContentTab.Thumbnails
                 // against a half-disposed manager.
                 taskRunner.Stop(true);
 
-                effectManager.EffectCreated -= OnEffectCreated;
-                effectManager.EffectReleased -= OnEffectReleased;
+                effectManager.OwnerChanged -= OnEffectCreated;
+                effectManager.ObjectChanged -= OnEffectReleased;
                     
-                rendererManager.EffectRemoved -= OnEffectRemoved;
+                rendererManager.RendererRemoved -= OnEffectRemoved;
             }
         }
 
         private readonly RuntimeContent content;
-        private readonly EffectManager effectManager;
+        private readonly DesignTimeObjectPool effectManager;
         private volatile bool isDisposed;
         private EventHandler effectChangedHandler;
 
         /// <summary>
         /// The pool is created with a capacity argument of 16.
         /// </summary>
-        private readonly PooledChannelBitmapManager bitmapManager = new PooledChannelBitmapManager(16);
+        private readonly SequenceBitmapPool bitmapManager = new SequenceBitmapPool(16);
 
-        private readonly RendererManager rendererManager = new RendererManager();
+        private readonly RendererPool rendererManager = new RendererPool();
 
         private readonly System.Collections.Generic.List<IRendererFactory> rendererFactories = 
             new System.Collections.Generic.List<IRendererFactory>();

@@ -4,6 +4,7 @@ using Torverex.Content.Model;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Scripting.Compatibility;
+using A;
 
 namespace Sympholight.ContentTab.Thumbnails
 {
@@ -22,13 +23,13 @@ namespace Sympholight.ContentTab.Thumbnails
 
            // Each map has one entry per device function class, and Add throws if two factories
            // register the same class.
-           factories2D.Add(IX.frm, bufferSize => new IX(bufferSize));
+           factories2D.Add(ColorBitmapProvider.ChannelType, bufferSize => new ColorBitmapProvider(bufferSize));
            factories2D.Add(IntensityRendererFactory2D.SupportedFunctionClass, bufferSize => new IntensityRendererFactory2D(bufferSize));
-           factories2D.Add(SX.fto, bufferSize => new SX(bufferSize));
+           factories2D.Add(RgbwFactory.RgbwFuncClass, bufferSize => new RgbwFactory(bufferSize));
 
-           factories3D.Add(DX.frp, bufferSize => new DX(bufferSize));
+           factories3D.Add(Color3DBitmapProvider.ChannelType, bufferSize => new Color3DBitmapProvider(bufferSize));
            factories3D.Add(IntensityRendererFactory3D.SupportedFunctionClass, bufferSize => new IntensityRendererFactory3D(bufferSize));
-           factories3D.Add(JX.ftr, bufferSize => new JX(bufferSize));
+           factories3D.Add(Rgbw3DFactory.RgbwFuncClass, bufferSize => new Rgbw3DFactory(bufferSize));
        }
 
        /// <summary>

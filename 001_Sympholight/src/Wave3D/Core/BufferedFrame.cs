@@ -1,5 +1,6 @@
 using Torverex.Contracts.Internal.Utils;
 using Torverex.Devices.Arrangement;
+using Torverex.OldRenderEngine.Dali.Engine;
 using Torverex.OldRenderEngine.Engine.Channels;
 using Torverex.OldRenderEngine.Rendering.Data;
 using Torverex.Scripting.Compatibility;

@@ -37,5 +37,20 @@ namespace Sympholight.Interfaces.Wave3D.Config
         /// Wave3d Canvas 3d tool highlight color.
         /// </summary>
         Color SelectedColor { get; set; }
+
+        /// <summary>
+        /// Raised when <see cref="BorderColor"/> has changed.
+        /// </summary>
+        event EventHandler BorderColorChanged;
+
+        /// <summary>
+        /// Raised when <see cref="GridColor"/> has changed.
+        /// </summary>
+        event EventHandler GridColorChanged;
+
+        /// <summary>
+        /// Raised when <see cref="GridHighlightColor"/> has changed.
+        /// </summary>
+        event EventHandler GridHighlightColorChanged;
     }
 }

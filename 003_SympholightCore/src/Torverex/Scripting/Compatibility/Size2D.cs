@@ -20,6 +20,11 @@ namespace Torverex.Scripting.Compatibility
             Height = height;
         }
 
+        /// <summary>
+        /// Whether this is the empty size (<see cref="Empty"/>).
+        /// </summary>
+        public bool IsEmpty => Equals(Empty);
+
         public bool Equals(Size2D other)
         {
             return Width == other.Width && Height == other.Height;
@@ -43,6 +48,14 @@ namespace Torverex.Scripting.Compatibility
         public override string ToString()
         {
             return string.Format(CultureInfo.InvariantCulture, "{0};{1}", Width, Height);
+        }
+
+        /// <summary>
+        /// The size as a vector: the width as X, the height as Y.
+        /// </summary>
+        public static explicit operator Vector2D(Size2D size)
+        {
+            return new Vector2D(size.Width, size.Height);
         }
 
         public static bool operator ==(Size2D left, Size2D right)

@@ -3,6 +3,14 @@ using System.Collections.Generic;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
+using A;
+using Torverex.Utils;
+using SignalPort = SympholightCore.Workflow.Engine.RuntimeEventInPort;
+using DoubleBlockProperty = SympholightCore.Workflow.Model.Descriptors.DoubleBlockProperty;
+using LongBlockProperty = SympholightCore.Workflow.Model.Descriptors.Int64BlockProperty;
+using StringBlockProperty = SympholightCore.Workflow.Model.Descriptors.StringBlockProperty;
+using BooleanBlockProperty = SympholightCore.Workflow.Model.Descriptors.BoolBlockProperty;
+using DateTimeBlockProperty = SympholightCore.Workflow.Model.Descriptors.DateTimeBlockProperty;
 
 namespace SympholightCore.Workflow.Blocks.Junction
 {
@@ -21,7 +29,7 @@ namespace SympholightCore.Workflow.Blocks.Junction
                                     Guid scheduleModeGroupId)
             : base(owner,
                    notifier,
-                   Junction.Descriptor,
+                   ELM.Type,
                    blockID,
                    blockDescriptorInstance,
                    scheduleMode,
@@ -124,7 +132,7 @@ namespace SympholightCore.Workflow.Blocks.Junction
 
     internal sealed class JunctionRuntimeBlockFactory : RuntimeBlockFactory
     {
-        private JunctionRuntimeBlockFactory() : base(Junction.Descriptor)
+        private JunctionRuntimeBlockFactory() : base(ELM.Type)
         {
         }
 

@@ -1,4 +1,5 @@
 using System;
+using A;
 using SympholightCore.Workflow.Model;
 
 namespace SympholightCore.Workflow.Blocks.Text

@@ -1,3 +1,4 @@
+using A;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
 
@@ -49,9 +50,9 @@ namespace SympholightCore.Workflow.Blocks.Text
             // Unlike the playback blocks, this type also exposes the common enabled input and
             // output ports.
             Type = new BlockType(
-                name: StringTable.Get(21677),
+                identifier: StringTable.Get(21677),
                 displayName: StringTable.Get(21720),
-                immutable: false,
+                fetchAndPropagatePortValuesOnConnect: false,
                 ports: new IPortDescriptor[]
                 {
                     CommonPortDescriptors.EnabledIn,

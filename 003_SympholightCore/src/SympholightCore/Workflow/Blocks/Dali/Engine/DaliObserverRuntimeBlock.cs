@@ -1,6 +1,7 @@
 using A;
 using Torverex.Devices.Arrangement;
 using Torverex.Devices.Configuration;
+using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Interfaces.Dali;
 using Torverex.OldRenderEngine.Dali;
 using System;
@@ -24,7 +25,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
     {
         private readonly ExternalDaliManager _daliManager;
         private readonly LayoutModel _layoutModel;
-        private readonly SystemModel _systemModel;
+        private readonly ISystemModel _systemModel;
 
         /// <summary>
         /// Device events arrive on the DALI manager's thread and are drained by RunInternal on the
@@ -58,7 +59,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
         public DaliObserverRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized initializedNotifier,
             IBlockType blockType, Guid blockId, object blockData,
             WorkflowScheduleModes scheduleMode, Guid instanceId, ExternalDaliManager daliManager,
-            LayoutModel layoutModel, SystemModel systemModel,
+            LayoutModel layoutModel, ISystemModel systemModel,
             string name = null)
             : base(workflowModel, initializedNotifier, blockType, blockId, blockData, scheduleMode, instanceId, name)
             {
@@ -66,6 +67,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
             _layoutModel = layoutModel;
             _systemModel = systemModel;
             _lastStateKey = string.Empty;
+            UpdateStateFilter();
             // Both subscriptions are undone in OnDestroy; without that, the manager and layout
             // model would keep this block alive and keep queueing events.
             _layoutModel.LayoutGroupsListChanged += OnLayoutGroupsListChanged;
@@ -84,7 +86,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
             bool flag = false;
             // When the port is missing, queued events stay in the queue and the method returns
             // false.
-            var stateChangedPort = GetPort(SFB.ayo) as RuntimeEventOutPort;
+            var stateChangedPort = GetPort(DaliObserverBlockType.StateChangedPort) as RuntimeEventOutPort;
             if (stateChangedPort != null)
                 while (!_pendingStates.IsEmpty)
                 {
@@ -100,14 +102,14 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
                             // A single ballast is resolved through the system model; in group mode
                             // only devices already collected in _groupDevices are found.
                             var systemDevice =
-                                _target == DaliObserverBlockTarget.SingleDaliBallast
+                                _target == DaliObserverBlockTarget.DaliDevice
                                     ? _systemModel.GetDevice(dequeueResult.DeviceId)
                                     : _groupDevices.FirstOrDefault(device =>
                                         device.ID == dequeueResult.DeviceId);
                             deviceName = systemDevice != null
                                 ? systemDevice.Name
                                 : string.Empty;
-                            subState = GetEnumDescription(dequeueResult.SubState);
+                            subState = GetEnumDescription(SubStateOf(dequeueResult));
                             state = dequeueResult.State.ToString();
                         }
 
@@ -116,9 +118,9 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
                         if (!string.IsNullOrEmpty(deviceName) && !string.IsNullOrEmpty(state) &&
                             !string.IsNullOrEmpty(subState))
                         {
-                            this.EA<string, string>(SFB.aym, deviceName);
-                            this.EA<string, string>(SFB.ayn, state);
-                            this.EA<string, string>(SFB.I, subState);
+                            this.EA<string, string>(DevicesDomainModelBlockTypes.NamePort, deviceName);
+                            this.EA<string, string>(DaliObserverBlockType.StatePort, state);
+                            this.EA<string, string>(DaliObserverBlockType.DetailsPort, subState);
                             // The key joins name, state and detail with the same separator on
                             // every side, so a repeat of an identical report is swallowed and only
                             // a change fires the port. The output values are written before this
@@ -162,7 +164,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
             base.OnPropertyCreated(property);
             lock (_syncRoot)
             {
-                if (property.Descriptor == SFB.ayp)
+                if (property.Descriptor == DaliObserverBlockType.DeviceStateProperty)
                 {
                     // Choosing a new state kind resets the detail value to null until the matching
                     // detail property sets it.
@@ -171,21 +173,21 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
                     return;
                 }
 
-                if (property.Descriptor == SFB.ayq)
+                if (property.Descriptor == DaliObserverBlockType.ConnectionStateProperty)
                 {
                     _stateFilter = new Tuple<DaliDeviceStateEventArgs.DeviceStateType, object>(_stateFilter.Item1,
                         ((SympholightCore.Workflow.Model.EnumRuntimeBlockProperty<DaliDeviceInfoStateEventArgs.DeviceStateConnectionType>) property).Value);
                     return;
                 }
 
-                if (property.Descriptor == SFB.ayr)
+                if (property.Descriptor == DaliObserverBlockType.WarningStateProperty)
                 {
                     _stateFilter = new Tuple<DaliDeviceStateEventArgs.DeviceStateType, object>(_stateFilter.Item1,
                         ((SympholightCore.Workflow.Model.EnumRuntimeBlockProperty<DaliDeviceWarningStateEventArgs.DeviceStateWarningType>) property).Value);
                     return;
                 }
 
-                if (property.Descriptor == SFB.ays)
+                if (property.Descriptor == DaliObserverBlockType.ErrorStateProperty)
                 {
                     _stateFilter = new Tuple<DaliDeviceStateEventArgs.DeviceStateType, object>(_stateFilter.Item1,
                         ((SympholightCore.Workflow.Model.EnumRuntimeBlockProperty<DaliDeviceErrorStateEventArgs.DeviceStateErrorType>) property).Value);
@@ -289,7 +291,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
                         var isStateOk = false;
                         switch (_stateFilter.Item1)
                         {
-                            case DaliDeviceStateEventArgs.DeviceStateType.ConnectionState:
+                            case DaliDeviceStateEventArgs.DeviceStateType.InfoState:
                             {
                                 var deviceStateConnectionType =
                                     (DaliDeviceInfoStateEventArgs.DeviceStateConnectionType) _stateFilter.Item2;
@@ -326,8 +328,8 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
                         // Ballast mode also requires the device to be a DALI device in the system
                         // model; group mode requires a non-empty id that belongs to the collected
                         // group devices.
-                        if (_target == DaliObserverBlockTarget.SingleDaliBallast
-                            ? isStateOk && DaliBallastType.IsDaliDevice(_systemModel.GetDevice(args.DeviceId))
+                        if (_target == DaliObserverBlockTarget.DaliDevice
+                            ? isStateOk && DaliTypes.IsDaliDevice(_systemModel.GetDevice(args.DeviceId))
                             : isStateOk && _groupDevices.FirstOrDefault(device =>
                                 args.DeviceId != Guid.Empty && device.ID == args.DeviceId) != null)
                         {

@@ -8,7 +8,7 @@ using SympholightCore.Workflow.Blocks.Dali.Model;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
-using SympholightCore.Workflow.Model.Edit;
+using Torverex.Devices.Contracts.Internal.Configuration;
 using System;
 
 namespace SympholightCore.Workflow.Blocks.Dali.Engine
@@ -23,11 +23,11 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
         /// </summary>
         private readonly ExternalDaliManager _daliManager;
         private readonly Torverex.Devices.Arrangement.LayoutModel _layoutModel;
-        private readonly SystemModel _systemModel;
+        private readonly ISystemModel _systemModel;
 
         public DaliObserverRuntimeBlockFactory(ExternalDaliManager daliManager,
-            Torverex.Devices.Arrangement.LayoutModel layoutModel, SystemModel systemModel)
-            : base(SFB.ayl)
+            Torverex.Devices.Arrangement.LayoutModel layoutModel, ISystemModel systemModel)
+            : base(DaliObserverBlockType.BlockDefinition)
             {
             // Null dependencies are rejected here, once, so the block constructor can subscribe to
             // the manager and layout events without its own checks.
@@ -54,7 +54,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
         internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized initializedNotifier,
             Guid blockId, object blockData, WorkflowScheduleModes scheduleMode, Guid instanceId)
         {
-            return new DaliObserverRuntimeBlock(workflowModel, initializedNotifier, SFB.ayl, blockId, blockData,
+            return new DaliObserverRuntimeBlock(workflowModel, initializedNotifier, DaliObserverBlockType.BlockDefinition, blockId, blockData,
                 scheduleMode, instanceId, _daliManager, _layoutModel, _systemModel);
         }
     }

@@ -71,7 +71,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
 
             if (propertyValues != null)
             {
-                ((DesignTimeBlockProperty<DaliDevice>)daliDeviceProperty).SetAllowedValues(propertyValues);
+                ((DesignTimeBlockProperty<DaliDevice>)daliDeviceProperty).UpdateAvailableValues(propertyValues);
                 daliDeviceProperty.Value = propertyValues.Count > 0 ? propertyValues[0] : null;
             }
 
@@ -82,9 +82,9 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
         /// Builds a line or group picker. A null list keeps the current choices and value; an empty
         /// one clears the value.
         /// </summary>
-        internal static OneOfManyValueDescriptionPair<GuidDescriptionPair> Manufacture(GuidDescriptionPairBlockPropertyDescriptor propertyDescriptor, IDesignTimeBlock block, IList<GuidDescriptionPair> propertyValues = null)
+        internal static DesignTimeBlockProperty<GuidDescriptionPair> Manufacture(GuidDescriptionPairBlockPropertyDescriptor propertyDescriptor, IDesignTimeBlock block, IList<GuidDescriptionPair> propertyValues = null)
         {
-            var guidDescriptionPairProperty = propertyDescriptor.CreateDesignTimeInstance(block) as OneOfManyValueDescriptionPair<GuidDescriptionPair>;
+            var guidDescriptionPairProperty = propertyDescriptor.CreateDesignTimeInstance(block) as DesignTimeBlockProperty<GuidDescriptionPair>;
 
             if (guidDescriptionPairProperty == null)
             {
@@ -98,7 +98,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
             {
                 // The allowed values are set before the value, so the first entry is already a
                 // valid choice when it is picked.
-                guidDescriptionPairProperty.SetAllowedValues(propertyValues);
+                guidDescriptionPairProperty.UpdateAvailableValues(propertyValues);
 
                 if (propertyValues.Count > 0)
                 {
@@ -113,6 +113,9 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
             return guidDescriptionPairProperty;
         }
 
+        public static readonly StringPortDescriptor TypePort;
+        public static readonly StringPortDescriptor StatePort;
+        public static readonly StringPortDescriptor DetailsPort;
         public static readonly EventOutPortDescriptor StateChangedPort;
         public static readonly EnumBlockPropertyDescriptor<DaliDeviceStateEventArgs.DeviceStateType> DeviceStateProperty;
         public static readonly EnumBlockPropertyDescriptor<DaliDeviceInfoStateEventArgs.DeviceStateConnectionType> ConnectionStateProperty;

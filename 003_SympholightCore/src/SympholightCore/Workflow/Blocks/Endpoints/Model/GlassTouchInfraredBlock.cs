@@ -5,6 +5,7 @@ using SympholightCore.Workflow.Blocks.Endpoints.Engine;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
 using SympholightCore.Workflow.Model.DataTypes;
+using HierarchicalBlockType = SympholightCore.Workflow.Model.BlockType;
 
 namespace SympholightCore.Workflow.Blocks.Endpoints.Model
 {

@@ -7,7 +7,6 @@ using SympholightCore.Internal;
 using SympholightCore.Workflow.Blocks.Endpoints.Engine; // InfraredCommand
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
-using SympholightCore.Workflow.Model.Notifications;
 using SympholightCore.Workflow.Persistence;
 
 namespace SympholightCore.Workflow.Blocks.Endpoints.Model

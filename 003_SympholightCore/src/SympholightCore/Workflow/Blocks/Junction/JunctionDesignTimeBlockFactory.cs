@@ -1,0 +1,36 @@
+using System;
+using A;
+using SympholightCore.Workflow.Model;
+
+namespace SympholightCore.Workflow.Blocks.Junction
+{
+    /// <summary>
+    /// Designer factory of the junction block (<see cref="CLM"/>, type <see cref="ELM.Type"/>): the
+    /// block is not tied to a target; its in/out mode and output count make its ports.
+    /// </summary>
+    internal sealed class JunctionDesignTimeBlockFactory : DesignTimeBlockFactory
+    {
+        /// <summary>
+        /// The junction's texts are hidden strings, so the type's own name stands for category,
+        /// sub-category and tool tip.
+        /// </summary>
+        private static readonly HierarchyElement _hierarchyElement = new HierarchyElement(ELM.Type.DisplayName, ELM.Type.DisplayName, 10, 3, string.Empty, ELM.Type.DisplayName, true, true, false);
+
+        public static JunctionDesignTimeBlockFactory Instance = new JunctionDesignTimeBlockFactory();
+
+        private JunctionDesignTimeBlockFactory()
+            : base(ELM.Type, _hierarchyElement)
+        {
+        }
+
+        public override bool CreatesInstanceBasedBlocks
+        {
+            get { return false; }
+        }
+
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string targetId, double x, double y, Guid id, Guid lineId, WorkflowScheduleModes scheduleMode, Guid collectionId)
+        {
+            return new CLM(model, x, y, id, lineId, scheduleMode, collectionId);
+        }
+    }
+}
