@@ -28,5 +28,17 @@ namespace A
         internal const long MousePrecision = 4;
 
         internal const int _0 = 0;
+        internal const int _1 = 1;
+        internal const int _MINUS_1 = -1;
+        internal const string WholeHeaderPart = "PART_WholeHeader";
+        internal const string HeaderPart = "PART_HeaderContainer";
+        internal const string TimeTrackPart = "PART_TimeTrack";
+        internal const string ScrollBarVisibilityChanged = "ScrollBarVisibilityChanged";
+        internal const double IndentationWidth = 16.0;
+        internal const double DefaultTrackHeight = 30.0;
+        internal const int Compatibility_RemovingSubLayers = 0;
+        internal const double MinimumExtent = 1.0;
+        internal const double StepsInView = 10.0;
+        internal const double ComfortZone = 50.0;
     }
 }

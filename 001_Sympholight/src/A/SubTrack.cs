@@ -1,4 +1,5 @@
 using Torverex.Devices.Arrangement;
+using EffectItemChangedAction = Sympholight.Timeline.EffectItemChangedAction;
 using Sympholight.Timeline.View;
 using Sympholight.Timeline.ViewModel;
 using System;
@@ -7,6 +8,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using IC = Sympholight.Timeline.View.TimelineTrackHeader;
+using SK = Sympholight.Timeline.View.SubTimelineTrack;
 
 namespace A
 {
@@ -103,7 +106,7 @@ namespace A
         /// When isMoved is true and the layer is soloed, solo is cleared before the mute change is
         /// raised, so the item is not left both soloed and muted.
         /// </summary>
-        protected override void IQ(bool isMoved)
+        protected override void HandleIsMuteChanged(bool isMoved)
         {
             if (this.Layer != null)
             {
@@ -121,7 +124,7 @@ namespace A
         /// </summary>
         internal void SetStopPositions(System.Collections.Generic.IList<StopPosition> list)
         {
-            this.Track?.CQ(list);
+            this.Track?.UpdateStopPositions(list);
 
             foreach (QC child in this.Items)
             {
@@ -483,7 +486,7 @@ namespace A
                     modifier = Modifier.Stretch;
                 }
 
-                this.RaiseEvent(new EffectItemChangedEventArgs(TimelineTrack.EffectItemChangedEvent, EffectItemChangedAction.Remove, null, this.Layer, modifier));
+                this.RaiseEvent(new EffectItemChangedEventArgs(TimelineTrack.EffectItemChangedEvent, EffectItemChangedAction.Remove, (IItemContent)null, this.Layer, modifier));
 
                 e.Handled = true;
             }

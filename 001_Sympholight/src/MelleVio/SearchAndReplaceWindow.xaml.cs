@@ -12,6 +12,11 @@ namespace MelleVio
     /// </summary>
     public partial class SearchAndReplaceWindow : RibbonWindow
     {
+        /// <summary>
+        /// The search view of the window (its mode: search or replace).
+        /// </summary>
+        public EditorSearchView Search => this.editorSearchView;
+
         public SearchAndReplaceWindow(SyntaxEditor editor, EditorSearchMode searchMode)
         {
             this.InitializeComponent();

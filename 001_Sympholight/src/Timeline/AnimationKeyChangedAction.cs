@@ -40,6 +40,9 @@ namespace Sympholight.Timeline
         /// <summary>
         /// The value of the animation key is decreased by a small value.
         /// </summary>
-        SmallValueDecrease
+        SmallValueDecrease,
+        Moved,
+        PositionChanged,
+        ValueChanged
     }
 }

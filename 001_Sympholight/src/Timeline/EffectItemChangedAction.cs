@@ -23,6 +23,25 @@ namespace Sympholight.Timeline
         DoubleClick,
         AnchorItemLeft,
         AnchorItemRight,
-        RemoveAnchors
+        RemoveAnchors,
+        Add,
+        Remove,
+        Move,
+        Deleted,
+        Select,
+        StartEdit,
+        Release,
+        ShowEffect,
+        SqueezeIn,
+        MoveUpSwitch,
+        MoveDownSwitch,
+        AnchorLeft,
+        AnchorRight,
+        PositionChanged,
+        PositionOrLengthChanged,
+        KeyChanged,
+        ChangeKeyframeAttribute,
+        ReplaceEffect,
+        UpdateReqiredClips
     }
 }

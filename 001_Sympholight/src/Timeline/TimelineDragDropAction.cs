@@ -20,6 +20,10 @@ namespace Sympholight.Timeline
         /// <summary>
         /// Insert the item (<see cref="TimelineEventData.Item"/>)at the given location.
         /// </summary>
-        InsertTrack
+        InsertTrack,
+        Start,
+        Over,
+        Preview,
+        Drop
     }
 }

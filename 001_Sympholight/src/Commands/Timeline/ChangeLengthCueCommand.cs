@@ -77,7 +77,7 @@ namespace Sympholight.Commands.Timeline
                 throw new ArgumentNullException(nameof(itemIdentifier));
             }
 
-            var cues = sequenceItem.GetProperty(Sequence.PropertyCues).Value;
+            var cues = ((ObjectRefCollectionDesignTimeProperty)sequenceItem.GetProperty(Sequence.PropertyCues)).Value;
             foreach (DesignTimeContentObject cue in cues.Elements)
             {
                 if (cue.GetPropertyValue(BaseContentClass.PropertyIdentifier).Equals(itemIdentifier))

@@ -59,7 +59,7 @@ namespace Sympholight.Commands.Timeline
         /// <param name="position">new position</param>
         private void MoveTriggerPointTo(long position)
         {
-            var triggerPoints = _triggerPointEditor.Sequence.GetProperty(Sequence.PropertyTriggerPoints);
+            var triggerPoints = (ObjectRefCollectionDesignTimeProperty)_triggerPointEditor.Sequence.GetProperty(Sequence.PropertyTriggerPoints);
 
             DesignTimeContentObject triggerPoint = null;
             foreach (DesignTimeContentObject tp in triggerPoints.Value.Elements)
@@ -74,7 +74,7 @@ namespace Sympholight.Commands.Timeline
             if (triggerPoint != null)
             {
                 _triggerPointEditor.SuspendUpdates();
-                _ = triggerPoint.SetPropertyValue(SequenceTriggerPoint.PropertyPosition, position);
+                triggerPoint.SetPropertyValue(SequenceTriggerPoint.PropertyPosition, position);
                 _triggerPointEditor.GetTriggerPointView(triggerPoint).PositionInMs = position;
                 _triggerPointEditor.ResumeUpdates();
                 _triggerPointEditor.RefreshTriggerPoints();

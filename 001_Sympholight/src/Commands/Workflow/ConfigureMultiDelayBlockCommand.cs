@@ -19,6 +19,11 @@ namespace Sympholight.Commands.Workflow
     /// </summary>
     public class ConfigureMultiDelayBlockCommand : AbstractCommand
     {
+        // The hold-time input's range starts at 0 s and its default is 1 s
+        // (MultiDelayBlock.CreateHoldTimeInputDescriptor).
+        private const double HoldTimeLowerValueLimit = 0.0;
+        private const double DefaultHoldTime = 1.0;
+
         private readonly IDesignTimeWorkflowModel model;
         private readonly Guid blockId;
 
@@ -205,7 +210,7 @@ namespace Sympholight.Commands.Workflow
                                         double seconds = vm.Duration.TotalSeconds;
                                         // Durations below the lower limit are replaced by the
                                         // block's default hold time instead of being stored.
-                                        property.Value = seconds < MultiDelayBlock.MultiDelayHoldTimeLowerValueLimit ? MultiDelayBlock.MultiDelayHoldTimeMinutes : seconds;
+                                        property.Value = seconds < HoldTimeLowerValueLimit ? DefaultHoldTime : seconds;
                                     }
                                 }
                                 else if (input.Identifier.StartsWith(MultiDelayBlock.CreateValueInputDescriptorIdentifier(0), StringComparison.InvariantCulture))

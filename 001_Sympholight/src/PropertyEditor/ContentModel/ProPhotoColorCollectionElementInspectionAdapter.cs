@@ -1,6 +1,7 @@
 using System;
 using Torverex.Content.Model;
 using Torverex.Scripting.Compatibility;
+using ProPhotoColorCollectionDesignTimeProperty = Torverex.Content.Model.CollectionDesignTimePropertyBase<Torverex.Scripting.Compatibility.ProPhotoColor>;
 
 namespace Sympholight.PropertyEditor.ContentModel
 {

@@ -53,6 +53,23 @@ namespace Sympholight.Timeline.View
  /// Gets or sets the state.
  /// </summary>
  /// <value>The state.</value>
+ /// <summary>
+ /// Places the key on its chart: across by Start at the current scale, up and down by Value
+ /// within the layer's value range (the maximum at the top of the chart's key canvas).
+ /// </summary>
+ internal void UpdateChart()
+ {
+ setPosition();
+ ValueRange range = (ParentLayer as AnimationLayer)?.Range;
+ FrameworkElement canvas = VisualParent as FrameworkElement;
+ if (range == null || canvas == null || range.Maximum <= range.Minimum)
+ {
+ return;
+ }
+ double y = (range.Maximum - Value) / (range.Maximum - range.Minimum) * canvas.ActualHeight;
+ Canvas.SetTop(this, y - ActualHeight / 2.0);
+ }
+
  internal KeyState State
  {
  get { return (KeyState)GetValue(StateProperty); }
@@ -83,7 +100,7 @@ namespace Sympholight.Timeline.View
  {
  if (ParentLayer != null)
  {
- RaiseEvent(new EffectItemChangedEventArgs(TimelineEffectItem.EffectItemChangedEvent, EffectItemChangedAction.Deleted, Context, ParentLayer));
+ RaiseEvent(new EffectItemChangedEventArgs(TimelineTrack.EffectItemChangedEvent, EffectItemChangedAction.Deleted, Context, ParentLayer));
  ParentLayer.RemoveItem(this);
  return true;
  }

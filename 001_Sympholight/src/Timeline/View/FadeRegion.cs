@@ -314,7 +314,7 @@ namespace Sympholight.Timeline.View
                 this.ignoredMoves = 3;
                 // Snap positions and the maximum are taken once per drag, so changes to the other
                 // fade during a drag are not seen.
-                this.snapPositions = this.ParentItem.CQ();
+                this.snapPositions = this.ParentItem.GetSubItemStarts();
                 this.SetMaximum();
                 e.Handled = true;
             }

@@ -67,7 +67,7 @@ namespace Sympholight.Timeline.View
 				{
 					// The track item is detached from its track and parent before the reference is
 					// dropped, so a later pop does nothing.
-					item.Track.BQ(this);
+					item.Track.RemoveLayer(this);
 				}
 				TimelineBaseTrack.RemoveFromParent(this.trackItem);
 				this.trackItem = null;
@@ -77,7 +77,7 @@ namespace Sympholight.Timeline.View
 		public override void Delete()
 		{
 			base.Delete();
-			(this.ParentItem as TimelineEffectItem)?.CQ(this);
+			(this.ParentItem as TimelineEffectItem)?.RemoveLayer(this);
 		}
 
 		public void BringToFront(int zIndex)
@@ -152,6 +152,16 @@ namespace Sympholight.Timeline.View
 			}
 		}
 
+		/// <summary>
+		/// Takes a track item made by a derived layer (an animation layer's chart) as this layer's
+		/// track item, bound to the parent item's start and length.
+		/// </summary>
+		internal void AddElement(TimelineTrackItem item)
+		{
+			this.BindTrackItem(item);
+			this.trackItem = item;
+		}
+
 		internal void SetTrackItem(TimelineTrackItem item)
 		{
 			this.trackItem = item;
@@ -162,7 +172,7 @@ namespace Sympholight.Timeline.View
 		/// </summary>
 		internal void UpdateTrack(long start, long end)
 		{
-			this.trackItem?.Track.KQ(start, end);
+			this.trackItem?.Track.InsertTimeAt(start, end);
 		}
 	}
 }

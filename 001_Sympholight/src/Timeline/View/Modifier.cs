@@ -9,5 +9,9 @@ namespace Sympholight.Timeline.View
         Shift,
         Ctrl,
         Alt,
+        Move,
+        Stretch,
+        ControlKey,
+        ShiftKey,
     }
 }

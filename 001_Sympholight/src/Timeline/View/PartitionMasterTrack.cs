@@ -113,7 +113,7 @@ namespace Sympholight.Timeline.View
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-            StopPosition.Height = this.MasterTrackLayer.Height;
+            StopPosition.LineHeight = this.MasterTrackLayer.Height;
 
             this.MouseDoubleClick += this.PartitionMasterTrackMouseDoubleClick;
         }
@@ -171,7 +171,7 @@ namespace Sympholight.Timeline.View
             // way as in GetMousePositionTimeParent.
             var newPosition = (long)Math.Round((Mouse.GetPosition(this.MasterLayer).X) * this.TimeUnitsPerPixel);
 
-            var scrollOffset = ScrollHelper.GetScrollOffset(newPosition, this.ActualWidth);
+            var scrollOffset = TimelineHelper.GetScrollDelta(newPosition, this.ActualWidth);
             // A scroll step is skipped when it would push Offset below zero, so the view never
             // scrolls before the start of the show.
             if (scrollOffset != 0 && this.Offset + scrollOffset >= 0)
@@ -227,7 +227,7 @@ namespace Sympholight.Timeline.View
                 if (sectionIndex + 1 < this.StopPositions.Count)
                 {
                     var nextSection = this.sections[sectionIndex + 1];
-                    nextSection.UpdatePreviousStop(removeSection);
+                    nextSection.ExtendLeft(removeSection);
                     this.ParentTimeline.ManageAndUpdateStops(nextSection);
                 }
 
@@ -681,7 +681,7 @@ namespace Sympholight.Timeline.View
             {
                 sec.TimeUnitsPerPixel = timeUnitsPerPixel;
                 this.MasterLayer.Children.Add(sec);
-                sec.UpdateDrawing();
+                sec.SetXPosition();
             }
 
             foreach (var thisStopPos in this.StopPositions)
@@ -756,7 +756,7 @@ namespace Sympholight.Timeline.View
 
             for (var index = 0; index < count; index += 1)
             {
-                if (this.sections[index].ContainsPosition(position))
+                if (this.sections[index].Contains(position))
                 {
                     return this.sections[index];
                 }
@@ -995,6 +995,115 @@ namespace Sympholight.Timeline.View
             }
 
             return length;
+        }
+
+        // The timeline control's calls on this track (TimeLine.xaml.cs), on the members above.
+        internal void ClearSectionsAndMarkers()
+        {
+            this.OnUsingTracks();
+        }
+
+        internal void AddSegmentStop(long start, long length, string caption, bool skipPosition, object content)
+        {
+            this.AddSection(start, length, caption, skipPosition, content);
+        }
+
+        internal bool CanAddStop(long position)
+        {
+            return this.IsStopPositionTimeValid(position) && this.IsNearStopPosition(position) < 0;
+        }
+
+        /// <summary>
+        /// Asks the timeline for a new section ending at the position; the sections are drawn
+        /// again from the show once it has the new cue.
+        /// </summary>
+        internal void AddSegmentStop(long position)
+        {
+            this.ParentTimeline?.CreateNewSection(position);
+        }
+
+        internal bool CanDeleteStop()
+        {
+            return this.dragStopIndex >= 0 || this.dragSection != null;
+        }
+
+        internal void DeleteStop()
+        {
+            this.RemoveSection();
+        }
+
+        internal void DeleteSelectedSection()
+        {
+            this.RemoveSelectedSection();
+        }
+
+        internal bool CanMarkAsStart(long position)
+        {
+            return this.IsLoopPositionTimeValid(position);
+        }
+
+        internal ExclusiveStopPosition InsertStart(long position)
+        {
+            return this.AddLoopStart(position);
+        }
+
+        internal bool CanMarkAsStop(long position)
+        {
+            return this.IsLoopPositionTimeValid(position);
+        }
+
+        internal ExclusiveStopPosition InsertEnd(long position)
+        {
+            return this.AddLoopEnd(position);
+        }
+
+        internal bool CanInsertMarker(long position)
+        {
+            return this.IsExclusiveStopPositionTimeValid(position);
+        }
+
+        internal ExclusiveStopPosition AddMarker(long position)
+        {
+            return this.AddSimpleStop(position);
+        }
+
+        internal ExclusiveStopPosition InsertMarker(long position, string name)
+        {
+            return this.AddExtraStopModified(position, name);
+        }
+
+        internal bool CanDeleteMarker()
+        {
+            return this.IsExclusiveStopSelected();
+        }
+
+        internal void DeleteMarker()
+        {
+            this.RemoveSelectedExclusiveStop();
+        }
+
+        internal void DeleteMarker(ExclusiveStopPosition marker)
+        {
+            this.RemoveExclusiveStop(marker);
+        }
+
+        internal List<long> GetMagneticPositions()
+        {
+            return this.GetStopPositions();
+        }
+
+        internal long CalculateLength()
+        {
+            return this.GetTimeLineEnd();
+        }
+
+        /// <summary>
+        /// Drags the grabbed stop; with Shift the stops after it move along, otherwise it moves
+        /// between its neighbours.
+        /// </summary>
+        private void HandleDrag(long position)
+        {
+            this.HandleDrag(this.dragStopIndex, position, (Keyboard.Modifiers & ModifierKeys.Shift) == 0, true);
         }
 
         private enum MouseOp

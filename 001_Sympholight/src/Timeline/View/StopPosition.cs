@@ -26,6 +26,14 @@ public class StopPosition : TimeScaledControl, IComparable, INotifyPropertyChang
 	internal static double CursorSize = A.OF.iqe(42950);
 
 	/// <summary>
+	/// Height of the master track's layer, set by the track when its template is applied; the
+	/// stop's line on the tracks below (GetVisualization) is drawn this much lower.
+	/// </summary>
+	internal static double LineHeight;
+
+	private Canvas _framework;
+
+	/// <summary>
 	/// Negative values are clamped, and setting the current value again skips the redraw and the
 	/// notification.
 	/// </summary>
@@ -165,5 +173,56 @@ public class StopPosition : TimeScaledControl, IComparable, INotifyPropertyChang
 			Canvas.SetLeft(_triangle, num - (double)LineWidth + A.OF.iqe(42878));
 			Canvas.SetLeft(_line, num);
 		}
+	}
+
+	/// <summary>
+	/// The stop's marker and line on one canvas, for the master track's layer; the same canvas on
+	/// every call.
+	/// </summary>
+	internal UIElement GetFramework()
+	{
+		if (_framework == null)
+		{
+			_framework = new Canvas();
+		}
+		return _framework;
+	}
+
+	/// <summary>
+	/// Places the marker and line at the stop's position, putting a marker rebuilt since the last
+	/// call (after IsSkipEnabled changed) on the canvas.
+	/// </summary>
+	internal void UpdateDrawing()
+	{
+		SetXPosition();
+		Canvas canvas = (Canvas)GetFramework();
+		if (_triangle != null && !canvas.Children.Contains(_triangle))
+		{
+			canvas.Children.Clear();
+			canvas.Children.Add(_triangle);
+			canvas.Children.Add(_line);
+		}
+	}
+
+	/// <summary>
+	/// A new vertical line at the stop's position, for the timeline's stop line canvas over the
+	/// tracks.
+	/// </summary>
+	internal UIElement GetVisualization()
+	{
+		Line line = new()
+		{
+			Stroke = Brushes.Black,
+			StrokeThickness = LineWidth,
+			Y1 = LineHeight,
+			Y2 = SystemParameters.VirtualScreenHeight,
+			SnapsToDevicePixels = true,
+			IsHitTestVisible = false
+		};
+		if (TimeUnitsPerPixel > 0.0)
+		{
+			Canvas.SetLeft(line, Math.Floor((double)_position / TimeUnitsPerPixel));
+		}
+		return line;
 	}
 }

@@ -4,6 +4,7 @@ using Sympholight.Timeline.View;
 using System.Windows.Input;
 using System.Windows.Controls;
 using A;
+using BK = Sympholight.Timeline.View.Animation.TimelineChart;
 
 namespace Sympholight.Timeline.View
 {
@@ -80,7 +81,7 @@ namespace Sympholight.Timeline.View
                 TimelineTrackItem timelineTrackItem = timelineBaseItem as TimelineTrackItem;
                 if (timelineTrackItem != null)
                 {
-                    timelineTrackItem.IQ(delta);
+                    timelineTrackItem.Track?.OnScrolled(delta);
                 }
             }
         }

@@ -14,7 +14,14 @@ namespace Sympholight.Timeline.View
     using Torverex.Devices.Arrangement;
     using Sympholight.Properties;
     using Sympholight.Common.Utils;
-    using Sympholight.Timeline.View.Controls;
+    using TimeTreeViewItem = global::A.QC;
+    using TimeTreeViewItemBase = global::A.DC;
+    using TimelineTrackDropContainer = global::A.VC;
+    using TrackHeaderItem = TimelineTrackHeader;
+    using TrackReorderEventArgs = global::A.HC;
+    using AnimationTrack = Animation.TimelineChart;
+    using SubTrackControl = SubTimelineTrack;
+    using TimelineEffectControl = TimelineEffectItem;
     using Sympholight.Timeline.ViewModel;
 
     /// <summary>
@@ -281,6 +288,12 @@ namespace Sympholight.Timeline.View
         /// <inheritdoc />
         public event PropertyChangedEventHandler PropertyChanged;
 
+        private Dictionary<Section, long> _sectionLengthsAtStart;
+
+        private ExclusiveStopPosition _markerAtStart;
+
+        private long _markerPositionAtStart;
+
         internal event Action<long> SetCursor = delegate { };
 
         internal event Action CursorManipulationStarted;
@@ -348,7 +361,7 @@ namespace Sympholight.Timeline.View
 
             // New tracks are appended; the current count is their index and header number.
             TimeTreeViewItem item = new TimeTreeViewItem(layer, true, this._treeView.Items.Count);
-            item.SetHeader(layer.Caption, this._treeView.Items.Count);
+            item.SetCaption(layer.Caption, this._treeView.Items.Count);
 
             item.DragTrack += this.DragTrackOn;
             this._treeView.Items.Add(item);
@@ -406,7 +419,7 @@ namespace Sympholight.Timeline.View
         {
             foreach (object o in this._treeView.Items)
             {
-                (o as TimeTreeViewItem)?.Rebuild(rebuildAll);
+                (o as TimeTreeViewItem)?.UpdateItems(rebuildAll);
             }
 
             this.RenderMouseCursorPosition();
@@ -540,7 +553,7 @@ namespace Sympholight.Timeline.View
             this._partitionTrack.RegisterCursor(this._cursor);
             this._masterTrack.StopPositions.CollectionChanged += this.OnStopPositionsChanged;
             this._masterTrack.ParentTimeline = this;
-            TimelineLayer.TimelineInstance = this;
+            TimelineLayer.TL = this;
         }
 
         protected static void HandleOffsetChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -629,7 +642,7 @@ namespace Sympholight.Timeline.View
                     {
                         // Snap positions come from the cursor, every top-level layer and the
                         // master track; with snapping off the list is empty.
-                        magneticLocations.AddRange(item.Layer.GetMagneticPositions(false));
+                        magneticLocations.AddRange(item.Layer.GetSnapPositions(0));
                     }
                 }
 
@@ -805,7 +818,7 @@ namespace Sympholight.Timeline.View
         private void DragTrackOn(TimeTreeViewItem item)
         {
             TimelineTrackDropContainer dropContainer = new TimelineTrackDropContainer(item, this._treeView);
-            if (dropContainer.TryDrag())
+            if (dropContainer.PerformDragDrop())
             {
                 this.Reorder?.Invoke(this, new TrackReorderEventArgs(item.Layer.Context, dropContainer.DropIndex));
             }
@@ -933,11 +946,11 @@ namespace Sympholight.Timeline.View
                 // calculates the position of the cursor on the Canvas
                 double topOffset = (this.CursorPosition - this.Offset) / this.TimeUnitsPerPixel;
                 double length = this._treeView.DesiredSize.Height + this._masterTrack.ActualHeight;
-                this._cursor.SetCursor(topOffset, length);
+                this._cursor.UpdatePosition(topOffset, length);
             }
             else
             {
-                this._cursor.Hide();
+                this._cursor.ClearCanvas();
             }
 
             // Always reset, whether or not a scroll happened, so later offset changes made by the
@@ -953,7 +966,7 @@ namespace Sympholight.Timeline.View
 
             foreach (object item in this._treeView.Items)
             {
-                ((TimeTreeViewItemBase)item).CalculateRenderSize(trackWidth);
+                ((TimeTreeViewItemBase)item).SetVisibleLength(trackWidth);
             }
 
             this._timelineTrack.Width = new GridLength(minimalOffset);
@@ -967,7 +980,7 @@ namespace Sympholight.Timeline.View
                 TimeTreeViewItemBase item = (TimeTreeViewItemBase)this._treeView.Items[i];
                 // Renumbers headers by their current position in the tree after a rebuild or
                 // reorder.
-                item.SetHeader(item.Layer.Caption, i);
+                item.SetCaption(item.Layer.Caption, i);
             }
         }
 
@@ -1484,7 +1497,7 @@ namespace Sympholight.Timeline.View
         {
             foreach (object temp in this._treeView.Items)
             {
-                ((TimeTreeViewItemBase)temp).NotifyStopPositionChanged(this._masterTrack.StopPositions);
+                ((TimeTreeViewItemBase)temp).SetStopPositions(this._masterTrack.StopPositions);
             }
         }
 
@@ -1560,7 +1573,7 @@ namespace Sympholight.Timeline.View
 
         private void OnTrackModeChanged(object sender, TimeTreeViewItemModeEventArgs e)
         {
-            if (e.ModeChange == TimeTreeViewItemModeEventArgs.Mode.Solo && e.Value)
+            if (e.ModeChange == TrackModeChange.Solo && e.Value)
             {
                 // Solo is exclusive: switching a track to solo clears solo on every other
                 // top-level track.
@@ -1876,6 +1889,112 @@ namespace Sympholight.Timeline.View
         {
             AnimationLayer animationLayer = this.Selection.Animation;
             e.CanExecute = animationLayer != null;
+        }
+
+        private void CanExecuteCreateTemplate(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = e.Parameter is TimelineEffectItem;
+        }
+
+        // The master track's calls on its timeline: sections and stops it adds, removes or drags.
+        // A manipulation of the master track starts with HandleAffectingItem and ends with
+        // HandleSectionChanged; the sections whose length changed in between, and the selected
+        // marker when it moved, are reported then.
+        internal void HandleAffectingItem()
+        {
+            this._sectionLengthsAtStart = new Dictionary<Section, long>();
+            for (int i = 0; this._masterTrack.GetSection(i) != null; i++)
+            {
+                Section section = this._masterTrack.GetSection(i);
+                this._sectionLengthsAtStart[section] = section.Length;
+            }
+
+            this._markerAtStart = this.Selection.Marker;
+            this._markerPositionAtStart = this._markerAtStart?.Position ?? 0L;
+            this.RaiseStartManipulation();
+        }
+
+        internal void HandleAddItem(ExclusiveStopPosition stopPosition)
+        {
+            this.CreateSection(stopPosition);
+        }
+
+        internal void HandleRemoveItem(ExclusiveStopPosition stopPosition)
+        {
+            this.DeleteSection(stopPosition);
+        }
+
+        internal void HandleRemoveItem(Section section)
+        {
+            this.SectionDeleted(section);
+        }
+
+        internal void ManageAndUpdateStops(Section section)
+        {
+            this.SectionLengthChanged(section);
+            if (this._sectionLengthsAtStart != null)
+            {
+                this._sectionLengthsAtStart[section] = section.Length;
+            }
+        }
+
+        internal void RefreshTracks()
+        {
+            this.RenderStopPositions();
+            this.RenderTracks();
+        }
+
+        internal void HandleSectionChanged()
+        {
+            this.RenderStopPositions();
+            this.CalculateLengths();
+            if (this._sectionLengthsAtStart == null)
+            {
+                return;
+            }
+
+            for (int i = 0; this._masterTrack.GetSection(i) != null; i++)
+            {
+                Section section = this._masterTrack.GetSection(i);
+                if (this._sectionLengthsAtStart.TryGetValue(section, out long length) && length != section.Length)
+                {
+                    this.SectionLengthChanged(section);
+                }
+            }
+
+            if (this._markerAtStart != null && this._markerAtStart.Position != this._markerPositionAtStart)
+            {
+                this.OnMarkerPositionChanged(this._markerAtStart);
+            }
+
+            this._sectionLengthsAtStart = null;
+            this._markerAtStart = null;
+            this.RaiseEndManipulation();
+        }
+
+        internal void HandleStopDragEnded(ExclusiveStopPosition marker)
+        {
+            this.SelectMarker(marker);
+        }
+
+        internal void HandleStopDragEnded(Section section)
+        {
+            this.SelectMarker(section);
+        }
+
+        internal List<long> GetStopPositions(bool removeDuplicates)
+        {
+            return this.GetMagneticPositions(removeDuplicates);
+        }
+
+        internal void HandleStopDrag(long position)
+        {
+            this.CreateNewSection(position);
+        }
+
+        internal void HandleStopDrag(long position, long length)
+        {
+            this.RenderStopPositions();
         }
     }
 }

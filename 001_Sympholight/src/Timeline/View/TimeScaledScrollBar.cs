@@ -153,6 +153,15 @@ namespace Sympholight.Timeline.View
 		/// Determines the visibility of the Scroll Bar, adjusts its width
 		/// and adjusts its paging characteristics.
 		/// </summary>
+		/// <summary>
+		/// Recomputes the scroll range and the viewport for the current size.
+		/// </summary>
+		internal void RenderScrollBar()
+		{
+			RecalcMaximum();
+			RecalcViewportSize();
+		}
+
 		private void RecalcViewportSize()
 		{
 			//if the extent is too small, no scroll bar is necesary

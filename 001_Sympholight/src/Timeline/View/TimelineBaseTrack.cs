@@ -209,6 +209,21 @@ namespace Sympholight.Timeline.View
 		/// Keeps the offset at or above zero and, with HasEnd, stops panning 61 pixels' worth of
 		/// time past ShowLength.
 		/// </summary>
+		internal void ScrollToVisible(long offset, long length)
+		{
+			// Moves the view only when the range [offset, offset + length] is not fully visible:
+			// to its start when it lies before the view, else so that its end is the view's end.
+			long visible = (long)Math.Round(this.VisibleLength * base.TimeUnitsPerPixel);
+			if (offset < this.Offset)
+			{
+				this.Offset = this.NewOffset(offset);
+			}
+			else if (offset + length > this.Offset + visible)
+			{
+				this.Offset = this.NewOffset(offset + length - visible);
+			}
+		}
+
 		protected long NewOffset(long nof)
 		{
 			if (nof < 0L)

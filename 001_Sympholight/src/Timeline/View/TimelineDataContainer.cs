@@ -6,6 +6,11 @@ namespace Sympholight.Timeline.View
     /// </summary>
     public class TimelineDataContainer
     {
+        /// <summary>
+        /// The data format a dragged timeline item is carried under.
+        /// </summary>
+        public static readonly string ItemFormat = typeof(TimelineDataContainer).FullName;
+
         public TimelineDataContainer(TimelineEffectItem item, TimelineLayer layer)
         {
             Item = item;
@@ -59,6 +64,9 @@ namespace Sympholight.Timeline.View
             Push      = 2,
             Replace   = 3,
             Blocked   = 4,
+            Empty     = 5,
+            Magnetize = 6,
+            Fit       = 7,
         }
     }
 }

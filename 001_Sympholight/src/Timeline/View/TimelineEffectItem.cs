@@ -9,6 +9,8 @@ using System.Windows.Shapes;
 using ActiproSoftware.Windows.Controls.Docking;
 using System.Windows.Documents;
 using System.Windows.Input;
+using EffectsTimelineBase = Sympholight.Timeline.View.TimelineTrack;
+using FitPreviewItemAdorner = Sympholight.Timeline.View.RangeAdorner;
 
 namespace Sympholight.Timeline.View
 {
@@ -286,7 +288,8 @@ namespace Sympholight.Timeline.View
         /// The minimal size.
         /// </value>
         public long MinimalSize {
-            get { return Context.MinimumSize; }
+            // Never below the timeline's minimum effect length at the current zoom (MinEffectLength).
+            get { return Math.Max(Context.MinimumSize, (long)Math.Ceiling(MinEffectLength)); }
         }
 
         /// <summary>
@@ -909,7 +912,7 @@ namespace Sympholight.Timeline.View
             foreach (var il in _layers)
             {
                 // Layer points are relative to this item, since the offset is 0.
-                starts.AddRange(il.HQ(0));
+                starts.AddRange(il.GetSnapPositions(0));
             }
             if(ParentLayer != null)
             {
@@ -933,7 +936,7 @@ namespace Sympholight.Timeline.View
             List<long> points = new List<long>();
             foreach (var il in _layers)
             {
-                points.AddRange(il.HQ(Start + a));                        
+                points.AddRange(il.GetSnapPositions(Start + a));                        
             }
 
             // Disabled fades add no points.
@@ -949,6 +952,31 @@ namespace Sympholight.Timeline.View
             points.Add(Start + a);
             points.Add(End + a);
             return points;
+        }
+
+        /// <summary>
+        /// Minimum length of an effect in time units, set by the timeline from its zoom level; no
+        /// item is resized below it (<see cref="MinimalSize"/>).
+        /// </summary>
+        internal static double MinEffectLength;
+
+        /// <summary>
+        /// Places the item on its canvas at its start.
+        /// </summary>
+        internal void UpdateMargin()
+        {
+            setPosition();
+        }
+
+        /// <summary>
+        /// Keeps the item at least as long as its content's minimum size.
+        /// </summary>
+        private void AdjustModelLength()
+        {
+            if (_context != null && Length < _context.MinimumSize)
+            {
+                Length = _context.MinimumSize;
+            }
         }
 
         internal void RaiseTrackChanged()
@@ -1194,7 +1222,14 @@ namespace Sympholight.Timeline.View
             /// <summary>
             /// The item is selected.
             /// </summary>
-            Selected
+            Selected,
+            Normal,
+            New,
+            OutSide,
+            Dropped,
+            ValidDrop,
+            InvalidDrop,
+            AdaptableDrop
         }
     }
 }

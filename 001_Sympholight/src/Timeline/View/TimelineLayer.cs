@@ -8,6 +8,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using Annotations;
 using ViewModel;
+using EffectState = TimelineEffectItem.TimelineItemState;
 
 /// <summary>
 /// One track of the timeline. Connected items in Items are kept linked to their neighbours through
@@ -26,6 +27,12 @@ public class TimelineLayer : INotifyPropertyChanged
         private bool isCollectingPositions;
         private double trackHeight;
     internal TimelineTrack layerData;
+
+    internal TimelineTrack ParentTrack
+    {
+        get { return layerData; }
+        set { layerData = value; }
+    }
 
     private System.Collections.ObjectModel.ObservableCollection<TimelineBaseItem> items;
     private bool isSolo;
@@ -198,7 +205,7 @@ public class TimelineLayer : INotifyPropertyChanged
     {
         foreach (var item in Items)
         {
-            if (item.CQ(start, end)) return false;
+            if (item.CheckIntersect(start, end)) return false;
         }
 
         return true;
@@ -334,7 +341,7 @@ public class TimelineLayer : INotifyPropertyChanged
             this.isCollectingPositions = true;
             if (TL != null)
             {
-                poss = TL.QQ(true);
+                poss = TL.GetMagneticPositions(true);
             }
             this.isCollectingPositions = false;
         }
@@ -439,12 +446,17 @@ public class TimelineLayer : INotifyPropertyChanged
         return connected;
     }
 
+    internal List<TimelineEffectItem> GetItemsInRange(long start, long end)
+    {
+        return GetEffectItemsInRange(start, end);
+    }
+
     internal List<TimelineEffectItem> GetEffectItemsInRange(long start, long end)
     {
         var ret = new List<TimelineEffectItem>();
         foreach (var item in this.Items)
         {
-            if (!item.CQ(start, end)) continue;
+            if (!item.CheckIntersect(start, end)) continue;
             if (item is TimelineEffectItem item2)
             {
                 ret.Add(item2);

@@ -86,7 +86,7 @@ namespace Sympholight.Timeline.View
                     // Snaps the point where the fade out begins (trackEnd minus FadeOutLength) to
                     // a magnet, then shifts the whole item so its length is kept. With a fade out
                     // of 20 and a magnet at 500, trackEnd becomes 520.
-                    var magnet = TimelineMagnets.FindMagnet(trackEnd - effectItem.FadeOutLength,
+                    var magnet = SnapUtility.GetSnapPosition(trackEnd - effectItem.FadeOutLength,
                                                      dropMagnets);
                     if (magnet >= 0)
                     {
@@ -99,7 +99,7 @@ namespace Sympholight.Timeline.View
                 // The same goes for each later snap: the start magnet below has the final say.
                 if (effectItem.FadeInLength > 0 && dropMagnets != null)
                 {
-                    var magnet = TimelineMagnets.FindMagnet(trackStart + effectItem.FadeInLength,
+                    var magnet = SnapUtility.GetSnapPosition(trackStart + effectItem.FadeInLength,
                                                      dropMagnets);
                     if (magnet >= 0)
                     {
@@ -109,14 +109,14 @@ namespace Sympholight.Timeline.View
                 }
 
                 // magnetize end
-                var m = TimelineMagnets.FindMagnet(trackEnd, dropMagnets);
+                var m = SnapUtility.GetSnapPosition(trackEnd, dropMagnets);
                 if (m >= 0)
                 {
                     trackEnd = m;
                     trackStart = trackEnd - effectItem.Length;
                 }
                 // magnetize tracked item start
-                m = TimelineMagnets.FindMagnet(trackStart, dropMagnets);
+                m = SnapUtility.GetSnapPosition(trackStart, dropMagnets);
                 if (m >= 0)
                 {
                     trackStart = m;
@@ -301,7 +301,7 @@ namespace Sympholight.Timeline.View
         /// <returns></returns>
         private static long MagnetizeLength(long start, long length, IList<long> magnets)
         {
-            var magnet = TimelineMagnets.FindMagnet( start + length, magnets);
+            var magnet = SnapUtility.GetSnapPosition( start + length, magnets);
             if (magnet >= 0)
             {
                 length = magnet - start;

@@ -245,6 +245,16 @@ namespace Sympholight.Timeline.View
       return A.OF.IQ(46538) != 0;
     }
 
+    internal bool CanSetLinearInterpolation()
+    {
+      return this.Animation != null && this.Animation.ChartType != ChartTypes.Linear;
+    }
+
+    internal bool CanSetStepInterpolation()
+    {
+      return this.Animation != null && this.Animation.ChartType != ChartTypes.Step;
+    }
+
     internal bool HasAnimationChart()
     {
       if (this.Animation != null && (int)this.Animation.ChartType != 0)

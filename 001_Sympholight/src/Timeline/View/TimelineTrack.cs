@@ -6,6 +6,7 @@ using System.Windows.Input;
 using System.Windows.Shapes;
 using Sympholight.Common.Utils;
 using Sympholight.Timeline.ViewModel;
+using ItemState = Sympholight.Timeline.View.TimelineEffectItem.TimelineItemState;
 
 namespace Sympholight.Timeline.View
 {
@@ -86,6 +87,11 @@ namespace Sympholight.Timeline.View
         private TimelineLayer _mTimelineLayer;
         private MouseMode _mMode;
         private long _scrollDelay;
+
+        /// <summary>
+        /// Count taken off a pending scroll delay per timer tick or mouse move.
+        /// </summary>
+        private const long TimeUnits16 = 16;
         private List<long> _mIgnorePositions;
 
         public override void OnApplyTemplate()
@@ -518,7 +524,7 @@ namespace Sympholight.Timeline.View
                         if (item.NextItem != null)
                         {
                             var offset = item.End - item.NextItem.Start;
-                            item.NextItem.MoveItemBy(offset, ItemMoveMode.Insert);
+                            item.NextItem.MoveItemBy(offset, TimeLine.MaxShowLength);
                             RaiseEvent(new EffectItemChangedEventArgs(EffectItemChangedEvent, EffectItemChangedAction.Move, item.Context, timelineLayer, Modifier.None));
                             break;
                         }
@@ -602,7 +608,7 @@ namespace Sympholight.Timeline.View
                 var layerCount = item.GetRequiredLayers(1);
                 for (var i = 0; i < layerCount; i += 2)
                 {
-                    item.GetLayer(i).InsertTimeAt(start - item.Start, end);
+                    item.GetLayer(i).UpdateTrack(start - item.Start, end);
                 }
             }
             else
@@ -699,10 +705,10 @@ namespace Sympholight.Timeline.View
             var sel = TimelineSelection.Instance.Items;
             if (sel.Count > 0)
             {
-                _mIgnorePositions = TimelineLayer.Root.GetSnapPositions(true);
+                _mIgnorePositions = TimelineLayer.TL.GetMagneticPositions(true);
                 foreach (var i in sel)
                 {
-                    foreach (var point in i.EffectItem.GetSnapPositions(0))
+                    foreach (var point in i.EffectItem.GetStopPositionsForVerticalLine(0))
                     {
                         _mIgnorePositions.Remove(point);
                     }
@@ -711,7 +717,7 @@ namespace Sympholight.Timeline.View
             }
             else
             {
-                _mIgnorePositions = _mTimelineLayer.GetSnapPositions();
+                _mIgnorePositions = _mTimelineLayer.GetSnapPositions(0);
             }
         }
 
@@ -882,7 +888,7 @@ namespace Sympholight.Timeline.View
                     // target.
                     var length = mousePos - trackItem.MouseOffsetX;
                     length = length >= 0L ? length : 0L;
-                    var basePosition = SnapHelper.FindBasePosition(length, _mIgnorePositions);
+                    var basePosition = SnapUtility.GetSnapPosition(length, _mIgnorePositions);
                     if (basePosition < 0L)
                     {
                         basePosition = length;

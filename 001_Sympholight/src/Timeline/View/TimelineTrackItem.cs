@@ -126,7 +126,7 @@ namespace Sympholight.Timeline.View
 			OnLengthChanged();
 			Track.DeletedTrack += DeleteLayer;
 			// Throws an invalid cast exception when Layer is not a TimelineLayer.
-			Track.SetTrackData((TimelineLayer) Layer);
+			Track.AddLayer((TimelineLayer) Layer);
 		}
 
 		public void DeleteLayer()
@@ -136,14 +136,14 @@ namespace Sympholight.Timeline.View
 
 		protected override void UpdateStart()
 		{
-			AlignToStart();
+			setPosition();
 		}
 
 		protected override void OnLengthChanged()
 		{
 			base.OnLengthChanged();
 			if (Track != null)
-				Track.SetTrackLength(Length);
+				Track.SetCurrentValue(TimelineBaseTrack.ShowLengthProperty, Length);
 		}
 
 		private static string TimeTrackPart;
@@ -153,7 +153,7 @@ namespace Sympholight.Timeline.View
 		/// </summary>
 		internal virtual void AddPosition(long dragOffset)
 		{
-			Track.Add(dragOffset);
+			Track.UpdateManipulation(dragOffset);
 		}
 	}
 }

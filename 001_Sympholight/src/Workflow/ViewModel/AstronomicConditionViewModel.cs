@@ -326,7 +326,7 @@ namespace Sympholight.Workflow.ViewModel
             {
                 // All property changes go into one undo transaction, so a single undo reverts the
                 // whole edit.
-                using (this.undoRedoManager.CreateTransaction(Resources.Messages.IL, Resources.Messages.JL))
+                using (this.undoRedoManager.CreateTransaction(Loc.Get("#IL"), Loc.Get("#JL")))
                 {
                     this.SetPropertyValue(AstronomicBlock.PropertyAstronomicEvent, this.SelectedAstronomicEvent);
                     this.SetPropertyValue(AstronomicBlock.PropertyTwilight, this.SelectedTwilightMode);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using ActiproSoftware.Windows;
 using Sympholight.Commands;
+using Sympholight.Commands.Workflow;
 using SympholightCore.Workflow.Blocks.Endpoints.Engine;
 using SympholightCore.Workflow.Blocks.Endpoints.Model;
 using SympholightCore.Workflow.Model;
@@ -75,7 +76,7 @@ namespace Sympholight.Workflow.ViewModel
                 newCommandList.Add(new Tuple<InfraredCommand, string>(cmd, port.PortName));
             }
 
-            var command = new RecordInfraredListCommand(_designTimeWorkflowModel, _block.Id, newCommandList, _focus);
+            var command = new SetGlassTouchInfraredPortsCommand(_designTimeWorkflowModel, _block.Id, newCommandList, _focus);
             _undoRedoManager.RecordCommand(command);
         }
 

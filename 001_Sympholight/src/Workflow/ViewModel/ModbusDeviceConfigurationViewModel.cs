@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.ComponentModel;
 using System.Windows;
 using Torverex.Devices.Contracts.Internal.Configuration;
@@ -304,7 +305,7 @@ namespace Sympholight.Workflow.ViewModel
                 // Groups from the device configuration are added only inside this branch, so they
                 // are offered only when the block holds stored setups. With no configuration or no
                 // groups, only "<all>" and "<individual>" are listed.
-                var configValueGroups = configProvider?.ValueConfigs?.Groups != null ? configProvider.ValueConfigs.Groups.GetValueConfigGroups() : new List<IValueConfigGroup>();
+                var configValueGroups = configProvider?.ValueConfigs?.Groups != null ? configProvider.ValueConfigs.Groups.Groups : new List<IValueConfigGroup>();
                 foreach (var group in configValueGroups)
                 {
                     ModbusPresetValueGroup valueSetup = new ModbusPresetValueGroup(group.Identifier, ModbusPresetGroupType.Modbus);
@@ -405,6 +406,38 @@ namespace Sympholight.Workflow.ViewModel
         public void SelectIndividualGroup()
         {
             this.SelectedValueGroup = this.mIndividualValueGroup;
+        }
+
+        /// <summary>
+        /// "&lt;all&gt;" switches on every direction each value supports, a group of the device
+        /// configuration those of its values and off those of the others; "&lt;individual&gt;"
+        /// leaves the values as they are. mUpdateEnabled is set meanwhile, so these changes do not
+        /// select the individual group.
+        /// </summary>
+        private void ApplySelectedValueGroup()
+        {
+            var group = this.mCurrentValueGroup;
+            if (group == null || group.GroupType == ModbusPresetGroupType.Individual || this.ModbusValueList == null)
+            {
+                return;
+            }
+
+            IValueConfigGroup configGroup = null;
+            if (group.GroupType == ModbusPresetGroupType.Modbus)
+            {
+                var configGroups = mDesignTimeBlock.GetCurrentModbusDeviceConfig()?.ValueConfigs?.Groups?.Groups;
+                configGroup = configGroups?.FirstOrDefault(g => g.Identifier == group.Identifier);
+            }
+
+            bool updateEnabled = mUpdateEnabled;
+            mUpdateEnabled = true;
+            foreach (ModbusBlockValueSetupItem item in this.ModbusValueList)
+            {
+                bool inGroup = group.GroupType == ModbusPresetGroupType.All || (configGroup != null && configGroup.IsValueIdentifierInGroup(item.Identifier));
+                item.IsInputActive = inGroup && item.IsInputAvailable;
+                item.IsOutputActive = inGroup && item.IsOutputAvailable;
+            }
+            mUpdateEnabled = updateEnabled;
         }
 
         /// <summary>

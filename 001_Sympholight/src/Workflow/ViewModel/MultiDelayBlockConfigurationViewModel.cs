@@ -18,6 +18,13 @@ namespace Sympholight.Workflow.ViewModel
 {
 	public partial class MultiDelayBlockConfigurationViewModel : AbstractModelBase
 	{
+		// Trigger names are "Trigger1", "Trigger2", ...; the hold-time input's display name is the
+		// trigger name followed by the block's hold-time postfix, and a new trigger has no block
+		// trigger index yet (the configure command gives port index 0 a free one).
+		private const string NameBase = "Trigger";
+		private static readonly int NameRelevantPostFixLength = MultiDelayBlock.HoldTimeDisplayNamePostfix.Length;
+		private const int NewTriggerPortIndex = 0;
+
 		private readonly CommandManager               _undoRedoManager;
 		private readonly IDesignTimeBlock             _block;
 		/// <summary>
@@ -128,7 +135,7 @@ namespace Sympholight.Workflow.ViewModel
 			                                                                              referenceVm,
 			                                                                              referenceVm.Successor,
 			                                                                              _nameComponent,
-			                                                                              SympholightCore.Workflow.Blocks.Misc.Model.MultiDelayBlock.CustomECBindingPortIndex);
+			                                                                              NewTriggerPortIndex);
 			// This must run before the reference's Successor is overwritten below, or the old
 			// successor would still point back at the reference.
 			if (referenceVm.Successor != null)
@@ -268,7 +275,7 @@ namespace Sympholight.Workflow.ViewModel
 
 				// Only a value-type hold time is read, as seconds stored in a double. A port-fed
 				// hold time shows as zero.
-				TimeSpan currentHoldTime = holdTimeInput.CurrentContentType == InterchangeableInputType.ValueType
+				TimeSpan currentHoldTime = holdTimeInput.CurrentContentType == InterchangeableInputType.Property
 					                           ? TimeSpan.FromSeconds(((IDesignTimeBlockProperty<double>) holdTimeInput.CurrentContent).Value)
 					                           : TimeSpan.Zero;
 
@@ -312,10 +319,10 @@ namespace Sympholight.Workflow.ViewModel
 
 				// The prefix is matched case-insensitively. The rest of the identifier must be an
 				// integer port index, or int.Parse throws.
-				if (input.Identifier.StartsWith(MultiDelayBlock.CustomECName, StringComparison.InvariantCultureIgnoreCase) &&
-				    input.CurrentContentType == InterchangeableInputType.ValueType)
+				if (input.Identifier.StartsWith(MultiDelayBlock.InputValueIndexPrefix, StringComparison.InvariantCultureIgnoreCase) &&
+				    input.CurrentContentType == InterchangeableInputType.Property)
 				{
-					int portIndex = int.Parse(input.Identifier.Substring(MultiDelayBlock.CustomECName.Length));
+					int portIndex = int.Parse(input.Identifier.Substring(MultiDelayBlock.InputValueIndexPrefix.Length));
 					for (int j = 0; j < TriggerTimes.Count; j++)
 					{
 						if (TriggerTimes[j].PortIndex == portIndex)
@@ -323,7 +330,7 @@ namespace Sympholight.Workflow.ViewModel
 							IDesignTimeBlockProperty port = (IDesignTimeBlockProperty) input.CurrentContent;
 							// Always true here, because only value-type inputs pass the filter
 							// above.
-							TriggerTimes[j].ValueIsEditable = input.CurrentContentType == InterchangeableInputType.ValueType;
+							TriggerTimes[j].ValueIsEditable = input.CurrentContentType == InterchangeableInputType.Property;
 							TriggerTimes[j].ValueType = port.Value.GetType();
 							// The value is held as text; ValueType keeps its original type.
 							TriggerTimes[j].Value     = port.Value.ToString();
@@ -381,7 +388,7 @@ namespace Sympholight.Workflow.ViewModel
 		{
 			// Recorded through the undo/redo manager so the whole configuration change is one
 			// undoable step.
-			_undoRedoManager.RecordCommand(new ConfigureMultiDelayBlockCommand(_block.Owner, _block.Id, TriggerTimes, _portViewModels, true));
+			_undoRedoManager.RecordCommand(new ConfigureMultiDelayBlockCommand(_block.Owner, _block.Id, TriggerTimes, _portViewModels, A.RibbonTabSwitcher.FocusWorkflowDesigner));
 		}
 
 		private void FillDefaultTriggerTimes()
@@ -397,7 +404,7 @@ namespace Sympholight.Workflow.ViewModel
 				                                                                              null,
 				                                                                              null,
 				                                                                              _nameComponent,
-				                                                                              SympholightCore.Workflow.Blocks.Misc.Model.MultiDelayBlock.CustomECBindingPortIndex);
+				                                                                              NewTriggerPortIndex);
 				TriggerTimes.Add(vm);
 				IsDirty = true;
 

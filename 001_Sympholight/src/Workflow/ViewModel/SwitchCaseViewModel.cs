@@ -7,7 +7,7 @@ using System.ComponentModel;
 using System.Linq;
 using ActiproSoftware.Windows.Extensions;
 using SympholightCore.Workflow.Blocks.Misc.Model;
-using SympholightCore.Workflow.Commands;
+using Sympholight.Commands.Workflow;
 using SympholightCore.Workflow.Blocks.Data;
 using SympholightCore.Workflow.Model;
 
@@ -42,10 +42,10 @@ namespace Sympholight.Workflow.ViewModel
             var lookupTableEntries = new List<SwitchCaseVMEntry>();
             foreach (var entry in _block.ExpressionToPortMap.Keys)
             {
-                var hasEventOutputPort = entry.Item2 == SwitchCaseOutputTypes.EventOutput ||
-                                         entry.Item2 == SwitchCaseOutputTypes.BothOutputsEnabled;
-                var hasBoolOutputPort = entry.Item2 == SwitchCaseOutputTypes.BoolOutput ||
-                                        entry.Item2 == SwitchCaseOutputTypes.BothOutputsEnabled;
+                var hasEventOutputPort = entry.Item2 == SwitchCaseOutputTypes.EventOut ||
+                                         entry.Item2 == SwitchCaseOutputTypes.Both;
+                var hasBoolOutputPort = entry.Item2 == SwitchCaseOutputTypes.BoolOut ||
+                                        entry.Item2 == SwitchCaseOutputTypes.Both;
 
                 // Entries get the live collection as parent before they are added to it, so
                 // conflict checks in ContainsDuplicate already see the table.
@@ -85,15 +85,15 @@ namespace Sympholight.Workflow.ViewModel
                 var entryType = SwitchCaseOutputTypes.None;
                 if (entry.HasEventOutputPort && entry.HasBoolOutputPort)
                 {
-                    entryType = SwitchCaseOutputTypes.BothOutputsEnabled;
+                    entryType = SwitchCaseOutputTypes.Both;
                 }
                 else if (entry.HasEventOutputPort)
                 {
-                    entryType = SwitchCaseOutputTypes.EventOutput;
+                    entryType = SwitchCaseOutputTypes.EventOut;
                 }
                 else if (entry.HasBoolOutputPort)
                 {
-                    entryType = SwitchCaseOutputTypes.BoolOutput;
+                    entryType = SwitchCaseOutputTypes.BoolOut;
                 }
 
                 if (entryType == SwitchCaseOutputTypes.None)
@@ -104,10 +104,10 @@ namespace Sympholight.Workflow.ViewModel
 
                 // An entry with both outputs is saved as two tuples, one per output type, which
                 // the constructor merges back into a single row when the editor is reopened.
-                if (entryType == SwitchCaseOutputTypes.BothOutputsEnabled)
+                if (entryType == SwitchCaseOutputTypes.Both)
                 {
-                    expressionList.Add(new Tuple<string, SwitchCaseOutputTypes>(entry.MatchExpression, SwitchCaseOutputTypes.EventOutput));
-                    expressionList.Add(new Tuple<string, SwitchCaseOutputTypes>(entry.MatchExpression, SwitchCaseOutputTypes.BoolOutput));
+                    expressionList.Add(new Tuple<string, SwitchCaseOutputTypes>(entry.MatchExpression, SwitchCaseOutputTypes.EventOut));
+                    expressionList.Add(new Tuple<string, SwitchCaseOutputTypes>(entry.MatchExpression, SwitchCaseOutputTypes.BoolOut));
                     continue;
                 }
 
@@ -116,7 +116,7 @@ namespace Sympholight.Workflow.ViewModel
 
             // The change goes through the undo manager instead of writing to the block, so every
             // save is one undoable step.
-            _undoRedoManager.RecordCommand(new ModifySwitchCaseBlockCommand(_workflowModel, _block.Id, _focus,
+            _undoRedoManager.RecordCommand(new SetSwitchCasePortsCommand(_workflowModel, _block.Id, _focus,
                                                                             expressionList, ignoredExpressions));
         }
 

@@ -14,6 +14,7 @@ using Torverex.Devices.Rdm.Model.RunTimeModel;
 using Torverex.Devices.Rdm.Enum;
 using Torverex.Contracts.Internal.Rdm.Enum;
 using Torverex.Devices.Contracts.Internal.Interfaces.Rdm;
+using Torverex.Devices.Contracts.Internal.Configuration;
 using Timer = System.Timers.Timer;
 
 namespace RdmManager_Support.Model
@@ -229,17 +230,17 @@ namespace RdmManager_Support.Model
             }
 
             var mapping = new Dictionary<Guid, HashSet<uint>>();
-            BusInterface slave = device.FindSoleInterface(DmxSlaveBusInterface.Type);
+            BusInterface slave = device.FindSoleInterface(DmxSlaveBusInterface.Type) as BusInterface;
             if (slave != null)
             {
                 IEnumerable<BusInterface> masterInterfaces = slave.BusConnection?.Bus
-                    ?.GetRole(DmxBus.MasterRole)?.Devices;
+                    ?.GetRole(DmxBus.MasterRole)?.Devices.OfType<BusInterface>();
 
                 if (masterInterfaces != null)
                 {
                     foreach (BusInterface master in masterInterfaces)
                     {
-                        BusRole slaveRole = master?.BusConnection?.Bus?.GetRole(DmxBus.SlaveRole);
+                        BusRole slaveRole = master?.BusConnection?.Bus?.GetRole(DmxBus.SlaveRole) as BusRole;
 
                         // A master is only counted when its own bus lists this slave in its slave
                         // role, so masters seen through the slave's bus but wired elsewhere are
@@ -396,7 +397,7 @@ namespace RdmManager_Support.Model
                 throw new ArgumentNullException(nameof(layoutItem));
             }
 
-            return GetDmxStartAddress(layoutItem.Device.FindSoleInterface(DmxSlaveBusInterface.Type));
+            return GetDmxStartAddress(layoutItem.Device.FindSoleInterface(DmxSlaveBusInterface.Type) as BusInterface);
         }
 
         /// <summary>
@@ -470,7 +471,7 @@ namespace RdmManager_Support.Model
                     // the device hosting this layout group.
                     switch (e.EventType)
                     {
-                        case RdmModelEventType.Change:
+                        case RdmModelEventType.Changed:
                             {
                                 lock (this.reverseMapping)
                                 {
@@ -498,7 +499,7 @@ namespace RdmManager_Support.Model
                                     break;
                                 }
                             }
-                        case RdmModelEventType.Add:
+                        case RdmModelEventType.Added:
                             break;
                         default:
                             this.PollMapping();
@@ -516,7 +517,7 @@ namespace RdmManager_Support.Model
         /// </summary>
         private void OnRunTimeModelTopologyElementChanged(object sender, RdmModelTopologyElementChangedEventArgs e)
         {
-            if (e.EventType == RdmModelEventType.Add)
+            if (e.EventType == RdmModelEventType.Added)
             {
                 switch (e.ModelElementId.TargetModelElement)
                 {
@@ -551,7 +552,6 @@ namespace RdmManager_Support.Model
                     // A fixture added again is removed from the list until the next rebuild
                     // confirms its start address, so a stale entry is not kept.
                     case RdmModelElementTarget.Fixture:
-                    case RdmModelElementTarget.Identify:
                         {
                             RdmIdentifier? id = e.ModelElementId.ToFixtureIdentifier(); //Aus modelElementId wird fixture extrahiert 
                             if (id != null)
@@ -574,8 +574,8 @@ namespace RdmManager_Support.Model
         /// </summary>
         private void OnDeviceDisconnected(object sender, BusRoleEventArgs e)
         {
-            BusInterface busInterface = e.BusInterface;
-            BusRole busRole = e.BusRole;
+            BusInterface busInterface = e.BusInterface as BusInterface;
+            BusRole busRole = e.BusRole as BusRole;
             if (busRole.Bus != null && busRole.Bus.Type == DmxBus.Type)
             {
                 if (busInterface.Type == DmxSlaveBusInterface.Type)
@@ -604,8 +604,8 @@ namespace RdmManager_Support.Model
         /// </summary>
         private void OnDeviceConnected(object sender, BusRoleEventArgs e)
         {
-            BusInterface busInterface = e.BusInterface;
-            BusRole busRole = e.BusRole;
+            BusInterface busInterface = e.BusInterface as BusInterface;
+            BusRole busRole = e.BusRole as BusRole;
             if (busRole.Bus != null && busRole.Bus.Type == DmxBus.Type)
             {
                 if (busInterface.Type == DmxSlaveBusInterface.Type)
@@ -620,7 +620,7 @@ namespace RdmManager_Support.Model
                 if (busInterface.Type == DmxMasterBusInterface.Type)
                 {
                     IEnumerable<BusInterface> devices =
-                        busInterface.BusConnection?.Bus?.GetRole(DmxBus.SlaveRole)?.Devices;
+                        busInterface.BusConnection?.Bus?.GetRole(DmxBus.SlaveRole)?.Devices.OfType<BusInterface>();
 
                     if (devices != null)
                     {
@@ -643,7 +643,7 @@ namespace RdmManager_Support.Model
         /// </summary>
         private void OnAttributeChanged(object sender, AttributeEventArgs e)
         {
-            AttributeAccessorBase attribute = e.Attribute;
+            AttributeAccessorBase attribute = e.Attribute as AttributeAccessorBase;
             if (attribute.Owner.Type == DmxSlaveBusInterface.Type &&
                 attribute.Descriptor == DmxSlaveBusInterface.AttributeStartAddress &&
                 attribute.Owner is BusInterface busInterface && this.DeviceUsedByCurrentGroup(busInterface.Device))
@@ -770,7 +770,7 @@ namespace RdmManager_Support.Model
         /// True when the device id is an element of the whole layout, not just of this group, so it
         /// may schedule rebuilds for devices outside the group.
         /// </summary>
-        private bool DeviceUsedByCurrentGroup(SystemDevice device)
+        private bool DeviceUsedByCurrentGroup(ISystemDevice device)
         {
             return device != null && this.CurrentGroup.Layout.GetElementByGuid(device.ID) != null;
         }

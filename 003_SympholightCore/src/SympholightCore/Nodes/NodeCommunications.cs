@@ -2,17 +2,10 @@ using System.Net.Http;
 using System.Threading;
 using System.Timers;
 using Torverex.Contracts;
-using Torverex.Dali.Device;
 using Torverex.MelleVio;
 using Torverex.Utils;
 using SympholightCore.AppConfiguration;
-using SympholightCore.Controller;
-using SympholightCore.HttpHandlers;
 using SympholightCore.Model;
-using SympholightCore.Nodes.CustomizableModules;
-using SympholightCore.Scripting.Compatibility.DeviceMapping;
-using SympholightCore.Scripting.Rendering;
-using SympholightCore.Scripting.SPScript.Services;
 using Timer = System.Timers.Timer;
 
 namespace SympholightCore.Nodes

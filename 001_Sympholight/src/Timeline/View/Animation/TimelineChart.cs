@@ -260,7 +260,7 @@ namespace Sympholight.Timeline.View.Animation
  // The key canvas stops taking hits while dragging, so moves reach this track and not the key
  // under the pointer.
  _keyPanel.IsHitTestVisible = false;
- _affectedPositions = Layer.GatherItemPositions();
+ _affectedPositions = Layer.CollectTimelinePositions();
  }
  }
  }
@@ -332,7 +332,7 @@ namespace Sympholight.Timeline.View.Animation
  /// Moves the selected item.
  /// </summary>
  /// <param name="pos">The pos.</param>
- internal override void MoveSelectedItem(long pos)
+ internal void MoveSelectedItem(long pos)
  {
  // The offset is added to the current pointer time and not to the key's own Start.
  long currentPos = (long)Math.Round(Mouse.GetPosition(_keyPanel).X * TimeUnitsPerPixel);
@@ -504,7 +504,7 @@ namespace Sympholight.Timeline.View.Animation
  /// <returns></returns>
  private long CalculateLength(long start, long length)
  {
- long snapped = TimelineSnapping.GetSnapPosition(start + length, _affectedPositions);
+ long snapped = SnapUtility.GetSnapPosition(start + length, _affectedPositions);
  // A snap result of zero or less means no snap, so the raw length is kept.
  if (snapped > 0)
  {

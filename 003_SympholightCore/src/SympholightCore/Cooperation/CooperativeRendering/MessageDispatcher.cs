@@ -22,7 +22,7 @@ namespace SympholightCore.Cooperation.CooperativeRendering
         private System.Threading.Thread thread;
         private volatile bool running;
         private readonly object syncRoot = new object();
-        private readonly Queue<MessageDispatchTask> queue = new Queue<MessageDispatchTask>();
+        private readonly Queue<TimeSynchronizationWorkItem> queue = new Queue<TimeSynchronizationWorkItem>();
         private readonly ManualResetEvent signal = new ManualResetEvent(false);
 
         public MessageDispatcher()
@@ -59,7 +59,7 @@ namespace SympholightCore.Cooperation.CooperativeRendering
             if (!running)
             {
                 running = true;
-                thread = new System.Threading.Thread(Run) { Name = "SyncHelper" };
+                thread = new System.Threading.Thread(Run) { Name = "SyncHelper", IsBackground = true };
                 thread.Start();
             }
         }
@@ -96,7 +96,7 @@ namespace SympholightCore.Cooperation.CooperativeRendering
         // Rückgabewert:
         //     true, wenn der Thread läuft und die Aufgabe in die Queue eingereiht worden ist;
         //     false, wenn der Thread nicht läuft.
-        internal bool Enqueue(MessageDispatchTask task)
+        internal bool Enqueue(TimeSynchronizationWorkItem task)
         {
             // Returns false while stopped so the caller knows the task was dropped. The flag is
             // read again at return, so a concurrent Stop can report false for a task that was
@@ -119,7 +119,7 @@ namespace SympholightCore.Cooperation.CooperativeRendering
         {
             while (running)
             {
-                MessageDispatchTask handoverMessageTask = null;
+                TimeSynchronizationWorkItem handoverMessageTask = null;
                 // The signal is reset before the queue is checked, so an Enqueue that lands
                 // between the check and the wait still sets it and the worker does not sleep
                 // through it.
@@ -134,7 +134,9 @@ namespace SympholightCore.Cooperation.CooperativeRendering
                         }
                     }
 
-                    if (handoverMessageTask == null)
+                    // A Stop between the loop's check and the Reset above has cleared its signal;
+                    // running is already false then, so the worker does not wait for ever.
+                    if (handoverMessageTask == null && running)
                     {
                         // Wait for a signal, do not block the lock.
                         signal.WaitOne();
@@ -149,7 +151,7 @@ namespace SympholightCore.Cooperation.CooperativeRendering
                 // At most one task runs per pass; the outer loop then picks up the next one.
                 while (running && handoverMessageTask != null)
                 {
-                    handoverMessageTask.TimeSynchronization.NotifyMessage(handoverMessageTask.Interface, handoverMessageTask.Message);
+                    handoverMessageTask.TimeSynchronization.ProcessMessage(handoverMessageTask.Interface, handoverMessageTask.Message);
                     handoverMessageTask = null;
                 }
             }

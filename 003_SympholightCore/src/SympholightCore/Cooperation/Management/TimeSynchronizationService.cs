@@ -38,7 +38,7 @@ namespace SympholightCore.Cooperation.Management
         /// Incoming messages pass through this queue, so that message handling runs apart from the
         /// receive path.
         /// </summary>
-        private TimeSynchronizationQueue queue;
+        private CooperativeRendering.MessageDispatcher queue;
         private bool isSynchronized;
         /// <summary>
         /// Gibt an, ob die Engine läuft.
@@ -70,7 +70,7 @@ namespace SympholightCore.Cooperation.Management
             // Starts transaction numbers from a random value, so responses that belong to another
             // instance's requests do not match.
             this.transactionNumberProvider = new CooperativeRendering.TransactionNumberGenerator(random.Next());
-            queue = new TimeSynchronizationQueue();
+            queue = new CooperativeRendering.MessageDispatcher();
             // Set before any timer starts, so the first supervision check reports only real
             // changes.
             this.IsSynchronized = false;
