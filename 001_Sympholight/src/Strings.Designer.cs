@@ -202,6 +202,33 @@ namespace Sympholight {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to placed between a bus type name and its bus count in the show tree.
+        /// </summary>
+        public static string BusCountPrefix {
+            get {
+                return ResourceManager.GetString("BusCountPrefix", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Busses (show tree root).
+        /// </summary>
+        public static string Busses {
+            get {
+                return ResourceManager.GetString("Busses", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to placed after the bus count in the show tree.
+        /// </summary>
+        public static string Busses_2 {
+            get {
+                return ResourceManager.GetString("Busses_2", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Ports with data types {0} and {1} cannot be connected..
         /// </summary>
         public static string CannotConnectPortsWithDataType0And1 {
@@ -270,6 +297,15 @@ namespace Sympholight {
         public static string CustomIntensityGradientIdentifier {
             get {
                 return ResourceManager.GetString("CustomIntensityGradientIdentifier", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to DALI integration (show tree root).
+        /// </summary>
+        public static string DaliIntegration {
+            get {
+                return ResourceManager.GetString("DaliIntegration", resourceCulture);
             }
         }
         
@@ -405,6 +441,15 @@ namespace Sympholight {
         public static string EffectPropertyGridNullString {
             get {
                 return ResourceManager.GetString("EffectPropertyGridNullString", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Element effects (show tree root).
+        /// </summary>
+        public static string ElementEffects {
+            get {
+                return ResourceManager.GetString("ElementEffects", resourceCulture);
             }
         }
         
@@ -631,6 +676,15 @@ namespace Sympholight {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Select group.
+        /// </summary>
+        public static string GroupingOperationName {
+            get {
+                return ResourceManager.GetString("GroupingOperationName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Group properties.
         /// </summary>
         public static string GroupPropertyTitle {
@@ -798,6 +852,15 @@ namespace Sympholight {
         public static string InsertMarkerCommandName {
             get {
                 return ResourceManager.GetString("InsertMarkerCommandName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Layouts (show tree root).
+        /// </summary>
+        public static string Layouts {
+            get {
+                return ResourceManager.GetString("Layouts", resourceCulture);
             }
         }
         
@@ -1167,6 +1230,15 @@ namespace Sympholight {
         public static string ScriptLocation {
             get {
                 return ResourceManager.GetString("ScriptLocation", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Selection change.
+        /// </summary>
+        public static string SelectionChange {
+            get {
+                return ResourceManager.GetString("SelectionChange", resourceCulture);
             }
         }
         

@@ -12,6 +12,14 @@ namespace Sympholight.Editor
     /// </summary>
     public sealed class LayoutEditor
     {
+        /// <summary>
+        /// Names of the files a layout merge import keeps in its command cache folder: the copy
+        /// of the merged file and the undo record.
+        /// </summary>
+        public const string MergeSlxFileName = "MergeLayout.slx";
+
+        public const string ExportSlxFileName = "MergeLayoutUndo.slx";
+
         private readonly LayoutModel layoutModel;
         private readonly ICommandManager undoRedoManager;
         private Layout currentLayout;

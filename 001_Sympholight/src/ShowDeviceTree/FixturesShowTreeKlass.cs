@@ -92,7 +92,7 @@ namespace Sympholight.ShowDeviceTree
 			foreach ( ShowElement child in fixturesRoot.Children )
 				UpdateFixtureManufacturerFolder( child );
 
-			treeData.OnUpdatingShowTress( fixturesRoot );
+			treeData.FinishUpdate( fixturesRoot );
 
 			// Keeps the user's expansion if the root was open; otherwise opens it only when this
 			// pass added new manufacturer folders.
@@ -126,7 +126,7 @@ namespace Sympholight.ShowDeviceTree
 
 			treeNode.RefreshSort();
 
-			treeData.OnUpdatingShowTress( treeNode );
+			treeData.FinishUpdate( treeNode );
 		}
 
 		/// <summary>
@@ -196,7 +196,7 @@ namespace Sympholight.ShowDeviceTree
 					continue;
 				// Types reported as supported by SymplTraceDeviceTypes are skipped and never get a
 				// node here.
-				if ( SymplTraceDeviceTypes.IsSupportedType( physicalDevice.DeviceType ) )
+				if ( physicalDevice.DeviceType == SymplTraceDeviceTypes.SymplTraceController || physicalDevice.DeviceType == SymplTraceDeviceTypes.SymplTraceSensor )
 					continue;
 
 				// Known fixtures are left in place; only unseen IDs are queued to be added.
@@ -272,7 +272,7 @@ namespace Sympholight.ShowDeviceTree
 			ISystemDeviceType type = device.Type;
 			// The same string is both the grouping key and the folder name prefix, e.g. "Acme" + "
 			// " + "Spot" gives folders like "Acme Spot (3)".
-			return type.ManufacturerDisplayName + " " + type.DisplayName;
+			return type.Manufacturer + " " + type.DisplayName;
 		}
 
 		#endregion

@@ -23,7 +23,7 @@ namespace Sympholight.ShowDeviceTree
 {
     internal sealed class ShowDeviceTreeData : INotifyPropertyChanged
     {
-        private readonly SympholightWindow window;
+        private readonly ShowTreeDataModel window;
         private readonly ShowTreeData showTreeData;
         private readonly TreeListBox treeListBox;
         private readonly ICommandManager commandManager;
@@ -34,7 +34,7 @@ namespace Sympholight.ShowDeviceTree
         private readonly ObservableRangeCollection<ShowElement> allElements;
         private ObservableRangeCollection<ShowElement> selectedElements;
 
-        public ShowDeviceTreeData(SympholightWindow window, ShowDeviceTree.ShowTreeData showTreeData, TreeListBox treeListBox, ICommandManager commandManager, SelectionManager selectionManager, Commands.CommandManager.FocusDelegate focusDelegate)
+        public ShowDeviceTreeData(ShowTreeDataModel window, ShowDeviceTree.ShowTreeData showTreeData, TreeListBox treeListBox, ICommandManager commandManager, SelectionManager selectionManager, Commands.CommandManager.FocusDelegate focusDelegate)
         {
             this.window = window;
             allElements = new ObservableRangeCollection<ShowElement>();
@@ -157,7 +157,7 @@ namespace Sympholight.ShowDeviceTree
 
         internal void EnterEditMode([NotNull] ShowElement element)
         {
-            treeListBox?.EditController.EnableEditMode(element);
+            treeListBox?.ListBox.EnableEditMode(element);
         }
 
 

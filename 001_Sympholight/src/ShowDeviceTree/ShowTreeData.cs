@@ -9,28 +9,21 @@ using System.Windows;
 using System.Windows.Threading;
 using ActiproSoftware.UI.Xaml.Controls.DataGrid;
 using Torverex.Base.Collections;
-using Torverex.Base.Extensions;
 using Torverex.Contracts.Internal.EventArgs;
 using Torverex.Devices.Arrangement;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.Configuration.Attributes;
-using Torverex.Devices.Configuration.Stamp;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
-using Torverex.Devices.Contracts.Internal.Configuration.EventArgs;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Interfaces.Dali.Topology;
-using Torverex.Devices.Interfaces.Dmx.DataSubscriptions;
 using Torverex.Devices.Interfaces.Dmx.Topology;
-using Torverex.Devices.Interfaces.Dmx.Topology.Configuration;
 using Torverex.OldRenderEngine;
-using Torverex.OldRenderEngine.Elements;
-using Torverex.Sympholight.EditorExceptions;
 using Sympholight.Editor;
 using Sympholight.Wave3D.LayoutLayers;
 using SympholightCore;
 using SympholightCore.DaliSL;
-using BusEventArgs = Torverex.Devices.Contracts.Internal.Configuration.EventArgs.BusEventArgs;
+using BusEventArgs = Torverex.Devices.Contracts.Internal.Configuration.BusEventArgs;
 
 namespace Sympholight.ShowDeviceTree
 {
@@ -50,28 +43,33 @@ namespace Sympholight.ShowDeviceTree
         private readonly ShowElement bussesElement;
         private readonly ShowElement daliElement;
         private readonly Dictionary<Guid, FixtureShowElement> fixtureElements;
-        private readonly Dictionary<Guid, LayoutView> layoutViews;
+        private readonly Dictionary<Guid, A.LayoutTreeEntry> layoutViews;
         private readonly TreeListBox showTree;
         private readonly HashSet<ShowElement> pendingUpdates;
-        private readonly ShowElements showElements;
-        private readonly LayoutElements layoutElements;
+        private readonly FixturesShowTreeKlass showElements;
+        private readonly A.LayoutsTreeBuilder layoutElements;
 
         private bool isUpdatingSelection;
         private DateTime editModeStart;
         private bool suspendUpdates;
         private int skippedUpdates;
 
+        /// <summary>
+        /// Data format of the layout groups dragged in the show tree.
+        /// </summary>
+        internal const string drag = "Sympholight.ShowTree.LayoutGroups";
+
         public Action<List<ShowElement>> SelectedElementsChanged;
         public Action<ShowElement> EnterEditMode;
 
         private readonly ReadOnlyObservableCollection<ShowElement> elements;
 
-        public ShowTreeData(ISystemModel systemModel, LayoutEditor layoutEditor, IDevicesManager manager,
+        internal ShowTreeData(ISystemModel systemModel, LayoutEditor layoutEditor, IDevicesManager manager,
                             SelectionManager selectionManager, ExternalDaliManager daliManager,
                             ILayoutLayerManager layoutLayerManager, LayoutManager layoutManager, TreeListBox listShowTree, bool isDeveloper)
         {
             fixtureElements = new Dictionary<Guid, FixtureShowElement>();
-            layoutViews = new Dictionary<Guid, LayoutView>();
+            layoutViews = new Dictionary<Guid, A.LayoutTreeEntry>();
             pendingUpdates = new HashSet<ShowElement>();
 
             this.systemModel = systemModel;
@@ -92,16 +90,19 @@ namespace Sympholight.ShowDeviceTree
 
             this.daliManager.BeginDaliModelInitialize += ExternalDaliManagerBeginDaliModelInitialize;
             this.daliManager.EndDaliModelInitialize += ExternalDaliManagerEndDaliModelInitialize;
-            layoutEditor.Layouts.CollectionChanged += LayoutsCollectionChanged;
+            ((INotifyCollectionChanged)layoutEditor.Layouts).CollectionChanged += LayoutsCollectionChanged;
             devicesManager.EndpointDevicesChanged += OnEndpointDevicesChanged;
             this.systemModel.BusCreated += SystemModelBusChanged;
             this.systemModel.BusDeleted += SystemModelBusChanged;
-            this.systemModel.Loaded += SystemModelLoaded;
+            this.systemModel.UpdateEnded += SystemModelLoaded;
             this.systemModel.Cleared += SystemModelLoaded;
             this.systemModel.AttributeChanged += SystemModelAttributeChanged;
             this.selectionManager.ShowTreeSelection.CollectionChanged += SelectionManagerCollectionChanged;
-            showElements = new ShowElements(this, devicesManager, elementEffects, fixtureElements);
-            layoutElements = new LayoutElements(layoutsElement, layoutViews, layoutEditor.Layouts, this.layoutLayerManager, isDeveloper, showTree.CommandManager);
+            showElements = new FixturesShowTreeKlass(this, devicesManager, elementEffects, fixtureElements);
+            layoutElements = new A.LayoutsTreeBuilder(layoutsElement, layoutViews, layoutEditor.Layouts, this.layoutLayerManager, isDeveloper, showTree.CommandManager);
+            // A group that a layout change has just added is handed on for renaming.
+            layoutElements.ParentTreeModel = new A.EB();
+            layoutElements.ParentTreeModel.GroupAdded += element => EnterEditMode?.Invoke(element);
 
             UpdateAll();
         }
@@ -124,7 +125,7 @@ namespace Sympholight.ShowDeviceTree
         private readonly LayoutManager layoutManager;
         public LayoutManager LayoutManager { get { return layoutManager; } }
 
-        internal LayoutElements LayoutElementTree
+        internal A.LayoutsTreeBuilder LayoutElementTree
         {
             get { return layoutElements; }
         }
@@ -135,7 +136,7 @@ namespace Sympholight.ShowDeviceTree
                 skippedUpdates += 1;
             else
             {
-                showElements.Update();
+                showElements.UpdateFixturesTree();
                 UpdateLayouts();
                 UpdateBusses();
                 UpdateDaliLines();
@@ -149,7 +150,7 @@ namespace Sympholight.ShowDeviceTree
             else
             {
                 layoutsElement.BeginUpdate();
-                layoutElements.Update();
+                layoutElements.QQ();
                 FinishUpdate(layoutsElement);
             }
         }
@@ -166,7 +167,7 @@ namespace Sympholight.ShowDeviceTree
                     // Only DMX bus types ever get a group entry. A bus of any other type still
                     // gets a fresh list here, but that list is never stored, so the bus is dropped
                     // from the busses node.
-                    if ((bus.Type).Name == DmxSettings.Namespace)
+                    if ((bus.Type).Name == DmxBus.Type.Name)
                         sortedDictionary.Add((bus.Type).Name, busses);
                 }
                 busses.Add(bus);
@@ -181,7 +182,7 @@ namespace Sympholight.ShowDeviceTree
                 // plus a count suffix. DMX groups are renamed to "SympCore DMX System", which does
                 // not contain the type name, so an existing DMX group may not be found this way.
                 var index2 = bussesElement.IndexOfChild(a => a.Name.Contains(typeName));
-                var name = typeName == DmxSettings.Namespace ? "SympCore DMX System" : typeName;
+                var name = typeName == DmxBus.Type.Name ? "SympCore DMX System" : typeName;
                 // Every child before index1 is already in its final place. So a match found
                 // further down is moved up, and a missing one is inserted at index1, keeping the
                 // children in the same order as the sorted keys.
@@ -336,7 +337,7 @@ namespace Sympholight.ShowDeviceTree
                 // selected.
                 if (selected is LayoutImage layoutImage && !flag)
                 {
-                    LayoutView layoutView;
+                    A.LayoutTreeEntry layoutView;
                     if (layoutViews.TryGetValue(layoutImage.Layout.ID, out layoutView))
                     {
                         ImageShowElement imageShowElement;
@@ -347,7 +348,7 @@ namespace Sympholight.ShowDeviceTree
 
                 if (selected is LayoutLabel layoutLabel && !flag)
                 {
-                    LayoutView layoutView;
+                    A.LayoutTreeEntry layoutView;
                     if (layoutViews.TryGetValue(layoutLabel.Layout.ID, out layoutView))
                     {
                         LabelShowElement labelShowElement;
@@ -358,7 +359,7 @@ namespace Sympholight.ShowDeviceTree
 
                 if (selected is LayoutGroup layoutGroup)
                 {
-                    LayoutView layoutView;
+                    A.LayoutTreeEntry layoutView;
                     if (layoutViews.TryGetValue(layoutGroup.Layout.ID, out layoutView))
                     {
                         GroupShowElement groupShowElement;
@@ -417,7 +418,7 @@ namespace Sympholight.ShowDeviceTree
 
         private void UpdateDevices(ListChangedEventArgs<IManagedDevice> e)
         {
-            showElements.Update();
+            showElements.UpdateFixturesTree();
         }
 
         private void SystemModelBusChanged(object sender, BusEventArgs e)
@@ -498,7 +499,7 @@ namespace Sympholight.ShowDeviceTree
             devicesManager.EndpointDevicesChanged -= OnEndpointDevicesChanged;
             systemModel.BusCreated -= SystemModelBusChanged;
             systemModel.BusDeleted -= SystemModelBusChanged;
-            systemModel.Loaded -= SystemModelLoaded;
+            systemModel.UpdateEnded -= SystemModelLoaded;
             systemModel.Cleared -= SystemModelLoaded;
             systemModel.AttributeChanged -= SystemModelAttributeChanged;
             selectionManager.ShowTreeSelection.CollectionChanged -= SelectionManagerCollectionChanged;

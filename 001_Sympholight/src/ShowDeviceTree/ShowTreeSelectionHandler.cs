@@ -11,7 +11,6 @@ using Torverex.Devices.Contracts.Internal;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
-using Torverex.Model.Dmx.Layouts;
 using ActiproSoftware.Windows.Controls.Docking;
 using ActiproSoftware.Windows.Controls.Grids;
 using log4net;
@@ -19,14 +18,13 @@ using log4net.Core;
 using Sympholight.Commands;
 using Sympholight.Commands.Layouts;
 using Sympholight.Commands.Transaction;
-using Sympholight.ExtensionMethods;
-using Sympholight.Vistas;
 using Sympholight.Wave3D.LayoutLayers;
-using Sympholight.Wave3D.SceneProvider;
 using Sympholight.Editor;
 using Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel;
-using Sympholight.SingleDocumentMode;
 using Layout = Torverex.Devices.Arrangement.Layout;
+using Screen = A.RibbonTabSwitcher;
+using ShowModelEditor = Sympholight.ShowDeviceTree.ShowTreeDataModel;
+using GroupingCommand = Sympholight.Commands.SelectionManagerAddToSelectionCommand;
 
 namespace Sympholight.ShowDeviceTree
 {
@@ -93,7 +91,7 @@ namespace Sympholight.ShowDeviceTree
                 {
                     // Only ids that survive FilterSelection go into the command, so the recorded
                     // selection can be smaller than what was picked in the tree.
-                    var filteredIds = SelectionManager.FilterSelection(deviceIds.ToArray());
+                    var filteredIds = LayoutLayerManager.FilterSelection(deviceIds.ToArray());
                     try
                     {
                         // Recording is skipped while a command is executing, because a selection
@@ -122,7 +120,7 @@ namespace Sympholight.ShowDeviceTree
 
                 // Tell the selection manager about the new selection
 
-                SelectionManager.SelectionChanged(items);
+                SelectionManager.UpdateSelection(items);
             }
         }
 
@@ -168,7 +166,7 @@ namespace Sympholight.ShowDeviceTree
                         {
                             // An empty grouping command is recorded so the undo stack holds a
                             // selection step for this bus pick.
-                            CommandManager.RecordCommand(new GroupingCommand(new Guid[] {}, CommandManager.CurrentLayout, SelectionManager,
+                            CommandManager.RecordCommand(new GroupingCommand(new Guid[] {}, ShowModelEditor.CurrentLayout, SelectionManager,
                                 Screen.FocusSetup, false));
                         }
                     }
@@ -179,7 +177,7 @@ namespace Sympholight.ShowDeviceTree
                         if (_dmxSettings == null)
                         {
                             _dmxSettings = new DmxSettingsVM(CommandManager,
-                                CommandManager.WaveCanvasConfiguration.Models.CoreLifetimeManager.ShowSettingsContainer);
+                                ShowModelEditor.WaveCanvasConfiguration.Models.CoreLifetimeManager.ShowSettingsContainer);
                         }
 
                         items = new object[] {_dmxSettings};
@@ -191,9 +189,9 @@ namespace Sympholight.ShowDeviceTree
                         {
                             // A layout switch is recorded only when the layout differs, so
                             // choosing the current layout adds no undo step.
-                            if (layoutElement.Layout.ID != CommandManager.CurrentLayout.ID)
+                            if (layoutElement.Layout.ID != ShowModelEditor.CurrentLayout.ID)
                             {
-                                CommandManager.RecordCommand(new LayoutSelectionCommand(CommandManager, CommandManager, layoutElement.Layout, null));
+                                CommandManager.RecordCommand(new LayoutSelectionCommand(LayoutEditor, SelectionManager, layoutElement.Layout, null));
                             }
 
                             items = new object[] {layoutElement.Layout};
@@ -219,16 +217,16 @@ namespace Sympholight.ShowDeviceTree
                 {
                     // If there were multiple selections, perform a useless selection 
                     // command to clear the select stack.
-                    if (CommandManager.Control3DSelection.Count > 1)
+                    if (SelectionManager.Control3DSelection.Count > 1)
                     {
                         // An empty grouping command is recorded only while more than one object is
                         // selected in 3D, which ends the multi-selection before the single item
                         // replaces it.
-                        CommandManager.RecordCommand(new GroupingCommand(new Guid[] {}, CommandManager.CurrentLayout, SelectionManager,
+                        CommandManager.RecordCommand(new GroupingCommand(new Guid[] {}, ShowModelEditor.CurrentLayout, SelectionManager,
                             Screen.FocusSetup, false));
                     }
 
-                    SelectionManager.SelectionChanged(items);
+                    SelectionManager.UpdateSelection(items);
                 }
             }
             catch (Exception exception)
@@ -239,11 +237,11 @@ namespace Sympholight.ShowDeviceTree
 
         private object[] SelectDmxBus(DmxBusShowElement busElement)
         {
-            var layout = CommandManager.CurrentLayout;
+            var layout = ShowModelEditor.CurrentLayout;
 
             // Only devices that are also indexed in the current layout are kept; ids missing from
             // DeviceToIndex are skipped quietly.
-            var devicesInLayer = busElement.LayoutLayer.DevicesInLayer();
+            var devicesInLayer = (busElement.LayoutLayer as ILayoutLayer)?.GetGuids() ?? new Guid[0];
 
             var result = new List<object>();
 
@@ -284,7 +282,7 @@ namespace Sympholight.ShowDeviceTree
                     layoutGroups[index] = groupElement.Group;
 
                     // and retrieve the ids of the controlled devices
-                    var groupDeviceIds = CommandManager.FilterSelection(groupElement.Group.Items.ToArray(), groupElement.Group.Layout);
+                    var groupDeviceIds = LayoutLayerManager.FilterSelection(groupElement.Group.Items.ToArray(), groupElement.Group.Layout);
                     deviceIds.AddRange(groupDeviceIds);
                 }
 
@@ -296,19 +294,19 @@ namespace Sympholight.ShowDeviceTree
                     {
                         // The layout switch and the grouping run in one transaction so a single
                         // undo reverses both.
-                        using (CommandManager.CreateTransaction(Resources.GroupingOperationName,
-                            Resources.GroupingOperationName))
+                        using (CommandManager.CreateTransaction(Strings.GroupingOperationName,
+                            Strings.GroupingOperationName))
                         {
                             // The layout selection is recorded even when this layout is already
                             // current, so the grouping always applies to the group's own layout.
-                            CommandManager.RecordCommand(new LayoutSelectionCommand(CommandManager, CommandManager, layout, null));
-                            CommandManager.RecordCommand(new GroupingCommand(layoutGroups, deviceIds, layout, SelectionManager, Screen.FocusSetup));
+                            CommandManager.RecordCommand(new LayoutSelectionCommand(LayoutEditor, SelectionManager, layout, null));
+                            CommandManager.RecordCommand(new GroupingCommand(deviceIds.ToArray(), layout, SelectionManager, Screen.FocusSetup, false));
                         }
                     }
                     else
                     {
                         // ...otherwise just selecting the layout is enough
-                        CommandManager.RecordCommand(new LayoutSelectionCommand(CommandManager, CommandManager, layout, null));
+                        CommandManager.RecordCommand(new LayoutSelectionCommand(LayoutEditor, SelectionManager, layout, null));
                     }
                 }
                 catch (Exception exception)
@@ -416,27 +414,27 @@ namespace Sympholight.ShowDeviceTree
             {
                 Layout targetLayout = null;
                 ITransaction transaction = null;
-                if (!CommandManager.CurrentLayout.DeviceToIndex.ContainsKey(fixtureElement.Device.ID))
+                if (!ShowModelEditor.CurrentLayout.DeviceToIndex.ContainsKey(fixtureElement.Device.ID))
                 {
                     // Layouts are searched in list order and the first one holding the device is
                     // used; if none does, nothing is recorded and true is still returned.
-                    for (int index = 0; index < CommandManager.Layouts.Count; index++)
+                    for (int index = 0; index < ShowModelEditor.Layouts.Count; index++)
                     {
-                        var layout = CommandManager.Layouts[index];
+                        var layout = ShowModelEditor.Layouts[index];
                         if (layout.DeviceToIndex.ContainsKey(fixtureElement.Device.ID))
                         {
                             targetLayout = layout;
                             // A transaction is opened only when the layout must change, so the
                             // switch and the grouping command below undo together.
-                            transaction = CommandManager.CreateTransaction(Resources.SelectionChange, Resources.SelectionChange);
-                            transaction.Add(new LayoutSelectionCommand(CommandManager, CommandManager, layout, null));
+                            transaction = CommandManager.CreateTransaction(Strings.SelectionChange, Strings.SelectionChange);
+                            transaction.Add(new LayoutSelectionCommand(LayoutEditor, SelectionManager, layout, null));
                             break;
                         }
                     }
                 }
                 else
                 {
-                    targetLayout = CommandManager.CurrentLayout;
+                    targetLayout = ShowModelEditor.CurrentLayout;
                 }
 
                 if (targetLayout != null)

@@ -2,14 +2,14 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Collections.Generic;
-using CalraDor.Models;
+using ENetSympholightHardwareBase = Torverex.Contracts.Internal.SympholightHardwareBase;
 using Torverex.Base.Devices;
 using Torverex.Devices.DeviceManagement;
 using Torverex.Devices.ENet.Protocol;
 using Torverex.Devices.ENet.Management;
 using SympholightCore.ENet.Management;
 using SympholightCore.Cooperation.Model;
-using SympholightCore.Interfaces.Protocols.ENet.Management;
+using SympholightCore.Cooperation;
 using SympholightCore.Cooperation.Management;
 
 using SympholightCore;
@@ -95,7 +95,7 @@ namespace Sympholight.ShowDeviceTree
             LiveDevice liveDevice = LiveDevice;
             if (liveDevice != null)
             {
-                DeviceConfiguration deviceConfiguration = liveDevice.DeviceConfiguration;
+                DeviceConfiguration deviceConfiguration = liveDevice.DeviceConfiguration as DeviceConfiguration;
                 if (deviceConfiguration != null)
                 {
                     if (deviceConfiguration is ENet2DeviceConfigurationLegacy)

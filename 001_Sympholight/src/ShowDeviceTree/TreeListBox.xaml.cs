@@ -16,7 +16,6 @@ using Torverex.Devices.Interfaces.Dali.Faders;
 using Torverex.OldRenderEngine.Rendering.Faders;
 using Torverex.Scripting.Compatibility;
 using log4net;
-using Microsoft.EntityFrameworkCore.Internal;
 using Microsoft.Win32;
 using SympholightCore.ShowManagement.Persistence.LayoutImExPort;
 using Sympholight.Commands.Layouts;
@@ -27,6 +26,9 @@ using Sympholight.MessageBoxThemed;
 using Sympholight.Wave3D;
 using Sympholight.Wave3D.LayoutLayers;
 using Sympholight.Wave3D.Tools;
+
+using FocusSetupTypes = A.RibbonTabSwitcher;
+using ShowModelEditor = Sympholight.ShowDeviceTree.ShowTreeDataModel;
 
 namespace Sympholight.ShowDeviceTree
 {
@@ -153,7 +155,7 @@ namespace Sympholight.ShowDeviceTree
 
         public ICommandManager CommandManager { get; set; }
 
-        public LayoutEditor LayoutEditor
+        internal LayoutEditor LayoutEditor
         {
             get => m_LayoutEditor;
             set
@@ -163,7 +165,7 @@ namespace Sympholight.ShowDeviceTree
                 // editor; only a non-null editor is attached.
                 if (m_LayoutEditor != null)
                 {
-                    AddToGroup.Attach(m_LayoutEditor, m_AddToGroupMenu);
+                    AddToGroup.Initialize(m_LayoutEditor, m_AddToGroupMenu);
                 }
             }
         }
@@ -284,7 +286,7 @@ namespace Sympholight.ShowDeviceTree
             {
                 groupSelection.Add(group.Layout.Elements[group.Items[i]]);
             }
-            SelectionManager.SetSelection(groupSelection);
+            SelectionManager.UpdateSelection(groupSelection);
         }
 
 
@@ -303,7 +305,7 @@ namespace Sympholight.ShowDeviceTree
             // when last selected item is null we want to clear the group effect rectangles
             if((m_LastSelectedGroup != null) && (lastSelectedItem == null))
             {
-                ShowModelEditor.WaveCanvasConfiguration.Settings.GroupEffectRectangleState = GroupEffectRectangleState.None;
+                ShowModelEditor.WaveCanvasConfiguration.Settings.GroupEffectRectangleState = GroupEffectRectangleState.Hidden;
                 UnbindGroupEffectRect?.Invoke();
             }
 
@@ -317,11 +319,11 @@ namespace Sympholight.ShowDeviceTree
                 // Editing the effect frame switches the 3D tool to moving the effect frame;
                 // otherwise the tool moves the group itself.
                 ShowModelEditor.WaveCanvasConfiguration.Settings.SceneTool = m_LastSelectedGroup.IsEffectFrameEditable 
-                                                                           ? SceneTools.EffectTranslateTool 
-                                                                           : SceneTools.GroupTranslateTool;
+                                                                           ? SceneTools.Move 
+                                                                           : SceneTools.Move;
                 ShowModelEditor.WaveCanvasConfiguration.Settings.GroupEffectRectangleState = m_LastSelectedGroup.IsEffectFrameEditable 
                                                                               ? GroupEffectRectangleState.Editable
-                                                                              : GroupEffectRectangleState.NonEditable;
+                                                                              : GroupEffectRectangleState.Visible;
                 BindGroupEffectRect?.Invoke(LayoutEditor.CurrentLayout.GetGroupByGuid(groupShowElement.GroupId));
             }            
             else
@@ -334,7 +336,7 @@ namespace Sympholight.ShowDeviceTree
                     m_LastSelectedGroup.IsEffectFrameEditable = false;
                 }
                 m_LastSelectedGroup = null;
-                ShowModelEditor.WaveCanvasConfiguration.Settings.GroupEffectRectangleState = GroupEffectRectangleState.None;
+                ShowModelEditor.WaveCanvasConfiguration.Settings.GroupEffectRectangleState = GroupEffectRectangleState.Hidden;
             }
         }
 
@@ -351,11 +353,11 @@ namespace Sympholight.ShowDeviceTree
             if(e.PropertyName == nameof(GroupShowElement.IsEffectFrameEditable))
             {
                 ShowModelEditor.WaveCanvasConfiguration.Settings.SceneTool = m_LastSelectedGroup.IsEffectFrameEditable 
-                                                                        ? SceneTools.EffectTranslateTool 
-                                                                        : SceneTools.GroupTranslateTool;
+                                                                        ? SceneTools.Move 
+                                                                        : SceneTools.Move;
                 ShowModelEditor.WaveCanvasConfiguration.Settings.GroupEffectRectangleState = m_LastSelectedGroup.IsEffectFrameEditable 
                                                                                            ? GroupEffectRectangleState.Editable
-                                                                                           : GroupEffectRectangleState.NonEditable;
+                                                                                           : GroupEffectRectangleState.Visible;
             }
         }
 
@@ -458,7 +460,7 @@ namespace Sympholight.ShowDeviceTree
                 // its layer has to be unlocked.
                 if ((group != null) && 
                     ReferenceEquals(group.Group.Layout, SelectionManager.Control3DSelection.First().Item2.Layout) &&
-                    group.LayoutLayer.Locked == LayoutLayer.LockStatus.Unlocked)
+                    group.LayoutLayer.Locked == LayoutLayerAccess.Unlocked)
                 {
                     for (var i = 0; i < SelectionManager.Control3DSelection.Count; i++)
                     {
@@ -493,7 +495,7 @@ namespace Sympholight.ShowDeviceTree
                 // that is not a wildcard group and whose layer is unlocked.
                 e.CanExecute = ReferenceEquals(groupShowObject.Group.Layout, LayoutEditor.CurrentLayout) &&
                                !groupShowObject.Group.IsWildcardGroup &&
-                               groupShowObject.LayoutLayer.Locked == LayoutLayer.LockStatus.Unlocked;
+                               groupShowObject.LayoutLayer.Locked == LayoutLayerAccess.Unlocked;
             }
         }
 
@@ -515,7 +517,7 @@ namespace Sympholight.ShowDeviceTree
             // menu entry, it is enabled only if some group can be merged with the current
             // selection. Otherwise the check uses the previous selection.
             if ((m_Prev_Selected != null) && (e.Parameter != null) && (ListBox != null) &&
-                ListBox.SelectedItems.Any())
+                ListBox.SelectedItems.Count > 0)
             {
                 // can execute merging only if objects that are selected are of the same group type 
                 // and belong to the same parent (e.g. groups from same layout)
@@ -525,7 +527,7 @@ namespace Sympholight.ShowDeviceTree
             }
 
             if (m_Prev_Selected != null)
-                e.CanExecute = EditLayoutController.IsValidGroupSelection(GetSelectedGroupsFromPrevSelected());
+                e.CanExecute = ShowDeviceTreeData.AreMergeable(GetSelectedGroupsFromPrevSelected());
             else
                 e.CanExecute = false;
 
@@ -643,8 +645,8 @@ namespace Sympholight.ShowDeviceTree
                 // Only an explicit Yes continues; No is the default button, and closing the dialog
                 // also cancels the deletion.
                 if (MessageBoxThemed.MessageBox.Show(
-                        MyApp.Resourcer.GetString("LayoutEditor_ConfirmDelete_Success_DeleteForSure") +
-                        names, MyApp.Resourcer.GetString("kDeleteCaption"), MessageBoxButton.YesNo,
+                        Properties.Resources.ResourceManager.GetString("LayoutEditor_ConfirmDelete_Success_DeleteForSure") +
+                        names, Properties.Resources.ResourceManager.GetString("kDeleteCaption"), MessageBoxButton.YesNo,
                         MessageBoxImage.Warning, MessageBoxResult.No) != MessageBoxResult.Yes)
                     return;
             }
@@ -717,9 +719,9 @@ namespace Sympholight.ShowDeviceTree
             // The group given as the parameter, when there is one, is passed as the merge target;
             // otherwise null is passed.
             if (e.Parameter is GroupShowElement item && item.Group != null)
-                ((EditLayoutController) DataContext).MergeGroups(groups, item.Group, true);
+                ((ShowDeviceTreeData) DataContext).GroupLayoutGroups(groups, item.Group, true);
             else
-                ((EditLayoutController) DataContext).MergeGroups(groups, null,
+                ((ShowDeviceTreeData) DataContext).GroupLayoutGroups(groups, null,
                     true);
         }
 
@@ -789,7 +791,7 @@ namespace Sympholight.ShowDeviceTree
                             var menuItem2 = new MenuItem
                             {
                                 Header = validGroup.Name,
-                                Command = UiCommands.MergeGroups,
+                                Command = SetupTab.ProjectSetupTree.UiCommands.MergeGroups,
                                 CommandParameter = validGroup
                             };
                             menuItem.Items.Add(menuItem2);
@@ -967,12 +969,12 @@ namespace Sympholight.ShowDeviceTree
         {
             // The handler is removed from the old controller's collection before it is added to
             // the new one, so that only the current controller drives the list box selection.
-            if (e.OldValue is EditLayoutController oldController)
+            if (e.OldValue is ShowDeviceTreeData oldController)
             {
                 ((ObservableCollection<ShowElement>) oldController.SelectedElements).CollectionChanged -= SelectedElementsCollectionChanged;
             }
 
-            var controller = DataContext as EditLayoutController;
+            var controller = DataContext as ShowDeviceTreeData;
             if (controller != null)
             {
                 ((ObservableCollection<ShowElement>) controller.SelectedElements).CollectionChanged += SelectedElementsCollectionChanged;

@@ -13,6 +13,7 @@ using SympholightCore.ShowManagement.Persistence.LayoutImExPort.UndoRedo;
 using Sympholight.Editor;
 using SympholightCore.ShowManagement.Persistence.SystemModel;
 using static Sympholight.Editor.LayoutEditor;
+using Utils = Sympholight.Common.Utils;
 
 namespace Sympholight.Commands.Layouts
 {
@@ -52,7 +53,7 @@ namespace Sympholight.Commands.Layouts
                     var currentLayout = _layoutModel.GetLayout(_layoutId);
 
                     // 情報取得
-                    var undoRedoItems = UndoRedoItems.ImportFromFile(GetExportFileFullPathName());
+                    var undoRedoItems = UndoRedoItems.ImportFromFile(GetExportFileFullPathName(), true);
                     // The undo record is loaded from the cache and then filled in by the merge
                     // itself. If the merge reports failure, nothing is saved and undo replays
                     // whatever the record already held.
@@ -81,7 +82,7 @@ namespace Sympholight.Commands.Layouts
                 {
                     var currentLayout = _layoutModel.GetLayout(_layoutId);
 
-                    var undoRedo = UndoRedoItems.ImportFromFile(GetExportFileFullPathName());
+                    var undoRedo = UndoRedoItems.ImportFromFile(GetExportFileFullPathName(), false);
 
                     // Every removal during undo runs inside one Undo update bracket. The finally
                     // block closes it even when a step throws.
@@ -98,7 +99,7 @@ namespace Sympholight.Commands.Layouts
                         }
                         else if (item is UrAddSystemDeviceItem systemDeviceItem)
                         {
-                            _systemModel.Delete(systemDeviceItem.SystemDeviceIds.ToArray());
+                            _systemModel.Delete(systemDeviceItem.SystemDeviceIds.Select(_systemModel.GetDevice).ToArray());
                         }
                         else if (item is UrAddLayoutGroupItem undoLayoutGroupItem)
                         {
@@ -113,19 +114,19 @@ namespace Sympholight.Commands.Layouts
                             // as an error.
                             if (layoutGroup !=  null)
                             {
-                                currentLayout.RemoveGroups(layoutGroup);
+                                currentLayout.RemoveGroup(layoutGroup);
                             }
                         }
                         else if (item is UrAddBusItem busItem)
                         {
                             foreach(var id in busItem.BusIds)
                             {
-                                _systemModel.DeleteBus(id);
+                                _systemModel.Delete(_systemModel.GetBus(id));
                             }
                         }
                         else if (item is UrAddControllerItem controllerItem)
                         {
-                            _systemModel.Delete(controllerItem.SystemDeviceId);
+                            _systemModel.Delete(_systemModel.GetDevice(controllerItem.SystemDeviceId));
                         }
                     }
                 }

@@ -15,6 +15,7 @@ using SympholightCore.ShowManagement.Persistence.LayoutModel;
 using SympholightCore.Arrangement;
 using SympholightCore.ShowManagement.Persistence.SystemModel;
 using static Sympholight.Editor.LayoutEditor;
+using Utils = Sympholight.Common.Utils;
 
 namespace Sympholight.Commands.Layouts
 {
@@ -29,6 +30,7 @@ namespace Sympholight.Commands.Layouts
 
         private IPersistentLayoutElement[] _eliminatedLayoutElementData;
         private Dictionary<Guid, int[]> _savedItemsGroups;
+        private Dictionary<Guid, Guid[]> _savedItemsGroupIds;
         private List<PersistentSystemModelDevice> _eliminatedSystemDeviceData;
         private List<PersistentSystemModelDevice> _eliminatedDaliDeviceData;
         private List<Guid?> _eliminatedSystemDeviceInterfaceBusId;
@@ -75,6 +77,7 @@ namespace Sympholight.Commands.Layouts
                 // --------------------LayoutElement--------------------
 
                 _savedItemsGroups = new Dictionary<Guid, int[]>();
+                _savedItemsGroupIds = new Dictionary<Guid, Guid[]>();
                 // This array is sized by the requested IDs. A slot stays null when its ID is no
                 // longer in the layout.
                 _eliminatedLayoutElementData = new IPersistentLayoutElement[_eliminatedLayoutElementIds.Count];
@@ -117,6 +120,7 @@ namespace Sympholight.Commands.Layouts
                     var indexArray = new int[group.Items.Count];
                     group.Items.CopyTo(indexArray, 0);
                     _savedItemsGroups.Add(group.ID, indexArray);
+                    _savedItemsGroupIds.Add(group.ID, indexArray.Select(index => currentLayout.Elements[index].Id).ToArray());
                 }
 
                 _indicesToEliminate = eliminateItemList.ToArray();
@@ -172,6 +176,51 @@ namespace Sympholight.Commands.Layouts
 
                 _externalDaliManager.DoCreateDaliGroups = true;
 
+                _externalDaliManager.CreateBallastsMemberOfGroups();
+            }
+        }
+
+        /// <summary>
+        /// Undo loads the devices back into the system model (with their bus interfaces) and
+        /// adds the elements to the layout again. They are appended at the end, so every group
+        /// gets its members back by the elements' ids.
+        /// </summary>
+        protected override void UnExecuteCore()
+        {
+            using (new Utils.MouseWaitCursor())
+            {
+                _externalDaliManager.DoCreateDaliGroups = false;
+                var currentLayout = _layoutModel.Layouts[_currentLayoutIndex];
+
+                var reader = new PersistentModelReader(_systemModel);
+                if (_eliminatedSystemDeviceData != null)
+                    reader.LoadDevicesFromPersistentModel(_eliminatedSystemDeviceData);
+                if (_eliminatedDaliDeviceData != null)
+                    reader.LoadDevicesFromPersistentModel(_eliminatedDaliDeviceData);
+
+                var elements = new List<LayoutElement>();
+                foreach (var data in _eliminatedLayoutElementData)
+                {
+                    if (data is PersistentLayoutItem item)
+                    {
+                        var device = _systemModel.GetDevice(item.Device);
+                        if (device != null)
+                            elements.Add(new LayoutItem(device, currentLayout, item.PosX, item.PosY, item.PosZ, item.Pan, item.Tilt, item.Roll, item.ScaleX, item.ScaleY, item.ScaleZ));
+                    }
+                    else if (data is PersistentImage image)
+                        elements.Add(PersistentLayoutModelReader.GetLayoutImage(currentLayout, image));
+                    else if (data is PersistentLabel label)
+                        elements.Add(PersistentLayoutModelReader.GetLayoutLabel(currentLayout, label));
+                }
+                currentLayout.AddItems(false, elements.ToArray());
+
+                foreach (var group in currentLayout.Groups)
+                {
+                    if (_savedItemsGroupIds.TryGetValue(group.ID, out var ids))
+                        group.Replace(currentLayout.FindIndices(ids).ToArray());
+                }
+
+                _externalDaliManager.DoCreateDaliGroups = true;
                 _externalDaliManager.CreateBallastsMemberOfGroups();
             }
         }

@@ -1,5 +1,5 @@
-using Sympholight.Undo;
-using SympholightCore.Arrangement;
+using Sympholight.Commands;
+using Torverex.Devices.Arrangement;
 using System;
 using System.Collections.Generic;
 using System.Linq;

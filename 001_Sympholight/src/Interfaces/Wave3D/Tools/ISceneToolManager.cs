@@ -12,5 +12,7 @@ namespace Sympholight.Interfaces.Wave3D.Tools
         {
             get;
         }
+
+        bool IsEnabled { get; set; }
     }
 }

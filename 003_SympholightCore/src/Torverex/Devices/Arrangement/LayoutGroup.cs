@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Linq;
 using Torverex.Base.Utils;
 using Torverex.Devices.Contracts.Internal.Configuration;
+using Torverex.Scripting.Compatibility;
 
 namespace Torverex.Devices.Arrangement
 {
@@ -137,12 +138,44 @@ namespace Torverex.Devices.Arrangement
         }
 
         /// <summary>
+        /// Removes the element indices from the group; the other members keep their indices.
+        /// </summary>
+        public void Remove(int[] itemIndices)
+        {
+            foreach (var itemIndex in itemIndices)
+                items.Remove(itemIndex);
+        }
+
+        /// <summary>
         /// Replaces the members of the group by <paramref name="itemIndices"/>.
         /// </summary>
         public void Replace(int[] itemIndices)
         {
             items.Clear();
             Add(itemIndices);
+        }
+
+        /// <summary>
+        /// The effect frame that fits the group's members in a 2D layout when the frame is turned
+        /// by <paramref name="rotation"/> (radians, about Z): its centre and its size along the
+        /// turned axes. Without members the frame is empty at the origin.
+        /// </summary>
+        public void CalculateRotatedEffectFrame(out Vector2D position, double rotation, out Vector2D size)
+        {
+            var area = layout.GetRectangleArea2DRotationFree(items, rotation);
+            position = new Vector2D(area.Left + area.Width / 2, area.Bottom + area.Height / 2);
+            size = new Vector2D(area.Width, area.Height);
+        }
+
+        /// <summary>
+        /// The effect frame that fits the group's members in a 3D layout: the centre and size of
+        /// the box around them along the layout's axes.
+        /// </summary>
+        public void CalculateRotatedEffectFrame(out Vector3D position, out Vector3D size)
+        {
+            var box = layout.GetFullBoundingBox3D(items);
+            position = new Vector3D(box.CenterX, box.CenterY, box.CenterZ);
+            size = new Vector3D(box.SizeX, box.SizeY, box.SizeZ);
         }
 
         /// <summary>

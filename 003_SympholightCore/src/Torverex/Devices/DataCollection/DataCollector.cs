@@ -28,7 +28,24 @@ namespace Torverex.Devices.DataCollection
 
 		public IDateTimeProvider DateTimeProvider { get; set; }
 
-		public DataTarget Target { get; set; }
+		private DataTarget _target;
+
+		public event EventHandler TargetChanged;
+
+		/// <summary>
+		/// Setting another target raises TargetChanged (on the caller's thread).
+		/// </summary>
+		public DataTarget Target
+		{
+			get => _target;
+			set
+			{
+				if (ReferenceEquals(_target, value))
+					return;
+				_target = value;
+				TargetChanged?.Invoke(this, EventArgs.Empty);
+			}
+		}
 
 		public long DataSetsCollected => Interlocked.Read(ref _dataSetsCollected);
 

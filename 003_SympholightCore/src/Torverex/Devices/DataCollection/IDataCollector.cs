@@ -19,6 +19,8 @@ namespace Torverex.Devices.DataCollection
 		/// </summary>
 		DataTarget Target { get; set; }
 
+		event EventHandler TargetChanged;
+
 		long DataSetsCollected { get; }
 
 		long DataSetsTransferred { get; }
