@@ -79,9 +79,22 @@ namespace Sympholight.PropertyEditor.LayoutModel
         }
 
         /// <summary>
+        /// The system device type all selected devices share, or null when they differ (or none
+        /// is selected).
+        /// </summary>
+        public Torverex.Devices.Contracts.Internal.Configuration.Types.ISystemDeviceType SelectedUniqueDeviceType
+        {
+            get
+            {
+                var types = devices.Select(d => d.Type).Distinct().Take(2).ToList();
+                return types.Count == 1 ? types[0] : null;
+            }
+        }
+
+        /// <summary>
         /// The attributes of the selected devices that the descriptor describes.
         /// </summary>
-        protected IAttributeAccessorBase[] GetAttribCollection(IAttributeDescriptorBase descriptor)
+        public IAttributeAccessorBase[] GetAttribCollection(IAttributeDescriptorBase descriptor)
         {
             return devices.Select(d => d.FindAttribute(descriptor)).Where(a => a != null).ToArray();
         }

@@ -55,7 +55,7 @@ namespace Sympholight.PropertyEditor.SystemModel
             // When a system device is known, the managed device from the value cast above is
             // discarded and looked up again from the device manager. The lookup may return null,
             // which sends control to the live-device fallback.
-            managedDevice = ManagerServiceLocator.DeviceManager.GetManagedDevice(systemDevice);
+            managedDevice = _deviceMan.GetManagedDevice(systemDevice);
          }
 
          // The assignment in this condition is deliberate. It replaces systemDevice with the
@@ -69,11 +69,11 @@ namespace Sympholight.PropertyEditor.SystemModel
          }
          else if (null != managedDevice?.LiveDevice)
          {
-            properties = this.AddProperties(managedDevice.LiveDevice, value);
+            properties = this.GetDeviceConfigurationPropertyAccessors(managedDevice.LiveDevice.DeviceConfiguration as Torverex.Base.Devices.DeviceConfiguration);
          }
          else if (liveDevice != null)
          {
-            properties = this.AddProperties(liveDevice, value);
+            properties = this.GetDeviceConfigurationPropertyAccessors(liveDevice.DeviceConfiguration as Torverex.Base.Devices.DeviceConfiguration);
          }
 
          // From here on the list is never null, so the InsertRange and Add calls below need no
@@ -88,7 +88,7 @@ namespace Sympholight.PropertyEditor.SystemModel
             if (null != fixtureSelectionObject.SelectedGroup)
             {
                var groupProps =
-                  new GroupDataFactory(ManagerServiceLocator.AppDataManager, this.focusSetup).GetProperties(
+                  new GroupDataFactory(_commandManager, A.RibbonTabSwitcher.FocusSetup).GetProperties(
                      fixtureSelectionObject.SelectedGroup,
                      options);
                if (null != groupProps)

@@ -10,6 +10,7 @@ using Torverex.Devices.Interfaces.Dali.Topology;
 using Torverex.Devices.Interfaces.Protocols.ENet.Management;
 using Sympholight.PropertyEditor.SystemModel.DataAccessors;
 using SympholightCore.ENet.Management;
+using SympholightCore.Cooperation.Management;
 
 namespace Sympholight.PropertyEditor.SystemModel;
 
@@ -29,9 +30,9 @@ public partial class DeviceDataFactory : SpecificTypeDataFactory
             {
                 AddPropertyAccessor(config, ENet1DeviceConfiguration.SoftwareVersionProperty, A.MF.IQ(160769), list, null, null);
                 AddPropertyAccessor(config, ENet1DeviceConfiguration.IpAddressProperty, A.MF.IQ(160820), list, null, null);
-                // The MAC address row is the only one in each network group that passes ego,
+                // The MAC address row is the only one in each network group that passes MacToStringConverter,
                 // matching the same pattern in every device branch below.
-                AddPropertyAccessor(config, ENet1DeviceConfiguration.MacAddressProperty, A.MF.IQ(160820), list, ego, null);
+                AddPropertyAccessor(config, ENet1DeviceConfiguration.MacAddressProperty, A.MF.IQ(160820), list, MacToStringConverter, null);
             }
             else if ((object)config is ENet2DeviceConfigurationLegacy)
             {
@@ -39,7 +40,7 @@ public partial class DeviceDataFactory : SpecificTypeDataFactory
                 AddPropertyAccessor(config, ENet2DeviceConfigurationLegacy.HardwareVersionProperty, A.MF.IQ(160769), list, null, null);
                 AddPropertyAccessor(config, ENet2DeviceConfigurationLegacy.IpAddressProperty, A.MF.IQ(160820), list, null, null);
                 AddPropertyAccessor(config, ENet2DeviceConfigurationLegacy.SubnetMaskProperty, A.MF.IQ(160820), list, null, null);
-                AddPropertyAccessor(config, ENet2DeviceConfigurationLegacy.MacAddressProperty, A.MF.IQ(160820), list, ego, null);
+                AddPropertyAccessor(config, ENet2DeviceConfigurationLegacy.MacAddressProperty, A.MF.IQ(160820), list, MacToStringConverter, null);
             }
             else if ((object)config is ENet2DeviceConfigurationSympl)
             {
@@ -48,7 +49,7 @@ public partial class DeviceDataFactory : SpecificTypeDataFactory
                 AddPropertyAccessor(config, ENet2DeviceConfigurationSympl.HardwareUniqueIdProperty, A.MF.IQ(160769), list, null, null);
                 AddPropertyAccessor(config, ENet2DeviceConfigurationSympl.IpAddressProperty, A.MF.IQ(160820), list, null, null);
                 AddPropertyAccessor(config, ENet2DeviceConfigurationSympl.SubnetMaskProperty, A.MF.IQ(160820), list, null, null);
-                AddPropertyAccessor(config, ENet2DeviceConfigurationSympl.MacAddressProperty, A.MF.IQ(160820), list, ego, null);
+                AddPropertyAccessor(config, ENet2DeviceConfigurationSympl.MacAddressProperty, A.MF.IQ(160820), list, MacToStringConverter, null);
             }
             else if ((object)config is ENet2DeviceConfigurationSympholight || (object)config is LocalDeviceConfigurationSympholight)
             {
@@ -88,7 +89,7 @@ public partial class DeviceDataFactory : SpecificTypeDataFactory
                     // the config actually carries the property.
                     if (config.HasProperty(ENet2DeviceConfigurationSympholight.TimezoneProperty))
                     {
-                        list.Add(new TimeZoneInfoPropertyDataAccessor(config, ENet2DeviceConfigurationSympholight.TimezoneProperty, egy, egu.SetFocus, egz, A.MF.IQ(160769)));
+                        list.Add(new TimeZoneInfoPropertyDataAccessor(config, ENet2DeviceConfigurationSympholight.TimezoneProperty, _commandManager, _addressEditor.SetFocus, _sessionDateTimeProvider, A.MF.IQ(160769)));
                     }
                     AddPropertyAccessor(config, ENet2DeviceConfigurationSympholight.DateTimeProperty, A.MF.IQ(160769), list, null, null);
                     // Port 1 rows appear for either of two hardware base values, matched exactly
@@ -114,7 +115,7 @@ public partial class DeviceDataFactory : SpecificTypeDataFactory
                 // its IP, subnet and MAC whatever its status.
                 AddPropertyAccessor(config, ENet2DeviceConfigurationSympholight.IpAddressProperty, A.MF.IQ(160820), list, null, null);
                 AddPropertyAccessor(config, ENet2DeviceConfigurationSympholight.SubnetMaskProperty, A.MF.IQ(160820), list, null, null);
-                AddPropertyAccessor(config, ENet2DeviceConfigurationSympholight.MacAddressProperty, A.MF.IQ(160820), list, ego, null);
+                AddPropertyAccessor(config, ENet2DeviceConfigurationSympholight.MacAddressProperty, A.MF.IQ(160820), list, MacToStringConverter, null);
             }
             else if ((object)config is DaliDeviceConfiguration)
             {

@@ -21,6 +21,8 @@ using Torverex.Devices.Interfaces.Dmx.Topology;
 using Torverex.Devices.Interfaces.Modbus.Topology;
 using Torverex.Devices.Interfaces.Protocols.ENet.Topology;
 using Torverex.Devices.Interfaces.Serial.Topology;
+using Torverex.Devices.Interfaces.Relay.Topology;
+using Torverex.Devices.Interfaces.AnalogIo.Topology;
 using Torverex.Devices.Interfaces.SymplTrace.Topology;
 using Torverex.VideoInput.Contracts.DeviceManagement;
 using Torverex.Contracts.Internal.Devices;
@@ -48,7 +50,7 @@ namespace Sympholight.PropertyEditor.SystemModel
         [SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "0", Justification = "Portable Source File")]
         [SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "1", Justification = "Portable Source File")]
         [SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "2", Justification = "Portable Source File")]
-        private List<IPropertyDataAccessor> IQ(IManagedDevice managedDevice, ISystemDevice system, Object owner)
+        private List<IPropertyDataAccessor> AddProperties(IManagedDevice managedDevice, ISystemDevice system, Object owner)
         {
             // Construct the return list.
             var data = new List<IPropertyDataAccessor>();
@@ -68,7 +70,7 @@ namespace Sympholight.PropertyEditor.SystemModel
             if (managedDevice.IsOnline)
             {
                 // Live device data.
-                IQ(managedDevice.LiveDevice, data);
+                EnumerateLiveDeviceProperties(managedDevice.LiveDevice, data);
 
                 // Get the managed device's data.
                 IQ(managedDevice, data);
@@ -79,16 +81,16 @@ namespace Sympholight.PropertyEditor.SystemModel
                     // Only the live path takes the owner, and only when a live device exists; a
                     // managed device reported online with no live device still gets its management
                     // rows but no live overrides.
-                    IQ(system, managedDevice.LiveDevice, data, owner);
+                    ProcessLiveDeviceProperties(system, managedDevice.LiveDevice, data, owner);
                 }
             }
             else
             {
                 // Get the config device's data.
-                QQ(system, data);
+                ProcessBusInterface(system, data);
 
                 // Get the managed device's data.
-                IQ(system, data);
+                ProcessChildDevice(system, data);
             }
 
             // If this is a valid device at a valid address...
@@ -100,17 +102,17 @@ namespace Sympholight.PropertyEditor.SystemModel
                     // These three device families are exclusive; a device in the trace master set
                     // never gets the SymplPro or Dali node rows even if its type also matches
                     // those.
-                    DQ(system, data);
+                    AddSymplTraceDataForSystemDevice(system, data);
                 }
                     // Setup SymplPro.
                 else if (SymplProNodeTypes.IsSupportedType(system.Type))
                 {
-                    HQ(system, data);
+                    AddGenericDataForSymplProNode(system, data);
                 }
                     // Setup SymplNode Dali.
                 else if (SymplNodeDaliTypes.IsSupportedType(system.Type))
                 {
-                    VQ(system, data);
+                    AddGenericDataForSymplNode(system, data);
                 }
 
                 // Add the startaddress attribute LAST
@@ -128,7 +130,7 @@ namespace Sympholight.PropertyEditor.SystemModel
                     IBusInterface bus = system.BusInterfaces[i];
                     if (bus.Type == SerialRs232BusInterface.Type)
                     {
-                        IQ(bus, data, "-Serial output address=");
+                        AddSerialDataForBusInterface(bus, data, "-Serial output address=");
                         // Each bus matches at most one type, and continue skips the remaining
                         // comparisons, including the container resolve at the end.
                         continue;
@@ -136,51 +138,51 @@ namespace Sympholight.PropertyEditor.SystemModel
 
                     if (bus.Type == SerialRs485MasterBusInterface.Type)
                     {
-                        IQ(bus, data, "-Serial output address=");
+                        AddSerialDataForBusInterface(bus, data, "-Serial output address=");
                         continue;
                     }
 
                     if (bus.Type == RelayBusInterface.Type)
                     {
-                        HQ(bus, data);
+                        AddRelayDataForBusInterface(bus, data);
                         continue;
                     }
 
                     if (bus.Type == AnalogInputBusInterface.Type)
                     {
-                        IQ(bus, data, digitalIns);
+                        AddAnalogInputDataForBusInterface(bus, data, digitalIns);
                         digitalIns += 1;
                         continue;
                     }
 
                     if (bus.Type == DmxMasterBusInterface.Type)
                     {
-                        QQ(bus, data, dmxOutputs);
+                        AddDmxOutputDataForBusInterface(bus, data, dmxOutputs);
                         dmxOutputs += 1;
                         continue;
                     }
 
                     if (bus.Type == ModbusBusGenericInterface.Type)
                     {
-                        IQ(bus, data);
+                        AddModbusDataForBusInterface(bus, data);
                         continue;
                     }
 
                     if (bus.Type == ModbusBusSerialInterface.Type)
                     {
-                        DQ(bus, data);
+                        AddModbusRtuDataForBusInterface(bus, data);
                         continue;
                     }
 
                     if (bus.Type == ModbusBusTcpInterface.Type)
                     {
-                        QQ(bus, data);
+                        AddModbusTcpDataForBusInterface(bus, data);
                         continue;
                     }
 
                     if (bus.Type == DaliLineInputBusInterface.Type)
                     {
-                        VQ(bus, data);
+                        AddDaliInputDataForBusInterface(bus, data);
                         continue;
                     }
 
@@ -191,7 +193,7 @@ namespace Sympholight.PropertyEditor.SystemModel
                     {
                         // The cast yields null when the live device is missing or is not a video
                         // capture device, so the called overload receives null in that case.
-                        IQ(managedDevice.LiveDevice as ILiveVideoSourceCaptureDeviceInterface, bus, data);
+                        EnumerateVideoBusInterface(managedDevice.LiveDevice as ILiveVideoSourceCaptureDeviceInterface, bus, data);
                         continue;
                     }
                 }
@@ -228,21 +230,21 @@ namespace Sympholight.PropertyEditor.SystemModel
             {
                 // The alias row is added only when the name property allows some access; a device
                 // offering no access to its name gets neither the alias row nor the ID fallback.
-                if (device.DeviceConfiguration.NameProperty.PropertyAccess != PropertyAccess.None)
+                if (device.DeviceConfiguration.NameProperty.Access != PropertyAccess.None)
                 {
-                    IQ(managedDevice, "Alias", "Alias", "Realtime Management", data, TypeDescriptor.GetProperties(managedDevice), false, null, "Device alias.");
+                    AddDescriptor(managedDevice, "Alias", "Alias", "Realtime Management", data, TypeDescriptor.GetProperties(managedDevice), false, null, "Device alias.");
                 }
             }
-            else if (systemDevice != null && egw.AvailableCaps == DirectXCapsUI.CapibilitiesValue.None)
+            else if (systemDevice != null && _directXCapsUi.AvailableCaps == Torverex.License.Contracts.Internal.DirectXCapabilities.None)
             {
                 // The ID fallback appears only when there is no live configuration, a system
                 // device exists, and the capability value is None.
-                IQ(AttributedElement.IDAttributeDescriptor, systemDevice, "Realtime Management", data, "Device ID", false);
+                AddDescriptor(systemDevice, nameof(ISystemDevice.ID), "Device ID", "Realtime Management", data, null, false, null, "Device ID");
             }
 
             var properties = TypeDescriptor.GetProperties(managedDevice.DeviceType);
-            IQ(managedDevice.DeviceType, "Name", "Name", "Realtime Management", data, properties, false, null, "Model of device/interface.");
-            IQ(managedDevice.DeviceType, "Description", "Description", "Realtime Management", data, properties, false, null, "Device/interface description.");
+            AddDescriptor(managedDevice.DeviceType, "Name", "Name", "Realtime Management", data, properties, false, null, "Model of device/interface.");
+            AddDescriptor(managedDevice.DeviceType, "Description", "Description", "Realtime Management", data, properties, false, null, "Device/interface description.");
 
             return data;
         }
@@ -252,7 +254,7 @@ namespace Sympholight.PropertyEditor.SystemModel
         /// </summary>
         /// <param name="fixtureSelectionObject">The <see cref="FixtureSelectionObject"/>.</param>
         /// <returns>The <see cref="IEnumerable{IPropertyDataAccessor}"/>.</returns>
-        private IEnumerable<IPropertyDataAccessor> IQ(LayoutModel.FixtureSelectionObject fixtureSelectionObject)
+        private IEnumerable<IPropertyDataAccessor> AddProperties(LayoutModel.FixtureSelectionObject fixtureSelectionObject)
         {
             // Construct the return list.
             var data = new List<IPropertyDataAccessor>();
@@ -313,7 +315,7 @@ namespace Sympholight.PropertyEditor.SystemModel
                     // number is not tied to the group and can differ between builds of the list.
                     id += 1;
                     var value = new A.VO { Value = o };
-                    IQ(value, "Value", string.Format("Group {0}", id), CategoryGroupMembership, data, null, false, null, null);
+                    AddDescriptor(value, "Value", string.Format("Group {0}", id), CategoryGroupMembership, data, null, false, null, null);
                 }
             }
 
@@ -343,32 +345,32 @@ namespace Sympholight.PropertyEditor.SystemModel
                         // The address is registered in a shared collection under its lock before
                         // the row is built, so it stays registered even when no Value descriptor
                         // is found.
-                        lock (eha)
+                        lock (_lockAttrUpdate)
                         {
-                            ehc.Add(startAddress);
+                            _delayedAttrToUpdate.Add(startAddress);
                         }
 
                         var descriptor = TypeDescriptor.GetProperties(startAddress).Find("Value", false);
                         if (descriptor != null)
                         {
-                            data.Add(new DataAccessors.DeviceAddressDataAccessor(startAddress, descriptor, "DMX Addressing", egu, "DMX Address", egv, false, "DMX start address of the interface."));
+                            data.Add(new DataAccessors.DeviceAddressDataAccessor(startAddress, descriptor, "DMX Addressing", _addressEditor, "DMX Address", _wireModel, false, "DMX start address of the interface."));
                         }
                     }
 
                     // Proxy rows are built only when this shared field is set; each proxy is
                     // registered under a lock before its descriptor is checked.
-                    if (egx != null)
+                    if (_systemModel != null)
                     {
-                        var proxy = new DataAccessors.BusPropertyProxy(systemDevice, bus, DmxBus.Type, egx, egu, egv);
-                        lock (ehb)
+                        var proxy = new DataAccessors.BusPropertyProxy(systemDevice, bus, DmxBus.Type, _systemModel, _addressEditor, _wireModel);
+                        lock (_lockDataItems)
                         {
-                            ehd.Add(proxy);
+                            _dataItems.Add(proxy);
                         }
 
                         var descriptor = TypeDescriptor.GetProperties(proxy).Find("Value", false);
                         if (descriptor != null)
                         {
-                            var fileIoDataAccessor = new A.KO(proxy, descriptor, "DMX Addressing", egv, egx, false);
+                            var fileIoDataAccessor = new DataAccessors.BusPropertyDataAccessor(proxy, descriptor, "DMX Addressing", _wireModel, _systemModel, false);
                             data.Add(fileIoDataAccessor);
                         }
                     }
@@ -385,16 +387,16 @@ namespace Sympholight.PropertyEditor.SystemModel
                         {
                             // The DALI row is given the bus itself rather than the address
                             // attribute, while the descriptor comes from the attribute.
-                            data.Add(new DataAccessors.DaliAddressAccessor(bus, descriptor, "DALI Addressing", egy, "DALI Address", false, ""));
+                            data.Add(new DataAccessors.DaliAddressAccessor(bus, descriptor, "DALI Addressing", _commandManager, "DALI Address", false, ""));
                         }
                     }
 
-                    if (egx != null)
+                    if (_systemModel != null)
                     {
-                        var proxy = new DataAccessors.BusPropertyProxy(systemDevice, bus, DaliLineBus.Type, egx, egu, egv);
-                        lock (ehb)
+                        var proxy = new DataAccessors.BusPropertyProxy(systemDevice, bus, DaliLineBus.Type, _systemModel, _addressEditor, _wireModel);
+                        lock (_lockDataItems)
                         {
-                            ehd.Add(proxy);
+                            _dataItems.Add(proxy);
                         }
 
                         var descriptor = TypeDescriptor.GetProperties(proxy).Find("Value", false);
@@ -403,7 +405,7 @@ namespace Sympholight.PropertyEditor.SystemModel
                             // Anything other than a DALI output, including a proxy with no target
                             // or descriptor, is treated as an input.
                             var isInterfaceInput = proxy.Target?.Descriptor?.Type != DaliLineOutputBusInterface.Type;
-                            var fileIoDataAccessor = new A.KO(proxy, descriptor, "DALI Addressing", egv, egx, isInterfaceInput);
+                            var fileIoDataAccessor = new DataAccessors.BusPropertyDataAccessor(proxy, descriptor, "DALI Addressing", _wireModel, _systemModel, isInterfaceInput);
                             data.Add(fileIoDataAccessor);
                         }
                     }
@@ -424,11 +426,11 @@ namespace Sympholight.PropertyEditor.SystemModel
         private void IQ(IManagedDevice managedDevice, List<IPropertyDataAccessor> data)
         {
             // Add the rows.
-            IQ(managedDevice, "Identifier", "Identifier", "Management", data, null, false, null, "Unique device identifier.");
+            AddDescriptor(managedDevice, "Identifier", "Identifier", "Management", data, null, false, null, "Unique device identifier.");
             // These two descriptions tell the user what each operation does to the project, so
             // they must stay in step with the operations themselves.
-            IQ(managedDevice, "OnlineOperation", "Online operation", "Management", data, null, false, null, "Up- or downloading this device will remove it from the project and place it in the discovered tab, or reload it if it is already there.");
-            IQ(managedDevice, "OfflineOperation", "Offline operation", "Management", data, null, false, null, "Uploading this devices will remove it from the current project.");
+            AddDescriptor(managedDevice, "OnlineOperation", "Online operation", "Management", data, null, false, null, "Up- or downloading this device will remove it from the project and place it in the discovered tab, or reload it if it is already there.");
+            AddDescriptor(managedDevice, "OfflineOperation", "Offline operation", "Management", data, null, false, null, "Uploading this devices will remove it from the current project.");
         }
 
         #endregion

@@ -16,6 +16,7 @@ using Torverex.Devices.Interfaces.EBus.Topology;
 using Torverex.Devices.Interfaces.Protocols.ENet.Topology;
 using Torverex.Devices.Interfaces.Protocols.TiUsb.Management;
 using Torverex.Devices.Interfaces.Protocols.TiUsb.Topology;
+using Torverex.Devices.Interfaces.Protocols.MDns.Topology;
 using Torverex.Devices.Interfaces.SymplTrace;
 using Torverex.Devices.Interfaces.SymplTrace.Topology;
 using Torverex.VideoInput.Contracts;
@@ -51,23 +52,23 @@ namespace Sympholight.PropertyEditor.SystemModel
 
             switch (liveDevice.DeviceType)
             {
-                case LiveDeviceType.ENet1ButlerXt:
+                case LiveDeviceType.ENet1:
                     {
                         AddProperty(config, ENet1DeviceConfiguration.IpAddressProperty, PR.PropertyGrid_Network, dataAccessors);
-                        // MAC address rows go through MacAddressConverter so they are shown in a
+                        // MAC address rows go through MacToStringConverter so they are shown in a
                         // readable form instead of as the raw value.
-                        AddProperty(config, ENet1DeviceConfiguration.MacAddressProperty, PR.PropertyGrid_Network, dataAccessors, MacAddressConverter);
+                        AddProperty(config, ENet1DeviceConfiguration.MacAddressProperty, PR.PropertyGrid_Network, dataAccessors, MacToStringConverter);
                         AddProperty(config, ENet1DeviceConfiguration.SoftwareVersionProperty, PR.PropertyGrid_DeviceInfo, dataAccessors);
                     }
                     break;
-                case LiveDeviceType.SimpleENetAce:
+                case LiveDeviceType.ENet2Legacy:
                     {
                         AddProperty(config, ENet2DeviceConfigurationLegacy.IpAddressProperty, PR.PropertyGrid_Network, dataAccessors);
                         AddProperty(config, ENet2DeviceConfigurationLegacy.SubnetMaskProperty, PR.PropertyGrid_Network, dataAccessors);
                         AddProperty(config, ENet2DeviceConfigurationLegacy.PortProperty, PR.PropertyGrid_Network, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationLegacy.MacAddressProperty, PR.PropertyGrid_Network, dataAccessors, MacAddressConverter);
+                        AddProperty(config, ENet2DeviceConfigurationLegacy.MacAddressProperty, PR.PropertyGrid_Network, dataAccessors, MacToStringConverter);
                         AddProperty(config, ENet2DeviceConfigurationLegacy.ConnectedToIpAddressProperty, PR.PropertyGrid_Network, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationLegacy.ConnectedToMacAddressProperty, PR.PropertyGrid_Network, dataAccessors, MacAddressConverter);
+                        AddProperty(config, ENet2DeviceConfigurationLegacy.ConnectedToMacAddressProperty, PR.PropertyGrid_Network, dataAccessors, MacToStringConverter);
                         AddProperty(config, ENet2DeviceConfigurationLegacy.SoftwareVersionProperty, PR.PropertyGrid_DeviceInfo, dataAccessors);
                         AddProperty(config, ENet2DeviceConfigurationLegacy.HardwareVersionProperty, PR.PropertyGrid_DeviceInfo, dataAccessors);
                         AddProperty(config, ENet2DeviceConfigurationLegacy.DateTimeProperty, PR.PropertyGrid_DeviceInfo, dataAccessors);
@@ -78,16 +79,16 @@ namespace Sympholight.PropertyEditor.SystemModel
                     }
                     break;
 
-                case LiveDeviceType.ENetEmber:
+                case LiveDeviceType.ENet2Sympl:
                     {
                         // The trailing true is passed only for the IP address and subnet mask of
                         // this device type; the other network rows use the default.
                         AddProperty(config, ENet2DeviceConfigurationSympl.IpAddressProperty, PR.PropertyGrid_Network, dataAccessors, null, true);
                         AddProperty(config, ENet2DeviceConfigurationSympl.SubnetMaskProperty, PR.PropertyGrid_Network, dataAccessors, null, true);
                         AddProperty(config, ENet2DeviceConfigurationSympl.PortProperty, PR.PropertyGrid_Network, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationSympl.MacAddressProperty, PR.PropertyGrid_Network, dataAccessors, MacAddressConverter);
+                        AddProperty(config, ENet2DeviceConfigurationSympl.MacAddressProperty, PR.PropertyGrid_Network, dataAccessors, MacToStringConverter);
                         AddProperty(config, ENet2DeviceConfigurationSympl.ConnectedToIpAddressProperty, PR.PropertyGrid_Network, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationSympl.ConnectedToMacAddressProperty, PR.PropertyGrid_Network, dataAccessors, MacAddressConverter);
+                        AddProperty(config, ENet2DeviceConfigurationSympl.ConnectedToMacAddressProperty, PR.PropertyGrid_Network, dataAccessors, MacToStringConverter);
                         AddProperty(config, ENet2DeviceConfigurationSympl.HardwareUniqueIdProperty, PR.PropertyGrid_DeviceInfo, dataAccessors);
                         AddProperty(config, ENet2DeviceConfigurationSympl.SoftwareVersionProperty, PR.PropertyGrid_DeviceInfo, dataAccessors);
                         AddProperty(config, ENet2DeviceConfigurationSympl.HardwareVersionProperty, PR.PropertyGrid_DeviceInfo, dataAccessors);
@@ -176,7 +177,7 @@ namespace Sympholight.PropertyEditor.SystemModel
             {
                 if (busI.Type == EthernetBusInterface.Type)
                 {
-                    AddAccessor(EthernetBusInterface.AttributeMac, PR.PropertyName_Mac, busI, PR.PropertyGrid_Network, dataAccessors, EthernetBusInterface.AttributeMac.Description, MacAddressConverter, readOnly: true);
+                    AddAccessor(EthernetBusInterface.AttributeMac, PR.PropertyName_Mac, busI, PR.PropertyGrid_Network, dataAccessors, EthernetBusInterface.AttributeMac.Description, MacToStringConverter, readOnly: true);
                 }
                 else if(busI.Type == SymplBusInterface.Type)
                 {
@@ -233,7 +234,7 @@ namespace Sympholight.PropertyEditor.SystemModel
 
             switch (liveDevice.DeviceType)
             {
-                case LiveDeviceType.ENetEmber:
+                case LiveDeviceType.ENet2Sympl:
                     {
                         // The ENet Ember address is listed under the EBus module UID name and
                         // passed true, while the sensor address below keeps its own name and is

@@ -17,10 +17,13 @@ using Torverex.Devices.Interfaces.Modbus.Topology;
 using Torverex.Devices.Interfaces.Protocols.ENet.Topology;
 using Torverex.Devices.Interfaces.Serial.Local;
 using Torverex.Devices.Interfaces.Serial.Topology;
+using Torverex.Devices.Interfaces.Relay.Topology;
+using Torverex.Devices.Interfaces.AnalogIo.Topology;
 using Torverex.Devices.Interfaces.SymplTrace.Topology;
 using Torverex.Modbus.Configs;
 using Sympholight.Commands;
 using Sympholight.PropertyEditor.SystemModel.DataAccessors;
+using Sympholight.PropertyEditor.RdmModel.Converter;
 using Sympholight.Properties;
 using SympholightCore.Modbus;
 
@@ -70,7 +73,7 @@ namespace Sympholight.PropertyEditor.SystemModel {
             // only the active flag is shown.
             var modbusConfigId = TypeDescriptor.GetProperties(modbusConfigAccessor).Find("ConfigId", false);
             if (modbusConfigId != null) {
-                var modbusDeviceConfigs = _externalModbusManager.DeviceConfigs;
+                var modbusDeviceConfigs = _modbusManager.DeviceConfigs;
                 // "None" is always the first choice and maps to Guid.Empty, so an unassigned
                 // configuration still matches an entry in the list. DoCompareOnlyValue is set to
                 // false on every pair, including this one.
@@ -79,7 +82,7 @@ namespace Sympholight.PropertyEditor.SystemModel {
                     // Device configurations with an empty Id are skipped so they cannot clash with
                     // the "None" entry. Duplicate non-empty Ids are added as they come.
                     if (deviceConfig.Id != Guid.Empty) {
-                        modbusConfigs.Add(new GuidDescriptionPair(deviceConfig.Id, deviceConfig.Name) { DoCompareOnlyValue = false });
+                        modbusConfigs.Add(new GuidDescriptionPair(deviceConfig.Id, deviceConfig.DisplayName) { DoCompareOnlyValue = false });
                     }
                 }
 
@@ -168,7 +171,7 @@ namespace Sympholight.PropertyEditor.SystemModel {
             // The value is read once, before the loop, so every channel row is built from the
             // InitializeOnLoad state at the time the grid is filled. Changing that setting later
             // does not update the rows already added.
-            var initializeOnLoad = busInterface.GetAttributeValueOrDefault(RelayBusInterface.AttributeInitializeOnLoad);
+            var initializeOnLoad = busInterface.TryGetAttributeValue(RelayBusInterface.AttributeInitializeOnLoad, out var initializeOnLoadValue) && initializeOnLoadValue;
 
             // Channel numbers in the display names start at 1 and follow the order of the matching
             // attributes in the Attributes list, not any index inside the identifier. If the third

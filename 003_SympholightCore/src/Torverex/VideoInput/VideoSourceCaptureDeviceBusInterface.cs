@@ -12,5 +12,9 @@ namespace Torverex.VideoInput
         public Torverex.Devices.Configuration.Attributes.AttributeDescriptor<string> AttributeIdentifier { get; } = new Torverex.Devices.Configuration.Attributes.AttributeDescriptor<string>("Identifier", null);
 
         public Torverex.Devices.Configuration.Attributes.AttributeDescriptor<Contracts.IVideoCaptureFormat> AttributeCaptureFormat { get; } = new Torverex.Devices.Configuration.Attributes.AttributeDescriptor<Contracts.IVideoCaptureFormat>("CaptureFormat", null);
+
+        public Torverex.Devices.Configuration.BusInterfaceType Type => _type ?? (_type = new Torverex.Devices.Configuration.BusInterfaceType("VideoSourceCaptureDeviceBusInterface", AttributeIdentifier, AttributeCaptureFormat));
+
+        private Torverex.Devices.Configuration.BusInterfaceType _type;
     }
 }

@@ -16,11 +16,18 @@ namespace Torverex.Base.Data
 
         public string Name { get; set; }
 
+        /// <summary>
+        /// While set (the default), two pairs are equal when their values are; otherwise their
+        /// names must be equal too.
+        /// </summary>
+        public bool DoCompareOnlyValue { get; set; } = true;
+
         protected abstract object PairValue { get; }
 
         public override bool Equals(object obj)
         {
-            return obj is ValueDescriptionPair other && other.GetType() == GetType() && Equals(other.PairValue, PairValue);
+            return obj is ValueDescriptionPair other && other.GetType() == GetType() && Equals(other.PairValue, PairValue)
+                && (DoCompareOnlyValue || Name == other.Name);
         }
 
         public override int GetHashCode()

@@ -84,6 +84,14 @@ namespace Torverex.Base.Devices
 		{
 		}
 
+		public IReadOnlyList<PropertyDescriptorBase> GetProperties()
+		{
+			lock (_sync)
+			{
+				return new List<PropertyDescriptorBase>(_values.Keys);
+			}
+		}
+
 		protected void RegisterProperty(PropertyDescriptorBase descriptor)
 		{
 			lock (_sync)

@@ -98,6 +98,7 @@ namespace Torverex.Devices.DeviceManagement
 				}
 
 				LiveDeviceChanged?.Invoke(this, new ValueChangedEventArgs<ILiveDevice>(oldDevice, value));
+				RaiseLiveNameChanged();
 				IsOnlineChanged?.Invoke(this, EventArgs.Empty);
 				IsAvailableChanged?.Invoke(this, EventArgs.Empty);
 			}
@@ -139,6 +140,8 @@ namespace Torverex.Devices.DeviceManagement
 		public event EventHandler IsAvailableChanged;
 
 		public event EventHandler<ValueChangedEventArgs<string>> DisplayNameChanged;
+
+		public event EventHandler<ValueChangedEventArgs<string>> LiveNameChanged;
 
 		public event EventHandler DeviceNotificationOccurred;
 
@@ -182,8 +185,22 @@ namespace Torverex.Devices.DeviceManagement
 
 		private void OnLiveDeviceNameChanged(object sender, EventArgs e)
 		{
+			RaiseLiveNameChanged();
 			if (_systemDevice == null)
 				RaiseDisplayNameChanged();
+		}
+
+		private string _reportedLiveName;
+
+		/// <summary>
+		/// Reports the live device's name with the one reported before, when it changed.
+		/// </summary>
+		private void RaiseLiveNameChanged()
+		{
+			var oldName = _reportedLiveName;
+			_reportedLiveName = LiveName;
+			if (oldName != _reportedLiveName)
+				LiveNameChanged?.Invoke(this, new ValueChangedEventArgs<string>(oldName, _reportedLiveName));
 		}
 	}
 }

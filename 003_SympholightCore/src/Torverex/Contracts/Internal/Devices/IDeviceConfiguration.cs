@@ -32,6 +32,11 @@ namespace Torverex.Contracts.Internal.Devices
 		bool HasProperty(PropertyDescriptorBase descriptor);
 
 		/// <summary>
+		/// The properties the configuration holds.
+		/// </summary>
+		System.Collections.Generic.IReadOnlyList<PropertyDescriptorBase> GetProperties();
+
+		/// <summary>
 		/// Sends the edited values to the device.
 		/// </summary>
 		void StartSaveConfiguration();

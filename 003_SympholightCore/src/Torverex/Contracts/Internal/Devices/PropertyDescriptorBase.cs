@@ -23,6 +23,12 @@ namespace Torverex.Contracts.Internal.Devices
 		/// </summary>
 		public string Identifier => Name;
 
+		/// <summary>
+		/// The text that describes the property. The texts are not in this tree: it gives back the
+		/// name, as the attribute descriptions do.
+		/// </summary>
+		public string Description => Name;
+
 		public PropertyAccess Access { get; }
 
 		/// <summary>

@@ -21,6 +21,16 @@ namespace Torverex.Devices.ENet.Management
 		public static readonly PropertyDescriptor<VersionNo> HardwareVersionProperty = new PropertyDescriptor<VersionNo>("HardwareVersion", PropertyAccess.ReadOnly, false, "{0}", VersionNo.Empty);
 		public static readonly PropertyDescriptor<ENetTemperature> TemperatureProperty = new PropertyDescriptor<ENetTemperature>("Temperature", PropertyAccess.ReadOnly, false, "{0}", null);
 		public static readonly PropertyDescriptor<ENetDeviceInfoButlerXtRunlevel> RunlevelProperty = new PropertyDescriptor<ENetDeviceInfoButlerXtRunlevel>("Runlevel", PropertyAccess.ReadOnly, false, "{0}", ENetDeviceInfoButlerXtRunlevel.Kernel);
+		public static readonly PropertyDescriptor<ENetDeviceType> HardwareTypeProperty = new PropertyDescriptor<ENetDeviceType>("HardwareType", PropertyAccess.ReadOnly, false, "{0}", default(ENetDeviceType));
+		public static readonly PropertyDescriptor<byte> DeviceGroupIdProperty = new PropertyDescriptor<byte>("DeviceGroupId", PropertyAccess.ReadOnly, false, "{0}", 0);
+
+		// Values the device info of this tree does not carry: they are not registered, so they
+		// read their defaults and the property grid leaves them out.
+		public static readonly PropertyDescriptor<int> PortProperty = new PropertyDescriptor<int>("Port", PropertyAccess.ReadOnly, false, "{0}", 0);
+		public static readonly PropertyDescriptor<System.DateTime> DateTimeProperty = new PropertyDescriptor<System.DateTime>("DateTime", PropertyAccess.ReadOnly, false, "{0}", default(System.DateTime));
+		public static readonly PropertyDescriptor<string> FanTypeProperty = new PropertyDescriptor<string>("FanType", PropertyAccess.ReadOnly, false, "{0}", string.Empty);
+		public static readonly PropertyDescriptor<int> FanRpmProperty = new PropertyDescriptor<int>("FanRpm", PropertyAccess.ReadOnly, false, "{0}", 0);
+		public static readonly PropertyDescriptor<string> HardwareUniqueIdProperty = new PropertyDescriptor<string>("HardwareUniqueId", PropertyAccess.ReadOnly, false, "{0}", string.Empty);
 
 		public ENet2DeviceConfigurationLegacy(ENetDeviceInfo deviceInfo, StringPropertyDescriptor nameProperty)
 			: base(nameProperty)
@@ -36,6 +46,8 @@ namespace Torverex.Devices.ENet.Management
 			RegisterProperty(HardwareVersionProperty);
 			RegisterProperty(TemperatureProperty);
 			RegisterProperty(RunlevelProperty);
+			RegisterProperty(HardwareTypeProperty);
+			RegisterProperty(DeviceGroupIdProperty);
 			UpdateFromDeviceInfoMessage(deviceInfo);
 		}
 
@@ -51,6 +63,8 @@ namespace Torverex.Devices.ENet.Management
 			SetPropertyValueInternal(ConnectedToMacAddressProperty, deviceInfo.AddressMacConnectedTo.PhysicalAddress);
 			SetPropertyValueInternal(SoftwareVersionProperty, deviceInfo.VersionSoftware);
 			SetPropertyValueInternal(HardwareVersionProperty, deviceInfo.VersionHardware);
+			SetPropertyValueInternal(HardwareTypeProperty, deviceInfo.DeviceTypeSender);
+			SetPropertyValueInternal(DeviceGroupIdProperty, deviceInfo.DeviceGroupId);
 		}
 	}
 }

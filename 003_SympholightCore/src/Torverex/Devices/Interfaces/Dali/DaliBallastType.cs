@@ -35,9 +35,9 @@ namespace Torverex.Devices.Interfaces.Dali
 		/// </summary>
 		public static readonly AttributeDescriptor<double> AttributeElectricPowerLightOff = new AttributeDescriptor<double>("ElectricPowerLightOff", 0.0);
 
-		public static readonly AttributeDescriptor<double> AttributeElectricPowerMin = new AttributeDescriptor<double>("ElectricPowerMin", 0.0);
+		public static readonly DoubleAttributeDescriptor AttributeElectricPowerMin = new DoubleAttributeDescriptor("ElectricPowerMin", 0.0, 0.0, double.MaxValue);
 
-		public static readonly AttributeDescriptor<double> AttributeElectricPowerMax = new AttributeDescriptor<double>("ElectricPowerMax", 0.0);
+		public static readonly DoubleAttributeDescriptor AttributeElectricPowerMax = new DoubleAttributeDescriptor("ElectricPowerMax", 0.0, 0.0, double.MaxValue);
 
 		/// <summary>
 		/// How the colour of the ballast is controlled, and its colour temperature range in Kelvin.

@@ -52,34 +52,34 @@ namespace Torverex.Devices.Interfaces.Dali
 
 		public bool IsLivePropertyEditable => IsAvailable && DimmingCurve != DaliBallastDimmingCurveType.NotDefined;
 
-		public void SetBallastTargetLevel(double percent) => TargetLevel = percent;
+		public void SetBallastTargetLevel(double percent) { TargetLevel = percent; RaiseLivePropertyChanged(); }
 
-		public void SetBallastMinLevel(double percent) => MinLevel = percent;
+		public void SetBallastMinLevel(double percent) { MinLevel = percent; RaiseLivePropertyChanged(); }
 
-		public void SetBallastMaxLevel(double percent) => MaxLevel = percent;
+		public void SetBallastMaxLevel(double percent) { MaxLevel = percent; RaiseLivePropertyChanged(); }
 
-		public void SetBallastPowerOnLevel(double percent) => PowerOnLevel = percent;
+		public void SetBallastPowerOnLevel(double percent) { PowerOnLevel = percent; RaiseLivePropertyChanged(); }
 
-		public void SetBallastSystemFailureLevel(double percent) => SystemFailureLevel = percent;
+		public void SetBallastSystemFailureLevel(double percent) { SystemFailureLevel = percent; RaiseLivePropertyChanged(); }
 
-		public void SetBallastDimmingCurve(DaliBallastDimmingCurveType dimmingCurve) => DimmingCurve = dimmingCurve;
+		public void SetBallastDimmingCurve(DaliBallastDimmingCurveType dimmingCurve) { DimmingCurve = dimmingCurve; RaiseLivePropertyChanged(); RaiseIsLivePropertyEditableChanged(); }
 
-		public void SetBallastFadeTime(DaliBallastFadeTime fadeTime) => FadeTime = fadeTime;
+		public void SetBallastFadeTime(DaliBallastFadeTime fadeTime) { FadeTime = fadeTime; RaiseLivePropertyChanged(); }
 
-		public void SetBallastFadeRate(DaliBallastFadeRate fadeRate) => FadeRate = fadeRate;
+		public void SetBallastFadeRate(DaliBallastFadeRate fadeRate) { FadeRate = fadeRate; RaiseLivePropertyChanged(); }
 
-		public void SetIsMemberOfGroups(DaliBallastMemberOfGroups groups) => MemberOfGroups = groups;
+		public void SetIsMemberOfGroups(DaliBallastMemberOfGroups groups) { MemberOfGroups = groups; RaiseLivePropertyChanged(); }
 
-		public void SetDt6DimmingCurveSupport(bool support) => IsDt6DimmingCurveSupport = support;
+		public void SetDt6DimmingCurveSupport(bool support) { IsDt6DimmingCurveSupport = support; RaiseLivePropertyChanged(); }
 
-		public void SetDt8ColorTemperatureSupport(bool support) => IsDt8ColorTemperatureSupport = support;
+		public void SetDt8ColorTemperatureSupport(bool support) { IsDt8ColorTemperatureSupport = support; RaiseLivePropertyChanged(); }
 
-		public void SetDt8ColorRgbSupport(bool support) => IsDt8ColorRgbSupport = support;
+		public void SetDt8ColorRgbSupport(bool support) { IsDt8ColorRgbSupport = support; RaiseLivePropertyChanged(); }
 
-		public void SetBallastTargetColorTemperatureKelvin(int kelvin) => TargetColorTemperatureKelvin = kelvin;
+		public void SetBallastTargetColorTemperatureKelvin(int kelvin) { TargetColorTemperatureKelvin = kelvin; RaiseLivePropertyChanged(); }
 
-		public void SetBallastMinColorTemperatureKelvin(int kelvin) => MinColorTemperatureKelvin = kelvin;
+		public void SetBallastMinColorTemperatureKelvin(int kelvin) { MinColorTemperatureKelvin = kelvin; RaiseLivePropertyChanged(); }
 
-		public void SetBallastMaxColorTemperatureKelvin(int kelvin) => MaxColorTemperatureKelvin = kelvin;
+		public void SetBallastMaxColorTemperatureKelvin(int kelvin) { MaxColorTemperatureKelvin = kelvin; RaiseLivePropertyChanged(); }
 	}
 }

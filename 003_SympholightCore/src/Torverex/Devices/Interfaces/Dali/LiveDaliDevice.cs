@@ -62,10 +62,35 @@ namespace Torverex.Devices.Interfaces.Dali
 		public string DeviceStatus
 		{
 			get => _configuration.Status;
-			set => _configuration.Status = value;
+			set
+			{
+				_configuration.Status = value;
+				RaiseLivePropertyChanged();
+			}
 		}
 
 		public event EventHandler HasSystemDeviceChanged;
+
+		/// <summary>
+		/// Whether the live values of the device can be edited may have changed (the device came
+		/// online or went offline, or a value the editing depends on changed).
+		/// </summary>
+		public event EventHandler IsLivePropertyEditableChanged;
+
+		/// <summary>
+		/// A value the device reported (its status, a level, a setting) changed.
+		/// </summary>
+		public event EventHandler LivePropertyChanged;
+
+		protected void RaiseIsLivePropertyEditableChanged()
+		{
+			IsLivePropertyEditableChanged?.Invoke(this, EventArgs.Empty);
+		}
+
+		protected void RaiseLivePropertyChanged()
+		{
+			LivePropertyChanged?.Invoke(this, EventArgs.Empty);
+		}
 
 		public ISystemDevice GetSystemDevice()
 		{
@@ -91,6 +116,7 @@ namespace Torverex.Devices.Interfaces.Dali
 
 			_isOnline = isOnline;
 			RaiseIsOnlineChanged();
+			RaiseIsLivePropertyEditableChanged();
 		}
 
 		public void SetIsCollision(bool isCollision)
@@ -100,6 +126,7 @@ namespace Torverex.Devices.Interfaces.Dali
 
 			IsCollision = isCollision;
 			RaiseIsOnlineChanged();
+			RaiseIsLivePropertyEditableChanged();
 		}
 
 		public void SetIsWaitForUpdate(bool isWaitForUpdate)
@@ -110,7 +137,7 @@ namespace Torverex.Devices.Interfaces.Dali
 		/// <summary>
 		/// The values of a live DALI device shown with it: its status, as the line reports it.
 		/// </summary>
-		private sealed class LiveDaliDeviceConfiguration : DeviceConfiguration
+		private sealed class LiveDaliDeviceConfiguration : Topology.DaliDeviceConfiguration
 		{
 			private readonly StringPropertyDescriptor _statusProperty;
 

@@ -15,5 +15,10 @@ namespace Torverex.VideoInput.Contracts.DeviceManagement
         /// The format the device captures in.
         /// </summary>
         Torverex.Devices.Configuration.Attributes.AttributeDescriptor<IVideoCaptureFormat> AttributeCaptureFormat { get; }
+
+        /// <summary>
+        /// The interface type of a video capture device, with the two attributes above.
+        /// </summary>
+        Torverex.Devices.Configuration.BusInterfaceType Type { get; }
     }
 }

@@ -59,6 +59,11 @@ namespace Torverex.Devices.Contracts.Internal.DeviceManagement
 		event EventHandler<ValueChangedEventArgs<string>> DisplayNameChanged;
 
 		/// <summary>
+		/// The name the live device reports changed (or another live device was matched).
+		/// </summary>
+		event EventHandler<ValueChangedEventArgs<string>> LiveNameChanged;
+
+		/// <summary>
 		/// The live device asked for attention (its select button was pressed).
 		/// </summary>
 		event EventHandler DeviceNotificationOccurred;

@@ -17,6 +17,12 @@ namespace Torverex.Devices.Contracts.Internal.DeviceManagement
 		/// A device on a DALI line (ballast or input device).
 		/// </summary>
 		Dali,
-		DaliDevice = Dali
+		DaliDevice = Dali,
+		/// <summary>
+		/// A TI USB interface (LCE) connected to this computer.
+		/// </summary>
+		TiUsb,
+		SymplTraceController,
+		SymplTraceSensor
 	}
 }

@@ -45,6 +45,16 @@ namespace Torverex.Devices.Contracts.Internal.Interfaces.Dali
 
 		event EventHandler HasSystemDeviceChanged;
 
+		/// <summary>
+		/// Whether the live values of the device can be edited may have changed.
+		/// </summary>
+		event EventHandler IsLivePropertyEditableChanged;
+
+		/// <summary>
+		/// A value the device reported changed.
+		/// </summary>
+		event EventHandler LivePropertyChanged;
+
 		ISystemDevice GetSystemDevice();
 
 		void SetIsOnline(bool isOnline);

@@ -1,4 +1,6 @@
+using System.Net.NetworkInformation;
 using Torverex.Devices.Configuration;
+using Torverex.Devices.Configuration.Attributes;
 
 namespace Torverex.Devices.Interfaces.Protocols.ENet.Topology
 {
@@ -7,6 +9,11 @@ namespace Torverex.Devices.Interfaces.Protocols.ENet.Topology
 	/// </summary>
 	public static class EthernetBusInterface
 	{
-		public static readonly BusInterfaceType Type = new BusInterfaceType(nameof(EthernetBusInterface));
+		/// <summary>
+		/// The MAC address of the controller the show device stands for.
+		/// </summary>
+		public static readonly AttributeDescriptor<PhysicalAddress> AttributeMac = new AttributeDescriptor<PhysicalAddress>("Mac", PhysicalAddress.None);
+
+		public static readonly BusInterfaceType Type = new BusInterfaceType(nameof(EthernetBusInterface), AttributeMac);
 	}
 }

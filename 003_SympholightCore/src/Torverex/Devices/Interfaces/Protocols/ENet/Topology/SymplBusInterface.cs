@@ -1,4 +1,6 @@
+using System;
 using Torverex.Devices.Configuration;
+using Torverex.Devices.Configuration.Attributes;
 
 namespace Torverex.Devices.Interfaces.Protocols.ENet.Topology
 {
@@ -7,6 +9,11 @@ namespace Torverex.Devices.Interfaces.Protocols.ENet.Topology
 	/// </summary>
 	public static class SymplBusInterface
 	{
-		public static readonly BusInterfaceType Type = new BusInterfaceType(nameof(SymplBusInterface));
+		/// <summary>
+		/// The unique ID of the Sympl node the show device stands for.
+		/// </summary>
+		public static readonly AttributeDescriptor<Guid> AttributeUniqueId = new AttributeDescriptor<Guid>("UniqueId", Guid.Empty);
+
+		public static readonly BusInterfaceType Type = new BusInterfaceType(nameof(SymplBusInterface), AttributeUniqueId);
 	}
 }
