@@ -14,7 +14,7 @@ namespace Sympholight.Studio
     /// </summary>
     internal sealed class RemoveSceneDevicesCommand : AbstractCommand
     {
-        private readonly SceneEditor _sceneEditor;
+        private readonly Sympholight.ContentTab.Scenes.SceneModelManager _sceneEditor;
         /// <summary>
         /// Snapshot taken at construction; its touched device ids are what undo rebuilds the scene
         /// from.
@@ -30,7 +30,7 @@ namespace Sympholight.Studio
         /// <param name="scene">Scene to modify.</param>
         /// <param name="itemIndices">Layout items whose devices are removed.</param>
         /// <param name="sceneEditor">Scene editor.</param>
-        public RemoveSceneDevicesCommand(Scene scene, List<Int32> itemIndices, SceneEditor sceneEditor)
+        public RemoveSceneDevicesCommand(Scene scene, List<Int32> itemIndices, Sympholight.ContentTab.Scenes.SceneModelManager sceneEditor)
             : base(null)
         {
             this._sceneEditor = sceneEditor;
@@ -46,13 +46,13 @@ namespace Sympholight.Studio
             LayoutGroup group = scene.TargetGroup;
 
             // Remember the effects for undo
-            this._previousEffects = scene.ContentScene.FindPropertyByIdentifier(Scene.PropertyNameEffects).Value;
-            var editClone = this._sceneEditor.GetEditClone(scene, false);
+            this._previousEffects = scene.ContentScene.FindPropertyByIdentifier(Torverex.Content.Model.Scenes.SceneEffectTypes.ElementsProperty).Value;
+            var editClone = this._sceneEditor.GetContentObjectFor(scene, false);
             // An edit clone exists only while the scene is being edited, so its effects are saved
             // and restored only in that case.
             if (editClone != null)
             {
-                this._previousCloneEffects = editClone.FindPropertyByIdentifier(Scene.PropertyNameEffects).Value;
+                this._previousCloneEffects = editClone.FindPropertyByIdentifier(Torverex.Content.Model.Scenes.SceneEffectTypes.ElementsProperty).Value;
             }
 
             var functions = new List<IDeviceFunction>();
@@ -60,7 +60,7 @@ namespace Sympholight.Studio
             // Duplicate functions returned for several items are collapsed by the set before
             // removal.
             scene.RemoveSceneDevices(new HashSet<IDeviceFunction>(functions));
-            this._sceneEditor.RefreshScene(scene);
+            this._sceneEditor.NotifyUserOfSceneChange(scene);
         }
 
         protected override void UnExecuteCore()
@@ -70,13 +70,13 @@ namespace Sympholight.Studio
             // The scene is rebuilt first; the effect values are assigned afterwards so the rebuild
             // does not overwrite them.
             scene.RecreateScene(this._originalScene.TouchedDevices);
-            scene.ContentScene.FindPropertyByIdentifier(Scene.PropertyNameEffects).Value = this._previousEffects;
-            var editClone = this._sceneEditor.GetEditClone(scene, false);
+            scene.ContentScene.FindPropertyByIdentifier(Torverex.Content.Model.Scenes.SceneEffectTypes.ElementsProperty).Value = this._previousEffects;
+            var editClone = this._sceneEditor.GetContentObjectFor(scene, false);
             if (editClone != null)
             {
-                editClone.FindPropertyByIdentifier(Scene.PropertyNameEffects).Value = this._previousCloneEffects;
+                editClone.FindPropertyByIdentifier(Torverex.Content.Model.Scenes.SceneEffectTypes.ElementsProperty).Value = this._previousCloneEffects;
             }
-            this._sceneEditor.RefreshScene(scene);
+            this._sceneEditor.NotifyUserOfSceneChange(scene);
         }
     }
 }

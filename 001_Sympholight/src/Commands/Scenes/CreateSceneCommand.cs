@@ -4,8 +4,7 @@ using Torverex.Content.Model;
 using Torverex.Content.Model.Scenes;
 using Torverex.Devices.Arrangement;
 using Torverex.OldRenderEngine.Rendering.Faders;
-using Torverex.MelleVio.Compatibility.ContentModel.Scenes;
-using Sympholight.Scenes.Control.Views;
+using Sympholight.ContentTab.Scenes;
 using SympholightCore.Arrangement;
 
 namespace Sympholight.Commands.Scenes
@@ -30,7 +29,7 @@ namespace Sympholight.Commands.Scenes
 		/// <summary>
 		/// Gets the scene view.
 		/// </summary>
-		readonly SceneView view;
+		readonly SceneModelManager view;
 
 		/// <summary>
 		/// Gets the id of the layout group that serves as the base for the scene.
@@ -80,7 +79,7 @@ namespace Sympholight.Commands.Scenes
 		/// Initializes an instance of the <see cref="CreateSceneCommand"/>.
 		/// </summary>
 		/// <param name="focus">The focus delegate.</param>
-		internal CreateSceneCommand(DesignTimeContent designContent, SceneModel model, SceneView view, LayoutGroup group, string name, CommandManager.FocusDelegate focus, HashSet<Guid> computerModelIDs = null)
+		internal CreateSceneCommand(DesignTimeContent designContent, SceneModel model, SceneModelManager view, LayoutGroup group, string name, CommandManager.FocusDelegate focus, HashSet<Guid> computerModelIDs = null)
 			: base(focus)
 		{
 			this.designContent = designContent;

@@ -9,7 +9,7 @@ using Torverex.Devices.Contracts.Internal;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Sympholight.Commands.Content;
 using SympholightCore.ShowManagement.Persistence.SceneModel;
-using Torverex.Core.BuiltInContents;
+using Torverex.Content.Model.Scenes;
 
 namespace Sympholight.Commands.Scenes
 {
@@ -21,7 +21,7 @@ namespace Sympholight.Commands.Scenes
     {
         readonly DesignTimeContent _content;
 
-        readonly Sympholight.Studio.SceneEditor _sceneEditor;
+        readonly Sympholight.ContentTab.Scenes.SceneModelManager _sceneEditor;
         readonly LayoutModel _layoutModel;
         readonly Sympholight.Commands.Content.ReleaseDesignTimeObjectCommand _releaseCommand;
 
@@ -33,7 +33,7 @@ namespace Sympholight.Commands.Scenes
         Guid _layoutId;
         Boolean _wasActiveScene;
 
-        internal RemoveSceneCommand(RuntimeContent runtimeContent, Sympholight.Studio.SceneEditor sceneEditor, LayoutModel layoutModel, Scene sceneToRemove, CommandManager.FocusDelegate focusContent)
+        internal RemoveSceneCommand(RuntimeContent runtimeContent, Sympholight.ContentTab.Scenes.SceneModelManager sceneEditor, LayoutModel layoutModel, Scene sceneToRemove, CommandManager.FocusDelegate focusContent)
             : base(focusContent)
         {
             this._content = sceneToRemove.ContentScene.Owner;
@@ -60,7 +60,7 @@ namespace Sympholight.Commands.Scenes
             var sceneToRemove = this._sceneEditor.Model.GetScene(this._contentSceneId);
             this._sceneIndex = sceneToRemove.Model.Scenes.IndexOf(sceneToRemove);
             this._layoutId = sceneToRemove.TargetGroup.Layout.ID;
-            this._wasActiveScene = this._sceneEditor.ActiveScene == sceneToRemove;
+            this._wasActiveScene = this._sceneEditor.CurrentScene == sceneToRemove;
             // An extra reference keeps the content scene alive through the release, so undo can
             // find and restore it; UnExecuteCore releases it again after re-creating the scene.
             sceneToRemove.ContentScene.AddReference();
@@ -121,7 +121,7 @@ namespace Sympholight.Commands.Scenes
             // Step 5: Set active scene if necessary
             if (this._wasActiveScene)
             {
-                this._sceneEditor.ActiveScene = createdScene;
+                this._sceneEditor.CurrentScene = createdScene;
             }
         }
 
@@ -155,7 +155,7 @@ namespace Sympholight.Commands.Scenes
         /// scene object.
         /// </summary>
         public RenameSceneCommand(Scene scene, String newName)
-            : base(Sympholight.Studio.CommandFocus.FocusContent)
+            : base(A.RibbonTabSwitcher.FocusContent)
         {
             this._sceneModel = scene.Model;
             this._originalScene = new PersistentScene { Name = scene.Name, Group = scene.TargetGroup.ID, Content = scene.ContentScene.ID };

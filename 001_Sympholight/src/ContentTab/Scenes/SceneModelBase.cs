@@ -176,9 +176,8 @@ namespace Sympholight.ContentTab.Scenes
             {
                 if (device.DeviceFunction == function)
                 {
-                    // Throws InvalidCastException if the bus interface's device is not an
-                    // IAttributedElement.
-                    device.Name = ((IAttributedElement)function.BusInterface.Device).Name;
+                    // The row shows the name of the device the function belongs to.
+                    device.Name = function.BusInterface.Device.Name;
                     return;
                 }
             }

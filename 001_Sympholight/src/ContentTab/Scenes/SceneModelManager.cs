@@ -11,8 +11,8 @@ using Torverex.OldRenderEngine.Effects;
 using log4net;
 using Sympholight.Commands;
 using Sympholight.Commands.Scenes;
+using Sympholight.Studio;
 using SympholightCore.Arrangement;
-using SympholightCore.Arrangement.Execution;
 using SympholightCore.DaliSL;
 using System.Windows;
 using Sympholight.Properties;
@@ -105,6 +105,11 @@ namespace Sympholight.ContentTab.Scenes
         }
 
         public SceneModel Model => model;
+
+        /// <summary>
+        /// Gets or sets the scene created last by a create scene command.
+        /// </summary>
+        public Scene LastCreatedScene { get; set; }
 
         /// <summary>
         /// Occurs when the selected scene component is changed.

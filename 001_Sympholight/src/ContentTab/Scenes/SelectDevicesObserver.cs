@@ -7,7 +7,6 @@ using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Accessors;
 using Torverex.Devices.Contracts.Internal.Configuration.Descriptors;
 using Torverex.Devices.Interfaces.Dali;
-using Sympholight.Common.Log;
 using SympholightCore.Arrangement;
 
 namespace Sympholight.ContentTab.Scenes
@@ -18,16 +17,16 @@ namespace Sympholight.ContentTab.Scenes
 	/// </summary>
 	internal sealed class SelectDevicesObserver : ShowTopologyObserver
 	{
-		private readonly SceneEditorViewModel _sceneEditor;
+		private readonly SceneModelManager _sceneEditor;
 		private readonly HashSet<IAttributeDescriptorBase> _registeredAttributes = new HashSet<IAttributeDescriptorBase>();
 
-		public SelectDevicesObserver(ISystemModel systemModel, SceneEditorViewModel sceneEditor)
+		public SelectDevicesObserver(ISystemModel systemModel, SceneModelManager sceneEditor)
 			: base(systemModel)
 		{
 			_sceneEditor = sceneEditor;
 			_registeredAttributes.Add(DaliBallastType.AttributeColorType);
 			_registeredAttributes.Add(DaliBallastType.AttributeDimmingCurve);
-			_registeredAttributes.Add(AttributedElementType.DefaultNameAttributeDescriptor);
+			_registeredAttributes.Add(SystemDevice.NameAttribute);
 		}
 
 		protected override void LoadFromModel(Torverex.Devices.Contracts.Internal.Configuration.Enums.UpdateCallerType callerType)
@@ -40,7 +39,7 @@ namespace Sympholight.ContentTab.Scenes
 
 		protected override void OnAttributeChanged(IAttributeAccessorBase attribute)
 		{
-			Scene scene = _sceneEditor.SelectedScene;
+			SceneModelBase scene = _sceneEditor.SceneModel;
 			if (scene != null && _registeredAttributes.Contains(attribute.Descriptor))
 			{
 				var functionOfAttribute = GetFunction(attribute);
@@ -48,23 +47,23 @@ namespace Sympholight.ContentTab.Scenes
 				{
 					// A rename refreshes only the affected function; colour or curve changes
 					// recolour the whole scene, and only for offline scenes.
-					if (ReferenceEquals(attribute.Descriptor, AttributedElementType.DefaultNameAttributeDescriptor))
+					if (ReferenceEquals(attribute.Descriptor, SystemDevice.NameAttribute))
 					{
-						scene.RefreshScene(functionOfAttribute);
+						scene.OnDeviceFunctionChanged(functionOfAttribute);
 					}
 					else
 					{
 						//Offline is always a group scene
-						if (scene is OfflineScene)
+						if (scene is GroupSceneModel)
 						{
-							_sceneEditor.RefreshSceneColorValues();
+							_sceneEditor.ReappointCurrentSceneModel();
 						}
 					}
 				}
 			}
 		}
 		/// <summary>
-		/// Returns null when the owner is not a device or has no DALI "LightSource" function; any
+		/// Returns null when the owner is not a device or has no DALI ballast function; any
 		/// exception is swallowed.
 		/// </summary>
 		private static IDeviceFunction GetFunction(IAttributeAccessorBase attribute)
@@ -72,7 +71,7 @@ namespace Sympholight.ContentTab.Scenes
 			IDeviceFunction deviceFunction = null;
 			try
 			{
-				deviceFunction = ((ISystemDevice)attribute.Owner).BusInterfaces["DALI"].Functions["LightSource"];
+				deviceFunction = ((ISystemDevice)attribute.Owner).FindBusInterface("DALI").FindFunction(Torverex.Devices.Interfaces.Dali.Faders.DaliBallastFuncSpec.Class.Name);
 			}
 			catch (System.Exception)
 			{

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Torverex.Devices.Contracts.Internal.Configuration.Descriptors;
+using Torverex.Devices.Contracts.Internal.Configuration;
 
 namespace Sympholight.ContentTab.Scenes.SceneEditorControl.Model
 {
@@ -11,9 +11,9 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.Model
     public class CategoryModel
     {
         private readonly ReadOnlyCollection<DeviceModel> _devicesInternal;
-        private readonly IDeviceFunctionChannelDescriptor _deviceDescription;
+        private readonly IDeviceFunctionClass _deviceDescription;
 
-        internal CategoryModel(List<DeviceModel> devices, IDeviceFunctionChannelDescriptor deviceDescription)
+        internal CategoryModel(List<DeviceModel> devices, IDeviceFunctionClass deviceDescription)
         {
             _devicesInternal = devices.AsReadOnly();
             _deviceDescription = deviceDescription;
@@ -21,6 +21,6 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.Model
 
         internal ReadOnlyCollection<DeviceModel> Devices => _devicesInternal;
 
-        internal IDeviceFunctionChannelDescriptor DeviceDescription => _deviceDescription;
+        internal IDeviceFunctionClass DeviceDescription => _deviceDescription;
     }
 }

@@ -13,7 +13,7 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.Model
     /// </summary>
     public class DeviceModel : NotifyChangeBase
     {
-        private readonly SceneEditorViewModel mSceneEditor;
+        private readonly SceneModelBase mSceneEditor;
         private bool mIsTouched;
         private string mName;
         private bool mIsCollapsed;
@@ -24,6 +24,7 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.Model
         private IDeviceFunction[] mDeviceFunctions;
         private readonly DeviceModel mGroupDevice;
         private readonly DeviceModel[] mSubFunctions;
+        private ChannelModel[] mChannels;
 
         /// <summary>
         /// True only for models built from a function array; sub-models and single models have no
@@ -76,7 +77,7 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.Model
         /// Builds a group model. The function and target index at position 0 also serve as the
         /// group's own DeviceFunction and TargetIndex.
         /// </summary>
-        internal DeviceModel(IDeviceFunction[] functions, int[] targetIndices, SceneEditorViewModel sceneEditor) : base(null)
+        internal DeviceModel(IDeviceFunction[] functions, int[] targetIndices, SceneModelBase sceneEditor) : base(null)
         {
             if (functions == null || functions.Length <= 0) throw new InvalidOperationException("The device function must not be null.");
             // Each function pairs with the target index at the same position, so both arrays must
@@ -91,7 +92,7 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.Model
             DeviceFunctions = functions;
             TargetIndex = targetIndices[0];
             TargetIndices = targetIndices;
-            mName = ((IAttributedElement)DeviceFunction.BusInterface.Device).Name;
+            mName = DeviceFunction.BusInterface.Device.Name;
 
             mSubFunctions = new DeviceModel[functions.Length];
             for(var i = 0; i<functions.Length; i++)
@@ -105,7 +106,7 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.Model
         /// <summary>
         /// Builds a standalone model for one function. Here index is used as the target index.
         /// </summary>
-        internal DeviceModel(IDeviceFunction function, int index, SceneEditorViewModel sceneEditor) : base(null)
+        internal DeviceModel(IDeviceFunction function, int index, SceneModelBase sceneEditor) : base(null)
         {
             if (function == null) throw new InvalidOperationException("The device function must not be null.");
             mSceneEditor = sceneEditor;
@@ -115,7 +116,7 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.Model
             DeviceFunctions = new IDeviceFunction[] { function};
             TargetIndex = index;
             TargetIndices = new int[] { index };
-            mName = ((IAttributedElement)DeviceFunction.BusInterface.Device).Name;
+            mName = DeviceFunction.BusInterface.Device.Name;
         }
 
         private DeviceModel(IDeviceFunction function, int itemIndex, int targetIndex, DeviceModel groupModel) : base(null)
@@ -130,7 +131,7 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.Model
             TargetIndices = new int[] { targetIndex};
             mDeviceFunction = function;
             DeviceFunctions = new IDeviceFunction[] { function };
-            mName = ((IAttributedElement)DeviceFunction.BusInterface.Device).Name;
+            mName = DeviceFunction.BusInterface.Device.Name;
         }
 
         public string ItemIndex
@@ -173,6 +174,23 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.Model
             get { return mSubFunctions; }
         }
 
+
+        /// <summary>
+        /// The channels shown for this device, in their order; each channel gets this model as
+        /// its parent.
+        /// </summary>
+        internal ChannelModel[] Channels
+        {
+            get { return mChannels; }
+            set
+            {
+                mChannels = value ?? new ChannelModel[0];
+                foreach (ChannelModel channel in mChannels)
+                {
+                    channel.Parent = this;
+                }
+            }
+        }
 
         public string Name
         {

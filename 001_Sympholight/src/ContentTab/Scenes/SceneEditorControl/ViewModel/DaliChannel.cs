@@ -40,16 +40,16 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
 
         public int Temperature
         {
-            get => ValueInternal.Temperature;
+            get => (int)ValueInternal.Temperature;
             set
             {
                 DaliSceneValue oldValue = ValueInternal;
 
                 // An unchanged temperature raises no events; hue and saturation follow the same
                 // rule.
-                if (!oldValue.Temperature.Equals(value))
+                if (!oldValue.Temperature.Equals((uint)value))
                 {
-                    DaliSceneValue newValue = new DaliSceneValue(oldValue) { Temperature = value };
+                    DaliSceneValue newValue = new DaliSceneValue(oldValue) { Temperature = (uint)value };
                     ValueInternal = newValue;
                     OnValueChanged(oldValue, newValue);
                     OnPropertyChanged();

@@ -19,12 +19,23 @@ namespace Torverex.Devices.Interfaces.Dali
 			Temperature = definition.SceneTemperatures[sceneNo];
 		}
 
-		public double Value { get; }
+		/// <summary>
+		/// A copy of the given scene value, to be changed in one of its parts.
+		/// </summary>
+		public DaliSceneValue(DaliSceneValue other)
+		{
+			Value = other.Value;
+			Hue = other.Hue;
+			Saturation = other.Saturation;
+			Temperature = other.Temperature;
+		}
 
-		public double Hue { get; }
+		public double Value { get; set; }
 
-		public double Saturation { get; }
+		public double Hue { get; set; }
 
-		public uint Temperature { get; }
+		public double Saturation { get; set; }
+
+		public uint Temperature { get; set; }
 	}
 }
