@@ -1966,6 +1966,8 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Runtime.PowerBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Runtime.GetAbsoluteBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.MultiplyRuntimeBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.SumSubtractElements.SumSubtractElementsFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Concatenation.ConcatenateRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(SympholightCore.Control.PIDMusterFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.UnknownBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.LabelRuntimeBlockFactory.Instance);
@@ -1987,6 +1989,11 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.ContentConverterRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Render.SequenceControl.SequenceControlRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Outputs.SequenceRendererFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Basic.ImageBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Basic.RectBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.RectVisibilityControlBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
+			RuntimeWorkflowModel.RegisterBlockFactory(new ContentEditing.Workflow.Engine.Blocks.ActionPad.Controls.ApLabel.WfbApLabelConfigurationFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel, ShowFileManager, Engine));
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflows.Blocks.ImageAP.ImageAPBlockDescriptorBase(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel, MediaManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequence.SequenceControl.SequenceControlRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Engine.SequenceStopRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Engine.SequencePauseRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));

@@ -2,21 +2,19 @@ using Torverex.Contracts.Internal.Common;
 using Torverex.Content.ActionPad.Controls.ContentModel;
 using Torverex.Content.ActionPad.Controls.Data;
 using Torverex.Content.Model;
-using Torverex.MelleVio.Contract.Internal;
-using Torverex.MelleVio.Model;
 using System;
 using System.Globalization;
 using SympholightCore.Workflow.Model.Descriptors;
-using SympholightCore.Workflow.Model.Texts;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
+using SympholightCore.ActionPad;
 
 namespace SympholightCore.Workflow.Blocks
 {
 	/// <summary>
 	/// ActionPad visibility and fader value control block
 	/// </summary>
-	internal sealed partial class RectVisibilityControlBlock : ScriptableBlock<ScriptableApRect>
+	internal sealed partial class RectVisibilityControlBlock : ContentRuntimeBlock<ApSliderImpl>
 	{
 		/// <summary>
 		/// Set by OnModelUpdateEnded and never cleared; once true, an unconnected fader input makes
@@ -29,14 +27,14 @@ namespace SympholightCore.Workflow.Blocks
 
 		/// <summary>
 		/// Subscribes to the owner's PropertyChanged here, so OnDestroy must unsubscribe on the
-		/// same OwnerContentObject to release the handler.
+		/// same Content to release the handler.
 		/// </summary>
 		public RectVisibilityControlBlock(RuntimeWorkflowModel model, INotifyInitialized parentNotifyInitialized, RuntimeContent runtimeContent, Guid id, object parentId, WorkflowScheduleModes workflowScheduleMode, Guid blockKind, string name)
 			: base(model, parentNotifyInitialized, RectVisibilityControlBlockDescriptors.BlockKind, runtimeContent, id, parentId, workflowScheduleMode, blockKind, name)
 		{
 			_isUpdating = false;
 
-			ScriptableApRect block = OwnerContentObject;
+			ApSliderImpl block = Content;
 
 			if (block != null)
 			{
@@ -51,12 +49,12 @@ namespace SympholightCore.Workflow.Blocks
 
 		protected override void OnDestroy()
 		{
-			if (OwnerContentObject != null)
+			if (Content != null)
 			{
-				OwnerContentObject.PropertyChanged -= OwnerContentObject_PropertyChanged;
+				Content.PropertyChanged -= OwnerContentObject_PropertyChanged;
 			}
 			// Unsubscribes before base.OnDestroy so the handler is removed while
-			// OwnerContentObject can still be read.
+			// Content can still be read.
 			base.OnDestroy();
 		}
 
@@ -138,14 +136,14 @@ namespace SympholightCore.Workflow.Blocks
 		{
 			base.OnPortConnected(connection);
 
-			ScriptableApRect owner = OwnerContentObject;
+			ApSliderImpl owner = Content;
 			if (owner != null)
 			{
 				if (connection.InPort.PortDescriptor == RectVisibilityControlBlockDescriptors.InputVisible.PortDescriptor)
 				{
 					// A new connection on the visible input pushes the resolved value to the
 					// panel; the block property wins over the port value.
-					owner.VisibleSet(_calcVisible());
+					owner.SetIsVisible(_calcVisible());
 				}
 				else if (connection.InPort.PortDescriptor == RectVisibilityControlBlockDescriptors.InputFaderValue)
 				{
@@ -153,7 +151,7 @@ namespace SympholightCore.Workflow.Blocks
 					if (faderPort != null)
 					{
 						double value = Convert.ToDouble(faderPort.CurrentValue, CultureInfo.InvariantCulture);
-						owner.FaderValueSet(value);
+						owner.SetExternalValue(value);
 					}
 				}
 			}
@@ -163,7 +161,7 @@ namespace SympholightCore.Workflow.Blocks
 		{
 			base.OnPropertyChanged(property);
 
-			ScriptableApRect owner = OwnerContentObject;
+			ApSliderImpl owner = Content;
 			if (owner != null)
 			{
 				if (property.Descriptor.Identifier == RectVisibilityControlBlockDescriptors.InputVisible.PropertyDescriptor.Identifier)
@@ -171,15 +169,15 @@ namespace SympholightCore.Workflow.Blocks
 					RuntimeBlockProperty<bool> visibleProp = property as RuntimeBlockProperty<bool>;
 					if (visibleProp != null)
 					{
-						owner.VisibleSet(visibleProp.Value);
+						owner.SetIsVisible(visibleProp.Value);
 					}
 				}
 			}
 		}
 
-		protected override void OnExecute(ScriptableApRect replacedBlock, ScriptableApRect block)
+		protected override void OnContentUpdated(ApSliderImpl replacedBlock, ApSliderImpl block)
 		{
-			base.OnExecute(replacedBlock, block);
+			base.OnContentUpdated(replacedBlock, block);
 
 			if (block != null)
 			{
@@ -198,7 +196,7 @@ namespace SympholightCore.Workflow.Blocks
 						{
 							// With several bool sources each one is applied in turn, so the last
 							// connection decides the visibility.
-							block.VisibleSet(variablePort.CurrentValue);
+							block.SetIsVisible(variablePort.CurrentValue);
 							cWatch = false;
 						}
 					}
@@ -213,10 +211,10 @@ namespace SympholightCore.Workflow.Blocks
 
 				// Runs after the port loop, so a visible block property overrides any value taken
 				// from a connected port.
-				RuntimeBlockProperty<bool> visibleProp = (RuntimeBlockProperty<bool>)_findProperty(RectVisibilityControlBlockDescriptors.InputVisible.PropertyDescriptor);
+				RuntimeBlockProperty<bool> visibleProp = (RuntimeBlockProperty<bool>)GetProperty(RectVisibilityControlBlockDescriptors.InputVisible.PropertyDescriptor);
 				if (visibleProp != null)
 				{
-					block.VisibleSet(visibleProp.Value);
+					block.SetIsVisible(visibleProp.Value);
 				}
 
 				RuntimeDataPort faderPort = (RuntimeDataPort)GetPort(RectVisibilityControlBlockDescriptors.InputFaderValue);
@@ -284,13 +282,13 @@ namespace SympholightCore.Workflow.Blocks
 				{
 					if (faderPort.DataType == DoubleDataType.Instance)
 					{
-						block.FaderValueSet((double)faderProp.Value);
+						block.SetExternalValue((double)faderProp.Value);
 					}
 					else if (faderPort.DataType == Int64DataType.Instance)
 					{
 						// Unboxes to long first, since a boxed long cannot be cast straight to
 						// double.
-						block.FaderValueSet((double)(long)faderProp.Value);
+						block.SetExternalValue((double)(long)faderProp.Value);
 					}
 				}
 			}
@@ -329,12 +327,12 @@ namespace SympholightCore.Workflow.Blocks
 			_modelUpdateEnded = true;
 		}
 
-		internal override void RefreshPortValues()
+		internal override void UpdateOutputPorts()
 		{
 			RuntimeDataPort outPort = GetPort(RectVisibilityControlBlockDescriptors.PortFaderValue) as RuntimeDataPort;
 			// Reads the slider's current fader value so the output port reflects the panel, for
 			// example after the user moved it.
-			RuntimeProperty faderProp = OwnerContentObject?.GetProperty<double, double>(ApSlider.PropertyFaderValue);
+			RuntimeProperty faderProp = Content?.GetProperty(ApSlider.PropertyFaderValue);
 			if (outPort != null && faderProp != null)
 			{
 				double value = Convert.ToDouble(faderProp.Value, CultureInfo.InvariantCulture);
@@ -361,7 +359,7 @@ namespace SympholightCore.Workflow.Blocks
 		{
 			bool result = true;
 
-			RuntimeBlockProperty<bool> visibleProp = _findProperty(RectVisibilityControlBlockDescriptors.InputVisible.PropertyDescriptor) as RuntimeBlockProperty<bool>;
+			RuntimeBlockProperty<bool> visibleProp = GetProperty(RectVisibilityControlBlockDescriptors.InputVisible.PropertyDescriptor) as RuntimeBlockProperty<bool>;
 			if (visibleProp != null)
 			{
 				result = visibleProp.Value;

@@ -1,5 +1,4 @@
 using Torverex.Content.Model;
-using Torverex.MelleVio.Model;
 using System;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;

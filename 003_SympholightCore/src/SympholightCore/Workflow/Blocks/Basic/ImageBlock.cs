@@ -1,4 +1,5 @@
 using Torverex.Content.ActionPad.Controls.ContentModel;
+using Torverex.Content.ActionPad.Controls;
 using Torverex.Content.ActionPad.Controls.Data;
 using Torverex.Content.Model;
 using SympholightCore.Workflow.Engine;
@@ -12,7 +13,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
     /// <summary>
     /// Block; Image.
     /// </summary>
-    internal sealed class ImageBlock : CJS<SLS>
+    internal sealed class ImageBlock : ContentRuntimeBlock<IFrameControl>
     {
         #region Constructors
 
@@ -70,7 +71,10 @@ namespace SympholightCore.Workflow.Blocks.Basic
 
             // Removed again in OnDestroy; until then the content object's event keeps this block
             // reachable.
-            this.OY.PropertyChanged += this.OnContentPropertyChanged;
+            if (this.Content != null)
+            {
+                this.Content.PropertyChanged += this.OnContentPropertyChanged;
+            }
         }
 
         #endregion
@@ -82,9 +86,9 @@ namespace SympholightCore.Workflow.Blocks.Basic
         /// </summary>
         protected override void OnDestroy()
         {
-            if (this.OY != null)
+            if (this.Content != null)
             {
-                this.OY.PropertyChanged -= this.OnContentPropertyChanged;
+                this.Content.PropertyChanged -= this.OnContentPropertyChanged;
             }
 
             base.OnDestroy();
@@ -142,7 +146,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
 
             // Without a visible property on the control, the output keeps the value set in the
             // constructor.
-            RuntimeProperty property = this.OY?.GetProperty(ApRect.PropertyVisible);
+            RuntimeProperty property = this.Content?.GetProperty(ApRect.PropertyVisible);
             if (property != null)
             {
                 RuntimeDataPort port = this.GetPort(ORS.bja);
@@ -160,7 +164,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
         {
             base.OnPropertyChanged(property);
 
-            var controlData = this.OY;
+            var controlData = this.Content;
             if (controlData != null)
             {
                 // The visibility and address properties go straight to the control; other
@@ -170,7 +174,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
                     var p = property as RuntimeBlockProperty<bool>;
                     if (p != null)
                     {
-                        controlData.BY(p.Value);
+                        controlData.UpdatedVisible(p.Value);
                     }
                 }
                 else if (property.Descriptor.Identifier == ORS.biy.PropertyDescriptor.Identifier)
@@ -178,7 +182,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
                     var p = property as RuntimeBlockProperty<string>;
                     if (p != null)
                     {
-                        controlData.BY(p.Value);
+                        controlData.UpdatedSource(p.Value);
                     }
                 }
             }
@@ -215,7 +219,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
             // Stays null unless reading the visibility input has to wait for other blocks.
             waitingForBlocks = null;
             bool result = false;
-            var controlData = this.OY;
+            var controlData = this.Content;
             if (controlData != null)
             {
                 // The run counts as complete whenever control data exists; only the visibility
@@ -228,7 +232,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
                         RuntimeDataPort<string> port = this.GetPort(ORS.biy.PortDescriptor) as RuntimeDataPort<string>;
                         if (port != null)
                         {
-                            controlData.BY(port.CurrentValue);
+                            controlData.UpdatedSource(port.CurrentValue);
                         }
                     }
                     else if (initiatorDescriptor == ORS.D.PortDescriptor)
@@ -239,7 +243,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
                         result = outport.GetValue(outport, out bool tempValue, out waitingForBlocks);
                         if (result && waitingForBlocks == null)
                         {
-                            controlData.BY(tempValue);
+                            controlData.UpdatedVisible(tempValue);
                         }
                     }
                     else if (initiatorDescriptor == ORS.bja)
@@ -275,9 +279,9 @@ namespace SympholightCore.Workflow.Blocks.Basic
         /// <param name="newControlData">
         /// New data.
         /// </param>
-        protected override void E(SLS oldControlData, SLS newControlData)
+        protected override void OnContentUpdated(IFrameControl oldControlData, IFrameControl newControlData)
         {
-            base.E(oldControlData, newControlData);
+            base.OnContentUpdated(oldControlData, newControlData);
 
             // Changed control data
             if (newControlData != null)
@@ -293,7 +297,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
                         RuntimeDataPort<string> rdp = conn.OutPort as RuntimeDataPort<string>;
                         if (rdp != null)
                         {
-                            newControlData.BY(rdp.CurrentValue);
+                            newControlData.UpdatedSource(rdp.CurrentValue);
                         }
                     }
                 }
@@ -310,7 +314,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
                         RuntimeDataPort<string> rdp = conn.OutPort as RuntimeDataPort<string>;
                         if (rdp != null)
                         {
-                            newControlData.BY(rdp.CurrentValue);
+                            newControlData.UpdatedSource(rdp.CurrentValue);
                             fromProperty = false;
                             break;
                         }
@@ -326,10 +330,10 @@ namespace SympholightCore.Workflow.Blocks.Basic
                 // Applied after the port values, so an address property, when present, is what the
                 // control ends up with.
                 RuntimeBlockProperty<string> property =
-                    (RuntimeBlockProperty<string>)this.ZY(ORS.biy.PropertyDescriptor);
+                    (RuntimeBlockProperty<string>)this.GetProperty(ORS.biy.PropertyDescriptor);
                 if (property != null)
                 {
-                    newControlData.BY(property.Value);
+                    newControlData.UpdatedSource(property.Value);
                 }
 
                 var portVisible = (RuntimeDataPort<bool>)this.GetPort(ORS.D.PortDescriptor);
@@ -344,7 +348,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
                         RuntimeDataPort<bool> rdp = conn.OutPort as RuntimeDataPort<bool>;
                         if (rdp != null)
                         {
-                            newControlData.BY(rdp.CurrentValue);
+                            newControlData.UpdatedVisible(rdp.CurrentValue);
                             fromProperty = false;
                             break;
                         }
@@ -359,10 +363,10 @@ namespace SympholightCore.Workflow.Blocks.Basic
 
                 // Applied last, so the visibility property overrides any connected source.
                 var visibleProperty =
-                    (RuntimeBlockProperty<bool>)this.ZY(ORS.D.PropertyDescriptor);
+                    (RuntimeBlockProperty<bool>)this.GetProperty(ORS.D.PropertyDescriptor);
                 if (visibleProperty != null)
                 {
-                    newControlData.BY(visibleProperty.Value);
+                    newControlData.UpdatedVisible(visibleProperty.Value);
                 }
             }
         }
@@ -377,17 +381,17 @@ namespace SympholightCore.Workflow.Blocks.Basic
         {
             base.OnPortConnected(connection);
 
-            var controlData = this.OY;
+            var controlData = this.Content;
             if (controlData != null)
             {
                 if (connection.InPort.PortDescriptor == ORS.biy.PortDescriptor)
                 {
                     // The address property takes precedence over the port; see ResolveUrl.
-                    controlData.BY(this.ResolveUrl());
+                    controlData.UpdatedSource(this.ResolveUrl());
                 }
                 else if (connection.InPort.PortDescriptor == ORS.D.PortDescriptor)
                 {
-                    controlData.BY(this.ShouldRender());
+                    controlData.UpdatedVisible(this.ShouldRender());
                 }
             }
         }
@@ -403,7 +407,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
         /// </param>
         private void OnContentPropertyChanged(object sender, Torverex.Contracts.Internal.Common.ValueEventArgs<RuntimeProperty> e)
         {
-            SLS controlData = this.OY;
+            IFrameControl controlData = this.Content;
             // The event is raised for properties of any owner; only this block's own control is
             // handled.
             if (controlData != null && controlData == e.Value.OwnerObject)
@@ -441,7 +445,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
             // The visibility property takes precedence over the port; with neither, the block
             // renders.
             bool shouldRender = true;
-            var p = this.ZY(ORS.D.PropertyDescriptor) as RuntimeBlockProperty<bool>;
+            var p = this.GetProperty(ORS.D.PropertyDescriptor) as RuntimeBlockProperty<bool>;
             if (p != null)
             {
                 shouldRender = p.Value;
@@ -469,7 +473,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
             // Empty when neither the property nor the port exists.
             string result = "";
 
-            var p = this.ZY(ORS.biy.PropertyDescriptor) as RuntimeBlockProperty<string>;
+            var p = this.GetProperty(ORS.biy.PropertyDescriptor) as RuntimeBlockProperty<string>;
             if (p != null)
             {
                 result = p.Value;

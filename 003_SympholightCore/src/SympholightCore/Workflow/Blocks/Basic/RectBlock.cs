@@ -1,5 +1,6 @@
 using Torverex.Content.ActionPad.Controls.ContentModel;
 using Torverex.Content.Model;
+using SympholightCore.ActionPad;
 using Torverex.Scripting.Compatibility;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
@@ -13,7 +14,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
     /// <summary>
     /// Block; Rect
     /// </summary>
-    internal sealed class RectBlock : CJS<GQS>
+    internal sealed class RectBlock : ContentRuntimeBlock<ApColorPickerImpl>
     {
         #region Fields
 
@@ -138,7 +139,10 @@ namespace SympholightCore.Workflow.Blocks.Basic
 
             // The handler is removed in OnDestroy; until then the content object's event keeps
             // this block reachable.
-            this.OY.PropertyChanged += this.OnContentPropertyChanged;
+            if (this.Content != null)
+            {
+                this.Content.PropertyChanged += this.OnContentPropertyChanged;
+            }
         }
 
         #endregion
@@ -150,10 +154,10 @@ namespace SympholightCore.Workflow.Blocks.Basic
         /// </summary>
         protected override void OnDestroy()
         {
-            // OY may be null by now, so the unsubscribe is guarded.
-            if (this.OY != null)
+            // Content may be null by now, so the unsubscribe is guarded.
+            if (this.Content != null)
             {
-                this.OY.PropertyChanged -= this.OnContentPropertyChanged;
+                this.Content.PropertyChanged -= this.OnContentPropertyChanged;
             }
 
             base.OnDestroy();
@@ -218,7 +222,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
             this.DelayCommandProcessing();
 
             RuntimeDataPort port = this.GetPort(DRS.biw);
-            RuntimeProperty property = this.OY?.GetProperty(ApRect.PropertyVisible);
+            RuntimeProperty property = this.Content?.GetProperty(ApRect.PropertyVisible);
 
             // Without a visible property on the control, the port re-sends its own current value.
             port?.SetValueFromOwner(this, property != null ? property.Value : port.CurrentValue);
@@ -238,13 +242,13 @@ namespace SympholightCore.Workflow.Blocks.Basic
             // forced.
             if (!this.pendingColor.Equals(this.currentColor) || this.forceUpdate)
             {
-                GQS controlData = this.OY;
+                ApColorPickerImpl controlData = this.Content;
                 if (controlData != null)
                 {
                     // Copying keeps a component's change flag only if that component moved by more
                     // than ColorTolerance, so the flags below select which outputs are sent.
                     RectBlock.CopyColor(ref this.currentColor, this.pendingColor);
-                    controlData.BY(this.currentColor.bln);
+                    controlData.UpdateColor(this.currentColor.bln);
 
                     RuntimeDataPort port;
 
@@ -310,7 +314,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
         {
             base.OnPortConnected(connection);
 
-            GQS controlData = this.OY;
+            ApColorPickerImpl controlData = this.Content;
             if (controlData != null)
             {
                 // Connecting a source applies its current value to the control at once.
@@ -323,7 +327,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
                         this.currentColor.bln.G = data.CurrentValue.G;
                         this.currentColor.bln.B = data.CurrentValue.B;
                         this.currentColor.bln.A = data.CurrentValue.A;
-                        controlData.BY(this.currentColor.bln);
+                        controlData.UpdateColor(this.currentColor.bln);
                     }
                 }
                 else if (connection.InPort.PortDescriptor == DRS.bit)
@@ -334,7 +338,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
                         // The byte is clamped to 0 to 255 and scaled to 0 to 1, e.g. 128 gives
                         // about 0.502, 300 gives 1.0 and -5 gives 0.
                         this.currentColor.bln.R = OneOverBYTE * RectBlock.ClampToByte(data.CurrentValue);
-                        controlData.BY(this.currentColor.bln);
+                        controlData.UpdateColor(this.currentColor.bln);
                     }
                 }
                 else if (connection.InPort.PortDescriptor == DRS.biu)
@@ -343,7 +347,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
                     if (data != null)
                     {
                         this.currentColor.bln.G = OneOverBYTE * RectBlock.ClampToByte(data.CurrentValue);
-                        controlData.BY(this.currentColor.bln);
+                        controlData.UpdateColor(this.currentColor.bln);
                     }
                 }
                 else if (connection.InPort.PortDescriptor == DRS.M)
@@ -352,7 +356,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
                     if (data != null)
                     {
                         this.currentColor.bln.B = OneOverBYTE * RectBlock.ClampToByte(data.CurrentValue);
-                        controlData.BY(this.currentColor.bln);
+                        controlData.UpdateColor(this.currentColor.bln);
                     }
                 }
                 else if (connection.InPort.PortDescriptor == DRS.S)
@@ -361,13 +365,13 @@ namespace SympholightCore.Workflow.Blocks.Basic
                     if (data != null)
                     {
                         this.currentColor.bln.A = OneOverBYTE * RectBlock.ClampToByte(data.CurrentValue);
-                        controlData.BY(this.currentColor.bln);
+                        controlData.UpdateColor(this.currentColor.bln);
                     }
                 }
                 else if (connection.InPort.PortDescriptor == DRS.biv.PortDescriptor)
                 {
                     // The visibility property, when present, takes precedence over the port value.
-                    controlData.BY(this.ShouldRender());
+                    controlData.SetVisible(this.ShouldRender());
                 }
             }
         }
@@ -382,14 +386,14 @@ namespace SympholightCore.Workflow.Blocks.Basic
         {
             base.OnPropertyChanged(property);
 
-            GQS controlData = this.OY;
+            ApColorPickerImpl controlData = this.Content;
             // Only the visibility property is forwarded to the control.
             if (controlData != null && property.Descriptor.Identifier == DRS.biv.PropertyDescriptor.Identifier)
             {
                 RuntimeBlockProperty<bool> p = property as RuntimeBlockProperty<bool>;
                 if (p != null)
                 {
-                    controlData.BY(p.Value);
+                    controlData.SetVisible(p.Value);
                 }
             }
         }
@@ -426,7 +430,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
         private void DelayCommandProcessing()
         {
             // The deadline is the current counter plus 200 ms, in microseconds.
-            this.commandBlockedUntil = Torverex.Base.Utils.TimeUtils.AddMilliSecondsToMicros(Torverex.Base.Utils.HighResolutionCounter.Microseconds, 200);
+            this.commandBlockedUntil = Torverex.Base.Utils.HighResolutionCounter.AddMilliSecondsToMicros(Torverex.Base.Utils.HighResolutionCounter.Microseconds, 200);
         }
 
         /// <summary>
@@ -453,7 +457,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
         /// </param>
         private void OnContentPropertyChanged(object sender, Torverex.Contracts.Internal.Common.ValueEventArgs<RuntimeProperty> e)
         {
-            GQS controlData = this.OY;
+            ApColorPickerImpl controlData = this.Content;
             // The event is raised for properties of any owner, so only changes on this block's own
             // control are handled.
             if (controlData != null && controlData == e.Value.OwnerObject)
@@ -499,7 +503,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
             bool shouldRender = true;
             // The visibility property takes precedence over the port; with neither, the block
             // renders.
-            RuntimeBlockProperty<bool> p = this.ZY(DRS.biv.PropertyDescriptor) as RuntimeBlockProperty<bool>;
+            RuntimeBlockProperty<bool> p = this.GetProperty(DRS.biv.PropertyDescriptor) as RuntimeBlockProperty<bool>;
             if (p != null)
             {
                 shouldRender = p.Value;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
-using Torverex.Translations;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
@@ -13,7 +12,7 @@ namespace SympholightCore.Workflow.Blocks.Concatenation
     internal sealed partial class ConcatenateRuntimeBlock : LongExecutingRuntimeBlock
     {
         private readonly RuntimeDataPort<string> resultPort;
-        private readonly BlockProperty<string> resultFormatProp;
+        private readonly RuntimeBlockProperty<string> resultFormatProp;
         private string resultFormat;
         private Dictionary<string, int> tokenPortDataTable;
         private object[] tokenValues;
@@ -56,8 +55,11 @@ namespace SympholightCore.Workflow.Blocks.Concatenation
                     }
                     else
                     {
-                        int index = tokenPortDataTable[port.Identifier];
-                        tokenValues[index] = value;
+                        int index;
+                        if (tokenPortDataTable.TryGetValue(port.Identifier, out index))
+                        {
+                            tokenValues[index] = value;
+                        }
                     }
                 }
             }
@@ -97,10 +99,9 @@ namespace SympholightCore.Workflow.Blocks.Concatenation
             List<int> tokens = new List<int>();
             for (; match.Success; match = match.NextMatch())
             {
-                // Removing the first and last character of the match leaves "token N" or "token
-                // N/". int.Parse would reject that, so a format containing tokens throws here as
-                // written.
-                string temp = match.Value.Substring(1, match.Value.Length - 2);
+                // The token's number is the match's group; each token becomes the format item of
+                // its value's slot ("{0}"), so string.Format fills it in.
+                string temp = match.Groups[1].Value;
                 int tokenId = int.Parse(temp);
                 tokens.Add(tokenId);
             }
@@ -114,14 +115,14 @@ namespace SympholightCore.Workflow.Blocks.Concatenation
             match = REGEX.Match(resultFormatValue);
             for (; match.Success; match = match.NextMatch())
             {
-                string tokenString = match.Value.Substring(1, match.Value.Length - 2);
-                int tokenId = int.Parse(tokenString);
+                string tokenString = match.Value;
+                int tokenId = int.Parse(match.Groups[1].Value);
                 int index = distinctTokens.IndexOf(tokenId);
                 string portString = Concatenate.TranslateTokenString(tokenId);
                 tokenPortDataTable[portString] = index;
-                string indexString = index.ToString();
-                sb.Remove(match.Index + 1 + delta, tokenString.Length);
-                sb.Insert(match.Index + 1 + delta, indexString);
+                string indexString = "{" + index + "}";
+                sb.Remove(match.Index + delta, tokenString.Length);
+                sb.Insert(match.Index + delta, indexString);
                 delta += indexString.Length - tokenString.Length;
             }
             resultFormat = sb.ToString();

@@ -325,7 +325,7 @@ namespace SympholightCore.Workflow.Blocks.SumSubtractElements
         /// <summary>
         /// Property holding the sequence of operations to be performed between the elements of the block.
         /// </summary>
-        private readonly BlockProperty<string> operationsProp;
+        private readonly RuntimeBlockProperty<string> operationsProp;
 
         /// <summary>
         /// Number of operations to be performed between the elements of the block.

@@ -2,15 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Torverex.Content.ActionPad.Controls;
-using Torverex.Content.ActionPad.Controls.Content;
 using Torverex.Content.ActionPad.Controls.ContentModel;
 using Torverex.Content.Model;
-using Torverex.Content.Model.Base;
-using Torverex.Content.Model.Base.Bases;
-using Torverex.Content.Model.ContentObjects.BaseObjects;
 using Torverex.Contracts.Internal.Content;
 using Torverex.Contracts.Internal.Common;
-using Torverex.Content.ActionPad.Controls.General;
 using Torverex.Content.MediaLibrary;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
@@ -23,7 +18,7 @@ namespace SympholightCore.Workflows.Blocks.ImageAP
     /// Binds a control panel image element to the block's image and visibility ports and
     /// properties, and reports the element's visibility and image path back to output ports.
     /// </summary>
-    internal sealed class ImageAPBlock : NotifyBlockBase<RuntimeApImage>
+    internal sealed class ImageAPBlock : ContentRuntimeBlock<ImageControl>
     {
         private readonly MediaManager mMediaManager;
 
@@ -43,14 +38,17 @@ namespace SympholightCore.Workflows.Blocks.ImageAP
 
             // Subscribes to the element's property changes; OnDestroy removes this handler so the
             // destroyed block is not kept alive or called.
-            ContentOwner.PropertyChanged += OnPropertyChanged;
+            if (Content != null)
+            {
+                Content.PropertyChanged += OnPropertyChanged;
+            }
         }
         protected override void OnDestroy()
         {
-            // ContentOwner may already be gone at destroy time, so the unsubscribe is guarded.
-            if (ContentOwner != null)
+            // Content may already be gone at destroy time, so the unsubscribe is guarded.
+            if (Content != null)
             {
-                ContentOwner.PropertyChanged -= OnPropertyChanged;
+                Content.PropertyChanged -= OnPropertyChanged;
             }
             base.OnDestroy();
         }
@@ -111,11 +109,11 @@ namespace SympholightCore.Workflows.Blocks.ImageAP
 
             RuntimeDataPort portV = this.GetPort<Boolean, Boolean>(BlockDescriptors.ImageAPIsVisiblePort);
 
-            RuntimeApImage rContentControl = ContentOwner;
+            ImageControl rContentControl = Content;
 
             // Prefers the element's own Visible property; without an owner or property the port
             // keeps its current value.
-            RuntimeProperty opa = (rContentControl != null) ? rContentControl.GetProperty<Boolean, Boolean>(ApRect.PropertyVisible) : null;
+            RuntimeProperty opa = (rContentControl != null) ? rContentControl.GetProperty(ApRect.PropertyVisible) : null;
             if (portV != null)
                 portV.SetValueFromOwner(this, (opa != null) ? opa.Value : portV.CurrentValue);
 
@@ -132,7 +130,7 @@ namespace SympholightCore.Workflows.Blocks.ImageAP
 
             Boolean success = true;
 
-            RuntimeApImage rContentControl = ContentOwner;
+            ImageControl rContentControl = Content;
 
             // Runs only for a named initiator on a bound element; otherwise nothing changes and
             // the run counts as successful.
@@ -156,7 +154,7 @@ namespace SympholightCore.Workflows.Blocks.ImageAP
                             _notifier.Error("Image '"+value+"' is not in the media librrary on Image_AP block '" + this.DisplayName+"'");
                         }
 #pragma warning disable 612
-                        rContentControl.Image = item;
+                        rContentControl.UpdatedImageSource(item);
 #pragma warning restore 612
                     }
                 }
@@ -168,7 +166,7 @@ namespace SympholightCore.Workflows.Blocks.ImageAP
                     success = portVis.GetValue(portVis, out value, out waitingForBlocks);
                     if (success && waitingForBlocks == null)
                     {
-                        rContentControl.IsVisible = value;
+                        rContentControl.UpdatedVisible(value);
                     }
 
                     // On a rescheduled run the visibility output echoes the input port, even if
@@ -202,7 +200,7 @@ namespace SympholightCore.Workflows.Blocks.ImageAP
                         {
                             RuntimeDataPort mlPort = (RuntimeDataPort<String>)GetPort(BlockDescriptors.ImageAPMLImagePathPort.Identifier);
                             if (mlPort != null)
-                                mlPort.SetValueFromOwner(this, rContentControl.GetProperty<IMediaLibraryImageItemInternal, IMediaLibraryImageItemInternal>(ApImage.PropertyPath));
+                                mlPort.SetValueFromOwner(this, rContentControl.GetPropertyValue(ApImage.PropertyPath));
                         }
                     }
                 }
@@ -214,7 +212,7 @@ namespace SympholightCore.Workflows.Blocks.ImageAP
         {
             base.OnPortConnected(connection);
 
-            RuntimeApImage rContentControl = ContentOwner;
+            ImageControl rContentControl = Content;
             if (rContentControl != null)
             {
                 // A new connection on the image input applies the property value, or the port
@@ -230,11 +228,11 @@ namespace SympholightCore.Workflows.Blocks.ImageAP
                         return;
                     }
 
-                    rContentControl.Image = theItem;
+                    rContentControl.UpdatedImageSource(theItem);
                 }
                 else if( connection.InPort.PortDescriptor == BlockDescriptors.ImageAPIsVisible.PortDescriptor )
                 {
-                    rContentControl.IsVisible = GetIsVisible();
+                    rContentControl.UpdatedVisible(GetIsVisible());
                 }
             }
         }
@@ -243,7 +241,7 @@ namespace SympholightCore.Workflows.Blocks.ImageAP
         {
             base.OnPropertyChanged(property);
 
-            RuntimeApImage rContentControl = ContentOwner;
+            ImageControl rContentControl = Content;
             if( rContentControl != null )
             {
                 // Setting the image property always replaces the element's image; a name not in
@@ -255,7 +253,7 @@ namespace SympholightCore.Workflows.Blocks.ImageAP
                     {
                         IMediaLibraryImageItemInternal item = GetImageByName( iap.Value );
 #pragma warning disable 612
-                        rContentControl.Image = item;
+                        rContentControl.UpdatedImageSource(item);
 #pragma warning restore 612
                     }
                 }
@@ -264,17 +262,17 @@ namespace SympholightCore.Workflows.Blocks.ImageAP
                     RuntimeBlockProperty<Boolean> iav = property as RuntimeBlockProperty<Boolean>;
                     if( iav != null )
                     {
-                        rContentControl.IsVisible = iav.Value;
+                        rContentControl.UpdatedVisible(iav.Value);
                     }
                 }
             }
         }
 
-        protected override void OnContentOwnerChanged(RuntimeApImage oldOwner, RuntimeApImage value)
+        protected override void OnContentUpdated(ImageControl oldOwner, ImageControl value)
         {
             // On a new owner, connected ports are applied first and block properties afterwards,
             // so the properties win when both exist.
-            base.OnContentOwnerChanged(oldOwner, value);
+            base.OnContentUpdated(oldOwner, value);
 
             if (value != null)
             {
@@ -300,7 +298,7 @@ namespace SympholightCore.Workflows.Blocks.ImageAP
                             else
                             {
 #pragma warning disable 612
-                                value.Image = item;
+                                value.UpdatedImageSource(item);
 #pragma warning restore 612
                                 found = true;
                                 break;
@@ -314,7 +312,7 @@ namespace SympholightCore.Workflows.Blocks.ImageAP
                     {
                         RuntimeDataPort<String> mlPort = this.GetPort<String, String>(BlockDescriptors.ImageAPMLImagePathPort);
                         if (mlPort != null)
-                            mlPort.SetValueFromOwner(this, value.GetProperty<IMediaLibraryImageItemInternal, IMediaLibraryImageItemInternal>(ApImage.PropertyPath));
+                            mlPort.SetValueFromOwner(this, value.GetPropertyValue(ApImage.PropertyPath));
                     }
                 }
 
@@ -329,7 +327,7 @@ namespace SympholightCore.Workflows.Blocks.ImageAP
                     else
                     {
 #pragma warning disable 612
-                        value.Image = mItem;
+                        value.UpdatedImageSource(mItem);
 #pragma warning restore 612
                     }
                 }
@@ -348,7 +346,7 @@ namespace SympholightCore.Workflows.Blocks.ImageAP
                         RuntimeDataPort<Boolean> visPort = connection.OutPort as RuntimeDataPort<Boolean>;
                         if (visPort != null)
                         {
-                            value.IsVisible = visPort.CurrentValue;
+                            value.UpdatedVisible(visPort.CurrentValue);
                             found = true;
                         }
                     }
@@ -367,7 +365,7 @@ namespace SympholightCore.Workflows.Blocks.ImageAP
                 RuntimeBlockProperty<Boolean> iav = (RuntimeBlockProperty<Boolean>)GetProperty(BlockDescriptors.ImageAPIsVisible.PropertyDescriptor);
                 if (iav != null)
                 {
-                    value.IsVisible = iav.Value;
+                    value.UpdatedVisible(iav.Value);
                 }
             }
         }
@@ -438,7 +436,7 @@ namespace SympholightCore.Workflows.Blocks.ImageAP
 
         private void OnPropertyChanged(Object sender, ValueEventArgs<RuntimeProperty> e)
         {
-            RuntimeApImage rContentControl = ContentOwner;
+            ImageControl rContentControl = Content;
             if (rContentControl != null)
             {
                 // The handler sees changes of other elements too, so only changes of the bound

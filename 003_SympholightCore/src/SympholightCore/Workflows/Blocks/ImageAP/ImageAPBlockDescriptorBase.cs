@@ -7,7 +7,6 @@ using Torverex.Content.Model;
 using Torverex.Content.ActionPad.Controls.ContentModel;
 using Torverex.Contracts.Internal.Common;
 using Torverex.Contracts.Internal.Content;
-using Torverex.Content.ActionPad.Controls.Content;
 using Torverex.Content.ActionPad.Controls.Data;
 using Torverex.Content.MediaLibrary;
 

@@ -33,6 +33,11 @@ namespace Torverex.Contracts.Internal.Engine
         /// </summary>
         event EventHandler RecurringErrorOccurred;
 
+        /// <summary>
+        /// Raised when the engine has started.
+        /// </summary>
+        event EventHandler Started;
+
         void Start();
 
         void Stop();

@@ -15,7 +15,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
     /// <summary>
     /// Represents a workflow block that provides the configuration capabilities of an action pad label control.
     /// </summary>
-    internal sealed class WfbApLabelConfiguration : WfbContentObjectConfiguration<RApLabel>
+    internal sealed class WfbApLabelConfiguration : ContentRuntimeBlock<A.RLS>
     {
         /// <summary>
         /// Set only while RunInternal pushes text from the Text port into the label, so
@@ -50,9 +50,11 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
             _sfm.FinishLoad += OnContentChanged;
             _engine.Started += OnContentChanged;
             
-            // Subscribed without a null check, so the base constructor must already have resolved
-            // ContentObject; a null here throws.
-            ContentObject.PropertyChanged += OnContentObjectPropertyChanged;
+            // Without a label (no target, or one of another kind) nothing is subscribed.
+            if (Content != null)
+            {
+                Content.PropertyChanged += OnContentObjectPropertyChanged;
+            }
         }
 
         /// <summary>
@@ -61,9 +63,9 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
         /// </summary>
         protected override void OnDestroy()
         {
-            if (ContentObject != null)
+            if (Content != null)
             {
-                ContentObject.PropertyChanged -= OnContentObjectPropertyChanged;
+                Content.PropertyChanged -= OnContentObjectPropertyChanged;
             }
 
             base.OnDestroy();
@@ -77,7 +79,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
         /// </summary>
         private void OnContentChanged(object sender, EventArgs e)
         {
-            RApLabel contentObject = ContentObject;
+            A.RLS contentObject = Content;
             if (contentObject == null)
                 return;
 
@@ -85,13 +87,13 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
             RuntimePort port = GetPort(WApLabelConfiguration.Enabled.PortDescriptor);
             if (port != null && port.Connections.Count > 0)
             {
-                contentObject.SetEnabled(GetEnabledState());
+                contentObject.BY(GetEnabledState());
             }
 
             port = GetPort(WApLabelConfiguration.Text.PortDescriptor);
             if(port != null && port.Connections.Count > 0)
             {
-                contentObject.SetText(GetDynamicLabelText());
+                contentObject.BY(GetDynamicLabelText());
             }
         }
 
@@ -159,7 +161,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
             // values written to VisibleOutput.
             base.OnInitialized();
 
-            RuntimeProperty prop = ContentObject?.GetProperty(ApRect.PropertyVisible);
+            RuntimeProperty prop = Content?.GetProperty(ApRect.PropertyVisible);
             if (prop != null)
             {
                 RuntimeDataPort<bool> isVisibleDataPort = GetPort<bool, bool>(WApLabelConfiguration.VisibleOutput);
@@ -179,7 +181,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
             waitingForBlocks = null;
             bool hasSucceeded = false;
 
-            RApLabel contentObject = ContentObject;
+            A.RLS contentObject = Content;
             if (contentObject != null)
             {
                 hasSucceeded = true;
@@ -198,7 +200,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
                         // the scheduler and the label keeps its old text until a later run.
                         if ((hasSucceeded) && (waitingForBlocks == null))
                         {
-                            contentObject.SetText(text);
+                            contentObject.BY(text);
                         }
 
                         _isSettingDynamicLabel = false;
@@ -209,7 +211,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
                         hasSucceeded = outputPort.GetValue(outputPort, out bool enabled, out waitingForBlocks);
                         if ((hasSucceeded) && (waitingForBlocks == null))
                         {
-                            contentObject.SetEnabled(enabled);
+                            contentObject.BY(enabled);
                         }
                     }
                     else if (initiatorDescriptor == WApLabelConfiguration.VisibleOutput)
@@ -239,9 +241,9 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
         /// Order matters: connected ports are applied first and a property configured for port
         /// usage is applied after them, so the property value wins.
         /// </summary>
-        protected override void OnBlockRun(RApLabel runtimeContentObject, RApLabel newRuntimeContentObject)
+        protected override void OnContentUpdated(A.RLS runtimeContentObject, A.RLS newRuntimeContentObject)
         {
-            base.OnBlockRun(runtimeContentObject, newRuntimeContentObject);
+            base.OnContentUpdated(runtimeContentObject, newRuntimeContentObject);
 
             if (newRuntimeContentObject != null)
             {
@@ -257,7 +259,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
                         WorkflowConnection<RuntimePort> connection = textDataPort.Connections[i];
                         if (connection.OutPort is RuntimeDataPort<string> outDataPort)
                         {
-                            newRuntimeContentObject.SetText(outDataPort.CurrentValue);
+                            newRuntimeContentObject.BY(outDataPort.CurrentValue);
                             textSetByPort = true;
                         }
                     }
@@ -272,10 +274,10 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
                 }
 
                 // # update text offset by ports:
-                RuntimeProperty propText = GetPropertyForPortUsage(WApLabelConfiguration.Text.PropertyDescriptor);
+                var propText = GetProperty(WApLabelConfiguration.Text.PropertyDescriptor);
                 if (propText is RuntimeBlockProperty<string> strProp)
                 {
-                    newRuntimeContentObject.SetText((string) strProp.Value);
+                    newRuntimeContentObject.BY((string) strProp.Value);
                 }
 
                 // # update visibility with output port:
@@ -290,7 +292,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
                         WorkflowConnection<RuntimePort> connection = isVisibleDataPort.Connections[i];
                         if (connection.OutPort is RuntimeDataPort<bool> outDataPort)
                         {
-                            newRuntimeContentObject.SetEnabled(outDataPort.CurrentValue);
+                            newRuntimeContentObject.BY(outDataPort.CurrentValue);
                             isVisibleSetByPort = true;
                             break; // nur der Wert des ersten Ports soll gesetzt werden auch wenn mehrere davon angeschlossen sind (weiterer ID 3816)
                         }
@@ -304,10 +306,10 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
                 }
                 
                 // # update visible offset by ports:
-                RuntimeProperty propIsVisible = GetPropertyForPortUsage(WApLabelConfiguration.Enabled.PropertyDescriptor);
+                var propIsVisible = GetProperty(WApLabelConfiguration.Enabled.PropertyDescriptor);
                 if (propIsVisible is RuntimeBlockProperty<bool> boolProp)
                 {
-                    newRuntimeContentObject.SetEnabled((bool) boolProp.Value);
+                    newRuntimeContentObject.BY((bool) boolProp.Value);
                 }
             }
         }
@@ -320,15 +322,15 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
         {
             base.OnPortConnected(connection);
 
-            if (ContentObject != null)
+            if (Content != null)
             {
                 if (connection.InPort.PortDescriptor == WApLabelConfiguration.Enabled.PortDescriptor)
                 {
-                    ContentObject.SetEnabled(GetEnabledState());
+                    Content.BY(GetEnabledState());
                 }
                 else if (connection.InPort.PortDescriptor == WApLabelConfiguration.Text.PortDescriptor)
                 {
-                    ContentObject.SetText(GetDynamicLabelText());
+                    Content.BY(GetDynamicLabelText());
                 }
             }
         }
@@ -341,14 +343,14 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
         {
             base.OnPropertyChanged(property);
 
-            if (ContentObject != null)
+            if (Content != null)
             {
                 if (property.Descriptor.Identifier == WApLabelConfiguration.Enabled.PropertyDescriptor.Identifier)
                 {
                     RuntimeBlockProperty<bool> isEnabledProperty = property as RuntimeBlockProperty<bool>;
                     if (isEnabledProperty != null)
                     {
-                        ContentObject.SetEnabled(isEnabledProperty.Value);
+                        Content.BY(isEnabledProperty.Value);
                     }
                 }
                 else if(property.Descriptor.Identifier == WApLabelConfiguration.Text.PropertyDescriptor.Identifier)
@@ -356,7 +358,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
                     RuntimeBlockProperty<string> stringProperty = property as RuntimeBlockProperty<string>;
                     if(stringProperty != null)
                     {
-                        ContentObject.SetText(stringProperty.Value);
+                        Content.BY(stringProperty.Value);
                     }
                 }
             }
@@ -366,7 +368,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
         {
             // Events from other content objects are ignored; only changes on this block's own
             // label are reported to the output ports.
-            if ((ContentObject != null) && (ContentObject == e.Value.OwnerObject))
+            if ((Content != null) && (Content == e.Value.OwnerObject))
             {
                 if (e.Value.Description == Torverex.Content.ActionPad.Controls.ContentModel.ApLabel.PropertyText)
                 {
@@ -401,7 +403,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
         private bool GetEnabledState()
         {
             bool enabled = true;
-            RuntimeBlockProperty<bool> prop = GetPropertyForPortUsage(WApLabelConfiguration.Enabled.PropertyDescriptor) as RuntimeBlockProperty<bool>;
+            RuntimeBlockProperty<bool> prop = GetProperty(WApLabelConfiguration.Enabled.PropertyDescriptor) as RuntimeBlockProperty<bool>;
             if (prop != null)
             {
                 enabled = prop.Value;
@@ -425,7 +427,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
         private string GetDynamicLabelText()
         {
             string text = "";
-            RuntimeBlockProperty<string> prop = GetPropertyForPortUsage(WApLabelConfiguration.Text.PropertyDescriptor) as RuntimeBlockProperty<string>;
+            RuntimeBlockProperty<string> prop = GetProperty(WApLabelConfiguration.Text.PropertyDescriptor) as RuntimeBlockProperty<string>;
             if (prop != null)
             {
                 text = prop.Value;
