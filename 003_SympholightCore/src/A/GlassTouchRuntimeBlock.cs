@@ -13,7 +13,7 @@ namespace A
     /// <summary>
     /// This is an abstract base class for glass touch button blocks.
     /// </summary>
-    internal abstract partial class GlassTouchRuntimeBlock : LDS
+    internal abstract partial class GlassTouchRuntimeBlock : SympholightCore.Workflow.LiveDeviceSwitchRuntimeBlock
     {
         #region Constants and Fields
 
@@ -184,12 +184,12 @@ namespace A
             // matched below by identifier.
             if (ReferenceEquals(GlassTouchBlock.BeepOnChange, pProperty.Descriptor))
             {
-                var prop = (REM)pProperty;
+                var prop = (RuntimeBlockProperty<bool>)pProperty;
                 _mBeepOnChange = prop.Value;
             }
             else if (ReferenceEquals(GlassTouchBlock.LongPushThreshold, pProperty.Descriptor))
             {
-                var prop = (TEM)pProperty;
+                var prop = (RuntimeBlockProperty<long>)pProperty;
                 // The threshold is configured in milliseconds and stored in microseconds, and
                 // negative values are clamped to zero; for example 800 becomes 800000, and -5
                 // becomes 0.
@@ -277,9 +277,9 @@ namespace A
         /// </summary>
         /// <param name="pOldDevice"></param>
         /// <param name="pNewDevice"></param>
-        protected override void V(ILiveDevice pOldDevice, ILiveDevice pNewDevice)
+        protected override void OnLiveDeviceChanged(ILiveDevice pOldDevice, ILiveDevice pNewDevice)
         {
-            base.V(pOldDevice, pNewDevice);
+            base.OnLiveDeviceChanged(pOldDevice, pNewDevice);
 
             var oldDevice = pOldDevice as IEBusEndpoint;
             // Handlers must come off the old device before the new one is taken, so no key events
@@ -309,7 +309,7 @@ namespace A
             UnregisterEndpoint(CurrentEndpoint);
             base.OnTargetIdChanged(pNewTargetId, pOldTargetId);
 
-            CurrentEndpoint = OY?.LiveDevice as IEBusEndpoint;
+            CurrentEndpoint = SourceDevice?.LiveDevice as IEBusEndpoint;
 
             _mLedStates[31] = EBusLedState.Off;
             CurrentEndpoint?.SetLedState(_mLedStates);
@@ -326,7 +326,7 @@ namespace A
 
             if (pIsTargetValid)
             {
-                CurrentEndpoint = OY?.LiveDevice as IEBusEndpoint;
+                CurrentEndpoint = SourceDevice?.LiveDevice as IEBusEndpoint;
 
                 _mLedStates[31] = EBusLedState.Off;
                 CurrentEndpoint?.SetLedState(_mLedStates);

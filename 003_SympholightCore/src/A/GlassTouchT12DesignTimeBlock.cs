@@ -1,22 +1,13 @@
 using System;
 using Torverex.Contracts.Internal.Common;
-using Torverex.Contracts.Internal.Configuration.Types.Devices;
-using Torverex.Contracts.Internal.Devices.Interfaces.Notifications;
-using Torverex.Contracts.Internal.Scripting.Compatibility;
 using Torverex.Contracts.Internal.Threading;
 using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
-using Torverex.Devices.Contracts.Internal.Configuration.Sections.Monitoring;
-using Torverex.Devices.Contracts.Internal.Configuration.Sections.Properties;
 using Torverex.Devices.Contracts.Internal.Configuration.Types;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
-using Torverex.Devices.Contracts.Internal.States;
-using Torverex.Modbus.Internal.Configuration.Modbus;
 using Torverex.OldRenderEngine;
 using Newtonsoft.Json;
 using SympholightCore.Workflow.Blocks.Endpoints.Model;
 using SympholightCore.Workflow.Model;
-using SympholightCore.Workflow.Model.Dockable;
-using SympholightCore.xaml_cs.Workflow.User_Controls;
 
 namespace A
 {

@@ -1,17 +1,10 @@
-using Torverex.Contracts.Internal.Configuration.Types.Devices;
-using Torverex.Contracts.Internal.Scripting.Compatibility;
 using Torverex.Contracts.Internal.Threading;
 using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
-using Torverex.Devices.Contracts.Internal.Configuration.Sections.Monitoring;
-using Torverex.Devices.Contracts.Internal.Configuration.Sections.Properties;
 using Torverex.Devices.Contracts.Internal.Configuration.Types;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
-using Torverex.Devices.Contracts.Internal.States;
-using Torverex.Modbus.Internal.Configuration.Modbus;
 using Newtonsoft.Json;
 using SympholightCore.Workflow.Blocks.Endpoints.Model;
 using SympholightCore.Workflow.Model;
-using SympholightCore.xaml_cs.Workflow.User_Controls;
 using System;
 
 namespace A

@@ -10,7 +10,7 @@ namespace A
     /// <summary>
     /// Factory for the GlassTouchT6RBlock
     /// </summary>
-    internal sealed class GlassTouchT6RBlockFactory : ADS
+    internal sealed class GlassTouchT6RBlockFactory : DeviceRuntimeBlockFactory
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="GlassTouchT6RBlockFactory"/> class.
@@ -35,15 +35,15 @@ namespace A
         /// <returns>
         /// The runtime block.
         /// </returns>
-        internal override RuntimeBlock CreateBlock(RuntimeWorkflowModel runtimeWorkflowModel, INotifyInitialized owner, Guid blockId, Object settings, WorkflowScheduleModes spawnMode, Guid spawnId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel runtimeWorkflowModel, INotifyInitialized owner, Guid blockId, Object settings, WorkflowScheduleModes spawnMode, Guid spawnId)
         {
             // Stays null when no matching design block exists, so callers must handle a null
             // result.
-            OSS block = null;
+            GlassTouchT6RRuntimeBlock block = null;
 
             // The "as" cast gives null both when the id is unknown and when the block is of
             // another design type, so both cases end in a null return.
-            IMS designBlock = workflowModel.FindBlockByBlockId(blockId) as IMS;
+            SympholightCore.Workflow.Blocks.Endpoints.GlassTouch.GlassTouchT6RDesignTimeBlock designBlock = designTimeWorkflowModel.FindBlockByBlockId(blockId) as SympholightCore.Workflow.Blocks.Endpoints.GlassTouch.GlassTouchT6RDesignTimeBlock;
             if (designBlock != null)
             {
                 // An empty or null TargetId becomes Guid.Empty. Any other text must be a valid
@@ -53,7 +53,7 @@ namespace A
 
                 // The runtime block gets the same blockId as its design block, so the two can be
                 // matched later. The target comes from the design block, not from settings.
-                block = new OSS(runtimeWorkflowModel, owner, ManufacturedType, BlockFunctionalClass, BlockEndpointFunctionalClass, blockId, settings, spawnMode, spawnId, targetId);
+                block = new GlassTouchT6RRuntimeBlock(runtimeWorkflowModel, owner, ManufacturedType, devicesManager, functionalInterfaceProvider, blockId, settings, spawnMode, spawnId, targetId);
             }
 
             // Returns null unless the design block was found and had the expected type.

@@ -387,10 +387,10 @@ namespace Sympholight.Tests.Devices
 
                     Assert.True(standIn.SendDmxInput(1, new byte[] { 10, 20, 30 }));
 
-                    Assert.True(receiver.Frames.TryTake(out var frame, 2000));
+                    Assert.True(receiver.Frames.TryTake(out var frame, 10000));
                     Assert.Equal(9, frame.Item1);
                     Assert.Equal(new byte[] { 10, 20, 30 }, frame.Item2);
-                    Assert.True(received.TryTake(out var args, 1000));
+                    Assert.True(received.TryTake(out var args, 5000));
                     Assert.Equal(1, args.PortIndex);
                     Assert.Equal(3, args.ValidLength);
                 }

@@ -6,8 +6,12 @@ namespace SympholightCore.Workflow.Engine
     /// <summary>
     /// Describes an event sending port, which may only be connected to <see cref="RuntimeEventInPort" />.
     /// </summary>
-    internal sealed class RuntimeEventOutPort : RuntimePort, IRuntimeEventPort, Torverex.Utils.IEngineStartable
+    internal sealed class RuntimeEventOutPort : RuntimePort, IRuntimeEventPort, Torverex.Utils.IEngineStartable, A.IEM
     {
+        bool A.IEM.K() => Trigger();
+
+        IPortAttribute A.IEM.dxp(int attributeId) => GetAttribute(attributeId);
+
         /// <summary>
         /// Serializes concurrent Fire calls on this port so that one send over all connections
         /// finishes before the next begins.

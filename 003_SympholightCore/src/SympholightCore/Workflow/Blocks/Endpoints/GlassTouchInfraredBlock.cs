@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Torverex.Base.Utils;
-using Torverex.Contracts.LogicEngine;
-using Torverex.Contracts.OldRenderEngine;
+using Torverex.Devices.Contracts.Internal.DeviceManagement;
+using Torverex.Devices.Contracts.Internal.Interfaces.EBus;
 using Torverex.Devices.DeviceManagement;
 using Torverex.Devices.Interfaces.EBus;
 using Newtonsoft.Json.Linq;
@@ -15,7 +15,7 @@ using SympholightCore.Workflow.Model.Descriptors;
 namespace SympholightCore.Workflow.Blocks.Endpoints
 {
 	/// <summary>Implements the glass touch infrared endpoint block.</summary>
-	internal sealed class GlassTouchInfraredBlock : SingleFunctionalInterfaceBlockBase
+	internal sealed partial class GlassTouchInfraredBlock : LiveDeviceSwitchRuntimeBlock
 	{
 		private readonly Dictionary<string, RuntimeEventOutPort> _irPorts;
 		private readonly RuntimeBlockProperty<bool> _propOnlyTriggerUnknownSignal;
@@ -54,9 +54,9 @@ namespace SympholightCore.Workflow.Blocks.Endpoints
 			return false;
 		}
 
-		protected override void _SetTargetDevice(ILiveDevice oldTargetDevice, ILiveDevice newTargetDevice)
+		protected override void OnLiveDeviceChanged(ILiveDevice oldTargetDevice, ILiveDevice newTargetDevice)
 		{
-			base._SetTargetDevice(oldTargetDevice, newTargetDevice);
+			base.OnLiveDeviceChanged(oldTargetDevice, newTargetDevice);
 
 			_UnsubscribeFromInfraredEvent(_bus);
 
@@ -68,7 +68,7 @@ namespace SympholightCore.Workflow.Blocks.Endpoints
 		{
 			_UnsubscribeFromInfraredEvent(_bus);
 			base.OnTargetIdChanged(newTargetId, oldTargetId);
-			_bus = TargetDevice?.LiveDevice as IEBusEndpoint;
+			_bus = SourceDevice?.LiveDevice as IEBusEndpoint;
 			_SubscribeToInfraredEvent(_bus);
 		}
 		protected override void OnIsTargetValidChanged(bool isTargetValid)
@@ -77,7 +77,7 @@ namespace SympholightCore.Workflow.Blocks.Endpoints
 
 			if (isTargetValid)
 			{
-				_bus = TargetDevice?.LiveDevice as IEBusEndpoint;
+				_bus = SourceDevice?.LiveDevice as IEBusEndpoint;
 				_SubscribeToInfraredEvent(_bus);
 			}
 			else

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using SympholightCore.Workflow.Blocks.Endpoints.Model;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
-using SympholightCore.Workflow.PortTypes;
 
 internal sealed class GlassTouchT6RDesignTimeBlock : GlassTouchDesignTimeBlock
 {

@@ -6,25 +6,21 @@ using Torverex.Contracts.Internal.Threading;
 using Torverex.Devices.Contracts;
 using Torverex.Devices.Contracts.Internal.Configuration.Types;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
-#if ORIGINAL_SCRIPTING
-using SympholightCore.Scripting;
-#else
-using SympholightCore.Common.Scripting;
-#endif
+using System.Linq;
+using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using SympholightCore.Workflow.Blocks.Endpoints.Model;
 using SympholightCore.Workflow.Model;
-using SympholightCore.Workflow.Model.Design;
 
-internal sealed class GlassTouchT6RDesignTimeBlockFactory : GlassTouchDesignTimeBlockFactory
+internal sealed class GlassTouchT6RDesignTimeBlockFactory : DeviceTargetBlockFactory
 {
   public GlassTouchT6RDesignTimeBlockFactory(IDevicesManager devicesManager,
-                                             ScriptEngine scriptEngine,
+                                             WorkflowModelReferenceObserver workflowModelObserver,
                                              IEnumerable<ISystemDeviceType> supportedDeviceTypes,
                                              IDesignTimeWorkflowModel model,
                                              ISynchronizationTarget synchronizationTarget)
     : base(GlassTouchT6RBlock.Type,
            devicesManager,
-           scriptEngine,
+           workflowModelObserver,
            supportedDeviceTypes,
            model,
            synchronizationTarget,
@@ -32,17 +28,17 @@ internal sealed class GlassTouchT6RDesignTimeBlockFactory : GlassTouchDesignTime
   {
   }
 
-  private static readonly HierarchyElement TouchPanelHierarchy = new HierarchyElement(BlockIcons.UtilitiesTouchPanelCategorySmallIcon,
-                                                                                   BlockPalette.PaletteCategoryUtilitiesTouchPanel,
+  private static readonly HierarchyElement TouchPanelHierarchy = new HierarchyElement("Utilities",
+                                                                                   "Touch Panel",
                                                                                    100,
                                                                                    20,
                                                                                    string.Empty,
-                                                                                   BlockPalette.PaletteCategoryBlocks,
+                                                                                   "Blocks",
                                                                                    true,
                                                                                    true,
                                                                                    false);
 
-  protected override IDesignTimeBlock CreateDeviceBlock(IDesignTimeWorkflowModel model,
+  protected override IDesignTimeBlock CreateTargetBlock(IDesignTimeWorkflowModel model,
                                                         string tag,
                                                         double x,
                                                         double y,
@@ -64,7 +60,7 @@ internal sealed class GlassTouchT6RDesignTimeBlockFactory : GlassTouchDesignTime
                       scheduler);
   }
 
-  protected override TargetInstance CreateTargetInstance(IManagedDevice device)
+  private TargetInstance CreateTargetInstance(IManagedDevice device)
   {
     string targetId = device.LiveDevice?.GetIdentifierString();
 
@@ -81,5 +77,18 @@ internal sealed class GlassTouchT6RDesignTimeBlockFactory : GlassTouchDesignTime
                                                  targetHierarchy,
                                                  device.SystemDeviceID);
     return target;
+  }
+
+  /// <summary>
+  /// The identifier of the live device (the panel found on the bus) behind the show's device that
+  /// <paramref name="tag"/> names, or null while no live device is matched to it.
+  /// </summary>
+  private string GetTargetId(string tag)
+  {
+    Guid id;
+    IManagedDevice device = Guid.TryParse(tag, out id) && DevicesManager != null
+      ? DevicesManager.GetAllDevicesInShow().FirstOrDefault(d => d.SystemDeviceID == id)
+      : null;
+    return device?.LiveDevice?.GetIdentifierString();
   }
 }

@@ -8,7 +8,7 @@ public static partial class GlassTouchBlock
 {
 
 
-    public static readonly IBlockType Type = new DynamicallyNamedBlockType(
+    public static readonly IBlockType Type = new BlockType(
         "GlassTouchBlock",
         "GlassTouch",
         false,
@@ -89,7 +89,7 @@ public static partial class GlassTouchBlock
             displayName: $"{buttonCustomDisplayName ?? buttonName} Toggles",
             description: "Select whether the button shall be a toggle button",
             access: WorkflowPropertyAccess.DesignTimeRuntimeReadable,
-            defaultValue: false
+            value: false
         );
     }
 
@@ -106,8 +106,8 @@ public static partial class GlassTouchBlock
             displayName: "LED represents button state",
             description: "Select whether the LED's state shall represent the internal button state",
             access: WorkflowPropertyAccess.DesignTimeRuntimeReadable,
-            defaultValue: true,
-            resourceKeyCategory: $"GlassTouch/{buttonCustomDisplayName ?? buttonName}"
+            value: true,
+            category: $"GlassTouch/{buttonCustomDisplayName ?? buttonName}"
         );
     }
 
@@ -118,14 +118,12 @@ public static partial class GlassTouchBlock
     /// </summary>
     public static readonly EventOutPortDescriptor ButtonOnOffToggleOn = new(
         identifier: GetButtonToggleOnIdentifier("ButtonOnOff"),
-        displayName: "Toggle On",
-        resourceKey: "ToggleOn"
+        displayName: "Toggle On"
     );
 
     public static readonly EventOutPortDescriptor ButtonOnOffToggleOff = new(
         identifier: GetButtonToggleOffIdentifier("ButtonOnOff"),
-        displayName: "Toggle Off",
-        resourceKey: "ToggleOff"
+        displayName: "Toggle Off"
     );
 
     /// <summary>
@@ -134,8 +132,7 @@ public static partial class GlassTouchBlock
     /// </summary>
     public static readonly EventInPortDescriptor BeepOnce = new(
         identifier: "GlassTouchBlock.BeepOnce",
-        displayName: "GlassTouchBlock.BeepOnce",
-        resourceKey: null
+        displayName: "GlassTouchBlock.BeepOnce"
     );
 
     /// <summary>
@@ -147,15 +144,15 @@ public static partial class GlassTouchBlock
         displayName: "LED represents button state",
         description: "Select whether the LED's state shall represent the internal button state",
         access: WorkflowPropertyAccess.DesignTimeRuntimeReadable,
-        defaultValue: true,
-        resourceKeyCategory: "Input ButtonOnOff");
+        value: true,
+        category: "Input ButtonOnOff");
 
     public static readonly BoolBlockPropertyDescriptor BeepOnChange = new(
         identifier: "GlassTouchBlock.BeepOnChange",
         displayName: "Beep on change",
         description: "Select whether the GlassTouch should beep on value change",
         access: WorkflowPropertyAccess.DesignTimeRuntimeReadable,
-        defaultValue: false
+        value: false
     );
 
     /// <summary>
@@ -167,7 +164,7 @@ public static partial class GlassTouchBlock
         displayName: "Long push threshold",
         description: "Long push threshold (ms)",
         access: WorkflowPropertyAccess.DesignTimeRuntimeReadable,
-        defaultValue: 500L);
+        value: 500L);
 
     /// <summary>
     /// Static field initializers run before this body, so ButtonOnOffToggleOn, ButtonOnOffToggleOff
@@ -181,21 +178,15 @@ public static partial class GlassTouchBlock
         ButtonOnOffIsPressed = new BoolPortDescriptor(
             identifier: GetButtonIsPressedIdentifier("ButtonOnOff"),
             displayName: "ButtonOnOff is pressed",
-            mode: PortDirection.Out,
-            allowedModes: AllowedPortModes.Active,
-            resourceKey: "ButtonOnOffIsPressed",
-            sampleCount: 1,
-            representativeSampleCount: 1);
+            direction: PortDirection.Out,
+            portModes: AllowedPortModes.Active);
         // A passive Int64 input carrying the LED state. Its display name and resource key match
         // GetLedStateDescriptor("ButtonOnOff").
         LedOnOffState = new Int64PortDescriptor(
             identifier: GetLedStateIdentifier("ButtonOnOff"),
             displayName: $"Input ButtonOnOff",
-            mode: PortDirection.In,
-            allowedModes: AllowedPortModes.Passive,
-            resourceKey: $"Input ButtonOnOff",
-            sampleCount: 1,
-            representativeSampleCount: 1);
+            direction: PortDirection.In,
+            portModes: AllowedPortModes.Passive);
         // The resume behaviour pushes the current pressed value again after a pause, so downstream
         // blocks see the state without waiting for a new press.
         ButtonOnOffIsPressed.AddAttributes(
@@ -229,11 +220,8 @@ public static partial class GlassTouchBlock
         var descriptor = new BoolPortDescriptor(
             identifier: GetButtonIsPressedIdentifier(buttonName),
             displayName: resourceKey,
-            mode: PortDirection.Out,
-            allowedModes: AllowedPortModes.Active,
-            resourceKey: resourceKey,
-            sampleCount: 1,
-            representativeSampleCount: 1
+            direction: PortDirection.Out,
+            portModes: AllowedPortModes.Active
         );
         descriptor.AddAttributes(
             new PortHiddenAttribute(false),
@@ -255,8 +243,7 @@ public static partial class GlassTouchBlock
         var resourceKey = $"{resourceKeyPart}ShortPush";
         var descriptor = new EventOutPortDescriptor(
             identifier: GetButtonShortPushIdentifier(buttonName),
-            displayName: resourceKey,
-            resourceKey: resourceKey
+            displayName: resourceKey
         );
         descriptor.AddAttributes(
             new PortHiddenAttribute(false)
@@ -274,8 +261,7 @@ public static partial class GlassTouchBlock
         var resourceKey = $"{resourceKeyPart}LongPushStart";
         var descriptor = new EventOutPortDescriptor(
             identifier: GetButtonLongPushStartIdentifier(buttonName),
-            displayName: resourceKey,
-            resourceKey: resourceKey
+            displayName: resourceKey
         );
         // Long push start, long push stop and double press ports are created hidden. Press, short
         // push, toggle and LED ports are created visible.
@@ -295,8 +281,7 @@ public static partial class GlassTouchBlock
         var resourceKey = $"{resourceKeyPart}LongPushStop";
         var descriptor = new EventOutPortDescriptor(
             identifier: GetButtonLongPushStopIdentifier(buttonName),
-            displayName: resourceKey,
-            resourceKey: resourceKey
+            displayName: resourceKey
         );
         descriptor.AddAttributes(
             new PortHiddenAttribute(true)
@@ -314,8 +299,7 @@ public static partial class GlassTouchBlock
         var resourceKey = $"{resourceKeyPart}DoublePress";
         var descriptor = new EventOutPortDescriptor(
             identifier: GetButtonDoublePressIdentifier(buttonName),
-            displayName: resourceKey,
-            resourceKey: resourceKey
+            displayName: resourceKey
         );
         descriptor.AddAttributes(
             new PortHiddenAttribute(true)
@@ -335,8 +319,7 @@ public static partial class GlassTouchBlock
         var resourceKey = $"{resourceKeyPart}Toggled";
         var descriptor = new EventOutPortDescriptor(
             identifier: GetButtonToggleOnIdentifier(buttonName),
-            displayName: resourceKey,
-            resourceKey: resourceKey
+            displayName: resourceKey
         );
         descriptor.AddAttributes(
             new PortHiddenAttribute(false)
@@ -354,8 +337,7 @@ public static partial class GlassTouchBlock
         var resourceKey = $"{resourceKeyPart}ToggledOff";
         var descriptor = new EventOutPortDescriptor(
             identifier: GetButtonToggleOffIdentifier(buttonName),
-            displayName: resourceKey,
-            resourceKey: resourceKey
+            displayName: resourceKey
         );
         descriptor.AddAttributes(
             new PortHiddenAttribute(false)
@@ -374,11 +356,8 @@ public static partial class GlassTouchBlock
         var descriptor = new Int64PortDescriptor(
             identifier: GetLedStateIdentifier(buttonName),
             displayName: $"Input {buttonCustomDisplayName ?? buttonName}",
-            mode: PortDirection.In,
-            allowedModes: AllowedPortModes.Passive,
-            resourceKey: $"Input {buttonCustomDisplayName ?? buttonName}",
-            sampleCount: 1,
-            representativeSampleCount: 1);
+            direction: PortDirection.In,
+            portModes: AllowedPortModes.Passive);
 
         descriptor.AddAttributes(
             new PortHiddenAttribute(false)

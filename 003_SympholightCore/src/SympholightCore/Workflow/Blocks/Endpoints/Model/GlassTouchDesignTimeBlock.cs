@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
 using SympholightCore.Workflow.Model.DataTypes;
-using SympholightCore.Workflow.Model.Notifications;
 
 namespace SympholightCore.Workflow.Blocks.Endpoints.Model
 {
@@ -148,6 +147,9 @@ namespace SympholightCore.Workflow.Blocks.Endpoints.Model
 				else
 				{
 					string ledOnOffIdentifier = GlassTouchBlock.GetLedOnOffPortIdentifier(index, property.Descriptor);
+					// A block placed new has its LED state inputs already; like the button ports, only a missing one is created.
+					if (FindPortByIdentifier(ledOnOffIdentifier) != null)
+						return;
 
 
 					// The shared static descriptor is reused for the block-wide property;

@@ -24,8 +24,7 @@ namespace SympholightCore.Workflow.Blocks.Endpoints.Model
             false,
             new List<IPortDescriptor>
             {
-                CommonPortDescriptors.Enabled,
-                CommonPortDescriptors.Connected,
+                CommonPortDescriptors.EnabledIn,
                 GlassTouchBlock.ButtonOnOffIsPressed
             }
                 // Button short, double, long etc. pressed

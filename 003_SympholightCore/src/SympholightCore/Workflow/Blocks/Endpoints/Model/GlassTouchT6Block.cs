@@ -17,22 +17,23 @@ namespace SympholightCore.Workflow.Blocks.Endpoints.Model
         /// never reads it.
         /// </summary>
         private static readonly string[] PortIndex = {null, "Ein ", "Zwei ", "Drei ", "Vier ", "Fünf ", "Sechs "};
-        public static readonly IBlockType Type = new BlockType.BlockTypeBuilder(
-                uuid: "1e24cf28-a471-48b6-9685-dc777bff1b8d",
-                caption: Res.BlockName_GlassTouchT6OneToSix)
-            .AddPorts(GlassTouchBlock.ButtonOnOffIsPressed)
-            .AddPorts(Enumerable.Range(1, 6).Select(i => GlassTouchBlock.LedIsOnInput(i.ToString(), PortIndex[i])).ToList())
-            .AddPorts(Enumerable.Range(1, 6).Select(i => (IPortDescriptor) GlassTouchBlock.ButtonShortPush(i.ToString(), PortIndex[i])).ToList())
-            .AddPorts(Enumerable.Range(1, 6).Select(i => (IPortDescriptor) GlassTouchBlock.ButtonLongPushStart(i.ToString(), PortIndex[i])).ToList())
-            .AddPorts(Enumerable.Range(1, 6).Select(i => (IPortDescriptor) GlassTouchBlock.ButtonLongPushStop(i.ToString(), PortIndex[i])).ToList())
-            .AddPorts(Enumerable.Range(1, 6).Select(i => (IPortDescriptor) GlassTouchBlock.ButtonDoublePress(i.ToString(), PortIndex[i])).ToList())
-            .AddPorts(GlassTouchBlock.ButtonOnOffToggleOn)
-            .AddPorts(GlassTouchBlock.ButtonOnOffToggleOff)
-            .AddProperties(
+        public static readonly IBlockType Type = new BlockType(
+                "1e24cf28-a471-48b6-9685-dc777bff1b8d",
+                "GlassTouch T6 (1-6)", false,
+            new IPortDescriptor[] { GlassTouchBlock.ButtonOnOffIsPressed }
+            .Concat(Enumerable.Range(1, 6).Select(i => (IPortDescriptor) GlassTouchBlock.ButtonIsPressed(i.ToString(), PortIndex[i])))
+            .Concat(Enumerable.Range(1, 6).Select(i => GlassTouchBlock.LedIsOnInput(i.ToString(), PortIndex[i])))
+            .Concat(Enumerable.Range(1, 6).Select(i => (IPortDescriptor) GlassTouchBlock.ButtonShortPush(i.ToString(), PortIndex[i])))
+            .Concat(Enumerable.Range(1, 6).Select(i => (IPortDescriptor) GlassTouchBlock.ButtonLongPushStart(i.ToString(), PortIndex[i])))
+            .Concat(Enumerable.Range(1, 6).Select(i => (IPortDescriptor) GlassTouchBlock.ButtonLongPushStop(i.ToString(), PortIndex[i])))
+            .Concat(Enumerable.Range(1, 6).Select(i => (IPortDescriptor) GlassTouchBlock.ButtonDoublePress(i.ToString(), PortIndex[i])))
+            .Concat(new IPortDescriptor[] { GlassTouchBlock.ButtonOnOffToggleOn,
+                GlassTouchBlock.ButtonOnOffToggleOff }).ToList(),
+            new BlockPropertyDescriptor[] {
                 GlassTouchBlock.BeepOnChange,
                 GlassTouchBlock.LongPushThreshold,
-                GlassTouchBlock.LedOnOffRepresentsInternalButtonState)
-            .AddProperties(Enumerable.Range(1, 6).SelectMany(i =>
+                GlassTouchBlock.LedOnOffRepresentsInternalButtonState }
+            .Concat(Enumerable.Range(1, 6).SelectMany(i =>
             {
                 // Each button adds two properties, its toggle flag and its LED setting, so twelve
                 // in all.
@@ -44,7 +45,6 @@ namespace SympholightCore.Workflow.Blocks.Endpoints.Model
                     res,
                     GlassTouchBlock.GetLedRepresentsInternalButtonStateDescriptor(i.ToString(), PortIndex[i])
                 };
-            }).ToList())
-            .Build();
+            })).ToList());
     }
 }

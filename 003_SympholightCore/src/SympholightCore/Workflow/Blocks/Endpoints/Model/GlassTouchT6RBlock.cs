@@ -15,52 +15,36 @@ namespace SympholightCore.Workflow.Blocks.Endpoints.Model
         public static readonly IBlockType Type;
 
         public static readonly EventOutPortDescriptor PortJogPush = new EventOutPortDescriptor(
-            uuid: "be296318-4106-4d65-848a-82db16fc47ff",
-            caption: Res.JogPush);
+            identifier: "be296318-4106-4d65-848a-82db16fc47ff",
+            displayName: "Jog push");
 
         /// <summary>
         /// The jog outputs share sort category 1. The offset input below uses category 2, so it
         /// sorts apart from them.
         /// </summary>
         public static readonly DoublePortDescriptor PortJogPosition = new DoublePortDescriptor(
-            uuid: "ae346acf-0527-4be8-9a87-0a3a76dd9b39",
-            caption: Res.JogPosition,
+            identifier: "ae346acf-0527-4be8-9a87-0a3a76dd9b39",
+            displayName: "Jog position",
             direction: PortDirection.Out,
-            allowedPortModes: AllowedPortModes.Active)
-        {
-            SortRanking = 1,
-            SortCategory = 1
-        };
+            portModes: AllowedPortModes.Active);
 
         public static readonly DoublePortDescriptor PortJogIncrementAbsolute = new DoublePortDescriptor(
-            uuid: "aff499bb-3415-4d64-8bd8-5ad32ca5c118",
-            caption: Res.JogIncrementAbsoluteIncrementAbsolutePosition,
+            identifier: "aff499bb-3415-4d64-8bd8-5ad32ca5c118",
+            displayName: "Jog increment absolute",
             direction: PortDirection.Out,
-            allowedPortModes: AllowedPortModes.Active)
-        {
-            SortRanking = 1,
-            SortCategory = 1
-        };
+            portModes: AllowedPortModes.Active);
 
         public static readonly DoublePortDescriptor PortJogIncrementRelative = new DoublePortDescriptor(
-            uuid: "a75f4dc2-3538-4c12-b10c-1f107ea5f32c",
-            caption: Res.JogIncrementRelativeIncrementalChange,
+            identifier: "a75f4dc2-3538-4c12-b10c-1f107ea5f32c",
+            displayName: "Jog increment relative",
             direction: PortDirection.Out,
-            allowedPortModes: AllowedPortModes.Active)
-        {
-            SortRanking = 1,
-            SortCategory = 1
-        };
+            portModes: AllowedPortModes.Active);
 
         public static readonly DoublePortDescriptor PortJogIncrementAbsoluteOffset = new DoublePortDescriptor(
-            uuid: "4359f2ff-b4b0-47f3-b869-ec7642dd657a",
-            caption: Res.JogIncrementAbsoluteOffset,
+            identifier: "4359f2ff-b4b0-47f3-b869-ec7642dd657a",
+            displayName: "Jog increment absolute offset",
             direction: PortDirection.In,
-            allowedPortModes: AllowedPortModes.Active)
-        {
-            SortRanking = 1,
-            SortCategory = 2
-        };
+            portModes: AllowedPortModes.Active);
 
 #pragma warning disable 1591
         /// <summary>
@@ -68,57 +52,46 @@ namespace SympholightCore.Workflow.Blocks.Endpoints.Model
         /// uuids.
         /// </summary>
         public static readonly BoolPortDescriptor ButtonPlayPauseIsPressed = new BoolPortDescriptor(
-            uuid: "230df100-6a80-439f-b37e-9c22c35cd9f2",
-            caption: Res.BlockButtonPlayPauseIsPressed,
+            identifier: "230df100-6a80-439f-b37e-9c22c35cd9f2",
+            displayName: "PlayPause is pressed",
             direction: PortDirection.Out,
-            allowedPortModes: AllowedPortModes.Active,
-            internalUuid: Uuids.ButtonOnOffIsPressed)
-        {
-            SortRanking = 2,
-            SortCategory = 1
-        };
+            portModes: AllowedPortModes.Active);
 
         public static readonly EventOutPortDescriptor ButtonPlayPauseShortPush = new EventOutPortDescriptor(
-            uuid: "d3f2d4f7-c587-4b9b-8cbf-410792387424",
-            caption: Res.BlockButtonPlayPausePushShort,
-            internalUuid: Uuids.ButtonOnOffPushShort);
+            identifier: "d3f2d4f7-c587-4b9b-8cbf-410792387424",
+            displayName: "PlayPauseShortPush");
 
         public static readonly EventOutPortDescriptor ButtonPlayPauseLongPushStart = new EventOutPortDescriptor(
-            uuid: "aa69c872-08a5-476c-a623-68e3c1f5bad3",
-            caption: Res.BlockButtonPlayPausePushLongStart,
-            internalUuid: Uuids.ButtonOnOffPushLongStart);
+            identifier: "aa69c872-08a5-476c-a623-68e3c1f5bad3",
+            displayName: "PlayPauseLongPushStart");
 
         /// <summary>
         /// This uuid differs from the LongPushStart uuid only in the last digit. The two must stay
         /// distinct.
         /// </summary>
         public static readonly EventOutPortDescriptor ButtonPlayPauseLongPushStop = new EventOutPortDescriptor(
-            uuid: "aa69c872-08a5-476c-a623-68e3c1f5bad7",
-            caption: Res.BlockButtonPlayPausePushLongStop,
-            internalUuid: Uuids.ButtonOnOffPushLongStop);
+            identifier: "aa69c872-08a5-476c-a623-68e3c1f5bad7",
+            displayName: "PlayPauseLongPushStop");
 
         public static readonly EventOutPortDescriptor ButtonPlayPauseDoublePress = new EventOutPortDescriptor(
-            uuid: "07bc9aa1-ebca-4326-92ab-b2e0ce3801a3",
-            caption: Res.BlockButtonPlayPausePushShortDoublePress,
-            internalUuid: Uuids.ButtonOnOffPushDoublePress);
+            identifier: "07bc9aa1-ebca-4326-92ab-b2e0ce3801a3",
+            displayName: "PlayPauseDoublePress");
 
         public static readonly EventOutPortDescriptor ButtonPlayPauseToggleOn = new EventOutPortDescriptor(
-            uuid: "06dbb9c6-7bc2-4abd-8214-0d46e9c6ca32",
-            caption: Res.BlockButtonPlayPauseToggleOn,
-            internalUuid: Uuids.ButtonOnOffToggleOn);
+            identifier: "06dbb9c6-7bc2-4abd-8214-0d46e9c6ca32",
+            displayName: "PlayPauseToggled");
 
         public static readonly EventOutPortDescriptor ButtonPlayPauseToggleOff = new EventOutPortDescriptor(
-            uuid: "31834173-fe6b-4dd4-843a-c95ba6f239b3",
-            caption: Res.BlockButtonPlayPauseToggleOff,
-            internalUuid: Uuids.ButtonOnOffToggleOff);
+            identifier: "31834173-fe6b-4dd4-843a-c95ba6f239b3",
+            displayName: "PlayPauseToggledOff");
 
         public static readonly BoolBlockPropertyDescriptor ButtonPlayPauseIsToggleButton =
             new BoolBlockPropertyDescriptor(
-                uuid: "b40ba4c6-7d3f-484f-a595-a822d5b9b12e",
-                caption: Res.BlockButtonPlayPauseIsToggleButton,
-                initialValue: true,
-                propertyAccess: WorkflowPropertyAccess.DesignTimeRuntimeReadable,
-                description: Res.BlockDescriptorCurrentlyUnused);
+                identifier: "b40ba4c6-7d3f-484f-a595-a822d5b9b12e",
+                displayName: "PlayPause Toggles",
+                value: true,
+                access: WorkflowPropertyAccess.DesignTimeRuntimeReadable,
+                description: "Currently unused");
 
         /// <summary>
         /// The offset switch exists only at design time and is off by default. It depends on the
@@ -126,12 +99,11 @@ namespace SympholightCore.Workflow.Blocks.Endpoints.Model
         /// </summary>
         public static readonly BoolBlockPropertyDescriptor PropertyEnableJogIncrementOffset =
             new BoolBlockPropertyDescriptor(
-                uuid: "b292fcc9-927c-4c93-a43b-4fce872ddf26",
-                caption: Res.PropertyEnableJogIncrementOffset,
-                initialValue: false,
-                propertyAccess: WorkflowPropertyAccess.DesignTimeOnly,
-                description: Res.PropertyEnableJogIncrementOffset_Description,
-                dependsOnPortDescriptor: PortJogIncrementAbsolute);
+                identifier: "b292fcc9-927c-4c93-a43b-4fce872ddf26",
+                displayName: "Enable jog increment offset",
+                value: false,
+                access: WorkflowPropertyAccess.DesignTimeOnly,
+                description: "Select whether the absolute jog increment gets an offset input");
 
         /// <summary>
         /// Min and max bound the absolute increment and both depend on that port. The defaults
@@ -139,21 +111,19 @@ namespace SympholightCore.Workflow.Blocks.Endpoints.Model
         /// </summary>
         public static readonly DoubleBlockPropertyDescriptor PropertyJogIncrementMinValue =
             new DoubleBlockPropertyDescriptor(
-                uuid: "573e4244-48e6-49a0-8213-317e7be453d8",
-                caption: Res.PropertyJogIncrementMinValue,
-                initialValue: -1000,
-                propertyAccess: WorkflowPropertyAccess.DesignTimeRuntimeReadable,
-                description: Res.PropertyJogIncrementMinValue_Description,
-                dependsOnPortDescriptor: PortJogIncrementAbsolute);
+                identifier: "573e4244-48e6-49a0-8213-317e7be453d8",
+                displayName: "Jog increment min value",
+                value: -1000,
+                access: WorkflowPropertyAccess.DesignTimeRuntimeReadable,
+                description: "Lowest value of the absolute jog increment");
 
         public static readonly DoubleBlockPropertyDescriptor PropertyJogIncrementMaxValue =
             new DoubleBlockPropertyDescriptor(
-                uuid: "871c0b34-dc79-4f1b-b9f3-bc9c3b3769c5",
-                caption: Res.PropertyJogIncrementMaxValue,
-                initialValue: 1000,
-                propertyAccess: WorkflowPropertyAccess.DesignTimeRuntimeReadable,
-                description: Res.PropertyJogIncrementMaxValue_Description,
-                dependsOnPortDescriptor: PortJogIncrementAbsolute);
+                identifier: "871c0b34-dc79-4f1b-b9f3-bc9c3b3769c5",
+                displayName: "Jog increment max value",
+                value: 1000,
+                access: WorkflowPropertyAccess.DesignTimeRuntimeReadable,
+                description: "Highest value of the absolute jog increment");
 #pragma warning restore 1591
 
         /// <summary>
@@ -182,33 +152,34 @@ namespace SympholightCore.Workflow.Blocks.Endpoints.Model
 
             // Built only after all attributes above are attached, so the type is assembled from
             // the configured descriptors.
-            Type = new BlockType.BlockTypeBuilder(
-                    uuid: "d8bf2b29-0e3e-49f2-807a-6615e3b1c1fc",
-                    caption: Res.BlockName_GlassTouchT6OneToSixRotary)
-                .AddPorts(GlassTouchBlock.ButtonOnOffIsPressed)
-                .AddPorts(Enumerable.Range(1, 6).Select(i => GlassTouchBlock.LedIsOnInput(i.ToString())).ToList())
-                .AddPorts(ButtonPlayPauseIsPressed)
-                .AddPorts(PortJogPosition)
-                .AddPorts(PortJogIncrementAbsolute)
-                .AddPorts(PortJogIncrementRelative)
-                .AddPorts(PortJogPush)
-                .AddPorts(Enumerable.Range(1, 6).Select(i => (IPortDescriptor) GlassTouchBlock.ButtonShortPush(i.ToString())).ToList())
-                .AddPorts(Enumerable.Range(1, 6).Select(i => (IPortDescriptor) GlassTouchBlock.ButtonLongPushStart(i.ToString())).ToList())
-                .AddPorts(Enumerable.Range(1, 6).Select(i => (IPortDescriptor) GlassTouchBlock.ButtonLongPushStop(i.ToString())).ToList())
-                .AddPorts(Enumerable.Range(1, 6).Select(i => (IPortDescriptor) GlassTouchBlock.ButtonDoublePress(i.ToString())).ToList())
-                .AddPorts(GlassTouchBlock.ButtonOnOffToggleOn)
-                .AddPorts(ButtonPlayPauseToggleOn)
-                .AddPorts(GlassTouchBlock.ButtonOnOffToggleOff)
-                .AddPorts(ButtonPlayPauseToggleOff)
-                .AddProperties(
+            Type = new BlockType(
+                    "d8bf2b29-0e3e-49f2-807a-6615e3b1c1fc",
+                    "GlassTouch T6R (1-6, rotary)", false,
+                new IPortDescriptor[] { GlassTouchBlock.ButtonOnOffIsPressed }
+                .Concat(Enumerable.Range(1, 6).Select(i => (IPortDescriptor) GlassTouchBlock.ButtonIsPressed(i.ToString())))
+                .Concat(Enumerable.Range(1, 6).Select(i => GlassTouchBlock.LedIsOnInput(i.ToString())))
+                .Concat(new IPortDescriptor[] { ButtonPlayPauseIsPressed,
+                PortJogPosition,
+                PortJogIncrementAbsolute,
+                PortJogIncrementRelative,
+                PortJogPush })
+                .Concat(Enumerable.Range(1, 6).Select(i => (IPortDescriptor) GlassTouchBlock.ButtonShortPush(i.ToString())))
+                .Concat(Enumerable.Range(1, 6).Select(i => (IPortDescriptor) GlassTouchBlock.ButtonLongPushStart(i.ToString())))
+                .Concat(Enumerable.Range(1, 6).Select(i => (IPortDescriptor) GlassTouchBlock.ButtonLongPushStop(i.ToString())))
+                .Concat(Enumerable.Range(1, 6).Select(i => (IPortDescriptor) GlassTouchBlock.ButtonDoublePress(i.ToString())))
+                .Concat(new IPortDescriptor[] { GlassTouchBlock.ButtonOnOffToggleOn,
+                ButtonPlayPauseToggleOn,
+                GlassTouchBlock.ButtonOnOffToggleOff,
+                ButtonPlayPauseToggleOff }).ToList(),
+                new BlockPropertyDescriptor[] {
                     GlassTouchBlock.BeepOnChange,
                     GlassTouchBlock.LongPushThreshold,
                     GlassTouchBlock.LedOnOffRepresentsInternalButtonState,
                     ButtonPlayPauseIsToggleButton,
                     PropertyEnableJogIncrementOffset,
                     PropertyJogIncrementMinValue,
-                    PropertyJogIncrementMaxValue)
-                .AddProperties(Enumerable.Range(1, 6).SelectMany(i =>
+                    PropertyJogIncrementMaxValue }
+                .Concat(Enumerable.Range(1, 6).SelectMany(i =>
                 {
                     // Per button: a toggle flag hidden from the grid plus an LED setting, twelve
                     // properties in all.
@@ -219,8 +190,7 @@ namespace SympholightCore.Workflow.Blocks.Endpoints.Model
                         res,
                         GlassTouchBlock.GetLedRepresentsInternalButtonStateDescriptor(i.ToString())
                     };
-                }).ToList())
-                .Build();
+                })).ToList());
         }
     }
 }
