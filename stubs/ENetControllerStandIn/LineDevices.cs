@@ -30,6 +30,16 @@ namespace ENetControllerStandIn
         public string ManufacturerLabel { get; set; } = "";
         public ushort StartAddress { get; set; } = 1;
         public bool Muted { get; set; }
+        /// <summary>The reset type of the last RESET_DEVICE received; null before any.</summary>
+        public byte? LastReset { get; set; }
+        /// <summary>The scene of the last CAPTURE_PRESET received; null before any.</summary>
+        public ushort? CapturedScene { get; set; }
+        /// <summary>The scene of the last PRESET_PLAYBACK received; null before any.</summary>
+        public ushort? PlayedScene { get; set; }
+        /// <summary>The self test running (PERFORM_SELFTEST; 0: none); a test runs until the next one is set.</summary>
+        public byte SelfTest { get; set; }
+        /// <summary>The count of RDM messages with a wrong checksum that COMMS_STATUS reports; a SET clears it.</summary>
+        public ushort ChecksumFails { get; set; }
     }
 
     /// <summary>A DALI ballast on a DALI line (short address 255: none).</summary>
@@ -275,6 +285,8 @@ namespace ENetControllerStandIn
                 case 0x0081: return Encoding.ASCII.GetBytes(fixture.ManufacturerLabel);
                 case 0x0082: return Encoding.ASCII.GetBytes(fixture.Label);
                 case 0x00F0: return new[] { (byte) (fixture.StartAddress >> 8), (byte) fixture.StartAddress };
+                case 0x0015: return new byte[] { 0, 0, 0, 0, (byte) (fixture.ChecksumFails >> 8), (byte) fixture.ChecksumFails };
+                case 0x1020: return new[] { (byte) (fixture.SelfTest == 0 ? 0 : 1) };
                 default: return null;
             }
         }
@@ -285,6 +297,16 @@ namespace ENetControllerStandIn
                 fixture.StartAddress = (ushort) (data[0] << 8 | data[1]);
             else if (pid == 0x0082)
                 fixture.Label = Encoding.ASCII.GetString(data);
+            else if (pid == 0x1001 && data.Length == 1 && (data[0] == 0x01 || data[0] == 0xFF))
+                fixture.LastReset = data[0];
+            else if (pid == 0x1030 && data.Length == 8)
+                fixture.CapturedScene = (ushort) (data[0] << 8 | data[1]);
+            else if (pid == 0x0015 && data.Length == 0)
+                fixture.ChecksumFails = 0;
+            else if (pid == 0x1020 && data.Length == 1)
+                fixture.SelfTest = data[0];
+            else if (pid == 0x1031 && data.Length == 3)
+                fixture.PlayedScene = (ushort) (data[0] << 8 | data[1]);
             else
                 return false;
             return true;

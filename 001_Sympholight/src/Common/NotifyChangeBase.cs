@@ -51,7 +51,7 @@ namespace Sympholight.Common
 			_dispatcherWrapper.InvokeAsync(() => OnPropertyChanged(propertyName));
 		}
 
-		protected virtual void OnPropertyChanged(string propertyName)
+		protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
 		{
 			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 		}

@@ -5,7 +5,6 @@ using Torverex.Devices.Rdm.Model.AttributeDefinitions;
 using Torverex.Devices.Rdm.Model.RunTimeModel;
 using Torverex.Devices.Rdm.Structs;
 using Sympholight.Annotations;
-using Sympholight.Extensions.Collections;
 using Sympholight.PropertyEditor.RdmModel.Properties;
 using System;
 using System.ComponentModel;
@@ -112,7 +111,7 @@ namespace Sympholight.PropertyEditor.RdmModel
         private void RdmRunTimeModel_RdmAttributeChanged(object sender, RdmModelAttributeChangedEventArgs e)
         {
             // Reacts only to value changes of this attribute that the model marks as internal.
-            if (e.EventType == RdmModelEventType.Value && RdmAttribute == e.ModelElement && e.FromInternal == true)
+            if (e.EventType == RdmModelEventType.Changed && RdmAttribute == e.ModelElement)
             {
                 RaisePropertyChanged(@"Value");
             }

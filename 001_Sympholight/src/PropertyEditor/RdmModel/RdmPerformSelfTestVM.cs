@@ -159,14 +159,14 @@ namespace Sympholight.PropertyEditor.RdmModel
         private void Attribute_RdmRunTimeModel_RdmAttributeChanged(object sender,
                                                                    RdmModelAttributeChangedEventArgs e)
         {
-            if (e.EventType == RdmRunTimeModelEventType.ValueChanged &&
+            if (e.EventType == RdmModelEventType.Changed &&
                 this.RdmAttribute == e.ModelElement)
             {
                 this.RaisePropertyChanged("Value");
                 this.RaisePropertyChanged("State");
             }
-            else if (e.EventType == RdmRunTimeModelEventType.ValueAvailable &&
-                     this.RdmAttribute == e.ModelElement && e.FromInternal)
+            else if (e.EventType == RdmModelEventType.Added &&
+                     this.RdmAttribute == e.ModelElement)
             {
                 this.RaisePropertyChanged("Value");
             }

@@ -175,7 +175,7 @@ namespace Sympholight.PropertyEditor.RdmModel
                                                                    RdmModelAttributeChangedEventArgs e)
         {
             if (e.ModelElement == this.RdmAttribute &&
-                e.EventType == RdmRunTimeModelEventType.ValueChanged)
+                e.EventType == RdmModelEventType.Changed)
             {
                 // Goes through the setters so the device value is converted back to a byte, and
                 // change events fire only when something differs.

@@ -96,6 +96,26 @@ namespace Torverex.Devices.Configuration
 
         public ReadOnlyCollection<IBusType> BusTypes { get; }
 
+        /// <summary>
+        /// Controllers are reached directly: over Ethernet (ENet), as a Sympl, on USB (LCE) or by
+        /// mDNS (SymplTrace), or they master an eBUS, SymplTrace sensor or RS485 line.
+        /// </summary>
+        public ReadOnlyCollection<ISystemDeviceType> ControllerDeviceTypes => DeviceTypesWith(
+            Interfaces.Protocols.ENet.Topology.EthernetBusInterface.Type, Interfaces.Protocols.ENet.Topology.SymplBusInterface.Type,
+            Interfaces.Protocols.TiUsb.Topology.TiUsbBusInterface.Type, Interfaces.Protocols.MDns.Topology.MDnsDiscoverableBusInterface.Type,
+            Interfaces.EBus.Topology.EBusMasterBusInterface.Type, Interfaces.SymplTrace.Topology.SymplTraceSensorBus.MasterBusInterfaceType,
+            Interfaces.Serial.Topology.SerialRs485MasterBusInterface.Type);
+
+        /// <summary>
+        /// Endpoints sit on a controller's eBUS, SymplTrace sensor or RS485 line.
+        /// </summary>
+        public ReadOnlyCollection<ISystemDeviceType> EndpointDeviceTypes => DeviceTypesWith(
+            Interfaces.EBus.Topology.EBusEndpointBusInterface.Type, Interfaces.SymplTrace.Topology.SymplTraceSensorBus.SlaveBusInterfaceType,
+            Interfaces.Serial.Topology.SerialRs485EndpointBusInterface.Type);
+
+        private ReadOnlyCollection<ISystemDeviceType> DeviceTypesWith(params IBusInterfaceType[] interfaceTypes)
+            => deviceTypes.Where(t => !fixtureDeviceTypes.ContainsKey(t) && t.BusInterfaces.Any(b => interfaceTypes.Any(i => i.Equals(b.Type)))).ToList().AsReadOnly();
+
         public void RegisterDeviceType(ISystemDeviceType deviceType)
         {
             if (!deviceTypes.Contains(deviceType))

@@ -140,6 +140,37 @@ namespace Torverex.Devices.DeviceManagement
 			}
 		}
 
+		/// <summary>
+		/// The controller an endpoint is wired to in the show: the managed interface whose device
+		/// holds another role of a bus the endpoint's device is connected to; null when the
+		/// endpoint is not in the show or not connected.
+		/// </summary>
+		public IManagedDevice GetConnectedController(IManagedDevice endpoint)
+		{
+			var systemDevice = endpoint?.SystemDevice;
+			if (systemDevice == null)
+				return null;
+
+			foreach (var busInterface in systemDevice.BusInterfaces)
+			{
+				var role = busInterface.BusConnection;
+				if (role?.Bus == null)
+					continue;
+
+				foreach (var controllerInterface in role.Bus.Roles.Where(r => r != role).SelectMany(r => r.Devices))
+				{
+					lock (_sync)
+					{
+						var controller = _interfaces.FirstOrDefault(d => d.SystemDevice != null && d.SystemDevice.ID == controllerInterface.Device?.ID);
+						if (controller != null)
+							return controller;
+					}
+				}
+			}
+
+			return null;
+		}
+
 		public IManagedInterface GetManagedInterface(ILiveDevice liveDevice)
 		{
 			lock (_sync)

@@ -24,7 +24,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.View
             if (vm != null)
             {
                 var treeView = (TreeView) sender;
-                var itemSelected = treeView.SelectedItem as IControllerType;
+                var itemSelected = treeView.SelectedItem;
                 // Selections that are not ControllerTypeViewModel, including group nodes, set
                 // SelectedItem to null.
                 vm.SelectedItem = itemSelected as ControllerTypeViewModel;

@@ -7,6 +7,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using MultiSelectTreeViewLib.Controls;
 using Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel;
+using Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.View;
 using Torverex.Devices.Contracts.Internal;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Contracts.Internal.Enet.Protocol;
@@ -136,9 +137,9 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.View
                     // selection.
                     devices.Add(managedDevice, liveDevice);
                     // Devices with no configuration or no protocol version fall back to
-                    // VersionNo.Empty and count as older than 10.7.3000.
+                    // VersionNo.Empty and count as older than 10.7.3000 (the firmware version is what is compared).
                     if (  ( liveDevice.DeviceConfiguration != null) && 
-                          (liveDevice.DeviceConfiguration.GetPropertyValueOrDefault<IVersionNo>(ENet2DeviceConfigurationSympl.ProtocolVersionProperty, VersionNo.Empty).CompareTo(new VersionNo(10, 7, 3000)) >= 0 ))
+                          (liveDevice.DeviceConfiguration.GetPropertyValueOrDefault(ENet2DeviceConfigurationSympl.SoftwareVersionProperty, VersionNo.Empty).CompareTo(new VersionNo(10, 7, 3000)) >= 0 ))
                     {
                         atleastOneSelectedDeviceSupportsEthernetConfig = true;
                     }

@@ -38,7 +38,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.View
             deviceManagerWindow.ShowDialog();
             // Changes are saved whenever the modal dialog returns, whichever way it was closed;
             // the tree is then reactivated to show them.
-            devMgrVm.SaveChanges();
+            devMgrVm.ClearLists();
             viewModelTree.Activate();
         }
 

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using System;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
@@ -123,7 +125,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
         /// True only when the controller has a master interface and the selected item has the
         /// endpoint or slave interface of the same bus family.
         /// </summary>
-        private static bool HasMatchingBusInterfaces(ReadOnlyCollection<IBusInterfaceDescriptor> dragBusInterfaceDescriptors, IBusInterfaceDescriptor selectedItemBusInterfaceDescriptor)
+        private static bool HasMatchingBusInterfaces(IEnumerable<IBusInterfaceDescriptor> dragBusInterfaceDescriptors, IBusInterfaceDescriptor selectedItemBusInterfaceDescriptor)
         {
             var controllerInterfaceIsEbusMaster = false;
             var selectedItemInterfaceIsEbus = false;
@@ -183,9 +185,9 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                     {
                         // A single undo transaction wraps the command, so all Amount devices are
                         // undone together.
-                        using (_controllerLibraryTreeVm.ControllersInProjectVm.UndoRedoManager.CreateTransaction($"{Amount}x {SelectedItem.Name}", "Cancelled drag&drop of amount of Controller to Show Setup Tree"))
+                        using (_controllerLibraryTreeVm.ControllersInProjectVm.UndoRedoManager.CreateTransaction($"{Amount}x {SelectedItem.DisplayName}", "Cancelled drag&drop of amount of Controller to Show Setup Tree"))
                         {
-                            _controllerLibraryTreeVm.ControllersInProjectVm.UndoRedoManager.RecordCommand(new CreateDevicesCommand(_controllerLibraryTreeVm.ControllersInProjectVm.SystemModel, SelectedItem.DeviceType, focusTab: HelperData.FocusSetup, amount: Amount));
+                            _controllerLibraryTreeVm.ControllersInProjectVm.UndoRedoManager.RecordCommand(new CreateDevicesCommand(_controllerLibraryTreeVm.ControllersInProjectVm.SystemModel, SelectedItem.DeviceType, focus: ApplicationConstants.FocusSetup, count: (uint)Amount));
                         }
                     }
                     catch (Exception ex)
@@ -212,14 +214,14 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                 newEndpointIds[i] = Guid.NewGuid();
             }
 
-            var systemDevice = controllerInterface.DeviceType.SystemDevice;
+            var systemDevice = controllerInterface.SystemDevice;
             // The controller's last bus interface is taken as the one endpoints attach to.
-            var interfaceType = controllerInterface.DeviceType.BusInterfaces[controllerInterface.DeviceType.BusInterfaces.Count - 1].Type;
+            var interfaceType = controllerInterface.DeviceType.BusInterfaces.ElementAt(controllerInterface.DeviceType.BusInterfaces.Count() - 1).Type;
             var targetInterface = systemDevice.FindSoleInterface(interfaceType);
 
             try
             {
-                using (_controllerLibraryTreeVm.ControllersInProjectVm.UndoRedoManager.CreateTransaction($"{Amount}x {SelectedItem.Name}", "Cancelled drag&drop of amount of Controller to Show Setup Tree"))
+                using (_controllerLibraryTreeVm.ControllersInProjectVm.UndoRedoManager.CreateTransaction($"{Amount}x {SelectedItem.DisplayName}", "Cancelled drag&drop of amount of Controller to Show Setup Tree"))
                 {
                     if (targetInterface?.BusConnection != null)
                     {
@@ -232,17 +234,17 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                         // The bus must exist and be connected to the controller before the
                         // endpoints are created and connected below, so the command order matters
                         // inside the transaction.
-                        _controllerLibraryTreeVm.ControllersInProjectVm.UndoRedoManager.RecordCommand(new CreateBusCommand(_controllerLibraryTreeVm.ControllersInProjectVm.SystemModel, busType, HelperData.FocusSetup, newBusId));
-                        _controllerLibraryTreeVm.ControllersInProjectVm.UndoRedoManager.RecordCommand(new ConnectBusInterfaceCommand(_controllerLibraryTreeVm.ControllersInProjectVm.SystemModel, SelectedItem.Parent.BusInterfaceDescriptor.Type, oldBusId, newBusId, HelperData.FocusSetup));
+                        _controllerLibraryTreeVm.ControllersInProjectVm.UndoRedoManager.RecordCommand(new CreateBusCommand(_controllerLibraryTreeVm.ControllersInProjectVm.SystemModel, busType, ApplicationConstants.FocusSetup, newBusId));
+                        _controllerLibraryTreeVm.ControllersInProjectVm.UndoRedoManager.RecordCommand(new ConnectBusInterfaceCommand(_controllerLibraryTreeVm.ControllersInProjectVm.SystemModel, SelectedItem.Parent.BusInterfaceDescriptor.Type, oldBusId, newBusId, ApplicationConstants.FocusSetup));
                     }
 
                     // The endpoint IDs are fixed up front so each device can be connected by ID
                     // right after creation.
-                    _controllerLibraryTreeVm.ControllersInProjectVm.UndoRedoManager.RecordCommand(new CreateDevicesCommand(_controllerLibraryTreeVm.ControllersInProjectVm.SystemModel, SelectedItem.DeviceType, newEndpointIds, focusTab: HelperData.FocusSetup));
+                    _controllerLibraryTreeVm.ControllersInProjectVm.UndoRedoManager.RecordCommand(new CreateDevicesCommand(_controllerLibraryTreeVm.ControllersInProjectVm.SystemModel, SelectedItem.DeviceType, newEndpointIds, null, ApplicationConstants.FocusSetup));
 
                     for (var i = 0; i < Amount; i++)
                     {
-                        _controllerLibraryTreeVm.ControllersInProjectVm.UndoRedoManager.RecordCommand(new ConnectBusInterfaceCommand(_controllerLibraryTreeVm.ControllersInProjectVm.SystemModel, SelectedItem.BusInterfaceDescriptor.Type, newEndpointIds[i], newBusId, HelperData.FocusSetup));
+                        _controllerLibraryTreeVm.ControllersInProjectVm.UndoRedoManager.RecordCommand(new ConnectBusInterfaceCommand(_controllerLibraryTreeVm.ControllersInProjectVm.SystemModel, SelectedItem.BusInterfaceDescriptor.Type, newEndpointIds[i], newBusId, ApplicationConstants.FocusSetup));
                     }
                 }
             }

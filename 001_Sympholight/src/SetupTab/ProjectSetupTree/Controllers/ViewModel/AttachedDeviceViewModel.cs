@@ -1,10 +1,10 @@
 using System.Linq;
 using System.Windows;
+using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Types;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Contracts.Internal.Enet.Protocol;
 using Sympholight.Common;
-using Sympholight.Controls.Dialogs;
 
 namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 {
@@ -31,7 +31,8 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 
             if (_liveDevice != null)
             {
-                var controllerLiveDevice = GetControllerDevice(_liveDevice);
+                // The controller is found over the show's bus topology (the live devices carry none).
+                var controllerLiveDevice = ParentViewModel?.DevicesManager?.GetManagedDevice(GetControllerDevice(ManagedDevice.SystemDevice))?.LiveDevice;
 
                 // The node is moved when the live controller differs from the shown parent, or
                 // when it still sits in a group. The cast assumes any non-group parent is a
@@ -50,7 +51,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
         /// Finds the device on the other role of a two-role bus. It returns null when the device
         /// has no interface or several, has no bus connection, or the bus has another role count.
         /// </summary>
-        private static ILiveDevice GetControllerDevice(ILiveDevice liveDevice)
+        private static ISystemDevice GetControllerDevice(ISystemDevice liveDevice)
         {
             if (liveDevice != null && liveDevice.BusInterfaces.Count == 1)
             {
@@ -59,7 +60,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 
                 if (busConnection != null) //Only 0 or 1 bus connections possible
                 {
-                    ILiveBusRole controllerBusRole = null;
+                    IBusRole controllerBusRole = null;
                     var roles = busConnection.Bus.Roles; //0 to n roles, 
 
                     if (roles.Count == 2) //ENet master / endpoint roles

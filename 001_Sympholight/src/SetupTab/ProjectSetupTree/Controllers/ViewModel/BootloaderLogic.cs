@@ -2,6 +2,7 @@ using System.Windows.Input;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Contracts.Internal.Enet.Protocol;
 using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management;
+using Torverex.Devices.ENet.Protocol;
 using Sympholight.Common.Commands;
 
 namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel

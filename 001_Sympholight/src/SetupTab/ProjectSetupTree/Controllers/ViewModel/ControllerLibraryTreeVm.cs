@@ -1,3 +1,4 @@
+using System.Linq;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -168,15 +169,15 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                     {
                         // A bus-specific type that has a parent is allowed only if the selected
                         // controller's last bus interface is that bus's master.
-                        if (controllerTypeVm.IsEbusController && (controllerTypeVm.Parent != null) && controller.DeviceType.BusInterfaces[controller.DeviceType.BusInterfaces.Count - 1].Type.Name.Equals(EBusMasterBusInterface.BusInterfaceTypeName))
+                        if (controllerTypeVm.IsEbusController && (controllerTypeVm.Parent != null) && controller.DeviceType.BusInterfaces.ElementAt(controller.DeviceType.BusInterfaces.Count() - 1).Type.Name.Equals(EBusMasterBusInterface.BusInterfaceTypeName))
                         {
                             return true;
                         }
-                        else if (controllerTypeVm.IsSymplTraceController && (controllerTypeVm.Parent != null) && controller.DeviceType.BusInterfaces[controller.DeviceType.BusInterfaces.Count - 1].Type.Name.Equals(SymplTraceSensorMasterBusInterface.BusInterfaceTypeName))
+                        else if (controllerTypeVm.IsSymplTraceController && (controllerTypeVm.Parent != null) && controller.DeviceType.BusInterfaces.ElementAt(controller.DeviceType.BusInterfaces.Count() - 1).Type.Name.Equals(SymplTraceSensorBus.MasterBusInterfaceType.Name))
                         {
                             return true;
                         }
-                        else if (controllerTypeVm.IsSerialRs485Controller && (controllerTypeVm.Parent != null) && controller.DeviceType.BusInterfaces[controller.DeviceType.BusInterfaces.Count - 1].Type.Name.Equals(SerialRs485MasterBusInterface.BusInterfaceTypeName))
+                        else if (controllerTypeVm.IsSerialRs485Controller && (controllerTypeVm.Parent != null) && controller.DeviceType.BusInterfaces.ElementAt(controller.DeviceType.BusInterfaces.Count() - 1).Type.Name.Equals(SerialRs485MasterBusInterface.Type.Name))
                         {
                             return true;
                         }

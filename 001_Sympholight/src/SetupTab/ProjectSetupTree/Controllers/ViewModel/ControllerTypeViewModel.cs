@@ -50,7 +50,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
     {
       _deviceType = controllerDeviceType;
       _displayName = controllerDeviceType.DisplayName;
-      _manufacturer = controllerDeviceType.ManufacturerDisplayName;
+      _manufacturer = controllerDeviceType.Manufacturer;
       _parentTreeViewModel = parentTreeViewModel;
       _busInterfaceDescriptor = busInterfaceDescriptor;
       _parent = parent;
@@ -109,16 +109,16 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
       // master interfaces the last one in the list wins.
       for (
         int i = 0;
-        i < deviceType.BusInterfaces.Count;
+        i < deviceType.BusInterfaces.Count();
         i++
       )
       {
         // eBUS master: every attached type with an eBUS endpoint interface becomes a child, and
         // its descriptor is that endpoint interface.
-        if (deviceType.BusInterfaces[i].Type.Equals(
+        if (deviceType.BusInterfaces.ElementAt(i).Type.Equals(
           EBusBus.MasterRole.InterfaceType))
         {
-          BusInterfaceDescriptor = deviceType.BusInterfaces[i];
+          BusInterfaceDescriptor = deviceType.BusInterfaces.ElementAt(i);
 
           if (projectAttachedTypeList != null)
           {
@@ -126,11 +126,11 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
             {
               for (
                 int k = 0;
-                k < projectAttachedTypeList[j].BusInterfaces.Count;
+                k < projectAttachedTypeList[j].BusInterfaces.Count();
                 k++
               )
               {
-                if (projectAttachedTypeList[j].BusInterfaces[k].Type
+                if (projectAttachedTypeList[j].BusInterfaces.ElementAt(k).Type
                   .Equals(EBusBus.EndpointRole.InterfaceType))
                 {
                   // The child gets its endpoint descriptor and its bus flag through the
@@ -140,7 +140,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                     , projectAttachedTypeList[j]
                     , projectAttachedTypeList
                     , this
-                    , projectAttachedTypeList[j].BusInterfaces[k])
+                    , projectAttachedTypeList[j].BusInterfaces.ElementAt(k))
                     { IsEbusController = true });
                   // The flag is set only when at least one matching endpoint exists, so a master
                   // with nothing to attach stays unflagged.
@@ -153,10 +153,10 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
             }
           }
         }
-        else if (deviceType.BusInterfaces[i].Type.Equals(
+        else if (deviceType.BusInterfaces.ElementAt(i).Type.Equals(
           SymplTraceSensorBus.MasterBusInterfaceType))
         {
-          BusInterfaceDescriptor = deviceType.BusInterfaces[i];
+          BusInterfaceDescriptor = deviceType.BusInterfaces.ElementAt(i);
 
           if (projectAttachedTypeList != null)
           {
@@ -164,11 +164,11 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
             {
               for (
                 int k = 0;
-                k < projectAttachedTypeList[j].BusInterfaces.Count;
+                k < projectAttachedTypeList[j].BusInterfaces.Count();
                 k++
               )
               {
-                if (projectAttachedTypeList[j].BusInterfaces[k].Type
+                if (projectAttachedTypeList[j].BusInterfaces.ElementAt(k).Type
                   .Equals(SymplTraceSensorBus.SlaveBusInterfaceType))
                 {
                   AttachedDevices.Add(new ControllerTypeViewModel(
@@ -176,7 +176,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                     , projectAttachedTypeList[j]
                     , projectAttachedTypeList
                     , this
-                    , projectAttachedTypeList[j].BusInterfaces[k])
+                    , projectAttachedTypeList[j].BusInterfaces.ElementAt(k))
                     { IsSymplTraceController = true });
                   IsSymplTraceController = true;
                   break;
@@ -185,10 +185,10 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
             }
           }
         }
-        else if (deviceType.BusInterfaces[i].Type.Equals(
+        else if (deviceType.BusInterfaces.ElementAt(i).Type.Equals(
           SerialRs485Bus.MasterRole.InterfaceType))
         {
-          BusInterfaceDescriptor = deviceType.BusInterfaces[i];
+          BusInterfaceDescriptor = deviceType.BusInterfaces.ElementAt(i);
 
           if (projectAttachedTypeList != null)
           {
@@ -196,13 +196,13 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
             {
               for (
                 int k = 0;
-                k < projectAttachedTypeList[j].BusInterfaces.Count;
+                k < projectAttachedTypeList[j].BusInterfaces.Count();
                 k++
               )
               {
                 // The RS485 match compares interface type names, not the types themselves, unlike
                 // the eBUS and SymplTrace branches.
-                if (projectAttachedTypeList[j].BusInterfaces[k].Type.Name.Equals(
+                if (projectAttachedTypeList[j].BusInterfaces.ElementAt(k).Type.Name.Equals(
                   SerialRs485Bus.EndpointRole.InterfaceType.Name))
                 {
                   AttachedDevices.Add(new ControllerTypeViewModel(
@@ -210,7 +210,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                     , projectAttachedTypeList[j]
                     , projectAttachedTypeList
                     , this
-                    , projectAttachedTypeList[j].BusInterfaces[k])
+                    , projectAttachedTypeList[j].BusInterfaces.ElementAt(k))
                     { IsSerialRs485Controller = true });
                   IsSerialRs485Controller = true;
 
@@ -247,7 +247,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
       {
         // The icon is looked up on every get; DeviceIconProvider caches it by identifier, so
         // repeated binding reads stay cheap.
-        return DeviceIconProvider.GetIcon(DeviceType.IconIdentifier);
+        return DeviceIconProvider.GetIcon(DeviceType.Name);
       }
     }
 

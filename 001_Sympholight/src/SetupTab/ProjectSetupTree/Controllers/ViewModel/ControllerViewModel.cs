@@ -20,6 +20,7 @@ using Torverex.Devices.Interfaces.Protocols.ENet.Management;
 using Torverex.Devices.Interfaces.Protocols.TiUsb.Management;
 using Torverex.Devices.Interfaces.SymplTrace;
 using Torverex.Devices.Interfaces.SymplTrace.Topology;
+using SympholightCore.ENet.Management;
 using Sympholight.Common;
 using Sympholight.Common.Commands;
 using Sympholight.Commands;
@@ -222,7 +223,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 
         return liveDevice == null
                ? false
-               : liveDevice.DeviceType == DeviceType.Sympl;
+               : liveDevice.DeviceType == LiveDeviceType.ENet2Sympl;
       }
     }
 
@@ -234,7 +235,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 
         return liveDevice == null
                ? false
-               : liveDevice.DeviceType == DeviceType.ENet1;
+               : liveDevice.DeviceType == LiveDeviceType.ENet1;
       }
     }
 
@@ -312,23 +313,26 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 
     private void OnDeviceConfigurationChanged(
       object sender
-      , ValueEventArgs<PropertyDescriptorBase> e
+      , EventArgs e
     )
     {
+      // The configuration raises Changed without naming the property; then every summary is
+      // recomputed.
+      var changed = (e as ValueEventArgs<PropertyDescriptorBase>)?.Value;
       if (_deviceConfiguration != null)
       {
         // Ip is recomputed on every configuration change, whichever property changed.
         Ip = GetControllersIP();
       }
 
-      if (e.Value is PropertyDescriptor<Torverex.Devices.ENet.Protocol.VersionNo>)
+      if (changed == null || changed is PropertyDescriptor<Torverex.Devices.ENet.Protocol.VersionNo>)
       {
         UpdateVersionNumbers();
       }
 
       // The runlevel identifier is compared against the legacy ENet2 property only, so other
       // runlevel properties do not trigger a state update here.
-      if (e.Value.Identifier.Equals(
+      if (changed == null || changed.Identifier.Equals(
         ENet2DeviceConfigurationLegacy.RunlevelProperty.Identifier
       ))
       {
@@ -391,22 +395,22 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
       if (ManagedDevice == null ||
         ManagedDevice.LiveDevice == null ||
         ManagedDevice.LiveDevice.DeviceType ==
-          DeviceType.UsbHid.TiUsb2Device)
+          LiveDeviceType.TiUsb)
       {
         return;
       }
       // Undefined is kept when neither a legacy nor a Sympl configuration is present, leaving both
       // flags false.
-      ENetRunlevel runlevel = ENetRunlevel.Undefined;
+      ENetRunlevel runlevel = ENetRunlevel.Unknown;
 
-      ILiveENet2InterfaceLegacy liveENet2InterfaceLegacy =
-        ManagedDevice.LiveDevice as ILiveENet2InterfaceLegacy;
+      LiveENet2InterfaceLegacy liveENet2InterfaceLegacy =
+        ManagedDevice.LiveDevice as LiveENet2InterfaceLegacy;
 
       if (liveENet2InterfaceLegacy?.DeviceConfiguration != null)
       {
         // The device-specific runlevel enum is read and assigned into ENetRunlevel, so its values
         // must line up for the checks below.
-        runlevel = liveENet2InterfaceLegacy.DeviceConfiguration.
+        runlevel = (ENetRunlevel)liveENet2InterfaceLegacy.DeviceConfiguration.
             GetPropertyValue<ENetDeviceInfoButlerXtRunlevel>(
             ENet2DeviceConfigurationLegacy.RunlevelProperty);
       }
@@ -416,12 +420,12 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
       if (liveENet2InterfaceLegacy == null)
       {
 
-        ILiveENet2InterfaceSympl liveENet2InterfaceSympl =
-          ManagedDevice.LiveDevice as ILiveENet2InterfaceSympl;
+        LiveENet2InterfaceSympl liveENet2InterfaceSympl =
+          ManagedDevice.LiveDevice as LiveENet2InterfaceSympl;
 
         if (liveENet2InterfaceSympl?.DeviceConfiguration != null)
         {
-          runlevel = liveENet2InterfaceSympl.DeviceConfiguration.
+          runlevel = (ENetRunlevel)liveENet2InterfaceSympl.DeviceConfiguration.
             GetPropertyValue<ECubeRunlevel>(
             ENet2DeviceConfigurationSympl.RunlevelProperty);
         }

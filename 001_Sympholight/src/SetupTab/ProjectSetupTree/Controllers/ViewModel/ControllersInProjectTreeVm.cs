@@ -19,9 +19,7 @@ using Torverex.Devices.Configuration.Descriptors;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
-using Torverex.Devices.Contracts.Internal.Configuration.EventArgs;
 using Torverex.Devices.Contracts.Internal.Configuration.Types;
-using Torverex.Devices.Contracts.Internal.DeviceConfiguration;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Contracts.Internal.Interfaces.EBus;
 using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.TiUsb.Management;
@@ -30,20 +28,19 @@ using Torverex.Devices.Contracts.Internal.Enet.Management;
 using Torverex.Devices.Description;
 using Torverex.Devices.ENet.Management;
 using Torverex.Devices.Interfaces.EBus.Topology;
+using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management;
+using Torverex.Devices.Interfaces.Protocols.ENet.Topology;
 using Torverex.Devices.Interfaces.Protocols.MDns.Topology;
 using Torverex.Devices.Interfaces.Protocols.TiUsb.Topology;
 using Torverex.Devices.Interfaces.Serial.Topology;
 using Torverex.Devices.Interfaces.SymplTrace;
 using Torverex.Devices.Interfaces.SymplTrace.Topology;
-using Torverex.Devices.Interfaces.Topology;
-using Torverex.Devices.Scanner;
 using Torverex.VideoInput.Contracts.DeviceManagement;
 using Sympholight.Commands;
 using Sympholight.Commands.Devices;
 using Sympholight.Commands.Transaction;
 using Sympholight.Common;
 using Sympholight.Common.Commands;
-using Sympholight.Controls.Tree.MultiSelectTreeView.MoveDataInformationCarrier;
 using Sympholight.Editor;
 using SympholightCore.DaliSL;
 using SympholightCore.Modbus;
@@ -119,7 +116,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
             _bootloaderLogic = new BootloaderLogic(this);
             _unassignLogic = new UnassignLogic(this);
             _restartDeviceLogic = new RestartDeviceLogic(this);
-            _renameCmd = new UIRelayCommand(Strings.Rename, RenameExecuted, CanRename, Key.F2, ModifierKeys.None);
+            _renameCmd = new UIRelayCommand(UiCommands.RenameItem.Text, RenameExecuted, CanRename, Key.F2, ModifierKeys.None);
             _cancelFilter = new RelayCommand(CancelFilterExecuted);
         }
 
@@ -443,7 +440,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                                                         "SystemModel property before calling Activate().");
                 }
                 // Model events are attached only after the manager check has passed.
-                _systemModel.Loaded += OnSystemModelOnLoaded;
+                _systemModel.UpdateEnded += OnSystemModelOnLoaded;
                 _systemModel.Cleared += OnSystemModelCleared;
                 _systemModel.DeviceConnected += OnConnectionChanged;
 
@@ -506,7 +503,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
         /// that later commands in the same transaction can refer to devices and buses created by
         /// earlier ones.
         /// </summary>
-        public void AddDummyControllerToShow(ControllerTypeViewModel deviceToAdd, object inProjectController)
+        public void AddDummyControllerToShow(ControllerTypeViewModel deviceToAdd, object inProjectController = null)
         {
             // Throws ArgumentNullException when deviceToAdd is null.
             if (deviceToAdd == null)
@@ -525,7 +522,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                 conDevice = managedController.SystemDevice;
                 // The last bus interface of the controller's device type is used as its downstream
                 // side, so the type needs at least one bus interface.
-                conBusInterface = managedController.DeviceType.BusInterfaces[managedController.DeviceType.BusInterfaces.Count - 1].Type;
+                conBusInterface = managedController.DeviceType.BusInterfaces.ElementAt(managedController.DeviceType.BusInterfaces.Count() - 1).Type;
             }
             else
             {
@@ -557,7 +554,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
             {
                 try
                 {
-                    using (var transaction = UndoRedoManager.CreateTransaction("Add a " + deviceToAdd.ControllerTypeName, "Adding a " + deviceToAdd.ControllerTypeName + "..."))
+                    using (var transaction = UndoRedoManager.CreateTransaction("Add a " + deviceToAdd.DisplayName, "Adding a " + deviceToAdd.DisplayName + "..."))
                     {
                         var sourceBusInterface = conDevice.FindSoleInterface(conBusInterface);
                         // If the controller's interface is already on a bus, the endpoint joins
@@ -573,13 +570,13 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                             // The existing controller's own id is used as the device id in the
                             // connect command.
                             answerBusId = conDevice.ID;
-                            UndoRedoManager.RecordCommand(new CreateBusCommand(SystemModel, answerBusType, FocusHelper.FocusSetup, controllerBusId));
-                            UndoRedoManager.RecordCommand(new ConnectBusInterfaceCommand(SystemModel, deviceToAdd.Parent.BusInterfaceDescriptor.Type, answerBusId, controllerBusId, FocusHelper.FocusSetup));
+                            UndoRedoManager.RecordCommand(new CreateBusCommand(SystemModel, answerBusType, ApplicationConstants.FocusSetup, controllerBusId));
+                            UndoRedoManager.RecordCommand(new ConnectBusInterfaceCommand(SystemModel, deviceToAdd.Parent.BusInterfaceDescriptor.Type, answerBusId, controllerBusId, ApplicationConstants.FocusSetup));
 
                             
                         }
-                        UndoRedoManager.RecordCommand(new CreateDevicesCommand(SystemModel, deviceToAdd.DeviceType, new[] { controllerId }, null, FocusHelper.FocusSetup));
-                        UndoRedoManager.RecordCommand(new ConnectBusInterfaceCommand(SystemModel, deviceToAdd.BusInterfaceDescriptor.Type, controllerId, controllerBusId, FocusHelper.FocusSetup));
+                        UndoRedoManager.RecordCommand(new CreateDevicesCommand(SystemModel, deviceToAdd.DeviceType, new[] { controllerId }, null, ApplicationConstants.FocusSetup));
+                        UndoRedoManager.RecordCommand(new ConnectBusInterfaceCommand(SystemModel, deviceToAdd.BusInterfaceDescriptor.Type, controllerId, controllerBusId, ApplicationConstants.FocusSetup));
                     }
                 }
                 catch (Exception ex)
@@ -591,13 +588,13 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
             {
                 try
                 {
-                    using (var transaction = UndoRedoManager.CreateTransaction("Add a " + deviceToAdd.ControllerTypeName, "Adding a " + deviceToAdd.ControllerTypeName + "..."))
+                    using (var transaction = UndoRedoManager.CreateTransaction("Add a " + deviceToAdd.DisplayName, "Adding a " + deviceToAdd.DisplayName + "..."))
                     {
-                        UndoRedoManager.RecordCommand(new CreateDevicesCommand(SystemModel, deviceToAdd.Parent.DeviceType, new[] { answerBusId }, null, FocusHelper.FocusSetup));
-                        UndoRedoManager.RecordCommand(new CreateDevicesCommand(SystemModel, deviceToAdd.DeviceType, new[] { controllerId }, null, FocusHelper.FocusSetup));
-                        UndoRedoManager.RecordCommand(new CreateBusCommand(SystemModel, answerBusType, FocusHelper.FocusSetup, controllerBusId));
-                        UndoRedoManager.RecordCommand(new ConnectBusInterfaceCommand(SystemModel, deviceToAdd.Parent.BusInterfaceDescriptor.Type, answerBusId, controllerBusId, FocusHelper.FocusSetup));
-                        UndoRedoManager.RecordCommand(new ConnectBusInterfaceCommand(SystemModel, deviceToAdd.BusInterfaceDescriptor.Type, controllerId, controllerBusId, FocusHelper.FocusSetup));
+                        UndoRedoManager.RecordCommand(new CreateDevicesCommand(SystemModel, deviceToAdd.Parent.DeviceType, new[] { answerBusId }, null, ApplicationConstants.FocusSetup));
+                        UndoRedoManager.RecordCommand(new CreateDevicesCommand(SystemModel, deviceToAdd.DeviceType, new[] { controllerId }, null, ApplicationConstants.FocusSetup));
+                        UndoRedoManager.RecordCommand(new CreateBusCommand(SystemModel, answerBusType, ApplicationConstants.FocusSetup, controllerBusId));
+                        UndoRedoManager.RecordCommand(new ConnectBusInterfaceCommand(SystemModel, deviceToAdd.Parent.BusInterfaceDescriptor.Type, answerBusId, controllerBusId, ApplicationConstants.FocusSetup));
+                        UndoRedoManager.RecordCommand(new ConnectBusInterfaceCommand(SystemModel, deviceToAdd.BusInterfaceDescriptor.Type, controllerId, controllerBusId, ApplicationConstants.FocusSetup));
                     }
                 }
                 catch (Exception ex)
@@ -613,15 +610,15 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                     // downstream bus type.
                     if (answerBusType != null)
                     {
-                        using (var transaction = UndoRedoManager.CreateTransaction("Add a " + deviceToAdd.ControllerTypeName, "Adding a " + deviceToAdd.ControllerTypeName + "..."))
+                        using (var transaction = UndoRedoManager.CreateTransaction("Add a " + deviceToAdd.DisplayName, "Adding a " + deviceToAdd.DisplayName + "..."))
                         {
-                            UndoRedoManager.RecordCommand(new CreateDevicesCommand(SystemModel, deviceToAdd.DeviceType, new[] { answerBusId }, null, FocusHelper.FocusSetup));
-                            UndoRedoManager.RecordCommand(new CreateBusCommand(SystemModel, answerBusType, FocusHelper.FocusSetup, controllerBusId));
-                            UndoRedoManager.RecordCommand(new ConnectBusInterfaceCommand(SystemModel, deviceToAdd.BusInterfaceDescriptor.Type, answerBusId, controllerBusId, FocusHelper.FocusSetup));
+                            UndoRedoManager.RecordCommand(new CreateDevicesCommand(SystemModel, deviceToAdd.DeviceType, new[] { answerBusId }, null, ApplicationConstants.FocusSetup));
+                            UndoRedoManager.RecordCommand(new CreateBusCommand(SystemModel, answerBusType, ApplicationConstants.FocusSetup, controllerBusId));
+                            UndoRedoManager.RecordCommand(new ConnectBusInterfaceCommand(SystemModel, deviceToAdd.BusInterfaceDescriptor.Type, answerBusId, controllerBusId, ApplicationConstants.FocusSetup));
                         }
                     }
                     else
-                        UndoRedoManager.RecordCommand(new CreateDevicesCommand(SystemModel, deviceToAdd.DeviceType, new[] { answerBusId }, null, FocusHelper.FocusSetup));                    
+                        UndoRedoManager.RecordCommand(new CreateDevicesCommand(SystemModel, deviceToAdd.DeviceType, new[] { answerBusId }, null, ApplicationConstants.FocusSetup));                    
                 }
                 catch (Exception ex)
                 {
@@ -666,7 +663,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                     {
                         UndoRedoManager.RecordCommand(new ChangeAttributeCommand(ethernetController.Identifier,
                             targetBusInterface.FindAttribute(
-                                EthernetBusInterface.AttributeMac.Identifier)));
+                                EthernetBusInterface.AttributeMac.Identifier), ApplicationConstants.FocusSetup));
                     }
                     return;
                 }
@@ -677,7 +674,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                     {
                         UndoRedoManager.RecordCommand(new ChangeAttributeCommand(symplController.Identifier,
                             targetBusInterface.FindAttribute(
-                                SymplBusInterface.AttributeUniqueId.Identifier)));
+                                SymplBusInterface.AttributeUniqueId.Identifier), ApplicationConstants.FocusSetup));
                     }
                     return;
                 }
@@ -688,7 +685,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                     {
                         UndoRedoManager.RecordCommand(new ChangeAttributeCommand(luciedController.Identifier,
                             targetBusInterface.FindAttribute(
-                                TiUsbBusInterface.AttributeSerialNo.Identifier)));
+                                TiUsbBusInterface.AttributeSerialNo.Identifier), ApplicationConstants.FocusSetup));
                     }
                     return;
                 }
@@ -699,7 +696,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                     {
                         UndoRedoManager.RecordCommand(new ChangeAttributeCommand(traceController.Identifier,
                             targetBusInterface.FindAttribute(
-                                MDnsDiscoverableBusInterface.AttributeIdentifier.Identifier)));
+                                MDnsDiscoverableBusInterface.AttributeIdentifier.Identifier), ApplicationConstants.FocusSetup));
                     }
                     return;
                 }
@@ -722,7 +719,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 
                             UndoRedoManager.RecordCommand(new ChangeAttributeCommand(eBus.Identifier,
                                 targetBusInterface.FindAttribute(
-                                    EBusEndpointBusInterface.AttributeUid.Identifier)));
+                                    EBusEndpointBusInterface.AttributeUid.Identifier), ApplicationConstants.FocusSetup));
                         }
                     }
                     catch (Exception ex)
@@ -746,7 +743,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 
                             UndoRedoManager.RecordCommand(new ChangeAttributeCommand(newLiveDevice.GetIdentifierString(),
                                 targetBusInterface.FindAttribute(
-                                    SymplTraceSensorBus.AttributeIdentifier.Identifier)));
+                                    SymplTraceSensorBus.AttributeIdentifier.Identifier), ApplicationConstants.FocusSetup));
                         }
                     }
                     catch (Exception ex)
@@ -772,7 +769,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 
                             UndoRedoManager.RecordCommand(new ChangeAttributeCommand(videoCaptureDevice.Identifier,
                                 targetBusInterface.FindAttribute(
-                                        _videoSourceCaptureDeviceBusInterface.AttributeIdentifier.Identifier)));
+                                        _videoSourceCaptureDeviceBusInterface.AttributeIdentifier.Identifier), ApplicationConstants.FocusSetup));
                         }
                     }
                     catch (Exception ex)
@@ -826,14 +823,14 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                     else
                     {
                         var controllerId = deviceToConnectTo.ID;
-                        UndoRedoManager.RecordCommand(new CreateBusCommand(SystemModel, connectionBusType, FocusHelper.FocusSetup, answerBusId));
-                        UndoRedoManager.RecordCommand(new ConnectBusInterfaceCommand(SystemModel, targetBusInterface, controllerId, answerBusId, FocusHelper.FocusSetup));
+                        UndoRedoManager.RecordCommand(new CreateBusCommand(SystemModel, connectionBusType, ApplicationConstants.FocusSetup, answerBusId));
+                        UndoRedoManager.RecordCommand(new ConnectBusInterfaceCommand(SystemModel, targetBusInterface, controllerId, answerBusId, ApplicationConstants.FocusSetup));
                         
                     }
                     // The endpoint is disconnected first (Guid.Empty) and then connected to the
                     // target bus. The whole move forms one undo step.
-                    UndoRedoManager.RecordCommand(new ConnectBusInterfaceCommand(SystemModel, sourceBusInterface, attachedDeviceViewModel.ManagedDevice.SystemDeviceID, Guid.Empty, FocusHelper.FocusSetup));
-                    UndoRedoManager.RecordCommand(new ConnectBusInterfaceCommand(SystemModel, sourceBusInterface, attachedDeviceViewModel.ManagedDevice.SystemDeviceID, answerBusId, FocusHelper.FocusSetup));
+                    UndoRedoManager.RecordCommand(new ConnectBusInterfaceCommand(SystemModel, sourceBusInterface, attachedDeviceViewModel.ManagedDevice.SystemDeviceID, Guid.Empty, ApplicationConstants.FocusSetup));
+                    UndoRedoManager.RecordCommand(new ConnectBusInterfaceCommand(SystemModel, sourceBusInterface, attachedDeviceViewModel.ManagedDevice.SystemDeviceID, answerBusId, ApplicationConstants.FocusSetup));
                 }
             }
             catch (Exception ex)
@@ -864,7 +861,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                         case LiveDeviceType.ENet2Legacy:
                             ipList.Add(targetDevice.DeviceConfiguration.GetPropertyValue(ENet2DeviceConfigurationLegacy.IpAddressProperty));
                             break;
-                        case LiveDeviceType.ENet2Next:
+                        case LiveDeviceType.ENet2Sympl:
                             ipList.Add(targetDevice.DeviceConfiguration.GetPropertyValue(ENet2DeviceConfigurationSympl.IpAddressProperty));
                             break;
                     }
@@ -884,7 +881,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                         case LiveDeviceType.ENet2Legacy:
                             ipToCheck = targetDevice.DeviceConfiguration.GetPropertyValue(ENet2DeviceConfigurationLegacy.IpAddressProperty);
                             break;
-                        case LiveDeviceType.ENet2Next:
+                        case LiveDeviceType.ENet2Sympl:
                             ipToCheck = targetDevice.DeviceConfiguration.GetPropertyValue(ENet2DeviceConfigurationSympl.IpAddressProperty);
                             break;
                     }
@@ -916,7 +913,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                 _devicesManager.InterfacesChanged -= OnInterfacesChanged;
                 _devicesManager.EndpointDevicesChanged -= OnEndpointDevicesChanged;
                 _devicesManager.IsMutedChanged -= OnDevicesManagerChanged;
-                _systemModel.Loaded -= OnSystemModelOnLoaded;
+                _systemModel.UpdateEnded -= OnSystemModelOnLoaded;
                 _systemModel.Cleared -= OnSystemModelCleared;
                 _systemModel.DeviceConnected -= OnConnectionChanged;
                 foreach (var controller in _controllers)
@@ -1052,7 +1049,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                 case Torverex.Contracts.Internal.EventArgs.ListAction.Remove:
                     Application.Current?.Dispatcher?.BeginInvoke(new Action(() => OnAttachedDeviceRemoved(e.OldItems)));
                     break;
-                case Torverex.Contracts.Internal.EventArgs.ListAction.Relocate:
+                case Torverex.Contracts.Internal.EventArgs.ListAction.Update:
                     Application.Current?.Dispatcher?.BeginInvoke(new Action(() => OnAttachedDeviceRelocated(GetSensorDevices(e.NewItems))));
                     break;
                 case Torverex.Contracts.Internal.EventArgs.ListAction.Clear:
@@ -1067,11 +1064,11 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
         /// </summary>
         private static IManagedDevice[] GetAttachedDevices(IList<IManagedDevice> devices)
         {
-            return devices.Where(deviceVm => deviceVm.IsShowElement && ((deviceVm.DeviceType.LayoutDescriptor != null) && (SymplTraceDeviceTypes.SymplTraceSensorDevices.Contains(deviceVm.DeviceType)))).ToArray();
+            return devices.Where(deviceVm => deviceVm.IsShowElement && ((deviceVm.DeviceType.LayoutDescriptor != null) && (deviceVm.DeviceType == SymplTraceDeviceTypes.SymplTraceSensor))).ToArray();
         }
         private static IManagedDevice[] GetSensorDevices(IList<IManagedDevice> devices)
         {
-            return devices.Where(controller => (controller.DeviceType.LayoutDescriptor != null) && (SymplTraceDeviceTypes.SymplTraceSensorDevices.Contains(controller.DeviceType))).ToArray();
+            return devices.Where(controller => (controller.DeviceType.LayoutDescriptor != null) && (controller.DeviceType == SymplTraceDeviceTypes.SymplTraceSensor)).ToArray();
         }
         private void OnInterfacesChanged(object sender, Torverex.Contracts.Internal.EventArgs.ListChangedEventArgs<IManagedDevice> e)
         {
@@ -1083,7 +1080,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                 case Torverex.Contracts.Internal.EventArgs.ListAction.Remove:
                     DispatcherWrapper.InvokeAsync(() => OnControllersRemoved(e.OldItems));
                     break;
-                case Torverex.Contracts.Internal.EventArgs.ListAction.Relocate:
+                case Torverex.Contracts.Internal.EventArgs.ListAction.Update:
                     DispatcherWrapper.InvokeAsync(() => OnControllersChanged(e.NewItems));
                     break;
                 case Torverex.Contracts.Internal.EventArgs.ListAction.Clear:
@@ -1333,6 +1330,16 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                 if (device != null && device.IsDeviceNotificationEnabled != newValue)
                     device.IsDeviceNotificationEnabled = newValue;
             }
+        }
+
+        /// <summary>
+        /// Brings the tree up to date with the devices the devices manager knows now (its
+        /// controllers and their endpoints), as before the device manager dialog opens.
+        /// </summary>
+        public void RefreshAvailableEenDevices()
+        {
+            UpdateControllers();
+            UpdateEndpoints();
         }
 
         /// <summary>

@@ -14,13 +14,13 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 
     public int Compare(object x, object y)
     { 
-      // SelectController always sorts first; when both sides are SelectController, -1 is returned
+      // SelectController (the unassigned endpoints group) always sorts first; when both sides are one, -1 is returned
       // either way.
-      if (x is SelectController)
+      if (x is UnassignedEndpointsVm)
       {
         return -1;
       }
-      else if (y is SelectController)
+      else if (y is UnassignedEndpointsVm)
       {
         return 1;
       }

@@ -22,6 +22,8 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 
     using Sympholight.Common;
     using Sympholight.Common.Commands;
+    using Sympholight.Commands;
+    using ICommand = System.Windows.Input.ICommand;
 
     /// <summary>
     /// Provides a viewmodel for the device manager dialog.
@@ -620,7 +622,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
             {
                 // Recording through the undo manager raises CollectionChanged, which lets the
                 // dialog undo this step once more.
-                ControllerInProjectVm.UndoRedoManager.RecordCommand(new Torverex.Commands.AddControllersToProjectStubCmd(devices, guids, ControllerInProjectVm.SystemModel, null));
+                ControllerInProjectVm.UndoRedoManager.RecordCommand(new AddDummyControllerToShowCmd(devices, guids, ControllerInProjectVm.SystemModel, null));
             }
         }
 
@@ -641,7 +643,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                 }
             }
 
-            ControllerInProjectVm.UndoRedoManager.RecordCommand(new Torverex.Commands.RemoveControllersFromProjectStubCmd(devices, ControllerInProjectVm.SystemModel, null));
+            ControllerInProjectVm.UndoRedoManager.RecordCommand(new Commands.Devices.RemoveDeviceCommand(devices, ControllerInProjectVm.SystemModel, null));
         }
         #endregion
 
@@ -757,7 +759,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                 var myCurrentDevices = managedInterfaceDevices.GetEndpointDevices()
                     .Where(device => !device.IsShowElement
                         && device.DeviceType.LayoutDescriptor != null
-                        && SymplTraceDeviceTypes.SymplTraceSensorDevices.Contains(device.DeviceType))
+                        && device.DeviceType == SymplTraceDeviceTypes.SymplTraceSensor)
                     .ToArray();
 
                 // A set is built by the list of already known devices.
@@ -837,6 +839,19 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
         #region commands
 
         /// <summary>
+        /// Undo is offered only for what this dialog itself recorded.
+        /// </summary>
+        public void HandleUndoCanExecute(CanExecuteRoutedEventArgs canExecuteRoutedEventArgs)
+        {
+            canExecuteRoutedEventArgs.CanExecute = this.outstandingUndoCount > 0 && ControllerInProjectVm.UndoRedoManager != null && ControllerInProjectVm.UndoRedoManager.CanUndo;
+        }
+
+        public void HandleRedoCanExecute(CanExecuteRoutedEventArgs canExecuteRoutedEventArgs)
+        {
+            canExecuteRoutedEventArgs.CanExecute = ControllerInProjectVm.UndoRedoManager != null && ControllerInProjectVm.UndoRedoManager.CanRedo;
+        }
+
+        /// <summary>
         /// Handles the undo call.
         /// </summary>
         /// <param name="executedRoutedEventArgs"> The executed routed event args.</param>
@@ -853,7 +868,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                 }
                 catch (Exception e)
                 {
-                    this.logger.Error(StringUtils.GetString("Exc_UnexpectedError"), e);
+                    this.logger.Error(Strings.ResourceManager.GetString("Exc_UnexpectedError"), e);
                 }
             }
         }
@@ -873,7 +888,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
             }
             catch (Exception e)
             {
-                this.logger.Error(StringUtils.GetString("Exc_UnexpectedError"), e);
+                this.logger.Error(Strings.ResourceManager.GetString("Exc_UnexpectedError"), e);
             }
         }
         #endregion

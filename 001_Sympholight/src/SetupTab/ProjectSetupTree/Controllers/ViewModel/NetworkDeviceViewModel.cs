@@ -1,3 +1,4 @@
+using System.Linq;
 using System;
 using System.Collections.Generic;
 using System.Net.NetworkInformation;
@@ -10,6 +11,7 @@ using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management;
 using Torverex.Devices.Description;
 using Torverex.Devices.Interfaces.EBus.Topology;
+using Torverex.Devices.Interfaces.Protocols.ENet.Topology;
 using Torverex.Devices.Interfaces.Serial.Topology;
 using Torverex.Devices.Interfaces.SymplTrace.Topology;
 using Sympholight.Commands;
@@ -63,23 +65,23 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 			ManagedDevice.IsDeviceNotificationEnabled = false;
 			_isDevice = isAttachedDevice;
 			if (isAttachedDevice)
-				for (var i = 0; i < DeviceType.BusInterfaces.Count; i++)
+				for (var i = 0; i < DeviceType.BusInterfaces.Count(); i++)
 				{
-					if (DeviceType.BusInterfaces[i].Type.Equals(EBusBus.EndpointRole.InterfaceType))
+					if (DeviceType.BusInterfaces.ElementAt(i).Type.Equals(EBusBus.EndpointRole.InterfaceType))
 					{
 						_isEbus = true;
 						_type = EBusEndpointBusInterface.Type;
 						break;
 					}
 
-					if (DeviceType.BusInterfaces[i].Type.Equals(SymplTraceSensorBus.SlaveBusInterfaceType))
+					if (DeviceType.BusInterfaces.ElementAt(i).Type.Equals(SymplTraceSensorBus.SlaveBusInterfaceType))
 					{
 						_isSymplTrace = true;
 						_type = SymplTraceSensorBus.SlaveBusInterfaceType;
 						break;
 					}
 
-					if (DeviceType.BusInterfaces[i].Type.Equals(SerialRs485Bus.EndpointRole.InterfaceType))
+					if (DeviceType.BusInterfaces.ElementAt(i).Type.Equals(SerialRs485Bus.EndpointRole.InterfaceType))
 					{
 						_isSerialRs485 = true;
 						_type = SerialRs485EndpointBusInterface.Type;
@@ -87,23 +89,23 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 					}
 				}
 			else
-				for (var i = 0; i < DeviceType.BusInterfaces.Count; i++)
+				for (var i = 0; i < DeviceType.BusInterfaces.Count(); i++)
 				{
-					if (DeviceType.BusInterfaces[i].Type.Equals(EBusBus.MasterRole.InterfaceType))
+					if (DeviceType.BusInterfaces.ElementAt(i).Type.Equals(EBusBus.MasterRole.InterfaceType))
 					{
 						_isEbus = true;
 						_type = EBusMasterBusInterface.Type;
 						break;
 					}
 
-					if (DeviceType.BusInterfaces[i].Type.Equals(SymplTraceSensorBus.MasterBusInterfaceType))
+					if (DeviceType.BusInterfaces.ElementAt(i).Type.Equals(SymplTraceSensorBus.MasterBusInterfaceType))
 					{
 						_isSymplTrace = true;
 						_type = SymplTraceSensorBus.MasterBusInterfaceType;
 						break;
 					}
 
-					if (DeviceType.BusInterfaces[i].Type.Equals(SerialRs485Bus.MasterRole.InterfaceType))
+					if (DeviceType.BusInterfaces.ElementAt(i).Type.Equals(SerialRs485Bus.MasterRole.InterfaceType))
 					{
 						_isSerialRs485 = true;
 						_type = SerialRs485MasterBusInterface.Type;
@@ -126,7 +128,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 
 		public bool IsSerialRs485Controller => _isSerialRs485;
 
-		public BitmapImage DeviceImage => DeviceIconProvider.GetIcon(DeviceType.IconIdentifier);
+		public BitmapImage DeviceImage => DeviceIconProvider.GetIcon(DeviceType.Name);
 
 		public ISystemDeviceType DeviceType => ManagedDevice?.DeviceType;
 

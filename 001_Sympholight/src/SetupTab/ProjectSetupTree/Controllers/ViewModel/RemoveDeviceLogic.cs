@@ -11,6 +11,7 @@ using Torverex.Devices.Interfaces.EBus.Topology;
 using Torverex.Devices.Interfaces.Serial.Topology;
 using log4net;
 using Sympholight.Commands;
+using Sympholight.Commands.Devices;
 using Sympholight.Commands.Layouts;
 using Sympholight.Commands.Wires;
 using Sympholight.Common.Commands;
@@ -26,7 +27,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 		public RemoveDeviceLogic(ControllersInProjectTreeVm vm)
 		{
 			_vm = vm;
-			_removeCmd = new UIRelayCommand(ResourceManager.GetString("ProjectSetupTree_RemoveDevice"), DoRemoveCommand, CanRemoveCommand, Key.R, ModifierKeys.Control);
+			_removeCmd = new UIRelayCommand(Strings.ResourceManager.GetString("ProjectSetupTree_RemoveDevice"), DoRemoveCommand, CanRemoveCommand, Key.R, ModifierKeys.Control);
 		}
 
 		public RelayCommand RemoveCommand => _removeCmd;
@@ -100,7 +101,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 			var busses = GetBusses(undevs);
 			try
 			{
-				using (undoManager.CreateTransaction(ResourceManager.GetString("ProjectSetupTree_RemoveDevices"), ResourceManager.GetString("ProjectSetupTree_RemoveDevicesDescription")))
+				using (undoManager.CreateTransaction(Strings.ResourceManager.GetString("ProjectSetupTree_RemoveDevices"), Strings.ResourceManager.GetString("ProjectSetupTree_RemoveDevicesDescription")))
 				{
 					foreach (var layout in layoutEditor.Layouts)
 					{
@@ -121,18 +122,18 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 						}
 
 						// Recorded for every layout, even when no element of it matches.
-						undoManager.RecordCommand(new RemoveLayoutElementsFromLayoutCommand(systemModel, _vm.DaliManager, layout, elementsToRemove));
+						undoManager.RecordCommand(new RemoveLayoutElementsFromLayoutCommand(systemModel, _vm.DaliManager, layout, elementsToRemove, ApplicationConstants.FocusSetup));
 					}
 
 					undoManager.RecordCommand(new RemoveDeviceCommand(undevs, systemModel));
 					// Runs after device removal so the busses can be checked once nothing is
 					// connected to them.
-					undoManager.RecordCommand(new RemoveUnusedBussesCommand(busses, systemModel));
+					undoManager.RecordCommand(new RemoveUnusedBussesCommand(busses, systemModel, ApplicationConstants.FocusSetup));
 				}
 			}
 			catch (Exception ex)
 			{
-				LogManager.GetLogger("remove tree item", "DoRemoveCommand").Error(ResourceManager.GetString("ProjectSetupTree_RemoveDevicesError"), ex);
+				LogManager.GetLogger("remove tree item", "DoRemoveCommand").Error(Strings.ResourceManager.GetString("ProjectSetupTree_RemoveDevicesError"), ex);
 			}
 		}
 

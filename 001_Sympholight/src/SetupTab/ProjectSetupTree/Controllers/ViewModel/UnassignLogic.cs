@@ -86,7 +86,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
             try
             {
                 // One transaction groups all address changes into a single undo step.
-                using (cmdManager.CreateTransaction(Resources.Strings.ScriptIPAddressUnassign, Resources.Strings.ScriptIPAddressUnassign))
+                using (cmdManager.CreateTransaction(Strings.ResourceManager.GetString("ScriptIPAddressUnassign"), Strings.ResourceManager.GetString("ScriptIPAddressUnassign")))
                 {
                     foreach (var networkDevice in networkDevices)
                     {
@@ -98,14 +98,14 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                         {
                             // Records the change from the current address attribute to the empty
                             // one, so undo restores the old address.
-                            cmdManager.RecordCommand(new ChangeAttributeCommand(addressAttribute, devManager.GetAddressAttributeForSystemDevice(systemDevice)));
+                            cmdManager.RecordCommand(new ChangeAttributeCommand(addressAttribute, devManager.GetAddressAttributeForSystemDevice(systemDevice), ApplicationConstants.FocusSetup));
                         }
                     }
                 }
             }
             catch (System.Exception e)
             {
-                LogManager.GetLogger(typeof(AttachBaseDeviceCommand)).Error("Error unassigning IP address", e);
+                LogManager.GetLogger(typeof(UnassignLogic)).Error("Error unassigning IP address", e);
             }
         }
 

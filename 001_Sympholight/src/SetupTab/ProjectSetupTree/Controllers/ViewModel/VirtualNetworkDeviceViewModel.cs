@@ -10,7 +10,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 		/// A grouping node with no managed device, so the base subscriptions are replaced entirely
 		/// by tracking its own children.
 		/// </summary>
-		public VirtualNetworkDeviceViewModel(IDispatcherWrapper dispatcherWrapper = null) : base(dispatcherWrapper) => DisplayName = ResourceManager.GetString("ProjectSetupTree_VirtualDevice");
+		public VirtualNetworkDeviceViewModel(IDispatcherWrapper dispatcherWrapper = null) : base(dispatcherWrapper) => DisplayName = Strings.ResourceManager.GetString("ProjectSetupTree_VirtualDevice");
 
 		private void OnChildrenChanged(object sender, NotifyCollectionChangedEventArgs e)
 			=> OnPropertyChanged(nameof(HasChildren));

@@ -14,6 +14,7 @@ using Torverex.Devices.Rdm;
 using Torverex.Devices.Rdm.Enum;
 using Torverex.Devices.Rdm.Logic.Args;
 using Torverex.Devices.Rdm.Model;
+using Torverex.Devices.Rdm.Model.AttributeDefinitions;
 using Torverex.Devices.Rdm.Model.RunTimeModel;
 using Torverex.Fundamentals.DependencyInjection;
 
@@ -251,6 +252,11 @@ namespace Torverex.Devices.Interfaces.Rdm
 						Get(controller, device, RdmParameterId.ManufacturerLabel, null);
 						Get(controller, device, RdmParameterId.DeviceLabel, null);
 						Get(controller, device, RdmParameterId.DmxStartAddress, null);
+						RdmResetDeviceEventAttribute.AddTo(device, this);
+						RdmCapturePresetEventAttribute.AddTo(device, this);
+						RdmPresetPlaybackEventAttribute.AddTo(device, this);
+						RdmPerformSelfTestStateAttribute.AddTo(device, this);
+						RdmCommsStatusAttribute.AddTo(device, this);
 						if (isNew)
 							RdmDeviceDiscoveryEvent?.Invoke(this, new RdmDeviceDiscoveryEventArgs(RdmDeviceDiscoveryEventType.Discovered, device));
 					}

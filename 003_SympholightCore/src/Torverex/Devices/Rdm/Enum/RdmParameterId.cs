@@ -8,12 +8,17 @@ namespace Torverex.Devices.Rdm.Enum
 		DiscUniqueBranch = 0x0001,
 		DiscMute = 0x0002,
 		DiscUnMute = 0x0003,
+		CommsStatus = 0x0015,
 		DeviceInfo = 0x0060,
 		ManufacturerLabel = 0x0081,
 		DeviceLabel = 0x0082,
 		DmxStartAddress = 0x00F0,
 		SensorDefinition = 0x0200,
 		SensorValue = 0x0201,
-		IdentifyDevice = 0x1000
+		IdentifyDevice = 0x1000,
+		ResetDevice = 0x1001,
+		PerformSelfTest = 0x1020,
+		CapturePreset = 0x1030,
+		PresetPlayback = 0x1031
 	}
 }

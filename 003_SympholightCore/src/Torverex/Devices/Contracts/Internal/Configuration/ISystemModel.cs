@@ -53,6 +53,16 @@ namespace Torverex.Devices.Contracts.Internal.Configuration
 
         ReadOnlyCollection<IBusType> BusTypes { get; }
 
+        /// <summary>
+        /// The registered device types (no fixtures) that are controllers of the device tree.
+        /// </summary>
+        ReadOnlyCollection<ISystemDeviceType> ControllerDeviceTypes { get; }
+
+        /// <summary>
+        /// The registered device types (no fixtures) that attach to a controller's bus.
+        /// </summary>
+        ReadOnlyCollection<ISystemDeviceType> EndpointDeviceTypes { get; }
+
         ISystemDevice GetDevice(Guid deviceId);
 
         IBus GetBus(Guid busId);

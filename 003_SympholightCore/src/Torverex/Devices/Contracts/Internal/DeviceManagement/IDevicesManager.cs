@@ -47,6 +47,11 @@ namespace Torverex.Devices.Contracts.Internal.DeviceManagement
 
 		IManagedDevice GetManagedDevice(ISystemDevice systemDevice);
 
+		/// <summary>
+		/// The controller an endpoint is wired to in the show, or null.
+		/// </summary>
+		IManagedDevice GetConnectedController(IManagedDevice endpoint);
+
 		IManagedInterface GetManagedInterface(ILiveDevice liveDevice);
 
 		/// <summary>

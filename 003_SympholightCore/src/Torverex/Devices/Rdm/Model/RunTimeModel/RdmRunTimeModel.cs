@@ -120,6 +120,15 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 			return attribute;
 		}
 
+		/// <summary>
+		/// Tells the listeners that an attribute not read from the device (a command's last sent
+		/// value) changed.
+		/// </summary>
+		internal void NotifyAttributeChanged(RdmAttributeBase attribute)
+		{
+			RdmAttributeChanged?.Invoke(this, new RdmModelAttributeChangedEventArgs(RdmModelEventType.Changed, attribute.Parent.Parent.Id, attribute));
+		}
+
 		public void Clear()
 		{
 			RdmTopologyElement[] controllers;

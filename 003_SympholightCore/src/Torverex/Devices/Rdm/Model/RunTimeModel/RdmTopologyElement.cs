@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
 using Torverex.Devices.Rdm.Enum;
 
@@ -9,7 +10,7 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 	/// A controller, port, RDM device or sub-device of the RDM topology, with its child elements
 	/// and the parameters read from it.
 	/// </summary>
-	public sealed class RdmTopologyElement
+	public sealed class RdmTopologyElement : INotifyPropertyChanged
 	{
 		private readonly Dictionary<RdmModelElementId, RdmTopologyElement> children = new Dictionary<RdmModelElementId, RdmTopologyElement>();
 		private readonly Dictionary<string, RdmElement> elements = new Dictionary<string, RdmElement>();
@@ -30,7 +31,21 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 		/// Whether the device answered the last discovery of its port (controllers and ports: whether
 		/// the controller is there).
 		/// </summary>
-		public bool IsConnected { get; internal set; } = true;
+		public bool IsConnected
+		{
+			get => isConnected;
+			internal set
+			{
+				if (isConnected == value)
+					return;
+				isConnected = value;
+				PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsConnected)));
+			}
+		}
+
+		private bool isConnected = true;
+
+		public event PropertyChangedEventHandler PropertyChanged;
 
 		public ReadOnlyDictionary<RdmModelElementId, RdmTopologyElement> ReadOnlyChildrenCollection { get; }
 
