@@ -51,7 +51,7 @@ namespace A
         IContentObjectDesignTimeBlockProperty
         
     {
-        private readonly BVM contentDescriptor;
+        private readonly SympholightCore.Workflow.Model.Descriptors.ContentObjectBlockPropertyDescriptor contentDescriptor;
 
         private readonly DesignTimeContent designTimeContent;
         
@@ -59,7 +59,7 @@ namespace A
         /// The base value starts as null, so no content reference is held until a value is
         /// assigned.
         /// </summary>
-        public ContentObjectDesignTimeBlockProperty(DesignTimeContent designTimeContent, BVM contentDescriptor, SympholightCore.Workflow.Model.IDesignTimeBlock block) :
+        public ContentObjectDesignTimeBlockProperty(DesignTimeContent designTimeContent, SympholightCore.Workflow.Model.Descriptors.ContentObjectBlockPropertyDescriptor contentDescriptor, SympholightCore.Workflow.Model.IDesignTimeBlock block) :
             base(contentDescriptor, block, (DesignTimeContentObject)null)
             
         {

@@ -1999,6 +1999,9 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.RectVisibilityControlBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new ContentEditing.Workflow.Engine.Blocks.ActionPad.Controls.ApLabel.WfbApLabelConfigurationFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel, ShowFileManager, Engine));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflows.Blocks.ImageAP.ImageAPBlockDescriptorBase(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel, MediaManager));
+			Content.Workflow.ContentObjectDataTypeDynamicInstanceSource.Init(m_modelLifetimeManager.DesignTimeContent, runtimeContent);
+			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Special.InputBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.ContentObject.OutputBlockRuntimeBlockFactory(runtimeContent));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequence.SequenceControl.SequenceControlRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Engine.SequenceStopRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Engine.SequencePauseRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));

@@ -18,7 +18,7 @@ namespace SympholightCore.Content.Workflow
     /// accept a <c>null</c>, which represents the empty content object.
     /// </remarks>
     internal sealed class ContentObjectDataType
-        : DataTypeDescriptorBase<DesignTimeContentObject, RuntimeContentObject>, IContentObjectBlockDataType
+        : A.BlockDataType<DesignTimeContentObject, RuntimeContentObject>
     {
         /// <summary>
         /// A null content class makes this the unfiltered type, identified by
@@ -26,7 +26,7 @@ namespace SympholightCore.Content.Workflow
         /// </summary>
         private readonly ContentClass m_ContentClass;
         internal ContentObjectDataType(ContentClass contentClass)
-            : base(contentClass != null ? contentClass.Identifier : ContentObjectValue.TypeIdentifier, false)
+            : base(contentClass != null ? contentClass.Identifier : "SympholightCore.Content", false)
         {
             m_ContentClass = contentClass;
         }
@@ -57,7 +57,7 @@ namespace SympholightCore.Content.Workflow
                 throw new InvalidOperationException(Strings.NoDesignTimeContentAvailableForType);
             }
             ContentObjectBlockPropertyDescriptor contentObjectBlockProperty = (ContentObjectBlockPropertyDescriptor)description;
-            return new ContentObjectDesignTimeBlockProperty(designTimeContent, contentObjectBlockProperty, owner);
+            return new A.ContentObjectDesignTimeBlockProperty(designTimeContent, contentObjectBlockProperty, owner);
         }
 
         /// <summary>
@@ -165,7 +165,7 @@ namespace SympholightCore.Content.Workflow
         /// This turns a design-time value into the runtime instance and pushes it into the runtime
         /// property.
         /// </summary>
-        protected override void UpdateRuntimeBlockPropertyValueFromOwner(DesignTimeContentObject designTimeValue, RuntimeBlockProperty<RuntimeContentObject> runtimeBlockProperty, object owner)
+        protected override void ApplyValue(DesignTimeContentObject designTimeValue, RuntimeBlockProperty<RuntimeContentObject> runtimeBlockProperty, object owner)
         {
             // A null value clears the property and needs no runtime content, so it is handled
             // before the content check.
@@ -185,29 +185,29 @@ namespace SympholightCore.Content.Workflow
             runtimeBlockProperty.UpdatePropertyFromOwner(owner, runtimeValue);
             // The local reference is released only after UpdatePropertyFromOwner has received the
             // value. Moving this above the update would hand over a released object.
-            RuntimeContentObject.SafeRelease(runtimeValue);
+            runtimeValue?.Release();
         }
 
         /// <summary>
         /// This type has no object conversions. The Convert overrides below throw, matching these
         /// false answers.
         /// </summary>
-        protected override bool CanConvertFromObjectInternal(Type type)
+        protected override bool CanConvertFromDesignTime(Type type)
         {
             return false;
         }
 
-        protected override bool CanConvertToObjectInternal(Type type)
+        protected override bool CanConvertFromRuntime(Type type)
         {
             return false;
         }
 
-        protected override object ConvertToObjectInternal<T>(T value)
+        protected override object ConvertFromDesignTime<T>(T value)
         {
             throw new InvalidOperationException();
         }
 
-        protected override object ConvertFromObjectInternal<T>(T value)
+        protected override object ConvertFromRuntime<T>(T value)
         {
             throw new InvalidOperationException();
         }
@@ -220,14 +220,14 @@ namespace SympholightCore.Content.Workflow
         public override RuntimeBlockProperty CreateRuntimeInstance(RuntimeBlock owner, BlockPropertyDescriptor description)
         {
             ContentObjectBlockPropertyDescriptor contentObjectBlockProperty = (ContentObjectBlockPropertyDescriptor)description;
-            return new ContentObjectRuntimeBlockProperty(owner, contentObjectBlockProperty);
+            return new FeatureBlockProperty(owner, contentObjectBlockProperty);
         }
 
         /// <summary>
         /// This only accepts a content-object descriptor of this exact content class. It returns
         /// the same descriptor object, not a copy.
         /// </summary>
-        public override BlockPropertyDescriptor ConvertToPropertyCapableDataType(BlockPropertyDescriptor source)
+        public override BlockPropertyDescriptor CreateConvertedDescriptor(BlockPropertyDescriptor source)
         {
             ContentObjectBlockPropertyDescriptor contentObjectProperty = source as ContentObjectBlockPropertyDescriptor;
             if (contentObjectProperty == null)

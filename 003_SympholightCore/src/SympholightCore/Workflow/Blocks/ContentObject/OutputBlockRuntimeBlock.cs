@@ -32,7 +32,7 @@ namespace SympholightCore.Workflow.Blocks.ContentObject
         {
             if (property.Descriptor == OutputBlock.ContentObjectProperty)
             {
-                var newContentObj = ((ContentObjectRuntimeBlockProperty)property).Value;
+                var newContentObj = ((FeatureBlockProperty)property).Value;
                 // Keeps one owned reference: the old object is released on a change, and a
                 // duplicate reference to the same object is released.
                 if (newContentObj != _contentObject)
@@ -48,7 +48,7 @@ namespace SympholightCore.Workflow.Blocks.ContentObject
             else if (property.Descriptor.Identifier == ModelConstants.InputContentObjectPropertyDescriptorPropertyName)
             {
                 _property = null;
-                var desc = _contentObject?.Type.ContentClass.GetPropertyDescriptionByIdentifier(((ValueRuntimeBlockProperty<Torverex.Base.Data.StringDescriptionPair>)property).Value?.Id);
+                var desc = _contentObject?.Type.ContentClass.FindPropertyByIdentifier(((RuntimeBlockProperty<Torverex.Base.Data.StringDescriptionPair>)property).Value?.Id);
                 if (desc != null)
                 {
                     _property = _contentObject.GetProperty(desc);
@@ -70,7 +70,7 @@ namespace SympholightCore.Workflow.Blocks.ContentObject
 
                 if (_contentObject != null)
                 {
-                    var desc = _contentObject.Type.ContentClass.GetPropertyDescriptionByIdentifier(((ValueRuntimeBlockProperty<Torverex.Base.Data.StringDescriptionPair>)property).Value?.Id);
+                    var desc = _contentObject.Type.ContentClass.FindPropertyByIdentifier(((RuntimeBlockProperty<Torverex.Base.Data.StringDescriptionPair>)property).Value?.Id);
                     _property = desc == null ? null : _contentObject.GetProperty(desc);
                     CopyValue();
                 }
@@ -141,7 +141,7 @@ namespace SympholightCore.Workflow.Blocks.ContentObject
             WorkflowScheduleModes scheduleMode, 
             Guid workflowScheduleId)
             :
-            base(workflowModel, nofityInitialized, id, scheduleMode, workflowScheduleId, context)
+            base(workflowModel, nofityInitialized, OutputBlock.Type, id, context, scheduleMode, workflowScheduleId)
         {
             _daasContentModel = daasContentModel;
         }

@@ -34,7 +34,7 @@ namespace SympholightCore.Workflow.Blocks.Special
         {
             if (property.Descriptor == InputBlock.ContentObjectProperty)
             {
-                var newContentObj = ((ContentObjectRuntimeBlockProperty)property).Value;
+                var newContentObj = ((FeatureBlockProperty)property).Value;
                 // A new object replaces the held one and the old one is released. When the same
                 // object arrives again, the extra reference that came with it is released, so only
                 // one is kept.
@@ -61,7 +61,7 @@ namespace SympholightCore.Workflow.Blocks.Special
                 _property = null;
 
                 // This can sometimes be null if creating designblock using code
-                var desc = _contentObject?.Type.ContentClass.GetPropertyDescriptionByIdentifier(((ValueRuntimeBlockProperty<StringDescriptionPair>)property).Value?.Id);
+                var desc = _contentObject?.Type.ContentClass.FindPropertyByIdentifier(((RuntimeBlockProperty<StringDescriptionPair>)property).Value?.Id);
 
                 if (desc != null)
                 {
@@ -81,7 +81,7 @@ namespace SympholightCore.Workflow.Blocks.Special
                 // Can sometimes be null?? 
                 if (_contentObject != null)
                 {
-                    var desc = _contentObject?.Type.ContentClass.GetPropertyDescriptionByIdentifier(((ValueRuntimeBlockProperty<StringDescriptionPair>)property).Value?.Id);
+                    var desc = _contentObject?.Type.ContentClass.FindPropertyByIdentifier(((RuntimeBlockProperty<StringDescriptionPair>)property).Value?.Id);
                     _property = desc == null ? null : _contentObject.GetProperty(desc);
                 }
             }
@@ -109,7 +109,7 @@ namespace SympholightCore.Workflow.Blocks.Special
 
             // With an execution input the copy runs only when that input fires; without one, any
             // data port change triggers it.
-            var port = initiator as RuntimeExecutionPort;
+            var port = initiator as RuntimeEventInPort;
             var isObjectSet = GetPort(WorkflowConstants.ExecutionInput) != null;
 
             if ((isObjectSet && port != null && port.PortDescriptor == WorkflowConstants.ExecutionInput) ||

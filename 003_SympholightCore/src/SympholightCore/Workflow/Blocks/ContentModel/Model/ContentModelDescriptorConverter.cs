@@ -4,7 +4,6 @@ using System.Linq;
 using Torverex.Content.Model;
 using Torverex.Content.Model.Attributes;
 using SympholightCore.Workflow.Model;
-using SympholightCore.Workflow.Model.Attributes;
 using SympholightCore.Workflow.Model.DataTypes;
 using SympholightCore.Workflow.Model.Descriptors;
 namespace SympholightCore.Workflow.Blocks.ContentModel.Model
