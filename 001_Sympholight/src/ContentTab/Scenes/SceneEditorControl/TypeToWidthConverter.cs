@@ -21,7 +21,7 @@ public class TypeToWidthConverter : IValueConverter
     {
         // DALI category entries take the narrow width of 13; every other value, null included,
         // gets 29.
-        if (value is DeviceViewModelBase { IsDaliCategory: true })
+        if (value is ViewModel.DeviceCategory { IsDaliCategory: true })
         {
             return 13;
         }

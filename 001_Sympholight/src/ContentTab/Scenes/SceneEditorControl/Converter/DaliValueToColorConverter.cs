@@ -17,14 +17,14 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.Converter
         }
         /// <summary>
         /// Returns a lamp-colour brush only for a two-value binding whose first value is a
-        /// DaliBallastViewModel; any other input gives gray.
+        /// DALI channel; any other input gives gray.
         /// </summary>
         public object Convert(object[] value, Type targetType, object parameter, CultureInfo culture)
         {
             var color = Colors.Gray;
             if (value.Length == 2)
             {
-                if (value[0] is DaliBallastViewModel ballast)
+                if (value[0] is DaliChannel ballast)
                 {
                     // Levels below 0.01 count as off and stay gray, so the colour maths never runs
                     // for a dark lamp.
@@ -34,7 +34,10 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.Converter
                         switch (ballast.ColorType)
                         {
                             case DaliBallastColorType.Temperature:
-                                DaliGeneric.BlackBodyColorTemperatureKelvinToRgb(ballast.Temperature, out r, out g, out b);
+                                uint rgb = DaliGeneric.BlackBodyColorTemperatureKelvinToArgb((uint)ballast.Temperature, DaliGeneric.MaxArcLevel);
+                                r = ((rgb >> 16) & 0xFF) / 255.0;
+                                g = ((rgb >> 8) & 0xFF) / 255.0;
+                                b = (rgb & 0xFF) / 255.0;
                                 break;
                             case DaliBallastColorType.Undefined:
                             case DaliBallastColorType.HueAndSaturation:
@@ -42,7 +45,7 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.Converter
                                 // Hue is scaled from degrees and saturation and level from percent
                                 // to the 0..1 range. For example, hue 180, saturation 50 and level
                                 // 100 give 0.5, 0.5 and 1.0.
-                                DaliGeneric.HslToRgb(ballast.Hue / 360.0, ballast.Saturation / 100.0, ballast.ValueInternal.Value / 100.0, out r, out g, out b);
+                                DaliGeneric.HslToRgbw(ballast.Hue / 360.0, ballast.Saturation / 100.0, ballast.ValueInternal.Value / 100.0, out r, out g, out b, out _);
                                 break;
                             default:
                                 // Other colour types are drawn as gray at the lamp level, e.g.

@@ -4,6 +4,7 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
+using Sympholight.ContentTab.Scenes.SceneEditorControl.View;
 using Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel;
 
 namespace Sympholight.ContentTab.Scenes.SceneEditorControl.Converter
@@ -21,7 +22,7 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.Converter
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (value is DeviceIndicatorViewModel deviceIndicator && parameter is DeviceIndication indication)
+            if (value is ModelTreeViewItem deviceIndicator && parameter is DeviceIndication indication)
             {
                 if (deviceIndicator.Indicator == indication)
                 {

@@ -4,6 +4,7 @@ using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
 using Sympholight.Common;
 using Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel;
 using System;
+using System.Collections.Generic;
 
 namespace Sympholight.ContentTab.Scenes.SceneEditorControl.Model
 {
@@ -189,6 +190,58 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.Model
                 {
                     channel.Parent = this;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Builds the editor model shown for a scene device: it edits the same function, in the
+        /// same scene and group, as the given model.
+        /// </summary>
+        protected DeviceModel(DeviceModel sceneDevice) : base(null)
+        {
+            if (sceneDevice == null) throw new InvalidOperationException("The device model must not be null.");
+            mSceneEditor = sceneDevice.mSceneEditor;
+            mGroupDevice = sceneDevice.mGroupDevice;
+            mSubFunctions = sceneDevice.mSubFunctions;
+            ItemIndex = sceneDevice.ItemIndex;
+            mDeviceFunction = sceneDevice.DeviceFunction;
+            DeviceFunctions = sceneDevice.DeviceFunctions;
+            TargetIndex = sceneDevice.TargetIndex;
+            TargetIndices = sceneDevice.TargetIndices;
+            mName = sceneDevice.Name;
+        }
+
+        internal DeviceCategory ParentCategory { get; set; }
+
+        /// <summary>
+        /// The system device of the function; a category finds its models by it.
+        /// </summary>
+        public object Key => DeviceFunction.BusInterface.Device;
+
+        public DeviceModel Parent => GroupDevice;
+
+        public bool IsExpanded
+        {
+            get { return !IsCollapsed; }
+            set
+            {
+                bool collapsed = !value;
+                SetProperty(ref mIsCollapsed, collapsed, nameof(IsExpanded));
+            }
+        }
+
+        public IList<DeviceModel> SubDevices => (IList<DeviceModel>)SubFunctions ?? new DeviceModel[0];
+
+        public void ClearMemberSelections()
+        {
+            foreach (ChannelModel channel in Channels ?? new ChannelModel[0])
+            {
+                channel.IsSelected = false;
+            }
+
+            foreach (DeviceModel subDevice in SubDevices)
+            {
+                subDevice.ClearMemberSelections();
             }
         }
 

@@ -24,7 +24,7 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.View
 			{
 				ColorDefaults.DefaultChannelsRed, ColorDefaults.DefaultChannelsGreen, ColorDefaults.DefaultChannelsBlue,
 				ColorDefaults.DefaultChannelsWhite,
-				Globals.DefaultChannelsAmber
+				ColorDefaults.DefaultChannelsAmber
 			};
 			// Only the count is checked; a missing type makes FindIndex store -1.
 			if (channels.Length != amberIdx + 1)

@@ -1,7 +1,6 @@
 using System;
 using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
 using Torverex.Devices.Interfaces.Dali;
-using Torverex.Devices.Interfaces.Dali.Factories;
 using Torverex.Devices.Contracts.Internal.Interfaces.Dali;
 using Torverex.Devices.Contracts.Internal.Interfaces.Dali.Model;
 using Sympholight.ContentTab.Scenes.SceneEditorControl.Model;
@@ -49,15 +48,18 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
         protected override DaliDeviceSceneDefinition CreateDefinition()
         {
             // Starts from four zero values, and each channel's value is then applied in turn to a
-            // new definition.
+            // definition in its own slot.
             double[] tempArray = new double[4];
 
-            var definition = new DaliDeviceSceneDefinition(tempArray);
+            var definition = new DaliDeviceSceneDefinition(tempArray.Length);
 
-            foreach (ChannelModel model in Channels)
+            for (int i = 0; i < tempArray.Length; i++)
             {
-                DaliSceneValue value = ((DaliChannel)model).ValueInternal;
-                definition = new DaliDeviceSceneDefinition(definition, value);
+                DaliSceneValue value = ((DaliChannel)Channels[i]).ValueInternal;
+                definition.SceneValues[i] = value.Value;
+                definition.SceneHues[i] = value.Hue;
+                definition.SceneSaturations[i] = value.Saturation;
+                definition.SceneTemperatures[i] = value.Temperature;
             }
 
             return definition;

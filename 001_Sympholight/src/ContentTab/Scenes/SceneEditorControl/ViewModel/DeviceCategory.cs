@@ -10,6 +10,7 @@ using Torverex.Devices.Arrangement;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Rendering;
 using Sympholight.Annotations;
+using Sympholight.ContentTab.Scenes.SceneEditorControl.Model;
 using ISystemDevice = Torverex.Devices.Contracts.Internal.Configuration.ISystemDevice;
 
 namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
