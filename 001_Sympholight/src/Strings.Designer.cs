@@ -391,6 +391,15 @@ namespace Sympholight {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Device model description.
+        /// </summary>
+        public static string DeviceModelDescription {
+            get {
+                return ResourceManager.GetString("DeviceModelDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Device Data.
         /// </summary>
         public static string DeviceDataToolWindowTitle {
@@ -423,6 +432,15 @@ namespace Sympholight {
         public static string DlgMessageDeleteLastLayout {
             get {
                 return ResourceManager.GetString("DlgMessageDeleteLastLayout", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to DMX512 start address.
+        /// </summary>
+        public static string Dmx512StartAddress {
+            get {
+                return ResourceManager.GetString("Dmx512StartAddress", resourceCulture);
             }
         }
         
@@ -874,6 +892,15 @@ namespace Sympholight {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Manufacturer.
+        /// </summary>
+        public static string Manufacturer {
+            get {
+                return ResourceManager.GetString("Manufacturer", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Mark as End.
         /// </summary>
         public static string MarkStopAsEndCommandName {
@@ -924,6 +951,15 @@ namespace Sympholight {
         public static string MediaNotSupportedError {
             get {
                 return ResourceManager.GetString("MediaNotSupportedError", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Merge mode.
+        /// </summary>
+        public static string MergeMode {
+            get {
+                return ResourceManager.GetString("MergeMode", resourceCulture);
             }
         }
         
@@ -1032,6 +1068,15 @@ namespace Sympholight {
         public static string PortViewModel_CreateDefaultSignalFlagName_ {
             get {
                 return ResourceManager.GetString("PortViewModel_CreateDefaultSignalFlagName_", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Power state.
+        /// </summary>
+        public static string PowerState {
+            get {
+                return ResourceManager.GetString("PowerState", resourceCulture);
             }
         }
         
@@ -1257,6 +1302,15 @@ namespace Sympholight {
         public static string SoloTrack {
             get {
                 return ResourceManager.GetString("SoloTrack", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Software version.
+        /// </summary>
+        public static string SoftwareVersion {
+            get {
+                return ResourceManager.GetString("SoftwareVersion", resourceCulture);
             }
         }
         

@@ -40,6 +40,8 @@ namespace ENetControllerStandIn
         public byte SelfTest { get; set; }
         /// <summary>The count of RDM messages with a wrong checksum that COMMS_STATUS reports; a SET clears it.</summary>
         public ushort ChecksumFails { get; set; }
+        /// <summary>The status messages (status type, status message id) the next STATUS_MESSAGES GET reports; the GET takes them off the queue.</summary>
+        public List<KeyValuePair<byte, ushort>> StatusMessages { get; } = new List<KeyValuePair<byte, ushort>>();
     }
 
     /// <summary>A DALI ballast on a DALI line (short address 255: none).</summary>
@@ -287,6 +289,10 @@ namespace ENetControllerStandIn
                 case 0x00F0: return new[] { (byte) (fixture.StartAddress >> 8), (byte) fixture.StartAddress };
                 case 0x0015: return new byte[] { 0, 0, 0, 0, (byte) (fixture.ChecksumFails >> 8), (byte) fixture.ChecksumFails };
                 case 0x1020: return new[] { (byte) (fixture.SelfTest == 0 ? 0 : 1) };
+                case 0x0030:
+                    var messages = fixture.StatusMessages.SelectMany(m => new byte[] { 0, 0, m.Key, (byte) (m.Value >> 8), (byte) m.Value, 0, 0, 0, 0 }).ToArray();
+                    fixture.StatusMessages.Clear();
+                    return messages;
                 default: return null;
             }
         }

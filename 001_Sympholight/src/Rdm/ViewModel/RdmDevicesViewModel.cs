@@ -5,9 +5,10 @@ using System.Windows;
 using System.Windows.Input;
 using Torverex.Devices.Rdm.Enum;
 using Sympholight.Common.Commands;
-using Sympholight.Interface.Rdm.EventArgs;
+using FilterViewEventArgs = Sympholight.Rdm.UpdatedRdmInfoFilterStatusEventArgs;
+using SearchEventArgs = Sympholight.Rdm.UpdatedRdmInfoFilterEventArgs;
+using SelectListItemEventArgs = Sympholight.Rdm.UpdatedUIDInfoEventArgs;
 using Sympholight.Rdm.Enum;
-using Sympholight.Rdm.LangResx;
 
 // ReSharper disable ExplicitCallerInfoArgument
 
@@ -279,14 +280,14 @@ namespace Sympholight.Rdm.ViewModel
         {
             get
             {
-                return activeStatusFilter[RdmFilterActiveStatusType.ShowActive];
+                return activeStatusFilter[RdmFilterActiveStatusType.Active];
             }
 
             set
             {
                 if (ShowActive != value)
                 {
-                    activeStatusFilter[RdmFilterActiveStatusType.ShowActive] = value;
+                    activeStatusFilter[RdmFilterActiveStatusType.Active] = value;
                     // The read-only views wrap the live filter dictionaries rather than copies, so
                     // handlers that keep these arguments will see later toggles too. Every filter
                     // setter passes all three groups, so a receiver can always rebuild the full
@@ -300,14 +301,14 @@ namespace Sympholight.Rdm.ViewModel
         {
             get
             {
-                return activeStatusFilter[RdmFilterActiveStatusType.ShowInactive];
+                return activeStatusFilter[RdmFilterActiveStatusType.Inactive];
             }
 
             set
             {
                 if (ShowInactive != value)
                 {
-                    activeStatusFilter[RdmFilterActiveStatusType.ShowInactive] = value;
+                    activeStatusFilter[RdmFilterActiveStatusType.Inactive] = value;
                     OnFilterViewChanged(this, new FilterViewEventArgs(readOnlyStatusFilter, readOnlyPatchStatusFilter, readOnlyActiveStatusFilter));
                 }
             }
@@ -496,8 +497,8 @@ namespace Sympholight.Rdm.ViewModel
                       { { RdmFilterPatchStatusType.ShowPatched, true }, { RdmFilterPatchStatusType.ShowUnpatched, true } };
             activeStatusFilter = new Dictionary<RdmFilterActiveStatusType, bool>
                       {
-                          { RdmFilterActiveStatusType.ShowActive, true },
-                          { RdmFilterActiveStatusType.ShowInactive, true }
+                          { RdmFilterActiveStatusType.Active, true },
+                          { RdmFilterActiveStatusType.Inactive, true }
                       };
             readOnlyStatusFilter = new ReadOnlyDictionary<RdmFilterStatusType, bool>(statusFilter);
             readOnlyPatchStatusFilter = new ReadOnlyDictionary<RdmFilterPatchStatusType, bool>(patchStatusFilter);

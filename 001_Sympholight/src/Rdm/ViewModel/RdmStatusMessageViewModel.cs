@@ -341,7 +341,7 @@ namespace Sympholight.Rdm.ViewModel
         {
             // The shared event fires for every attribute in the model, so each instance reacts
             // only to changes of its own attribute.
-            if (args.EventType == RdmModelEventType.AddOrUpdate && StatusMessageAttribute == args.ModelElement)
+            if (args.EventType == RdmModelEventType.Changed && StatusMessageAttribute == args.ModelElement)
             {
                 var wrapper = StatusMessageAttribute.Value;
                 SetLastOccurrence(StatusMessageAttribute.LastChange);

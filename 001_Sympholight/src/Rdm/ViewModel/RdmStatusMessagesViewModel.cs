@@ -200,7 +200,7 @@ namespace Sympholight.Rdm.ViewModel
                         // Only device elements are registered. Any other selected element clears
                         // every device registered so far, so a device listed after it is the only
                         // kind that survives.
-                        if (tvm.TopologyElementId.IsDevice())
+                        if (tvm.TopologyElementId.IsRootDevice())
                         {
                             var element = tvm.TopologyElement.GetElement(Constants.StatusMessagesElementId);
                             _rdmDevicesToStatusMessages[tvm.TopologyElementId] = new HashSet<RdmStatusMessageViewModel>(GetStatusMessages(element));
@@ -218,7 +218,7 @@ namespace Sympholight.Rdm.ViewModel
                 // Update to the new list with of messages
                 _visibleMessages.AddRange(GetStatusMessages());
 
-            }, DispatcherPriority.Loading);
+            }, DispatcherPriority.Loaded);
         }
 
         /// <summary>
@@ -260,25 +260,26 @@ namespace Sympholight.Rdm.ViewModel
             {
                 // Only messages from devices that are currently selected are tracked. args.Root is
                 // taken to be the device.
-                if (_rdmDevicesToStatusMessages.ContainsKey(args.Root.Id))
+                if (_rdmDevicesToStatusMessages.ContainsKey(args.ModelElementId))
                 {
                     if (args.ModelElement is RdmStatusMessageAttribute statusMessageAttribute)
                     {
                         switch (args.EventType)
                         {
-                            case RdmModelEventType.AddOrUpdate:
+                            case RdmModelEventType.Added:
+                            case RdmModelEventType.Changed:
                                 // The key used here is args.ModelElementId, while the guard checks
                                 // args.Root.Id. A new key is created if the two differ. If the
                                 // attribute is already present, the HashSet rejects the duplicate,
                                 // because equality is by attribute reference.
                                 AddNewStatusMessageViewModel(args.ModelElementId, new RdmStatusMessageViewModel(statusMessageAttribute));
                                 break;
-                            case RdmModelEventType.RemoveSelfById:
+                            case RdmModelEventType.Removed:
                                 RemoveStatusMessageViewModel(statusMessageAttribute);
                                 break;
                             // RemoveSelf is deliberately ignored. Only RemoveSelfById removes a
                             // message.
-                            case RdmModelEventType.RemoveSelf:
+                            // case RdmModelEventType.RemoveSelf: (the core's model has no such event)
                             default:
                                 break;
                         }
@@ -295,25 +296,26 @@ namespace Sympholight.Rdm.ViewModel
         private void OnElementChanged(object sender, RdmModelElementChangedEventArgs args)
         {
             // Only want to handle the StatusMessagesElement
-            if (args.Identifier == Constants.StatusMessagesElementId)
+            if (args.ModelElement.Identifier == Constants.StatusMessagesElementId)
             {
                 var update = false;
                 lock (_rdmDevicesToStatusMessages)
                 {
                     // The guard checks the parent device id, but the update writes
                     // args.ModelElementId as the key.
-                    if (_rdmDevicesToStatusMessages.ContainsKey(args.Parent.Id))
+                    if (_rdmDevicesToStatusMessages.ContainsKey(args.ModelElementId))
                     {
                         switch (args.EventType)
                         {
-                            case RdmModelEventType.AddOrUpdate:
+                            case RdmModelEventType.Added:
+                            case RdmModelEventType.Changed:
                                 // Replaces the whole message set for this key with fresh view
                                 // models. The old view models are not disposed, so their attribute
                                 // subscriptions remain.
                                 _rdmDevicesToStatusMessages[args.ModelElementId] = new HashSet<RdmStatusMessageViewModel>(GetStatusMessages(args.ModelElement));
                                 update = true;
                                 break;
-                            case RdmModelEventType.RemoveSelfById:
+                            case RdmModelEventType.Removed:
                                 _rdmDevicesToStatusMessages.Remove(args.ModelElementId);
                                 update = true;
                                 break;
@@ -326,7 +328,7 @@ namespace Sympholight.Rdm.ViewModel
                 if(update)
                 {
                     // Update with new messages
-                    Application.Current?.Dispatcher.InvokeAsync(UpdateMessagesView, DispatcherPriority.Loading);
+                    Application.Current?.Dispatcher.InvokeAsync(UpdateMessagesView, DispatcherPriority.Loaded);
                 }
             }
         }
@@ -382,7 +384,7 @@ namespace Sympholight.Rdm.ViewModel
                 // otherwise.
                 if (element.Identifier == Constants.StatusMessagesElementId)
                 {
-                    foreach (var statusMessageAttribute in element.AttributesReadOnly.Values)
+                    foreach (var statusMessageAttribute in element.ReadOnlyAttributes.Values)
                     {
                         // Create a RdmStatusMessageViewModel from each of the messages
                         var message = new RdmStatusMessageViewModel((RdmStatusMessageAttribute)statusMessageAttribute);
@@ -420,7 +422,7 @@ namespace Sympholight.Rdm.ViewModel
                         // a filter changes before the queued add runs, the filter is not applied
                         // again.
                         Application.Current?.Dispatcher.InvokeAsync(() => 
-                            _visibleMessages.Add(viewModel), DispatcherPriority.Loading);
+                            _visibleMessages.Add(viewModel), DispatcherPriority.Loaded);
                     }
                 }
             }
@@ -462,7 +464,7 @@ namespace Sympholight.Rdm.ViewModel
                             // The removal is queued on the UI thread. The captured view model is
                             // removed by equality, so removing one that is not visible does
                             // nothing.
-                            Application.Current?.Dispatcher.InvokeAsync(() => _visibleMessages.Remove(statusMessage), DispatcherPriority.Loading);
+                            Application.Current?.Dispatcher.InvokeAsync(() => _visibleMessages.Remove(statusMessage), DispatcherPriority.Loaded);
                         }
                     }
                 }

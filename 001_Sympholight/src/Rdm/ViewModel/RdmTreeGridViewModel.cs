@@ -14,12 +14,11 @@ using Torverex.Contracts.Internal.Common;
 using Torverex.Contracts.Internal.Rdm.Enum;
 using Torverex.Devices.Rdm.Model;
 using Torverex.Devices.Rdm.Model.RunTimeModel;
-using Sympholight.Base.Command;
-using Sympholight.Localization;
+using Sympholight.Rdm.Enum;
+using UpdateDisplayStatusIndicatorFilterSettingEventArgs = Sympholight.Rdm.UpdatedRdmInfoFilterStatusEventArgs;
+using UpdateFilterSearchTextEventArgs = Sympholight.Rdm.UpdatedRdmInfoFilterEventArgs;
+using UpdateFilterCategoryEventArgs = Sympholight.Rdm.UpdatedUIDInfoEventArgs;
 using Timer = System.Timers.Timer;
-using Sympholight.Applications.ViewModel;
-using Sympholight.Templates;
-using Sympholight.Styles;
 
 namespace Sympholight.Rdm.ViewModel
 {
@@ -123,11 +122,12 @@ namespace Sympholight.Rdm.ViewModel
             mTimer.AutoReset = false;
             mTimer.Enabled = true;
 
-            rdmDevicesViewVM.DishSearchFilter += OnDishSearchFilter;
-            rdmDevicesViewVM.DishCategoryFilter += OnDishCategoryFilter;
-            rdmDevicesViewVM.DishStatusFilter += OnDishStatusFilter;
-            rdmDevicesViewVM.DishCollapseAll += OnDishCollapseAll;
-            rdmDevicesViewVM.DishResetToDefaultFilter += OnDishResetToDefaultFilter;
+            rdmDevicesViewVM.SearchRequested += OnDishSearchFilter;
+            rdmDevicesViewVM.ListItemSelected += OnDishCategoryFilter;
+            rdmDevicesViewVM.FilterViewChanged += OnDishStatusFilter;
+            rdmDevicesViewVM.CollapseAllRequested += OnDishCollapseAll;
+            // RdmDevicesViewModel raises no reset-to-default.
+            // rdmDevicesViewVM.DishResetToDefaultFilter += OnDishResetToDefaultFilter;
         }
 
         #endregion
@@ -153,11 +153,11 @@ namespace Sympholight.Rdm.ViewModel
             // remove event handler from RDM Run-Time Model
             RdmRunTimeModel.TopologyElementChanged -= OnRdmRunTimeModelTopologyElementChanged;
 
-            mDevicesViewModel.DishSearchFilter -= OnDishSearchFilter;
-            mDevicesViewModel.DishCategoryFilter -= OnDishCategoryFilter;
-            mDevicesViewModel.DishStatusFilter -= OnDishStatusFilter;
-            mDevicesViewModel.DishCollapseAll -= OnDishCollapseAll;
-            mDevicesViewModel.DishResetToDefaultFilter -= OnDishResetToDefaultFilter;
+            mDevicesViewModel.SearchRequested -= OnDishSearchFilter;
+            mDevicesViewModel.ListItemSelected -= OnDishCategoryFilter;
+            mDevicesViewModel.FilterViewChanged -= OnDishStatusFilter;
+            mDevicesViewModel.CollapseAllRequested -= OnDishCollapseAll;
+            // mDevicesViewModel.DishResetToDefaultFilter -= OnDishResetToDefaultFilter;
 
             // dispose all rdm tree view model objects
             lock (_topologyGuardian)
@@ -548,7 +548,7 @@ namespace Sympholight.Rdm.ViewModel
                     {
                         foreach (var subDevice in sensor.Children.Values)
                         {
-                            var label = subDevice.TopologyElement.GetAttribute(nameof(RdmModel.EnDmx512StartAddress), nameof(RdmModel.EnDmx512StartAddress))?.GetTextValue();
+                            var label = subDevice.TopologyElement.GetAttribute(RdmStaticDefs.DmxStartAddress, RdmStaticDefs.DmxStartAddress)?.GetTextValue();
                             if (!string.IsNullOrEmpty(label))
                             {
                                 labels.Add(label);
@@ -556,7 +556,7 @@ namespace Sympholight.Rdm.ViewModel
 
                             foreach (var vsubDevice in subDevice.Children.Values)
                             {
-                                label = vsubDevice.TopologyElement.GetAttribute(nameof(RdmModel.EnDmx512StartAddress), nameof(RdmModel.EnDmx512StartAddress))?.GetTextValue();
+                                label = vsubDevice.TopologyElement.GetAttribute(RdmStaticDefs.DmxStartAddress, RdmStaticDefs.DmxStartAddress)?.GetTextValue();
                                 if (!string.IsNullOrEmpty(label))
                                 {
                                     labels.Add(label);
@@ -890,8 +890,8 @@ namespace Sympholight.Rdm.ViewModel
             e.StatusFilterSettings.TryGetValue(RdmFilterStatusType.Disconnected, out mDisconnectedFilter);
             e.StatusFilterSettings.TryGetValue(RdmFilterStatusType.Unknown, out mUnkownDeviceFilter);
             e.StatusFilterSettings.TryGetValue(RdmFilterStatusType.Known, out mKnownDeviceFilter);
-            e.PatchStatusFilterSetting.TryGetValue(Enum.RdmFilterPatchStatusType.Patched, out mSensorFilter);
-            e.PatchStatusFilterSetting.TryGetValue(Enum.RdmFilterPatchStatusType.NotPatched, out mNoSensorFilter);
+            e.PatchStatusFilterSetting.TryGetValue(Enum.RdmFilterPatchStatusType.ShowPatched, out mSensorFilter);
+            e.PatchStatusFilterSetting.TryGetValue(Enum.RdmFilterPatchStatusType.ShowUnpatched, out mNoSensorFilter);
             e.ActiveFilterSetting.TryGetValue(Enum.RdmFilterActiveStatusType.Active, out mActivDevice);
             e.ActiveFilterSetting.TryGetValue(Enum.RdmFilterActiveStatusType.Inactive, out mInactiveDevice);
             InvokeRefreshTopologyCollectionView();
@@ -907,7 +907,7 @@ namespace Sympholight.Rdm.ViewModel
         {
             switch (args.EventType)
             {
-                case RdmModelEventType.Add:
+                case RdmModelEventType.Added:
                     if (args.ModelElementId.TargetModelElement == RdmModelElementTarget.DeviceRootElement)
                     {
                         AddTopologyElement(args.ModelElement);
@@ -932,7 +932,7 @@ namespace Sympholight.Rdm.ViewModel
 
                     break;
 
-                case RdmModelEventType.Remove:
+                case RdmModelEventType.Removed:
 
                     RemoveTopologyElement(args.ModelElementId);
                     ReceiveDevicesDiscovered(false);
@@ -984,6 +984,18 @@ namespace Sympholight.Rdm.ViewModel
         }
 
         /// <summary>
+        /// The filter of the tree's view: controller and port rows always show; the other rows show
+        /// when they pass both the category and the search text.
+        /// </summary>
+        private void OnTopologyIsFiltering(object sender, FilterEventArgs e)
+        {
+            var tevm = e.Item as TopologyElementViewModel;
+            var target = tevm?.TopologyElementId.TargetModelElement;
+            e.Accepted = target == RdmModelElementTarget.Controller || target == RdmModelElementTarget.Port
+                         || (IsTopologyElementViewModelFilterByCategory(tevm) && IsTopologyElementViewModelFilterBySearchText(tevm));
+        }
+
+        /// <summary>
         /// Device and sensor rows always pass, so a category only hides subdevice and virtual
         /// subdevice rows. Values are compared to mFilterValue by exact ordinal string equality.
         /// </summary>
@@ -1004,9 +1016,9 @@ namespace Sympholight.Rdm.ViewModel
                 return true;
             }
 
-            if (mFilterCategory == nameof(RdmModel.EnDmx512StartAddress))
+            if (mFilterCategory == RdmStaticDefs.DmxStartAddress)
             {
-                if (tevm?.TopologyElement?.GetAttribute(nameof(RdmModel.EnDmx512StartAddress), mFilterCategory)?.GetTextValue() == mFilterValue)
+                if (tevm?.TopologyElement?.GetAttribute(RdmStaticDefs.DmxStartAddress, mFilterCategory)?.GetTextValue() == mFilterValue)
                 {
                     return true;
                 }

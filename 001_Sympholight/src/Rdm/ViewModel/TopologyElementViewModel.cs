@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Timers;
 using System.Windows;
-using Torverex.Contracts.Internal.Rdm.NetFramework;
+using Sympholight.Rdm.Enum;
 using Torverex.Devices.Rdm.Enum;
 using Torverex.Devices.Rdm.Model.RunTimeModel;
 using Torverex.Devices.Rdm.Model;
@@ -95,8 +95,8 @@ namespace Sympholight.Rdm.ViewModel
             TopologyElement.PropertyChanged += OnTopologyElementPropertyChanged;
 
             _isRdmDevice =
-            (topologyElement.Id.TargetModelElement == RdmModelElementTarget.RdmTarget_Device ||
-             topologyElement.Id.TargetModelElement == RdmModelElementTarget.RdmTarget_Port);
+            (topologyElement.Id.TargetModelElement == RdmModelElementTarget.DeviceRootElement ||
+             topologyElement.Id.TargetModelElement == RdmModelElementTarget.Port);
 
             UpdateTopologyPath();
             OnRefreshViewModels();
@@ -257,7 +257,7 @@ namespace Sympholight.Rdm.ViewModel
 
         public bool IsRdmFixture
         {
-            get { return (TopologyElementId.TargetModelElement == RdmModelElementTarget.RdmTarget_Device) || (TopologyElementId.TargetModelElement == RdmModelElementTarget.RdmTarget_Port); }
+            get { return (TopologyElementId.TargetModelElement == RdmModelElementTarget.DeviceRootElement) || (TopologyElementId.TargetModelElement == RdmModelElementTarget.Port); }
         }
 
         public bool IsConnected
@@ -285,12 +285,14 @@ namespace Sympholight.Rdm.ViewModel
 
         public bool IsPatched
         {
-            get { return TopologyElement.IsPatched; }
+            // The core's RDM model links no found device to a fixture of the show.
+            get { return false; }
         }
 
         public RdmFilterStatusType Status
         {
-            get { return TopologyElement.Status; }
+            // The core's RDM model keeps no device status but whether the element answers.
+            get { return TopologyElement.IsConnected ? RdmFilterStatusType.RdmFilterStatus_Unknown : RdmFilterStatusType.Disconnected; }
         }
 
         public bool IsRdmEnabled
@@ -671,12 +673,12 @@ namespace Sympholight.Rdm.ViewModel
         {
             switch (TopologyElement.Id.TargetModelElement)
             {
-                case RdmModelElementTarget.RdmTarget_Controller:
+                case RdmModelElementTarget.Controller:
                     return TopologyPathSubFilter(Device);
-                case RdmModelElementTarget.RdmTarget_Port:
+                case RdmModelElementTarget.Port:
                     return TopologyPathSubFilter($"Port{TopologyElement.Id.PortId}");
-                case RdmModelElementTarget.RdmTarget_Device:
-                case RdmModelElementTarget.RdmTarget_SubDevice:
+                case RdmModelElementTarget.DeviceRootElement:
+                case RdmModelElementTarget.Subdevice:
                     {
                         switch (nodeColumn)
                         {
@@ -746,9 +748,9 @@ namespace Sympholight.Rdm.ViewModel
 
         private void OnRdmTopologyElementChanged(object sender, RdmModelTopologyElementChangedEventArgs e)
         {
-            if (e.EventType == RdmModelEventType.RdmModel_ElementRemoved)
+            if (e.EventType == RdmModelEventType.Removed)
             {
-                if (e.ModelElementId.TargetModelElement == RdmModelElementTarget.RdmTarget_Device)
+                if (e.ModelElementId.TargetModelElement == RdmModelElementTarget.DeviceRootElement)
                 {
                     // A removed device refreshes the status only for nodes that belong to it.
                     if (this.TopologyElementId.IsDescendantFrom(e.ModelElementId))
@@ -771,7 +773,7 @@ namespace Sympholight.Rdm.ViewModel
                 {
                     switch (e.EventType)
                     {
-                        case RdmModelEventType.RdmModel_ElementRemoved:
+                        case RdmModelEventType.Removed:
                             {
                                 if (element.Identifier == RdmStaticDefs.DeviceName)
                                 {
@@ -875,7 +877,7 @@ namespace Sympholight.Rdm.ViewModel
             {
                 switch (e.EventType)
                 {
-                    case RdmModelEventType.RdmModel_ElementRemoved:
+                    case RdmModelEventType.Removed:
                         {
                             if (attr.Identifier == RdmStaticDefs.DeviceName)
                             {
@@ -1023,7 +1025,7 @@ namespace Sympholight.Rdm.ViewModel
         {
             var device = string.Empty;
 
-            if (id.TargetModelElement == RdmModelElementTarget.RdmTarget_Controller)
+            if (id.TargetModelElement == RdmModelElementTarget.Controller)
             {
                 // Controllers are named "manufacturer|device" only when both ids are present.
                 // Otherwise, as for other node types, the name is empty.
@@ -1032,7 +1034,7 @@ namespace Sympholight.Rdm.ViewModel
                     device = $@"{id.ManufacturerId}|{id.DeviceId}";
                 }
             }
-            else if (id.TargetModelElement == RdmModelElementTarget.RdmTarget_SubDevice)
+            else if (id.TargetModelElement == RdmModelElementTarget.Subdevice)
             {
                 if (id.SubDeviceIndex != null)
                 {
@@ -1078,13 +1080,13 @@ namespace Sympholight.Rdm.ViewModel
 
         private static bool IsNodeRdmEnabled(RdmModelElementId id)
         {
-            return id.TargetModelElement == RdmModelElementTarget.RdmTarget_Controller ||
-                   id.TargetModelElement == RdmModelElementTarget.RdmTarget_Port;
+            return id.TargetModelElement == RdmModelElementTarget.Controller ||
+                   id.TargetModelElement == RdmModelElementTarget.Port;
         }
 
         private string GetNewStatusSring()
         {
-            var deviceStatus = TopologyElement.Status;
+            var deviceStatus = Status;
 
             var newStatusString = "";
 
@@ -1126,7 +1128,7 @@ namespace Sympholight.Rdm.ViewModel
                 var target = element.Id.TargetModelElement;
                 switch (target)
                 {
-                    case RdmModelElementTarget.RdmTarget_Controller:
+                    case RdmModelElementTarget.Controller:
                         var ctrlStatus = _sympholightRdmManager.GetControllerRdmStatus(element.Id.ControllerGuid);
                         if (ctrlStatus != null)
                         {
@@ -1135,7 +1137,7 @@ namespace Sympholight.Rdm.ViewModel
                             return ctrlStatus.Count(x => (x != null) && x.Value) > 0;
                         }
                         break;
-                    case RdmModelElementTarget.RdmTarget_Port:
+                    case RdmModelElementTarget.Port:
                         {
                             if (element.Id.PortId != null)
                             {
@@ -1147,11 +1149,11 @@ namespace Sympholight.Rdm.ViewModel
                             }
                         }
                         break;
-                    case RdmModelElementTarget.RdmTarget_Device:
+                    case RdmModelElementTarget.DeviceRootElement:
                         // Devices take the enabled state from their parent, and sub-devices from
                         // their grandparent, so the result always comes from a port or controller.
                         return IsRdmNodeEnabled(element.Parent);
-                    case RdmModelElementTarget.RdmTarget_SubDevice:
+                    case RdmModelElementTarget.Subdevice:
                         return IsRdmNodeEnabled(element.Parent?.Parent);
                     default:
                         break;

@@ -2074,6 +2074,7 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Rdm.Engine.RdmReceiverRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Engine.DaliControlGearBroadcastRuntimeBlockFactory(SympholightDaliManager, m_modelLifetimeManager.LayoutModel, m_modelLifetimeManager.SystemModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Engine.DaliObserverRuntimeBlockFactory(SympholightDaliManager, m_modelLifetimeManager.LayoutModel, m_modelLifetimeManager.SystemModel));
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.DaliGroup.Engine.DaliGroupRuntimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Dali.Engine.DaliCommandSenderRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Dali.Engine.DaliCommandReceiverRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.EnOcean.Engine.EnOceanDimmerTableRuntimeBlockFactory.Instance);

@@ -130,6 +130,7 @@ namespace SympholightCore.DaliSL
             _layoutModel.LayoutGroupsListChanged += _layoutModel_LayoutGroupsListChanged;
             _externalDaliManager.ManagerStateChanged += _daliManager_ManagerStateChanged;
             _externalDaliManager.VirtualGroupIsInitialized += _daliManager_VirtualGroupIsInitialized;
+            _externalDaliManager.VirtualGroupBallastsReady += _daliManager_VirtualGroupBallastsReady;
 
             _daliInterfaceRepository.InterfaceAdded += _daliLine_InterfaceAdded;
             _daliInterfaceRepository.InterfaceRemoved += _daliLine_InterfaceRemoved;
@@ -163,6 +164,7 @@ namespace SympholightCore.DaliSL
             _channelGroupsManager.GroupChannelsChanged -= _groupChannelsManager_GroupChannelsChanged;
 
             _externalDaliManager.VirtualGroupIsInitialized -= _daliManager_VirtualGroupIsInitialized;
+            _externalDaliManager.VirtualGroupBallastsReady -= _daliManager_VirtualGroupBallastsReady;
             _externalDaliManager.ManagerStateChanged -= _daliManager_ManagerStateChanged;
             _systemModel.AttributeChanged -= _systemModel_AttributeChanged;
             _layoutModel.LayoutGroupsListChanged -= _layoutModel_LayoutGroupsListChanged;
@@ -226,6 +228,16 @@ namespace SympholightCore.DaliSL
         public event EventHandler<DaliManagerStateProgress> DaliManagerStateChanged;
 
         internal event EventHandler<Guid> DaliVirtualGroupItemsChanged;
+
+        /// <summary>
+        /// All ballasts of a group (the argument) have their levels read from the device.
+        /// </summary>
+        public event EventHandler<Guid> AllBallastsReady;
+
+        public bool AreAllBallastsReady(Guid groupId)
+        {
+            return _externalDaliManager.CheckGroupRealBallastValuesAreInitialized(groupId);
+        }
 
         /// <summary>
         ///     Occurs when [external line name changed].
@@ -1784,9 +1796,16 @@ namespace SympholightCore.DaliSL
 
         private readonly HashSet<Guid> _systemDevicesDict = new HashSet<Guid>();
 
+        private void _daliManager_VirtualGroupBallastsReady(object sender, Guid e)
+        {
+            AllBallastsReady?.Invoke(this, e);
+        }
+
         private void _daliManager_VirtualGroupIsInitialized(object sender, Guid e)
         {
             DaliVirtualGroupItemsChanged?.Invoke(sender, e);
+            if (AreAllBallastsReady(e))
+                AllBallastsReady?.Invoke(this, e);
         }
 
         private void _layoutGroup_NameChanged(object sender, Torverex.Base.Utils.ValueChangedEventArgs<string> e)

@@ -129,6 +129,15 @@ namespace Torverex.Dali
 		}
 
 		/// <summary>
+		/// One word of an AHSL colour: alpha in the top byte, then hue, saturation and lightness,
+		/// each channel a byte.
+		/// </summary>
+		public static uint AhslToUInt(byte a, byte h, byte s, byte l)
+		{
+			return (uint) (a << 24 | h << 16 | s << 8 | l);
+		}
+
+		/// <summary>
 		/// The word of a single level: white light (all channels at <paramref name="value"/>) or only
 		/// red.
 		/// </summary>

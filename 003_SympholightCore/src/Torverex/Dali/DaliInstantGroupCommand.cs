@@ -70,6 +70,42 @@ namespace Torverex.Dali
 			UpdateGroupTarget = updateGroupTarget;
 		}
 
+		/// <param name="targetMask">0 when the value becomes the group's target, 255 (DALI's MASK, no
+		/// change) when it does not.</param>
+		public DaliInstantGroupCommand(Guid groupId, GroupCommandType commandType, uint value, Guid deviceId, byte targetMask)
+			: this(groupId, commandType, value, deviceId, targetMask == 0)
+		{
+		}
+
+		/// <param name="gradient">The ramp gradient of a <see cref="GroupCommandType.RampByGradient"/> (0 for
+		/// a direct value).</param>
+		/// <param name="harvestingId">The daylight harvesting id the value belongs to.</param>
+		public DaliInstantGroupCommand(Guid groupId, GroupCommandType commandType, uint value, Guid deviceId, double gradient, uint harvestingId, bool updateGroupTarget)
+			: this(groupId, commandType, value, deviceId, updateGroupTarget)
+		{
+			Gradient = gradient;
+			HarvestingId = harvestingId;
+		}
+
+		/// <summary>
+		/// Announces a new daylight harvesting id to the group (<see cref="GroupCommandType.HarvestingId"/>).
+		/// </summary>
+		public DaliInstantGroupCommand(Guid groupId, uint harvestingId, GroupCommandType commandType)
+			: this(groupId, commandType, harvestingId, Guid.Empty, false)
+		{
+			HarvestingId = harvestingId;
+		}
+
+		/// <summary>
+		/// Addressing of the group with its initial values, after the reference ballast
+		/// (<paramref name="deviceId"/>) (<see cref="GroupCommandType.CompleteGroupAddressing"/>).
+		/// </summary>
+		public DaliInstantGroupCommand(Guid groupId, GroupCommandType commandType, Guid deviceId, DaliInitialGroupValues initialValues)
+			: this(groupId, commandType, 0u, deviceId, false)
+		{
+			InitialValues = initialValues;
+		}
+
 		public Guid GroupId { get; }
 
 		public GroupCommandType CommandType { get; }
@@ -79,5 +115,11 @@ namespace Torverex.Dali
 		public Guid DeviceId { get; }
 
 		public bool UpdateGroupTarget { get; }
+
+		public double Gradient { get; }
+
+		public uint HarvestingId { get; }
+
+		public DaliInitialGroupValues InitialValues { get; }
 	}
 }

@@ -468,6 +468,9 @@ namespace Torverex.Dali
 			    Query(shortAddress, QueryGroups8To15, out var high) == ENetLineStatus.Answer)
 				OnDevicePropertyChanged(shortAddress, DaliDevicePropertyIds.PropIdMemberOfGroups, DaliDevicePropertyEventArgs.PropertyValueType.Uint32,
 					(uint) (high << 8 | low));
+
+			// The ballast's values are read: the line reports it to the manager.
+			OnDevicePropertyChanged(shortAddress, DaliDevicePropertyIds.PropIdValuesInitialized, DaliDevicePropertyEventArgs.PropertyValueType.Byte, (byte) 1);
 		}
 
 		private void OnDevicePropertyChanged(byte shortAddress, string propertyId, DaliDevicePropertyEventArgs.PropertyValueType valueType, object value)

@@ -55,6 +55,11 @@ namespace Torverex.Dali
 		public event EventHandler<Guid> VirtualGroupIsInitialized;
 
 		/// <summary>
+		/// Every ballast of a group has its levels read from the device; the argument is the group id.
+		/// </summary>
+		public event EventHandler<Guid> VirtualGroupBallastsReady;
+
+		/// <summary>
 		/// Creates the engine of a line (its thread is started by the caller); an existing line
 		/// keeps its engine.
 		/// </summary>
@@ -178,6 +183,12 @@ namespace Torverex.Dali
 			{
 				if (_devices.TryGetValue(id, out var device))
 					device.ValuesInitialized = initialized;
+			}
+
+			if (initialized)
+			{
+				foreach (Guid groupId in GroupsOf(id).Where(CheckGroupRealBallastValuesAreInitialized))
+					VirtualGroupBallastsReady?.Invoke(this, groupId);
 			}
 		}
 

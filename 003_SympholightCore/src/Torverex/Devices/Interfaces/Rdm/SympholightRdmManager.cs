@@ -222,11 +222,14 @@ namespace Torverex.Devices.Interfaces.Rdm
 				var model = ModelManager.RunTimeModel;
 				var controllerElement = model.GetOrAddTopologyElement(new RdmModelElementId(controllerGuid, RdmModelElementTarget.Controller));
 				model.SetConnected(controllerElement, true);
+				controllerElement.IsCurrentlyDiscovered = true;
 				for (var port = 0; port < controller.PortCount; port++)
 				{
 					var portElement = model.GetOrAddTopologyElement(new RdmModelElementId(controllerGuid, RdmModelElementTarget.Port) { PortId = (uint) port });
 					model.SetConnected(portElement, true);
+					portElement.IsCurrentlyDiscovered = true;
 					var found = DiscoverPort(controller, port);
+					portElement.IsCurrentlyDiscovered = false;
 					result[port] = found.ToArray();
 
 					// A device no longer answering stays in the model, marked as not connected.
@@ -257,11 +260,13 @@ namespace Torverex.Devices.Interfaces.Rdm
 						RdmPresetPlaybackEventAttribute.AddTo(device, this);
 						RdmPerformSelfTestStateAttribute.AddTo(device, this);
 						RdmCommsStatusAttribute.AddTo(device, this);
+						RdmStatusMessageAttribute.Read(device, this);
 						if (isNew)
 							RdmDeviceDiscoveryEvent?.Invoke(this, new RdmDeviceDiscoveryEventArgs(RdmDeviceDiscoveryEventType.Discovered, device));
 					}
 				}
 
+				controllerElement.IsCurrentlyDiscovered = false;
 				RdmDeviceDiscoveryEvent?.Invoke(this, new RdmDeviceDiscoveryEventArgs(RdmDeviceDiscoveryEventType.Finished, controllerElement));
 			}
 

@@ -9,6 +9,7 @@ namespace Torverex.Devices.Rdm.Enum
 		DiscMute = 0x0002,
 		DiscUnMute = 0x0003,
 		CommsStatus = 0x0015,
+		StatusMessages = 0x0030,
 		DeviceInfo = 0x0060,
 		ManufacturerLabel = 0x0081,
 		DeviceLabel = 0x0082,

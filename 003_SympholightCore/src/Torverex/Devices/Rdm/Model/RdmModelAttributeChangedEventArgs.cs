@@ -28,5 +28,13 @@ namespace Torverex.Devices.Rdm.Model
 		/// The element (parameter) of the attribute.
 		/// </summary>
 		public RdmElement Parent => ModelElement.Parent;
+
+		/// <summary>
+		/// Whether the attribute belongs to an element of the given topology element.
+		/// </summary>
+		public bool IsChildOf(RdmTopologyElement topologyElement)
+		{
+			return topologyElement != null && ModelElement.Parent?.Parent == topologyElement;
+		}
 	}
 }

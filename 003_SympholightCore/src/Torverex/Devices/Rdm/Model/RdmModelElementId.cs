@@ -73,6 +73,21 @@ namespace Torverex.Devices.Rdm.Model
 			}
 		}
 
+		/// <summary>
+		/// Whether this element lies below the given one in the topology (controller, port,
+		/// device, sub-device).
+		/// </summary>
+		public bool IsDescendantFrom(RdmModelElementId ancestor)
+		{
+			for (var id = GetParentId(); id != null; id = id.GetParentId())
+			{
+				if (id.Equals(ancestor))
+					return true;
+			}
+
+			return false;
+		}
+
 		public bool Equals(RdmModelElementId other)
 		{
 			return other != null && ControllerGuid == other.ControllerGuid && TargetModelElement == other.TargetModelElement

@@ -36,7 +36,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
 
         private readonly MathParser mathParser;
 
-        private readonly DaliGroupActionQueue actionQueue;
+        private readonly DaliGroupBlockActionQueue actionQueue;
 
         private readonly DaliSceneSetupList sceneSetups;
 
@@ -114,8 +114,8 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
             this.daliManager = daliManager;
             this.groupId = groupId;
             UpdateGroupName();
-            actionQueue = new DaliGroupActionQueue();
-            sceneSetups = DaliSceneSetupList.CreateDefault();
+            actionQueue = new DaliGroupBlockActionQueue();
+            sceneSetups = DaliSceneSetupList.CreateDefaultList();
             readyTimeout = 0L;
             state = GroupState.Normal;
             TargetId = groupId == Guid.Empty ? string.Empty : groupId.ToString();
@@ -207,7 +207,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
                         groupAddressingDone = false;
                         FlushActions();
                         // Signal AllBallastsReady when transitioning to ControlDone state
-                        if (GetPort(DaliGroupBlock.AllBallastsReady) is ITriggerPort port) port.Trigger();
+                        if (GetPort(DaliGroupBlock.AllBallastsReady) is RuntimeEventOutPort port) port.Trigger();
                         break;
                 }
             }
@@ -486,7 +486,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
             else if (ReferenceEquals(initiatorDescriptor, DaliGroupBlock.ArcValueIn.PropertyDescriptor))
             {
                 ClearSceneNumber();
-                var property = (RuntimeBlockProperty<double>)GetRuntimeProperty(DaliGroupBlock.ArcValueIn.PropertyDescriptor);
+                var property = (RuntimeBlockProperty<double>)GetProperty(DaliGroupBlock.ArcValueIn.PropertyDescriptor);
 
                 if (UpdateArcValue(property.Value))
                 {
@@ -520,7 +520,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
             else if (ReferenceEquals(initiatorDescriptor, DaliGroupBlock.HueValueIn.PropertyDescriptor))
             {
                 ClearSceneNumber();
-                var property = (RuntimeBlockProperty<double>)GetRuntimeProperty(DaliGroupBlock.HueValueIn.PropertyDescriptor);
+                var property = (RuntimeBlockProperty<double>)GetProperty(DaliGroupBlock.HueValueIn.PropertyDescriptor);
 
                 hue = property.Value;
                 SendColorHsl();
@@ -550,7 +550,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
             else if (ReferenceEquals(initiatorDescriptor, DaliGroupBlock.SaturationValueIn.PropertyDescriptor))
             {
                 ClearSceneNumber();
-                var property = (RuntimeBlockProperty<double>)GetRuntimeProperty(DaliGroupBlock.SaturationValueIn.PropertyDescriptor);
+                var property = (RuntimeBlockProperty<double>)GetProperty(DaliGroupBlock.SaturationValueIn.PropertyDescriptor);
 
                 saturation = property.Value;
                 SendColorHsl();
@@ -578,7 +578,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
             }
             else if (ReferenceEquals(initiatorDescriptor, DaliGroupBlock.ColorTemperatureIn.PropertyDescriptor))
             {
-                var property = (RuntimeBlockProperty<long>)GetRuntimeProperty(DaliGroupBlock.ColorTemperatureIn.PropertyDescriptor);
+                var property = (RuntimeBlockProperty<long>)GetProperty(DaliGroupBlock.ColorTemperatureIn.PropertyDescriptor);
                 var mirek = DaliGeneric.KelvinToMirek((uint)property.Value);
 
                 if (lastMirek != mirek)
@@ -611,19 +611,19 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
             else if (ReferenceEquals(initiatorDescriptor, DaliGroupBlock.SceneNumberIn.PropertyDescriptor))
             {
                 ResetLastDapc();
-                var property = (RuntimeBlockProperty<long>)GetRuntimeProperty(DaliGroupBlock.SceneNumberIn.PropertyDescriptor);
+                var property = (RuntimeBlockProperty<long>)GetProperty(DaliGroupBlock.SceneNumberIn.PropertyDescriptor);
 
                 RecallScene((int)property.Value, ref waitingForBlocks);
             }
             else if (ReferenceEquals(initiatorDescriptor, DaliGroupBlock.FadeTimeValueIn.PropertyDescriptor))
             {
-                var property = (RuntimeBlockProperty<DaliFadeTime>)GetRuntimeProperty(DaliGroupBlock.FadeTimeValueIn.PropertyDescriptor);
+                var property = (RuntimeBlockProperty<DaliFadeTime>)GetProperty(DaliGroupBlock.FadeTimeValueIn.PropertyDescriptor);
 
                 actionQueue.Enqueue(DaliGroupBlockActionType.FadeTime, new DaliInstantGroupCommand(groupId, DaliInstantGroupCommand.GroupCommandType.FadeTime, (uint)(byte)property.Value, default(Guid), true));
             }
             else if (ReferenceEquals(initiatorDescriptor, DaliGroupBlock.FadeRateValueIn.PropertyDescriptor))
             {
-                var property = (RuntimeBlockProperty<DaliFadeRate>)GetRuntimeProperty(DaliGroupBlock.FadeRateValueIn.PropertyDescriptor);
+                var property = (RuntimeBlockProperty<DaliFadeRate>)GetProperty(DaliGroupBlock.FadeRateValueIn.PropertyDescriptor);
 
                 actionQueue.Enqueue(DaliGroupBlockActionType.FadeRate, new DaliInstantGroupCommand(groupId, DaliInstantGroupCommand.GroupCommandType.FadeRate, (uint)(byte)property.Value, default(Guid), true));
             }
@@ -737,7 +737,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
                 sendDapcOnlyOnLuminanceChanges = ((RuntimeBlockProperty<bool>)property).Value;
             }
 
-            base.UpdateProperty(property);
+            base.OnPropertyChanged(property);
         }
 
         protected override void OnTimerElapsed(long eventTimeInMicros)
@@ -952,7 +952,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
 
         private static long GetReadyTimeout()
         {
-            return TimeUtils.AddMinutesToMicros(HighResolutionCounter.Microseconds, 5L);
+            return HighResolutionCounter.AddMinutesToMicros(HighResolutionCounter.Microseconds, 5L);
         }
 
         private void Subscribe()
@@ -1035,21 +1035,21 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
         private void SendInitialValues()
         {
             List<RuntimeBlock> waitingForBlocks = null;
-            var fadeTime = (RuntimeBlockProperty<DaliFadeTime>)GetRuntimeProperty(DaliGroupBlock.FadeTimeValueIn.PropertyDescriptor);
+            var fadeTime = (RuntimeBlockProperty<DaliFadeTime>)GetProperty(DaliGroupBlock.FadeTimeValueIn.PropertyDescriptor);
 
             if (fadeTime != null)
             {
                 actionQueue.Enqueue(DaliGroupBlockActionType.FadeTime, new DaliInstantGroupCommand(groupId, DaliInstantGroupCommand.GroupCommandType.FadeTime, (uint)(byte)fadeTime.Value, default(Guid), true));
             }
 
-            var fadeRate = (RuntimeBlockProperty<DaliFadeRate>)GetRuntimeProperty(DaliGroupBlock.FadeRateValueIn.PropertyDescriptor);
+            var fadeRate = (RuntimeBlockProperty<DaliFadeRate>)GetProperty(DaliGroupBlock.FadeRateValueIn.PropertyDescriptor);
 
             if (fadeRate != null)
             {
                 actionQueue.Enqueue(DaliGroupBlockActionType.FadeRate, new DaliInstantGroupCommand(groupId, DaliInstantGroupCommand.GroupCommandType.FadeRate, (uint)(byte)fadeRate.Value, default(Guid), true));
             }
 
-            var arcProperty = (RuntimeBlockProperty<double>)GetRuntimeProperty(DaliGroupBlock.ArcValueIn.PropertyDescriptor);
+            var arcProperty = (RuntimeBlockProperty<double>)GetProperty(DaliGroupBlock.ArcValueIn.PropertyDescriptor);
 
             if (arcProperty != null)
             {
@@ -1072,7 +1072,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
                 actionQueue.Enqueue(DaliGroupBlockActionType.LightLevel, new DaliInstantGroupCommand(groupId, DaliInstantGroupCommand.GroupCommandType.Dapc, (uint)lastDapc, default(Guid), true));
             }
 
-            var sceneProperty = (RuntimeBlockProperty<long>)GetRuntimeProperty(DaliGroupBlock.SceneNumberIn.PropertyDescriptor);
+            var sceneProperty = (RuntimeBlockProperty<long>)GetProperty(DaliGroupBlock.SceneNumberIn.PropertyDescriptor);
 
             if (sceneProperty != null)
             {

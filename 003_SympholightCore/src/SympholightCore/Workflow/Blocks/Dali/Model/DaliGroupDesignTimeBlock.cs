@@ -3,7 +3,6 @@ using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Accessors;
 using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
 using Torverex.Devices.Contracts.Internal.Configuration.Descriptors;
-using Torverex.Devices.Contracts.Internal.Configuration.EventArgs;
 using Torverex.Devices.Contracts.Internal.Interfaces.Dali.Model;
 using Torverex.Devices.Interfaces.Dali;
 using System;
@@ -12,12 +11,10 @@ using System.Collections.Generic;
 using System.Linq;
 using A;
 using SympholightCore.DaliSL;
-using SympholightCore.Workflow.Blocks.CommonBlock;
+using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.DataTypes;
 using SympholightCore.Workflow.Model.Descriptors;
-using SympholightCore.Workflow.Model.Exceptions;
-using SympholightCore.Workflow.Model.Interfaces;
 
 namespace SympholightCore.Workflow.Blocks.Dali.Model
 {
@@ -25,7 +22,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
     {
         private readonly ISystemModel systemModel;
         private readonly ExternalDaliManager ext;
-        private readonly SAM linkingBlockRepository;
+        private readonly WorkflowModelReferenceObserver linkingBlockRepository;
         private readonly IDesignTimeBlockProperty<DaliDevice> referenceBallast;
         private readonly IDesignTimeBlockProperty<DaliBallastColorType> refBallastColorType;
         private readonly IDesignTimeBlockProperty<DaliBallastDimmingCurveType> refBallastDimmingCurve;
@@ -42,7 +39,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
             double positionX, double positionY,
             Guid id,
             Guid parentId,
-            SAM linkingBlockRepo,
+            WorkflowModelReferenceObserver linkingBlockRepo,
             ISystemModel systemModel,
             ExternalDaliManager iExtCommunication,
             WorkflowScheduleModes scheduleModes, Guid associatedScript)
@@ -84,7 +81,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
             this.refBallastTemperatureMin = (CNM)this.GetProperty<long, long>(DaliGroupBlock.RefBallastTemperatureMin);
             this.refBallastTemperatureMax = (CNM)this.GetProperty<long, long>(DaliGroupBlock.RefBallastTemperatureMax);
 
-            SetPropertyValue(DaliGroupBlock.DaliSceneSetups, DaliSceneSetupList.GetDefaultList());
+            SetPropertyValue(DaliGroupBlock.DaliSceneSetups, DaliSceneSetupList.CreateDefaultList());
             
             List<DaliDevice> ballasts;
 
@@ -113,7 +110,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
 
             // Handlers are attached only after the initial values are set, so construction does
             // not run them; OnDestroy detaches the same four and must stay in step with this list.
-            this.linkingBlockRepository.E += this.OnDeviceChangedIbmRepositoryChanged;
+            this.linkingBlockRepository.DeviceDetailsChanged += this.OnDeviceChangedIbmRepositoryChanged;
             this.systemModel.AttributeChanged += OnDeviceChanged;
             this.referenceBallast.PropertyChanged += ReferenceBallast_PropertyChanged;
             ext.DaliGroupMemberChanged += OnDaliGroupMemberChanged;
@@ -125,7 +122,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
             base.OnDestroy();
             ext.DaliGroupMemberChanged -= OnDaliGroupMemberChanged;
             this.referenceBallast.PropertyChanged -= ReferenceBallast_PropertyChanged;
-            this.linkingBlockRepository.E -= this.OnDeviceChangedIbmRepositoryChanged;
+            this.linkingBlockRepository.DeviceDetailsChanged -= this.OnDeviceChangedIbmRepositoryChanged;
             this.systemModel.AttributeChanged -= OnDeviceChanged;
         }
 
@@ -137,7 +134,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
             {
                 this.UpdateVariables();
             }
-            else if (property.Descriptor == YPM.K)
+            else if (property.Descriptor == ScriptingBlockPropertyManager.TargetId)
             {
                 this.UpdateBallastList();
             }
@@ -289,7 +286,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
             }
         }
         
-        private void OnDeviceChangedIbmRepositoryChanged(object se, BXM e)
+        private void OnDeviceChangedIbmRepositoryChanged(object se, AssetNameChangedEventArgs e)
         {
             // Reacts only when the renamed or changed device is the selected reference ballast.
             DaliDevice d = (DaliDevice)referenceBallast.GetValue();
@@ -332,19 +329,18 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
             {
                 IAttributeAccessorBase attr;
 
-                // FindAttribute results are used without a null check, so a DALI ballast is
-                // expected to carry all four attributes.
+                // A ballast without one of the four attributes takes the fallback value of it.
                 attr = d.FindAttribute(DaliBallastType.AttributeColorType.Identifier);
-                this.refBallastColorType.Value = (DaliBallastColorType)attr.GetValue();
+                this.refBallastColorType.Value = attr != null ? (DaliBallastColorType)attr.GetValue() : DaliBallastColorType.CwTunable;
 
                 attr = d.FindAttribute(DaliBallastType.AttributeDimmingCurve.Identifier);
-                refBallastDimmingCurve.Value = (DaliBallastDimmingCurveType)attr.GetValue();
+                refBallastDimmingCurve.Value = attr != null ? (DaliBallastDimmingCurveType)attr.GetValue() : DaliBallastDimmingCurveType.Logarithmic;
 
                 attr = d.FindAttribute(DaliBallastType.AttributeColorTemperatureMin.Identifier);
-                this.refBallastTemperatureMin.Value = Convert.ToInt64(attr.GetValue());
+                this.refBallastTemperatureMin.Value = attr != null ? Convert.ToInt64(attr.GetValue()) : 2000;
 
                 attr = d.FindAttribute(DaliBallastType.AttributeColorTemperatureMax.Identifier);
-                this.refBallastTemperatureMax.Value = Convert.ToInt64(attr.GetValue());
+                this.refBallastTemperatureMax.Value = attr != null ? Convert.ToInt64(attr.GetValue()) : 20000;
             }
             else
             {
@@ -418,12 +414,12 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
             {
                 var newPortDescriptor = new DoublePortDescriptor(
                     identifier: addedVariable,
-                    name: addedVariable,
+                    displayName: addedVariable,
                     direction: PortDirection.In,
-                    allowedPortModes: AllowedPortModes.Both,
-                    blockDataTypes: null,
-                    minConnections: 1,
-                    maxConnections: 1);
+                    portModes: AllowedPortModes.Both,
+                    category: null,
+                    minimumVectorSize: 1,
+                    maximumVectorSize: 1);
                 // Only the latest value on a variable input is kept, not a queue of values.
                 newPortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
 
@@ -435,7 +431,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
                             addedVariable,
                             0,
                             WorkflowPropertyAccess.DesignTimeRuntimeReadable,
-                            Strings.A_VARIABLE_USED_IN_THE_DALI_SCENE,
+                            "A variable used in the DALI scene.",
                             null,
                             (new List<IBlockDataType>() { Torverex.Modules.Dali.DaliBlockDataTypes.DaliIntensityDataType }).ToArray()),
                         InterchangeableInputType.Port));

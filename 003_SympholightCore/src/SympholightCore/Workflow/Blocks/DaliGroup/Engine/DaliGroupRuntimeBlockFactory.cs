@@ -1,4 +1,4 @@
-using SympholightCore.Workflow.Blocks.DaliGroup.Model;
+using SympholightCore.Workflow.Blocks.Dali.Engine;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using SympholightCore.DaliSL;

@@ -14,6 +14,8 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 
 		event EventHandler<RdmModelAttributeChangedEventArgs> RdmAttributeChanged;
 
+		event EventHandler<RdmModelElementChangedEventArgs> RdmElementChanged;
+
 		ReadOnlyDictionary<RdmModelElementId, RdmTopologyElement> ReadOnlyTopologyElementDictionary { get; }
 
 		RdmTopologyElement GetTopologyElement(RdmModelElementId id);

@@ -23,6 +23,8 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 
 		public event EventHandler<RdmModelAttributeChangedEventArgs> RdmAttributeChanged;
 
+		public event EventHandler<RdmModelElementChangedEventArgs> RdmElementChanged;
+
 		public ReadOnlyDictionary<RdmModelElementId, RdmTopologyElement> ReadOnlyTopologyElementDictionary { get; }
 
 		public RdmTopologyElement GetTopologyElement(RdmModelElementId id)
@@ -98,6 +100,7 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 		/// </summary>
 		public RdmAttribute<T> SetAttributeValue<T>(RdmTopologyElement element, string identifier, T value)
 		{
+			var isNewElement = element.GetElement(identifier) == null;
 			var rdmElement = element.GetOrAddElement(identifier);
 			var attribute = rdmElement.GetAttribute(identifier) as RdmAttribute<T>;
 			var eventType = RdmModelEventType.Changed;
@@ -117,6 +120,7 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 			}
 
 			RdmAttributeChanged?.Invoke(this, new RdmModelAttributeChangedEventArgs(eventType, element.Id, attribute));
+			RdmElementChanged?.Invoke(this, new RdmModelElementChangedEventArgs(isNewElement ? RdmModelEventType.Added : RdmModelEventType.Changed, rdmElement));
 			return attribute;
 		}
 
@@ -124,9 +128,18 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 		/// Tells the listeners that an attribute not read from the device (a command's last sent
 		/// value) changed.
 		/// </summary>
-		internal void NotifyAttributeChanged(RdmAttributeBase attribute)
+		internal void NotifyAttributeChanged(RdmAttributeBase attribute, RdmModelEventType eventType = RdmModelEventType.Changed)
 		{
-			RdmAttributeChanged?.Invoke(this, new RdmModelAttributeChangedEventArgs(RdmModelEventType.Changed, attribute.Parent.Parent.Id, attribute));
+			RdmAttributeChanged?.Invoke(this, new RdmModelAttributeChangedEventArgs(eventType, attribute.Parent.Parent.Id, attribute));
+		}
+
+		/// <summary>
+		/// Tells the listeners that an element filled outside <see cref="SetAttributeValue{T}"/>
+		/// (the status messages) was added or changed.
+		/// </summary>
+		internal void NotifyElementChanged(RdmElement element, RdmModelEventType eventType)
+		{
+			RdmElementChanged?.Invoke(this, new RdmModelElementChangedEventArgs(eventType, element));
 		}
 
 		public void Clear()

@@ -45,6 +45,24 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 
 		private bool isConnected = true;
 
+		/// <summary>
+		/// Whether the RDM manager is discovering the devices below this element (a controller or
+		/// one of its ports) now.
+		/// </summary>
+		public bool IsCurrentlyDiscovered
+		{
+			get => isCurrentlyDiscovered;
+			internal set
+			{
+				if (isCurrentlyDiscovered == value)
+					return;
+				isCurrentlyDiscovered = value;
+				PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsCurrentlyDiscovered)));
+			}
+		}
+
+		private bool isCurrentlyDiscovered;
+
 		public event PropertyChangedEventHandler PropertyChanged;
 
 		public ReadOnlyDictionary<RdmModelElementId, RdmTopologyElement> ReadOnlyChildrenCollection { get; }
