@@ -140,6 +140,19 @@ namespace Sympholight
 
 		public ObservableCollection<RdmModelElementId> RdmSelection => m_rdmSelection;
 
+		/// <summary>
+		/// Adds the RDM elements among the items (their model element ids) to the RDM selection;
+		/// ids already selected are not added twice, other items are ignored.
+		/// </summary>
+		public void AddSelection(IList<object> newSelectionItems)
+		{
+			if (m_wasDisposed)
+			{
+				return;
+			}
+			m_rdmSelection.AddRange(newSelectionItems.OfType<RdmModelElementId>().Distinct().Where(id => !m_rdmSelection.Contains(id)).ToList());
+		}
+
 		public bool IdentifyControllersMode
 		{
 			get

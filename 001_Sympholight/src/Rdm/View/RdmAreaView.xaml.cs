@@ -28,7 +28,7 @@ namespace Sympholight.Rdm.View
         public RdmAreaView()
         {
             this.InitializeComponent();
-            ExpanderLayoutHelper.BindExpanderToGridSplitter(this.statusMessagesExpander, this.mainGridSplitter, this.bottomGrid.ColumnDefinitions[0]);
+            Sympholight.Common.Utils.ExpanderGridSplitterBehavior.Attach(this.statusMessagesExpander, this.mainGridSplitter, this.bottomGrid.ColumnDefinitions[2]);
         }
 
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
@@ -57,10 +57,10 @@ namespace Sympholight.Rdm.View
             {
                 // Detaches every handler attached in Initialize so the shared selection manager
                 // and runtime model stop holding this view.
-                this.rdmDevicesView.rdmTreeGridHost.dataGrid.SelectionChanged -= this.HandleRdmDeviceGridSelectionChanged;
+                this.rdmDevicesView.TopologyTreeDataGridView.TopologyTreeGrid.SelectionChanged -= this.HandleRdmDeviceGridSelectionChanged;
                 this._selectionManager.RdmSelection.CollectionChanged -= this.HandleSelectionManagerSelectionChanged;
                 this._rdmRunTimeModel.RdmElementChanged -= this.HandleRdmElementChanged;
-                this.rdmDevicesView.rdmTreeGridHost.RdmTreeGridViewModel.Dispose();
+                this.rdmDevicesView.TopologyTreeDataGridView.RdmTreeGridViewModel.Dispose();
             }
         }
 
@@ -80,11 +80,11 @@ namespace Sympholight.Rdm.View
             this.rdmDevicesView.RdmDevicesViewModel = new Sympholight.Rdm.ViewModel.RdmDevicesViewModel();
             // The tree grid view model must exist and be initialised before it is handed back to
             // the devices view model.
-            this.rdmDevicesView.rdmTreeGridHost.RdmTreeGridViewModel = new Sympholight.Rdm.ViewModel.RdmTreeGridViewModel(this.rdmDevicesView.RdmDevicesViewModel, rdmManager);
-            this.rdmDevicesView.rdmTreeGridHost.RdmTreeGridViewModel.Initialize(runTimeModel);
-            this.rdmDevicesView.RdmDevicesViewModel.RdmTreeGridViewModel = this.rdmDevicesView.rdmTreeGridHost.RdmTreeGridViewModel;
+            this.rdmDevicesView.TopologyTreeDataGridView.RdmTreeGridViewModel = new Sympholight.Rdm.ViewModel.RdmTreeGridViewModel(this.rdmDevicesView.RdmDevicesViewModel, rdmManager);
+            this.rdmDevicesView.TopologyTreeDataGridView.RdmTreeGridViewModel.Initialize(runTimeModel);
+            this.rdmDevicesView.RdmDevicesViewModel.RdmTreeGridViewModel = this.rdmDevicesView.TopologyTreeDataGridView.RdmTreeGridViewModel;
             // Subscribed last so the grid raises no selection events into a half-built view.
-            this.rdmDevicesView.rdmTreeGridHost.dataGrid.SelectionChanged += this.HandleRdmDeviceGridSelectionChanged;
+            this.rdmDevicesView.TopologyTreeDataGridView.TopologyTreeGrid.SelectionChanged += this.HandleRdmDeviceGridSelectionChanged;
 
             this.rdmStatusMessagesView.RdmStatusMessagesViewModel = new Sympholight.Rdm.ViewModel.RdmStatusMessagesViewModel(this.RdmAreaViewModel, runTimeModel);
         }
@@ -93,7 +93,7 @@ namespace Sympholight.Rdm.View
         {
             // Only additions and subdevice patches are handled; these can recreate grid rows,
             // which drops their selection.
-            if (e.EventType == Torverex.Devices.Rdm.Model.RdmModelEventType.Add || e.EventType == Torverex.Devices.Rdm.Model.RdmModelEventType.PatchSubdevice)
+            if (e.EventType == Torverex.Devices.Rdm.Model.RdmModelEventType.Added)
             {
                 if (this._selectionManager.RdmSelection.Contains(e.ModelElementId))
                 {
@@ -117,7 +117,7 @@ namespace Sympholight.Rdm.View
             // grid selection.
             if (this._selectionManager.RdmSelection.Count == 0)
             {
-                this.rdmDevicesView.rdmTreeGridHost.dataGrid.UnselectAll();
+                this.rdmDevicesView.TopologyTreeDataGridView.TopologyTreeGrid.UnselectAll();
             }
         }
 
@@ -127,7 +127,7 @@ namespace Sympholight.Rdm.View
             List<object> selectedModelElementItem = new List<object>();
 
             // Non-topology items in the grid are ignored.
-            foreach (var item in this.rdmDevicesView.rdmTreeGridHost.dataGrid.SelectedItems)
+            foreach (var item in this.rdmDevicesView.TopologyTreeDataGridView.TopologyTreeGrid.SelectedItems)
             {
                 if (item is Sympholight.Rdm.ViewModel.TopologyElementViewModel modelElement)
                 {

@@ -12,6 +12,11 @@ namespace Sympholight.Rdm.View
     {
         private RdmDevicesViewModel _rdmDevicesViewModel;
 
+        public RdmDevicesView()
+        {
+            this.InitializeComponent();
+        }
+
         public RdmDevicesViewModel RdmDevicesViewModel
         {
             get

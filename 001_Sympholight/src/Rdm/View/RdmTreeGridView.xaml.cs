@@ -184,7 +184,7 @@ namespace Sympholight.Rdm.View
                             }
                             // The child id list is reset after each change so the tree reflects
                             // the new flags.
-                            element.ResetToplogyChildIdList();
+                            element.OnRefreshViewModels();
                         }
                         else
                         {
@@ -194,7 +194,7 @@ namespace Sympholight.Rdm.View
                             {
                                 fatherElement.IsRdmEnabled = enable;
                             }
-                            element.ResetToplogyChildIdList();
+                            element.OnRefreshViewModels();
                         }
                     }
                 }
@@ -231,10 +231,10 @@ namespace Sympholight.Rdm.View
             {
                 if (sender.SelectedItem is TopologyElementViewModel element)
                 {
-                    element.ExpandCollapseRc(uint.MaxValue);
+                    element.ExpandCollapseRc(-1, true);
                     // The view model's child list is reset after expanding so newly visible rows
                     // appear.
-                    this._rdmTreeGridViewModel.ResetToplogyChildIdList();
+                    this._rdmTreeGridViewModel.InvokeRefreshTopologyCollectionView();
                 }
             }
         }
@@ -248,8 +248,8 @@ namespace Sympholight.Rdm.View
             {
                 if (sender.SelectedItem is TopologyElementViewModel element)
                 {
-                    element.ExpandCollapseRc(uint.MaxValue, true);
-                    this._rdmTreeGridViewModel.ResetToplogyChildIdList();
+                    element.ExpandCollapseRc(-1, false);
+                    this._rdmTreeGridViewModel.InvokeRefreshTopologyCollectionView();
                 }
             }
         }
@@ -260,7 +260,7 @@ namespace Sympholight.Rdm.View
         /// </summary>
         private void ButtonBase_OnClick(object sender, RoutedEventArgs e)
         {
-            this._rdmTreeGridViewModel.ResetToplogyChildIdList();
+            this._rdmTreeGridViewModel.InvokeRefreshTopologyCollectionView();
             this.TopologyTreeGrid.ScrollIntoView(this.TopologyTreeGrid.SelectedItem);
         }
 
@@ -270,8 +270,8 @@ namespace Sympholight.Rdm.View
             {
                 if (sender.SelectedItem is TopologyElementViewModel element)
                 {
-                    element.ExpandCollapseRc(uint.MaxValue, true);
-                    this._rdmTreeGridViewModel.ResetToplogyChildIdList();
+                    element.ExpandCollapseRc(-1, false);
+                    this._rdmTreeGridViewModel.InvokeRefreshTopologyCollectionView();
                 }
             }
         }
@@ -293,10 +293,22 @@ namespace Sympholight.Rdm.View
             }
         }
 
+        /// <summary>
+        /// The menu's commands (enable/disable RDM, delete lost device, expand/collapse) act on
+        /// the selected rows; with no row selected the menu does not open.
+        /// </summary>
+        private void OnContextMenuOpening(object sender, ContextMenuEventArgs e)
+        {
+            if (this.TopologyTreeGrid.SelectedItems.Count == 0)
+            {
+                e.Handled = true;
+            }
+        }
+
         private void HandleRdmTreeDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // A new data context restarts sorting on InstallationDate.
-            OnSortColumnChanged("InstallationDate");
+            // A new data context restarts sorting on the topology (Device) column.
+            OnSortColumnChanged("Device");
         }
 
         private void RdmView_OnLoaded(object sender, RoutedEventArgs e)
@@ -315,7 +327,7 @@ namespace Sympholight.Rdm.View
 
         /// <summary>
         /// The built-in DataGrid sort is suppressed by setting Handled; ordering comes from the
-        /// view model's SortIndex instead.
+        /// view model's TopologyPath (built from the primary sort column) instead.
         /// </summary>
         private void HandleRdmTreeGridSorting(object sender, DataGridSortingEventArgs e)
         {
@@ -331,7 +343,7 @@ namespace Sympholight.Rdm.View
         /// <summary>
         /// The header arrow always shows Descending for the chosen column and is cleared on every
         /// other column. sortMemberPath stays empty, so the switch always runs; unknown names fall
-        /// back to InstallationDate.
+        /// back to the topology (Device) column.
         /// </summary>
         private void OnSortColumnChanged(string propertyName)
         {
@@ -349,32 +361,29 @@ namespace Sympholight.Rdm.View
                 }
             }
 
-            var column1 = RdmTreeColumn.InstallationDate;
+            var column1 = RdmTreeColumn.Topology;
 
             if (string.IsNullOrEmpty(sortMemberPath))
             {
                 switch (propertyName)
                 {
-                    case "InstallationDate":
-                        column1 = RdmTreeColumn.InstallationDate;
+                    case "Label":
+                        column1 = RdmTreeColumn.Label;
                         break;
-                    case "Vvd":
-                        column1 = RdmTreeColumn.Vvd;
+                    case "Manufacturer":
+                        column1 = RdmTreeColumn.Manufacturer;
                         break;
-                    case "UniqueIdentifier":
-                        column1 = RdmTreeColumn.UniqueIdentifier;
+                    case "DmxAddress":
+                        column1 = RdmTreeColumn.DmxAddress;
                         break;
-                    case "IntensityBasedPanic":
-                        column1 = RdmTreeColumn.IntensityBasedPanic;
+                    case "SensorCount":
+                        column1 = RdmTreeColumn.SensorCount;
                         break;
-                    case "MasterSlavePanic":
-                        column1 = RdmTreeColumn.MasterSlavePanic;
-                        break;
-                    case "BreakdownDetection":
-                        column1 = RdmTreeColumn.BreakdownDetection;
+                    case "Personality":
+                        column1 = RdmTreeColumn.Personality;
                         break;
                     default:
-                        column1 = RdmTreeColumn.InstallationDate;
+                        column1 = RdmTreeColumn.Topology;
                         break;
                 }
             }
@@ -387,7 +396,7 @@ namespace Sympholight.Rdm.View
                 _sortedColumn = column1;
                 RdmTreeGridViewModel.TopologyCollectionViewSource.SortDescriptions.Clear();
                 this.RdmTreeGridViewModel.PrimarySortColumn = column1;
-                RdmTreeGridViewModel.TopologyCollectionViewSource.SortDescriptions.Add(new System.ComponentModel.SortDescription("SortIndex", System.ComponentModel.ListSortDirection.Ascending));
+                RdmTreeGridViewModel.TopologyCollectionViewSource.SortDescriptions.Add(new System.ComponentModel.SortDescription(nameof(TopologyElementViewModel.TopologyPath), System.ComponentModel.ListSortDirection.Ascending));
             }
         }
 

@@ -295,9 +295,14 @@ namespace Sympholight.Rdm.ViewModel
             get { return TopologyElement.IsConnected ? RdmFilterStatusType.RdmFilterStatus_Unknown : RdmFilterStatusType.Disconnected; }
         }
 
+        /// <summary>
+        /// The core runs RDM on every port of a controller it finds and has no switch for it, so
+        /// a set keeps what the core reports and only refreshes the status shown.
+        /// </summary>
         public bool IsRdmEnabled
         {
             get { return IsRdmNodeEnabled(TopologyElement); }
+            set { OnRefreshViewModels(); }
         }
 
 

@@ -10,6 +10,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Common.UserControls;
 using Torverex.Contracts.Internal.Common;
+using ChannelViewModel = Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel.ChannelModel;
+using DeviceViewModel = Sympholight.ContentTab.Scenes.SceneEditorControl.Model.DeviceModel;
 
 /// <summary>
 ///   Interaction logic for SceneEditorView.xaml
@@ -485,7 +487,7 @@ public partial class SceneEditorView : UserControl
 
         if (this._sceneViewModel is { IsDaliScene: true, DeviceTypeCategories.Count: > 0 })
         {
-            this.DaliCategoriesList.DataContext = new List<DeviceViewModel> { this._sceneViewModel.DeviceTypeCategories[0].Val() };
+            this.DaliCategoriesList.DataContext = new List<DeviceViewModel> { this._sceneViewModel.DeviceTypeCategories[0].GetFirstAccordion() };
             this.DaliCategoriesList.Visibility = Visibility.Visible;
             this.InvalidateMeasure();
         }

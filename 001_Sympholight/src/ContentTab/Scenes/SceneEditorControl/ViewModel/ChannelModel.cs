@@ -159,6 +159,15 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
         internal abstract void ClearMemberSelect();
 
         /// <summary>
+        /// Ends typing in the channel's cell: the cell shows the value again as the converter
+        /// formats it.
+        /// </summary>
+        public void EndEdit()
+        {
+            OnPropertyChanged(nameof(Value));
+        }
+
+        /// <summary>
         /// Text shown to and typed by the user, formatted by the channel's converter.
         /// </summary>
         public abstract string Value { get; set; }
