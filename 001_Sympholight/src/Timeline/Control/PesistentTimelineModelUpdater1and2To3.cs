@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Torverex.Contracts.Internal.ShowManagement.Persistence;
 using Torverex.Scripting.Compatibility;
-using Sympholight.Timeline.Control.Model;
 using SympholightCore.ShowManagement.Persistence;
 using SympholightCore.ShowManagement.Persistence.TimelineLayoutModel;
 

@@ -383,7 +383,7 @@ namespace Sympholight.Timeline.Control.Model
         /// Recurse over this object for a matching ID.
         /// </summary>
         /// <param name="contentObject"></param>
-        internal override TimelineLayoutObject FindByContentObject(DesignTimeContentObject contentObject)
+        internal override TimelineLayoutObject FindInLayout(DesignTimeContentObject contentObject)
         {
 
             // Same walk and stop rule as FindAllMatchingItems, but returns on the first match,
@@ -414,7 +414,7 @@ namespace Sympholight.Timeline.Control.Model
             // enumeration.
             foreach (var track in this.animationTracks.ToArray())
             {
-                var found = track.FindByContentObject(contentObject);
+                var found = track.FindInLayout(contentObject);
                 if (found != null)
                     return found;
             }
@@ -422,7 +422,7 @@ namespace Sympholight.Timeline.Control.Model
             foreach (var childItem in this.Children.ToArray())
             {
 
-                var found = childItem.FindByContentObject(contentObject);
+                var found = childItem.FindInLayout(contentObject);
                 if (found != null)
                     return found;
                 
@@ -528,9 +528,9 @@ namespace Sympholight.Timeline.Control.Model
 
         }
 
-        internal override HashSet<Guid> GetAllAssetIds()
+        internal override HashSet<Guid> GetContentElements()
         {
-            var retVal = base.GetAllAssetIds();
+            var retVal = base.GetContentElements();
 
             // An empty GUID means no template, so it is not added as an asset.
             if (this.BasedOnTemplateGuid != Guid.Empty)
