@@ -26,7 +26,7 @@ namespace A
         /// </summary>
         /// <param name="stateData">設定を保持するステートデータです。nullを指定した場合、既定値で初期化されます。</param>
         /// <param name="timelineView">The underlying TimelineView instance.</param>
-        public KC(SC stateData, TimeLine timelineView)
+        public KC(TimelineViewState stateData, TimeLine timelineView)
         {
             this.TimelineView = timelineView;
 

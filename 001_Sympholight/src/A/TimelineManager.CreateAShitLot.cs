@@ -4,6 +4,7 @@ using log4net;
 using Sympholight.Commands.Content;
 using Sympholight.Commands.Timeline;
 using Sympholight.Commands.Transaction;
+using Sympholight.Timeline;
 using Sympholight.Timeline.Control;
 using Sympholight.Timeline.Control.Model;
 using Sympholight.Timeline.Control.TimelineVM;
@@ -69,7 +70,7 @@ namespace A
         /// </summary>
         private void OnRollBackManipulation()
         {
-            editor.UndoRedoManager.QQ(currentTransaction);
+            editor.UndoRedoManager.CancelTransaction(currentTransaction);
             editor.LQ();
             currentTransaction = null;
         }
@@ -80,7 +81,7 @@ namespace A
             // one undo step.
             if (currentTransaction == null)
             {
-                currentTransaction = editor.UndoRedoManager.iuy();
+                currentTransaction = editor.UndoRedoManager.StartTransaction();
             }
         }
 
@@ -89,7 +90,7 @@ namespace A
             // An end with no open transaction, such as after a rollback, is ignored.
             if (currentTransaction != null)
             {
-                editor.UndoRedoManager.IQ(currentTransaction);
+                editor.UndoRedoManager.CommitTransaction(currentTransaction);
                 currentTransaction = null;
             }
         }
@@ -108,20 +109,20 @@ namespace A
                     {
                         // The item removals and the track removal share this transaction, so undo
                         // restores the track together with its items.
-                        ITransaction transaction = editor.UndoRedoManager.iuy();
+                        ITransaction transaction = editor.UndoRedoManager.StartTransaction();
 
                         foreach (TimelineLayoutObject tlo in tlTrack.TrackModel.Children)
                         {
                             if (tlo is TimelineLayoutItem item)
                             {
-                                editor.UndoRedoManager.IQ(new RemoveItemCommand(item.ItemViewModel, editor, designTimeContent, runtimeContent, null));
+                                editor.UndoRedoManager.RecordCommand(new RemoveItemCommand(item.ItemViewModel, editor, designTimeContent, runtimeContent, null));
                             }
                         }
                         // The track is removed only after its items, so none are left pointing at
                         // it.
-                        editor.UndoRedoManager.IQ(new RemoveTrackCommand(tlTrack, editor, editor.SetFocus));
+                        editor.UndoRedoManager.RecordCommand(new RemoveTrackCommand(tlTrack, editor, editor.SetFocus));
 
-                        editor.UndoRedoManager.IQ(transaction);
+                        editor.UndoRedoManager.CommitTransaction(transaction);
                     }
                     catch (Exception ex)
                     {
@@ -219,14 +220,14 @@ namespace A
         {
             try
             {
-                ITransaction transaction = editor.UndoRedoManager.iuy();
+                ITransaction transaction = editor.UndoRedoManager.StartTransaction();
 
                 foreach (ItemVM item in itemVMs)
                 {
-                    editor.UndoRedoManager.IQ(new MoveItemCommand(item.ItemModel, item.Start, item.Length, item.Offset, editor, editor.SetFocus, OF.IQ(49994) != 0));
+                    editor.UndoRedoManager.RecordCommand(new MoveItemCommand(item.ItemModel, item.Start, item.Length, item.Offset, editor, editor.SetFocus, OF.IQ(49994) != 0));
                 }
 
-                editor.UndoRedoManager.IQ(transaction);
+                editor.UndoRedoManager.CommitTransaction(transaction);
             }
             catch (Exception ex)
             {
@@ -254,7 +255,7 @@ namespace A
                 {
                     if (edgeOffset == 0) // Das Ziel ist der Layer selbst
                     {
-                        editor.UndoRedoManager.IQ(new CreateItemCommand(itemViewModel, tgtTrack.TrackModel.ID, designTimeContent, runtimeContent, editor, editor.SetFocus, null, null));
+                        editor.UndoRedoManager.RecordCommand(new CreateItemCommand(itemViewModel, tgtTrack.TrackModel.ID, designTimeContent, runtimeContent, editor, editor.SetFocus, null, null));
                     }
                     else if (edgeOffset < 0)
                     {
@@ -289,21 +290,21 @@ namespace A
                 {
                     try
                     {
-                        ITransaction transaction = editor.UndoRedoManager.iuy();
+                        ITransaction transaction = editor.UndoRedoManager.StartTransaction();
 
                         // The old item is removed before the new one is created, and all steps
                         // share one transaction so undo brings back the original item.
-                        editor.UndoRedoManager.IQ(new RemoveItemCommand((ItemVM)target.Context, editor, designTimeContent, runtimeContent, editor.SetFocus));
+                        editor.UndoRedoManager.RecordCommand(new RemoveItemCommand((ItemVM)target.Context, editor, designTimeContent, runtimeContent, editor.SetFocus));
 
-                        editor.UndoRedoManager.IQ(new CreateItemCommand(ivm, tvm.TrackModel.ID, designTimeContent, runtimeContent, editor, editor.SetFocus, null, null));
+                        editor.UndoRedoManager.RecordCommand(new CreateItemCommand(ivm, tvm.TrackModel.ID, designTimeContent, runtimeContent, editor, editor.SetFocus, null, null));
 
                         // The new item is moved onto the replaced item's start and length, with
                         // offset 0.
-                        editor.UndoRedoManager.IQ(new MoveItemCommand(ivm.ItemModel, target.Start, target.Length, 0, editor, editor.SetFocus, OF.IQ(50030) != 0));
+                        editor.UndoRedoManager.RecordCommand(new MoveItemCommand(ivm.ItemModel, target.Start, target.Length, 0, editor, editor.SetFocus, OF.IQ(50030) != 0));
 
                         AdjustAnchoredChildren(ivm.ItemModel, target.Start, target.Length);
 
-                        editor.UndoRedoManager.IQ(transaction);
+                        editor.UndoRedoManager.CommitTransaction(transaction);
                     }
                     catch (Exception ex)
                     {
@@ -331,7 +332,7 @@ namespace A
                         // values as the parent item.
                         if (itemModel.IsAnchoredLeft)
                         {
-                            editor.UndoRedoManager.IQ(new MoveItemCommand(itemModel, insertStart, insertDuration, 0, editor, editor.SetFocus, OF.IQ(50038) != 0));
+                            editor.UndoRedoManager.RecordCommand(new MoveItemCommand(itemModel, insertStart, insertDuration, 0, editor, editor.SetFocus, OF.IQ(50038) != 0));
                         }
                         else // fixed Duration
                         {
@@ -348,7 +349,7 @@ namespace A
                                 Start = 0;
                             }
 
-                            editor.UndoRedoManager.IQ(new MoveItemCommand(itemModel, Start, Duration, 0, editor, editor.SetFocus, OF.IQ(50054) != 0));
+                            editor.UndoRedoManager.RecordCommand(new MoveItemCommand(itemModel, Start, Duration, 0, editor, editor.SetFocus, OF.IQ(50054) != 0));
                         }
                     }
                 }
@@ -362,7 +363,7 @@ namespace A
         {
             try
             {
-                ITransaction transaction = editor.UndoRedoManager.iuy();
+                ITransaction transaction = editor.UndoRedoManager.StartTransaction();
 
                 foreach (ItemVM itemVM in itemVMs)
                 {
@@ -373,11 +374,11 @@ namespace A
                     // Items without a parent are skipped.
                     if (itemVM.ItemModel.Parent != null)
                     {
-                        editor.UndoRedoManager.IQ(new RemoveItemCommand(itemVM, editor, designTimeContent, runtimeContent, editor.SetFocus));
+                        editor.UndoRedoManager.RecordCommand(new RemoveItemCommand(itemVM, editor, designTimeContent, runtimeContent, editor.SetFocus));
                     }
                 }
 
-                editor.UndoRedoManager.IQ(transaction);
+                editor.UndoRedoManager.CommitTransaction(transaction);
             }
             catch (Exception ex)
             {
@@ -393,7 +394,7 @@ namespace A
         {
             try
             {
-                ITransaction transaction = editor.UndoRedoManager.iuy();
+                ITransaction transaction = editor.UndoRedoManager.StartTransaction();
 
                 foreach (IItemContent item in itemVMs)
                 {
@@ -401,12 +402,12 @@ namespace A
                     {
                         if (itemVM.Start == 0)
                         {
-                            editor.UndoRedoManager.IQ(new ChangeAnchoringCommand(itemVM, ChangeAnchoringCommand.Side.LeftSide, true, editor.SetFocus));
+                            editor.UndoRedoManager.RecordCommand(new ChangeAnchoringCommand(itemVM, ChangeAnchoringCommand.Side.LeftSide, true, editor.SetFocus));
                         }
                     }
                 }
 
-                editor.UndoRedoManager.IQ(transaction);
+                editor.UndoRedoManager.CommitTransaction(transaction);
             }
             catch (Exception ex)
             {
@@ -423,7 +424,7 @@ namespace A
         {
             try
             {
-                ITransaction transaction = editor.UndoRedoManager.iuy();
+                ITransaction transaction = editor.UndoRedoManager.StartTransaction();
 
                 foreach (IItemContent item in itemVMs)
                 {
@@ -431,12 +432,12 @@ namespace A
                     {
                         if (itemVM.EffectItem.ParentLayer != null && itemVM.End == itemVM.EffectItem.ParentLayer.Length)
                         {
-                            editor.UndoRedoManager.IQ(new ChangeAnchoringCommand(itemVM, ChangeAnchoringCommand.Side.RightSide, true, editor.SetFocus));
+                            editor.UndoRedoManager.RecordCommand(new ChangeAnchoringCommand(itemVM, ChangeAnchoringCommand.Side.RightSide, true, editor.SetFocus));
                         }
                     }
                 }
 
-                editor.UndoRedoManager.IQ(transaction);
+                editor.UndoRedoManager.CommitTransaction(transaction);
             }
             catch (Exception ex)
             {
@@ -451,17 +452,17 @@ namespace A
         {
             try
             {
-                ITransaction transaction = editor.UndoRedoManager.iuy();
+                ITransaction transaction = editor.UndoRedoManager.StartTransaction();
 
                 foreach (IItemContent item in itemVMs)
                 {
                     if (item is ItemVM itemVM)
                     {
-                        editor.UndoRedoManager.IQ(new ChangeAnchoringCommand(itemVM, ChangeAnchoringCommand.Side.BothSides, false, editor.SetFocus));
+                        editor.UndoRedoManager.RecordCommand(new ChangeAnchoringCommand(itemVM, ChangeAnchoringCommand.Side.BothSides, false, editor.SetFocus));
                     }
                 }
 
-                editor.UndoRedoManager.IQ(transaction);
+                editor.UndoRedoManager.CommitTransaction(transaction);
             }
             catch (Exception ex)
             {
@@ -479,13 +480,13 @@ namespace A
             {
                 Guid ID = Guid.NewGuid();
 
-                ITransaction transaction = editor.UndoRedoManager.iuy();
+                ITransaction transaction = editor.UndoRedoManager.StartTransaction();
 
-                editor.UndoRedoManager.IQ(new CreateTrackCommand(container, ID, edge, editor, editor.SetFocus));
+                editor.UndoRedoManager.RecordCommand(new CreateTrackCommand(container, ID, edge, editor, editor.SetFocus));
 
-                editor.UndoRedoManager.IQ(new CreateItemCommand(newItem, ID, designTimeContent, runtimeContent, editor, editor.SetFocus, null, null));
+                editor.UndoRedoManager.RecordCommand(new CreateItemCommand(newItem, ID, designTimeContent, runtimeContent, editor, editor.SetFocus, null, null));
 
-                editor.UndoRedoManager.IQ(transaction);
+                editor.UndoRedoManager.CommitTransaction(transaction);
             }
             catch (Exception ex)
             {
@@ -503,10 +504,10 @@ namespace A
         {
             TimelineLayoutAnimationTrack alat = vm.AnimationTrack;
 
-            editor.UndoRedoManager.IQ(new ObjectRefCollectionDesignTimePropertyRemoveValueCommand(designTimeContent, alat.AnimationParentID, PropertyAnimator.PropertyAnimations, alat.Content.ID,
+            editor.UndoRedoManager.RecordCommand(new ObjectRefCollectionDesignTimePropertyRemoveValueCommand(designTimeContent, alat.AnimationParentID, PropertyAnimator.PropertyAnimations, alat.Content.ID,
                 editor.SetFocus));
 
-            editor.UndoRedoManager.IQ(new ReleaseDesignTimeObjectCommand(designTimeContent, runtimeContent, alat.Content.ID, editor.SetFocus, PropertyAnimator.Class));
+            editor.UndoRedoManager.RecordCommand(new ReleaseDesignTimeObjectCommand(designTimeContent, runtimeContent, alat.Content.ID, editor.SetFocus, PropertyAnimator.Class));
         }
 
         #endregion Folder "Animations"

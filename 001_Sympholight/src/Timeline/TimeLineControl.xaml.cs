@@ -198,7 +198,7 @@ namespace Sympholight.Timeline
         /// <param name="mediaLibraryDataProvider">MediaLibrary mit allen Medieninfos</param>
         /// <param name="sequenceCollection">Alle Sequenzen</param>
         /// <param name="commandManager">Referenz auf das Command-Manager-Objekt</param>
-        internal void Init(SequenceTabViewModel tabViewModel, TimelineCloneEditor editor, TimeLineViewModel timeLineViewModel, LayoutEditor layoutEditor, SelectionManager layoutSelectionManager, SequenceCollection sequenceCollection, MediaManager mediaLibraryDataProvider, ICommandManager commandManager, Sympholight.Commands.CommandManager.FocusDelegate tabSelector)
+        internal void Init(SequenceTabViewModel tabViewModel, TimelineCloneEditor editor, A.KC timeLineViewModel, LayoutEditor layoutEditor, SelectionManager layoutSelectionManager, SequenceCollection sequenceCollection, MediaManager mediaLibraryDataProvider, ICommandManager commandManager, Sympholight.Commands.CommandManager.FocusDelegate tabSelector)
         {
             _editor = editor;
             _layoutEditor = layoutEditor;

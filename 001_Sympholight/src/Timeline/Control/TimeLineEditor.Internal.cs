@@ -20,7 +20,6 @@ using Torverex.Content.Model;
 using static Torverex.Content.Model.PropertyEventHandler;
 using Sympholight.Timeline.ViewModel;
 using MelleVio.Text;
-using Sympholight.PropertyGrid;
 
 namespace Sympholight.Timeline.Control
 {
@@ -207,13 +206,13 @@ namespace Sympholight.Timeline.Control
                                 {
                                     // A layer anchored on both sides stretches to cover the whole
                                     // new length, starting at 0.
-                                    _parent.UndoRedoManager.Add(new MoveItemCommand(layerVm, 0, maxShowLength, layerVm.Offset, _parent, _parent.SetFocus, true));
+                                    _parent.UndoRedoManager.RecordCommand(new MoveItemCommand(layerVm, 0, maxShowLength, layerVm.Offset, _parent, _parent.SetFocus, true));
                                     continue;
                                 }
                                 if (diff > 0)
                                 {
                                     long start = layerVm.Start + diff;
-                                    _parent.UndoRedoManager.Add(new MoveItemCommand(layerVm, start, layerVm.Length, layerVm.Offset, _parent, _parent.SetFocus, true));
+                                    _parent.UndoRedoManager.RecordCommand(new MoveItemCommand(layerVm, start, layerVm.Length, layerVm.Offset, _parent, _parent.SetFocus, true));
                                     continue;
                                 }
                             }
@@ -235,7 +234,7 @@ namespace Sympholight.Timeline.Control
                                     {
                                         long diffByCollision = barrier - end;
                                         long start = item.Start + diffByCollision;
-                                        _parent.UndoRedoManager.Add(new MoveItemCommand(item, start, item.Length, item.Offset, _parent, _parent.SetFocus, true));
+                                        _parent.UndoRedoManager.RecordCommand(new MoveItemCommand(item, start, item.Length, item.Offset, _parent, _parent.SetFocus, true));
                                         barrier = start;
                                     }
                                 }
@@ -339,7 +338,7 @@ namespace Sympholight.Timeline.Control
                             }
                             if (moveRight.Content != null)
                             {
-                                _parent.UndoRedoManager.Add(new MoveItemCommand(moveRight, barrier, moveRight.Length, moveRight.Offset, _parent, _parent.SetFocus, true));
+                                _parent.UndoRedoManager.RecordCommand(new MoveItemCommand(moveRight, barrier, moveRight.Length, moveRight.Offset, _parent, _parent.SetFocus, true));
                                 barrier += moveRight.Length;
                             }
                         }

@@ -50,7 +50,7 @@ namespace Sympholight.Timeline.Control
         public Action<object> UpdatePropertyInspector;
         private readonly TimelineAnimationManager m_animationManager;
         private readonly DesignTimeContent m_dtc;
-        private readonly TimelineSequenceManager m_sequenceManager;
+        private readonly A.TimelineManager m_sequenceManager;
         private readonly TimelineIntegrityManager m_integrityManager;
         private readonly TimelineLayoutManager m_layoutManager;
         private readonly LayoutModel m_layoutModel;
@@ -58,7 +58,7 @@ namespace Sympholight.Timeline.Control
         private readonly SympholightModel m_sna;
         private readonly IShowFileManager m_showFileManager;
         private readonly RenderManager m_sr;
-        private readonly TimelineViewModel m_viewModel;
+        private readonly A.KC m_viewModel;
         private readonly ILog m_logger = LogManager.GetLogger(MethodBase.GetCurrentMethod()?.DeclaringType);
         private readonly ObjectRefDependencyObserver m_observer = new ObjectRefDependencyObserver();
         private readonly Dictionary<Guid, TimelineViewState> m_timelineViewStates = new Dictionary<Guid, TimelineViewState>();
@@ -99,7 +99,7 @@ namespace Sympholight.Timeline.Control
         private IList<MenuItem> m_createTrackForGroupMenuItems;
 
         internal TimeLineEditor(
-            TimelineViewModel viewModel,
+            A.KC viewModel,
             Editor.LayoutEditor layoutEditor,
             SympholightModel model,
             ICommandManager commandManager,
@@ -129,7 +129,7 @@ namespace Sympholight.Timeline.Control
             m_layoutMap = new LayoutMap();
             m_animationManager = new TimelineAnimationManager(this, m_viewModel.TimelineView, rtc);
             m_integrityManager = new TimelineIntegrityManager(this, m_viewModel.TimelineView, rtc);
-            m_sequenceManager = new TimelineSequenceManager(this, viewModel, dtc, rtc);
+            m_sequenceManager = new A.TimelineManager(this, viewModel, dtc, rtc);
             m_layoutManager = new TimelineLayoutManager(this, m_viewModel.TimelineView);
 
             m_observer.Initialize(isThumbnailsActive, m_sr, viewModel.TimelineView);
@@ -252,7 +252,7 @@ namespace Sympholight.Timeline.Control
             m_viewModel.TimelineView.Reset();
             m_timelineViewStates.Clear();
             TimelineTriggerCollection.Instance.Clear();            
-            UndoRedoManager.Clear();
+            UndoRedoManager.CommitTransaction();
         }
 
         public TimelineEffectPropertyDataContainer CreateDragData(EffectTemplate effectTemplate, bool isCustomTemplate)
@@ -548,7 +548,7 @@ namespace Sympholight.Timeline.Control
                 // can item be added here?
                 if (selectedLayer.CanAddItem(viewModel.Start, viewModel.End))
                 {
-                    UndoRedoManager.AddCommand(new CreateItemCommand(viewModel.Context as ItemVM, ((TrackVM) selectedLayer.Context).TrackModel.ID, m_dtc, m_rtc, this, SetFocus, originalCopy, originalBlendEffect));
+                    UndoRedoManager.RecordCommand(new CreateItemCommand(viewModel.Context as ItemVM, ((TrackVM) selectedLayer.Context).TrackModel.ID, m_dtc, m_rtc, this, SetFocus, originalCopy, originalBlendEffect));
                     
                     UpdateReachableObjects();
                     return true;
@@ -671,7 +671,7 @@ namespace Sympholight.Timeline.Control
                 m_animationManager.Connect();
                 m_layoutManager.Connect();
                 m_integrityManager.Connect();
-                m_sequenceManager.Connect();
+                m_sequenceManager.Subscribe();
                 m_dtc.PropertyChanged += OnContentChanged;
                 m_sr.EffectChanged += EffectChanged;
                 m_isEventsAdded = true;
@@ -777,7 +777,7 @@ namespace Sympholight.Timeline.Control
                 m_animationManager.Disconnect();
                 m_layoutManager.Disconnect();
                 m_integrityManager.Disconnect();
-                m_sequenceManager.Disconnect();
+                m_sequenceManager.Unsubscribe();
                 m_dtc.PropertyChanged -= OnContentChanged;
                 m_sr.EffectChanged -= EffectChanged;
                 m_isEventsAdded = false;
@@ -792,7 +792,7 @@ namespace Sympholight.Timeline.Control
             {
                 if (changedGroups.Contains(scene.TargetGroup.ID))
                 {
-                    UndoRedoManager.AddCommand(new RemoveSceneCommand(m_rtc, m_sna, m_layoutModel, scene));
+                    UndoRedoManager.RecordCommand(new RemoveSceneCommand(m_rtc, m_sna, m_layoutModel, scene));
                     removedScene = true;
                 }
             }
@@ -931,9 +931,9 @@ namespace Sympholight.Timeline.Control
             Model.IsDirty = true;
         }
 
-        internal TimelineViewModel MakeObjectCurrentTimeline(Guid id, Torverex.Content.Model.DesignTimeContentObject item, Dictionary<Torverex.Content.Model.DesignTimeContentObject, Torverex.Content.Model.DesignTimeContentObject> mapping)
+        internal A.KC MakeObjectCurrentTimeline(Guid id, Torverex.Content.Model.DesignTimeContentObject item, Dictionary<Torverex.Content.Model.DesignTimeContentObject, Torverex.Content.Model.DesignTimeContentObject> mapping)
         {
-            TimelineViewModel keyframeManager = null;
+            A.KC keyframeManager = null;
 
             // if item is the sequence that user is editing in lower timeline, do not trigger event actions
             if (item != CurrentSequence)
@@ -971,7 +971,7 @@ namespace Sympholight.Timeline.Control
                     m_timelineViewStates.Add(id, m_currentSequenceTempView);
                 }
 
-                keyframeManager = new TimelineViewModel(m_currentSequenceTempView, m_viewModel.TimelineView);
+                keyframeManager = new A.KC(m_currentSequenceTempView, m_viewModel.TimelineView);
                 new TrackLayerCreator(m_viewModel, currentLayout, UndoRedoManager, m_observer, SetFocus).CreateTrackLayers(LayoutEditor, keyframeManager);
                 CurrentSequenceLayout = currentLayout;
                 if (HideTracksForOtherLayouts)

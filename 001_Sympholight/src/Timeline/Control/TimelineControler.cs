@@ -110,7 +110,7 @@ namespace Sympholight.Timeline.Control
                 {
                     // A persist failure is logged and swallowed, and the transaction is already
                     // popped, so it is not retried on the next commit.
-                    _timeLineEditor.UndoRedoManager.PersistTransaction(transactions.Pop());
+                    _timeLineEditor.UndoRedoManager.CommitTransaction(transactions.Pop());
                 }
                 catch (Exception e)
                 {
@@ -137,7 +137,7 @@ namespace Sympholight.Timeline.Control
                 // "Background" or "Track" follows the background flag.
                 if (group == null)
                 {
-                    _timeLineEditor.UndoRedoManager.AddCommand(new
+                    _timeLineEditor.UndoRedoManager.RecordCommand(new
                                                                CreateTrackCommand(context, Guid.NewGuid(),
                                                                                   background
                                                                                       ? "Background"
@@ -151,7 +151,7 @@ namespace Sympholight.Timeline.Control
                     // at the index equal to the current child count of the sequence layout.
                     if (context?.TrackModel == null)
                     {
-                        _timeLineEditor.UndoRedoManager.AddCommand(new
+                        _timeLineEditor.UndoRedoManager.RecordCommand(new
                                                                    CreateTrackCommand(@group.ID, @group.Layout.ID,
                                                                                       Guid.NewGuid(),
                                                                                       _timeLineEditor
@@ -166,7 +166,7 @@ namespace Sympholight.Timeline.Control
                     {
                         // With a context track inside a group, the new track is positioned
                         // relative to that track's ID.
-                        _timeLineEditor.UndoRedoManager.AddCommand(new
+                        _timeLineEditor.UndoRedoManager.RecordCommand(new
                                                                    CreateTrackCommand(@group.ID, @group.Layout.ID,
                                                                                       Guid.NewGuid(),
                                                                                       context.TrackModel.ID,
@@ -603,7 +603,7 @@ namespace Sympholight.Timeline.Control
                     // The cast throws if the parent is not a layout item; the exception is caught
                     // and logged, and no command is added.
                     TimelineLayoutItem parent = (TimelineLayoutItem)track.TrackModel.Parent;
-                    _timeLineEditor.UndoRedoManager.AddCommand(new
+                    _timeLineEditor.UndoRedoManager.RecordCommand(new
                                                                MoveTrackCommand(track.TrackModel,
                                                                                 parent, e.Index, _timeLineEditor,
                                                                                 _timeLineEditor.SetFocus));
@@ -627,7 +627,7 @@ namespace Sympholight.Timeline.Control
                     switch (newValueChartType.ChartType)
                     {
                         case Interpole.InterpolationButter:
-                            _timeLineEditor.UndoRedoManager.AddCommand(new
+                            _timeLineEditor.UndoRedoManager.RecordCommand(new
                                                                        ChangeInterpolationCommand(
                                                                            animationVM
                                                                                .Effect,
@@ -638,7 +638,7 @@ namespace Sympholight.Timeline.Control
                             break;
 
                         case Interpole.InterpolationLinear:
-                            _timeLineEditor.UndoRedoManager.AddCommand(new
+                            _timeLineEditor.UndoRedoManager.RecordCommand(new
                                                                        ChangeInterpolationCommand(
                                                                            animationVM
                                                                                .Effect,
@@ -686,7 +686,7 @@ namespace Sympholight.Timeline.Control
                     case AnimationKeyChangedAction.AddKey:
                         // The add-key case goes onto the undo stack directly and leaves command
                         // null, so the running-command path below never applies to it.
-                        _timeLineEditor.UndoRedoManager.AddCommand(new CreateKeyframeCommand(
+                        _timeLineEditor.UndoRedoManager.RecordCommand(new CreateKeyframeCommand(
                                                                        args.KeyPosition *
                                                                        TimeLineEditor.
                                                                            ParentTimelineTimeUnitGranularity,
@@ -743,7 +743,7 @@ namespace Sympholight.Timeline.Control
                     }
                     else
                     {
-                        _timeLineEditor.UndoRedoManager.AddCommand(command);
+                        _timeLineEditor.UndoRedoManager.RecordCommand(command);
                     }
                 }
             }
@@ -766,7 +766,7 @@ namespace Sympholight.Timeline.Control
                 {
                     // The region length is converted into model time with the same granularity
                     // factor used for keyframes.
-                    _timeLineEditor.UndoRedoManager.AddCommand(new ResizeFadingCommand(view.FadeConfig, view.RegionView.Length * TimeLineEditor.ParentTimelineTimeUnitGranularity, view.ParentItem.Content.ID, _timeLineEditor, _timeLineEditor.SetFocus));
+                    _timeLineEditor.UndoRedoManager.RecordCommand(new ResizeFadingCommand(view.FadeConfig, view.RegionView.Length * TimeLineEditor.ParentTimelineTimeUnitGranularity, view.ParentItem.Content.ID, _timeLineEditor, _timeLineEditor.SetFocus));
                 }
                 catch (Exception ex)
                 {
