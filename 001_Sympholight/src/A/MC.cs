@@ -94,14 +94,14 @@ internal sealed class MC
 
     public TimelineLayoutTrack IQ(LayoutGroup group, Guid id)
     {
-        var timelineLayoutTrack = new TimelineLayoutTrack(group, 70.0, A_2: false, A_3: false, A_4: false, id, editor);
+        var timelineLayoutTrack = new TimelineLayoutTrack(group, 70.0, mute: false, solo: false, isExpanded: false, id, editor);
         Register(timelineLayoutTrack);
         return timelineLayoutTrack;
     }
 
     public TimelineLayoutTrack IQ(DesignTimeContentObject content, Guid id)
     {
-        var timelineLayoutTrack = new TimelineLayoutTrack(content, 70.0, A_2: false, A_3: false, id, editor);
+        var timelineLayoutTrack = new TimelineLayoutTrack(content, 70.0, mute: false, isExpanded: false, id, editor);
         Register(timelineLayoutTrack);
         return timelineLayoutTrack;
     }
@@ -135,14 +135,14 @@ internal sealed class MC
     public TimelineLayoutTrack IQ(LayoutGroup group)
     {
         var id = objectsById.ContainsKey(group.ID) ? Guid.NewGuid() : group.ID;
-        var timelineLayoutTrack = new TimelineLayoutTrack(group, 70.0, A_2: false, A_3: false, A_4: false, id, editor);
+        var timelineLayoutTrack = new TimelineLayoutTrack(group, 70.0, mute: false, solo: false, isExpanded: false, id, editor);
         Register(timelineLayoutTrack);
         return timelineLayoutTrack;
     }
 
     public TimelineLayoutTrack iuz(DesignTimeContentObject content)
     {
-        var timelineLayoutTrack = new TimelineLayoutTrack(content, 70.0, A_2: false, A_3: false, Guid.NewGuid(), editor);
+        var timelineLayoutTrack = new TimelineLayoutTrack(content, 70.0, mute: false, isExpanded: false, Guid.NewGuid(), editor);
         Register(timelineLayoutTrack);
         return timelineLayoutTrack;
     }
@@ -251,7 +251,7 @@ internal sealed class MC
         Register(layoutObject);
         if (layoutObject is TimelineLayoutItem timelineLayoutItem)
         {
-            foreach (TimelineLayoutAnimationTrack animationTrack in timelineLayoutItem.DQ)
+            foreach (TimelineLayoutAnimationTrack animationTrack in timelineLayoutItem.AnimationTracks)
             {
                 Register(animationTrack);
             }
@@ -287,11 +287,11 @@ internal sealed class MC
                 Roll = source.Roll,
                 BasedOnTemplateGuid = source.BasedOnTemplateGuid,
             };
-            foreach (TimelineLayoutAnimationTrack item2 in source.DQ)
+            foreach (TimelineLayoutAnimationTrack item2 in source.AnimationTracks)
             {
                 TimelineLayoutAnimationTrack animationTrack = CopyAnimationTrack(item2, contentMap);
                 if (animationTrack != null)
-                    item.DQ(animationTrack);
+                    item.AddAnimationTrack(animationTrack);
             }
             foreach (TimelineLayoutObject child in source.Children)
             {

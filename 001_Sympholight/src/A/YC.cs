@@ -23,11 +23,11 @@ internal sealed class YC : IPersistentModelReader
 
     private readonly DesignTimeContent content;
 
-    private readonly DB model;
+    private readonly TimeLinePersistence model;
 
     private readonly log4net.ILog log = log4net.LogManager.GetLogger("TimelineLayoutModelIo");
 
-    public YC(DB timelineModel, DesignTimeContent designTimeContent)
+    public YC(TimeLinePersistence timelineModel, DesignTimeContent designTimeContent)
     {
         model = timelineModel;
         content = designTimeContent;
@@ -35,7 +35,7 @@ internal sealed class YC : IPersistentModelReader
 
     public Type GetEditableModelType()
     {
-        return typeof(DB);
+        return typeof(TimeLinePersistence);
     }
 
     public Type GetPersistentModelType()
@@ -76,7 +76,7 @@ internal sealed class YC : IPersistentModelReader
                 IQ(persistentTimelineLayoutItem, designTimeContent, model.Editor, hashSet, out var timelineLayoutItem2);
                 // Items that could not be built are skipped and the remaining ones still load. The
                 // method returns true even then.
-                if (timelineLayoutItem2 != null) model.QQ(timelineLayoutItem2);
+                if (timelineLayoutItem2 != null) model.AddLayoutToLayoutDict(timelineLayoutItem2);
             }
         }
 
@@ -245,7 +245,7 @@ internal sealed class YC : IPersistentModelReader
         // When the saved parent is not found, the item's own content becomes the animation parent.
         var designTimeContentObject2 = designTimeContent.Find(persistentAnimationTrack.ParentID) ?? item.Content;
         TimelineLayoutAnimationTrack animationTrack = new TimelineLayoutAnimationTrack(designTimeContentObject, designTimeContentObject2, persistentAnimationTrack.TrackHeight, item.Editor);
-        item.DQ(animationTrack);
+        item.AddAnimationTrack(animationTrack);
     }
 
     /// <summary>

@@ -44,7 +44,7 @@ namespace Sympholight.Commands.Timeline
         private DesignTimeContentObject _originalBlend;
 
         [SuppressMessage("ReSharper", "PossibleInvalidCastExceptionInForeachLoop")]
-        public CreateItemCommand(ItemVM itemVM, Guid trackGuid, DesignTimeContent designTimeContent, RuntimeContent runtime, Control.TimeLineEditor editor, CommandManager.FocusDelegate focus, DesignTimeContentObject original = null, DesignTimeContentObject originalBlend = null)
+        public CreateItemCommand(ItemVM itemVM, Guid trackGuid, DesignTimeContent designTimeContent, RuntimeContent runtime, Sympholight.Timeline.Control.TimeLineEditor editor, CommandManager.FocusDelegate focus, DesignTimeContentObject original = null, DesignTimeContentObject originalBlend = null)
             : base(editor, designTimeContent, runtime, focus)
         {
             _itemModel = itemVM.ItemModel;

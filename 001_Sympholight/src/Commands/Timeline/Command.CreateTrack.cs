@@ -18,7 +18,7 @@ namespace Sympholight.Commands.Timeline
     /// </summary>
     public class CreateTrackCommand : AbstractCommand
     {
-        private readonly Control.TimeLineEditor _editor;
+        private readonly Sympholight.Timeline.Control.TimeLineEditor _editor;
         private readonly DesignTimeContent _designTimeContent;
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace Sympholight.Commands.Timeline
 
         private readonly int _trackIndex;
 
-        public CreateTrackCommand(TrackVM trackVM, Guid newTrackGuid, int offset, Control.TimeLineEditor editor, CommandManager.FocusDelegate focus)
+        public CreateTrackCommand(TrackVM trackVM, Guid newTrackGuid, int offset, Sympholight.Timeline.Control.TimeLineEditor editor, CommandManager.FocusDelegate focus)
             : base(focus)
         {
             // With a group, only its IDs are kept and the group is looked up again on create;
@@ -87,7 +87,7 @@ namespace Sympholight.Commands.Timeline
             _newTrackGuid = newTrackGuid;
         }
 
-        public CreateTrackCommand(Guid groupId, Guid groupLayoutId, Guid newTrackGuid, Guid offsetStartTrackId, int offset, Control.TimeLineEditor editor, CommandManager.FocusDelegate focus)
+        public CreateTrackCommand(Guid groupId, Guid groupLayoutId, Guid newTrackGuid, Guid offsetStartTrackId, int offset, Sympholight.Timeline.Control.TimeLineEditor editor, CommandManager.FocusDelegate focus)
             : base(focus)
         {
             _groupLayoutId = groupLayoutId;
@@ -108,7 +108,7 @@ namespace Sympholight.Commands.Timeline
             _parentId = offsetTrackParent.ID;
         }
 
-        public CreateTrackCommand(Guid groupId, Guid groupLayoutId, Guid newTrackGuid, int index, Guid parentId, Control.TimeLineEditor editor, CommandManager.FocusDelegate focus)
+        public CreateTrackCommand(Guid groupId, Guid groupLayoutId, Guid newTrackGuid, int index, Guid parentId, Sympholight.Timeline.Control.TimeLineEditor editor, CommandManager.FocusDelegate focus)
             : base(focus)
         {
             _groupLayoutId = groupLayoutId;
@@ -159,7 +159,7 @@ namespace Sympholight.Commands.Timeline
                 }
                 else
                 {
-                    newTrack = _editor.LayoutMap.GetLayoutTrackWithActiveEffectsFromLayoutModel(_trackContent, _designTimeContent);
+                    newTrack = _editor.LayoutMap.IQ(_trackContent, _designTimeContent);
 
                     if (newTrack == null)
                     {
@@ -202,12 +202,12 @@ namespace Sympholight.Commands.Timeline
             if (_groupId != Guid.Empty)
             {
                 var group = _editor.LayoutEditor.FindGroupInLayout(_groupLayoutId, _groupId);
-                newTrack = _editor.LayoutMap.GetLayoutTrackForContent(group, _newTrackGuid);
+                newTrack = _editor.LayoutMap.IQ(group, _newTrackGuid);
             }
 
             else if (_groupContent != null)
             {
-                newTrack = _editor.LayoutMap.GetLayoutTrackForContent(_groupContent, _newTrackGuid);
+                newTrack = _editor.LayoutMap.IQ(_groupContent, _newTrackGuid);
             }
 
             if (newTrack != null)

@@ -14,7 +14,7 @@ namespace Sympholight.Commands.Timeline
     public class CreateTriggerPointCommand : AbstractCommand
     {
         private readonly DesignTimeContent _designTimeContent;
-        private readonly Control.TimeLineEditor _editor;
+        private readonly Sympholight.Timeline.Control.TimeLineEditor _editor;
         /// <summary>
         /// The position is written straight into the trigger point without scaling.
         /// </summary>
@@ -25,7 +25,7 @@ namespace Sympholight.Commands.Timeline
         /// </summary>
         private string _displayName;
 
-        internal CreateTriggerPointCommand(long position, DesignTimeContentObject sequenceObj, Control.TimeLineEditor editor,
+        internal CreateTriggerPointCommand(long position, DesignTimeContentObject sequenceObj, Sympholight.Timeline.Control.TimeLineEditor editor,
             CommandManager.FocusDelegate focus)
             : base(focus)
         {

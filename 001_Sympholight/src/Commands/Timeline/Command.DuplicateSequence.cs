@@ -22,7 +22,7 @@ namespace Sympholight.Commands.Timeline
         /// </summary>
         private readonly DesignTimeContent _designTimeContentModel;
 
-        private readonly Control.TimeLineEditor _editor;
+        private readonly Sympholight.Timeline.Control.TimeLineEditor _editor;
         private readonly SceneModel _sceneModel;
         private readonly Guid _originalSequenceId;
         private readonly Guid _newSequenceId;
@@ -48,7 +48,7 @@ namespace Sympholight.Commands.Timeline
         private PersistentTimelineLayoutItem _persistentNewLayoutItem;
 
         public DuplicateSequenceCommand(DesignTimeContent designTimeContentModel, Guid newSequenceId, 
-            string name, string identifier, Guid originalSequenceId, Control.TimeLineEditor editor, 
+            string name, string identifier, Guid originalSequenceId, Sympholight.Timeline.Control.TimeLineEditor editor, 
             SceneModel sceneModel, CommandManager.FocusDelegate focus)
             : base(focus)
         {
@@ -231,8 +231,8 @@ namespace Sympholight.Commands.Timeline
             {
                 // The layout is copied only if the original sequence has an entry; objects in it
                 // are remapped to their clones.
-                var newItem = _editor.Model.CopyItemRecursively(_originalSequenceId, originalToNewObjectMap);
-                _editor.Model.InsertItem(newItem);
+                var newItem = _editor.Model.GetLayoutItem(_originalSequenceId, originalToNewObjectMap);
+                _editor.Model.AddLayoutToLayoutDict(newItem);
             }
 
             return newSequence;

@@ -91,8 +91,8 @@ namespace Sympholight.Timeline.Control
         private bool m_defaultFadingEnabledForEffects;
         private bool m_defaultFadingEnabledForMedia;
         private readonly Editor.LayoutEditor m_layoutEditor;
-        private readonly LayoutMap m_layoutMap;
-        private TimelineDataModel m_model;
+        private readonly A.MC m_layoutMap;
+        private TimeLinePersistence m_model;
         private readonly Sympholight.Commands.CommandManager.FocusDelegate m_focusDelegate;
         private readonly TrackEditor m_trackEditor;
         private readonly CommandRecorder m_undoRedoManager;
@@ -126,7 +126,7 @@ namespace Sympholight.Timeline.Control
             // units-per-pixel value; it is shared by every editor instance.
             TimeLineEditor.m_observer_TimeUnitsPerPixel = actualWidth;
 
-            m_layoutMap = new LayoutMap();
+            m_layoutMap = new A.MC();
             m_animationManager = new TimelineAnimationManager(this, m_viewModel.TimelineView, rtc);
             m_integrityManager = new TimelineIntegrityManager(this, m_viewModel.TimelineView, rtc);
             m_sequenceManager = new A.TimelineManager(this, viewModel, dtc, rtc);
@@ -200,9 +200,9 @@ namespace Sympholight.Timeline.Control
         }
 
         internal Editor.LayoutEditor LayoutEditor => m_layoutEditor;
-        internal LayoutMap LayoutMap => m_layoutMap;
+        internal A.MC LayoutMap => m_layoutMap;
 
-        internal TimelineDataModel Model
+        internal TimeLinePersistence Model
         {
             get => m_model;
             set => m_model = value;
@@ -229,7 +229,7 @@ namespace Sympholight.Timeline.Control
 
         public void AddAnimationToItem(DesignTimeContentObject animation, TimelineLayoutItem item)
         {
-            var animationLayoutTrack = LayoutMap.AddAnimationToItem(animation, item.Content);
+            var animationLayoutTrack = LayoutMap.IQ(animation, item.Content);
             item.AddAnimationTrack(animationLayoutTrack);
         }
 
@@ -387,7 +387,7 @@ namespace Sympholight.Timeline.Control
 
         public TimelineLayoutItem CreateLayoutItem(Torverex.Content.Model.DesignTimeContentObject effect, long length)
         {
-            var item = m_layoutMap.AddEffectToTimeline(effect, Constants.DefaultStartPosition, length);
+            var item = m_layoutMap.QQ(effect, Constants.DefaultStartPosition, length);
 
             if (effect.Type.ContentClass.IsKindOf(LayeredEffect.Class))
             {
@@ -403,7 +403,7 @@ namespace Sympholight.Timeline.Control
 
         public TimelineLayoutItem GetClone(TimelineLayoutItem layoutItem, Dictionary<Torverex.Content.Model.DesignTimeContentObject, Torverex.Content.Model.DesignTimeContentObject> mapping)
         {
-            var cloneItem = LayoutMap.GetClone(layoutItem, mapping, Constants.WithChildren);
+            var cloneItem = LayoutMap.IQ(layoutItem, mapping, Constants.WithChildren);
             // Fade configs the layout clone did not carry over are looked up in the mapping; if
             // absent they end up null.
             if (layoutItem.FadeInConfig != null && cloneItem.FadeInConfig == null)
@@ -587,7 +587,7 @@ namespace Sympholight.Timeline.Control
             {
                 // remember current layout
 
-                var clone = m_layoutMap.GetClone(CurrentSequenceLayout, mapping);
+                var clone = m_layoutMap.IQ(CurrentSequenceLayout, mapping);
 
                 if (clone != null)
                 {
@@ -690,7 +690,7 @@ namespace Sympholight.Timeline.Control
             DisableModifiedFlagMonitoring();
             layoutItem.ResetDependencies();
             trackItem.AddChild(layoutItem);
-            LayoutMap.AddObject(trackItem);
+            LayoutMap.QQ(trackItem);
             new TrackLayerCreator(m_viewModel, CurrentSequenceLayout, m_observer).CreateTrackLayers(HideTracksForOtherLayouts, LayoutModel);
 
             // Three destinations: group sequence items rewrite the sequence item list, background
@@ -847,7 +847,7 @@ namespace Sympholight.Timeline.Control
 
         internal TimelineLayoutItem GetItemClone(TimelineLayoutItem item, Dictionary<Torverex.Content.Model.DesignTimeContentObject, Torverex.Content.Model.DesignTimeContentObject> mapping)
         {
-            return m_layoutMap.GetClone(item, mapping);
+            return m_layoutMap.IQ(item, mapping);
         }
 
         internal void UpdateCurrentSelectedItems(bool forceTrackRecreation = false)
@@ -955,12 +955,12 @@ namespace Sympholight.Timeline.Control
                 // assign the item to current sequence and build Timeline layer items
                 CurrentSequence = item;
                 UpdateReachableObjects();
-                LayoutMap.UpdateReference(this);
+                LayoutMap.IQ(this);
                 // The layout is cleared while the view is reset and rebuilt so handlers that check
                 // it skip the half-built state; it is assigned again only after the layers exist.
                 CurrentSequenceLayout = null;
                 m_viewModel.TimelineView.Reset();
-                var currentLayout = Model.GetLayoutTreeItem(id, mapping);
+                var currentLayout = Model.GetLayoutItem(id, mapping);
                 currentLayout.ResetDependencies();
                 TrackTemplateCreator.CreateTrackTemplate(currentLayout);
 
@@ -1054,7 +1054,7 @@ namespace Sympholight.Timeline.Control
 
             if (removed)
             {
-                LayoutMap.RemoveObject(track);
+                LayoutMap.IQ(track);
                 ApplyTrackVisibility();
                 Model.IsDirty = true;
             }
@@ -1394,12 +1394,12 @@ namespace Sympholight.Timeline.Control
         {
             foreach (var pair in Model.LayoutDict)
             {
-                LayoutMap.AddGroup(pair.Value, group);
+                LayoutMap.IQ(pair.Value, group);
             }
 
             if (CurrentSequenceLayout != null)
             {
-                LayoutMap.AddGroup(CurrentSequenceLayout, group);
+                LayoutMap.IQ(CurrentSequenceLayout, group);
             }
 
             group.NameChanged += HandleLayoutNameChange;
@@ -1412,7 +1412,7 @@ namespace Sympholight.Timeline.Control
         /// </summary>
         private TimelineEffectItem CreateTrackLayerEffectItem(Torverex.Content.Model.DesignTimeContentObject effect, long length)
         {
-            var item = LayoutMap.AddEffectToTimeline(effect, Constants.DefaultStartPosition, length);
+            var item = LayoutMap.QQ(effect, Constants.DefaultStartPosition, length);
             item.FadeInConfig = effect.Owner.CreateObject(FadeConfiguration.Type);
             item.FadeOutConfig = effect.Owner.CreateObject(FadeConfiguration.Type);
 
@@ -1705,10 +1705,10 @@ namespace Sympholight.Timeline.Control
                 }
 
                 // Called for every child, including non-track children where the cast yields null.
-                LayoutMap.RemoveObject(track);
+                LayoutMap.IQ(track);
             }
 
-            LayoutMap.RemoveObject(layoutItem);
+            LayoutMap.IQ(layoutItem);
             layoutItem.Detach();
         }
 
@@ -1737,12 +1737,12 @@ namespace Sympholight.Timeline.Control
         {
             foreach (var pair in Model.LayoutDict)
             {
-                LayoutMap.RemoveGroup(pair.Value, group);
+                LayoutMap.ivc(pair.Value, group);
             }
 
             if (CurrentSequenceLayout != null)
             {
-                LayoutMap.RemoveGroup(CurrentSequenceLayout, group);
+                LayoutMap.ivc(CurrentSequenceLayout, group);
             }
 
             group.NameChanged -= HandleLayoutNameChange;
@@ -1779,7 +1779,7 @@ namespace Sympholight.Timeline.Control
                 var updatedCount = 0;
                 if (sender is Guid id)
                 {
-                    foreach (var item in LayoutMap.GetLayoutTreeItemsFromEffectId(id))
+                    foreach (var item in LayoutMap.IQ(id))
                     {
                         m_observer.RefreshFrames(item?.ItemViewModel);
                         m_observer.UpdateActivationTimer(item?.ItemViewModel);
@@ -1808,7 +1808,7 @@ namespace Sympholight.Timeline.Control
                 {
                     if (!ContainsAnimation(animation, layoutItem.AnimationTracks))
                     {
-                        var animationTrack = LayoutMap.AddAnimationToItem(animation, animator);
+                        var animationTrack = LayoutMap.IQ(animation, animator);
                         layoutItem.AddAnimationTrack(animationTrack);
                     }
                 }

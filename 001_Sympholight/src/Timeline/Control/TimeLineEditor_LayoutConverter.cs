@@ -19,7 +19,7 @@ namespace Sympholight.Timeline.Control
         {
             private readonly DesignTimeContentObject m_sequence;
             private readonly TimeLineEditor m_editor;
-            private readonly LayoutMap m_layoutMap;
+            private readonly A.MC m_layoutMap;
 
             public LayoutConverter(TimeLineEditor editor)
             {
@@ -37,7 +37,7 @@ namespace Sympholight.Timeline.Control
             /// </summary>
             public TimelineLayoutItem ConvertFromSktx()
             {
-                var sequence = m_layoutMap.GetLayoutObject(m_sequence);
+                var sequence = m_layoutMap.IQ(m_sequence);
                 AddLayoutsFromLayoutEditor(sequence);
                 AddForEachSequence(sequence);
                 return sequence;
@@ -102,9 +102,9 @@ namespace Sympholight.Timeline.Control
                     {
                         // Groups whose function class is in NonTimelineFunctionClasses get no
                         // timeline track.
-                        if (!LayoutMap.NonTimelineFunctionClasses.Contains(group.FunctionClass))
+                        if (!A.MC.chp.Contains(group.FunctionClass))
                         {
-                            var track = m_layoutMap.GetLayoutObject(group);
+                            var track = m_layoutMap.IQ(group);
                             sequenceItem.AddChild(track);
                         }
                     }
@@ -133,7 +133,7 @@ namespace Sympholight.Timeline.Control
                 foreach (var effect in sequenceContained.GetPropertyValue<CollectionPropertyValue<DesignTimeContentObject>, IList<RuntimeContentObject>>(
                    PropertyAnimator.PropertyAnimations))
                 {
-                    var track = m_layoutMap.GetLayoutObject(effect, sequenceContained);
+                    var track = m_layoutMap.IQ(effect, sequenceContained);
                     sequenceItem.AddAnimationTrack(track);
                 }
             }
@@ -157,7 +157,7 @@ namespace Sympholight.Timeline.Control
 
                 if (effectTrack == null)
                 {
-                    effectTrack = m_layoutMap.CreateLayoutTrack(layeredEffect);
+                    effectTrack = m_layoutMap.iuz(layeredEffect);
                     sequenceItem.AddChild(effectTrack);
                 }
 
@@ -187,7 +187,7 @@ namespace Sympholight.Timeline.Control
 
                     // The item spans the whole sequence, from 0 to its length, and both anchors
                     // are cleared.
-                    var effectItem = m_layoutMap.CreateLayoutObject(layeredEffect, 0, sequenceItem.Length);
+                    var effectItem = m_layoutMap.QQ(layeredEffect, 0, sequenceItem.Length);
 
                     effectItem.IsAnchoredLeft = false;
                     effectItem.IsAnchoredRight = false;
