@@ -65,8 +65,8 @@ namespace Sympholight.Timeline
         private TimeLineEditor _timelineEditor;
         private LayoutEditor _layoutEditor;
         private MediaManager _mediaManager;
-        private SequenceCollection _sequences;
-        private SequenceTabViewModel _sequenceTabViewModel;
+        private A.SequenceListController _sequences;
+        private TimeLinePersistence _sequenceTabViewModel;
         private NextCueCommand _nextCueCommand;
         private PasteCommand _pasteCommand;
         private PreviewPlayer _player;
@@ -198,7 +198,7 @@ namespace Sympholight.Timeline
         /// <param name="mediaLibraryDataProvider">MediaLibrary mit allen Medieninfos</param>
         /// <param name="sequenceCollection">Alle Sequenzen</param>
         /// <param name="commandManager">Referenz auf das Command-Manager-Objekt</param>
-        internal void Init(SequenceTabViewModel tabViewModel, TimelineCloneEditor editor, A.KC timeLineViewModel, LayoutEditor layoutEditor, SelectionManager layoutSelectionManager, SequenceCollection sequenceCollection, MediaManager mediaLibraryDataProvider, ICommandManager commandManager, Sympholight.Commands.CommandManager.FocusDelegate tabSelector)
+        internal void Init(TimeLinePersistence tabViewModel, TimelineCloneEditor editor, A.KC timeLineViewModel, LayoutEditor layoutEditor, SelectionManager layoutSelectionManager, A.SequenceListController sequenceCollection, MediaManager mediaLibraryDataProvider, ICommandManager commandManager, Sympholight.Commands.CommandManager.FocusDelegate tabSelector)
         {
             _editor = editor;
             _layoutEditor = layoutEditor;
