@@ -106,8 +106,8 @@ namespace Sympholight.Commands.Timeline
         /// <param name="persistentItem">The persistentOp to add to the Content.</param>
         protected void RemoveItemFromTimeline(Guid trackId, Guid itemId, ref PersistentTimelineLayoutItem persistentItem)
         {
-            TimelineLayoutTrack track = _editor.TrackViewModel(trackId) as TimelineLayoutTrack;
-            TimelineLayoutItem item = _editor.TrackViewModel(itemId) as TimelineLayoutItem;
+            TimelineLayoutTrack track = _editor.FindTreeItemFromTimeline(trackId) as TimelineLayoutTrack;
+            TimelineLayoutItem item = _editor.FindTreeItemFromTimeline(itemId) as TimelineLayoutItem;
             if (item != null && track != null)
             {
                 //if this is a LayeredEffect, set the background as actual Effect and not as Sequence with Background only
@@ -129,13 +129,13 @@ namespace Sympholight.Commands.Timeline
                 // from the view model only.
                 if (persistentItem.ID.Equals(Guid.Empty))
                 {
-                    _editor.RemoveTrackViewModel(itemId, track);
+                    _editor.RemoveEffectFromTracksById(itemId, track);
                 }
                 else
                 {
                     // The item values and its content subtree are saved first, because removing
                     // the model may let cleanup drop the content.
-                    TimeLineLoading.SetItemValues(item, persistentItem);
+                    PersistentTimelineLayoutModelWriter.SaveLayout(item, persistentItem);
                     StorePersistentContentItems(item.ContentID);
                     track.RemoveModel(item);
                 }
@@ -155,7 +155,7 @@ namespace Sympholight.Commands.Timeline
         /// <param name="persistentItem">The persistentOp to add to the Content.</param>
         protected void AddItemToTimeline(Guid trackId, PersistentTimelineLayoutItem persistentItem)
         {
-            TimelineLayoutTrack track = _editor.TrackViewModel(trackId) as TimelineLayoutTrack;
+            TimelineLayoutTrack track = _editor.FindTreeItemFromTimeline(trackId) as TimelineLayoutTrack;
             if (track != null && persistentItem != null)
             {
                 // The content must exist before the layout item is created from it; the temporary
@@ -163,7 +163,7 @@ namespace Sympholight.Commands.Timeline
                 var op = ReadPersistentContentItems(persistentItem.ContentID);
                 TimelineLayoutItem layout = _editor.LayoutMap.IQ(persistentItem, _designTimeContent, _editor);
                 op?.Release();
-                _editor.AddTrackViewModel(layout, track);
+                _editor.AddGroupToTimeline(layout, track);
                 _editor.UpdateScrollRange();
                 layout.UpdateLayoutPosition();
             }

@@ -26,7 +26,7 @@ namespace Sympholight.Commands.Timeline
 
         protected override void ExecuteCore()
         {
-            var trackItem = _editor.TrackViewModel(_layoutItemId) as TimelineLayoutItem;
+            var trackItem = _editor.FindTreeItemFromTimeline(_layoutItemId) as TimelineLayoutItem;
             bool doAction = _isAddOperation;
             // A missing item, for example after the timeline was rebuilt, makes the command do
             // nothing.
@@ -35,7 +35,7 @@ namespace Sympholight.Commands.Timeline
 
         protected override void UnExecuteCore()
         {
-            var trackItem = _editor.TrackViewModel(_layoutItemId) as TimelineLayoutItem;
+            var trackItem = _editor.FindTreeItemFromTimeline(_layoutItemId) as TimelineLayoutItem;
             bool doAction = !_isAddOperation;
             if (trackItem != null) { ExecuteCoreL(trackItem, doAction); }
         }

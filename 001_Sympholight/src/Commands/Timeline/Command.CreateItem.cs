@@ -112,7 +112,7 @@ namespace Sympholight.Commands.Timeline
         {
             // An empty track guid always passes; otherwise the track must still resolve to a
             // TimelineLayoutTrack in the editor.
-            return _trackVMGuid == Guid.Empty || (_editor.GetTrack(_trackVMGuid) as TimelineLayoutTrack) != null;
+            return _trackVMGuid == Guid.Empty || (_editor.FindTreeItemFromTimeline(_trackVMGuid) as TimelineLayoutTrack) != null;
         }
     }
 }

@@ -78,7 +78,7 @@ namespace Sympholight.Commands.Timeline
             }
 
             _editor = editor;
-            _designTimeContent = _editor.DesignTimeContent;
+            _designTimeContent = _editor.GetCurrentDesignTimeContent();
             _trackOffset = offset;
             _offsetStartTrackId = trackVM.TrackModel.ID;
             // The parent is stored by ID, so execute and undo both resolve it afresh through the
@@ -94,11 +94,11 @@ namespace Sympholight.Commands.Timeline
             _groupId = groupId;
 
             _editor = editor;
-            _designTimeContent = _editor.DesignTimeContent;
+            _designTimeContent = _editor.GetCurrentDesignTimeContent();
             _trackOffset = offset;
             _newTrackGuid = newTrackGuid;
             _offsetStartTrackId = offsetStartTrackId;
-            var offsetTrack = _editor.GetTrack(_offsetStartTrackId) as TimelineLayoutTrack;
+            var offsetTrack = _editor.FindTreeItemFromTimeline(_offsetStartTrackId) as TimelineLayoutTrack;
             if (offsetTrack?.Parent == null)
             {
                 throw new ArgumentException("Offset Track needs a parent.");
@@ -115,7 +115,7 @@ namespace Sympholight.Commands.Timeline
             _groupId = groupId;
 
             _editor = editor;
-            _designTimeContent = _editor.DesignTimeContent;
+            _designTimeContent = _editor.GetCurrentDesignTimeContent();
             _trackIndex = index;
             // A zero offset makes index + _trackOffset equal to the given index.
             _trackOffset = 0; // Offset is not used
@@ -125,7 +125,7 @@ namespace Sympholight.Commands.Timeline
 
         protected override void ExecuteCore()
         {
-            var parent = _editor.GetTrack(_parentId) as TimelineLayoutItem;
+            var parent = _editor.FindTreeItemFromTimeline(_parentId) as TimelineLayoutItem;
 
             if (parent != null)
             {
@@ -133,7 +133,7 @@ namespace Sympholight.Commands.Timeline
 
                 if (_offsetStartTrackId != Guid.Empty)
                 {
-                    var offsetTrack = _editor.GetTrack(_offsetStartTrackId) as TimelineLayoutTrack;
+                    var offsetTrack = _editor.FindTreeItemFromTimeline(_offsetStartTrackId) as TimelineLayoutTrack;
                     // Recomputed on every execute because other commands may have moved tracks
                     // since; if the offset track is gone, IndexOf gives -1 and with offset 1 the
                     // track lands at 0.
@@ -148,7 +148,7 @@ namespace Sympholight.Commands.Timeline
                 {
                     // Create New Track
                     newTrack = CreateNewTrack();
-                    _editor.InsertTrack(parent, newTrack, index + _trackOffset);
+                    _editor.InsertTrackInTimeline(parent, newTrack, index + _trackOffset);
 
                     // Save our newly created Track for re-creation when re-doing.
                     _trackContent = new PersistentTimelineLayoutTrack {Items = new List<PersistentTimelineLayoutItem>()};
@@ -167,7 +167,7 @@ namespace Sympholight.Commands.Timeline
                         // an error and not skipped.
                         throw new InvalidOperationException("CreateTrackCommand: Tried to load Track but failed, cannot be true!");
                     }
-                    _editor.InsertTrack(parent, newTrack, index + _trackOffset);
+                    _editor.InsertTrackInTimeline(parent, newTrack, index + _trackOffset);
                     _createdTrackGuid = newTrack.ID;
                 }
             }
@@ -179,7 +179,7 @@ namespace Sympholight.Commands.Timeline
 
         protected override void UnExecuteCore()
         {
-            var trackAlpha = _editor.GetTrack(_parentId) as TimelineLayoutItem;
+            var trackAlpha = _editor.FindTreeItemFromTimeline(_parentId) as TimelineLayoutItem;
 
             // Undo only removes a track that is still a child of the same parent; if the parent or
             // the track is gone it does nothing.
@@ -187,7 +187,7 @@ namespace Sympholight.Commands.Timeline
 
             if (track != null)
             {
-                _editor.RemoveTrack(track);
+                _editor.RemoveTrackFromTimeline(track);
             }
         }
 

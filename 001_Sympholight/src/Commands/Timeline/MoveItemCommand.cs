@@ -82,7 +82,7 @@ namespace Sympholight.Commands.Timeline
         /// </summary>
         private void SetLayoutItem(long position, long length, long offset)
         {
-            var item = editor.FindLayoutObject(layoutID) as TimelineLayoutItem;
+            var item = editor.FindTreeItemFromTimeline(layoutID) as TimelineLayoutItem;
             if (item?.Content != null)
             {
 

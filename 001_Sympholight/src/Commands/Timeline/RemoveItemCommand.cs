@@ -56,12 +56,12 @@ namespace Sympholight.Commands.Timeline
 
         protected override bool CoreCanExecute()
         {
-            return _editor.GetLayoutObject(m_trackId) is TimelineLayoutTrack track && !itemID.Equals(Guid.Empty);
+            return _editor.FindTreeItemFromTimeline(m_trackId) is TimelineLayoutTrack track && !itemID.Equals(Guid.Empty);
         }
 
         protected override bool CoreCanUnExecute()
         {
-            return m_dependentObjects != null && _editor.GetLayoutObject(m_trackId) is TimelineLayoutTrack track;
+            return m_dependentObjects != null && _editor.FindTreeItemFromTimeline(m_trackId) is TimelineLayoutTrack track;
         }
     }
 }

@@ -85,7 +85,7 @@ namespace Sympholight.Commands.Timeline
                 if (_editor.Model.LayoutDict.TryGetValue(sequence.ID, out TimelineLayoutItem layoutItem))
                 {
                     _layoutItemData = new PersistentTimelineLayoutItem();
-                    TimelineModelConverter.GetPersistentTimeline(layoutItem, _layoutItemData);
+                    PersistentTimelineLayoutModelWriter.SaveLayout(layoutItem, _layoutItemData);
                     _editor.Model.LayoutDict.Remove(sequence.ID);
                 }
             }
@@ -111,7 +111,7 @@ namespace Sympholight.Commands.Timeline
                 }
                 reader.ResolvePendingProperties();
 
-                if (_layoutItemData != null && TimelineModelConverter.TryGetTimelineItem(_layoutItemData, _designTimeContent, _editor, null, out TimelineLayoutItem layoutItem))
+                if (_layoutItemData != null && A.YC.IQ(_layoutItemData, _designTimeContent, _editor, null, out TimelineLayoutItem layoutItem))
                 {
                     _editor.Model.LayoutDict[layoutItem.ContentID] = layoutItem;
                 }

@@ -35,26 +35,26 @@ namespace Sympholight.Commands.Timeline
             _editor = editor;
             m_layoutParentId = track.TrackModel.Parent.ID;
             m_trackId = track.TrackModel.ID;
-            m_designTimeContext = _editor.GetWorkingCopySequence();
+            m_designTimeContext = _editor.GetCurrentDesignTimeContent();
         }
 
         protected override void ExecuteCore()
         {
-            TimelineLayoutItem parent = _editor.GetLayoutObject(m_layoutParentId) as TimelineLayoutItem;
-            TimelineLayoutTrack track = _editor.GetLayoutObject(m_trackId) as TimelineLayoutTrack;
+            TimelineLayoutItem parent = _editor.FindTreeItemFromTimeline(m_layoutParentId) as TimelineLayoutItem;
+            TimelineLayoutTrack track = _editor.FindTreeItemFromTimeline(m_trackId) as TimelineLayoutTrack;
 
             if (track != null)
             {
                 if (_trackData == null)
                 {
                     _trackData = new PersistentTimelineLayoutTrack { Items = new List<PersistentTimelineLayoutItem>() };
-                    TimelineModelConverter.GetPersistentTimeline(track, _trackData);
+                    PersistentTimelineLayoutModelWriter.SaveTrack(track, _trackData);
                 }
 
                 if (parent != null)
                 {
                     _index = parent.Children.IndexOf(track);
-                    if (!(_editor.RemovePlaylistTimelineLayoutObject(track)))
+                    if (!(_editor.RemoveTrackFromTimeline(track)))
                     {
                         _index = -1;
                     }
@@ -66,11 +66,11 @@ namespace Sympholight.Commands.Timeline
         {
             if (_index >= 0 && _trackData != null)
             {
-                TimelineLayoutItem parent = _editor.GetLayoutObject(m_layoutParentId) as TimelineLayoutItem;
-                TimelineLayoutTrack track = TimelineModelConverter.GetTimelineTrack(_trackData, m_designTimeContext, _editor, null);
+                TimelineLayoutItem parent = _editor.FindTreeItemFromTimeline(m_layoutParentId) as TimelineLayoutItem;
+                TimelineLayoutTrack track = A.YC.IQ(_trackData, m_designTimeContext, _editor, null);
                 if (parent != null && track != null)
                 {
-                    _editor.AddPlaylistTimelineLayoutObject(parent, track, _index);
+                    _editor.InsertTrackInTimeline(parent, track, _index);
                 }
             }
         }

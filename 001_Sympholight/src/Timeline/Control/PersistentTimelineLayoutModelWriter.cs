@@ -18,7 +18,7 @@ namespace Sympholight.Timeline.Control
         /// <summary>
         /// Constructor.
         /// </summary>
-        public PersistentTimelineLayoutModelWriter(TimelineLayoutModel layoutModel)
+        public PersistentTimelineLayoutModelWriter(TimeLinePersistence layoutModel)
         {
             // The layout model is only read when saving; this writer never modifies it.
             _layoutModel = layoutModel;
@@ -33,7 +33,7 @@ namespace Sympholight.Timeline.Control
         /// </summary>
         public Type GetEditableModelType()
         {
-            return typeof(TimelineLayoutModel);
+            return typeof(TimeLinePersistence);
         }
 
         /// <summary>
@@ -206,7 +206,7 @@ namespace Sympholight.Timeline.Control
 
         #region Private variables
 
-        private readonly TimelineLayoutModel _layoutModel;
+        private readonly TimeLinePersistence _layoutModel;
 
         #endregion
 
