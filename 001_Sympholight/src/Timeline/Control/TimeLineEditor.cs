@@ -60,7 +60,7 @@ namespace Sympholight.Timeline.Control
         private readonly RenderManager m_sr;
         private readonly A.KC m_viewModel;
         private readonly ILog m_logger = LogManager.GetLogger(MethodBase.GetCurrentMethod()?.DeclaringType);
-        private readonly ObjectRefDependencyObserver m_observer = new ObjectRefDependencyObserver();
+        private readonly ThumbnailClipper m_observer = new ThumbnailClipper();
         private readonly Dictionary<Guid, TimelineViewState> m_timelineViewStates = new Dictionary<Guid, TimelineViewState>();
 
         private readonly HashSet<ContentObjectPropertyDescriptor> m_tracklessObjectProperties =
@@ -224,7 +224,7 @@ namespace Sympholight.Timeline.Control
 
         public void ActivateThumbnails(HashSet<ItemVM> activeItems)
         {
-            m_observer.Activate (activeItems);
+            m_observer.UpdateGradientUsage(activeItems);
         }
 
         public void AddAnimationToItem(DesignTimeContentObject animation, TimelineLayoutItem item)
@@ -628,7 +628,7 @@ namespace Sympholight.Timeline.Control
 
         public void ToggleThumbnails(bool isEnabled, HashSet<ItemVM> activeItems)
         {
-            m_observer.Toggle(isEnabled, activeItems);
+            m_observer.SetGradientUsage(isEnabled, activeItems);
         }
 
         public void UpdateCreateTrackForGroupMenu()
@@ -983,15 +983,15 @@ namespace Sympholight.Timeline.Control
             }
 
             m_animationManager.ConnectToSequence(CurrentSequence);
-            m_observer.UpdateFrames(null);
+            m_observer.RenderThumbnails(null);
 
             return keyframeManager;
         }
 
         internal void OnItemActivated(ItemVM item)
         {
-            m_observer.UpdateFrames(item);
-            m_observer.UpdateActivationTimer(item);
+            m_observer.RenderThumbnails(item);
+            m_observer.RenderVisibleClipItemThumbnails(item);
         }
 
         /// <summary>
@@ -1577,7 +1577,7 @@ namespace Sympholight.Timeline.Control
                         // rebuild.
                         if (length)
                         {
-                            m_observer.RefreshFrames(effectItem.ItemViewModel);
+                            m_observer.InvalidateThumbnails(effectItem.ItemViewModel);
                             ApplyTrackVisibility();
                         }
                     }
@@ -1781,16 +1781,16 @@ namespace Sympholight.Timeline.Control
                 {
                     foreach (var item in LayoutMap.IQ(id))
                     {
-                        m_observer.RefreshFrames(item?.ItemViewModel);
-                        m_observer.UpdateActivationTimer(item?.ItemViewModel);
+                        m_observer.InvalidateThumbnails(item?.ItemViewModel);
+                        m_observer.RenderVisibleClipItemThumbnails(item?.ItemViewModel);
                         updatedCount++;
                     }
                 }
 
                 if (updatedCount == 0)
                 {
-                    m_observer.RefreshFrames(null);
-                    m_observer.UpdateActivationTimer(null);
+                    m_observer.InvalidateThumbnails(null);
+                    m_observer.RenderVisibleClipItemThumbnails(null);
                 }
             }
         }
