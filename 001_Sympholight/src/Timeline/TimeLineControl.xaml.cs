@@ -234,7 +234,7 @@ namespace Sympholight.Timeline
         /// </summary>
         public void Clear()
         {
-            _editor.ClearCopiedEffectItem();
+            _editor.CopyPasteManager.Reset();
             _timelineEditor.Clear();
             // After clearing, the tab no longer reports unsaved changes.
             _sequenceTabViewModel.IsDirty = false;
@@ -292,7 +292,7 @@ namespace Sympholight.Timeline
         
         private void Load(DesignTimeContentObject sequence)
         {
-            _editor.Load(sequence);
+            _editor.SetEditedSequence(sequence);
         }
 
         public void UpdatePlayCursor()
@@ -370,7 +370,7 @@ namespace Sympholight.Timeline
 
         internal void TogglePlaySequence()
         {
-            _player.TogglePlayPause(_editor.CurrentSequence);
+            _player.TogglePlayPause(_editor.CloneSequence);
             // The flags are refreshed from the player after toggling, because the player may
             // refuse or switch modes.
             IsSequencePlaying = _player.IsSequencePlaying;
@@ -436,7 +436,7 @@ namespace Sympholight.Timeline
         private void ExecutedCreateSequenceCmd(object sender, ExecutedRoutedEventArgs e)
         {
             // Playback is paused before a new sequence replaces the current one.
-            _editor.Pause();
+            _editor.Player.Pause();
             _editor.CreateSequence();
         }
 
@@ -487,9 +487,9 @@ namespace Sympholight.Timeline
         {
             // Sequence play/pause is blocked while an effect preview runs. It also requires a
             // current sequence with at least one item, so an empty sequence cannot be started.
-            if (_editor?.CurrentSequence != null && !IsEffectPlaying)
+            if (_editor?.CloneSequence != null && !IsEffectPlaying)
             {
-                var items = _editor.CurrentSequence.GetProperty<CollectionPropertyValue<DesignTimeContentObject>, IList<RuntimeContentObject>>(Sequence.PropertyItems).Value;
+                var items = _editor.CloneSequence.GetProperty<CollectionPropertyValue<DesignTimeContentObject>, IList<RuntimeContentObject>>(Sequence.PropertyItems).Value;
                 if (items != null)
                 {
                     return items.Elements.Count > 0;
@@ -509,7 +509,7 @@ namespace Sympholight.Timeline
 
         private void CanExecuteDuplicateSequenceCmd(object sender, CanExecuteRoutedEventArgs e)
         {
-            if (_sequences?.SequenceCollectionView?.CurrentItem != null && _editor.CurrentSequence != null)
+            if (_sequences?.SequenceCollectionView?.CurrentItem != null && _editor.CloneSequence != null)
             {
                 e.CanExecute = true;
             }
@@ -562,7 +562,7 @@ namespace Sympholight.Timeline
         private void ExecuteDuplicateSequenceCmd(object sender, ExecutedRoutedEventArgs e)
         {
             // Playback is paused before the modal dialog opens.
-            _editor.Pause();
+            _editor.Player.Pause();
             var dialog = new DuplicateSequenceDialog(_editor.OriginalSequence)
             {
                 Owner = Window.GetWindow(this),
@@ -823,7 +823,7 @@ namespace Sympholight.Timeline
 
         private void SaveSequenceCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            _editor.TriggerSaveSequence();
+            _editor.SaveEdits();
         }
 
         /// <summary>
@@ -882,7 +882,7 @@ namespace Sympholight.Timeline
             // window shows the sequence instead of a previously selected effect.
             TimelineSelection.Instance.Clear();
             TimelineSelection.Instance.RaiseSelectionChanged();
-            _timelineEditor.PopUpTimelineProperties(new List<object> { _editor.CurrentSequence }, true); 
+            _timelineEditor.PopUpTimelineProperties(new List<object> { _editor.CloneSequence }, true); 
         }
 
         private void UpdatePlayerDisplayAndSetCursorPosition()
@@ -906,7 +906,7 @@ namespace Sympholight.Timeline
         {
             // The timeline reports positions in a smaller unit than the player takes, so the value
             // is multiplied by 10000 before seeking. For example, 1500 becomes 15,000,000.
-            _player.GoToPosition(newPosition*10000, _editor.CurrentSequence);
+            _player.GoToPosition(newPosition*10000, _editor.CloneSequence);
         }
 
         private void ToggleAutoPreviewEffectCmdExecuted(object sender, ExecutedRoutedEventArgs e)
