@@ -600,7 +600,7 @@ namespace Sympholight.Timeline
             // Focus moves to the timeline canvas so keyboard commands apply to the dropped
             // content.
             Keyboard.Focus(_timeline.tc_timeline);
-            _timelineEditor.PopUpTimelineProperties(null, false);
+            _timelineEditor.UpdateCurrentSelectedItems(null, false);
             _timelineEditor.EndDragAndDrop(false);
         }
 
@@ -882,7 +882,7 @@ namespace Sympholight.Timeline
             // window shows the sequence instead of a previously selected effect.
             TimelineSelection.Instance.Clear();
             TimelineSelection.Instance.RaiseSelectionChanged();
-            _timelineEditor.PopUpTimelineProperties(new List<object> { _editor.CloneSequence }, true); 
+            _timelineEditor.UpdateCurrentSelectedItems(new List<object> { _editor.CloneSequence }, true); 
         }
 
         private void UpdatePlayerDisplayAndSetCursorPosition()

@@ -66,10 +66,10 @@ namespace Sympholight.Timeline.Control
                 _parent.MarkUserActivity();
                 switch (e.ModeChange)
                 {
-                    case TrackModeChange.Mute:
+                    case View.TrackModeChange.Mute:
                         MarkMuted(e.Layer, e.Value);
                         break;
-                    case TrackModeChange.Solo:
+                    case View.TrackModeChange.Solo:
                         MarkSolo(e.Layer, e.Value);
                         break;
                 }

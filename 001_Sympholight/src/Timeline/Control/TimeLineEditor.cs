@@ -1680,7 +1680,7 @@ namespace Sympholight.Timeline.Control
         /// <summary>
         /// Name changes are ignored while structural edits are in progress.
         /// </summary>
-        private void HandleLayoutNameChange(object sender, Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<string> e)
+        private void HandleLayoutNameChange(object sender, Torverex.Base.Utils.ValueChangedEventArgs<string> e)
         {
             if (!m_disableFlagMonitoring)
             {

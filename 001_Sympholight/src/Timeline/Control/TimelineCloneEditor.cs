@@ -220,7 +220,7 @@ namespace Sympholight.Timeline.Control
 					deletedGuids.Add(kvp.Key.ID);
 				}
 
-				var cloneObjectsInSequence = this.Editor.GetObjectsInSequence();
+				var cloneObjectsInSequence = this.Editor.GetCurrentReachableObjects();
 				var deletedObjectIdList = TimelineTriggerCollection.Instance.GetDeletedTriggerPoints();
 
 				//1.) Zu jedem Clone-Objekt der Sequenz das Originalobjekt zuordnen bzw. neu anlegen
@@ -304,7 +304,7 @@ namespace Sympholight.Timeline.Control
 			// objects.
 			this.Player.Stop();
 			this.OriginalSequence = sequence;
-			this.Editor.SelectionChanging(null, false);
+			this.Editor.UpdateCurrentSelectedItems(null, false);
 			this._infoControlHolder.ContentClicked(this.OriginalSequence);
 			if (this._clone != null)
 			{
@@ -317,7 +317,7 @@ namespace Sympholight.Timeline.Control
 			}
 			if (this.OriginalSequence != null)
 			{
-				this.Editor.BeginBatchEdit();
+				this.Editor.DisableModifiedFlagMonitoring();
 				var clonedObjects = this.CreateClonedObjectsList();
 				// Scenes and the sequence are deep-cloned together, so references from the
 				// sequence to scenes point to the scene clones. The sequence is taken out of the
@@ -333,15 +333,15 @@ namespace Sympholight.Timeline.Control
 				this.CloneContent.CreateDeepClones(clonedObjects, out this._originalToCloneDictionary, guidMap);
 				clonedObjects.Remove(this.OriginalSequence);
 				this._originalToCloneDictionary.TryGetValue(this.OriginalSequence, out this._clone);
-				this.Editor.EndBatchEdit();
+				this.Editor.EnableModifiedFlagMonitoring();
 			}
 			// A fresh clone starts out clean, even when no sequence is set.
 			this.Model.IsDirty = false;
 			if (this._clone != null && this.OriginalSequence != null)
 			{
 				// Neue Clone-Liste setzen
-				this.Editor.SelectionChanging(new List<object> { this._clone }, false);
-				this.Editor.SelectSequenceById(this.OriginalSequence.ID, this._clone, this._originalToCloneDictionary);
+				this.Editor.UpdateCurrentSelectedItems(new List<object> { this._clone }, false);
+				this.Editor.MakeObjectCurrentTimeline(this.OriginalSequence.ID, this._clone, this._originalToCloneDictionary);
 			}
 		}
 
@@ -399,8 +399,8 @@ namespace Sympholight.Timeline.Control
 				// reports for a new empty drop. If no sequence is current, the select command gets
 				// Guid.Empty as the previous selection.
 				this._commandManager.CreateTransaction(Strings.SequenceManager_CreateSequenceAt, Strings.SequenceManager_PositionDescription)
-					.Add(new CreateSequenceCommand(this.OriginalContent, this._infoControlHolder.GetPositionForNewEmptyDropInWorkArea() + 200, FocusContent.FocusContent, newSequenceId))
-					.Add(new SelectObjectCommand(newSequenceId, this._infoControlHolder.CurrentSequence?.ID ?? Guid.Empty, this, FocusContent.FocusContent));
+					.Add(new CreateSequenceCommand(this.OriginalContent, this._infoControlHolder.GetPositionForNewEmptyDropInWorkArea() + 200, A.RibbonTabSwitcher.FocusContent, newSequenceId))
+					.Add(new SelectObjectCommand(newSequenceId, this._infoControlHolder.CurrentSequence?.ID ?? Guid.Empty, this, A.RibbonTabSwitcher.FocusContent));
 				this._commandManager.CommitTransaction();
 			}
 			catch (Exception ex)
@@ -507,10 +507,10 @@ namespace Sympholight.Timeline.Control
 						if (position > 0)
 						{
 							var cur = this.FindCloneFromOriginal(saveSequence);
-							this._commandManager.RecordCommand(new ChangePositionInMutexGroupCommand(this, cur.Item2.ID, position, this.OriginalContent.Elements.Count, FocusContent.FocusContent));
+							this._commandManager.RecordCommand(new ChangePositionInMutexGroupCommand(this, cur.Item2.ID, position, this.OriginalContent.Elements.Count, A.RibbonTabSwitcher.FocusContent));
 						}
-						this._commandManager.RecordCommand(new SelectObjectCommand(scene.ID, saveSequence.ID, this, FocusContent.FocusContent));
-						this._commandManager.RecordCommand(new SelectContainerCommand(this.OriginalContent, saveSequence.ID, UnusedChildTriggerGuids, this.Editor, FocusContent.FocusContent));
+						this._commandManager.RecordCommand(new SelectObjectCommand(scene.ID, saveSequence.ID, this, A.RibbonTabSwitcher.FocusContent));
+						this._commandManager.RecordCommand(new SelectContainerCommand(this.OriginalContent, saveSequence.ID, UnusedChildTriggerGuids, this.Editor, A.RibbonTabSwitcher.FocusContent));
 						this._commandManager.CommitTransaction();
 					}
 					else
@@ -520,11 +520,11 @@ namespace Sympholight.Timeline.Control
 						// reverts all of it.
 						var newSequenceId = Guid.NewGuid();
 						this._commandManager.CreateTransaction(Strings.SequenceManager_ExchangeSequence, Strings.SequenceManager_ExchangeSequenceFromController)
-							.Add(new SelectObjectCommand(Guid.Empty, saveSequence.ID, this, FocusContent.FocusContent))
-							.Add(new SelectContainerCommand(this.OriginalContent, saveSequence.ID, UnusedChildTriggerGuids, this.Editor, FocusContent.FocusContent))
+							.Add(new SelectObjectCommand(Guid.Empty, saveSequence.ID, this, A.RibbonTabSwitcher.FocusContent))
+							.Add(new SelectContainerCommand(this.OriginalContent, saveSequence.ID, UnusedChildTriggerGuids, this.Editor, A.RibbonTabSwitcher.FocusContent))
 							// Neue Sequenz erstellen
-							.Add(new CreateSequenceCommand(this.OriginalContent, this._infoControlHolder.GetPositionForNewEmptyDropInWorkArea() + 200, FocusContent.FocusContent, newSequenceId))
-							.Add(new SelectObjectCommand(newSequenceId, Guid.Empty, this, FocusContent.FocusContent));
+							.Add(new CreateSequenceCommand(this.OriginalContent, this._infoControlHolder.GetPositionForNewEmptyDropInWorkArea() + 200, A.RibbonTabSwitcher.FocusContent, newSequenceId))
+							.Add(new SelectObjectCommand(newSequenceId, Guid.Empty, this, A.RibbonTabSwitcher.FocusContent));
 						this._commandManager.CommitTransaction();
 					}
 				}
