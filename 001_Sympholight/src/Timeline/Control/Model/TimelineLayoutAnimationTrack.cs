@@ -224,14 +224,14 @@ namespace Sympholight.Timeline.Control.Model
                 return true;
             }
             
-            if (baseTargetA.Type.ContentClass.IsKindOf(Torverex.Content.Model.Sequencer.ChannelGroupEffect2DSequenceItem.Class) &&
-                b.Type.ContentClass.IsKindOf(Torverex.Content.Model.Sequencer.ChannelGroupEffect2DSequenceItem.Class)) {
+            if (baseTargetA.Type.ContentClass.IsKindOf(ChannelGroupEffect2DSequenceItem.Class) &&
+                b.Type.ContentClass.IsKindOf(ChannelGroupEffect2DSequenceItem.Class)) {
                 a.SetPropertyValue(PropertyKeyframing.PropertyTarget, b);
                 return true;
             }
 
-            if (baseTargetA.Type.ContentClass.IsKindOf(Torverex.Content.Model.Sequencer.ChannelGroupEffect3DSequenceItem.Class) &&
-                b.Type.ContentClass.IsKindOf(Torverex.Content.Model.Sequencer.ChannelGroupEffect3DSequenceItem.Class)) {
+            if (baseTargetA.Type.ContentClass.IsKindOf(ChannelGroupEffect3DSequenceItem.Class) &&
+                b.Type.ContentClass.IsKindOf(ChannelGroupEffect3DSequenceItem.Class)) {
                 a.SetPropertyValue(PropertyKeyframing.PropertyTarget, b);
                 return true;
             }
