@@ -167,7 +167,7 @@ namespace Sympholight.Timeline.Control
             // A height within 1 of the base track height is stored as 0, meaning "default". For
             // example, with a base of 30, a height of 30.5 is saved as 0 and a height of 45 is
             // saved as 45.
-            persistentTrack.TrackHeight = Math.Abs(modelTrack.Height - TimeLineEditor.BaseTrackHeight) > 1 ? modelTrack.Height : 0;
+            persistentTrack.TrackHeight = Math.Abs(modelTrack.Height - TimeLineEditor.DefaultTrackHeight) > 1 ? modelTrack.Height : 0;
             persistentTrack.IsMuted = modelTrack.IsMuted;
             persistentTrack.IsSolo = modelTrack.IsSolo;
             persistentTrack.IsExpanded = modelTrack.IsExpanded;
@@ -199,7 +199,7 @@ namespace Sympholight.Timeline.Control
             persistentTrack.ContentID = modelTrack.ContentID;
             persistentTrack.ParentID = modelTrack.AnimationParentID;
             // A stored 0 means the default height, as for timeline tracks.
-            persistentTrack.TrackHeight = Math.Abs(modelTrack.Height - TimeLineEditor.BaseTrackHeight) > 1 ? modelTrack.Height : 0;
+            persistentTrack.TrackHeight = Math.Abs(modelTrack.Height - TimeLineEditor.DefaultTrackHeight) > 1 ? modelTrack.Height : 0;
         }
 
         #endregion
