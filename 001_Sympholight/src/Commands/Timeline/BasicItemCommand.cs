@@ -137,7 +137,7 @@ namespace Sympholight.Commands.Timeline
                     // the model may let cleanup drop the content.
                     PersistentTimelineLayoutModelWriter.SaveLayout(item, persistentItem);
                     StorePersistentContentItems(item.ContentID);
-                    track.RemoveModel(item);
+                    track.RemoveChild(item);
                 }
             }
             // Cleanup runs after every removal, even when the track or item was not found.
@@ -165,7 +165,7 @@ namespace Sympholight.Commands.Timeline
                 op?.Release();
                 _editor.AddGroupToTimeline(layout, track);
                 _editor.UpdateScrollRange();
-                layout.UpdateLayoutPosition();
+                layout.UpdatePropertyValuesFromContent();
             }
         }
 

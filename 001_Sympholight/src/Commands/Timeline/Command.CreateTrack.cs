@@ -152,7 +152,7 @@ namespace Sympholight.Commands.Timeline
 
                     // Save our newly created Track for re-creation when re-doing.
                     _trackContent = new PersistentTimelineLayoutTrack {Items = new List<PersistentTimelineLayoutItem>()};
-                    newTrack.SaveTrackAs(_trackContent);
+                    Sympholight.Timeline.Control.PersistentTimelineLayoutModelWriter.SaveTrack(newTrack, _trackContent);
                     // The actual ID of the created track is kept for undo, since the layout map
                     // may not give it _newTrackGuid.
                     _createdTrackGuid = newTrack.ID;

@@ -153,7 +153,7 @@ namespace Sympholight.Commands.Timeline
                 if (_editor.Model.LayoutDict.TryGetValue(newSequence.ID, out var newLayoutItem))
                 {
                     _persistentNewLayoutItem = new PersistentTimelineLayoutItem();
-                    newLayoutItem.SaveItemAs(_persistentNewLayoutItem);
+                    Sympholight.Timeline.Control.PersistentTimelineLayoutModelWriter.SaveLayout(newLayoutItem, _persistentNewLayoutItem);
 
                     // The layout entry is removed so the timeline drops the sequence together with
                     // its content.

@@ -95,7 +95,7 @@ namespace Sympholight.Commands.Timeline
                 // The model timing and the view model change inside one update bracket, so the
                 // editor refreshes once with consistent values.
                 editor.BeginUpdate();
-                item.UpdateTiming(position, length, offset);
+                item.SetTimes(position, length, offset);
                 if (item.ItemViewModel != null)
                 {
                     item.ItemViewModel.Start = position;

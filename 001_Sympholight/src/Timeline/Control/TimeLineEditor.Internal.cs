@@ -123,7 +123,7 @@ namespace Sympholight.Timeline.Control
                         {
                             if (item.Content != null)
                             {
-                                item.SetBlocked(mute);
+                                item.SetIsEnabled(!mute);
                             }
                         }
                     }
@@ -157,7 +157,7 @@ namespace Sympholight.Timeline.Control
                             {
                                 foreach (TimelineLayoutItem content in trackModel.Children)
                                 {
-                                    content.SetBlocked(solo);
+                                    content.SetIsEnabled(!solo);
                                 }
                             }
                         }
@@ -167,7 +167,7 @@ namespace Sympholight.Timeline.Control
 
             private static void SoloChanged(TimelineLayoutItem item)
             {
-                item.SetBlocked(false);
+                item.SetIsEnabled(true);
             }
         }
 

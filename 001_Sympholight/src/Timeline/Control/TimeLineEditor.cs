@@ -418,7 +418,7 @@ namespace Sympholight.Timeline.Control
                 cloneItem.FadeOutConfig = clonedItem;
             }
 
-            cloneItem.ResetDependencies();
+            cloneItem.ValidateExternalReferences();
             return cloneItem;
         }
 
@@ -428,7 +428,7 @@ namespace Sympholight.Timeline.Control
             // throws.
             if (m_reachableObjects.Contains(effect))
             {
-                return GetLastItemEnd(CurrentSequenceLayout.GetTreeItem(effect) as TimelineLayoutItem);
+                return GetLastItemEnd(CurrentSequenceLayout.FindInLayout(effect) as TimelineLayoutItem);
             }
 
             return Constants.DefaultStartPosition;
@@ -572,7 +572,7 @@ namespace Sympholight.Timeline.Control
             long newValue)
         {
             // Items outside the current layout return the property's current value unchanged.
-            if (CurrentSequenceLayout.GetTreeItem(target) is TimelineLayoutItem a)
+            if (CurrentSequenceLayout.FindInLayout(target) is TimelineLayoutItem a)
             {
                 return m_trackEditor.StoreTrackValueChanges(property, newValue, a);
             }
@@ -621,7 +621,7 @@ namespace Sympholight.Timeline.Control
         {
             if (CurrentSequenceLayout != null)
             {
-                var item = CurrentSequenceLayout.GetTreeItem(sequenceItem) as TimelineLayoutItem;
+                var item = CurrentSequenceLayout.FindInLayout(sequenceItem) as TimelineLayoutItem;
                 SetEffectItemSelectionState(item?.ItemViewModel);
             }
         }
@@ -688,7 +688,7 @@ namespace Sympholight.Timeline.Control
             // Monitoring is suspended so the structural edits below are not handled as user edits
             // by OnContentChanged.
             DisableModifiedFlagMonitoring();
-            layoutItem.ResetDependencies();
+            layoutItem.ValidateExternalReferences();
             trackItem.AddChild(layoutItem);
             LayoutMap.QQ(trackItem);
             new TrackLayerCreator(m_viewModel, CurrentSequenceLayout, m_observer).CreateTrackLayers(HideTracksForOtherLayouts, LayoutModel);
@@ -708,7 +708,7 @@ namespace Sympholight.Timeline.Control
                 // effect, with a new reference taken so the reference counts stay balanced.
                 layoutItem.Content.Release();
 
-                layoutItem.ResetDependencies();
+                layoutItem.ValidateExternalReferences();
                 layoutItem.Content = trackItem.Content;
                 layoutItem.Content.AddReference();
 
@@ -722,7 +722,7 @@ namespace Sympholight.Timeline.Control
                 UpdateLayeredEffectChildren(trackItem);
             }
 
-            layoutItem.ResetDependencies();
+            layoutItem.ValidateExternalReferences();
 
             // make sure track is visible if anywhere out of view
             var leftEdge = m_viewModel.TimelineView.Offset;
@@ -817,7 +817,7 @@ namespace Sympholight.Timeline.Control
             var item = m_dtc.Find(designTimeId);
             if (item != null)
             {
-                var treeItem = CurrentSequenceLayout.GetTreeItem(item);
+                var treeItem = CurrentSequenceLayout.FindInLayout(item);
                 return treeItem;
             }
 
@@ -961,7 +961,7 @@ namespace Sympholight.Timeline.Control
                 CurrentSequenceLayout = null;
                 m_viewModel.TimelineView.Reset();
                 var currentLayout = Model.GetLayoutItem(id, mapping);
-                currentLayout.ResetDependencies();
+                currentLayout.ValidateExternalReferences();
                 TrackTemplateCreator.CreateTrackTemplate(currentLayout);
 
                 // Each sequence id keeps one view state, created on first visit.
@@ -1529,7 +1529,7 @@ namespace Sympholight.Timeline.Control
                 // changes to anything else are dropped here.
                 if (m_reachableObjects != null && m_reachableObjects.Contains(item))
                 {
-                    var effectItem = CurrentSequenceLayout.GetTreeItem(item) as TimelineLayoutItem;
+                    var effectItem = CurrentSequenceLayout.FindInLayout(item) as TimelineLayoutItem;
 
                     // update content of track layer on some property changes
                     if (dp.Identifier == SceneEffect.PropertyNameScene
@@ -1709,7 +1709,7 @@ namespace Sympholight.Timeline.Control
             }
 
             LayoutMap.IQ(layoutItem);
-            layoutItem.Detach();
+            layoutItem.ReleaseItemReferences();
         }
 
         private void RemoveGroupItems(LayoutGroup group)
