@@ -169,7 +169,7 @@ namespace A
 
             // Every handled action runs between HQ and VQ, including actions that end up changing
             // nothing.
-            editor.HQ();
+            editor.BeginUpdate();
 
             switch (itemEvent.Action)
             {
@@ -210,7 +210,7 @@ namespace A
                     break;
             }
 
-            editor.VQ();
+            editor.EndUpdate();
         }
 
         /// <summary>
@@ -402,7 +402,7 @@ namespace A
                     {
                         if (itemVM.Start == 0)
                         {
-                            editor.UndoRedoManager.RecordCommand(new ChangeAnchoringCommand(itemVM, ChangeAnchoringCommand.Side.LeftSide, true, editor.SetFocus));
+                            editor.UndoRedoManager.RecordCommand(new ChangeAnchoringCommand(itemVM, ChangeAnchoringCommand.Side.Left, true, editor.SetFocus));
                         }
                     }
                 }
@@ -432,7 +432,7 @@ namespace A
                     {
                         if (itemVM.EffectItem.ParentLayer != null && itemVM.End == itemVM.EffectItem.ParentLayer.Length)
                         {
-                            editor.UndoRedoManager.RecordCommand(new ChangeAnchoringCommand(itemVM, ChangeAnchoringCommand.Side.RightSide, true, editor.SetFocus));
+                            editor.UndoRedoManager.RecordCommand(new ChangeAnchoringCommand(itemVM, ChangeAnchoringCommand.Side.Right, true, editor.SetFocus));
                         }
                     }
                 }
@@ -458,7 +458,7 @@ namespace A
                 {
                     if (item is ItemVM itemVM)
                     {
-                        editor.UndoRedoManager.RecordCommand(new ChangeAnchoringCommand(itemVM, ChangeAnchoringCommand.Side.BothSides, false, editor.SetFocus));
+                        editor.UndoRedoManager.RecordCommand(new ChangeAnchoringCommand(itemVM, ChangeAnchoringCommand.Side.Both, false, editor.SetFocus));
                     }
                 }
 

@@ -10,7 +10,12 @@ namespace Torverex.Content.Model
 
         public static readonly TimePropertyDescriptor PropertyLength = new TimePropertyDescriptor("Length", "Length", ContentObjectPropertyAccess.InspectableForReadingAndWriting, 0L, "The length of the layer in microseconds.");
 
+        /// <summary>
+        /// Cleared while the layer's track is muted, or another track of its effect plays solo.
+        /// </summary>
+        public static readonly BoolPropertyDescriptor PropertyIsEnabled = new BoolPropertyDescriptor("IsEnabled", "Enabled", ContentObjectPropertyAccess.InspectableForReadingAndWriting, true, "Whether the layer plays.");
+
         public static readonly ContentClass Class = new ContentClass("EffectLayer", "Effect Layer", "A layer of a layered effect.", PropertyAnimator.Class,
-            new ContentObjectPropertyDescriptor[] { PropertyStart, PropertyLength }, null);
+            new ContentObjectPropertyDescriptor[] { PropertyStart, PropertyLength, PropertyIsEnabled }, null);
     }
 }
