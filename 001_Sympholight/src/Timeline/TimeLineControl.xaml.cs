@@ -489,7 +489,7 @@ namespace Sympholight.Timeline
             // current sequence with at least one item, so an empty sequence cannot be started.
             if (_editor?.CloneSequence != null && !IsEffectPlaying)
             {
-                var items = _editor.CloneSequence.GetProperty<CollectionPropertyValue<DesignTimeContentObject>, IList<RuntimeContentObject>>(Sequence.PropertyItems).Value;
+                var items = _editor.CloneSequence.GetPropertyValue<CollectionPropertyValue<DesignTimeContentObject>, IList<RuntimeContentObject>>(Sequence.PropertyItems);
                 if (items != null)
                 {
                     return items.Elements.Count > 0;

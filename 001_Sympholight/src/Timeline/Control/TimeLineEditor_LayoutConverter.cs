@@ -114,8 +114,8 @@ namespace Sympholight.Timeline.Control
             private void AddForEachSequence(TimelineLayoutItem sequenceItem)
             {
                 var sequences =
-                    m_sequence.GetProperty<CollectionPropertyValue<DesignTimeContentObject>, IList<RuntimeContentObject>>(
-                        Sequence.PropertyItems).Value.Elements;
+                    m_sequence.GetPropertyValue<CollectionPropertyValue<DesignTimeContentObject>, IList<RuntimeContentObject>>(
+                        Sequence.PropertyItems).Elements;
 
                 if (sequences != null)
                 {

@@ -84,6 +84,48 @@ namespace Torverex.Content.Model
             property.Value = value;
         }
 
+        /// <summary>
+        /// True while something (a sequence, an editor, an undo step) holds a reference.
+        /// </summary>
+        public bool HasExternalReferences
+        {
+            get { return _referenceCount > 0; }
+        }
+
+        /// <summary>
+        /// This object and every object it refers to, directly or through others, by its object
+        /// and object-list properties.
+        /// </summary>
+        public HashSet<DesignTimeContentObject> GetReachableObjects()
+        {
+            var reached = new HashSet<DesignTimeContentObject>();
+            var pending = new Stack<DesignTimeContentObject>();
+            pending.Push(this);
+            while (pending.Count > 0)
+            {
+                var current = pending.Pop();
+                if (current == null || !reached.Add(current))
+                {
+                    continue;
+                }
+                foreach (var property in current.Properties)
+                {
+                    if (property.Value is DesignTimeContentObject referenced)
+                    {
+                        pending.Push(referenced);
+                    }
+                    else if (property.Value is CollectionPropertyValue<DesignTimeContentObject> list)
+                    {
+                        foreach (var element in list)
+                        {
+                            pending.Push(element);
+                        }
+                    }
+                }
+            }
+            return reached;
+        }
+
         public void AddReference()
         {
             _referenceCount++;
