@@ -310,7 +310,7 @@ namespace Sympholight.Timeline
         protected override void OnDragEnter(DragEventArgs e)
         {
             // internal drag and drop already implemented in HandleDropEvent(...)
-            if (e.Data.GetData(TimelineSelection.DragDataFormat) != null)
+            if (e.Data.GetData(TimelineDataContainer.ItemFormat) != null)
             {
                 return;
             }
@@ -320,12 +320,12 @@ namespace Sympholight.Timeline
             // template.
             if (e.Data.GetData(typeof(EffectTemplateView)) is EffectTemplateView templateView)
             {
-                e.Data.SetData(TimelineSelection.DragDataFormat, _timelineEditor.CreateDragData(templateView.Template, templateView.IsEditable));
+                e.Data.SetData(TimelineDataContainer.ItemFormat, _timelineEditor.CreateDragData(templateView.Template, templateView.IsEditable));
             }
 
             if (e.Data.GetData(typeof(Scene)) is Scene scene)
             {
-                e.Data.SetData(TimelineSelection.DragDataFormat, _timelineEditor.CreateDragData(scene));
+                e.Data.SetData(TimelineDataContainer.ItemFormat, _timelineEditor.CreateDragData(scene));
             }
 
             // allow drag and drop also for media from MediaLibraryPanel
@@ -336,7 +336,7 @@ namespace Sympholight.Timeline
                 {
                     if (item.ItemType == LibraryItemType.Media || item.ItemType == LibraryItemType.EffectItem)
                     {
-                        e.Data.SetData(TimelineSelection.DragDataFormat, _timelineEditor.CreateDragData(item));
+                        e.Data.SetData(TimelineDataContainer.ItemFormat, _timelineEditor.CreateDragData(item));
                     }
                 }
             }
@@ -344,7 +344,7 @@ namespace Sympholight.Timeline
             // allow drag and drop also for video stream 
             if (e.Data.GetData(typeof(Tuple<string, string>)) is Tuple<string, string> changeData)
             {
-                e.Data.SetData(TimelineSelection.DragDataFormat, _timelineEditor.CreateLiveVideoStreamEffectDragData(changeData));
+                e.Data.SetData(TimelineDataContainer.ItemFormat, _timelineEditor.CreateLiveVideoStreamEffectDragData(changeData));
             }
         }
 

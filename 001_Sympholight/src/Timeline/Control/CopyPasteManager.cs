@@ -82,9 +82,9 @@ namespace Sympholight.Timeline.Control
         public void Paste(bool useMousePosition)
         {
             var supportedTypes = new List<ContentObjectType>();
-            foreach (var factory in _runtime.Factories)
+            foreach (var type in _runtime.RegisteredTypes)
             {
-                supportedTypes.Add(factory.ManufacturedType);
+                supportedTypes.Add(type);
             }
 
             var createdSpec = _factory.CreateContentObjectSpecFromTemplate(_currentCopyTemplate,

@@ -259,9 +259,9 @@ namespace Sympholight.Timeline.Control
         {
             var effectTemplateName = effectTemplate.TemplateData.Name;
             var effectTypesArray = new List<ContentObjectType>();
-            foreach (var contentObjectFactory in m_rtc.Factories)
+            foreach (var contentObjectType in m_rtc.RegisteredTypes)
             {
-                effectTypesArray.Add(contentObjectFactory.ManufacturedType);
+                effectTypesArray.Add(contentObjectType);
             }
 
             var templateFactory = new EffectTemplateFactory(m_showFileManager);
@@ -748,7 +748,7 @@ namespace Sympholight.Timeline.Control
 
         internal void AddObjectCue(Torverex.Content.Model.DesignTimeContentObject targetItem)
         {
-            TimelineTriggerCollection.Instance.AddObjectCue(targetItem);
+            TimelineTriggerCollection.Instance.AddTrigger(targetItem);
             m_animationManager.RebuildKeyframes();
         }
 
@@ -1064,18 +1064,18 @@ namespace Sympholight.Timeline.Control
 
         internal void RemoveObjectCue(Torverex.Content.Model.DesignTimeContentObject targetItem)
         {
-            TimelineTriggerCollection.Instance.RemoveObjectCue(targetItem);
+            TimelineTriggerCollection.Instance.RemoveTrigger(targetItem);
             m_animationManager.RebuildKeyframes();
         }
 
         internal void SetKeyFrameSelectionState(KeyFrameVM keyFrame)
         {
-            m_viewModel.Select(keyFrame);
+            m_viewModel.SelectKeyFrame(keyFrame);
         }
 
         internal void SetEffectItemSelectionState(ItemVM item)
         {
-            m_viewModel.Select(item);
+            m_viewModel.SelectItem(item);
         }
 
         internal void ResetTimelineView(int withOffset)

@@ -82,7 +82,7 @@ namespace Sympholight.Timeline.Control
 			this.CloneContent.PropertyChanged += this.contentDesignTimeContainer_PropertyChanged;
 			this._runtimeContent = runtimeContent2;
 			this.SceneModel = sceneModel;
-			this.SceneModel.Scenes.CollectionChanged += this.Scenes_CollectionChanged;
+			((INotifyCollectionChanged)this.SceneModel.Scenes).CollectionChanged += this.Scenes_CollectionChanged;
 			this._infoControlHolder = infoControlHolder;
 			this._infoControlHolder.ContentChanged += this.InfoControlHolder_ContentChanged;
 			this._commandManager = commandManager;
@@ -702,7 +702,7 @@ namespace Sympholight.Timeline.Control
 			{
 				this._propagator.Deactivate();
 				this._validator.Cleanup();
-				this.SceneModel.Scenes.CollectionChanged -= this.Scenes_CollectionChanged;
+				((INotifyCollectionChanged)this.SceneModel.Scenes).CollectionChanged -= this.Scenes_CollectionChanged;
 				this.CloneContent.PropertyChanged -= this.contentDesignTimeContainer_PropertyChanged;
 			}
 		}
