@@ -46,7 +46,7 @@ namespace Sympholight.Commands.Timeline
                 return false;
             }
 
-            if (followingCommand is RemoveItemCommand nextClass && nextClass.LayoutID == layoutID)
+            if (followingCommand is RemoveItemCommand nextClass && nextClass.ItemId == layoutID)
             {
                 targetPosition = this.originalPosition;
                 targetOffset = this.originalOffset;
