@@ -55,7 +55,7 @@ namespace Sympholight.Timeline.Control
         private readonly TimelineLayoutManager m_layoutManager;
         private readonly LayoutModel m_layoutModel;
         private readonly RuntimeContent m_rtc;
-        private readonly SympholightModel m_sna;
+        private readonly Sympholight.ContentTab.Scenes.SceneModelManager m_sna;
         private readonly IShowFileManager m_showFileManager;
         private readonly RenderManager m_sr;
         private readonly A.KC m_viewModel;
@@ -101,7 +101,7 @@ namespace Sympholight.Timeline.Control
         internal TimeLineEditor(
             A.KC viewModel,
             Editor.LayoutEditor layoutEditor,
-            SympholightModel model,
+            Sympholight.ContentTab.Scenes.SceneModelManager model,
             ICommandManager commandManager,
             Sympholight.Commands.CommandManager.FocusDelegate focus,
             LayoutModel arrangement,
@@ -208,7 +208,7 @@ namespace Sympholight.Timeline.Control
             set => m_model = value;
         }
 
-        internal SympholightModel SympholightModel => m_sna;
+        internal Sympholight.ContentTab.Scenes.SceneModelManager SympholightModel => m_sna;
 
         internal Sympholight.Commands.CommandManager.FocusDelegate SetFocus => m_focusDelegate;
 
@@ -792,7 +792,7 @@ namespace Sympholight.Timeline.Control
             {
                 if (changedGroups.Contains(scene.TargetGroup.ID))
                 {
-                    UndoRedoManager.RecordCommand(new RemoveSceneCommand(m_rtc, m_sna, m_layoutModel, scene));
+                    UndoRedoManager.RecordCommand(new RemoveSceneCommand(m_rtc, m_sna, m_layoutModel, scene, SetFocus));
                     removedScene = true;
                 }
             }

@@ -458,10 +458,10 @@ namespace Sympholight.Timeline.Control
 						continue;
 					}
 					this._commandManager.RecordCommand(new ObjectRefCollectionDesignTimePropertyRemoveValueCommand(this.OriginalContent,
-						originalObjectGroup.ID, Sequence.PropertyItems, guid.ID));
+						originalObjectGroup.ID, Sequence.PropertyItems, guid.ID, A.RibbonTabSwitcher.FocusContent));
 
 					this._commandManager.RecordCommand(new ReleaseDesignTimeObjectCommand(this.OriginalContent, this._runtimeContent,
-						guid.ID));
+						guid.ID, A.RibbonTabSwitcher.FocusContent));
 					res = true;
 				}
 			}
