@@ -39,7 +39,7 @@ namespace Sympholight.Commands.Content
             var cloneContentObj = _cloneContent.GetObjectById(_guid);
             if (cloneContentObj != null)
             {
-                var elemsInMutexGroup = _cloneEditor.Elements(cloneContentObj);
+                var elemsInMutexGroup = _cloneEditor.FindCloneFromOriginal(cloneContentObj);
 
                 // Item2 of the editor's result is used to find the group, Item1 as the collection
                 // member that moves.

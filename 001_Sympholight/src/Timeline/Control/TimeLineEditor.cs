@@ -577,7 +577,7 @@ namespace Sympholight.Timeline.Control
                 return m_trackEditor.StoreTrackValueChanges(property, newValue, a);
             }
 
-            return (long) property.GetValue();
+            return (long) property.Value;
         }
 
         public TimelineLayoutItem Save(Dictionary<Torverex.Content.Model.DesignTimeContentObject, Torverex.Content.Model.DesignTimeContentObject> mapping)

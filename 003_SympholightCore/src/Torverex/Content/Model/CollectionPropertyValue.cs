@@ -38,6 +38,28 @@ namespace Torverex.Content.Model
         }
 
         /// <summary>
+        /// A new list without the first value equal to <paramref name="item"/> (the same values
+        /// when there is none); this list stays as it is.
+        /// </summary>
+        public CollectionPropertyValue<T> Remove(T item)
+        {
+            var list = _items.ToList();
+            list.Remove(item);
+            return new CollectionPropertyValue<T>(list);
+        }
+
+        /// <summary>
+        /// A new list with <paramref name="item"/> at <paramref name="index"/> (0 to Count); this
+        /// list stays as it is.
+        /// </summary>
+        public CollectionPropertyValue<T> Insert(int index, T item)
+        {
+            var list = _items.ToList();
+            list.Insert(index, item);
+            return new CollectionPropertyValue<T>(list);
+        }
+
+        /// <summary>
         /// The position of the first value equal to <paramref name="item"/>, or -1.
         /// </summary>
         public int IndexOf(T item)
