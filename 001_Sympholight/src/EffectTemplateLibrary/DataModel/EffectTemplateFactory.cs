@@ -1,6 +1,6 @@
 using Torverex.Content.Model;
 using Torverex.Content.Model.Animation;
-using Torverex.Content.Model.SceneEffect;
+using Torverex.Content.Model.Scenes;
 using Torverex.Contracts;
 using Torverex.Contracts.Internal.ShowManagement.Persistence;
 using Torverex.DistributedData;

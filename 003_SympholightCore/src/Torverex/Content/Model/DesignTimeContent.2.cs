@@ -36,6 +36,25 @@ namespace Torverex.Content.Model
             return CloneObject(source, originalToClone, idMap, idNameMap);
         }
 
+        /// <summary>
+        /// Clones each of <paramref name="sources"/> as <see cref="CreateDeepClone"/> does, into
+        /// one map, so an object several of them refer to is cloned once; gives the clones in the
+        /// order of the sources.
+        /// </summary>
+        public List<DesignTimeContentObject> CreateDeepClones(IEnumerable<DesignTimeContentObject> sources,
+            out Dictionary<DesignTimeContentObject, DesignTimeContentObject> originalToClone,
+            IDictionary<Guid, Guid> idMap = null)
+        {
+            originalToClone = new Dictionary<DesignTimeContentObject, DesignTimeContentObject>();
+            var map = idMap == null ? null : idMap as Dictionary<Guid, Guid> ?? new Dictionary<Guid, Guid>(idMap);
+            var clones = new List<DesignTimeContentObject>();
+            foreach (var source in sources)
+            {
+                clones.Add(CloneObject(source, originalToClone, map, null));
+            }
+            return clones;
+        }
+
         private DesignTimeContentObject CloneObject(DesignTimeContentObject original,
             Dictionary<DesignTimeContentObject, DesignTimeContentObject> originalToClone,
             Dictionary<Guid, Guid> idMap, Dictionary<Guid, string> idNameMap)
