@@ -37,6 +37,18 @@ namespace Torverex.Content.Model
         }
 
         /// <summary>
+        /// Puts an object of this content that nothing holds a reference to up for removal by the
+        /// next <see cref="Cleanup"/>; an object still referenced stays.
+        /// </summary>
+        public void SuggestReleaseObject(DesignTimeContentObject contentObject)
+        {
+            if (contentObject != null && Find(contentObject.ID) == contentObject && contentObject.ReferenceCount == 0)
+            {
+                contentObject.MarkReleased();
+            }
+        }
+
+        /// <summary>
         /// Clones each of <paramref name="sources"/> as <see cref="CreateDeepClone"/> does, into
         /// one map, so an object several of them refer to is cloned once; gives the clones in the
         /// order of the sources.

@@ -145,6 +145,44 @@ namespace Torverex.Content.Model
         }
 
         /// <summary>
+        /// Follows the effects this object plays or wraps (a sequence item's effect, a blended
+        /// effect's effect, and on) and gives the first of kind <paramref name="contentClass"/>;
+        /// null when the chain has none.
+        /// </summary>
+        public DesignTimeContentObject GetNestedEffect(ContentClass contentClass)
+        {
+            var visited = new HashSet<DesignTimeContentObject> { this };
+            var current = this;
+            while (true)
+            {
+                var next = current.Properties.Select(p => p.Value as DesignTimeContentObject)
+                    .FirstOrDefault(v => v != null && v.Type.ContentClass.IsKindOf(Effect.Class));
+                if (next == null || !visited.Add(next))
+                {
+                    return null;
+                }
+                if (next.Type.ContentClass.IsKindOf(contentClass))
+                {
+                    return next;
+                }
+                current = next;
+            }
+        }
+
+        /// <summary>
+        /// The effect that renders, nested in this object (see <see cref="GetNestedEffect"/>).
+        /// </summary>
+        public DesignTimeContentObject GetNestedRenderEffect()
+        {
+            return GetNestedEffect(RenderEffect.Class);
+        }
+
+        internal void MarkReleased()
+        {
+            IsReleased = true;
+        }
+
+        /// <summary>
         /// A new object of this type in the same content with this object's values; the objects it
         /// refers to are shared with this object, not cloned (a changed list replaces the value).
         /// </summary>
