@@ -175,7 +175,7 @@ namespace Sympholight.Timeline.Control
         /// Keeps effect layers and items inside their parent's length. All corrections go through
         /// the undo manager as MoveItemCommands.
         /// </summary>
-        private sealed class TimelineCollisionPreventer
+        internal sealed class TimelineCollisionPreventer
         {
             private readonly TimeLineEditor _parent;
 

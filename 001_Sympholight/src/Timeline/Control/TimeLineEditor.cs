@@ -51,8 +51,8 @@ namespace Sympholight.Timeline.Control
         private readonly TimelineAnimationManager m_animationManager;
         private readonly DesignTimeContent m_dtc;
         private readonly A.TimelineManager m_sequenceManager;
-        private readonly TimelineIntegrityManager m_integrityManager;
-        private readonly TimelineLayoutManager m_layoutManager;
+        private readonly TimelineControler m_integrityManager;
+        private readonly TimelineSolomuteManager m_layoutManager;
         private readonly LayoutModel m_layoutModel;
         private readonly RuntimeContent m_rtc;
         private readonly SympholightModel m_sna;
@@ -94,7 +94,7 @@ namespace Sympholight.Timeline.Control
         private readonly A.MC m_layoutMap;
         private TimeLinePersistence m_model;
         private readonly Sympholight.Commands.CommandManager.FocusDelegate m_focusDelegate;
-        private readonly TrackEditor m_trackEditor;
+        private readonly TimelineCollisionPreventer m_trackEditor;
         private readonly CommandRecorder m_undoRedoManager;
         private IList<MenuItem> m_createTrackForGroupMenuItems;
 
@@ -128,9 +128,9 @@ namespace Sympholight.Timeline.Control
 
             m_layoutMap = new A.MC();
             m_animationManager = new TimelineAnimationManager(this, m_viewModel.TimelineView, rtc);
-            m_integrityManager = new TimelineIntegrityManager(this, m_viewModel.TimelineView, rtc);
+            m_integrityManager = new TimelineControler(this, m_viewModel.TimelineView, rtc);
             m_sequenceManager = new A.TimelineManager(this, viewModel, dtc, rtc);
-            m_layoutManager = new TimelineLayoutManager(this, m_viewModel.TimelineView);
+            m_layoutManager = new TimelineSolomuteManager(this, m_viewModel.TimelineView);
 
             m_observer.Initialize(isThumbnailsActive, m_sr, viewModel.TimelineView);
 
@@ -141,7 +141,7 @@ namespace Sympholight.Timeline.Control
 
             ((INotifyCollectionChanged) m_layoutModel.Layouts).CollectionChanged += OnLayoutListChanged;
             AddEventHandlersToSequencerViewModel();
-            m_trackEditor = new TrackEditor(this);
+            m_trackEditor = new TimelineCollisionPreventer(this);
         }
 
         /// <summary>
@@ -212,7 +212,7 @@ namespace Sympholight.Timeline.Control
 
         internal Sympholight.Commands.CommandManager.FocusDelegate SetFocus => m_focusDelegate;
 
-        internal TrackEditor TrackEditor => m_trackEditor;
+        internal TimelineCollisionPreventer TrackEditor => m_trackEditor;
 
         internal CommandRecorder UndoRedoManager => m_undoRedoManager;
 
@@ -574,7 +574,7 @@ namespace Sympholight.Timeline.Control
             // Items outside the current layout return the property's current value unchanged.
             if (CurrentSequenceLayout.FindInLayout(target) is TimelineLayoutItem a)
             {
-                return m_trackEditor.StoreTrackValueChanges(property, newValue, a);
+                return m_trackEditor.Preventer(property, newValue, a);
             }
 
             return (long) property.GetValue();
@@ -669,7 +669,7 @@ namespace Sympholight.Timeline.Control
             if (!m_isEventsAdded)
             {
                 m_animationManager.Connect();
-                m_layoutManager.Connect();
+                m_layoutManager.Initialize();
                 m_integrityManager.Connect();
                 m_sequenceManager.Subscribe();
                 m_dtc.PropertyChanged += OnContentChanged;
@@ -775,7 +775,7 @@ namespace Sympholight.Timeline.Control
             if (m_isEventsAdded)
             {
                 m_animationManager.Disconnect();
-                m_layoutManager.Disconnect();
+                m_layoutManager.Dispose();
                 m_integrityManager.Disconnect();
                 m_sequenceManager.Unsubscribe();
                 m_dtc.PropertyChanged -= OnContentChanged;
