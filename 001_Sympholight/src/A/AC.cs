@@ -9,6 +9,7 @@ using Sympholight.Commands.Content;
 using Sympholight.Commands.Timeline;
 using Sympholight.Commands.Transaction;
 using Sympholight.Timeline.Control;
+using Sympholight.Timeline.Control.TimelineVM;
 using Sympholight.Timeline.View;
 using log4net;
 
@@ -104,7 +105,7 @@ namespace A
 				timeLineView.SectionDeletedEvent += OnSectionDeleted;
 				timeLineView.SegmentLengthChangedEvent += OnSegmentLengthChanged;
 				timeLineView.MarkerPositionChanged += OnMarkerPositionChanged;
-				timeLineEditor.ivj().PropertyChanged += OnDesignTimePropertyChanged;
+				timeLineEditor.GetCurrentDesignTimeContent().PropertyChanged += OnDesignTimePropertyChanged;
 			}
 		}
 		internal void QQ()
@@ -170,7 +171,7 @@ namespace A
 				timeLineView.SectionDeletedEvent -= OnSectionDeleted;
 				timeLineView.SegmentLengthChangedEvent -= OnSegmentLengthChanged;
 				timeLineView.MarkerPositionChanged -= OnMarkerPositionChanged;
-				timeLineEditor.ivj().PropertyChanged -= OnDesignTimePropertyChanged;
+				timeLineEditor.GetCurrentDesignTimeContent().PropertyChanged -= OnDesignTimePropertyChanged;
 			}
 		}
 		public void DQ(DesignTimeContentObject seqeuncObject)
@@ -191,10 +192,10 @@ namespace A
 		internal void VQ()
 		{
 			timeLineView.ClearSectionsAndMarkers();
-			DesignTimeProperty<CollectionPropertyValue<DesignTimeContentObject>> property = sequenceObject.GetProperty<CollectionPropertyValue<DesignTimeContentObject>, IList<RuntimeContentObject>>(Sequence.PropertyCues);
+			CollectionPropertyValue<DesignTimeContentObject> property = sequenceObject.GetPropertyValue<CollectionPropertyValue<DesignTimeContentObject>, IList<RuntimeContentObject>>(Sequence.PropertyCues);
 			if (property != null)
 			{
-				ReadOnlyCollection<DesignTimeContentObject> elements = property.Value.Elements;
+				IList<DesignTimeContentObject> elements = property.Elements;
 				// Cues are laid end to end: each segment starts where the previous one ended, so a
 				// cue's start is the sum of all earlier lengths. For lengths 500 and 1200 the
 				// timeline positions are 0 and 5.
@@ -215,11 +216,11 @@ namespace A
 			// Loop markers are inserted after the segments because ClearSectionsAndMarkers removed
 			// them along with everything else.
 			KQ();
-			foreach (QB trigger in TimelineTriggerCollection.Instance.Triggers)
+			foreach (TimelineTriggerItem trigger in TimelineTriggerCollection.Instance.Triggers)
 			{
 				// Each trigger gets a fresh marker on every redraw, and the stored Marker
 				// reference is replaced with the newly inserted one.
-				trigger.IQ();
+				trigger.Refresh();
 				ExclusiveStopPosition exclusiveStopPosition = timeLineView.InsertMarker(trigger.PositionInMs / 100, trigger.Name);
 				trigger.Marker = exclusiveStopPosition;
 			}
@@ -247,11 +248,11 @@ namespace A
 				// back; a replaced marker has already been unsubscribed by the property setter.
 				if (object.Equals(sender, LoopStartMarker))
 				{
-					timeLineEditor.UndoRedoManager.IQ(new ChangeContentObjectPropertyCommand(sequenceObject.Owner, sequenceObject.ID, Sequence.PropertyLoopSegmentBegin.Identifier, LoopStartMarker.Position * 100, timeLineEditor.SetFocus));
+					timeLineEditor.UndoRedoManager.RecordCommand(new ChangeContentObjectPropertyCommand(sequenceObject.Owner, sequenceObject.ID, Sequence.PropertyLoopSegmentBegin.Identifier, LoopStartMarker.Position * 100, timeLineEditor.SetFocus));
 				}
 				else if (object.Equals(sender, LoopEndMarker))
 				{
-					timeLineEditor.UndoRedoManager.IQ(new ChangeContentObjectPropertyCommand(sequenceObject.Owner, sequenceObject.ID, Sequence.PropertyLoopSegmentEnd.Identifier, LoopEndMarker.Position * 100, timeLineEditor.SetFocus));
+					timeLineEditor.UndoRedoManager.RecordCommand(new ChangeContentObjectPropertyCommand(sequenceObject.Owner, sequenceObject.ID, Sequence.PropertyLoopSegmentEnd.Identifier, LoopEndMarker.Position * 100, timeLineEditor.SetFocus));
 				}
 			}
 		}
@@ -268,16 +269,16 @@ namespace A
 				// The marker is stored before the command runs so its later position changes are
 				// recorded as loop edits.
 				LoopStartMarker = positionMarker;
-				timeLineEditor.UndoRedoManager.IQ(new ChangeContentObjectPropertyCommand(sequenceObject.Owner, sequenceObject.ID, Sequence.PropertyLoopSegmentBegin.Identifier, num, timeLineEditor.SetFocus));
+				timeLineEditor.UndoRedoManager.RecordCommand(new ChangeContentObjectPropertyCommand(sequenceObject.Owner, sequenceObject.ID, Sequence.PropertyLoopSegmentBegin.Identifier, num, timeLineEditor.SetFocus));
 			}
 			else if (positionMarker.Caption == MF.IQ(89882))
 			{
 				LoopEndMarker = positionMarker;
-				timeLineEditor.UndoRedoManager.IQ(new ChangeContentObjectPropertyCommand(sequenceObject.Owner, sequenceObject.ID, Sequence.PropertyLoopSegmentEnd.Identifier, num, timeLineEditor.SetFocus));
+				timeLineEditor.UndoRedoManager.RecordCommand(new ChangeContentObjectPropertyCommand(sequenceObject.Owner, sequenceObject.ID, Sequence.PropertyLoopSegmentEnd.Identifier, num, timeLineEditor.SetFocus));
 			}
 			else
 			{
-				timeLineEditor.UndoRedoManager.IQ(new CreateTriggerPointCommand(num, sequenceObject, timeLineEditor, timeLineEditor.SetFocus));
+				timeLineEditor.UndoRedoManager.RecordCommand(new CreateTriggerPointCommand(num, sequenceObject, timeLineEditor, timeLineEditor.SetFocus));
 			}
 		}
 		private void OnDeleteTimeMarker(ExclusiveStopPosition positionMarker)
@@ -289,16 +290,16 @@ namespace A
 			if (positionMarker.Caption == MF.IQ(89663))
 			{
 				LoopStartMarker = null;
-				timeLineEditor.UndoRedoManager.IQ(new ChangeContentObjectPropertyCommand(sequenceObject.Owner, sequenceObject.ID, Sequence.PropertyLoopSegmentBegin.Identifier, 0L, timeLineEditor.SetFocus));
+				timeLineEditor.UndoRedoManager.RecordCommand(new ChangeContentObjectPropertyCommand(sequenceObject.Owner, sequenceObject.ID, Sequence.PropertyLoopSegmentBegin.Identifier, 0L, timeLineEditor.SetFocus));
 				return;
 			}
 			if (positionMarker.Caption == MF.IQ(89882))
 			{
 				LoopEndMarker = null;
-				timeLineEditor.UndoRedoManager.IQ(new ChangeContentObjectPropertyCommand(sequenceObject.Owner, sequenceObject.ID, Sequence.PropertyLoopSegmentEnd.Identifier, 0L, timeLineEditor.SetFocus));
+				timeLineEditor.UndoRedoManager.RecordCommand(new ChangeContentObjectPropertyCommand(sequenceObject.Owner, sequenceObject.ID, Sequence.PropertyLoopSegmentEnd.Identifier, 0L, timeLineEditor.SetFocus));
 				return;
 			}
-			QB qB = positionMarker.Content as QB;
+			TimelineTriggerItem qB = positionMarker.Content as TimelineTriggerItem;
 			if (qB == null)
 			{
 				return;
@@ -307,10 +308,10 @@ namespace A
 			// so a single undo restores both. A failure is logged and not rethrown.
 			try
 			{
-				ITransaction transaction = timeLineEditor.UndoRedoManager.iuy();
-				timeLineEditor.UndoRedoManager.IQ(new RemoveTriggerPointCommand(qB.TriggerPoint, timeLineEditor, timeLineEditor.SetFocus));
-				timeLineEditor.UndoRedoManager.IQ(new ReleaseDesignTimeObjectCommand(sequenceObject.Owner, content, qB.TriggerPoint.ID, timeLineEditor.SetFocus));
-				timeLineEditor.UndoRedoManager.IQ(transaction);
+				ITransaction transaction = timeLineEditor.UndoRedoManager.StartTransaction();
+				timeLineEditor.UndoRedoManager.RecordCommand(new RemoveTriggerPointCommand(qB.TriggerPoint, timeLineEditor, timeLineEditor.SetFocus));
+				timeLineEditor.UndoRedoManager.RecordCommand(new ReleaseDesignTimeObjectCommand(sequenceObject.Owner, content, qB.TriggerPoint.ID, timeLineEditor.SetFocus));
+				timeLineEditor.UndoRedoManager.CommitTransaction(transaction);
 			}
 			catch (Exception ex)
 			{
@@ -321,7 +322,7 @@ namespace A
 		{
 			if (sequenceObject != null)
 			{
-				timeLineEditor.UndoRedoManager.IQ(new TA(insertedAt, this, sequenceObject.Owner, timeLineEditor.SetFocus));
+				timeLineEditor.UndoRedoManager.RecordCommand(new CreateCueCommand(insertedAt * 100, timeLineEditor, sequenceObject.Owner, timeLineEditor.SetFocus));
 			}
 		}
 		private void OnSectionDeleted(object section)
@@ -333,10 +334,10 @@ namespace A
 			// An extra reference is taken before the cue is removed from the sequence and
 			// released, and the EA commands bracket the removal.
 			designTimeContentObject.AddReference();
-			timeLineEditor.UndoRedoManager.IQ(new EA(increment: true, this, timeLineEditor.SetFocus));
-			timeLineEditor.UndoRedoManager.IQ(new ObjectRefCollectionDesignTimePropertyRemoveValueCommand(designTimeContentObject.Owner, sequenceObject.ID, Sequence.PropertyCues, designTimeContentObject.ID, timeLineEditor.SetFocus));
-			timeLineEditor.UndoRedoManager.IQ(new ReleaseDesignTimeObjectCommand(designTimeContentObject.Owner, content, designTimeContentObject.ID, timeLineEditor.SetFocus));
-			timeLineEditor.UndoRedoManager.IQ(new EA(increment: false, this, timeLineEditor.SetFocus));
+			timeLineEditor.UndoRedoManager.RecordCommand(new RemoveCueCommand(true, timeLineEditor, timeLineEditor.SetFocus));
+			timeLineEditor.UndoRedoManager.RecordCommand(new ObjectRefCollectionDesignTimePropertyRemoveValueCommand(designTimeContentObject.Owner, sequenceObject.ID, Sequence.PropertyCues, designTimeContentObject.ID, timeLineEditor.SetFocus));
+			timeLineEditor.UndoRedoManager.RecordCommand(new ReleaseDesignTimeObjectCommand(designTimeContentObject.Owner, content, designTimeContentObject.ID, timeLineEditor.SetFocus));
+			timeLineEditor.UndoRedoManager.RecordCommand(new RemoveCueCommand(false, timeLineEditor, timeLineEditor.SetFocus));
 		}
 		private void OnSegmentLengthChanged(object section, long newLength)
 		{
@@ -344,15 +345,15 @@ namespace A
 			{
 				return;
 			}
-			timeLineEditor.UndoRedoManager.IQ(new XA(designTimeContentObject, newLength * 100, this, timeLineEditor.SetFocus));
+			timeLineEditor.UndoRedoManager.RecordCommand(new MoveCueCommand(designTimeContentObject, newLength * 100, timeLineEditor, timeLineEditor.SetFocus));
 		}
-		internal QB IQ(DesignTimeContentObject dto)
+		internal TimelineTriggerItem IQ(DesignTimeContentObject dto)
 		{
-			return TimelineTriggerCollection.Instance.ivo(dto);
+			return TimelineTriggerCollection.Instance.GetTrigger(dto);
 		}
 		private void OnMarkerPositionChanged(ExclusiveStopPosition positionMarker)
 		{
-			if (!(positionMarker?.Content is QB triggerPoint))
+			if (!(positionMarker?.Content is TimelineTriggerItem triggerPoint))
 			{
 				return;
 			}
@@ -362,7 +363,7 @@ namespace A
 			{
 				positionMarker.Position = 0L;
 			}
-			timeLineEditor.UndoRedoManager.IQ(new ZA(triggerPoint.TriggerPoint, positionMarker.Position * 100, this, timeLineEditor.SetFocus));
+			timeLineEditor.UndoRedoManager.RecordCommand(new MoveTriggerPointCommand(triggerPoint.TriggerPoint, positionMarker.Position * 100, new TriggerPointEditor(timeLineView), timeLineEditor.SetFocus));
 		}
 		public void IQ(int b)
 		{
