@@ -43,9 +43,10 @@ namespace Sympholight.Timeline.Control
             private TimeLine View => _viewModel.TimelineView;
 
             /// <summary>
-            /// Shows a sequence for the first time: takes the view state's scale, offset and
-            /// layout, then adds the tracks whose group is still in the layouts; tracks of removed
-            /// groups are dropped from the sequence layout.
+            /// Shows a sequence: the view state (its scale and offset are already on the view)
+            /// becomes the view's data context and gives the current layout, then the tracks whose
+            /// group is still in its layout are added; tracks of removed groups are dropped from the
+            /// sequence layout.
             /// </summary>
             public void CreateTrackLayers(Editor.LayoutEditor layoutEditor, A.KC viewState)
             {
@@ -55,9 +56,9 @@ namespace Sympholight.Timeline.Control
                     layoutEditor.CurrentLayout = viewState.SelectedLayout;
                 }
 
-                foreach (var track in _content.Children.OfType<TimelineLayoutTrack>().ToArray())
+                foreach (var track in _content.Children.OfType<TimelineLayoutTrack>().Where(t => t.Group != null).ToArray())
                 {
-                    if (track.Group != null && layoutEditor.Layouts.Any(l => l.Groups.Contains(track.Group)))
+                    if (layoutEditor.FindGroupInLayout(track.Group.Layout.ID, track.Group.ID) != null)
                     {
                         AddTrack(track);
                     }
@@ -76,9 +77,9 @@ namespace Sympholight.Timeline.Control
             public void CreateTrackLayers(bool hideOtherLayouts, Layout layout)
             {
                 View.Clear();
-                foreach (var track in _content.Children.OfType<TimelineLayoutTrack>())
+                foreach (var track in _content.Children.OfType<TimelineLayoutTrack>().Where(t => t.Group != null))
                 {
-                    if (!hideOtherLayouts || track.Group?.Layout == layout)
+                    if (!hideOtherLayouts || track.Group.Layout == layout)
                     {
                         AddTrack(track);
                     }
@@ -98,8 +99,9 @@ namespace Sympholight.Timeline.Control
             }
 
             /// <summary>
-            /// Brings the view of an item up to date after a property of its content changed;
-            /// true when the tracks must be built again (times or the item's structure changed).
+            /// Brings the view of an item (its label, times and fades) up to date after a property
+            /// of its content changed; true when the tracks must be built again (times or the
+            /// item's structure changed).
             /// </summary>
             public bool RefreshEffectLabel(TimelineLayoutItem item, DesignTimeProperty property, ChildrenCreator childrenCreator)
             {
@@ -135,6 +137,7 @@ namespace Sympholight.Timeline.Control
                 }
 
                 item.RestoreFromContent();
+                effectItem.Caption = item.ItemViewModel.Caption;
                 effectItem.Start = item.Start;
                 effectItem.Length = item.Length;
                 AddFades(item, effectItem);
@@ -231,6 +234,7 @@ namespace Sympholight.Timeline.Control
                 item.ItemViewModel = new ItemVM(item);
                 var effectItem = new TimelineEffectItem(item.ItemViewModel, item.Start, item.Length, item.Offset, item.SourceLength)
                 {
+                    Caption = item.ItemViewModel.Caption,
                     TimeUnitsPerPixel = View.TimeUnitsPerPixel,
                     ParentLayer = layer
                 };
