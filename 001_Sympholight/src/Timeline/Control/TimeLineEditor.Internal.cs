@@ -362,7 +362,7 @@ namespace Sympholight.Timeline.Control
         /// View model of one fade region. Length and enabled state are read from the fade
         /// configuration each time. Type is read once, when the region is built.
         /// </summary>
-        private sealed class FadeRegion : TimelineVM.NotifyChangeBase, IFadeRegion
+        internal sealed class FadeRegion : TimelineVM.NotifyChangeBase, IFadeRegion
         {
             private readonly DesignTimeContentObject _fadeConfigObject;
             private ItemVM _parent;

@@ -123,7 +123,7 @@ namespace Sympholight.Timeline.Control
         {
             // The transaction current at drag start is captured so that the matching commit
             // persists that same transaction even if another one is current by then.
-            transactions.Push(_timeLineEditor.UndoRedoManager.CurrentTransaction);
+            transactions.Push(_timeLineEditor.UndoRedoManager.StartTransaction());
         }
 
         private void TimelineView_CreateTrack(TimelineLayer contextLayer, bool background, LayoutGroup group)
@@ -267,7 +267,7 @@ namespace Sympholight.Timeline.Control
             // The result is cached on the container, so it is computed once per drag; Unknown
             // means not yet computed.
             if (container.IsMatchingGroup !=
-                TimelineEffectPropertyDataContainer.GroupMatch.Unknown)
+                TimelineEffectPropertyDataContainer.GroupMatch.None)
             {
                 return container.IsMatchingGroup;
             }
@@ -287,15 +287,15 @@ namespace Sympholight.Timeline.Control
                 // A layered track effect overrides the group class: a background track uses its
                 // background property type, and other tracks use the blend class for the layered
                 // effect.
-                if (layer.Effect != null)
+                if (layer.TrackModel.Content != null)
                 {
-                    ContentClass trackContentClass = layer.Effect.Type.ContentClass;
+                    ContentClass trackContentClass = layer.TrackModel.Content.Type.ContentClass;
                     if (trackContentClass.IsKindOf(LayeredEffect.Class))
                     {
                         if (layer.IsBackgroundTrack)
                         {
                             groupContentClass = ((ObjectRefPropertyType)
-                                                 layer.Effect
+                                                 layer.TrackModel.Content
                                                       .FindPropertyByIdentifier(
                                                           LayeredEffect.PropertyNameBackground).Description.
                                                                                 Type).ContentClass;
@@ -618,7 +618,7 @@ namespace Sympholight.Timeline.Control
         private void TimelineView_ChangeInterpolationType(AnimationLayer newValueChartType)
         {
             var animationVM = (AnimationVM)newValueChartType.Context;
-            if (animationVM.Effect != null)
+            if (animationVM.AnimationTrack.Content != null)
             {
                 try
                 {
@@ -626,22 +626,22 @@ namespace Sympholight.Timeline.Control
                     // command.
                     switch (newValueChartType.ChartType)
                     {
-                        case Interpole.InterpolationButter:
+                        case View.ChartTypes.Step:
                             _timeLineEditor.UndoRedoManager.RecordCommand(new
                                                                        ChangeInterpolationCommand(
                                                                            animationVM
-                                                                               .Effect,
+                                                                               .AnimationTrack.Content,
                                                                            true,
                                                                            _timeLineEditor,
                                                                            _timeLineEditor
                                                                                .SetFocus));
                             break;
 
-                        case Interpole.InterpolationLinear:
+                        case View.ChartTypes.Linear:
                             _timeLineEditor.UndoRedoManager.RecordCommand(new
                                                                        ChangeInterpolationCommand(
                                                                            animationVM
-                                                                               .Effect,
+                                                                               .AnimationTrack.Content,
                                                                            false,
                                                                            _timeLineEditor,
                                                                            _timeLineEditor
@@ -679,7 +679,7 @@ namespace Sympholight.Timeline.Control
                                 new MoveKeyframeCommand(animationVM.AnimationTrack,
                                                         currentKeyView,
                                                         args.Key.Start *
-                                                        TimeLineEditor.ParentTimelineTimeUnitGranularity,
+                                                        TimeLineEditor.MS_IN_US,
                                                         _timeLineEditor.SetFocus);
                             break;
                         }
@@ -689,7 +689,7 @@ namespace Sympholight.Timeline.Control
                         _timeLineEditor.UndoRedoManager.RecordCommand(new CreateKeyframeCommand(
                                                                        args.KeyPosition *
                                                                        TimeLineEditor.
-                                                                           ParentTimelineTimeUnitGranularity,
+                                                                           MS_IN_US,
                                                                        animationVM,
                                                                        _runtimeContent,
                                                                        _timeLineEditor,
@@ -759,14 +759,14 @@ namespace Sympholight.Timeline.Control
 
         private void TimelineView_FadeRegionResized(IFadeRegion region)
         {
-            var view = region as FadeItemView;
+            var view = region as TimeLineEditor.FadeRegion;
             if (view != null && view.FadeConfig != null && view.ParentItem?.Content != null)
             {
                 try
                 {
                     // The region length is converted into model time with the same granularity
                     // factor used for keyframes.
-                    _timeLineEditor.UndoRedoManager.RecordCommand(new ResizeFadingCommand(view.FadeConfig, view.RegionView.Length * TimeLineEditor.ParentTimelineTimeUnitGranularity, view.ParentItem.Content.ID, _timeLineEditor, _timeLineEditor.SetFocus));
+                    _timeLineEditor.UndoRedoManager.RecordCommand(new ResizeFadingCommand(view.FadeConfig, view.RegionView.Length * TimeLineEditor.MS_IN_US, view.ParentItem.Content.ID, _timeLineEditor, _timeLineEditor.SetFocus));
                 }
                 catch (Exception ex)
                 {
