@@ -2,14 +2,14 @@ namespace A
 {
 	/// <summary>
 	/// Design-time factory of the mutex group block: offers one block per mutex group of the show's
-	/// content. The block's type is the stand-in type its runtime factory registers too (the
-	/// block's ports are not in this source tree).
+	/// content. The block's type is MutexGroupDescriptor's, which its runtime factory
+	/// (MutexRuntimeBlockFactory) makes too.
 	/// </summary>
 	internal sealed class MutexGroupBlockFactory : SympholightCore.Workflow.Model.DesignTimeContentObjectBlockFactory
 	{
 		private static readonly SympholightCore.Workflow.Model.HierarchyElement hierarchyElement;
 
-		public MutexGroupBlockFactory(Torverex.Content.Model.DesignTimeContent designTimeContent, SympholightCore.Workflow.Model.IDesignTimeWorkflowModel designTimeWorkflowModel) : base(SympholightCore.Workflow.Model.StandInBlockTypes.Get("MutexGroup"), Torverex.Content.Model.MutexGroup.Class, designTimeContent, designTimeWorkflowModel, MutexGroupBlockFactory.hierarchyElement)
+		public MutexGroupBlockFactory(Torverex.Content.Model.DesignTimeContent designTimeContent, SympholightCore.Workflow.Model.IDesignTimeWorkflowModel designTimeWorkflowModel) : base(SympholightCore.Workflow.Blocks.Flow.Sequence.MutexGroupDescriptor.Descriptor, Torverex.Content.Model.MutexGroup.Class, designTimeContent, designTimeWorkflowModel, MutexGroupBlockFactory.hierarchyElement)
 		{
 		}
 

@@ -34,6 +34,11 @@ namespace Torverex.OldRenderEngine.Sequencer.Engine
             set { SetPropertyValue(Torverex.Content.Model.MutexGroup.PropertyLoopGroup, value); }
         }
 
+        /// <summary>
+        /// When set, a sequence of the group that runs to its end is followed by the next one.
+        /// </summary>
+        public bool ContinueWithNextSequence { get; set; }
+
         public IList<SequenceImpl> SequenceList
         {
             get
@@ -83,7 +88,11 @@ namespace Torverex.OldRenderEngine.Sequencer.Engine
 
         public void Play()
         {
-            CurrentSequence?.Play();
+            var sequence = CurrentSequence;
+            if (sequence != null)
+            {
+                Play(sequence);
+            }
         }
 
         public void Pause()
@@ -160,7 +169,23 @@ namespace Torverex.OldRenderEngine.Sequencer.Engine
             {
                 _current = index;
             }
-            sequences[index].Play();
+            Play(sequences[index]);
+        }
+
+        private void Play(SequenceImpl sequence)
+        {
+            sequence.Completed -= OnSequenceCompleted;
+            sequence.Completed += OnSequenceCompleted;
+            sequence.Play();
+        }
+
+        /// <summary>A sequence that is no longer the current one is not followed.</summary>
+        private void OnSequenceCompleted(object sender, EventArgs e)
+        {
+            if (ContinueWithNextSequence && sender == CurrentSequence)
+            {
+                NextSequence();
+            }
         }
 
         ISequence[] IMutexGroup.Sequences

@@ -2,7 +2,6 @@ using Torverex.Content.Model;
 
 using Torverex.OldRenderEngine.Sequencer.Engine;
 using Torverex.MelleVio;
-using Torverex.MelleVio.Environment;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using System;
