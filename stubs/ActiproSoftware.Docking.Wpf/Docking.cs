@@ -42,11 +42,33 @@ namespace ActiproSoftware.Windows.Controls.Docking
         public void Close()
         {
         }
+
+        /// <summary>Brings the window to the front (compile-only).</summary>
+        public void Activate()
+        {
+        }
+
+        /// <summary>Docks the window in a container (compile-only).</summary>
+        public void Attach(ItemsControl container)
+        {
+        }
+
+        /// <summary>Removes the window from its dock site for good (compile-only).</summary>
+        public void Destroy()
+        {
+        }
     }
 
     /// <summary>A tool window.</summary>
     public class ToolWindow : DockingWindow
     {
+        public ToolWindow()
+        {
+        }
+
+        public ToolWindow(DockSite dockSite)
+        {
+        }
     }
 
     /// <summary>A document window.</summary>

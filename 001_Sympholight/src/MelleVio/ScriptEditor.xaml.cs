@@ -24,6 +24,8 @@ using SympholightCore.Scripting.Model;
 using ActiproSoftware.Text.Languages.DotNet;
 using ActiproSoftware.Text.Languages.DotNet.Reflection;
 using log4net;
+using Sympholight;
+using MessageBoxThemed = Sympholight.MessageBoxThemed;
 
 namespace MelleVio
 {
@@ -739,7 +741,7 @@ namespace MelleVio
         private void HandleCommandCompileSource(object sender, ExecutedRoutedEventArgs e)
         {
             this.Script.EditedCode = this.codeEditor.Document.CurrentSnapshot.GetText(LineTerminator.CarriageReturnNewline);
-            this.scriptManager.Compile(this.Script);
+            this.scriptManager.Compile(this.Script, true);
             
             this.Focus();
         }

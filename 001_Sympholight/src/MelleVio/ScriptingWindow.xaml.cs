@@ -18,6 +18,7 @@ using SympholightCore.Scripting.Model;
 using Clipboard = System.Windows.Clipboard;
 using MessageBox = Sympholight.MessageBoxThemed.MessageBox;
 using ScriptManager = SympholightCore.Scripting.Management.ScriptManager;
+using Sympholight;
 
 namespace MelleVio
 {
@@ -96,7 +97,7 @@ namespace MelleVio
             foreach(var editor in this.ScriptEditors.Values)
             {
                 var modified = editor.IsModified;
-                editor.Save();
+                editor.SaveScript();
                 if(modified)
                 {
                     this.scriptManager.Compile(editor.Script, true);
@@ -185,13 +186,13 @@ namespace MelleVio
             ScriptCompilerMessage.MessageType messageType;
             switch(e.Type)
             {
-                case ScriptMessageEventArgs.MessageType.Info :
+                case ScriptMessageEventArgs.MessageType.InfoMessage :
                     messageType = ScriptCompilerMessage.MessageType.Info;
                     break;
-                case ScriptMessageEventArgs.MessageType.Error :
+                case ScriptMessageEventArgs.MessageType.ErrorMessage :
                     messageType = ScriptCompilerMessage.MessageType.Error;
                     break;
-                case ScriptMessageEventArgs.MessageType.Warning :
+                case ScriptMessageEventArgs.MessageType.WarningMessage :
                     messageType = ScriptCompilerMessage.MessageType.Warning;
                     break;
                 default :
@@ -217,7 +218,7 @@ namespace MelleVio
         {
             foreach(var item in this.ScriptEditors)
             {
-                item.Value.SyntaxEditor.Document.IndicatorManager.Clear<ErrorIndicatorTagger, ErrorIndicatorTag>();
+                item.Value.codeEditor.Document.IndicatorManager.Clear<ErrorIndicatorTagger, ErrorIndicatorTag>();
             }
 
             this.consoleDatagridMessages.Clear();
@@ -371,7 +372,7 @@ namespace MelleVio
                     {
                         using(var writer = new StreamWriter(saveFileDialog.FileName, false))
                         {
-                            var src = scriptEditor.SyntaxEditor.Document.CurrentSnapshot.GetText(LineTerminator.Newline);
+                            var src = scriptEditor.codeEditor.Document.CurrentSnapshot.GetText(LineTerminator.Newline);
                             writer.Write(src);
                             // Close inside using is redundant with Dispose but harmless.
                             writer.Close();
@@ -465,7 +466,7 @@ namespace MelleVio
             // Save source for all editors
             foreach(var editor in this.ScriptEditors)
             {
-                editor.Key.EditedCode = editor.Value.SyntaxEditor.Document.CurrentSnapshot.GetText(LineTerminator.Newline);
+                editor.Key.EditedCode = editor.Value.codeEditor.Document.CurrentSnapshot.GetText(LineTerminator.Newline);
                 editor.Key.Save();
                 editor.Value.IsModified = false;
             }
@@ -485,7 +486,7 @@ namespace MelleVio
             var scriptEditor = this.GetOrCreateEditor(script);
             scriptEditor.Activate();
 
-            scriptEditor.SyntaxEditor.Document.IndicatorManager.Clear<ErrorIndicatorTagger, ErrorIndicatorTag>();
+            scriptEditor.codeEditor.Document.IndicatorManager.Clear<ErrorIndicatorTagger, ErrorIndicatorTag>();
 
             if(editRow > 0 && editColumn > 0 && errorMessage != null)
             {
@@ -518,15 +519,15 @@ namespace MelleVio
         {
             // Compiler positions are 1-based, TextPosition is 0-based, e.g. line 3 column 5 maps
             // to (2, 4).
-            scriptEditor.SyntaxEditor.ActiveView.Selection.StartPosition = new TextPosition(editRow - 1, editColumn - 1);
+            scriptEditor.codeEditor.ActiveView.Selection.StartPosition = new TextPosition(editRow - 1, editColumn - 1);
 
             // The indicator covers from the error column to line end.
-            scriptEditor.SyntaxEditor.ActiveView.Selection.SelectToLineEnd();
+            scriptEditor.codeEditor.ActiveView.Selection.SelectToLineEnd();
 
             var errorIndicator = new ErrorIndicatorTag { ContentProvider = new PlainTextContentProvider(errorMessage) };
 
             // Add indicator to line/column
-            scriptEditor.SyntaxEditor.Document.IndicatorManager.Add<ErrorIndicatorTagger, ErrorIndicatorTag>(scriptEditor.SyntaxEditor.ActiveView.Selection.SnapshotRange, errorIndicator);
+            scriptEditor.codeEditor.Document.IndicatorManager.Add<ErrorIndicatorTagger, ErrorIndicatorTag>(scriptEditor.codeEditor.ActiveView.Selection.SnapshotRange, errorIndicator);
 
             scriptEditor.Focus();
         }

@@ -60,5 +60,13 @@ namespace Sympholight.MessageBoxThemed
 				? System.Windows.MessageBox.Show(owner, messageBoxText, caption, button, icon, defaultResult)
 				: System.Windows.MessageBox.Show(messageBoxText, caption, button, icon, defaultResult);
 		}
+
+		public static MessageBoxResult Show(Window owner, string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult, MessageBoxOptions options)
+		{
+			owner = owner ?? Application.Current?.MainWindow;
+			return owner != null
+				? System.Windows.MessageBox.Show(owner, messageBoxText, caption, button, icon, defaultResult, options)
+				: System.Windows.MessageBox.Show(messageBoxText, caption, button, icon, defaultResult, options);
+		}
 	}
 }

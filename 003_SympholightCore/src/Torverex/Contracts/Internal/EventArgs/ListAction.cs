@@ -38,6 +38,11 @@ namespace Torverex.Contracts.Internal.EventArgs
         Set,
         Update,
         Clear,
-        Reset
+        Reset,
+
+        /// <summary>
+        /// The list was filled anew.
+        /// </summary>
+        Initialized
     }
 }
