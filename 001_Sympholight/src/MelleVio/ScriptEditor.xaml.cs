@@ -281,13 +281,13 @@ namespace MelleVio
                 {
                     // Any failure of the help viewer ends in a single generic message.
                     MessageBoxThemed.MessageBox.Show("Failed to open help window",
-                        ApplicationInfo.ProductName, MessageBoxButton.OK, MessageBoxImage.Error);
+                        Sympholight.Properties.Resources.SympholightName, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
             else
             {
                 MessageBoxThemed.MessageBox.Show("The " + displayName + " could not be found.",
-                    ApplicationInfo.ProductName, MessageBoxButton.OK, MessageBoxImage.Information);
+                    Sympholight.Properties.Resources.SympholightName, MessageBoxButton.OK, MessageBoxImage.Information);
             }
         }
 
@@ -524,7 +524,7 @@ namespace MelleVio
             if (this.searchAndReplaceWindow != null)
             {
                 this.searchAndReplaceWindow.Search.Mode = EditorSearchMode.Standard;
-                this.searchAndReplaceWindow.DocumentName = ApplicationInfo.ProductName + "  -  Help";
+                this.searchAndReplaceWindow.DocumentName = Sympholight.Properties.Resources.SympholightName + "  -  Help";
                 this.searchAndReplaceWindow.Activate();
             }
             else
@@ -532,7 +532,7 @@ namespace MelleVio
                 this.searchAndReplaceWindow = new SearchAndReplaceWindow(this.codeEditor, EditorSearchMode.Standard)
                                                {
                                                    Owner = Application.Current.MainWindow,
-                                                   DocumentName = ApplicationInfo.ProductName + "  -  Help"
+                                                   DocumentName = Sympholight.Properties.Resources.SympholightName + "  -  Help"
                                                };
 
                 // This overrides the Owner set in the initializer. If the main window is not a
@@ -692,7 +692,7 @@ namespace MelleVio
             if (this.searchAndReplaceWindow != null)
             {
                 this.searchAndReplaceWindow.Search.Mode = EditorSearchMode.Replace;
-                this.searchAndReplaceWindow.DocumentName = ApplicationInfo.ProductName + "  -  Help";
+                this.searchAndReplaceWindow.DocumentName = Sympholight.Properties.Resources.SympholightName + "  -  Help";
                 this.searchAndReplaceWindow.Activate();
             }
             else
@@ -700,7 +700,7 @@ namespace MelleVio
                 this.searchAndReplaceWindow = new SearchAndReplaceWindow(this.codeEditor, EditorSearchMode.Replace)
                                                {
                                                    Owner = Application.Current.MainWindow,
-                                                   DocumentName = ApplicationInfo.ProductName + "  -  Help"
+                                                   DocumentName = Sympholight.Properties.Resources.SympholightName + "  -  Help"
                                                };
 
                 this.searchAndReplaceWindow.Owner = this.mainWindow;

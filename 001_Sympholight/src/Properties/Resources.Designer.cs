@@ -1461,6 +1461,24 @@ namespace Sympholight.Properties {
             }
         }
         
+        public static string DevicePortDefaultNameFormat {
+            get {
+                return ResourceManager.GetString("DevicePortDefaultNameFormat", resourceCulture);
+            }
+        }
+        
+        public static string DuplicatePortsMessageBoxCaption {
+            get {
+                return ResourceManager.GetString("DuplicatePortsMessageBoxCaption", resourceCulture);
+            }
+        }
+        
+        public static string DuplicatePortsMessageBoxTitle {
+            get {
+                return ResourceManager.GetString("DuplicatePortsMessageBoxTitle", resourceCulture);
+            }
+        }
+        
         public static string DuplicateDialog_Custom_Title {
             get {
                 return ResourceManager.GetString(A.MF.IQ(196023), resourceCulture);

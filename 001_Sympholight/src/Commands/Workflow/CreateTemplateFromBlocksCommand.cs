@@ -121,7 +121,7 @@ namespace Sympholight.Commands.Workflow
                             // Only input and output blocks are mapped from original id to instance
                             // id. This relies on the new instance's blocks being in the same order
                             // as the template's.
-                            if (templateBlock.Type == PersistentModelWriter.BLOCK_TYPE_INPUT || templateBlock.Type == PersistentModelWriter.BLOCK_TYPE_OUTPUT)
+                            if (templateBlock.Type == TemplateInput.Type.Identifier || templateBlock.Type == TemplateOutput.Type.Identifier)
                             {
                                 PersistentWorkflowBlock newPersistentBlock = newTemplateInstance.Blocks[j];
                                 // Add throws if the same block id appears twice, for example if
@@ -143,7 +143,7 @@ namespace Sympholight.Commands.Workflow
                     for (int j = 0; j < initialBlock.Ports.Count; j++)
                     {
                         IDesignTimePort port = initialBlock.Ports[j];
-                        if (port.Direction == PortDirections.Output)
+                        if (port.Direction == PortDirection.Out)
                         {
                             for (int k = 0; k < port.SignalFlags.Count; k++)
                             {

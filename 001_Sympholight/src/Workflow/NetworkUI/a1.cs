@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using Torverex.Base.Collections;
 using SympholightCore.Workflow.Blocks.Dali.Model;
 using SympholightCore.Workflow.Blocks.Misc.Model;
+using SympholightCore.Workflow.Blocks.Endpoints.Model;
+using SympholightCore.Workflow.Blocks.Modbus.Model;
 using SympholightCore.Workflow.Model;
 using Sympholight.Workflow.View;
 using A;

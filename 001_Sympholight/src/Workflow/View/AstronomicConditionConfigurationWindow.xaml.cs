@@ -32,7 +32,7 @@ namespace Sympholight.Workflow.View
 			if (block == null) throw new ArgumentNullException(nameof(block));
 
 			// Build the window
-			viewModel = new AstronomicConditionViewModel(undoRedoManager, WorkflowDesignerFocusHelper.FocusWorkflowDesigner, block, frontend.Backend.Core.DateTimeProvider, frontend.Backend.Configuration, frontend.Backend.Core.LocationLibrary);
+			viewModel = new AstronomicConditionViewModel(undoRedoManager, A.RibbonTabSwitcher.FocusWorkflowDesigner, block, frontend.Backend.Core.DateTimeProvider, frontend.Backend.Configuration, frontend.Backend.Core.LocationLibrary);
 
 			// Set the document context
 			DataContext = viewModel;

@@ -29,7 +29,7 @@ namespace Sympholight.Workflow.View
 			if (block == null) throw new ArgumentNullException(nameof(block));
 
 			// Build the window
-			DataContext = new DaliGroupConfigurationViewModel(undoRedoManager, WorkflowDesignerFocusHelper.FocusWorkflowDesigner, block);
+			DataContext = new DaliGroupConfigurationViewModel(undoRedoManager, A.RibbonTabSwitcher.FocusWorkflowDesigner, block);
 
 			InitializeComponent();
 		}

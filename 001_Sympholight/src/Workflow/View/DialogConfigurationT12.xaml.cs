@@ -1,6 +1,7 @@
 using ActiproSoftware.Windows.Controls.Ribbon;
 using Sympholight.Commands;
 using Sympholight.Workflow.ViewModel;
+using SympholightCore.Workflow.Blocks.Endpoints.Model;
 using SympholightCore.Workflow.Model;
 using System.Windows;
 
@@ -24,7 +25,7 @@ namespace Sympholight.Workflow.View
 		{
 			// The cast throws InvalidCastException if block is not a GlassTouchDesignTimeBlock,
 			// and a null block throws when Owner is read.
-			DataContext = new GlassTouchT12BlockViewModel((GlassTouchDesignTimeBlock)block, block.Owner, undoRedoManager, WorkflowDesignerFocusHelper.FocusWorkflowDesigner);
+			DataContext = new GlassTouchT12BlockViewModel((GlassTouchDesignTimeBlock)block, block.Owner, undoRedoManager, A.RibbonTabSwitcher.FocusWorkflowDesigner);
 			InitializeComponent();
 		}
 

@@ -3,6 +3,7 @@ using Sympholight.Commands;
 using Sympholight.Workflow.ViewModel;
 using System.Windows;
 
+using SympholightCore.Workflow.Blocks.Endpoints.Model;
 using SympholightCore.Workflow.Model;
 namespace Sympholight.Workflow.View
 {
@@ -17,7 +18,7 @@ namespace Sympholight.Workflow.View
       // The cast requires a GlassTouchDesignTimeBlock, so any other block type throws
       // InvalidCastException. DataContext is set before InitializeComponent so the XAML bindings
       // resolve against the view model from the start.
-      this.DataContext = new GlassTouchT6BlockViewModel((GlassTouchDesignTimeBlock) block, block.Owner, undoRedoManager, frontend.FocusWorkflowDesigner);
+      this.DataContext = new GlassTouchT6BlockViewModel((GlassTouchDesignTimeBlock) block, block.Owner, undoRedoManager, A.RibbonTabSwitcher.FocusWorkflowDesigner);
       this.InitializeComponent();
     }
     private void OnClickOk(object sender, RoutedEventArgs e)

@@ -4,24 +4,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using ActiproSoftware.Windows.Controls.Ribbon;
-using Torverex.ValueConverters;
 using SympholightCore.Workflow.Blocks.Endpoints.Model;
 using SympholightCore.Workflow.Blocks.Endpoints.Engine;
 using Sympholight.Workflow.ViewModel;
-using Sympholight.Controls.Windows;
 using SympholightCore;
 using Sympholight.Commands;
 using SympholightCore.Workflow.Model;
-using Sympholight.Application.Commands;
-using Sympholight.Controls;
-using Sympholight.Controls.Pages;
-using Sympholight.Controls.Support;
-using Sympholight.Controls.TreeView;
-using Sympholight.Documents;
-using Sympholight.Infrastructure.Commands.Undo;
-using Sympholight.Support;
-using Sympholight.Support.Windows;
-using Sympholight.Templates;
 
 namespace Sympholight.Workflow.View
 {
@@ -30,7 +18,7 @@ namespace Sympholight.Workflow.View
     /// </summary>
     public partial class GlassTouchInfraredConfigurationWindow : RibbonWindow
     {
-        private readonly GlassTouchInfraredDesignTimeBlockViewModel viewModel;
+        private readonly GlassTouchInfraredDesignTimeViewModel viewModel;
 
         public GlassTouchInfraredConfigurationWindow(SympholightWpfFrontend frontend,
                                             Sympholight.Commands.CommandManager undoRedoManager,
@@ -38,11 +26,11 @@ namespace Sympholight.Workflow.View
         {
             if (frontend == null) throw new ArgumentNullException("frontend");
 
-            viewModel = new GlassTouchInfraredDesignTimeBlockViewModel((GlassTouchInfraredDesignTimeBlock)block,
-                                                              WorkflowDesignerFocus.FocusWorkflowDesigner,
+            viewModel = new GlassTouchInfraredDesignTimeViewModel((GlassTouchInfraredDesignTimeBlock)block,
+                                                              A.RibbonTabSwitcher.FocusWorkflowDesigner,
                                                               undoRedoManager,
                                                               block.Owner);
-            viewModel.BlockInfraredCommandReceived += HandleBlockViewModelInfraredCommandReceivedInConfigurationMode;
+            viewModel.InfraredCommandReceived += HandleBlockViewModelInfraredCommandReceivedInConfigurationMode;
             DataContext = viewModel;
             InitializeComponent();
         }
@@ -53,7 +41,7 @@ namespace Sympholight.Workflow.View
         /// </summary>
         protected override void OnClosed(EventArgs e)
         {
-            viewModel.BlockInfraredCommandReceived -= HandleBlockViewModelInfraredCommandReceivedInConfigurationMode;
+            viewModel.InfraredCommandReceived -= HandleBlockViewModelInfraredCommandReceivedInConfigurationMode;
 
             viewModel.Dispose();
 
@@ -94,7 +82,7 @@ namespace Sympholight.Workflow.View
         {
             // Validation has already rejected duplicate device/command pairs, so only a list with
             // unique ports is applied here.
-            viewModel.ApplyPortsConfiguration();
+            viewModel.RecordCurrentState();
         }
 
         private void OnClickAddCommand(object sender, RoutedEventArgs e)

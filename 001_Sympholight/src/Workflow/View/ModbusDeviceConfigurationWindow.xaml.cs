@@ -27,7 +27,7 @@ namespace Sympholight.Workflow.View
 
             // The view model is set before InitializeComponent so that bindings see it when the
             // XAML loads.
-            ViewModel = new ModbusDeviceConfigurationViewModel(frontend.Backend.Models.SystemModel, undoRedoManager, WorkflowDesignerHelper.FocusWorkflowDesigner, block);
+            ViewModel = new ModbusDeviceConfigurationViewModel(frontend.Backend.Models.SystemModel, undoRedoManager, A.RibbonTabSwitcher.FocusWorkflowDesigner, block);
             InitializeComponent();
         }
 

@@ -39,7 +39,7 @@ namespace Sympholight.Workflow.View
 
             // The view model is created before InitializeComponent so the grid binding finds
             // ItemsSource when the XAML loads.
-            this.ViewModel = new MqttSendBlockConfigurationViewModel(frontend.Backend.Models.SystemModel, undoRedoManager, WorkflowDesignerViewModel.FocusWorkflowDesigner, block);
+            this.ViewModel = new MqttSendBlockConfigurationViewModel(frontend.Backend.Models.SystemModel, undoRedoManager, A.RibbonTabSwitcher.FocusWorkflowDesigner, block);
 
             this.InitializeComponent();
         }

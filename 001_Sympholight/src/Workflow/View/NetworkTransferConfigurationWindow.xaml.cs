@@ -26,7 +26,7 @@ namespace Sympholight.Workflow.View
 
             // The block's Owner is read here, so a null block fails at this line rather than with
             // an ArgumentNullException.
-            this.viewModel = new NetworkTransferBlockViewModel(block, WorkflowDesignerViewModel.FocusWorkflowDesigner, undoRedoManager, block.Owner);
+            this.viewModel = new NetworkTransferBlockViewModel(block, A.RibbonTabSwitcher.FocusWorkflowDesigner, undoRedoManager, block.Owner);
             this.DataContext = this.viewModel;
 
             this.InitializeComponent();

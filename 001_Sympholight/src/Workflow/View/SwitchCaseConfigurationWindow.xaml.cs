@@ -23,7 +23,7 @@ namespace Sympholight.Workflow.View
             }
             // The cast throws InvalidCastException when the block is not a
             // SwitchCaseDesignTimeBlock, and a null block throws NullReferenceException.
-            this.viewModel = new SwitchCaseViewModel((SwitchCaseDesignTimeBlock)block, frontend.FocusWorkflowDesigner, undoRedoManager, block.Owner);
+            this.viewModel = new SwitchCaseViewModel((SwitchCaseDesignTimeBlock)block, A.RibbonTabSwitcher.FocusWorkflowDesigner, undoRedoManager, block.Owner);
 
             // Bind the view model to the xaml
             this.DataContext = this.viewModel;

@@ -19,7 +19,7 @@ namespace Sympholight.Workflow.View
         public TimeConfigurationWindow(SympholightWpfFrontend frontend, CommandManager undoRedoManager, IDesignTimeBlock block)
         {
             // There is no null check here; a null frontend or block throws NullReferenceException.
-            this.viewModel = new TimeConfigurationViewModel(undoRedoManager, frontend.FocusWorkflowDesigner, block, block.Owner);
+            this.viewModel = new TimeConfigurationViewModel(undoRedoManager, A.RibbonTabSwitcher.FocusWorkflowDesigner, block, block.Owner);
 
             // Bind the view model to the xaml
             this.DataContext = this.viewModel;

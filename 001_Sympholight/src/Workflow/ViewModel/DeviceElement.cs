@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using Sympholight.Commands;
 using System.Globalization;
+using Sympholight.Common.MultiSelectTreeView;
 
 namespace Sympholight.Workflow.ViewModel
 {

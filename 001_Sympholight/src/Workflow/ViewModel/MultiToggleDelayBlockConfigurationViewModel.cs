@@ -321,7 +321,7 @@ namespace Sympholight.Workflow.ViewModel
             // The apply goes through the undo manager as a command, so the block change can be
             // undone. The live TriggerTimes collection and the connection map are handed over as
             // they are.
-            undoRedoManager.RecordCommand(new ConfigureMultiTriggerDelayBlockCommand(block.Owner, block.Id, TriggerTimes, indexToConnectionMap, FocusManager.FocusWorkflowDesigner));
+            undoRedoManager.RecordCommand(new ConfigureMultiTriggerDelayBlockCommand(block.Owner, block.Id, TriggerTimes, indexToConnectionMap, A.RibbonTabSwitcher.FocusWorkflowDesigner));
         }
 
         /// <summary>
