@@ -24,6 +24,8 @@ using SympholightCore.Scripting.Model;
 using ActiproSoftware.Text.Languages.DotNet;
 using ActiproSoftware.Text.Languages.DotNet.Reflection;
 using log4net;
+using Sympholight;
+using MessageBoxThemed = Sympholight.MessageBoxThemed;
 
 namespace MelleVio
 {
@@ -279,13 +281,13 @@ namespace MelleVio
                 {
                     // Any failure of the help viewer ends in a single generic message.
                     MessageBoxThemed.MessageBox.Show("Failed to open help window",
-                        ApplicationInfo.ProductName, MessageBoxButton.OK, MessageBoxImage.Error);
+                        Sympholight.Properties.Resources.SympholightName, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
             else
             {
                 MessageBoxThemed.MessageBox.Show("The " + displayName + " could not be found.",
-                    ApplicationInfo.ProductName, MessageBoxButton.OK, MessageBoxImage.Information);
+                    Sympholight.Properties.Resources.SympholightName, MessageBoxButton.OK, MessageBoxImage.Information);
             }
         }
 
@@ -522,7 +524,7 @@ namespace MelleVio
             if (this.searchAndReplaceWindow != null)
             {
                 this.searchAndReplaceWindow.Search.Mode = EditorSearchMode.Standard;
-                this.searchAndReplaceWindow.DocumentName = ApplicationInfo.ProductName + "  -  Help";
+                this.searchAndReplaceWindow.DocumentName = Sympholight.Properties.Resources.SympholightName + "  -  Help";
                 this.searchAndReplaceWindow.Activate();
             }
             else
@@ -530,7 +532,7 @@ namespace MelleVio
                 this.searchAndReplaceWindow = new SearchAndReplaceWindow(this.codeEditor, EditorSearchMode.Standard)
                                                {
                                                    Owner = Application.Current.MainWindow,
-                                                   DocumentName = ApplicationInfo.ProductName + "  -  Help"
+                                                   DocumentName = Sympholight.Properties.Resources.SympholightName + "  -  Help"
                                                };
 
                 // This overrides the Owner set in the initializer. If the main window is not a
@@ -690,7 +692,7 @@ namespace MelleVio
             if (this.searchAndReplaceWindow != null)
             {
                 this.searchAndReplaceWindow.Search.Mode = EditorSearchMode.Replace;
-                this.searchAndReplaceWindow.DocumentName = ApplicationInfo.ProductName + "  -  Help";
+                this.searchAndReplaceWindow.DocumentName = Sympholight.Properties.Resources.SympholightName + "  -  Help";
                 this.searchAndReplaceWindow.Activate();
             }
             else
@@ -698,7 +700,7 @@ namespace MelleVio
                 this.searchAndReplaceWindow = new SearchAndReplaceWindow(this.codeEditor, EditorSearchMode.Replace)
                                                {
                                                    Owner = Application.Current.MainWindow,
-                                                   DocumentName = ApplicationInfo.ProductName + "  -  Help"
+                                                   DocumentName = Sympholight.Properties.Resources.SympholightName + "  -  Help"
                                                };
 
                 this.searchAndReplaceWindow.Owner = this.mainWindow;
@@ -739,7 +741,7 @@ namespace MelleVio
         private void HandleCommandCompileSource(object sender, ExecutedRoutedEventArgs e)
         {
             this.Script.EditedCode = this.codeEditor.Document.CurrentSnapshot.GetText(LineTerminator.CarriageReturnNewline);
-            this.scriptManager.Compile(this.Script);
+            this.scriptManager.Compile(this.Script, true);
             
             this.Focus();
         }
