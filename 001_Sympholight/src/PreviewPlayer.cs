@@ -2,17 +2,16 @@ using System;
 using System.Diagnostics;
 using System.Windows;
 using SympholightCore.Arrangement;
-using SympholightCore.ContentModel;
-using SympholightCore.Effects;
-using SympholightCore.Effects.Model;
-using SympholightCore.Effects.Model.Sequencer;
-using SympholightCore.Engine.Channels.Specification;
-using SympholightCore.Rendering.Faders;
-using SympholightCore.Sequencer.ContentModel;
-using SympholightCore.Sequencer.Engine;
-using SympholightCore.Sequencer.LiveModel;
-using SympholightCore.Topology;
-using Sympholight.Timeline.Control;
+using Torverex.Content.Model;
+using Torverex.Base.Data.Arrangement;
+using Torverex.Devices.Arrangement;
+using Torverex.Devices.Contracts.Internal.Configuration;
+using Torverex.Scripting.Compatibility;
+using Torverex.OldRenderEngine.Rendering.Faders;
+using Torverex.OldRenderEngine.Sequencer.Engine;
+using Torverex.OldRenderEngine.Sequencer.LiveModel;
+using Torverex.Content.Model.Scenes;
+using Renbevel.Timeline.Control;
 
 namespace Sympholight
 {
@@ -368,7 +367,7 @@ namespace Sympholight
 
             DesignTimeContentObject seqItem = PreviewDesignTimeContent.CreateObject(contentObjectType);
             DesignTimeContentObject sceneEffect = PreviewDesignTimeContent.CreateObject(scene.SceneEffectType);
-            sceneEffect.FindPropertyByIdentifier(SceneEffect.PropertyNameScene).SetValue(scene.ContentSceneToEdit);
+            sceneEffect.FindPropertyByIdentifier(SceneEffect.PropertyNameScene).Value = scene.GetCloneForEdit(PreviewDesignTimeContent);
             ContentClass targetClass = ((ObjectRefPropertyType)seqItem.FindPropertyByIdentifier(ChannelGroupEffectSequenceItem.PropertyEffect).Description.Type).ContentClass;
 
             DesignTimeContentObject transformEffect = AdapterInserter.ConvertToTransformEffect(sceneEffect, targetClass);
@@ -378,7 +377,7 @@ namespace Sympholight
             if (transformEffect != null)
             {
                 seqItem.FindPropertyByIdentifier(ChannelGroupEffectSequenceItem.PropertyEffect).Value = transformEffect;
-                seqItem.SetPropertyValue(ChannelGroupEffectSequenceItem.PropertyTarget, scene.TargetGroup.ChannelGroup.Id.ToString());
+                seqItem.SetPropertyValue(ChannelGroupEffectSequenceItem.PropertyTarget, scene.TargetGroup.ID.ToString());
                 seqItem.SetPropertyValue(SequenceItem.PropertyStart, 0);
                 seqItem.SetPropertyValue(SequenceItem.PropertyLength, 120000000);
 
@@ -402,7 +401,7 @@ namespace Sympholight
             {
                 // The sequence is started, rewound to 0 and paused right away. This makes it live
                 // without advancing.
-                _currentSequence.Start();
+                _currentSequence.Play();
                 _currentSequence.Position = 0;
                 _currentSequence.Pause();
                 _state = State.Paused;
@@ -411,7 +410,7 @@ namespace Sympholight
             _sequence.Release();
 
             _mode = PlayMode.Scene;
-            _activeEffect = scene.ContentSceneToEdit;
+            _activeEffect = scene.GetCloneForEdit(PreviewDesignTimeContent);
         }
 
         /// <summary>
@@ -456,16 +455,16 @@ namespace Sympholight
 
         static ContentObjectType GetSequenceItemContentObjectType(LayoutGroup layoutGroup)
         {
-            if (layoutGroup.ChannelGroup.Type == ChannelGroup2DSpec.Type2D)
+            if (layoutGroup.Layout.Dimensions == 2)
             {
-                DeviceFunctionClass funcClass = layoutGroup.FunctionClass;
+                IDeviceFunctionClass funcClass = layoutGroup.FunctionClass;
 
                 if (funcClass == RgbFaderFuncSpec.Class) return ColorEffect2DSequenceItem.Type;
                 if (funcClass == IntensityFaderFuncSpec.Class) return IntensityEffect2DSequenceItem.Type;
             }
-            if (layoutGroup.ChannelGroup.Type == ChannelGroup3DSpec.Type3D)
+            if (layoutGroup.Layout.Dimensions == 3)
             {
-                DeviceFunctionClass funcClass = layoutGroup.FunctionClass;
+                IDeviceFunctionClass funcClass = layoutGroup.FunctionClass;
 
                 if (funcClass == RgbFaderFuncSpec.Class) return ColorEffect3DSequenceItem.Type;
                 if (funcClass == IntensityFaderFuncSpec.Class) return IntensityEffect3DSequenceItem.Type;
@@ -489,7 +488,7 @@ namespace Sympholight
                 if (_currentSequence != null)
                 {
                     long start = _currentPosition;
-                    _currentSequence.Start();
+                    _currentSequence.Play();
                     _currentSequence.Position = start;
                     _state = State.Playing;
                     return true;
@@ -643,7 +642,7 @@ namespace Sympholight
         {
             if (_state == State.Paused && _currentSequence != null)
             {
-                _currentSequence.Continue();
+                _currentSequence.Resume();
                 _state = State.Playing;
             }
         }
@@ -719,7 +718,7 @@ namespace Sympholight
                     break;
                 case State.Playing:
                 case State.Paused:
-                    _currentSequence.NextCue();
+                    _currentSequence.GoToNextCue();
                     break;
             }
         }
@@ -779,8 +778,8 @@ namespace Sympholight
                             // In Effect mode the position is kept inside the loop. For example,
                             // with a loop of 1000 to 5000, a request for 6000 becomes 4900 and a
                             // request for 500 becomes 1000.
-                            long loopbegin = _currentSequence.LoopSegmentBegin;
-                            long loopend = _currentSequence.LoopSegmentEnd;
+                            long loopbegin = _currentSequence.GetPropertyValue(Sequence.PropertyLoopSegmentBegin);
+                            long loopend = _currentSequence.GetPropertyValue(Sequence.PropertyLoopSegmentEnd);
 
                             if (position < loopbegin) position = loopbegin;
                             if (position >= loopend) position = loopend - 100;

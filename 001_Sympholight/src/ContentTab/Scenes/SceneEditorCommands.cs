@@ -13,6 +13,8 @@ namespace Sympholight.ContentTab.Scenes
             SaveScene = new RoutedUICommand("Save Scene", "SaveScene", typeof(SceneEditorCommands));
             ShowColorPicker = new RoutedUICommand("Show Colorpicker", "ShowColorPicker",typeof(SceneEditorCommands));
             ChangeSceneName = new RoutedUICommand("Change Scene Name", "ChangeSceneName", typeof(SceneEditorCommands));
+            CreateScene = new RoutedUICommand("Create Scene", "CreateScene", typeof(SceneEditorCommands));
+            CopyValues = new RoutedUICommand("Copy Values", "CopyValues", typeof(SceneEditorCommands));
             // Each command is registered in the "MainWindow" scope under its own fixed id string,
             // so registration is identical on every run. The ids must stay distinct from one
             // another.
@@ -41,6 +43,14 @@ namespace Sympholight.ContentTab.Scenes
         /// Open dialog to change scene name
         /// </summary>
         public static RoutedUICommand ChangeSceneName { get; }
+        /// <summary>
+        /// Create a scene of the devices selected in the layout
+        /// </summary>
+        public static RoutedUICommand CreateScene { get; }
+        /// <summary>
+        /// Copy the values of the current scene, for Paste
+        /// </summary>
+        public static RoutedUICommand CopyValues { get; }
         #endregion
     }
 }

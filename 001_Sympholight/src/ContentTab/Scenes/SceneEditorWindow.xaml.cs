@@ -10,19 +10,16 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using ActiproSoftware.Windows.Controls.ColorSelection;
-using Torverex.Base.Attributes;
 using Torverex.Base.Collections;
-using Torverex.Common;
-using Torverex.Common.Log;
 using Torverex.Contracts.Internal.Common;
 using Torverex.Devices.Arrangement;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.Configuration.Attributes;
-using Torverex.Devices.Configuration.Services;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Scripting.Compatibility;
 using Sympholight.Commands;
 using Sympholight.Common.Utils;
+using Sympholight.ContentTab.Scenes.SceneEditorControl;
 using SympholightCore.Arrangement;
 
 namespace Sympholight.ContentTab.Scenes
@@ -39,9 +36,9 @@ namespace Sympholight.ContentTab.Scenes
 		public static readonly DependencyProperty SceneNameProperty = DependencyProperty.Register(
 			"SceneName", typeof(string), typeof(SceneEditorWindow), new FrameworkPropertyMetadata(String.Empty));
 
-		private Scene _scene;
+		private SceneModelBase _scene;
 		private PreviewPlayer _previewPlayer;
-		private SceneEditorViewModel _sceneEditor;
+		private SceneModelManager _sceneEditor;
 		private SceneViewModel _sceneViewModel;
 		private SceneCopyPaste _sceneValuesCopier;
 		private Boolean _restoreSelections;
@@ -88,7 +85,7 @@ namespace Sympholight.ContentTab.Scenes
 				if (disposing)
 				{
 					_sceneValuesCopier.Dispose();
-					_sceneEditor.SelectedSceneChanged -= this.SelectedSceneChanged;
+					_sceneEditor.SceneChanged -= this.SelectedSceneChanged;
 					SelectionManager.Control3DSelection.CollectionChanged -= Control3DSelectionOnCollectionChanged;
 					IsVisibleChanged -= OnIsVisibleChanged;
 				}
@@ -116,23 +113,23 @@ namespace Sympholight.ContentTab.Scenes
 		/// Must run before any command or selection event fires; the handlers below dereference
 		/// _sceneEditor, SelectionManager and _sceneValuesCopier without null checks.
 		/// </summary>
-		internal void Initialize(SceneEditorViewModel sceneEditorViewModel,
+		internal void Initialize(SceneModelManager sceneEditorViewModel,
 								 PreviewPlayer previewPlayer,
 								 SelectionManager selectionManager,
 								 ICommandManager commandManager,
 								 ISystemModel systemModel)
 		{
 			_sceneEditor = sceneEditorViewModel;
-			_sceneEditor.SelectedSceneChanged += this.SelectedSceneChanged;
+			_sceneEditor.SceneChanged += this.SelectedSceneChanged;
 			SelectionManager = selectionManager;
 			SelectionManager.Control3DSelection.CollectionChanged += Control3DSelectionOnCollectionChanged;
 			_previewPlayer = previewPlayer;
 
 			_sceneValuesCopier = new SceneCopyPaste(_sceneEditor, commandManager, systemModel);
 
-			if (_sceneEditor.SelectedScene != null)
+			if (_sceneEditor.SceneModel != null)
 			{
-				_scene = _sceneEditor.SelectedScene;
+				_scene = _sceneEditor.SceneModel;
 			}
 		}
 
@@ -143,11 +140,11 @@ namespace Sympholight.ContentTab.Scenes
 		private void OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
 		{
 			bool? visible = e.NewValue as bool?;
-			LayoutGroup selectedGroup = _sceneEditor?.SelectedScene?.Group;
+			LayoutGroup selectedGroup = _sceneEditor?.SceneModel?.Group;
 
 			if (visible.HasValue && visible.Value && selectedGroup != null)
 			{
-				_sceneEditor.SelectGroup(selectedGroup);
+				_sceneEditor.LayoutGroupSelected(selectedGroup);
 			}
 		}
 
@@ -167,7 +164,7 @@ namespace Sympholight.ContentTab.Scenes
 						itemsToSelect.Add(selectedDevice.Key);
 					}
 
-					DeviceFunction function = selectedDevice.Key as DeviceFunction;
+					IDeviceFunction function = selectedDevice.Key as IDeviceFunction;
 					if (function != null)
 					{
 						itemsToSelect.Add(function.BusInterface.Device);
@@ -177,7 +174,7 @@ namespace Sympholight.ContentTab.Scenes
 				// The flag blocks Control3DSelectionOnCollectionChanged from feeding this
 				// selection back into the scene, which would loop between the two views.
 				_restoreSelections = true;
-				SelectionManager.Select(new List<object>(itemsToSelect));
+				SelectionManager.UpdateSelection(new List<object>(itemsToSelect));
 				_restoreSelections = false;
 			}
 		}
@@ -237,7 +234,7 @@ namespace Sympholight.ContentTab.Scenes
 
 						// Editability is checked once, on the first item; later items must be the
 						// very same class, so they need no check of their own.
-						if (_sceneEditor.IsEditable(selectedFunctionClass) == false)
+						if (_sceneEditor.IsGroupAddableToScene(selectedFunctionClass) == false)
 						{
 							return null;
 						}
@@ -284,12 +281,12 @@ namespace Sympholight.ContentTab.Scenes
 
 		private void ExecutedResetScene(object sender, ExecutedRoutedEventArgs e)
 		{
-			_sceneEditor.ResetScene();
+			_sceneEditor.RevertSceneChanges();
 		}
 
 		private void ExecutedSaveScene(object sender, ExecutedRoutedEventArgs e)
 		{
-			_sceneEditor.SaveScene();
+			_sceneEditor.ApplySceneChanges();
 		}
 
 		private void ExecutedShowColorPicker(object sender, ExecutedRoutedEventArgs e)
@@ -314,12 +311,12 @@ namespace Sympholight.ContentTab.Scenes
 		{
 			// Needs a single editable function class, and the selected scene must not be offline.
 			// Execute repeats this test because it can also be invoked directly.
-			e.CanExecute = _selectedFunctionClass != null && _sceneEditor.IsEditable(_selectedFunctionClass) && !(_sceneEditor.SelectedScene is OfflineScene);
+			e.CanExecute = _selectedFunctionClass != null && _sceneEditor.IsGroupAddableToScene(_selectedFunctionClass) && !(_sceneEditor.SceneModel is GroupSceneModel);
 		}
 
 		private void ExecutedCreateScene(object sender, ExecutedRoutedEventArgs e)
 		{
-			if (_selectedFunctionClass != null && _sceneEditor.IsEditable(_selectedFunctionClass) && !(_sceneEditor.SelectedScene is OfflineScene))
+			if (_selectedFunctionClass != null && _sceneEditor.IsGroupAddableToScene(_selectedFunctionClass) && !(_sceneEditor.SceneModel is GroupSceneModel))
 			{
 				List<LayoutItem> layoutItems = new List<LayoutItem>();
 
@@ -333,7 +330,7 @@ namespace Sympholight.ContentTab.Scenes
 					}
 				}
 
-				_sceneEditor.CreateScenes(layoutItems.ToArray());
+				_sceneEditor.AddSceneForLayoutItems(layoutItems.ToArray());
 			}
 		}
 
@@ -367,7 +364,7 @@ namespace Sympholight.ContentTab.Scenes
 			//Forward valid DMX Scene
 			if (sceneNo.Value >= 0 && sceneNo.Value <= 255)
 			{
-				_sceneEditor.SelectScene((Byte)sceneNo.Value);
+				_sceneEditor.PlayOfflineScene((Byte)sceneNo.Value);
 			}
 		}
 

@@ -1,6 +1,13 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
 using Torverex.Base.Collections;
+using Torverex.Content.Model;
+using Torverex.Content.Model.Scenes;
+using Torverex.Devices.Arrangement;
+using Torverex.Scripting.Compatibility;
 using Sympholight.ContentTab.Scenes.SceneEditorControl.Model;
 using Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel;
 
@@ -9,15 +16,23 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl
     /// <summary>
     /// What the scene editor's view shows of one scene: its device categories (one per device
     /// type), which share this model's device, selection and channel collections, and the commands
-    /// that step a channel's value.
+    /// that step a channel's value. Its name is the scene's; a colour set here goes to the selected
+    /// devices in the scene's edit copy.
     /// </summary>
-    internal sealed class SceneViewModel
+    internal sealed class SceneViewModel : INotifyPropertyChanged, IDisposable
     {
+        private readonly SceneModelBase _scene;
         private readonly List<DeviceCategory> _deviceTypeCategories;
         private bool _devicesListed;
 
-        public SceneViewModel(IEnumerable<DeviceCategory> deviceTypeCategories)
+        public SceneViewModel(SceneModelBase scene, IEnumerable<DeviceCategory> deviceTypeCategories)
         {
+            _scene = scene;
+            if (_scene.Scene != null)
+            {
+                _scene.Scene.NameChanged += OnSceneNameChanged;
+            }
+
             _deviceTypeCategories = new List<DeviceCategory>(deviceTypeCategories);
             IncreaseValueCommand = new ChannelValueStepCommand(1);
             DecreaseValueCommand = new ChannelValueStepCommand(-1);
@@ -35,7 +50,22 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl
             }
         }
 
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public IList<DeviceCategory> DeviceTypeCategories => _deviceTypeCategories;
+
+        public string Name
+        {
+            get => _scene.Name;
+            set
+            {
+                if (value != _scene.Name)
+                {
+                    _scene.Name = value;
+                    OnSceneNameChanged(this, EventArgs.Empty);
+                }
+            }
+        }
 
         public bool IsDaliScene { get; set; }
 
@@ -73,6 +103,73 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl
             {
                 category.InitDevicesCollection();
             }
+        }
+
+        /// <summary>
+        /// The devices of the scene's categories behind the given layout items become the
+        /// selection (and are listed, touched, when they were not).
+        /// </summary>
+        public void SelectDevices(ObservableCollection<Tuple<int, LayoutElement>> elements)
+        {
+            SelectedDevices.Clear();
+            foreach (var category in _deviceTypeCategories)
+            {
+                category.SetSelectedDevices(elements);
+            }
+        }
+
+        /// <summary>Selects every listed device.</summary>
+        public void ShowAll()
+        {
+            SelectedDevices.Clear();
+            SelectedDevices.AddRange(Devices.ToList());
+        }
+
+        /// <summary>
+        /// Colour scenes take the colour; RGBW scenes its red, green and blue, keeping white and
+        /// alpha; intensity and DALI scenes are left as they are.
+        /// </summary>
+        public void SetColor(ProPhotoColor color)
+        {
+            DesignTimeProperty values = _scene.Scene?.GetCloneForEdit(_scene.PreviewContent).FindPropertyByIdentifier(SceneEffectTypes.ElementsProperty);
+            int[] targets = SelectedDevices.SelectMany(d => d.TargetIndices).Where(i => i >= 0).Distinct().ToArray();
+            if (values == null || targets.Length == 0)
+            {
+                return;
+            }
+
+            int count = Math.Max(targets.Max() + 1, _scene.DeviceFunctions.Count);
+            if (values.Value is CollectionPropertyValue<ProPhotoColor> colors)
+            {
+                ProPhotoColor[] result = colors.Concat(new ProPhotoColor[Math.Max(0, count - colors.Count)]).ToArray();
+                Array.ForEach(targets, i => result[i] = color);
+                values.Value = new CollectionPropertyValue<ProPhotoColor>(result);
+            }
+            else if (values.Value is CollectionPropertyValue<RgbwColor> rgbw)
+            {
+                RgbwColor[] result = rgbw.Concat(new RgbwColor[Math.Max(0, count - rgbw.Count)]).ToArray();
+                Array.ForEach(targets, i => result[i] = new RgbwColor(color.R, color.G, color.B, result[i].W, result[i].A));
+                values.Value = new CollectionPropertyValue<RgbwColor>(result);
+            }
+            else
+            {
+                return;
+            }
+
+            _scene.IsDirty = true;
+        }
+
+        public void Dispose()
+        {
+            if (_scene.Scene != null)
+            {
+                _scene.Scene.NameChanged -= OnSceneNameChanged;
+            }
+        }
+
+        private void OnSceneNameChanged(object sender, EventArgs e)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("SelectedScene"));
         }
     }
 }

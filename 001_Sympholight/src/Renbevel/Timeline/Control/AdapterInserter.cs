@@ -1,18 +1,14 @@
 using System;
 using System.Linq;
 
-using SympholightCore.ContentModel;
-using SympholightCore.Effects.Model;
-using SympholightCore.Effects.Model.ColorEffects;
-using SympholightCore.Effects.Model.ColorEffects.Effects;
-using SympholightCore.Effects.Model.IntensityEffects;
-using SympholightCore.Effects.Model.IntensityEffects.Effects;
-using SympholightCore.Effects.Model.PositionMappedEffects;
-using SympholightCore.Effects.Model.Sequencer;
-using SympholightCore.Effects.Engine.ColorIntensityMapping;
-using SympholightCore.Sequencer.ContentModel;
-using SympholightCore.ShowManagement.Persistence.ContentModel;
-using SympholightCore.Rendering.Data;
+using Torverex.Content.Model;
+using Torverex.Content.Model.ColorEffects;
+using Torverex.Content.Model.ColorEffects.Effects;
+using Torverex.Content.Model.IntensityEffects;
+using Torverex.Content.Model.IntensityEffects.Effects;
+using Torverex.Content.Model.PositionMappedEffects;
+using Torverex.Content.Model.ColorIntensityMapping;
+using Torverex.Scripting.Compatibility;
 
 namespace Renbevel.Timeline.Control
 {

@@ -59,6 +59,11 @@ namespace Torverex.Content.Model
             return identifier != null && _propertiesByIdentifier.TryGetValue(identifier, out property) ? property : null;
         }
 
+        public DesignTimeProperty FindPropertyByIdentifier(ContentObjectPropertyDescriptor descriptor)
+        {
+            return GetProperty(descriptor);
+        }
+
         public DesignTimeProperty GetProperty(ContentObjectPropertyDescriptor descriptor)
         {
             return _properties.FirstOrDefault(p => p.Description == descriptor) ?? FindPropertyByIdentifier(descriptor.Identifier);

@@ -5,6 +5,13 @@ namespace Torverex.Content.Model
     /// </summary>
     public static class LayeredEffect
     {
-        public static readonly ContentClass Class = new ContentClass("LayeredEffect", "Layered Effect", "An effect made of layers.", RenderEffect.Class, null, null);
+        public const string PropertyNameBackground = "Background";
+
+        /// <summary>
+        /// The effect the layers are laid over.
+        /// </summary>
+        public static readonly ObjectRefPropertyDescriptor PropertyBackground = new ObjectRefPropertyDescriptor(PropertyNameBackground, "Background", ContentObjectPropertyAccess.InspectableForReadingAndWriting, RenderEffect.Class, "The effect the layers are laid over.");
+
+        public static readonly ContentClass Class = new ContentClass("LayeredEffect", "Layered Effect", "An effect made of layers.", RenderEffect.Class, new ContentObjectPropertyDescriptor[] { PropertyBackground }, null);
     }
 }

@@ -7,6 +7,8 @@ namespace Torverex.Content.Model.ColorIntensityMapping
     /// </summary>
     public static class DecolorizeEffect
     {
+        public const string PropertyNameEffect = "ColorEffect";
+
         public static readonly ContentClass Class = new ContentClass("DecolorizeEffect", "DecolorizeEffect", "An effect turning colour output into intensity.", RenderEffect.Class, null, null);
 
         public static readonly ContentClass Class1D = new ContentClass("Decolorize1DEffect", "Decolorize1DEffect", "An effect turning colour output into intensity.", Class, new ContentObjectPropertyDescriptor[]

@@ -29,6 +29,11 @@ namespace Torverex.OldRenderEngine.Sequencer.Engine
         public event EventHandler SequenceListChanged;
 
         /// <summary>
+        /// Raised when a sequence reached its end and stopped.
+        /// </summary>
+        public event EventHandler<SequenceEventArgs> SequenceCompleted;
+
+        /// <summary>
         /// All sequences of the show, highest priority first.
         /// </summary>
         public SequenceImpl[] GetSequences()
@@ -49,7 +54,12 @@ namespace Torverex.OldRenderEngine.Sequencer.Engine
         {
             foreach (var sequence in _content.GetAllInstances(Torverex.Content.Model.Sequence.Class).OfType<SequenceImpl>())
             {
+                bool active = sequence.IsActive;
                 sequence.Update(elapsed);
+                if (active && !sequence.IsActive)
+                {
+                    SequenceCompleted?.Invoke(this, new SequenceEventArgs(sequence));
+                }
             }
         }
 

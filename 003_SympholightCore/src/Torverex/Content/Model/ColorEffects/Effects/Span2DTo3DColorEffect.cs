@@ -7,7 +7,7 @@ namespace Torverex.Content.Model.ColorEffects.Effects
     /// </summary>
     public static class Span2DTo3DColorEffect
     {
-        public static readonly ContentClass Class = new ContentClass("Expand2Dto3DColorEffect", "Expand2Dto3DColorEffect", "A 2D colour effect spread through space.", RenderEffect.Class, new ContentObjectPropertyDescriptor[]
+        public static readonly ContentClass Class = new ContentClass("Expand2Dto3DColorEffect", "Expand2Dto3DColorEffect", "A 2D colour effect spread through space.", PositionMappedEffects.Span2DTo3DEffect.Class, new ContentObjectPropertyDescriptor[]
             {
                 new ObjectRefPropertyDescriptor("_2DEffect", "_2DEffect", ContentObjectPropertyAccess.InspectableForReadingAndWriting, BaseContentClass.Class, null),
                 new ContentObjectPropertyDescriptor<PositionMappedEffects.RatioUsages, PositionMappedEffects.RatioUsages>("Ratio", "Ratio", ContentObjectPropertyAccess.InspectableForReadingAndWriting, new ValueTypePropertyType<PositionMappedEffects.RatioUsages>("PositionMappedEffectsRatioUsages"), default(PositionMappedEffects.RatioUsages), null)
