@@ -83,7 +83,7 @@ namespace Sympholight.ContentTab.Scenes
             }
 
             DesignTimeContentObject clone = model.Scene.GetCloneForEdit(model.PreviewContent);
-            object collection = Activator.CreateInstance(typeof(CollectionPropertyValue<>).MakeGenericType(elementType), pasted);
+            object collection = typeof(CollectionPropertyValue<>).MakeGenericType(elementType).GetConstructor(new[] { typeof(IEnumerable<>).MakeGenericType(elementType) }).Invoke(new object[] { pasted });
             _commandManager.RecordCommand(new ChangeContentObjectPropertyCommand(model.PreviewContent, clone.ID, SceneEffectTypes.ElementsProperty, collection, null));
             model.IsDirty = true;
             _editor.ReappointCurrentSceneModel();

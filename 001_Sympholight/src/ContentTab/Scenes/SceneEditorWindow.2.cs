@@ -45,7 +45,8 @@ namespace Sympholight.ContentTab.Scenes
 
 		/// <summary>
 		/// Shows the newly selected scene model (none for null): one category per function class of
-		/// its devices; a playing preview moves on to the new scene.
+		/// its devices, their channels over the scene's values; a playing preview moves on to the
+		/// new scene.
 		/// </summary>
 		private void SelectedSceneChanged(object sender, SceneChangedEventArgs e)
 		{
@@ -60,10 +61,15 @@ namespace Sympholight.ContentTab.Scenes
 			_scene = e.ReferenceResolver?.SceneModel;
 			if (_scene != null)
 			{
-				var categories = _scene.Categories.Select(c => new DeviceCategory(c.Devices, null, c.DeviceDescription == RgbFaderFuncSpec.Class)
+				var values = new SceneChannelValuesProvider(_scene);
+				var categories = _scene.Categories.Select(c =>
 				{
-					IsDaliCategory = c.DeviceDescription == DaliBallastFuncSpec.Class,
-				});
+					values.AddChannels(c.Devices);
+					return new DeviceCategory(c.Devices, values, c.DeviceDescription == RgbFaderFuncSpec.Class || c.DeviceDescription == RgbwFaderFuncSpec.Class)
+					{
+						IsDaliCategory = c.DeviceDescription == DaliBallastFuncSpec.Class,
+					};
+				}).ToList();
 				_sceneViewModel = new SceneViewModel(_scene, categories) { IsDaliScene = _scene is GroupSceneModel };
 				_sceneViewModel.SelectedDevices.CollectionChanged += SceneSelectedDevicesCollectionChanged;
 				_sceneViewModel.PropertyChanged += HandleSceneVMPropertyChanged;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Torverex.Content.Model;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Sympholight.Commands;
@@ -9,7 +10,7 @@ namespace Sympholight.ContentTab.Scenes
 {
     /// <summary>
     /// Builds the device and category models of a scene model from its device functions: one
-    /// device model per function, grouped into one category per function class, each marked
+    /// device model per device (grouping its functions of a class), in one category per function class, each marked
     /// touched when the scene model's touched set holds its function. Hydrating a model again
     /// rebuilds these lists from its current functions.
     /// </summary>
@@ -43,33 +44,22 @@ namespace Sympholight.ContentTab.Scenes
             sceneModel.Devices.Clear();
             sceneModel.Categories.Clear();
 
-            var categories = new Dictionary<IDeviceFunctionClass, List<DeviceModel>>();
-            var order = new List<IDeviceFunctionClass>();
-            if (sceneModel.DeviceFunctions != null)
+            // The position of a function in the scene is its index into the scene's values; a
+            // device with several functions of a class gets one model grouping them.
+            var functions = sceneModel.DeviceFunctions ?? (IReadOnlyList<IDeviceFunction>)new IDeviceFunction[0];
+            foreach (var byClass in Enumerable.Range(0, functions.Count).GroupBy(i => functions[i].Class))
             {
-                // The position of a function in the scene is its index into the scene's values.
-                for (int i = 0; i < sceneModel.DeviceFunctions.Count; i++)
+                var devices = new List<DeviceModel>();
+                foreach (var indices in byClass.GroupBy(i => functions[i].BusInterface.Device).Select(g => g.ToArray()))
                 {
-                    IDeviceFunction function = sceneModel.DeviceFunctions[i];
-                    if (!categories.TryGetValue(function.Class, out List<DeviceModel> devices))
-                    {
-                        devices = new List<DeviceModel>();
-                        categories.Add(function.Class, devices);
-                        order.Add(function.Class);
-                    }
-
                     // Marking a model touched only adds to the set when the function is new
                     // there, so hydrating leaves the dirty flag as it is.
-                    devices.Add(new DeviceModel(function, i, sceneModel)
-                    {
-                        IsTouched = sceneModel.TouchedDevices.Contains(function),
-                    });
+                    devices.Add(indices.Length == 1
+                        ? new DeviceModel(functions[indices[0]], indices[0], sceneModel) { IsTouched = sceneModel.TouchedDevices.Contains(functions[indices[0]]) }
+                        : new DeviceModel(indices.Select(i => functions[i]).ToArray(), indices, sceneModel) { IsTouched = sceneModel.TouchedDevices.Contains(functions[indices[0]]) });
                 }
-            }
 
-            foreach (IDeviceFunctionClass functionClass in order)
-            {
-                sceneModel.Categories.Add(new CategoryModel(categories[functionClass], functionClass));
+                sceneModel.Categories.Add(new CategoryModel(devices, byClass.Key));
             }
 
             return new SceneModelReferenceResolver(sceneModel);

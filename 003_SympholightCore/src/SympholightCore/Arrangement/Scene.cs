@@ -121,8 +121,8 @@ namespace SympholightCore.Arrangement
 			{
 				// Only the effect parameter JSON is copied between clone and original; other clone
 				// properties are not transferred.
-				var pValue = this.mContentSceneClone.FindPropertyByIdentifier("Scenes/scn_effectParameterJson").Value;
-				this.ContentScene.FindPropertyByIdentifier("Scenes/scn_effectParameterJson").Value = pValue;
+				var pValue = this.mContentSceneClone.FindPropertyByIdentifier(SceneEffectTypes.ElementsProperty).Value;
+				this.ContentScene.FindPropertyByIdentifier(SceneEffectTypes.ElementsProperty).Value = pValue;
 			}
 		}
 
@@ -130,8 +130,8 @@ namespace SympholightCore.Arrangement
 		{
 			if(this.mContentSceneClone != null)
 			{
-				var pValue = this.ContentScene.FindPropertyByIdentifier("Scenes/scn_effectParameterJson").Value;
-				this.mContentSceneClone.FindPropertyByIdentifier("Scenes/scn_effectParameterJson").Value = pValue;
+				var pValue = this.ContentScene.FindPropertyByIdentifier(SceneEffectTypes.ElementsProperty).Value;
+				this.mContentSceneClone.FindPropertyByIdentifier(SceneEffectTypes.ElementsProperty).Value = pValue;
 			}
 		}
 

@@ -4,8 +4,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using Torverex.Base.Collections;
-using Torverex.Content.Model;
-using Torverex.Content.Model.Scenes;
 using Torverex.Devices.Arrangement;
 using Torverex.Scripting.Compatibility;
 using Sympholight.ContentTab.Scenes.SceneEditorControl.Model;
@@ -16,8 +14,7 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl
     /// <summary>
     /// What the scene editor's view shows of one scene: its device categories (one per device
     /// type), which share this model's device, selection and channel collections, and the commands
-    /// that step a channel's value. Its name is the scene's; a colour set here goes to the selected
-    /// devices in the scene's edit copy.
+    /// that step a channel's value. Its name is the scene's.
     /// </summary>
     internal sealed class SceneViewModel : INotifyPropertyChanged, IDisposable
     {
@@ -126,37 +123,23 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl
         }
 
         /// <summary>
-        /// Colour scenes take the colour; RGBW scenes its red, green and blue, keeping white and
-        /// alpha; intensity and DALI scenes are left as they are.
+        /// The colour's red, green and blue go to those channels of the selected devices of the
+        /// colour categories (white and intensity channels are left as they are).
         /// </summary>
         public void SetColor(ProPhotoColor color)
         {
-            DesignTimeProperty values = _scene.Scene?.GetCloneForEdit(_scene.PreviewContent).FindPropertyByIdentifier(SceneEffectTypes.ElementsProperty);
-            int[] targets = SelectedDevices.SelectMany(d => d.TargetIndices).Where(i => i >= 0).Distinct().ToArray();
-            if (values == null || targets.Length == 0)
+            float[] parts = { color.R, color.G, color.B };
+            foreach (var category in _deviceTypeCategories.Where(c => c.IsColored))
             {
-                return;
+                for (int i = 0; i < parts.Length; i++)
+                {
+                    ChannelModel channel = SelectedDevices.Where(d => d.ParentCategory == category).SelectMany(d => d.Channels).FirstOrDefault(c => c.Index == i);
+                    if (channel != null)
+                    {
+                        category.SetChannelValue(channel, (byte)Math.Round(Math.Max(0f, Math.Min(1f, parts[i])) * 255));
+                    }
+                }
             }
-
-            int count = Math.Max(targets.Max() + 1, _scene.DeviceFunctions.Count);
-            if (values.Value is CollectionPropertyValue<ProPhotoColor> colors)
-            {
-                ProPhotoColor[] result = colors.Concat(new ProPhotoColor[Math.Max(0, count - colors.Count)]).ToArray();
-                Array.ForEach(targets, i => result[i] = color);
-                values.Value = new CollectionPropertyValue<ProPhotoColor>(result);
-            }
-            else if (values.Value is CollectionPropertyValue<RgbwColor> rgbw)
-            {
-                RgbwColor[] result = rgbw.Concat(new RgbwColor[Math.Max(0, count - rgbw.Count)]).ToArray();
-                Array.ForEach(targets, i => result[i] = new RgbwColor(color.R, color.G, color.B, result[i].W, result[i].A));
-                values.Value = new CollectionPropertyValue<RgbwColor>(result);
-            }
-            else
-            {
-                return;
-            }
-
-            _scene.IsDirty = true;
         }
 
         public void Dispose()
