@@ -17,7 +17,8 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
     /// blue for a colour scene, with white for an RGBW scene, one intensity channel for an
     /// intensity scene (0 to 255 each); a DALI group's devices get none here. A value set on a
     /// channel goes to the same channel of the given devices in the edit copy, touches them and
-    /// makes their value active (the scene adapter's active values have the last part 1).
+    /// makes their value active (the scene adapter's active values have the last part 1); a value
+    /// typed or stepped on a channel is set so.
     /// </summary>
     internal sealed class SceneChannelValuesProvider : IChannelValuesProvider
     {
@@ -37,18 +38,22 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
             _scene = scene;
         }
 
-        /// <summary>Gives each device its channels with its values in the scene.</summary>
+        /// <summary>Gives each device (and each function of a device grouping several) its channels with its values in the scene.</summary>
         public void AddChannels(IEnumerable<DeviceModel> devices)
         {
             DesignTimeProperty values = GetValues();
             int count = values?.Value is CollectionPropertyValue<RgbwColor> ? 4
                 : values?.Value is CollectionPropertyValue<ProPhotoColor> ? 3
                 : values?.Value is CollectionPropertyValue<HdrIntensity> ? 1 : 0;
-            foreach (DeviceModel device in devices)
+            foreach (DeviceModel device in devices.SelectMany(d => new[] { d }.Concat(d.SubDevices)))
             {
                 object value = ElementAt(values, device.TargetIndex);
                 device.Channels = Enumerable.Range(0, count).Select(i => (ChannelModel)new RgbXSceneChannel(i, ToByte(value, i),
                     count == 1 ? new RgbXColorChannelDefinition(IntensityChannel, 1f, 1f, 1f) : ColorChannels[i], new HexValueConverter(255))).ToArray();
+                foreach (ChannelModel channel in device.Channels)
+                {
+                    channel.ChannelValueChanged += OnChannelValueChanged;
+                }
             }
         }
 
@@ -88,6 +93,18 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
 
             values.Value = values.Value.GetType().GetConstructor(new[] { typeof(IEnumerable<>).MakeGenericType(elementType) }).Invoke(new object[] { result });
             _scene.IsDirty = true;
+        }
+
+        /// <summary>
+        /// A value typed or stepped on a channel goes to the same channel of the selected devices
+        /// of its category.
+        /// </summary>
+        private static void OnChannelValueChanged(object sender, ChannelValueChangedEventArgs e)
+        {
+            if (sender is ChannelModel channel && e is EnhancedValueChangedEventArgs<byte?> change && change.NewValue.HasValue)
+            {
+                channel.Parent.ParentCategory?.SetChannelValue(channel, change.NewValue.Value);
+            }
         }
 
         private DesignTimeProperty GetValues()
