@@ -42,6 +42,14 @@ namespace ENetControllerStandIn
         public ushort ChecksumFails { get; set; }
         /// <summary>The status messages (status type, status message id) the next STATUS_MESSAGES GET reports; the GET takes them off the queue.</summary>
         public List<KeyValuePair<byte, ushort>> StatusMessages { get; } = new List<KeyValuePair<byte, ushort>>();
+        /// <summary>The names of the lock states 1..n (LOCK_STATE, E1.37-1; none: no lock); a SET with LockPin changes LockState.</summary>
+        public List<string> LockStates { get; } = new List<string>();
+        public byte LockState { get; set; }
+        public ushort LockPin { get; set; }
+        /// <summary>The sensors (recorded value support, description) DEVICE_INFO counts and SENSOR_DEFINITION reports.</summary>
+        public List<KeyValuePair<byte, string>> Sensors { get; } = new List<KeyValuePair<byte, string>>();
+        /// <summary>The sensor number of the last RECORD_SENSORS received (0xFF: all); null before any.</summary>
+        public byte? RecordedSensor { get; set; }
     }
 
     /// <summary>A DALI ballast on a DALI line (short address 255: none).</summary>
@@ -266,7 +274,7 @@ namespace ENetControllerStandIn
             var target = addressed[0];
             if (commandClass == 0x20)
             {
-                var value = Get(target, pid);
+                var value = Get(target, pid, data);
                 answer = value == null ? RdmResponse(request, target, 0x02, new byte[2]) : RdmResponse(request, target, 0x00, value);
                 return StatusAnswer;
             }
@@ -280,10 +288,17 @@ namespace ENetControllerStandIn
             return StatusNoAnswer;
         }
 
-        private static byte[] Get(RdmFixtureStandIn fixture, ushort pid)
+        private static byte[] Get(RdmFixtureStandIn fixture, ushort pid, byte[] data)
         {
             switch (pid)
             {
+                case 0x0060: return new byte[18].Concat(new[] { (byte) fixture.Sensors.Count }).ToArray();
+                case 0x0200 when data.Length == 1 && data[0] < fixture.Sensors.Count:
+                    var sensor = fixture.Sensors[data[0]];
+                    return new byte[] { data[0], 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, sensor.Key }.Concat(Encoding.ASCII.GetBytes(sensor.Value)).ToArray();
+                case 0x0641 when fixture.LockStates.Count > 0: return new[] { fixture.LockState, (byte) fixture.LockStates.Count };
+                case 0x0642 when data.Length == 1 && data[0] >= 1 && data[0] <= fixture.LockStates.Count:
+                    return new[] { data[0] }.Concat(Encoding.ASCII.GetBytes(fixture.LockStates[data[0] - 1])).ToArray();
                 case 0x0081: return Encoding.ASCII.GetBytes(fixture.ManufacturerLabel);
                 case 0x0082: return Encoding.ASCII.GetBytes(fixture.Label);
                 case 0x00F0: return new[] { (byte) (fixture.StartAddress >> 8), (byte) fixture.StartAddress };
@@ -311,6 +326,10 @@ namespace ENetControllerStandIn
                 fixture.ChecksumFails = 0;
             else if (pid == 0x1020 && data.Length == 1)
                 fixture.SelfTest = data[0];
+            else if (pid == 0x0641 && data.Length == 3 && (data[0] << 8 | data[1]) == fixture.LockPin && data[2] <= fixture.LockStates.Count)
+                fixture.LockState = data[2];
+            else if (pid == 0x0202 && data.Length == 1 && (data[0] == 0xFF || data[0] < fixture.Sensors.Count))
+                fixture.RecordedSensor = data[0];
             else if (pid == 0x1031 && data.Length == 3)
                 fixture.PlayedScene = (ushort) (data[0] << 8 | data[1]);
             else

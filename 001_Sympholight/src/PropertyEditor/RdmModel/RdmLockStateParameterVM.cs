@@ -6,6 +6,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Threading;
+using Torverex.Devices.Rdm.Model;
 using Torverex.Devices.Rdm.Model.AttributeDefinitions;
 using Torverex.Devices.Rdm.Model.RunTimeModel;
 using Sympholight.Annotations;
@@ -115,9 +116,7 @@ namespace Sympholight.PropertyEditor.RdmModel
         /// </summary>
         private void OnRdmAttributeChanged(object sender, RdmModelAttributeChangedEventArgs e)
         {
-            if (e.EventType == RdmModelEventArgs<RdmAttributeBase>.EventTypes.ValueChanged ||
-                e.EventType == RdmModelEventArgs<RdmAttributeBase>.EventTypes.Set ||
-                e.EventType == RdmModelEventArgs<RdmAttributeBase>.EventTypes.StateChanged)
+            if (e.EventType == RdmModelEventType.Changed)
             {
                 if (RdmAttribute == e.ModelElement)
                 {

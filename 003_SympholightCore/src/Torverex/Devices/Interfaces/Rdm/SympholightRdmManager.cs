@@ -260,6 +260,8 @@ namespace Torverex.Devices.Interfaces.Rdm
 						RdmPresetPlaybackEventAttribute.AddTo(device, this);
 						RdmPerformSelfTestStateAttribute.AddTo(device, this);
 						RdmCommsStatusAttribute.AddTo(device, this);
+						RdmLockStateEventAttribute.AddTo(device, this);
+						RdmRecordSensorEventAttribute.AddTo(device, this);
 						RdmStatusMessageAttribute.Read(device, this);
 						if (isNew)
 							RdmDeviceDiscoveryEvent?.Invoke(this, new RdmDeviceDiscoveryEventArgs(RdmDeviceDiscoveryEventType.Discovered, device));

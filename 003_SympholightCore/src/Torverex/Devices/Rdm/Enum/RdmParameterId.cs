@@ -16,10 +16,15 @@ namespace Torverex.Devices.Rdm.Enum
 		DmxStartAddress = 0x00F0,
 		SensorDefinition = 0x0200,
 		SensorValue = 0x0201,
+		RecordSensors = 0x0202,
 		IdentifyDevice = 0x1000,
 		ResetDevice = 0x1001,
 		PerformSelfTest = 0x1020,
 		CapturePreset = 0x1030,
-		PresetPlayback = 0x1031
+		PresetPlayback = 0x1031,
+
+		/// <summary>ANSI E1.37-1.</summary>
+		LockState = 0x0641,
+		LockStateDescription = 0x0642
 	}
 }
