@@ -62,6 +62,12 @@ namespace ActiproSoftware.Windows.Controls.PropertyGrid
         }
     }
 
+    /// <summary>Where an entry sorts among entries of the same name order.</summary>
+    public enum PropertyGridSortImportance
+    {
+        Low
+    }
+
     /// <summary>Tells which entry's context menu is opening.</summary>
     public class ContextMenuItemRoutedEventArgs : RoutedEventArgs
     {

@@ -5,10 +5,12 @@ using ActiproSoftware.Windows.Controls.PropertyGrid.Primitives;
 using Torverex.Devices.Contracts.Internal.Interfaces.Rdm;
 using Torverex.Devices.Rdm.Enum;
 using Sympholight.PropertyEditor.RdmModel.DataAccessors;
-using Sympholight.PropertyEditor.RdmModel.Properties;
+using Torverex.Devices.Rdm.Model.AttributeDefinitions;
 
 namespace Sympholight.PropertyEditor.RdmModel
 {
+    using Sympholight.PropertyEditor.RdmModel.Properties;
+
     /// <summary>
     /// Property grid data factory that turns device selections and their nested collection elements
     /// into grid entries.

@@ -7,7 +7,7 @@ namespace Sympholight.PropertyEditor.RdmModel.DataAccessors
     /// <summary>
     /// Gives the RdmPropertyDescriptorBase behind a property accessor; it is read-only here.
     /// </summary>
-    public interface IRdmPropertyDataAccessor 
+    public interface IRdmPropertyDataAccessor : ActiproSoftware.Windows.Controls.PropertyGrid.Primitives.IPropertyDataAccessor
     {
         RdmPropertyDescriptorBase Descriptor
         {

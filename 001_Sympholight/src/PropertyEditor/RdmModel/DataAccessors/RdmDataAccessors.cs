@@ -37,6 +37,27 @@ namespace Sympholight.PropertyEditor.RdmModel.DataAccessors
 
       #endregion Fields
 
+      #region Constructors
+      /// <summary>
+      /// Binds the grid entry to the property's Value through the RDM descriptor
+      /// </summary>
+      /// <param name="property">The actual property</param>
+      /// <param name="descriptor">The property descriptor</param>
+      /// <param name="converter">The converter of the shown value; null for none</param>
+      public RdmPropertyDataAccessor(RdmGenericProperty<TValueType> property, Properties.RdmGenericPropertyDescriptor<TValueType> descriptor, TypeConverter converter)
+         : base(property, new RdmGenericPropertyDescriptor<TValueType>(TypeDescriptor.GetProperties(property).Find(nameof(RdmGenericProperty<TValueType>.Value), true), descriptor))
+      {
+         _elRdmValueProperty = property;
+         _elRdmProp = descriptor;
+         _elConverter = converter;
+         _elCategory = descriptor.Category;
+         _elLog = LogManager.GetLogger(typeof(RdmPropertyDataAccessor<TValueType>));
+         IsVisible = true;
+         IsExpanded = false;
+         property.PropertyNeedsRefresh += OnRefreshReceived;
+      }
+      #endregion Constructors
+
       #region Properties
 
       /// <inheritdoc />
@@ -424,7 +445,7 @@ namespace Sympholight.PropertyEditor.RdmModel.DataAccessors
          _ElDescriptor = descriptor;
          // An added element refreshes only the display, and any other change refreshes everything.
          // Both paths end in the same notifications in Refresh.
-         collectionProperty.CollectionChanged += (_, behavior) => Refresh(behavior == CollectionElementChanged.Added ? PropertyRefreshBehavior.Display : PropertyRefreshBehavior.All);
+         collectionProperty.CollectionChanged += (_, behavior) => Refresh(behavior == CollectionElementChanged.RootOnly ? PropertyRefreshBehavior.Display : PropertyRefreshBehavior.All);
       }
 
       #endregion Constructors
@@ -479,7 +500,7 @@ namespace Sympholight.PropertyEditor.RdmModel.DataAccessors
       public DataTemplateSelector NameTemplateSelector => null;
 
       /// <inheritdoc />
-      public IPropertyDataAccessor Parent => null;
+      public IDataAccessor Parent => null;
 
       /// <inheritdoc />
       public PropertyGridSortImportance SortImportance => PropertyGridSortImportance.Low;

@@ -28,26 +28,26 @@ namespace Sympholight.PropertyEditor.RdmModel.Properties
                 throw new ArgumentNullException("sensorValueElement", "attribute is not connected with sensor value attribute");
             }
 
-            this.SensorUnitAttribute = sensorDescriptionElement.GetAttribute(RdmParameterId.SensorUnit) as RdmAttribute<RdmSensorUnit>;
+            this.SensorUnitAttribute = sensorDescriptionElement.GetAttribute("SensorUnit") as RdmAttribute<RdmSensorUnit>;
             if (SensorUnitAttribute == null)
             {
                 throw new ArgumentNullException("sensorDescriptionElement", "attribute is not connected with units attribute");
             }
 
 
-            this.SensorPrefixAttribute = sensorDescriptionElement.GetAttribute(RdmParameterId.SensorPrefix) as RdmAttribute<RdmSensorPrefix>;
+            this.SensorPrefixAttribute = sensorDescriptionElement.GetAttribute("SensorPrefix") as RdmAttribute<RdmSensorPrefix>;
             if (SensorPrefixAttribute == null)
             {
                 throw new ArgumentNullException("sensorDescriptionElement", "attribute is not connected with prefix attribute");
             }
 
-            this.SensorNormalMinAttribute = sensorDescriptionElement.GetAttribute(RdmParameterId.SensorNormalValueMin) as RdmAttribute<short>;
+            this.SensorNormalMinAttribute = sensorDescriptionElement.GetAttribute("SensorNormalValueMin") as RdmAttribute<short>;
             if (SensorNormalMinAttribute == null)
             {
                 throw new ArgumentNullException("sensorDescriptionElement", "attribute is not connected with normal minimum value attribute");
             }
 
-            this.SensorNormalMaxAttribute = sensorDescriptionElement.GetAttribute(RdmParameterId.SensorNormalValueMax) as RdmAttribute<short>;
+            this.SensorNormalMaxAttribute = sensorDescriptionElement.GetAttribute("SensorNormalValueMax") as RdmAttribute<short>;
             if (SensorNormalMaxAttribute == null)
             {
                 throw new ArgumentNullException("sensorDescriptionElement", "attribute is not connected with normal maximum value attribute");
@@ -105,7 +105,7 @@ namespace Sympholight.PropertyEditor.RdmModel.Properties
 
         private void OnRdmAttributeChanged(object sender, Torverex.Devices.Rdm.Model.RdmModelAttributeChangedEventArgs e)
         {
-            if (e.EventType == Torverex.Devices.Rdm.Model.RdmModelEventType.ValueChanged
+            if (e.EventType == Torverex.Devices.Rdm.Model.RdmModelEventType.Changed
                 && e.FromInternal)
             {
                 // A change to any of the five attributes refreshes the row, because unit, prefix

@@ -40,7 +40,7 @@ namespace Sympholight.PropertyEditor.RdmModel.Properties
             {
                 if (isDisposing)
                 {
-                    ((RdmModelElementBase)this.Value).Dispose();
+                    (this.Value as IDisposable)?.Dispose();
                 }
                 _isDisposed = true;
             }

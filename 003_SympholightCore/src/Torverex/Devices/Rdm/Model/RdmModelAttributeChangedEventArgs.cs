@@ -25,6 +25,12 @@ namespace Torverex.Devices.Rdm.Model
 		public RdmAttributeBase ModelElement { get; }
 
 		/// <summary>
+		/// Whether the change came from the model itself (what was read from the device); the model
+		/// raises no other changes.
+		/// </summary>
+		public bool FromInternal => true;
+
+		/// <summary>
 		/// The element (parameter) of the attribute.
 		/// </summary>
 		public RdmElement Parent => ModelElement.Parent;

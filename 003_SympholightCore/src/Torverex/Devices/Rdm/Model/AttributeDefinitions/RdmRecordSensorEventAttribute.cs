@@ -8,7 +8,8 @@ namespace Torverex.Devices.Rdm.Model.AttributeDefinitions
 	/// <summary>
 	/// The RECORD_SENSORS parameter of a found device with sensors: the device's sensor definitions
 	/// (SENSOR_DEFINITION) are read once into elements "SensorDefinition.n" (attributes SensorIndex:
-	/// the sensor number plus one, SensorType: its recorded value support, Description); recording
+	/// the sensor number plus one, SensorType: its recorded value support, Description, SensorUnit,
+	/// SensorPrefix, SensorNormalValueMin and SensorNormalValueMax); recording
 	/// is sent as a SET command through the RDM manager that found the device.
 	/// </summary>
 	public sealed class RdmRecordSensorEventAttribute : RdmAttributeBase
@@ -67,6 +68,10 @@ namespace Torverex.Devices.Rdm.Model.AttributeDefinitions
 				element.SetAttribute(new RdmAttribute<byte>("SensorIndex", (byte) (answer[0] + 1)));
 				element.SetAttribute(new RdmAttribute<byte>("SensorType", answer[12]));
 				element.SetAttribute(new RdmAttribute<string>("Description", Encoding.ASCII.GetString(answer, 13, answer.Length - 13).TrimEnd('\0')));
+				element.SetAttribute(new RdmAttribute<RdmSensorUnit>("SensorUnit", (RdmSensorUnit) answer[2]));
+				element.SetAttribute(new RdmAttribute<RdmSensorPrefix>("SensorPrefix", (RdmSensorPrefix) answer[3]));
+				element.SetAttribute(new RdmAttribute<short>("SensorNormalValueMin", (short) (answer[8] << 8 | answer[9])));
+				element.SetAttribute(new RdmAttribute<short>("SensorNormalValueMax", (short) (answer[10] << 8 | answer[11])));
 			}
 
 			device.GetOrAddElement(identifier).SetAttribute(new RdmRecordSensorEventAttribute(rdmManager));

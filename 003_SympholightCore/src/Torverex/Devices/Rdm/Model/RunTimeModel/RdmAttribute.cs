@@ -13,6 +13,11 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 
 		public T Value { get; internal set; }
 
+		/// <summary>
+		/// The run-time model of the device the attribute belongs to; null while it belongs to none.
+		/// </summary>
+		public RdmRunTimeModel RdmRunTimeModel => Parent?.Parent?.RunTimeModel;
+
 		public override object GetValue()
 		{
 			return Value;

@@ -56,7 +56,7 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 				if (elements.TryGetValue(id, out element))
 					return element;
 
-				element = new RdmTopologyElement(id);
+				element = new RdmTopologyElement(id) { RunTimeModel = this };
 				elements[id] = element;
 			}
 

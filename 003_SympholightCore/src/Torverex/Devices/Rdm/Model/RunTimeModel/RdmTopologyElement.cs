@@ -28,6 +28,11 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 		public RdmTopologyElement Parent { get; internal set; }
 
 		/// <summary>
+		/// The run-time model the element is in.
+		/// </summary>
+		internal RdmRunTimeModel RunTimeModel { get; set; }
+
+		/// <summary>
 		/// Whether the device answered the last discovery of its port (controllers and ports: whether
 		/// the controller is there).
 		/// </summary>
