@@ -39,7 +39,7 @@ namespace Sympholight.Internal
         /// <param name="oldTool">The old tool to switch back to when this command gets undone</param>
         /// <param name="waveCanvasConfiguration">The actual WaveCanvas instance this command has to act upon.</param>
         public SceneToolChangedCommand(SceneTools sceneTool, SceneTools oldTool, IWaveCanvasConfiguration waveCanvasConfiguration)
-            : base(FocusHelper.FocusSetup)
+            : base(A.RibbonTabSwitcher.FocusSetup)
         {
             _waveCanvas = waveCanvasConfiguration;
             _newTool = sceneTool;
