@@ -99,7 +99,7 @@ namespace WaveEngine.Framework
             return this;
         }
 
-        public Entity RemoveComponent<T>() where T : Component
+        public Entity RemoveComponent<T>(bool isExactType = true) where T : Component
         {
             _components.RemoveAll(c => c is T);
             return this;

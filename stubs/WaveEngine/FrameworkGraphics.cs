@@ -1,5 +1,5 @@
-// Compile-only stand-in for WaveEngine (WaveEngine.Framework.Graphics, .Services, .Physics3D and
-// WaveEngine.Components): transforms, cameras, materials, the engine's services, colliders, mesh
+// Compile-only stand-in for WaveEngine (WaveEngine.Framework.Graphics, .Services, .Physics3D,
+// WaveEngine.Components and .Materials): transforms, cameras, materials, the engine's services, colliders, mesh
 // and material components and models. Transforms compute their world matrix; the rest holds state.
 using System;
 using System.Collections.Generic;
@@ -144,6 +144,17 @@ namespace WaveEngine.Framework.Graphics
         public void Dispose()
         {
         }
+    }
+
+    /// <summary>An entity's materials: the one its meshes are drawn with.</summary>
+    public class MaterialsMap : Component
+    {
+        public MaterialsMap(Material defaultMaterial)
+        {
+            DefaultMaterial = defaultMaterial;
+        }
+
+        public Material DefaultMaterial { get; set; }
     }
 
     /// <summary>The engine's built-in render layers, as the layer types materials are drawn in.</summary>
@@ -347,5 +358,20 @@ namespace WaveEngine.Components.Primitives
         {
             _positions.Add(position);
         }
+    }
+}
+
+namespace WaveEngine.Materials
+{
+    /// <summary>The engine's standard material: a diffuse texture drawn in a layer.</summary>
+    public class StandardMaterial : WaveEngine.Framework.Graphics.Material
+    {
+        public StandardMaterial(Type layerType) : base(layerType)
+        {
+        }
+
+        public WaveEngine.Common.Graphics.Texture Diffuse { get; set; }
+
+        public override string CurrentTechnique => null;
     }
 }

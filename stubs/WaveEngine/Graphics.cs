@@ -41,6 +41,8 @@ namespace WaveEngine.Common.Graphics
 
         public static Color operator *(Color c, float f) => new Color((byte)(c.R * f), (byte)(c.G * f), (byte)(c.B * f), (byte)(c.A * f));
 
+        public static Color operator +(Color a, Color b) => new Color((byte)System.Math.Min(255, a.R + b.R), (byte)System.Math.Min(255, a.G + b.G), (byte)System.Math.Min(255, a.B + b.B), (byte)System.Math.Min(255, a.A + b.A));
+
         public static bool operator ==(Color a, Color b) => a.Equals(b);
 
         public static bool operator !=(Color a, Color b) => !a.Equals(b);

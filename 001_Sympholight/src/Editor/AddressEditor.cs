@@ -49,6 +49,11 @@ namespace Sympholight.Editor
 
         public WireModel WireModel { get; }
 
+        /// <summary>
+        /// The 3D view's renderer of the wires; it names itself here when it is made.
+        /// </summary>
+        public Sympholight.Wave3D.Drawables.IWireRenderer WireRenderer { get; set; }
+
         public SystemDeviceAccessor GetAccessor(Guid deviceId)
         {
             return WireModel.GetSystemDeviceFromId(deviceId);
@@ -208,7 +213,7 @@ namespace Sympholight.Editor
                 previous = wire.TargetAccessor;
             }
 
-            AddressesChanged?.Invoke(this, new WireEventArgs(changed, new List<Wire>()));
+            AddressesChanged?.Invoke(this, new WireEventArgs(changed, new List<Wire>(), WireAction.ValueUpdated));
         }
 
         private static void Add(SystemDeviceAccessor accessor, List<int> addresses, List<IBus> busses)

@@ -10,9 +10,9 @@ using WaveEngine.Common.Graphics;
 using WaveEngine.Components.Graphics3D;
 using WaveEngine.Framework;
 using WaveEngine.Framework.Graphics;
-using FontStyle = Torverex.Devices.Arrangement.FontStyle;
-using FontStretch = Torverex.Devices.Arrangement.FontStretch;
-using FontWeight = Torverex.Devices.Arrangement.FontWeight;
+using FontStyle = Torverex.Base.Data.Arrangement.FontStyle;
+using FontStretch = Torverex.Base.Data.Arrangement.FontStretch;
+using FontWeight = Torverex.Base.Data.Arrangement.FontWeight;
 using HorizontalAlignment = Torverex.Base.Data.Arrangement.HorizontalAlignment;
 using VerticalAlignment = Torverex.Base.Data.Arrangement.VerticalAlignment;
 

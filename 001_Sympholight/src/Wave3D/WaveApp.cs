@@ -20,6 +20,12 @@ namespace Sympholight.Wave3D
 
         public D3DImage D3DImage { get; } = new D3DImage();
 
+        /// <summary>
+        /// Set by the host while a show file loads, so that the wire renderer skips the chain
+        /// changes of the load (nothing sets it until the main window joins).
+        /// </summary>
+        public bool ShowFileIsLoading { get; set; }
+
         public event EventHandler ManualRestart;
 
         public event EventHandler AutomaticRestart;

@@ -8,6 +8,7 @@ using WaveEngine.Common.Math;
 using WaveEngine.Framework.Graphics;
 using Sympholight.Editor.AddressMapping;
 using Sympholight.Wave3D.Camera;
+using Sympholight.Wave3D.Geometrie;
 using Sympholight.Wave3D.LayoutLayers;
 using Sympholight.Wave3D.Materials;
 using Sympholight.Wave3D.Utilities;
@@ -75,7 +76,7 @@ namespace Sympholight.Wave3D.Drawables
             updateCompleted = new ManualResetEvent(false);
 
             this.chain = chain;
-            status = WireRenderStatus.Empty;
+            status = WireRenderStatus.Dirty;
         }
 
         protected override void Dispose(bool disposing)
@@ -321,7 +322,7 @@ namespace Sympholight.Wave3D.Drawables
         {
             lock (syncRoot)
             {
-                status = WireRenderStatus.Empty;
+                status = WireRenderStatus.Dirty;
             }
             RefreshRequested?.Invoke(this, EventArgs.Empty);
         }
@@ -341,7 +342,7 @@ namespace Sympholight.Wave3D.Drawables
             lock (syncRoot)
             {
                 pendingMesh = new Mesh(0, Vertices.Length, 0, indices.Length / 2, vertexBuffer, indexBuffer, PrimitiveType.LineList, 0);
-                status = WireRenderStatus.Initialized;
+                status = WireRenderStatus.Ready;
             }
             Refreshed?.Invoke(this, EventArgs.Empty);
             updateCompleted.Set();
@@ -355,7 +356,7 @@ namespace Sympholight.Wave3D.Drawables
             }
             // Empty status builds the mesh synchronously on the draw thread, with a token that is
             // never cancelled.
-            if (status == WireRenderStatus.Empty)
+            if (status == WireRenderStatus.Dirty)
             {
                 using (var tokenSource = new CancellationTokenSource())
                 {

@@ -8,5 +8,6 @@ namespace Sympholight.Wave3D.Drawables
         Dirty,
         Updating,
         Ready,
+        Wait,
     }
 }

@@ -271,7 +271,7 @@ namespace Sympholight.Wave3D.Drawables
                             if (flag)
                             {
                                 currentRenderData = renderQueue.Dequeue();
-                                currentRenderData.Status = WireRenderStatus.Busy;
+                                currentRenderData.Status = WireRenderStatus.Updating;
                             }
                         }
                         if (flag)

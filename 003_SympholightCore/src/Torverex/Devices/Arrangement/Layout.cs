@@ -47,6 +47,14 @@ namespace Torverex.Devices.Arrangement
 
         public event NotifyCollectionChangedEventHandler LayoutElementsListChanged;
 
+        /// <summary>
+        /// Raised before the elements of the layout are added, removed, moved, turned or resized;
+        /// <see cref="LayoutChanged"/> follows once the change is done.
+        /// </summary>
+        public event EventHandler LayoutChanging;
+
+        public event EventHandler LayoutChanged;
+
         public event EventHandler<LayoutElementsChangedEventArgs> LayoutElementsMoved;
 
         public event EventHandler<LayoutElementsChangedEventArgs> LayoutElementsRotated;
@@ -169,6 +177,7 @@ namespace Torverex.Devices.Arrangement
         /// </summary>
         public int[] AddItems(bool addToWildcardGroups, params LayoutElement[] newElements)
         {
+            LayoutChanging?.Invoke(this, EventArgs.Empty);
             var indices = new List<int>(newElements.Length);
             foreach (var element in newElements)
             {
@@ -188,6 +197,7 @@ namespace Torverex.Devices.Arrangement
                     group.Add(added.Where(index => GetFunctions(elements[index], group.FunctionClass).Any()).ToArray());
             }
 
+            LayoutChanged?.Invoke(this, EventArgs.Empty);
             model?.OnLayoutChanged();
             return added;
         }
@@ -217,6 +227,7 @@ namespace Torverex.Devices.Arrangement
 
         public void RemoveItems(int[] indices)
         {
+            LayoutChanging?.Invoke(this, EventArgs.Empty);
             var removed = indices.Where(index => index >= 0 && index < elements.Count).Distinct().OrderByDescending(index => index).ToArray();
             foreach (var index in removed)
                 elements.RemoveAt(index);
@@ -231,6 +242,7 @@ namespace Torverex.Devices.Arrangement
             foreach (var group in groups)
                 group.OnElementsRemoved(removed);
 
+            LayoutChanged?.Invoke(this, EventArgs.Empty);
             model?.OnLayoutChanged();
         }
 
@@ -240,6 +252,7 @@ namespace Torverex.Devices.Arrangement
         /// </summary>
         public void RotateAbsolute(int[] items, double[] pan, double[] tilt, double[] roll)
         {
+            LayoutChanging?.Invoke(this, EventArgs.Empty);
             var rotated = new List<LayoutElement>(items.Length);
             for (var i = 0; i < items.Length; i++)
             {
@@ -250,7 +263,8 @@ namespace Torverex.Devices.Arrangement
                 rotated.Add(element);
             }
 
-            LayoutElementsRotated?.Invoke(this, new LayoutElementsChangedEventArgs(rotated));
+            LayoutElementsRotated?.Invoke(this, new LayoutElementsChangedEventArgs(rotated, items));
+            LayoutChanged?.Invoke(this, EventArgs.Empty);
             model?.OnLayoutChanged();
         }
 
@@ -259,6 +273,7 @@ namespace Torverex.Devices.Arrangement
         /// </summary>
         public void Resize(int[] items, double[] width, double[] height, double[] depth)
         {
+            LayoutChanging?.Invoke(this, EventArgs.Empty);
             var scaled = new List<LayoutElement>(items.Length);
             for (var i = 0; i < items.Length; i++)
             {
@@ -269,8 +284,9 @@ namespace Torverex.Devices.Arrangement
                 scaled.Add(element);
             }
 
-            LayoutElementsScaled?.Invoke(this, new LayoutElementsChangedEventArgs(scaled));
-            LayoutElementsResized?.Invoke(this, new LayoutElementsChangedEventArgs(scaled));
+            LayoutElementsScaled?.Invoke(this, new LayoutElementsChangedEventArgs(scaled, items));
+            LayoutElementsResized?.Invoke(this, new LayoutElementsChangedEventArgs(scaled, items));
+            LayoutChanged?.Invoke(this, EventArgs.Empty);
             model?.OnLayoutChanged();
         }
 
@@ -280,6 +296,7 @@ namespace Torverex.Devices.Arrangement
         /// </summary>
         public void RotateRelativeWithCenter(int[] items, double centerX, double centerY, double centerZ, double pan, double tilt, double roll)
         {
+            LayoutChanging?.Invoke(this, EventArgs.Empty);
             var rotated = new List<LayoutElement>(items.Length);
             foreach (var index in items)
             {
@@ -300,8 +317,9 @@ namespace Torverex.Devices.Arrangement
                 rotated.Add(element);
             }
 
-            LayoutElementsRotated?.Invoke(this, new LayoutElementsChangedEventArgs(rotated));
-            LayoutElementsMoved?.Invoke(this, new LayoutElementsChangedEventArgs(rotated));
+            LayoutElementsRotated?.Invoke(this, new LayoutElementsChangedEventArgs(rotated, items));
+            LayoutElementsMoved?.Invoke(this, new LayoutElementsChangedEventArgs(rotated, items));
+            LayoutChanged?.Invoke(this, EventArgs.Empty);
             model?.OnLayoutChanged();
         }
 
@@ -315,6 +333,7 @@ namespace Torverex.Devices.Arrangement
         /// </summary>
         public void MoveAbs(int[] items, double[] posX, double[] posY, double[] posZ)
         {
+            LayoutChanging?.Invoke(this, EventArgs.Empty);
             var moved = new List<LayoutElement>(items.Length);
             for (var i = 0; i < items.Length; i++)
             {
@@ -325,7 +344,8 @@ namespace Torverex.Devices.Arrangement
                 moved.Add(element);
             }
 
-            LayoutElementsMoved?.Invoke(this, new LayoutElementsChangedEventArgs(moved));
+            LayoutElementsMoved?.Invoke(this, new LayoutElementsChangedEventArgs(moved, items));
+            LayoutChanged?.Invoke(this, EventArgs.Empty);
             model?.OnLayoutChanged();
         }
 

@@ -55,9 +55,35 @@ namespace Torverex.Devices.Arrangement
 
         public event EventHandler<ValueChangedEventArgs<string>> CommentChanged;
 
-        public override double Width { get; set; }
+        private double _width;
 
-        public override double Height { get; set; }
+        public override double Width
+        {
+            get => _width;
+            set
+            {
+                var oldValue = _width;
+                _width = value;
+                WidthChanged?.Invoke(this, new ValueChangedEventArgs<double>(oldValue, value));
+            }
+        }
+
+        public event EventHandler<ValueChangedEventArgs<double>> WidthChanged;
+
+        private double _height;
+
+        public override double Height
+        {
+            get => _height;
+            set
+            {
+                var oldValue = _height;
+                _height = value;
+                HeightChanged?.Invoke(this, new ValueChangedEventArgs<double>(oldValue, value));
+            }
+        }
+
+        public event EventHandler<ValueChangedEventArgs<double>> HeightChanged;
 
         public override double Depth { get; set; }
 
@@ -158,7 +184,20 @@ namespace Torverex.Devices.Arrangement
 
         public event EventHandler<ValueChangedEventArgs<FontStyle>> FontStyleChanged;
 
-        public FontStretch FontStretch { get; set; }
+        private FontStretch _fontStretch;
+
+        public FontStretch FontStretch
+        {
+            get => _fontStretch;
+            set
+            {
+                var oldValue = _fontStretch;
+                _fontStretch = value;
+                FontStretchChanged?.Invoke(this, new ValueChangedEventArgs<FontStretch>(oldValue, value));
+            }
+        }
+
+        public event EventHandler<ValueChangedEventArgs<FontStretch>> FontStretchChanged;
 
         public FontWeight FontWeight
         {
