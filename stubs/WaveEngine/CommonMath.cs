@@ -134,6 +134,10 @@ namespace WaveEngine.Common.Math
         public static Vector3 RotateAround(Vector3 point, Vector3 center, Vector3 rotation) =>
             Transform(point - center, Matrix.CreateFromYawPitchRoll(rotation.Y, rotation.X, rotation.Z)) + center;
 
+        /// <summary>Rotates the point around the center by the quaternion.</summary>
+        public static Vector3 RotateAround(Vector3 point, Vector3 center, Quaternion rotation) =>
+            Transform(point - center, rotation) + center;
+
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
 
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.X - b.X, a.Y - b.Y, a.Z - b.Z);

@@ -1,8 +1,8 @@
-using SympholightCore.Arrangement;
-using Sympholight.Undo;
+using Torverex.Devices.Arrangement;
+using Sympholight.Commands;
 using System;
 
-namespace Sympholight.Editor.Undo
+namespace Sympholight.Commands.Layouts
 {
 	/// <summary>
 	/// Represents an undoable command that moves a selection of items
@@ -53,7 +53,7 @@ namespace Sympholight.Editor.Undo
 		/// <param name="offsetY">Y offset for moving items.</param>
 		/// <param name="offsetZ">Z offset for moving items.</param>
 		/// <param name="focus">The focus delegate of the parent, layout editor.</param>
-		public MoveLayoutElementsCommand(Layout layout, int[] items, double offsetX, double offsetY, double offsetZ, Sympholight.Undo.CommandManager.FocusDelegate focus)
+		public MoveLayoutElementsCommand(Layout layout, int[] items, double offsetX, double offsetY, double offsetZ, Sympholight.Commands.CommandManager.FocusDelegate focus)
 			: base(focus)
 		{
 			// Commands created between two IncrementMergeHandle calls share a handle and merge

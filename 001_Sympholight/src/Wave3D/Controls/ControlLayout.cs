@@ -1,10 +1,17 @@
+using System.Collections.Generic;
+
 namespace Sympholight.Wave3D.Controls
 {
     /// <summary>
-    /// Plain stand-in for the overlay controls of the 3D layout view: the 3D engine is not part of
-    /// this tree and the authoring tool is compiled only.
+    /// A layout of the 3D view's controls: the key, mouse and game-pad bindings of the actions of
+    /// its tools, one list of <see cref="ControlSetting"/> per action. The program's control layouts
+    /// are not in this tree, so a layout binds nothing and no such action comes from input.
     /// </summary>
-    public class ControlLayout : System.Windows.Controls.UserControl
+    public class ControlLayout
     {
+        /// <summary>
+        /// Held down while a resize handle is dragged: the handle resizes in its other (non-classic) mode.
+        /// </summary>
+        public List<ControlSetting> AlternateToolModify { get; } = new List<ControlSetting>();
     }
 }

@@ -6,6 +6,11 @@ namespace Sympholight.Wave3D.Updater
     {
         private Torverex.Devices.Arrangement.LayoutGroup layoutGroup;
 
+        public GroupEffectCubeResizeHandleUpdater(Torverex.Devices.Arrangement.Layout layout, Interfaces.Wave3D.Config.IWaveCanvasConfiguration configuration, Vector3 stickyVector)
+            : base(layout, configuration.Editors.CommandManager, configuration.Editors.SelectionManager, stickyVector)
+        {
+        }
+
         public override void UpdatePosition(Vector3 newPosition)
         {
             if (LayoutGroup == null) return;
@@ -38,7 +43,7 @@ namespace Sympholight.Wave3D.Updater
             var command = new Commands.Layouts.ModifyLayoutGroupPropertyCommand(
                 LayoutGroup.Layout.ID, LayoutGroup.ID, LayoutGroup.Layout.Model,
                 new Torverex.Scripting.Compatibility.Vector3D(uiScale.X, uiScale.Y, uiScale.Z), new Torverex.Scripting.Compatibility.Vector3D(uiTranslation.X, uiTranslation.Y, uiTranslation.Z),
-                null, null, null, null, null, null, null);
+                null, null, null, null, null, null);
             _commandManager.RecordCommand(command);
         }
 

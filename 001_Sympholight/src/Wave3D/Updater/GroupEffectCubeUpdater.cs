@@ -12,6 +12,12 @@ namespace Sympholight.Wave3D.Updater
 
         private Torverex.Devices.Arrangement.LayoutGroup layoutGroup;
 
+        public GroupEffectCubeUpdater(Torverex.Devices.Arrangement.Layout layout, Interfaces.Wave3D.Config.IWaveCanvasConfiguration configuration, Torverex.Devices.Arrangement.LayoutGroup layoutGroup)
+            : base(layout, configuration.Editors.CommandManager, configuration.Editors.SelectionManager)
+        {
+            this.layoutGroup = layoutGroup;
+        }
+
         /// <summary>
         /// Update Transformation Translation
         /// </summary>
@@ -40,7 +46,7 @@ namespace Sympholight.Wave3D.Updater
 
             // The position goes in the first vector slot and every other argument is null, so only
             // the frame position changes.
-            var command = new Commands.Layouts.ModifyLayoutGroupPropertyCommand(LayoutGroup.Layout.ID, LayoutGroup.ID, LayoutGroup.Layout.Model, new Torverex.Scripting.Compatibility.Vector3D(newPosition.X, newPosition.Y, newPosition.Z), null, null, null, null, null, null, null, null);
+            var command = new Commands.Layouts.ModifyLayoutGroupPropertyCommand(LayoutGroup.Layout.ID, LayoutGroup.ID, LayoutGroup.Layout.Model, new Torverex.Scripting.Compatibility.Vector3D(newPosition.X, newPosition.Y, newPosition.Z), null, null, null, null, null, null, null);
             _commandManager.RecordCommand(command);
         }
 
@@ -61,7 +67,7 @@ namespace Sympholight.Wave3D.Updater
             }
 
             // Rotation goes in the third vector slot, leaving position and size untouched.
-            var command = new Commands.Layouts.ModifyLayoutGroupPropertyCommand(LayoutGroup.Layout.ID, LayoutGroup.ID, LayoutGroup.Layout.Model, null, null, new Torverex.Scripting.Compatibility.Vector3D(newRotation.X, newRotation.Y, newRotation.Z), null, null, null, null, null, null);
+            var command = new Commands.Layouts.ModifyLayoutGroupPropertyCommand(LayoutGroup.Layout.ID, LayoutGroup.ID, LayoutGroup.Layout.Model, null, null, new Torverex.Scripting.Compatibility.Vector3D(newRotation.X, newRotation.Y, newRotation.Z), null, null, null, null, null);
             _commandManager.RecordCommand(command);
         }
 

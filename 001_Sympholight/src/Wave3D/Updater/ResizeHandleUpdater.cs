@@ -55,7 +55,7 @@ namespace Sympholight.Wave3D.Updater
             if (!UpdatePositionSingle(paramPosition, uiTranslation, uiScale, rotVector, out var oldPos, out var newPos))
                 return;
 
-            var command = new ResizeAndMoveLayoutElementsCommand(_layout, indices, newPos.X, newPos.Y, newPos.Z, oldPos.X, oldPos.Y, oldPos.Z, A.HD.FocusSetup);
+            var command = new ResizeAndMoveLayoutElementsCommand(_layout, indices, newPos.X, newPos.Y, newPos.Z, oldPos.X, oldPos.Y, oldPos.Z, A.RibbonTabSwitcher.FocusSetup);
             _commandManager.RecordCommand(command);
         }
     }

@@ -400,7 +400,7 @@ namespace Sympholight.Wave3D.Updater {
             }
 
             // apply resizing
-            MoveLayoutElementsAbsCommand com = new MoveLayoutElementsAbsCommand(_layout, indices, resultX, resultY, resultZ, ApplicationState.FocusSetup);
+            MoveLayoutElementsAbsCommand com = new MoveLayoutElementsAbsCommand(_layout, indices, resultX, resultY, resultZ, A.RibbonTabSwitcher.FocusSetup);
             // One absolute-move command holds the whole group, so a single undo restores every
             // element.
             _commandManager.RecordCommand(com);

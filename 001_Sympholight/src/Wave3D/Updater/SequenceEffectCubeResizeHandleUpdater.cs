@@ -25,6 +25,12 @@ namespace Sympholight.Wave3D.Updater
         /// </value>
         public DesignTimeContentObject SequenceItem { get; set; }
 
+        public SequenceEffectCubeResizeHandleUpdater(Torverex.Devices.Arrangement.Layout layout, IWaveCanvasConfiguration configuration, Vector3 stickyVector)
+            : base(layout, configuration.Editors.CommandManager, configuration.Editors.SelectionManager, stickyVector)
+        {
+            CANVAS_CONFIGURATION = configuration;
+        }
+
         // updates the position (while marking the arrows in the middle or at the sides, etc)
         public override void UpdatePosition(Vector3 newPosition)
         {

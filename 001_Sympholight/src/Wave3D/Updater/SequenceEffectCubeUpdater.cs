@@ -33,6 +33,12 @@ namespace Sympholight.Wave3D.Updater
         /// </value>
         public DesignTimeContentObject SequenceItem { get; set; }
 
+        public SequenceEffectCubeUpdater(Torverex.Devices.Arrangement.Layout layout, Interfaces.Wave3D.Config.IWaveCanvasConfiguration configuration, DesignTimeContentObject sequenceItem)
+            : base(layout, configuration.Editors.CommandManager, configuration.Editors.SelectionManager)
+        {
+            SequenceItem = sequenceItem;
+        }
+
         /// <summary>
         /// The incoming position is in half units, and doubling it gives sequence item units.
         /// </summary>

@@ -86,7 +86,7 @@ namespace Sympholight.Wave3D.Updater
             // Layout offsets are recorded at 1000 times the scene distance, so a scene move of
             // 0.25 becomes 250 in the command.
             var command = new MoveLayoutElementsCommand(_layout, Indices, moveVector.X * 1000f, moveVector.Y * 1000f,
-                moveVector.Z * 1000f, CommandManager.SetFocusToUI);
+                moveVector.Z * 1000f, A.RibbonTabSwitcher.FocusSetup);
             _commandManager.RecordCommand(command);
         }
 
@@ -102,7 +102,7 @@ namespace Sympholight.Wave3D.Updater
                 Transform3D.Position.Y * 1000f, 
                 Transform3D.Position.Z * 1000f, 
                 rotateVector.Z, rotateVector.Y, rotateVector.X, _selectionManager.FixtureSelectionObject,
-                CommandManager.SetFocusToUI);
+                A.RibbonTabSwitcher.FocusSetup);
 
             _commandManager.RecordCommand(command);
             // Storing the new rotation means the next call records only further turning, not the

@@ -64,6 +64,14 @@ namespace Torverex.Content.Model
             return _properties.FirstOrDefault(p => p.Description == descriptor) ?? FindPropertyByIdentifier(descriptor.Identifier);
         }
 
+        /// <summary>
+        /// The object's property of the descriptor, or null when it has none.
+        /// </summary>
+        public DesignTimeProperty<TDesignTimeValueType> GetProperty<TDesignTimeValueType, TRuntimeValueType>(ContentObjectPropertyDescriptor<TDesignTimeValueType, TRuntimeValueType> descriptor)
+        {
+            return GetProperty((ContentObjectPropertyDescriptor)descriptor) as DesignTimeProperty<TDesignTimeValueType>;
+        }
+
         public TDesignTimeValueType GetPropertyValue<TDesignTimeValueType, TRuntimeValueType>(ContentObjectPropertyDescriptor<TDesignTimeValueType, TRuntimeValueType> descriptor)
         {
             var property = GetProperty(descriptor) as DesignTimeProperty<TDesignTimeValueType>;

@@ -94,6 +94,13 @@ namespace Torverex.Devices.Arrangement
         /// </summary>
         public int Dimensions { get; }
 
+        /// <summary>
+        /// The <see cref="Dimensions"/> of a flat layout and of a 3D layout.
+        /// </summary>
+        public const int DIMENSIONS_2D = 2;
+
+        public const int DIMENSIONS_3D = 3;
+
         public double GridCellSizeX { get; set; }
 
         public double GridCellSizeY { get; set; }
@@ -326,6 +333,15 @@ namespace Torverex.Devices.Arrangement
         internal void OnDeleted()
         {
             LayoutDeleted?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Moves the elements at <paramref name="items"/> by the same offset.
+        /// </summary>
+        public void Move(int[] items, double offsetX, double offsetY, double offsetZ)
+        {
+            MoveAbs(items, items.Select(i => elements[i].PosX + offsetX).ToArray(), items.Select(i => elements[i].PosY + offsetY).ToArray(),
+                items.Select(i => elements[i].PosZ + offsetZ).ToArray());
         }
 
         /// <summary>

@@ -32,5 +32,16 @@ namespace Torverex.Base.Data.Arrangement
         public double CenterY => Bottom + SizeY / 2;
 
         public double CenterZ => Back + SizeZ / 2;
+
+        public double Right => Left + SizeX;
+
+        public double Top => Bottom + SizeY;
+
+        public double Front => Back + SizeZ;
+
+        /// <summary>
+        /// The box of size zero at the origin.
+        /// </summary>
+        public static Cube3D Empty => default(Cube3D);
     }
 }
