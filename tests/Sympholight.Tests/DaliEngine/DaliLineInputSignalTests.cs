@@ -12,6 +12,7 @@ using SympholightCore.Workflow.Blocks.Dali.Engine;
 using SympholightCore.Workflow.Blocks.Dali.Model;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Model.Descriptors;
 using Sympholight.Tests.Devices;
 using Sympholight.Tests.Protocols;
 using Sympholight.Tests.Workflow;
@@ -228,6 +229,63 @@ namespace Sympholight.Tests.DaliEngine
                     Assert.True(SendUntil(() => standIn.SendDaliInputEvent(1, 6, 3, 0x001), () => state.CurrentValue), "the detection did not reach the block");
                     Assert.True(SpinWait.SpinUntil(() => !state.CurrentValue, 5000), "the state did not fall back after the timeout");
                 }
+            });
+        }
+        /// <summary>
+        /// A DALI-2 light sensor of the show at short address 5 on the line, with its designer block
+        /// (A.PSS) and the runtime factory CoreLifetimeManager registers for it.
+        /// </summary>
+        private static void WithLightSensorBlock(Action<ControllerStandIn, IDesignTimeBlock, RuntimeBlock> test)
+        {
+            WithDaliLine((standIn, layer, manager, line, design, model) =>
+            {
+                var device = layer.SystemModel.Create(DaliStdInputTypes.DaliStdInputLightSensor, Guid.NewGuid());
+                ((BusInterface) device.BusInterfaces[0]).SetAttributeValue(DaliLineInputBusInterface.AttributeDeviceAddress,
+                    new DaliDeviceAddress(line.LineId, DaliProtocolType.Input, 5, 0));
+                line.AddDevice(device);
+                using (var observer = new WorkflowModelReferenceObserver(layer.SystemModel, null))
+                using (var factory = new A.PSS(layer.Manager, observer, new ISystemDeviceType[] { DaliStdInputTypes.DaliStdInputLightSensor }, design, new CallingThread()))
+                {
+                    design.RegisterBlockFactory(factory);
+                    model.RegisterBlockFactory(new SympholightCore.Workflow.Blocks.DaliGroup.Model.DaliLightSensorDaliGroupRuntimeBlockFactory(layer.SystemModel, layer.Manager, design, manager));
+                    var tab = design.CreateTab("Main").TabIdentifier;
+                    var sensor = design.CreateDesignTimeBlock(A.QSS.K, 0, 0, tab, device.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                    test(standIn, sensor, model.FindBlock(sensor.Id));
+                }
+            });
+        }
+
+        private static RuntimeDataPort<double> Output(RuntimeBlock block, DoublePortDescriptor descriptor)
+        {
+            return (RuntimeDataPort<double>) block.Ports.Single(p => p.PortDescriptor == descriptor);
+        }
+
+        [Fact]
+        public void ALightSensorOfTheShowPublishesItsReadingInPercentOfTheReportedRange()
+        {
+            WithLightSensorBlock((standIn, sensor, block) =>
+            {
+                var actual = Output(block, A.QSS.axw);
+
+                // Instance type 4 (light sensor), event information 512 of at most 1023.
+                Assert.True(SendUntil(() => standIn.SendDaliInputEvent(1, 5, 4, 512), () => actual.CurrentValue > 0), "the reading did not reach the block");
+                Assert.Equal(512 * 100 / 1023.0, actual.CurrentValue, 9);
+                Assert.Equal(100.0, Output(block, A.QSS.axy).CurrentValue);
+            });
+        }
+
+        [Fact]
+        public void InLuxModeALightSensorReadingIsMappedOntoTheSensorsLuxRange()
+        {
+            WithLightSensorBlock((standIn, sensor, block) =>
+            {
+                sensor.GetProperty(A.QSS.axu).Value = DaliLightSensorValueType.Lux;
+                var actual = Output(block, A.QSS.axw);
+
+                // Before a reading the lux minimum stands; the sensor's range is 0 to 1000 lux.
+                Assert.Equal(1000.0, Output(block, A.QSS.axy).CurrentValue);
+                Assert.True(SendUntil(() => standIn.SendDaliInputEvent(1, 5, 4, 256), () => actual.CurrentValue > 0), "the reading did not reach the block");
+                Assert.Equal(256 * 1000 / 1023.0, actual.CurrentValue, 9);
             });
         }
     }

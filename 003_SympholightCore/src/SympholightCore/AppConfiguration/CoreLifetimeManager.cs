@@ -2015,7 +2015,7 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.SendMail.SendMailRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.HttpGetRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.HttpPostRuntimeBlockFactory.Instance);
-			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Runtime.DaliLightSensorBlockFactory(DevicesManager, m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.DaliGroup.Model.DaliLightSensorDaliGroupRuntimeBlockFactory(m_modelLifetimeManager.SystemModel, DevicesManager, m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.DaliAbsoluteInputBlockFactory(DevicesManager, m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Engine.DaliLineInputGenericRuntimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Engine.DaliLineInputOccupancyRuntimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));

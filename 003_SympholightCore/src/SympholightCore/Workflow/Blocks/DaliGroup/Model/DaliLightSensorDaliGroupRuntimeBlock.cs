@@ -3,13 +3,14 @@ using System.Collections.Generic;
 using SympholightCore.Workflow.Blocks.Dali.Model;
 using SympholightCore.Workflow.Engine;
 using Torverex.Devices.Contracts.Internal.Configuration;
+using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
 using Torverex.Devices.Contracts.Internal.Configuration.Types;
 using SympholightCore.Workflow.Model;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
-using Torverex.Devices.Contracts.Internal.Configuration.EventArgs;
 using SympholightCore.DaliSL;
 using Torverex.Devices.Contracts.Internal.Dali.Engine;
 using Torverex.Devices.Interfaces.Dali;
+using A;
 
 namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
 {
@@ -17,7 +18,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
     /// Outputs a group light sensor reading as percent, raw value or lux, plus its resolution, and
     /// raises the lux event when readings arrive.
     /// </summary>
-    internal sealed class DaliLightSensorDaliGroupRuntimeBlock : DaliGroupInputRuntimeBlock
+    internal sealed class DaliLightSensorDaliGroupRuntimeBlock : Dali.AbstractTargetBlock
     {
         #region Private members
 
@@ -26,7 +27,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
         /// </summary>
         private const int LightSensorInstanceType = 4;
 
-        private readonly IEventOutputPort m_del;
+        private readonly IRuntimeEventPort m_del;
         private readonly ISystemModel m_systemModel;
         private DaliLightSensorValueType m_valueType;
         /// <summary>
@@ -55,7 +56,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
                                 ExternalDaliManager externalDaliManager,
                                 Guid aCreatingBlockInstanceRef, object aState,
                                 WorkflowScheduleModes aMode, Guid aOriginalBlockInstanceRef, Guid aTargetId)
-            : base(aRuntimeWorkflowModel, aNotifyScheduleParentInitialized, DaliLightSensorDaliGroupBlock.Type, devicesManager, externalDaliManager,
+            : base(aRuntimeWorkflowModel, aNotifyScheduleParentInitialized, QSS.K, devicesManager, externalDaliManager,
                         aCreatingBlockInstanceRef, aState, aMode, aOriginalBlockInstanceRef, aTargetId)
         {
             m_systemModel = systemModel;
@@ -71,7 +72,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
 
             // The port is fetched after the target is handled; until then m_del is null, which the
             // null-conditional raises tolerate.
-            m_del = GetPort( DaliLightSensorDaliGroupBlock.LuxPortDescriptor ) as IEventOutputPort;
+            m_del = GetPort( QSS.aya ) as IRuntimeEventPort;
         }
 
         #endregion
@@ -79,7 +80,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
 
         #region Overrides of Workflow
 
-        public override bool SupportsDeviceType( ISystemDeviceType deviceType )
+        public override bool IsTargetType( ISystemDeviceType deviceType )
         {
             return deviceType == DaliOsmInputTypes.DaliLightSensor || deviceType == DaliStdInputTypes.DaliStdInputLightSensor;
         }
@@ -129,7 +130,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
             base.OnPropertyChanged( property );
 
             // Check, if the valuetype property changed
-            if ( property.Descriptor.Identifier == DaliLightSensorDaliGroupBlock.ValueTypeProperty.Identifier )
+            if ( property.Descriptor.Identifier == QSS.axu.Identifier )
             {
                 // update the live value
                 m_valueType = ((RuntimeBlockProperty<DaliLightSensorValueType>)property).Value;
@@ -139,7 +140,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
                 return;
             }
             // Check, if the continuous reading property changed
-            if ( property.Descriptor.Identifier == DaliLightSensorDaliGroupBlock.ContinousReadingProperty.Identifier )
+            if ( property.Descriptor.Identifier == QSS.axv.Identifier )
             {
                 // update the live value
                 m_continous = ((RuntimeBlockProperty<bool>)property).Value;
@@ -269,12 +270,12 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
             {
                 if (propertyChanged)
                 {
-                    m_del?.RaiseEvent();
+                    m_del?.TriggerEvent();
                 }
             }
             else
             {
-                m_del?.RaiseEvent();
+                m_del?.TriggerEvent();
             }
 
             // Non-short-circuit OR; both operands are plain bools, so the result equals ||.
@@ -285,7 +286,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
         private void HandleLightSensorValue( bool aUpdateActual )
         {
             // Resolution is reported whatever the value type.
-            SetDaliOutput( DaliLightSensorDaliGroupBlock.LuxResolution, (long)m_luxSensorValueResolution );
+            SetPort( QSS.axz, (long)m_luxSensorValueResolution );
 
             switch( m_valueType )
             {
@@ -294,7 +295,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
                 // Without a received maximum the percentage would divide by zero, so 0 is output.
                 if (m_luxMax2 == 0)
                 {
-                    SetDaliOutput( DaliLightSensorDaliGroupBlock.LuxActual, 0d );
+                    SetPort( QSS.axw, 0d );
                 }
                 else
                 { 
@@ -302,10 +303,10 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
                     // is capped at 100.
                     double value = m_eventValue * 100 / (double)m_luxMax2;
                     if (value > 100) value = 100;
-                    SetDaliOutput( DaliLightSensorDaliGroupBlock.LuxActual, value );
+                    SetPort( QSS.axw, value );
                 }
-                SetDaliOutput( DaliLightSensorDaliGroupBlock.LuxMin, 0d );
-                SetDaliOutput( DaliLightSensorDaliGroupBlock.LuxMax, 100d );
+                SetPort( QSS.axx, 0d );
+                SetPort( QSS.axy, 100d );
                 break;
             }
             case DaliLightSensorValueType.Absolute:
@@ -313,9 +314,9 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
                     // The raw value is capped at the signal's maximum but not raised to its
                     // minimum.
                     var luxValue = m_eventValue > m_luxMax2 ? m_luxMax2 : m_eventValue;
-                    SetDaliOutput(DaliLightSensorDaliGroupBlock.LuxActual, (double)luxValue);
-                    SetDaliOutput(DaliLightSensorDaliGroupBlock.LuxMin, (double)m_luxMin2);
-                    SetDaliOutput(DaliLightSensorDaliGroupBlock.LuxMax, (double)m_luxMax2);
+                    SetPort(QSS.axw, (double)luxValue);
+                    SetPort(QSS.axx, (double)m_luxMin2);
+                    SetPort(QSS.axy, (double)m_luxMax2);
                     break;
                 }
             case DaliLightSensorValueType.Lux:
@@ -324,7 +325,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
                     // minimum.
                     if (m_luxMax2 == 0)
                     {
-                        SetDaliOutput(DaliLightSensorDaliGroupBlock.LuxActual, (double)m_luxMinimum);
+                        SetPort(QSS.axw, (double)m_luxMinimum);
                     }
                     else
                     {
@@ -336,17 +337,17 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
                         double luxValue = m_eventValue * luxFactor;
                         double luxActual = m_luxMinimum + luxValue;
                         if (luxActual > m_luxMaximum) luxActual = m_luxMaximum;
-                        SetDaliOutput(DaliLightSensorDaliGroupBlock.LuxActual, luxActual);
+                        SetPort(QSS.axw, luxActual);
                     }
-                    SetDaliOutput(DaliLightSensorDaliGroupBlock.LuxMin, (double)m_luxMinimum);
-                    SetDaliOutput(DaliLightSensorDaliGroupBlock.LuxMax, (double)m_luxMaximum);
+                    SetPort(QSS.axx, (double)m_luxMinimum);
+                    SetPort(QSS.axy, (double)m_luxMaximum);
                     break;
                 }
             }
 
             if( aUpdateActual )
             {
-                m_del?.RaiseEvent();
+                m_del?.TriggerEvent();
             }
         }
 

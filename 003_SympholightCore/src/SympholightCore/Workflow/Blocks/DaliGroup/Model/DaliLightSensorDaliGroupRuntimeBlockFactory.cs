@@ -27,7 +27,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
         #region Constructor(s)
 
         public DaliLightSensorDaliGroupRuntimeBlockFactory(ISystemModel systemModel, IDevicesManager devicesManager, IDesignTimeWorkflowModel designTimeWorkflowModel, ExternalDaliManager externalDaliManager)
-            : base(DaliLightSensorDaliGroupBlock.Type)
+            : base(A.QSS.K)
         {
             // All four dependencies are required; the block uses the system model and manager
             // without null checks.
@@ -51,7 +51,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
         {
             DaliLightSensorDaliGroupRuntimeBlock daliAnalogBlock = null;
 
-            var dmb = m_designTimeWorkflowModel.FindBlockByBlockId( creatingBlockInstanceRef ) as DaliLightSensorDaliGroupDesignTimeBlock;
+            var dmb = m_designTimeWorkflowModel.FindBlockByBlockId( creatingBlockInstanceRef ) as A.LSS;
             if (dmb != null)
             {
                 // Empty target id means no sensor; a malformed non-empty id throws from the Guid

@@ -14,5 +14,16 @@ namespace Torverex.Devices.Contracts.Internal.Dali.Engine
 			: base(lineEngineId, deviceId, DaliProtocolType.DaliOsm, eventValue, value, valueMin, valueMax, resolution, pushValue)
 		{
 		}
+
+		/// <summary>
+		/// What the signal carries: a reading (no push value) or what a button did.
+		/// </summary>
+		public enum InputSignalType
+		{
+			Value,
+			Push
+		}
+
+		public InputSignalType SignalType => PushValue == PushValueType.None ? InputSignalType.Value : InputSignalType.Push;
 	}
 }
