@@ -2,6 +2,8 @@ using Torverex.Devices.Arrangement;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Interfaces.Dali.Faders;
 using SympholightCore.DaliSL;
+using SympholightCore.ShowManagement.Persistence.WorkflowModel;
+using SympholightCore.Workflow.Blocks.Misc.Model;
 using SympholightCore.Workflow.Blocks.Dali.Model;
 using SympholightCore.Workflow.Model;
 using System;
@@ -11,7 +13,7 @@ namespace A
     /// <summary>
     /// Factory for the DaliGroupBlock.
     /// </summary>
-    internal sealed class DaliGroupBlockFactory : IXM
+    internal sealed class DaliGroupBlockFactory : LayoutGroupDesignTimeBlockFactory
     {
         /// <summary>
         /// Shared by every instance. The static constructor sets it before any instance constructor
@@ -28,7 +30,7 @@ namespace A
         /// Unlike the other two dependencies, this one is not null-checked, so a null value is
         /// stored and handed to every new design-time block.
         /// </summary>
-        private readonly SAM sapphireLedspecAxisBridge;
+        private readonly WorkflowModelReferenceObserver sapphireLedspecAxisBridge;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="DaliGroupBlockFactory"/> class.
@@ -38,7 +40,7 @@ namespace A
         /// <param name="daliManager">The dali manager.</param>
         /// <param name="workflowModel">The workflow model.</param>
         /// <param name="sapphireLedspecAxisBridge">The sapphire ledspec axis bridge.</param>
-        public DaliGroupBlockFactory(LayoutModel layoutModel, ISystemModel systemModel, ExternalDaliManager daliManager, IDesignTimeWorkflowModel workflowModel, SAM sapphireLedspecAxisBridge)
+        public DaliGroupBlockFactory(LayoutModel layoutModel, ISystemModel systemModel, ExternalDaliManager daliManager, IDesignTimeWorkflowModel workflowModel, WorkflowModelReferenceObserver sapphireLedspecAxisBridge)
             : base(DaliGroupBlock.Type, DaliBallastFuncSpec.Class, layoutModel, workflowModel, hierarchyElementClass)
         {
             // Fails fast at construction rather than when the first block is created.
@@ -70,7 +72,7 @@ namespace A
         /// <param name="scheduleMode">Indicates how this sub-workflow defined by this block will be spawned.</param>
         /// <param name="spawnId">A unique value used to associate all blocks of a spawned workflow together.</param>
         /// <returns>The Block</returns>
-        internal override IDesignTimeBlock CreateXDesignTimeBlock(IDesignTimeWorkflowModel workflowModel, string xamlTag, Double left, Double top, Guid blockId, Guid previousBlockId, WorkflowScheduleModes scheduleMode, Guid spawnId)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string xamlTag, Double left, Double top, Guid blockId, Guid previousBlockId, WorkflowScheduleModes scheduleMode, Guid spawnId)
         {
             // The block is created before the tag is checked, so a tag that is not a Guid still
             // yields a block, only without a layout-based display name.
@@ -82,7 +84,7 @@ namespace A
             {
                 // A Guid that belongs to no layout gives null, and the display name then stays as
                 // the block set it.
-                Layout layout = layoutModel.FindLayoutContaining(targetId);
+                Layout layout = FindLayoutOfGroup(targetId);
                 if (layout != null)
                     block.TargetDisplayName = DesignTimeBlockFactory.CreateBlockTargetDisplayName(layout.Name, block.TargetDisplayName);
             }

@@ -13,15 +13,19 @@ using SympholightCore.Workflow.Blocks.DaliGroup.Engine;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using Torverex.Content.Model;
+using Torverex.Contracts.Internal.Devices;
+using Torverex.Controllers.DeviceManagement;
 using Torverex.Dali;
 using Torverex.Devices.Arrangement;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.Contracts.Internal.Interfaces.Dali;
 using Torverex.Devices.DataCollection;
+using Torverex.Devices.DeviceManagement;
 using Torverex.Devices.Interfaces;
 using Torverex.Devices.Interfaces.Dali;
 using Torverex.Devices.Interfaces.Dali.Faders;
 using Torverex.Devices.Interfaces.Dali.Topology;
+using Torverex.DistributedData;
 using Torverex.OldRenderEngine.Engine;
 using Torverex.OldRenderEngine.Engine.Channels.Specification;
 using Torverex.OldRenderEngine.Engine.Core;
@@ -84,7 +88,7 @@ namespace Sympholight.Tests.Workflow.WfDaliGroup
 
                         using (var bench = new BlockTestBench())
                         {
-                            bench.Design.RegisterBlockFactory(new A.GYB(layoutModel, systemModel, manager, bench.Design, observer));
+                            bench.Design.RegisterBlockFactory(new A.DaliGroupBlockFactory(layoutModel, systemModel, manager, bench.Design, observer));
                             bench.Runtime.RegisterBlockFactory(new DaliGroupRuntimeBlockFactory(bench.Design, manager));
                             var source = bench.Place(BlockTestBench.SourceType);
                             var block = (DesignTimeBlock)bench.Design.CreateDesignTimeBlock(DaliGroupBlock.Type, 300, 0, bench.Design.CreateTab("Group").TabIdentifier, groupId.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
@@ -105,6 +109,50 @@ namespace Sympholight.Tests.Workflow.WfDaliGroup
                         observer.Dispose();
                         manager.Dispose();
                     }
+                }
+            }
+        }
+
+        [Fact]
+        public void TheBallastGroupsOfTheLayoutsAreTheTargetsOfTheGroupBlockNamedAfterLayoutAndGroup()
+        {
+            Torverex.Base.SympholightInitialization.Initialize();
+            var pool = new InstanceRepositoryPool();
+            var configured = new ConfiguredDeviceRepository(pool, new FunctionRepository[0]);
+            var systemModel = new SystemModel();
+            var layoutModel = new LayoutModel();
+            var devices = new DevicesManager(systemModel, configured, new ManagedLiveDeviceRepository(pool, configured, new FunctionRepository[0]));
+            var engine = new EngineCore(new DesignTimeContent("Content"));
+            var daliEngine = new DaliEngineModule(new ContentRenderPipeline("Setup", engine), new ContentRenderPipeline("Output", engine), systemModel,
+                new ChannelSpecsManager(systemModel, DaliBallastFuncSpec.Class), new ChannelSpecsManager(systemModel, DaliOsmInputFuncSpec.Class));
+            using (var daliInterfaces = new DaliInterfaceRepository(devices, new FunctionalInterfaceProvider()))
+            using (var groups = new ChannelGroupSpecsManager(layoutModel))
+            using (var observer = new WorkflowModelReferenceObserver(systemModel, new NoShows()))
+            {
+                var manager = new ExternalDaliManager(systemModel, layoutModel, daliInterfaces, devices, groups, daliEngine, new NoShows(), new DataCollector(), new DateTimeProvider(null, true));
+                var design = new DesignTimeWorkflowModel();
+                var factory = new A.DaliGroupBlockFactory(layoutModel, systemModel, manager, design, observer);
+                try
+                {
+                    design.RegisterBlockFactory(factory);
+                    var layout = layoutModel.CreateLayout(Guid.NewGuid(), "Floor 1", 2, 1, 1, false);
+                    var stage = layoutModel.CreateGroup(layout, "Stage", Guid.NewGuid(), DaliBallastFuncSpec.Class, false);
+                    // A group of input devices is no target of the block.
+                    layoutModel.CreateGroup(layout, "Sensors", Guid.NewGuid(), DaliOsmInputFuncSpec.Class, false);
+
+                    List<TargetInstance> targets;
+                    Assert.True(design.AvailableTargetInstances.TryGetValue(DaliGroupBlock.Type, out targets));
+                    var target = Assert.Single(targets);
+                    Assert.Equal(stage.ID.ToString(), target.Id);
+                    Assert.Equal("Floor 1/Stage", target.DisplayName);
+
+                    layout.Name = "Floor 2";
+                    Assert.Equal("Floor 2/Stage", Assert.Single(design.AvailableTargetInstances[DaliGroupBlock.Type]).DisplayName);
+                }
+                finally
+                {
+                    factory.Dispose();
+                    manager.Dispose();
                 }
             }
         }

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using Torverex.Contracts.Internal.EventArgs;
+using Torverex.Base.Utils;
 using Torverex.Devices.Arrangement;
 using Torverex.Devices.Configuration;
 using SympholightCore.Workflow.Model;
