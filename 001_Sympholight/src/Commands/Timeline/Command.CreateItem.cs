@@ -44,7 +44,7 @@ namespace Sympholight.Commands.Timeline
         private DesignTimeContentObject _originalBlend;
 
         [SuppressMessage("ReSharper", "PossibleInvalidCastExceptionInForeachLoop")]
-        public CreateItemCommand(ItemVM itemVM, Guid trackGuid, DesignTimeContent designTimeContent, RuntimeContent runtime, Control.TimeLineEditor editor, CommandManager.FocusDelegate focus, DesignTimeContentObject original = null, DesignTimeContentObject originalBlend = null)
+        public CreateItemCommand(ItemVM itemVM, Guid trackGuid, DesignTimeContent designTimeContent, RuntimeContent runtime, Sympholight.Timeline.Control.TimeLineEditor editor, CommandManager.FocusDelegate focus, DesignTimeContentObject original = null, DesignTimeContentObject originalBlend = null)
             : base(editor, designTimeContent, runtime, focus)
         {
             _itemModel = itemVM.ItemModel;
@@ -112,7 +112,7 @@ namespace Sympholight.Commands.Timeline
         {
             // An empty track guid always passes; otherwise the track must still resolve to a
             // TimelineLayoutTrack in the editor.
-            return _trackVMGuid == Guid.Empty || (_editor.GetTrack(_trackVMGuid) as TimelineLayoutTrack) != null;
+            return _trackVMGuid == Guid.Empty || (_editor.FindTreeItemFromTimeline(_trackVMGuid) as TimelineLayoutTrack) != null;
         }
     }
 }

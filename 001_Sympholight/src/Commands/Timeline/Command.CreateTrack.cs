@@ -18,7 +18,7 @@ namespace Sympholight.Commands.Timeline
     /// </summary>
     public class CreateTrackCommand : AbstractCommand
     {
-        private readonly Control.TimeLineEditor _editor;
+        private readonly Sympholight.Timeline.Control.TimeLineEditor _editor;
         private readonly DesignTimeContent _designTimeContent;
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace Sympholight.Commands.Timeline
 
         private readonly int _trackIndex;
 
-        public CreateTrackCommand(TrackVM trackVM, Guid newTrackGuid, int offset, Control.TimeLineEditor editor, CommandManager.FocusDelegate focus)
+        public CreateTrackCommand(TrackVM trackVM, Guid newTrackGuid, int offset, Sympholight.Timeline.Control.TimeLineEditor editor, CommandManager.FocusDelegate focus)
             : base(focus)
         {
             // With a group, only its IDs are kept and the group is looked up again on create;
@@ -78,7 +78,7 @@ namespace Sympholight.Commands.Timeline
             }
 
             _editor = editor;
-            _designTimeContent = _editor.DesignTimeContent;
+            _designTimeContent = _editor.GetCurrentDesignTimeContent();
             _trackOffset = offset;
             _offsetStartTrackId = trackVM.TrackModel.ID;
             // The parent is stored by ID, so execute and undo both resolve it afresh through the
@@ -87,18 +87,18 @@ namespace Sympholight.Commands.Timeline
             _newTrackGuid = newTrackGuid;
         }
 
-        public CreateTrackCommand(Guid groupId, Guid groupLayoutId, Guid newTrackGuid, Guid offsetStartTrackId, int offset, Control.TimeLineEditor editor, CommandManager.FocusDelegate focus)
+        public CreateTrackCommand(Guid groupId, Guid groupLayoutId, Guid newTrackGuid, Guid offsetStartTrackId, int offset, Sympholight.Timeline.Control.TimeLineEditor editor, CommandManager.FocusDelegate focus)
             : base(focus)
         {
             _groupLayoutId = groupLayoutId;
             _groupId = groupId;
 
             _editor = editor;
-            _designTimeContent = _editor.DesignTimeContent;
+            _designTimeContent = _editor.GetCurrentDesignTimeContent();
             _trackOffset = offset;
             _newTrackGuid = newTrackGuid;
             _offsetStartTrackId = offsetStartTrackId;
-            var offsetTrack = _editor.GetTrack(_offsetStartTrackId) as TimelineLayoutTrack;
+            var offsetTrack = _editor.FindTreeItemFromTimeline(_offsetStartTrackId) as TimelineLayoutTrack;
             if (offsetTrack?.Parent == null)
             {
                 throw new ArgumentException("Offset Track needs a parent.");
@@ -108,14 +108,14 @@ namespace Sympholight.Commands.Timeline
             _parentId = offsetTrackParent.ID;
         }
 
-        public CreateTrackCommand(Guid groupId, Guid groupLayoutId, Guid newTrackGuid, int index, Guid parentId, Control.TimeLineEditor editor, CommandManager.FocusDelegate focus)
+        public CreateTrackCommand(Guid groupId, Guid groupLayoutId, Guid newTrackGuid, int index, Guid parentId, Sympholight.Timeline.Control.TimeLineEditor editor, CommandManager.FocusDelegate focus)
             : base(focus)
         {
             _groupLayoutId = groupLayoutId;
             _groupId = groupId;
 
             _editor = editor;
-            _designTimeContent = _editor.DesignTimeContent;
+            _designTimeContent = _editor.GetCurrentDesignTimeContent();
             _trackIndex = index;
             // A zero offset makes index + _trackOffset equal to the given index.
             _trackOffset = 0; // Offset is not used
@@ -125,7 +125,7 @@ namespace Sympholight.Commands.Timeline
 
         protected override void ExecuteCore()
         {
-            var parent = _editor.GetTrack(_parentId) as TimelineLayoutItem;
+            var parent = _editor.FindTreeItemFromTimeline(_parentId) as TimelineLayoutItem;
 
             if (parent != null)
             {
@@ -133,7 +133,7 @@ namespace Sympholight.Commands.Timeline
 
                 if (_offsetStartTrackId != Guid.Empty)
                 {
-                    var offsetTrack = _editor.GetTrack(_offsetStartTrackId) as TimelineLayoutTrack;
+                    var offsetTrack = _editor.FindTreeItemFromTimeline(_offsetStartTrackId) as TimelineLayoutTrack;
                     // Recomputed on every execute because other commands may have moved tracks
                     // since; if the offset track is gone, IndexOf gives -1 and with offset 1 the
                     // track lands at 0.
@@ -148,7 +148,7 @@ namespace Sympholight.Commands.Timeline
                 {
                     // Create New Track
                     newTrack = CreateNewTrack();
-                    _editor.InsertTrack(parent, newTrack, index + _trackOffset);
+                    _editor.InsertTrackInTimeline(parent, newTrack, index + _trackOffset);
 
                     // Save our newly created Track for re-creation when re-doing.
                     _trackContent = new PersistentTimelineLayoutTrack {Items = new List<PersistentTimelineLayoutItem>()};
@@ -159,7 +159,7 @@ namespace Sympholight.Commands.Timeline
                 }
                 else
                 {
-                    newTrack = _editor.LayoutMap.GetLayoutTrackWithActiveEffectsFromLayoutModel(_trackContent, _designTimeContent);
+                    newTrack = _editor.LayoutMap.IQ(_trackContent, _designTimeContent);
 
                     if (newTrack == null)
                     {
@@ -167,7 +167,7 @@ namespace Sympholight.Commands.Timeline
                         // an error and not skipped.
                         throw new InvalidOperationException("CreateTrackCommand: Tried to load Track but failed, cannot be true!");
                     }
-                    _editor.InsertTrack(parent, newTrack, index + _trackOffset);
+                    _editor.InsertTrackInTimeline(parent, newTrack, index + _trackOffset);
                     _createdTrackGuid = newTrack.ID;
                 }
             }
@@ -179,7 +179,7 @@ namespace Sympholight.Commands.Timeline
 
         protected override void UnExecuteCore()
         {
-            var trackAlpha = _editor.GetTrack(_parentId) as TimelineLayoutItem;
+            var trackAlpha = _editor.FindTreeItemFromTimeline(_parentId) as TimelineLayoutItem;
 
             // Undo only removes a track that is still a child of the same parent; if the parent or
             // the track is gone it does nothing.
@@ -187,7 +187,7 @@ namespace Sympholight.Commands.Timeline
 
             if (track != null)
             {
-                _editor.RemoveTrack(track);
+                _editor.RemoveTrackFromTimeline(track);
             }
         }
 
@@ -202,12 +202,12 @@ namespace Sympholight.Commands.Timeline
             if (_groupId != Guid.Empty)
             {
                 var group = _editor.LayoutEditor.FindGroupInLayout(_groupLayoutId, _groupId);
-                newTrack = _editor.LayoutMap.GetLayoutTrackForContent(group, _newTrackGuid);
+                newTrack = _editor.LayoutMap.IQ(group, _newTrackGuid);
             }
 
             else if (_groupContent != null)
             {
-                newTrack = _editor.LayoutMap.GetLayoutTrackForContent(_groupContent, _newTrackGuid);
+                newTrack = _editor.LayoutMap.IQ(_groupContent, _newTrackGuid);
             }
 
             if (newTrack != null)

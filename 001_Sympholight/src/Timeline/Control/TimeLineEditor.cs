@@ -50,7 +50,7 @@ namespace Sympholight.Timeline.Control
         public Action<object> UpdatePropertyInspector;
         private readonly TimelineAnimationManager m_animationManager;
         private readonly DesignTimeContent m_dtc;
-        private readonly TimelineSequenceManager m_sequenceManager;
+        private readonly A.TimelineManager m_sequenceManager;
         private readonly TimelineIntegrityManager m_integrityManager;
         private readonly TimelineLayoutManager m_layoutManager;
         private readonly LayoutModel m_layoutModel;
@@ -58,9 +58,9 @@ namespace Sympholight.Timeline.Control
         private readonly SympholightModel m_sna;
         private readonly IShowFileManager m_showFileManager;
         private readonly RenderManager m_sr;
-        private readonly TimelineViewModel m_viewModel;
+        private readonly A.KC m_viewModel;
         private readonly ILog m_logger = LogManager.GetLogger(MethodBase.GetCurrentMethod()?.DeclaringType);
-        private readonly ObjectRefDependencyObserver m_observer = new ObjectRefDependencyObserver();
+        private readonly ThumbnailClipper m_observer = new ThumbnailClipper();
         private readonly Dictionary<Guid, TimelineViewState> m_timelineViewStates = new Dictionary<Guid, TimelineViewState>();
 
         private readonly HashSet<ContentObjectPropertyDescriptor> m_tracklessObjectProperties =
@@ -91,15 +91,15 @@ namespace Sympholight.Timeline.Control
         private bool m_defaultFadingEnabledForEffects;
         private bool m_defaultFadingEnabledForMedia;
         private readonly Editor.LayoutEditor m_layoutEditor;
-        private readonly LayoutMap m_layoutMap;
-        private TimelineDataModel m_model;
+        private readonly A.MC m_layoutMap;
+        private TimeLinePersistence m_model;
         private readonly Sympholight.Commands.CommandManager.FocusDelegate m_focusDelegate;
         private readonly TrackEditor m_trackEditor;
         private readonly CommandRecorder m_undoRedoManager;
         private IList<MenuItem> m_createTrackForGroupMenuItems;
 
         internal TimeLineEditor(
-            TimelineViewModel viewModel,
+            A.KC viewModel,
             Editor.LayoutEditor layoutEditor,
             SympholightModel model,
             ICommandManager commandManager,
@@ -126,10 +126,10 @@ namespace Sympholight.Timeline.Control
             // units-per-pixel value; it is shared by every editor instance.
             TimeLineEditor.m_observer_TimeUnitsPerPixel = actualWidth;
 
-            m_layoutMap = new LayoutMap();
+            m_layoutMap = new A.MC();
             m_animationManager = new TimelineAnimationManager(this, m_viewModel.TimelineView, rtc);
             m_integrityManager = new TimelineIntegrityManager(this, m_viewModel.TimelineView, rtc);
-            m_sequenceManager = new TimelineSequenceManager(this, viewModel, dtc, rtc);
+            m_sequenceManager = new A.TimelineManager(this, viewModel, dtc, rtc);
             m_layoutManager = new TimelineLayoutManager(this, m_viewModel.TimelineView);
 
             m_observer.Initialize(isThumbnailsActive, m_sr, viewModel.TimelineView);
@@ -200,9 +200,9 @@ namespace Sympholight.Timeline.Control
         }
 
         internal Editor.LayoutEditor LayoutEditor => m_layoutEditor;
-        internal LayoutMap LayoutMap => m_layoutMap;
+        internal A.MC LayoutMap => m_layoutMap;
 
-        internal TimelineDataModel Model
+        internal TimeLinePersistence Model
         {
             get => m_model;
             set => m_model = value;
@@ -224,12 +224,12 @@ namespace Sympholight.Timeline.Control
 
         public void ActivateThumbnails(HashSet<ItemVM> activeItems)
         {
-            m_observer.Activate (activeItems);
+            m_observer.UpdateGradientUsage(activeItems);
         }
 
         public void AddAnimationToItem(DesignTimeContentObject animation, TimelineLayoutItem item)
         {
-            var animationLayoutTrack = LayoutMap.AddAnimationToItem(animation, item.Content);
+            var animationLayoutTrack = LayoutMap.IQ(animation, item.Content);
             item.AddAnimationTrack(animationLayoutTrack);
         }
 
@@ -252,7 +252,7 @@ namespace Sympholight.Timeline.Control
             m_viewModel.TimelineView.Reset();
             m_timelineViewStates.Clear();
             TimelineTriggerCollection.Instance.Clear();            
-            UndoRedoManager.Clear();
+            UndoRedoManager.CommitTransaction();
         }
 
         public TimelineEffectPropertyDataContainer CreateDragData(EffectTemplate effectTemplate, bool isCustomTemplate)
@@ -387,7 +387,7 @@ namespace Sympholight.Timeline.Control
 
         public TimelineLayoutItem CreateLayoutItem(Torverex.Content.Model.DesignTimeContentObject effect, long length)
         {
-            var item = m_layoutMap.AddEffectToTimeline(effect, Constants.DefaultStartPosition, length);
+            var item = m_layoutMap.QQ(effect, Constants.DefaultStartPosition, length);
 
             if (effect.Type.ContentClass.IsKindOf(LayeredEffect.Class))
             {
@@ -403,7 +403,7 @@ namespace Sympholight.Timeline.Control
 
         public TimelineLayoutItem GetClone(TimelineLayoutItem layoutItem, Dictionary<Torverex.Content.Model.DesignTimeContentObject, Torverex.Content.Model.DesignTimeContentObject> mapping)
         {
-            var cloneItem = LayoutMap.GetClone(layoutItem, mapping, Constants.WithChildren);
+            var cloneItem = LayoutMap.IQ(layoutItem, mapping, Constants.WithChildren);
             // Fade configs the layout clone did not carry over are looked up in the mapping; if
             // absent they end up null.
             if (layoutItem.FadeInConfig != null && cloneItem.FadeInConfig == null)
@@ -548,7 +548,7 @@ namespace Sympholight.Timeline.Control
                 // can item be added here?
                 if (selectedLayer.CanAddItem(viewModel.Start, viewModel.End))
                 {
-                    UndoRedoManager.AddCommand(new CreateItemCommand(viewModel.Context as ItemVM, ((TrackVM) selectedLayer.Context).TrackModel.ID, m_dtc, m_rtc, this, SetFocus, originalCopy, originalBlendEffect));
+                    UndoRedoManager.RecordCommand(new CreateItemCommand(viewModel.Context as ItemVM, ((TrackVM) selectedLayer.Context).TrackModel.ID, m_dtc, m_rtc, this, SetFocus, originalCopy, originalBlendEffect));
                     
                     UpdateReachableObjects();
                     return true;
@@ -587,7 +587,7 @@ namespace Sympholight.Timeline.Control
             {
                 // remember current layout
 
-                var clone = m_layoutMap.GetClone(CurrentSequenceLayout, mapping);
+                var clone = m_layoutMap.IQ(CurrentSequenceLayout, mapping);
 
                 if (clone != null)
                 {
@@ -628,7 +628,7 @@ namespace Sympholight.Timeline.Control
 
         public void ToggleThumbnails(bool isEnabled, HashSet<ItemVM> activeItems)
         {
-            m_observer.Toggle(isEnabled, activeItems);
+            m_observer.SetGradientUsage(isEnabled, activeItems);
         }
 
         public void UpdateCreateTrackForGroupMenu()
@@ -671,7 +671,7 @@ namespace Sympholight.Timeline.Control
                 m_animationManager.Connect();
                 m_layoutManager.Connect();
                 m_integrityManager.Connect();
-                m_sequenceManager.Connect();
+                m_sequenceManager.Subscribe();
                 m_dtc.PropertyChanged += OnContentChanged;
                 m_sr.EffectChanged += EffectChanged;
                 m_isEventsAdded = true;
@@ -690,7 +690,7 @@ namespace Sympholight.Timeline.Control
             DisableModifiedFlagMonitoring();
             layoutItem.ResetDependencies();
             trackItem.AddChild(layoutItem);
-            LayoutMap.AddObject(trackItem);
+            LayoutMap.QQ(trackItem);
             new TrackLayerCreator(m_viewModel, CurrentSequenceLayout, m_observer).CreateTrackLayers(HideTracksForOtherLayouts, LayoutModel);
 
             // Three destinations: group sequence items rewrite the sequence item list, background
@@ -777,7 +777,7 @@ namespace Sympholight.Timeline.Control
                 m_animationManager.Disconnect();
                 m_layoutManager.Disconnect();
                 m_integrityManager.Disconnect();
-                m_sequenceManager.Disconnect();
+                m_sequenceManager.Unsubscribe();
                 m_dtc.PropertyChanged -= OnContentChanged;
                 m_sr.EffectChanged -= EffectChanged;
                 m_isEventsAdded = false;
@@ -792,7 +792,7 @@ namespace Sympholight.Timeline.Control
             {
                 if (changedGroups.Contains(scene.TargetGroup.ID))
                 {
-                    UndoRedoManager.AddCommand(new RemoveSceneCommand(m_rtc, m_sna, m_layoutModel, scene));
+                    UndoRedoManager.RecordCommand(new RemoveSceneCommand(m_rtc, m_sna, m_layoutModel, scene));
                     removedScene = true;
                 }
             }
@@ -847,7 +847,7 @@ namespace Sympholight.Timeline.Control
 
         internal TimelineLayoutItem GetItemClone(TimelineLayoutItem item, Dictionary<Torverex.Content.Model.DesignTimeContentObject, Torverex.Content.Model.DesignTimeContentObject> mapping)
         {
-            return m_layoutMap.GetClone(item, mapping);
+            return m_layoutMap.IQ(item, mapping);
         }
 
         internal void UpdateCurrentSelectedItems(bool forceTrackRecreation = false)
@@ -931,9 +931,9 @@ namespace Sympholight.Timeline.Control
             Model.IsDirty = true;
         }
 
-        internal TimelineViewModel MakeObjectCurrentTimeline(Guid id, Torverex.Content.Model.DesignTimeContentObject item, Dictionary<Torverex.Content.Model.DesignTimeContentObject, Torverex.Content.Model.DesignTimeContentObject> mapping)
+        internal A.KC MakeObjectCurrentTimeline(Guid id, Torverex.Content.Model.DesignTimeContentObject item, Dictionary<Torverex.Content.Model.DesignTimeContentObject, Torverex.Content.Model.DesignTimeContentObject> mapping)
         {
-            TimelineViewModel keyframeManager = null;
+            A.KC keyframeManager = null;
 
             // if item is the sequence that user is editing in lower timeline, do not trigger event actions
             if (item != CurrentSequence)
@@ -955,12 +955,12 @@ namespace Sympholight.Timeline.Control
                 // assign the item to current sequence and build Timeline layer items
                 CurrentSequence = item;
                 UpdateReachableObjects();
-                LayoutMap.UpdateReference(this);
+                LayoutMap.IQ(this);
                 // The layout is cleared while the view is reset and rebuilt so handlers that check
                 // it skip the half-built state; it is assigned again only after the layers exist.
                 CurrentSequenceLayout = null;
                 m_viewModel.TimelineView.Reset();
-                var currentLayout = Model.GetLayoutTreeItem(id, mapping);
+                var currentLayout = Model.GetLayoutItem(id, mapping);
                 currentLayout.ResetDependencies();
                 TrackTemplateCreator.CreateTrackTemplate(currentLayout);
 
@@ -971,7 +971,7 @@ namespace Sympholight.Timeline.Control
                     m_timelineViewStates.Add(id, m_currentSequenceTempView);
                 }
 
-                keyframeManager = new TimelineViewModel(m_currentSequenceTempView, m_viewModel.TimelineView);
+                keyframeManager = new A.KC(m_currentSequenceTempView, m_viewModel.TimelineView);
                 new TrackLayerCreator(m_viewModel, currentLayout, UndoRedoManager, m_observer, SetFocus).CreateTrackLayers(LayoutEditor, keyframeManager);
                 CurrentSequenceLayout = currentLayout;
                 if (HideTracksForOtherLayouts)
@@ -983,15 +983,15 @@ namespace Sympholight.Timeline.Control
             }
 
             m_animationManager.ConnectToSequence(CurrentSequence);
-            m_observer.UpdateFrames(null);
+            m_observer.RenderThumbnails(null);
 
             return keyframeManager;
         }
 
         internal void OnItemActivated(ItemVM item)
         {
-            m_observer.UpdateFrames(item);
-            m_observer.UpdateActivationTimer(item);
+            m_observer.RenderThumbnails(item);
+            m_observer.RenderVisibleClipItemThumbnails(item);
         }
 
         /// <summary>
@@ -1054,7 +1054,7 @@ namespace Sympholight.Timeline.Control
 
             if (removed)
             {
-                LayoutMap.RemoveObject(track);
+                LayoutMap.IQ(track);
                 ApplyTrackVisibility();
                 Model.IsDirty = true;
             }
@@ -1394,12 +1394,12 @@ namespace Sympholight.Timeline.Control
         {
             foreach (var pair in Model.LayoutDict)
             {
-                LayoutMap.AddGroup(pair.Value, group);
+                LayoutMap.IQ(pair.Value, group);
             }
 
             if (CurrentSequenceLayout != null)
             {
-                LayoutMap.AddGroup(CurrentSequenceLayout, group);
+                LayoutMap.IQ(CurrentSequenceLayout, group);
             }
 
             group.NameChanged += HandleLayoutNameChange;
@@ -1412,7 +1412,7 @@ namespace Sympholight.Timeline.Control
         /// </summary>
         private TimelineEffectItem CreateTrackLayerEffectItem(Torverex.Content.Model.DesignTimeContentObject effect, long length)
         {
-            var item = LayoutMap.AddEffectToTimeline(effect, Constants.DefaultStartPosition, length);
+            var item = LayoutMap.QQ(effect, Constants.DefaultStartPosition, length);
             item.FadeInConfig = effect.Owner.CreateObject(FadeConfiguration.Type);
             item.FadeOutConfig = effect.Owner.CreateObject(FadeConfiguration.Type);
 
@@ -1577,7 +1577,7 @@ namespace Sympholight.Timeline.Control
                         // rebuild.
                         if (length)
                         {
-                            m_observer.RefreshFrames(effectItem.ItemViewModel);
+                            m_observer.InvalidateThumbnails(effectItem.ItemViewModel);
                             ApplyTrackVisibility();
                         }
                     }
@@ -1705,10 +1705,10 @@ namespace Sympholight.Timeline.Control
                 }
 
                 // Called for every child, including non-track children where the cast yields null.
-                LayoutMap.RemoveObject(track);
+                LayoutMap.IQ(track);
             }
 
-            LayoutMap.RemoveObject(layoutItem);
+            LayoutMap.IQ(layoutItem);
             layoutItem.Detach();
         }
 
@@ -1737,12 +1737,12 @@ namespace Sympholight.Timeline.Control
         {
             foreach (var pair in Model.LayoutDict)
             {
-                LayoutMap.RemoveGroup(pair.Value, group);
+                LayoutMap.ivc(pair.Value, group);
             }
 
             if (CurrentSequenceLayout != null)
             {
-                LayoutMap.RemoveGroup(CurrentSequenceLayout, group);
+                LayoutMap.ivc(CurrentSequenceLayout, group);
             }
 
             group.NameChanged -= HandleLayoutNameChange;
@@ -1779,18 +1779,18 @@ namespace Sympholight.Timeline.Control
                 var updatedCount = 0;
                 if (sender is Guid id)
                 {
-                    foreach (var item in LayoutMap.GetLayoutTreeItemsFromEffectId(id))
+                    foreach (var item in LayoutMap.IQ(id))
                     {
-                        m_observer.RefreshFrames(item?.ItemViewModel);
-                        m_observer.UpdateActivationTimer(item?.ItemViewModel);
+                        m_observer.InvalidateThumbnails(item?.ItemViewModel);
+                        m_observer.RenderVisibleClipItemThumbnails(item?.ItemViewModel);
                         updatedCount++;
                     }
                 }
 
                 if (updatedCount == 0)
                 {
-                    m_observer.RefreshFrames(null);
-                    m_observer.UpdateActivationTimer(null);
+                    m_observer.InvalidateThumbnails(null);
+                    m_observer.RenderVisibleClipItemThumbnails(null);
                 }
             }
         }
@@ -1808,7 +1808,7 @@ namespace Sympholight.Timeline.Control
                 {
                     if (!ContainsAnimation(animation, layoutItem.AnimationTracks))
                     {
-                        var animationTrack = LayoutMap.AddAnimationToItem(animation, animator);
+                        var animationTrack = LayoutMap.IQ(animation, animator);
                         layoutItem.AddAnimationTrack(animationTrack);
                     }
                 }
