@@ -67,6 +67,12 @@ using Newtonsoft.Json.Linq;
 using SharpDX;
 using Grid = System.Windows.Controls.Grid;
 using Sympholight.Commands;
+using Sympholight.ContentTab.Thumbnails;
+using Sympholight.Editor;
+using Sympholight.Editor.AddressMapping;
+using Sympholight.Platform;
+using Torverex.OldRenderEngine.Engine;
+using Torverex.OldRenderEngine.Engine.Core;
 using Sympholight.Hasp;
 using RibbonButton = ActiproSoftware.Windows.Controls.Ribbon.Controls.Button;
 
@@ -151,7 +157,33 @@ namespace Sympholight
         public MainWindow(SympholightWpfFrontend frontend)
         {
             _frontend = frontend;
+
+            if (Sympholight.Properties.Settings.Default.Language == 1)
+            {
+                System.Threading.Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.GetCultureInfo("en-US");
+            }
+            else
+            {
+                System.Threading.Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.GetCultureInfo("de");
+            }
+
+            _waveCanvasConfiguration = new Sympholight.Wave3D.Config.WaveCanvasConfiguration();
+            _layoutLayerManager = new Sympholight.Wave3D.LayoutLayers.LayoutLayerManager(frontend.Backend.Models.LayoutModel, _waveCanvasConfiguration, frontend.Backend.Models.SystemModel, frontend.Backend.Core.ShowFileManager);
+
+            WireModel = new WireModel(frontend.Backend.Models.LayoutModel, frontend.Backend.Models.SystemModel, frontend.Backend.Core.ShowSettingsContainer);
+            frontend.Backend.Core.ShowFileManager.RegisterModelUpdater(new SympholightCore.ShowManagement.Persistence.WireModel.PersistentWireModelUpdater1To2(frontend.Backend.Models.LayoutModel));
+            frontend.Backend.Core.ShowFileManager.RegisterModelObserver(new WireModelObserver(WireModel, frontend.Backend.Models.SystemModel, frontend.Backend.Models.LayoutModel, this));
+
             _commandManager = IoC.Get<ICommandManager>();
+
+            frontend.Backend.Core.LayoutManager.InitialGridCellSizeX = Sympholight.Properties.Settings.Default.GridCellSizeX;
+            frontend.Backend.Core.LayoutManager.InitialGridCellSizeY = Sympholight.Properties.Settings.Default.GridCellSizeY;
+            frontend.Backend.Core.PersistentLayoutModelReader.InitialGridCellSizeX = Sympholight.Properties.Settings.Default.GridCellSizeX;
+            frontend.Backend.Core.PersistentLayoutModelReader.InitialGridCellSizeY = Sympholight.Properties.Settings.Default.GridCellSizeY;
+            frontend.Backend.Core.PersistentLayoutModelReader.UserFeedbackProvider = new PatchImportFeedbackProvider();
+
+            _layoutEditor = new LayoutEditor(frontend.Backend.Models.LayoutModel, _commandManager);
+            _addressEditor = new AddressEditor(frontend.Backend.Models.SystemModel, frontend.Backend.Models.LayoutModel, _commandManager, _layoutEditor, A.RibbonTabSwitcher.FocusSetup, WireModel, frontend.Backend.Core.ShowSettingsContainer);
 
             _resetViewCommand = new RoutedCommand();
             _addGroupCommand = new RoutedCommand();
@@ -173,6 +205,14 @@ namespace Sympholight
             InitializeCommands();
 
             this.DataContext = this;
+
+            _contentRenderPipeline = new ContentRenderPipeline("Preview", (EngineCore)frontend.Backend.Core.Engine);
+            _renderManager = new RenderManager(((EngineCore)frontend.Backend.Core.Engine).RuntimeContent);
+            _renderManager.AddDefaultRenderer(Torverex.OldRenderEngine.Rendering.Faders.RgbFaderFuncSpec.Class, frontend.Backend.Core.ColorBufferManager);
+            _renderManager.AddDefaultRenderer(Torverex.OldRenderEngine.Rendering.Faders.IntensityFaderFuncSpec.Class, frontend.Backend.Core.IntensityBufferManager);
+            _renderManager.AddDefaultRenderer(Torverex.OldRenderEngine.Rendering.Faders.RgbwFaderFuncSpec.Class, frontend.Backend.Core.RgbwBufferManager);
+
+            frontend.Backend.Core.Engine.Start();
         }
 
         #endregion Constructor
@@ -1014,11 +1054,15 @@ namespace Sympholight
         
         public void SaveShowCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            e.Handled = true;
+            SaveShowAsCmdExecuted(sender, e);
         }
 
         public void SaveShowAsCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            var dialog = new SaveFileDialog();
+            if (dialog.ShowDialog(this) == true)
+                using (var stream = File.Create(dialog.FileName))
+                    _frontend.Backend.Core.ShowFileManager.SaveToStream(stream, false, false, showFileName: dialog.FileName);
             e.Handled = true;
         }
       
@@ -1433,6 +1477,14 @@ namespace Sympholight
             {
                 _log.Error("MainWindow::HandleEventWindowClosing:" + ex.Message + "|" + ex.StackTrace);
             }
+
+            // If the window is minimized, the state is not stored; the bounds are those of a normal window.
+            if (WindowState != WindowState.Minimized)
+            {
+                Properties.Settings.Default.MainWindowState = WindowState;
+            }
+            Properties.Settings.Default.MainWindowLocation = RestoreBounds.TopLeft;
+            Properties.Settings.Default.MainWindowSize = RestoreBounds.Size;
         }
 
         #endregion Closing
@@ -1444,6 +1496,10 @@ namespace Sympholight
         /// </summary>
         private void HandleWindowLoaded(object sender, RoutedEventArgs e)
         {
+            if (Properties.Settings.Default.MainWindowState == WindowState.Minimized)
+            {
+                this.WindowState = Properties.Settings.Default.MainWindowState;
+            }
             this.LogTabItem.Content = new LogView(DayLog);
             #if DEBUG
             DiagnosticControl.Visibility = Visibility.Visible;
@@ -1897,8 +1953,28 @@ namespace Sympholight
         // The window wires these handlers, but no part of it holds them: written here from their
         // names, as small as they can be (the program has nothing they could call).
 
+        /// <summary>
+        /// Restores the saved position, size and window state before the window is first shown.
+        /// </summary>
         private void HandleMainWindowInitialized(object sender, EventArgs e)
         {
+            // The point (int.MinValue, int.MinValue) marks a location that was never saved.
+            if (new Point(int.MinValue, int.MinValue).Equals(Properties.Settings.Default.MainWindowLocation) == false)
+            {
+                if (System.Windows.Size.Empty.Equals(Properties.Settings.Default.MainWindowSize) == false)
+                {
+                    this.Left   = Properties.Settings.Default.MainWindowLocation.X;
+                    this.Top    = Properties.Settings.Default.MainWindowLocation.Y;
+                    this.Width  = Properties.Settings.Default.MainWindowSize.Width;
+                    this.Height = Properties.Settings.Default.MainWindowSize.Height;
+                }
+            }
+
+            // A minimized state is applied by HandleWindowLoaded, once loading is done.
+            if (Properties.Settings.Default.MainWindowState != WindowState.Minimized)
+            {
+                this.WindowState = Properties.Settings.Default.MainWindowState;
+            }
         }
 
         private void HandleWindowStateChanged(object sender, EventArgs e)
