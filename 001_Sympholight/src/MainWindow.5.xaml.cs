@@ -1216,7 +1216,7 @@ namespace Sympholight
         /// </summary>
         private void ShowWhatsNewDialogCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            e.Handled = true;
+            new WindowChanges { Owner = this }.ShowDialog();
         }
 
         /// <summary>
@@ -1500,10 +1500,66 @@ namespace Sympholight
             {
                 this.WindowState = Properties.Settings.Default.MainWindowState;
             }
+
+            // Logging
             this.LogTabItem.Content = new LogView(DayLog);
-            #if DEBUG
+#if DEBUG
             DiagnosticControl.Visibility = Visibility.Visible;
-            #endif // DEBUG
+#endif // DEBUG
+
+            Tabs.SelectedIndex = Properties.Settings.Default.StartUpTab;
+
+            // If an argument was passed, the one argument is expected to be a show file path
+            var showFileManager = _frontend.Backend.Core.ShowFileManager;
+            string commandLineShowFile = _frontend.Backend.Core.CommandLineOptions.Items.FirstOrDefault();
+            // A show given on the command line always takes priority over auto restore.
+            if (!string.IsNullOrEmpty(commandLineShowFile))
+            {
+                showFileManager.LoadFromFile(commandLineShowFile);
+            }
+            else if (_frontend.Backend.Configuration.IsAutoRestoreProjectEnabled)
+            {
+                // A backup instance that is not the master never restores the last show.
+                if (true == _frontend.Backend.Configuration.IsBackupEnabled && false == _frontend.Backend.Configuration.IsBackupMaster)
+                {
+                    showFileManager.CreateNewShow();
+                    _notify.Error("Autoload project was ignored because sympholight is a backup instance.");
+                }
+                else
+                {
+                    string lastShowPath = Properties.Settings.Default.LastLoadedOrSavedProject;
+                    if (string.IsNullOrEmpty(lastShowPath) == false)
+                    {
+                        showFileManager.LoadFromFile(lastShowPath);
+                    }
+                    else
+                    {
+                        showFileManager.CreateNewShow();
+                    }
+                }
+            }
+            else
+            {
+                showFileManager.CreateNewShow();
+            }
+
+            // splash is closed after loading the show
+            Splasher.CloseSplash();
+
+            WindowChanges messageBox = new WindowChanges
+                                {
+                                    ShowActivated = Properties.Settings.Default.MessageBoxShowActivated,
+                                    ShowInTaskbar = Properties.Settings.Default.MessageBoxShowInTaskbar,
+                                    Owner = this,
+                                    WindowStartupLocation = Properties.Settings.Default.MessageBoxStartupLocation
+                                };
+
+            // The changes window appears only when it has not been shown before.
+            if (!messageBox.AlreadyShown)
+            {
+                ActiproSoftware.Windows.Themes.ThemeManager.SetTheme(messageBox, ActiproSoftware.Windows.Themes.ThemeManager.GetTheme(this));
+                messageBox.Show();
+            }
         }
 
         #endregion Window Loaded
