@@ -919,48 +919,48 @@ namespace Sympholight
             this.LayoutSlot.CommandBindings.Add(bg);
             bg.Executed += ShowLicenseOverviewWindowCmdExecuted;
 
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(ApplicationCommands.Delete, this.LayoutRemoveElementCmdExecuted));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(_layoutRemoveElementCommand, this.LayoutRemoveElementCmdExecuted, this.LayoutRemoveElementCmdCanExecute));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(ApplicationCommands.Delete, this.LayoutRemoveElementCmdExecuted));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(_layoutRemoveElementCommand, this.LayoutRemoveElementCmdExecuted, this.LayoutRemoveElementCmdCanExecute));
 
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.LayoutAlignLeft, this.LayoutAlignLeftCmdExecuted));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.LayoutAlignRight, this.LayoutAlignRightCmdExecuted));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.LayoutAlignTop, this.LayoutAlignTopCmdExecuted));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.LayoutAlignBottom, this.LayoutAlignBottomCmdExecuted));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.LayoutAlignHorizontalCenter, this.LayoutAlignHorizontalCenterCmdExecuted));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.LayoutAlignVerticalCenter, this.LayoutAlignVerticalCenterCmdExecuted));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.LayoutAlignLeft, this.LayoutAlignLeftCmdExecuted));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.LayoutAlignRight, this.LayoutAlignRightCmdExecuted));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.LayoutAlignTop, this.LayoutAlignTopCmdExecuted));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.LayoutAlignBottom, this.LayoutAlignBottomCmdExecuted));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.LayoutAlignHorizontalCenter, this.LayoutAlignHorizontalCenterCmdExecuted));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.LayoutAlignVerticalCenter, this.LayoutAlignVerticalCenterCmdExecuted));
 
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.LayoutSpaceHorizontally, this.LayoutSpaceHorizontallyCmdExecuted));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.LayoutSpaceVertically, this.LayoutSpaceVerticallyCmdExecuted));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.LayoutSpaceHorizontally, this.LayoutSpaceHorizontallyCmdExecuted));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.LayoutSpaceVertically, this.LayoutSpaceVerticallyCmdExecuted));
 
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.LayoutDistributeLeft, this.LayoutDistributeLeftCmdExecuted));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.LayoutDistributeRight, this.LayoutDistributeRightCmdExecuted));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.LayoutDistributeTop, this.LayoutDistributeTopCmdExecuted));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.LayoutDistributeBottom, this.LayoutDistributeBottomCmdExecuted));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.LayoutDistributeHorizontalCenter, this.LayoutDistributeHorizontalCenterCmdExecuted));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.LayoutDistributeVerticalCenter, this.LayoutDistributeVerticalCenterCmdExecuted));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.LayoutDistributeLeft, this.LayoutDistributeLeftCmdExecuted));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.LayoutDistributeRight, this.LayoutDistributeRightCmdExecuted));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.LayoutDistributeTop, this.LayoutDistributeTopCmdExecuted));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.LayoutDistributeBottom, this.LayoutDistributeBottomCmdExecuted));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.LayoutDistributeHorizontalCenter, this.LayoutDistributeHorizontalCenterCmdExecuted));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.LayoutDistributeVerticalCenter, this.LayoutDistributeVerticalCenterCmdExecuted));
 
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressRowwiseTopLeft, this.PatchAddressRowwiseTopLeftExecuted, this.PatchAutoAddressCanExecute));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressRowwiseTopRight, this.PatchAddressRowwiseTopRightExecuted, this.PatchAutoAddressCanExecute));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressRowwiseBottomLeft, this.PatchAddressRowwiseBottomLeftExecuted, this.PatchAutoAddressCanExecute));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressRowwiseBottomRight, this.PatchAddressRowwiseBottomRightExecuted, this.PatchAutoAddressCanExecute));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressColumnwiseTopLeft, this.PatchAddressColumnwiseTopLeftCmdExecuted, this.PatchAutoAddressCanExecute));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressColumnwiseTopRight, this.PatchAddressColumnwiseTopRightCmdExecuted, this.PatchAutoAddressCanExecute));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressColumnwiseBottomLeft, this.PatchAddressColumnwiseBottomLeftCmdExecuted, this.PatchAutoAddressCanExecute));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressColumnwiseBottomRight, this.PatchAddressColumnwiseBottomRightCmdExecuted, this.PatchAutoAddressCanExecute));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressRowwiseSnakeTopLeft, this.PatchAddressRowwiseSnakeTopLeftCmdExecuted, this.PatchAutoAddressCanExecute));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressRowwiseSnakeTopRight, this.PatchAddressRowwiseSnakeTopRightCmdExecuted, this.PatchAutoAddressCanExecute));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressRowwiseSnakeBottomLeft, this.PatchAddressRowwiseSnakeBottomLeftCmdExecuted, this.PatchAutoAddressCanExecute));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressRowwiseSnakeBottomRight, this.PatchAddressRowwiseSnakeBottomRightCmdExecuted, this.PatchAutoAddressCanExecute));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressColumnwiseSnakeTopLeft, this.PatchAddressColumnwiseSnakeTopLeftCmdExecuted, this.PatchAutoAddressCanExecute));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressColumnwiseSnakeTopRight, this.PatchAddressColumnwiseSnakeTopRightCmdExecuted, this.PatchAutoAddressCanExecute));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressColumnwiseSnakeBottomLeft, this.PatchAddressColumnwiseSnakeBottomLeftCmdExecuted, this.PatchAutoAddressCanExecute));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressColumnwiseSnakeBottomRight, this.PatchAddressColumnwiseSnakeBottomRightCmdExecuted, this.PatchAutoAddressCanExecute));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.RemovePatchingSelection, this.RemovePatchingSelectionCmdExecuted, this.RemovePatchingSelectionCmdCanExecute));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.RemovePatchingLayout, this.RemovePatchingLayoutCmdExecuted, this.RemovePatchingLayoutCmdCanExecute));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(MainCommands.RemovePatchingAll, this.RemovePatchingAllCmdExecuted, this.RemovePatchingAllCmdCanExecute));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressRowwiseTopLeft, this.PatchAddressRowwiseTopLeftExecuted, this.PatchAutoAddressCanExecute));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressRowwiseTopRight, this.PatchAddressRowwiseTopRightExecuted, this.PatchAutoAddressCanExecute));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressRowwiseBottomLeft, this.PatchAddressRowwiseBottomLeftExecuted, this.PatchAutoAddressCanExecute));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressRowwiseBottomRight, this.PatchAddressRowwiseBottomRightExecuted, this.PatchAutoAddressCanExecute));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressColumnwiseTopLeft, this.PatchAddressColumnwiseTopLeftCmdExecuted, this.PatchAutoAddressCanExecute));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressColumnwiseTopRight, this.PatchAddressColumnwiseTopRightCmdExecuted, this.PatchAutoAddressCanExecute));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressColumnwiseBottomLeft, this.PatchAddressColumnwiseBottomLeftCmdExecuted, this.PatchAutoAddressCanExecute));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressColumnwiseBottomRight, this.PatchAddressColumnwiseBottomRightCmdExecuted, this.PatchAutoAddressCanExecute));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressRowwiseSnakeTopLeft, this.PatchAddressRowwiseSnakeTopLeftCmdExecuted, this.PatchAutoAddressCanExecute));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressRowwiseSnakeTopRight, this.PatchAddressRowwiseSnakeTopRightCmdExecuted, this.PatchAutoAddressCanExecute));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressRowwiseSnakeBottomLeft, this.PatchAddressRowwiseSnakeBottomLeftCmdExecuted, this.PatchAutoAddressCanExecute));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressRowwiseSnakeBottomRight, this.PatchAddressRowwiseSnakeBottomRightCmdExecuted, this.PatchAutoAddressCanExecute));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressColumnwiseSnakeTopLeft, this.PatchAddressColumnwiseSnakeTopLeftCmdExecuted, this.PatchAutoAddressCanExecute));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressColumnwiseSnakeTopRight, this.PatchAddressColumnwiseSnakeTopRightCmdExecuted, this.PatchAutoAddressCanExecute));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressColumnwiseSnakeBottomLeft, this.PatchAddressColumnwiseSnakeBottomLeftCmdExecuted, this.PatchAutoAddressCanExecute));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.PatchAddressColumnwiseSnakeBottomRight, this.PatchAddressColumnwiseSnakeBottomRightCmdExecuted, this.PatchAutoAddressCanExecute));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.RemovePatchingSelection, this.RemovePatchingSelectionCmdExecuted, this.RemovePatchingSelectionCmdCanExecute));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.RemovePatchingLayout, this.RemovePatchingLayoutCmdExecuted, this.RemovePatchingLayoutCmdCanExecute));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(MainCommands.RemovePatchingAll, this.RemovePatchingAllCmdExecuted, this.RemovePatchingAllCmdCanExecute));
 
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(_copyCommand, this.CopyCmdExecuted, this.CopyCmdCanExecute));
-            this.Wave3DViewport.CommandBindings.Add(new CommandBinding(_pasteCommand, this.PasteCmdExecuted, this.PasteCmdCanExecute));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(_copyCommand, this.CopyCmdExecuted, this.CopyCmdCanExecute));
+            this.SetupDockSite.CommandBindings.Add(new CommandBinding(_pasteCommand, this.PasteCmdExecuted, this.PasteCmdCanExecute));
 
             bg = new CommandBinding(_copyCommand, this.CopyCmdExecuted, this.CopyCmdCanExecute);
             this.Wave3DViewport.CommandBindings.Add(bg);
@@ -2006,8 +2006,9 @@ namespace Sympholight
 
         #region Handlers in no other part
 
-        // The window wires these handlers, but no part of it holds them: written here from their
-        // names, as small as they can be (the program has nothing they could call).
+        // The window wires these handlers, but no built part holds them: HandleMainWindowInitialized
+        // is part 3's; the others are written here from their names, as small as they can be (the
+        // program has nothing they could call).
 
         /// <summary>
         /// Restores the saved position, size and window state before the window is first shown.
