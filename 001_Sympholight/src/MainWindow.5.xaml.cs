@@ -2093,6 +2093,14 @@ namespace Sympholight
         }
 
         /// <summary>
+        /// The frontend that made the window (part 2's), read by the scripting window and editor.
+        /// </summary>
+        public SympholightWpfFrontend Frontend
+        {
+            get { return _frontend; }
+        }
+
+        /// <summary>
         /// The timeline view of the timeline tool window, read by the timeline adapter.
         /// </summary>
         internal Sympholight.Timeline.View.TimeLine TimelineView => TimeLineView._timeline;
