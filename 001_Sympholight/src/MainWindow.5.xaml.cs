@@ -1108,7 +1108,7 @@ namespace Sympholight
             e.Handled = true;
         }
 
-        private void ExportProjectCmdExecuted(object sender, ExecutedRoutedEventArgs e)
+        private static void ExportProjectCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
             new ExportShowDialog { Owner = Application.Current.MainWindow }.ShowDialog();
             e.Handled = true;
@@ -1372,7 +1372,7 @@ namespace Sympholight
         /// <summary>
         /// Changes the home position.
         /// </summary>
-        private void HandleBtnChangeResetViewPosition(object sender, RoutedEventArgs e)
+        private void HandleBtnChangeResetViewPosition(object sender, ExecuteRoutedEventArgs e)
         {
         }
 
@@ -1380,7 +1380,7 @@ namespace Sympholight
         /// Handles the click event of the btnResetView which lies within the zoom area of the menu.
         /// It resets our Zoom and position to the default settings.
         /// </summary>
-        private void HandleBtnResetView(object sender, RoutedEventArgs e)
+        private void HandleBtnResetView(object sender, ExecuteRoutedEventArgs e)
         {
             e.Handled = true;
         }
