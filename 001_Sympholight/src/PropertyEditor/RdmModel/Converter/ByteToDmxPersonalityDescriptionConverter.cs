@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Security.Cryptography;
+using Torverex.Devices.Rdm.Model;
 using Torverex.Devices.Rdm.Model.RunTimeModel;
 using Sympholight.PropertyEditor.RdmModel.Properties;
 
@@ -82,9 +83,9 @@ namespace Sympholight.PropertyEditor.RdmModel.Converter
          if (lRoot == null) return null;
          var lParent = lRoot.Parent;
          // Elements are looked up by the prefix plus the value, so value 3 looks for "<prefix>_3".
-         string lRequestName = $"{DmxPersonalitiesTopologyMessageParser.PersonalityElementNamePrefix}_{_elAttr.Value}";
+         string lRequestName = $"{RdmStaticDefs.PersonalityDescription}_{_elAttr.Value}";
          var lRequestElement = lParent.GetElement(lRequestName);
-         var lRetElement = lRequestElement?.GetAttribute(DmxPersonalitiesTopologyMessageParser.DescriptionAttributeName) as RdmAttribute<string>;
+         var lRetElement = lRequestElement?.GetAttribute(RdmStaticDefs.Dev_Description) as RdmAttribute<string>;
          if (lRetElement == null) return null;
          return lRetElement.Value;
       }
@@ -100,13 +101,13 @@ namespace Sympholight.PropertyEditor.RdmModel.Converter
          var lRoot = _elAttr.Parent;
          // The personality value and description attributes must both be present on each element.
          // A missing one throws instead of being skipped.
-         if (lRoot == null) throw new ArgumentNullException(nameof(RdmTopologyElement), $"The parent of the attribute '{_elAttr.Name}' is null");
-         var lElements = lRoot.Parent.GetElementsByPrefix(DmxPersonalitiesTopologyMessageParser.PersonalityElementNamePrefix);
+         if (lRoot == null) throw new ArgumentNullException(nameof(RdmTopologyElement), $"The parent of the attribute '{_elAttr.Identifier}' is null");
+         var lElements = lRoot.Parent.GetElementsByPrefix(RdmStaticDefs.PersonalityDescription);
 
          foreach (var lElem in lElements)
          {
-            var lValueAttr = lElem.GetAttribute(DmxPersonalitiesTopologyMessageParser.PersonalityValueAttributeName) as RdmAttribute<byte> ?? throw new ArgumentNullException(DmxPersonalitiesTopologyMessageParser.PersonalityValueAttributeName, $"The request element does not contain the attribute '{DmxPersonalitiesTopologyMessageParser.PersonalityElementNamePrefix}'");
-            var lDescAttr = lElem.GetAttribute(DmxPersonalitiesTopologyMessageParser.DescriptionAttributeName) as RdmAttribute<string> ?? throw new ArgumentNullException(DmxPersonalitiesTopologyMessageParser.DescriptionAttributeName, $"The request element does not contain the attribute '{DmxPersonalitiesTopologyMessageParser.DescriptionAttributeName}'");
+            var lValueAttr = lElem.GetAttribute(RdmStaticDefs.Personality) as RdmAttribute<byte> ?? throw new ArgumentNullException(RdmStaticDefs.Personality, $"The request element does not contain the attribute '{RdmStaticDefs.PersonalityDescription}'");
+            var lDescAttr = lElem.GetAttribute(RdmStaticDefs.Dev_Description) as RdmAttribute<string> ?? throw new ArgumentNullException(RdmStaticDefs.Dev_Description, $"The request element does not contain the attribute '{RdmStaticDefs.Dev_Description}'");
             // Descriptions are compared exactly and case-sensitively, and the first matching
             // element wins when descriptions repeat.
             if (lDescAttr.Value == description)
