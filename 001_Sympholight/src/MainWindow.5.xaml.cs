@@ -2106,6 +2106,18 @@ namespace Sympholight
         internal Sympholight.Timeline.View.TimeLine TimelineView => TimeLineView._timeline;
 
         /// <summary>
+        /// The timeline's zoom (time units per pixel) and scroll offset, read by the timeline adapter.
+        /// </summary>
+        internal double Scale => TimelineView.TimeUnitsPerPixel;
+
+        internal long Offset => TimelineView.Offset;
+
+        /// <summary>
+        /// The device layout selected in the layout editor (as the selection manager gives it).
+        /// </summary>
+        internal Torverex.Devices.Arrangement.Layout SelectedLayout => _layoutEditor.CurrentLayout;
+
+        /// <summary>
         /// Called by the frontend before it closes the window: stops the 3D views.
         /// </summary>
         public void Cleanup()
