@@ -7,11 +7,11 @@ using Torverex.Contracts.Internal.EventArgs;
 using Torverex.Devices.Arrangement;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Interfaces.Dali;
+using Torverex.Devices.Interfaces.Dali.Faders;
 using Torverex.OldRenderEngine.Dali;
 using Torverex.OldRenderEngine.Rendering.Faders;
 using SympholightCore.DaliSL;
 using SympholightCore.Workflow.Blocks.Dali.Model;
-using SympholightCore.Workflow.Blocks.Dali.Resources;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
 
@@ -40,7 +40,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
         /// <param name="daliManager">Manager of the DALI devices</param>
         /// <param name="monitorManager">Monitor reporting changes of the DALI devices</param>
         public DaliOutputBlock(IDesignTimeWorkflowModel model, double x, double y, Guid layers, Guid page, WorkflowScheduleModes mode, Guid id, LayoutModel layoutModel, ExternalDaliManager daliManager, MonitorManagerDevice monitorManager)
-            : base(model, DaliOutputBlockDescriptor.Instance, x, y, layers, page, mode, id)
+            : base(model, DaliObserverBlockType.BlockDefinition, x, y, layers, page, mode, id)
         {
             _layoutModel = layoutModel;
             _daliManager = daliManager;
@@ -80,27 +80,27 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
         {
             base.OnPropertyChanged(property);
 
-            if (property.Descriptor == DaliOutputBlockDescriptor.DaliDeviceStateType)
+            if (property.Descriptor == DaliObserverBlockType.DeviceStateProperty)
             {
                 // Switching the state kind shows only the matching Info, Warning or Error
                 // property.
                 SetDynamicProperties(((IDesignTimeBlockProperty<DaliDeviceStateEventArgs.DeviceStateType>)property).Value);
             }
-            else if (property.Descriptor == DaliOutputBlockDescriptor.DaliOutputBlockTarget)
+            else if (property.Descriptor == DaliObserverBlockType.TargetProperty)
             {
                 // A new target choice resets the invalid mark left by a removed device, group or
                 // layout; the new selectors are validated as they are created.
                 IsValid = true;
                 SetDynamicProperties(((IDesignTimeBlockProperty<DaliObserverBlockTarget>)property).Value);
             }
-            else if (property.Descriptor == DaliOutputBlockDescriptor.DaliLayout)
+            else if (property.Descriptor == DaliObserverBlockType.LineProperty)
             {
                 // Choosing another layout rebuilds the group list for that layout.
                 SetDynamicProperties(((IDesignTimeBlockProperty<GuidDescriptionPair>)property).Value);
             }
-            else if (property.Descriptor == DaliOutputBlockDescriptor.DaliDevice)
+            else if (property.Descriptor == DaliObserverBlockType.DaliDeviceProperty)
                 IsValid = true;
-            else if (property.Descriptor == DaliOutputBlockDescriptor.DaliLayoutGroup)
+            else if (property.Descriptor == DaliObserverBlockType.GroupProperty)
                 IsValid = true;
         }
 
@@ -135,7 +135,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
         }
 
         /// <summary>
-        /// Get the selected DALI layout property <see cref="DaliOutputBlockDescriptor.DaliLayout"/>.
+        /// Get the selected DALI layout property <see cref="DaliObserverBlockType.LineProperty"/>.
         /// </summary>
         /// <returns>Selected DALI layout property. Is null if not selected.</returns>
         private Layout GetSelectedDaliLayout()
@@ -143,7 +143,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
             Layout selected = null;
             // The pattern check also yields null when the layout property is absent because the
             // target is not a group.
-            if (GetProperty(DaliOutputBlockDescriptor.DaliLayout) is ValidatingDesignTimeBlockProperty<GuidDescriptionPair> property && property.Value != null)
+            if (GetProperty(DaliObserverBlockType.LineProperty) is DesignTimeBlockProperty<GuidDescriptionPair> property && property.Value != null)
             {
                 selected = _layoutModel.GetLayout(property.Value.Id);
             }
@@ -165,7 +165,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
                 // the layout are left out.
                 foreach (var group in from g in layout.Groups
                                       where g.FunctionClass == DaliBallastFuncSpec.Class ||
-                                            g.FunctionClass == DaliInputFuncSpec.Class
+                                            g.FunctionClass == DaliOsmInputFuncSpec.Class
                                       select g)
                 {
                     daliGroups.Add(new GuidDescriptionPair(group.ID, group.Name));
@@ -176,15 +176,15 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
         }
 
         /// <summary>
-        /// Setup the DALI device property list. <see cref="DaliOutputBlockDescriptor.DaliDevice"/>
+        /// Setup the DALI device property list. <see cref="DaliObserverBlockType.DaliDeviceProperty"/>
         /// </summary>
         private void SetInitialDaliDeviceProperties()
         {
-            var property = GetProperty(DaliOutputBlockDescriptor.DaliDevice);
+            var property = GetProperty(DaliObserverBlockType.DaliDeviceProperty);
             if (property != null)
             {
                 var temp = property.Value;
-                ((DesignTimeBlockProperty<DaliDevice>)property).SetAvailableValues(CreateDaliDeviceList());
+                ((DesignTimeBlockProperty<DaliDevice>)property).UpdateAvailableValues(CreateDaliDeviceList());
                 // A null value or one not in the new list would be replaced; only the placeholder
                 // DaliDevice.Empty is swapped for the first device, and any other previous value
                 // becomes null, so with an empty list the value is always null afterwards.
@@ -224,7 +224,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
             // Uses the same filter as the attach method so detach exactly undoes attach.
             foreach (var group in from g in groups
                                   where g.FunctionClass == DaliBallastFuncSpec.Class ||
-                                        g.FunctionClass == DaliInputFuncSpec.Class
+                                        g.FunctionClass == DaliOsmInputFuncSpec.Class
                                   select g)
             {
                 group.NameChanged -= OnLayoutGroupNameChanged;
@@ -238,7 +238,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
         {
             foreach (var group in from g in groups
                                   where g.FunctionClass == DaliBallastFuncSpec.Class ||
-                                        g.FunctionClass == DaliInputFuncSpec.Class
+                                        g.FunctionClass == DaliOsmInputFuncSpec.Class
                                   select g)
             {
                 group.NameChanged += OnLayoutGroupNameChanged;
@@ -250,7 +250,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
         /// </summary>
         private void OnDaliDeviceStateChanged(object sender, DaliDeviceStateChangedEventArgs eventArgs)
         {
-            var property = GetProperty(DaliOutputBlockDescriptor.DaliDevice);
+            var property = GetProperty(DaliObserverBlockType.DaliDeviceProperty);
             // The device list entries are edited in place, so the editor sees the new name without
             // the list being rebuilt.
             var daliDevice = property != null ? property.AvailableValues.FirstOrDefault(d => d.ID == eventArgs.Id) : null;
@@ -263,7 +263,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
         /// </summary>
         private void OnDaliDevicesListChanged(object sender, ListChangedEventArgs<ISystemDevice> eventArgs)
         {
-            var daliDeviceProperty = GetProperty(DaliOutputBlockDescriptor.DaliDevice);
+            var daliDeviceProperty = GetProperty(DaliObserverBlockType.DaliDeviceProperty);
             // Ignore events if no property is loaded i.e. no editor.
             if (daliDeviceProperty == null)
             {
@@ -274,7 +274,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
             {
                 // Removals and additions that contain no DALI device are ignored, so other system
                 // devices do not reset the selection.
-                case ListAction.Remove when eventArgs.OldItems != null && eventArgs.OldItems.Any(DaliBallastType.IsDaliDevice):
+                case ListAction.Remove when eventArgs.OldItems != null && eventArgs.OldItems.Any(DaliTypes.IsDaliDevice):
                     bool conains = daliDeviceProperty.Value != null && eventArgs.OldItems.Any(i => i.ID == daliDeviceProperty.Value.ID);
                     // The selection is marked invalid before the list refresh below clears it, so
                     // the block reports the lost device.
@@ -282,7 +282,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
                         IsValid = false;
                     SetInitialDaliDeviceProperties();
                     break;
-                case ListAction.Add when eventArgs.NewItems != null && eventArgs.NewItems.Any(DaliBallastType.IsDaliDevice):
+                case ListAction.Add when eventArgs.NewItems != null && eventArgs.NewItems.Any(DaliTypes.IsDaliDevice):
                     SetInitialDaliDeviceProperties();
                     break;
                 case ListAction.Clear:
@@ -297,13 +297,13 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
         /// <param name="layoutPair">The selected DALI layout</param>
         private void SetDynamicProperties(GuidDescriptionPair layoutPair)
         {
-            var groupProperty = GetProperty(DaliOutputBlockDescriptor.DaliLayoutGroup) as ValidatingDesignTimeBlockProperty<GuidDescriptionPair>;
+            var groupProperty = GetProperty(DaliObserverBlockType.GroupProperty) as DesignTimeBlockProperty<GuidDescriptionPair>;
             if (groupProperty == null)
                 return;
 
             var layout = layoutPair != null ? _layoutModel.GetLayout(layoutPair.Id) : null;
             var daliGroups = CreateDaliGroupList(layout);
-            groupProperty.SetAvailableValues(daliGroups);
+            groupProperty.UpdateAvailableValues(daliGroups);
             // Without a layout the group selection is cleared and the empty list stays offered.
             if (layout == null)
             {
@@ -322,7 +322,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
         /// </summary>
         private void OnLayoutGroupsListChanged(object sender, NotifyCollectionChangedEventArgs eventArgs)
         {
-            var groupProperty = GetProperty(DaliOutputBlockDescriptor.DaliLayoutGroup) as ValidatingDesignTimeBlockProperty<GuidDescriptionPair>;
+            var groupProperty = GetProperty(DaliObserverBlockType.GroupProperty) as DesignTimeBlockProperty<GuidDescriptionPair>;
             if (groupProperty == null)
                 return;
 
@@ -345,7 +345,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
             }
 
             // Rebuilt for every action, including Reset and Move, which change no handlers here.
-            groupProperty.SetAvailableValues(CreateDaliGroupList(GetSelectedDaliLayout()));
+            groupProperty.UpdateAvailableValues(CreateDaliGroupList(GetSelectedDaliLayout()));
         }
 
         /// <summary>
@@ -353,7 +353,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
         /// </summary>
         private void OnLayoutsCollectionChanged(object sender, NotifyCollectionChangedEventArgs eventArgs)
         {
-            var layoutProperty = GetProperty(DaliOutputBlockDescriptor.DaliLayout) as ValidatingDesignTimeBlockProperty<GuidDescriptionPair>;
+            var layoutProperty = GetProperty(DaliObserverBlockType.LineProperty) as DesignTimeBlockProperty<GuidDescriptionPair>;
             if (layoutProperty == null)
                 return;
 
@@ -368,10 +368,10 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
                     var isUsed = layoutProperty.Value != null && removedLayouts.Any(l => layoutProperty.Value.Id.Equals(l.ID));
                     if (isUsed) // If the removed layout is selected
                     {
-                        var groupProperty = GetProperty(DaliOutputBlockDescriptor.DaliLayoutGroup) as ValidatingDesignTimeBlockProperty<GuidDescriptionPair>;
+                        var groupProperty = GetProperty(DaliObserverBlockType.GroupProperty) as DesignTimeBlockProperty<GuidDescriptionPair>;
                         // The group list of a removed layout would point at groups that no longer
                         // exist, so it is emptied.
-                        groupProperty?.SetAvailableValues(new GuidDescriptionPair[0]);
+                        groupProperty?.UpdateAvailableValues(new GuidDescriptionPair[0]);
                         IsValid = false;
                     }
                     break;
@@ -379,15 +379,15 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
 
             // The layout list is rebuilt for every collection change, including ones not handled
             // above.
-            layoutProperty.SetAvailableValues(CreateDaliLayoutList());
+            layoutProperty.UpdateAvailableValues(CreateDaliLayoutList());
         }
 
         /// <summary>
         /// Update the name of a layout offered in the layout property
         /// </summary>
-        private void OnLayoutNameChanged(object sender, ValueChangedEventArgs<string> eventArgs)
+        private void OnLayoutNameChanged(object sender, Torverex.Base.Utils.ValueChangedEventArgs<string> eventArgs)
         {
-            var layoutProperty = GetProperty(DaliOutputBlockDescriptor.DaliLayout) as ValidatingDesignTimeBlockProperty<GuidDescriptionPair>;
+            var layoutProperty = GetProperty(DaliObserverBlockType.LineProperty) as DesignTimeBlockProperty<GuidDescriptionPair>;
             if (layoutProperty == null)
                 return;
 
@@ -409,13 +409,13 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
         /// <summary>
         /// Update the name of a DALI group offered in the group property
         /// </summary>
-        private void OnLayoutGroupNameChanged(object sender, ValueChangedEventArgs<string> eventArgs)
+        private void OnLayoutGroupNameChanged(object sender, Torverex.Base.Utils.ValueChangedEventArgs<string> eventArgs)
         {
             var group = sender as LayoutGroup;
             if (group == null)
                 return;
 
-            var groupProperty = GetProperty(DaliOutputBlockDescriptor.DaliLayoutGroup) as ValidatingDesignTimeBlockProperty<GuidDescriptionPair>;
+            var groupProperty = GetProperty(DaliObserverBlockType.GroupProperty) as DesignTimeBlockProperty<GuidDescriptionPair>;
             var groupPair = groupProperty != null ? groupProperty.AvailableValues.FirstOrDefault(p => p.Id.Equals(group.ID)) : null;
             if (groupPair != null)
             {
@@ -434,38 +434,38 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
             var properties = new List<IDesignTimeBlockProperty>(Properties);
             // FindIndex returns -1 when the state-type property is absent, so idx becomes 0 and
             // the inserted state property goes to the top of the list.
-            var idx = properties.FindIndex(p => p.Descriptor == DaliOutputBlockDescriptor.DaliDeviceStateType) + 1;
+            var idx = properties.FindIndex(p => p.Descriptor == DaliObserverBlockType.DeviceStateProperty) + 1;
 
             switch (property)
             {
                 case DaliDeviceStateEventArgs.DeviceStateType.None:
-                    properties.Remove(GetProperty(DaliOutputBlockDescriptor.DaliDeviceInfoStateType));
-                    properties.Remove(GetProperty(DaliOutputBlockDescriptor.DaliDeviceWarningStateType));
-                    properties.Remove(GetProperty(DaliOutputBlockDescriptor.DaliDeviceErrorStateType));
+                    properties.Remove(GetProperty(DaliObserverBlockType.ConnectionStateProperty));
+                    properties.Remove(GetProperty(DaliObserverBlockType.WarningStateProperty));
+                    properties.Remove(GetProperty(DaliObserverBlockType.ErrorStateProperty));
                     break;
 
                 case DaliDeviceStateEventArgs.DeviceStateType.Info:
-                    properties.Remove(GetProperty(DaliOutputBlockDescriptor.DaliDeviceWarningStateType));
-                    properties.Remove(GetProperty(DaliOutputBlockDescriptor.DaliDeviceErrorStateType));
+                    properties.Remove(GetProperty(DaliObserverBlockType.WarningStateProperty));
+                    properties.Remove(GetProperty(DaliObserverBlockType.ErrorStateProperty));
 
-                    if (!properties.Any(p => p.Descriptor == DaliOutputBlockDescriptor.DaliDeviceInfoStateType))
-                        properties.Insert(idx, CreateDesignTimeProperties(new BlockPropertyDescriptor[] { DaliOutputBlockDescriptor.DaliDeviceInfoStateType })[0]);
+                    if (!properties.Any(p => p.Descriptor == DaliObserverBlockType.ConnectionStateProperty))
+                        properties.Insert(idx, CreateDesignTimeProperties(new BlockPropertyDescriptor[] { DaliObserverBlockType.ConnectionStateProperty })[0]);
                     break;
 
                 case DaliDeviceStateEventArgs.DeviceStateType.Warning:
-                    properties.Remove(GetProperty(DaliOutputBlockDescriptor.DaliDeviceInfoStateType));
-                    properties.Remove(GetProperty(DaliOutputBlockDescriptor.DaliDeviceErrorStateType));
+                    properties.Remove(GetProperty(DaliObserverBlockType.ConnectionStateProperty));
+                    properties.Remove(GetProperty(DaliObserverBlockType.ErrorStateProperty));
 
-                    if (!properties.Any(p => p.Descriptor == DaliOutputBlockDescriptor.DaliDeviceWarningStateType))
-                        properties.Insert(idx + 1, CreateDesignTimeProperties(new BlockPropertyDescriptor[] { DaliOutputBlockDescriptor.DaliDeviceWarningStateType })[0]);
+                    if (!properties.Any(p => p.Descriptor == DaliObserverBlockType.WarningStateProperty))
+                        properties.Insert(idx + 1, CreateDesignTimeProperties(new BlockPropertyDescriptor[] { DaliObserverBlockType.WarningStateProperty })[0]);
                     break;
 
                 case DaliDeviceStateEventArgs.DeviceStateType.Error:
-                    properties.Remove(GetProperty(DaliOutputBlockDescriptor.DaliDeviceInfoStateType));
-                    properties.Remove(GetProperty(DaliOutputBlockDescriptor.DaliDeviceWarningStateType));
+                    properties.Remove(GetProperty(DaliObserverBlockType.ConnectionStateProperty));
+                    properties.Remove(GetProperty(DaliObserverBlockType.WarningStateProperty));
 
-                    if (!properties.Any(p => p.Descriptor == DaliOutputBlockDescriptor.DaliDeviceErrorStateType))
-                        properties.Insert(idx + 1, CreateDesignTimeProperties(new BlockPropertyDescriptor[] { DaliOutputBlockDescriptor.DaliDeviceErrorStateType })[0]);
+                    if (!properties.Any(p => p.Descriptor == DaliObserverBlockType.ErrorStateProperty))
+                        properties.Insert(idx + 1, CreateDesignTimeProperties(new BlockPropertyDescriptor[] { DaliObserverBlockType.ErrorStateProperty })[0]);
                     break;
             }
 
@@ -491,19 +491,19 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
                     // offers layouts.
                     DetachNameChangedHandlers(_layoutModel.Layouts);
 
-                    properties.Remove(GetProperty(DaliOutputBlockDescriptor.DaliDevice));
-                    properties.Remove(GetProperty(DaliOutputBlockDescriptor.DaliLayout));
-                    properties.Remove(GetProperty(DaliOutputBlockDescriptor.DaliLayoutGroup));
+                    properties.Remove(GetProperty(DaliObserverBlockType.DaliDeviceProperty));
+                    properties.Remove(GetProperty(DaliObserverBlockType.LineProperty));
+                    properties.Remove(GetProperty(DaliObserverBlockType.GroupProperty));
                     break;
 
                 case DaliObserverBlockTarget.DaliDevice:
                     DetachNameChangedHandlers(_layoutModel.Layouts);
-                    properties.Remove(GetProperty(DaliOutputBlockDescriptor.DaliLayout));
-                    properties.Remove(GetProperty(DaliOutputBlockDescriptor.DaliLayoutGroup));
+                    properties.Remove(GetProperty(DaliObserverBlockType.LineProperty));
+                    properties.Remove(GetProperty(DaliObserverBlockType.GroupProperty));
 
                     dynamicProperties = new IDesignTimeBlockProperty[]
                     {
-                        DaliOutputBlockDescriptor.CreateAndValidatePropertyWithValueValidation(this, CreateDaliDeviceList())
+                        DaliObserverBlockType.Manufacture(this, CreateDaliDeviceList())
                     };
                     break;
 
@@ -512,18 +512,18 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
                     // twice, subscribes the handlers a second time, so each rename runs them
                     // twice.
                     AttachNameChangedHandlers(_layoutModel.Layouts);
-                    properties.Remove(GetProperty(DaliOutputBlockDescriptor.DaliDevice));
+                    properties.Remove(GetProperty(DaliObserverBlockType.DaliDeviceProperty));
 
                     // The layout property is created first because its validated value decides
                     // which layout the group list is built from.
-                    var daliLayoutProp = DaliOutputBlockDescriptor.CreateAndValidatePropertyWithValueValidation(DaliOutputBlockDescriptor.DaliLayout, this, CreateDaliLayoutList());
+                    var daliLayoutProp = DaliObserverBlockType.Manufacture(DaliObserverBlockType.LineProperty, this, CreateDaliLayoutList());
                     // With no valid layout selected, the group list is built from null and is
                     // empty.
                     var daliLayout = daliLayoutProp.Value != null ? _layoutModel.GetLayout(daliLayoutProp.Value.Id) : null;
                     dynamicProperties = new IDesignTimeBlockProperty[]
                     {
                         daliLayoutProp,
-                        DaliOutputBlockDescriptor.CreateAndValidatePropertyWithValueValidation(DaliOutputBlockDescriptor.DaliLayoutGroup, this, CreateDaliGroupList(daliLayout))
+                        DaliObserverBlockType.Manufacture(DaliObserverBlockType.GroupProperty, this, CreateDaliGroupList(daliLayout))
                     };
                     break;
             }
@@ -533,7 +533,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
                 // The selectors go directly after the target property, keeping their order in
                 // dynamicProperties; without a target property the index is 0 and they go to the
                 // top.
-                var idx = properties.FindIndex(p => p.Descriptor == DaliOutputBlockDescriptor.DaliOutputBlockTarget) + 1;
+                var idx = properties.FindIndex(p => p.Descriptor == DaliObserverBlockType.TargetProperty) + 1;
                 for (var i = 0; i < dynamicProperties.Length; i++)
                     properties.Insert(idx + i, dynamicProperties[i]);
             }
