@@ -2,11 +2,13 @@ using System;
 using System.Linq;
 using System.Threading;
 using SympholightCore.DaliSL;
+using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using SympholightCore.Workflow.Blocks;
 using SympholightCore.Workflow.Blocks.Dali.Engine;
 using SympholightCore.Workflow.Blocks.Dali.Feedback;
 using SympholightCore.Workflow.Blocks.Dali.Model;
 using SympholightCore.Workflow.Engine;
+using SympholightCore.Workflow.Model;
 using Torverex.Base;
 using Torverex.Base.Data;
 using Torverex.Content.Model;
@@ -142,6 +144,36 @@ namespace Sympholight.Tests.Workflow.WfDevices
                     Assert.True(BlockTestBench.WaitFor(() => name.CurrentValue == "Spot 5" && sink.Events == 1), "the observer did not report the ballast of its group");
                     Thread.Sleep(200);
                     Assert.Equal(1, sink.Events);
+                }
+            });
+        }
+
+        [Fact]
+        public void AnObserverSavedWithALayoutGroupAsItsTargetIsLoadedWithIt()
+        {
+            WithDaliManager((systemModel, layoutModel, manager, line) =>
+            {
+                var layout = layoutModel.CreateLayout(Guid.NewGuid(), "Floor 1", 2, 1, 1, false);
+                layoutModel.CreateGroup(layout, "Stage", Guid.NewGuid(), DaliBallastFuncSpec.Class, false);
+                var spots = layoutModel.CreateGroup(layout, "Spots", Guid.NewGuid(), DaliBallastFuncSpec.Class, false);
+                var design = new DesignTimeWorkflowModel();
+                var reloaded = new DesignTimeWorkflowModel();
+                using (var factory = new DaliObserverDesignTimeBlockFactory(layoutModel, systemModel, manager))
+                using (var reloadedFactory = new DaliObserverDesignTimeBlockFactory(layoutModel, systemModel, manager))
+                {
+                    design.RegisterBlockFactory(factory);
+                    var observer = design.CreateDesignTimeBlock(DaliObserverBlockType.BlockDefinition, 0, 0, design.CreateTab("Main").TabIdentifier, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                    observer.GetProperty(DaliObserverBlockType.TargetProperty).Value = DaliObserverBlockTarget.DaliGroup;
+                    var group = observer.GetProperty(DaliObserverBlockType.GroupProperty);
+                    group.Value = group.AvailableValues.Cast<GuidDescriptionPair>().Single(g => g.Id == spots.ID);
+                    var saved = new PersistentModelWriter(design).SaveToPersistentModel();
+
+                    reloaded.RegisterBlockFactory(reloadedFactory);
+                    Assert.True(new PersistentModelReader(reloaded).LoadFromPersistentModel(saved));
+
+                    var loaded = reloaded.FindBlockByBlockId(observer.Id);
+                    Assert.Equal(DaliObserverBlockTarget.DaliGroup, loaded.GetProperty(DaliObserverBlockType.TargetProperty).Value);
+                    Assert.Equal(spots.ID, ((GuidDescriptionPair)loaded.GetProperty(DaliObserverBlockType.GroupProperty).Value).Id);
                 }
             });
         }
