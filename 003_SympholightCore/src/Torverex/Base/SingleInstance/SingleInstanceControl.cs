@@ -34,7 +34,7 @@ namespace Torverex.Base.SingleInstance
             this.listener = new TcpListener(IPAddress.Loopback, 0);
             this.listener.Start();
             File.WriteAllText(this.portFile, ((IPEndPoint)this.listener.LocalEndpoint).Port.ToString());
-            new Thread(Listen) { IsBackground = true, Name = "Single instance" }.Start();
+            new Thread(Listen) { IsBackground = true, Name = "Single instance" }.Start(this.listener);
             return true;
         }
 
@@ -78,9 +78,9 @@ namespace Torverex.Base.SingleInstance
             }
         }
 
-        private void Listen()
+        private void Listen(object state)
         {
-            var current = this.listener;
+            var current = (TcpListener)state;
             while (true)
             {
                 try
