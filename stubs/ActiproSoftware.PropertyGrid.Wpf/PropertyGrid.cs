@@ -13,8 +13,8 @@ using System.Windows.Markup;
 
 namespace ActiproSoftware.Windows.Controls.PropertyGrid
 {
-    /// <summary>Shows and edits the properties of the selected objects.</summary>
-    public class PropertyGrid : ItemsControl
+    /// <summary>Shows and edits the properties of the selected objects, as a tree of rows (the program reads the selected row through TreeView).</summary>
+    public class PropertyGrid : TreeView
     {
         public static readonly DependencyProperty SelectedObjectProperty = DependencyProperty.Register(
             nameof(SelectedObject), typeof(object), typeof(PropertyGrid));

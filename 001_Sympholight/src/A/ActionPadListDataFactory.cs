@@ -14,7 +14,7 @@ namespace A
     {
         private readonly ICommandManager undoRedoManager;
         private readonly ActionPadDataFactory itemDataFactory;
-        private readonly NO accessorComparer = new NO();
+        private readonly Sympholight.Sidebar.PatchObjects.Groups.Comparer accessorComparer = new Sympholight.Sidebar.PatchObjects.Groups.Comparer();
 
         public ActionPadListDataFactory(ActionPadDataFactory dataFactory, ICommandManager commandManager)
         {

@@ -3,12 +3,12 @@ using System.Windows;
 using System.Windows.Controls;
 using SympholightCore.ActionPad;
 using Sympholight.Commands;
-using Torverex.MelleVio.Menu.Data;
 using Sympholight.PropertyEditor.ActionPad;
 using Torverex.Content.Model;
 using Torverex.Content;
 using Sympholight.ActionPad.Controls.StateViewModel;
 using Torverex.Content.ActionPad.Controls;
+using Torverex.Content.ActionPad.Controls.Data;
 using ActiproSoftware.Windows.Controls.PropertyGrid;
 using Torverex.Content.Model.Attributes;
 using Torverex.Content.Model.Properties;
@@ -54,7 +54,7 @@ namespace Sympholight.ActionPad.Controls
                 // Both factories are registered on the same grid; the description factory is built
                 // around the data factory and must follow it.
                 this.PG.RegisterFactory(_factory);
-                this.PG.RegisterFactory(new PropertyDescriptionFactory(_factory, undoRedoManager));
+                this.PG.RegisterFactory(new A.ActionPadListDataFactory(_factory, undoRedoManager));
 
                 this.PG.ShowIdentifier = true;
             }

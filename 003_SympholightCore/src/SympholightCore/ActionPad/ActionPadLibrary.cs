@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Torverex.Content.Model;
 
 namespace SympholightCore.ActionPad
@@ -61,6 +63,23 @@ namespace SympholightCore.ActionPad
 			var spec = this.DesignTimeContent.GetObjectByIdentifier(name);
 			return spec == null ? null : new Torverex.Content.ActionPad.Controls.Data.ColorActionObject(spec);
 		}
+
+		/// <summary>
+		/// The colour actions a colour picker can be mapped to, as the editor's property view offers
+		/// them: none, then each design-time object whose class has the colour property a picker
+		/// writes to (<see cref="ContentClass.PropertyActionColorIdentifier"/>).
+		/// </summary>
+		public IEnumerable<Torverex.Content.ActionPad.Controls.Data.ColorActionObject> ColorActionObjects =>
+			new[] { new Torverex.Content.ActionPad.Controls.Data.ColorActionObject(null) }.Concat(this.DesignTimeContent.Elements
+				.Where(e => e.FindPropertyByIdentifier(ContentClass.PropertyActionColorIdentifier) != null)
+				.Select(e => new Torverex.Content.ActionPad.Controls.Data.ColorActionObject(e)));
+
+		/// <summary>
+		/// The properties the editor's property view shows for the controls of a theme page. Which
+		/// properties a theme holds is not in this tree: the list is empty, so the controls of a
+		/// theme page show no properties.
+		/// </summary>
+		public IReadOnlyList<ContentObjectPropertyDescriptor> WhiteListForTheme { get; } = new ContentObjectPropertyDescriptor[0];
 
 		private readonly string workingDirectory;
 	}
