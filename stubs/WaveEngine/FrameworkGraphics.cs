@@ -349,6 +349,9 @@ namespace WaveEngine.Components.Primitives
 
         public int CurrentVertex => _positions.Count;
 
+        /// <summary>The positions of the vertices added so far.</summary>
+        public IReadOnlyList<Vector3> Positions => _positions;
+
         protected void AddIndex(int index)
         {
             _indices.Add((ushort)index);

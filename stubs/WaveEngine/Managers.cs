@@ -22,6 +22,8 @@ namespace WaveEngine.Framework.Managers
 
         public IEnumerable<Entity> EntityGraph => _entities;
 
+        public IEnumerable<Entity> AllEntities => _entities;
+
         public int Count => _entities.Count;
 
         public void Add(Entity entity)
