@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using SympholightCore.ActionPad;
 using SympholightCore.ContentModel;
 using SympholightCore.ShowManagement.Persistence.ContentModel;
@@ -41,12 +42,13 @@ namespace Sympholight.Tests.ActionPad
 
         private readonly DesignTimeContent design = new DesignTimeContent("Show");
         private readonly EngineCore engine;
+        private readonly ActionPadLibrary library;
 
         public ColorPickerTests()
         {
             SympholightInitialization.Initialize();
             engine = new EngineCore(design);
-            new ActionPadLibrary(design, engine.RuntimeContent, Path.GetTempPath());
+            library = new ActionPadLibrary(design, engine.RuntimeContent, Path.GetTempPath());
             engine.RuntimeContent.Register(new ActionFactory());
         }
 
@@ -71,6 +73,24 @@ namespace Sympholight.Tests.ActionPad
             picker.UpdateColor(red);
 
             Assert.Equal(red, engine.RuntimeContent.GetInstance(action.ID, true).GetPropertyValue(ActionColor));
+        }
+
+        /// <summary>
+        /// The colour actions the editor offers for a picker: "None", then the objects whose class
+        /// has the colour property a picker writes (not the picker itself).
+        /// </summary>
+        [Fact]
+        public void TheOfferedActionsAreNoneAndTheObjectsWithAColorProperty()
+        {
+            var action = design.CreateObject(ActionType);
+            NewPicker(action);
+
+            var offered = library.ColorActionObjects.ToList();
+
+            Assert.Equal(2, offered.Count);
+            Assert.Null(offered[0].Spec);
+            Assert.Equal("None", offered[0].ToString());
+            Assert.Same(action, offered[1].Spec);
         }
 
         [Fact]
