@@ -12,27 +12,23 @@ using System.Windows.Input;
 using Torverex.Content.MediaLibrary;
 using Torverex.Content.Model;
 using Torverex.Content.Model.Sequencer;
+using Torverex.Contracts.Content;
 using Torverex.Contracts.Internal.Content;
 using Torverex.Devices.Arrangement;
 using Sympholight.Annotations;
 using Sympholight.Commands;
 using Sympholight.Commands.Layouts;
 using Sympholight.Commands.Timeline;
-using Sympholight.Common.ViewModel;
 using Sympholight.ContentTab;
-using Sympholight.DataTemplates;
 using Sympholight.EffectTemplateLibrary.ViewModel;
 using Sympholight.Editor;
-using Sympholight.Global;
 using Sympholight.MessageBoxThemed;
 using Sympholight.Timeline.Control;
 using Sympholight.Timeline.Control.Commands;
 using Sympholight.Timeline.Control.TimelineVM;
 using Sympholight.Timeline.View;
 using Sympholight.Timeline.ViewModel;
-using Sympholight.View.VideoInput;
 using SympholightCore.Arrangement;
-using SympholightCore.MessageBox;
 using DesignTimeContentObject = Torverex.Content.Model.DesignTimeContentObject;
 
 namespace Sympholight.Timeline
@@ -334,7 +330,7 @@ namespace Sympholight.Timeline
                 var item = _mediaManager.FindById(id);
                 if (item != null)
                 {
-                    if (item.ItemType == LibraryItemType.Media || item.ItemType == LibraryItemType.EffectItem)
+                    if (item.ItemType == MediaTopologyType.MediaFile || item.ItemType == MediaTopologyType.MediaItem)
                     {
                         e.Data.SetData(TimelineDataContainer.ItemFormat, _timelineEditor.CreateDragData(item));
                     }
@@ -599,7 +595,7 @@ namespace Sympholight.Timeline
         {
             // Focus moves to the timeline canvas so keyboard commands apply to the dropped
             // content.
-            Keyboard.Focus(_timeline.tc_timeline);
+            Keyboard.Focus(_timeline._treeView);
             _timelineEditor.UpdateCurrentSelectedItems(null, false);
             _timelineEditor.EndDragAndDrop(false);
         }

@@ -2,7 +2,6 @@ using Torverex.Content.Model;
 using Torverex.Content.Model.Animation;
 using Sympholight.EffectTemplateLibrary.DataModel;
 using System.Collections.Generic;
-using Torverex.Content.Extensions;
 using SympholightCore.Arrangement;
 using Sympholight.Timeline.Control.Model;
 using Sympholight.Timeline.Control.TimelineVM;

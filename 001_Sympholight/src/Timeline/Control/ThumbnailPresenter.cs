@@ -10,6 +10,7 @@ using Sympholight.Timeline.Control.TimelineVM;
 using Sympholight.Timeline.View;
 using Torverex.Scripting.Compatibility;
 using System.Threading.Tasks;
+using Renbevel.Timeline.Control;
 
 namespace Sympholight.Timeline.Control
 {
@@ -143,7 +144,7 @@ namespace Sympholight.Timeline.Control
                         // Set before the asynchronous call so that Update skips this item until
                         // the callback clears the flag.
                         renderCalled = true;
-                        waitHandle = ThumbnailRenderer.BeginGetImage(content, (Position+Offset)*TimelineRuler.MillisPerUnit, length, ThumbnailSize, RenderComplete, null);
+                        waitHandle = ThumbnailRenderer.BeginGetImage(content, (Position+Offset)*TimeLineEditor.MS_IN_US, length, ThumbnailSize, RenderComplete, null);
                     }
                 }
             }
@@ -162,7 +163,7 @@ namespace Sympholight.Timeline.Control
                 // we don't need to update the image if it's valid and we're not rendering already
                 if (!IsValid && !renderCalled && content != null)
                 {
-                    ChannelBitmap img = ThumbnailRenderer.GetImage(content, (Position + Offset) * TimelineRuler.MillisPerUnit, length, ThumbnailSize);
+                    ChannelBitmap img = ThumbnailRenderer.GetImage(content, (Position + Offset) * TimeLineEditor.MS_IN_US, length, ThumbnailSize);
                     if (img != null)
                     {
                         IsValid = true;
@@ -525,7 +526,7 @@ namespace Sympholight.Timeline.Control
             {
                 // Traverse returns a reference that is released here. Only its type is read after
                 // the release.
-                content = CompositionHelpers.TraverseToEffectivePlatformDeviceContent(content);
+                content = AdapterInserter.GetNestedRenderEffect(content);
                 if (content != null)
                 {
                     content.Release();
@@ -558,7 +559,7 @@ namespace Sympholight.Timeline.Control
         /// Fallback edge length for a square thumbnail, used when neither the track nor the item
         /// reports a height.
         /// </summary>
-        private readonly double couldBeDouble = LiveVideoInputStream.LIVEVIDEO_THUMBNAIL_HEIGHT;
+        private readonly double couldBeDouble = TimeLineEditor.ThumbSize;
         private Size2D thumbnailSize = new Size2D(TimeLineEditor.ThumbSize, TimeLineEditor.ThumbSize);
         private DesignTimeContentObject contentObject = null;
         private ThumbnailPresenterGui myGui;
@@ -573,7 +574,7 @@ namespace Sympholight.Timeline.Control
             if (owner.EffectItem?.ParentLayer != null)
             {
                 couldBeDouble = owner.EffectItem.ParentLayer.TrackHeight;
-                thumbnailSize.Width = thumbnailSize.Height = couldBeDouble;
+                thumbnailSize.Width = thumbnailSize.Height = (int)couldBeDouble;
             }
             converter = new ChannelBitmapConverter(thumbnailSize);
             thumbItems = new List<ThumbnailImageItem>();
@@ -722,12 +723,12 @@ namespace Sympholight.Timeline.Control
             // which case the fallback height is used.
             if (Math.Abs(myOwner.EffectItem.ActualHeight) > Double.Epsilon)
             {
-                thumbnailSize.Width = thumbnailSize.Height = myOwner.EffectItem.ActualHeight;
+                thumbnailSize.Width = thumbnailSize.Height = (int)myOwner.EffectItem.ActualHeight;
             }
 
             if (Math.Abs(thumbnailSize.Width) < 0.001f)
             {
-                thumbnailSize.Width = thumbnailSize.Height = couldBeDouble;
+                thumbnailSize.Width = thumbnailSize.Height = (int)couldBeDouble;
             }
 
             // All items share one size, so checking the first is enough. A change of size flushes
@@ -815,12 +816,12 @@ namespace Sympholight.Timeline.Control
 
             if (Math.Abs(myOwner.EffectItem.ActualHeight) > Double.Epsilon)
             {
-                thumbnailSize.Width = thumbnailSize.Height = myOwner.EffectItem.ActualHeight;
+                thumbnailSize.Width = thumbnailSize.Height = (int)myOwner.EffectItem.ActualHeight;
             }
 
             if (Math.Abs(thumbnailSize.Width) < 0.001f)
             {
-                thumbnailSize.Width = thumbnailSize.Height = couldBeDouble;
+                thumbnailSize.Width = thumbnailSize.Height = (int)couldBeDouble;
             }
 
             myGui.ThumbStackItems.Clear();
@@ -928,7 +929,7 @@ namespace Sympholight.Timeline.Control
                 }
                 else
                 {
-                    obj = CompositionHelpers.TraverseToEffectivePlatformDeviceContent(myOwner.Content);
+                    obj = AdapterInserter.GetNestedRenderEffect(myOwner.Content);
                     if (obj != null) obj.Release();
                 }
                 contentObject = obj;
