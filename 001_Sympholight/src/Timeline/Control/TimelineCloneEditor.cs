@@ -451,7 +451,7 @@ namespace Sympholight.Timeline.Control
 				for (var idx = 0; idx < sequenceItemGuids.Elements.Count; idx++)
 				{
 					var guid = sequenceItemGuids.Elements[idx];
-					var currentTriggerId = Guid.Parse(guid.GetPropertyValue(Sequencer.ChannelGroupEffectSequenceItem.PropertyTarget));
+					var currentTriggerId = Guid.Parse(guid.GetPropertyValue(ChannelGroupEffectSequenceItem.PropertyTarget));
 
 					if (!UnusedChildTriggerGuids.Contains(currentTriggerId))
 					{
@@ -680,7 +680,7 @@ namespace Sympholight.Timeline.Control
 			}
 		}
 
-		private static readonly ILog _Log = LogManager.GetLogger(MethodInfoClass.FullNameOfClass);
+		private static readonly ILog _Log = LogManager.GetLogger(PropertyEditor.SystemModel.DataAccessors.Reflection.RealDeclaringType);
 
 		#region IDisposable Members
 

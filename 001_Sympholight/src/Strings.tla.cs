@@ -1,0 +1,43 @@
+namespace Sympholight {
+    /// <summary>
+    ///   The timeline clone editor's texts (creating a sequence, exchanging a sequence), looked up by
+    ///   name as the other entries are.
+    /// </summary>
+    public partial class Strings {
+        public static string SequenceManager_CreateSequenceAt {
+            get {
+                return ResourceManager.GetString("SequenceManager_CreateSequenceAt", resourceCulture);
+            }
+        }
+
+        public static string SequenceManager_PositionDescription {
+            get {
+                return ResourceManager.GetString("SequenceManager_PositionDescription", resourceCulture);
+            }
+        }
+
+        public static string SequenceManager_CreateSequenceError {
+            get {
+                return ResourceManager.GetString("SequenceManager_CreateSequenceError", resourceCulture);
+            }
+        }
+
+        public static string SequenceManager_ExchangeSequence {
+            get {
+                return ResourceManager.GetString("SequenceManager_ExchangeSequence", resourceCulture);
+            }
+        }
+
+        public static string SequenceManager_ExchangeSequenceFromController {
+            get {
+                return ResourceManager.GetString("SequenceManager_ExchangeSequenceFromController", resourceCulture);
+            }
+        }
+
+        public static string SequenceManager_ExchangeSequenceFromControllerError {
+            get {
+                return ResourceManager.GetString("SequenceManager_ExchangeSequenceFromControllerError", resourceCulture);
+            }
+        }
+    }
+}
