@@ -1,7 +1,7 @@
 namespace Sympholight {
     /// <summary>
-    ///   The timeline clone editor's texts (creating a sequence, exchanging a sequence), looked up by
-    ///   name as the other entries are.
+    ///   The timeline clone editor's texts (creating a sequence, exchanging a sequence) and the
+    ///   name prefix of a template saved from the timeline, looked up by name as the other entries are.
     /// </summary>
     public partial class Strings {
         public static string SequenceManager_CreateSequenceAt {
@@ -37,6 +37,12 @@ namespace Sympholight {
         public static string SequenceManager_ExchangeSequenceFromControllerError {
             get {
                 return ResourceManager.GetString("SequenceManager_ExchangeSequenceFromControllerError", resourceCulture);
+            }
+        }
+
+        public static string SympholightDefaultTemplatePrefix {
+            get {
+                return ResourceManager.GetString("SympholightDefaultTemplatePrefix", resourceCulture);
             }
         }
     }

@@ -101,7 +101,7 @@ namespace Sympholight.EffectTemplateLibrary.DataModel
             {
                 // Only the first stored layout is used and any others are ignored. It produces the
                 // layout item that is later replaced by a clone.
-                persistentTimelineLayoutModel.Layouts[0].IQ(designTimeContent, timelineEditor, null, out layoutItem);
+                A.YC.IQ(persistentTimelineLayoutModel.Layouts[0], designTimeContent, timelineEditor, null, out layoutItem);
             }
 
             if (loadedObjects != null && loadedObjects.Count > 0)
@@ -313,12 +313,12 @@ namespace Sympholight.EffectTemplateLibrary.DataModel
             // name "Wave" gives the prefix followed by "Wave".
             if (displayName != null && displayName.Length > 0)
             {
-                templateName = $"{StringsContainer.SympholightDefaultTemplatePrefix}{displayName}";
+                templateName = $"{Strings.SympholightDefaultTemplatePrefix}{displayName}";
             }
 
             if (string.IsNullOrEmpty(templateName))
             {
-                templateName = $"{StringsContainer.SympholightDefaultTemplatePrefix}{renderEffect.Type.Name}";
+                templateName = $"{Strings.SympholightDefaultTemplatePrefix}{renderEffect.Type.Name}";
             }
 
             long length = layoutItem.Length;
@@ -384,7 +384,7 @@ namespace Sympholight.EffectTemplateLibrary.DataModel
 
             // The new item is anchored to both ends so that it stretches to the length of the
             // placed template.
-            TimelineLayoutItem newItem = layoutItem.Editor.IQ(layoutItem, replacementMap);
+            TimelineLayoutItem newItem = layoutItem.Editor.LayoutMap.IQ(layoutItem, replacementMap);
 
             newItem.Content = effectClone;
             newItem.IsAnchoredLeft = true;
@@ -498,7 +498,7 @@ namespace Sympholight.EffectTemplateLibrary.DataModel
             
             // Writes the layout item into pLayout, so the stored layout matches the cloned
             // content.
-            renderEffectItem.IQ(pLayout);
+            PersistentTimelineLayoutModelWriter.SaveLayout(renderEffectItem, pLayout);
 
             pTimeline.Layouts.Add(pLayout);
             template.Models.Add(pTimeline);
