@@ -1,3 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Torverex.Content.Model;
+
 namespace Sympholight.Timeline.Control
 {
     /// <summary>
@@ -21,6 +26,32 @@ namespace Sympholight.Timeline.Control
             {
                 CleanUpTempItems();
             }
+        }
+   
+        /// <summary>
+        /// Saves the edited sequence's content without the items of unused triggers: the items
+        /// whose target trigger ID is in the list are taken out of the current sequence. Returns
+        /// true if any was taken out.
+        /// </summary>
+        internal bool SaveContent(IList<Guid> unusedTriggerGuids)
+        {
+            var items = CurrentSequence?.GetProperty(Sequence.PropertyItems) as ObjectRefCollectionDesignTimeProperty;
+            if (items == null)
+            {
+                return false;
+            }
+
+            var removed = false;
+            foreach (var item in items.Value.Elements.ToList())
+            {
+                if (Guid.TryParse(item.GetPropertyValue(ChannelGroupEffectSequenceItem.PropertyTarget), out var target)
+                    && unusedTriggerGuids.Contains(target))
+                {
+                    items.RemoveCollectionValue(item);
+                    removed = true;
+                }
+            }
+            return removed;
         }
     }
 }

@@ -10,7 +10,7 @@ namespace Sympholight.Timeline.Control
 	/// Keeps the layout items of the timeline keyed by content ID and tracks whether there are
 	/// unsaved edits.
 	/// </summary>
-	internal sealed class TimeLinePersistence : Torverex.Scripting.Compatibility.IEditableModel
+	internal sealed partial class TimeLinePersistence : Torverex.Scripting.Compatibility.IEditableModel
 	{
 		private bool isDirty;
 		private long lastChange;
