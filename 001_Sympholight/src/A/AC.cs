@@ -367,7 +367,7 @@ namespace A
 		}
 		public void IQ(int b)
 		{
-			timeLineEditor.IQ(b);
+			timeLineEditor.SelectSection(b);
 		}
 	}
 }

@@ -159,6 +159,17 @@ namespace A
             this.Selection.RaiseSelectionChanged();
         }
 
+        /// <summary>
+        /// Shows the timeline from the offset at the starting zoom (one time unit per pixel).
+        /// </summary>
+        internal void ChangeZoomLevel(long withOffset)
+        {
+            this.TimelineView.TimeUnitsPerPixel = 1.0;
+            this.Scale = 1.0;
+            this.TimelineView.Offset = withOffset;
+            this.Offset = withOffset;
+        }
+
         internal void SelectSection(int index)
         {
             this.Selection.Clear();

@@ -71,7 +71,7 @@ namespace A
         private void OnRollBackManipulation()
         {
             editor.UndoRedoManager.CancelTransaction(currentTransaction);
-            editor.LQ();
+            editor.ApplyTrackVisibility();
             currentTransaction = null;
         }
 

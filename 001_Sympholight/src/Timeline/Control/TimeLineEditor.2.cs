@@ -6,7 +6,7 @@ namespace Sympholight.Timeline.Control
 {
     /// <summary>
     /// The rest of the timeline editor: the unit its layout model converts the content's times
-    /// with, and the height of tracks that have none of their own.
+    /// with, the height of tracks that have none of their own, and the edit bracket.
     /// </summary>
     public partial class TimeLineEditor
     {
@@ -32,6 +32,60 @@ namespace Sympholight.Timeline.Control
             DefaultTrackHeight = height;
             SetDefaultHeight(CurrentSequenceLayout, oldHeight, height);
             ApplyTrackVisibility();
+        }
+
+        private int m_updateDepth;
+
+        /// <summary>
+        /// Opens an edit bracket: content changes made inside it (the model's times together with
+        /// the view model's) are not handled one by one. Brackets nest.
+        /// </summary>
+        internal void BeginUpdate()
+        {
+            if (m_updateDepth++ == 0)
+            {
+                DisableModifiedFlagMonitoring();
+            }
+        }
+
+        /// <summary>
+        /// Closes the outermost bracket: changes are handled again and the model counts as edited.
+        /// </summary>
+        internal void EndUpdate()
+        {
+            if (m_updateDepth > 0 && --m_updateDepth == 0)
+            {
+                EnableModifiedFlagMonitoring();
+                if (Model != null)
+                {
+                    Model.IsDirty = true;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The property inspector shows the selected objects again (e.g. their enabled state after
+        /// a mute or solo change).
+        /// </summary>
+        internal void RefreshEffectProperties()
+        {
+            UpdateCurrentSelectedItems(m_selectedObjects, true);
+        }
+
+        /// <summary>
+        /// The undo and redo buttons ask again whether they can run.
+        /// </summary>
+        internal void UpdateUndoRedo()
+        {
+            System.Windows.Input.CommandManager.InvalidateRequerySuggested();
+        }
+
+        /// <summary>
+        /// Selects the section of the cue at the index (after a cue is created).
+        /// </summary>
+        internal void SelectSection(int index)
+        {
+            m_viewModel.SelectSection(index);
         }
 
         private static void SetDefaultHeight(TimelineLayoutObject layoutObject, double oldHeight, double height)

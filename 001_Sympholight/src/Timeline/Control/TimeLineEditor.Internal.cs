@@ -8,18 +8,11 @@ using System.Windows.Threading;
 using Sympholight.Commands;
 using Sympholight.Commands.Timeline;
 using Sympholight.Common;
-using Sympholight.Debugging;
-using Sympholight.State;
-using Sympholight.Streaming.Streams;
 using Sympholight.Timeline.Control.Model;
 using Sympholight.Timeline.Control.TimelineVM;
-using Sympholight.Timeline.PropertyCache;
-using Sympholight.Timeline.State;
 using Sympholight.Timeline.View;
 using Torverex.Content.Model;
-using static Torverex.Content.Model.PropertyEventHandler;
 using Sympholight.Timeline.ViewModel;
-using MelleVio.Text;
 
 namespace Sympholight.Timeline.Control
 {
@@ -63,7 +56,7 @@ namespace Sympholight.Timeline.Control
 
             private void OnTimelineTrackModeChanged(object sender, TimeTreeViewItemModeEventArgs e)
             {
-                _parent.MarkUserActivity();
+                _parent.SetFocus();
                 switch (e.ModeChange)
                 {
                     case View.TrackModeChange.Mute:
@@ -81,7 +74,7 @@ namespace Sympholight.Timeline.Control
 
             private void MarkMuted(TimelineLayer layer, bool mute)
             {
-                bool muteAll = _parent.IsMuteAllActive();
+                bool muteAll = _parent.HasSoloTracks();
                 MarkMuted(layer, mute, muteAll);
             }
 

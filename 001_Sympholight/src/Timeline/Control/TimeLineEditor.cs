@@ -477,7 +477,7 @@ namespace Sympholight.Timeline.Control
                 var dest = Constants.NoMousePosition;
                 if (useMousePosition)
                 {
-                    var x = Mouse.GetPosition(selectedLayer.GroupsTrack).X;
+                    var x = Mouse.GetPosition(selectedLayer.ParentTrack).X;
                     // Converts the pixel x to time units and adds the scroll offset; e.g. x = 200
                     // px at 10 units per pixel with offset 5000 gives 7000.
                     dest = (long) Math.Round(x*viewModel.TimeUnitsPerPixel) + m_viewModel.Offset;
@@ -715,7 +715,7 @@ namespace Sympholight.Timeline.Control
                 var itemViewModel = layoutItem.ItemViewModel;
                 var effectItem = itemViewModel?.EffectItem;
 
-                effectItem?.RefreshThumbnails();
+                if (effectItem != null) m_observer.InvalidateThumbnails(itemViewModel);
             }
             else
             {
@@ -863,7 +863,7 @@ namespace Sympholight.Timeline.Control
                 // edits all items together.
                 if (selection.Items.Count > 1)
                 {
-                    var set = new ObjectCollectionWrapper();
+                    var set = new Sympholight.PropertyEditor.ContentModel.ContentObjectSelection();
                     foreach (var item in selection.Items)
                     {
                         var o = ((ItemVM) item).Content;
@@ -889,7 +889,7 @@ namespace Sympholight.Timeline.Control
                                   };
             }
 
-            if (selection.Marker?.Content is TriggerView triggerView)
+            if (selection.Marker?.Content is TimelineTriggerItem triggerView)
             {
                 objectsToSelect = new List<object>
                                   {
@@ -901,7 +901,7 @@ namespace Sympholight.Timeline.Control
             {
                 objectsToSelect = new List<object>
                                   {
-                                      new AnimationPropertyAccessor((AnimationVM) selection.Animation.Context, this)
+                                      ((AnimationVM) selection.Animation.Context).AnimationTrack.Content
                                   };
             }
 
@@ -950,7 +950,7 @@ namespace Sympholight.Timeline.Control
                     m_currentSequenceTempView = null;
                 }
 
-                m_observer.UpdateReachability();
+                m_observer.Uninitialize();
 
                 // assign the item to current sequence and build Timeline layer items
                 CurrentSequence = item;
@@ -1185,7 +1185,7 @@ namespace Sympholight.Timeline.Control
         {
             if (m_isEventsAdded && CurrentSequenceLayout != null)
             {
-                m_observer.UpdateReachability();
+                m_observer.Uninitialize();
                 var selectedItems = m_viewModel.Selection.BaseItems;
                 var selectedKeyFrame = m_viewModel.Selection.KeyFrame;
                 var selectedAnimation = m_viewModel.Selection.Animation;
@@ -1218,7 +1218,7 @@ namespace Sympholight.Timeline.Control
         {
             if (m_isEventsAdded && CurrentSequenceLayout != null)
             {
-                m_observer.UpdateReachability();
+                m_observer.Uninitialize();
                 new TrackLayerCreator(m_viewModel, CurrentSequenceLayout, m_observer).CreateTrackLayers(HideTracksForOtherLayouts, LayoutEditor.CurrentLayout);
             }
         }
@@ -1540,7 +1540,7 @@ namespace Sympholight.Timeline.Control
 
                         var effectItemResult = effectItem?.ItemViewModel;
                         var effect = effectItemResult?.EffectItem;
-                        effect?.RefreshThumbnails();
+                        if (effect != null) m_observer.InvalidateThumbnails(effectItemResult);
                     }
 
                     // update track layer item label
@@ -1552,7 +1552,7 @@ namespace Sympholight.Timeline.Control
                             UpdateTrackLayerContent(effectItemX, item, newValue);
                             var effectItemResult = effectItemX?.ItemViewModel;
                             var effect = effectItemResult?.EffectItem;
-                            effect?.RefreshThumbnails();
+                            if (effect != null) m_observer.InvalidateThumbnails(effectItemResult);
                         }
                     }
 

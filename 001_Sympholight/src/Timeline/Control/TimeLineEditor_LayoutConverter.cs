@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Torverex.Content.Extensions;
 using Torverex.Content.Model;
 using Torverex.Content.Model.Animation;
-using Torverex.Content.Model.Keyframing;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Sympholight.Timeline.Control.Model;
 using log4net;

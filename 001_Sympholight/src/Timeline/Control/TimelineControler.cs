@@ -139,9 +139,7 @@ namespace Sympholight.Timeline.Control
                 {
                     _timeLineEditor.UndoRedoManager.RecordCommand(new
                                                                CreateTrackCommand(context, Guid.NewGuid(),
-                                                                                  background
-                                                                                      ? "Background"
-                                                                                      : "Track",
+                                                                                  background ? 0 : 1,
                                                                                   _timeLineEditor,
                                                                                   _timeLineEditor.SetFocus));
                 }
@@ -170,9 +168,7 @@ namespace Sympholight.Timeline.Control
                                                                    CreateTrackCommand(@group.ID, @group.Layout.ID,
                                                                                       Guid.NewGuid(),
                                                                                       context.TrackModel.ID,
-                                                                                      background
-                                                                                          ? "Background"
-                                                                                          : "Track",
+                                                                                      background ? 0 : 1,
                                                                                       _timeLineEditor,
                                                                                       _timeLineEditor.SetFocus));
                     }
@@ -189,7 +185,7 @@ namespace Sympholight.Timeline.Control
         {
             // Passing null asks the editor to refresh the whole current layout rather than a
             // single item.
-            _timeLineEditor.UpdateCurrentLayout(null);
+            _timeLineEditor.OnItemActivated(null);
         }
 
 
@@ -568,7 +564,7 @@ namespace Sympholight.Timeline.Control
                         var layoutItem = child as TimelineLayoutItem;
                         if (layoutItem != null)
                         {
-                            _timeLineEditor.UpdateCurrentLayout(layoutItem.ItemViewModel);
+                            _timeLineEditor.OnItemActivated(layoutItem.ItemViewModel);
                         }
                     }
                 }
