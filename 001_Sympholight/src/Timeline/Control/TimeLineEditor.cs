@@ -962,7 +962,7 @@ namespace Sympholight.Timeline.Control
                 m_viewModel.TimelineView.Reset();
                 var currentLayout = Model.GetLayoutItem(id, mapping);
                 currentLayout.ValidateExternalReferences();
-                TrackTemplateCreator.CreateTrackTemplate(currentLayout);
+                new TrackTemplateCreator(this).CreateTrackTemplate(currentLayout);
 
                 // Each sequence id keeps one view state, created on first visit.
                 if (!m_timelineViewStates.TryGetValue(id, out m_currentSequenceTempView))
