@@ -169,7 +169,7 @@ namespace A
 
             // Every handled action runs between HQ and VQ, including actions that end up changing
             // nothing.
-            editor.BeginUpdate();
+            editor.DisableModifiedFlagMonitoring();
 
             switch (itemEvent.Action)
             {
@@ -210,7 +210,7 @@ namespace A
                     break;
             }
 
-            editor.EndUpdate();
+            editor.EnableModifiedFlagMonitoring();
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ namespace Sympholight.Timeline.Control
 {
     /// <summary>
     /// The rest of the timeline editor: the unit its layout model converts the content's times
-    /// with, the height of tracks that have none of their own, and the edit bracket.
+    /// with, the height of tracks that have none of their own, and the refreshes its managers ask for.
     /// </summary>
     public partial class TimeLineEditor
     {
@@ -32,35 +32,6 @@ namespace Sympholight.Timeline.Control
             DefaultTrackHeight = height;
             SetDefaultHeight(CurrentSequenceLayout, oldHeight, height);
             ApplyTrackVisibility();
-        }
-
-        private int m_updateDepth;
-
-        /// <summary>
-        /// Opens an edit bracket: content changes made inside it (the model's times together with
-        /// the view model's) are not handled one by one. Brackets nest.
-        /// </summary>
-        internal void BeginUpdate()
-        {
-            if (m_updateDepth++ == 0)
-            {
-                DisableModifiedFlagMonitoring();
-            }
-        }
-
-        /// <summary>
-        /// Closes the outermost bracket: changes are handled again and the model counts as edited.
-        /// </summary>
-        internal void EndUpdate()
-        {
-            if (m_updateDepth > 0 && --m_updateDepth == 0)
-            {
-                EnableModifiedFlagMonitoring();
-                if (Model != null)
-                {
-                    Model.IsDirty = true;
-                }
-            }
         }
 
         /// <summary>
