@@ -88,7 +88,7 @@ namespace Sympholight.Timeline.Control
 
             internal void AddEffects(TimelineLayoutItem sequenceItem, DesignTimeContentObject renderEffect)
             {
-                AddEffectsAndAnimations(renderEffect, sequenceItem);
+                new ChildrenCreator(m_editor).Execute(sequenceItem, renderEffect);
                 AddLayerEffects(renderEffect, sequenceItem);
             }
 
@@ -124,6 +124,36 @@ namespace Sympholight.Timeline.Control
                         AddForSequence(sequenceItem, sequences[i]);
                     }
                 }
+            }
+
+            /// <summary>
+            /// An item of the sequence goes on the track of the group it targets (a channel group
+            /// effect); any other item gets a track of its own. Its animations and nested layered
+            /// effects follow.
+            /// </summary>
+            private void AddForSequence(TimelineLayoutItem sequenceItem, DesignTimeContentObject sequenceContained)
+            {
+                TimelineLayoutTrack track = null;
+                if (sequenceContained.Type.ContentClass.IsKindOf(ChannelGroupEffectSequenceItem.Class)
+                    && Guid.TryParse(sequenceContained.GetPropertyValue(ChannelGroupEffectSequenceItem.PropertyTarget), out var groupId))
+                {
+                    track = sequenceItem.Children.OfType<TimelineLayoutTrack>().FirstOrDefault(t => t.Group?.ID == groupId);
+                }
+
+                if (track == null)
+                {
+                    track = m_layoutMap.iuz(sequenceContained);
+                    sequenceItem.AddChild(track);
+                }
+
+                var item = m_layoutMap.IQ(sequenceContained);
+                track.AddChild(item);
+                if (sequenceContained.Type.ContentClass.IsKindOf(PropertyAnimator.Class))
+                {
+                    AddAnimations(sequenceContained, item);
+                }
+
+                AddEffects(item);
             }
 
             private void AddAnimations(DesignTimeContentObject sequenceContained, TimelineLayoutItem sequenceItem)
