@@ -72,7 +72,7 @@ namespace Sympholight.Commands.Timeline
                 itemView.IsAnchoredRight = false;
             }
 
-            if (trackVm.Effect != null)
+            if (trackVm.TrackModel.Content != null)
             {
                 SwitchEffectOrSet();
             }
@@ -308,7 +308,7 @@ namespace Sympholight.Commands.Timeline
         /// </summary>
         private void SetBackgroundEffect()
         {
-            var backgroundProperty = trackVm.Effect.FindPropertyByIdentifier(LayeredEffect.PropertyNameBackground);
+            var backgroundProperty = trackVm.TrackModel.Content.FindPropertyByIdentifier(LayeredEffect.PropertyNameBackground);
             if (backgroundProperty.Description.Type is ObjectRefPropertyType objectRef)
             {
                 List<DesignTimeContentObject> animatedObjects = new List<DesignTimeContentObject>();
@@ -350,7 +350,7 @@ namespace Sympholight.Commands.Timeline
         private void SetOrCreateEffectLayer()
         {
             ContentClass layerContentClass =
-                ((Torverex.Content.Model.ObjectRefCollectionPropertyType)trackVm.Effect.FindPropertyByIdentifier(LayeredEffect.PropertyNameLayers).Description.Type).ContentClass;
+                ((Torverex.Content.Model.ObjectRefCollectionPropertyType)trackVm.TrackModel.Content.FindPropertyByIdentifier(LayeredEffect.PropertyNameLayers).Description.Type).ContentClass;
             ContentObjectType sequenceType = SequenceUtils.GetContentClassType(layerContentClass);
 
             if (sequenceType != null)

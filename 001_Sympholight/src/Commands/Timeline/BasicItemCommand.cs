@@ -143,9 +143,9 @@ namespace Sympholight.Commands.Timeline
             // Cleanup runs after every removal, even when the track or item was not found.
             _designTimeContent.Cleanup();
             _runtimeContent.Cleanup();
-            _editor.Select(new List<object> { _editor.CurrentSequence }, includeInUndoRedoHistory: true);
+            _editor.UpdateCurrentSelectedItems(new List<object> { _editor.CurrentSequence });
             _editor.UpdateScrollRange();
-            _editor.CleanupTimeline();
+            _editor.CleanUpTempItems();
         }
 
         /// <summary>

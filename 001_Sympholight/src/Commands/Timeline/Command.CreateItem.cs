@@ -103,6 +103,34 @@ namespace Sympholight.Commands.Timeline
             }
         }
 
+        protected override void ExecuteCore()
+        {
+            if (_itemModelCopy != null)
+            {
+                // Redo: the item removed on undo is rebuilt from its saved copy.
+                AddItemToTimeline(_trackVMGuid, _itemModelCopy);
+                return;
+            }
+
+            if (!(_editor.FindTreeItemFromTimeline(_trackVMGuid) is TimelineLayoutTrack track))
+            {
+                return;
+            }
+
+            // A pasted item keeps the blend mode of the effect it was copied from.
+            if (_originalBlend != null && _itemModel.Content?.GetNestedEffect(BlendedEffect.Class) is DesignTimeContentObject blend)
+            {
+                UpdateBlendmode(blend, _originalBlend);
+            }
+
+            _itemModel.SetTimes(_start, _length, _itemModel.Offset);
+            _editor.AddGroupToTimeline(_itemModel, track);
+            _editor.UpdateScrollRange();
+            // Undo removes the item by its ID and saves it into the copy (an ID set), for redo.
+            _trackGuid = _itemModel.ID;
+            _itemModelCopy = new PersistentTimelineLayoutItem { ID = _itemModel.ID };
+        }
+
         protected override void UnExecuteCore()
         {
             RemoveItemFromTimeline(_trackVMGuid, _trackGuid, ref _itemModelCopy);

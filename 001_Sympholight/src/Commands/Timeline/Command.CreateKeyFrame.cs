@@ -27,12 +27,12 @@ namespace Sympholight.Commands.Timeline
             _position = position;
             // Only the track ID is kept, never the view model, so the command still finds the
             // track after views are rebuilt between undo and redo.
-            _trackGuid = layer.Effect.ID;
+            _trackGuid = layer.AnimationTrack.Content.ID;
         }
 
         protected override void ExecuteCore()
         {
-            var track = _editor.FindTrack(_trackGuid) as TimelineLayoutAnimationTrack;
+            var track = _editor.FindTreeItemFromDesignTimeId(_trackGuid) as TimelineLayoutAnimationTrack;
 
             if (track?.Layer == null)
             {
@@ -57,7 +57,7 @@ namespace Sympholight.Commands.Timeline
 
         protected override void UnExecuteCore()
         {
-            var track = _editor.FindTrack(_trackGuid) as TimelineLayoutAnimationTrack;
+            var track = _editor.FindTreeItemFromDesignTimeId(_trackGuid) as TimelineLayoutAnimationTrack;
 
             if (track?.Layer == null)
             {

@@ -7,7 +7,6 @@ using Torverex.Devices.Arrangement;
 using Sympholight.Timeline.Control.Model;
 using Sympholight.Timeline.Control.TimelineVM;
 using SympholightCore.ShowManagement.Persistence.TimelineLayoutModel;
-using Sympholight.Utils;
 using System.Windows.Automation;
 
 namespace Sympholight.Commands.Timeline

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Torverex.Content.Model;
 using Torverex.Content.Model.Scenes;
-using Torverex.Content.Extensions;
 using Sympholight.Timeline.Control.Model;
 using SympholightCore.Arrangement;
 using SympholightCore.ContentModel;

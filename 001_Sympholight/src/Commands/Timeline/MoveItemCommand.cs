@@ -94,16 +94,16 @@ namespace Sympholight.Commands.Timeline
 
                 // The model timing and the view model change inside one update bracket, so the
                 // editor refreshes once with consistent values.
-                editor.BeginUpdate();
+                editor.DisableModifiedFlagMonitoring();
                 item.SetTimes(position, length, offset);
                 if (item.ItemViewModel != null)
                 {
                     item.ItemViewModel.Start = position;
                     item.ItemViewModel.Length = length;
-                    editor.RefreshItem(item.ItemViewModel);
+                    editor.OnItemActivated(item.ItemViewModel);
                 }
 
-                editor.EndUpdate();
+                editor.EnableModifiedFlagMonitoring();
             }
         }
     }

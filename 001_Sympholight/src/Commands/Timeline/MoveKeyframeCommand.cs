@@ -68,19 +68,19 @@ namespace Sympholight.Commands.Timeline
         /// <param name="position">new position</param>
         private void MoveKeyframeTo(long position)
         {
-            TimelineLayoutObject obj = m_editor.GetLayoutObject(m_parentID);
+            TimelineLayoutObject obj = m_editor.FindTreeItemFromTimeline(m_parentID);
             TimelineLayoutItem parent = obj as TimelineLayoutItem;
             if (parent != null && parent.Tracks.Count > m_trackIndex)
             {
                 TimelineLayoutAnimationTrack track = parent.Tracks[m_trackIndex];
-                m_editor.SuppressControlRefresh();
+                m_editor.DisableModifiedFlagMonitoring();
                 AnimationKey refreshObj = track.Layer.Layer.Items[m_keyFrameIndex] as AnimationKey;
                 if (refreshObj != null)
                 {
                     ((KeyFrameVM)refreshObj.Context).Position = position;
                     refreshObj.Start = position / TimeFormat.Tick;
                 }
-                m_editor.ResumeControlRefresh();
+                m_editor.EnableModifiedFlagMonitoring();
             }
         }
     }

@@ -76,19 +76,19 @@ namespace Sympholight.Commands.Timeline
 
         private void MoveTrackTo(int index)
         {
-            TimelineLayoutItem parent = m_editor.GetLayoutObject(m_layoutItemId) as TimelineLayoutItem;
-            TimelineLayoutTrack track = m_editor.GetLayoutObject(m_movingTrackId) as TimelineLayoutTrack;
+            TimelineLayoutItem parent = m_editor.FindTreeItemFromTimeline(m_layoutItemId) as TimelineLayoutItem;
+            TimelineLayoutTrack track = m_editor.FindTreeItemFromTimeline(m_movingTrackId) as TimelineLayoutTrack;
 
             if (parent != null && track != null)
             {
-                m_editor.SuppressControlRefresh();
+                m_editor.DisableModifiedFlagMonitoring();
 
                 parent.RemoveChild(track);
                 parent.InsertChild(track, index);
 
                 m_editor.SuppressTimeChangeEvents();
                 m_editor.ExpandLayout(parent);
-                m_editor.ResumeControlRefresh();
+                m_editor.EnableModifiedFlagMonitoring();
             }
         }
     }

@@ -46,10 +46,10 @@ namespace Sympholight.Commands.Timeline
                 AnimationKey obj = track.Layer.Layer.GetKey(m_position / TimeFormat.Tick);
                 if (obj != null)
                 {
-                    m_editor.SuppressControlRefresh();
+                    m_editor.DisableModifiedFlagMonitoring();
                     ((KeyFrameVM)obj.Context).Delete();
                     AnimationApplier.ForceExpandTrackLayer(track.Layer);
-                    m_editor.ResumeControlRefresh();
+                    m_editor.EnableModifiedFlagMonitoring();
                 }
             }
             else
@@ -63,12 +63,12 @@ namespace Sympholight.Commands.Timeline
             TimelineLayoutAnimationTrack track = GetAnimationTrack();
             if (track != null)
             {
-                m_editor.SuppressControlRefresh();
+                m_editor.DisableModifiedFlagMonitoring();
                 track.AnimationSpec.FindPropertyByIdentifier(KeyFrameAnimationDescription.PropertyNameKeyFrames).Value = m_propertyValue;
 
                 AnimationApplier.ForceExpandTrackLayer(track.Layer);
 
-                m_editor.ResumeControlRefresh();
+                m_editor.EnableModifiedFlagMonitoring();
             }
             else
             {
@@ -78,7 +78,7 @@ namespace Sympholight.Commands.Timeline
 
         private TimelineLayoutAnimationTrack GetAnimationTrack()
         {
-            TimelineLayoutItem parent = m_editor.GetLayoutObject(m_itemId) as TimelineLayoutItem;
+            TimelineLayoutItem parent = m_editor.FindTreeItemFromTimeline(m_itemId) as TimelineLayoutItem;
             TimelineLayoutAnimationTrack track = null;
             if (parent != null)
             {

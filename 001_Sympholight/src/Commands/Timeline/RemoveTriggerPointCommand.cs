@@ -85,7 +85,7 @@ namespace Sympholight.Commands.Timeline
 
             if (sequence != null && triggerPoint != null)
             {
-                _timeLineEditor.SuppressControlRefresh();
+                _timeLineEditor.DisableModifiedFlagMonitoring();
                 _ = triggerPoint.SetPropertyValue(SequenceTriggerPoint.PropertyPosition, _position);
                 DesignTimeProperty property = sequence.GetProperty(Sequence.PropertyTriggerPoints);
                 if (property is ObjectRefCollectionDesignTimeProperty reproperty)
@@ -96,7 +96,7 @@ namespace Sympholight.Commands.Timeline
                 _ = triggerPoint.SetPropertyValue(BaseContentClass.PropertyIdentifier, m_identifier);
                 _ = triggerPoint.SetPropertyValue(BaseContentClass.PropertyDisplayName, m_name);
                 _ = _timeLineEditor.AddSequenceItem(triggerPoint);
-                _timeLineEditor.ResumeControlRefresh();
+                _timeLineEditor.EnableModifiedFlagMonitoring();
             }
         }
     }

@@ -1,0 +1,41 @@
+namespace Sympholight.Timeline.Control
+{
+    /// <summary>
+    /// The editor's refreshes its timeline commands ask for: the scroll range after items came or
+    /// went, and the cue sections after cues changed.
+    /// </summary>
+    public partial class TimeLineEditor
+    {
+        internal void UpdateScrollRange()
+        {
+            m_viewModel.TimelineView.UpdateLengths();
+        }
+
+        /// <summary>
+        /// Redraws the sequence's cue sections and markers.
+        /// </summary>
+        internal void RefreshTimedCue()
+        {
+            m_animationManager.VQ();
+        }
+
+        /// <summary>
+        /// Redraws the cue sections and selects the section of the cue at the given index.
+        /// </summary>
+        internal void RefreshCueView(int index)
+        {
+            m_animationManager.VQ();
+            m_viewModel.SelectSection(index);
+        }
+
+        internal void RefreshCompleteTimeLineLayout()
+        {
+            m_viewModel.TimelineView.RebuildTree(true);
+        }
+
+        internal void ResetSelectedCue()
+        {
+            m_viewModel.Selection.Section = null;
+        }
+    }
+}
