@@ -39,7 +39,7 @@ namespace Sympholight.Commands.Timeline
                 return;
             }
 
-            _editor.SaveMoveSelectState();
+            _editor.DisableModifiedFlagMonitoring();
 
             var layer = (AnimationLayer) track.Layer.Layer;
 
@@ -50,9 +50,9 @@ namespace Sympholight.Commands.Timeline
             KeyFrameHelper.UpdateKeyFrames(layer.Context as AnimationVM);
 
             var key = (AnimationKey) layer.Items[index];
-            _editor.SelectKeyFrame(key.Context as KeyFrameVM);
+            _editor.SetKeyFrameSelectionState(key.Context as KeyFrameVM);
             
-            _editor.SaveMoveSelectStateAfterChange();
+            _editor.EnableModifiedFlagMonitoring();
         }
 
         protected override void UnExecuteCore()
@@ -71,12 +71,12 @@ namespace Sympholight.Commands.Timeline
             
             if (key != null)
             {
-                _editor.SaveMoveSelectState();
+                _editor.DisableModifiedFlagMonitoring();
 
                 ((KeyFrameVM) key.Context).Delete();
                 KeyFrameHelper.UpdateKeyFrames(track.Layer);
 
-                _editor.SaveMoveSelectStateAfterChange();
+                _editor.EnableModifiedFlagMonitoring();
                 
             }
         }

@@ -44,7 +44,7 @@ namespace Sympholight.Commands.Timeline
             }
 
             // save move/select state
-            _editor.SaveMoveSelectState();
+            _editor.DisableModifiedFlagMonitoring();
 
             // create the trigger point in the content object
             DesignTimeContentObject newTriggerpoint = _designTimeContent.CreateObject(SequenceTriggerPoint.Type, Guid.NewGuid());
@@ -66,10 +66,10 @@ namespace Sympholight.Commands.Timeline
             newTriggerpoint.SetPropertyValue(BaseContentClass.PropertyDisplayName, newDisplayName);
 
             // insert the new trigger point into the timeline layout
-            _editor.AddCreatedSequenceTriggerItem(newTriggerpoint);
+            _editor.AddObjectCue(newTriggerpoint);
 
             // save layout after new trigger point was created
-            _editor.SaveMoveSelectStateAfterChange();
+            _editor.EnableModifiedFlagMonitoring();
         }
 
         protected override void UnExecuteCore()
@@ -98,16 +98,16 @@ namespace Sympholight.Commands.Timeline
             if (triggerPoint != null)
             {
                 // delete the trigger point from the sequence and the content
-                _editor.SaveMoveSelectState();
+                _editor.DisableModifiedFlagMonitoring();
 
                 ((ObjectRefCollectionDesignTimeProperty)seqContent.GetProperty(Sequence.PropertyTriggerPoints)).RemoveCollectionValue(triggerPoint);
                 _designTimeContent.Remove(triggerPoint);
 
                 // remove the trigger point item from the timeline structure
-                _editor.DeleteTriggerPointsFromContext(triggerPoint);
+                _editor.RemoveObjectCue(triggerPoint);
 
                 // save layout after trigger point was removed
-                _editor.SaveMoveSelectStateAfterChange();
+                _editor.EnableModifiedFlagMonitoring();
             }
             else
             {

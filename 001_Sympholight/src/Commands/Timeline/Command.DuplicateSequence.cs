@@ -297,7 +297,7 @@ namespace Sympholight.Commands.Timeline
             // The position is the group's current count plus the minimum value, so it is set
             // before the sequence is added; with two sequences it becomes 2 +
             // MUTEX_GROUP_MIN_VALUE.
-            sequence.SetPropertyValue(Sequence.PropertyMutexPosition, sequenceProp.Value.Count() + MutexGroupIds.MUTEX_GROUP_MIN_VALUE);
+            sequence.SetPropertyValue(Sequence.PropertyMutexPosition, sequenceProp.Value.Count() + 1);
 
             // Append Mutex to mutex group
             sequenceProp.AddCollectionValue(sequence);

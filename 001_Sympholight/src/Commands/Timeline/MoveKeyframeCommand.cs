@@ -31,7 +31,7 @@ namespace Sympholight.Commands.Timeline
             m_editor = track.Editor;
             // Store current data
             m_parentID = track.Parent.ID;
-            m_trackIndex = ((TimelineLayoutItem)track.Parent).Tracks.IndexOf(track);
+            m_trackIndex = ((TimelineLayoutItem)track.Parent).AnimationTracks.IndexOf(track);
             m_oldPosition = keyFrame.Position;
             m_keyFrameIndex = keyFrame.Index;
             // Store new value
@@ -70,15 +70,15 @@ namespace Sympholight.Commands.Timeline
         {
             TimelineLayoutObject obj = m_editor.FindTreeItemFromTimeline(m_parentID);
             TimelineLayoutItem parent = obj as TimelineLayoutItem;
-            if (parent != null && parent.Tracks.Count > m_trackIndex)
+            if (parent != null && parent.AnimationTracks.Count > m_trackIndex)
             {
-                TimelineLayoutAnimationTrack track = parent.Tracks[m_trackIndex];
+                TimelineLayoutAnimationTrack track = parent.AnimationTracks[m_trackIndex];
                 m_editor.DisableModifiedFlagMonitoring();
                 AnimationKey refreshObj = track.Layer.Layer.Items[m_keyFrameIndex] as AnimationKey;
                 if (refreshObj != null)
                 {
                     ((KeyFrameVM)refreshObj.Context).Position = position;
-                    refreshObj.Start = position / TimeFormat.Tick;
+                    refreshObj.Start = position / TimeLineEditor.MS_IN_US;
                 }
                 m_editor.EnableModifiedFlagMonitoring();
             }

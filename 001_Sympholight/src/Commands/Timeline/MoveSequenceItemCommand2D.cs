@@ -50,7 +50,7 @@ namespace Sympholight.Commands.Timeline
         /// <param name="newPosition">new position of sequence item</param>
         /// <param name="timeLineEditor">the TimeLineEditor that contains the sequence item to move</param>
         public MoveSequenceItemCommand2D(DesignTimeContentObject sequenceItem, Vector2D newPosition, TimeLineEditor timeLineEditor)
-            : base(FocusHelper.FocusContent)
+            : base(A.RibbonTabSwitcher.FocusContent)
         {
             if (!sequenceItem.Type.ContentClass.IsKindOf(ChannelGroupEffect2DSequenceItem.Class))
                 throw new ArgumentException("The specified object isn't a ChannelGrouipEffectSequentItem");
@@ -82,7 +82,7 @@ namespace Sympholight.Commands.Timeline
 
         protected override void ExecuteCore()
         {
-            _ = _designTimeContent.Find(_sequenceItemId).SetPropertyValue(ChannelGroupEffect2DSequenceItem.PropertyPosition, m_newPosition);
+            _designTimeContent.Find(_sequenceItemId).SetPropertyValue(ChannelGroupEffect2DSequenceItem.PropertyPosition, m_newPosition);
         }
 
         protected override void UnExecuteCore()
@@ -92,7 +92,7 @@ namespace Sympholight.Commands.Timeline
             {
                 _timeLineEditor.SelectEffectItem(sequenceItem);
             }
-            _ = sequenceItem.SetPropertyValue(ChannelGroupEffect2DSequenceItem.PropertyPosition, m_oldPosition);
+            sequenceItem.SetPropertyValue(ChannelGroupEffect2DSequenceItem.PropertyPosition, m_oldPosition);
         }
     }
 }

@@ -50,7 +50,7 @@ namespace Sympholight.Commands.Timeline
         /// <param name="newPosition">new position of sequence item</param>
         /// <param name="timeLineEditor">the TimeLineEditor that contains the sequence item to move</param>
         public MoveSequenceItemCommand3D(DesignTimeContentObject sequenceItem, Vector3D newPosition, TimeLineEditor timeLineEditor)
-            : base(FocusHelper.FocusContent)
+            : base(A.RibbonTabSwitcher.FocusContent)
         {
             if (!sequenceItem.Type.ContentClass.IsKindOf(ChannelGroupEffect3DSequenceItem.Class))
                 throw new ArgumentException("The specified object isn't a ChannelGrouipEffectSequentItem");
@@ -82,7 +82,7 @@ namespace Sympholight.Commands.Timeline
 
         protected override void ExecuteCore()
         {
-            _ = m_designTimeContent.Find(_sequenceItemId).SetPropertyValue(ChannelGroupEffect3DSequenceItem.PropertyPosition, m_newPosition);
+            m_designTimeContent.Find(_sequenceItemId).SetPropertyValue(ChannelGroupEffect3DSequenceItem.PropertyPosition, m_newPosition);
         }
 
         protected override void UnExecuteCore()
@@ -93,7 +93,7 @@ namespace Sympholight.Commands.Timeline
                 _timeLineEditor.SelectEffectItem(sequenceItem);
             }
 
-            _ = sequenceItem.SetPropertyValue(ChannelGroupEffect3DSequenceItem.PropertyPosition, m_oldPosition);
+            sequenceItem.SetPropertyValue(ChannelGroupEffect3DSequenceItem.PropertyPosition, m_oldPosition);
         }
     }
 }

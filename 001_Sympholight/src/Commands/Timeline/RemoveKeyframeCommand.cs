@@ -43,7 +43,7 @@ namespace Sympholight.Commands.Timeline
             TimelineLayoutAnimationTrack track = GetAnimationTrack();
             if (track != null)
             {
-                AnimationKey obj = track.Layer.Layer.GetKey(m_position / TimeFormat.Tick);
+                AnimationKey obj = track.Layer.Layer.GetKey(m_position / TimeLineEditor.MS_IN_US);
                 if (obj != null)
                 {
                     m_editor.DisableModifiedFlagMonitoring();
@@ -82,7 +82,7 @@ namespace Sympholight.Commands.Timeline
             TimelineLayoutAnimationTrack track = null;
             if (parent != null)
             {
-                foreach (TimelineLayoutAnimationTrack t in parent.Tracks)
+                foreach (TimelineLayoutAnimationTrack t in parent.AnimationTracks)
                 {
                     if (t.ID == m_trackId)
                     {

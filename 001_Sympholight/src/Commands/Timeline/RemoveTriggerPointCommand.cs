@@ -71,10 +71,10 @@ namespace Sympholight.Commands.Timeline
                 DesignTimeProperty property = sequence.GetProperty(Sequence.PropertyTriggerPoints);
                 if (property is ObjectRefCollectionDesignTimeProperty reproperty)
                 {
-                    _ = reproperty.RemoveCollectionValue(triggerPoint);
+                    reproperty.RemoveCollectionValue(triggerPoint);
                 }
                 // remove the timelinetrack manually to avoid the item view is recreated
-                _ = _timeLineEditor.RemoveSequenceItem(triggerPoint);
+                _timeLineEditor.RemoveObjectCue(triggerPoint);
             }
         }
 
@@ -86,16 +86,16 @@ namespace Sympholight.Commands.Timeline
             if (sequence != null && triggerPoint != null)
             {
                 _timeLineEditor.DisableModifiedFlagMonitoring();
-                _ = triggerPoint.SetPropertyValue(SequenceTriggerPoint.PropertyPosition, _position);
+                triggerPoint.SetPropertyValue(SequenceTriggerPoint.PropertyPosition, _position);
                 DesignTimeProperty property = sequence.GetProperty(Sequence.PropertyTriggerPoints);
                 if (property is ObjectRefCollectionDesignTimeProperty reproperty)
                 {
-                    _ = reproperty.AddCollectionValue(triggerPoint);
+                    reproperty.AddCollectionValue(triggerPoint);
                 }
 
-                _ = triggerPoint.SetPropertyValue(BaseContentClass.PropertyIdentifier, m_identifier);
-                _ = triggerPoint.SetPropertyValue(BaseContentClass.PropertyDisplayName, m_name);
-                _ = _timeLineEditor.AddSequenceItem(triggerPoint);
+                triggerPoint.SetPropertyValue(BaseContentClass.PropertyIdentifier, m_identifier);
+                triggerPoint.SetPropertyValue(BaseContentClass.PropertyDisplayName, m_name);
+                _timeLineEditor.AddObjectCue(triggerPoint);
                 _timeLineEditor.EnableModifiedFlagMonitoring();
             }
         }

@@ -60,7 +60,7 @@ namespace Sympholight.Commands.Timeline
 		/// <param name="newSize">The new size of the effect sequenz</param>
 		/// <param name="timeLineEditor">Timeline editor</param>
 		public ResizeAndMoveSequenceItemCommand2D(DesignTimeContentObject sequenceItem, Vector2D newPosition, Vector2D newSize, TimeLineEditor timeLineEditor)
-			: base(DesignFocusDelegateCore.FocusContent)
+			: base(A.RibbonTabSwitcher.FocusContent)
 		{
 			// Check type.
 			if (!sequenceItem.Type.ContentClass.IsKindOf(ChannelGroupEffect2DSequenceItem.Class))

@@ -56,7 +56,7 @@ namespace Sympholight.Commands.Timeline
 		/// <param name="newSize">The new size of the effect sequenz</param>
 		/// <param name="timeLineEditor">Timeline editor</param>
 		public ResizeAndMoveSequenceItemCommand3D(DesignTimeContentObject sequenceItem, Vector3D newPosition, Vector3D newSize, TimeLineEditor timeLineEditor)
-			: base(DesignFocusDelegateCore.FocusContent)
+			: base(A.RibbonTabSwitcher.FocusContent)
 		{
 			// Check type.
 			if (!sequenceItem.Type.ContentClass.IsKindOf(ChannelGroupEffect3DSequenceItem.Class))

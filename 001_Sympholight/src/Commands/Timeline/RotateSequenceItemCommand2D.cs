@@ -39,7 +39,7 @@ namespace Sympholight.Commands.Timeline
 		/// <param name="rotationZ">New rotation of the effect sequenz</param>
 		/// <param name="timeLineEditor">Timeline editor</param>
 		public RotateSequenceItemCommand2D(DesignTimeContentObject sequenceItem, double rotationZ, TimeLineEditor timeLineEditor)
-			: base(DesignFocusDelegateCore.FocusContent)
+			: base(A.RibbonTabSwitcher.FocusContent)
 		{
 			// Check type.
 			if (!sequenceItem.Type.ContentClass.IsKindOf(ChannelGroupEffect2DSequenceItem.Class))

@@ -53,7 +53,7 @@ namespace Sympholight.Commands.Timeline
 		/// <param name="rotationZ">New rotation of the effect sequenz</param>
 		/// <param name="timeLineEditor">Timeline editor</param>
 		public RotateSequenceItemCommand3D(DesignTimeContentObject sequenceItem,double rotationX, double rotationY, double rotationZ, TimeLineEditor timeLineEditor)
-			: base(DesignFocusDelegateCore.FocusContent)
+			: base(A.RibbonTabSwitcher.FocusContent)
 		{
 			// Check type.
 			if (!sequenceItem.Type.ContentClass.IsKindOf(ChannelGroupEffect3DSequenceItem.Class))

@@ -47,7 +47,7 @@ namespace Sympholight.Timeline.Control.Commands
 		/// </summary>
 		public bool CanExecuteCut()
 		{
-			return timelineSelection.LastSelectedItem is ItemVM item && item.Content.GetNestedRenderEffect() != null && timelineSelection.CanEdit();
+			return timelineSelection.LastSelectedItem is ItemVM item && item.Content.GetNestedRenderEffect() != null && timelineSelection.CanDelete();
 		}
 	}
 }

@@ -457,7 +457,7 @@ namespace Sympholight.Timeline.Control.Model
             {
                 // A sequence spans from zero to its maximum length regardless of content.
                 this.start = 0;
-                this.length = Sequence.MAX_LENGTH;
+                this.length = View.TimeLine.MaxShowLength;
             }
             else
             {
