@@ -59,12 +59,12 @@ namespace Sympholight.Commands.Timeline
             if (animation != null)
             {
                 AnimationInterpolationConverter.ConvertToStep(animation);
-                if (_editor.ContentTrackViewModel(_contentId) is TimelineLayoutAnimationTrack animationModel)
+                if (_editor.FindTreeItemFromDesignTimeId(_contentId) is TimelineLayoutAnimationTrack animationModel)
                 {
                     var track = animationModel.Layer?.Layer;
                     // Step data is shown with the smooth-step chart type.
                     if (track != null)
-                        ((AnimationLayer)track).ChartType = ChartTypes.SmoothStep;
+                        ((AnimationLayer)track).ChartType = ChartTypes.Step;
                 }
             }
         }
@@ -75,7 +75,7 @@ namespace Sympholight.Commands.Timeline
             if (animation != null)
             {
                 AnimationInterpolationConverter.ConvertToLinear(animation);
-                if (_editor.ContentTrackViewModel(_contentId) is TimelineLayoutAnimationTrack animationModel)
+                if (_editor.FindTreeItemFromDesignTimeId(_contentId) is TimelineLayoutAnimationTrack animationModel)
                 {
                     var track = animationModel.Layer?.Layer;
                     if (track != null)

@@ -24,7 +24,7 @@ namespace Sympholight.Commands.Timeline
         {
             _editor = track.Editor;
             _trackId = track.Parent.ID;
-            _layerIndex = ((TimelineLayoutItem)track.Parent).ContentTracks.IndexOf(track);
+            _layerIndex = ((TimelineLayoutItem)track.Parent).AnimationTracks.IndexOf(track);
             _keyframeIndex = index;
             _source = source;
             _target = target;
@@ -61,10 +61,10 @@ namespace Sympholight.Commands.Timeline
 
         void ExecuteImpl(T val)
         {
-            var model = _editor.TrackViewModel(_trackId) as TimelineLayoutItem;
+            var model = _editor.FindTreeItemFromTimeline(_trackId) as TimelineLayoutItem;
             // A missing item or a track index out of range makes the change a no-op.
-            if (model == null || model.ContentTracks.Count <= _layerIndex) { return; }
-            var modelModel = model.ContentTracks[_layerIndex];
+            if (model == null || model.AnimationTracks.Count <= _layerIndex) { return; }
+            var modelModel = model.AnimationTracks[_layerIndex];
             if (modelModel == null) { return; }
 
             // The keyframe index is not range checked here; the cast yields null for items that

@@ -47,7 +47,7 @@ namespace Sympholight.Commands.Timeline
             // least one key or this index throws.
             var firstKeyFrame = (KeyFrameVM) ((AnimationKey) layer.Items[0]).Context;
             var index = firstKeyFrame.InsertKeyFrame(_runtimeContent, _position, layer).Index;
-            KeyFrameHelper.UpdateKeyFrames(layer.Context as AnimationVM);
+            _editor.UpdateAnimationLayers(track);
 
             var key = (AnimationKey) layer.Items[index];
             _editor.SetKeyFrameSelectionState(key.Context as KeyFrameVM);
@@ -74,7 +74,7 @@ namespace Sympholight.Commands.Timeline
                 _editor.DisableModifiedFlagMonitoring();
 
                 ((KeyFrameVM) key.Context).Delete();
-                KeyFrameHelper.UpdateKeyFrames(track.Layer);
+                _editor.UpdateAnimationLayers(track);
 
                 _editor.EnableModifiedFlagMonitoring();
                 

@@ -86,8 +86,7 @@ namespace Sympholight.Commands.Timeline
                 parent.RemoveChild(track);
                 parent.InsertChild(track, index);
 
-                m_editor.SuppressTimeChangeEvents();
-                m_editor.ExpandLayout(parent);
+                m_editor.ApplyTrackVisibility();
                 m_editor.EnableModifiedFlagMonitoring();
             }
         }

@@ -35,7 +35,7 @@ namespace Sympholight.Commands.Timeline
             m_itemId = track.Parent.ID;
             m_position = keyFrame.Position;
             DesignTimeProperty property = keyFrame.CollectionProperty;
-            m_propertyValue = property.GetValue();
+            m_propertyValue = property.Value;
         }
 
         protected override void ExecuteCore()
@@ -43,12 +43,12 @@ namespace Sympholight.Commands.Timeline
             TimelineLayoutAnimationTrack track = GetAnimationTrack();
             if (track != null)
             {
-                AnimationKey obj = track.Layer.Layer.GetKey(m_position / TimeLineEditor.MS_IN_US);
+                AnimationKey obj = ((AnimationLayer)track.Layer.Layer).GetKey(m_position / TimeLineEditor.MS_IN_US);
                 if (obj != null)
                 {
                     m_editor.DisableModifiedFlagMonitoring();
                     ((KeyFrameVM)obj.Context).Delete();
-                    AnimationApplier.ForceExpandTrackLayer(track.Layer);
+                    m_editor.UpdateAnimationLayers(track);
                     m_editor.EnableModifiedFlagMonitoring();
                 }
             }
@@ -66,7 +66,7 @@ namespace Sympholight.Commands.Timeline
                 m_editor.DisableModifiedFlagMonitoring();
                 track.AnimationSpec.FindPropertyByIdentifier(KeyFrameAnimationDescription.PropertyNameKeyFrames).Value = m_propertyValue;
 
-                AnimationApplier.ForceExpandTrackLayer(track.Layer);
+                m_editor.UpdateAnimationLayers(track);
 
                 m_editor.EnableModifiedFlagMonitoring();
             }

@@ -37,5 +37,15 @@ namespace Sympholight.Timeline.Control
         {
             m_viewModel.Selection.Section = null;
         }
+
+        /// <summary>
+        /// Shows an animation track's key frames again after they changed: the animation layers of
+        /// its item are rebuilt.
+        /// </summary>
+        internal void UpdateAnimationLayers(Model.TimelineLayoutAnimationTrack track)
+        {
+            var item = track.Parent as Model.TimelineLayoutItem;
+            new TrackLayerCreator(m_viewModel, item, m_observer).UpdateAnimationLayers(item?.ItemViewModel);
+        }
     }
 }

@@ -1,3 +1,6 @@
+using System;
+using System.Collections;
+using System.Linq;
 using Torverex.Content.Model;
 using Sympholight.Timeline.Control.Model;
 using Sympholight.Timeline.View;
@@ -32,5 +35,33 @@ namespace Sympholight.Timeline.Control.TimelineVM
             Index = index;
             OnPropertyChanged(nameof(Index));
         }
+
+        /// <summary>
+        /// The key frame's time in content units; a new time replaces the key frame at its index
+        /// with one of the same value.
+        /// </summary>
+        public long Position
+        {
+            get => (long) Element.GetType().GetProperty("Key").GetValue(Element);
+            set
+            {
+                var element = Element;
+                var moved = Activator.CreateInstance(element.GetType(), value, element.GetType().GetProperty("Value").GetValue(element));
+                dynamic keyFrames = CollectionProperty.Value;
+                CollectionProperty.Value = keyFrames.Remove((dynamic) element).Insert(Index, (dynamic) moved);
+                OnPropertyChanged();
+            }
+        }
+
+        /// <summary>
+        /// Removes the key frame from its animation's key frames.
+        /// </summary>
+        public void Delete()
+        {
+            dynamic keyFrames = CollectionProperty.Value;
+            CollectionProperty.Value = keyFrames.Remove((dynamic) Element);
+        }
+
+        private object Element => ((IEnumerable) CollectionProperty.Value).Cast<object>().ElementAt(Index);
     }
 }
