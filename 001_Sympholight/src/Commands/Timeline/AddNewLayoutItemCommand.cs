@@ -129,7 +129,7 @@ namespace Sympholight.Commands.Timeline
                 track.IsMuted = false;
                 foreach (TimelineLayoutItem item in track.Children)
                 {
-                    item.UpdateIsMuted(false);
+                    item.SetIsEnabled(true);
                     SetMutedRecursive(item);
                 }
             }
@@ -158,10 +158,10 @@ namespace Sympholight.Commands.Timeline
                 designTimeObject.SetPropertyValue(SequenceItem.PropertyIsEnabled,
                     trackVm.Layer.IsMuted ? false :
                     trackVm.Layer.IsSolo ? true :
-                    !editor.GetTracksToHide());
+                    !editor.HasSoloTracks());
                 designTimeObject.SetPropertyValue(SequenceItem.PropertyStart, start * 4);
                 designTimeObject.SetPropertyValue(SequenceItem.PropertyLength, length * 4);
-                itemView.RaiseContentChanged();
+                itemView.UpdatePropertyValuesFromContent();
 
                 return;
             }
@@ -180,7 +180,7 @@ namespace Sympholight.Commands.Timeline
                 obj.SetPropertyValue(SequenceItem.PropertyIsEnabled,
                     trackVm.Layer.IsMuted ? false :
                     trackVm.Layer.IsSolo ? true :
-                    !editor.GetTracksToHide());
+                    !editor.HasSoloTracks());
 
                 // The object is copied twice, the second time as the effect property's class. Each
                 // copy gets a unique identifier, so the new effect shares no identity with the
@@ -202,7 +202,7 @@ namespace Sympholight.Commands.Timeline
                     UpdateOrCreateAnimations(obj);
 
                     itemView.Content = obj;
-                    itemView.RaiseContentChanged();
+                    itemView.UpdatePropertyValuesFromContent();
                 }
             }
         }
@@ -329,7 +329,7 @@ namespace Sympholight.Commands.Timeline
                         if ((animator != null) &&
                             animator.Type.ContentClass.IsKindOf(PropertyAnimator.Class))
                         {
-                            ((ObjectRefCollectionDesignTimeProperty)animator.GetProperty(PropertyAnimator.PropertyAnimations)).AddCollectionValues(animatedObjects);
+                            animatedObjects.ForEach(((ObjectRefCollectionDesignTimeProperty)animator.GetProperty(PropertyAnimator.PropertyAnimations)).AddCollectionValue);
                         }
 
                         List<TimelineLayoutAnimationTrack> existing = new List<TimelineLayoutAnimationTrack>(itemView.AnimationTracks);
@@ -378,12 +378,12 @@ namespace Sympholight.Commands.Timeline
 
                     if (moveToAnimator.Count > 0)
                     {
-                        ((ObjectRefCollectionDesignTimeProperty)obj.GetProperty(PropertyAnimator.PropertyAnimations)).AddCollectionValues(moveToAnimator);
+                        moveToAnimator.ForEach(((ObjectRefCollectionDesignTimeProperty)obj.GetProperty(PropertyAnimator.PropertyAnimations)).AddCollectionValue);
                         foreach (DesignTimeContentObject animation in moveToAnimator)
                         {
-                            if (!TimeLineEditor.TrackContainsAnimation(animation, itemView.AnimationTracks))
+                            if (!TimeLineEditor.ContainsAnimation(animation, itemView.AnimationTracks))
                             {
-                                TimelineLayoutAnimationTrack newTrack = editor.LayoutMap.CreateNewAnimationTrack(animation, obj);
+                                TimelineLayoutAnimationTrack newTrack = editor.LayoutMap.IQ(animation, obj);
                                 itemView.AddAnimationTrack(newTrack);
                             }
                         }
@@ -426,7 +426,7 @@ namespace Sympholight.Commands.Timeline
                         obj.SetPropertyValue(EffectLayer.PropertyStart, effStart * 4);
                         obj.SetPropertyValue(EffectLayer.PropertyLength, effLength * 4);
                         itemView.Content = obj;
-                        itemView.RaiseContentChanged();
+                        itemView.UpdatePropertyValuesFromContent();
                         UpdateOrCreateAnimations(obj);
                         // A layer that touches an edge of the parent is anchored to that edge, so
                         // later changes to the parent's length keep it attached.
