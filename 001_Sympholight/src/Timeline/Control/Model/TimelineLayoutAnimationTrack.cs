@@ -42,7 +42,7 @@ namespace Sympholight.Timeline.Control.Model
             this.caption = animation.GetPropertyValue(PropertyKeyframing.PropertyTargetPropertyId);
             DesignTimeProperty<VectorAnimationComponent> pp = animation
               .GetPropertyValue(PropertyKeyframing.PropertyAnimationSpec)
-              .GetProperty(VectorAnimation.PropertyComponent);
+              .FindPropertyByIdentifier("Component") as DesignTimeProperty<VectorAnimationComponent>;
             if (pp != null) {
                 this.caption += "." + pp.Value;
             }
