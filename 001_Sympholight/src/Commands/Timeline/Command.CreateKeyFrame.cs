@@ -27,19 +27,19 @@ namespace Sympholight.Commands.Timeline
             _position = position;
             // Only the track ID is kept, never the view model, so the command still finds the
             // track after views are rebuilt between undo and redo.
-            _trackGuid = layer.Effect.ID;
+            _trackGuid = layer.AnimationTrack.Content.ID;
         }
 
         protected override void ExecuteCore()
         {
-            var track = _editor.FindTrack(_trackGuid) as TimelineLayoutAnimationTrack;
+            var track = _editor.FindTreeItemFromDesignTimeId(_trackGuid) as TimelineLayoutAnimationTrack;
 
             if (track?.Layer == null)
             {
                 return;
             }
 
-            _editor.SaveMoveSelectState();
+            _editor.DisableModifiedFlagMonitoring();
 
             var layer = (AnimationLayer) track.Layer.Layer;
 
@@ -47,17 +47,17 @@ namespace Sympholight.Commands.Timeline
             // least one key or this index throws.
             var firstKeyFrame = (KeyFrameVM) ((AnimationKey) layer.Items[0]).Context;
             var index = firstKeyFrame.InsertKeyFrame(_runtimeContent, _position, layer).Index;
-            KeyFrameHelper.UpdateKeyFrames(layer.Context as AnimationVM);
+            _editor.UpdateAnimationLayers(track);
 
             var key = (AnimationKey) layer.Items[index];
-            _editor.SelectKeyFrame(key.Context as KeyFrameVM);
+            _editor.SetKeyFrameSelectionState(key.Context as KeyFrameVM);
             
-            _editor.SaveMoveSelectStateAfterChange();
+            _editor.EnableModifiedFlagMonitoring();
         }
 
         protected override void UnExecuteCore()
         {
-            var track = _editor.FindTrack(_trackGuid) as TimelineLayoutAnimationTrack;
+            var track = _editor.FindTreeItemFromDesignTimeId(_trackGuid) as TimelineLayoutAnimationTrack;
 
             if (track?.Layer == null)
             {
@@ -71,12 +71,12 @@ namespace Sympholight.Commands.Timeline
             
             if (key != null)
             {
-                _editor.SaveMoveSelectState();
+                _editor.DisableModifiedFlagMonitoring();
 
                 ((KeyFrameVM) key.Context).Delete();
-                KeyFrameHelper.UpdateKeyFrames(track.Layer);
+                _editor.UpdateAnimationLayers(track);
 
-                _editor.SaveMoveSelectStateAfterChange();
+                _editor.EnableModifiedFlagMonitoring();
                 
             }
         }

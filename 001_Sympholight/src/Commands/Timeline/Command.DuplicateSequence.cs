@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Torverex.Content.Model;
 using Torverex.Content.Model.Scenes;
-using Torverex.Content.Extensions;
 using Sympholight.Timeline.Control.Model;
 using SympholightCore.Arrangement;
 using SympholightCore.ContentModel;
@@ -298,7 +297,7 @@ namespace Sympholight.Commands.Timeline
             // The position is the group's current count plus the minimum value, so it is set
             // before the sequence is added; with two sequences it becomes 2 +
             // MUTEX_GROUP_MIN_VALUE.
-            sequence.SetPropertyValue(Sequence.PropertyMutexPosition, sequenceProp.Value.Count() + MutexGroupIds.MUTEX_GROUP_MIN_VALUE);
+            sequence.SetPropertyValue(Sequence.PropertyMutexPosition, sequenceProp.Value.Count() + 1);
 
             // Append Mutex to mutex group
             sequenceProp.AddCollectionValue(sequence);

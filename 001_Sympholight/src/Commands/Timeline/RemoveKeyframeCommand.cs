@@ -35,7 +35,7 @@ namespace Sympholight.Commands.Timeline
             m_itemId = track.Parent.ID;
             m_position = keyFrame.Position;
             DesignTimeProperty property = keyFrame.CollectionProperty;
-            m_propertyValue = property.GetValue();
+            m_propertyValue = property.Value;
         }
 
         protected override void ExecuteCore()
@@ -43,13 +43,13 @@ namespace Sympholight.Commands.Timeline
             TimelineLayoutAnimationTrack track = GetAnimationTrack();
             if (track != null)
             {
-                AnimationKey obj = track.Layer.Layer.GetKey(m_position / TimeFormat.Tick);
+                AnimationKey obj = ((AnimationLayer)track.Layer.Layer).GetKey(m_position / TimeLineEditor.MS_IN_US);
                 if (obj != null)
                 {
-                    m_editor.SuppressControlRefresh();
+                    m_editor.DisableModifiedFlagMonitoring();
                     ((KeyFrameVM)obj.Context).Delete();
-                    AnimationApplier.ForceExpandTrackLayer(track.Layer);
-                    m_editor.ResumeControlRefresh();
+                    m_editor.UpdateAnimationLayers(track);
+                    m_editor.EnableModifiedFlagMonitoring();
                 }
             }
             else
@@ -63,12 +63,12 @@ namespace Sympholight.Commands.Timeline
             TimelineLayoutAnimationTrack track = GetAnimationTrack();
             if (track != null)
             {
-                m_editor.SuppressControlRefresh();
+                m_editor.DisableModifiedFlagMonitoring();
                 track.AnimationSpec.FindPropertyByIdentifier(KeyFrameAnimationDescription.PropertyNameKeyFrames).Value = m_propertyValue;
 
-                AnimationApplier.ForceExpandTrackLayer(track.Layer);
+                m_editor.UpdateAnimationLayers(track);
 
-                m_editor.ResumeControlRefresh();
+                m_editor.EnableModifiedFlagMonitoring();
             }
             else
             {
@@ -78,11 +78,11 @@ namespace Sympholight.Commands.Timeline
 
         private TimelineLayoutAnimationTrack GetAnimationTrack()
         {
-            TimelineLayoutItem parent = m_editor.GetLayoutObject(m_itemId) as TimelineLayoutItem;
+            TimelineLayoutItem parent = m_editor.FindTreeItemFromTimeline(m_itemId) as TimelineLayoutItem;
             TimelineLayoutAnimationTrack track = null;
             if (parent != null)
             {
-                foreach (TimelineLayoutAnimationTrack t in parent.Tracks)
+                foreach (TimelineLayoutAnimationTrack t in parent.AnimationTracks)
                 {
                     if (t.ID == m_trackId)
                     {

@@ -71,10 +71,10 @@ namespace Sympholight.Commands.Timeline
                 DesignTimeProperty property = sequence.GetProperty(Sequence.PropertyTriggerPoints);
                 if (property is ObjectRefCollectionDesignTimeProperty reproperty)
                 {
-                    _ = reproperty.RemoveCollectionValue(triggerPoint);
+                    reproperty.RemoveCollectionValue(triggerPoint);
                 }
                 // remove the timelinetrack manually to avoid the item view is recreated
-                _ = _timeLineEditor.RemoveSequenceItem(triggerPoint);
+                _timeLineEditor.RemoveObjectCue(triggerPoint);
             }
         }
 
@@ -85,18 +85,18 @@ namespace Sympholight.Commands.Timeline
 
             if (sequence != null && triggerPoint != null)
             {
-                _timeLineEditor.SuppressControlRefresh();
-                _ = triggerPoint.SetPropertyValue(SequenceTriggerPoint.PropertyPosition, _position);
+                _timeLineEditor.DisableModifiedFlagMonitoring();
+                triggerPoint.SetPropertyValue(SequenceTriggerPoint.PropertyPosition, _position);
                 DesignTimeProperty property = sequence.GetProperty(Sequence.PropertyTriggerPoints);
                 if (property is ObjectRefCollectionDesignTimeProperty reproperty)
                 {
-                    _ = reproperty.AddCollectionValue(triggerPoint);
+                    reproperty.AddCollectionValue(triggerPoint);
                 }
 
-                _ = triggerPoint.SetPropertyValue(BaseContentClass.PropertyIdentifier, m_identifier);
-                _ = triggerPoint.SetPropertyValue(BaseContentClass.PropertyDisplayName, m_name);
-                _ = _timeLineEditor.AddSequenceItem(triggerPoint);
-                _timeLineEditor.ResumeControlRefresh();
+                triggerPoint.SetPropertyValue(BaseContentClass.PropertyIdentifier, m_identifier);
+                triggerPoint.SetPropertyValue(BaseContentClass.PropertyDisplayName, m_name);
+                _timeLineEditor.AddObjectCue(triggerPoint);
+                _timeLineEditor.EnableModifiedFlagMonitoring();
             }
         }
     }
