@@ -599,7 +599,7 @@ namespace Sympholight.Timeline
         {
             // Focus moves to the timeline canvas so keyboard commands apply to the dropped
             // content.
-            Keyboard.Focus(_timeline.tc_timeline);
+            Keyboard.Focus(_timeline._treeView);
             _timelineEditor.UpdateCurrentSelectedItems(null, false);
             _timelineEditor.EndDragAndDrop(false);
         }

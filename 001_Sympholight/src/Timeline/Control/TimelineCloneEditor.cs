@@ -20,7 +20,7 @@ namespace Sympholight.Timeline.Control
 	/// <summary>
 	/// Bearbeitung einer Sequence-Vorlage über einen Clone, dessen Änderungen mit InternalSave() in das Original übernommen werden.
 	/// </summary>
-	public class TimelineCloneEditor : IDisposable
+	public partial class TimelineCloneEditor : IDisposable
 	{
 		/// <summary>
 		/// Set by SaveContent around its save. While set, SaveEdits neither asks the user nor
@@ -49,7 +49,7 @@ namespace Sympholight.Timeline.Control
 		/// <summary>
 		/// Modell, in dem die Bearbeitung stattfindet.
 		/// </summary>
-		internal ContentModel Model { get; set; }
+		internal TimeLinePersistence Model { get; set; }
 
 		/// <summary>
 		/// Editor für die Anpassung der Sequence-Einträge in der Timeline
@@ -71,7 +71,7 @@ namespace Sympholight.Timeline.Control
 		/// </summary>
 		public CopyPasteManager CopyPasteManager { get; }
 
-		internal TimelineCloneEditor(TimeLineEditor editor, ContentModel model, DesignTimeContent originalContent, DesignTimeContent runtimeContent,
+		internal TimelineCloneEditor(TimeLineEditor editor, TimeLinePersistence model, DesignTimeContent originalContent, DesignTimeContent runtimeContent,
 			RuntimeContent runtimeContent2, PreviewPlayer player, ICommandManager commandManager, SceneModel sceneModel, InfoControlHolder infoControlHolder)
 		{
 			this.Editor = editor;
@@ -400,7 +400,7 @@ namespace Sympholight.Timeline.Control
 				// Guid.Empty as the previous selection.
 				this._commandManager.CreateTransaction(Strings.SequenceManager_CreateSequenceAt, Strings.SequenceManager_PositionDescription)
 					.Add(new CreateSequenceCommand(this.OriginalContent, this._infoControlHolder.GetPositionForNewEmptyDropInWorkArea() + 200, A.RibbonTabSwitcher.FocusContent, newSequenceId))
-					.Add(new SelectObjectCommand(newSequenceId, this._infoControlHolder.CurrentSequence?.ID ?? Guid.Empty, this, A.RibbonTabSwitcher.FocusContent));
+					.Add(new LoadSequenceFromDatabaseCommand(newSequenceId, this._infoControlHolder.CurrentSequence?.ID ?? Guid.Empty, this, A.RibbonTabSwitcher.FocusContent));
 				this._commandManager.CommitTransaction();
 			}
 			catch (Exception ex)
@@ -551,7 +551,7 @@ namespace Sympholight.Timeline.Control
 				{
 					// Records the change from the old original sequence to the current one, so
 					// that it can be undone.
-					var command = new SelectObjectCommand(sequence.ID, this.OriginalSequence.ID, this, WorkSpace.TabSelector);
+					var command = new LoadSequenceFromDatabaseCommand(sequence.ID, this.OriginalSequence.ID, this, TimelineCommandHelper.TabSelector);
 					this._commandManager.RecordCommand(command);
 				}
 			}

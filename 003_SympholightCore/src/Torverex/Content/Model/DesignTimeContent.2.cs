@@ -36,9 +36,35 @@ namespace Torverex.Content.Model
             return CloneObject(source, originalToClone, idMap, idNameMap);
         }
 
+        /// <summary>
+        /// Clones each of <paramref name="sources"/> as <see cref="CreateDeepClone"/> does, with one
+        /// map for all, so an object several of them refer to is cloned once; returns the clones
+        /// of <paramref name="sources"/> in their order.
+        /// </summary>
+        public List<DesignTimeContentObject> CreateDeepClones(IEnumerable<DesignTimeContentObject> sources,
+            out Dictionary<DesignTimeContentObject, DesignTimeContentObject> originalToClone,
+            IDictionary<Guid, Guid> idMap = null, Dictionary<Guid, string> idNameMap = null)
+        {
+            var map = new Dictionary<DesignTimeContentObject, DesignTimeContentObject>();
+            originalToClone = map;
+            return sources.Select(source => CloneObject(source, map, idMap, idNameMap)).ToList();
+        }
+
+        /// <summary>
+        /// Offers an object of this content for removal: the next <see cref="Cleanup"/> removes it,
+        /// unless something holds a reference to it or an object of this content refers to it.
+        /// </summary>
+        public void SuggestReleaseObject(DesignTimeContentObject contentObject)
+        {
+            if (contentObject != null && Find(contentObject.ID) == contentObject)
+            {
+                contentObject.IsReleased = !contentObject.HasExternalReferences && GetFirstParentObject(contentObject) == null;
+            }
+        }
+
         private DesignTimeContentObject CloneObject(DesignTimeContentObject original,
             Dictionary<DesignTimeContentObject, DesignTimeContentObject> originalToClone,
-            Dictionary<Guid, Guid> idMap, Dictionary<Guid, string> idNameMap)
+            IDictionary<Guid, Guid> idMap, Dictionary<Guid, string> idNameMap)
         {
             if (original == null)
             {

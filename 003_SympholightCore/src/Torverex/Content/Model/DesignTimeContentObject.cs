@@ -51,7 +51,7 @@ namespace Torverex.Content.Model
         /// <summary>
         /// True once the object was released to no reference; Cleanup then removes it.
         /// </summary>
-        public bool IsReleased { get; private set; }
+        public bool IsReleased { get; internal set; }
 
         public DesignTimeProperty FindPropertyByIdentifier(string identifier)
         {
@@ -124,6 +124,40 @@ namespace Torverex.Content.Model
                 }
             }
             return reached;
+        }
+
+        /// <summary>
+        /// The render effect this object is or holds: the one render effect among its object
+        /// properties, else the one found in the transform effects it holds; null when there is
+        /// none or more than one.
+        /// </summary>
+        public DesignTimeContentObject GetNestedRenderEffect()
+        {
+            if (Type.ContentClass.IsKindOf(RenderEffect.Class))
+            {
+                return this;
+            }
+            var found = NestedObjects(RenderEffect.Class).ToList();
+            if (found.Count == 0)
+            {
+                found = NestedObjects(TransformEffect.Class).Select(t => t.GetNestedRenderEffect()).Where(e => e != null).ToList();
+            }
+            return found.Count == 1 ? found[0] : null;
+        }
+
+        /// <summary>
+        /// The first object of <paramref name="contentClass"/> among this object's object
+        /// properties, else the first found in the transform effects it holds; null if none.
+        /// </summary>
+        public DesignTimeContentObject GetNestedEffect(ContentClass contentClass)
+        {
+            return NestedObjects(contentClass).FirstOrDefault()
+                ?? NestedObjects(TransformEffect.Class).Select(t => t.GetNestedEffect(contentClass)).FirstOrDefault(e => e != null);
+        }
+
+        private IEnumerable<DesignTimeContentObject> NestedObjects(ContentClass contentClass)
+        {
+            return Properties.Select(p => p.Value as DesignTimeContentObject).Where(o => o != null && o.Type.ContentClass.IsKindOf(contentClass));
         }
 
         public void AddReference()

@@ -7,6 +7,11 @@ namespace SympholightCore.ShowManagement.Persistence.TimelineLayoutModel
     [Serializable()]
     public sealed class PersistentTimelineLayoutModel : PersistentModel
     {
+        /// <summary>
+        /// The format of the timeline layouts written now; the layout reader takes this one only.
+        /// </summary>
+        public new const int Version = 1608;
+
         public override string ModelDescription => "Timeline Layout Model";
 
         /// <summary>
