@@ -1,29 +1,36 @@
 namespace Sympholight.Timeline.Control
 {
     /// <summary>
-    /// Positions and units the timeline editor works with, in timeline units (milliseconds).
+    /// Defaults of the timeline editor, in timeline units (milliseconds).
     /// </summary>
     internal static class Constants
     {
+        /// <summary>
+        /// Where a new item starts when no other place is given.
+        /// </summary>
         internal const long DefaultStartPosition = 0;
 
         /// <summary>
-        /// A paste position not taken from the mouse, and one where the item does not fit; both
-        /// are the same value below every position, so a paste that has neither falls back to
-        /// the paused playback position, then to the end of the track's last item.
+        /// The length of a dropped effect, scene or image (five seconds).
         /// </summary>
-        internal const long NoMousePosition = -1;
-
-        internal const long InvalidTrackPosition = -1;
+        internal const long DefaultDuration = 5000;
 
         /// <summary>
-        /// Timeline units per second of a video's duration (as the layout item takes a video's
-        /// source length).
+        /// Timeline units in one second of media (a video's duration is in seconds).
         /// </summary>
         internal const double TimelineMillisecondLength = 1000.0;
 
         /// <summary>
-        /// A cloned layout item is registered with its tracks and items, under new IDs.
+        /// A paste position not found yet: the mouse position is not used or the track has no
+        /// room there.
+        /// </summary>
+        internal const long InvalidTrackPosition = -1;
+
+        internal const long NoMousePosition = InvalidTrackPosition;
+
+        /// <summary>
+        /// A cloned layout item takes its tracks, animation tracks and nested items along, with
+        /// new IDs.
         /// </summary>
         internal const bool WithChildren = true;
     }

@@ -37,39 +37,34 @@ namespace Torverex.Content.Model
         }
 
         /// <summary>
-        /// Puts an object of this content that nothing holds a reference to up for removal by the
-        /// next <see cref="Cleanup"/>; an object still referenced stays.
-        /// </summary>
-        public void SuggestReleaseObject(DesignTimeContentObject contentObject)
-        {
-            if (contentObject != null && Find(contentObject.ID) == contentObject && contentObject.ReferenceCount == 0)
-            {
-                contentObject.MarkReleased();
-            }
-        }
-
-        /// <summary>
-        /// Clones each of <paramref name="sources"/> as <see cref="CreateDeepClone"/> does, into
-        /// one map, so an object several of them refer to is cloned once; gives the clones in the
-        /// order of the sources.
+        /// Clones each of <paramref name="sources"/> as <see cref="CreateDeepClone"/> does, with one
+        /// map for all, so an object several of them refer to is cloned once; returns the clones
+        /// of <paramref name="sources"/> in their order.
         /// </summary>
         public List<DesignTimeContentObject> CreateDeepClones(IEnumerable<DesignTimeContentObject> sources,
             out Dictionary<DesignTimeContentObject, DesignTimeContentObject> originalToClone,
-            IDictionary<Guid, Guid> idMap = null)
+            IDictionary<Guid, Guid> idMap = null, Dictionary<Guid, string> idNameMap = null)
         {
-            originalToClone = new Dictionary<DesignTimeContentObject, DesignTimeContentObject>();
-            var map = idMap == null ? null : idMap as Dictionary<Guid, Guid> ?? new Dictionary<Guid, Guid>(idMap);
-            var clones = new List<DesignTimeContentObject>();
-            foreach (var source in sources)
+            var map = new Dictionary<DesignTimeContentObject, DesignTimeContentObject>();
+            originalToClone = map;
+            return sources.Select(source => CloneObject(source, map, idMap, idNameMap)).ToList();
+        }
+
+        /// <summary>
+        /// Offers an object of this content for removal: the next <see cref="Cleanup"/> removes it,
+        /// unless something holds a reference to it or an object of this content refers to it.
+        /// </summary>
+        public void SuggestReleaseObject(DesignTimeContentObject contentObject)
+        {
+            if (contentObject != null && Find(contentObject.ID) == contentObject)
             {
-                clones.Add(CloneObject(source, originalToClone, map, null));
+                contentObject.IsReleased = !contentObject.HasExternalReferences && GetFirstParentObject(contentObject) == null;
             }
-            return clones;
         }
 
         private DesignTimeContentObject CloneObject(DesignTimeContentObject original,
             Dictionary<DesignTimeContentObject, DesignTimeContentObject> originalToClone,
-            Dictionary<Guid, Guid> idMap, Dictionary<Guid, string> idNameMap)
+            IDictionary<Guid, Guid> idMap, Dictionary<Guid, string> idNameMap)
         {
             if (original == null)
             {
