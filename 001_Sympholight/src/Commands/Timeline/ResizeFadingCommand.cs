@@ -125,23 +125,23 @@ namespace Sympholight.Commands.Timeline
 			{
 				// The time cursor is hidden while the length and its view model change, and shown
 				// again afterwards.
-				this.editor.HideTimeCursor();
+				this.editor.DisableModifiedFlagMonitoring();
 
 				fadeConfig.SetPropertyValue(FadeConfiguration.PropertyLength, size);
 
 				// Refresh the timeline element
-				var element = this.editor.GetTimelineElement(this.parentID) as TimelineLayoutItem;
+				var element = this.editor.FindTreeItemFromTimeline(this.parentID) as TimelineLayoutItem;
 
 				if (element != null && element.ItemViewModel != null)
 				{
-					FadeConfigViewModel faderVM = element.ItemViewModel.FadeInVM;
+					TimeLineEditor.FadeRegion faderVM = element.ItemViewModel.FadeInVM;
 
 					// The fading may be either the fade in or the fade out of the parent element;
 					// the view model whose config ID matches is refreshed, the other is left
 					// alone.
 					if (faderVM != null && faderVM.FadeConfig.ID == fadingID)
 					{
-						faderVM.SetLength();
+						faderVM.UpdateView();
 					}
 					else
 					{
@@ -149,12 +149,12 @@ namespace Sympholight.Commands.Timeline
 
 						if (faderVM != null && faderVM.FadeConfig.ID == fadingID)
 						{
-							faderVM.SetLength();
+							faderVM.UpdateView();
 						}
 					}
 				}
 
-				this.editor.ShowTimeCursor();
+				this.editor.EnableModifiedFlagMonitoring();
 			}
 		}
 

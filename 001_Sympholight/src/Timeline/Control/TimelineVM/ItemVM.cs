@@ -32,6 +32,13 @@ namespace Sympholight.Timeline.Control.TimelineVM
 
         public TimelineEffectItem EffectItem { get; set; }
 
+        /// <summary>
+        /// The view models of the item's fade-in and fade-out regions, as the view builder made them.
+        /// </summary>
+        internal TimeLineEditor.FadeRegion FadeInVM { get; set; }
+
+        internal TimeLineEditor.FadeRegion FadeOutVM { get; set; }
+
         public long Start
         {
             get => EffectItem?.Start ?? start;
