@@ -71,7 +71,7 @@ namespace Sympholight.Commands.Timeline
             // are not animation keys.
             var keyframe = ((AnimationLayer)modelModel.Layer.Layer).Items[_keyframeIndex] as AnimationKey;
             if (keyframe == null) { return; }
-            var context = (KeyFrameVM<T>)keyframe.Context;
+            var context = (KeyFrameVM)keyframe.Context;
             context.SetSource(val);
             // The value is set on the typed context first, and the key receives its double form
             // for the chart.

@@ -47,7 +47,6 @@ namespace Sympholight.Commands.Timeline
             // least one key or this index throws.
             var firstKeyFrame = (KeyFrameVM) ((AnimationKey) layer.Items[0]).Context;
             var index = firstKeyFrame.InsertKeyFrame(_runtimeContent, _position, layer).Index;
-            _editor.UpdateAnimationLayers(track);
 
             var key = (AnimationKey) layer.Items[index];
             _editor.SetKeyFrameSelectionState(key.Context as KeyFrameVM);

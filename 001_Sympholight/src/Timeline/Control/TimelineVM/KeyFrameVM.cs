@@ -3,6 +3,7 @@ using System.Collections;
 using System.Linq;
 using Torverex.Content.Model;
 using Sympholight.Timeline.Control.Model;
+using Torverex.Content.Model.Animation;
 using Sympholight.Timeline.View;
 using Sympholight.Timeline.ViewModel;
 
@@ -61,6 +62,58 @@ namespace Sympholight.Timeline.Control.TimelineVM
             dynamic keyFrames = CollectionProperty.Value;
             CollectionProperty.Value = keyFrames.Remove((dynamic) Element);
         }
+
+        /// <summary>
+        /// Adds a key frame at the position (content units) to this key frame's animation, with the
+        /// value the animation has there (between linear key frames the interpolated number, else the
+        /// value of the key frame before), and shows it on the layer. Returns its view model.
+        /// </summary>
+        public KeyFrameVM InsertKeyFrame(RuntimeContent runtimeContent, long position, AnimationLayer layer)
+        {
+            var elements = ((IEnumerable) CollectionProperty.Value).Cast<object>().ToList();
+            var index = elements.TakeWhile(e => KeyOf(e) < position).Count();
+            var before = elements[Math.Max(index - 1, 0)];
+            var value = ValueOf(before);
+            if (index > 0 && index < elements.Count && layer.ChartType == Sympholight.Timeline.View.ChartTypes.Linear && value is IConvertible && !(value is bool))
+            {
+                var after = elements[index];
+                var share = (double) (position - KeyOf(before)) / (KeyOf(after) - KeyOf(before));
+                var number = Convert.ToDouble(value) + share * (Convert.ToDouble(ValueOf(after)) - Convert.ToDouble(value));
+                value = Convert.ChangeType(number, value.GetType());
+            }
+
+            dynamic keyFrames = CollectionProperty.Value;
+            CollectionProperty.Value = keyFrames.Insert(index, (dynamic) Activator.CreateInstance(before.GetType(), position, value));
+            var keyFrame = new KeyFrameVM(CollectionProperty, index, ParentTrack);
+            keyFrame.Key = layer.AddKeyFrame(index, position / TimeLineEditor.MS_IN_US, keyFrame.ToDouble(), keyFrame);
+            return keyFrame;
+        }
+
+        /// <summary>
+        /// The key frame's value as the chart shows it: a number (angles in degrees), 0 for others.
+        /// </summary>
+        public double ToDouble()
+        {
+            var value = ValueOf(Element);
+            var number = value is IConvertible ? Convert.ToDouble(value) : 0.0;
+            var isAngle = ParentTrack.Target?.FindPropertyByIdentifier(ParentTrack.PropertyID)?.Description.Type == AngleProperty.Type;
+            return isAngle ? number * 180 / Math.PI : number;
+        }
+
+        /// <summary>
+        /// Gives the key frame a new value at the same time.
+        /// </summary>
+        public void SetSource(object value)
+        {
+            var element = Element;
+            dynamic keyFrames = CollectionProperty.Value;
+            CollectionProperty.Value = keyFrames.Remove((dynamic) element).Insert(Index, (dynamic) Activator.CreateInstance(element.GetType(), KeyOf(element), value));
+            OnPropertyChanged();
+        }
+
+        private static long KeyOf(object element) => (long) element.GetType().GetProperty("Key").GetValue(element);
+
+        private static object ValueOf(object element) => element.GetType().GetProperty("Value").GetValue(element);
 
         private object Element => ((IEnumerable) CollectionProperty.Value).Cast<object>().ElementAt(Index);
     }
