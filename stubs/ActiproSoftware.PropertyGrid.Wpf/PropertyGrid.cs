@@ -13,8 +13,8 @@ using System.Windows.Markup;
 
 namespace ActiproSoftware.Windows.Controls.PropertyGrid
 {
-    /// <summary>Shows and edits the properties of the selected objects.</summary>
-    public class PropertyGrid : ItemsControl
+    /// <summary>Shows and edits the properties of the selected objects, as a tree of rows (the program reads the selected row through TreeView).</summary>
+    public class PropertyGrid : TreeView
     {
         public static readonly DependencyProperty SelectedObjectProperty = DependencyProperty.Register(
             nameof(SelectedObject), typeof(object), typeof(PropertyGrid));
@@ -60,6 +60,12 @@ namespace ActiproSoftware.Windows.Controls.PropertyGrid
             object[] values = SelectedObjects != null ? new ArrayList(SelectedObjects).ToArray() : SelectedObject != null ? new[] { SelectedObject } : new object[0];
             ItemsSource = DataFactory?.GetDataAccessors(values, new DataFactoryOptions());
         }
+    }
+
+    /// <summary>Where an entry sorts among entries of the same name order.</summary>
+    public enum PropertyGridSortImportance
+    {
+        Low
     }
 
     /// <summary>Tells which entry's context menu is opening.</summary>

@@ -1921,7 +1921,8 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new A.PSS(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { DaliOsmInputTypes.DaliLightSensor, DaliStdInputTypes.DaliStdInputLightSensor }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Model.DaliGenericInputDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { DaliStdInputTypes.DaliStdInputGeneric }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Model.DaliAbsoluteInputDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { DaliStdInputTypes.DaliStdInputAbsolute }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new A.GYB(m_modelLifetimeManager.LayoutModel, m_modelLifetimeManager.SystemModel, SympholightDaliManager, m_modelLifetimeManager.DesignTimeWorkflowModel, workflowModelObserver));
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new A.DaliGroupBlockFactory(m_modelLifetimeManager.LayoutModel, m_modelLifetimeManager.SystemModel, SympholightDaliManager, m_modelLifetimeManager.DesignTimeWorkflowModel, workflowModelObserver));
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Model.DaliObserverDesignTimeBlockFactory(m_modelLifetimeManager.LayoutModel, m_modelLifetimeManager.SystemModel, SympholightDaliManager));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Model.DaliLineInputDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new A.DaliLineInputGenericDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new SympholightCore.Workflow.Blocks.Dali.Model.DaliLineInputOccupancyDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
@@ -2015,7 +2016,7 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.SendMail.SendMailRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.HttpGetRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.HttpPostRuntimeBlockFactory.Instance);
-			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Runtime.DaliLightSensorBlockFactory(DevicesManager, m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.DaliGroup.Model.DaliLightSensorDaliGroupRuntimeBlockFactory(m_modelLifetimeManager.SystemModel, DevicesManager, m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.DaliAbsoluteInputBlockFactory(DevicesManager, m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Engine.DaliLineInputGenericRuntimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Engine.DaliLineInputOccupancyRuntimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightDaliManager));
@@ -2059,7 +2060,7 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Content.Engine.CueRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Content.Engine.MasterIntensityRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Content.Engine.TriggerPointRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
-			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Content.Engine.MutexGroupRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
+			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Flow.Sequence.MutexRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Engine.LogTracepointRuntimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, m_modelLifetimeManager.ScriptModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.ArrayAccessRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Engine.ErrorHandlerRuntimeBlockFactory(ShowFileManager, (EngineCore)Engine));

@@ -59,9 +59,22 @@ namespace Torverex.Content.Model
             return identifier != null && _propertiesByIdentifier.TryGetValue(identifier, out property) ? property : null;
         }
 
+        public DesignTimeProperty FindPropertyByIdentifier(ContentObjectPropertyDescriptor descriptor)
+        {
+            return GetProperty(descriptor);
+        }
+
         public DesignTimeProperty GetProperty(ContentObjectPropertyDescriptor descriptor)
         {
             return _properties.FirstOrDefault(p => p.Description == descriptor) ?? FindPropertyByIdentifier(descriptor.Identifier);
+        }
+
+        /// <summary>
+        /// The object's property of the descriptor, or null when it has none.
+        /// </summary>
+        public DesignTimeProperty<TDesignTimeValueType> GetProperty<TDesignTimeValueType, TRuntimeValueType>(ContentObjectPropertyDescriptor<TDesignTimeValueType, TRuntimeValueType> descriptor)
+        {
+            return GetProperty((ContentObjectPropertyDescriptor)descriptor) as DesignTimeProperty<TDesignTimeValueType>;
         }
 
         public TDesignTimeValueType GetPropertyValue<TDesignTimeValueType, TRuntimeValueType>(ContentObjectPropertyDescriptor<TDesignTimeValueType, TRuntimeValueType> descriptor)
