@@ -491,9 +491,9 @@ namespace Sympholight.EffectTemplateLibrary.DataModel
 
             var pTimeline = new PersistentTimelineLayoutModel()
             {
-                Version = TemplateVersion,
                 Layouts = new List<PersistentTimelineLayoutItem>()
             };
+            ((PersistentModel)pTimeline).Version = TemplateVersion;
             var pLayout = new PersistentTimelineLayoutItem();
             
             // Writes the layout item into pLayout, so the stored layout matches the cloned

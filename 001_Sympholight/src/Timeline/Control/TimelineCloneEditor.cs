@@ -507,7 +507,7 @@ namespace Sympholight.Timeline.Control
 						if (position > 0)
 						{
 							var cur = this.FindCloneFromOriginal(saveSequence);
-							this._commandManager.RecordCommand(new ChangePositionInMutexGroupCommand(this, cur.Item2.ID, position, System.Linq.Enumerable.Count(this.OriginalContent.Elements), A.RibbonTabSwitcher.FocusContent));
+							this._commandManager.RecordCommand(new Sympholight.Commands.Content.ChangePositionInMutexGroupCommand(this, cur.Item2.ID, position, System.Linq.Enumerable.Count(this.OriginalContent.Elements), A.RibbonTabSwitcher.FocusContent));
 						}
 						this._commandManager.RecordCommand(new SelectObjectCommand(scene.ID, saveSequence.ID, this, A.RibbonTabSwitcher.FocusContent));
 						this._commandManager.RecordCommand(new SelectContainerCommand(this.OriginalContent, saveSequence.ID, UnusedChildTriggerGuids, this.Editor, A.RibbonTabSwitcher.FocusContent));

@@ -6,6 +6,8 @@ using Sympholight.Timeline.Control.Model;
 using Torverex.Content.Model.Animation;
 using Sympholight.Timeline.View;
 using Sympholight.Timeline.ViewModel;
+using Sympholight.Commands;
+using Sympholight.Commands.Timeline;
 
 namespace Sympholight.Timeline.Control.TimelineVM
 {
@@ -96,9 +98,23 @@ namespace Sympholight.Timeline.Control.TimelineVM
         {
             var value = ValueOf(Element);
             var number = value is IConvertible ? Convert.ToDouble(value) : 0.0;
-            var isAngle = ParentTrack.Target?.FindPropertyByIdentifier(ParentTrack.PropertyID)?.Description.Type == AngleProperty.Type;
-            return isAngle ? number * 180 / Math.PI : number;
+            return IsAngle ? number * 180 / Math.PI : number;
         }
+
+        /// <summary>
+        /// The undoable step of the key frame's value that the timeline's value keys ask for: one
+        /// unit of the value as the timeline shows it (a degree for angles), a tenth of it for a
+        /// small step, in the value's own type.
+        /// </summary>
+        public ICommand GetValueChangeCommand(bool decrease, bool small)
+        {
+            var value = (IConvertible) ValueOf(Element);
+            var step = (small ? 0.1 : 1.0) * (decrease ? -1 : 1) * (IsAngle ? Math.PI / 180 : 1);
+            var target = (IConvertible) Convert.ChangeType(Convert.ToDouble(value) + step, value.GetType());
+            return new ChangeKeyframeValueCommand<IConvertible>(ParentTrack, Index, value, target, ParentTrack.Editor.SetFocus);
+        }
+
+        private bool IsAngle => ParentTrack.Target?.FindPropertyByIdentifier(ParentTrack.PropertyID)?.Description.Type == AngleProperty.Type;
 
         /// <summary>
         /// Gives the key frame a new value at the same time.
