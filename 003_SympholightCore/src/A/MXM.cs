@@ -18,7 +18,7 @@ namespace A
         {
             xb = new ObjectPortDescriptor("Value", "Value", PortDirection.In);
             xc = new EventOutPortDescriptor("Changed", "Changed");
-            K = new BlockType("ValueChanged", "Value changed", true, new IPortDescriptor[] { xb, xc });
+            K = new BlockType("ValueChanged", "Value changed", false, new IPortDescriptor[] { xb, xc });
         }
     }
 }

@@ -1964,6 +1964,7 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(A.AndGateRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(A.RuntimeFlipFlopBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(A.ValueChangedBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(A.GatewayBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Data.Logic.NotRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Runtime.CustomMathBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Runtime.DivideBlockFactory.Instance);
