@@ -257,7 +257,7 @@ namespace Sympholight
 			WaveCanvasConfiguration.Editors.SelectionManager = ja;
 			WaveCanvasConfiguration.Editors.ContentSelectionManager = jb;
 
-			WaveCanvasConfiguration.Settings.DeviceLibraryTree = lw;
+			WaveCanvasConfiguration.Settings.DeviceLibraryTree = DeviceLibrary;
 			WaveCanvasConfiguration.Editors.AddressEditor = jh;
 			WaveCanvasConfiguration.Editors.LayoutEditor = LayoutEditor;
 
@@ -334,9 +334,9 @@ namespace Sympholight
 			// manager through the configuration already finds it.
 			WaveCanvasConfiguration.Core.WaveCanvasManager = WaveCanvasManager;
 
-			WaveCanvasManager.RegisterWaveCanvas(ly);
-			WaveCanvasManager.RegisterWaveCanvas(nh);
-			WaveCanvasManager.RegisterWaveCanvas(ou);
+			WaveCanvasManager.RegisterWaveCanvas(Wave3DViewport);
+			WaveCanvasManager.RegisterWaveCanvas(ContentWave3DViewport);
+			WaveCanvasManager.RegisterWaveCanvas(OutputWave3DViewport);
 
 			
 			// Pipelines are added in order; the index returned for OutputPipeline is kept so later
@@ -445,14 +445,14 @@ namespace Sympholight
 				Frontend.Backend.Core.ShowFileManager,
 				Frontend.Backend.Core.MediaManager,
 				Frontend.Backend.Core.SynchronizationTarget);
-			lu.DataContext = remoteInstanceViewModel;
+			InstanceControl.DataContext = remoteInstanceViewModel;
 		}
 
 		private void SetupControllerTabView()
 		{
 			// If the panel's DataContext is not a ControllersInProjectTreeVm, including when it is
 			// null, the controller view is left unwired and no error is raised.
-			ControllersInProjectTreeVm viewModel = lt.DataContext as ControllersInProjectTreeVm;
+			ControllersInProjectTreeVm viewModel = _treeController.DataContext as ControllersInProjectTreeVm;
 			if (viewModel != null)
 			{
 				viewModel.DevicesManager = Frontend.Backend.Core.DevicesManager;
@@ -473,10 +473,10 @@ namespace Sympholight
 		private void SetupSceneTree()
 		{
 			kd = new SceneTreeData(ji, Frontend.Backend.Models.LayoutModel, Frontend.Backend.Models.SceneModel, np, UndoRedoManager);
-			nx.SceneTreeData = kd;
-			nx.SceneEditor = ji;
-			nx.SceneModel = Frontend.Backend.Models.SceneModel;
-			nx.DataContext = new SceneTreeViewModel(kd);
+			SceneTreeList.SceneTreeData = kd;
+			SceneTreeList.SceneEditor = ji;
+			SceneTreeList.SceneModel = Frontend.Backend.Models.SceneModel;
+			SceneTreeList.DataContext = new SceneTreeViewModel(kd);
 		}
 
         /// <summary>
@@ -521,7 +521,7 @@ namespace Sympholight
 
 			new TabViewController(lq, ne, od, of, oj);
 			
-			lp.SelectedIndex = Properties.Settings.Default.StartUpTab;
+			Tabs.SelectedIndex = Properties.Settings.Default.StartUpTab;
 
 			// Any of these three models becoming dirty runs the same handler, OnAnythingChanged.
 			Frontend.Backend.Models.IsDirtyChanged += OnAnythingChanged;
