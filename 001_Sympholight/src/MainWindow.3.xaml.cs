@@ -230,10 +230,10 @@ namespace Sympholight
 			}
 
 			// Bind preconstructed model to configuration
-			ja.LayoutLayerManager = jn;
-			jb.LayoutLayerManager = jn;
-		    jh.LayoutLayerManager = jn;
-            WireModel.LayoutLayerManager = jn;
+			ja.LayoutLayerManager = _layoutLayerManager;
+			jb.LayoutLayerManager = _layoutLayerManager;
+		    _addressEditor.LayoutLayerManager = _layoutLayerManager;
+            WireModel.LayoutLayerManager = _layoutLayerManager;
 
 			WaveCanvasConfiguration.Settings.GridCellSizeChanged += HandleSettingsGridCellSizeChanged;
 
@@ -258,7 +258,7 @@ namespace Sympholight
 			WaveCanvasConfiguration.Editors.ContentSelectionManager = jb;
 
 			WaveCanvasConfiguration.Settings.DeviceLibraryTree = DeviceLibrary;
-			WaveCanvasConfiguration.Editors.AddressEditor = jh;
+			WaveCanvasConfiguration.Editors.AddressEditor = _addressEditor;
 			WaveCanvasConfiguration.Editors.LayoutEditor = LayoutEditor;
 
 			WaveCanvasConfiguration.Graphics.Vsync        = Properties.Settings.Default.Vsync;
@@ -282,7 +282,7 @@ namespace Sympholight
 		    WaveCanvasConfiguration.Colors.AddFixtureColor      = WaveEngine.Common.Graphics.Color.Green;
 		    WaveCanvasConfiguration.Colors.SelectedColor        = WaveEngine.Common.Graphics.Color.Cyan;
 
-		    WaveCanvasConfiguration.Editors.LayoutLayerManager = jn;
+		    WaveCanvasConfiguration.Editors.LayoutLayerManager = _layoutLayerManager;
 			WaveCanvasConfiguration.Models.WireModel = WireModel;
 
 			ja.DefaultWaveCanvasConfiguration = WaveCanvasConfiguration;
@@ -360,7 +360,7 @@ namespace Sympholight
 
 			WaveCanvasConfiguration.Settings.SceneToolChanged += HandleSceneToolsPropertyChanged;
 
-			kn = new Wave3DClipboard(UndoRedoManager, LayoutEditor, jh, Frontend.Backend.Core.LayoutManager, ja, Frontend.Backend.Models.SystemModel, WireModel, WaveCanvasConfiguration);
+			kn = new Wave3DClipboard(UndoRedoManager, LayoutEditor, _addressEditor, Frontend.Backend.Core.LayoutManager, ja, Frontend.Backend.Models.SystemModel, WireModel, WaveCanvasConfiguration);
 			WaveCanvasConfiguration.Editors.Wave3DClipboard = kn;
             
 			// Rendering starts last, once pipelines, layout, frame buffer and clipboard are in
@@ -388,7 +388,7 @@ namespace Sympholight
 				LayoutEditor,
 				Frontend.Backend.Models.SystemModel,
 				jk,
-				jh,
+				_addressEditor,
 				UndoRedoManager,
 				jq.DefaultConfiguration,
 				ja,
@@ -413,7 +413,7 @@ namespace Sympholight
 			// These assignments come after ShowTreeData is built, and the command view model is
 			// created only after nb is fully configured.
 			nb.ShowModelEditor = treeDataModel;
-			nb.LayoutLayerManager = jn;
+			nb.LayoutLayerManager = _layoutLayerManager;
 			nb.SelectionManager = ja;
 			nb.LayoutEditor = LayoutEditor;
             nb.BindGroupEffectRect += DeviceLayoutBindGroupEffectRect;
