@@ -573,13 +573,13 @@ namespace Sympholight
 			
 			// The three dock sites are restored after the show is opened, and the splash screen is
 			// closed only after that.
-			DockSiteWindowPositionSerializerExtension.SerializeLayout(lr, Properties.Settings.Default.EditorTabDocking, (DockSiteSerializationBehavior)Properties.Settings.Default.WireEditorTabLayoutManager, ref jt);
+			DockSiteWindowPositionSerializerExtension.SerializeLayout(SetupDockSite, Properties.Settings.Default.EditorTabDocking, (DockSiteSerializationBehavior)Properties.Settings.Default.WireEditorTabLayoutManager, ref jt);
 			DockSiteWindowPositionSerializerExtension.SerializeLayout(nf, Properties.Settings.Default.SketchEditorTabDocking, (DockSiteSerializationBehavior)Properties.Settings.Default.SketchEditorTabLayoutManager, ref ju);
-			DockSiteWindowPositionSerializerExtension.SerializeLayout(om, Properties.Settings.Default.ContentTabDocking, (DockSiteSerializationBehavior)Properties.Settings.Default.ContentTabLayoutManager, ref jv);
+			DockSiteWindowPositionSerializerExtension.SerializeLayout(ContentDockSite, Properties.Settings.Default.ContentTabDocking, (DockSiteSerializationBehavior)Properties.Settings.Default.ContentTabLayoutManager, ref jv);
 			
-			og.DockSiteLayoutSerialize(Properties.Settings.Default.WorkflowEditorDockSiteLayoutManager);
-            oi.DockSiteLayoutSerialize(Properties.Settings.Default.SessionScriptingEditorDockSiteLayoutManager);
-			ok.DockSiteLayoutSerialize(Properties.Settings.Default.GuiEditorDockSiteLayoutManager);
+			WorkflowEditor.DockSiteLayoutSerialize(Properties.Settings.Default.WorkflowEditorDockSiteLayoutManager);
+            ScriptingEditor.DockSiteLayoutSerialize(Properties.Settings.Default.SessionScriptingEditorDockSiteLayoutManager);
+			ActionPadEditor.DockSiteLayoutSerialize(Properties.Settings.Default.GuiEditorDockSiteLayoutManager);
 
 			LoadOutputList();
 
