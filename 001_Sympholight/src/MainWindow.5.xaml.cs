@@ -52,6 +52,7 @@ using Sympholight.SetupTab.ProjectSetupTree.Controllers.View;
 using Sympholight.ShowDeviceTree;
 using Sympholight.ShowDeviceTree.DmxLibrary;
 using Sympholight.Timeline;
+using Sympholight.Timeline.Control;
 using Sympholight.Wave3D;
 using Sympholight.Workflow.View;
 using Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.View;
@@ -211,8 +212,35 @@ namespace Sympholight
             _renderManager.AddDefaultRenderer(Torverex.OldRenderEngine.Rendering.Faders.RgbFaderFuncSpec.Class, frontend.Backend.Core.ColorBufferManager);
             _renderManager.AddDefaultRenderer(Torverex.OldRenderEngine.Rendering.Faders.IntensityFaderFuncSpec.Class, frontend.Backend.Core.IntensityBufferManager);
             _renderManager.AddDefaultRenderer(Torverex.OldRenderEngine.Rendering.Faders.RgbwFaderFuncSpec.Class, frontend.Backend.Core.RgbwBufferManager);
+            SetupTimeline();
 
             frontend.Backend.Core.Engine.Start();
+        }
+
+        /// <summary>
+        /// Builds the timeline editor on the show's content and initializes the timeline control with it.
+        /// </summary>
+        private void SetupTimeline()
+        {
+            var models = _frontend.Backend.Models;
+            var core = _frontend.Backend.Core;
+            var runtimeContent = ((EngineCore)core.Engine).RuntimeContent;
+            // The timeline edits a clone of the sequence in the preview content, which its player plays.
+            var previewContent = new Torverex.Content.Model.DesignTimeContent("Preview");
+            var player = new PreviewPlayer(_contentRenderPipeline.Sequencer, previewContent, runtimeContent);
+            var selectionManager = new SelectionManager(_commandManager, A.RibbonTabSwitcher.FocusSetup, _layoutEditor, core.SympholightDaliManager, core.SympholightRdmManager.ModelManager);
+            var sceneModelManager = new SceneModelManager(_layoutEditor, models.SceneModel, models.LayoutModel, models.DesignTimeContent, previewContent, runtimeContent, core.SympholightDaliManager, _commandManager, A.RibbonTabSwitcher.FocusContent);
+            var viewModel = new A.KC(null, TimeLineView._timeline);
+            var editor = new TimeLineEditor(viewModel, _layoutEditor, sceneModelManager, _commandManager, A.RibbonTabSwitcher.FocusContent, models.LayoutModel,
+                previewContent, runtimeContent, _renderManager, core.ShowFileManager, (int)TimeLineView.ActualWidth, TimeLineView.AreThumbnailsEnabled);
+            var persistence = new TimeLinePersistence(editor, TimeLineView);
+            editor.Model = persistence;
+            // The timeline layouts are saved and loaded with the show.
+            core.ShowFileManager.RegisterModel(persistence);
+            core.ShowFileManager.RegisterModelReader(new A.YC(persistence, models.DesignTimeContent));
+            core.ShowFileManager.RegisterModelWriter(new PersistentTimelineLayoutModelWriter(persistence));
+            var cloneEditor = new TimelineCloneEditor(editor, persistence, models.DesignTimeContent, previewContent, runtimeContent, player, _commandManager, models.SceneModel, new InfoControlHolder(models.DesignTimeContent));
+            TimeLineView.Init(persistence, cloneEditor, viewModel, _layoutEditor, selectionManager, new A.SequenceListController(models.DesignTimeContent), core.MediaManager, _commandManager, A.RibbonTabSwitcher.FocusContent);
         }
 
         #endregion Constructor
