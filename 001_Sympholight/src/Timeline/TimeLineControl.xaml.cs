@@ -214,6 +214,7 @@ namespace Sympholight.Timeline
             _timelineEditor = tabViewModel.Editor;
             _sequenceTabViewModel = tabViewModel;
             _sequenceCollection.ItemsSource = _sequences.SequenceCollectionView;
+            _sequences.SelectedSequenceChanged += OnSelectedSequenceChanged;
 
             CopyCommand = new CopyCommand(_editor.CopyPasteManager);
             CutCommand = new CutCommand(_editor.CopyPasteManager);
@@ -286,6 +287,18 @@ namespace Sympholight.Timeline
             _timelineEditor.SetStandardTrackHeight(height);
         }
         
+        /// <summary>
+        ///     Opens the sequence picked in the sequence list, as an undoable load, after saving the edits.
+        /// </summary>
+        private void OnSelectedSequenceChanged(object sender, EventArgs e)
+        {
+            var sequence = _sequences.SelectedSequence;
+            if (sequence == null || sequence == _editor.OriginalSequence || _commandManager.CommandIsExecuting)
+                return;
+            _editor.SaveEdits();
+            _commandManager.RecordCommand(new LoadSequenceFromDatabaseCommand(sequence.ID, _editor.OriginalSequence?.ID ?? Guid.Empty, _editor, TimelineCommandHelper.TabSelector));
+        }
+
         private void Load(DesignTimeContentObject sequence)
         {
             _editor.SetEditedSequence(sequence);
