@@ -101,26 +101,26 @@ namespace Sympholight.Wave3D
                         "Fixture Removal",
                         "Removing selected fixture"))
                     {
-                        TCEDit.Input(selectedList, layout);
+                        TCEDit.SetSelectedSceneVisualizationGuids(selectedList, layout);
                         // The selection is cleared first, so the undo step restores the selection
                         // after the elements exist again.
                         undoRedoManager.RecordCommand(
-                            new SelectLayoutElementCommand(
-                            new LayoutElement[2],
+                            new SelectDevicesCommand(
+                            new LayoutElement[0],
                             config.Editors.LayoutEditor.CurrentLayout,
                             selectionManager,
-                            FocusSetting.FocusSetup,
+                            A.RibbonTabSwitcher.FocusSetup,
                             false));
                         // Wires are recorded before the layout elements because they are looked up
                         // by fixture id.
-                        undoRedoManager.RecordCommand(new RemoveWiresCommand(fixtures, config.Models.WireModel, FocusSetting.FocusSetup));
-                        undoRedoManager.RecordCommand(new RemoveLayoutElementsFromLayoutCommand(systemdModel, sylDaliMng,layout, indices, FocusSetting.FocusSetup));
+                        undoRedoManager.RecordCommand(new RemoveWiresCommand(fixtures, config.Models.WireModel, A.RibbonTabSwitcher.FocusSetup));
+                        undoRedoManager.RecordCommand(new RemoveLayoutElementsFromLayoutCommand(systemdModel, sylDaliMng,layout, indices, A.RibbonTabSwitcher.FocusSetup));
 
-                        // Assigned buses are read before the transaction closes, while the removed
-                        // elements can still be resolved by index.
-                        if (config.Editors.AddressEditor.GetAssignedBusses(layout, indices).Count > 0)
+                        // Assigned buses are read by the removed fixtures' IDs, which still name
+                        // their devices after the layout removal.
+                        if (config.Editors.AddressEditor.GetBusList(fixtures).Count > 0)
                         {
-                            undoRedoManager.RecordCommand(new RemoveUnusedBussesCommand(config.Editors.AddressEditor.GetAssignedBusses(layout, indices), systemdModel, FocusSetting.FocusSetup));
+                            undoRedoManager.RecordCommand(new RemoveUnusedBussesCommand(config.Editors.AddressEditor.GetBusList(fixtures), systemdModel, A.RibbonTabSwitcher.FocusSetup));
                         }
 
                     }
@@ -187,7 +187,7 @@ namespace Sympholight.Wave3D
 				{
 					// Outside the 3D control tab the delete latch is cleared rather than kept, so
 					// returning to the tab with the key still held can delete once.
-					if (_configuration.Settings.SceneTab.Equals(SceneTab.Control3D))
+					if (_configuration.Settings.SceneTab.Equals(SceneTab.Setup))
 					{
 						if (_isDeletePressed)
 							return;

@@ -34,7 +34,7 @@ namespace Sympholight.Wave3D.Config
     private ISelection3DMerger _selection3DMerger;
     private ISelectionManager _selectionManager;
     private IShowFileManager _showFileManager;
-    private object _timeLineEditor;
+    private Timeline.Control.TimelineCloneEditor _timeLineEditor;
     private Wave3DClipboard _wave3DClipboard;
 
     #endregion
@@ -291,7 +291,7 @@ namespace Sympholight.Wave3D.Config
     /// <summary>
     /// The TimeLineEditor property.
     /// </summary>
-    public object TimeLineEditor
+    public Timeline.Control.TimelineCloneEditor TimeLineEditor
     {
       get { return _timeLineEditor; }
       set

@@ -13,5 +13,20 @@ namespace Sympholight.Wave3D.Controls
         /// Held down while a resize handle is dragged: the handle resizes in its other (non-classic) mode.
         /// </summary>
         public List<ControlSetting> AlternateToolModify { get; } = new List<ControlSetting>();
+
+        /// <summary>
+        /// Deletes the fixtures selected in the 3D view.
+        /// </summary>
+        public List<ControlSetting> Delete { get; } = new List<ControlSetting>();
+
+        /// <summary>
+        /// Copies the 3D view's selection to its clipboard.
+        /// </summary>
+        public List<ControlSetting> Copy { get; } = new List<ControlSetting>();
+
+        /// <summary>
+        /// Pastes the 3D view's clipboard.
+        /// </summary>
+        public List<ControlSetting> Paste { get; } = new List<ControlSetting>();
     }
 }

@@ -65,7 +65,7 @@ namespace Sympholight.Interfaces.Wave3D.Config
         /// <summary>
         /// Wave3d Canvas time line editor instance.
         /// </summary>
-        object TimeLineEditor { get; set; }
+        Timeline.Control.TimelineCloneEditor TimeLineEditor { get; set; }
 
         /// <summary>
         /// Wave3d Canvas clipboard for wave3d.
