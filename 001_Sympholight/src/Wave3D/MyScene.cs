@@ -11,7 +11,9 @@ namespace Sympholight.Wave3D
     /// <summary>
     /// Plain stand-in for the 3D layout scene (the WaveEngine scene of the layout view): the 3D
     /// engine is not part of this tree and the authoring tool is compiled only. It keeps its
-    /// configuration and the wire flag; camera, view and drag-and-drop calls do nothing.
+    /// configuration and the wire flag; camera, view and drag-and-drop calls do nothing. When
+    /// created it gives each element of the current layout an entity with its updater (no mesh)
+    /// and adds the delete, copy and paste key behavior.
     /// </summary>
     public class MyScene : Scene
     {
@@ -89,6 +91,24 @@ namespace Sympholight.Wave3D
 
         protected override void CreateScene()
         {
+            var layout = configuration?.Editors.LayoutEditor.CurrentLayout;
+            if (layout == null)
+                return;
+
+            configuration.Core.Scene = this;
+            configuration.Core.EntityManager = EntityManager;
+
+            // Layout units are millimetres, the scene's metres.
+            foreach (var element in layout.Elements)
+            {
+                var entity = new Entity("LayoutElement" + GetID())
+                    .AddComponent(new WaveEngine.Framework.Graphics.Transform3D { Position = new Vector3((float)element.PosX, (float)element.PosY, (float)element.PosZ) / 1000f })
+                    .AddComponent(new Updater.LayoutElementUpdater(layout, configuration.Editors.CommandManager, A.RibbonTabSwitcher.FocusSetup, configuration.Editors.SelectionManager, new[] { element.Id }));
+                EntityManager.Add(entity);
+                EntitiesLookupDictionary[element.Id] = entity;
+            }
+
+            EntityManager.Add(new Entity("CommandBehavior" + GetID()).AddComponent(new CommandBehavior(configuration)));
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Sympholight.Wave3D.Updater
     public class SequenceEffectCubeUpdater : SystemModelUpdater
     {
         /// <summary>
-        /// This field is only read here, and nothing shown assigns it.
+        /// The editor of the canvas configuration's timeline clone editor, taken when the updater is made.
         /// </summary>
         private readonly TimeLineEditor TIME_LINE_EDITOR;
 
@@ -37,6 +37,7 @@ namespace Sympholight.Wave3D.Updater
             : base(layout, configuration.Editors.CommandManager, configuration.Editors.SelectionManager)
         {
             SequenceItem = sequenceItem;
+            TIME_LINE_EDITOR = configuration.Editors.TimeLineEditor?.Editor;
         }
 
         /// <summary>
