@@ -69,7 +69,7 @@ namespace Sympholight.ContentModel.Commands
 		{
 			// The layout is saved on every execute, so after a redo undo restores the layout of
 			// the latest execute.
-			var model = new TimelineCloneModel(this.editor.Model);
+			var model = new PersistentTimelineLayoutModelWriter(this.editor.Model);
 			this.afterModel = (PersistentTimelineLayoutModel)model.SaveToPersistentModel();
 
 			// If the before model has not been set, set it now.
@@ -122,7 +122,7 @@ namespace Sympholight.ContentModel.Commands
 			// Must come after all objects are read, so references between restored objects can
 			// resolve.
 			this.PersistentModelReader.ResolvePendingProperties();
-			T2CloneTimelineModel timelineCloneModel = new T2CloneTimelineModel(timelineControlModel, this.designContent);
+			A.YC timelineCloneModel = new A.YC(timelineControlModel, this.designContent);
 			timelineCloneModel.LoadFromPersistentModel(this.afterModel);
 
 			//Update TimeLineEditor

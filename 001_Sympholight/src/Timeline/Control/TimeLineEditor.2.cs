@@ -52,6 +52,12 @@ namespace Sympholight.Timeline.Control
         }
 
         /// <summary>
+        /// While a track is solo, the enabled state of the other tracks' items follows the solo
+        /// tracks (<see cref="TimelineSolomuteManager"/>), so it cannot be edited by hand.
+        /// </summary>
+        internal bool IsLocked() => HasSoloTracks();
+
+        /// <summary>
         /// Selects the section of the cue at the index (after a cue is created).
         /// </summary>
         internal void SelectSection(int index)

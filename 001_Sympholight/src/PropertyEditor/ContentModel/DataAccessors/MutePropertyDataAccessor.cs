@@ -26,7 +26,7 @@ namespace Sympholight.PropertyEditor.ContentModel.DataAccessors
       CommandManager.FocusDelegate focus, string category = null, TypeConverter converter = null) : base(targetProperty,
       showAutomationInfo, runtime, undoRedoManager, focus, category, converter)
     {
-      var targetObject = editor.CurrentSequenceLayout.Get(targetProperty.OwnerObject);
+      var targetObject = editor.CurrentSequenceLayout.FindInLayout(targetProperty.OwnerObject);
       this.targetTrack = targetObject?.Parent as TimelineLayoutTrack;
       // Weak subscription so the content does not keep this accessor alive; any property change on
       // the content re-raises IsReadOnly so the grid re-queries it.
