@@ -215,6 +215,7 @@ namespace Sympholight.Timeline
             _sequenceTabViewModel = tabViewModel;
             _sequenceCollection.ItemsSource = _sequences.SequenceCollectionView;
             _sequences.SelectedSequenceChanged += OnSelectedSequenceChanged;
+            _editor.EditedSequenceChanged += OnEditedSequenceChanged;
 
             CopyCommand = new CopyCommand(_editor.CopyPasteManager);
             CutCommand = new CutCommand(_editor.CopyPasteManager);
@@ -287,6 +288,14 @@ namespace Sympholight.Timeline
             _timelineEditor.SetStandardTrackHeight(height);
         }
         
+        /// <summary>
+        ///     The sequence list follows the sequence opened in the editor (by a load, its undo, a new or duplicated sequence).
+        /// </summary>
+        private void OnEditedSequenceChanged(object sender, EventArgs e)
+        {
+            _sequences.SelectSequence(_editor.OriginalSequence);
+        }
+
         /// <summary>
         ///     Opens the sequence picked in the sequence list, as an undoable load, after saving the edits.
         /// </summary>
