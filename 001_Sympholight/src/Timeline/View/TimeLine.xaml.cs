@@ -1164,7 +1164,7 @@ namespace Sympholight.Timeline.View
             {
                 // Checks Selection.Items, while the right-anchor and remove commands check
                 // LastSelectedItem; all three send every selected base item.
-                this.ItemEvent(new EffectItemChangedEventArgs(TimelineTrack.EffectItemChangedEvent, EffectItemChangedAction.AnchorLeft, this.Selection.BaseItems, this.Selection.Layer, Modifier.None));
+                this.ItemEvent(new EffectItemChangedEventArgs(TimelineTrack.EffectItemChangedEvent, EffectItemChangedAction.AnchorItemLeft, this.Selection.BaseItems, this.Selection.Layer, Modifier.None));
             }
         }
 
@@ -1172,7 +1172,7 @@ namespace Sympholight.Timeline.View
         {
             if (this.Selection.LastSelectedItem != null)
             {
-                this.ItemEvent(new EffectItemChangedEventArgs(TimelineTrack.EffectItemChangedEvent, EffectItemChangedAction.AnchorRight, this.Selection.BaseItems, this.Selection.Layer, Modifier.None));
+                this.ItemEvent(new EffectItemChangedEventArgs(TimelineTrack.EffectItemChangedEvent, EffectItemChangedAction.AnchorItemRight, this.Selection.BaseItems, this.Selection.Layer, Modifier.None));
             }
         }
 
