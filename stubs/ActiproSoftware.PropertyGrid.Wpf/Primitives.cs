@@ -122,17 +122,22 @@ namespace ActiproSoftware.Windows.Controls.PropertyGrid.Primitives
 
         public virtual void Refresh(PropertyRefreshBehavior behavior)
         {
-            OnPropertyChanged(null);
+            OnPropertyChanged((string)null);
         }
 
         public virtual void Refresh(PropertyRefreshReason reason)
         {
-            OnPropertyChanged(null);
+            OnPropertyChanged((string)null);
         }
 
         protected virtual void OnPropertyChanged(string propertyName)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        protected virtual void OnPropertyChanged(PropertyChangedEventArgs e)
+        {
+            PropertyChanged?.Invoke(this, e);
         }
 
         protected void RaisePropertyChanged(string propertyName)

@@ -12,6 +12,8 @@ using Sympholight.Commands;
 using Sympholight.PropertyEditor.ContentModel.DataAccessors;
 using Sympholight.Timeline.Control;
 using Sympholight.Common.Converters;
+using Torverex.Content.ActionPad.Controls;
+using ProPhotoColorCollectionDesignTimeProperty = Torverex.Content.Model.CollectionDesignTimePropertyBase<Torverex.Scripting.Compatibility.ProPhotoColor>;
 
 namespace Sympholight.PropertyEditor.ContentModel
 {
@@ -369,7 +371,7 @@ namespace Sympholight.PropertyEditor.ContentModel
                 result = new HDRIntensityPropertyDataAccessor(property, _showAutomationInfo, _runtimeContent,
                     _undoRedoManager, _focus, category);
             }
-            else if (type == FontFamilyStringProperty.Type)
+            else if (type == ApFontFamilyStringProperty.Type)
             {
                 result = new FontFamilyPropertyDataAccessor(property, _showAutomationInfo,
                                                             _runtimeContent, category,
@@ -400,7 +402,7 @@ namespace Sympholight.PropertyEditor.ContentModel
             else if (type == MediaVideoSourceProperty.Type)
             {
                 // MediaVideoSourceプロパティにはビデオソースセレクターを使用する。
-                result = new VideoSourceInShowSelectorPropertyDataAccessor(
+                result = new VideoSourcePropertyDataAccessor(
                     property, _runtimeContent, _undoRedoManager, _focus, _videoSourcesInShowProvider, category);
             }
             // 以上のいずれでもなければ、テキストで表示します。
@@ -430,7 +432,7 @@ namespace Sympholight.PropertyEditor.ContentModel
                 {
                     var inspectableElement = new ProPhotoColorCollectionElementInspectionAdapter(property, i);
                     // The lookup ignores case and yields null if no such property exists.
-                    var valueProperty = TypeDescriptor.GetProperties(inspectableElement).Find("ValueInspectionAdapter", true);
+                    var valueProperty = TypeDescriptor.GetProperties(inspectableElement).Find("Value", true);
 
                     var displayName = String.Format("Color {0}", i + 1);
                     if (string.IsNullOrEmpty(_filter) || displayName.ToLowerInvariant().Contains(_filter.ToLowerInvariant()))
@@ -511,14 +513,13 @@ namespace Sympholight.PropertyEditor.ContentModel
             {
                 if (objectRefPropertyType.ContentClass.IsKindOf(classFilter))
                 {
-                    return new ExistingContentObjectPropertyDataAccessor(property, showAutomationInfo, _runtimeContent, _undoRedoManager, _focus, category, _objectSelectorUsesDisplayNames);
+                    return new ObjectRefPropertyDataAccessor(property, showAutomationInfo, _runtimeContent, _undoRedoManager, _focus, category, _objectSelectorUsesDisplayNames);
                 }
             }
 
             // Otherwise the choices are the types manufactured by every class of the referenced
             // kind, sorted by name.
             List<ContentObjectType> types = _runtimeContent.FindAll(objectRefPropertyType.ContentClass)
-                .Select(f => f.ManufacturedType)
                 .OrderBy(t => t.Name).ToList();
 
             // This allows us to differenciate a null input from an empty input.

@@ -26,7 +26,7 @@ namespace Sympholight.PropertyEditor.ContentModel.DataAccessors
       CommandManager.FocusDelegate focus, string category = null, TypeConverter converter = null) : base(targetProperty,
       showAutomationInfo, runtime, undoRedoManager, focus, category, converter)
     {
-      var targetObject = editor.CurrentSequenceLayout.Get(targetProperty.OwnerObject);
+      var targetObject = editor.CurrentSequenceLayout.FindInLayout(targetProperty.OwnerObject);
       this.targetTrack = targetObject?.Parent as TimelineLayoutTrack;
       // Weak subscription so the content does not keep this accessor alive; any property change on
       // the content re-raises IsReadOnly so the grid re-queries it.
@@ -47,7 +47,7 @@ namespace Sympholight.PropertyEditor.ContentModel.DataAccessors
         // Read-only only when the track exists, is not muted and its editor is locked; a muted
         // track can always be unmuted.
         return this.targetTrack != null && !this.targetTrack.IsMuted
-          ? this.targetTrack.Editor.IsLocked()
+          ? this.targetTrack.Editor.HasSoloTracks()
           : false;
       }
     }

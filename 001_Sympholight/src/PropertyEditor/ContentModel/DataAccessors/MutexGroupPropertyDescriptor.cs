@@ -22,7 +22,7 @@ namespace Sympholight.PropertyEditor.ContentModel.DataAccessors
     /// ctor
     /// </summary>
     public MutexGroupPropertyDescriptor(PropertyDescriptor baseDescriptor, DesignTimeProperty property, TimelineCloneEditor cloneEditor, ICommandManager undoRedoManager, CommandManager.FocusDelegate focus) :
-      base(baseDescriptor, property, undoRedoManager: undoRedoManager, focus: focus)
+      base(baseDescriptor, property, runtimeContent: null, undoRedoManager: undoRedoManager, focus: focus)
     {
       this.baseDescriptor = baseDescriptor;
       this.cloneEditor = cloneEditor;

@@ -47,6 +47,11 @@ namespace Torverex.Content.Model
 
         public event EventHandler<DesignTimePropertyEventArgs> PropertyChanged;
 
+        /// <summary>
+        /// Raised when a property of one of the objects is hidden from editors or shown again.
+        /// </summary>
+        public event EventHandler<DesignTimePropertyEventArgs> IsPropertyHiddenChanged;
+
         #region IEditableModel
 
         public bool IsDirty
@@ -196,6 +201,11 @@ namespace Torverex.Content.Model
         internal void OnPropertyChanging(DesignTimeProperty property)
         {
             PropertyChanging?.Invoke(this, new DesignTimePropertyEventArgs(property));
+        }
+
+        internal void OnIsPropertyHiddenChanged(DesignTimeProperty property)
+        {
+            IsPropertyHiddenChanged?.Invoke(this, new DesignTimePropertyEventArgs(property));
         }
 
         internal void OnPropertyChanged(DesignTimeProperty property)

@@ -23,6 +23,25 @@ namespace Torverex.Content.Model
 
         protected abstract object ValueObject { get; set; }
 
+        private bool _isHidden;
+
+        /// <summary>
+        /// Whether editors leave the property out; a change is reported by the owning content's
+        /// <see cref="DesignTimeContent.IsPropertyHiddenChanged"/>.
+        /// </summary>
+        public bool IsHidden
+        {
+            get { return _isHidden; }
+            set
+            {
+                if (_isHidden != value)
+                {
+                    _isHidden = value;
+                    OwnerObject.Owner?.OnIsPropertyHiddenChanged(this);
+                }
+            }
+        }
+
         /// <summary>
         /// Sets the value the property starts with again (its descriptor's initial value).
         /// </summary>
