@@ -6,6 +6,7 @@ namespace A
     using System.Diagnostics;
     using System.Globalization;
     using System.IO;
+    using System.Linq;
     using System.Net.NetworkInformation;
     using Torverex.Devices.Arrangement;
     using Torverex.Devices.Contracts.Internal.Configuration;
@@ -109,7 +110,7 @@ namespace A
                 // Uses a fixed slice of the Guid's text form as a short device id, so two devices
                 // whose Guids share that slice get the same id.
                 string deviceId = device.ID.ToString().Substring(OF.IQ(5650), OF.IQ(5654));
-                List<IBusInterface> dmxInputs = device.FindDmxInputs();
+                List<IBusInterface> dmxInputs = device.FindDmxInputs().ToList();
                 int index;
                 int startAddress;
                 int busIndex;
@@ -163,10 +164,10 @@ namespace A
                 if (this.deviceTypeNames.TryGetValue(device.Type, out string typeName))
                 {
                     this.WriteDevice(typeName, deviceId, writer);
-                    IBusInterface busInterface = device.FindSoleInterface(Torverex.Devices.Description.SymplBusInterface.Type);
+                    IBusInterface busInterface = device.FindSoleInterface(SymplBusInterface.Type);
                     if (busInterface != null)
                     {
-                        IAttributeAccessor<Guid> uniqueId = busInterface.GetAttribute(Torverex.Devices.Description.SymplBusInterface.AttributeUniqueId);
+                        IAttributeAccessor<Guid> uniqueId = busInterface.GetAttribute(SymplBusInterface.AttributeUniqueId);
                         if (uniqueId != null)
                         {
                             // An unset unique id, meaning Guid.Empty, is left out instead of being
@@ -182,10 +183,10 @@ namespace A
                         }
                     }
 
-                    busInterface = device.FindSoleInterface(Torverex.Devices.Description.EthernetBusInterface.Type);
+                    busInterface = device.FindSoleInterface(EthernetBusInterface.Type);
                     if (busInterface != null)
                     {
-                        IAttributeAccessor<PhysicalAddress> macAddress = busInterface.GetAttribute(Torverex.Devices.Description.EthernetBusInterface.AttributeMac);
+                        IAttributeAccessor<PhysicalAddress> macAddress = busInterface.GetAttribute(EthernetBusInterface.AttributeMac);
                         if (macAddress != null)
                         {
                             if (macAddress.Value != null)
@@ -195,7 +196,7 @@ namespace A
                         }
                     }
 
-                    List<IBusInterface> dmxOutputs = device.FindDmxOutputs();
+                    List<IBusInterface> dmxOutputs = device.FindDmxOutputs().ToList();
                     for (int outputIndex = OF.IQ(5686); outputIndex < dmxOutputs.Count; outputIndex += OF.IQ(5690))
                     {
                         IBus bus = dmxOutputs[outputIndex].BusConnection?.Bus;

@@ -25,5 +25,13 @@ namespace Torverex.Devices.Interfaces.Dmx.Topology
         {
             return device.GetInterfaces(DmxMasterBusInterface.Type);
         }
+
+        /// <summary>
+        /// The DMX inputs of a device (its DMX slave ports).
+        /// </summary>
+        public static IEnumerable<IBusInterface> FindDmxInputs(this ISystemDevice device)
+        {
+            return device.GetInterfaces(DmxSlaveBusInterface.Type);
+        }
     }
 }
