@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.ComponentModel;
 
 using Torverex.Content.Model;
 using Sympholight.Commands;
@@ -14,7 +15,8 @@ namespace Sympholight.PropertyEditor.ContentModel.DataAccessors
 		private readonly Type enumType;
 
 		public EnumPropertyDataAccessor(DesignTimeProperty targetProperty, bool showAutomationInfo, RuntimeContent runtime, ICommandManager undoRedoManager, CommandManager.FocusDelegate focus, string category)
-			: base(targetProperty, showAutomationInfo, runtime, undoRedoManager, focus, category)
+			: base(targetProperty, showAutomationInfo, runtime, undoRedoManager, focus, category,
+				new EnumConverter(((IEnumPropertyTypeBase)targetProperty.Description.Type).RuntimeValueType))
 		{
 			// The cast throws unless the property's type is an enumeration property type.
 			this.enumType = ((IEnumPropertyTypeBase)targetProperty.Description.Type).RuntimeValueType;

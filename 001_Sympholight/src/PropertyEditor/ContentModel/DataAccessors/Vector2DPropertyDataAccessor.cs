@@ -13,7 +13,7 @@ namespace Sympholight.PropertyEditor.ContentModel.DataAccessors
 	public class Vector2DPropertyDataAccessor : ContentObjectPropertyDataAccesssor
 	{
 		public Vector2DPropertyDataAccessor(DesignTimeProperty targetProperty, bool showAutomationInfo, RuntimeContent runtime, ICommandManager undoRedoManager, CommandManager.FocusDelegate focus, string category)
-			: base(targetProperty, showAutomationInfo, runtime, undoRedoManager, focus, category)
+			: base(targetProperty, showAutomationInfo, runtime, undoRedoManager, focus, category, new VectorConverter())
 		{ }
 
 		public override Type ValueType

@@ -12,7 +12,7 @@ namespace Sympholight.PropertyEditor.ContentModel.DataAccessors
 	public class Vector3DPropertyDataAccessor : ContentObjectPropertyDataAccesssor
 	{
 		public Vector3DPropertyDataAccessor(DesignTimeProperty targetProperty, bool showAutomationInfo, RuntimeContent runtime, ICommandManager undoRedoManager, CommandManager.FocusDelegate focus, string category)
-			: base(targetProperty, showAutomationInfo, runtime, undoRedoManager, focus, category)
+			: base(targetProperty, showAutomationInfo, runtime, undoRedoManager, focus, category, new System.Windows.Media.Media3D.Vector3DConverter())
 		{ }
 
 		public override Type ValueType
