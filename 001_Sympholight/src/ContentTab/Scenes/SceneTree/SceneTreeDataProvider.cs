@@ -3,12 +3,13 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Sympholight.Annotations;
+using Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel;
 
 namespace Sympholight.ContentTab.Scenes.SceneTree;
 
 internal sealed class SceneTreeDataProvider : INotifyPropertyChanged
 {
-    private readonly ObservableRangeCollection<SceneTreeElement> _allElements;
+    private readonly ObservableRangeCollection<LayoutTreeItemVM> _allElements;
     private readonly SceneTreeData _sceneTreeData;
 
     [NotifyPropertyChangedInvocator]
@@ -17,7 +18,7 @@ internal sealed class SceneTreeDataProvider : INotifyPropertyChanged
         PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     }
 
-    public ObservableRangeCollection<SceneTreeElement> AllElements => _allElements;
+    public ObservableRangeCollection<LayoutTreeItemVM> AllElements => _allElements;
 
     public SceneTreeData SceneTreeData => _sceneTreeData;
 
@@ -52,7 +53,7 @@ internal sealed class SceneTreeDataProvider : INotifyPropertyChanged
         }
     }
 
-    private void Add(SceneTreeElement element)
+    private void Add(LayoutTreeItemVM element)
     {
         element.PropertyChanged += ChildEntry_PropertyChanged;
         // Batching the parent and its expanded subtree into one update raises a single change
@@ -66,7 +67,7 @@ internal sealed class SceneTreeDataProvider : INotifyPropertyChanged
         AllElements.EndUpdate();
     }
 
-    private void AddChildEntries(SceneTreeElement parent)
+    private void AddChildEntries(LayoutTreeItemVM parent)
     {
         var index = AllElements.IndexOf(parent) + 1;
         var count = 0;
@@ -92,7 +93,7 @@ internal sealed class SceneTreeDataProvider : INotifyPropertyChanged
         }
     }
 
-    private void RemoveChildEntries(SceneTreeElement parent)
+    private void RemoveChildEntries(LayoutTreeItemVM parent)
     {
         var index = AllElements.IndexOf(parent) + 1;
         var count = 0;
@@ -113,7 +114,7 @@ internal sealed class SceneTreeDataProvider : INotifyPropertyChanged
         _ = AllElements.RemoveRange(index, count);
     }
 
-    private void ObtainChildren(SceneTreeElement source, List<SceneTreeElement> list)
+    private void ObtainChildren(LayoutTreeItemVM source, List<LayoutTreeItemVM> list)
     {
         if (source.IsExpanded)
         {
@@ -128,11 +129,11 @@ internal sealed class SceneTreeDataProvider : INotifyPropertyChanged
 
     private void ChildEntry_PropertyChanged(object sender, PropertyChangedEventArgs e)
     {
-        var element = (SceneTreeElement)sender;
+        var element = (LayoutTreeItemVM)sender;
         var propertyName = e.PropertyName;
-        if (propertyName != nameof(SceneTreeElement.IsParentExpanded))
+        if (propertyName != nameof(LayoutTreeItemVM.Children))
         {
-            if (propertyName != nameof(SceneTreeElement.IsExpanded))
+            if (propertyName != nameof(LayoutTreeItemVM.IsExpanded))
             {
                 return;
             }
@@ -149,15 +150,15 @@ internal sealed class SceneTreeDataProvider : INotifyPropertyChanged
         }
         else if (element.IsExpanded)
         {
-            // When a parent's ancestor expansion changes, an expanded node rebuilds its visible
-            // subtree from its current children in one replace.
+            // When a node's children change, an expanded node rebuilds its visible subtree from
+            // its current children in one replace.
             DeleteAndRecreateChildEntries(element);
         }
     }
 
-    private void DeleteAndRecreateChildEntries(SceneTreeElement parent)
+    private void DeleteAndRecreateChildEntries(LayoutTreeItemVM parent)
     {
-        var list = new List<SceneTreeElement>();
+        var list = new List<LayoutTreeItemVM>();
         var index = AllElements.IndexOf(parent) + 1;
         var num = 0;
         while (index + num < AllElements.Count)

@@ -1,11 +1,103 @@
+using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
+using Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel;
 
 namespace Sympholight.ContentTab.Scenes.SceneTree
 {
     /// <summary>
-    /// The scene tree in the Content tab's library tool window (plain control: the main window only creates and places it).
+    /// The scene tree in the Content tab's library tool window: the layouts, their groups that hold
+    /// scenes, and the scenes. A picked scene opens in the scene editor (a picked group is handed
+    /// to it); the buttons create a scene for the picked row's group and delete the picked scenes
+    /// (also Delete); F2 renames the picked scene in place, Left and Right fold and unfold a row.
     /// </summary>
-    public class TreeListBox : UserControl
+    public partial class TreeListBox : UserControl
     {
+        private SceneTreeData _sceneTreeData;
+
+        public TreeListBox()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>The tree's data; setting it shows it.</summary>
+        internal SceneTreeData SceneTreeData
+        {
+            get => _sceneTreeData;
+            set
+            {
+                _sceneTreeData = value;
+                DataContext = value == null ? null : new SceneTreeDataProvider(value);
+            }
+        }
+
+        private LayoutTreeItemVM SelectedElement => m_ListBox.SelectedItem as LayoutTreeItemVM;
+
+        private void ListBoxSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (m_ListBox.SelectedItems.Count == 1)
+            {
+                _sceneTreeData?.Select(SelectedElement);
+            }
+        }
+
+        private void CreateSceneClick(object sender, RoutedEventArgs e)
+        {
+            _sceneTreeData?.CreateScene(SelectedElement);
+        }
+
+        private void CanExecuteDelete(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = _sceneTreeData != null && m_ListBox.SelectedItems.OfType<SceneVM>().Any();
+        }
+
+        private void DeleteExecuted(object sender, ExecutedRoutedEventArgs e)
+        {
+            _sceneTreeData.RemoveScenes(m_ListBox.SelectedItems.OfType<LayoutTreeItemVM>().ToList());
+        }
+
+        private void ListBoxKeyDown(object sender, KeyEventArgs e)
+        {
+            LayoutTreeItemVM element = SelectedElement;
+            if (element == null || element.EditMe)
+            {
+                return;
+            }
+
+            switch (e.Key)
+            {
+                case Key.F2:
+                    element.EditMe = element.IsEditable;
+                    break;
+                case Key.Left:
+                case Key.Right:
+                    element.IsExpanded = e.Key == Key.Right;
+                    break;
+                default:
+                    return;
+            }
+
+            e.Handled = true;
+        }
+
+        private void BoxKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Return && (e.OriginalSource as FrameworkElement)?.DataContext is LayoutTreeItemVM element)
+            {
+                // Return writes the name and ends the rename.
+                (sender as TextBox)?.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
+                element.EditMe = false;
+                e.Handled = true;
+            }
+        }
+
+        private void BoxLostFocus(object sender, RoutedEventArgs e)
+        {
+            if ((e.OriginalSource as FrameworkElement)?.DataContext is LayoutTreeItemVM element)
+            {
+                element.EditMe = false;
+            }
+        }
     }
 }
