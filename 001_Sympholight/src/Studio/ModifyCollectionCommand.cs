@@ -1,6 +1,8 @@
 using Torverex.Content.Model;
+using Torverex.Content.Model.Scenes;
 using Torverex.Devices.Contracts.Internal.Rendering;
 using Sympholight.Commands;
+using Sympholight.ContentTab.Scenes;
 using SympholightCore.Arrangement;
 using System;
 using System.Collections.Generic;
@@ -19,12 +21,12 @@ namespace Sympholight.Studio
         readonly ChannelType _channel;
         private readonly List<Int32> _changedItemIndices;
 
-        private SceneGroupEditor _editor;
+        private SceneModelBase _editor;
         private List<T> _newValues;
         private readonly List<T> _oldValues;
 
-        public ModifyCollectionCommand(SceneGroupEditor editor, List<Int32> changedItemIndices, List<T> newValues, ChannelType channel)
-            : base(CommandFocus.FocusContent)
+        public ModifyCollectionCommand(SceneModelBase editor, List<Int32> changedItemIndices, List<T> newValues, ChannelType channel)
+            : base(A.RibbonTabSwitcher.FocusContent)
         {
             this._editor = editor;
             this._channel = channel;
@@ -81,20 +83,20 @@ namespace Sympholight.Studio
         // Ensures that command data is consistent
         private void PrepareCommand()
         {
-            SceneEditor editor = this._editor.Editor;
+            SceneModelManager editor = this._editor.Editor;
 
             // Ensure that command works on the correct group
-            if (editor.ActiveGroupEditor != this._editor)
+            if (editor.SceneModel != this._editor)
             {
                 // If editor switched to different group, then switch back!
-                if (editor.ActiveGroupEditor?.Scene != this._editor.Scene)
+                if (editor.SceneModel?.Scene != this._editor.Scene)
                 {
                     // Selecting the scene brings its group editor back to active; that editor then
                     // replaces the stored one.
-                    editor.ActiveScene = this._editor.Scene;
+                    editor.CurrentScene = this._editor.Scene;
                 }
 
-                this._editor = editor.ActiveGroupEditor;
+                this._editor = editor.SceneModel;
             }
         }
 
@@ -102,9 +104,9 @@ namespace Sympholight.Studio
         {
             // Writes go to the edit clone for the preview content, not to the stored scene.
             var editedClone = _editor.Scene.GetCloneForEdit(_editor.PreviewContent);
-            var property = editedClone.FindPropertyByIdentifier(Scene.PropertyNameEffects);
+            var property = editedClone.FindPropertyByIdentifier(SceneEffectTypes.ElementsProperty);
 
-            var cpv = property.GetValue() as CollectionPropertyValue<T>;
+            var cpv = property.Value as CollectionPropertyValue<T>;
             if (cpv != null)
             {
                 // The element list is copied and a new collection value is set, so the property
@@ -118,7 +120,7 @@ namespace Sympholight.Studio
                     // values[k] belongs to indices[k]; an index outside the collection throws.
                     elementList[index] = value;
                 }
-                property.SetValue(new CollectionPropertyValue<T>(elementList));
+                property.Value = new CollectionPropertyValue<T>(elementList);
             }
             // Set even when the property does not hold a collection of T.
             _editor.IsDirty = true;
@@ -128,7 +130,7 @@ namespace Sympholight.Studio
         {
             List<T> list = new List<T>();
             // If the effects property is not a collection of T, the list stays empty.
-            var cpv = _editor.Scene.GetCloneForEdit(_editor.PreviewContent).FindPropertyByIdentifier(Scene.PropertyNameEffects).GetValue() as CollectionPropertyValue<T>;
+            var cpv = _editor.Scene.GetCloneForEdit(_editor.PreviewContent).FindPropertyByIdentifier(SceneEffectTypes.ElementsProperty).Value as CollectionPropertyValue<T>;
             if (cpv != null)
             {
                 foreach (var i in _changedItemIndices)

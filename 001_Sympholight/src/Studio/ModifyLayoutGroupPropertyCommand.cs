@@ -2,6 +2,7 @@ using Torverex.Devices.Arrangement;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Rendering;
 using Sympholight.Commands;
+using Sympholight.ContentTab.Scenes;
 using SympholightCore.Arrangement;
 using System;
 using System.Collections.Generic;
@@ -22,15 +23,15 @@ namespace Sympholight.Studio
         /// Copied into an array so later changes to the caller's set do not affect undo.
         /// </summary>
         readonly IDeviceFunction[] _devicesToTouch;
-        private SceneGroupEditor _editor;
+        private SceneModelBase _editor;
 
         /// <summary>
         /// Creates a new TouchDevicesCommand instance.
         /// </summary>
         /// <param name="editor">Editor of the scene group.</param>
         /// <param name="devicesToTouch">Device functions to touch.</param>
-        public TouchDevicesCommand(SceneGroupEditor editor, HashSet<IDeviceFunction> devicesToTouch)
-            : base(CommandFocus.FocusContent)
+        public TouchDevicesCommand(SceneModelBase editor, HashSet<IDeviceFunction> devicesToTouch)
+            : base(A.RibbonTabSwitcher.FocusContent)
         {
             // A null editor makes CoreCanExecute false, so the command is never run.
             this._editor = editor;
@@ -80,22 +81,22 @@ namespace Sympholight.Studio
         // Ensures that command data is consistent
         private void PrepareCommand()
         {
-            SceneEditor editor = this._editor.Editor;
+            SceneModelManager editor = this._editor.Editor;
 
             // Ensure that command works on the correct group
-            if (editor.ActiveGroupEditor != this._editor)
+            if (editor.SceneModel != this._editor)
             {
                 // If editor switched to different group, then switch back!
-                if (editor.ActiveGroupEditor?.Scene != this._editor.Scene)
+                if (editor.SceneModel?.Scene != this._editor.Scene)
                 {
                     // The scene is reactivated when another scene became active, so its group
                     // editor is used again.
-                    editor.ActiveScene = this._editor.Scene;
+                    editor.CurrentScene = this._editor.Scene;
                 }
 
                 // The active group editor is used from now on, because the stored instance may
                 // have been replaced.
-                this._editor = editor.ActiveGroupEditor;
+                this._editor = editor.SceneModel;
             }
         }
     }
@@ -110,15 +111,15 @@ namespace Sympholight.Studio
         /// Copied into an array so later changes to the caller's set do not affect undo.
         /// </summary>
         readonly IDeviceFunction[] _devicesToUntouch;
-        private SceneGroupEditor _editor;
+        private SceneModelBase _editor;
 
         /// <summary>
         /// Creates a new UntouchDevicesCommand instance.
         /// </summary>
         /// <param name="editor">Editor of the scene group.</param>
         /// <param name="devicesToUntouch">Device functions to untouch.</param>
-        public UntouchDevicesCommand(SceneGroupEditor editor, HashSet<IDeviceFunction> devicesToUntouch)
-            : base(CommandFocus.FocusContent)
+        public UntouchDevicesCommand(SceneModelBase editor, HashSet<IDeviceFunction> devicesToUntouch)
+            : base(A.RibbonTabSwitcher.FocusContent)
         {
             this._editor = editor;
 
@@ -163,20 +164,20 @@ namespace Sympholight.Studio
         // Ensures that command data is consistent
         private void PrepareCommand()
         {
-            SceneEditor editor = this._editor.Editor;
+            SceneModelManager editor = this._editor.Editor;
 
             // Ensure that command works on the correct group
-            if (editor.ActiveGroupEditor != this._editor)
+            if (editor.SceneModel != this._editor)
             {
                 // If editor switched to different group, then switch back!
-                if (editor.ActiveGroupEditor?.Scene != this._editor.Scene)
+                if (editor.SceneModel?.Scene != this._editor.Scene)
                 {
                     // The scene is reactivated when another scene became active, so its group
                     // editor is used again.
-                    editor.ActiveScene = this._editor.Scene;
+                    editor.CurrentScene = this._editor.Scene;
                 }
 
-                this._editor = editor.ActiveGroupEditor;
+                this._editor = editor.SceneModel;
             }
         }
     }

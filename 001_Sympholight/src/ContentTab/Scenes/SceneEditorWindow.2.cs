@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Input;
+using Sympholight.Commands;
 using Torverex.Devices.Interfaces.Dali.Faders;
 using Torverex.OldRenderEngine.Rendering.Faders;
 using Sympholight.ContentTab.Scenes.SceneEditorControl;
@@ -14,6 +15,9 @@ namespace Sympholight.ContentTab.Scenes
 	/// </summary>
 	public partial class SceneEditorWindow
 	{
+		private ICommandManager _commandManager;
+		private SceneChannelValuesProvider _channelValues;
+
 		private void CanExecuteSaveResetScene(object sender, CanExecuteRoutedEventArgs e)
 		{
 			e.CanExecute = _sceneEditor?.SceneModel?.IsDirty == true;
@@ -56,12 +60,13 @@ namespace Sympholight.ContentTab.Scenes
 				_sceneViewModel.PropertyChanged -= HandleSceneVMPropertyChanged;
 				_sceneViewModel.Dispose();
 				_sceneViewModel = null;
+				_channelValues.Dispose();
 			}
 
 			_scene = e.ReferenceResolver?.SceneModel;
 			if (_scene != null)
 			{
-				var values = new SceneChannelValuesProvider(_scene);
+				var values = _channelValues = new SceneChannelValuesProvider(_scene, _commandManager);
 				var categories = _scene.Categories.Select(c =>
 				{
 					values.AddChannels(c.Devices);
@@ -70,7 +75,7 @@ namespace Sympholight.ContentTab.Scenes
 						IsDaliCategory = c.DeviceDescription == DaliBallastFuncSpec.Class,
 					};
 				}).ToList();
-				_sceneViewModel = new SceneViewModel(_scene, categories) { IsDaliScene = _scene is GroupSceneModel };
+				_sceneViewModel = new SceneViewModel(_scene, categories, _commandManager) { IsDaliScene = _scene is GroupSceneModel };
 				_sceneViewModel.SelectedDevices.CollectionChanged += SceneSelectedDevicesCollectionChanged;
 				_sceneViewModel.PropertyChanged += HandleSceneVMPropertyChanged;
 			}

@@ -126,6 +126,7 @@ namespace Sympholight.ContentTab.Scenes
 			_previewPlayer = previewPlayer;
 
 			_sceneValuesCopier = new SceneCopyPaste(_sceneEditor, commandManager, systemModel);
+			_commandManager = commandManager;
 
 			if (_sceneEditor.SceneModel != null)
 			{

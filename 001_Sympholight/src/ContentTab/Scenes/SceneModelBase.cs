@@ -31,6 +31,14 @@ namespace Sympholight.ContentTab.Scenes
         /// Raised when the function of a device in the scene has been edited.
         /// </summary>
         public event EventHandler DeviceFunctionEdited;
+        /// <summary>
+        /// Raised when the touched devices have changed (see <see cref="RefreshDevices"/>).
+        /// </summary>
+        public event EventHandler TouchedDevicesChanged;
+        /// <summary>
+        /// Raised with the indices of the values changed in the edit copy (see <see cref="RefreshEffects"/>).
+        /// </summary>
+        public event EventHandler<List<int>> PreviewContentChanged;
         #endregion
 
         #region Member Variables
@@ -151,6 +159,25 @@ namespace Sympholight.ContentTab.Scenes
         public void OnDeviceFunctionEdited()
         {
             DeviceFunctionEdited?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The touched devices were changed by a command: the scene is changed and its device
+        /// models follow.
+        /// </summary>
+        public void RefreshDevices()
+        {
+            IsDirty = true;
+            TouchedDevicesChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The values at the given indices of the edit copy were changed by a command: the shown
+        /// values follow.
+        /// </summary>
+        public void RefreshEffects(List<int> indices)
+        {
+            PreviewContentChanged?.Invoke(this, indices);
         }
 
         protected void OnNameChangedByUser()

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Rendering;
-using Sympholight.Commands.Scenes;
+using Sympholight.ContentTab.Scenes.SceneEditorControl.Model;
+using Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel;
+using Sympholight.Studio;
 using log4net;
 using Sympholight.Common.Utils;
 using Sympholight.Commands;
@@ -16,12 +18,12 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl
     {
         private readonly ChannelType _channelType;
         private readonly ICommandManager _cm;
-        private readonly VisualSceneModel _sceneModel;
+        private readonly SceneModelBase _sceneModel;
         private DeviceModel _device;
 
         private readonly DelegateCommand _command;
 
-        public DeviceTouchCommand(ChannelType channelType, VisualSceneModel sceneModel, ICommandManager cm)
+        public DeviceTouchCommand(ChannelType channelType, SceneModelBase sceneModel, ICommandManager cm)
         {
             _channelType = channelType;
             _cm = cm;
@@ -65,19 +67,19 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl
                     // then share one transaction, so one undo reverts them together.
                     Device.IsTouched = true;
 
-                    foreach (VirtualDeviceChannel channel in Device.Channels)
+                    foreach (ChannelModel channel in Device.Channels)
                     {
                         if (channel.Type == _channelType)
                         {
                             // Only the first channel of the matching type is lowered, by a step of
                             // 10.
-                            Device.ParentCategory.DecreaseChannelValue(channel, 10, new List<VirtualDeviceChannel> { channel });
+                            Device.ParentCategory.DecreaseChannelValue(channel, 10, new List<ChannelModel> { channel });
                             break;
                         }
                     }
 
                     HashSet<IDeviceFunction> touchedDeviceFunctions = new HashSet<IDeviceFunction>();
-                    foreach (IDeviceFunction deviceFunction in Device.GetBusInterfaces())
+                    foreach (IDeviceFunction deviceFunction in Device.DeviceFunctions)
                     {
                         touchedDeviceFunctions.Add(deviceFunction);
                     }

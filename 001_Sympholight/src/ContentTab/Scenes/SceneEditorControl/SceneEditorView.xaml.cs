@@ -614,6 +614,32 @@ public partial class SceneEditorView : UserControl
         e.Handled = !this.IsTextValid(e.Text);
     }
 
+    /// <summary>A device row's cells show its channels (which bindings cannot reach: they are internal).</summary>
+    private void ChannelsDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+    {
+        ((ItemsControl)sender).ItemsSource = (e.NewValue as DeviceViewModel)?.Channels;
+    }
+
+    private void ChannelFullClick(object sender, RoutedEventArgs e)
+    {
+        this._sceneViewModel.ChannelFullCommand.Execute((ChannelViewModel)((FrameworkElement)sender).DataContext);
+    }
+
+    private void ChannelZeroClick(object sender, RoutedEventArgs e)
+    {
+        this._sceneViewModel.ChannelZeroCommand.Execute((ChannelViewModel)((FrameworkElement)sender).DataContext);
+    }
+
+    private void TouchDeviceClick(object sender, RoutedEventArgs e)
+    {
+        this._sceneViewModel.TouchDevice((ChannelViewModel)((FrameworkElement)sender).DataContext);
+    }
+
+    private void UntouchDevicesClick(object sender, RoutedEventArgs e)
+    {
+        this._sceneViewModel.UntouchSelectedDevices((ChannelViewModel)((FrameworkElement)sender).DataContext);
+    }
+
     private void CellGotFocus(object sender, RoutedEventArgs e)
     {
         var channelViewModel = (sender as FrameworkElement)?.DataContext as ChannelViewModel;

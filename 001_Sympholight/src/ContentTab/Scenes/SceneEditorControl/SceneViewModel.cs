@@ -5,7 +5,10 @@ using System.ComponentModel;
 using System.Linq;
 using Torverex.Base.Collections;
 using Torverex.Devices.Arrangement;
+using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Scripting.Compatibility;
+using Sympholight.Commands;
+using Sympholight.ContentTab.Scenes.SceneEditorControl.View;
 using Sympholight.ContentTab.Scenes.SceneEditorControl.Model;
 using Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel;
 
@@ -14,21 +17,28 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl
     /// <summary>
     /// What the scene editor's view shows of one scene: its device categories (one per device
     /// type), which share this model's device, selection and channel collections, and the commands
-    /// that step a channel's value. Its name is the scene's.
+    /// that step a channel's value, set it full or zero, and touch or untouch devices. Its name is
+    /// the scene's; the devices listed follow the scene's touched devices.
     /// </summary>
     internal sealed class SceneViewModel : INotifyPropertyChanged, IDisposable
     {
         private readonly SceneModelBase _scene;
         private readonly List<DeviceCategory> _deviceTypeCategories;
+        private readonly ICommandManager _commandManager;
         private bool _devicesListed;
 
-        public SceneViewModel(SceneModelBase scene, IEnumerable<DeviceCategory> deviceTypeCategories)
+        public SceneViewModel(SceneModelBase scene, IEnumerable<DeviceCategory> deviceTypeCategories, ICommandManager commandManager)
         {
             _scene = scene;
+            _commandManager = commandManager;
             if (_scene.Scene != null)
             {
                 _scene.Scene.NameChanged += OnSceneNameChanged;
             }
+
+            _scene.TouchedDevicesChanged += OnTouchedDevicesChanged;
+            ChannelFullCommand = new ChannelFullCommand(this);
+            ChannelZeroCommand = new ChannelZeroCommand(this);
 
             _deviceTypeCategories = new List<DeviceCategory>(deviceTypeCategories);
             IncreaseValueCommand = new ChannelValueStepCommand(1);
@@ -69,6 +79,10 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl
         public ChannelValueStepCommand IncreaseValueCommand { get; }
 
         public ChannelValueStepCommand DecreaseValueCommand { get; }
+
+        public ChannelFullCommand ChannelFullCommand { get; }
+
+        public ChannelZeroCommand ChannelZeroCommand { get; }
 
         public ObservableCollection<DeviceModel> Devices { get; }
 
@@ -142,11 +156,39 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl
             }
         }
 
+        /// <summary>Touches the device of the channel, as one undoable step (see <see cref="DeviceTouchCommand"/>).</summary>
+        public void TouchDevice(ChannelModel channel)
+        {
+            var command = new DeviceTouchCommand(channel.Type, _scene, _commandManager) { Device = channel.Parent };
+            if (command.CanExecute())
+            {
+                command.Execute();
+            }
+        }
+
+        /// <summary>Untouches the selected devices, as one undoable step (see <see cref="UntouchDevicesCommand"/>).</summary>
+        public void UntouchSelectedDevices(ChannelModel channel)
+        {
+            new UntouchDevicesCommand(channel.Type, _commandManager) { Scene = this, SceneModel = _scene }.Execute(SelectedDevices.ToList());
+        }
+
         public void Dispose()
         {
             if (_scene.Scene != null)
             {
                 _scene.Scene.NameChanged -= OnSceneNameChanged;
+            }
+
+            _scene.TouchedDevicesChanged -= OnTouchedDevicesChanged;
+        }
+
+        /// <summary>The devices touched in the scene are listed, the others no longer.</summary>
+        private void OnTouchedDevicesChanged(object sender, EventArgs e)
+        {
+            var devices = new HashSet<ISystemDevice>(_scene.TouchedDevices.Select(f => f.BusInterface.Device));
+            foreach (var category in _deviceTypeCategories)
+            {
+                category.SetDeviceDisplayState(devices);
             }
         }
 

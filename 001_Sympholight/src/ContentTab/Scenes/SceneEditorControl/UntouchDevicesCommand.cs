@@ -4,7 +4,9 @@ using System.Linq;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Rendering;
-using Sympholight.Commands.Scenes;
+using Sympholight.ContentTab.Scenes.SceneEditorControl.Model;
+using Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel;
+using Sympholight.Studio;
 using log4net;
 using Sympholight.Common.Utils;
 using Sympholight.Commands;
@@ -23,8 +25,8 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl
         private readonly ILog _logger = LogManager.GetLogger(
             System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
-        private SceneModel _scene;
-        private VisualSceneModel _sceneModel;
+        private SceneViewModel _scene;
+        private SceneModelBase _sceneModel;
 
         private readonly ChannelType _channelType;
         private readonly ICommandManager _cm;
@@ -49,13 +51,13 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl
         /// <value>
         /// The scene.
         /// </value>
-        public SceneModel Scene
+        public SceneViewModel Scene
         {
             get => _scene;
             set => _scene = value;
         }
 
-        public VisualSceneModel SceneModel
+        public SceneModelBase SceneModel
         {
             get => _sceneModel;
             set => _sceneModel = value;
@@ -97,7 +99,7 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl
                     // while every selected device is recorded as touched.
                     DeviceModel device = selectedDevices[0];
 
-                    foreach (VirtualDeviceChannel channel in device.Channels)
+                    foreach (ChannelModel channel in device.Channels)
                     {
                         if (channel.Type == _channelType)
                         {
@@ -126,10 +128,10 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl
                 // The argument order here is the reverse of the other overload's transaction.
                 using (_cm.CreateTransaction(@"Software", @"Decrease levelcommand"))
                 {
-                    List<VirtualDeviceChannel> channels = new List<VirtualDeviceChannel>();
+                    List<ChannelModel> channels = new List<ChannelModel>();
                     foreach (DeviceModel device in selectedDevices)
                     {
-                        foreach (VirtualDeviceChannel channel in device.Channels)
+                        foreach (ChannelModel channel in device.Channels)
                         {
                             if (channel.Type == _channelType)
                             {
@@ -142,7 +144,7 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl
                     // The untouch is recorded before the value change, inside the same
                     // transaction. The call after it throws if the list is empty or has no channel
                     // of this type, and that exception is only logged.
-                    _cm.RecordCommand(new UnTouchDevicesCommand(_sceneModel, touchedDeviceFunctions));
+                    _cm.RecordCommand(new Studio.UntouchDevicesCommand(_sceneModel, touchedDeviceFunctions));
 
                     selectedDevices[0].ParentCategory.DecreaseChannelValue(channels[0], 10, channels);
                 }
@@ -163,7 +165,7 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl
                 // drops duplicates.
                 if (deviceModel.Key is SystemDevice)
                 {
-                    foreach (IDeviceFunction deviceFunction in deviceModel.GetBusInterfaces())
+                    foreach (IDeviceFunction deviceFunction in deviceModel.DeviceFunctions)
                     {
                         touchedDeviceFunctions.Add(deviceFunction);
                     }

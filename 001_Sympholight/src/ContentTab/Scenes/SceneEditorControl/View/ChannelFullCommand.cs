@@ -9,26 +9,26 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.View
 	/// </summary>
 	internal sealed class ChannelFullCommand
 	{
-		private readonly SceneModel _scene;
-		private readonly DelegateCommand<ChannelInControl> _command;
+		private readonly SceneViewModel _scene;
+		private readonly DelegateCommand<ChannelModel> _command;
 
-		public ChannelFullCommand(SceneModel scene)
+		public ChannelFullCommand(SceneViewModel scene)
 		{
-			_command = new DelegateCommand<ChannelInControl>(Execute);
+			_command = new DelegateCommand<ChannelModel>(Execute);
 			_scene = scene;
 		}
 
-		public SceneModel Scene
+		public SceneViewModel Scene
 		{
 			get { return _scene; }
 		}
 
-		public DelegateCommand<ChannelInControl> Command
+		public DelegateCommand<ChannelModel> Command
 		{
 			get { return _command; }
 		}
 
-		public void Execute(ChannelInControl channel)
+		public void Execute(ChannelModel channel)
 		{
 			// The channel must have been attached to an item whose ParentCategory is set.
 			channel.Parent.ParentCategory.SetChannelValue(channel, 255);

@@ -330,6 +330,16 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
             _channelValuesProvider.SetValue(channel, value, channelModels);
         }
 
+        /// <summary>
+        /// Lowers the channel's value by the step (not below 0) on the given channels, or on the
+        /// selected channels of its type.
+        /// </summary>
+        internal void DecreaseChannelValue(ChannelModel channel, int step, List<ChannelModel> channelModels = null)
+        {
+            int value = ((channel as EnhancedValueChannel<byte?>)?.ValueInternal ?? 0) - step;
+            _channelValuesProvider.SetValue(channel, value, channelModels ?? GetSelectedChannelsForOutputType(channel.Type));
+        }
+
         private void ModelOnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (!(sender is DeviceModel model))

@@ -2,6 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using Sympholight.Commands;
+using Sympholight.Studio;
 using Torverex.Content.Model;
 using Torverex.Content.Model.Scenes;
 using Torverex.Devices.Contracts.Internal.Rendering;
@@ -16,11 +19,13 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
     /// The channels of a scene's devices over the values of the scene's edit copy: red, green and
     /// blue for a colour scene, with white for an RGBW scene, one intensity channel for an
     /// intensity scene (0 to 255 each); a DALI group's devices get none here. A value set on a
-    /// channel goes to the same channel of the given devices in the edit copy, touches them and
-    /// makes their value active (the scene adapter's active values have the last part 1); a value
-    /// typed or stepped on a channel is set so.
+    /// channel goes to the same channel of the given devices in the edit copy and makes their value
+    /// active (the scene adapter's active values have the last part 1), as one undoable step (the
+    /// devices listed are the scene's touched ones; touching and untouching are commands of their
+    /// own); a value typed or stepped on a channel is set so. The shown values follow the edit copy
+    /// when a change is undone or redone.
     /// </summary>
-    internal sealed class SceneChannelValuesProvider : IChannelValuesProvider
+    internal sealed class SceneChannelValuesProvider : IChannelValuesProvider, IDisposable
     {
         private static readonly ChannelType IntensityChannel = new ChannelType("Intensity");
         private static readonly RgbXColorChannelDefinition[] ColorChannels =
@@ -32,10 +37,14 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
         };
 
         private readonly SceneModelBase _scene;
+        private readonly ICommandManager _commandManager;
+        private readonly List<DeviceModel> _devices = new List<DeviceModel>();
 
-        public SceneChannelValuesProvider(SceneModelBase scene)
+        public SceneChannelValuesProvider(SceneModelBase scene, ICommandManager commandManager)
         {
             _scene = scene;
+            _commandManager = commandManager;
+            _scene.PreviewContentChanged += OnPreviewContentChanged;
         }
 
         /// <summary>Gives each device (and each function of a device grouping several) its channels with its values in the scene.</summary>
@@ -47,6 +56,7 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
                 : values?.Value is CollectionPropertyValue<HdrIntensity> ? 1 : 0;
             foreach (DeviceModel device in devices.SelectMany(d => new[] { d }.Concat(d.SubDevices)))
             {
+                _devices.Add(device);
                 object value = ElementAt(values, device.TargetIndex);
                 device.Channels = Enumerable.Range(0, count).Select(i => (ChannelModel)new RgbXSceneChannel(i, ToByte(value, i),
                     count == 1 ? new RgbXColorChannelDefinition(IntensityChannel, 1f, 1f, 1f) : ColorChannels[i], new HexValueConverter(255))).ToArray();
@@ -55,6 +65,11 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
                     channel.ChannelValueChanged += OnChannelValueChanged;
                 }
             }
+        }
+
+        public void Dispose()
+        {
+            _scene.PreviewContentChanged -= OnPreviewContentChanged;
         }
 
         public void SetValue(ChannelModel channel, int value, List<ChannelModel> channels)
@@ -73,26 +88,51 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
             IList elements = (IList)values.Value.GetType().GetProperty(nameof(CollectionPropertyValue<int>.Elements)).GetValue(values.Value);
             Type elementType = elements.GetType().GetGenericArguments()[0];
             List<ChannelModel> targets = channels.Contains(channel) ? channels : channels.Concat(new[] { channel }).ToList();
-            Array result = Array.CreateInstance(elementType, Math.Max(elements.Count, targets.Max(c => c.Parent.TargetIndices.Max()) + 1));
-            elements.CopyTo(result, 0);
+            var indices = new List<int>();
+            var newValues = new List<object>();
             foreach (ChannelModel target in targets)
             {
                 // A device grouping several functions sets the value of each of them.
-                foreach (int index in target.Parent.TargetIndices.Where(i => i >= 0))
+                foreach (int index in target.Parent.TargetIndices.Where(i => i >= 0 && i < elements.Count))
                 {
-                    result.SetValue(WithByte(result.GetValue(index), target.Index, value), index);
+                    int k = indices.IndexOf(index);
+                    if (k < 0)
+                    {
+                        indices.Add(index);
+                        newValues.Add(WithByte(elements[index], target.Index, value));
+                    }
+                    else
+                    {
+                        newValues[k] = WithByte(newValues[k], target.Index, value);
+                    }
                 }
-
-                if (target is EnhancedValueChannel<byte?> shown)
-                {
-                    shown.ValueInternal = value;
-                }
-
-                target.Parent.IsTouched = true;
             }
 
-            values.Value = values.Value.GetType().GetConstructor(new[] { typeof(IEnumerable<>).MakeGenericType(elementType) }).Invoke(new object[] { result });
-            _scene.IsDirty = true;
+            // The change of the edit copy is one undoable step.
+            GetType().GetMethod(nameof(RecordValues), BindingFlags.NonPublic | BindingFlags.Instance).MakeGenericMethod(elementType)
+                .Invoke(this, new object[] { indices, newValues, channel.Type });
+        }
+
+        private void RecordValues<T>(List<int> indices, List<object> newValues, ChannelType channelType)
+        {
+            _commandManager.RecordCommand(new ModifyCollectionCommand<T>(_scene, indices, newValues.Cast<T>().ToList(), channelType));
+        }
+
+        /// <summary>
+        /// The values at the given indices changed (set, undone or redone): the channels of the
+        /// devices showing them follow.
+        /// </summary>
+        private void OnPreviewContentChanged(object sender, List<int> indices)
+        {
+            DesignTimeProperty values = GetValues();
+            foreach (DeviceModel device in _devices.Where(d => indices.Contains(d.TargetIndex)))
+            {
+                object value = ElementAt(values, device.TargetIndex);
+                foreach (EnhancedValueChannel<byte?> channel in device.Channels.OfType<EnhancedValueChannel<byte?>>())
+                {
+                    channel.ValueInternal = ToByte(value, channel.Index);
+                }
+            }
         }
 
         /// <summary>
