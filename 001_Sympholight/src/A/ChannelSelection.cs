@@ -1,19 +1,20 @@
 using System;
 using System.Collections.Generic;
+using Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel;
 
 namespace A;
 
 internal sealed class ChannelSelection {
-    private VE anchorChannel;
+    private ChannelModel anchorChannel;
 
-    private readonly HashSet<VE> selectedChannels = new();
+    private readonly HashSet<ChannelModel> selectedChannels = new();
 
     public event EventHandler SelectionChanged;
 
     /// <summary>
     /// Returns a copy, so callers can change the list without touching the selection set.
     /// </summary>
-    public List<VE> SelectedChannels => new(selectedChannels);
+    public List<ChannelModel> SelectedChannels => new(selectedChannels);
 
     /// <summary>
     /// Raises no SelectionChanged; the public selection methods raise it once after their own
@@ -24,18 +25,18 @@ internal sealed class ChannelSelection {
         selectedChannels.Clear();
     }
 
-    public bool IsSelected(VE channel) {
+    public bool IsSelected(ChannelModel channel) {
         return selectedChannels.Contains(channel);
     }
 
-    public VE AnchorChannel => anchorChannel;
+    public ChannelModel AnchorChannel => anchorChannel;
 
-    private void Select(VE channel) {
+    private void Select(ChannelModel channel) {
         selectedChannels.Add(channel);
         channel.IsSelected = OF.IQ(85815) != 0;
     }
 
-    private void Deselect(VE channel) {
+    private void Deselect(ChannelModel channel) {
         selectedChannels.Remove(channel);
         channel.IsSelected = OF.IQ(85819) != 0;
     }
@@ -44,7 +45,7 @@ internal sealed class ChannelSelection {
         SelectionChanged?.Invoke(this, EventArgs.Empty);
     }
 
-    public void SelectColumn(VE channel, bool addToSelection, bool extendRange) {
+    public void SelectColumn(ChannelModel channel, bool addToSelection, bool extendRange) {
         if (!addToSelection)
             ClearSelection();
 
@@ -70,7 +71,7 @@ internal sealed class ChannelSelection {
     /// Exclusive replaces the whole selection with one channel and resets the anchor, ignoring the
     /// other flags.
     /// </summary>
-    public void SelectChannel(VE channel, bool addToSelection, bool extendRange, bool exclusive = false) {
+    public void SelectChannel(ChannelModel channel, bool addToSelection, bool extendRange, bool exclusive = false) {
         if (exclusive) {
             ClearSelection();
             Select(channel);
@@ -133,7 +134,7 @@ internal sealed class ChannelSelection {
     /// Orders the anchor and clicked channel indexes, e.g. anchor 5 and click 2 give first 2, last
     /// 5.
     /// </summary>
-    private void GetChannelRange(VE channel, out int first, out int last) {
+    private void GetChannelRange(ChannelModel channel, out int first, out int last) {
         if (anchorChannel.Index < channel.Index) {
             first = anchorChannel.Index;
             last = channel.Index;
@@ -144,7 +145,7 @@ internal sealed class ChannelSelection {
         last = anchorChannel.Index;
     }
 
-    private void GetDeviceRange(VE channel, out int first, out int last) {
+    private void GetDeviceRange(ChannelModel channel, out int first, out int last) {
         var devices = anchorChannel.Parent.ParentCategory.Devices;
         first = devices.IndexOf(anchorChannel.Parent);
         last = devices.IndexOf(channel.Parent);
