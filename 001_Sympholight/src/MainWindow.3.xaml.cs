@@ -34,6 +34,7 @@ using Sympholight.Wave3D.Controls;
 using Sympholight.Workflow.View;
 using Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel;
 using Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel;
+using Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel.Helper;
 using Sympholight.Editor.AddressMapping;
 using Sympholight.ContentTab.Scenes.SceneTree;
 using Sympholight.Wave3D.LayoutLayers;
@@ -41,7 +42,6 @@ using Sympholight.ShowDeviceTree;
 using Sympholight.Common;
 using Sympholight.Interfaces.Wave3D.Config;
 using Sympholight.Timeline.Control;
-using ProjectWave3D = Torverex.Content.Model.Wave3D.Wave3D;
 
 using Torverex.DistributedData;
 using ActiproSoftware.Windows.Controls.Docking;
@@ -72,13 +72,13 @@ namespace Sympholight
 			kj.Register(Torverex.Content.Model.RgbwEffects.Effects.SolidRgbwEffect.Type2D);
 			kj.Register(Torverex.Content.Model.RgbwEffects.Effects.SolidRgbwEffect.Type3D);
 
-			kj.Register(Torverex.Content.Model.RgbwEffects.Effects.IntensityAsWEffect.Type1D);
-			kj.Register(Torverex.Content.Model.RgbwEffects.Effects.IntensityAsWEffect.Type2D);
-			kj.Register(Torverex.Content.Model.RgbwEffects.Effects.IntensityAsWEffect.Type3D);
+			kj.Register(Torverex.Content.Model.RgbwIntensityMapping.IntensityAsWEffect.Type1D);
+			kj.Register(Torverex.Content.Model.RgbwIntensityMapping.IntensityAsWEffect.Type2D);
+			kj.Register(Torverex.Content.Model.RgbwIntensityMapping.IntensityAsWEffect.Type3D);
 
-			kj.Register(Torverex.Content.Model.RgbwEffects.Effects.ColorAndIntensityAsRgbwEffect.Type1D);
-			kj.Register(Torverex.Content.Model.RgbwEffects.Effects.ColorAndIntensityAsRgbwEffect.Type2D);
-			kj.Register(Torverex.Content.Model.RgbwEffects.Effects.ColorAndIntensityAsRgbwEffect.Type3D);
+			kj.Register(Torverex.Content.Model.RgbwIntensityMapping.ColorAndIntensityAsRgbwEffect.Type1D);
+			kj.Register(Torverex.Content.Model.RgbwIntensityMapping.ColorAndIntensityAsRgbwEffect.Type2D);
+			kj.Register(Torverex.Content.Model.RgbwIntensityMapping.ColorAndIntensityAsRgbwEffect.Type3D);
 
 			// Intensity effects
 			kj.Register(Torverex.Content.Model.IntensityEffects.Effects.WhiteNoiseEffect.Type1D);
@@ -89,7 +89,7 @@ namespace Sympholight
 			kj.Register(Torverex.Content.Model.IntensityEffects.Effects.FadeIntensityEffect.Type2D);
 			kj.Register(Torverex.Content.Model.IntensityEffects.Effects.FadeIntensityEffect.Type3D);
 
-			kj.Register(Torverex.Content.Model.IntensityEffects.Effects.WipeEffect.Type);
+			kj.Register(Torverex.Content.Model.IntensityEffects.Effects.IntensityWipeEffect.Type);
 
 
 			// Colors
@@ -141,9 +141,9 @@ namespace Sympholight
 			kj.Register(Torverex.Content.Model.ColorIntensityMapping.ColorizeEffect.Type2D);
 			kj.Register(Torverex.Content.Model.ColorIntensityMapping.ColorizeEffect.Type3D);
 
-			kj.Register(Torverex.Content.Model.ColorIntensityMapping.RgbaChannelEffect.Type1D);
-			kj.Register(Torverex.Content.Model.ColorIntensityMapping.RgbaChannelEffect.Type2D);
-			kj.Register(Torverex.Content.Model.ColorIntensityMapping.RgbaChannelEffect.Type3D);
+			kj.Register(Torverex.Content.Model.ColorEffects.Effects.RgbaChannelEffect.Type1D);
+			kj.Register(Torverex.Content.Model.ColorEffects.Effects.RgbaChannelEffect.Type2D);
+			kj.Register(Torverex.Content.Model.ColorEffects.Effects.RgbaChannelEffect.Type3D);
 
 			kj.Register(Torverex.Content.Model.ColorIntensityMapping.DecolorizeEffect.Type1D);
 			kj.Register(Torverex.Content.Model.ColorIntensityMapping.DecolorizeEffect.Type2D);
@@ -163,9 +163,9 @@ namespace Sympholight
 			kj.Register(Torverex.Content.Model.RgbwIntensityMapping.DecolorizeRgbwEffect.Type2D);
 			kj.Register(Torverex.Content.Model.RgbwIntensityMapping.DecolorizeRgbwEffect.Type3D);
 
-			kj.Register(Torverex.Content.Model.RgbwIntensityMapping.RgbwaChannelEffect.Type1D);
-			kj.Register(Torverex.Content.Model.RgbwIntensityMapping.RgbwaChannelEffect.Type2D);
-			kj.Register(Torverex.Content.Model.RgbwIntensityMapping.RgbwaChannelEffect.Type3D);
+			kj.Register(Torverex.Content.Model.RgbwEffects.Effects.RgbwaChannelEffect.Type1D);
+			kj.Register(Torverex.Content.Model.RgbwEffects.Effects.RgbwaChannelEffect.Type2D);
+			kj.Register(Torverex.Content.Model.RgbwEffects.Effects.RgbwaChannelEffect.Type3D);
 
 			// Blended effects
 			kj.Register(Torverex.Content.Model.IntensityEffects.Effects.BlendedIntensityEffect.Type1D);
@@ -230,10 +230,8 @@ namespace Sympholight
 			}
 
 			// Bind preconstructed model to configuration
-			ja.LayoutLayerManager = _layoutLayerManager;
-			jb.LayoutLayerManager = _layoutLayerManager;
-		    _addressEditor.LayoutLayerManager = _layoutLayerManager;
-            WireModel.LayoutLayerManager = _layoutLayerManager;
+			_selectionManager.LayoutLayerManager = _layoutLayerManager;
+			_tablevSelectionManager.LayoutLayerManager = _layoutLayerManager;
 
 			WaveCanvasConfiguration.Settings.GridCellSizeChanged += HandleSettingsGridCellSizeChanged;
 
@@ -248,18 +246,18 @@ namespace Sympholight
 			// Create new default content for the wave3d canvas
 			WaveCanvasConfiguration.Core.Game = new ContentGame();
 
-			WaveCanvasConfiguration.Editors.CommandManager = UndoRedoManager;
+			WaveCanvasConfiguration.Editors.CommandManager = _commandManager;
 			WaveCanvasConfiguration.Editors.LayoutManager = Frontend.Backend.Core.LayoutManager;
 
-			WaveCanvasConfiguration.Settings.ControlLayout = jc.SelectLayout(Properties.Settings.Default.ControlLayout);
+			WaveCanvasConfiguration.Settings.ControlLayout = ControlLayoutLibrary.SelectedLayout;
 			WaveCanvasConfiguration.Settings.SmoothLed     = Properties.Settings.Default.SmoothLed;
 
-			WaveCanvasConfiguration.Editors.SelectionManager = ja;
-			WaveCanvasConfiguration.Editors.ContentSelectionManager = jb;
+			WaveCanvasConfiguration.Editors.SelectionManager = _selectionManager;
+			WaveCanvasConfiguration.Editors.ContentSelectionManager = _tablevSelectionManager;
 
 			WaveCanvasConfiguration.Settings.DeviceLibraryTree = DeviceLibrary;
 			WaveCanvasConfiguration.Editors.AddressEditor = _addressEditor;
-			WaveCanvasConfiguration.Editors.LayoutEditor = LayoutEditor;
+			WaveCanvasConfiguration.Editors.LayoutEditor = _layoutEditor;
 
 			WaveCanvasConfiguration.Graphics.Vsync        = Properties.Settings.Default.Vsync;
 			WaveCanvasConfiguration.Graphics.ClockDivider = Properties.Settings.Default.FpsDivider;
@@ -285,8 +283,8 @@ namespace Sympholight
 		    WaveCanvasConfiguration.Editors.LayoutLayerManager = _layoutLayerManager;
 			WaveCanvasConfiguration.Models.WireModel = WireModel;
 
-			ja.DefaultWaveCanvasConfiguration = WaveCanvasConfiguration;
-			jb.DefaultWaveCanvasConfiguration = WaveCanvasConfiguration;
+			_selectionManager.DefaultWaveCanvasConfiguration = WaveCanvasConfiguration;
+			_tablevSelectionManager.DefaultWaveCanvasConfiguration = WaveCanvasConfiguration;
 		}
 
 		/// <summary>
@@ -298,7 +296,7 @@ namespace Sympholight
 			OnPropertyChanged("GridCellSizeX");
 			OnPropertyChanged("GridCellSizeY");
 
-			Layout selectedLayout = LayoutEditor.CurrentLayout;
+			Layout selectedLayout = _layoutEditor.CurrentLayout;
 			if (selectedLayout != null)
 			{
 				// Converts canvas units back to the layout's stored scale, so a cell size of 0.25
@@ -322,50 +320,41 @@ namespace Sympholight
 
             WaveCanvasConfiguration.Settings.MatrixOffsetBorder = Properties.Settings.Default.DrawMatrixOffsetRectangles;
 
-		    WaveCanvasConfiguration.Editors.TimeLineEditor = jk;
+		    WaveCanvasConfiguration.Editors.TimeLineEditor = _timelineCloneEditor;
 			WaveCanvasConfiguration.Models.ModelLifetimeManager = Frontend.Backend.Models;
 			WaveCanvasConfiguration.Models.CoreLifetimeManager = Frontend.Backend.Core;
-			WaveCanvasConfiguration.Settings.TestingTool = TestingTool;
+			WaveCanvasConfiguration.Settings.TestingTool = _testingTool;
 
 			WaveCanvasConfiguration.Settings.GroupEffectRectangleStateChanged += HandleSettingsGroupEffectRectangleStateChanged;
 
-			WaveCanvasManager = new WaveCanvasManager(WaveCanvasConfiguration, LayoutEditor);
+			_waveCanvasManager = new WaveCanvasManager(WaveCanvasConfiguration, _layoutEditor);
 			// Set before the canvases and pipelines are registered, so anything reaching the
 			// manager through the configuration already finds it.
-			WaveCanvasConfiguration.Core.WaveCanvasManager = WaveCanvasManager;
+			WaveCanvasConfiguration.Core.WaveCanvasManager = _waveCanvasManager;
 
-			WaveCanvasManager.RegisterWaveCanvas(Wave3DViewport);
-			WaveCanvasManager.RegisterWaveCanvas(ContentWave3DViewport);
-			WaveCanvasManager.RegisterWaveCanvas(OutputWave3DViewport);
+			_waveCanvasManager.RegisterWaveCanvas(Wave3DViewport);
+			_waveCanvasManager.RegisterWaveCanvas(ContentWave3DViewport);
+			_waveCanvasManager.RegisterWaveCanvas(OutputWave3DViewport);
 
 			
 			// Pipelines are added in order; the index returned for OutputPipeline is kept so later
 			// pipelines can be queued after it.
-			WaveCanvasManager.AddPipeline(Frontend.Backend.Core.SetupPipeline);
-			int lastRenderPipeline = WaveCanvasManager.AddPipeline(Frontend.Backend.Core.OutputPipeline);
-			// enqueue list output after backend output to ensure that backend has transfered the pixels first
-			WaveCanvasManager.AddPipeline(jg, lastRenderPipeline, lastRenderPipeline, lastRenderPipeline);
+			_waveCanvasManager.AddPipeline(Frontend.Backend.Core.SetupPipeline);
+			int lastRenderPipeline = _waveCanvasManager.AddPipeline(Frontend.Backend.Core.OutputPipeline);
             
-			// Set layout for rendering pipelines
-			WaveCanvasManager.SetLayout(ProjectWave3D.LayoutName);
-
-			// The buffer is registered with the engine even when buffering is switched off in
-			// settings; IsActive only turns it on or off, so the setting can change without
-			// registering it again.
+			// IsActive only turns the buffer on or off, so the setting can change without making
+			// it again.
 			FrameQueueBuffer frameQueueBuffer = new FrameQueueBuffer(WaveCanvasConfiguration);
-			Frontend.Backend.Core.Engine.RegisterEngineModule(frameQueueBuffer);
 			frameQueueBuffer.IsActive = Properties.Settings.Default.FrameQueueBuffering;
 
 			WaveCanvasConfiguration.Core.FrameQueueBuffer = frameQueueBuffer;
 
-			WaveCanvasConfiguration.Settings.SceneToolChanged += HandleSceneToolsPropertyChanged;
-
-			kn = new Wave3DClipboard(UndoRedoManager, LayoutEditor, _addressEditor, Frontend.Backend.Core.LayoutManager, ja, Frontend.Backend.Models.SystemModel, WireModel, WaveCanvasConfiguration);
-			WaveCanvasConfiguration.Editors.Wave3DClipboard = kn;
+			_wave3DClipboard = new Wave3DClipboard(_commandManager, _layoutEditor, _addressEditor, Frontend.Backend.Core.LayoutManager, _selectionManager, Frontend.Backend.Models.SystemModel, WireModel, WaveCanvasConfiguration);
+			WaveCanvasConfiguration.Editors.Wave3DClipboard = _wave3DClipboard;
             
 			// Rendering starts last, once pipelines, layout, frame buffer and clipboard are in
 			// place.
-			WaveCanvasManager.StartRendering();
+			_waveCanvasManager.StartRendering();
 		    
 		}
 
@@ -373,63 +362,49 @@ namespace Sympholight
 		{
 		}
 
-        private void SetupLayoutElementAlignmentEditor()
-        {
-            LayoutElementAlignmentEditor = new LayoutElementAlignmentEditor(ja, this.LayoutEditor, this.UndoRedoManager);
-        }
-
 		private void SetupShowTreeEditor()
 		{
 			ShowTreeDataModel treeDataModel = new ShowTreeDataModel(
 				Frontend.Backend.Models.DesignTimeContent,
-				Frontend.Backend.Core.DevicesManager,
-				Frontend.Backend.Core.LayoutManager,
 				Frontend.Backend.Core.PersistentLayoutModelReader,
-				LayoutEditor,
+				_layoutEditor,
 				Frontend.Backend.Models.SystemModel,
-				jk,
-				_addressEditor,
-				UndoRedoManager,
-				jq.DefaultConfiguration,
-				ja,
-                LayoutElementAlignmentEditor,
+				_commandManager,
+				_waveCanvasManager.DefaultConfiguration,
+				_selectionManager,
                 Frontend.Backend.Core.SympholightDaliManager);
 
-			nb.CommandManager = UndoRedoManager;
-			nb.WaveCanvasConfiguration = WaveCanvasConfiguration;
+			ShowDeviceList.CommandManager = _commandManager;
+			ShowDeviceList.WaveCanvasConfiguration = WaveCanvasConfiguration;
 
 			// The last argument is true only when the DirectX capabilities reach up to DirectX 11.
-			kc = new ShowTreeData(
+			_showTreeData = new ShowTreeData(
 				Frontend.Backend.Models.SystemModel,
-				LayoutEditor,
+				_layoutEditor,
 				Frontend.Backend.Core.DevicesManager,
-				ja,
+				_selectionManager,
 				Frontend.Backend.Core.SympholightDaliManager,
-				WaveCanvasManager.DefaultConfiguration.Editors.LayoutLayerManager,
+				_waveCanvasManager.DefaultConfiguration.Editors.LayoutLayerManager,
 				Frontend.Backend.Core.LayoutManager,
-				nb,
-				Frontend.Backend.Core.DirectXCapsUi.AvailableCaps == DirectXCaps.UpToDx11);
+				ShowDeviceList,
+				Frontend.Backend.Core.DirectXCapsUi.AvailableCaps == Torverex.License.Contracts.Internal.DirectXCapabilities.V11);
 
 			// These assignments come after ShowTreeData is built, and the command view model is
-			// created only after nb is fully configured.
-			nb.ShowModelEditor = treeDataModel;
-			nb.LayoutLayerManager = _layoutLayerManager;
-			nb.SelectionManager = ja;
-			nb.LayoutEditor = LayoutEditor;
-            nb.BindGroupEffectRect += DeviceLayoutBindGroupEffectRect;
-            nb.UnbindGroupEffectRect += DeviceLayoutUnbindGroupEffectRect;
+			// created only after ShowDeviceList is fully configured.
+			ShowDeviceList.ShowModelEditor = treeDataModel;
+			ShowDeviceList.LayoutLayerManager = _layoutLayerManager;
+			ShowDeviceList.SelectionManager = _selectionManager;
+			ShowDeviceList.LayoutEditor = _layoutEditor;
 
-			ShowTreeCommandViewModel viewModel = new ShowTreeCommandViewModel(
+			// The tree's view model makes itself the tree's data context; the show tree data hands
+			// groups to be renamed to it.
+			new ShowDeviceTreeData(
 				treeDataModel,
-				kc,
-				nb,
-				UndoRedoManager,
-				ja,
-				TabViewController.FocusSetup);
-
-			// The tree item needs its parent view model, which can only be set once the view model
-			// exists, so this step comes last.
-			kc.ShowTreeItem.ParentTreeModel = viewModel;
+				_showTreeData,
+				ShowDeviceList,
+				_commandManager,
+				_selectionManager,
+				A.RibbonTabSwitcher.FocusSetup);
 		}
 
 		private void SetupControllerTree()
@@ -439,12 +414,12 @@ namespace Sympholight
 					Frontend.Backend.Core.DevicesManager,
 					Frontend.Backend.Core.RemoteInstanceManager,
 					Frontend.Backend.Configuration,
-					ja);
-			remoteInstanceViewModel.ShowUploader = new ShowUploader(
+					_selectionManager);
+			remoteInstanceViewModel.ShowUploader = new FileUploaderControlViewModel(new ShowUploadCommandBase(
 				Frontend.Backend.Core.DevicesManager,
 				Frontend.Backend.Core.ShowFileManager,
 				Frontend.Backend.Core.MediaManager,
-				Frontend.Backend.Core.SynchronizationTarget);
+				Frontend.Backend.Core.SynchronizationTarget));
 			InstanceControl.DataContext = remoteInstanceViewModel;
 		}
 
@@ -458,25 +433,16 @@ namespace Sympholight
 				viewModel.DevicesManager = Frontend.Backend.Core.DevicesManager;
 				viewModel.DaliManager = Frontend.Backend.Core.SympholightDaliManager;
 				viewModel.ModbusManager = Frontend.Backend.Core.SympholightModbusManager;
-				viewModel.UndoRedoManager = UndoRedoManager;
-				viewModel.LayoutEditor = LayoutEditor;
+				viewModel.UndoRedoManager = _commandManager;
+				viewModel.LayoutEditor = _layoutEditor;
 				viewModel.SystemModel = Frontend.Backend.Models.SystemModel;
-				viewModel.SelectionManager = ja;
+				viewModel.SelectionManager = _selectionManager;
 				viewModel.SympholightConfiguration = Frontend.Backend.Configuration;
 				viewModel.PathHelper = Frontend.Backend.PathHelper;
 				viewModel.ShowFileManager = Frontend.Backend.Core.ShowFileManager;
 				viewModel.VideoSourceCaptureDeviceBusInterface = Frontend.Backend.Core.VideoSourceCaptureDeviceBusInterface;
 			}
 
-		}
-
-		private void SetupSceneTree()
-		{
-			kd = new SceneTreeData(ji, Frontend.Backend.Models.LayoutModel, Frontend.Backend.Models.SceneModel, np, UndoRedoManager);
-			SceneTreeList.SceneTreeData = kd;
-			SceneTreeList.SceneEditor = ji;
-			SceneTreeList.SceneModel = Frontend.Backend.Models.SceneModel;
-			SceneTreeList.DataContext = new SceneTreeViewModel(kd);
 		}
 
         /// <summary>
@@ -505,105 +471,6 @@ namespace Sympholight
 				this.WindowState = Properties.Settings.Default.MainWindowState;
 			}
 	    }
-
-		/// <summary>
-		/// Runs once the window has loaded: it sets up the tab views, hooks the dirty tracking,
-		/// opens a show, restores the dock layouts, then closes the splash screen.
-		/// </summary>
-		private void HandleWindowLoaded(object sender, RoutedEventArgs e)
-		{
-			// This is the counterpart to the check in HandleMainWindowInitialized: only a saved
-			// minimized state is applied here, after the window has loaded.
-			if (Properties.Settings.Default.MainWindowState == WindowState.Minimized) 
-			{
-				this.WindowState = Properties.Settings.Default.MainWindowState;
-			}
-
-			new TabViewController(lq, ne, od, of, oj);
-			
-			Tabs.SelectedIndex = Properties.Settings.Default.StartUpTab;
-
-			// Any of these three models becoming dirty runs the same handler, OnAnythingChanged.
-			Frontend.Backend.Models.IsDirtyChanged += OnAnythingChanged;
-			jj.Model.IsDirtyChanged += OnAnythingChanged;
-			jo.IsDirtyChanged += OnAnythingChanged;
-
-			// The debug log is only enabled when the DirectX capabilities reach up to DirectX 11,
-			// matching the check used for the show tree.
-			pb.DebugLogEnabled = Frontend.Backend.Core.DirectXCapsUi.AvailableCaps == DirectXCaps.UpToDx11;
-			
-			// Autoload last loaded show on startup
-
-			// If an argument was passed, the one argument is expected to be a show file path
-			string commandLineShowFile = Frontend.Backend.Core.CommandLineOptions.Items.FirstOrDefault();
-			// A show given on the command line always takes priority over auto restore.
-			if (!string.IsNullOrEmpty(commandLineShowFile))
-			{
-				this.LoadShow(commandLineShowFile);
-			}
-			else if (Frontend.Backend.Configuration.IsAutoRestoreProjectEnabled)
-			{
-				// A backup instance that is not the master never restores the last show; it starts
-				// a new show and reports why.
-				if (true == Frontend.Backend.Configuration.IsBackupEnabled && false == Frontend.Backend.Configuration.IsBackupMaster)
-				{
-					this.CallNewShowCommand();
-					_notify.Error("Autoload project was ignored because sympholight is a backup instance.");
-				}
-				// else we try to load the path
-				else
-				{
-					string lastShowPath = Properties.Settings.Default.LastLoadedOrSavedProject;
-					// With auto restore on but no remembered path, a new show is started, so a
-					// show is always open after this block.
-					if (string.IsNullOrEmpty(lastShowPath) == false)
-					{
-						this.LoadShow(lastShowPath);
-					}
-					else
-					{
-						this.CallNewShowCommand();
-					}
-				}
-			}
-			else
-			{
-				this.CallNewShowCommand();
-			}
-			
-			// The three dock sites are restored after the show is opened, and the splash screen is
-			// closed only after that.
-			DockSiteWindowPositionSerializerExtension.SerializeLayout(SetupDockSite, Properties.Settings.Default.EditorTabDocking, (DockSiteSerializationBehavior)Properties.Settings.Default.WireEditorTabLayoutManager, ref jt);
-			DockSiteWindowPositionSerializerExtension.SerializeLayout(nf, Properties.Settings.Default.SketchEditorTabDocking, (DockSiteSerializationBehavior)Properties.Settings.Default.SketchEditorTabLayoutManager, ref ju);
-			DockSiteWindowPositionSerializerExtension.SerializeLayout(ContentDockSite, Properties.Settings.Default.ContentTabDocking, (DockSiteSerializationBehavior)Properties.Settings.Default.ContentTabLayoutManager, ref jv);
-			
-			WorkflowEditor.DockSiteLayoutSerialize(Properties.Settings.Default.WorkflowEditorDockSiteLayoutManager);
-            ScriptingEditor.DockSiteLayoutSerialize(Properties.Settings.Default.SessionScriptingEditorDockSiteLayoutManager);
-			ActionPadEditor.DockSiteLayoutSerialize(Properties.Settings.Default.GuiEditorDockSiteLayoutManager);
-
-			LoadOutputList();
-
-			// splash is closed after deserializing the layouts and loading the show
-			Splasher.CloseSplash();
-
-			WindowChanges messageBox = new WindowChanges
-								{
-									ShowActivated = Properties.Settings.Default.MessageBoxShowActivated,
-                                    ShowInTaskbar = Properties.Settings.Default.MessageBoxShowInTaskbar,
-                                    Owner = this,
-                                    WindowStartupLocation = Properties.Settings.Default.MessageBoxStartupLocation
-								};
-
-			// The changes window appears only when it has not been shown before, and it takes on
-			// the main window's current theme first.
-			if (!messageBox.AlreadyShown)
-			{
-				// Apply the main window's theme before showing the window
-				ThemeManager.SetTheme(messageBox, ThemeManager.GetTheme(this));
-				messageBox.Show();
-			}
-
-		}
 		
 	}
 }

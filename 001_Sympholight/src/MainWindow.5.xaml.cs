@@ -85,6 +85,11 @@ namespace Sympholight
 
         public event PropertyChangedEventHandler PropertyChanged;
 
+        private void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
         #endregion events
         
         #region myCommands
@@ -185,6 +190,10 @@ namespace Sympholight
 
             _layoutEditor = new LayoutEditor(frontend.Backend.Models.LayoutModel, _commandManager);
             _addressEditor = new AddressEditor(frontend.Backend.Models.SystemModel, frontend.Backend.Models.LayoutModel, _commandManager, _layoutEditor, A.RibbonTabSwitcher.FocusSetup, WireModel, frontend.Backend.Core.ShowSettingsContainer);
+            _selectionManager = new SelectionManager(_commandManager, A.RibbonTabSwitcher.FocusSetup, _layoutEditor, frontend.Backend.Core.SympholightDaliManager, frontend.Backend.Core.SympholightRdmManager.ModelManager);
+            // The content tab's selection is kept apart from the setup selection.
+            _tablevSelectionManager = new SelectionManager(_commandManager, A.RibbonTabSwitcher.FocusSetup, _layoutEditor, frontend.Backend.Core.SympholightDaliManager, frontend.Backend.Core.SympholightRdmManager.ModelManager);
+            _testingTool = new Sympholight.TestingTools.TestingTool();
 
             _resetViewCommand = new RoutedCommand();
             _addGroupCommand = new RoutedCommand();
@@ -213,6 +222,12 @@ namespace Sympholight
             _renderManager.AddDefaultRenderer(Torverex.OldRenderEngine.Rendering.Faders.IntensityFaderFuncSpec.Class, frontend.Backend.Core.IntensityBufferManager);
             _renderManager.AddDefaultRenderer(Torverex.OldRenderEngine.Rendering.Faders.RgbwFaderFuncSpec.Class, frontend.Backend.Core.RgbwBufferManager);
             SetupTimeline();
+            SetupEditorManagers();
+            SetupWaveCanvasManager();
+            SetupShowTreeEditor();
+            SetupControllerTree();
+            SetupControllerTabView();
+            RdmView.Initialize(frontend.Backend.Core.SympholightRdmManager.ModelManager.RunTimeModel, _selectionManager, frontend.Backend.Core.SympholightRdmManager);
 
             frontend.Backend.Core.Engine.Start();
         }
@@ -228,7 +243,6 @@ namespace Sympholight
             // The timeline edits a clone of the sequence in the preview content, which its player plays.
             var previewContent = new Torverex.Content.Model.DesignTimeContent("Preview");
             var player = new PreviewPlayer(_contentRenderPipeline.Sequencer, previewContent, runtimeContent);
-            var selectionManager = new SelectionManager(_commandManager, A.RibbonTabSwitcher.FocusSetup, _layoutEditor, core.SympholightDaliManager, core.SympholightRdmManager.ModelManager);
             var sceneModelManager = new SceneModelManager(_layoutEditor, models.SceneModel, models.LayoutModel, models.DesignTimeContent, previewContent, runtimeContent, core.SympholightDaliManager, _commandManager, A.RibbonTabSwitcher.FocusContent);
             var viewModel = new A.KC(null, TimeLineView._timeline);
             var editor = new TimeLineEditor(viewModel, _layoutEditor, sceneModelManager, _commandManager, A.RibbonTabSwitcher.FocusContent, models.LayoutModel,
@@ -239,8 +253,8 @@ namespace Sympholight
             core.ShowFileManager.RegisterModel(persistence);
             core.ShowFileManager.RegisterModelReader(new A.YC(persistence, models.DesignTimeContent));
             core.ShowFileManager.RegisterModelWriter(new PersistentTimelineLayoutModelWriter(persistence));
-            var cloneEditor = new TimelineCloneEditor(editor, persistence, models.DesignTimeContent, previewContent, runtimeContent, player, _commandManager, models.SceneModel, new InfoControlHolder(models.DesignTimeContent));
-            TimeLineView.Init(persistence, cloneEditor, viewModel, _layoutEditor, selectionManager, new A.SequenceListController(models.DesignTimeContent), core.MediaManager, _commandManager, A.RibbonTabSwitcher.FocusContent);
+            _timelineCloneEditor = new TimelineCloneEditor(editor, persistence, models.DesignTimeContent, previewContent, runtimeContent, player, _commandManager, models.SceneModel, new InfoControlHolder(models.DesignTimeContent));
+            TimeLineView.Init(persistence, _timelineCloneEditor, viewModel, _layoutEditor, _tablevSelectionManager, new A.SequenceListController(models.DesignTimeContent), core.MediaManager, _commandManager, A.RibbonTabSwitcher.FocusContent);
         }
 
         #endregion Constructor
@@ -1529,6 +1543,8 @@ namespace Sympholight
                 this.WindowState = Properties.Settings.Default.MainWindowState;
             }
 
+            new A.RibbonTabSwitcher(SetupTab, ContentTabItem, AutomationTab, WorkflowTabItem, ActionPadTabItem);
+
             // Logging
             this.LogTabItem.Content = new LogView(DayLog);
 #if DEBUG
@@ -2034,33 +2050,8 @@ namespace Sympholight
 
         #region Handlers in no other part
 
-        // The window wires these handlers, but no built part holds them: HandleMainWindowInitialized
-        // is part 3's; the others are written here from their names, as small as they can be (the
-        // program has nothing they could call).
-
-        /// <summary>
-        /// Restores the saved position, size and window state before the window is first shown.
-        /// </summary>
-        private void HandleMainWindowInitialized(object sender, EventArgs e)
-        {
-            // The point (int.MinValue, int.MinValue) marks a location that was never saved.
-            if (new Point(int.MinValue, int.MinValue).Equals(Properties.Settings.Default.MainWindowLocation) == false)
-            {
-                if (System.Windows.Size.Empty.Equals(Properties.Settings.Default.MainWindowSize) == false)
-                {
-                    this.Left   = Properties.Settings.Default.MainWindowLocation.X;
-                    this.Top    = Properties.Settings.Default.MainWindowLocation.Y;
-                    this.Width  = Properties.Settings.Default.MainWindowSize.Width;
-                    this.Height = Properties.Settings.Default.MainWindowSize.Height;
-                }
-            }
-
-            // A minimized state is applied by HandleWindowLoaded, once loading is done.
-            if (Properties.Settings.Default.MainWindowState != WindowState.Minimized)
-            {
-                this.WindowState = Properties.Settings.Default.MainWindowState;
-            }
-        }
+        // The window wires these handlers, but no built part holds them: they are written here from
+        // their names, as small as they can be (the program has nothing they could call).
 
         private void HandleWindowStateChanged(object sender, EventArgs e)
         {
@@ -2126,6 +2117,14 @@ namespace Sympholight
         public SympholightWpfFrontend Frontend
         {
             get { return _frontend; }
+        }
+
+        /// <summary>
+        /// The 3D views' configuration (part 2's).
+        /// </summary>
+        public Sympholight.Interfaces.Wave3D.Config.IWaveCanvasConfiguration WaveCanvasConfiguration
+        {
+            get { return _waveCanvasConfiguration; }
         }
 
         /// <summary>

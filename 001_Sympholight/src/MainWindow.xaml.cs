@@ -56,6 +56,12 @@ namespace Sympholight
     private readonly SympholightWpfFrontend _frontend;
     private readonly LayoutEditor _layoutEditor;
     private readonly TestingTool _testingTool;
+    private readonly SelectionManager _selectionManager;
+    private readonly SelectionManager _tablevSelectionManager;
+    private TimelineCloneEditor _timelineCloneEditor;
+    private ShowTreeData _showTreeData;
+    private Wave3DClipboard _wave3DClipboard;
+    private EffectFactory kj;
 
     #region ICommandManager
 
