@@ -11,13 +11,13 @@ using AlignmentType = Torverex.Devices.Arrangement.EditLayout.AlignmentType;
 
 namespace Sympholight
 {
-    internal sealed class LayoutEditor
+    internal sealed class LayoutElementAlignmentEditor
     {
         private readonly SelectionManager _selectionManager;
         private readonly Editor.LayoutEditor _editor;
         private readonly ICommandManager _commandManager;
 
-        public LayoutEditor(SelectionManager selectionManager, Editor.LayoutEditor layoutEditor, ICommandManager commandManager)
+        public LayoutElementAlignmentEditor(SelectionManager selectionManager, Editor.LayoutEditor layoutEditor, ICommandManager commandManager)
         {
             _selectionManager = selectionManager;
             _editor = layoutEditor;
@@ -75,7 +75,7 @@ namespace Sympholight
                 }
             }
 
-            var command = new MoveLayoutElementsAbsCommand(layout, indices, newPosX, newPosY, newPosZ);
+            var command = new MoveLayoutElementsAbsCommand(layout, indices, newPosX, newPosY, newPosZ, A.RibbonTabSwitcher.FocusSetup);
             _commandManager.RecordCommand(command);
         }
 
@@ -160,11 +160,11 @@ namespace Sympholight
                         break;
                     }
                 default:
-                    throw new NotSupportedException(L.Text(LKeys.Sympholight, LKeys.NOT_SUPPORTED_EXCEPTION));
+                    throw new NotSupportedException();
                 }
             }
 
-            var command = new MoveLayoutElementsAbsCommand(layout, indices, newPosX, newPosY, newPosZ);
+            var command = new MoveLayoutElementsAbsCommand(layout, indices, newPosX, newPosY, newPosZ, A.RibbonTabSwitcher.FocusSetup);
             _commandManager.RecordCommand(command);
         }
         private void Center(AlignmentType dir, IList<GroupShowElement> selectedGroups) {
@@ -220,7 +220,7 @@ namespace Sympholight
                         curIndex++;
                     }
                 }            
-            var command = new MoveLayoutElementsAbsCommand(layout, indices, newPosX, newPosY, newPosZ);
+            var command = new MoveLayoutElementsAbsCommand(layout, indices, newPosX, newPosY, newPosZ, A.RibbonTabSwitcher.FocusSetup);
             _commandManager.RecordCommand(command);
         }
 
@@ -334,7 +334,7 @@ namespace Sympholight
                 }
 
                 
-                var command = new MoveLayoutElementsAbsCommand(layout, indices, newPosX, newPosY, newPosZ);
+                var command = new MoveLayoutElementsAbsCommand(layout, indices, newPosX, newPosY, newPosZ, A.RibbonTabSwitcher.FocusSetup);
                 _commandManager.RecordCommand(command);
             
         }

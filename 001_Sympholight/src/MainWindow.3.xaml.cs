@@ -337,10 +337,9 @@ namespace Sympholight
 			_waveCanvasManager.RegisterWaveCanvas(OutputWave3DViewport);
 
 			
-			// Pipelines are added in order; the index returned for OutputPipeline is kept so later
-			// pipelines can be queued after it.
+			// Pipelines are added in order.
 			_waveCanvasManager.AddPipeline(Frontend.Backend.Core.SetupPipeline);
-			int lastRenderPipeline = _waveCanvasManager.AddPipeline(Frontend.Backend.Core.OutputPipeline);
+			_waveCanvasManager.AddPipeline(Frontend.Backend.Core.OutputPipeline);
             
 			// IsActive only turns the buffer on or off, so the setting can change without making
 			// it again.
@@ -361,6 +360,11 @@ namespace Sympholight
 		private void HandleSettingsGroupEffectRectangleStateChanged(object sender, EventArgs e)
 		{
 		}
+
+        private void SetupLayoutElementAlignmentEditor()
+        {
+            LayoutElementAlignmentEditor = new LayoutElementAlignmentEditor(_selectionManager, _layoutEditor, _commandManager);
+        }
 
 		private void SetupShowTreeEditor()
 		{

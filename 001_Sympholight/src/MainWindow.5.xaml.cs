@@ -224,6 +224,7 @@ namespace Sympholight
             SetupTimeline();
             SetupEditorManagers();
             SetupWaveCanvasManager();
+            SetupLayoutElementAlignmentEditor();
             SetupShowTreeEditor();
             SetupControllerTree();
             SetupControllerTabView();
@@ -243,9 +244,9 @@ namespace Sympholight
             // The timeline edits a clone of the sequence in the preview content, which its player plays.
             var previewContent = new Torverex.Content.Model.DesignTimeContent("Preview");
             var player = new PreviewPlayer(_contentRenderPipeline.Sequencer, previewContent, runtimeContent);
-            var sceneModelManager = new SceneModelManager(_layoutEditor, models.SceneModel, models.LayoutModel, models.DesignTimeContent, previewContent, runtimeContent, core.SympholightDaliManager, _commandManager, A.RibbonTabSwitcher.FocusContent);
+            _sceneModelManager = new SceneModelManager(_layoutEditor, models.SceneModel, models.LayoutModel, models.DesignTimeContent, previewContent, runtimeContent, core.SympholightDaliManager, _commandManager, A.RibbonTabSwitcher.FocusContent);
             var viewModel = new A.KC(null, TimeLineView._timeline);
-            var editor = new TimeLineEditor(viewModel, _layoutEditor, sceneModelManager, _commandManager, A.RibbonTabSwitcher.FocusContent, models.LayoutModel,
+            var editor = new TimeLineEditor(viewModel, _layoutEditor, _sceneModelManager, _commandManager, A.RibbonTabSwitcher.FocusContent, models.LayoutModel,
                 previewContent, runtimeContent, _renderManager, core.ShowFileManager, (int)TimeLineView.ActualWidth, TimeLineView.AreThumbnailsEnabled);
             var persistence = new TimeLinePersistence(editor, TimeLineView);
             editor.Model = persistence;
@@ -1654,31 +1655,37 @@ namespace Sympholight
 
         public void LayoutAlignLeftCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            LayoutElementAlignmentEditor.Align(Torverex.Devices.Arrangement.EditLayout.AlignmentType.Left);
             e.Handled = true;
         }
 
         public void LayoutAlignRightCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            LayoutElementAlignmentEditor.Align(Torverex.Devices.Arrangement.EditLayout.AlignmentType.Right);
             e.Handled = true;
         }
 
         public void LayoutAlignTopCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            LayoutElementAlignmentEditor.Align(Torverex.Devices.Arrangement.EditLayout.AlignmentType.Top);
             e.Handled = true;
         }
 
         public void LayoutAlignBottomCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            LayoutElementAlignmentEditor.Align(Torverex.Devices.Arrangement.EditLayout.AlignmentType.Bottom);
             e.Handled = true;
         }
 
         public void LayoutAlignHorizontalCenterCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            LayoutElementAlignmentEditor.Align(Torverex.Devices.Arrangement.EditLayout.AlignmentType.HorizontalCenter);
             e.Handled = true;
         }
 
         public void LayoutAlignVerticalCenterCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            LayoutElementAlignmentEditor.Align(Torverex.Devices.Arrangement.EditLayout.AlignmentType.VerticalCenter);
             e.Handled = true;
         }
 
@@ -1688,11 +1695,15 @@ namespace Sympholight
 
         public void LayoutSpaceHorizontallyCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            // Equal gaps between the selected elements, sorted along the axis.
+            LayoutElementAlignmentEditor.Distribute(Torverex.Devices.Arrangement.EditLayout.AlignmentType.HorizontalCenter);
             e.Handled = true;
         }
 
         public void LayoutSpaceVerticallyCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            // Equal gaps between the selected elements, sorted along the axis.
+            LayoutElementAlignmentEditor.Distribute(Torverex.Devices.Arrangement.EditLayout.AlignmentType.VerticalCenter);
             e.Handled = true;
         }
 
@@ -2128,6 +2139,11 @@ namespace Sympholight
         }
 
         /// <summary>
+        /// Aligns and spaces the layout elements selected in the setup tab (part 3 makes it).
+        /// </summary>
+        internal LayoutElementAlignmentEditor LayoutElementAlignmentEditor { get; private set; }
+
+        /// <summary>
         /// The timeline view of the timeline tool window, read by the timeline adapter.
         /// </summary>
         internal Sympholight.Timeline.View.TimeLine TimelineView => TimeLineView._timeline;
@@ -2145,10 +2161,12 @@ namespace Sympholight
         internal Torverex.Devices.Arrangement.Layout SelectedLayout => _layoutEditor.CurrentLayout;
 
         /// <summary>
-        /// Called by the frontend before it closes the window: stops the 3D views.
+        /// Called by the frontend before it closes the window: ends the timeline's settings
+        /// subscription and stops the 3D views.
         /// </summary>
         public void Cleanup()
         {
+            TimeLineView.DeinitTimelineEditor();
             foreach (var canvas in new[] { Wave3DViewport, ContentWave3DViewport, OutputWave3DViewport })
             {
                 if (canvas.IsRunning)

@@ -59,6 +59,7 @@ namespace Sympholight
     private readonly SelectionManager _selectionManager;
     private readonly SelectionManager _tablevSelectionManager;
     private TimelineCloneEditor _timelineCloneEditor;
+    private Sympholight.ContentTab.Scenes.SceneModelManager _sceneModelManager;
     private ShowTreeData _showTreeData;
     private Wave3DClipboard _wave3DClipboard;
     private EffectFactory kj;
