@@ -2062,7 +2062,7 @@ namespace Sympholight
         #region Handlers in no other part
 
         // The window wires these handlers, but no built part holds them: they are written here from
-        // their names, as small as they can be (the program has nothing they could call).
+        // their names, as small as they can be (most have nothing in the program they could call).
 
         private void HandleWindowStateChanged(object sender, EventArgs e)
         {
@@ -2070,6 +2070,16 @@ namespace Sympholight
 
         private void HandleProjectSetupTreeControllersIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            // The controller tree follows the devices while it is shown.
+            var viewModel = _treeController.DataContext as Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel.ControllersInProjectTreeVm;
+            if ((bool)e.NewValue)
+            {
+                viewModel?.Activate();
+            }
+            else
+            {
+                viewModel?.Deactivate();
+            }
         }
 
         private void HandleTimelineIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
