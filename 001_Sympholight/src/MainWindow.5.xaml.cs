@@ -194,6 +194,7 @@ namespace Sympholight
             // The content tab's selection is kept apart from the setup selection.
             _tablevSelectionManager = new SelectionManager(_commandManager, A.RibbonTabSwitcher.FocusSetup, _layoutEditor, frontend.Backend.Core.SympholightDaliManager, frontend.Backend.Core.SympholightRdmManager.ModelManager);
             _testingTool = new Sympholight.TestingTools.TestingTool();
+            ((System.Collections.Specialized.INotifyCollectionChanged)_selectionManager.PropertyGridSelection).CollectionChanged += HandleSelectionManagerPropertyGridCollectionChanged;
 
             _resetViewCommand = new RoutedCommand();
             _addGroupCommand = new RoutedCommand();
@@ -215,6 +216,19 @@ namespace Sympholight
             InitializeCommands();
 
             this.DataContext = this;
+
+            // The Setup tab's property grid (part 2's factories).
+            PropertyEditor.RegisterFactory(new Sympholight.PropertyEditor.LayoutModel.ImageDataFactory(_commandManager, A.RibbonTabSwitcher.FocusSetup));
+            PropertyEditor.RegisterFactory(new Sympholight.PropertyEditor.LayoutModel.LabelDataFactory(_commandManager, A.RibbonTabSwitcher.FocusSetup));
+            PropertyEditor.RegisterFactory(new Sympholight.PropertyEditor.SystemModel.BusDataFactory(_addressEditor, WireModel, frontend.Backend.Models.SystemModel,
+                _layoutEditor, frontend.Backend.Core.ShowSettingsContainer, _layoutLayerManager, frontend.Backend.Models.ArtNetUniverseRepository,
+                frontend.Backend.Models.StreamingAcnUniverseRepository));
+            PropertyEditor.RegisterFactory(new Sympholight.PropertyEditor.LayoutModel.GroupDataFactory(_commandManager, A.RibbonTabSwitcher.FocusSetup));
+            PropertyEditor.RegisterFactory(new Sympholight.PropertyEditor.SystemModel.DeviceDataFactory(frontend.Backend.Core.DevicesManager, frontend.Backend.Models.SystemModel,
+                frontend.Backend.Core.SympholightModbusManager, _addressEditor, _commandManager, frontend.Backend.Core.DateTimeProvider, WireModel, frontend.Backend.Core.DirectXCapsUi));
+            PropertyEditor.RegisterFactory(new Sympholight.PropertyEditor.LayoutModel.LayoutDataFactory());
+            PropertyEditor.RegisterFactory(new Sympholight.PropertyEditor.RdmModel.RdmModelDataFactory());
+            PropertyEditor.IsSortedGrid = true;
 
             _contentRenderPipeline = new ContentRenderPipeline("Preview", (EngineCore)frontend.Backend.Core.Engine);
             _renderManager = new RenderManager(((EngineCore)frontend.Backend.Core.Engine).RuntimeContent);
@@ -2063,6 +2077,22 @@ namespace Sympholight
 
         // The window wires these handlers, but no built part holds them: they are written here from
         // their names, as small as they can be (most have nothing in the program they could call).
+
+        /// <summary>
+        /// The Setup tab's property grid shows what the selection manager hands it: a single
+        /// selection as one subject, zero or several as subjects.
+        /// </summary>
+        private void HandleSelectionManagerPropertyGridCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        {
+            if (_selectionManager.PropertyGridSelection.Count == 1)
+            {
+                PropertyEditor.Subject = _selectionManager.PropertyGridSelection[0];
+            }
+            else
+            {
+                PropertyEditor.Subjects = _selectionManager.PropertyGridSelection;
+            }
+        }
 
         private void HandleWindowStateChanged(object sender, EventArgs e)
         {
