@@ -85,6 +85,11 @@ namespace Sympholight
 
         public event PropertyChangedEventHandler PropertyChanged;
 
+        private void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
         #endregion events
         
         #region myCommands
@@ -185,6 +190,11 @@ namespace Sympholight
 
             _layoutEditor = new LayoutEditor(frontend.Backend.Models.LayoutModel, _commandManager);
             _addressEditor = new AddressEditor(frontend.Backend.Models.SystemModel, frontend.Backend.Models.LayoutModel, _commandManager, _layoutEditor, A.RibbonTabSwitcher.FocusSetup, WireModel, frontend.Backend.Core.ShowSettingsContainer);
+            _selectionManager = new SelectionManager(_commandManager, A.RibbonTabSwitcher.FocusSetup, _layoutEditor, frontend.Backend.Core.SympholightDaliManager, frontend.Backend.Core.SympholightRdmManager.ModelManager);
+            // The content tab's selection is kept apart from the setup selection.
+            _tablevSelectionManager = new SelectionManager(_commandManager, A.RibbonTabSwitcher.FocusSetup, _layoutEditor, frontend.Backend.Core.SympholightDaliManager, frontend.Backend.Core.SympholightRdmManager.ModelManager);
+            _testingTool = new Sympholight.TestingTools.TestingTool();
+            ((System.Collections.Specialized.INotifyCollectionChanged)_selectionManager.PropertyGridSelection).CollectionChanged += HandleSelectionManagerPropertyGridCollectionChanged;
 
             _resetViewCommand = new RoutedCommand();
             _addGroupCommand = new RoutedCommand();
@@ -207,12 +217,32 @@ namespace Sympholight
 
             this.DataContext = this;
 
+            // The Setup tab's property grid (part 2's factories).
+            PropertyEditor.RegisterFactory(new Sympholight.PropertyEditor.LayoutModel.ImageDataFactory(_commandManager, A.RibbonTabSwitcher.FocusSetup));
+            PropertyEditor.RegisterFactory(new Sympholight.PropertyEditor.LayoutModel.LabelDataFactory(_commandManager, A.RibbonTabSwitcher.FocusSetup));
+            PropertyEditor.RegisterFactory(new Sympholight.PropertyEditor.SystemModel.BusDataFactory(_addressEditor, WireModel, frontend.Backend.Models.SystemModel,
+                _layoutEditor, frontend.Backend.Core.ShowSettingsContainer, _layoutLayerManager, frontend.Backend.Models.ArtNetUniverseRepository,
+                frontend.Backend.Models.StreamingAcnUniverseRepository));
+            PropertyEditor.RegisterFactory(new Sympholight.PropertyEditor.LayoutModel.GroupDataFactory(_commandManager, A.RibbonTabSwitcher.FocusSetup));
+            PropertyEditor.RegisterFactory(new Sympholight.PropertyEditor.SystemModel.DeviceDataFactory(frontend.Backend.Core.DevicesManager, frontend.Backend.Models.SystemModel,
+                frontend.Backend.Core.SympholightModbusManager, _addressEditor, _commandManager, frontend.Backend.Core.DateTimeProvider, WireModel, frontend.Backend.Core.DirectXCapsUi));
+            PropertyEditor.RegisterFactory(new Sympholight.PropertyEditor.LayoutModel.LayoutDataFactory());
+            PropertyEditor.RegisterFactory(new Sympholight.PropertyEditor.RdmModel.RdmModelDataFactory());
+            PropertyEditor.IsSortedGrid = true;
+
             _contentRenderPipeline = new ContentRenderPipeline("Preview", (EngineCore)frontend.Backend.Core.Engine);
             _renderManager = new RenderManager(((EngineCore)frontend.Backend.Core.Engine).RuntimeContent);
             _renderManager.AddDefaultRenderer(Torverex.OldRenderEngine.Rendering.Faders.RgbFaderFuncSpec.Class, frontend.Backend.Core.ColorBufferManager);
             _renderManager.AddDefaultRenderer(Torverex.OldRenderEngine.Rendering.Faders.IntensityFaderFuncSpec.Class, frontend.Backend.Core.IntensityBufferManager);
             _renderManager.AddDefaultRenderer(Torverex.OldRenderEngine.Rendering.Faders.RgbwFaderFuncSpec.Class, frontend.Backend.Core.RgbwBufferManager);
             SetupTimeline();
+            SetupEditorManagers();
+            SetupWaveCanvasManager();
+            SetupLayoutElementAlignmentEditor();
+            SetupShowTreeEditor();
+            SetupControllerTree();
+            SetupControllerTabView();
+            RdmView.Initialize(frontend.Backend.Core.SympholightRdmManager.ModelManager.RunTimeModel, _selectionManager, frontend.Backend.Core.SympholightRdmManager);
 
             frontend.Backend.Core.Engine.Start();
         }
@@ -228,10 +258,9 @@ namespace Sympholight
             // The timeline edits a clone of the sequence in the preview content, which its player plays.
             var previewContent = new Torverex.Content.Model.DesignTimeContent("Preview");
             var player = new PreviewPlayer(_contentRenderPipeline.Sequencer, previewContent, runtimeContent);
-            var selectionManager = new SelectionManager(_commandManager, A.RibbonTabSwitcher.FocusSetup, _layoutEditor, core.SympholightDaliManager, core.SympholightRdmManager.ModelManager);
-            var sceneModelManager = new SceneModelManager(_layoutEditor, models.SceneModel, models.LayoutModel, models.DesignTimeContent, previewContent, runtimeContent, core.SympholightDaliManager, _commandManager, A.RibbonTabSwitcher.FocusContent);
+            _sceneModelManager = new SceneModelManager(_layoutEditor, models.SceneModel, models.LayoutModel, models.DesignTimeContent, previewContent, runtimeContent, core.SympholightDaliManager, _commandManager, A.RibbonTabSwitcher.FocusContent);
             var viewModel = new A.KC(null, TimeLineView._timeline);
-            var editor = new TimeLineEditor(viewModel, _layoutEditor, sceneModelManager, _commandManager, A.RibbonTabSwitcher.FocusContent, models.LayoutModel,
+            var editor = new TimeLineEditor(viewModel, _layoutEditor, _sceneModelManager, _commandManager, A.RibbonTabSwitcher.FocusContent, models.LayoutModel,
                 previewContent, runtimeContent, _renderManager, core.ShowFileManager, (int)TimeLineView.ActualWidth, TimeLineView.AreThumbnailsEnabled);
             var persistence = new TimeLinePersistence(editor, TimeLineView);
             editor.Model = persistence;
@@ -239,8 +268,8 @@ namespace Sympholight
             core.ShowFileManager.RegisterModel(persistence);
             core.ShowFileManager.RegisterModelReader(new A.YC(persistence, models.DesignTimeContent));
             core.ShowFileManager.RegisterModelWriter(new PersistentTimelineLayoutModelWriter(persistence));
-            var cloneEditor = new TimelineCloneEditor(editor, persistence, models.DesignTimeContent, previewContent, runtimeContent, player, _commandManager, models.SceneModel, new InfoControlHolder(models.DesignTimeContent));
-            TimeLineView.Init(persistence, cloneEditor, viewModel, _layoutEditor, selectionManager, new A.SequenceListController(models.DesignTimeContent), core.MediaManager, _commandManager, A.RibbonTabSwitcher.FocusContent);
+            _timelineCloneEditor = new TimelineCloneEditor(editor, persistence, models.DesignTimeContent, previewContent, runtimeContent, player, _commandManager, models.SceneModel, new InfoControlHolder(models.DesignTimeContent));
+            TimeLineView.Init(persistence, _timelineCloneEditor, viewModel, _layoutEditor, _tablevSelectionManager, new A.SequenceListController(models.DesignTimeContent), core.MediaManager, _commandManager, A.RibbonTabSwitcher.FocusContent);
         }
 
         #endregion Constructor
@@ -1529,6 +1558,8 @@ namespace Sympholight
                 this.WindowState = Properties.Settings.Default.MainWindowState;
             }
 
+            new A.RibbonTabSwitcher(SetupTab, ContentTabItem, AutomationTab, WorkflowTabItem, ActionPadTabItem);
+
             // Logging
             this.LogTabItem.Content = new LogView(DayLog);
 #if DEBUG
@@ -1638,31 +1669,37 @@ namespace Sympholight
 
         public void LayoutAlignLeftCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            LayoutElementAlignmentEditor.Align(Torverex.Devices.Arrangement.EditLayout.AlignmentType.Left);
             e.Handled = true;
         }
 
         public void LayoutAlignRightCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            LayoutElementAlignmentEditor.Align(Torverex.Devices.Arrangement.EditLayout.AlignmentType.Right);
             e.Handled = true;
         }
 
         public void LayoutAlignTopCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            LayoutElementAlignmentEditor.Align(Torverex.Devices.Arrangement.EditLayout.AlignmentType.Top);
             e.Handled = true;
         }
 
         public void LayoutAlignBottomCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            LayoutElementAlignmentEditor.Align(Torverex.Devices.Arrangement.EditLayout.AlignmentType.Bottom);
             e.Handled = true;
         }
 
         public void LayoutAlignHorizontalCenterCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            LayoutElementAlignmentEditor.Align(Torverex.Devices.Arrangement.EditLayout.AlignmentType.HorizontalCenter);
             e.Handled = true;
         }
 
         public void LayoutAlignVerticalCenterCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            LayoutElementAlignmentEditor.Align(Torverex.Devices.Arrangement.EditLayout.AlignmentType.VerticalCenter);
             e.Handled = true;
         }
 
@@ -1672,11 +1709,15 @@ namespace Sympholight
 
         public void LayoutSpaceHorizontallyCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            // Equal gaps between the selected elements, sorted along the axis.
+            LayoutElementAlignmentEditor.Distribute(Torverex.Devices.Arrangement.EditLayout.AlignmentType.HorizontalCenter);
             e.Handled = true;
         }
 
         public void LayoutSpaceVerticallyCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            // Equal gaps between the selected elements, sorted along the axis.
+            LayoutElementAlignmentEditor.Distribute(Torverex.Devices.Arrangement.EditLayout.AlignmentType.VerticalCenter);
             e.Handled = true;
         }
 
@@ -2034,31 +2075,22 @@ namespace Sympholight
 
         #region Handlers in no other part
 
-        // The window wires these handlers, but no built part holds them: HandleMainWindowInitialized
-        // is part 3's; the others are written here from their names, as small as they can be (the
-        // program has nothing they could call).
+        // The window wires these handlers, but no built part holds them: they are written here from
+        // their names, as small as they can be (most have nothing in the program they could call).
 
         /// <summary>
-        /// Restores the saved position, size and window state before the window is first shown.
+        /// The Setup tab's property grid shows what the selection manager hands it: a single
+        /// selection as one subject, zero or several as subjects.
         /// </summary>
-        private void HandleMainWindowInitialized(object sender, EventArgs e)
+        private void HandleSelectionManagerPropertyGridCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            // The point (int.MinValue, int.MinValue) marks a location that was never saved.
-            if (new Point(int.MinValue, int.MinValue).Equals(Properties.Settings.Default.MainWindowLocation) == false)
+            if (_selectionManager.PropertyGridSelection.Count == 1)
             {
-                if (System.Windows.Size.Empty.Equals(Properties.Settings.Default.MainWindowSize) == false)
-                {
-                    this.Left   = Properties.Settings.Default.MainWindowLocation.X;
-                    this.Top    = Properties.Settings.Default.MainWindowLocation.Y;
-                    this.Width  = Properties.Settings.Default.MainWindowSize.Width;
-                    this.Height = Properties.Settings.Default.MainWindowSize.Height;
-                }
+                PropertyEditor.Subject = _selectionManager.PropertyGridSelection[0];
             }
-
-            // A minimized state is applied by HandleWindowLoaded, once loading is done.
-            if (Properties.Settings.Default.MainWindowState != WindowState.Minimized)
+            else
             {
-                this.WindowState = Properties.Settings.Default.MainWindowState;
+                PropertyEditor.Subjects = _selectionManager.PropertyGridSelection;
             }
         }
 
@@ -2068,6 +2100,16 @@ namespace Sympholight
 
         private void HandleProjectSetupTreeControllersIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            // The controller tree follows the devices while it is shown.
+            var viewModel = _treeController.DataContext as Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel.ControllersInProjectTreeVm;
+            if ((bool)e.NewValue)
+            {
+                viewModel?.Activate();
+            }
+            else
+            {
+                viewModel?.Deactivate();
+            }
         }
 
         private void HandleTimelineIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
@@ -2129,6 +2171,19 @@ namespace Sympholight
         }
 
         /// <summary>
+        /// The 3D views' configuration (part 2's).
+        /// </summary>
+        public Sympholight.Interfaces.Wave3D.Config.IWaveCanvasConfiguration WaveCanvasConfiguration
+        {
+            get { return _waveCanvasConfiguration; }
+        }
+
+        /// <summary>
+        /// Aligns and spaces the layout elements selected in the setup tab (part 3 makes it).
+        /// </summary>
+        internal LayoutElementAlignmentEditor LayoutElementAlignmentEditor { get; private set; }
+
+        /// <summary>
         /// The timeline view of the timeline tool window, read by the timeline adapter.
         /// </summary>
         internal Sympholight.Timeline.View.TimeLine TimelineView => TimeLineView._timeline;
@@ -2146,10 +2201,12 @@ namespace Sympholight
         internal Torverex.Devices.Arrangement.Layout SelectedLayout => _layoutEditor.CurrentLayout;
 
         /// <summary>
-        /// Called by the frontend before it closes the window: stops the 3D views.
+        /// Called by the frontend before it closes the window: ends the timeline's settings
+        /// subscription and stops the 3D views.
         /// </summary>
         public void Cleanup()
         {
+            TimeLineView.DeinitTimelineEditor();
             foreach (var canvas in new[] { Wave3DViewport, ContentWave3DViewport, OutputWave3DViewport })
             {
                 if (canvas.IsRunning)
