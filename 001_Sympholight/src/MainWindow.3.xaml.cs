@@ -449,6 +449,11 @@ namespace Sympholight
 
 		}
 
+		private void SetupSceneTree()
+		{
+			SceneTreeList.SceneTreeData = new SceneTreeData(_sceneModelManager, Frontend.Backend.Models.LayoutModel, Frontend.Backend.Models.SceneModel, _commandManager);
+		}
+
         /// <summary>
         /// Restores the saved position, size and window state before the window is first shown.
         /// </summary>

@@ -242,6 +242,7 @@ namespace Sympholight
             SetupShowTreeEditor();
             SetupControllerTree();
             SetupControllerTabView();
+            SetupSceneTree();
             RdmView.Initialize(frontend.Backend.Core.SympholightRdmManager.ModelManager.RunTimeModel, _selectionManager, frontend.Backend.Core.SympholightRdmManager);
 
             frontend.Backend.Core.Engine.Start();
@@ -269,7 +270,10 @@ namespace Sympholight
             core.ShowFileManager.RegisterModelReader(new A.YC(persistence, models.DesignTimeContent));
             core.ShowFileManager.RegisterModelWriter(new PersistentTimelineLayoutModelWriter(persistence));
             _timelineCloneEditor = new TimelineCloneEditor(editor, persistence, models.DesignTimeContent, previewContent, runtimeContent, player, _commandManager, models.SceneModel, new InfoControlHolder(models.DesignTimeContent));
-            TimeLineView.Init(persistence, _timelineCloneEditor, viewModel, _layoutEditor, _tablevSelectionManager, new A.SequenceListController(models.DesignTimeContent), core.MediaManager, _commandManager, A.RibbonTabSwitcher.FocusContent);
+            var sequenceList = new A.SequenceListController(models.DesignTimeContent);
+            TimeLineView.Init(persistence, _timelineCloneEditor, viewModel, _layoutEditor, _tablevSelectionManager, sequenceList, core.MediaManager, _commandManager, A.RibbonTabSwitcher.FocusContent);
+            SequencesList.Init(sequenceList);
+            SceneEditor.Initialize(_sceneModelManager, player, _tablevSelectionManager, _commandManager, models.SystemModel);
         }
 
         #endregion Constructor
