@@ -2,6 +2,7 @@ using Torverex.Content.ActionPad.Controls.ContentModel;
 using Torverex.Content.Model;
 using Torverex.Devices.Interfaces;
 using SympholightCore.Workflow.Blocks.Content.Model;
+using SympholightCore.Workflows.Blocks.ImageAP;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using System;
@@ -25,7 +26,7 @@ namespace A
         /// <param name="designTimeContent">The design time content.</param>
         /// <param name="workflowModel">The workflow model.</param>
         public ActionPadImageBlockFactory(DesignTimeContent designTimeContent, IDesignTimeWorkflowModel workflowModel)
-            : base(RRS.BlockType, ApImage.Class, designTimeContent, workflowModel, hierarchyElementClass)
+            : base(BlockDescriptors.ImageAP, ApImage.Class, designTimeContent, workflowModel, hierarchyElementClass)
         {
         }
 
@@ -66,7 +67,7 @@ namespace A
         {
             // A new block on every call. The factory adds only its ManufacturedType to the
             // caller's arguments.
-            return new FRS(workflowModel, ManufacturedType, xamlTag, left, top, blockId, previousBlockId, scheduleMode, spawnId);
+            return new ContentTargetDesignTimeBlock(workflowModel, ManufacturedType, xamlTag, left, top, blockId, previousBlockId, scheduleMode, spawnId);
         }
     }
 }

@@ -12,42 +12,17 @@ using Torverex.OldRenderEngine.Engine.Core;
 namespace Sympholight.Tests.Workflow.ApBlocks
 {
     /// <summary>
-    /// Places the block of an ActionPad control of a show through a designer factory written for
-    /// the tests (no file of this tree holds one for these blocks), lets the program's adapter
-    /// mirror it into the runtime and hands the block, its running copy and the running control
-    /// to the test; everything started is stopped afterwards.
+    /// Places the block of an ActionPad control of a show through the program's designer factory,
+    /// lets the program's adapter mirror it into the runtime and hands the block, its running copy
+    /// and the running control to the test; everything started is stopped afterwards.
     /// </summary>
     internal static class ActionPadBlockBench
     {
-        private sealed class DesignBlock : TargetBasedDesignTimeBlock
-        {
-            public DesignBlock(IDesignTimeWorkflowModel owner, IBlockType type, string targetId, double x, double y, Guid tab, Guid id, WorkflowScheduleModes mode, Guid instance)
-                : base(owner, type, targetId, x, y, tab, id, mode, instance)
-            {
-            }
-        }
-
-        private sealed class DesignFactory : DesignTimeContentObjectBlockFactory
-        {
-            private readonly IBlockType type;
-
-            public DesignFactory(IBlockType type, ContentClass control, DesignTimeContent content, IDesignTimeWorkflowModel model)
-                : base(type, control, content, model, new HierarchyElement("ActionPad", control.Identifier, 0, 0, string.Empty, string.Empty))
-            {
-                this.type = type;
-            }
-
-            internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string targetId, double x, double y, Guid tab, Guid id, WorkflowScheduleModes mode, Guid instance)
-            {
-                return new DesignBlock(model, type, targetId, x, y, tab, id, mode, instance);
-            }
-        }
-
         /// <summary>
         /// Runs <paramref name="test"/> with the design block, the running block and the running
         /// control of a new control of <paramref name="control"/>.
         /// </summary>
-        public static void Run(IBlockType type, ContentObjectType control, Func<EngineCore, IDesignTimeWorkflowModel, RuntimeBlockFactory> runtimeFactory, Action<DesignTimeBlock, RuntimeBlock, object> test)
+        public static void Run(ContentObjectType control, Func<DesignTimeContent, IDesignTimeWorkflowModel, DesignTimeContentObjectBlockFactory> designFactory, Func<EngineCore, IDesignTimeWorkflowModel, RuntimeBlockFactory> runtimeFactory, Action<DesignTimeBlock, RuntimeBlock, object> test)
         {
             SympholightInitialization.Initialize();
             var content = new DesignTimeContent("Show");
@@ -59,21 +34,21 @@ namespace Sympholight.Tests.Workflow.ApBlocks
             IoC.BootstrapApplication();
             var runtime = new RuntimeWorkflowModel(scheduler, null);
             scheduler.Initialize();
-            var designFactory = new DesignFactory(type, control.ContentClass, content, workflow);
+            var factory = designFactory(content, workflow);
             try
             {
-                workflow.RegisterBlockFactory(designFactory);
+                workflow.RegisterBlockFactory(factory);
                 runtime.RegisterBlockFactory(runtimeFactory(engine, workflow));
                 var tab = workflow.CreateTab("Main").TabIdentifier;
                 using (new EngineRuntimeAdapter(workflow, runtime, true))
                 {
-                    var block = (DesignTimeBlock)workflow.CreateDesignTimeBlock(type, 0, 0, tab, target.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                    var block = (DesignTimeBlock)workflow.CreateDesignTimeBlock(factory.ManufacturedType, 0, 0, tab, target.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
                     test(block, runtime.FindBlock(block.Id), engine.RuntimeContent.GetInstance(target.ID));
                 }
             }
             finally
             {
-                designFactory.Dispose();
+                factory.Dispose();
                 runtime.Clear();
                 runtime.Dispose();
                 scheduler.Deinitialize();

@@ -18,7 +18,7 @@ namespace Sympholight.Tests.Workflow.ApBlocks
         [Fact]
         public void FaderBlockHidesItsFaderAndGivesTheFadersValue()
         {
-            ActionPadBlockBench.Run(RectVisibilityControlBlockDescriptors.BlockKind, ApSlider.Type, (engine, workflow) => new RectVisibilityControlBlockFactory(engine.RuntimeContent, workflow), (block, runningBlock, instance) =>
+            ActionPadBlockBench.Run(ApSlider.Type, (content, workflow) => new A.ActionPadSliderBlockFactory(content, workflow), (engine, workflow) => new RectVisibilityControlBlockFactory(engine.RuntimeContent, workflow), (block, runningBlock, instance) =>
             {
                 var running = Assert.IsType<RectVisibilityControlBlock>(runningBlock);
                 var control = Assert.IsType<ApSliderImpl>(instance);

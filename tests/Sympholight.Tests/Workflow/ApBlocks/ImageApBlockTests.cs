@@ -24,7 +24,7 @@ namespace Sympholight.Tests.Workflow.ApBlocks
             Directory.CreateDirectory(library);
             try
             {
-                ActionPadBlockBench.Run(BlockDescriptors.ImageAP, ApImage.Type, (engine, workflow) => new ImageAPBlockDescriptorBase(engine.RuntimeContent, workflow, new MediaManager(library)), (block, runningBlock, instance) =>
+                ActionPadBlockBench.Run(ApImage.Type, (content, workflow) => new A.ActionPadImageBlockFactory(content, workflow), (engine, workflow) => new ImageAPBlockDescriptorBase(engine.RuntimeContent, workflow, new MediaManager(library)), (block, runningBlock, instance) =>
                 {
                     var running = Assert.IsType<ImageAPBlock>(runningBlock);
                     var control = Assert.IsType<ImageControl>(instance);

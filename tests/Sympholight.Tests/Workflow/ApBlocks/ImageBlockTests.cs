@@ -17,7 +17,7 @@ namespace Sympholight.Tests.Workflow.ApBlocks
         [Fact]
         public void ImageBlockSetsTheAddressOfItsFrameAndFollowsIt()
         {
-            ActionPadBlockBench.Run(ORS.K, ApIFrame.Type, (engine, workflow) => new ImageBlockFactory(engine.RuntimeContent, workflow), (block, runningBlock, instance) =>
+            ActionPadBlockBench.Run(ApIFrame.Type, (content, workflow) => new A.ActionPadIFrameBlockFactory(content, workflow), (engine, workflow) => new ImageBlockFactory(engine.RuntimeContent, workflow), (block, runningBlock, instance) =>
             {
                 var running = Assert.IsType<ImageBlock>(runningBlock);
                 var control = Assert.IsType<IFrameControl>(instance);

@@ -1,7 +1,12 @@
+using System;
+using System.Linq;
+using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Controls.ApLabel;
 using SympholightCore.Workflow.Engine;
+using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Configuration;
 using Torverex.Content.ActionPad.Controls.ContentModel;
+using Torverex.Content.Model;
 using Xunit;
 
 namespace Sympholight.Tests.Workflow.ApBlocks
@@ -17,7 +22,7 @@ namespace Sympholight.Tests.Workflow.ApBlocks
         [Fact]
         public void LabelBlockSetsTheTextOfItsLabelAndFollowsIt()
         {
-            ActionPadBlockBench.Run(WApLabelConfiguration.Instance, ApLabel.Type, (engine, workflow) => new WfbApLabelConfigurationFactory(engine.RuntimeContent, workflow, new NoShows(), engine), (block, runningBlock, instance) =>
+            ActionPadBlockBench.Run(ApLabel.Type, (content, workflow) => new A.ActionPadLabelBlockFactory(content, workflow), (engine, workflow) => new WfbApLabelConfigurationFactory(engine.RuntimeContent, workflow, new NoShows(), engine), (block, runningBlock, instance) =>
             {
                 var running = Assert.IsType<WfbApLabelConfiguration>(runningBlock);
                 var control = Assert.IsType<A.RLS>(instance);
@@ -29,6 +34,30 @@ namespace Sympholight.Tests.Workflow.ApBlocks
                 control.SetPropertyValue(ApLabel.PropertyText, "Closed");
                 Assert.True(BlockTestBench.WaitFor(() => current.CurrentValue == "Closed"), "the text output did not follow the label");
             });
+        }
+
+        [Fact]
+        public void LabelBlockComesBackWithItsLabelAndTextWhenTheShowIsLoaded()
+        {
+            Torverex.Base.SympholightInitialization.Initialize();
+            var content = new DesignTimeContent("Show");
+            var label = content.CreateObject(ApLabel.Type);
+            var design = new DesignTimeWorkflowModel();
+            var reloaded = new DesignTimeWorkflowModel();
+            using (var factory = new A.ActionPadLabelBlockFactory(content, design))
+            using (var again = new A.ActionPadLabelBlockFactory(content, reloaded))
+            {
+                design.RegisterBlockFactory(factory);
+                reloaded.RegisterBlockFactory(again);
+                var block = (DesignTimeBlock)design.CreateDesignTimeBlock(factory.ManufacturedType, 0, 0, design.CreateTab("Main").TabIdentifier, label.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                ActionPadBlockBench.SetProperty(block, WApLabelConfiguration.Text.Identifier, "Open");
+
+                Assert.True(new PersistentModelReader(reloaded).LoadFromPersistentModel(new PersistentModelWriter(design).SaveToPersistentModel()));
+
+                var loaded = reloaded.FindBlockByBlockId(block.Id);
+                Assert.Equal(label.ID.ToString(), loaded.TargetId);
+                Assert.Equal("Open", ((IDesignTimeBlockProperty)loaded.InterchangeableInputs.Single(x => x.Identifier == WApLabelConfiguration.Text.Identifier).CurrentContent).Value);
+            }
         }
     }
 }

@@ -9,7 +9,7 @@ using Xunit;
 namespace Sympholight.Tests.Workflow.ApBlocks
 {
     /// <summary>
-    /// The rectangle block of an ActionPad colour picker as the program's factory makes it,
+    /// The rectangle block of an ActionPad colour picker wheel as the program's factory makes it,
     /// mirrored by the program's adapter from the designer into the runtime: its visibility
     /// property goes to the picker of the running show, and its colour outputs follow the picker.
     /// </summary>
@@ -19,10 +19,10 @@ namespace Sympholight.Tests.Workflow.ApBlocks
         [Fact]
         public void RectBlockHidesItsPickerAndGivesThePickersColour()
         {
-            ActionPadBlockBench.Run(DRS.K, ApColorPicker.Type, (engine, workflow) => new RectBlockFactory(engine.RuntimeContent, workflow), (block, runningBlock, instance) =>
+            ActionPadBlockBench.Run(ApColorPickerWheel.Type, (content, workflow) => new A.ActionPadColorPickerWheelBlockFactory(content, workflow), (engine, workflow) => new RectBlockFactory(engine.RuntimeContent, workflow), (block, runningBlock, instance) =>
             {
                 var running = Assert.IsType<RectBlock>(runningBlock);
-                var control = Assert.IsType<ApColorPickerImpl>(instance);
+                var control = Assert.IsType<ApColorPickerWheelImpl>(instance);
                 ActionPadBlockBench.SetProperty(block, DRS.biv.Identifier, false);
 
                 Assert.True(BlockTestBench.WaitFor(() => !control.GetPropertyValue(ApRect.PropertyVisible)), "the picker was not hidden");

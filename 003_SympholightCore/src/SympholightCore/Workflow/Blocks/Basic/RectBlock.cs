@@ -14,7 +14,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
     /// <summary>
     /// Block; Rect
     /// </summary>
-    internal sealed class RectBlock : ContentRuntimeBlock<ApColorPickerImpl>
+    internal sealed class RectBlock : ContentRuntimeBlock<ApColorPickerWheelImpl>
     {
         #region Fields
 
@@ -242,13 +242,13 @@ namespace SympholightCore.Workflow.Blocks.Basic
             // forced.
             if (!this.pendingColor.Equals(this.currentColor) || this.forceUpdate)
             {
-                ApColorPickerImpl controlData = this.Content;
+                ApColorPickerWheelImpl controlData = this.Content;
                 if (controlData != null)
                 {
                     // Copying keeps a component's change flag only if that component moved by more
                     // than ColorTolerance, so the flags below select which outputs are sent.
                     RectBlock.CopyColor(ref this.currentColor, this.pendingColor);
-                    controlData.UpdateColor(this.currentColor.bln);
+                    controlData.SetColor(this.currentColor.bln);
 
                     RuntimeDataPort port;
 
@@ -314,7 +314,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
         {
             base.OnPortConnected(connection);
 
-            ApColorPickerImpl controlData = this.Content;
+            ApColorPickerWheelImpl controlData = this.Content;
             if (controlData != null)
             {
                 // Connecting a source applies its current value to the control at once.
@@ -327,7 +327,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
                         this.currentColor.bln.G = data.CurrentValue.G;
                         this.currentColor.bln.B = data.CurrentValue.B;
                         this.currentColor.bln.A = data.CurrentValue.A;
-                        controlData.UpdateColor(this.currentColor.bln);
+                        controlData.SetColor(this.currentColor.bln);
                     }
                 }
                 else if (connection.InPort.PortDescriptor == DRS.bit)
@@ -338,7 +338,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
                         // The byte is clamped to 0 to 255 and scaled to 0 to 1, e.g. 128 gives
                         // about 0.502, 300 gives 1.0 and -5 gives 0.
                         this.currentColor.bln.R = OneOverBYTE * RectBlock.ClampToByte(data.CurrentValue);
-                        controlData.UpdateColor(this.currentColor.bln);
+                        controlData.SetColor(this.currentColor.bln);
                     }
                 }
                 else if (connection.InPort.PortDescriptor == DRS.biu)
@@ -347,7 +347,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
                     if (data != null)
                     {
                         this.currentColor.bln.G = OneOverBYTE * RectBlock.ClampToByte(data.CurrentValue);
-                        controlData.UpdateColor(this.currentColor.bln);
+                        controlData.SetColor(this.currentColor.bln);
                     }
                 }
                 else if (connection.InPort.PortDescriptor == DRS.M)
@@ -356,7 +356,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
                     if (data != null)
                     {
                         this.currentColor.bln.B = OneOverBYTE * RectBlock.ClampToByte(data.CurrentValue);
-                        controlData.UpdateColor(this.currentColor.bln);
+                        controlData.SetColor(this.currentColor.bln);
                     }
                 }
                 else if (connection.InPort.PortDescriptor == DRS.S)
@@ -365,7 +365,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
                     if (data != null)
                     {
                         this.currentColor.bln.A = OneOverBYTE * RectBlock.ClampToByte(data.CurrentValue);
-                        controlData.UpdateColor(this.currentColor.bln);
+                        controlData.SetColor(this.currentColor.bln);
                     }
                 }
                 else if (connection.InPort.PortDescriptor == DRS.biv.PortDescriptor)
@@ -386,7 +386,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
         {
             base.OnPropertyChanged(property);
 
-            ApColorPickerImpl controlData = this.Content;
+            ApColorPickerWheelImpl controlData = this.Content;
             // Only the visibility property is forwarded to the control.
             if (controlData != null && property.Descriptor.Identifier == DRS.biv.PropertyDescriptor.Identifier)
             {
@@ -457,7 +457,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
         /// </param>
         private void OnContentPropertyChanged(object sender, Torverex.Contracts.Internal.Common.ValueEventArgs<RuntimeProperty> e)
         {
-            ApColorPickerImpl controlData = this.Content;
+            ApColorPickerWheelImpl controlData = this.Content;
             // The event is raised for properties of any owner, so only changes on this block's own
             // control are handled.
             if (controlData != null && controlData == e.Value.OwnerObject)

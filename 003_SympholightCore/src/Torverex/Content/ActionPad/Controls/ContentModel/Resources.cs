@@ -283,5 +283,50 @@ namespace Torverex.Content.ActionPad.Controls.ContentModel {
 				return ResourceManager.GetString("ApTab_PropertyWorkArea_Description", resourceCulture);
 			}
 		}
+
+		/// <summary>
+		///   Looks up a localized string similar to Controls an ActionPad colour picker.
+		/// </summary>
+		internal static string ApColorPickerBlockDescription {
+			get {
+				return ResourceManager.GetString("ApColorPickerBlockDescription", resourceCulture);
+			}
+		}
+
+		/// <summary>
+		///   Looks up a localized string similar to Controls an ActionPad web frame.
+		/// </summary>
+		internal static string ApIFrameBlockDescription {
+			get {
+				return ResourceManager.GetString("ApIFrameBlockDescription", resourceCulture);
+			}
+		}
+
+		/// <summary>
+		///   Looks up a localized string similar to Controls an ActionPad image.
+		/// </summary>
+		internal static string ApImageBlockDescription {
+			get {
+				return ResourceManager.GetString("ApImageBlockDescription", resourceCulture);
+			}
+		}
+
+		/// <summary>
+		///   Looks up a localized string similar to Controls an ActionPad label.
+		/// </summary>
+		internal static string ApLabelBlockDescription {
+			get {
+				return ResourceManager.GetString("ApLabelBlockDescription", resourceCulture);
+			}
+		}
+
+		/// <summary>
+		///   Looks up a localized string similar to Controls an ActionPad slider.
+		/// </summary>
+		internal static string ApSliderBlockDescription {
+			get {
+				return ResourceManager.GetString("ApSliderBlockDescription", resourceCulture);
+			}
+		}
 	}
 }
