@@ -1,23 +1,22 @@
-using Torverex.Contracts.DataContainers;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using System;
 using System.Collections.Generic;
-using Torverex.Content.ActionPad.Properties;
 using Torverex.Content.Model;
 using Torverex.Content.ActionPad.Controls;
 using Torverex.Scripting.Compatibility;
+using SympholightCore.ActionPad;
 
 namespace A {
-    internal sealed class EQB : HUB<NSB> {
+    internal sealed class EQB : ContentRuntimeBlock<ApContentImpl> {
         public EQB(RuntimeWorkflowModel runtimeWorkflowModel, INotifyInitialized notifyDesignBlockInitialized, RuntimeContent runtimeContent, Guid blockId, object designBlock, string friendlyIdentifier, WorkflowScheduleModes scheduleMode, Guid targetId) : base(runtimeWorkflowModel, notifyDesignBlockInitialized, ITB.H, runtimeContent, blockId, designBlock, scheduleMode, targetId, friendlyIdentifier) {
         }
 
         protected override void OnPropertyCreated(RuntimeBlockProperty property) {
             base.OnPropertyCreated(property);
-            NSB nSB = this.EA;
+            ApContentImpl nSB = this.Content;
             if (nSB != null && property.Descriptor == ITB.bfx.PropertyDescriptor) {
-                nSB.QA(((RuntimeBlockProperty<string>)property).Value);
+                nSB.SelectPageByPageId(((RuntimeBlockProperty<string>)property).Value);
             }
         }
 
@@ -28,7 +27,7 @@ namespace A {
         protected override bool RunInternal(object initiator, object initiatorDescriptor, RuntimePort remoteInitiator, out List<RuntimeBlock> waitingForBlocks, ref bool blockRequestedReschedule) {
             waitingForBlocks = null;
             bool flag = false;
-            NSB nSB = this.EA;
+            ApContentImpl nSB = this.Content;
             if (nSB != null) {
                 flag = true;
                 if (initiator != null && initiatorDescriptor != null) {
@@ -36,16 +35,16 @@ namespace A {
                         RuntimeDataPort<string> port = (RuntimeDataPort<string>)this.GetPort(ITB.bfx.PortDescriptor);
                         flag = port.GetValue(port, out string str, out waitingForBlocks);
                         if (flag && waitingForBlocks == null) {
-                            nSB.QA(str);
+                            nSB.SelectPageByPageId(str);
                         }
                     } else if (initiatorDescriptor == ITB.bfw) {
-                        nSB.QA();
+                        nSB.GotoFirstPage();
                     } else if (initiatorDescriptor == ITB.E) {
-                        nSB.MA();
+                        nSB.GotoPreviousPage();
                     } else if (initiatorDescriptor == ITB.I) {
-                        nSB.DA();
+                        nSB.GotoNextPage();
                     } else if (initiatorDescriptor == ITB.K) {
-                        nSB.WA();
+                        nSB.GotoLastPage();
                     }
                 }
             }
@@ -54,31 +53,31 @@ namespace A {
 
         protected override void OnPortConnected(WorkflowConnection<RuntimePort> connection) {
             base.OnPortConnected(connection);
-            NSB nSB = this.EA;
+            ApContentImpl nSB = this.Content;
             if (nSB != null && connection.InPort.PortDescriptor == ITB.bfx.PortDescriptor) {
-                nSB.QA(this.GetTextInputValue());
+                nSB.SelectPageByPageId(this.GetTextInputValue());
             }
         }
 
         protected override void OnPropertyChanged(RuntimeBlockProperty property) {
             base.OnPropertyChanged(property);
-            NSB nSB = this.EA;
+            ApContentImpl nSB = this.Content;
             if (nSB != null && property.Descriptor == ITB.bfx.PropertyDescriptor && property is RuntimeBlockProperty<string> runtimeBlockProperty) {
-                nSB.QA(runtimeBlockProperty.Value);
+                nSB.SelectPageByPageId(runtimeBlockProperty.Value);
             }
         }
 
         /// <summary>
         /// Replays connected text values onto a newly bound control; the last connection wins.
         /// </summary>
-        protected override void J(NSB oldObject, NSB newObject) {
-            base.J(oldObject, newObject);
+        protected override void OnContentUpdated(ApContentImpl oldObject, ApContentImpl newObject) {
+            base.OnContentUpdated(oldObject, newObject);
             if (newObject != null) {
                 RuntimeDataPort<string> runtimeDataPort = (RuntimeDataPort<string>)this.GetPort(ITB.bfx.PortDescriptor);
                 if (runtimeDataPort != null) {
                     for (int i = 0; i < runtimeDataPort.Connections.Count; i++) {
                         if (runtimeDataPort.Connections[i].OutPort is RuntimeDataPort<string> outPort) {
-                            newObject.QA(outPort.CurrentValue);
+                            newObject.SelectPageByPageId(outPort.CurrentValue);
                         }
                     }
                 }
@@ -90,7 +89,7 @@ namespace A {
         /// </summary>
         private string GetTextInputValue() {
             string item = "";
-            RuntimeBlockProperty<string> runtimeBlockProperty = this.BA(ITB.bfx.PropertyDescriptor) as RuntimeBlockProperty<string>;
+            RuntimeBlockProperty<string> runtimeBlockProperty = this.GetProperty(ITB.bfx.PropertyDescriptor) as RuntimeBlockProperty<string>;
             if (runtimeBlockProperty != null) {
                 item = runtimeBlockProperty.Value;
             } else {

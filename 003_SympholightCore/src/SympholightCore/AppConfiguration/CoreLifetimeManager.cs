@@ -1943,6 +1943,7 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new A.ActionPadSliderBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new A.ActionPadLabelBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new A.ActionPadImageBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new A.ActionPadContentBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Model.LogTracepointDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, m_modelLifetimeManager.ScriptModel));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Rdm.Model.RdmObserverDesignTimeBlockFactory(RdmObserverBlockUpdaterManager, SympholightRdmManager, m_modelLifetimeManager.LayoutModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.RdmControl.Model.RdmMeasurementCommandDesignTimeBlockFactory(SympholightRdmManager, workflowModelObserver, SynchronizationTarget));
@@ -2010,6 +2011,7 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.RectVisibilityControlBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new ContentEditing.Workflow.Engine.Blocks.ActionPad.Controls.ApLabel.WfbApLabelConfigurationFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel, ShowFileManager, Engine));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflows.Blocks.ImageAP.ImageAPBlockDescriptorBase(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel, MediaManager));
+			RuntimeWorkflowModel.RegisterBlockFactory(new A.BQB(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			Content.Workflow.ContentObjectDataTypeDynamicInstanceSource.Init(m_modelLifetimeManager.DesignTimeContent, runtimeContent);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Special.InputBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.ContentObject.OutputBlockRuntimeBlockFactory(runtimeContent));

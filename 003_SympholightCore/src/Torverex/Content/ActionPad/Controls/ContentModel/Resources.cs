@@ -294,6 +294,15 @@ namespace Torverex.Content.ActionPad.Controls.ContentModel {
 		}
 
 		/// <summary>
+		///   Looks up a localized string similar to Selects the pages of an ActionPad.
+		/// </summary>
+		internal static string ApContentBlockDescription {
+			get {
+				return ResourceManager.GetString("ApContentBlockDescription", resourceCulture);
+			}
+		}
+
+		/// <summary>
 		///   Looks up a localized string similar to Controls an ActionPad web frame.
 		/// </summary>
 		internal static string ApIFrameBlockDescription {
