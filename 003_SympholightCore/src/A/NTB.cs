@@ -1,8 +1,6 @@
-using Torverex.Contracts.DataContainers;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using System;
-using Torverex.Content.ActionPad.Properties;
 using Torverex.Content.Model;
 using Torverex.Content.ActionPad.Controls;
 using Torverex.Scripting.Compatibility;
