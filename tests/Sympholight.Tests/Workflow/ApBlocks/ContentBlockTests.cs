@@ -1,5 +1,9 @@
+using System.Linq;
 using SympholightCore.ActionPad;
+using SympholightCore.Workflow.Engine;
+using SympholightCore.Workflow.Model.Descriptors;
 using Torverex.Content.ActionPad.Controls.ContentModel;
+using Torverex.Content.Model;
 using Xunit;
 
 namespace Sympholight.Tests.Workflow.ApBlocks
@@ -22,6 +26,28 @@ namespace Sympholight.Tests.Workflow.ApBlocks
                 ActionPadBlockBench.SetProperty(block, A.ITB.bfx.Identifier, "page2");
 
                 Assert.True(BlockTestBench.WaitFor(() => pad.GetPropertyValue(ApContent.PropertyPageId) == "page2"), "the page was not selected");
+            });
+        }
+
+        [Fact]
+        public void ContentBlockEventsGoToTheFirstPreviousNextAndLastPage()
+        {
+            ActionPadBlockBench.Run(ApContent.Type, (content, workflow) => new A.ActionPadContentBlockFactory(content, workflow), (engine, workflow) => new A.BQB(engine.RuntimeContent, workflow), (block, runningBlock, instance) =>
+            {
+                var pad = (ApContentImpl)instance;
+                var spec = (DesignTimeContentObject)pad.DesignTimeObjectIdentificator;
+                var pages = Enumerable.Range(0, 3).Select(i => spec.Owner.CreateObject(ApTab.Type)).ToList();
+                ((ObjectRefCollectionDesignTimeProperty)spec.GetProperty(ApContent.PropertyItems)).ReplaceCollection(pages);
+                System.Action<EventInPortDescriptor, int> expect = (port, page) =>
+                {
+                    ((RuntimeEventInPort)runningBlock.FindPort(port.Identifier)).ReceiveEvent(null);
+                    Assert.True(BlockTestBench.WaitFor(() => pad.GetPropertyValue(ApContent.PropertyPageId) == pages[page].GetPropertyValue(BaseContentClass.PropertyIdentifier)), port.Identifier + " did not select page " + page);
+                };
+
+                expect(A.ITB.bfw, 0);
+                expect(A.ITB.I, 1);
+                expect(A.ITB.K, 2);
+                expect(A.ITB.E, 1);
             });
         }
     }

@@ -5,7 +5,7 @@ using SympholightCore.Workflow.Model.Descriptors;
 namespace SympholightCore.Workflow.Blocks.Basic
 {
     /// <summary>
-    /// Describes the rectangle block (RectBlock), the runtime block of an ActionPad colour picker:
+    /// Describes the rectangle block (RectBlock), the runtime block of an ActionPad colour picker wheel:
     /// its colour input (whole, or red, green, blue and alpha as bytes) and its visibility input
     /// (a port or a property) go to the control; its outputs follow the control's colour (whole
     /// and per component) and visibility. The type, port and property ids are this tree's own.
