@@ -12,6 +12,7 @@ using Sympholight.Timeline.View;
 using Sympholight.Timeline.ViewModel;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace A
 {
@@ -29,6 +30,13 @@ namespace A
         private readonly ILog                       log = LogManager.GetLogger(MF.IQ(4123), MF.IQ(88557));
 
         private ITransaction currentTransaction;
+        /// <summary>
+        /// The items the view moved, resized or dropped, and those it deleted, while a manipulation
+        /// is open: the view reports every step of a drag, so the edit is recorded once, when the
+        /// manipulation ends.
+        /// </summary>
+        private readonly List<IItemContent> editedItems = new List<IItemContent>();
+        private readonly List<IItemContent> deletedItems = new List<IItemContent>();
         /// <summary>
         /// Despite its name, this is true while the handlers are attached; it keeps Subscribe and
         /// Unsubscribe from adding or removing handlers twice.
@@ -73,6 +81,8 @@ namespace A
             editor.UndoRedoManager.CancelTransaction(currentTransaction);
             editor.ApplyTrackVisibility();
             currentTransaction = null;
+            editedItems.Clear();
+            deletedItems.Clear();
         }
 
         private void OnStartManipulation()
@@ -90,8 +100,12 @@ namespace A
             // An end with no open transaction, such as after a rollback, is ignored.
             if (currentTransaction != null)
             {
-                editor.UndoRedoManager.CommitTransaction(currentTransaction);
+                ITransaction transaction = currentTransaction;
+                // Cleared first, so that the view changes made by the recorded commands are not
+                // taken for edits.
                 currentTransaction = null;
+                RecordManipulation();
+                editor.UndoRedoManager.CommitTransaction(transaction);
             }
         }
 
@@ -208,9 +222,104 @@ namespace A
                 case EffectItemChangedAction.RemoveAnchors:
                     RemoveAnchors(itemEvent.Items);
                     break;
+
+                // The view's drop actions: an item dragged in from the libraries is created where
+                // it was dropped (over an item, above or below a track, or in the track).
+                case EffectItemChangedAction.Move when itemEvent.ReplaceItem != null && IsNewItem(itemEvent):
+                    ReplaceItem(itemEvent.Items, itemEvent.ReplaceItem, itemEvent.LayerVM);
+                    break;
+
+                case EffectItemChangedAction.MoveUpSwitch when IsNewItem(itemEvent):
+                    AddItem(itemEvent.LayerVM, itemEvent.Items, -1);
+                    break;
+
+                case EffectItemChangedAction.MoveDownSwitch when IsNewItem(itemEvent):
+                    AddItem(itemEvent.LayerVM, itemEvent.Items, 1);
+                    break;
+
+                case EffectItemChangedAction.Release when IsNewItem(itemEvent):
+                    AddItem(itemEvent.LayerVM, itemEvent.Items, 0);
+                    break;
+
+                case EffectItemChangedAction.Release:
+                case EffectItemChangedAction.PositionChanged:
+                    if (currentTransaction != null)
+                    {
+                        editedItems.AddRange(itemEvent.Items);
+                    }
+                    break;
+
+                case EffectItemChangedAction.Deleted:
+                    if (currentTransaction != null)
+                    {
+                        deletedItems.AddRange(itemEvent.Items);
+                    }
+                    break;
             }
 
             editor.EnableModifiedFlagMonitoring();
+        }
+
+        /// <summary>
+        /// An item dragged in from the libraries (its layout item is in no track yet) that fits the
+        /// track it was dropped on.
+        /// </summary>
+        private static bool IsNewItem(EffectItemChangedEventArgs itemEvent)
+        {
+            return itemEvent.Items.Count == 1 && itemEvent.Items[0] is ItemVM itemVM && itemVM.ItemModel.Parent == null && Fits(itemVM, itemEvent.LayerVM as TrackVM);
+        }
+
+        /// <summary>
+        /// Whether the track takes the item's content as it is: a group's track a sequence item of
+        /// that group, the tracks of a layered effect an effect. Making other content fit (an effect
+        /// into a group's sequence item, a sequence item for another group) is the drop adapter of
+        /// the other version, which is not built.
+        /// </summary>
+        private static bool Fits(ItemVM itemVM, TrackVM target)
+        {
+            bool isGroupItem = itemVM.Content?.Type.ContentClass.IsKindOf(ChannelGroupEffectSequenceItem.Class) == true;
+            return target != null && itemVM.Content != null && (target.Group == null ? !isGroupItem
+                : isGroupItem && Guid.TryParse(itemVM.Content.GetPropertyValue(ChannelGroupEffectSequenceItem.PropertyTarget), out Guid group) && group == target.Group.ID);
+        }
+
+        /// <summary>
+        /// Records what the view changed during the manipulation: deleted items are removed, an
+        /// item now on another track is removed from its track and created in the other one, and
+        /// items whose times differ from their layout item's are moved. Where each item stands is
+        /// read before any command runs, because the commands build the view again.
+        /// </summary>
+        private void RecordManipulation()
+        {
+            List<IItemContent> deleted = deletedItems.Distinct().ToList();
+            List<IItemContent> moved = new List<IItemContent>();
+            List<ItemVM> changedTrack = new List<ItemVM>();
+            List<CreateItemCommand> creates = new List<CreateItemCommand>();
+
+            foreach (ItemVM itemVM in editedItems.Distinct().OfType<ItemVM>().Where(i => !deleted.Contains(i)))
+            {
+                TrackVM track = (itemVM.ItemModel.Parent as TimelineLayoutTrack)?.TrackVm;
+                TrackVM target = itemVM.EffectItem?.ParentLayer?.Context as TrackVM;
+                TimelineLayoutItem model = itemVM.ItemModel;
+
+                if (track != null && target == track && (itemVM.Start != model.Start || itemVM.Length != model.Length || itemVM.Offset != model.Offset))
+                {
+                    moved.Add(itemVM);
+                }
+                else if (track != null && target != null && target != track && Fits(itemVM, target))
+                {
+                    // Made before the removal, so that it keeps the item's content alive.
+                    creates.Add(new CreateItemCommand(itemVM, target.TrackModel.ID, designTimeContent, runtimeContent, editor, editor.SetFocus, null, null));
+                    changedTrack.Add(itemVM);
+                }
+            }
+
+            editedItems.Clear();
+            deletedItems.Clear();
+
+            MoveItems(moved);
+            RemoveItems(deleted);
+            RemoveItems(changedTrack.ToList<IItemContent>());
+            creates.ForEach(editor.UndoRedoManager.RecordCommand);
         }
 
         /// <summary>

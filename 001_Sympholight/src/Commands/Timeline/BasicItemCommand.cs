@@ -137,7 +137,7 @@ namespace Sympholight.Commands.Timeline
                     // the model may let cleanup drop the content.
                     PersistentTimelineLayoutModelWriter.SaveLayout(item, persistentItem);
                     StorePersistentContentItems(item.ContentID);
-                    track.RemoveChild(item);
+                    _editor.RemoveEffectFromTracksById(item, track);
                 }
             }
             // Cleanup runs after every removal, even when the track or item was not found.

@@ -40,6 +40,8 @@ namespace Sympholight.Commands.Timeline
         {
             itemID = item.ItemModel.ID;
             m_trackId = item.ItemModel.Parent.ID;
+            // An ID marks the item as one to back up, so that undo can build it again.
+            m_dependentObjects.ID = itemID;
         }
 
         internal Guid ItemId => itemID;

@@ -30,11 +30,15 @@ namespace Sympholight.Timeline.Control.Commands
 
 			copyPasteManager.CopyCurrentSelection(timelineSelection.LastSelectedItem);
 
+			// The deletions form one manipulation, as the delete command's do, so that the sequence
+			// manager records them as one undoable removal.
+			TimelineLayer.TL.RaiseStartManipulation();
 			foreach (IItemContent itemContent in timelineSelection.Items)
 			{
 				timelineSelection.RemoveItem(itemContent);
 				itemContent.EffectItem.Delete();
 			}
+			TimelineLayer.TL.RaiseEndManipulation();
 
 			// Removing items can change the selected layer, so the layer read before the cut is
 			// restored.
