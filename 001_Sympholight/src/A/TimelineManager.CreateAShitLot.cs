@@ -237,7 +237,9 @@ namespace A
                     AddItem(itemEvent.LayerVM, itemEvent.Items, 1);
                     break;
 
-                case EffectItemChangedAction.Release when IsNewItem(itemEvent):
+                // Only a drop the view placed in the track; one above or below it came as its own
+                // action just before.
+                case EffectItemChangedAction.Release when IsNewItem(itemEvent) && itemEvent.Items[0].EffectItem.ParentLayer != null:
                     AddItem(itemEvent.LayerVM, itemEvent.Items, 0);
                     break;
 
