@@ -64,9 +64,7 @@ namespace Sympholight.Commands.Timeline
             }
 
             var layer = (AnimationLayer) track.Layer.Layer;
-            // The lookup divides the position by 100, so redo and undo only meet if GetKey works
-            // on that scaled value; a missing key makes undo do nothing.
-            var key = layer?.GetKey(_position / 100);
+            var key = layer?.GetKey(_position / TimeLineEditor.MS_IN_US);
             
             if (key != null)
             {

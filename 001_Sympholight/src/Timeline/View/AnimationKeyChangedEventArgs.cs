@@ -25,12 +25,12 @@ namespace Sympholight.Timeline.View
 		}
 		
 		/// <summary>
-		/// Used for moves: only the position is carried, so Key stays null and Action is always
-		/// Moved.
+		/// Used to add a key: only the position is carried, so Key stays null and Action is always
+		/// AddKey.
 		/// </summary>
 		public AnimationKeyChangedEventArgs(RoutedEvent routedEvent, long position, AnimationLayer layer) : base(routedEvent)
 		{
-			this.Action = AnimationKeyChangedAction.Moved;
+			this.Action = AnimationKeyChangedAction.AddKey;
 			this.KeyPosition = position;
 			this.Layer = layer;
 		}

@@ -1732,6 +1732,16 @@ namespace Sympholight.Timeline.View
                     this.ForwardItemEvent(e);
                     break;
 
+                // A deleted key frame comes in the key frame form (no item list) and is handed on
+                // as an animation event.
+                case EffectItemChangedAction.Deleted when e.Keyframe != null:
+                    this.AnimationKeyEvent(this, new AnimationKeyChangedEventArgs(
+                                               AnimationTrack.AnimationChangedEvent,
+                                               AnimationKeyChangedAction.RemoveKey,
+                                               e.Keyframe.Key,
+                                               e.Layer as AnimationLayer));
+                    break;
+
                 default:
                     this.ForwardItemEvent(e);
                     break;

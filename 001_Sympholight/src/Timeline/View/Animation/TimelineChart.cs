@@ -29,6 +29,8 @@ namespace Sympholight.Timeline.View.Animation
 
  private int _mouseOffset;
 
+ private long _pressStart;
+
 
  /// <summary>
  /// Identifies the chart type dependency property.
@@ -253,6 +255,7 @@ namespace Sympholight.Timeline.View.Animation
  _selectedItem = FindKey(pos);
  if (_selectedItem != null)
  {
+ _pressStart = _selectedItem.Start;
  if (Mouse.Capture(this))
  {
  if (e.ChangedButton == MouseButton.Left)
@@ -300,6 +303,11 @@ namespace Sympholight.Timeline.View.Animation
  {
  base.OnMouseUp(e);
  ReleaseMouseCapture();
+ // A dragged key is reported once, where it was dropped.
+ if (_selectedItem != null && _selectedItem.Start != _pressStart)
+ {
+ RaiseEvent(new AnimationKeyChangedEventArgs(AnimationChangedEvent, AnimationKeyChangedAction.MoveKey, _selectedItem, (AnimationLayer)Layer));
+ }
  _selectedItem = null;
  _keyPanel.IsHitTestVisible = true;
  }
