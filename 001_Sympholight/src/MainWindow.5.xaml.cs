@@ -236,6 +236,7 @@ namespace Sympholight
             _renderManager.AddDefaultRenderer(Torverex.OldRenderEngine.Rendering.Faders.IntensityFaderFuncSpec.Class, frontend.Backend.Core.IntensityBufferManager);
             _renderManager.AddDefaultRenderer(Torverex.OldRenderEngine.Rendering.Faders.RgbwFaderFuncSpec.Class, frontend.Backend.Core.RgbwBufferManager);
             SetupTimeline();
+            SetupContentPropertyGrid();
             SetupEditorManagers();
             SetupWaveCanvasManager();
             SetupLayoutElementAlignmentEditor();
@@ -274,6 +275,24 @@ namespace Sympholight
             TimeLineView.Init(persistence, _timelineCloneEditor, viewModel, _layoutEditor, _tablevSelectionManager, sequenceList, core.MediaManager, _commandManager, A.RibbonTabSwitcher.FocusContent);
             SequencesList.Init(sequenceList);
             SceneEditor.Initialize(_sceneModelManager, player, _tablevSelectionManager, _commandManager, models.SystemModel);
+        }
+
+        /// <summary>
+        /// The Content tab's property grid (part 2's content-object factories) shows what the timeline selects.
+        /// </summary>
+        private void SetupContentPropertyGrid()
+        {
+            var contentObjectDataFactory = CreateContentObjectDataFactory(ContentPropertyEditor);
+            ContentPropertyEditor.RegisterFactory(contentObjectDataFactory);
+            ContentPropertyEditor.RegisterFactory(new A.MultiContentObjectDataFactory(contentObjectDataFactory, _commandManager));
+            _timelineCloneEditor.Editor.UpdatePropertyInspector = HandleTimelineUpdatePropertyInspector;
+        }
+
+        private Sympholight.PropertyEditor.ContentModel.ContentObjectDataFactory CreateContentObjectDataFactory(ContentObjectPropertyEditor grid)
+        {
+            return new Sympholight.PropertyEditor.ContentModel.ContentObjectDataFactory(grid, ((EngineCore)_frontend.Backend.Core.Engine).RuntimeContent, _timelineCloneEditor,
+                Torverex.Content.Model.LayeredEffect.Class, true, true, _commandManager, A.RibbonTabSwitcher.FocusContent, new[] { Torverex.Content.Model.Scenes.ContentScene.Class },
+                true, IoC.Get<Torverex.VideoInput.Contracts.Providers.IVideoSourcesInShowProvider>());
         }
 
         #endregion Constructor
@@ -1238,6 +1257,10 @@ namespace Sympholight
         /// </summary>
         private void OpenBulkChangeDialogCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            var bulkChangeDialog = new BulkChangeDialog();
+            bulkChangeDialog.Owner = Application.Current.MainWindow;
+            bulkChangeDialog.Init(((EngineCore)Frontend.Backend.Core.Engine).RuntimeContent.RegisteredTypes, Frontend.Backend.Models.DesignTimeContent, CreateContentObjectDataFactory(bulkChangeDialog.PropGrid));
+            bulkChangeDialog.ShowDialog();
             e.Handled = true;
         }
 
@@ -2095,6 +2118,22 @@ namespace Sympholight
             else
             {
                 PropertyEditor.Subjects = _selectionManager.PropertyGridSelection;
+            }
+        }
+
+        /// <summary>
+        /// The Content tab's property grid shows the timeline's selection: several objects as subjects,
+        /// else the one object (a multi-selection of items comes as one content object selection).
+        /// </summary>
+        private void HandleTimelineUpdatePropertyInspector(object selected)
+        {
+            if (selected is System.Collections.IList objects)
+            {
+                ContentPropertyEditor.Subjects = objects;
+            }
+            else
+            {
+                ContentPropertyEditor.Subject = selected;
             }
         }
 

@@ -19,6 +19,7 @@ namespace Sympholight
 
 			builder.RegisterType<WpfSyncTarget>().As<ISynchronizationTarget>().SingleInstance();
 			builder.RegisterType<SympholightWpfFrontend>().As<ISympholightFrontend>().SingleInstance();
+			builder.RegisterType<Torverex.VideoInput.VideoSourcesInShowProvider>().As<Torverex.VideoInput.Contracts.Providers.IVideoSourcesInShowProvider>().SingleInstance();
 
 			builder.Register(c => new CommandManager(c.Resolve<ISynchronizationTarget>(), c.Resolve<IPathHelper>()))
 				.As<ICommandManager>()
