@@ -16,7 +16,7 @@ namespace SympholightCore.Workflow.Blocks.Device.Triggers
         public static readonly DoubleBlockPropertyDescriptor IntervalDescriptor = new DoubleBlockPropertyDescriptor("IDOS_TRIGGER_INTERVAL", "IDOS_TRIGGER_INTERVAL", 1d, WorkflowPropertyAccess.DesignTimeRuntimeReadable, "IDOS_TRIGGER_INTERVAL_DESC", null);
         public static readonly BoolBlockPropertyDescriptor TriggerOnStartDescriptor = new BoolBlockPropertyDescriptor("IDOS_TRIGGER_ON_START", "IDOS_TRIGGER_ON_START_LINE_DESC", false, WorkflowPropertyAccess.DesignTimeRuntimeReadable, "IDOS_TRIGGER_ON_START_DESC", null);
 
-        public static readonly IBlockType ShowState = new BlockType("IDOS_TRIGGER_INTERVAL_TYPE", "IDOS_TRIGGER_INTERVAL_UI", false, new IPortDescriptor[] {CommonBlockDescriptors.InputPortDescriptor, OutputEventDescriptor}, new BlockPropertyDescriptor[] {IntervalDescriptor, TriggerOnStartDescriptor});
+        public static readonly IBlockType ShowState = new BlockType("IDOS_TRIGGER_INTERVAL_TYPE", "IDOS_TRIGGER_INTERVAL_UI", false, new IPortDescriptor[] {CommonPortDescriptors.EnableInput, OutputEventDescriptor}, new BlockPropertyDescriptor[] {IntervalDescriptor, TriggerOnStartDescriptor});
 
         /// <summary>
         /// The range is added after ShowState has been built from IntervalDescriptor, so the
