@@ -18,7 +18,7 @@ namespace A
 	internal sealed class ContentObjectMethodBlock : DesignTimeBlock
   {
     private DesignTimeContentObject contentObject;
-    private SVM methodProperty;
+    private KNX methodProperty;
     private readonly List<BlockPropertyDescriptor> argumentProperties = new List<BlockPropertyDescriptor>(); 
     private readonly List<DataPortDescriptor> argumentPorts = new List<DataPortDescriptor>();
     
@@ -47,7 +47,7 @@ namespace A
           contentObject.Owner.PropertyChanged -= OnOwnerPropertyChanged;
           contentObject.Owner.ElementsChanged -= OnElementsChanged;
         }
-        contentObject = ((PFM) property).Value;
+        contentObject = ((IContentObjectDesignTimeBlockProperty) property).Value;
         // The execute port suffix is cleared on every target change and is set again only when a
         // method is selected.
         GetPort(ContentObjectMethodBlockDefinitions.ExecuteInPort).Postfix = string.Empty;
@@ -79,7 +79,7 @@ namespace A
 					// the properties are rebuilt.
 					if (Properties.Count > 1)
 					{
-						selectedMethod = ((SVM) Properties[1]).Value;
+						selectedMethod = ((KNX) Properties[1]).Value;
 					}
 					var methodNames = new List<string>();
           var methodArgumentProperties = new List<BlockPropertyDescriptor>();
@@ -117,8 +117,8 @@ namespace A
             Properties[0]
           });
           var methodDescriptor = new StringBlockPropertyDescriptor(OPS.K(141347), OPS.K(141372), selectedMethod, WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(141399), OPS.K(139972), Array.Empty<IBlockDataType>());
-          methodProperty = (SVM) CreateDesignTimeProperties(methodDescriptor)[0];
-          methodProperty.D(methodNames);
+          methodProperty = (KNX) CreateDesignTimeProperties(new BlockPropertyDescriptor[] { methodDescriptor })[0];
+          methodProperty.UpdateAvailableValues(methodNames);
           properties.Add(methodProperty);
           SetProperties(properties);
         }
@@ -232,15 +232,15 @@ namespace A
 					// entries with only one side are added on their own.
 					if (propertyDescriptor != null && portDescriptor != null)
 					{
-						inputs.AddRange(CreateDesignTimeInterchangableInputs(new InterchangeableInputDescriptor(portDescriptor, propertyDescriptor, InterchangeableInputType.Property)));
+						inputs.AddRange(CreateDesignTimeInterchangableInputs(new[] { new InterchangeableInputDescriptor(portDescriptor, propertyDescriptor, InterchangeableInputType.Property) }));
 					}
 					else if (portDescriptor != null)
 					{
-						ports.AddRange(CreateDesignTimePorts(portDescriptor));
+						ports.AddRange(CreateDesignTimePorts(new IPortDescriptor[] { portDescriptor }));
 					}
 					else if (propertyDescriptor != null)
 					{
-						properties.AddRange(CreateDesignTimeProperties(propertyDescriptor));
+						properties.AddRange(CreateDesignTimeProperties(new[] { propertyDescriptor }));
 					}
 				}
 			}

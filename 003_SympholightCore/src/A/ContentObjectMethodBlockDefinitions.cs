@@ -1,3 +1,4 @@
+using SympholightCore.Content.Workflow;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.DataTypes;
 using SympholightCore.Workflow.Model.Descriptors;
@@ -13,7 +14,7 @@ namespace A
     public static string Caption;
     public static string Description;
     public static readonly IBlockType BlockTypeDefinition;
-    public static readonly BVM ContentObjectProperty;
+    public static readonly ContentObjectBlockPropertyDescriptor ContentObjectProperty;
     public static readonly EventInPortDescriptor ExecuteInPort;
     
     /// <summary>
@@ -22,7 +23,7 @@ namespace A
     /// </summary>
     static ContentObjectMethodBlockDefinitions()
     {
-      ContentObjectProperty = new BVM(OPS.K(139884), OPS.K(139884), FBM.UnfilteredType, WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(141186), OPS.K(139972));
+      ContentObjectProperty = new ContentObjectBlockPropertyDescriptor(OPS.K(139884), OPS.K(139884), ContentObjectDataTypeDynamicInstanceSource.UnfilteredType, WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(141186), OPS.K(139972));
       ExecuteInPort = new EventInPortDescriptor(OPS.K(141253), OPS.K(141278), null);
       var ports = new IPortDescriptor[] {
         ExecuteInPort

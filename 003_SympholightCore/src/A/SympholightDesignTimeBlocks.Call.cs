@@ -11,6 +11,11 @@ namespace A
       private RuntimeContentObject contentObject;
       private ContentObjectMethodDescriptor methodDescriptor;
 
+      public CallContentMethodBlock(RuntimeWorkflowModel model, INotifyInitialized initializedNotifier, Guid id, WorkflowScheduleModes scheduleMode, Guid instanceId, object data)
+         : base(model, initializedNotifier, ContentObjectMethodBlockDefinitions.BlockTypeDefinition, id, data, scheduleMode, instanceId, null)
+      {
+      }
+
       protected override void OnDestroy()
       {
          base.OnDestroy();
@@ -20,9 +25,9 @@ namespace A
 
       protected override void OnPropertyChanged(RuntimeBlockProperty property)
       {
-         if (property.Descriptor == SJS.bgo)
+         if (property.Descriptor == ContentObjectMethodBlockDefinitions.ContentObjectProperty)
          {
-            RuntimeContentObject newContentObject = ((FEM)property).Value;
+            RuntimeContentObject newContentObject = ((RuntimeBlockProperty<RuntimeContentObject>)property).Value;
             if (newContentObject != contentObject)
             {
                contentObject?.Release();
@@ -36,7 +41,7 @@ namespace A
             methodDescriptor = null;
             if (contentObject != null)
             {
-               methodDescriptor = contentObject.Type.ContentClass.GetMethodDescriptionByName(((MCM)property).Value);
+               methodDescriptor = contentObject.Type.ContentClass.GetMethodDescriptionByName(((RuntimeBlockProperty<string>)property).Value);
             }
          }
       }
@@ -49,7 +54,7 @@ namespace A
             methodDescriptor = null;
             if (contentObject != null)
             {
-               methodDescriptor = contentObject.Type.ContentClass.GetMethodDescriptionByName(((MCM)property).Value);
+               methodDescriptor = contentObject.Type.ContentClass.GetMethodDescriptionByName(((RuntimeBlockProperty<string>)property).Value);
             }
          }
       }
@@ -66,10 +71,10 @@ namespace A
       protected override bool RunInternal(object initiator, object initiatorDescriptor, RuntimePort remoteInitiator, out List<RuntimeBlock> waitingForBlocks, ref bool blockRequestedReschedule)
       {
          waitingForBlocks = null;
-         var eventPort = initiator as AEM;
+         var eventPort = initiator as RuntimeEventInPort;
          // Only the event port's trigger calls the method; any other initiator leaves the block
          // idle and returns true.
-         if (eventPort != null && eventPort.PortDescriptor == SJS.bgp)
+         if (eventPort != null && eventPort.PortDescriptor == ContentObjectMethodBlockDefinitions.ExecuteInPort)
          {
             if (methodDescriptor == null)
             {
@@ -97,7 +102,7 @@ namespace A
             for (int j = 0; j < Properties.Count; j++)
             { 
                var prop = Properties[j];
-               if(prop.Descriptor != SJS.bgo &&
+               if(prop.Descriptor != ContentObjectMethodBlockDefinitions.ContentObjectProperty &&
                   prop.Descriptor.Identifier != OPS.K(141347))
                   inputValues[prop.Descriptor.Identifier] = prop.Value;
             }
@@ -155,7 +160,7 @@ namespace A
 
    internal sealed class CallContentMethodBlockFactory : RuntimeBlockFactory
    {
-      private CallContentMethodBlockFactory() : base(SJS.bgn)
+      private CallContentMethodBlockFactory() : base(ContentObjectMethodBlockDefinitions.BlockTypeDefinition)
       {
       }
 

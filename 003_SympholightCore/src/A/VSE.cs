@@ -7,6 +7,7 @@ namespace A
     internal static partial class VSE
     {
         public static readonly IBlockType H;
+        public static readonly BoolPortDescriptor aci;
         public static readonly EventInPortDescriptor acj;
         public static readonly EventOutPortDescriptor ack;
         public static readonly EventOutPortDescriptor E;
@@ -40,7 +41,7 @@ namespace A
             //the properties
             acm = new InterchangeableInputDescriptor(
                 new DoublePortDescriptor(@"Delay Time", @"Delay Time", PortDirection.In,
-                    AllowedPortModes.Passive, null, 1, 1),
+                    AllowedPortModes.Active, null, 1, 1),
                 new DoubleBlockPropertyDescriptor(@"Delay Time", @"Delay Time", 1,
                     WorkflowPropertyAccess.DesignTimeRuntimeReadable, @"[s]", null),
                 InterchangeableInputType.Property);

@@ -1888,6 +1888,8 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Model.CustomMathBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Model.TimeFadeBlockFactory());
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Model.MultiDelayBlockModelFactory.Default);
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.NSE.aco);
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.SimpleBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Model.GlintRandomPulseGenWorkflowBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.AverageCalculatorBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.ConverterBlockFactory.Instance);
@@ -1903,6 +1905,7 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Serial.Model.SerialReceiverDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { SymplNodeTypes.SymplSerial, LocalSerialPortType.LocalSerialPort }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Modbus.Model.ModbusDeviceDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightModbusManager));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Model.ContentTriggerDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.ContentObjectMethodBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Devices.Model.DmxDeviceDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { SymplNodeTypes.SymplDmx, SymplNodeTypes.SymplEpix }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Devices.Model.DigitalInputDeviceDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { SymplNodeTypes.SymplInput }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Devices.Model.ENetDeviceDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { TiUsbInterfaceTypes.Lce2, TiUsbInterfaceTypes.Lce3, LegacyENetControllerTypes.ButlerXt, LegacyENetControllerTypes.ButlerXt2, LegacyENetControllerTypes.Eth2Dali }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
@@ -2015,6 +2018,7 @@ namespace SympholightCore.AppConfiguration
 			Content.Workflow.ContentObjectDataTypeDynamicInstanceSource.Init(m_modelLifetimeManager.DesignTimeContent, runtimeContent);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Special.InputBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.ContentObject.OutputBlockRuntimeBlockFactory(runtimeContent));
+			RuntimeWorkflowModel.RegisterBlockFactory(A.CallContentMethodBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequence.SequenceControl.SequenceControlRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Engine.SequenceStopRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Engine.SequencePauseRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));

@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using A;
 using log4net;
 using log4net.Appender;
 using log4net.Core;
@@ -63,15 +64,15 @@ namespace Sympholight.Tests.Workflow.Blocks5
         {
             using var bench = new BlockTestBench(WaitUntilRuntimeBlockFactory.Instance, PulseGeneratorBlockFactory.Instance);
             var pulse = bench.Place(PulseGeneratorBlock.Type);
-            var block = bench.Place(WaitUntil.Descriptor);
+            var block = bench.Place(VSE.H);
             var sinkDesign = bench.Place(BlockTestBench.SinkType);
             pulse.SetPropertyValue(PulseGeneratorBlock.DutyCycleInputDescriptor, 1.0);
-            SetInput(block, WaitUntil.DelayProperty, 0.3);
-            Assert.NotNull(pulse.GetPort(PulseGeneratorBlock.PulseOutput).Connect(block.GetPort(WaitUntil.DoPort)));
-            Assert.NotNull(block.GetPort(WaitUntil.DonePort).Connect(sinkDesign.GetPort(BlockTestBench.EventIn)));
+            SetInput(block, VSE.acm, 0.3);
+            Assert.NotNull(pulse.GetPort(PulseGeneratorBlock.PulseOutput).Connect(block.GetPort(VSE.acj)));
+            Assert.NotNull(block.GetPort(VSE.E).Connect(sinkDesign.GetPort(BlockTestBench.EventIn)));
 
             var sink = bench.Running<BlockTestBench.SinkBlock>(sinkDesign);
-            var isOn = (RuntimeDataPort<bool>)bench.Running<RuntimeBlock>(block).FindPort(WaitUntil.IsOnPort.Identifier);
+            var isOn = (RuntimeDataPort<bool>)bench.Running<RuntimeBlock>(block).FindPort(VSE.aci.Identifier);
 
             Assert.True(BlockTestBench.WaitFor(() => isOn.CurrentValue), "Do did not switch the block on");
             var watch = Stopwatch.StartNew();

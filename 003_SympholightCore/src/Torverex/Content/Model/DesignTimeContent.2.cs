@@ -51,6 +51,12 @@ namespace Torverex.Content.Model
         }
 
         /// <summary>
+        /// Raised when an object is offered for removal, before it is checked for references, so
+        /// that blocks holding it let it go.
+        /// </summary>
+        public event EventHandler<Torverex.Contracts.Internal.Common.ValueEventArgs<DesignTimeContentObject>> ReleaseSuggested;
+
+        /// <summary>
         /// Offers an object of this content for removal: the next <see cref="Cleanup"/> removes it,
         /// unless something holds a reference to it or an object of this content refers to it.
         /// </summary>
@@ -58,6 +64,7 @@ namespace Torverex.Content.Model
         {
             if (contentObject != null && Find(contentObject.ID) == contentObject)
             {
+                ReleaseSuggested?.Invoke(this, new Torverex.Contracts.Internal.Common.ValueEventArgs<DesignTimeContentObject>(contentObject));
                 contentObject.IsReleased = !contentObject.HasExternalReferences && GetFirstParentObject(contentObject) == null;
             }
         }
