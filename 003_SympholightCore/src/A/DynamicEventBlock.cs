@@ -1,5 +1,4 @@
 using System;
-using SympholightCore.Extensibility.Exceptions;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
 

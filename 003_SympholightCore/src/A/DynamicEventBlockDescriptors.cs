@@ -16,8 +16,8 @@ namespace A
             // the other way round.
             IPortDescriptor[] port_descriptors = new IPortDescriptor[]
             {
-                BoolPortDescriptors.xo,
-                BoolPortDescriptors.xn,
+                CommonDescriptors.IsEnabledPort,
+                CommonDescriptors.EnablePort,
                 EventOut,
                 EventIn
             };

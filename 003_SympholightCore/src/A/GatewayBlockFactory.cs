@@ -7,7 +7,7 @@ namespace A
 {
   /// <summary>
   /// Passes a trigger through. It fires the output only when the block is initialized, enabled, and
-  /// run from the EXM.xr descriptor.
+  /// run from the DynamicEventBlockDescriptors.EventIn descriptor.
   /// </summary>
   internal sealed class GatewayBlock : RuntimeBlock
   {
@@ -22,9 +22,9 @@ namespace A
       waitingForBlocks = new System.Collections.Generic.List<RuntimeBlock>();
 
       // The descriptor is compared by reference, not by value.
-      if (this.Initialized && this.Enabled && initiatorDescriptor == (object)EXM.xr)
+      if (this.Initialized && this.Enabled && initiatorDescriptor == (object)DynamicEventBlockDescriptors.EventIn)
       {
-        IEM outputPort = this.GetPort(EXM.xq) as IEM;
+        IEM outputPort = this.GetPort(DynamicEventBlockDescriptors.EventOut) as IEM;
         // Does nothing if the port is missing or is not an IEM.
         outputPort?.K();
       }
@@ -36,7 +36,7 @@ namespace A
   internal sealed class GatewayBlockFactory : RuntimeBlockFactory
   {
     public GatewayBlockFactory()
-      : base(EXM.K)
+      : base(DynamicEventBlockDescriptors.Definition)
     {
     }
 
@@ -44,7 +44,7 @@ namespace A
 
     internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel model, INotifyInitialized initializedNotifier, Guid id, object data, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid instanceId)
     {
-      return new GatewayBlock(model, initializedNotifier, EXM.K, id, data, scheduleMode, instanceId, null);
+      return new GatewayBlock(model, initializedNotifier, DynamicEventBlockDescriptors.Definition, id, data, scheduleMode, instanceId, null);
     }
   }
 }

@@ -1,9 +1,8 @@
 using Torverex.MelleVio;
 
-using SympholightCore.Sympholight.Data;
-using SympholightCore.Sympholight.PersonalSettings;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Model.DataTypes;
 using SympholightCore.Workflow.Model.Descriptors;
 
 using System;
@@ -15,7 +14,7 @@ namespace A
   internal sealed class GlobalPropertyBlock : RuntimeBlock
   {
     public GlobalPropertyBlock(RuntimeWorkflowModel model, INotifyInitialized initializedNotifier, Guid id, object data, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid instanceId)
-      : base(model, initializedNotifier, TXM.xy, id, data, scheduleMode, instanceId, null)
+      : base(model, initializedNotifier, IndexedPropertyBlockDescriptors.Definition, id, data, scheduleMode, instanceId, null)
     {
     }
 
@@ -29,9 +28,9 @@ namespace A
     {
       waitingForBlocks = null;
 
-      // Only AEM ports whose identifier passes TXM.D trigger a read. Any other initiator leaves
+      // Only event inputs whose identifier passes IndexedPropertyBlockDescriptors.IsSecondaryKey trigger a read. Any other initiator leaves
       // the value port unchanged and still reports success.
-      if (initiator is AEM requestPort && TXM.D(requestPort.Identifier))
+      if (initiator is RuntimeEventInPort requestPort && IndexedPropertyBlockDescriptors.IsSecondaryKey(requestPort.Identifier))
       {
         RuntimeDataPort valuePort = this.GetPort(OPS.K(66067)) as RuntimeDataPort;
         if (valuePort == null)
@@ -40,7 +39,7 @@ namespace A
         }
 
         object value;
-        if (valuePort.DataType == JBM.kg)
+        if (valuePort.DataType == BoolBlockDataType.Instance)
         {
           // For a boolean port the value comes from the requesting port's display name. It must
           // equal bool.TrueString exactly; the match is ordinal and case-sensitive, so "true"
@@ -51,13 +50,13 @@ namespace A
         {
           // A negative index means the identifier maps to no property, which is treated as an
           // error.
-          int index = TXM.dxy(requestPort.Identifier);
+          int index = IndexedPropertyBlockDescriptors.ParseIndex(requestPort.Identifier);
           if (index < 0)
           {
             throw new ArgumentOutOfRangeException(OPS.K(106154), OPS.K(106179) + requestPort.Identifier + OPS.K(106226));
           }
 
-          RuntimeBlockProperty property = this.GetProperty(TXM.D(index));
+          RuntimeBlockProperty property = this.GetProperty(IndexedPropertyBlockDescriptors.GetPropertyKey(index));
           if (property == null)
           {
             throw new ArgumentNullException(OPS.K(106251) + requestPort.Identifier + OPS.K(15503), OPS.K(106300));
@@ -76,7 +75,7 @@ namespace A
   internal sealed class GlobalPropertyBlockFactory : RuntimeBlockFactory
   {
     private GlobalPropertyBlockFactory()
-      : base(TXM.xy)
+      : base(IndexedPropertyBlockDescriptors.Definition)
     {
     }
 

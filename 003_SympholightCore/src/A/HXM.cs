@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Model.DataTypes;
 using SympholightCore.Workflow.Model.Descriptors;
 
 namespace A
@@ -16,11 +17,11 @@ namespace A
         public HXM
         (
             IDesignTimeWorkflowModel workflowModel, double x, double y, Guid blockId, Guid parentId, WorkflowScheduleModes scheduleMode, Guid instanceId)
-            : base(workflowModel, TXM.xy, x, y, blockId, parentId, scheduleMode, instanceId, 80d){
+            : base(workflowModel, IndexedPropertyBlockDescriptors.Definition, x, y, blockId, parentId, scheduleMode, instanceId, 80d){
 basePorts = new List<IDesignTimePort>(Ports);
 baseProperties = new List<IDesignTimeBlockProperty>(Properties);
-SVM valueTypeProperty = (SVM)GetProperty<string, string>(TXM.ya);
-valueTypeProperty.D(new[] { JBM.kg.Name, GBM.ky.Name, BBM.kn.Name });
+KNX valueTypeProperty = (KNX)GetProperty<string, string>(IndexedPropertyBlockDescriptors.TypeProperty);
+valueTypeProperty.UpdateAvailableValues(new[] { BoolBlockDataType.Instance.Name, StringBlockDataType.Instance.Name, DoubleBlockDataType.Instance.Name });
 valueTypeProperty.CanUnsetValue = false;
 ApplyValueType(valueTypeProperty);
         }
@@ -28,21 +29,21 @@ ApplyValueType(valueTypeProperty);
         (
             IDesignTimeBlockProperty property){
 base.OnPropertyChanged(property);
-if(property.Descriptor == TXM.ya){
-ApplyValueType(property as SVM);
+if(property.Descriptor == IndexedPropertyBlockDescriptors.TypeProperty){
+ApplyValueType(property as KNX);
 return;
 }
-if(property.Descriptor == TXM.xz){
+if(property.Descriptor == IndexedPropertyBlockDescriptors.CountProperty){
 int count= (int)((IDesignTimeBlockProperty<long>)property).Value;
-string valueType= GetPropertyValue<string, string>(TXM.ya);
+string valueType= GetPropertyValue<string, string>(IndexedPropertyBlockDescriptors.TypeProperty);
 UpdateValueInputs(count, valueType);
 return;
 }
 // When a value property is edited, its event input is relabelled to match the new value.
-if(TXM.K(property.Identifier)){
-int index= TXM.dxy(property.Identifier);
+if(IndexedPropertyBlockDescriptors.IsPropertyKey(property.Identifier)){
+int index= IndexedPropertyBlockDescriptors.ParseIndex(property.Identifier);
 if(index >= 0){
-IDesignTimePort port= GetPort(TXM.M(index));
+IDesignTimePort port= GetPort(IndexedPropertyBlockDescriptors.GetSecondaryKey(index));
 if(port != null){
 port.DisplayName = GetPortDisplayName(property);
 }
@@ -67,10 +68,10 @@ port.DisplayName = GetPortDisplayName(property);
                 valuePorts.RemoveRange(removeIndex, removeCount);
                 // The output port is built again for the current value type on every count change,
                 // because ports is rebuilt from basePorts alone.
-                if (string.Equals(BBM.kn.Name, valueType, StringComparison.Ordinal)){
+                if (string.Equals(DoubleBlockDataType.Instance.Name, valueType, StringComparison.Ordinal)){
                     ports.AddRange(CreateDesignTimePorts(new List<IPortDescriptor> { new DoublePortDescriptor(OPS.K(66067), OPS.K(54904), PortDirection.Out, AllowedPortModes.Both, null, 1, 1) }));
                 }
-                else if (string.Equals(GBM.ky.Name, valueType, StringComparison.Ordinal)){
+                else if (string.Equals(StringBlockDataType.Instance.Name, valueType, StringComparison.Ordinal)){
                     ports.AddRange(CreateDesignTimePorts(new List<IPortDescriptor> { new StringPortDescriptor(OPS.K(66067), OPS.K(54904), PortDirection.Out, AllowedPortModes.Both, null, 1, 1) }));
                 }
             }
@@ -80,11 +81,11 @@ port.DisplayName = GetPortDisplayName(property);
                 int addCount = count - valueProperties.Count;
                 int startIndex = valueProperties.Count;
                 IList<IDesignTimeBlockProperty> newProperties = new List<IDesignTimeBlockProperty>();
-                if (string.Equals(BBM.kn.Name, valueType, StringComparison.Ordinal)){
+                if (string.Equals(DoubleBlockDataType.Instance.Name, valueType, StringComparison.Ordinal)){
                     newProperties = CreateNumberValueProperties(addCount, startIndex);
                     ports.AddRange(CreateDesignTimePorts(new List<IPortDescriptor> { new DoublePortDescriptor(OPS.K(66067), OPS.K(54904), PortDirection.Out, AllowedPortModes.Both, null, 1, 1) }));
                 }
-                else if (string.Equals(GBM.ky.Name, valueType, StringComparison.Ordinal)){
+                else if (string.Equals(StringBlockDataType.Instance.Name, valueType, StringComparison.Ordinal)){
                     newProperties = CreateStringValueProperties(addCount, startIndex);
                     ports.AddRange(CreateDesignTimePorts(new List<IPortDescriptor> { new StringPortDescriptor(OPS.K(66067), OPS.K(54904), PortDirection.Out, AllowedPortModes.Both, null, 1, 1) }));
                 }
@@ -100,7 +101,7 @@ port.DisplayName = GetPortDisplayName(property);
             // The order of properties is base properties, then the count property, then one
             // property per value.
             properties = new List<IDesignTimeBlockProperty>(baseProperties);
-            properties.Add(GetProperty<long, long>(TXM.xz));
+            properties.Add(GetProperty<long, long>(IndexedPropertyBlockDescriptors.CountProperty));
             properties.AddRange(valueProperties);
             SetProperties(properties);
             ports.AddRange(valuePorts);
@@ -122,7 +123,7 @@ port.DisplayName = GetPortDisplayName(property);
                 // Default text values run A to Z, then AA to ZZ, and so on. Example: index 27
                 // gives 'B' repeated 2 times, "BB".
                 string defaultValue = new string((char)('A' + index % 26), index / 26 + 1);
-                properties.Add(TXM.K(index, this, defaultValue, null));
+                properties.Add(IndexedPropertyBlockDescriptors.CreateProperty(index, this, defaultValue, null));
             }
             return properties;
         }
@@ -131,11 +132,11 @@ port.DisplayName = GetPortDisplayName(property);
             for (int i = 0; i < count; i++){
                 int index = startIndex + i;
                 // Default number values are 1-based. Index 0 defaults to 1.0.
-                properties.Add(TXM.K(index, this, (double)(index + 1), null));
+                properties.Add(IndexedPropertyBlockDescriptors.CreateProperty(index, this, (double)(index + 1), null));
             }
             return properties;
         }
-        private void ApplyValueType(SVM valueTypeProperty){
+        private void ApplyValueType(KNX valueTypeProperty){
             if (valueTypeProperty == null){
                 throw new ArgumentNullException(OPS.K(66080));
             }
@@ -146,7 +147,7 @@ port.DisplayName = GetPortDisplayName(property);
             List<IDesignTimePort> ports;
             // The yes/no type has exactly two fixed event inputs, True and False, at indices 0 and
             // 1, and it has no count property.
-            if (string.Equals(JBM.kg.Name, valueTypeProperty.Value, StringComparison.Ordinal)){
+            if (string.Equals(BoolBlockDataType.Instance.Name, valueTypeProperty.Value, StringComparison.Ordinal)){
                 RemoveCountProperty();
                 ports = new List<IDesignTimePort>(basePorts);
                 ports.AddRange(CreateEventInPorts(0, bool.TrueString, bool.FalseString));
@@ -157,7 +158,7 @@ port.DisplayName = GetPortDisplayName(property);
             // Text and number types need the count property; it is recreated if an earlier yes/no
             // setting removed it.
             EnsureCountProperty();
-            int count = (int)GetPropertyValue<long, long>(TXM.xz);
+            int count = (int)GetPropertyValue<long, long>(IndexedPropertyBlockDescriptors.CountProperty);
             UpdateValueInputs(count, valueTypeProperty.Value);
         }
         private void RemoveValueProperties(){
@@ -165,14 +166,14 @@ port.DisplayName = GetPortDisplayName(property);
             valueProperties.Clear();
         }
         private void EnsureCountProperty(){
-            if (GetProperty<long, long>(TXM.xz) == null){
+            if (GetProperty<long, long>(IndexedPropertyBlockDescriptors.CountProperty) == null){
                 List<IDesignTimeBlockProperty> properties = new List<IDesignTimeBlockProperty>(Properties);
-                properties.AddRange(CreateDesignTimeProperties(new List<BlockPropertyDescriptor> { TXM.xz }));
+                properties.AddRange(CreateDesignTimeProperties(new List<BlockPropertyDescriptor> { IndexedPropertyBlockDescriptors.CountProperty }));
                 SetProperties(properties);
             }
         }
         private void RemoveCountProperty(){
-            IDesignTimeBlockProperty countProperty = Properties.FirstOrDefault(p => p.Descriptor == TXM.xz);
+            IDesignTimeBlockProperty countProperty = Properties.FirstOrDefault(p => p.Descriptor == IndexedPropertyBlockDescriptors.CountProperty);
             if (countProperty != null){
                 RemoveProperties(new List<IDesignTimeBlockProperty> { countProperty });
                 valueProperties.Clear();
@@ -187,7 +188,7 @@ port.DisplayName = GetPortDisplayName(property);
             foreach (string name in names){
                 // Port identifiers come from startIndex plus the position in names, so each event
                 // input is tied to the value with the same index.
-                descriptors.Add(new EventInPortDescriptor(TXM.M(startIndex + offset++), name, null));
+                descriptors.Add(new EventInPortDescriptor(IndexedPropertyBlockDescriptors.GetSecondaryKey(startIndex + offset++), name, null));
             }
             return CreateDesignTimePorts(descriptors);
         }
@@ -292,7 +293,7 @@ return Owner.GetSignalFlag(signalFlag.Id) == null;
     internal sealed class XXM : DesignTimeBlockFactory
     {
         private XXM() :base(
-TXM.xy,hierarchyElement){
+IndexedPropertyBlockDescriptors.Definition,hierarchyElement){
         }
         private static readonly HierarchyElement hierarchyElement= new HierarchyElement(OPS.K(58658),OPS.K(66027),30,6,string.Empty,OPS.K(66110),true,true,false);
         public static XXM yf=new XXM();

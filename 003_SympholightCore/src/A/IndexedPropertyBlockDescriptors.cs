@@ -1,9 +1,7 @@
 using System;
-using SympholightCore.Extensibility.Exceptions;
-using SympholightCore.Workflow.Blocks.Interactive;
 using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Model.DataTypes;
 using SympholightCore.Workflow.Model.Descriptors;
-using SympholightCore.Workflow.Model.Parser;
 
 namespace A
 {
@@ -23,11 +21,11 @@ namespace A
             // The count property is design-time only and defaults to 3. It is not in the property
             // list passed to Definition.
             CountProperty = new Int64BlockPropertyDescriptor(OPS.K(65792), OPS.K(65813), 3L, WorkflowPropertyAccess.DesignTimeOnly, OPS.K(65846), OPS.K(65921), Array.Empty<SympholightCore.Workflow.Model.DataTypes.IBlockDataType>());
-            TypeProperty = new StringBlockPropertyDescriptor(OPS.K(65938), OPS.K(62010), JBM.kg.Name, WorkflowPropertyAccess.DesignTimeOnly, OPS.K(65959), OPS.K(65921), Array.Empty<SympholightCore.Workflow.Model.DataTypes.IBlockDataType>());
+            TypeProperty = new StringBlockPropertyDescriptor(OPS.K(65938), OPS.K(62010), BoolBlockDataType.Instance.Name, WorkflowPropertyAccess.DesignTimeOnly, OPS.K(65959), OPS.K(65921), Array.Empty<SympholightCore.Workflow.Model.DataTypes.IBlockDataType>());
             IPortDescriptor[] port_descriptors = new IPortDescriptor[]
             {
-                BoolPortDescriptors.xn,
-                BoolPortDescriptors.xo
+                CommonDescriptors.EnablePort,
+                CommonDescriptors.IsEnabledPort
             };
             BlockPropertyDescriptor[] property_descriptors = new BlockPropertyDescriptor[]
             {

@@ -16,11 +16,11 @@ namespace Sympholight.Tests.Workflow.BlocksA
         public void AnInputEventPassesOnlyWhileTheBlockIsEnabled()
         {
             using var bench = new BlockTestBench(GatewayBlockFactory.Instance);
-            var gate = bench.Place(EXM.K);
+            var gate = bench.Place(DynamicEventBlockDescriptors.Definition);
             var sinkDesign = bench.Place(BlockTestBench.SinkType);
-            Assert.NotNull(gate.GetPort(EXM.xq).Connect(sinkDesign.GetPort(BlockTestBench.EventIn)));
+            Assert.NotNull(gate.GetPort(DynamicEventBlockDescriptors.EventOut).Connect(sinkDesign.GetPort(BlockTestBench.EventIn)));
             var running = bench.Runtime.FindBlock(gate.Id);
-            var input = (RuntimeEventInPort)running.FindPort(EXM.xr.Identifier);
+            var input = (RuntimeEventInPort)running.FindPort(DynamicEventBlockDescriptors.EventIn.Identifier);
             var sink = bench.Running<BlockTestBench.SinkBlock>(sinkDesign);
 
             input.ReceiveEvent(null);
