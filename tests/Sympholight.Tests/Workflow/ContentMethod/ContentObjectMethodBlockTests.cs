@@ -1,8 +1,7 @@
 using System;
 using A;
 using SympholightCore.Content.Workflow;
-using SympholightCore.Workflow.Blocks.Misc.Runtime;
-using SympholightCore.Workflow.Blocks.Utility.Model;
+using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using Torverex.Base;
 using Torverex.Content.Model;
@@ -39,7 +38,7 @@ namespace Sympholight.Tests.Workflow.ContentMethod
         public void ExecuteCallsTheChosenMethodOfTheContentObject()
         {
             var sequence = content.CreateObject(Sequence.Type);
-            using var bench = new BlockTestBench(PulseGeneratorBlockFactory.Instance);
+            using var bench = new BlockTestBench();
             bench.Design.RegisterBlockFactory(ContentObjectMethodBlockFactory.Instance);
             bench.Runtime.RegisterBlockFactory(CallContentMethodBlockFactory.Instance);
             var block = bench.Place(ContentObjectMethodBlockDefinitions.BlockTypeDefinition);
@@ -49,9 +48,7 @@ namespace Sympholight.Tests.Workflow.ContentMethod
             var running = (SequenceImpl)engine.RuntimeContent.GetInstance(sequence.ID);
             Assert.False(running.IsActive);
 
-            var pulse = bench.Place(PulseGeneratorBlock.Type);
-            Assert.NotNull(pulse.GetPort(PulseGeneratorBlock.PulseOutput).Connect(block.GetPort(ContentObjectMethodBlockDefinitions.ExecuteInPort)));
-
+            ((RuntimeEventInPort)bench.Runtime.FindBlock(block.Id).FindPort(ContentObjectMethodBlockDefinitions.ExecuteInPort.Identifier)).ReceiveEvent(null);
             Assert.True(BlockTestBench.WaitFor(() => running.IsActive), "the sequence was not started");
         }
     }

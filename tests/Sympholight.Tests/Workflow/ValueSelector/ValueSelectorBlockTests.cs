@@ -1,6 +1,4 @@
 using A;
-using SympholightCore.Workflow.Blocks.Misc.Runtime;
-using SympholightCore.Workflow.Blocks.Utility.Model;
 using SympholightCore.Workflow.Engine;
 using Xunit;
 
@@ -17,16 +15,17 @@ namespace Sympholight.Tests.Workflow.ValueSelector
         [Fact]
         public void AnEventAtTheTrueInputSendsTrueOut()
         {
-            using var bench = new BlockTestBench(PulseGeneratorBlockFactory.Instance);
+            using var bench = new BlockTestBench();
             bench.Design.RegisterBlockFactory(XXM.yf);
             bench.Runtime.RegisterBlockFactory(GlobalPropertyBlockFactory.Instance);
             var block = bench.Place(IndexedPropertyBlockDescriptors.Definition);
-            var pulse = bench.Place(PulseGeneratorBlock.Type);
             var trueInput = block.FindPortByIdentifier(IndexedPropertyBlockDescriptors.GetSecondaryKey(0));
             Assert.Equal(bool.TrueString, trueInput.DisplayName);
-            Assert.NotNull(pulse.GetPort(PulseGeneratorBlock.PulseOutput).Connect(trueInput));
+            var running = bench.Runtime.FindBlock(block.Id);
+            var output = (RuntimeDataPort<bool>)running.FindPort(OPS.K(66067));
 
-            var output = (RuntimeDataPort<bool>)bench.Runtime.FindBlock(block.Id).FindPort(OPS.K(66067));
+            Assert.False(output.CurrentValue);
+            ((RuntimeEventInPort)running.FindPort(trueInput.Identifier)).ReceiveEvent(null);
             Assert.True(BlockTestBench.WaitFor(() => output.CurrentValue), "true did not go out");
         }
     }
