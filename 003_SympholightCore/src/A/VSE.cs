@@ -41,7 +41,7 @@ namespace A
             //the properties
             acm = new InterchangeableInputDescriptor(
                 new DoublePortDescriptor(@"Delay Time", @"Delay Time", PortDirection.In,
-                    AllowedPortModes.Active, null, 1, 1),
+                    AllowedPortModes.Passive, null, 1, 1),
                 new DoubleBlockPropertyDescriptor(@"Delay Time", @"Delay Time", 1,
                     WorkflowPropertyAccess.DesignTimeRuntimeReadable, @"[s]", null),
                 InterchangeableInputType.Property);

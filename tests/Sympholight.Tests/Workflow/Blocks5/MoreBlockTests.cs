@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.Threading;
 using A;
 using log4net;
 using log4net.Appender;
@@ -79,6 +80,27 @@ namespace Sympholight.Tests.Workflow.Blocks5
             Assert.True(BlockTestBench.WaitFor(() => sink.Events > 0), "Done did not fire");
             Assert.True(watch.ElapsedMilliseconds >= 150, "Done came " + watch.ElapsedMilliseconds + " ms after Do with a 0.3 s delay");
             Assert.False(isOn.CurrentValue);
+        }
+
+        [Fact]
+        public void ADelayGivenAtItsPortIsUsed()
+        {
+            using var bench = new BlockTestBench(WaitUntilRuntimeBlockFactory.Instance);
+            var sourceDesign = bench.Place(BlockTestBench.SourceType);
+            var block = bench.Place(VSE.H);
+            var input = System.Linq.Enumerable.Single(block.InterchangeableInputs, x => x.InputDescriptor == VSE.acm);
+            input.CurrentContentType = InterchangeableInputType.Port;
+            Assert.NotNull(sourceDesign.GetPort(BlockTestBench.ValueOut).Connect(block.GetPort(VSE.acm.PortDescriptor)));
+            var running = bench.Running<RuntimeBlock>(block);
+            var isOn = (RuntimeDataPort<bool>)running.FindPort(VSE.aci.Identifier);
+
+            bench.Running<BlockTestBench.SourceBlock>(sourceDesign).Emit(2.0);
+            Thread.Sleep(300);
+            ((RuntimeEventInPort)running.FindPort(VSE.acj.Identifier)).ReceiveEvent(null);
+
+            Assert.True(BlockTestBench.WaitFor(() => isOn.CurrentValue), "the block did not start");
+            Thread.Sleep(700);
+            Assert.True(isOn.CurrentValue, "the delay of 2 s at the port was not used");
         }
     }
 }
