@@ -7,6 +7,7 @@ namespace A
     internal static partial class VSE
     {
         public static readonly IBlockType H;
+        public static readonly BoolPortDescriptor aci;
         public static readonly EventInPortDescriptor acj;
         public static readonly EventOutPortDescriptor ack;
         public static readonly EventOutPortDescriptor E;

@@ -1869,6 +1869,8 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.ConstantDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.ToggleBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.DataDesignTimeBlockFactory.Instance);
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.DynamicEventBlockFactory.Instance);
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.XXM.yf);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.UdpSenderBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.UdpReceiverBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Dali.Model.DaliCommandSenderDesignTimeBlockFactory.Instance);
@@ -1890,6 +1892,8 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Model.CustomMathBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Model.TimeFadeBlockFactory());
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Model.MultiDelayBlockModelFactory.Default);
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.NSE.aco);
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.SimpleBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Model.GlintRandomPulseGenWorkflowBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.AverageCalculatorBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.ConverterBlockFactory.Instance);
@@ -1905,6 +1909,7 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Serial.Model.SerialReceiverDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { SymplNodeTypes.SymplSerial, LocalSerialPortType.LocalSerialPort }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Modbus.Model.ModbusDeviceDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightModbusManager));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Model.ContentTriggerDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.ContentObjectMethodBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Devices.Model.DmxDeviceDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { SymplNodeTypes.SymplDmx, SymplNodeTypes.SymplEpix }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Devices.Model.DigitalInputDeviceDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { SymplNodeTypes.SymplInput }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Devices.Model.ENetDeviceDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { TiUsbInterfaceTypes.Lce2, TiUsbInterfaceTypes.Lce3, LegacyENetControllerTypes.ButlerXt, LegacyENetControllerTypes.ButlerXt2, LegacyENetControllerTypes.Eth2Dali }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
@@ -1974,6 +1979,7 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(A.RuntimeFlipFlopBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(A.ValueChangedBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(A.GatewayBlockFactory.Instance);
+			RuntimeWorkflowModel.RegisterBlockFactory(A.GlobalPropertyBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Data.Logic.NotRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Runtime.CustomMathBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Runtime.DivideBlockFactory.Instance);
@@ -2017,6 +2023,7 @@ namespace SympholightCore.AppConfiguration
 			Content.Workflow.ContentObjectDataTypeDynamicInstanceSource.Init(m_modelLifetimeManager.DesignTimeContent, runtimeContent);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Special.InputBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.ContentObject.OutputBlockRuntimeBlockFactory(runtimeContent));
+			RuntimeWorkflowModel.RegisterBlockFactory(A.CallContentMethodBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequence.SequenceControl.SequenceControlRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Engine.SequenceStopRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Engine.SequencePauseRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));

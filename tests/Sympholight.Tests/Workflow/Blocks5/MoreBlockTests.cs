@@ -1,4 +1,6 @@
 using System.Diagnostics;
+using System.Threading;
+using A;
 using log4net;
 using log4net.Appender;
 using log4net.Core;
@@ -63,21 +65,42 @@ namespace Sympholight.Tests.Workflow.Blocks5
         {
             using var bench = new BlockTestBench(WaitUntilRuntimeBlockFactory.Instance, PulseGeneratorBlockFactory.Instance);
             var pulse = bench.Place(PulseGeneratorBlock.Type);
-            var block = bench.Place(WaitUntil.Descriptor);
+            var block = bench.Place(VSE.H);
             var sinkDesign = bench.Place(BlockTestBench.SinkType);
             pulse.SetPropertyValue(PulseGeneratorBlock.DutyCycleInputDescriptor, 1.0);
-            SetInput(block, WaitUntil.DelayProperty, 0.3);
-            Assert.NotNull(pulse.GetPort(PulseGeneratorBlock.PulseOutput).Connect(block.GetPort(WaitUntil.DoPort)));
-            Assert.NotNull(block.GetPort(WaitUntil.DonePort).Connect(sinkDesign.GetPort(BlockTestBench.EventIn)));
+            SetInput(block, VSE.acm, 0.3);
+            Assert.NotNull(pulse.GetPort(PulseGeneratorBlock.PulseOutput).Connect(block.GetPort(VSE.acj)));
+            Assert.NotNull(block.GetPort(VSE.E).Connect(sinkDesign.GetPort(BlockTestBench.EventIn)));
 
             var sink = bench.Running<BlockTestBench.SinkBlock>(sinkDesign);
-            var isOn = (RuntimeDataPort<bool>)bench.Running<RuntimeBlock>(block).FindPort(WaitUntil.IsOnPort.Identifier);
+            var isOn = (RuntimeDataPort<bool>)bench.Running<RuntimeBlock>(block).FindPort(VSE.aci.Identifier);
 
             Assert.True(BlockTestBench.WaitFor(() => isOn.CurrentValue), "Do did not switch the block on");
             var watch = Stopwatch.StartNew();
             Assert.True(BlockTestBench.WaitFor(() => sink.Events > 0), "Done did not fire");
             Assert.True(watch.ElapsedMilliseconds >= 150, "Done came " + watch.ElapsedMilliseconds + " ms after Do with a 0.3 s delay");
             Assert.False(isOn.CurrentValue);
+        }
+
+        [Fact]
+        public void ADelayGivenAtItsPortIsUsed()
+        {
+            using var bench = new BlockTestBench(WaitUntilRuntimeBlockFactory.Instance);
+            var sourceDesign = bench.Place(BlockTestBench.SourceType);
+            var block = bench.Place(VSE.H);
+            var input = System.Linq.Enumerable.Single(block.InterchangeableInputs, x => x.InputDescriptor == VSE.acm);
+            input.CurrentContentType = InterchangeableInputType.Port;
+            Assert.NotNull(sourceDesign.GetPort(BlockTestBench.ValueOut).Connect(block.GetPort(VSE.acm.PortDescriptor)));
+            var running = bench.Running<RuntimeBlock>(block);
+            var isOn = (RuntimeDataPort<bool>)running.FindPort(VSE.aci.Identifier);
+
+            bench.Running<BlockTestBench.SourceBlock>(sourceDesign).Emit(2.0);
+            Thread.Sleep(300);
+            ((RuntimeEventInPort)running.FindPort(VSE.acj.Identifier)).ReceiveEvent(null);
+
+            Assert.True(BlockTestBench.WaitFor(() => isOn.CurrentValue), "the block did not start");
+            Thread.Sleep(700);
+            Assert.True(isOn.CurrentValue, "the delay of 2 s at the port was not used");
         }
     }
 }
