@@ -1,7 +1,7 @@
 using System;
-using SympholightCore.Workflow.Blocks.Data.Flow;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.DataTypes;
+using SympholightCore.Workflow.Model.Registration;
 
 namespace A
 {
@@ -29,7 +29,7 @@ namespace A
 		/// Private, so Instance is the only factory of this kind.
 		/// </summary>
 		private SimpleBlockFactory()
-			: base(LoggerDescriptor.Descriptor, Hierarchy)
+			: base(WXM.K, Hierarchy)
 		{
 		}
 

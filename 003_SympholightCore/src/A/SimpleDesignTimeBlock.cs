@@ -1,5 +1,5 @@
 using System;
-using SympholightCore.Workflow.Blocks.Data.Flow;
+using SympholightCore.Workflow.Blocks.SignalOperators.Nodes.Model;
 using SympholightCore.Workflow.Model;
 
 namespace A
@@ -9,6 +9,6 @@ namespace A
 	{
 		/// <inheritdoc />
 		public SimpleDesignTimeBlock(IDesignTimeWorkflowModel workflowModel, double x, double y, Guid moduleId, Guid uniqueId, WorkflowScheduleModes scheduleMode, Guid instanceID)
-			: base(workflowModel, LoggerDescriptor.Descriptor, x, y, moduleId, uniqueId, scheduleMode, instanceID, 80d) { }
+			: base(workflowModel, WXM.K, x, y, moduleId, uniqueId, scheduleMode, instanceID, 80d) { }
 	}
 }
