@@ -236,6 +236,9 @@ namespace Sympholight
             _renderManager.AddDefaultRenderer(Torverex.OldRenderEngine.Rendering.Faders.IntensityFaderFuncSpec.Class, frontend.Backend.Core.IntensityBufferManager);
             _renderManager.AddDefaultRenderer(Torverex.OldRenderEngine.Rendering.Faders.RgbwFaderFuncSpec.Class, frontend.Backend.Core.RgbwBufferManager);
             SetupTimeline();
+            var effectTemplates = new Sympholight.EffectTemplateLibrary.DataModel.EffectTemplates(((EngineCore)frontend.Backend.Core.Engine).RuntimeContent, frontend.Backend.PathHelper);
+            effectTemplates.Initialize();
+            TemplateTree.EffectTemplates = effectTemplates;
             SetupContentPropertyGrid();
             SetupEditorManagers();
             SetupWaveCanvasManager();
