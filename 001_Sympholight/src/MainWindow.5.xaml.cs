@@ -289,7 +289,6 @@ namespace Sympholight
             ContentPropertyEditor.RegisterFactory(contentObjectDataFactory);
             ContentPropertyEditor.RegisterFactory(new A.MultiContentObjectDataFactory(contentObjectDataFactory, _commandManager));
             _timelineCloneEditor.Editor.UpdatePropertyInspector = HandleTimelineUpdatePropertyInspector;
-            Sympholight.Timeline.View.TimelineSelection.Instance.SelectionChanged += HandleTimelineSelectionChanged;
         }
 
         private Sympholight.PropertyEditor.ContentModel.ContentObjectDataFactory CreateContentObjectDataFactory(ContentObjectPropertyEditor grid)
@@ -2126,15 +2125,6 @@ namespace Sympholight
             {
                 PropertyEditor.Subjects = _selectionManager.PropertyGridSelection;
             }
-        }
-
-        /// <summary>
-        /// A selection made in the timeline view goes to the timeline editor, which hands the selected
-        /// objects to the property grid.
-        /// </summary>
-        private void HandleTimelineSelectionChanged()
-        {
-            _timelineCloneEditor.Editor.UpdateCurrentSelectedItems();
         }
 
         /// <summary>

@@ -714,6 +714,9 @@ namespace Sympholight.Timeline
                 }
             }
 
+            // The editor hands the selected objects to the property grid.
+            _timelineEditor.UpdateCurrentSelectedItems();
+
             // CanExecute depends on flags changed above that WPF does not observe, so a requery is
             // forced to refresh the buttons.
             System.Windows.Input.CommandManager.InvalidateRequerySuggested();
