@@ -239,6 +239,7 @@ namespace Sympholight
             var effectTemplates = new Sympholight.EffectTemplateLibrary.DataModel.EffectTemplates(((EngineCore)frontend.Backend.Core.Engine).RuntimeContent, frontend.Backend.PathHelper);
             effectTemplates.Initialize();
             TemplateTree.EffectTemplates = effectTemplates;
+            DeviceLibrary.Initialize(frontend.Backend.Models.SystemModel, frontend.Backend.Core.ShowFileManager);
             SetupContentPropertyGrid();
             SetupEditorManagers();
             SetupWaveCanvasManager();

@@ -113,6 +113,8 @@ namespace Torverex.Devices.Configuration
             Interfaces.EBus.Topology.EBusEndpointBusInterface.Type, Interfaces.SymplTrace.Topology.SymplTraceSensorBus.SlaveBusInterfaceType,
             Interfaces.Serial.Topology.SerialRs485EndpointBusInterface.Type);
 
+        public ReadOnlyCollection<ISystemDeviceType> FixtureDeviceTypes => fixtureDeviceTypes.Keys.ToList().AsReadOnly();
+
         private ReadOnlyCollection<ISystemDeviceType> DeviceTypesWith(params IBusInterfaceType[] interfaceTypes)
             => deviceTypes.Where(t => !fixtureDeviceTypes.ContainsKey(t) && t.BusInterfaces.Any(b => interfaceTypes.Any(i => i.Equals(b.Type)))).ToList().AsReadOnly();
 

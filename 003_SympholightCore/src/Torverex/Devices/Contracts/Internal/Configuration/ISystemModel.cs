@@ -63,6 +63,11 @@ namespace Torverex.Devices.Contracts.Internal.Configuration
         /// </summary>
         ReadOnlyCollection<ISystemDeviceType> EndpointDeviceTypes { get; }
 
+        /// <summary>
+        /// The registered device types of the fixture library.
+        /// </summary>
+        ReadOnlyCollection<ISystemDeviceType> FixtureDeviceTypes { get; }
+
         ISystemDevice GetDevice(Guid deviceId);
 
         IBus GetBus(Guid busId);
