@@ -735,6 +735,10 @@ namespace Sympholight
 
             ActionPadTabItem = new TabItem();
             ActionPadEditor = new GuiEditorWindow();
+            // The editor's web files are unpacked where the core's ActionPad handler serves its pages from (the core's package folder).
+            ActionPadEditor.Initialize(Frontend.Backend.Core.ActionPadLibrary, Frontend.Backend.Core.MediaManager, Frontend.Backend.Core.ShowFileManager,
+                new GuiEditorConfiguration(Frontend.Backend.PathHelper.GetPath(Torverex.Contracts.Internal.RootPathKind.Temp, Torverex.Contracts.Internal.VersionedPath.Exclusive, "PackageManager"),
+                    Frontend.Backend.Configuration.WebserverIpAddress, Frontend.Backend.Configuration.WebserverPort), _commandManager, A.RibbonTabSwitcher.FocusGuiEditor);
             ActionPadTabItem.Content = ActionPadEditor;
             AutomationTabs.Items.Add(ActionPadTabItem);
 
