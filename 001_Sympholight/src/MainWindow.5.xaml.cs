@@ -239,6 +239,7 @@ namespace Sympholight
             var effectTemplates = new Sympholight.EffectTemplateLibrary.DataModel.EffectTemplates(((EngineCore)frontend.Backend.Core.Engine).RuntimeContent, frontend.Backend.PathHelper);
             effectTemplates.Initialize();
             TemplateTree.EffectTemplates = effectTemplates;
+            MediaLibraryList.MediaManager = frontend.Backend.Core.MediaManager;
             SetupContentPropertyGrid();
             SetupEditorManagers();
             SetupWaveCanvasManager();

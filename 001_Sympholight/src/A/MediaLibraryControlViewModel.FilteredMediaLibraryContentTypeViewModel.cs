@@ -124,7 +124,7 @@ namespace A
             Duration = a.Duration;
             // Found only if the transcoded file exists, not the original.
             IsFound = File.Exists(a.TranscodedFilePath);
-            State = VideoState.New;
+            State = VideoState.Normal;
             // Must run after Width and Height are set, since it reads them.
             HasStandardResolution = IsStandardResolution(Width, Height);
         }

@@ -62,6 +62,23 @@ namespace Sympholight.Tests.Content
         }
 
         [Fact]
+        public void RemovingAFolderRemovesItsMediaAndOnlyTheFilesNoOtherMediumNames()
+        {
+            var manager = new MediaManager(Path.Combine(_root, "lib"));
+            var folder = manager.Add(this, "Images", null, Guid.Empty, MediaTopologyType.Node, MediaFileType.None);
+            var inFolder = (IMediaLibraryImageItemInternal)manager.Add(this, "A", SourceFile("a.png", "a"), folder.Id, MediaTopologyType.MediaFile, MediaFileType.Image);
+            var only = (IMediaLibraryImageItemInternal)manager.Add(this, "B", SourceFile("b.png", "b"), folder.Id, MediaTopologyType.MediaFile, MediaFileType.Image);
+            var sameFile = manager.Add(this, "A again", SourceFile("a.png", "a"), Guid.Empty, MediaTopologyType.MediaFile, MediaFileType.Image);
+
+            manager.Remove(folder.Id);
+
+            Assert.Null(manager.FindById(inFolder.Id));
+            Assert.False(File.Exists(Path.Combine(manager.LibraryRootPath, only.TranscodedFilePath)));
+            Assert.True(File.Exists(Path.Combine(manager.LibraryRootPath, inFolder.TranscodedFilePath)));
+            Assert.Equal(new[] { sameFile.Id }, new MediaManager(manager.LibraryRootPath).Library.Elements.Select(e => e.Id));
+        }
+
+        [Fact]
         public void UnreadableLibraryIsReportedAndResetStartsAnEmptyOne()
         {
             Directory.CreateDirectory(_root);

@@ -340,7 +340,7 @@ namespace Sympholight.Timeline.Control
             }
 
 
-            if (mediaItem.Category == MediaFileType.None)
+            if (mediaItem.Category == MediaFileType.Image)
             {
                 if (mediaItem is IMediaLibraryImageItemInternal imageItem)
                 {

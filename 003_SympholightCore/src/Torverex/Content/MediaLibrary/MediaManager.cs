@@ -215,6 +215,39 @@ namespace Torverex.Content.MediaLibrary
         }
 
         /// <summary>
+        /// Removes the item <paramref name="id"/> with all below it, and the files that no
+        /// remaining medium names.
+        /// </summary>
+        public void Remove(Guid id)
+        {
+            lock (_sync)
+            {
+                var item = FindById(id);
+                if (item == null)
+                {
+                    return;
+                }
+                if (item.Parent != null)
+                {
+                    ((MediaLibraryItem)item.Parent).Children.Remove(item);
+                }
+                else
+                {
+                    Library.Elements.Remove(item);
+                }
+
+                var kept = new HashSet<string>(GetMediaItems().SelectMany(i => new[] { i.TranscodedFilePath, i.ThumbnailPath }).Where(p => p != null));
+                foreach (var path in Flatten(new[] { item }).OfType<IMediaLibraryImageItemInternal>().SelectMany(i => new[] { i.TranscodedFilePath, i.ThumbnailPath }).Where(p => p != null && !kept.Contains(p)).Distinct())
+                {
+                    File.Delete(Path.Combine(LibraryRootPath, path));
+                }
+            }
+
+            SaveLibraryToXml();
+            FireLibraryChanged(null);
+        }
+
+        /// <summary>
         /// Removes the media that no show uses, with their files; folders stay.
         /// </summary>
         public void TidyUp(IEnumerable<IMediaLibraryImageItemInternal> usedItems)
