@@ -240,6 +240,7 @@ namespace Sympholight
             effectTemplates.Initialize();
             TemplateTree.EffectTemplates = effectTemplates;
             DeviceLibrary.Initialize(frontend.Backend.Models.SystemModel, frontend.Backend.Core.ShowFileManager);
+            MediaLibraryList.MediaManager = frontend.Backend.Core.MediaManager;
             SetupContentPropertyGrid();
             SetupEditorManagers();
             SetupWaveCanvasManager();
