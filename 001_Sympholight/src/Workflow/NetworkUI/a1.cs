@@ -42,15 +42,9 @@ namespace Sympholight.Workflow.NetworkUI
             // Misc
             BlockDialogTypes.Add(MultiDelayBlock.Type, typeof(MultiDelayBlockConfigurationWindow));
             BlockDialogTypes.Add(SwitchCaseBlock.Type, typeof(SwitchCaseConfigurationWindow));
-            BlockDialogTypes.Add(HumanCentricLightingBlock.Type, typeof(HumanCentricLightingBlockConfigurationWindow));
-            BlockDialogTypes.Add(NetworkSenderBlock.Type, typeof(NetworkTransferConfigurationWindow));
-            BlockDialogTypes.Add(NetworkReceiverBlock.Type, typeof(NetworkTransferConfigurationWindow));
 
             // Modbus
             BlockDialogTypes.Add(ModbusDeviceBlock.Type, typeof(ModbusDeviceConfigurationWindow));
-
-            BlockDialogTypes.Add(MqttSenderBlock.Type, typeof(MqttSendBlockConfigurationWindow));
-            BlockDialogTypes.Add(MqttReceiverBlock.Type, typeof(MqttReceiveBlockConfigurationWindow));
         }
 
         /// <summary>

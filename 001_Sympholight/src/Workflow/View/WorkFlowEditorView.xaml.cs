@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Sympholight.Commands.Workflow;
+using Sympholight.Workflow.NetworkUI;
 using Sympholight.Workflow.ViewModel;
 using SympholightCore.Workflow.Model;
 
@@ -12,13 +15,15 @@ namespace Sympholight.Workflow.View
     /// <summary>
     /// The workflow editor of the Automation tab. Its data context is the <see cref="WorkflowViewModel" />;
     /// the block library gets a <see cref="NewBlockLibraryViewModel" /> over the same model. Moving a
-    /// block, joining two ports and dropping a library entry are recorded as undoable commands.
+    /// block, joining two ports, dropping a library entry, selecting and deleting blocks are recorded
+    /// as undoable commands; a double-click on a block opens the settings dialog of its type.
     /// </summary>
     public partial class WorkFlowEditorView : UserControl
     {
         private FrameworkElement _movedBlock;
         private PortViewModel _draggedPort;
         private Point _dragStart;
+        private TabViewModel _shownTab;
 
         public WorkFlowEditorView()
         {
@@ -33,8 +38,62 @@ namespace Sympholight.Workflow.View
 
         private void HandleDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            WorkflowViewModel oldViewModel = e.OldValue as WorkflowViewModel;
+            if (oldViewModel != null)
+                oldViewModel.PropertyChanged -= HandleViewModelPropertyChanged;
             WorkflowViewModel viewModel = ViewModel;
+            if (viewModel != null)
+                viewModel.PropertyChanged += HandleViewModelPropertyChanged;
+            ShowTab(viewModel == null ? null : viewModel.CurrentTab);
             BlockLibrary.DataContext = viewModel == null ? null : new NewBlockLibraryViewModel(viewModel) { DesignTimeWorkflowModel = viewModel.WorkflowModel };
+        }
+
+        private void HandleViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(WorkflowViewModel.CurrentTab))
+                ShowTab(ViewModel.CurrentTab);
+        }
+
+        /// <summary>
+        /// Follows the current tab's requests to fit the view to its blocks.
+        /// </summary>
+        private void ShowTab(TabViewModel tab)
+        {
+            if (_shownTab != null)
+                _shownTab.FitViewToContentRequested -= HandleFitViewToContentRequested;
+            _shownTab = tab;
+            if (tab != null)
+                tab.FitViewToContentRequested += HandleFitViewToContentRequested;
+        }
+
+        /// <summary>
+        /// Zooms so that all blocks of the tab fill the visible part of the content, and scrolls to them.
+        /// </summary>
+        private void HandleFitViewToContentRequested(object sender, EventArgs e)
+        {
+            TabViewModel tab = (TabViewModel)sender;
+            Rect bounds = Rect.Empty;
+            foreach (BlockViewModel block in tab.Blocks)
+            {
+                int rows = Math.Max(block.InputDataConnectors.Count + block.InputEventConnectors.Count, block.OutputDataConnectors.Count + block.OutputEventConnectors.Count);
+                bounds.Union(new Rect(block.X, block.Y, ConnectorPositionConverter.BlockWidth, ConnectorPositionConverter.HeaderHeight + rows * ConnectorPositionConverter.RowHeight));
+            }
+            double scale = Math.Min(ContentScroller.ViewportWidth / bounds.Width, ContentScroller.ViewportHeight / bounds.Height);
+            tab.ContentScale = scale;
+            ContentScroller.ScrollToHorizontalOffset(bounds.X * scale);
+            ContentScroller.ScrollToVerticalOffset(bounds.Y * scale);
+        }
+
+        /// <summary>
+        /// Ctrl and the mouse wheel zoom the content.
+        /// </summary>
+        private void HandleContentMouseWheel(object sender, MouseWheelEventArgs e)
+        {
+            TabViewModel tab = ViewModel == null ? null : ViewModel.CurrentTab;
+            if (tab == null || (Keyboard.Modifiers & ModifierKeys.Control) == 0)
+                return;
+            tab.ContentScale *= e.Delta > 0 ? 1.1 : 1 / 1.1;
+            e.Handled = true;
         }
 
         private void HandleLibraryItemInitialized(object sender, EventArgs e)
@@ -42,12 +101,85 @@ namespace Sympholight.Workflow.View
             new BlockLibraryDragBehavior().Attach((FrameworkElement)sender);
         }
 
+        /// <summary>
+        /// A click selects the block (with Ctrl, adds it to or takes it from the selection) and
+        /// starts moving it; a double-click opens its settings dialog.
+        /// </summary>
         private void HandleBlockMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
+            BlockViewModel block = (BlockViewModel)((FrameworkElement)sender).DataContext;
+            WorkflowContent.Focus();
+            e.Handled = true;
+            if (e.ClickCount == 2)
+            {
+                OpenBlockDialog(block);
+                return;
+            }
+            bool toggle = (Keyboard.Modifiers & ModifierKeys.Control) != 0;
+            if (toggle || !block.IsSelected)
+            {
+                List<Guid> blockIds = toggle ? SelectedBlockIds(block.Owner) : new List<Guid>();
+                if (!blockIds.Remove(block.Id))
+                    blockIds.Add(block.Id);
+                Select(block.Owner, blockIds);
+            }
             _movedBlock = (FrameworkElement)sender;
             _dragStart = e.GetPosition(WorkflowContent);
             WorkflowContent.CaptureMouse();
-            e.Handled = true;
+        }
+
+        /// <summary>
+        /// A click on the empty content clears the selection.
+        /// </summary>
+        private void HandleContentMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            WorkflowContent.Focus();
+            TabViewModel tab = ViewModel == null ? null : ViewModel.CurrentTab;
+            if (tab != null && tab.SelectionManager.Selection.Count > 0)
+                Select(tab, new List<Guid>());
+        }
+
+        private void CanExecuteDelete(object sender, CanExecuteRoutedEventArgs e)
+        {
+            TabViewModel tab = ViewModel == null ? null : ViewModel.CurrentTab;
+            e.CanExecute = tab != null && tab.SelectionManager.Selection.Count > 0;
+        }
+
+        private void DeleteExecuted(object sender, ExecutedRoutedEventArgs e)
+        {
+            TabViewModel tab = ViewModel.CurrentTab;
+            tab.UndoRedoManager.RecordCommand(new DeleteDesignTimeBlockCommand(tab.Owner.WorkflowModel, Guid.Empty, SelectedBlockIds(tab), tab.SelectionManager, tab.SetFocusDelegate));
+        }
+
+        private static List<Guid> SelectedBlockIds(TabViewModel tab)
+        {
+            List<Guid> blockIds = new List<Guid>();
+            foreach (IDesignTimeBlock block in tab.SelectionManager.Selection)
+            {
+                if (block != null)
+                    blockIds.Add(block.Id);
+            }
+            return blockIds;
+        }
+
+        private static void Select(TabViewModel tab, IList<Guid> blockIds)
+        {
+            tab.UndoRedoManager.RecordCommand(new WorkflowSelectionCommand(Guid.Empty, tab.Owner.WorkflowModel, blockIds, tab.SelectionManager, false));
+        }
+
+        /// <summary>
+        /// Opens the settings dialog of the block's type, if it has one, modally and owned by the
+        /// main window; each dialog takes the frontend, the undo manager and the block.
+        /// </summary>
+        private static void OpenBlockDialog(BlockViewModel block)
+        {
+            Type dialogType = WorkflowConfigurationDialogMapping.GetBlockConfigurationDialog(block.Block.Type);
+            if (dialogType == null)
+                return;
+            MainWindow mainWindow = (MainWindow)Application.Current.MainWindow;
+            Window dialog = (Window)Activator.CreateInstance(dialogType, mainWindow.Frontend, (Sympholight.Commands.CommandManager)block.Owner.UndoRedoManager, block.Block);
+            dialog.Owner = mainWindow;
+            dialog.ShowDialog();
         }
 
         private void HandlePortMouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using ICommand = System.Windows.Input.ICommand;
 using CommandManager = Sympholight.Commands.CommandManager;
 using Torverex.Contracts.Internal.EventArgs;
@@ -53,6 +54,7 @@ namespace Sympholight.Workflow.ViewModel
                 AddBlock(model.Blocks[i]);
             }
             model.BlocksChanged += HandleBlocksChanged;
+            _selectionManager.Selection.CollectionChanged += HandleSelectionChanged;
         }
 
         /// <summary>
@@ -260,6 +262,17 @@ namespace Sympholight.Workflow.ViewModel
                         block.Dispose();
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// A block view model is selected while its block is in the selection manager's selection.
+        /// </summary>
+        private void HandleSelectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            for (int i = 0; i < _blocks.Count; ++i)
+            {
+                _blocks[i].IsSelected = _selectionManager.Selection.Contains(_blocks[i].Block);
             }
         }
 
