@@ -248,6 +248,7 @@ namespace Sympholight
             SetupControllerTabView();
             SetupSceneTree();
             RdmView.Initialize(frontend.Backend.Core.SympholightRdmManager.ModelManager.RunTimeModel, _selectionManager, frontend.Backend.Core.SympholightRdmManager);
+            DaliVirtualDevices.Initialize(frontend.Backend.Core.SympholightDaliManager, frontend.Backend.Models.SystemModel, _selectionManager, _commandManager);
 
             frontend.Backend.Core.Engine.Start();
         }
