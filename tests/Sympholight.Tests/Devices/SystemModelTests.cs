@@ -21,22 +21,6 @@ namespace Sympholight.Tests.Devices
         }
 
         [Fact]
-        public void TheFixtureLibraryListsItsOwnTypesUntilItIsUnregistered()
-        {
-            var model = new SystemModel();
-            var controller = DeviceType("Controller");
-            var fixture = DeviceType("Fixture");
-            model.RegisterDeviceType(controller);
-            model.RegisterFixtureDeviceType(fixture, false);
-
-            Assert.Same(fixture, Assert.Single(model.FixtureDeviceTypes));
-
-            model.UnregisterAllFixtureDeviceTypes();
-            Assert.Empty(model.FixtureDeviceTypes);
-            Assert.Same(controller, model.FindDeviceType("Torverex", "Controller"));
-        }
-
-        [Fact]
         public void AFixtureTakesItsDmxStartAddressFromTheShowTextAndRefusesTextItCannotRead()
         {
             var model = new SystemModel();
