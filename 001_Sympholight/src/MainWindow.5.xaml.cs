@@ -249,6 +249,17 @@ namespace Sympholight
             SetupControllerTree();
             SetupControllerTabView();
             SetupSceneTree();
+            // Part 2's lines: the master/slave state type, the colour converter of the property grids,
+            // the default fade times, no standby, and the user's key gestures (once all commands are registered).
+            ((EngineCore)frontend.Backend.Core.Engine).RuntimeContent.Register(new Sympholight.MasterSlave.Engine.MasterSlaveStateFactory());
+            TypeDescriptor.AddAttributes(typeof(Torverex.Scripting.Compatibility.ProPhotoColor), new TypeConverterAttribute(typeof(Sympholight.PropertyEditor.ContentModel.ProPhotoColorTypeConverter)));
+            frontend.Backend.Core.ContentModelObserver.DefaultFadeTimesForEffects = Sympholight.Properties.Settings.Default.DefaultFadeTimesForEffects.Ticks / TimeSpan.TicksPerSecond;
+            frontend.Backend.Core.ContentModelObserver.DefaultFadeTimesForMedia = Sympholight.Properties.Settings.Default.DefaultFadeTimesForMedia.Ticks / TimeSpan.TicksPerSecond;
+            Sympholight.Common.Utils.PowerManager.AllowSystemStandBy = false;
+            frontend.Backend.Core.PathHelper.UpdateSettingsFile("SympholightCommandKeyGestures.config");
+            GuiEditorCommands.PreventDelayLoading();
+            MelleVio.UiCommands.PreventDelayLoading();
+            Sympholight.KeyboardShortcutManager.CommandRegistry.LoadKeyGestures(frontend.Backend.Core.PathHelper.GetPath(Torverex.Contracts.Internal.RootPathKind.User, Torverex.Contracts.Internal.VersionedPath.Configuration, "SympholightCommandKeyGestures.config"));
             RdmView.Initialize(frontend.Backend.Core.SympholightRdmManager.ModelManager.RunTimeModel, _selectionManager, frontend.Backend.Core.SympholightRdmManager);
             DaliVirtualDevices.Initialize(frontend.Backend.Core.SympholightDaliManager, frontend.Backend.Models.SystemModel, _selectionManager, _commandManager);
 
@@ -1214,7 +1225,17 @@ namespace Sympholight
         /// </summary>
         private void ConfigureBackupCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            new BackupConfigWindow(_frontend.Backend.Configuration, _frontend.Backend.PathHelper) { Owner = this }.ShowDialog();
+            var configuration = _frontend.Backend.Configuration;
+            var backupManager = _frontend.Backend.Core.BackupManager;
+            // Saved settings reach the running backup manager as the core's backup settings page hands them on.
+            new BackupConfigWindow(configuration, _frontend.Backend.PathHelper) { Owner = this, ApplyConfigration = () =>
+            {
+                backupManager.Enabled = false;
+                backupManager.IsMaster = configuration.IsBackupMaster;
+                backupManager.PartnerAddress = configuration.GetBackupPartnerAddress();
+                backupManager.ShowFile = configuration.BackupProjectFilePath;
+                backupManager.Enabled = configuration.IsBackupEnabled;
+            } }.ShowDialog();
             e.Handled = true;
         }
 
@@ -1601,7 +1622,7 @@ namespace Sympholight
             new A.RibbonTabSwitcher(SetupTab, ContentTabItem, AutomationTab, WorkflowTabItem, ActionPadTabItem);
 
             // Logging
-            this.LogTabItem.Content = new LogView(DayLog);
+            this.LogTabItem.Content = new LogView(DayLog) { LogAccessProvider = _frontend.Backend.LogAccessProviderInternal };
 #if DEBUG
             DiagnosticControl.Visibility = Visibility.Visible;
 #endif // DEBUG

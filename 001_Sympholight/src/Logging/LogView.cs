@@ -5,12 +5,14 @@ using log4net;
 using log4net.Appender;
 using log4net.Core;
 using log4net.Repository.Hierarchy;
+using Torverex.Contracts.Providers;
 
 namespace Sympholight.Logging
 {
     /// <summary>
     /// The log tab: while it is loaded it listens to the program's log and appends each line
     /// (time, level, logger, message) to its list; with a day log it also counts the lines per level.
+    /// With the core's log access provider, the entries it kept are listed first.
     /// </summary>
     public sealed class LogView : UserControl
     {
@@ -34,8 +36,18 @@ namespace Sympholight.Logging
             Unloaded += (s, e) => Detach();
         }
 
+        public ILogAccessProvider LogAccessProvider { get; set; }
+
         private void Attach()
         {
+            if (LogAccessProvider != null && _lines.Items.Count == 0)
+            {
+                foreach (var entry in LogAccessProvider.GetEvents())
+                {
+                    _lines.Items.Add(string.Format("{0:HH:mm:ss.fff} {1} {2}: {3}", entry.TimeStamp, entry.Severity, entry.Context, entry.Message));
+                }
+            }
+
             var hierarchy = LogManager.GetRepository() as Hierarchy;
             if (hierarchy != null && hierarchy.Root.GetAppender(_appender.Name) == null)
             {
