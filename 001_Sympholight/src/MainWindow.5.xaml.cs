@@ -239,6 +239,8 @@ namespace Sympholight
             var effectTemplates = new Sympholight.EffectTemplateLibrary.DataModel.EffectTemplates(((EngineCore)frontend.Backend.Core.Engine).RuntimeContent, frontend.Backend.PathHelper);
             effectTemplates.Initialize();
             TemplateTree.EffectTemplates = effectTemplates;
+            TimeLineView.CreateEffectTemplate = HandleTimelineCreateEffectTemplate;
+            frontend.Backend.Core.ShowFileManager.MediaImported += HandleShowFileManagerMediaImported;
             DeviceLibrary.Initialize(frontend.Backend.Models.SystemModel, frontend.Backend.Core.ShowFileManager);
             MediaLibraryList.MediaManager = frontend.Backend.Core.MediaManager;
             SetupContentPropertyGrid();
@@ -1102,25 +1104,28 @@ namespace Sympholight
 
         #region Play/Pause/Stop command
 
+        // Space and Ctrl+Space play, pause and stop the timeline's preview player.
         private void TogglePlayPauseCommandExecuted(object sender, ExecutedRoutedEventArgs e)
         {
             e.Handled = true;
+            TimeLineView.TogglePlaySequence();
         }
 
         private void TogglePlayPauseCommandCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = false;
+            e.CanExecute = TimeLineView.CanToggleSequencePlayPause();
             e.Handled = true;
         }
 
         private void StopCommandExecuted(object sender, ExecutedRoutedEventArgs e)
         {
             e.Handled = true;
+            TimeLineView.StopPlayer();
         }
 
         private void StopCommandCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = false;
+            e.CanExecute = TimeLineView.IsSomethingPlaying();
             e.Handled = true;
         }
 
@@ -2147,6 +2152,43 @@ namespace Sympholight
             else
             {
                 ContentPropertyEditor.Subject = selected;
+            }
+        }
+
+        /// <summary>
+        /// Makes a user template of the timeline's last selected item (the timeline's command hands no item),
+        /// as the copy of an item is made, and adds it to the template library.
+        /// </summary>
+        private void HandleTimelineCreateEffectTemplate(Sympholight.Timeline.ViewModel.IItemContent itemContent)
+        {
+            var selectedItem = (itemContent ?? Sympholight.Timeline.View.TimelineSelection.Instance.LastSelectedItem) as Sympholight.Timeline.Control.TimelineVM.ItemVM;
+            var content = selectedItem?.Content;
+            if (content == null || !content.Type.ContentClass.IsKindOf(Torverex.Content.Model.PropertyAnimator.Class))
+            {
+                return;
+            }
+
+            selectedItem.ItemModel.UpdatePropertyValuesFromContent();
+            var templateContent = new Torverex.Content.Model.DesignTimeContent("Template");
+            var template = Sympholight.EffectTemplateLibrary.DataModel.EffectTemplateFactory.CreateEffectTemplate(templateContent, content.GetNestedRenderEffect(),
+                content.GetPropertyValue<Torverex.Content.Model.CollectionPropertyValue<Torverex.Content.Model.DesignTimeContentObject>, IList<Torverex.Content.Model.RuntimeContentObject>>(Torverex.Content.Model.PropertyAnimator.PropertyAnimations),
+                selectedItem.ItemModel, null, out _, _frontend.Backend.Models.SceneModel);
+            templateContent.Cleanup();
+            TemplateTree.EffectTemplates.AddUserTemplate(template);
+        }
+
+        /// <summary>
+        /// The templates a show archive brought in are read into the template library, on the window's thread.
+        /// </summary>
+        private void HandleShowFileManagerMediaImported(object sender, EventArgs e)
+        {
+            if (Dispatcher.CheckAccess())
+            {
+                TemplateTree.EffectTemplates.Update();
+            }
+            else
+            {
+                Dispatcher.BeginInvoke(new Action(TemplateTree.EffectTemplates.Update));
             }
         }
 

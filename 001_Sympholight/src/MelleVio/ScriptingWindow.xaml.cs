@@ -44,6 +44,7 @@ namespace MelleVio
                 case ListAction.Removed :
                     RemoveScripts(e);
                     break;
+                case ListAction.Set : // a show's scripts loaded
                 case ListAction.Reset :
                     // Removing also closes any open editor for each old item, so a reset script
                     // gets a fresh tab later.

@@ -10,11 +10,13 @@ namespace Sympholight.ContentTab.Scenes.SceneTree
     /// The scene tree in the Content tab's library tool window: the layouts, their groups that hold
     /// scenes, and the scenes. A picked scene opens in the scene editor (a picked group is handed
     /// to it); the buttons create a scene for the picked row's group and delete the picked scenes
-    /// (also Delete); F2 renames the picked scene in place, Left and Right fold and unfold a row.
+    /// (also Delete); F2 renames the picked scene in place, Left and Right fold and unfold a row; a picked
+    /// scene is dragged to the timeline.
     /// </summary>
     public partial class TreeListBox : UserControl
     {
         private SceneTreeData _sceneTreeData;
+        private Point _dragStart;
 
         public TreeListBox()
         {
@@ -39,6 +41,26 @@ namespace Sympholight.ContentTab.Scenes.SceneTree
             if (m_ListBox.SelectedItems.Count == 1)
             {
                 _sceneTreeData?.Select(SelectedElement);
+            }
+        }
+
+        private void ListBoxPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            _dragStart = e.GetPosition(m_ListBox);
+        }
+
+        /// <summary>
+        /// One picked scene is dragged (not from the rename box) to the timeline, whose drop takes a scene.
+        /// </summary>
+        private void ListBoxPreviewMouseMove(object sender, MouseEventArgs e)
+        {
+            var distance = e.GetPosition(m_ListBox) - _dragStart;
+
+            if (e.LeftButton == MouseButtonState.Pressed && !(e.OriginalSource is TextBox) && m_ListBox.SelectedItems.Count == 1 && SelectedElement is SceneVM scene &&
+                (System.Math.Abs(distance.X) > SystemParameters.MinimumHorizontalDragDistance ||
+                 System.Math.Abs(distance.Y) > SystemParameters.MinimumVerticalDragDistance))
+            {
+                DragDrop.DoDragDrop(m_ListBox, new DataObject(typeof(SympholightCore.Arrangement.Scene), scene.Scene), DragDropEffects.Copy);
             }
         }
 

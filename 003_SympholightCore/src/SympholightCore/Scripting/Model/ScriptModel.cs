@@ -245,7 +245,7 @@ namespace SympholightCore.Scripting.Model
         this.IsDirty = true;
       if (!this.fairyDustRefresh)
       {
-          this.ScriptListChanged?.Invoke(this, new ListChangedEventArgs<Script>(scriptListBefore, null, ListAction.Reset));
+          this.ScriptListChanged?.Invoke(this, new ListChangedEventArgs<Script>(scriptListBefore, this.scripts.ToArray(), ListAction.Reset));
         }
       }
 
