@@ -16,7 +16,8 @@ namespace Sympholight.Workflow.View
     /// The workflow editor of the Automation tab. Its data context is the <see cref="WorkflowViewModel" />;
     /// the block library gets a <see cref="NewBlockLibraryViewModel" /> over the same model. Moving a
     /// block, joining two ports, dropping a library entry, selecting and deleting blocks are recorded
-    /// as undoable commands; a double-click on a block opens the settings dialog of its type.
+    /// as undoable commands; a double-click on a block opens the settings dialog of its type. Tabs are
+    /// picked, added, removed and renamed in the tab list above the content.
     /// </summary>
     public partial class WorkFlowEditorView : UserControl
     {
@@ -94,6 +95,62 @@ namespace Sympholight.Workflow.View
                 return;
             tab.ContentScale *= e.Delta > 0 ? 1.1 : 1 / 1.1;
             e.Handled = true;
+        }
+
+        /// <summary>
+        /// A tab picked in the tab list becomes the model's current tab, which the content shows.
+        /// </summary>
+        private void HandleTabSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            TabViewModel tab = TabList.SelectedItem as TabViewModel;
+            if (tab != null && tab != ViewModel.CurrentTab)
+                ViewModel.WorkflowModel.CurrentTab = ViewModel.WorkflowModel.GetTab(tab.Id);
+        }
+
+        /// <summary>
+        /// Adds a tab named after the model's initial tab with the first free number.
+        /// </summary>
+        private void HandleAddTabClick(object sender, RoutedEventArgs e)
+        {
+            TabViewModel tab = ViewModel == null ? null : ViewModel.CurrentTab;
+            if (tab == null)
+                return;
+            IDesignTimeWorkflowModel model = ViewModel.WorkflowModel;
+            int number = model.TabList.Count + 1;
+            while (model.GetTab(DesignTimeWorkflowModel.InitialTabName + " " + number) != null)
+                ++number;
+            tab.UndoRedoManager.RecordCommand(new CreateWorkflowTabCommand(model, DesignTimeWorkflowModel.InitialTabName + " " + number, tab.SetFocusDelegate));
+        }
+
+        /// <summary>
+        /// Removes the shown tab with its blocks (the model keeps at least one tab).
+        /// </summary>
+        private void HandleRemoveTabClick(object sender, RoutedEventArgs e)
+        {
+            TabViewModel tab = ViewModel == null ? null : ViewModel.CurrentTab;
+            if (tab != null)
+                tab.UndoRedoManager.RecordCommand(new RemoveWorkflowTabCommand(ViewModel.WorkflowModel, tab.Id, tab.SetFocusDelegate));
+        }
+
+        private void HandleTabNameKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Enter)
+                RenameTab();
+        }
+
+        private void HandleTabNameLostFocus(object sender, RoutedEventArgs e)
+        {
+            RenameTab();
+        }
+
+        /// <summary>
+        /// The name box's text becomes the shown tab's name.
+        /// </summary>
+        private void RenameTab()
+        {
+            TabViewModel tab = ViewModel == null ? null : ViewModel.CurrentTab;
+            if (tab != null && TabName.Text != tab.Name)
+                tab.UndoRedoManager.RecordCommand(new RenameWorkflowTabCommand(ViewModel.WorkflowModel, tab.Id, TabName.Text, tab.SetFocusDelegate));
         }
 
         private void HandleLibraryItemInitialized(object sender, EventArgs e)
