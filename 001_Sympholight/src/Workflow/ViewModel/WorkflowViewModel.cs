@@ -38,6 +38,7 @@ namespace Sympholight.Workflow.ViewModel
 
             CreateTabs();
             _workflowModel.TabListChanged += HandleTabListChanged;
+            _workflowModel.SilentUpdateEnded += HandleTabListChanged;
             _workflowModel.CurrentTabChanged += HandleCurrentTabChanged;
         }
 
@@ -125,6 +126,7 @@ namespace Sympholight.Workflow.ViewModel
         public void Dispose()
         {
             _workflowModel.TabListChanged -= HandleTabListChanged;
+            _workflowModel.SilentUpdateEnded -= HandleTabListChanged;
             _workflowModel.CurrentTabChanged -= HandleCurrentTabChanged;
             DisposeTabs();
         }
@@ -172,9 +174,10 @@ namespace Sympholight.Workflow.ViewModel
             CurrentTab = current == null ? null : FindTab(current.TabIdentifier);
         }
 
-        private void HandleTabListChanged(object sender, NotifyCollectionChangedEventArgs e)
+        private void HandleTabListChanged(object sender, EventArgs e)
         {
-            // The tab view models are rebuilt from the model's tab list.
+            // The tab view models are rebuilt from the model's tab list, also after a show load,
+            // which changes tabs and blocks silently.
             DisposeTabs();
             CreateTabs();
         }
