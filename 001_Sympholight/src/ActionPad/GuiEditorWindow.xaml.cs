@@ -130,7 +130,7 @@ namespace Sympholight.ActionPad
 
         /// <summary>
         /// The editor whose tab is shown is the one the core edits and whose selection the property
-        /// grid shows.
+        /// grid shows; its page is told that it is activated.
         /// </summary>
         private void TabsSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -139,6 +139,7 @@ namespace Sympholight.ActionPad
                 return;
             }
 
+            (EditorTabs.SelectedItem as GuiEditorTreeItemViewModel)?.Control.Activated();
             var manager = (EditorTabs.SelectedItem as GuiEditorTreeItemViewModel)?.Control.ControlManager;
             _core.SelectedControlManager = manager;
             ShowSelection(manager);
