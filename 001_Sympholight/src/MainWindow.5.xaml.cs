@@ -251,6 +251,7 @@ namespace Sympholight
             SetupSceneTree();
             RdmView.Initialize(frontend.Backend.Core.SympholightRdmManager.ModelManager.RunTimeModel, _selectionManager, frontend.Backend.Core.SympholightRdmManager);
             DaliVirtualDevices.Initialize(frontend.Backend.Core.SympholightDaliManager, frontend.Backend.Models.SystemModel, _selectionManager, _commandManager);
+            ((Torverex.OldRenderEngine.Dmx.DmxUniverseMerger)frontend.Backend.Core._dmxUniverseMerger).Rendered += HandleDmxRendered;
 
             frontend.Backend.Core.Engine.Start();
         }
@@ -1193,11 +1194,26 @@ namespace Sympholight
 
         private void ImportPatchCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            // A patch file of the program is merged into the open show by the show file manager, a patch document by its importer.
+            var dialog = new OpenFileDialog();
+            if (dialog.ShowDialog(this) == true)
+            {
+                if (Path.GetExtension(dialog.FileName).Equals(SympholightCore.ShowManagement.Persistence.ShowFileManager.FileExtensionPatchOnly, StringComparison.OrdinalIgnoreCase))
+                    _frontend.Backend.Core.ShowFileManager.LoadFromFile(dialog.FileName);
+                else
+                    new SympholightCore.ShowManagement.Persistence.PatchelorDocImporter(_frontend.Backend.Models.SystemModel, _frontend.Backend.Models.LayoutModel, _frontend.Backend.Core.ShowFileManager).Import(dialog.FileName);
+            }
             e.Handled = true;
         }
 
         private void ExportPatchCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            // A patch holds the system and layout models only (as the patch importer writes one).
+            var dialog = new SaveFileDialog { DefaultExt = SympholightCore.ShowManagement.Persistence.ShowFileManager.FileExtensionPatchOnly };
+            if (dialog.ShowDialog(this) == true)
+                using (var stream = File.Create(dialog.FileName))
+                    _frontend.Backend.Core.ShowFileManager.SaveToStream(stream, false, false, null,
+                        new Torverex.Scripting.Compatibility.IEditableModel[] { (Torverex.Scripting.Compatibility.IEditableModel)_frontend.Backend.Models.SystemModel, _frontend.Backend.Models.LayoutModel });
             e.Handled = true;
         }
 
@@ -2148,6 +2164,15 @@ namespace Sympholight
             {
                 ContentPropertyEditor.Subject = selected;
             }
+        }
+
+        /// <summary>
+        /// The Output tab's DMX grid shows the frame the universe merger sent, one page per universe.
+        /// </summary>
+        private void HandleDmxRendered(object sender, EventArgs e)
+        {
+            var universes = ((Torverex.OldRenderEngine.Dmx.DmxUniverseMerger)sender).LastFrame.OrderBy(u => u.Key).Select(u => u.Value).ToArray();
+            Dispatcher.BeginInvoke(new Action(() => DmxOutputView.Update(universes.Length, ref universes)));
         }
 
         private void HandleWindowStateChanged(object sender, EventArgs e)

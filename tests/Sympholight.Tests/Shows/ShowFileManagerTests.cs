@@ -396,6 +396,39 @@ namespace Sympholight.Tests.Shows
         }
 
         /// <summary>
+        /// A patch exported by the main window holds the system and layout models only; imported
+        /// from a patch file it is merged into the open show, whose other models stay (version
+        /// history taken out, see above).
+        /// </summary>
+        [Fact]
+        public void ExportedPatchIsMergedIntoTheOpenShow()
+        {
+            FillShow();
+            var patch = PersistentShowFile.FromXml(new MemoryStream(SavePatch()));
+            Assert.Equal(2, patch.Models.Count);
+            showFileManager.CreateNewShow(false);
+            artNet.CreateUniverse(7, Guid.NewGuid(), null, false);
+            patch.Versions = null;
+            var file = Path.Combine(root, "Stage" + ShowFileManager.FileExtensionPatchOnly);
+            using (var stream = File.Create(file))
+                patch.SaveToXml(stream);
+
+            Assert.Equal(LoadShowResult.Success, showFileManager.LoadFromFile(file));
+
+            Assert.Equal("Bar", Assert.IsType<LayoutLabel>(Assert.Single(Assert.Single(layoutModel.Layouts).Elements)).Text);
+            Assert.Equal(7, Assert.Single(artNet.Objects).UniverseId.Value);
+        }
+
+        private byte[] SavePatch()
+        {
+            using (var stream = new MemoryStream())
+            {
+                Assert.True(showFileManager.SaveToStream(stream, false, false, null, new IEditableModel[] { systemModel, layoutModel }));
+                return stream.ToArray();
+            }
+        }
+
+        /// <summary>
         /// A damaged file is refused as of an unknown format, and the program goes on with an
         /// empty show.
         /// </summary>

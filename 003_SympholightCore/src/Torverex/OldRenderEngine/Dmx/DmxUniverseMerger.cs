@@ -25,6 +25,11 @@ namespace Torverex.OldRenderEngine.Dmx
         /// </summary>
         public event EventHandler Rendered;
 
+        /// <summary>
+        /// The frame merged last (universe number to slot values), as the DMX output view shows it.
+        /// </summary>
+        public IReadOnlyDictionary<int, byte[]> LastFrame { get; private set; } = new Dictionary<int, byte[]>();
+
         public void SetSource(object source, IReadOnlyDictionary<int, byte[]> universes)
         {
             lock (_sources)
@@ -59,6 +64,7 @@ namespace Torverex.OldRenderEngine.Dmx
                 }
             }
             _dispatcher?.Dispatch(frame, timestamp);
+            LastFrame = frame;
             Rendered?.Invoke(this, EventArgs.Empty);
             return frame;
         }
