@@ -1396,6 +1396,9 @@ namespace Sympholight
         /// </summary>
         public void LayoutRemoveElementCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            // As the 3D view deletes them: with their wires and the universes no longer used, one undo step.
+            if (_selectionManager.Control3DSelectionIndices.Count > 0)
+                Sympholight.Wave3D.CommandBehavior.DeleteFixturesFrom3DControl(_commandManager, _selectionManager, WaveCanvasConfiguration, _selectionManager.Control3DSelectionIndices.ToList());
             e.Handled = true;
         }
         /// <summary>
@@ -1403,7 +1406,7 @@ namespace Sympholight
         /// </summary>
         public void LayoutRemoveElementCmdCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = false;
+            e.CanExecute = _selectionManager.Control3DSelectionIndices.Count > 0;
             e.Handled = true;
         }
 
@@ -2233,10 +2236,12 @@ namespace Sympholight
 
         private void DebugCreateDmxUniverse(object sender, RoutedEventArgs e)
         {
+            _commandManager.RecordCommand(new Sympholight.Commands.Devices.CreateBusCommand(_frontend.Backend.Models.SystemModel, Torverex.Devices.Interfaces.Dmx.Topology.DmxBus.Type, A.RibbonTabSwitcher.FocusSetup, Guid.Empty));
         }
 
         private void DebugCreateDaliLine(object sender, RoutedEventArgs e)
         {
+            _commandManager.RecordCommand(new Sympholight.Commands.Devices.CreateBusCommand(_frontend.Backend.Models.SystemModel, Torverex.Devices.Interfaces.Dali.Topology.DaliLineBus.Type, A.RibbonTabSwitcher.FocusSetup, Guid.Empty));
         }
 
         private void DebugPerformUpdate(object sender, RoutedEventArgs e)
