@@ -177,6 +177,9 @@ namespace Sympholight
             _layoutLayerManager = new Sympholight.Wave3D.LayoutLayers.LayoutLayerManager(frontend.Backend.Models.LayoutModel, _waveCanvasConfiguration, frontend.Backend.Models.SystemModel, frontend.Backend.Core.ShowFileManager);
 
             WireModel = new WireModel(frontend.Backend.Models.LayoutModel, frontend.Backend.Models.SystemModel, frontend.Backend.Core.ShowSettingsContainer);
+            frontend.Backend.Core.ShowFileManager.RegisterModel(WireModel);
+            frontend.Backend.Core.ShowFileManager.RegisterModelReader(WireModel);
+            frontend.Backend.Core.ShowFileManager.RegisterModelWriter(WireModel);
             frontend.Backend.Core.ShowFileManager.RegisterModelUpdater(new SympholightCore.ShowManagement.Persistence.WireModel.PersistentWireModelUpdater1To2(frontend.Backend.Models.LayoutModel));
             frontend.Backend.Core.ShowFileManager.RegisterModelObserver(new WireModelObserver(WireModel, frontend.Backend.Models.SystemModel, frontend.Backend.Models.LayoutModel, this));
 
@@ -1208,12 +1211,12 @@ namespace Sympholight
 
         private void ExportPatchCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            // A patch holds the system and layout models only (as the patch importer writes one).
+            // A patch holds the system, layout and wire models (as the patch document importer makes one).
             var dialog = new SaveFileDialog { DefaultExt = SympholightCore.ShowManagement.Persistence.ShowFileManager.FileExtensionPatchOnly };
             if (dialog.ShowDialog(this) == true)
                 using (var stream = File.Create(dialog.FileName))
                     _frontend.Backend.Core.ShowFileManager.SaveToStream(stream, false, false, null,
-                        new Torverex.Scripting.Compatibility.IEditableModel[] { (Torverex.Scripting.Compatibility.IEditableModel)_frontend.Backend.Models.SystemModel, _frontend.Backend.Models.LayoutModel });
+                        new Torverex.Scripting.Compatibility.IEditableModel[] { (Torverex.Scripting.Compatibility.IEditableModel)_frontend.Backend.Models.SystemModel, _frontend.Backend.Models.LayoutModel, WireModel });
             e.Handled = true;
         }
 

@@ -396,9 +396,9 @@ namespace Sympholight.Tests.Shows
         }
 
         /// <summary>
-        /// A patch exported by the main window holds the system and layout models only; imported
-        /// from a patch file it is merged into the open show, whose other models stay (version
-        /// history taken out, see above).
+        /// A patch holds only the models handed to the save (the main window's patch export hands
+        /// the system, layout and wire models); imported from a patch file it is merged into the
+        /// open show, whose other models stay (version history taken out, see above).
         /// </summary>
         [Fact]
         public void ExportedPatchIsMergedIntoTheOpenShow()

@@ -7,6 +7,8 @@ using Torverex.Devices.Arrangement;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Interfaces.Dmx.Topology;
 using SympholightCore.ShowManagement.Persistence.WireModel;
+using Torverex.Contracts.Internal.ShowManagement.Persistence;
+using Torverex.Scripting.Compatibility;
 
 namespace Sympholight.Editor.AddressMapping
 {
@@ -15,8 +17,9 @@ namespace Sympholight.Editor.AddressMapping
     /// it and one wire coming in; wires that follow each other form a chain, which starts at a
     /// device no wire comes into. Changes are announced through <see cref="WiresChanged"/> and
     /// <see cref="ChainsChanged"/>, once per outermost <see cref="BeginUpdate"/>/<see cref="EndUpdate"/>.
+    /// The show file keeps its chains and wires (the main window registers it as model, reader and writer).
     /// </summary>
-    public sealed class WireModel
+    public sealed class WireModel : IEditableModel, IPersistentModelReader, IPersistentModelWriter
     {
         private readonly LayoutModel layoutModel;
         private readonly ISystemModel systemModel;
@@ -43,6 +46,78 @@ namespace Sympholight.Editor.AddressMapping
         public event EventHandler<ChainEventArgs> ChainsChanged;
 
         public ReadOnlyCollection<IChain> Chains { get; }
+
+        private bool isDirty;
+
+        public bool IsDirty
+        {
+            get { return isDirty; }
+            set
+            {
+                if (isDirty != value)
+                {
+                    isDirty = value;
+                    IsDirtyChanged?.Invoke(this, EventArgs.Empty);
+                }
+            }
+        }
+
+        public bool ModifiedDuringLoad { get; set; }
+
+        public event EventHandler IsDirtyChanged;
+
+        public void Reset()
+        {
+            Clear();
+        }
+
+        /// <summary>
+        /// Removes every wire.
+        /// </summary>
+        public void Clear()
+        {
+            BeginUpdate();
+            foreach (var wire in wiresBySource.Values.ToList())
+            {
+                RemoveWireCore(wire);
+            }
+            EndUpdate();
+        }
+
+        public Type GetEditableModelType() => typeof(WireModel);
+
+        public Type GetPersistentModelType() => typeof(PersistentWireModel);
+
+        /// <summary>
+        /// Version 2, the one <see cref="PersistentWireModelUpdater1To2"/> carries older wire models to.
+        /// </summary>
+        public int GetPersistentModelVersion() => 2;
+
+        public bool LoadFromPersistentModel(IPersistentModel persistentModel)
+        {
+            return UpdateFromPersistentModel(persistentModel);
+        }
+
+        public bool UpdateFromPersistentModel(IPersistentModel persistentModel)
+        {
+            var model = persistentModel as PersistentWireModel;
+            if (model == null)
+            {
+                return false;
+            }
+            RecreatePersistentWires(model.Chains, model.Wires);
+            return true;
+        }
+
+        public IPersistentModel SaveToPersistentModel()
+        {
+            return new PersistentWireModel
+            {
+                Version = GetPersistentModelVersion(),
+                Chains = chains.Select(c => new PersistentChain { ID = c.ID, Layout = c.Layout?.ID ?? Guid.Empty, StartWire = c.StartWire?.ID ?? Guid.Empty }).ToList(),
+                Wires = wiresBySource.Values.Select(w => new PersistentWire { ID = w.ID, Chain = w.ChainID, Source = w.SourceID, Target = w.TargetID }).ToList()
+            };
+        }
 
         public void BeginUpdate()
         {
@@ -217,6 +292,7 @@ namespace Sympholight.Editor.AddressMapping
             pendingNewWires.Clear();
             pendingOldWires.Clear();
 
+            IsDirty = true;
             var oldChains = chains.ToList();
             var oldMembers = chainMembers;
             RebuildChains();
