@@ -2084,32 +2084,43 @@ namespace Sympholight
 
         private void RemovePatchingSelectionCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            RemovePatching(_selectionManager.Control3DSelection.Select(s => s.Item2.Id));
         }
 
         private void RemovePatchingSelectionCmdCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = false;
+            e.CanExecute = _selectionManager.Control3DSelection.Count > 0;
             e.Handled = true;
         }
 
         private void RemovePatchingLayoutCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            RemovePatching(_layoutEditor.CurrentLayout.Elements.Select(element => element.Id));
         }
 
         private void RemovePatchingLayoutCmdCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = false;
+            e.CanExecute = _layoutEditor.CurrentLayout?.Elements.Count > 0;
             e.Handled = true;
         }
 
         private void RemovePatchingAllCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            RemovePatching(_frontend.Backend.Models.LayoutModel.Layouts.SelectMany(layout => layout.Elements).Select(element => element.Id));
         }
 
         private void RemovePatchingAllCmdCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = false;
+            e.CanExecute = _frontend.Backend.Models.LayoutModel.Layouts.Any(layout => layout.Elements.Count > 0);
             e.Handled = true;
+        }
+
+        /// <summary>
+        /// The devices lose their DMX universe and start address, one undo step.
+        /// </summary>
+        private void RemovePatching(IEnumerable<Guid> devices)
+        {
+            _commandManager.RecordCommand(new Sympholight.Commands.Wires.RemoveAddressingCommand(devices, _frontend.Backend.Models.SystemModel, A.RibbonTabSwitcher.FocusSetup));
         }
 
         #region Copy and paste
