@@ -397,19 +397,23 @@ namespace Sympholight.Tests.Shows
 
         /// <summary>
         /// A patch holds only the models handed to the save (the main window's patch export hands
-        /// the system, layout and wire models); imported from a patch file it is merged into the
-        /// open show, whose other models stay (version history taken out, see above).
+        /// the system, layout and wire models). As written, its version history makes the import
+        /// refuse it, as a show is refused (see above); without the history it is merged into the
+        /// open show, whose other models stay.
         /// </summary>
         [Fact]
         public void ExportedPatchIsMergedIntoTheOpenShow()
         {
             FillShow();
-            var patch = PersistentShowFile.FromXml(new MemoryStream(SavePatch()));
+            var file = Path.Combine(root, "Stage" + ShowFileManager.FileExtensionPatchOnly);
+            File.WriteAllBytes(file, SavePatch());
+            var patch = PersistentShowFile.FromXml(new MemoryStream(File.ReadAllBytes(file)));
             Assert.Equal(2, patch.Models.Count);
             showFileManager.CreateNewShow(false);
             artNet.CreateUniverse(7, Guid.NewGuid(), null, false);
+            Assert.Equal(LoadShowResult.IncompatibleShowVersion, showFileManager.LoadFromFile(file));
+
             patch.Versions = null;
-            var file = Path.Combine(root, "Stage" + ShowFileManager.FileExtensionPatchOnly);
             using (var stream = File.Create(file))
                 patch.SaveToXml(stream);
 
