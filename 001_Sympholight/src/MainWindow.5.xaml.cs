@@ -2126,21 +2126,23 @@ namespace Sympholight
         #region Copy and paste
         private void CopyCmdCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = false;
+            e.CanExecute = _selectionManager.Control3DSelection.Count > 0;
         }
 
         private void CopyCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            _wave3DClipboard.Copy(_selectionManager.Control3DSelection);
             e.Handled = true;
         }
 
         private void PasteCmdCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = false;
+            e.CanExecute = _wave3DClipboard.HasData;
         }
 
         private void PasteCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            _wave3DClipboard.Paste();
             e.Handled = true;
         }
         #endregion
