@@ -1415,12 +1415,14 @@ namespace Sympholight
 
         public void CreateGroupCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            // The selected elements become a group of the current layout (as the show tree makes one).
+            _commandManager.RecordCommand(new Sympholight.Commands.Layouts.CreateLayoutGroupCommand(_layoutEditor.CurrentLayout, _selectionManager.Control3DSelectionIndices.ToList(), _selectionManager, default, default, A.RibbonTabSwitcher.FocusSetup));
             e.Handled = true;
         }
 
         public void CreateGroupCmdCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = false;
+            e.CanExecute = _layoutEditor.CurrentLayout != null && _selectionManager.Control3DSelectionIndices.Count > 0;
             e.Handled = true;
         }
 
