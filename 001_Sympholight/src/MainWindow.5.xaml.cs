@@ -177,6 +177,9 @@ namespace Sympholight
             _layoutLayerManager = new Sympholight.Wave3D.LayoutLayers.LayoutLayerManager(frontend.Backend.Models.LayoutModel, _waveCanvasConfiguration, frontend.Backend.Models.SystemModel, frontend.Backend.Core.ShowFileManager);
 
             WireModel = new WireModel(frontend.Backend.Models.LayoutModel, frontend.Backend.Models.SystemModel, frontend.Backend.Core.ShowSettingsContainer);
+            frontend.Backend.Core.ShowFileManager.RegisterModel(WireModel);
+            frontend.Backend.Core.ShowFileManager.RegisterModelReader(WireModel);
+            frontend.Backend.Core.ShowFileManager.RegisterModelWriter(WireModel);
             frontend.Backend.Core.ShowFileManager.RegisterModelUpdater(new SympholightCore.ShowManagement.Persistence.WireModel.PersistentWireModelUpdater1To2(frontend.Backend.Models.LayoutModel));
             frontend.Backend.Core.ShowFileManager.RegisterModelObserver(new WireModelObserver(WireModel, frontend.Backend.Models.SystemModel, frontend.Backend.Models.LayoutModel, this));
 
@@ -264,6 +267,7 @@ namespace Sympholight
             Sympholight.KeyboardShortcutManager.CommandRegistry.LoadKeyGestures(frontend.Backend.Core.PathHelper.GetPath(Torverex.Contracts.Internal.RootPathKind.User, Torverex.Contracts.Internal.VersionedPath.Configuration, "SympholightCommandKeyGestures.config"));
             RdmView.Initialize(frontend.Backend.Core.SympholightRdmManager.ModelManager.RunTimeModel, _selectionManager, frontend.Backend.Core.SympholightRdmManager);
             DaliVirtualDevices.Initialize(frontend.Backend.Core.SympholightDaliManager, frontend.Backend.Models.SystemModel, _selectionManager, _commandManager);
+            ((Torverex.OldRenderEngine.Dmx.DmxUniverseMerger)frontend.Backend.Core._dmxUniverseMerger).Rendered += HandleDmxRendered;
 
             frontend.Backend.Core.Engine.Start();
         }
@@ -1209,11 +1213,26 @@ namespace Sympholight
 
         private void ImportPatchCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            // A patch file of the program is merged into the open show by the show file manager, a patch document by its importer.
+            var dialog = new OpenFileDialog();
+            if (dialog.ShowDialog(this) == true)
+            {
+                if (Path.GetExtension(dialog.FileName).Equals(SympholightCore.ShowManagement.Persistence.ShowFileManager.FileExtensionPatchOnly, StringComparison.OrdinalIgnoreCase))
+                    _frontend.Backend.Core.ShowFileManager.LoadFromFile(dialog.FileName);
+                else
+                    new SympholightCore.ShowManagement.Persistence.PatchelorDocImporter(_frontend.Backend.Models.SystemModel, _frontend.Backend.Models.LayoutModel, _frontend.Backend.Core.ShowFileManager).Import(dialog.FileName);
+            }
             e.Handled = true;
         }
 
         private void ExportPatchCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            // A patch holds the system, layout and wire models (as the patch document importer makes one).
+            var dialog = new SaveFileDialog { DefaultExt = SympholightCore.ShowManagement.Persistence.ShowFileManager.FileExtensionPatchOnly };
+            if (dialog.ShowDialog(this) == true)
+                using (var stream = File.Create(dialog.FileName))
+                    _frontend.Backend.Core.ShowFileManager.SaveToStream(stream, false, false, null,
+                        new Torverex.Scripting.Compatibility.IEditableModel[] { (Torverex.Scripting.Compatibility.IEditableModel)_frontend.Backend.Models.SystemModel, _frontend.Backend.Models.LayoutModel, WireModel });
             e.Handled = true;
         }
 
@@ -1406,6 +1425,9 @@ namespace Sympholight
         /// </summary>
         public void LayoutRemoveElementCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            // As the 3D view deletes them: with their wires and the universes no longer used, one undo step.
+            if (_selectionManager.Control3DSelectionIndices.Count > 0)
+                Sympholight.Wave3D.CommandBehavior.DeleteFixturesFrom3DControl(_commandManager, _selectionManager, WaveCanvasConfiguration, _selectionManager.Control3DSelectionIndices.ToList());
             e.Handled = true;
         }
         /// <summary>
@@ -1413,18 +1435,20 @@ namespace Sympholight
         /// </summary>
         public void LayoutRemoveElementCmdCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = false;
+            e.CanExecute = _selectionManager.Control3DSelectionIndices.Count > 0;
             e.Handled = true;
         }
 
         public void CreateGroupCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            // The selected elements become a group of the current layout (as the show tree makes one).
+            _commandManager.RecordCommand(new Sympholight.Commands.Layouts.CreateLayoutGroupCommand(_layoutEditor.CurrentLayout, _selectionManager.Control3DSelectionIndices.ToList(), _selectionManager, default, default, A.RibbonTabSwitcher.FocusSetup));
             e.Handled = true;
         }
 
         public void CreateGroupCmdCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = false;
+            e.CanExecute = _layoutEditor.CurrentLayout != null && _selectionManager.Control3DSelectionIndices.Count > 0;
             e.Handled = true;
         }
 
@@ -2088,52 +2112,65 @@ namespace Sympholight
 
         private void RemovePatchingSelectionCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            RemovePatching(_selectionManager.Control3DSelection.Select(s => s.Item2.Id));
         }
 
         private void RemovePatchingSelectionCmdCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = false;
+            e.CanExecute = _selectionManager.Control3DSelection.Count > 0;
             e.Handled = true;
         }
 
         private void RemovePatchingLayoutCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            RemovePatching(_layoutEditor.CurrentLayout.Elements.Select(element => element.Id));
         }
 
         private void RemovePatchingLayoutCmdCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = false;
+            e.CanExecute = _layoutEditor.CurrentLayout?.Elements.Count > 0;
             e.Handled = true;
         }
 
         private void RemovePatchingAllCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            RemovePatching(_frontend.Backend.Models.LayoutModel.Layouts.SelectMany(layout => layout.Elements).Select(element => element.Id));
         }
 
         private void RemovePatchingAllCmdCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = false;
+            e.CanExecute = _frontend.Backend.Models.LayoutModel.Layouts.Any(layout => layout.Elements.Count > 0);
             e.Handled = true;
+        }
+
+        /// <summary>
+        /// The devices lose their DMX universe and start address, one undo step.
+        /// </summary>
+        private void RemovePatching(IEnumerable<Guid> devices)
+        {
+            _commandManager.RecordCommand(new Sympholight.Commands.Wires.RemoveAddressingCommand(devices, _frontend.Backend.Models.SystemModel, A.RibbonTabSwitcher.FocusSetup));
         }
 
         #region Copy and paste
         private void CopyCmdCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = false;
+            e.CanExecute = _selectionManager.Control3DSelection.Count > 0;
         }
 
         private void CopyCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            _wave3DClipboard.Copy(_selectionManager.Control3DSelection);
             e.Handled = true;
         }
 
         private void PasteCmdCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = false;
+            e.CanExecute = _wave3DClipboard.HasData;
         }
 
         private void PasteCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            _wave3DClipboard.Paste();
             e.Handled = true;
         }
         #endregion
@@ -2213,6 +2250,15 @@ namespace Sympholight
             }
         }
 
+        /// <summary>
+        /// The Output tab's DMX grid shows the frame the universe merger sent, one page per universe.
+        /// </summary>
+        private void HandleDmxRendered(object sender, EventArgs e)
+        {
+            var universes = ((Torverex.OldRenderEngine.Dmx.DmxUniverseMerger)sender).LastFrame.OrderBy(u => u.Key).Select(u => u.Value).ToArray();
+            Dispatcher.BeginInvoke(new Action(() => DmxOutputView.Update(universes.Length, ref universes)));
+        }
+
         private void HandleWindowStateChanged(object sender, EventArgs e)
         {
         }
@@ -2271,10 +2317,12 @@ namespace Sympholight
 
         private void DebugCreateDmxUniverse(object sender, RoutedEventArgs e)
         {
+            _commandManager.RecordCommand(new Sympholight.Commands.Devices.CreateBusCommand(_frontend.Backend.Models.SystemModel, Torverex.Devices.Interfaces.Dmx.Topology.DmxBus.Type, A.RibbonTabSwitcher.FocusSetup, Guid.Empty));
         }
 
         private void DebugCreateDaliLine(object sender, RoutedEventArgs e)
         {
+            _commandManager.RecordCommand(new Sympholight.Commands.Devices.CreateBusCommand(_frontend.Backend.Models.SystemModel, Torverex.Devices.Interfaces.Dali.Topology.DaliLineBus.Type, A.RibbonTabSwitcher.FocusSetup, Guid.Empty));
         }
 
         private void DebugPerformUpdate(object sender, RoutedEventArgs e)

@@ -396,6 +396,43 @@ namespace Sympholight.Tests.Shows
         }
 
         /// <summary>
+        /// A patch holds only the models handed to the save (the main window's patch export hands
+        /// the system, layout and wire models). As written, its version history makes the import
+        /// refuse it, as a show is refused (see above); without the history it is merged into the
+        /// open show, whose other models stay.
+        /// </summary>
+        [Fact]
+        public void ExportedPatchIsMergedIntoTheOpenShow()
+        {
+            FillShow();
+            var file = Path.Combine(root, "Stage" + ShowFileManager.FileExtensionPatchOnly);
+            File.WriteAllBytes(file, SavePatch());
+            var patch = PersistentShowFile.FromXml(new MemoryStream(File.ReadAllBytes(file)));
+            Assert.Equal(2, patch.Models.Count);
+            showFileManager.CreateNewShow(false);
+            artNet.CreateUniverse(7, Guid.NewGuid(), null, false);
+            Assert.Equal(LoadShowResult.IncompatibleShowVersion, showFileManager.LoadFromFile(file));
+
+            patch.Versions = null;
+            using (var stream = File.Create(file))
+                patch.SaveToXml(stream);
+
+            Assert.Equal(LoadShowResult.Success, showFileManager.LoadFromFile(file));
+
+            Assert.Equal("Bar", Assert.IsType<LayoutLabel>(Assert.Single(Assert.Single(layoutModel.Layouts).Elements)).Text);
+            Assert.Equal(7, Assert.Single(artNet.Objects).UniverseId.Value);
+        }
+
+        private byte[] SavePatch()
+        {
+            using (var stream = new MemoryStream())
+            {
+                Assert.True(showFileManager.SaveToStream(stream, false, false, null, new IEditableModel[] { systemModel, layoutModel }));
+                return stream.ToArray();
+            }
+        }
+
+        /// <summary>
         /// A damaged file is refused as of an unknown format, and the program goes on with an
         /// empty show.
         /// </summary>
