@@ -21,6 +21,11 @@ namespace Aladdin.HASP
             return HaspStatus.HaspNotFound;
         }
 
+        public HaspStatus GetSessionInfo(string format, ref string info)
+        {
+            return HaspStatus.HaspNotFound;
+        }
+
         public HaspFile GetFile(HaspFileId fileId)
         {
             return new HaspFile(fileId);

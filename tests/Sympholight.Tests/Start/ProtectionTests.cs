@@ -9,7 +9,8 @@ namespace Sympholight.Tests.Start
     {
         /// <summary>
         /// The dongle protection on a machine without a dongle: no licence level, no regular
-        /// checks, and the licence manager on top refuses the web API.
+        /// checks, no dongle id or information for the licence pages, and the licence manager on
+        /// top refuses the web API.
         /// </summary>
         [Fact]
         public void WithoutADongleThereIsNoLicence()
@@ -18,6 +19,9 @@ namespace Sympholight.Tests.Start
             Assert.Equal(LicenseLevel.None, hasp.GetCurrentLicenseLevel());
             Assert.False(hasp.IsDongleCheckActive());
             Assert.False(hasp.ShouldCheckRegularly(out _));
+            IHaspExtendedAccess access = hasp;
+            Assert.Null(access.GetDongleId());
+            Assert.False(access.GetCurrentInformation(out _, out _, out _, out _, out _, out _, out ulong _));
 
             var protection = new ProtectionService(new IProtectionImplementation[] { hasp });
             Assert.Equal(LicenseLevel.None, protection.LicenseLevel);

@@ -37,7 +37,7 @@ namespace SympholightCore.A_.B_
         }
     }
 
-    internal sealed class HaspProtection : IProtectionImplementation
+    internal sealed class HaspProtection : IProtectionImplementation, IHaspExtendedAccess
     {
         /// <summary>
         /// Marks a login that was never tried because the installed files failed verification.
@@ -181,6 +181,60 @@ namespace SympholightCore.A_.B_
             suggestedInterval = 5000;
 
             return dongleCheckActive;
+        }
+
+        public uint? GetDongleId()
+        {
+            var feature = Aladdin.HASP.HaspFeature.ProgNumDefault;
+            feature.SetOptions(Aladdin.HASP.FeatureOptions.NotRemote, Aladdin.HASP.FeatureOptions.Default);
+            feature.SetOptions(Aladdin.HASP.FeatureOptions.IgnoreTS, Aladdin.HASP.FeatureOptions.Default);
+            var hasp = new Aladdin.HASP.Hasp(feature);
+            if (hasp.Login(EHC.H(171507)) != Aladdin.HASP.HaspStatus.StatusOk)
+            {
+                return null;
+            }
+
+            // The id comes from the library's session information of the logged-in dongle, in a
+            // format that holds only the id attribute of the key.
+            string info = null;
+            var status = hasp.GetSessionInfo("<haspformat root=\"hasp_info\"><hasp><attribute name=\"id\" /></hasp></haspformat>", ref info);
+            hasp.Logout();
+            uint id;
+            return status == Aladdin.HASP.HaspStatus.StatusOk &&
+                   uint.TryParse((string)System.Xml.Linq.XDocument.Parse(info).Root?.Element("hasp")?.Attribute("id"), out id)
+                ? id
+                : (uint?)null;
+        }
+
+        // The limits, features and credits stand in a part of the dongle memory whose layout is in
+        // no file here (only the header text and the mode word are known), so they are answered as
+        // for a dongle that can't be read.
+        public bool GetCurrentInformation(out bool clientSessionActivated, out bool protocolEngineCheckPerformed, out int maxAllowedEbusNodes, out int maxLedPoints, out int maxMrgbcwDevices, out int degreeOfProtection, out ulong features)
+        {
+            clientSessionActivated = protocolEngineCheckPerformed = false;
+            maxAllowedEbusNodes = maxLedPoints = maxMrgbcwDevices = degreeOfProtection = 0;
+            features = 0;
+            return false;
+        }
+
+        public bool GetCurrentInformation(out bool noCredits, out bool expired, out int daysRemaining, out int hoursRemaining, out int minutesRemaining, out int credits)
+        {
+            noCredits = expired = false;
+            daysRemaining = hoursRemaining = minutesRemaining = credits = 0;
+            return false;
+        }
+
+        // The order string's format is in no file here: no order string is made.
+        public string GenerateCreditsFeaturesOrderString(uint dongleId, ushort currentMaxAllowedEbusNodes, ushort currentMaxLedPoints, ulong currentFeatures, ushort additionalLedPoints, ushort additionalEbusNodes, ulong additionalFeatures)
+        {
+            return null;
+        }
+
+        // The upgrade file's format is in no file here: every upgrade file is refused.
+        public bool SetCreditsFromUpgradeFile(System.IO.Stream upgradeFile, out string errorMessage)
+        {
+            errorMessage = "The dongle can't be upgraded from this file.";
+            return false;
         }
 
         private bool VerifyInstalledFiles()
