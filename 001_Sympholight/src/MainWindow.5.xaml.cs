@@ -196,7 +196,7 @@ namespace Sympholight
             _selectionManager = new SelectionManager(_commandManager, A.RibbonTabSwitcher.FocusSetup, _layoutEditor, frontend.Backend.Core.SympholightDaliManager, frontend.Backend.Core.SympholightRdmManager.ModelManager);
             // The content tab's selection is kept apart from the setup selection.
             _tablevSelectionManager = new SelectionManager(_commandManager, A.RibbonTabSwitcher.FocusSetup, _layoutEditor, frontend.Backend.Core.SympholightDaliManager, frontend.Backend.Core.SympholightRdmManager.ModelManager);
-            _testingTool = new Sympholight.TestingTools.TestingTool();
+            _testingTool = new Sympholight.TestingTools.TestingTool(_selectionManager, frontend.Backend.Core.TestingToolDmxRenderer, frontend.Backend.Core.DmxRenderer);
             ((System.Collections.Specialized.INotifyCollectionChanged)_selectionManager.PropertyGridSelection).CollectionChanged += HandleSelectionManagerPropertyGridCollectionChanged;
 
             _resetViewCommand = new RoutedCommand();
@@ -1724,10 +1724,12 @@ namespace Sympholight
 
         private void HandleTestModeChecked(object sender, RoutedEventArgs e)
         {
+            _testingTool.IsActive = true;
         }
 
         private void HandleTestModeUnchecked(object sender, RoutedEventArgs e)
         {
+            _testingTool.IsActive = false;
         }
 
         private void HandleMoveScaleRotatePreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
