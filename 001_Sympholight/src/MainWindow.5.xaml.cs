@@ -1852,21 +1852,25 @@ namespace Sympholight
 
         public void PatchAddressRowwiseTopLeftExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            AutoAddressSelection(true, false, true, true);
             e.Handled = true;
         }
 
         public void PatchAddressRowwiseTopRightExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            AutoAddressSelection(true, false, true, false);
             e.Handled = true;
         }
 
         public void PatchAddressRowwiseBottomLeftExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            AutoAddressSelection(true, false, false, true);
             e.Handled = true;
         }
 
         public void PatchAddressRowwiseBottomRightExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            AutoAddressSelection(true, false, false, false);
             e.Handled = true;
         }
 
@@ -1876,21 +1880,25 @@ namespace Sympholight
 
         public void PatchAddressColumnwiseTopLeftCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            AutoAddressSelection(false, false, true, true);
             e.Handled = true;
         }
 
         public void PatchAddressColumnwiseTopRightCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            AutoAddressSelection(false, false, true, false);
             e.Handled = true;
         }
 
         public void PatchAddressColumnwiseBottomLeftCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            AutoAddressSelection(false, false, false, true);
             e.Handled = true;
         }
 
         public void PatchAddressColumnwiseBottomRightCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            AutoAddressSelection(false, false, false, false);
             e.Handled = true;
         }
 
@@ -1900,21 +1908,25 @@ namespace Sympholight
 
         public void PatchAddressRowwiseSnakeTopLeftCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            AutoAddressSelection(true, true, true, true);
             e.Handled = true;
         }
 
         public void PatchAddressRowwiseSnakeTopRightCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            AutoAddressSelection(true, true, true, false);
             e.Handled = true;
         }
 
         public void PatchAddressRowwiseSnakeBottomLeftCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            AutoAddressSelection(true, true, false, true);
             e.Handled = true;
         }
 
         public void PatchAddressRowwiseSnakeBottomRightCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            AutoAddressSelection(true, true, false, false);
             e.Handled = true;
         }
 
@@ -1924,25 +1936,47 @@ namespace Sympholight
 
         public void PatchAddressColumnwiseSnakeTopLeftCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            AutoAddressSelection(false, true, true, true);
             e.Handled = true;
         }
 
         public void PatchAddressColumnwiseSnakeTopRightCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            AutoAddressSelection(false, true, true, false);
             e.Handled = true;
         }
 
         public void PatchAddressColumnwiseSnakeBottomLeftCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            AutoAddressSelection(false, true, false, true);
             e.Handled = true;
         }
 
         public void PatchAddressColumnwiseSnakeBottomRightCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            AutoAddressSelection(false, true, false, false);
             e.Handled = true;
         }
 
         #endregion PatchAddressing_ColumnwiseSnakeTopLeft
+
+        /// <summary>
+        /// Chains the devices of the selected layout elements in the order of their positions
+        /// (rows or columns, straight or snake, from the named corner), so each one gets the address
+        /// after the one before it, from the first one's address on; one undo step.
+        /// </summary>
+        private void AutoAddressSelection(bool rowsFirst, bool serpentine, bool fromTop, bool fromLeft)
+        {
+            var layout = _layoutEditor.CurrentLayout;
+            var systemModel = _frontend.Backend.Models.SystemModel;
+            var devices = _selectionManager.Control3DSelection.Select(s => systemModel.GetDevice(s.Item2.Id)).Where(d => d != null).ToList();
+            // The sorter's snake pass turns round the first row (column) and every other one, so
+            // it is handed the opposite direction along the rows (columns).
+            var sorter = new Sympholight.Editor.AddressMapping.DeviceSorter(rowsFirst, serpentine, serpentine && !rowsFirst ? !fromTop : fromTop,
+                serpentine && rowsFirst ? !fromLeft : fromLeft, Torverex.Devices.Interfaces.Dmx.Topology.DmxSlaveBusInterface.Type);
+            _commandManager.RecordCommand(new Sympholight.Commands.Wires.AutoAddressDevicesCommand(sorter.SortDevices(layout, devices), _addressEditor, systemModel, layout, A.RibbonTabSwitcher.FocusSetup));
+        }
+
 
         private void GenerateRandomSensorDataClicked(object sender, EventArgs e)
         {
@@ -2107,7 +2141,7 @@ namespace Sympholight
         #region Commands Patch Context Menu
         public void PatchAutoAddressCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = false;
+            e.CanExecute = _layoutEditor.CurrentLayout != null && _selectionManager.Control3DSelection.Count > 0;
         }
 
         private void RemovePatchingSelectionCmdExecuted(object sender, ExecutedRoutedEventArgs e)

@@ -288,7 +288,7 @@ namespace Sympholight.Editor.AddressMapping
                     num2 = i;
                     num3 = 1;
                 }
-                if (flag)
+                else if (flag)
                 {
                     num3++;
                 }
@@ -327,7 +327,7 @@ namespace Sympholight.Editor.AddressMapping
                     num2 = i;
                     num3 = 1;
                 }
-                if (flag)
+                else if (flag)
                 {
                     num3++;
                 }
