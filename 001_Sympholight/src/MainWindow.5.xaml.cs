@@ -1327,6 +1327,10 @@ namespace Sympholight
         /// </summary>
         private void ConfigureKeyboardShortcutsCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            var commandWindow = new Sympholight.KeyboardShortcutConfiguration.CommandProvider();
+            commandWindow.Owner = Application.Current.MainWindow;
+            if (commandWindow.ShowDialog() == true)
+                Sympholight.KeyboardShortcutManager.CommandRegistry.SaveKeyGestures(Frontend.Backend.Core.PathHelper.GetPath(Torverex.Contracts.Internal.RootPathKind.User, Torverex.Contracts.Internal.VersionedPath.Configuration, "SympholightCommandKeyGestures.config"));
             e.Handled = true;
         }
 
