@@ -743,8 +743,11 @@ namespace Sympholight
             WorkflowTabItem = new TabItem();
             WorkflowEditor = new WorkFlowEditorView();
             // Workflow templates are kept as XML files beside the effect templates (no file names their folder).
-            WorkflowEditor.DataContext = new Sympholight.Workflow.ViewModel.WorkflowViewModel(Frontend.Backend.Models.DesignTimeWorkflowModel, _commandManager, A.RibbonTabSwitcher.FocusWorkflowDesigner,
-                Frontend.Backend.PathHelper.GetPath(Torverex.Contracts.Internal.RootPathKind.AppDataPath, Torverex.Contracts.Internal.VersionedPath.Versioned, "WorkflowTemplates"), "xml");
+            var workflowViewModel = new Sympholight.Workflow.ViewModel.WorkflowViewModel(Frontend.Backend.Models.DesignTimeWorkflowModel, _commandManager, A.RibbonTabSwitcher.FocusWorkflowDesigner,
+                Frontend.Backend.PathHelper.GetPath(Torverex.Contracts.Internal.RootPathKind.AppDataPath, Torverex.Contracts.Internal.VersionedPath.Versioned, "WorkflowTemplates"), "xml", Frontend.Backend.Core.WorkflowTemplateImporter);
+            WorkflowEditor.DataContext = workflowViewModel;
+            // Read once the view's block library follows the template list.
+            workflowViewModel.LoadTemplates();
             WorkflowTabItem.Content = WorkflowEditor;
             AutomationTabs.Items.Add(WorkflowTabItem);
 

@@ -45,11 +45,12 @@ namespace Sympholight.Properties {
         }
         
         /// <summary>
-        ///   Looks up the localized name of the block library category that holds the templates.
+        ///   The name of the block library category that holds the templates: the category a saved
+        ///   template carries.
         /// </summary>
         public static string MacroDesignerTemplatesCategory {
             get {
-                return ResourceManager.GetString("MacroDesignerTemplatesCategory", resourceCulture);
+                return SympholightCore.Workflow.Model.Resources.WorkflowModelResources.UserBlockCategory;
             }
         }
     }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
+using System.IO;
+using System.Xml.Serialization;
 using System.Collections.Specialized;
 using ICommand = System.Windows.Input.ICommand;
 using CommandManager = Sympholight.Commands.CommandManager;
@@ -7,7 +9,10 @@ using Torverex.Contracts.Internal.Common;
 using Sympholight.Commands;
 using Sympholight.Commands.Workflow;
 using Sympholight.Common.Commands;
+using SympholightCore.ShowManagement.Persistence;
+using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Persistence;
 
 namespace Sympholight.Workflow.ViewModel
 {
@@ -23,13 +28,16 @@ namespace Sympholight.Workflow.ViewModel
         private readonly CommandManager.FocusDelegate _setFocus;
         private readonly string _workflowTemplatesPath;
         private readonly string _templateFileExtension;
+        private readonly IPersistentWorkflowTemplateImporter _templateImporter;
         private readonly ObservableCollection<TabViewModel> _tabs = new ObservableCollection<TabViewModel>();
         private TabViewModel _currentTab;
         private ICommand _deleteTemplate;
         private ICommand _openTemplateForEdit;
+        private ICommand _importTemplate;
 
-        public WorkflowViewModel(IDesignTimeWorkflowModel workflowModel, ICommandManager undoRedoManager, CommandManager.FocusDelegate setFocus, string workflowTemplatesPath, string templateFileExtension)
+        public WorkflowViewModel(IDesignTimeWorkflowModel workflowModel, ICommandManager undoRedoManager, CommandManager.FocusDelegate setFocus, string workflowTemplatesPath, string templateFileExtension, IPersistentWorkflowTemplateImporter templateImporter)
         {
+            _templateImporter = templateImporter;
             _workflowModel = workflowModel;
             _undoRedoManager = undoRedoManager;
             _setFocus = setFocus;
@@ -109,6 +117,30 @@ namespace Sympholight.Workflow.ViewModel
         }
 
         /// <summary>
+        /// Imports a template file picked by the user: the template (brought up to the current
+        /// workflow model) joins the template list and is kept in the templates folder as
+        /// <c>&lt;template id&gt;.&lt;extension&gt;</c>, as a saved template is.
+        /// </summary>
+        public ICommand ImportTemplate
+        {
+            get { return _importTemplate ?? (_importTemplate = new RelayCommand(param => ExecuteImportTemplate())); }
+        }
+
+        /// <summary>
+        /// Reads the templates kept in the templates folder into the template list.
+        /// </summary>
+        public void LoadTemplates()
+        {
+            Directory.CreateDirectory(_workflowTemplatesPath);
+            foreach (string file in Directory.GetFiles(_workflowTemplatesPath, "*." + _templateFileExtension))
+            {
+                IPersistentWorkflowTemplate template;
+                if (_templateImporter.Import(file, out template))
+                    _workflowModel.AddTemplate(template.TemplateId, template);
+            }
+        }
+
+        /// <summary>
         /// The view model of the tab with the given id, or null.
         /// </summary>
         public TabViewModel FindTab(Guid tabId)
@@ -129,6 +161,17 @@ namespace Sympholight.Workflow.ViewModel
             _workflowModel.SilentUpdateEnded -= HandleTabListChanged;
             _workflowModel.CurrentTabChanged -= HandleCurrentTabChanged;
             DisposeTabs();
+        }
+
+        private void ExecuteImportTemplate()
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog { Filter = "*." + _templateFileExtension + "|*." + _templateFileExtension };
+            IPersistentWorkflowTemplate template;
+            if (dialog.ShowDialog() != true || !_templateImporter.Import(dialog.FileName, out template))
+                return;
+            _workflowModel.AddOrReplaceTemplate(template.TemplateId, template);
+            using (var stream = new FileStream(Path.Combine(_workflowTemplatesPath, template.TemplateId + "." + _templateFileExtension), FileMode.Create, FileAccess.Write, FileShare.None))
+                new XmlSerializer(typeof(PersistentWorkflowTemplate)).Serialize(stream, template);
         }
 
         private bool IsKnownTemplate(object param)

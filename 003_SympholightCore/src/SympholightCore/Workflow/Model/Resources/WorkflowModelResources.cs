@@ -3,7 +3,7 @@ namespace SympholightCore.Workflow.Model.Resources
     /// <summary>
     /// Texts of the workflow model.
     /// </summary>
-    internal static class WorkflowModelResources
+    public static class WorkflowModelResources
     {
         public const string PortAttributeSubTypeInvalid = "The type is not a port attribute.";
         public const string PortAttributeInvalidType = "The port attribute type is not registered.";
