@@ -128,7 +128,13 @@ namespace Sympholight.Workflow.View
         private void HandleRemoveTabClick(object sender, RoutedEventArgs e)
         {
             TabViewModel tab = ViewModel == null ? null : ViewModel.CurrentTab;
-            if (tab != null)
+            TemplateViewModel templateTab = tab as TemplateViewModel;
+            if (templateTab != null)
+            {
+                tab.UndoRedoManager.RecordCommand(new CloseTemplateInstanceCommand(ViewModel.WorkflowModel, templateTab.TemplateBlockId, tab.SelectionManager, tab.SetFocusDelegate));
+                ViewModel.WorkflowModel.CurrentTab = ViewModel.WorkflowModel.TabList[0];
+            }
+            else if (tab != null)
                 tab.UndoRedoManager.RecordCommand(new RemoveWorkflowTabCommand(ViewModel.WorkflowModel, tab.Id, tab.SetFocusDelegate));
         }
 
@@ -149,7 +155,7 @@ namespace Sympholight.Workflow.View
         private void RenameTab()
         {
             TabViewModel tab = ViewModel == null ? null : ViewModel.CurrentTab;
-            if (tab != null && TabName.Text != tab.Name)
+            if (tab != null && !(tab is TemplateViewModel) && TabName.Text != tab.Name)
                 tab.UndoRedoManager.RecordCommand(new RenameWorkflowTabCommand(ViewModel.WorkflowModel, tab.Id, TabName.Text, tab.SetFocusDelegate));
         }
 
@@ -183,6 +189,15 @@ namespace Sympholight.Workflow.View
             _movedBlock = (FrameworkElement)sender;
             _dragStart = e.GetPosition(WorkflowContent);
             WorkflowContent.CaptureMouse();
+        }
+
+        /// <summary>
+        /// Opens the template block's instance in its own tab, which becomes the current tab.
+        /// </summary>
+        private void HandleEditTemplateInstanceClick(object sender, RoutedEventArgs e)
+        {
+            BlockViewModel block = (BlockViewModel)((FrameworkElement)sender).DataContext;
+            block.Owner.UndoRedoManager.RecordCommand(new EditTemplateInstanceCommand(ViewModel.WorkflowModel, block.Id, block.Owner.SetFocusDelegate));
         }
 
         /// <summary>

@@ -47,6 +47,7 @@ namespace Sympholight.Workflow.ViewModel
             CreateTabs();
             _workflowModel.TabListChanged += HandleTabListChanged;
             _workflowModel.SilentUpdateEnded += HandleTabListChanged;
+            _workflowModel.TemplateEditListChanged += HandleTabListChanged;
             _workflowModel.CurrentTabChanged += HandleCurrentTabChanged;
         }
 
@@ -159,6 +160,7 @@ namespace Sympholight.Workflow.ViewModel
         {
             _workflowModel.TabListChanged -= HandleTabListChanged;
             _workflowModel.SilentUpdateEnded -= HandleTabListChanged;
+            _workflowModel.TemplateEditListChanged -= HandleTabListChanged;
             _workflowModel.CurrentTabChanged -= HandleCurrentTabChanged;
             DisposeTabs();
         }
@@ -187,6 +189,11 @@ namespace Sympholight.Workflow.ViewModel
                 _tabs.Add(templateTab != null
                                   ? CreateTemplateTab(templateTab)
                                   : new TabViewModel(this, _workflowModel.TabList[i].TabIdentifier, _undoRedoManager, _setFocus));
+            }
+            // The model keeps the edit tabs of template instances in its template edit list.
+            for (int i = 0; i < _workflowModel.TemplateEditList.Count; ++i)
+            {
+                _tabs.Add(CreateTemplateTab(_workflowModel.TemplateEditList[i]));
             }
             UpdateCurrentTab();
         }
