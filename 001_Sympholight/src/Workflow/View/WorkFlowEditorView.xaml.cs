@@ -103,7 +103,12 @@ namespace Sympholight.Workflow.View
         private void HandleTabSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             TabViewModel tab = TabList.SelectedItem as TabViewModel;
-            if (tab != null && tab != ViewModel.CurrentTab)
+            if (tab == null || tab == ViewModel.CurrentTab)
+                return;
+            // An open template instance's tab is made current by the model again.
+            if (tab is TemplateViewModel)
+                ViewModel.WorkflowModel.OpenTemplateInstanceForEditing(((TemplateViewModel)tab).TemplateBlockId);
+            else
                 ViewModel.WorkflowModel.CurrentTab = ViewModel.WorkflowModel.GetTab(tab.Id);
         }
 

@@ -42,6 +42,12 @@ namespace Sympholight.Workflow.ViewModel
             _setFocus = setFocus;
 
             _tab = owner.WorkflowModel.GetTab(tabId);
+            // A template instance's tab is in the model's template edit list.
+            for (int i = 0; _tab == null && i < owner.WorkflowModel.TemplateEditList.Count; ++i)
+            {
+                if (owner.WorkflowModel.TemplateEditList[i].TabIdentifier == tabId)
+                    _tab = owner.WorkflowModel.TemplateEditList[i];
+            }
             if (_tab != null)
             {
                 _name = _tab.TabName;
