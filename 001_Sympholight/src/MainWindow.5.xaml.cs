@@ -244,10 +244,12 @@ namespace Sympholight
             TemplateTree.EffectTemplates = effectTemplates;
             TimeLineView.CreateEffectTemplate = HandleTimelineCreateEffectTemplate;
             frontend.Backend.Core.ShowFileManager.MediaImported += HandleShowFileManagerMediaImported;
+            frontend.Backend.Core.ShowFileManager.ShowLoaded += HandleShowFileManagerShowLoaded;
             DeviceLibrary.Initialize(frontend.Backend.Models.SystemModel, frontend.Backend.Core.ShowFileManager);
             MediaLibraryList.MediaManager = frontend.Backend.Core.MediaManager;
             SetupContentPropertyGrid();
             SetupEditorManagers();
+            FillSourceEffectsTree();
             SetupWaveCanvasManager();
             SetupLayoutElementAlignmentEditor();
             SetupShowTreeEditor();
@@ -2125,14 +2127,48 @@ namespace Sympholight
         }
 
 
+        private Point _sourceEffectsDragStart;
+
+        /// <summary>
+        /// The source effects tree lists the effect types the factory holds: the 1D, 2D and 3D
+        /// variants of an effect under the effect, an effect of one type on its own.
+        /// </summary>
+        private void FillSourceEffectsTree()
+        {
+            SourceEffectsTree.DisplayMemberPath = "DisplayName";
+            foreach (var effect in kj.Types.GroupBy(t => t.ContentClass.Parents.First()))
+            {
+                if (effect.Key == Torverex.Content.Model.RenderEffect.Class)
+                {
+                    foreach (var type in effect) SourceEffectsTree.Items.Add(type);
+                }
+                else
+                {
+                    SourceEffectsTree.Items.Add(new TreeViewItem { Header = effect.Key.DisplayName, DisplayMemberPath = "DisplayName", ItemsSource = effect.ToList() });
+                }
+            }
+        }
+
+        /// <summary>
+        /// A selected effect type is dragged to the timeline, whose drop makes an effect of it.
+        /// </summary>
         private void SourceEffectsTreePreviewMouseMove(object sender, MouseEventArgs e)
         {
-            ((System.Windows.Controls.TreeView)sender).Focus();
+            var tree = (System.Windows.Controls.TreeView)sender;
+            tree.Focus();
+            var distance = e.GetPosition(tree) - _sourceEffectsDragStart;
+            if (e.LeftButton == MouseButtonState.Pressed && tree.SelectedItem is Torverex.Content.Model.ContentObjectType effectType &&
+                (Math.Abs(distance.X) > SystemParameters.MinimumHorizontalDragDistance ||
+                 Math.Abs(distance.Y) > SystemParameters.MinimumVerticalDragDistance))
+            {
+                DragDrop.DoDragDrop(tree, new DataObject(typeof(Torverex.Content.Model.ContentObjectType), effectType), DragDropEffects.Copy | DragDropEffects.Move);
+            }
         }
 
         private void SourceEffectsTreePreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             ((System.Windows.Controls.TreeView)sender).Focus();
+            _sourceEffectsDragStart = e.GetPosition((IInputElement)sender);
         }
 
         private void SourceEffectsTreePreviewMouseUp(object sender, MouseButtonEventArgs e)
@@ -2291,6 +2327,23 @@ namespace Sympholight
             {
                 Dispatcher.BeginInvoke(new Action(TemplateTree.EffectTemplates.Update));
             }
+        }
+
+        /// <summary>
+        /// A loaded show's information gives the timeline the default fade times of new effects and media
+        /// (with none or several show information entries the previous values stay), on the window's thread.
+        /// </summary>
+        private void HandleShowFileManagerShowLoaded(object sender, EventArgs e)
+        {
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                var showInformationEntries = _frontend.Backend.Models.DesignTimeContent.GetElementsByClass(Torverex.Content.Model.ShowInformation.Class);
+                if (showInformationEntries.Count == 1)
+                {
+                    TimeLineView.SetDefaultFadeTimesForEffects(showInformationEntries[0].GetPropertyValue((Torverex.Content.Model.ContentObjectPropertyDescriptor<long, long>)Torverex.Content.Model.ShowInformation.PropertyDefaultFadeTime));
+                    TimeLineView.SetDefaultFadeTimesForMedia(showInformationEntries[0].GetPropertyValue((Torverex.Content.Model.ContentObjectPropertyDescriptor<long, long>)Torverex.Content.Model.ShowInformation.PropertyDefaultMediaFadeTime));
+                }
+            }));
         }
 
         /// <summary>

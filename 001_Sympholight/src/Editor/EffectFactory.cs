@@ -15,5 +15,13 @@ namespace Sympholight.Editor
         {
             types.Add(type);
         }
+
+        /// <summary>
+        /// The registered effect types, in the order they were registered.
+        /// </summary>
+        public IList<ContentObjectType> Types
+        {
+            get { return types.AsReadOnly(); }
+        }
     }
 }

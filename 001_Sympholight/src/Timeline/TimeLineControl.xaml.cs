@@ -335,10 +335,16 @@ namespace Sympholight.Timeline
 
             // These checks are independent, not else-if. If one data object matches several of
             // them, the last matching SetData wins: live video over library item, over scene, over
-            // template.
+            // effect type, over template.
             if (e.Data.GetData(typeof(EffectTemplateView)) is EffectTemplateView templateView)
             {
                 e.Data.SetData(TimelineDataContainer.ItemFormat, _timelineEditor.CreateDragData(templateView.Template, templateView.IsEditable));
+            }
+
+            // an effect type from the source effects tree
+            if (e.Data.GetData(typeof(ContentObjectType)) is ContentObjectType effectType)
+            {
+                e.Data.SetData(TimelineDataContainer.ItemFormat, _timelineEditor.CreateDragData(effectType));
             }
 
             if (e.Data.GetData(typeof(Scene)) is Scene scene)
