@@ -1310,6 +1310,12 @@ namespace Sympholight
         /// </summary>
         private void OpenSettingsDialogCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            if (new ApplicationSettingsWindow(_frontend.Backend.Configuration, _frontend.Backend.PathHelper) { Owner = this }.ShowDialog() == true)
+            {
+                // New items take the saved default fade times, as the constructor hands them on.
+                _frontend.Backend.Core.ContentModelObserver.DefaultFadeTimesForEffects = Sympholight.Properties.Settings.Default.DefaultFadeTimesForEffects.Ticks / TimeSpan.TicksPerSecond;
+                _frontend.Backend.Core.ContentModelObserver.DefaultFadeTimesForMedia = Sympholight.Properties.Settings.Default.DefaultFadeTimesForMedia.Ticks / TimeSpan.TicksPerSecond;
+            }
             e.Handled = true;
         }
 
