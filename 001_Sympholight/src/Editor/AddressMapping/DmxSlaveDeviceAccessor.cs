@@ -58,7 +58,10 @@ namespace Sympholight.Editor.AddressMapping
 
         public override void PrepareAutoAddress(List<Guid> sortedDeviceList, List<Guid> desiredBusIds, bool forcePreparation = false, int? startAddress = null, Guid? desiredStartBusId = null)
         {
-            this.desiredBusIds = desiredBusIds;
+            // With no universes handed, the run's devices' universes are chosen, in list order.
+            this.desiredBusIds = desiredBusIds?.Count > 0 || sortedDeviceList == null ? desiredBusIds
+                : sortedDeviceList.Select(id => Device.Model.GetDevice(id)?.FindSoleInterface(DmxSlaveBusInterface.Type)?.BusConnection?.Bus?.ID)
+                    .Where(id => id.HasValue).Select(id => id.Value).Distinct().ToList();
             this.desiredStartAddress = startAddress;
             this.desiredStartBusId = desiredStartBusId;
         }
@@ -66,6 +69,8 @@ namespace Sympholight.Editor.AddressMapping
         public override void AutoAddress(SystemDeviceAccessor previousAccessor)
         {
             var previous = previousAccessor as DmxSlaveDeviceAccessor;
+            // The settings of the first device of the run travel down the chain.
+            desiredBusIds = previous?.desiredBusIds;
             if (previous == null || previous.Bus == null)
             {
                 var startBusId = desiredStartBusId ?? desiredBusIds?.FirstOrDefault();
@@ -74,8 +79,6 @@ namespace Sympholight.Editor.AddressMapping
                 return;
             }
 
-            // The settings of the first device of the run travel down the chain.
-            desiredBusIds = desiredBusIds ?? previous.desiredBusIds;
             var bus = previous.Bus;
             var start = previous.StartAddress + previous.Footprint;
             if (start + Footprint - 1 > bus.GetAttributeValue(DmxBus.AttributeChannels))

@@ -31,6 +31,7 @@ namespace Sympholight.Editor.AddressMapping
         private Dictionary<Guid, List<Guid>> chainMembers = new Dictionary<Guid, List<Guid>>();
         private readonly List<Wire> pendingNewWires = new List<Wire>();
         private readonly List<Wire> pendingOldWires = new List<Wire>();
+        private readonly Dictionary<Guid, SystemDeviceAccessor> accessors = new Dictionary<Guid, SystemDeviceAccessor>();
         private int updateCount;
 
         public WireModel(LayoutModel layoutModel, ISystemModel systemModel, ISettingsContainer settings)
@@ -160,13 +161,18 @@ namespace Sympholight.Editor.AddressMapping
 
         /// <summary>
         /// The address access of a device of the system model through its DMX input, or null when
-        /// the device is unknown or has no DMX input.
+        /// the device is unknown or has no DMX input; one per device, so what auto addressing
+        /// prepares on it stays.
         /// </summary>
         public SystemDeviceAccessor GetSystemDeviceFromId(Guid deviceId)
         {
             var device = systemModel.GetDevice(deviceId);
             var dmxInput = device?.FindSoleInterface(DmxSlaveBusInterface.Type);
-            return dmxInput == null ? null : new DmxSlaveDeviceAccessor(device, dmxInput);
+            if (dmxInput != null && (!accessors.TryGetValue(deviceId, out var accessor) || accessor.Device != device))
+            {
+                accessors[deviceId] = new DmxSlaveDeviceAccessor(device, dmxInput);
+            }
+            return dmxInput == null ? null : accessors[deviceId];
         }
 
         /// <summary>
