@@ -26,6 +26,24 @@ namespace Torverex.OldRenderEngine.Dmx
         public event EventHandler Rendered;
 
         /// <summary>
+        /// The universe number a bus's slots carry in a frame: its position among the busses of its
+        /// type in its system model, or -1 when the model does not hold it.
+        /// </summary>
+        public static int GetUniverseNumber(Torverex.Devices.Contracts.Internal.Configuration.IBus bus)
+        {
+            var number = 0;
+            foreach (var other in bus.Model.Busses)
+            {
+                if (other == bus)
+                    return number;
+                if (other.Type == bus.Type)
+                    number++;
+            }
+
+            return -1;
+        }
+
+        /// <summary>
         /// The frame merged last (universe number to slot values), as the DMX output view shows it.
         /// </summary>
         public IReadOnlyDictionary<int, byte[]> LastFrame { get; private set; } = new Dictionary<int, byte[]>();

@@ -88,24 +88,12 @@ namespace Torverex.Sympholight.EDmx
 		}
 
 		/// <summary>
-		/// The position of the bus among the busses of its type, or -1 for an unknown bus.
+		/// The universe number of the bus (see <see cref="DmxUniverseMerger.GetUniverseNumber"/>), or -1 for an unknown bus.
 		/// </summary>
 		private int GetShowUniverseNumber(Guid busId)
 		{
 			var bus = busId == Guid.Empty ? null : _systemModel.GetBus(busId);
-			if (bus == null)
-				return -1;
-
-			var number = 0;
-			foreach (var other in _systemModel.Busses)
-			{
-				if (other == bus)
-					return number;
-				if (other.Type == bus.Type)
-					number++;
-			}
-
-			return -1;
+			return bus == null ? -1 : DmxUniverseMerger.GetUniverseNumber(bus);
 		}
 
 		private UdpClient GetClient()

@@ -1,7 +1,6 @@
 // Stand-in for the product's renderer (Torverex.OldRenderEngine): the DMX source of the testing
 // tool (channels set by hand), merged over the show's output.
 using System;
-using System.Linq;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Interfaces.Dmx.Topology;
 using Torverex.OldRenderEngine.Dmx;
@@ -25,9 +24,8 @@ namespace Torverex.OldRenderEngine.Engine.TestingTool
 
         /// <summary>
         /// Sets the slots of the device's DMX footprint, from its start address on the DMX line it
-        /// is patched to, to <paramref name="value"/>. The line's universe is numbered as the
-        /// outputs number it: its position among the lines of its type. A device on no line or
-        /// without a start address sets nothing.
+        /// is patched to, to <paramref name="value"/>, in the universe the merger numbers that line by.
+        /// A device on no line or without a start address sets nothing.
         /// </summary>
         public void SetDevice(ISystemDevice device, byte value)
         {
@@ -37,7 +35,7 @@ namespace Torverex.OldRenderEngine.Engine.TestingTool
             if (bus == null || start < 1)
                 return;
 
-            int universe = bus.Model.Busses.Where(b => b.Type == bus.Type).ToList().IndexOf(bus);
+            int universe = DmxUniverseMerger.GetUniverseNumber(bus);
             int end = Math.Min(start - 1 + Math.Max(1, slave.GetAttributeValue(DmxSlaveBusInterface.Footprint)), DmxBus.DmxMaxCapacity);
             for (int slot = start - 1; slot < end; slot++)
                 SetSlot(universe, slot, value);
