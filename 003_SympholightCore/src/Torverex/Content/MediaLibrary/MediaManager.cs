@@ -227,20 +227,8 @@ namespace Torverex.Content.MediaLibrary
                 {
                     return;
                 }
-                if (item.Parent != null)
-                {
-                    ((MediaLibraryItem)item.Parent).Children.Remove(item);
-                }
-                else
-                {
-                    Library.Elements.Remove(item);
-                }
-
-                var kept = new HashSet<string>(GetMediaItems().SelectMany(i => new[] { i.TranscodedFilePath, i.ThumbnailPath }).Where(p => p != null));
-                foreach (var path in Flatten(new[] { item }).OfType<IMediaLibraryImageItemInternal>().SelectMany(i => new[] { i.TranscodedFilePath, i.ThumbnailPath }).Where(p => p != null && !kept.Contains(p)).Distinct())
-                {
-                    File.Delete(Path.Combine(LibraryRootPath, path));
-                }
+                Detach(item);
+                DeleteFiles(Flatten(new[] { item }).OfType<IMediaLibraryImageItemInternal>(), GetMediaItems());
             }
 
             SaveLibraryToXml();
@@ -254,34 +242,47 @@ namespace Torverex.Content.MediaLibrary
         {
             var used = new HashSet<Guid>((usedItems ?? Enumerable.Empty<IMediaLibraryImageItemInternal>()).Where(i => i != null).Select(i => i.Id));
             var unused = GetMediaItems().Where(i => !used.Contains(i.Id)).ToList();
-            var stillReferenced = new HashSet<string>(GetMediaItems().Where(i => used.Contains(i.Id)).SelectMany(i => new[] { i.TranscodedFilePath, i.ThumbnailPath }).Where(p => p != null));
 
             lock (_sync)
             {
                 foreach (var item in unused)
                 {
-                    if (item.Parent != null)
-                    {
-                        ((MediaLibraryItem)item.Parent).Children.Remove(item);
-                    }
-                    else
-                    {
-                        Library.Elements.Remove(item);
-                    }
-
-                    foreach (var path in new[] { item.TranscodedFilePath, item.ThumbnailPath }.Where(p => p != null && !stillReferenced.Contains(p)).Distinct())
-                    {
-                        var file = Path.Combine(LibraryRootPath, path);
-                        if (File.Exists(file))
-                        {
-                            File.Delete(file);
-                        }
-                    }
+                    Detach(item);
                 }
+
+                DeleteFiles(unused, GetMediaItems().Where(i => used.Contains(i.Id)));
             }
 
             SaveLibraryToXml();
             FireLibraryChanged(null);
+        }
+
+        private void Detach(IMediaLibraryItemInternal item)
+        {
+            if (item.Parent != null)
+            {
+                ((MediaLibraryItem)item.Parent).Children.Remove(item);
+            }
+            else
+            {
+                Library.Elements.Remove(item);
+            }
+        }
+
+        /// <summary>
+        /// Deletes the files of the removed media that none of the kept media names.
+        /// </summary>
+        private void DeleteFiles(IEnumerable<IMediaLibraryImageItemInternal> removed, IEnumerable<IMediaLibraryImageItemInternal> kept)
+        {
+            var keptPaths = new HashSet<string>(kept.SelectMany(i => new[] { i.TranscodedFilePath, i.ThumbnailPath }).Where(p => p != null));
+            foreach (var path in removed.SelectMany(i => new[] { i.TranscodedFilePath, i.ThumbnailPath }).Where(p => p != null && !keptPaths.Contains(p)).Distinct())
+            {
+                var file = Path.Combine(LibraryRootPath, path);
+                if (File.Exists(file))
+                {
+                    File.Delete(file);
+                }
+            }
         }
 
         private static IEnumerable<IMediaLibraryItemInternal> Flatten(IEnumerable<IMediaLibraryItemInternal> items)
