@@ -1,5 +1,6 @@
 using SympholightCore.Workflow.Blocks.Misc.Engine;
 using SympholightCore.Workflow.Blocks.Misc.Model;
+using SympholightCore.Workflow.Engine;
 using Xunit;
 
 namespace Sympholight.Tests.Workflow.WfMisc
@@ -25,10 +26,15 @@ namespace Sympholight.Tests.Workflow.WfMisc
             var source = bench.Running<BlockTestBench.SourceBlock>(sourceDesign);
             var day = bench.Running<BlockTestBench.SinkBlock>(dayDesign);
             var night = bench.Running<BlockTestBench.SinkBlock>(nightDesign);
+            var trigger = bench.Running<RuntimeBlock>(block);
 
+            // Each value is sent once the block has run on the one before, which it keeps as its baseline.
+            var ran = trigger.LastExecutionTime;
             source.Emit(false);
+            Assert.True(BlockTestBench.WaitFor(() => trigger.LastExecutionTime != ran), "the block did not run on night");
+            ran = trigger.LastExecutionTime;
             source.Emit(true);
-            Assert.True(BlockTestBench.WaitFor(() => day.Events == 1), "dawn did not fire the day event");
+            Assert.True(BlockTestBench.WaitFor(() => trigger.LastExecutionTime != ran && day.Events == 1), "dawn did not fire the day event");
             source.Emit(false);
             Assert.True(BlockTestBench.WaitFor(() => night.Events == 1), "dusk did not fire the night event");
             Assert.Equal(1, day.Events);
