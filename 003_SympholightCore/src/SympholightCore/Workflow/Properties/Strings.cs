@@ -27,6 +27,8 @@ namespace SympholightCore.Workflow.Properties
 
         public const string CategoryKey_Special = "Special";
 
+        public const string Misc = "Misc";
+
         public const string PortTrigger = "Trigger";
 
         public const string PortTriggerDescription = "Trigger";

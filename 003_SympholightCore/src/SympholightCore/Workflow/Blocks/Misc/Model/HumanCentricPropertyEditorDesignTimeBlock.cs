@@ -17,9 +17,9 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 			double x,
 			double y,
 			Guid id,
-			Guid? instanceId,
+			Guid instanceId,
 			WorkflowScheduleModes workflowScheduleMode,
-			Guid? scheduleId)
+			Guid scheduleId)
 			: base(
 				containingModel,
 				HumanCentricPropertyEditorBlock.Type,

@@ -2,6 +2,7 @@ using System;
 using Torverex.Devices.Configuration;
 using Torverex.Sympholight.Engine.Management;
 using SympholightCore.Workflow.Model;
+using SympholightCore.Workflow.Properties;
 
 namespace SympholightCore.Workflow.Blocks.Misc.Model
 {
@@ -35,11 +36,11 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 		/// </summary>
 		private static readonly HierarchyElement palettePath = new
 		(
-			Strings.Misc, HumanCentricPropertyEditorBlock.Type.Name,
-			order: 60,
-			displayImageIndex: 6,
-			toolTipText: string.Empty,
-			description: HumanCentricPropertyEditorBlock.Type.Description,
+			Strings.Misc, HumanCentricPropertyEditorBlock.Type.Identifier,
+			60,
+			6,
+			string.Empty,
+			HumanCentricPropertyEditorBlock.Type.DisplayName,
 			true,
 			true,
 			false
@@ -61,9 +62,9 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 			double x,
 			double y,
 			Guid id,
-			Guid? instanceId,
+			Guid instanceId,
 			WorkflowScheduleModes workflowScheduleMode,
-			Guid? scheduleId)
+			Guid scheduleId)
 		{
 			return new HumanCentricPropertyEditorDesignTimeBlock(
 				containingModel,
