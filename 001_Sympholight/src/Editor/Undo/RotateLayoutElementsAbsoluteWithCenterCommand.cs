@@ -1,8 +1,8 @@
 namespace Sympholight.Editor.Undo
 {
     using System;
-    using Sympholight.Undo;
-    using SympholightCore.Arrangement;
+    using Sympholight.Commands;
+    using Torverex.Devices.Arrangement;
 
     /// <summary>
     /// Provides the undo/redo implementation to change the absolute rotation

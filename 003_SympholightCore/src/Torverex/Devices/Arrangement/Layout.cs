@@ -308,16 +308,7 @@ namespace Torverex.Devices.Arrangement
             foreach (var index in items)
             {
                 var element = elements[index];
-                double x = element.PosX - centerX, y = element.PosY - centerY, z = element.PosZ - centerZ;
-                double y1 = y * Math.Cos(roll) - z * Math.Sin(roll);
-                double z1 = y * Math.Sin(roll) + z * Math.Cos(roll);
-                double x2 = x * Math.Cos(tilt) + z1 * Math.Sin(tilt);
-                double z2 = -x * Math.Sin(tilt) + z1 * Math.Cos(tilt);
-                double x3 = x2 * Math.Cos(pan) - y1 * Math.Sin(pan);
-                double y3 = x2 * Math.Sin(pan) + y1 * Math.Cos(pan);
-                element.PosX = centerX + x3;
-                element.PosY = centerY + y3;
-                element.PosZ = centerZ + z2;
+                TurnPosition(element, centerX, centerY, centerZ, pan, tilt, roll);
                 element.RotZ += pan;
                 element.RotY += tilt;
                 element.RotX += roll;
@@ -328,6 +319,61 @@ namespace Torverex.Devices.Arrangement
             LayoutElementsMoved?.Invoke(this, new LayoutElementsChangedEventArgs(rotated, items));
             LayoutChanged?.Invoke(this, EventArgs.Empty);
             model?.OnLayoutChanged();
+        }
+
+        /// <summary>
+        /// Turns each of the elements at <paramref name="items"/> to its pan (about Z), tilt
+        /// (about Y) and roll (about X), and its position about the centre by the change of each.
+        /// </summary>
+        public void RotateAbsoluteWithCenter(int[] items, double centerX, double centerY, double centerZ, double[] pan, double[] tilt, double[] roll)
+        {
+            LayoutChanging?.Invoke(this, EventArgs.Empty);
+            var rotated = new List<LayoutElement>(items.Length);
+            for (var i = 0; i < items.Length; i++)
+            {
+                var element = elements[items[i]];
+                TurnPosition(element, centerX, centerY, centerZ, pan[i] - element.RotZ, tilt[i] - element.RotY, roll[i] - element.RotX);
+                element.RotZ = pan[i];
+                element.RotY = tilt[i];
+                element.RotX = roll[i];
+                rotated.Add(element);
+            }
+
+            LayoutElementsRotated?.Invoke(this, new LayoutElementsChangedEventArgs(rotated, items));
+            LayoutElementsMoved?.Invoke(this, new LayoutElementsChangedEventArgs(rotated, items));
+            LayoutChanged?.Invoke(this, EventArgs.Empty);
+            model?.OnLayoutChanged();
+        }
+
+        /// <summary>
+        /// Scales the position of each of the elements at <paramref name="items"/> about the
+        /// centre, and its size, by <paramref name="scale"/>.
+        /// </summary>
+        public void Rescale(int[] items, double centerX, double centerY, double centerZ, double scale)
+        {
+            Resize(items, items.Select(i => elements[i].Width * scale).ToArray(), items.Select(i => elements[i].Height * scale).ToArray(),
+                items.Select(i => elements[i].Depth * scale).ToArray());
+            MoveAbs(items, items.Select(i => centerX + (elements[i].PosX - centerX) * scale).ToArray(),
+                items.Select(i => centerY + (elements[i].PosY - centerY) * scale).ToArray(),
+                items.Select(i => centerZ + (elements[i].PosZ - centerZ) * scale).ToArray());
+        }
+
+        /// <summary>
+        /// Turns the element's position about the centre by roll (about X), then tilt (about Y),
+        /// then pan (about Z).
+        /// </summary>
+        private static void TurnPosition(LayoutElement element, double centerX, double centerY, double centerZ, double pan, double tilt, double roll)
+        {
+            double x = element.PosX - centerX, y = element.PosY - centerY, z = element.PosZ - centerZ;
+            double y1 = y * Math.Cos(roll) - z * Math.Sin(roll);
+            double z1 = y * Math.Sin(roll) + z * Math.Cos(roll);
+            double x2 = x * Math.Cos(tilt) + z1 * Math.Sin(tilt);
+            double z2 = -x * Math.Sin(tilt) + z1 * Math.Cos(tilt);
+            double x3 = x2 * Math.Cos(pan) - y1 * Math.Sin(pan);
+            double y3 = x2 * Math.Sin(pan) + y1 * Math.Cos(pan);
+            element.PosX = centerX + x3;
+            element.PosY = centerY + y3;
+            element.PosZ = centerZ + z2;
         }
 
         internal void OnDeleted()
