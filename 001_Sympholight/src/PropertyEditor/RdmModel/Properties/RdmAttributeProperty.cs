@@ -50,7 +50,7 @@ namespace Sympholight.PropertyEditor.RdmModel.Properties
         {
             // Reacts only to value changes that come from inside the model for this exact
             // attribute. Changes that are not internal do not trigger a refresh.
-            if (e.EventType == Torverex.Devices.Rdm.Model.RdmModelEventType.ValueChanged
+            if (e.EventType == Torverex.Devices.Rdm.Model.RdmModelEventType.Changed
                 && this.RdmAttribute == e.ModelElement
                 && e.FromInternal)
             {

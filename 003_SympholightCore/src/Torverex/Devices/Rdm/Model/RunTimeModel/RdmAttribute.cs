@@ -11,7 +11,7 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 			Value = value;
 		}
 
-		public T Value { get; internal set; }
+		public T Value { get; set; }
 
 		/// <summary>
 		/// The run-time model of the device the attribute belongs to; null while it belongs to none.
