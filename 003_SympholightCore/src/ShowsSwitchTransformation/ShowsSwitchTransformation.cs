@@ -3,6 +3,9 @@ using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using Microsoft.CSharp;
 
+// the text template's generated base: the tree's T4 runtime base
+using ShowsSwitchTransformationBase = A.TemplateBase;
+
 namespace ShowsSwitchTransformation {
     partial class ShowsSwitchTransformation : ShowsSwitchTransformationBase {
         /// <summary>
