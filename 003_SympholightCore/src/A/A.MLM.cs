@@ -4,6 +4,7 @@ using System.Reflection;
 
 using log4net;
 using SympholightCore.Workflow.Model;
+using SympholightCore.Model;
 using SympholightCore.Scripting.Model;
 
 namespace A
@@ -18,7 +19,7 @@ namespace A
 
         private readonly ILog logger = LogManager.GetLogger(OPS.K(4360), OPS.K(87246));
 
-        public MLM(IDesignTimeWorkflowModel workflowModel, ScriptModel scriptsModel) : base(YLM.abf, A.MLM.HierarchyElement)
+        public MLM(IDesignTimeWorkflowModel workflowModel, ScriptModel scriptsModel) : base(ScriptDescriptors.Block, A.MLM.HierarchyElement)
         {
             if (workflowModel == null)
             {
@@ -55,7 +56,7 @@ namespace A
             if (this.scriptsModel.ShowScriptsAssembly != null && this.scriptsModel.ShowScriptIdPerClass != null)
             {
                 List<TargetInstance> allInstances;
-                if (!this.workflowModel.AvailableTargetInstances.TryGetValue(YLM.abf, out allInstances))
+                if (!this.workflowModel.AvailableTargetInstances.TryGetValue(ScriptDescriptors.Block, out allInstances))
                 {
                     allInstances = new List<TargetInstance>();
                 }
@@ -126,17 +127,17 @@ namespace A
                         {
                             DisplayName = current.Name
                         };
-                        this.workflowModel.AddTargetInstance(YLM.abf, new TargetInstance(current.Name, current.Name, null, YLM.abf, treeHierarchy2, default(Guid)));
+                        this.workflowModel.AddTargetInstance(ScriptDescriptors.Block, new TargetInstance(current.Name, current.Name, null, ScriptDescriptors.Block, treeHierarchy2, default(Guid)));
                     }
                 }
                 for (int l = 0; l < allInstances.Count; l++)
                 {
-                    this.workflowModel.RemoveTargetInstance(YLM.abf, allInstances[l].DisplayName);
+                    this.workflowModel.RemoveTargetInstance(ScriptDescriptors.Block, allInstances[l].DisplayName);
                 }
             }
             else
             {
-                this.workflowModel.ClearAllTargetInstances(YLM.abf);
+                this.workflowModel.ClearAllTargetInstances(ScriptDescriptors.Block);
             }
         }
     }

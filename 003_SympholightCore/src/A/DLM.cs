@@ -1,6 +1,7 @@
 using Torverex.Base.Data;
 using Torverex.Contracts.Rdm;
 using Torverex.Scripting.Compatibility;
+using SympholightCore.Model;
 using SympholightCore.Scripting.Model;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
@@ -32,7 +33,7 @@ namespace A
 
         public DLM(IDesignTimeWorkflowModel model, string identifier, double x, double y, Guid iconId, Guid layoutId,
             ScriptModel scriptModel, WorkflowScheduleModes schedule, Guid secondaryIconSetId)
-            : base(model, YLM.abf, x, y, iconId, layoutId, schedule, secondaryIconSetId, OPS.K(87093))
+            : base(model, ScriptDescriptors.Block, x, y, iconId, layoutId, schedule, secondaryIconSetId, OPS.K(87093))
         {
             _scriptModel = scriptModel;
             SetPropertyValue(JNM.UseOuterPort, true);
@@ -41,12 +42,12 @@ namespace A
             _availableClasses = _scriptModel.GetExecutableScriptClasses();
 
             // Update available classes property options
-            SVM classSelector = GetProperty(YLM.abg) as SVM;
+            KNX classSelector = GetProperty(ScriptDescriptors.ClassName) as KNX;
             if (classSelector != null)
                 classSelector.D(new List<string>(_availableClasses));
 
             // Update available functions property options
-            SVM functionSelector = GetProperty(YLM.abh) as SVM;
+            KNX functionSelector = GetProperty(ScriptDescriptors.MethodName) as KNX;
             if (functionSelector != null)
                 functionSelector.D(new List<string>());
             
@@ -54,17 +55,17 @@ namespace A
             _scriptModel.ShowScriptsAssemblyChanged += OnShowScriptsAssemblyChanged;
             
             // Set initial functions port list
-            string targetClass = GetPropertyValue(YLM.abg);
+            string targetClass = GetPropertyValue(ScriptDescriptors.ClassName);
             // A new block has no class yet, so it is derived from the identifier. Setting the
             // property raises OnPropertyChanged, which runs SetTargetClass. A block that already
             // has a class calls SetTargetClass directly.
             if (string.IsNullOrEmpty(targetClass))
-                SetPropertyValue(YLM.abg, ResolveTargetClass(identifier));
+                SetPropertyValue(ScriptDescriptors.ClassName, ResolveTargetClass(identifier));
             else
                 SetTargetClass(targetClass);
             // Passing true means a stored function that is blank or no longer listed is replaced
             // by a default instead of being reported while the block is being built.
-            SetTargetFunction(GetPropertyValue(YLM.abh), true);
+            SetTargetFunction(GetPropertyValue(ScriptDescriptors.MethodName), true);
         }
 
         protected override void OnDestroy()
@@ -81,11 +82,11 @@ namespace A
         {
             base.OnPropertyChanged(property);
             
-            if (property.Descriptor.Identifier == YLM.abg.Identifier)
+            if (property.Descriptor.Identifier == ScriptDescriptors.ClassName.Identifier)
                 SetTargetClass(property.Value == null ? string.Empty : (string)property.Value);
-            else if (property.Descriptor.Identifier == YLM.abh.Identifier)
+            else if (property.Descriptor.Identifier == ScriptDescriptors.MethodName.Identifier)
                 SetTargetFunction(property.Value == null ? string.Empty : (string)property.Value, false);
-            else if (property.Descriptor.Identifier == YPM.K.Identifier)
+            else if (property.Descriptor.Identifier == ScriptingBlockPropertyManager.TargetId.Identifier)
             {
                 // This property carries a ValueDescriptionPair, and only its Name is used as the
                 // class name.
@@ -146,7 +147,7 @@ namespace A
 
             // Update available functions
             _availableFunctions = new List<string>();
-            SVM functionSelector = GetProperty(YLM.abh) as SVM;
+            KNX functionSelector = GetProperty(ScriptDescriptors.MethodName) as KNX;
             if (functionSelector != null)
             {
                 if (classShouldExist)
@@ -240,7 +241,7 @@ namespace A
                 // Setting the property triggers OnPropertyChanged, which calls SetTargetFunction
                 // again with the new name and false, so that nested call updates the display name
                 // and ports. Returning here avoids building them twice.
-                SetPropertyValue(YLM.abh, _availableFunctions.Contains(OPS.K(6180))  
+                SetPropertyValue(ScriptDescriptors.MethodName, _availableFunctions.Contains(OPS.K(6180))  
                     ? OPS.K(6180) : _availableFunctions.First());
                 
                 return;
@@ -260,7 +261,7 @@ namespace A
         private void OnShowScriptsAssemblyChanged(object sender, EventArgs e)
         {
             _availableClasses = _scriptModel.GetExecutableScriptClasses();
-            SVM classSelector = GetProperty(YLM.abg) as SVM;
+            KNX classSelector = GetProperty(ScriptDescriptors.ClassName) as KNX;
 
             if (classSelector != null)
                 classSelector.D(new List<string>(_availableClasses));
@@ -678,9 +679,9 @@ namespace A
                     {
                         usedPropertyDescriptors.Add(blockPropertyDescriptor);
                         usedPortDescriptors.Add(dataPortDescriptor);
-                        designTimeInputs.AddRange(CreateDesignTimeInterchangableInputs(
+                        designTimeInputs.AddRange(CreateDesignTimeInterchangableInputs(new[] {
                             new InterchangeableInputDescriptor(dataPortDescriptor, blockPropertyDescriptor,
-                                InterchangeableInputType.Property)));
+                                InterchangeableInputType.Property) }));
                     }
                 }
                 else if (dataPortDescriptor != null)
@@ -710,7 +711,7 @@ namespace A
                     else
                     {
                         usedPortDescriptors.Add(dataPortDescriptor);
-                        designTimePorts.AddRange(CreateDesignTimePorts(dataPortDescriptor));
+                        designTimePorts.AddRange(CreateDesignTimePorts(new IPortDescriptor[] { dataPortDescriptor }));
                     }
                 }
                 else if (blockPropertyDescriptor != null)
@@ -740,7 +741,7 @@ namespace A
                     else
                     {
                         usedPropertyDescriptors.Add(blockPropertyDescriptor);
-                        designTimeProperties.AddRange(CreateDesignTimeProperties(blockPropertyDescriptor));
+                        designTimeProperties.AddRange(CreateDesignTimeProperties(new[] { blockPropertyDescriptor }));
                     }
                 }
             }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
 
@@ -11,6 +12,14 @@ namespace A
 		public KNX(BlockPropertyDescriptor<string, string> descriptor, IDesignTimeBlock owner, string initialValue)
 			: base(descriptor, owner, initialValue)
 		{
+		}
+
+		/// <summary>
+		/// Sets the values the property offers for choice.
+		/// </summary>
+		internal void D(IList<string> values)
+		{
+			UpdateAvailableValues(values);
 		}
 	}
 }

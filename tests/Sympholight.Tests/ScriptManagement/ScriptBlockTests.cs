@@ -2,6 +2,7 @@ using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 using SympholightCore.Model;
 using SympholightCore.Scripting.Model;
@@ -14,36 +15,14 @@ using Xunit;
 namespace Sympholight.Tests.ScriptManagement
 {
     /// <summary>
-    /// The script block of a workflow: on its trigger it calls the public static method of the
-    /// show's script assembly named by its properties and writes the result to its "Return" port.
-    /// The assembly is compiled here (the script manager's own compile stops on a hidden string).
+    /// The script block of a workflow: the designer offers the classes of the show's script
+    /// assembly, and on its trigger the block calls the chosen public static method with its
+    /// inputs. The assembly is compiled here (the script manager's own compile stops on a hidden
+    /// string).
     /// </summary>
     [Collection(Workflow.WorkflowEngineCollection.Name)]
     public class ScriptBlockTests
     {
-        /// <summary>The designer's script block, as the runtime factory looks it up.</summary>
-        private sealed class DesignBlock : DesignTimeBlock
-        {
-            public DesignBlock(IDesignTimeWorkflowModel owner, IBlockType type, string targetId, double x, double y, Guid tab, Guid id, WorkflowScheduleModes mode, Guid instance)
-                : base(owner, type, targetId, x, y, tab, id, mode, instance)
-            {
-            }
-        }
-
-        private sealed class DesignFactory : DesignTimeBlockFactory
-        {
-            public DesignFactory() : base(ScriptDescriptors.Block, null)
-            {
-            }
-
-            public override bool CreatesInstanceBasedBlocks => false;
-
-            internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel owner, string targetId, double x, double y, Guid tab, Guid id, WorkflowScheduleModes mode, Guid instance)
-            {
-                return new DesignBlock(owner, ManufacturedType, targetId, x, y, tab, id, mode, instance);
-            }
-        }
-
         private static bool WaitFor(Func<bool> condition)
         {
             var watch = Stopwatch.StartNew();
@@ -57,14 +36,13 @@ namespace Sympholight.Tests.ScriptManagement
         }
 
         [Fact]
-        public void TriggeredScriptBlockCallsTheScriptMethodAndWritesItsReturnValue()
+        public void TheDesignerOffersTheScriptClassesAndATriggeredBlockCallsTheChosenMethodWithItsInput()
         {
-            const string code = "public class Calc { public static long Answer() { return 42; } }";
+            const string code = "public class Calc { public static long Last; public static void Store(long value) { Last = value; } }";
             var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(new CompilerParameters { GenerateInMemory = true }, code);
             Assert.False(compiled.Errors.HasErrors);
             var scriptId = Guid.NewGuid();
             var scripts = new ScriptModel();
-            scripts.SetModelContent(new Dictionary<string, Guid> { { "Calc", scriptId } }, compiled.CompiledAssembly, new Dictionary<Guid, string> { { scriptId, code } });
 
             SympholightInitialization.Initialize();
             IoC.BootstrapApplication();
@@ -74,22 +52,29 @@ namespace Sympholight.Tests.ScriptManagement
             var design = new DesignTimeWorkflowModel();
             try
             {
-                design.RegisterBlockFactory(new DesignFactory());
-                model.RegisterBlockFactory(new ScriptBlockFactory(design, scripts));
-                using (new EngineRuntimeAdapter(design, model))
+                using (var designer = new A.MLM(design, scripts))
                 {
-                    var tab = design.CreateTab("Main").TabIdentifier;
-                    var block = (DesignTimeBlock)design.CreateDesignTimeBlock(ScriptDescriptors.Block, 0, 0, tab, scriptId.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
-                    var runtime = (ScriptBlock)model.FindBlock(block.Id);
-                    runtime.AddPortInternal(new Int64PortDescriptor("Return", "Return", PortDirection.Out), "Return", null);
-                    block.SetPropertyValue(ScriptDescriptors.Timeout, 5000L);
-                    block.SetPropertyValue(ScriptDescriptors.ClassName, "Calc");
-                    block.SetPropertyValue(ScriptDescriptors.MethodName, "Answer");
-                    var result = (RuntimeDataPort<long>)runtime.FindPort("Return");
+                    design.RegisterBlockFactory(designer);
+                    model.RegisterBlockFactory(new ScriptBlockFactory(design, scripts));
+                    scripts.SetModelContent(new Dictionary<string, Guid> { { "Calc", scriptId } }, compiled.CompiledAssembly, new Dictionary<Guid, string> { { scriptId, code } });
+                    Assert.Contains(design.AvailableTargetInstances[ScriptDescriptors.Block], t => t.Id == "Calc");
+                    using (new EngineRuntimeAdapter(design, model))
+                    {
+                        var tab = design.CreateTab("Main").TabIdentifier;
+                        var block = (DesignTimeBlock)design.CreateDesignTimeBlock(ScriptDescriptors.Block, 0, 0, tab, "Calc", Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                        Assert.Equal("Store", block.GetPropertyValue(ScriptDescriptors.MethodName));
+                        block.SetPropertyValue(ScriptDescriptors.Timeout, 5000L);
+                        // The method's parameter is an input of the block, here given as a fixed value.
+                        var input = block.InterchangeableInputs.Single(i => i.Identifier == "value");
+                        input.CurrentContentType = InterchangeableInputType.Property;
+                        ((IDesignTimeBlockProperty<long>)input.CurrentContent).Value = 42L;
+                        var runtime = model.FindBlock(block.Id);
 
-                    ((RuntimeEventInPort)runtime.FindPort(EventPortDescriptors.Trigger.Identifier)).ReceiveEvent(null);
+                        ((RuntimeEventInPort)runtime.FindPort(A.JNM.ExecuteReplacement.Identifier)).ReceiveEvent(null);
 
-                    Assert.True(WaitFor(() => result.CurrentValue == 42L), "the script method's return value did not arrive");
+                        var last = compiled.CompiledAssembly.GetType("Calc").GetField("Last");
+                        Assert.True(WaitFor(() => (long)last.GetValue(null) == 42L), "the script method was not called with the block's input");
+                    }
                 }
             }
             finally
