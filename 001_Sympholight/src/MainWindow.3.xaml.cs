@@ -399,16 +399,34 @@ namespace Sympholight
 			ShowDeviceList.LayoutLayerManager = _layoutLayerManager;
 			ShowDeviceList.SelectionManager = _selectionManager;
 			ShowDeviceList.LayoutEditor = _layoutEditor;
+            ShowDeviceList.BindGroupEffectRect += DeviceLayoutBindGroupEffectRect;
+            ShowDeviceList.UnbindGroupEffectRect += DeviceLayoutUnbindGroupEffectRect;
 
-			// The tree's view model makes itself the tree's data context; the show tree data hands
-			// groups to be renamed to it.
-			new ShowDeviceTreeData(
+			// The tree's view model makes itself the tree's data context.
+			ShowDeviceTreeData viewModel = new ShowDeviceTreeData(
 				treeDataModel,
 				_showTreeData,
 				ShowDeviceList,
 				_commandManager,
 				_selectionManager,
 				A.RibbonTabSwitcher.FocusSetup);
+
+			// The tree item needs its parent view model, which can only be set once the view model
+			// exists, so this step comes last.
+			_showTreeData.LayoutElementTree.ParentTreeModel = viewModel;
+		}
+
+		/// <summary>
+		/// The show tree's single selected group is the group whose effect frame the 3D views show.
+		/// </summary>
+		private void DeviceLayoutBindGroupEffectRect(LayoutGroup group)
+		{
+			WaveCanvasConfiguration.Settings.LayoutGroup = group;
+		}
+
+		private void DeviceLayoutUnbindGroupEffectRect()
+		{
+			WaveCanvasConfiguration.Settings.LayoutGroup = null;
 		}
 
 		private void SetupControllerTree()

@@ -20,6 +20,7 @@ using ActiproSoftware.Shared.Input;
 using ActiproSoftware.Text;
 using ActiproSoftware.Windows.Controls.Bars;
 using ActiproSoftware.Windows.Controls.Docking;
+using ActiproSoftware.Windows.Controls.Docking.Serialization;
 using ActiproSoftware.Windows.Controls.Editors;
 using ActiproSoftware.Windows.Controls.Ribbon;
 using ActiproSoftware.Windows.Controls.Ribbon.Controls;
@@ -34,6 +35,7 @@ using Label = System.Windows.Controls.Label;
 using Microsoft.Win32;
 using Sympholight.ActionPad;
 using Sympholight.Common;
+using Sympholight.Common.Utils;
 using Sympholight.Common.ActiproEnhancements;
 using Sympholight.ContentTab.EffectTemplateTree;
 using Sympholight.ContentTab.Scenes;
@@ -1653,6 +1655,11 @@ namespace Sympholight
 
         #region Window Loaded
 
+        // The dock sites' layouts, as SerializeLayout saves or reads them.
+        private string _setupDockSiteLayout;
+        private string _contentDockSiteLayout;
+        private string _outputDockSiteLayout;
+
         /// <summary>
         /// Embeds the tabs within our main tabs.
         /// </summary>
@@ -1707,7 +1714,15 @@ namespace Sympholight
                 showFileManager.CreateNewShow();
             }
 
-            // splash is closed after loading the show
+            // The three dock sites are restored after the show is opened, and the splash screen is
+            // closed only after that.
+            DockSiteWindowPositionSerializerExtension.SerializeLayout(SetupDockSite, Properties.Settings.Default.EditorTabDocking, (DockSiteSerializationBehavior)Properties.Settings.Default.WireEditorTabLayoutManager, ref _setupDockSiteLayout);
+            DockSiteWindowPositionSerializerExtension.SerializeLayout(ContentDockSite, Properties.Settings.Default.SketchEditorTabDocking, (DockSiteSerializationBehavior)Properties.Settings.Default.SketchEditorTabLayoutManager, ref _contentDockSiteLayout);
+            DockSiteWindowPositionSerializerExtension.SerializeLayout(OutputDockSite, Properties.Settings.Default.ContentTabDocking, (DockSiteSerializationBehavior)Properties.Settings.Default.ContentTabLayoutManager, ref _outputDockSiteLayout);
+
+            ScriptingEditor.DockSiteLayoutSerialize(Properties.Settings.Default.SessionScriptingEditorDockSiteLayoutManager);
+
+            // splash is closed after deserializing the layouts and loading the show
             Splasher.CloseSplash();
 
             WindowChanges messageBox = new WindowChanges

@@ -22,7 +22,7 @@ namespace A
 		private readonly bool isDeveloper;
 		private bool disposed;
 		private readonly ICommandManager commandManager;
-		private EB parentTreeModel;
+		private ShowDeviceTreeData parentTreeModel;
 		public LayoutsTreeBuilder(ShowElement parent, Dictionary<Guid, LayoutTreeEntry> entries, System.Collections.ObjectModel.ReadOnlyObservableCollection<Layout> layoutCollection, ILayoutLayerManager layoutLayerManager, bool developer, ICommandManager commands)
 		{
 			parentElement = parent;
@@ -33,7 +33,7 @@ namespace A
 			commandManager = commands;
 		}
 
-		public EB ParentTreeModel
+		public ShowDeviceTreeData ParentTreeModel
 		{
 			get
 			{
@@ -238,7 +238,7 @@ namespace A
 					// groups are left out. Groups found during a full resync are not passed on.
 					if (newItems != null && newItems.Contains(group) && !group.IsWildcardGroup)
 					{
-						ParentTreeModel?.DQ(groupElement);
+						ParentTreeModel?.EnterEditMode(groupElement);
 					}
 					// The element is created and handed to the tree model before it is recorded
 					// and attached here.

@@ -100,10 +100,6 @@ namespace Sympholight.ShowDeviceTree
             this.selectionManager.ShowTreeSelection.CollectionChanged += SelectionManagerCollectionChanged;
             showElements = new FixturesShowTreeKlass(this, devicesManager, elementEffects, fixtureElements);
             layoutElements = new A.LayoutsTreeBuilder(layoutsElement, layoutViews, layoutEditor.Layouts, this.layoutLayerManager, isDeveloper, showTree.CommandManager);
-            // A group that a layout change has just added is handed on for renaming.
-            layoutElements.ParentTreeModel = new A.EB();
-            layoutElements.ParentTreeModel.GroupAdded += element => EnterEditMode?.Invoke(element);
-
             UpdateAll();
         }
 
