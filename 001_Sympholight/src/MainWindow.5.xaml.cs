@@ -337,6 +337,7 @@ namespace Sympholight
         internal TabItem SetupTab;
         internal TabDockSite SetupDockSite;
         internal ToolWindowContainer ProjectSetupContainer;
+        private ToolWindow _projectSetupToolWindow;
         internal ProjectSetupControllers _treeController;
         internal SympholightInstanceControl InstanceControl;
         internal ToolWindowContainer DeviceLibraryContainer;
@@ -557,15 +558,15 @@ namespace Sympholight
             SetupDockSite.Child = setupSplit;
 
             ProjectSetupContainer = new ToolWindowContainer();
-            var projectSetupToolWindow = new ToolWindow();
-            projectSetupToolWindow.IsVisibleChanged += HandleProjectSetupTreeControllersIsVisibleChanged;
+            _projectSetupToolWindow = new ToolWindow();
+            _projectSetupToolWindow.IsVisibleChanged += HandleProjectSetupTreeControllersIsVisibleChanged;
             var projectSetupPanel = new System.Windows.Controls.StackPanel();
             _treeController = new ProjectSetupControllers();
             InstanceControl = new SympholightInstanceControl();
             projectSetupPanel.Children.Add(_treeController);
             projectSetupPanel.Children.Add(InstanceControl);
-            projectSetupToolWindow.Content = projectSetupPanel;
-            ProjectSetupContainer.Items.Add(projectSetupToolWindow);
+            _projectSetupToolWindow.Content = projectSetupPanel;
+            ProjectSetupContainer.Items.Add(_projectSetupToolWindow);
             setupSplit.Children.Add(ProjectSetupContainer);
 
             DeviceLibraryContainer = new ToolWindowContainer();
@@ -1393,6 +1394,19 @@ namespace Sympholight
         /// </summary>
         private void ShowFirstStepsDmxDialogCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            try
+            {
+                string sourceFile = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Documentation", "Sympholight_TORVEREX-eDMX514_GettingStarted_002_EN.pdf");
+                // A copy is opened, so a manual marked read-only or updated later does not stand in the way.
+                string destinationFile = _frontend.Backend.PathHelper.GetPath(Torverex.Contracts.Internal.RootPathKind.Document, Torverex.Contracts.Internal.VersionedPath.None, System.IO.Path.GetFileName(sourceFile));
+
+                System.IO.File.Copy(sourceFile, destinationFile, true);
+                Process.Start(destinationFile);
+            }
+            catch (Exception ex)
+            {
+                _log.Info("Cannot open pdf file " + ex + " - " + ex.Message + " - " + ex.StackTrace);
+            }
             e.Handled = true;
         }
 
@@ -1530,6 +1544,7 @@ namespace Sympholight
         /// </summary>
         private void ResetViewCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            WaveCanvasConfiguration.Core.Game.CameraGoHome();
             e.Handled = true;
         }
 
@@ -1538,6 +1553,7 @@ namespace Sympholight
         /// </summary>
         private void HandleBtnChangeResetViewPosition(object sender, ExecuteRoutedEventArgs e)
         {
+            WaveCanvasConfiguration.Core.Game.CameraSetHome();
         }
 
         /// <summary>
@@ -1546,6 +1562,7 @@ namespace Sympholight
         /// </summary>
         private void HandleBtnResetView(object sender, ExecuteRoutedEventArgs e)
         {
+            WaveCanvasConfiguration.Core.Game.CameraGoHome();
             e.Handled = true;
         }
 
@@ -1554,7 +1571,7 @@ namespace Sympholight
         /// </summary>
         private void ResetViewCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = false;
+            e.CanExecute = WaveCanvasConfiguration.Core.Game?.Scene != null;
             e.Handled = true;
         }
 
@@ -1588,6 +1605,10 @@ namespace Sympholight
         /// </summary>
         private void TabsSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (this.SetupTab.Equals(Tabs.SelectedItem))
+            {
+                this._projectSetupToolWindow.Activate();
+            }
         }
 
         #region WaveEngine Integration
@@ -1747,6 +1768,7 @@ namespace Sympholight
 
         private void HandleImageEditingModeButtonClick(object sender, RoutedEventArgs e)
         {
+            WaveCanvasConfiguration.Settings.SetupMode = SetupMode.Background;
         }
         #endregion Image_Editing
 
@@ -1754,6 +1776,7 @@ namespace Sympholight
 
         private void HandleTestModeChecked(object sender, RoutedEventArgs e)
         {
+            WaveCanvasConfiguration.Settings.SetupMode = SetupMode.Test;
             _testingTool.IsActive = true;
         }
 
@@ -1780,10 +1803,12 @@ namespace Sympholight
         
         private void HandleBuildModeButtonClick(object sender, RoutedEventArgs e)
         {
+            WaveCanvasConfiguration.Settings.SetupMode = SetupMode.Build;
         }
 
         private void HandlePatchModeButtonClick(object sender, RoutedEventArgs e)
         {
+            WaveCanvasConfiguration.Settings.SetupMode = SetupMode.Patch;
         }
         #endregion Ribbon_Preview
 
@@ -2072,10 +2097,23 @@ namespace Sympholight
         #region Debugging
         private void DebugPrintWires(object sender, RoutedEventArgs e)
         {
+            // The wires of a chain follow one another from its start wire.
+            int wires = WireModel.Chains.Sum(chain =>
+            {
+                int count = 0;
+                for (var wire = chain.StartWire; wire != null; wire = wire.Next) count++;
+                return count;
+            });
+            System.Windows.MessageBox.Show("Wires: " + wires);
+            Trace.WriteLine("Wires: " + wires);
         }
 
         private void DebugPrintContent(object sender, RoutedEventArgs e)
         {
+            foreach (var layout in _frontend.Backend.Models.LayoutModel.Layouts)
+            {
+                Trace.WriteLine("Layout " + layout.Name + ": " + layout.Elements.Count);
+            }
         }
 
         private void DebugPrintCommandStack(object sender, RoutedEventArgs e)
@@ -2145,6 +2183,8 @@ namespace Sympholight
 
         private void DebugResetWireRenderer(object sender, RoutedEventArgs e)
         {
+            WaveCanvasConfiguration.Core.Game.RenderWires = false;
+            WaveCanvasConfiguration.Core.Game.RenderWires = true;
         }
 
 
@@ -2376,8 +2416,17 @@ namespace Sympholight
             Dispatcher.BeginInvoke(new Action(() => DmxOutputView.Update(universes.Length, ref universes)));
         }
 
+        private WindowState _lastMainWindowState;
+
         private void HandleWindowStateChanged(object sender, EventArgs e)
         {
+            // The last non-minimized state is kept so that restoring from the tray can return to
+            // it instead of Normal.
+            if (WindowState != WindowState.Minimized)
+            {
+                // When the window gets restored from the tray, we have to restore the prevous WindowState, since it is changed automatically to 'Normal'.
+                _lastMainWindowState = WindowState;
+            }
         }
 
         private void HandleProjectSetupTreeControllersIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
