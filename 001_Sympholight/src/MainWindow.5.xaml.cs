@@ -20,6 +20,7 @@ using ActiproSoftware.Shared.Input;
 using ActiproSoftware.Text;
 using ActiproSoftware.Windows.Controls.Bars;
 using ActiproSoftware.Windows.Controls.Docking;
+using ActiproSoftware.Windows.Controls.Docking.Serialization;
 using ActiproSoftware.Windows.Controls.Editors;
 using ActiproSoftware.Windows.Controls.Ribbon;
 using ActiproSoftware.Windows.Controls.Ribbon.Controls;
@@ -34,6 +35,7 @@ using Label = System.Windows.Controls.Label;
 using Microsoft.Win32;
 using Sympholight.ActionPad;
 using Sympholight.Common;
+using Sympholight.Common.Utils;
 using Sympholight.Common.ActiproEnhancements;
 using Sympholight.ContentTab.EffectTemplateTree;
 using Sympholight.ContentTab.Scenes;
@@ -335,6 +337,7 @@ namespace Sympholight
         internal TabItem SetupTab;
         internal TabDockSite SetupDockSite;
         internal ToolWindowContainer ProjectSetupContainer;
+        private ToolWindow _projectSetupToolWindow;
         internal ProjectSetupControllers _treeController;
         internal SympholightInstanceControl InstanceControl;
         internal ToolWindowContainer DeviceLibraryContainer;
@@ -555,15 +558,15 @@ namespace Sympholight
             SetupDockSite.Child = setupSplit;
 
             ProjectSetupContainer = new ToolWindowContainer();
-            var projectSetupToolWindow = new ToolWindow();
-            projectSetupToolWindow.IsVisibleChanged += HandleProjectSetupTreeControllersIsVisibleChanged;
+            _projectSetupToolWindow = new ToolWindow();
+            _projectSetupToolWindow.IsVisibleChanged += HandleProjectSetupTreeControllersIsVisibleChanged;
             var projectSetupPanel = new System.Windows.Controls.StackPanel();
             _treeController = new ProjectSetupControllers();
             InstanceControl = new SympholightInstanceControl();
             projectSetupPanel.Children.Add(_treeController);
             projectSetupPanel.Children.Add(InstanceControl);
-            projectSetupToolWindow.Content = projectSetupPanel;
-            ProjectSetupContainer.Items.Add(projectSetupToolWindow);
+            _projectSetupToolWindow.Content = projectSetupPanel;
+            ProjectSetupContainer.Items.Add(_projectSetupToolWindow);
             setupSplit.Children.Add(ProjectSetupContainer);
 
             DeviceLibraryContainer = new ToolWindowContainer();
@@ -1391,6 +1394,19 @@ namespace Sympholight
         /// </summary>
         private void ShowFirstStepsDmxDialogCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            try
+            {
+                string sourceFile = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Documentation", "Sympholight_TORVEREX-eDMX514_GettingStarted_002_EN.pdf");
+                // A copy is opened, so a manual marked read-only or updated later does not stand in the way.
+                string destinationFile = _frontend.Backend.PathHelper.GetPath(Torverex.Contracts.Internal.RootPathKind.Document, Torverex.Contracts.Internal.VersionedPath.None, System.IO.Path.GetFileName(sourceFile));
+
+                System.IO.File.Copy(sourceFile, destinationFile, true);
+                Process.Start(destinationFile);
+            }
+            catch (Exception ex)
+            {
+                _log.Info("Cannot open pdf file " + ex + " - " + ex.Message + " - " + ex.StackTrace);
+            }
             e.Handled = true;
         }
 
@@ -1528,6 +1544,7 @@ namespace Sympholight
         /// </summary>
         private void ResetViewCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            WaveCanvasConfiguration.Core.Game.CameraGoHome();
             e.Handled = true;
         }
 
@@ -1536,6 +1553,7 @@ namespace Sympholight
         /// </summary>
         private void HandleBtnChangeResetViewPosition(object sender, ExecuteRoutedEventArgs e)
         {
+            WaveCanvasConfiguration.Core.Game.CameraSetHome();
         }
 
         /// <summary>
@@ -1544,6 +1562,7 @@ namespace Sympholight
         /// </summary>
         private void HandleBtnResetView(object sender, ExecuteRoutedEventArgs e)
         {
+            WaveCanvasConfiguration.Core.Game.CameraGoHome();
             e.Handled = true;
         }
 
@@ -1552,7 +1571,7 @@ namespace Sympholight
         /// </summary>
         private void ResetViewCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = false;
+            e.CanExecute = WaveCanvasConfiguration.Core.Game?.Scene != null;
             e.Handled = true;
         }
 
@@ -1586,6 +1605,10 @@ namespace Sympholight
         /// </summary>
         private void TabsSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (this.SetupTab.Equals(Tabs.SelectedItem))
+            {
+                this._projectSetupToolWindow.Activate();
+            }
         }
 
         #region WaveEngine Integration
@@ -1653,6 +1676,11 @@ namespace Sympholight
 
         #region Window Loaded
 
+        // The dock sites' layouts, as SerializeLayout saves or reads them.
+        private string _setupDockSiteLayout;
+        private string _contentDockSiteLayout;
+        private string _outputDockSiteLayout;
+
         /// <summary>
         /// Embeds the tabs within our main tabs.
         /// </summary>
@@ -1707,7 +1735,15 @@ namespace Sympholight
                 showFileManager.CreateNewShow();
             }
 
-            // splash is closed after loading the show
+            // The three dock sites are restored after the show is opened, and the splash screen is
+            // closed only after that.
+            DockSiteWindowPositionSerializerExtension.SerializeLayout(SetupDockSite, Properties.Settings.Default.EditorTabDocking, (DockSiteSerializationBehavior)Properties.Settings.Default.WireEditorTabLayoutManager, ref _setupDockSiteLayout);
+            DockSiteWindowPositionSerializerExtension.SerializeLayout(ContentDockSite, Properties.Settings.Default.SketchEditorTabDocking, (DockSiteSerializationBehavior)Properties.Settings.Default.SketchEditorTabLayoutManager, ref _contentDockSiteLayout);
+            DockSiteWindowPositionSerializerExtension.SerializeLayout(OutputDockSite, Properties.Settings.Default.ContentTabDocking, (DockSiteSerializationBehavior)Properties.Settings.Default.ContentTabLayoutManager, ref _outputDockSiteLayout);
+
+            ScriptingEditor.DockSiteLayoutSerialize(Properties.Settings.Default.SessionScriptingEditorDockSiteLayoutManager);
+
+            // splash is closed after deserializing the layouts and loading the show
             Splasher.CloseSplash();
 
             WindowChanges messageBox = new WindowChanges
@@ -1732,6 +1768,7 @@ namespace Sympholight
 
         private void HandleImageEditingModeButtonClick(object sender, RoutedEventArgs e)
         {
+            WaveCanvasConfiguration.Settings.SetupMode = SetupMode.Background;
         }
         #endregion Image_Editing
 
@@ -1739,6 +1776,7 @@ namespace Sympholight
 
         private void HandleTestModeChecked(object sender, RoutedEventArgs e)
         {
+            WaveCanvasConfiguration.Settings.SetupMode = SetupMode.Test;
             _testingTool.IsActive = true;
         }
 
@@ -1765,10 +1803,12 @@ namespace Sympholight
         
         private void HandleBuildModeButtonClick(object sender, RoutedEventArgs e)
         {
+            WaveCanvasConfiguration.Settings.SetupMode = SetupMode.Build;
         }
 
         private void HandlePatchModeButtonClick(object sender, RoutedEventArgs e)
         {
+            WaveCanvasConfiguration.Settings.SetupMode = SetupMode.Patch;
         }
         #endregion Ribbon_Preview
 
@@ -2057,10 +2097,23 @@ namespace Sympholight
         #region Debugging
         private void DebugPrintWires(object sender, RoutedEventArgs e)
         {
+            // The wires of a chain follow one another from its start wire.
+            int wires = WireModel.Chains.Sum(chain =>
+            {
+                int count = 0;
+                for (var wire = chain.StartWire; wire != null; wire = wire.Next) count++;
+                return count;
+            });
+            System.Windows.MessageBox.Show("Wires: " + wires);
+            Trace.WriteLine("Wires: " + wires);
         }
 
         private void DebugPrintContent(object sender, RoutedEventArgs e)
         {
+            foreach (var layout in _frontend.Backend.Models.LayoutModel.Layouts)
+            {
+                Trace.WriteLine("Layout " + layout.Name + ": " + layout.Elements.Count);
+            }
         }
 
         private void DebugPrintCommandStack(object sender, RoutedEventArgs e)
@@ -2130,6 +2183,8 @@ namespace Sympholight
 
         private void DebugResetWireRenderer(object sender, RoutedEventArgs e)
         {
+            WaveCanvasConfiguration.Core.Game.RenderWires = false;
+            WaveCanvasConfiguration.Core.Game.RenderWires = true;
         }
 
 
@@ -2361,8 +2416,17 @@ namespace Sympholight
             Dispatcher.BeginInvoke(new Action(() => DmxOutputView.Update(universes.Length, ref universes)));
         }
 
+        private WindowState _lastMainWindowState;
+
         private void HandleWindowStateChanged(object sender, EventArgs e)
         {
+            // The last non-minimized state is kept so that restoring from the tray can return to
+            // it instead of Normal.
+            if (WindowState != WindowState.Minimized)
+            {
+                // When the window gets restored from the tray, we have to restore the prevous WindowState, since it is changed automatically to 'Normal'.
+                _lastMainWindowState = WindowState;
+            }
         }
 
         private void HandleProjectSetupTreeControllersIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
