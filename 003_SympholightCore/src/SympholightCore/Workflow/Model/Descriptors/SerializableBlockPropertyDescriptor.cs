@@ -9,7 +9,7 @@ namespace SympholightCore.Workflow.Model.Descriptors;
 /// </summary>
 public sealed class SerializableBlockPropertyDescriptor<TSerializableType> : ValueTypeBlockPropertyDescriptor<TSerializableType> where TSerializableType : ISerializableData
 {
-    public SerializableBlockPropertyDescriptor(string identifier, string displayName, TSerializableType value, WorkflowPropertyAccess access, string description, string category = null, params IBlockDataType[] additionalDataTypes)
+    public SerializableBlockPropertyDescriptor(string identifier, string displayName, TSerializableType value, WorkflowPropertyAccess access, string description = null, string category = null, params IBlockDataType[] additionalDataTypes)
         : base(identifier, displayName, SerializableDataType<TSerializableType>.Instance, value, access, description, category, additionalDataTypes)
     {
         // The type must have a public constructor that takes one string argument, or construction

@@ -48,6 +48,13 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine {
 			return true;
 		}
 
+		protected override void OnPropertyChanged(RuntimeBlockProperty property) {
+			base.OnPropertyChanged(property);
+			if (property.Descriptor == MqttReceiverBlock.MqttValuesSetup) {
+				UpdateUsedTopics((MqttReceiveBlockItemListModel)property.Value);
+			}
+		}
+
 		protected override void OnDestroy() {
 			_dataHubClient.MqttMessageReceived -= OnMqttMessageReceived;
 			base.OnDestroy();

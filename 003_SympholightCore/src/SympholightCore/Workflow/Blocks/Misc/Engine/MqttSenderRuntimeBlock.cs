@@ -6,6 +6,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine {
 	using System.Text.Json;
 	using Torverex.Base; 
 	using Torverex.Base.Protection;
+	using Torverex.Base.Collections;
 	using Torverex.Base.Utils;
 	using Torverex.DistributedData.NetFramework; 
 	using SympholightCore.Workflow.Blocks.Misc.Model;
@@ -68,6 +69,13 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine {
 			}
 
 			return true;
+		}
+
+		protected override void OnPropertyChanged(RuntimeBlockProperty property) {
+			base.OnPropertyChanged(property);
+			if (property.Descriptor == MqttSenderBlock.MqttValuesSetup) {
+				UpdateUsedTopics((MqttSendBlockItemListModel)property.Value);
+			}
 		}
 
 		protected override void OnPortRemoved(RuntimePort port) {

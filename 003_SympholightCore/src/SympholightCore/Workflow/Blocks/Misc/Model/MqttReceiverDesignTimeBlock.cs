@@ -45,7 +45,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 				this.SetPropertyValue<MqttReceiveBlockItemListModel, MqttReceiveBlockItemListModel>(MqttReceiverBlock.MqttValuesSetup, _receiveListOfValues);
 			}
 
-			SetPropertyValue<bool, bool>(ModbusDeviceBlock.HasDefinedPorts, true);
+			SetPropertyValue<bool, bool>(MqttReceiverBlock.HasDefinedPorts, true);
 
 			UpdatePorts();
 			UpdateTargetDisplayName();
@@ -105,7 +105,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 
 				if (!string.IsNullOrEmpty(id))
 				{
-					var port = (DesignTimePort)GetPort(MqttReceiverBlock.OutputPortIdentifierPrefix + id);
+					var port = (DesignTimeDataPort)GetPort(MqttReceiverBlock.OutputPortIdentifierPrefix + id);
 					if (port != null)
 					{
 						port.DisplayName = it.Identifier;
@@ -234,23 +234,23 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 			{
 				case MqttValueType.Bool:
 					desc = new BoolPortDescriptor(id, displayName, direction, mode,
-						identifier, minCount: 1, maxCount: 1);
+						identifier, 1, 1);
 					break;
 				case MqttValueType.Int64:
 					desc = new Int64PortDescriptor(id, displayName, direction, mode,
-						identifier, minCount: 1, maxCount: 1);
+						identifier, 1, 1);
 					break;
 				case MqttValueType.Double:
 					desc = new DoublePortDescriptor(id, displayName, direction, mode,
-						identifier, minCount: 1, maxCount: 1);
+						identifier, 1, 1);
 					break;
 				case MqttValueType.String:
 					desc = new StringPortDescriptor(id, displayName, direction, mode,
-						identifier, minCount: 1, maxCount: 1);
+						identifier, 1, 1);
 					break;
 				case MqttValueType.DateTime:
 					desc = new DateTimePortDescriptor(id, displayName, direction, mode,
-						identifier, minCount: 1, maxCount: 1);
+						identifier, 1, 1);
 					break;
 				default: desc = null;
 					break;

@@ -46,7 +46,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 				this.SetPropertyValue<MqttSendBlockItemListModel, MqttSendBlockItemListModel>(MqttSenderBlock.MqttValuesSetup, _receiveListOfValues);
 			}
 
-			this.SetPropertyValue<bool, bool>(ModbusDeviceBlock.HasDefinedPorts, true);
+			this.SetPropertyValue<bool, bool>(MqttSenderBlock.HasDefinedPorts, true);
 
 			UpdatePorts();
 			UpdateTargetDisplayName();
@@ -102,7 +102,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 
 				if (!string.IsNullOrEmpty(id))
 				{
-					var port = (DesignTimePort)GetPort(MqttSenderBlock.InputPortIdentifierPrefix + id);
+					var port = (DesignTimeDataPort)GetPort(MqttSenderBlock.InputPortIdentifierPrefix + id);
 					if (port != null)
 					{
 						port.DisplayName = it.Identifier;
@@ -226,20 +226,20 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 			{
 				case MqttValueType.Bool:
 					return new BoolPortDescriptor(id, displayName, direction, mode,
-						identifier, minCount: 1, maxCount: 1);
+						identifier, 1, 1);
 				case MqttValueType.Int64:
 					return new Int64PortDescriptor(id, displayName, direction, mode,
-						identifier, minCount: 1, maxCount: 1);
+						identifier, 1, 1);
 				case MqttValueType.Double:
 					return new DoublePortDescriptor(id, displayName, direction, mode,
-						identifier, minCount: 1, maxCount: 1);
+						identifier, 1, 1);
 				case MqttValueType.String:
 					return new StringPortDescriptor(id, displayName, direction, mode,
-						identifier, minCount: 1, maxCount: 1);
+						identifier, 1, 1);
 				case MqttValueType.DateTime:
 					// DateTime values use an object-typed port here, which IsValueType accepts.
 					return new ObjectPortDescriptor(id, displayName, direction, mode,
-						identifier, minCount: 1, maxCount: 1);
+						identifier, 1, 1);
 				default:
 					return null;
 			}
