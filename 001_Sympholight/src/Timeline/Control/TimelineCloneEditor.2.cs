@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Torverex.Content.Model;
 
 namespace Sympholight.Timeline.Control
@@ -12,6 +13,22 @@ namespace Sympholight.Timeline.Control
 		{
 			add => this._infoControlHolder.ContentChanged += value;
 			remove => this._infoControlHolder.ContentChanged -= value;
+		}
+
+		/// <summary>
+		/// Clears the editor's selection of the show's content.
+		/// </summary>
+		internal void TopLevelClearFocus()
+		{
+			this.Editor.UpdateCurrentSelectedItems(null);
+		}
+
+		/// <summary>
+		/// Selects an object of the show's content (a scene, a sequence) in the editor's selection.
+		/// </summary>
+		internal void RefreshOpReferencesAndFocusSec(DesignTimeContentObject obj)
+		{
+			this.Editor.UpdateCurrentSelectedItems(new List<object> { obj });
 		}
 
 		/// <summary>

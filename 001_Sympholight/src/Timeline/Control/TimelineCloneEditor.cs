@@ -9,6 +9,7 @@ using Sympholight.Commands;
 using Sympholight.Commands.Content;
 using Sympholight.Commands.Timeline;
 using Sympholight.ContentTab;
+using Sympholight.Internal;
 using Sympholight.Properties;
 using Torverex.Content;
 using Torverex.Content.Model;
@@ -509,7 +510,7 @@ namespace Sympholight.Timeline.Control
 							var cur = this.FindCloneFromOriginal(saveSequence);
 							this._commandManager.RecordCommand(new Sympholight.Commands.Content.ChangePositionInMutexGroupCommand(this, cur.Item2.ID, position, System.Linq.Enumerable.Count(this.OriginalContent.Elements), A.RibbonTabSwitcher.FocusContent));
 						}
-						this._commandManager.RecordCommand(new SelectObjectCommand(scene.ID, saveSequence.ID, this, A.RibbonTabSwitcher.FocusContent));
+						this._commandManager.RecordCommand(new MoveToSelectionCommand(scene.ID, saveSequence.ID, this, A.RibbonTabSwitcher.FocusContent));
 						this._commandManager.RecordCommand(new SelectContainerCommand(this.OriginalContent, saveSequence.ID, UnusedChildTriggerGuids, this.Editor, A.RibbonTabSwitcher.FocusContent));
 						this._commandManager.CommitTransaction();
 					}
@@ -520,11 +521,11 @@ namespace Sympholight.Timeline.Control
 						// reverts all of it.
 						var newSequenceId = Guid.NewGuid();
 						this._commandManager.CreateTransaction(Strings.SequenceManager_ExchangeSequence, Strings.SequenceManager_ExchangeSequenceFromController)
-							.Add(new SelectObjectCommand(Guid.Empty, saveSequence.ID, this, A.RibbonTabSwitcher.FocusContent))
+							.Add(new MoveToSelectionCommand(Guid.Empty, saveSequence.ID, this, A.RibbonTabSwitcher.FocusContent))
 							.Add(new SelectContainerCommand(this.OriginalContent, saveSequence.ID, UnusedChildTriggerGuids, this.Editor, A.RibbonTabSwitcher.FocusContent))
 							// Neue Sequenz erstellen
 							.Add(new CreateSequenceCommand(this.OriginalContent, this._infoControlHolder.GetPositionForNewEmptyDropInWorkArea() + 200, A.RibbonTabSwitcher.FocusContent, newSequenceId))
-							.Add(new SelectObjectCommand(newSequenceId, Guid.Empty, this, A.RibbonTabSwitcher.FocusContent));
+							.Add(new MoveToSelectionCommand(newSequenceId, Guid.Empty, this, A.RibbonTabSwitcher.FocusContent));
 						this._commandManager.CommitTransaction();
 					}
 				}
