@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Sympholight.Commands.Workflow;
 using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using SympholightCore.Workflow.Blocks.Misc.Model;
 using SympholightCore.Workflow.Model;
@@ -15,21 +16,21 @@ namespace Sympholight.Commands
     internal sealed class CreateBlocksFromModelCommand : AbstractCommand
     {
         private readonly IDesignTimeWorkflowModel model;
-        private readonly OldWorkflowFormat.PersistentWorkflowModel state;
-        private readonly OldWorkflowFormat.PersistentWorkflowModel oldState;
+        private readonly A.WorkflowClipboardData state;
+        private readonly A.WorkflowClipboardData oldState;
         private readonly List<Guid> blocksIds;
         private readonly bool createTemplates;
 
         #region Constructors
 
-        public CreateBlocksFromModelCommand(IDesignTimeWorkflowModel model, OldWorkflowFormat.PersistentWorkflowModel state, IEnumerable<Guid> blocksIds, CommandManager.FocusDelegate focus)
+        public CreateBlocksFromModelCommand(IDesignTimeWorkflowModel model, A.WorkflowClipboardData state, IEnumerable<Guid> blocksIds, CommandManager.FocusDelegate focus)
             : base(focus)
         {
             this.model = model;
             this.state = state;
             // A copy of the incoming state is kept so undo can restore the buffer as it was before
             // this command.
-            this.oldState = new OldWorkflowFormat.PersistentWorkflowModel(state);
+            this.oldState = new A.WorkflowClipboardData(state);
             this.blocksIds = new List<Guid>(blocksIds);
             // This flag is always true here, so execute only clears the state and the copying
             // branch below never runs.
@@ -67,7 +68,7 @@ namespace Sympholight.Commands
                         // Entry and exit blocks of the copy get new ids, so connections to them
                         // are remapped through the dictionary below. The lookup relies on both
                         // block lists having the same order.
-                        IPersistentWorkflowTemplate template = PersistentWorkflowModel.CreateNewRandomTemplateState(newTemplate, newTemplate.TemplateBlockId, newTemplate.TemplateId, block.ShowTab);
+                        IPersistentWorkflowTemplate template = RenameMapUtilities.GetNewInstance(newTemplate, newTemplate.TemplateBlockId, newTemplate.TemplateId, block.ShowTab);
 
                         createdInstanceIds.Add(newTemplate.TemplateBlockId);
                         this.state.Templates.Add(template);
@@ -76,7 +77,7 @@ namespace Sympholight.Commands
                         for (int b = 0; b < newTemplate.Blocks.Count; b += 1)
                         {
                             PersistentWorkflowBlock design_block = newTemplate.Blocks[b];
-                            if (design_block.Type == EntryBlock.design_time_type || design_block.Type == ExitBlock.design_time_type)
+                            if (design_block.Type == TemplateInput.Type.Identifier || design_block.Type == TemplateOutput.Type.Identifier)
                             {
                                 PersistentWorkflowBlock new_block = template.Blocks[b];
 
@@ -92,7 +93,7 @@ namespace Sympholight.Commands
                         // The 'regular' block - no change
                         PersistentWorkflowBlock newBlock = PersistentModelWriter.SavePersistentBlock(block, connections);
                         createdInstanceIds.Add(newBlock.Id);
-                        PersistentWorkflowBlock newInstance = PersistentWorkflowModel.CreateNewRandomInstanceState(newBlock);
+                        PersistentWorkflowBlock newInstance = new PersistentWorkflowBlock(newBlock) { Id = Guid.NewGuid() };
 
                         // Blocks that allow one instance per target lose their target, so the
                         // pasted copy does not clash with the original on the same target.
@@ -112,8 +113,8 @@ namespace Sympholight.Commands
                     if (createdInstanceIds.Contains(connection.InPort.Owner.Id) && createdInstanceIds.Contains(connection.OutPort.Owner.Id))
                     {
                         PersistentWorkflowConnection newConnection = PersistentModelWriter.SavePersistentConnection(connection);
-                        PersistentWorkflowModel.SetNewRandomIdentifier(ref newConnection.InPortIdentifier, oldIdToNewIdMap);
-                        PersistentWorkflowModel.SetNewRandomIdentifier(ref newConnection.OutPortIdentifier, oldIdToNewIdMap);
+                        RenameMapUtilities.ChangeConnectionPortIdsFromRenameMap(ref newConnection.InPortIdentifier, oldIdToNewIdMap);
+                        RenameMapUtilities.ChangeConnectionPortIdsFromRenameMap(ref newConnection.OutPortIdentifier, oldIdToNewIdMap);
                         this.state.Connections.Add(newConnection);
                     }
                 }

@@ -1,7 +1,6 @@
-using Torverex.Common.MessageBroker;
+using A;
 using Newtonsoft.Json;
 using Sympholight.Commands;
-using Sympholight.Common.Logging;
 using Sympholight.Common.Utils;
 using Sympholight.Workflow.NetworkUI;
 using System;
@@ -10,21 +9,12 @@ using System.Linq;
 using log4net;
 using SympholightCore;
 using Torverex.DistributedData;
-using SympholightCore.Workflow.Blocks.Pages.Model;
-using Sympholight.Commands.ShowController;
 using SympholightCore.Workflow.Blocks.Misc.Model;
 using System.Xml.Serialization;
-using SympholightCore.Workflow.Blocks.InputActions.Model;
-using Torverex.Scripting.Modules;
 using SympholightCore.Workflow.Persistence;
-using SympholightCore.Workflow.Blocks.Generics.Model;
-using Sympholight.Workflow.NetworkUI.Controls.Panels;
 using SympholightCore.ShowManagement.Persistence;
 using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using SympholightCore.Workflow.Model;
-using SympholightCore.Workflow.InterpretableWorkflow.Model;
-using Sympholight.Workflow.NetworkUI.Controls.Model;
-using Sympholight.Commands.ApplicationController;
 
 namespace Sympholight.Commands.Workflow
 {
@@ -40,7 +30,7 @@ namespace Sympholight.Commands.Workflow
 		private readonly Guid _subModelId;
 
         private readonly WorkflowSelectionManager _selectionManager;
-        private readonly SubWorkflowModel _persistentWorkflowModel;
+        private readonly WorkflowClipboardData _persistentWorkflowModel;
         private readonly TabView _tabViewType;
         private readonly List<PersistentWorkflowBlock> _lstPersistentWorkflowBlock;
         private readonly List<IPersistentWorkflowTemplate> _persistentTemplates;
@@ -53,7 +43,7 @@ namespace Sympholight.Commands.Workflow
             IDesignTimeWorkflowModel generalModel,
             Guid subModelId,
             WorkflowSelectionManager selectionManager,
-            SubWorkflowModel persistentWorkflowModel,
+            WorkflowClipboardData persistentWorkflowModel,
             TabView tabViewType,
             double workflowPositionX,
             double workflowPositionY,
@@ -70,7 +60,7 @@ namespace Sympholight.Commands.Workflow
             _tabViewType = tabViewType;
             // Copies the source model so that later edits to the caller's instance do not change
             // what this command replays.
-            _persistentWorkflowModel = new SubWorkflowModel(persistentWorkflowModel);
+            _persistentWorkflowModel = new WorkflowClipboardData(persistentWorkflowModel);
             _lstPersistentWorkflowBlock = new List<PersistentWorkflowBlock>();
             _persistentTemplates = new List<IPersistentWorkflowTemplate>();
             _lstPersistentWorkflowConnection = new List<PersistentWorkflowConnection>();
@@ -104,7 +94,7 @@ namespace Sympholight.Commands.Workflow
                     var signalFlagIdMap = GetSignalFlags(_persistentWorkflowModel);
                     foreach (IPersistentWorkflowTemplate pt in _persistentWorkflowModel.Templates)
                     {
-                        var cloneIPT = TemplatesOperationManager.Clone(pt, Guid.NewGuid(), pt.TemplateId, _tabView);
+                        var cloneIPT = RenameMapUtilities.GetNewInstance(pt, Guid.NewGuid(), pt.TemplateId, _tabView);
                         //update positon
                         for (var j = 0; j < cloneIPT.Blocks.Count; j++)
                         {
@@ -148,8 +138,8 @@ namespace Sympholight.Commands.Workflow
                         // Works on a copy so the stored source connection keeps its original ids
                         // for any later paste.
                         var conn = new PersistentWorkflowConnection(connection);
-                        TemplatesOperationManager.SetBlockIdentifierFromMap(ref conn.InPortIdentifier, blockMap);
-                        TemplatesOperationManager.SetBlockIdentifierFromMap(ref conn.OutPortIdentifier, blockMap);
+                        RenameMapUtilities.ChangeConnectionPortIdsFromRenameMap(ref conn.InPortIdentifier, blockMap);
+                        RenameMapUtilities.ChangeConnectionPortIdsFromRenameMap(ref conn.OutPortIdentifier, blockMap);
                         if (blockMap.TryGetValue(conn.InBlockId, out var id))
                         {
                             conn.InBlockId = id;
@@ -184,7 +174,7 @@ namespace Sympholight.Commands.Workflow
                         var pWft = _persistentWorkflowModel.Templates[i];
                         // Reuses the stored template block id rather than a new Guid, so pasting
                         // the same content twice in this branch would reuse ids.
-                        var clonedPWft = TemplatesOperationManager.Clone(pWft, pWft.TemplateBlockId, pWft.TemplateId, _tabView);
+                        var clonedPWft = RenameMapUtilities.GetNewInstance(pWft, pWft.TemplateBlockId, pWft.TemplateId, _tabView);
                         var templateBlock = PersistentModelReader.LoadPersistentTemplate(TargetModel, clonedPWft);
                         _persistentTemplates.Add(clonedPWft);
                         blockIdList.Add(templateBlock.Id);
@@ -221,8 +211,8 @@ namespace Sympholight.Commands.Workflow
                         // Unlike the video branch, this edits the source connection directly, so
                         // its port identifiers stay remapped afterwards.
                         var conn = _persistentWorkflowModel.Connections[i];
-                        TemplatesOperationManager.SetBlockIdentifierFromMap(ref conn.InPortIdentifier, blockIdMap);
-                        TemplatesOperationManager.SetBlockIdentifierFromMap(ref conn.OutPortIdentifier, blockIdMap);
+                        RenameMapUtilities.ChangeConnectionPortIdsFromRenameMap(ref conn.InPortIdentifier, blockIdMap);
+                        RenameMapUtilities.ChangeConnectionPortIdsFromRenameMap(ref conn.OutPortIdentifier, blockIdMap);
 
                         if (
                             blockIdList.Contains(conn.InBlockId) &&
@@ -287,7 +277,7 @@ namespace Sympholight.Commands.Workflow
         /// real flag is filled in when the first connection for that id creates it, so later
         /// connections share one flag.
         /// </summary>
-        private static Dictionary<Guid, ISignalFlag> GetSignalFlags(SubWorkflowModel persistentWorkflowModel)
+        private static Dictionary<Guid, ISignalFlag> GetSignalFlags(WorkflowClipboardData persistentWorkflowModel)
         {
             var signalFlagIdMap = new Dictionary<Guid, ISignalFlag>();
             for (var i = 0; i < persistentWorkflowModel.Connections.Count; i++)
