@@ -2,7 +2,6 @@ using System;
 using Torverex.Base.Utils;
 using Torverex.Contracts;
 using Torverex.Devices;
-using Torverex.Devices.Commands;
 using Torverex.Sympholight.Engine.Management;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.DataTypes;
@@ -41,11 +40,11 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 		/// </summary>
 		private static readonly HierarchyElement palettePath = new
 		(
-			Strings.ScheduleOperations, HumanCentricLightingBlock.Type.Name,
-			order: 70,
-			displayImageIndex: 6,
-			toolTipText: string.Empty,
-			description: HumanCentricLightingBlock.Type.Description,
+			SympholightCore.Workflow.Properties.Strings.CategoryKey_Schedule, HumanCentricLightingBlock.Type.Identifier,
+			70,
+			6,
+			string.Empty,
+			HumanCentricLightingBlock.Type.DisplayName,
 			true,
 			true,
 			false
@@ -62,9 +61,9 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 			double x,
 			double y,
 			Guid id,
-			Guid? instanceId,
+			Guid instanceId,
 			WorkflowScheduleModes workflowScheduleMode,
-			Guid? scheduleId)
+			Guid scheduleId)
 		{
 			// Each call creates a new block that shares the factory's date/time provider.
 			return new HumanCentricLightingDesignTimeBlock(
