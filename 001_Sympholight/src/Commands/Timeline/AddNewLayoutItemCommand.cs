@@ -7,11 +7,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Sympholight.Timeline.Control;
+using Sympholight.Timeline.Control.Behaviors;
 using Sympholight.Timeline.Control.Model;
 using Sympholight.Timeline.Control.TimelineVM;
 using Torverex.Devices.Arrangement;
 using Torverex.OldRenderEngine.Rendering.Faders;
 using Torverex.Content.Model.Sequencer;
+using Renbevel.Timeline.Control;
 
 namespace Sympholight.Commands.Timeline
 {
@@ -244,7 +246,7 @@ namespace Sympholight.Commands.Timeline
                 if (group.IsEffectFrameAutoSize)
                 {
                     rot = item.GetPropertyValue(ChannelGroupEffect2DSequenceItem.PropertyAngle);
-                    EffectFrameHelper.GetFrame(group, out pos, rot, out size);
+                    TimeLineEditorBehaviors.CalculateEffectFrame2D(group, out pos, rot, out size);
                 }
                 else
                 {
@@ -263,7 +265,7 @@ namespace Sympholight.Commands.Timeline
                 double pan = 0.0, tilt = 0.0, roll = 0.0;
                 if (group.IsEffectFrameAutoSize)
                 {
-                    EffectFrameHelper.GetFrame(group, out pos, out size);
+                    TimeLineEditorBehaviors.CalculateEffectFrame3D(group, out pos, out size);
                 }
                 else
                 {
@@ -351,7 +353,7 @@ namespace Sympholight.Commands.Timeline
         {
             ContentClass layerContentClass =
                 ((Torverex.Content.Model.ObjectRefCollectionPropertyType)trackVm.TrackModel.Content.FindPropertyByIdentifier(LayeredEffect.PropertyNameLayers).Description.Type).ContentClass;
-            ContentObjectType sequenceType = SequenceUtils.GetContentClassType(layerContentClass);
+            ContentObjectType sequenceType = AdapterInserter.GetLayerTypeForContentContentClass(layerContentClass);
 
             if (sequenceType != null)
             {

@@ -15,6 +15,12 @@ namespace Torverex.Content.Model
         /// </summary>
         public static readonly BoolPropertyDescriptor PropertyIsEnabled = new BoolPropertyDescriptor("IsEnabled", "Enabled", ContentObjectPropertyAccess.InspectableForReadingAndWriting, true, "Whether the layer plays.");
 
+        /// <summary>
+        /// The effect the layer plays; found on a layer by its identifier, like the layer
+        /// classes' own descriptors.
+        /// </summary>
+        public static readonly ObjectRefPropertyDescriptor PropertyEffect = new ObjectRefPropertyDescriptor("Effect", "Effect", ContentObjectPropertyAccess.InspectableForReadingAndWriting, BaseContentClass.Class, "The effect the layer plays.");
+
         public static readonly ContentClass Class = new ContentClass("EffectLayer", "Effect Layer", "A layer of a layered effect.", PropertyAnimator.Class,
             new ContentObjectPropertyDescriptor[] { PropertyStart, PropertyLength, PropertyIsEnabled }, null);
     }
