@@ -47,7 +47,7 @@ namespace Sympholight.Commands.Content
             var animationParent = _owner.Find(_guid);
             if (animationParent != null)
             {
-                var allAnimations = (ObjectRefCollectionDesignTimeProperty)animationParent.GetProperty(Torverex.Content.Model.Animation.PropertyAnimator.PropertyAnimations);
+                var allAnimations = (ObjectRefCollectionDesignTimeProperty)animationParent.GetProperty(PropertyAnimator.PropertyAnimations);
 
                 foreach (var guid in _animationIds)
                 {

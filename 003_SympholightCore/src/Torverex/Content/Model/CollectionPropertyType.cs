@@ -13,9 +13,17 @@ namespace Torverex.Content.Model
         private readonly ValueTypePropertyType<T> _elementType;
 
         public CollectionPropertyType(string name)
+            : this(name, new ValueTypePropertyType<T>(name))
+        {
+        }
+
+        /// <summary>
+        /// A list whose elements are stored as <paramref name="elementType"/> stores a value.
+        /// </summary>
+        public CollectionPropertyType(string name, ValueTypePropertyType<T> elementType)
             : base(name)
         {
-            _elementType = new ValueTypePropertyType<T>(name);
+            _elementType = elementType;
         }
 
         public override CollectionPropertyValue<T> ToRuntimeValue(CollectionPropertyValue<T> value, RuntimeContent content)

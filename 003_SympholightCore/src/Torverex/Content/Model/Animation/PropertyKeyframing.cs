@@ -12,11 +12,11 @@ namespace Torverex.Content.Model.Animation
             ContentObjectPropertyAccess.DesignTimeRead | ContentObjectPropertyAccess.DesignTimeWrite | ContentObjectPropertyAccess.RuntimeRead,
             BaseContentClass.Class, "The object whose property is animated.");
 
-        public static readonly StringPropertyDescriptor PropertyTargetPropertyId = new StringPropertyDescriptor("TargetPropertyId", "Target Property",
+        public static readonly StringPropertyDescriptor PropertyTargetPropertyId = new StringPropertyDescriptor("PropertyID", "Target Property",
             ContentObjectPropertyAccess.DesignTimeRead | ContentObjectPropertyAccess.DesignTimeWrite | ContentObjectPropertyAccess.RuntimeRead,
             null, "The identifier of the animated property.");
 
-        public static readonly ObjectRefPropertyDescriptor PropertyAnimationSpec = new ObjectRefPropertyDescriptor("AnimationSpec", "Animation",
+        public static readonly ObjectRefPropertyDescriptor PropertyAnimationSpec = new ObjectRefPropertyDescriptor("KeyframingSpecification", "Animation",
             ContentObjectPropertyAccess.DesignTimeRead | ContentObjectPropertyAccess.DesignTimeWrite | ContentObjectPropertyAccess.RuntimeRead,
             BaseContentClass.Class, "The key frame animation that drives the property.");
 
