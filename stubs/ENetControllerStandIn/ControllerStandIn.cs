@@ -103,6 +103,9 @@ namespace ENetControllerStandIn
             var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
             socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             socket.EnableBroadcast = true;
+            // A device sends its broadcasts out on its own link, also where no route leads to
+            // 255.255.255.255 (a namespace without a default route).
+            NetworkNamespace.BindToAdapter(socket, Address);
             socket.Bind(new IPEndPoint(IPAddress.Any, ENetPort));
             return socket;
         }

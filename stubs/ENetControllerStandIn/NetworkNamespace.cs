@@ -2,7 +2,12 @@
 // the stand-in has an address of its own on this machine while running in the caller's process.
 using System;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading;
 
 namespace ENetControllerStandIn
@@ -19,6 +24,21 @@ namespace ENetControllerStandIn
 
         [DllImport("libc", SetLastError = true)]
         private static extern int close(int fd);
+
+        [DllImport("libc", SetLastError = true)]
+        private static extern int setsockopt(int socket, int level, int optionName, byte[] optionValue, int optionLength);
+
+        /// <summary>
+        /// Limits the socket to the adapter that holds the address (SO_BINDTODEVICE), in the
+        /// namespace of the calling thread.
+        /// </summary>
+        public static void BindToAdapter(Socket socket, IPAddress address)
+        {
+            var adapter = NetworkInterface.GetAllNetworkInterfaces().First(n => n.GetIPProperties().UnicastAddresses.Any(a => a.Address.Equals(address)));
+            var name = Encoding.ASCII.GetBytes(adapter.Name + "\0");
+            if (setsockopt(socket.Handle.ToInt32(), 1, 25, name, name.Length) != 0)
+                throw new IOException("cannot bind to " + adapter.Name);
+        }
 
         /// <summary>
         /// Runs create on a thread that has entered the namespace; what it creates (a socket)

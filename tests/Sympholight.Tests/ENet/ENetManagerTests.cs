@@ -96,7 +96,7 @@ namespace Sympholight.Tests.ENet
         /// Every IPv4 address of this machine but the given one: the filter that leaves the
         /// manager one port, on the stand-in network.
         /// </summary>
-        private static string[] AllAddressesBut(IPAddress address)
+        internal static string[] AllAddressesBut(IPAddress address)
         {
             return NetworkInterface.GetAllNetworkInterfaces()
                 .SelectMany(n => n.GetIPProperties().UnicastAddresses)
@@ -140,36 +140,6 @@ namespace Sympholight.Tests.ENet
             }
         }
 
-        [Fact]
-        public void TheTrackerHandsTheFoundControllerToTheDeviceManager()
-        {
-            using (var network = new StandInNetwork())
-            using (network.StartController("Stage right"))
-            {
-                var configuration = new SympholightConfiguration();
-                var manager = CreateManager(configuration, out var devicesManager);
-                var added = new BlockingCollection<Torverex.Devices.Contracts.Internal.DeviceManagement.ILiveDevice>();
-                devicesManager.LiveDeviceAdded += (sender, e) => added.Add(e.Value);
-                var cooperationManager = new CooperationManager(new CooperationModel());
-                var tracker = new LiveDeviceTracker(manager, devicesManager,
-                    new SympholightCore.Cooperation.InstancesManager(cooperationManager.CooperationModel, cooperationManager), configuration);
-                tracker.Start();
-                manager.InterfaceFilter = AllAddressesBut(network.HostAddress);
-                manager.Enable();
-                try
-                {
-                    Assert.True(added.TryTake(out var live, 5000));
-                    Assert.Equal("Stage right", live.Name);
-                    Assert.Single(devicesManager.GetInterfaces());
-                }
-                finally
-                {
-                    tracker.Stop();
-                    manager.Disable();
-                }
-            }
-        }
-    
         [Fact]
         public void AnAddressFilteredWhileEnabledLosesItsPortAndIsOpenedAgainWhenFreed()
         {

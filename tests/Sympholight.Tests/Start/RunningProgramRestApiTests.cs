@@ -10,9 +10,14 @@ using System.Threading.Tasks;
 using Autofac;
 using Newtonsoft.Json.Linq;
 using SympholightCore.AppConfiguration;
+using Sympholight.Tests.Devices;
 using SympholightServer;
 using Torverex.Base;
 using Torverex.Contracts.Internal;
+using Torverex.Devices.Contracts.Internal.Configuration;
+using Torverex.Devices.DeviceManagement;
+using Torverex.Devices.ENet.Protocol;
+using Torverex.Devices.Interfaces.Protocols.ENet.Topology;
 using Xunit;
 
 namespace Sympholight.Tests.Start
@@ -32,19 +37,10 @@ namespace Sympholight.Tests.Start
             ILifetimeScope ioc = IoC.BootstrapApplication();
             try
             {
-                var pathHelper = ioc.Resolve<IPathHelper>(new NamedParameter("LocalAppRoot", root), new NamedParameter("RoamingAppRoot", ""), new NamedParameter("CommonAppRoot", ""));
-                string logs = pathHelper.GetPath(RootPathKind.UserProfile, VersionedPath.Versioned, "Logs");
-                Directory.CreateDirectory(logs);
-                ioc.ResolveNamed<IPlatformInformation>(Program.PlatformInformationName, new NamedParameter("userDocumentsLogs", logs));
-                var configuration = ioc.Resolve<ISympholightConfigurationBuilder>().Build();
-                configuration.InstanceId = CoreLifetimeManager.GetInstanceId(pathHelper);
+                var configuration = Configure(ioc, root);
                 // the built-in HTTPS certificate is a hidden resource: the API serves HTTP here
                 configuration.EnableRestHttp = true;
                 configuration.EnableRestHttps = false;
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                configuration.WebserverPort = ((IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
                 configuration.Password = ioc.Resolve<IUserAuthorization>().CalculatePasswordHash("secret");
 
                 var backend = ioc.Resolve<SympholightInstance>(new NamedParameter("args", new string[0]));
@@ -92,18 +88,9 @@ namespace Sympholight.Tests.Start
             ILifetimeScope ioc = IoC.BootstrapApplication();
             try
             {
-                var pathHelper = ioc.Resolve<IPathHelper>(new NamedParameter("LocalAppRoot", root), new NamedParameter("RoamingAppRoot", ""), new NamedParameter("CommonAppRoot", ""));
-                string logs = pathHelper.GetPath(RootPathKind.UserProfile, VersionedPath.Versioned, "Logs");
-                Directory.CreateDirectory(logs);
-                ioc.ResolveNamed<IPlatformInformation>(Program.PlatformInformationName, new NamedParameter("userDocumentsLogs", logs));
-                var configuration = ioc.Resolve<ISympholightConfigurationBuilder>().Build();
-                configuration.InstanceId = CoreLifetimeManager.GetInstanceId(pathHelper);
+                var configuration = Configure(ioc, root);
                 Assert.True(configuration.EnableRestHttps);
                 configuration.EnableRestHttp = false;
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                configuration.WebserverPort = ((IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
 
                 var backend = ioc.Resolve<SympholightInstance>(new NamedParameter("args", new string[0]));
                 var input = new OpenInput();
@@ -122,6 +109,77 @@ namespace Sympholight.Tests.Start
                 IoC.Dispose();
                 Directory.Delete(root, true);
             }
+        }
+
+        /// <summary>
+        /// The running program's ENet manager finds the controller on the stand-in network (its
+        /// only address left) and hands it to the program's device manager, which matches it to
+        /// the device of the show of its name; the engine's cycles send that device's universe to it.
+        /// </summary>
+        [Fact]
+        public void TheRunningProgramFindsTheControllerAndSendsItTheEngineCyclesDmx()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "SympholightRest" + Guid.NewGuid().ToString("N"));
+            using (var network = new StandInNetwork())
+            using (var standIn = network.StartController("Running stand-in"))
+            {
+                SympholightInitialization.Initialize();
+                ILifetimeScope ioc = IoC.BootstrapApplication();
+                try
+                {
+                    var configuration = Configure(ioc, root);
+                    configuration.DisabledEnetIpAddresses = ENet.ENetManagerTests.AllAddressesBut(network.HostAddress).ToList();
+                    var backend = ioc.Resolve<SympholightInstance>(new NamedParameter("args", new string[0]));
+                    var input = new OpenInput();
+                    Console.SetIn(input);
+                    var run = Task.Run(() => backend.Run());
+                    var devices = backend.Core.DevicesManager;
+                    Assert.True(SpinWait.SpinUntil(() => devices.GetInterfaces().Any(d => d.Name == "Running stand-in" && !d.IsShowElement), 60000));
+
+                    var systemModel = ioc.Resolve<ISystemModel>();
+                    ISystemDevice showDevice = null;
+                    backend.Core.SynchronizationTarget.ExecuteSynchronized(() =>
+                    {
+                        systemModel.BeginUpdate();
+                        showDevice = systemModel.Create(ENetDeviceTypeMappings.FindSystemDeviceType(ENetDeviceType.DmxController, 0), Guid.NewGuid());
+                        showDevice.Name = "Running stand-in";
+                        systemModel.EndUpdate();
+                    });
+                    Assert.Equal("Running stand-in", devices.GetManagedDevice(showDevice).LiveDevice?.Name);
+                    ((DevicesManager)devices).GetDmxUniverses(showDevice).Value = new[] { 1 };
+                    Assert.True(SpinWait.SpinUntil(() => standIn.Frames.Count > 0, 10000));
+
+                    input.Closed.Set();
+                    Assert.True(run.Wait(60000));
+                    Assert.Equal(0, run.Result);
+                    backend.Dispose();
+                }
+                finally
+                {
+                    Console.SetIn(TextReader.Null);
+                    IoC.Dispose();
+                    Directory.Delete(root, true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The program's paths, platform and configuration under root, as its start makes them;
+        /// the core's HTTP server on a free port.
+        /// </summary>
+        private static ISympholightConfigurationInternal Configure(ILifetimeScope ioc, string root)
+        {
+            var pathHelper = ioc.Resolve<IPathHelper>(new NamedParameter("LocalAppRoot", root), new NamedParameter("RoamingAppRoot", ""), new NamedParameter("CommonAppRoot", ""));
+            string logs = pathHelper.GetPath(RootPathKind.UserProfile, VersionedPath.Versioned, "Logs");
+            Directory.CreateDirectory(logs);
+            ioc.ResolveNamed<IPlatformInformation>(Program.PlatformInformationName, new NamedParameter("userDocumentsLogs", logs));
+            var configuration = ioc.Resolve<ISympholightConfigurationBuilder>().Build();
+            configuration.InstanceId = CoreLifetimeManager.GetInstanceId(pathHelper);
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            configuration.WebserverPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return configuration;
         }
 
         private static bool Listens(int port)
