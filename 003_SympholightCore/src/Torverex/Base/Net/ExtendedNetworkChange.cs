@@ -40,9 +40,18 @@ namespace Torverex.Base.Net
 			}
 		}
 
+		/// <summary>
+		/// Mono raises both events of one change on pool threads at the same time; the handlers
+		/// run for one of them at a time, so that each sees what the one before did.
+		/// </summary>
 		private static void OnNetworkChanged(object sender, EventArgs e)
 		{
-			_networkAddressChanged?.Invoke(sender, EventArgs.Empty);
+			lock (Changes)
+			{
+				_networkAddressChanged?.Invoke(sender, EventArgs.Empty);
+			}
 		}
+
+		private static readonly object Changes = new object();
 	}
 }
