@@ -45,6 +45,9 @@ namespace Sympholight.Workflow.NetworkUI
 
             // Modbus
             BlockDialogTypes.Add(ModbusDeviceBlock.Type, typeof(ModbusDeviceConfigurationWindow));
+
+            BlockDialogTypes.Add(MqttSenderBlock.Type, typeof(MqttSendBlockConfigurationWindow));
+            BlockDialogTypes.Add(MqttReceiverBlock.Type, typeof(MqttReceiveBlockConfigurationWindow));
         }
 
         /// <summary>

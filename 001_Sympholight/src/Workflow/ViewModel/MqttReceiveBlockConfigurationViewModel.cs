@@ -90,7 +90,7 @@ namespace Sympholight.Workflow.ViewModel
             _undoRedoManager.RecordCommand(new ChangeBlockPropertyCommand(_block.Owner, _block.Id, MqttReceiverBlock.MqttValuesSetup.Identifier, items, _focus));
         }
 
-        public void AddDefaultItem(string identifier = "Value", MqttValueType mqttValueType = MqttValueType.Word, string topic = "")
+        public void AddDefaultItem(string identifier = "Value", MqttValueType mqttValueType = MqttValueType.String, string topic = "")
         {
             // Does not check CanAddItems itself; the 255-entry limit holds only if callers respect
             // that flag.

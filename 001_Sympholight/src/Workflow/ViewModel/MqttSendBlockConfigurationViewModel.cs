@@ -90,7 +90,7 @@ namespace Sympholight.Workflow.ViewModel
             _undoRedoManager.RecordCommand(new ChangeBlockPropertyCommand(_block.Owner, _block.Id, MqttSenderBlock.MqttValuesSetup.Identifier, items, _focus));
         }
 
-        public void AddDefaultItem(string identifier = "Value", MqttValueType mqttValueType = MqttValueType.Word, string topic = "", bool isRetain = false)
+        public void AddDefaultItem(string identifier = "Value", MqttValueType mqttValueType = MqttValueType.String, string topic = "", bool isRetain = false)
         {
             // Does not enforce the 255-entry limit; only the CanAddItems flag signals it.
             MqttItemsVm.Add(new MqttSendBlockItemViewModel(this, GetNewDefaultIdentifier(identifier), mqttValueType, topic, isRetain));

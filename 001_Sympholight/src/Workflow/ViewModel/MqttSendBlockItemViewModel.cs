@@ -24,10 +24,10 @@ namespace Sympholight.Workflow.ViewModel
         private readonly Dictionary<MqttValueType, string> _valueTypeCaptions = new Dictionary<MqttValueType, string>
         {
             {MqttValueType.Bool, "Boolean"},
-            {MqttValueType.Byte, "Byte"},
+            {MqttValueType.Double, "Double"},
             {MqttValueType.String, "String"},
-            {MqttValueType.Int, "Int"},
-            {MqttValueType.Word, "Word"}
+            {MqttValueType.Int64, "Int"},
+            {MqttValueType.DateTime, "DateTime"}
         };
         
         public MqttSendBlockItemViewModel(MqttSendBlockConfigurationViewModel parent, string identifier, MqttValueType valueType, string topic, bool isRetain)
