@@ -42,6 +42,8 @@ namespace Sympholight.Workflow.NetworkUI
             // Misc
             BlockDialogTypes.Add(MultiDelayBlock.Type, typeof(MultiDelayBlockConfigurationWindow));
             BlockDialogTypes.Add(SwitchCaseBlock.Type, typeof(SwitchCaseConfigurationWindow));
+            BlockDialogTypes.Add(NetworkSenderBlock.Type, typeof(NetworkTransferConfigurationWindow));
+            BlockDialogTypes.Add(NetworkReceiverBlock.Type, typeof(NetworkTransferConfigurationWindow));
 
             // Modbus
             BlockDialogTypes.Add(ModbusDeviceBlock.Type, typeof(ModbusDeviceConfigurationWindow));

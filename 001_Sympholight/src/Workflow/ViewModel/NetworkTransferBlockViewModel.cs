@@ -2,6 +2,7 @@ using ActiproSoftware.Windows.Extensions;
 using ActiproSoftware.Windows.Input;
 using Torverex.Base.Utils;
 using Sympholight.Commands;
+using Sympholight.Commands.Workflow;
 using SympholightCore.Workflow.Blocks.Misc.Model;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
@@ -40,13 +41,13 @@ namespace Sympholight.Workflow.ViewModel
 			string ports = block.Type == NetworkSenderBlock.Type
 				? block.GetPropertyValue(NetworkSenderBlock.ConfiguredPorts)
 				: block.GetPropertyValue(NetworkReceiverBlock.ConfiguredPorts);
-            foreach (var line in ports.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
+            foreach (var line in ports.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                // A leading "0" marks a port that carries data; any other first character means it
-                // does not. The remaining characters are the Base64-encoded UTF-8 name, so "0" +
-                // Base64("Dim") loads as a data port named "Dim".
-                bool containsData = line.StartsWith("0", StringComparison.Ordinal);
-                string desc = Base64.Decode(line.Substring(1), Encoding.UTF8);
+                // Entries are comma-separated, as BlockMarkUpdateCommand writes them: "output" marks
+                // a port that carries data, "input" one that does not, followed by the Base64-encoded
+                // UTF-8 name, so "output" + Base64("Dim") loads as a data port named "Dim".
+                bool containsData = line.StartsWith("output", StringComparison.Ordinal);
+                string desc = Base64.Decode(line.Substring(containsData ? 6 : 5), Encoding.UTF8);
                 items.Add(new NetworkTransferItemVM(this.PortEntries, desc, containsData));
             }
             // Cleaning here keeps only the first occurrence of each name and drops empty ones, so
@@ -58,9 +59,9 @@ namespace Sympholight.Workflow.ViewModel
 			string groups2 = block.Type == NetworkSenderBlock.Type
 				? block.GetPropertyValue(NetworkSenderBlock.ConfiguredGroups)
 				: block.GetPropertyValue(NetworkReceiverBlock.ConfiguredGroups);
-            // Groups are stored as Base64 names separated by ';', with no flag character; empty
+            // Groups are stored as Base64 names separated by ',', with no flag character; empty
             // segments between separators are skipped.
-            foreach (var line in groups2.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            foreach (var line in groups2.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 groups.Add(new NetworkTransferGroupVM(this.GroupEntries, Base64.Decode(line, Encoding.UTF8)));
             }
@@ -94,7 +95,7 @@ namespace Sympholight.Workflow.ViewModel
 
             // The change is applied through a recorded command rather than written to the block
             // directly, so it can be undone and redone.
-            undoRedoManager.RecordCommand(new ModifyNetworkTransferItemPropertiesCommand(this.parentWorkflowModel, this.block.Id, this.focusDelegate, ports, groups));
+            undoRedoManager.RecordCommand(new BlockMarkUpdateCommand(this.parentWorkflowModel, this.block.Id, this.focusDelegate, ports, groups));
         }
 
         public void ImportFromFile(string fileName, bool doMerge)

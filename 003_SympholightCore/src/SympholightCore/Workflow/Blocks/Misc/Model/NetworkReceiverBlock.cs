@@ -38,8 +38,8 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 
             IPortDescriptor[] ports = new IPortDescriptor[]
                 {
-                    FXM.xn,
-                    FXM.xo
+                    CommonDescriptors.EnablePort,
+                    CommonDescriptors.IsEnabledPort
                 };
 
             InterchangeableInputDescriptor[] inputs = new InterchangeableInputDescriptor[] { PortInput };

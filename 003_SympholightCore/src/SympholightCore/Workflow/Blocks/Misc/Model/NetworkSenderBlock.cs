@@ -53,8 +53,8 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 
             IPortDescriptor[] ports = new IPortDescriptor[]
                 {
-                    FXM.xn,
-                    FXM.xo
+                    CommonDescriptors.EnablePort,
+                    CommonDescriptors.IsEnabledPort
                 };
 
             BlockPropertyDescriptor[] properties = new BlockPropertyDescriptor[]
