@@ -98,6 +98,11 @@ namespace SympholightCore.Workflow.Model.Descriptors
 			get { return category; }
 		}
 
+		/// <summary>
+		/// The port whose use the property belongs to, or null.
+		/// </summary>
+		public IPortDescriptor DependsOnPortDescriptor { get; protected set; }
+
 		public WorkflowPropertyAccess Access
 		{
 			get { return access; }

@@ -8,9 +8,14 @@ namespace SympholightCore.Workflow.Model.Descriptors
 	/// </summary>
 	public sealed class BoolBlockPropertyDescriptor : ValueTypeBlockPropertyDescriptor<bool>
 	{
-		public BoolBlockPropertyDescriptor(string identifier, string displayName, bool value, WorkflowPropertyAccess access, string description, string category = null, params IBlockDataType[] additionalDataTypes) : base(identifier, displayName, BoolBlockProperty.Type, value, access, description, category, additionalDataTypes)
+		public BoolBlockPropertyDescriptor(string identifier, string displayName, bool value, WorkflowPropertyAccess access, string description = null, string category = null, params IBlockDataType[] additionalDataTypes) : base(identifier, displayName, BoolBlockProperty.Type, value, access, description, category, additionalDataTypes)
 		{
 
+		}
+
+		public BoolBlockPropertyDescriptor(string identifier, string displayName, bool value, WorkflowPropertyAccess access, IPortDescriptor dependsOnPortDescriptor, string description) : this(identifier, displayName, value, access, description)
+		{
+			DependsOnPortDescriptor = dependsOnPortDescriptor;
 		}
 	}
 }

@@ -15,9 +15,10 @@ namespace SympholightCore.Workflow.Model.Descriptors
         /// <param name="category">Inherited from <see cref="P:SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor.Category" />.</param>
         /// <param name="minimumVectorSize">The minimum <see cref="P:SympholightCore.Workflow.Model.IDesignTimeDataPort.VectorSize" /> that this port is allowed to have. Defaults to <c>1</c> (declared as a scalar value);</param>
         /// <param name="maximumVectorSize">The maximum <see cref="P:SympholightCore.Workflow.Model.IDesignTimeDataPort.VectorSize" /> that this port is allowed to have. Defaults to <c>1</c> (declared as a scalar value)</param>
-        public BoolPortDescriptor(string identifier, string displayName, PortDirection direction, AllowedPortModes portModes = AllowedPortModes.Both, string category = null, int minimumVectorSize = 1, int maximumVectorSize = 1)
+        public BoolPortDescriptor(string identifier, string displayName, PortDirection direction, AllowedPortModes portModes = AllowedPortModes.Both, string category = null, int minimumVectorSize = 1, int maximumVectorSize = 1, string internalUuid = null)
             : base(identifier, displayName, direction, portModes, category, minimumVectorSize, maximumVectorSize, new IBlockDataType[] { ZNX.E })
         {
+            InternalUuid = internalUuid;
         }
     }
 }

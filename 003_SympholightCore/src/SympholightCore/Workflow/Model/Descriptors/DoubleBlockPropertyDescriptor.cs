@@ -19,5 +19,10 @@ namespace SympholightCore.Workflow.Model.Descriptors
 		{
 
 		}
+
+		public DoubleBlockPropertyDescriptor(string identifier, string displayName, double value, WorkflowPropertyAccess access, IPortDescriptor dependsOnPortDescriptor, string description) : this(identifier, displayName, value, access, description)
+		{
+			DependsOnPortDescriptor = dependsOnPortDescriptor;
+		}
 	}
 }

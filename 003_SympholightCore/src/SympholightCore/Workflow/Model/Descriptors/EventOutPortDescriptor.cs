@@ -7,8 +7,9 @@ namespace SympholightCore.Workflow.Model.Descriptors
 	/// </summary>
 	public sealed class EventOutPortDescriptor : PortDescriptor
 	{
-		public EventOutPortDescriptor(string identifier, string displayName, string category = null) : base(identifier, displayName, PortDirection.Out, PortClass.EventPort, category)
+		public EventOutPortDescriptor(string identifier, string displayName, string category = null, string internalUuid = null) : base(identifier, displayName, PortDirection.Out, PortClass.EventPort, category)
 		{
+			InternalUuid = internalUuid;
 
 		}
         public override IDesignTimePort CreateDesignTimePort(IDesignTimeBlock owner)

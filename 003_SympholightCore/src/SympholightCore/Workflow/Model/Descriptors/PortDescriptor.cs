@@ -31,6 +31,18 @@ public abstract class PortDescriptor : IPortDescriptor
     public string Category => _category;
 
     /// <summary>
+    /// Order of the port within its sort category, and the category; ports sort by category first.
+    /// </summary>
+    public int SortRanking { get; set; }
+
+    public int SortCategory { get; set; }
+
+    /// <summary>
+    /// Identifier of the device's own port that this port stands for, or null.
+    /// </summary>
+    public string InternalUuid { get; protected set; }
+
+    /// <summary>
     /// Returns a new array of clones, so callers cannot change the stored attributes; empty slots
     /// stay null.
     /// </summary>

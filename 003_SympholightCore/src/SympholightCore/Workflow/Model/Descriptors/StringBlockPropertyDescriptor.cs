@@ -7,7 +7,7 @@ namespace SympholightCore.Workflow.Model.Descriptors;
 /// </summary>
 public class StringBlockPropertyDescriptor : ValueTypeBlockPropertyDescriptor<string>
 {
-    public StringBlockPropertyDescriptor(string identifier, string displayName, string value, WorkflowPropertyAccess access, string description, string category = null, params IBlockDataType[] additionalDataTypes)
+    public StringBlockPropertyDescriptor(string identifier, string displayName, string value, WorkflowPropertyAccess access, string description = null, string category = null, params IBlockDataType[] additionalDataTypes)
         : base(identifier, displayName, A.StringBlockProperty.DataType, value, access, description, category, additionalDataTypes)
     {
     }

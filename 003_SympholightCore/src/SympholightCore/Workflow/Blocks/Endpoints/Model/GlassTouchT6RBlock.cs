@@ -26,25 +26,41 @@ namespace SympholightCore.Workflow.Blocks.Endpoints.Model
             identifier: "ae346acf-0527-4be8-9a87-0a3a76dd9b39",
             displayName: "Jog position",
             direction: PortDirection.Out,
-            portModes: AllowedPortModes.Active);
+            portModes: AllowedPortModes.Active)
+        {
+            SortRanking = 1,
+            SortCategory = 1
+        };
 
         public static readonly DoublePortDescriptor PortJogIncrementAbsolute = new DoublePortDescriptor(
             identifier: "aff499bb-3415-4d64-8bd8-5ad32ca5c118",
             displayName: "Jog increment absolute",
             direction: PortDirection.Out,
-            portModes: AllowedPortModes.Active);
+            portModes: AllowedPortModes.Active)
+        {
+            SortRanking = 1,
+            SortCategory = 1
+        };
 
         public static readonly DoublePortDescriptor PortJogIncrementRelative = new DoublePortDescriptor(
             identifier: "a75f4dc2-3538-4c12-b10c-1f107ea5f32c",
             displayName: "Jog increment relative",
             direction: PortDirection.Out,
-            portModes: AllowedPortModes.Active);
+            portModes: AllowedPortModes.Active)
+        {
+            SortRanking = 1,
+            SortCategory = 1
+        };
 
         public static readonly DoublePortDescriptor PortJogIncrementAbsoluteOffset = new DoublePortDescriptor(
             identifier: "4359f2ff-b4b0-47f3-b869-ec7642dd657a",
             displayName: "Jog increment absolute offset",
             direction: PortDirection.In,
-            portModes: AllowedPortModes.Active);
+            portModes: AllowedPortModes.Active)
+        {
+            SortRanking = 1,
+            SortCategory = 2
+        };
 
 #pragma warning disable 1591
         /// <summary>
@@ -55,15 +71,22 @@ namespace SympholightCore.Workflow.Blocks.Endpoints.Model
             identifier: "230df100-6a80-439f-b37e-9c22c35cd9f2",
             displayName: "PlayPause is pressed",
             direction: PortDirection.Out,
-            portModes: AllowedPortModes.Active);
+            portModes: AllowedPortModes.Active,
+            internalUuid: Uuids.ButtonOnOffIsPressed)
+        {
+            SortRanking = 2,
+            SortCategory = 1
+        };
 
         public static readonly EventOutPortDescriptor ButtonPlayPauseShortPush = new EventOutPortDescriptor(
             identifier: "d3f2d4f7-c587-4b9b-8cbf-410792387424",
-            displayName: "PlayPauseShortPush");
+            displayName: "PlayPauseShortPush",
+            internalUuid: Uuids.ButtonOnOffPushShort);
 
         public static readonly EventOutPortDescriptor ButtonPlayPauseLongPushStart = new EventOutPortDescriptor(
             identifier: "aa69c872-08a5-476c-a623-68e3c1f5bad3",
-            displayName: "PlayPauseLongPushStart");
+            displayName: "PlayPauseLongPushStart",
+            internalUuid: Uuids.ButtonOnOffPushLongStart);
 
         /// <summary>
         /// This uuid differs from the LongPushStart uuid only in the last digit. The two must stay
@@ -71,19 +94,23 @@ namespace SympholightCore.Workflow.Blocks.Endpoints.Model
         /// </summary>
         public static readonly EventOutPortDescriptor ButtonPlayPauseLongPushStop = new EventOutPortDescriptor(
             identifier: "aa69c872-08a5-476c-a623-68e3c1f5bad7",
-            displayName: "PlayPauseLongPushStop");
+            displayName: "PlayPauseLongPushStop",
+            internalUuid: Uuids.ButtonOnOffPushLongStop);
 
         public static readonly EventOutPortDescriptor ButtonPlayPauseDoublePress = new EventOutPortDescriptor(
             identifier: "07bc9aa1-ebca-4326-92ab-b2e0ce3801a3",
-            displayName: "PlayPauseDoublePress");
+            displayName: "PlayPauseDoublePress",
+            internalUuid: Uuids.ButtonOnOffPushDoublePress);
 
         public static readonly EventOutPortDescriptor ButtonPlayPauseToggleOn = new EventOutPortDescriptor(
             identifier: "06dbb9c6-7bc2-4abd-8214-0d46e9c6ca32",
-            displayName: "PlayPauseToggled");
+            displayName: "PlayPauseToggled",
+            internalUuid: Uuids.ButtonOnOffToggleOn);
 
         public static readonly EventOutPortDescriptor ButtonPlayPauseToggleOff = new EventOutPortDescriptor(
             identifier: "31834173-fe6b-4dd4-843a-c95ba6f239b3",
-            displayName: "PlayPauseToggledOff");
+            displayName: "PlayPauseToggledOff",
+            internalUuid: Uuids.ButtonOnOffToggleOff);
 
         public static readonly BoolBlockPropertyDescriptor ButtonPlayPauseIsToggleButton =
             new BoolBlockPropertyDescriptor(
@@ -103,7 +130,8 @@ namespace SympholightCore.Workflow.Blocks.Endpoints.Model
                 displayName: "Enable jog increment offset",
                 value: false,
                 access: WorkflowPropertyAccess.DesignTimeOnly,
-                description: "Select whether the absolute jog increment gets an offset input");
+                description: "Select whether the absolute jog increment gets an offset input",
+                dependsOnPortDescriptor: PortJogIncrementAbsolute);
 
         /// <summary>
         /// Min and max bound the absolute increment and both depend on that port. The defaults
@@ -115,7 +143,8 @@ namespace SympholightCore.Workflow.Blocks.Endpoints.Model
                 displayName: "Jog increment min value",
                 value: -1000,
                 access: WorkflowPropertyAccess.DesignTimeRuntimeReadable,
-                description: "Lowest value of the absolute jog increment");
+                description: "Lowest value of the absolute jog increment",
+                dependsOnPortDescriptor: PortJogIncrementAbsolute);
 
         public static readonly DoubleBlockPropertyDescriptor PropertyJogIncrementMaxValue =
             new DoubleBlockPropertyDescriptor(
@@ -123,7 +152,8 @@ namespace SympholightCore.Workflow.Blocks.Endpoints.Model
                 displayName: "Jog increment max value",
                 value: 1000,
                 access: WorkflowPropertyAccess.DesignTimeRuntimeReadable,
-                description: "Highest value of the absolute jog increment");
+                description: "Highest value of the absolute jog increment",
+                dependsOnPortDescriptor: PortJogIncrementAbsolute);
 #pragma warning restore 1591
 
         /// <summary>

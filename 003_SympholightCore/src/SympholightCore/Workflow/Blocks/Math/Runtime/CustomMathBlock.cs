@@ -1,6 +1,7 @@
 using Torverex.Contracts;
 using Mathos.Parser;
 using SympholightCore.Workflow.Blocks.Math.Model;
+using SympholightCore.Workflow.DataTypes;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.DataTypes;
 using SympholightCore.Workflow.Engine;
@@ -103,7 +104,9 @@ namespace SympholightCore.Workflow.Blocks.Math.Runtime
 
                 // The result is cast to the output type. Convert.ToInt64 rounds half to even, so
                 // 2.5 becomes 2; an output type not listed here gets no value.
-                if (port.DataType == Workflow.Model.Descriptors.DoubleBlockProperty.Type)
+                if (port.DataType == SingleDataType.Instance)
+                    port.SetValueFromOwner(this,  (float) result);
+                else if (port.DataType == Workflow.Model.Descriptors.DoubleBlockProperty.Type)
                     port.SetValueFromOwner(this, (double)result);
                 else if (port.DataType == Workflow.Model.Descriptors.Int64BlockProperty.Type)
                     port.SetValueFromOwner(this,Convert.ToInt64(result));
