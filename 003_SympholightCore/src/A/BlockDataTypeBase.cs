@@ -34,7 +34,7 @@ internal abstract class BlockDataTypeBase : IBlockDataType
     {
         get
         {
-            if (this is DoubleBlockDataType || this is Int64BlockDataType)
+            if (this is SympholightCore.Content.Workflow.DoubleDataType || this is Int64BlockDataType)
             {
                 return BlockDataTypeCategory.Number;
             }

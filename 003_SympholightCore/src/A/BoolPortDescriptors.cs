@@ -7,6 +7,8 @@ namespace A
     {
         public static int FirstValue;
         public static int SecondValue;
+        public static readonly BoolPortDescriptor xn;
+        public static readonly BoolPortDescriptor xo;
         static BoolPortDescriptors()
         {
             // This input port is passive and takes exactly one connection.

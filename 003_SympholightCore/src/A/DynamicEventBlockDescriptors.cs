@@ -16,8 +16,8 @@ namespace A
             // the other way round.
             IPortDescriptor[] port_descriptors = new IPortDescriptor[]
             {
-                CommonDescriptors.IsEnabledPort,
-                CommonDescriptors.EnablePort,
+                BoolPortDescriptors.xo,
+                BoolPortDescriptors.xn,
                 EventOut,
                 EventIn
             };

@@ -21,7 +21,7 @@ namespace A
 basePorts = new List<IDesignTimePort>(Ports);
 baseProperties = new List<IDesignTimeBlockProperty>(Properties);
 KNX valueTypeProperty = (KNX)GetProperty<string, string>(IndexedPropertyBlockDescriptors.TypeProperty);
-valueTypeProperty.UpdateAvailableValues(new[] { BoolBlockDataType.Instance.Name, StringBlockDataType.Instance.Name, DoubleBlockDataType.Instance.Name });
+valueTypeProperty.UpdateAvailableValues(new[] { BoolBlockDataType.Instance.Name, StringBlockDataType.Instance.Name, SympholightCore.Content.Workflow.DoubleDataType.Instance.Name });
 valueTypeProperty.CanUnsetValue = false;
 ApplyValueType(valueTypeProperty);
         }
@@ -68,7 +68,7 @@ port.DisplayName = GetPortDisplayName(property);
                 valuePorts.RemoveRange(removeIndex, removeCount);
                 // The output port is built again for the current value type on every count change,
                 // because ports is rebuilt from basePorts alone.
-                if (string.Equals(DoubleBlockDataType.Instance.Name, valueType, StringComparison.Ordinal)){
+                if (string.Equals(SympholightCore.Content.Workflow.DoubleDataType.Instance.Name, valueType, StringComparison.Ordinal)){
                     ports.AddRange(CreateDesignTimePorts(new List<IPortDescriptor> { new DoublePortDescriptor(OPS.K(66067), OPS.K(54904), PortDirection.Out, AllowedPortModes.Both, null, 1, 1) }));
                 }
                 else if (string.Equals(StringBlockDataType.Instance.Name, valueType, StringComparison.Ordinal)){
@@ -81,7 +81,7 @@ port.DisplayName = GetPortDisplayName(property);
                 int addCount = count - valueProperties.Count;
                 int startIndex = valueProperties.Count;
                 IList<IDesignTimeBlockProperty> newProperties = new List<IDesignTimeBlockProperty>();
-                if (string.Equals(DoubleBlockDataType.Instance.Name, valueType, StringComparison.Ordinal)){
+                if (string.Equals(SympholightCore.Content.Workflow.DoubleDataType.Instance.Name, valueType, StringComparison.Ordinal)){
                     newProperties = CreateNumberValueProperties(addCount, startIndex);
                     ports.AddRange(CreateDesignTimePorts(new List<IPortDescriptor> { new DoublePortDescriptor(OPS.K(66067), OPS.K(54904), PortDirection.Out, AllowedPortModes.Both, null, 1, 1) }));
                 }

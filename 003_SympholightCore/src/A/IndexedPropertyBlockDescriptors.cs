@@ -24,8 +24,8 @@ namespace A
             TypeProperty = new StringBlockPropertyDescriptor(OPS.K(65938), OPS.K(62010), BoolBlockDataType.Instance.Name, WorkflowPropertyAccess.DesignTimeOnly, OPS.K(65959), OPS.K(65921), Array.Empty<SympholightCore.Workflow.Model.DataTypes.IBlockDataType>());
             IPortDescriptor[] port_descriptors = new IPortDescriptor[]
             {
-                CommonDescriptors.EnablePort,
-                CommonDescriptors.IsEnabledPort
+                BoolPortDescriptors.xn,
+                BoolPortDescriptors.xo
             };
             BlockPropertyDescriptor[] property_descriptors = new BlockPropertyDescriptor[]
             {

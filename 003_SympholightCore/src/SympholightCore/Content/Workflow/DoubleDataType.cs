@@ -32,7 +32,7 @@ namespace SympholightCore.Content.Workflow
         public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, BlockPropertyDescriptor description)
         {
             BlockPropertyDescriptor<double, double> doubleDescription = (BlockPropertyDescriptor<double, double>)description;
-            return new DoubleDesignTimeBlockProperty(doubleDescription, owner, doubleDescription.InitialValue);
+            return new A.MNM(doubleDescription, owner, doubleDescription.InitialValue);
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace SympholightCore.Content.Workflow
         public override RuntimeBlockProperty CreateRuntimeInstance(RuntimeBlock owner, BlockPropertyDescriptor description)
         {
             BlockPropertyDescriptor<double, double> doubleDescription = (BlockPropertyDescriptor<double, double>)description;
-            return new RuntimeDoubleBlockProperty(owner, doubleDescription, doubleDescription.InitialValue);
+            return new global::SympholightCore.Workflow.Engine.DoubleBlockProperty(owner, doubleDescription, doubleDescription.InitialValue);
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace SympholightCore.Content.Workflow
                 value = ConstrainToMinAndMax(value, min, max);
             }
             newDesc = new DoubleBlockPropertyDescriptor(source.Identifier, source.DisplayName, value, source.Access, source.Description, source.Category, newDataTypes.ToArray());
-            newDesc.CopyAttributesFrom(source.GetAttributes());
+            newDesc.SetAttributes(source.GetAttributes());
             return newDesc;
         }
     }

@@ -70,7 +70,7 @@ namespace SympholightCore.Content.Workflow
         public override RuntimeBlockProperty CreateRuntimeInstance(RuntimeBlock owner, BlockPropertyDescriptor description)
         {
             EnumBlockPropertyDescriptor<T> enumBlockPropertyDescriptor = (EnumBlockPropertyDescriptor<T>)description;
-            return new RuntimeEnumBlockProperty<T>(owner, enumBlockPropertyDescriptor, enumBlockPropertyDescriptor.InitialValue);
+            return new EnumRuntimeBlockProperty<T>(owner, enumBlockPropertyDescriptor, enumBlockPropertyDescriptor.InitialValue);
         }
 
         public override BlockPropertyDescriptor ConvertToPropertyCapableDataType(BlockPropertyDescriptor source)
@@ -88,7 +88,7 @@ namespace SympholightCore.Content.Workflow
                                                                                         source.Description,
                                                                                         source.Category,
                                                                                         newDataTypes.ToArray());
-            newDesc.CopyAttributesFrom(source.GetAttributes());
+            newDesc.SetAttributes(source.GetAttributes());
             return newDesc;
         }
     }

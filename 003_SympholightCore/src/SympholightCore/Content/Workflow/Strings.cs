@@ -11,6 +11,8 @@ namespace SympholightCore.Content.Workflow
 
         public const string DescriptorMustBeOfContentObjectType = "Can't create content object property descriptor from other property descriptor.";
 
+        public const string TypeParameterMustBeAnEnumeration = "The type parameter must be an enumeration.";
+
         public const string DescriptorMustBeOfContentClass = "Can't create content object property descriptor from other content class.";
     }
 }

@@ -16,7 +16,7 @@ namespace SympholightCore.Workflow.Blocks
         /// <summary>The data type of the workflow's double ports, under the name the block reads it.</summary>
         private static class DoubleDataType
         {
-            public static readonly IBlockDataType Instance = DoubleBlockDataType.Instance;
+            public static readonly IBlockDataType Instance = SympholightCore.Content.Workflow.DoubleDataType.Instance;
         }
 
         /// <summary>The data type of the workflow's long ports, under the name the block reads it.</summary>

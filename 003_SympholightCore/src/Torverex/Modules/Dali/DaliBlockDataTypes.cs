@@ -11,6 +11,6 @@ namespace Torverex.Modules.Dali
         /// <summary>
         /// A DALI intensity: a light level in percent (0 to 100), carried as a double.
         /// </summary>
-        public static readonly IBlockDataType DaliIntensityDataType = DoubleBlockDataType.Instance;
+        public static readonly IBlockDataType DaliIntensityDataType = SympholightCore.Content.Workflow.DoubleDataType.Instance;
     }
 }

@@ -5,7 +5,7 @@ using Torverex.Base;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model.DataTypes;
 using IntegerDataType = A.Int64BlockDataType;
-using RealDataType = SympholightCore.Workflow.Model.DataTypes.DoubleBlockDataType;
+using RealDataType = SympholightCore.Content.Workflow.DoubleDataType;
 
 namespace SympholightCore.Workflow.Blocks.Math
 {

@@ -27,7 +27,7 @@ namespace SympholightCore.Workflow.Blocks.SumSubtractElements
 
         private static class BlockPropertyDoubleType
         {
-            public static readonly IBlockDataType SingletonInstance = Model.DataTypes.DoubleBlockDataType.Instance;
+            public static readonly IBlockDataType SingletonInstance = SympholightCore.Content.Workflow.DoubleDataType.Instance;
         }
     }
 }

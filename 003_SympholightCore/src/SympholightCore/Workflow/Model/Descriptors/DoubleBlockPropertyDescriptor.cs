@@ -8,7 +8,7 @@ namespace SympholightCore.Workflow.Model.Descriptors
 	/// </summary>
 	public static class DoubleBlockProperty
 	{
-		public static readonly IBlockDataType<double, double> Type = DoubleBlockDataType.Instance;
+		public static readonly IBlockDataType<double, double> Type = SympholightCore.Content.Workflow.DoubleDataType.Instance;
 	}
 	/// <summary>
 	/// Describes a double block property; this class is not sealed, so subclasses are allowed.

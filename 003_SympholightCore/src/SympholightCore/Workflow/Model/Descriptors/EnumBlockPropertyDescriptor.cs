@@ -9,7 +9,7 @@ namespace SympholightCore.Workflow.Model.Descriptors
 	/// </summary>
 	internal static class EnumBlockProperty<TEnumType> where TEnumType : struct, IConvertible
 	{
-		public static readonly IBlockDataType<TEnumType, TEnumType> Type = EnumBlockDataType<TEnumType>.Instance;
+		public static readonly IBlockDataType<TEnumType, TEnumType> Type = SympholightCore.Content.Workflow.EnumDataType<TEnumType>.Instance;
 	}
 
 	public sealed class EnumBlockPropertyDescriptor<TEnumType> : ValueTypeBlockPropertyDescriptor<TEnumType> where TEnumType : struct, IConvertible

@@ -6,7 +6,7 @@ using SympholightCore.Workflow.Model;
 using System;
 using System.Collections.Generic;
 using BooleanDataType = A.BoolBlockDataType;
-using NumberDataType = SympholightCore.Workflow.Model.DataTypes.DoubleBlockDataType;
+using NumberDataType = SympholightCore.Content.Workflow.DoubleDataType;
 using IntegerDataType = A.Int64BlockDataType;
 using TextDataType = SympholightCore.Workflow.Model.DataTypes.StringBlockDataType;
 using DateDataType = SympholightCore.Content.Workflow.DateTimeDataType;
