@@ -4,6 +4,7 @@ using A;
 using log4net;
 using log4net.Appender;
 using log4net.Core;
+using SympholightCore.SharedBlocks.Misc.Model;
 using SympholightCore.Workflow.Blocks.Data;
 using SympholightCore.Workflow.Blocks.Data.Flow;
 using SympholightCore.Workflow.Blocks.Misc.Runtime;
@@ -33,24 +34,24 @@ namespace Sympholight.Tests.Workflow.Blocks5
         [Fact]
         public void LoggerWritesTheMessageAtItsLevelAndPassesItOn()
         {
-            using var bench = new BlockTestBench(LoggerRuntimeBlockFactory.Instance, PulseGeneratorBlockFactory.Instance);
-            var pulse = bench.Place(PulseGeneratorBlock.Type);
-            var block = bench.Place(LoggerDescriptor.Descriptor);
-            pulse.SetPropertyValue(PulseGeneratorBlock.DutyCycleInputDescriptor, 0.2);
-            SetInput(block, LoggerDescriptor.MessageText, "door opened");
-            SetInput(block, LoggerDescriptor.MessageLevel, LogLevel.Warning);
-            Assert.NotNull(pulse.GetPort(PulseGeneratorBlock.PulseOutput).Connect(block.GetPort(CommonPortDescriptors.EventInput)));
+            using var bench = new BlockTestBench(LoggerRuntimeBlockFactory.Instance);
+            var sourceDesign = bench.Place(BlockTestBench.SourceType);
+            var block = bench.Place(DataTypeAnyBlockType.Type);
+            SetInput(block, DataTypeAnyBlockType.TextInput, "door opened");
+            SetInput(block, DataTypeAnyBlockType.LevelInput, LogLevel.Warning);
+            Assert.NotNull(sourceDesign.GetPort(BlockTestBench.TextOut).Connect(Sympholight.Tests.Workflow.WfShared.LoggerDesignBlockTests.ValueInput(block)));
 
-            var dataOut = (RuntimeDataPort<string>)bench.Running<RuntimeBlock>(block).FindPort(LoggerDescriptor.DataOut.Identifier);
+            var source = bench.Running<BlockTestBench.SourceBlock>(sourceDesign);
+            var dataOut = (RuntimeDataPort<string>)bench.Running<RuntimeBlock>(block).FindPort(DataTypeAnyBlockType.DataOut.Identifier);
 
-            var logger = (log4net.Repository.Hierarchy.Logger)LogManager.GetLogger(typeof(RuntimeBlock).Assembly, TORVEREXConstants.WorkflowEngineLogSectionName + "." + LoggerDescriptor.Descriptor.Identifier).Logger;
+            var logger = (log4net.Repository.Hierarchy.Logger)LogManager.GetLogger(typeof(RuntimeBlock).Assembly, TORVEREXConstants.WorkflowEngineLogSectionName + "." + DataTypeAnyBlockType.Type.Identifier).Logger;
             var log = new MemoryAppender();
             var wasConfigured = logger.Hierarchy.Configured;
             logger.Hierarchy.Configured = true;
             logger.AddAppender(log);
             try
             {
-                Assert.True(BlockTestBench.WaitFor(() => dataOut.CurrentValue == "door opened"), "the logger did not pass the message on");
+                Assert.True(BlockTestBench.WaitFor(() => { source.Emit("value"); return dataOut.CurrentValue == "door opened"; }), "the logger did not pass the message on");
                 Assert.True(BlockTestBench.WaitFor(() => System.Linq.Enumerable.Any(log.GetEvents(), e => e.Level == Level.Warn && (string)e.MessageObject == "door opened")), "the message was not logged as a warning");
             }
             finally

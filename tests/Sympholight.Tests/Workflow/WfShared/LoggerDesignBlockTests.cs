@@ -3,11 +3,9 @@ using System.Linq;
 using SympholightCore.SharedBlocks.Misc.Model;
 using SympholightCore.Workflow.Blocks.Data;
 using SympholightCore.Workflow.Blocks.Data.Flow;
-using SympholightCore.Workflow.Blocks.Misc.Runtime;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
-using SympholightCore.Workflow.Blocks.Utility.Model;
 using Xunit;
 
 namespace Sympholight.Tests.Workflow.WfShared
@@ -22,21 +20,25 @@ namespace Sympholight.Tests.Workflow.WfShared
         [Fact]
         public void PlacedLoggerRunsAndPassesItsMessageOn()
         {
-            using var bench = new BlockTestBench(PulseGeneratorBlockFactory.Instance);
+            using var bench = new BlockTestBench();
             bench.Design.RegisterBlockFactory(DataTypeAnyBlockFactory.Instance);
             bench.Runtime.RegisterBlockFactory(LoggerRuntimeBlockFactory.Instance);
-            var pulse = bench.Place(PulseGeneratorBlock.Type);
-            var block = bench.Place(LoggerDescriptor.Descriptor);
+            var sourceDesign = bench.Place(BlockTestBench.SourceType);
+            var block = bench.Place(DataTypeAnyBlockType.Type);
             Assert.IsType<DataTypeAnyDesignTimeBlock>(block);
-            pulse.SetPropertyValue(PulseGeneratorBlock.DutyCycleInputDescriptor, 0.2);
-            ((IDesignTimeBlockProperty)System.Linq.Enumerable.Single(block.InterchangeableInputs, x => x.Identifier == LoggerDescriptor.MessageText.Identifier).CurrentContent).Value = "lamp on";
-            Assert.NotNull(pulse.GetPort(PulseGeneratorBlock.PulseOutput).Connect(block.GetPort(CommonPortDescriptors.EventInput)));
+            ((IDesignTimeBlockProperty)block.InterchangeableInputs.Single(x => x.Identifier == DataTypeAnyBlockType.TextInput.Identifier).CurrentContent).Value = "lamp on";
+            Assert.NotNull(sourceDesign.GetPort(BlockTestBench.TextOut).Connect(ValueInput(block)));
 
+            var source = bench.Running<BlockTestBench.SourceBlock>(sourceDesign);
             var running = bench.Running<RuntimeBlock>(block);
             Assert.IsType<LoggerRuntimeBlock>(running);
-            var dataOut = (RuntimeDataPort<string>)running.FindPort(LoggerDescriptor.DataOut.Identifier);
-            Assert.True(BlockTestBench.WaitFor(() => dataOut.CurrentValue == "lamp on"), "the logger did not pass the message on");
+            var dataOut = (RuntimeDataPort<string>)running.FindPort(DataTypeAnyBlockType.DataOut.Identifier);
+            Assert.True(BlockTestBench.WaitFor(() => { source.Emit("value"); return dataOut.CurrentValue == "lamp on"; }), "the logger did not pass the message on");
         }
+
+        /// <summary>The logger's passive text input, whose values make it write its message.</summary>
+        internal static IDesignTimePort ValueInput(IDesignTimeBlock block) =>
+            block.Ports.Single(p => p.PortDescriptor is StringPortDescriptor && p.PortDescriptor.Direction == PortDirection.In);
 
         private static object Input(IDesignTimeBlock block, InterchangeableInputDescriptor input) =>
             ((IDesignTimeBlockProperty)block.InterchangeableInputs.Single(x => x.Identifier == input.Identifier).CurrentContent).Value;
@@ -49,16 +51,16 @@ namespace Sympholight.Tests.Workflow.WfShared
             var reloaded = new DesignTimeWorkflowModel();
             design.RegisterBlockFactory(DataTypeAnyBlockFactory.Instance);
             reloaded.RegisterBlockFactory(DataTypeAnyBlockFactory.Instance);
-            var block = design.CreateDesignTimeBlock(LoggerDescriptor.Descriptor, 0, 0, design.CreateTab("Main").TabIdentifier, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
-            ((IDesignTimeBlockProperty)block.InterchangeableInputs.Single(x => x.Identifier == LoggerDescriptor.MessageText.Identifier).CurrentContent).Value = "lamp on";
-            ((IDesignTimeBlockProperty)block.InterchangeableInputs.Single(x => x.Identifier == LoggerDescriptor.MessageLevel.Identifier).CurrentContent).Value = LogLevel.Warning;
+            var block = design.CreateDesignTimeBlock(DataTypeAnyBlockType.Type, 0, 0, design.CreateTab("Main").TabIdentifier, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+            ((IDesignTimeBlockProperty)block.InterchangeableInputs.Single(x => x.Identifier == DataTypeAnyBlockType.TextInput.Identifier).CurrentContent).Value = "lamp on";
+            ((IDesignTimeBlockProperty)block.InterchangeableInputs.Single(x => x.Identifier == DataTypeAnyBlockType.LevelInput.Identifier).CurrentContent).Value = LogLevel.Warning;
 
             Assert.True(new PersistentModelReader(reloaded).LoadFromPersistentModel(new PersistentModelWriter(design).SaveToPersistentModel()));
 
             var loaded = reloaded.FindBlockByBlockId(block.Id);
             Assert.IsType<DataTypeAnyDesignTimeBlock>(loaded);
-            Assert.Equal("lamp on", Input(loaded, LoggerDescriptor.MessageText));
-            Assert.Equal(LogLevel.Warning, Input(loaded, LoggerDescriptor.MessageLevel));
+            Assert.Equal("lamp on", Input(loaded, DataTypeAnyBlockType.TextInput));
+            Assert.Equal(LogLevel.Warning, Input(loaded, DataTypeAnyBlockType.LevelInput));
         }
     }
 }

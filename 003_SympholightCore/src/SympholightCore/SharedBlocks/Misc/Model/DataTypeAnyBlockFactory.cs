@@ -9,7 +9,7 @@ namespace SympholightCore.SharedBlocks.Misc.Model
     /// </summary>
     internal sealed class DataTypeAnyBlockFactory : DesignTimeBlockFactory
     {
-        private DataTypeAnyBlockFactory() : base(Workflow.Blocks.Data.Flow.LoggerDescriptor.Descriptor, hierarchyElement)
+        private DataTypeAnyBlockFactory() : base(DataTypeAnyBlockType.Type, hierarchyElement)
         {
         }
 

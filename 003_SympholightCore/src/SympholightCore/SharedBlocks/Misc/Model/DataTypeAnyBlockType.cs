@@ -23,6 +23,10 @@ namespace SympholightCore.SharedBlocks.Misc.Model
         /// </summary>
         public static readonly InterchangeableInputDescriptor LevelInput = new InterchangeableInputDescriptor(new StringPortDescriptor(EHC.H(54502), EHC.H(54502), PortDirection.In, AllowedPortModes.Active), new EnumBlockPropertyDescriptor<LogLevel>(EHC.H(54502), EHC.H(54502), LogLevel.Message, WorkflowPropertyAccess.DesignTimeRuntimeReadable, EHC.H(105233)), InterchangeableInputType.Property);
         private static readonly IPortDescriptor valuePort = new StringPortDescriptor(EHC.H(105276), EHC.H(105276), PortDirection.In, AllowedPortModes.Passive);
+        /// <summary>
+        /// The logger's runtime passes the text it wrote on here.
+        /// </summary>
+        public static readonly StringPortDescriptor DataOut = new StringPortDescriptor("DataOut", "Data out", PortDirection.Out, AllowedPortModes.Active);
         public static readonly BoolBlockPropertyDescriptor FlagProperty = new BoolBlockPropertyDescriptor(EHC.H(1115), EHC.H(1115), false, WorkflowPropertyAccess.DesignTimeRuntimeReadable, EHC.H(105291), EHC.H(105475));
 
         /// <summary>
@@ -31,7 +35,7 @@ namespace SympholightCore.SharedBlocks.Misc.Model
         /// </summary>
         static DataTypeAnyBlockType()
         {
-            Type = new BlockType(EHC.H(105504), EHC.H(105519), false, new IPortDescriptor[] { JNE.aev, JNE.aew, valuePort },
+            Type = new BlockType(EHC.H(105504), EHC.H(105519), false, new IPortDescriptor[] { BoolPortDescriptors.xn, BoolPortDescriptors.xo, valuePort, DataOut },
                 new BlockPropertyDescriptor[] { FlagProperty }, new[] { TextInput, LevelInput });
         }
     }

@@ -5,12 +5,12 @@ namespace SympholightCore.SharedBlocks.Misc.Model
 {
     /// <summary>
     /// Adds nothing to DesignTimeBlock. Its ports and properties come entirely from
-    /// the logger type its runtime factory runs.
+    /// DataTypeAnyBlockType.Type.
     /// </summary>
     internal sealed class DataTypeAnyDesignTimeBlock : DesignTimeBlock
     {
         public DataTypeAnyDesignTimeBlock(IDesignTimeWorkflowModel model, double x, double y, Guid blockId, Guid parentId, WorkflowScheduleModes scheduleModes, Guid ownerId)
-            : base(model, Workflow.Blocks.Data.Flow.LoggerDescriptor.Descriptor, x, y, blockId, parentId, scheduleModes, ownerId)
+            : base(model, DataTypeAnyBlockType.Type, x, y, blockId, parentId, scheduleModes, ownerId)
         {
 
         }

@@ -1,4 +1,5 @@
 using Torverex.Base;
+using SympholightCore.SharedBlocks.Misc.Model;
 using SympholightCore.Workflow.Engine;
 using System;
 using System.Collections.Generic;
@@ -13,9 +14,9 @@ namespace SympholightCore.Workflow.Blocks.Data.Flow
         /// The DataOut port is resolved once, here in the constructor.
         /// </summary>
         public LoggerRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized creator, System.Guid blockId, object lastModificationToken, Workflow.Model.WorkflowScheduleModes scheduleMode, System.Guid runtimeId)
-            : base(owner, creator, LoggerDescriptor.Descriptor, blockId, lastModificationToken, scheduleMode, runtimeId)
+            : base(owner, creator, DataTypeAnyBlockType.Type, blockId, lastModificationToken, scheduleMode, runtimeId)
         {
-            _dataOutPort = GetPort<string, string>(LoggerDescriptor.DataOut);
+            _dataOutPort = GetPort<string, string>(DataTypeAnyBlockType.DataOut);
         }
 
         /// <summary>
@@ -61,14 +62,14 @@ namespace SympholightCore.Workflow.Blocks.Data.Flow
         private string GetMessageData(ref List<RuntimeBlock> waitingFor)
         {
             var msgText = "";
-            RuntimeBlockProperty<string> msgTextProp = GetProperty(LoggerDescriptor.MessageText.PropertyDescriptor) as RuntimeBlockProperty<string>;
+            RuntimeBlockProperty<string> msgTextProp = GetProperty(DataTypeAnyBlockType.TextInput.PropertyDescriptor) as RuntimeBlockProperty<string>;
             if (msgTextProp != null)
             {
                 msgText = msgTextProp.Value;
             }
             else
             {
-                var msgTextPort = (RuntimeDataPort<string>)GetPort(LoggerDescriptor.MessageText.PortDescriptor);
+                var msgTextPort = (RuntimeDataPort<string>)GetPort(DataTypeAnyBlockType.TextInput.PortDescriptor);
                 List<RuntimeBlock> waitingHere;
                 msgTextPort.GetValue(msgTextPort, out msgText, out waitingHere);
                 if (waitingHere != null)
@@ -95,14 +96,14 @@ namespace SympholightCore.Workflow.Blocks.Data.Flow
         private LogLevel GetMessageLevel(ref List<RuntimeBlock> waitingFor)
         {
             var level = LogLevel.Message;
-            RuntimeBlockProperty<LogLevel> msgLevelProp = GetProperty(LoggerDescriptor.MessageLevel.PropertyDescriptor) as RuntimeBlockProperty<LogLevel>;
+            RuntimeBlockProperty<LogLevel> msgLevelProp = GetProperty(DataTypeAnyBlockType.LevelInput.PropertyDescriptor) as RuntimeBlockProperty<LogLevel>;
             if (msgLevelProp != null)
             {
                 level = msgLevelProp.Value;
             }
             else
             {
-                var msgLevelPort = (RuntimeDataPort<string>)GetPort(LoggerDescriptor.MessageLevel.PortDescriptor);
+                var msgLevelPort = (RuntimeDataPort<string>)GetPort(DataTypeAnyBlockType.LevelInput.PortDescriptor);
                 string msgLevel;
                 List<RuntimeBlock> waitingForHere;
                 msgLevelPort.GetValue(msgLevelPort, out msgLevel, out waitingForHere);

@@ -1,3 +1,4 @@
+using SympholightCore.SharedBlocks.Misc.Model;
 using SympholightCore.Workflow.Engine;
 
 namespace SympholightCore.Workflow.Blocks.Data.Flow
@@ -9,7 +10,7 @@ namespace SympholightCore.Workflow.Blocks.Data.Flow
         /// </summary>
         public static LoggerRuntimeBlockFactory Instance = new LoggerRuntimeBlockFactory();
 
-        private LoggerRuntimeBlockFactory() : base(LoggerDescriptor.Descriptor)
+        private LoggerRuntimeBlockFactory() : base(DataTypeAnyBlockType.Type)
         {
         }
 
