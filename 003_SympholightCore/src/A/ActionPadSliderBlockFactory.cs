@@ -2,7 +2,6 @@ using Torverex.Content.ActionPad.Controls.ContentModel;
 using Torverex.Content.Model;
 using Torverex.Devices.Interfaces;
 using SympholightCore.Workflow.Blocks.Content.Model;
-using SympholightCore.Workflow.Blocks;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using System;
@@ -26,7 +25,7 @@ namespace A
         /// <param name="designTimeContent">The design time content.</param>
         /// <param name="workflowModel">The workflow model.</param>
         public ActionPadSliderBlockFactory(DesignTimeContent designTimeContent, IDesignTimeWorkflowModel workflowModel)
-            : base(RectVisibilityControlBlockDescriptors.BlockKind, ApSlider.Class, designTimeContent, workflowModel, hierarchyElementClass)
+            : base(HRS.Definition, ApSlider.Class, designTimeContent, workflowModel, hierarchyElementClass)
         {
         }
 
@@ -67,7 +66,7 @@ namespace A
         {
             // A new block on every call. The factory adds only its ManufacturedType to the
             // caller's arguments.
-            return new ContentTargetDesignTimeBlock(workflowModel, ManufacturedType, xamlTag, left, top, blockId, previousBlockId, scheduleMode, spawnId);
+            return new XRS(workflowModel, ManufacturedType, xamlTag, left, top, blockId, previousBlockId, scheduleMode, spawnId);
         }
     }
 }

@@ -12,6 +12,10 @@ namespace A {
 
         public static readonly InterchangeableInputDescriptor EnableInput;
 
+        public static readonly StringPortDescriptor bjh;
+
+        public static readonly BoolPortDescriptor bji;
+
         static VRS() {
             // The port and the property share the same name and label keys, so the input can
             // switch between the two forms. It starts as a port, and when used as a property it
@@ -107,12 +111,18 @@ namespace A {
 
         public static readonly InterchangeableInputDescriptor EnableInput;
 
+        public static readonly DynamicPortDescriptor bjn;
+
+        public static readonly DynamicPortDescriptor D;
+
+        public static readonly BoolPortDescriptor bjr;
+
         static HRS() {
-            // This dynamic port accepts either a double or the QVM.K type. The matching output
+            // This dynamic port accepts either a double or the Int64BlockDataType.Instance type. The matching output
             // below takes the same two types.
-            HRS.bjn = new DynamicPortDescriptor(OPS.K(146375), OPS.K(146396), PortDirection.In, AllowedPortModes.Passive, null, new IBlockDataType[] {DoubleBlockProperty.Type, QVM.K});
+            HRS.bjn = new DynamicPortDescriptor(OPS.K(146375), OPS.K(146396), PortDirection.In, AllowedPortModes.Passive, null, new IBlockDataType[] {DoubleBlockProperty.Type, Int64BlockDataType.Instance});
             // The output is Active-only, while the input above is Passive-only.
-            HRS.D = new DynamicPortDescriptor(OPS.K(146419), OPS.K(146436), PortDirection.Out, AllowedPortModes.Active, null, new IBlockDataType[] {DoubleBlockProperty.Type, QVM.K});
+            HRS.D = new DynamicPortDescriptor(OPS.K(146419), OPS.K(146436), PortDirection.Out, AllowedPortModes.Active, null, new IBlockDataType[] {DoubleBlockProperty.Type, Int64BlockDataType.Instance});
             // Both flag settings default to true. The third key passed to each is an extra text
             // key, separate from the name and label.
             HRS.FirstFlagProperty = new BoolBlockPropertyDescriptor(OPS.K(142584), OPS.K(142651), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(142706));
@@ -163,6 +173,10 @@ namespace A {
         public static readonly BoolBlockPropertyDescriptor FirstFlagProperty;
 
         public static readonly BoolBlockPropertyDescriptor SecondFlagProperty;
+
+        public static readonly BoolPortDescriptor bjw;
+
+        public static readonly BoolPortDescriptor bjx;
 
         static LRS() {
             LRS.FirstTextInput = new InterchangeableInputDescriptor(new StringPortDescriptor(OPS.K(142215), OPS.K(142236), PortDirection.In, AllowedPortModes.Both), new StringBlockPropertyDescriptor(OPS.K(142215), OPS.K(142236), "", WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);

@@ -4,7 +4,6 @@ using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Controls.ApLabel;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
-using SympholightCore.Workflow.Model.Configuration;
 using Torverex.Content.ActionPad.Controls.ContentModel;
 using Torverex.Content.Model;
 using Xunit;
@@ -26,11 +25,11 @@ namespace Sympholight.Tests.Workflow.ApBlocks
             {
                 var running = Assert.IsType<WfbApLabelConfiguration>(runningBlock);
                 var control = Assert.IsType<A.RLS>(instance);
-                ActionPadBlockBench.SetProperty(block, WApLabelConfiguration.Text.Identifier, "Open");
+                ActionPadBlockBench.SetProperty(block, A.VRS.TextInput.Identifier, "Open");
 
                 Assert.True(BlockTestBench.WaitFor(() => control.GetPropertyValue(ApLabel.PropertyText) == "Open"), "the text did not reach the label");
 
-                var current = (RuntimeDataPort<string>)running.FindPort(WApLabelConfiguration.TextOutput.Identifier);
+                var current = (RuntimeDataPort<string>)running.FindPort(A.VRS.bjh.Identifier);
                 control.SetPropertyValue(ApLabel.PropertyText, "Closed");
                 Assert.True(BlockTestBench.WaitFor(() => current.CurrentValue == "Closed"), "the text output did not follow the label");
             });
@@ -50,13 +49,13 @@ namespace Sympholight.Tests.Workflow.ApBlocks
                 design.RegisterBlockFactory(factory);
                 reloaded.RegisterBlockFactory(again);
                 var block = (DesignTimeBlock)design.CreateDesignTimeBlock(factory.ManufacturedType, 0, 0, design.CreateTab("Main").TabIdentifier, label.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
-                ActionPadBlockBench.SetProperty(block, WApLabelConfiguration.Text.Identifier, "Open");
+                ActionPadBlockBench.SetProperty(block, A.VRS.TextInput.Identifier, "Open");
 
                 Assert.True(new PersistentModelReader(reloaded).LoadFromPersistentModel(new PersistentModelWriter(design).SaveToPersistentModel()));
 
                 var loaded = reloaded.FindBlockByBlockId(block.Id);
                 Assert.Equal(label.ID.ToString(), loaded.TargetId);
-                Assert.Equal("Open", ((IDesignTimeBlockProperty)loaded.InterchangeableInputs.Single(x => x.Identifier == WApLabelConfiguration.Text.Identifier).CurrentContent).Value);
+                Assert.Equal("Open", ((IDesignTimeBlockProperty)loaded.InterchangeableInputs.Single(x => x.Identifier == A.VRS.TextInput.Identifier).CurrentContent).Value);
             }
         }
     }

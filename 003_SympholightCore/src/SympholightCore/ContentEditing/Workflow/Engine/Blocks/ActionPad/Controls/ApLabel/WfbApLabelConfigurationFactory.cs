@@ -5,7 +5,7 @@ using Torverex.Contracts.Internal.Engine;
 using Torverex.Contracts.Internal.ShowManagement.Persistence;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
-using SympholightCore.Workflow.Model.Configuration;
+using A;
 
 
 namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Controls.ApLabel
@@ -22,7 +22,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
 
         /// <param name="content">Runtime content.</param>
         /// <param name="designTimeWorkflowModel">Design time work flow.</param>
-        public WfbApLabelConfigurationFactory(RuntimeContent content, IDesignTimeWorkflowModel designTimeWorkflowModel, IShowFileManager sfm, IEngineCoreInternal engine) : base(WApLabelConfiguration.Instance)
+        public WfbApLabelConfigurationFactory(RuntimeContent content, IDesignTimeWorkflowModel designTimeWorkflowModel, IShowFileManager sfm, IEngineCoreInternal engine) : base(VRS.Definition)
         {
             // Shared by every block this factory creates; each block subscribes to show file loads
             // and engine starts through these.
