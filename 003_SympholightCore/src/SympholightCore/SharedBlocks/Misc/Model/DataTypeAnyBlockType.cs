@@ -6,8 +6,9 @@ using SympholightCore.Workflow.Model.Descriptors;
 namespace SympholightCore.SharedBlocks.Misc.Model
 {
     /// <summary>
-    /// Static type for the data-type-any block. It has two shared ports, a passive string value
-    /// input, one flag property and two inputs that can be either a port or a property.
+    /// Static type for the data-type-any block, the logger. It has two shared ports, a passive string
+    /// value input, a text output, one flag property and two inputs that can be either a port or a
+    /// property.
     /// </summary>
     internal static class DataTypeAnyBlockType
     {
