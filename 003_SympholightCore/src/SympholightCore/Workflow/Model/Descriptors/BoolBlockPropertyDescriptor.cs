@@ -12,5 +12,10 @@ namespace SympholightCore.Workflow.Model.Descriptors
 		{
 
 		}
+
+		public BoolBlockPropertyDescriptor(string identifier, string displayName, bool value, WorkflowPropertyAccess access, IPortDescriptor dependsOnPortDescriptor, string description) : this(identifier, displayName, value, access, description)
+		{
+			DependsOnPortDescriptor = dependsOnPortDescriptor;
+		}
 	}
 }

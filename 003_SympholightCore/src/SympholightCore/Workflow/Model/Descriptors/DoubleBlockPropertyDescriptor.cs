@@ -8,7 +8,7 @@ namespace SympholightCore.Workflow.Model.Descriptors
 	/// </summary>
 	public static class DoubleBlockProperty
 	{
-		public static readonly IBlockDataType<double, double> Type = DoubleBlockDataType.Instance;
+		public static readonly IBlockDataType<double, double> Type = SympholightCore.Content.Workflow.DoubleDataType.Instance;
 	}
 	/// <summary>
 	/// Describes a double block property; this class is not sealed, so subclasses are allowed.
@@ -18,6 +18,11 @@ namespace SympholightCore.Workflow.Model.Descriptors
 		public DoubleBlockPropertyDescriptor(string identifier, string displayName, double value, WorkflowPropertyAccess access, string description, string category = null, params IBlockDataType[] additionalDataTypes) : base(identifier, displayName, DoubleBlockProperty.Type, value, access, description, category, additionalDataTypes)
 		{
 
+		}
+
+		public DoubleBlockPropertyDescriptor(string identifier, string displayName, double value, WorkflowPropertyAccess access, IPortDescriptor dependsOnPortDescriptor, string description) : this(identifier, displayName, value, access, description)
+		{
+			DependsOnPortDescriptor = dependsOnPortDescriptor;
 		}
 	}
 }
