@@ -46,12 +46,72 @@ namespace Sympholight
     private static readonly log4net.ILog _notify = log4net.LogManager.GetLogger(Torverex.Base.Logging.LogConfiguration.NotifierRepositoryName, typeof(MainWindow));
     private static readonly log4net.ILog _log = log4net.LogManager.GetLogger("GUI");
 
+    /// <summary>
+    /// Lock object for state touched off the UI thread, for example from the System.Timers idle
+    /// timer, whose Elapsed event does not run on the dispatcher.
+    /// </summary>
+    private readonly object _syncRoot;
+    private readonly string _clientName;
+    private readonly SelectionManager _deviceSelectionManager;
+    private readonly SelectionManager _sceneSelectionManager;
+    /// <summary>
+    /// DispatcherTimer ticks run on the UI thread, so their handlers may touch WPF elements
+    /// directly.
+    /// </summary>
+    private readonly DispatcherTimer _statusBarUpdateTimer;
+    private readonly DispatcherTimer _fpsUpdateTimer;
+    private readonly DispatcherTimer _selectionUpdateTimer;
     private readonly ContentRenderPipeline _contentRenderPipeline;
     private readonly AddressEditor _addressEditor;
+    private TimeLineEditor timeLineEditor;
+    private TimelineCloneEditor cloneEditor;
     private readonly RenderManager _renderManager;
     private readonly LayoutLayerManager _layoutLayerManager;
     public WireModel WireModel;
+    private DataHubClient Client;
+    /// <summary>
+    /// One byte array per frame buffer; the outer array and each inner array can differ in length.
+    /// </summary>
+    private byte[][] _frameBuffers;
     private WaveCanvasManager _waveCanvasManager;
+    private bool _isInitialized;
+    private bool _isClosing;
+    private string _lastProjectPath;
+    private string _lastLayoutName;
+    private string _statusText;
+    private Visibility _toolbarVisibility;
+    private bool _isFullScreen;
+    private bool _isDeviceTreeVisible;
+    private bool _isSceneTreeVisible;
+    private bool _isLogVisible;
+    private bool _isSimulationRunning;
+    private ShowTreeData _showTreeData;
+    private SceneTreeData _sceneTreeData;
+    private string _draggedItemName;
+    private Point _dragStartPoint;
+    private bool _isDragging;
+    private bool _isMouseDown;
+    /// <summary>
+    /// Unlike the DispatcherTimer fields, this timer raises Elapsed on a thread-pool thread, so UI
+    /// access from it has to go through the Dispatcher.
+    /// </summary>
+    private System.Timers.Timer _idleTimer;
+    private int _frameCounter;
+    private GroupEffectRectangleState _groupEffectRectangleState;
+    private Wave3DClipboard _wave3DClipboard;
+    private WindowState _previousWindowState;
+    private bool _wasMaximizedBeforeFullScreen;
+    private string _currentLayoutFile;
+    private bool _isProjectLoading;
+    private bool _isExporting;
+    private long _lastRenderTicks;
+    private readonly DispatcherTimer _remoteControlTimer;
+    private readonly DispatcherTimer _connectionCheckTimer;
+    private readonly List<IRemoteControlClient> _remoteControlClients;
+    /// <summary>
+    /// A set, so adding a device id that is already selected has no effect.
+    /// </summary>
+    private readonly HashSet<Guid> _selectedDeviceIds;
     private IWaveCanvasConfiguration _waveCanvasConfiguration;
     private readonly SympholightWpfFrontend _frontend;
     private readonly LayoutEditor _layoutEditor;
@@ -60,8 +120,6 @@ namespace Sympholight
     private readonly SelectionManager _tablevSelectionManager;
     private TimelineCloneEditor _timelineCloneEditor;
     private Sympholight.ContentTab.Scenes.SceneModelManager _sceneModelManager;
-    private ShowTreeData _showTreeData;
-    private Wave3DClipboard _wave3DClipboard;
     private EffectFactory kj;
 
     #region ICommandManager
@@ -70,5 +128,10 @@ namespace Sympholight
 
     #endregion ICommandManager
 
+    private readonly LruHandling _lruHandling;
+    /// <summary>
+    /// Batches status updates so that frequent changes do not each trigger a refresh.
+    /// </summary>
+    private DelayedActionCall _delayedStatusUpdate;
   }
 }
