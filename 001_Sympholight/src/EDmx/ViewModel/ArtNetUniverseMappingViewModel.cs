@@ -51,6 +51,7 @@ public sealed class ArtNetUniverseMappingViewModel : INotifyPropertyChanged, IDi
 			if (_universeConfiguration.UseCredit.Value != value)
 			{
 				_universeConfiguration.UseCredit.Value = value;
+				_universeConfiguration.Commit();
 				_model.IsDirty = true;
 			}
 		}
@@ -81,6 +82,7 @@ public sealed class ArtNetUniverseMappingViewModel : INotifyPropertyChanged, IDi
 			if (value < Math.Pow(2.0, 15.0))
 			{
 				_universeConfiguration.UniverseId.Value = value;
+				_universeConfiguration.Commit();
 				_model.IsDirty = true;
 			}
 		}
@@ -117,6 +119,7 @@ public sealed class ArtNetUniverseMappingViewModel : INotifyPropertyChanged, IDi
 				_universeConfiguration.SympholightUniverse.Value = ((IAttributedElement)val).ID;
 				_mappedUniverse = value;
 			}
+			((DistributedObject)_universeConfiguration).Commit();
 			_model.IsDirty = true;
 			OnPropertyChanged("IsUniverseIdSet");
 		}
@@ -133,6 +136,7 @@ public sealed class ArtNetUniverseMappingViewModel : INotifyPropertyChanged, IDi
 		set
 		{
 			_universeConfiguration.UnicastIp.Value = value;
+			((DistributedObject)_universeConfiguration).Commit();
 			_model.IsDirty = true;
 		}
 	}
@@ -235,6 +239,7 @@ public sealed class ArtNetUniverseMappingViewModel : INotifyPropertyChanged, IDi
 		{
 			_universeConfiguration.SympholightUniverse.Value = ((IAttributedElement)val).ID;
 		}
+		((DistributedObject)_universeConfiguration).Commit();
 		_model.IsDirty = true;
 		OnPropertyChanged("IsUniverseIdSet");
 	}

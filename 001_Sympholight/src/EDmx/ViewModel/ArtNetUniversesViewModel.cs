@@ -100,6 +100,7 @@ namespace Sympholight.EDmx.ViewModel
 
             this.systemModel.BusCreated += this.SystemModel_BusCreated;
             this.systemModel.BusDeleted += this.SystemModel_BusDeleted;
+            this.systemModel.AttributeChanging += this.SystemModel_AttributeChanging;
             this.systemModel.AttributeChanged += this.SystemModel_AttributeChanged;
             this.systemModel.UpdateEnded += this.SystemModel_Loaded;
             this.systemModel.Cleared += this.SystemModel_Cleared;
@@ -289,6 +290,7 @@ namespace Sympholight.EDmx.ViewModel
 
             this.systemModel.BusCreated -= this.SystemModel_BusCreated;
             this.systemModel.BusDeleted -= this.SystemModel_BusDeleted;
+            this.systemModel.AttributeChanging -= this.SystemModel_AttributeChanging;
             this.systemModel.AttributeChanged -= this.SystemModel_AttributeChanged;
             this.systemModel.UpdateEnded -= this.SystemModel_Loaded;
             this.systemModel.Cleared -= this.SystemModel_Cleared;
@@ -367,8 +369,6 @@ namespace Sympholight.EDmx.ViewModel
         {
             if (e.Attribute.Descriptor == Torverex.Devices.Configuration.Bus.NameAttribute && e.Attribute.Owner.Type == DmxBus.Type)
             {
-                // The system model reports the rename once done: the old name is the listed one no DMX bus has now.
-                this.oldMappedUniverse = this.AvailableMappings.FirstOrDefault(name => !this.systemModel.Busses.Any(bus => bus.Type == DmxBus.Type && bus.Name == name));
                 // The affected rows are copied into a list before anything is renamed. Once a
                 // row's MappedUniverse changes, GetMapping would no longer match it.
                 List<ArtNetUniverseMappingViewModel> affectedUniverses = new List<ArtNetUniverseMappingViewModel>(

@@ -85,6 +85,7 @@ namespace Sympholight.EDmx.ViewModel
                 if (this.universeConfiguration.UseCredit.Value != value)
                 {
                     this.universeConfiguration.UseCredit.Value = value;
+                    this.universeConfiguration.Commit();
                     this.model.IsDirty = true;
                 }
             }
@@ -117,6 +118,7 @@ namespace Sympholight.EDmx.ViewModel
                 if (value < Math.Pow(2, 16))
                 {
                     this.universeConfiguration.UniverseId.Value = value;
+                    this.universeConfiguration.Commit();
                     this.model.IsDirty = true;
                 }
             }
@@ -160,6 +162,7 @@ namespace Sympholight.EDmx.ViewModel
 
                 // Every assignment commits and marks the repository dirty, including one that
                 // keeps the same value.
+                this.universeConfiguration.Commit();
                 this.model.IsDirty = true;
 
                 this.OnPropertyChanged(nameof(this.MappedUniverse));
@@ -202,6 +205,7 @@ namespace Sympholight.EDmx.ViewModel
                 this.universeConfiguration.SympholightUniverse.Value = mapBusOld.ID;
             }
 
+            this.universeConfiguration.Commit();
             this.model.IsDirty = true;
 
             this.OnPropertyChanged(nameof(this.MappedUniverse));
@@ -214,6 +218,7 @@ namespace Sympholight.EDmx.ViewModel
             set
             {
                 this.universeConfiguration.UnicastIp.Value = value;
+                this.universeConfiguration.Commit();
                 this.model.IsDirty = true;
             }
         }
@@ -380,6 +385,7 @@ namespace Sympholight.EDmx.ViewModel
             this.creditManager.UsedCreditsChanged += OnCreditsChanged;
             this.systemModel.BusCreated += SystemModelOnBusCreated;
             this.systemModel.BusDeleted += SystemModelOnBusDeleted;
+            this.systemModel.AttributeChanging += SystemModelOnAttributeChanging;
             this.systemModel.AttributeChanged += SystemModelOnAttributeChanged;
             this.systemModel.UpdateEnded += OnSystemModelLoaded;
             this.systemModel.Cleared += OnSystemModelCleared;
@@ -450,8 +456,6 @@ namespace Sympholight.EDmx.ViewModel
         {
             if (args.Attribute.Descriptor == Torverex.Devices.Configuration.Bus.NameAttribute && args.Attribute.Owner.Type == DmxBus.Type)
             {
-                // The system model reports the rename once done: the old name is the listed one no DMX bus has now.
-                this.changedTargetName = this.AvailableMappings.FirstOrDefault(name => !this.systemModel.Busses.Any(bus => bus.Type == DmxBus.Type && string.Equals(bus.Name, name, StringComparison.CurrentCultureIgnoreCase)));
                 // Collect the affected rows first, while they still carry the old name.
                 // Materializing the list keeps enumeration stable while each row's MappedUniverse
                 // is reassigned below.
@@ -559,6 +563,7 @@ namespace Sympholight.EDmx.ViewModel
             this.creditManager.UsedCreditsChanged -= OnCreditsChanged;
             this.systemModel.BusCreated -= SystemModelOnBusCreated;
             this.systemModel.BusDeleted -= SystemModelOnBusDeleted;
+            this.systemModel.AttributeChanging -= SystemModelOnAttributeChanging;
             this.systemModel.AttributeChanged -= SystemModelOnAttributeChanged;
             this.systemModel.UpdateEnded -= OnSystemModelLoaded;
             this.systemModel.Cleared -= OnSystemModelCleared;

@@ -40,6 +40,17 @@ namespace Torverex.DistributedData
 		}
 
 		/// <summary>
+		/// Hands the values set on the object to the distributed data. The hub is this instance,
+		/// whose repository holds this very object, and its readers (the Art-Net and sACN outputs
+		/// read the universes' values every frame) read the values in place: what is left is to
+		/// tell the object, as when its repository's objects are restored.
+		/// </summary>
+		public void Commit()
+		{
+			Reload();
+		}
+
+		/// <summary>
 		/// The values of the registered properties, as UTF-8 JSON keyed by property name.
 		/// </summary>
 		internal byte[] SaveProperties()

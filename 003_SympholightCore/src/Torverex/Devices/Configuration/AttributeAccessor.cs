@@ -9,7 +9,7 @@ namespace Torverex.Devices.Configuration
 {
     /// <summary>
     /// An attribute with a value of type <typeparamref name="T"/>; it starts at the descriptor's
-    /// default, and each change of the value is reported to the model. Text is read and written
+    /// default, and each change of the value is reported to the model, before and after. Text is read and written
     /// in the invariant culture.
     /// </summary>
     public sealed class AttributeAccessor<T> : AttributeAccessorBase, Contracts.Internal.Configuration.Accessors.IAttributeAccessor<T>
@@ -32,6 +32,7 @@ namespace Torverex.Devices.Configuration
                 if (EqualityComparer<T>.Default.Equals(this.value, value))
                     return;
 
+                (Model as SystemModel)?.OnAttributeChanging(this);
                 this.value = value;
                 changed?.Invoke(this);
             }
@@ -51,6 +52,7 @@ namespace Torverex.Devices.Configuration
 
         public override void SetValueForceUpdate(object newValue)
         {
+            (Model as SystemModel)?.OnAttributeChanging(this);
             value = (T) newValue;
             changed?.Invoke(this);
         }

@@ -38,6 +38,8 @@ namespace Torverex.Devices.Configuration
 
         public event EventHandler IsDirtyChanged;
 
+        public event EventHandler<AttributeEventArgs> AttributeChanging;
+
         public event EventHandler<AttributeEventArgs> AttributeChanged;
 
         public event EventHandler<BusRoleEventArgs> DeviceConnected;
@@ -301,6 +303,14 @@ namespace Torverex.Devices.Configuration
                 uniqueNameComponent.Clear();
 
             Cleared?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Called by an attribute of the model's elements before it takes a new value.
+        /// </summary>
+        internal void OnAttributeChanging(IAttributeAccessorBase attribute)
+        {
+            AttributeChanging?.Invoke(this, new AttributeEventArgs(attribute));
         }
 
         /// <summary>

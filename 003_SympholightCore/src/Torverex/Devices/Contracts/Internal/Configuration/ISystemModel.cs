@@ -12,6 +12,11 @@ namespace Torverex.Devices.Contracts.Internal.Configuration
     {
         event EventHandler IsDirtyChanged;
 
+        /// <summary>
+        /// Raised before an attribute takes a new value; the attribute still holds the old one.
+        /// </summary>
+        event EventHandler<AttributeEventArgs> AttributeChanging;
+
         event EventHandler<AttributeEventArgs> AttributeChanged;
 
         event EventHandler<BusRoleEventArgs> DeviceConnected;
