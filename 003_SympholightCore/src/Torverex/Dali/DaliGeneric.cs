@@ -77,6 +77,26 @@ namespace Torverex.Dali
 		}
 
 		/// <summary>
+		/// The light output of the arc power level above the one nearest to <paramref name="percent"/>
+		/// on the logarithmic curve (a DALI value stepped up); 100 % stays.
+		/// </summary>
+		public static double GetNextPercentage(double percent)
+		{
+			var level = ConvertArcPercentToByte(DaliBallastDimmingCurveType.Logarithmic, percent, false);
+			return ConvertArcLogarithmicByteToPercent((byte) Math.Min(MaxArcLevel, level + 1), false);
+		}
+
+		/// <summary>
+		/// The light output of the arc power level below the one nearest to <paramref name="percent"/>
+		/// on the logarithmic curve (a DALI value stepped down); off stays.
+		/// </summary>
+		public static double GetPrevPercentage(double percent)
+		{
+			var level = ConvertArcPercentToByte(DaliBallastDimmingCurveType.Logarithmic, percent, false);
+			return ConvertArcLogarithmicByteToPercent((byte) Math.Max(0, level - 1), false);
+		}
+
+		/// <summary>
 		/// The colour temperature <paramref name="kelvin"/> in mirek (1 000 000 / K), as DALI
 		/// colour control gear takes it; 0 K gives 0.
 		/// </summary>

@@ -41,8 +41,8 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl
             ChannelZeroCommand = new ChannelZeroCommand(this);
 
             _deviceTypeCategories = new List<DeviceCategory>(deviceTypeCategories);
-            IncreaseValueCommand = new ChannelValueStepCommand(1);
-            DecreaseValueCommand = new ChannelValueStepCommand(-1);
+            IncreaseValueCommand = new IncreaseValueCommand();
+            DecreaseValueCommand = new DecreaseValueCommand();
             Devices = new ObservableCollection<DeviceModel>();
             SelectedDevices = new ObservableRangeCollection<DeviceModel>();
             SelectedChannels = new ChannelIndicator();
@@ -76,9 +76,9 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl
 
         public bool IsDaliScene { get; set; }
 
-        public ChannelValueStepCommand IncreaseValueCommand { get; }
+        public IncreaseValueCommand IncreaseValueCommand { get; }
 
-        public ChannelValueStepCommand DecreaseValueCommand { get; }
+        public DecreaseValueCommand DecreaseValueCommand { get; }
 
         public ChannelFullCommand ChannelFullCommand { get; }
 

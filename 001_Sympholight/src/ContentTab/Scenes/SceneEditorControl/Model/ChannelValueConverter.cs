@@ -10,6 +10,11 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.Model
     internal interface ChannelValueConverter
     {
         /// <summary>
+        /// The highest raw value, shown as 100 %.
+        /// </summary>
+        byte Maximum { get; }
+
+        /// <summary>
         /// The text shown for <paramref name="value"/>.
         /// </summary>
         string Convert(object value, bool usePercentage);
