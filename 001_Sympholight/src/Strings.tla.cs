@@ -1,7 +1,8 @@
 namespace Sympholight {
     /// <summary>
     ///   The timeline clone editor's texts (creating a sequence, exchanging a sequence) and the
-    ///   name prefix of a template saved from the timeline, looked up by name as the other entries are.
+    ///   name prefix of a template saved from the timeline and the label of an imported gradient, looked
+    ///   up by name as the other entries are.
     /// </summary>
     public partial class Strings {
         public static string SequenceManager_CreateSequenceAt {
@@ -43,6 +44,12 @@ namespace Sympholight {
         public static string SympholightDefaultTemplatePrefix {
             get {
                 return ResourceManager.GetString("SympholightDefaultTemplatePrefix", resourceCulture);
+            }
+        }
+
+        public static string ColorStopsLabel {
+            get {
+                return ResourceManager.GetString("ColorStopsLabel", resourceCulture);
             }
         }
     }

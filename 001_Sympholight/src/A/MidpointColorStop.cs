@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Media;
 using Torverex.Scripting.Compatibility;
+using Sympholight.PropertyEditor.ValueEditors.GradientEditor;
 using Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop;
 
 namespace A
@@ -43,7 +44,7 @@ namespace A
         /// <summary>
         /// Requires right at or after left; equal locations give a stop at that same location.
         /// </summary>
-        internal static MidpointColorStop FromMidpoint(LM right, LM left)
+        internal static MidpointColorStop FromMidpoint(ColorStop right, ColorStop left)
         {
             if (right.Location < left.Location)
             {
@@ -55,7 +56,7 @@ namespace A
             Int32 position = (Int32)Math.Round(((right.Location - left.Location) * (right.Midpoint / OF.iqe(67447))) + left.Location);
             // The colour blend uses a fixed weight rather than Midpoint, so only the position
             // follows the midpoint.
-            ProPhotoColor interpolated = ProPhotoColor.Interpolate(left.Color.IQ(), right.Color.IQ(), OF.iqd(67455));
+            ProPhotoColor interpolated = ProPhotoColor.Interpolate(left.Color.ToProPhotoColor(), right.Color.ToProPhotoColor(), OF.iqd(67455));
 
             return new MidpointColorStop(position, interpolated);
         }

@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using A;
+using Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop;
+using DescriptorKey = Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop.SM;
 
 namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor
 {
@@ -75,13 +78,13 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor
 		/// </summary>
 		internal static ColorStop ReadFromStream(BinaryReader reader)
 		{
-			int num = FileFormatHelper.ReadObjectCount(reader);
+			int num = GrdFile.ReadInt32(reader);
 			long num2 = reader.BaseStream.Position - 1L;
 			System.Collections.Generic.Dictionary<DescriptorKey, object> dictionary = new System.Collections.Generic.Dictionary<DescriptorKey, object>();
 			for (int i = 0; i < num; i++)
 			{
-				DescriptorKey key = FileFormatHelper.ReadObjectKey(reader);
-				object value = FileFormatHelper.ReadObject(reader);
+				DescriptorKey key = GrdFile.ReadTypeKey(reader);
+				object value = GrdFile.ReadValue(reader);
 				try
 				{
 					dictionary.Add(key, value);
@@ -107,7 +110,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor
 			// A foreground or background stop stores no color of its own and becomes a UserColor
 			// placeholder. Only a user stop needs a Color entry, and any other type throws
 			// NotSupportedException.
-			DescriptorKey stopType = ((EnumeratedValue)dictionary[DescriptorKey.Type]).Value;
+			DescriptorKey stopType = ((KeyPair)dictionary[DescriptorKey.Type]).Second;
 			if (stopType != DescriptorKey.ForegroundColor)
 			{
 				if (stopType != DescriptorKey.BackgroundColor)
@@ -124,12 +127,12 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor
 				}
 				else
 				{
-					value2 = new UserColor(UserColor.ColorType.Background);
+					value2 = new ContextColor(ContextColor.ColorKind.Background);
 				}
 			}
 			else
 			{
-				value2 = new UserColor(UserColor.ColorType.Foreground);
+				value2 = new ContextColor(ContextColor.ColorKind.Foreground);
 			}
 			return new ColorStop(value2, (int)dictionary[DescriptorKey.Location], (int)dictionary[DescriptorKey.Midpoint]);
 		}

@@ -4,6 +4,7 @@ using System.Windows.Media;
 using Torverex.Scripting.Compatibility;
 using Sympholight.Common.Utils;
 using Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop;
+using DescriptorKey = Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop.SM;
 
 namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor
 {
@@ -73,15 +74,15 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor
 		internal static KnownNamedColor ReadFromStream(BinaryReader reader)
 		{
 			KnownNamedColor result;
-			int num = FileFormatHelper.ReadObjectCount(reader);
+			int num = GrdFile.ReadInt32(reader);
 			long num2 = reader.BaseStream.Position - 1;
 			if (11 == num)
 			{
 				System.Collections.Generic.Dictionary<DescriptorKey, object> dictionary = new System.Collections.Generic.Dictionary<DescriptorKey, object>();
 				for (int i = 0; i < num; i++)
 				{
-					DescriptorKey key = FileFormatHelper.ReadObjectKey(reader);
-					object value = FileFormatHelper.ReadObject(reader);
+					DescriptorKey key = GrdFile.ReadTypeKey(reader);
+					object value = GrdFile.ReadValue(reader);
 					try
 					{
 						// A key that appears twice makes Add throw, and that becomes a format
@@ -210,15 +211,15 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor
 		internal static CMYKNamedColor ReadFromStream(BinaryReader reader)
 		{
 			CMYKNamedColor result = null;
-			int i = FileFormatHelper.ReadObjectCount(reader);
+			int i = GrdFile.ReadInt32(reader);
 			long position = reader.BaseStream.Position - 1L;
 			if (4 == i)
 			{
 				System.Collections.Generic.Dictionary<DescriptorKey, object> dictionary = new System.Collections.Generic.Dictionary<DescriptorKey, object>();
 				for (int j = 0; j < i; j++)
 				{
-					DescriptorKey key = FileFormatHelper.ReadObjectKey(reader);
-					object value = FileFormatHelper.ReadObject(reader);
+					DescriptorKey key = GrdFile.ReadTypeKey(reader);
+					object value = GrdFile.ReadValue(reader);
 					try
 					{
 						dictionary.Add(key, value);

@@ -4,6 +4,8 @@ using System.Windows.Media;
 using Torverex.Scripting.Compatibility;
 using Sympholight.Common.Utils;
 using Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop;
+using A;
+using ProPhotoGradientStop = A.MidpointColorStop;
 
 namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor
 {
@@ -11,7 +13,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor
 	/// Gradient read from a gradient file; it holds color stops and transparency stops kept in
 	/// separate lists.
 	/// </summary>
-	internal sealed class PhotoshopGradient : ThreeWaySize
+	internal sealed class PhotoshopGradient : AGradient
 	{
 		#region properties
 
@@ -124,7 +126,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor
 			return Strings.ColorStopsLabel + Name;
 		}
 
-		internal override ProPhotoGradient ToProPhotoGradient()
+		internal override ProPhotoGradient ToGradient()
 		{
 			// Capacity allows for one extra midpoint stop between each pair of stops. This is
 			// Count*2-1, which is -1 for an empty list and then throws.

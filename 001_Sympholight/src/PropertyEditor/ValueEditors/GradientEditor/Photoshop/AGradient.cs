@@ -84,7 +84,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
             return gradient;
         }
 
-        private static MM CreateCustomStopsGradient(Dictionary<SM, Object> attributes, Int64 entryAt)
+        private static PhotoshopGradient CreateCustomStopsGradient(Dictionary<SM, Object> attributes, Int64 entryAt)
         {
             if (!attributes.ContainsKey(SM.Name))
             {
@@ -109,10 +109,10 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
             // Entries that are not color stops become null through the "as" cast instead of
             // throwing.
             var colorList = (List<Object>)attributes[SM.Colors];
-            var colorStops = new List<LM>(colorList.Count);
+            var colorStops = new List<ColorStop>(colorList.Count);
             for (var i = 0; i < colorList.Count; i++)
             {
-                colorStops.Add(colorList[i] as LM);
+                colorStops.Add(colorList[i] as ColorStop);
             }
 
             var transparencyList = (List<Object>)attributes[SM.Transparency];
@@ -126,7 +126,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
             // 2048 gives 50.
             var interpolation = (Double)attributes[SM.Interpolation] / 4096.0 * 100.0;
 
-            return new MM((String)attributes[SM.Name], interpolation, colorStops, transparencyStops);
+            return new PhotoshopGradient((String)attributes[SM.Name], interpolation, colorStops, transparencyStops);
         }
 
         private static NoiseGradient CreateNoiseGradient(Dictionary<SM, Object> attributes, Int64 entryAt)

@@ -173,7 +173,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
                     break;
 
                 case SM.ColorStop:
-                    value = LM.Open(reader);
+                    value = ColorStop.ReadFromStream(reader);
                     break;
 
                 case SM.RgbColor:
@@ -185,7 +185,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
                     break;
 
                 case SM.CmykColor:
-                    value = CM.Open(reader);
+                    value = CMYKNamedColor.ReadFromStream(reader);
                     break;
 
                 case SM.HsbColor:
@@ -201,7 +201,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
                     break;
 
                 case SM.BookColor:
-                    value = KM.Open(reader);
+                    value = KnownNamedColor.ReadFromStream(reader);
                     break;
 
                 // An unknown class cannot be skipped because its body length is not known, so

@@ -185,5 +185,17 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
 
         /// <summary>B, as A/LabColor.cs names it.</summary>
         BR = B,
+
+        /// <summary>Book, as PhotoshopColor.cs names it.</summary>
+        BookName = Book,
+
+        /// <summary>Name, as PhotoshopColor.cs names it.</summary>
+        ColorName = Name,
+
+        /// <summary>The string key "bookID", which GrdFile does not read.</summary>
+        BookId = 3,
+
+        /// <summary>The string key "bookKey", which GrdFile does not read.</summary>
+        BookKey = 4,
     }
 }
