@@ -16,7 +16,7 @@ namespace SympholightCore.Workflow.Blocks
         /// <summary>The data type of the workflow's double ports, under the name the block reads it.</summary>
         private static class DoubleDataType
         {
-            public static readonly IBlockDataType Instance = DoubleBlockDataType.Instance;
+            public static readonly IBlockDataType Instance = SympholightCore.Content.Workflow.DoubleDataType.Instance;
         }
 
         /// <summary>The data type of the workflow's long ports, under the name the block reads it.</summary>
@@ -35,7 +35,7 @@ namespace SympholightCore.Workflow.Blocks
 
             if (e.Value.Description == ApRect.PropertyVisible)
             {
-                GetPort<bool, bool>(RectVisibilityControlBlockDescriptors.PortVisible)?.SetValueFromOwner(this, (bool)e.Value.Value);
+                GetPort<bool, bool>(A.HRS.bjr)?.SetValueFromOwner(this, (bool)e.Value.Value);
             }
             else if (e.Value.Description == ApSlider.PropertyFaderValue)
             {

@@ -6,8 +6,9 @@ using SympholightCore.Workflow.Model.Descriptors;
 namespace SympholightCore.SharedBlocks.Misc.Model
 {
     /// <summary>
-    /// Static type for the data-type-any block. It has two shared ports, a passive string value
-    /// input, one flag property and two inputs that can be either a port or a property.
+    /// Static type for the data-type-any block, the logger. It has two shared ports, a passive string
+    /// value input, a text output, one flag property and two inputs that can be either a port or a
+    /// property.
     /// </summary>
     internal static class DataTypeAnyBlockType
     {
@@ -23,6 +24,10 @@ namespace SympholightCore.SharedBlocks.Misc.Model
         /// </summary>
         public static readonly InterchangeableInputDescriptor LevelInput = new InterchangeableInputDescriptor(new StringPortDescriptor(EHC.H(54502), EHC.H(54502), PortDirection.In, AllowedPortModes.Active), new EnumBlockPropertyDescriptor<LogLevel>(EHC.H(54502), EHC.H(54502), LogLevel.Message, WorkflowPropertyAccess.DesignTimeRuntimeReadable, EHC.H(105233)), InterchangeableInputType.Property);
         private static readonly IPortDescriptor valuePort = new StringPortDescriptor(EHC.H(105276), EHC.H(105276), PortDirection.In, AllowedPortModes.Passive);
+        /// <summary>
+        /// The logger's runtime passes the text it wrote on here.
+        /// </summary>
+        public static readonly StringPortDescriptor DataOut = new StringPortDescriptor("DataOut", "Data out", PortDirection.Out, AllowedPortModes.Active);
         public static readonly BoolBlockPropertyDescriptor FlagProperty = new BoolBlockPropertyDescriptor(EHC.H(1115), EHC.H(1115), false, WorkflowPropertyAccess.DesignTimeRuntimeReadable, EHC.H(105291), EHC.H(105475));
 
         /// <summary>
@@ -31,7 +36,7 @@ namespace SympholightCore.SharedBlocks.Misc.Model
         /// </summary>
         static DataTypeAnyBlockType()
         {
-            Type = new BlockType(EHC.H(105504), EHC.H(105519), false, new IPortDescriptor[] { JNE.aev, JNE.aew, valuePort },
+            Type = new BlockType(EHC.H(105504), EHC.H(105519), false, new IPortDescriptor[] { BoolPortDescriptors.xn, BoolPortDescriptors.xo, valuePort, DataOut },
                 new BlockPropertyDescriptor[] { FlagProperty }, new[] { TextInput, LevelInput });
         }
     }
