@@ -31,7 +31,7 @@ namespace Torverex.Devices.Configuration
             nameAttribute = (AttributeAccessor<string>) NameAttribute.CreateAccessor(this, attribute => Model?.OnAttributeChanged(attribute));
             Attributes = new IAttributeAccessorBase[] { nameAttribute };
             // A device of a described type has the bus interfaces its type names.
-            var busInterfaces = (type as SystemDeviceType)?.Descriptors.OfType<Descriptors.BusInterfaceDescriptor>()
+            var busInterfaces = type?.BusInterfaces.OfType<Descriptors.BusInterfaceDescriptor>()
                 .Select(descriptor => (IBusInterface) new BusInterface(this, descriptor)).ToList();
             BusInterfaces = busInterfaces == null || busInterfaces.Count == 0 ? NoBusInterfaces : new ReadOnlyCollection<IBusInterface>(busInterfaces);
         }

@@ -15,7 +15,7 @@ namespace Torverex.Devices.Interfaces.Protocols.ENet.Topology
 			var name = hardwareType == 0 ? deviceType.ToString() : deviceType + "." + hardwareType;
 			// One type object per name, so that the type a show names (and the system model has
 			// registered) is the one found devices get.
-			return KnownTypes.GetOrAdd(name, typeName => new ENetSystemDeviceType(typeName));
+			return KnownTypes.GetOrAdd(name, typeName => new ENetSystemDeviceType(typeName, deviceType == ENetDeviceType.DmxController));
 		}
 
 		/// <summary>
@@ -62,9 +62,16 @@ namespace Torverex.Devices.Interfaces.Protocols.ENet.Topology
 
 		private sealed class ENetSystemDeviceType : ISystemDeviceType
 		{
-			public ENetSystemDeviceType(string name)
+			/// <summary>
+			/// A DMX controller has a DMX port (the master of the DMX line, or universe, it sends):
+			/// the port the authoring tool gives a universe when it puts a found controller into the show.
+			/// </summary>
+			public ENetSystemDeviceType(string name, bool isDmxController)
 			{
 				Name = name;
+				BusInterfaces = isDmxController
+					? new[] { new Torverex.Devices.Configuration.Descriptors.BusInterfaceDescriptor("DMX 1", Torverex.Devices.Interfaces.Dmx.Topology.DmxMasterBusInterface.Type) }
+					: new Torverex.Devices.Contracts.Internal.Configuration.Descriptors.IBusInterfaceDescriptor[0];
 			}
 
 			public string Name { get; }
@@ -75,12 +82,11 @@ namespace Torverex.Devices.Interfaces.Protocols.ENet.Topology
 
 			public Torverex.Devices.Contracts.Internal.Configuration.Descriptors.ILayoutDescriptor LayoutDescriptor => null;
 
+			public System.Collections.Generic.IEnumerable<Torverex.Devices.Contracts.Internal.Configuration.Descriptors.IBusInterfaceDescriptor> BusInterfaces { get; }
+
 			/// <summary>
 			/// Controllers have no functions of a function class of their own.
 			/// </summary>
-			public System.Collections.Generic.IEnumerable<Torverex.Devices.Contracts.Internal.Configuration.Descriptors.IBusInterfaceDescriptor> BusInterfaces =>
-				new Torverex.Devices.Contracts.Internal.Configuration.Descriptors.IBusInterfaceDescriptor[0];
-
 			public Torverex.Devices.Configuration.DeviceFunctionClassCollection ConnectedFunctionClasses { get; } =
 				new Torverex.Devices.Configuration.DeviceFunctionClassCollection(new Torverex.Devices.Configuration.DeviceFunctionClass[0]);
 		}
