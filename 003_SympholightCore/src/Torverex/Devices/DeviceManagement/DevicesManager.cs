@@ -9,9 +9,11 @@ using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Accessors;
 using Torverex.Devices.Contracts.Internal.Configuration.Types;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
+using Torverex.Devices.Interfaces.Dmx.Topology;
 using Torverex.Devices.Interfaces.Protocols.ENet.Topology;
 using Torverex.DistributedData;
 using Torverex.Fundamentals.DependencyInjection;
+using Torverex.OldRenderEngine.Dmx;
 
 namespace Torverex.Devices.DeviceManagement
 {
@@ -52,6 +54,10 @@ namespace Torverex.Devices.DeviceManagement
 			_systemModel.DeviceDeleted  += OnSystemDeviceDeleted;
 			_systemModel.Cleared        += OnSystemModelCleared;
 			_systemModel.AttributeChanged += OnSystemAttributeChanged;
+			_systemModel.DeviceConnected += OnSystemDeviceConnectionChanged;
+			_systemModel.DeviceDisconnected += OnSystemDeviceConnectionChanged;
+			_systemModel.BusCreated += OnSystemBussesChanged;
+			_systemModel.BusDeleted += OnSystemBussesChanged;
 			AddSystemDevices(_systemModel.Devices);
 		}
 
@@ -457,6 +463,8 @@ namespace Torverex.Devices.DeviceManagement
 						_dmxUniverses[configuredDevice] = configuredDevice.AddListProperty<int>(DmxUniversesPropertyName);
 				}
 
+				UpdateDmxUniverses(systemDevice);
+
 				if (joiningEntry != null)
 					configuredDevice.LiveDeviceIdentifier.Value = joiningEntry.Identifier;
 				else if (configuredDevice.LiveDevice is ManagedLiveDevice entry)
@@ -534,6 +542,33 @@ namespace Torverex.Devices.DeviceManagement
 			var attribute = e.Attribute;
 			if (attribute?.Owner is ISystemDevice systemDevice && ReferenceEquals(attribute.Descriptor, systemDevice.NameAttributeDescriptor))
 				(GetManagedDevice(systemDevice) as ManagedDevice)?.OnSystemDeviceRenamed();
+		}
+
+		/// <summary>
+		/// The universes of a device of the show with DMX ports are those of the DMX lines its
+		/// ports are on, in port order, numbered as the engine's frame numbers them (-1: no line).
+		/// </summary>
+		private void UpdateDmxUniverses(ISystemDevice systemDevice)
+		{
+			var ports = systemDevice.FindDmxOutputs().ToArray();
+			var universes = ports.Length == 0 ? null : GetDmxUniverses(systemDevice);
+			if (universes != null)
+				universes.Value = ports.Select(port => port.BusConnection?.Bus == null ? -1 : DmxUniverseMerger.GetUniverseNumber(port.BusConnection.Bus)).ToArray();
+		}
+
+		private void OnSystemDeviceConnectionChanged(object sender, BusRoleEventArgs e)
+		{
+			if (e.BusInterface?.Device != null)
+				UpdateDmxUniverses(e.BusInterface.Device);
+		}
+
+		/// <summary>
+		/// A line made or removed renumbers the lines after it.
+		/// </summary>
+		private void OnSystemBussesChanged(object sender, BusEventArgs e)
+		{
+			foreach (var systemDevice in _systemModel.Devices.ToArray())
+				UpdateDmxUniverses(systemDevice);
 		}
 
 		private void OnSystemModelCleared(object sender, EventArgs e)
