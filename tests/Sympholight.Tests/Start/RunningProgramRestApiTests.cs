@@ -15,9 +15,10 @@ using SympholightServer;
 using Torverex.Base;
 using Torverex.Contracts.Internal;
 using Torverex.Devices.Contracts.Internal.Configuration;
-using Torverex.Devices.DeviceManagement;
+using Torverex.Devices.Configuration;
 using Torverex.Devices.ENet.Protocol;
 using Torverex.Devices.Interfaces.Protocols.ENet.Topology;
+using Torverex.Devices.Repository;
 using Xunit;
 
 namespace Sympholight.Tests.Start
@@ -114,7 +115,8 @@ namespace Sympholight.Tests.Start
         /// <summary>
         /// The running program's ENet manager finds the controller on the stand-in network (its
         /// only address left) and hands it to the program's device manager, which matches it to
-        /// the device of the show of its name; the engine's cycles send that device's universe to it.
+        /// the device of a loaded show of its name; the engine's cycles send the universe of that
+        /// device's DMX port to it.
         /// </summary>
         [Fact]
         public void TheRunningProgramFindsTheControllerAndSendsItTheEngineCyclesDmx()
@@ -136,18 +138,20 @@ namespace Sympholight.Tests.Start
                     var devices = backend.Core.DevicesManager;
                     Assert.True(SpinWait.SpinUntil(() => devices.GetInterfaces().Any(d => d.Name == "Running stand-in" && !d.IsShowElement), 60000));
 
+                    // The show as the authoring tool makes it (the controller with a universe on its
+                    // DMX port) and as its file keeps it, loaded by the program's show reader.
+                    var show = new SystemModel();
+                    new SystemDeviceTypeRegistration(show).RegisterSystemModelTypes();
+                    var controller = show.Create(ENetDeviceTypeMappings.FindSystemDeviceType(ENetDeviceType.DmxController, 0), Guid.NewGuid());
+                    controller.Name = "Running stand-in";
+                    var universe = 1;
+                    Assert.Single(controller.AssignUniversesToPorts(ref universe));
+                    var file = new SympholightCore.ShowManagement.Persistence.SystemModel.PersistentModelWriter(show).SaveToPersistentModel();
                     var systemModel = ioc.Resolve<ISystemModel>();
-                    ISystemDevice showDevice = null;
-                    backend.Core.SynchronizationTarget.ExecuteSynchronized(() =>
-                    {
-                        systemModel.BeginUpdate();
-                        showDevice = systemModel.Create(ENetDeviceTypeMappings.FindSystemDeviceType(ENetDeviceType.DmxController, 0), Guid.NewGuid());
-                        showDevice.Name = "Running stand-in";
-                        systemModel.EndUpdate();
-                    });
-                    Assert.Equal("Running stand-in", devices.GetManagedDevice(showDevice).LiveDevice?.Name);
-                    ((DevicesManager)devices).GetDmxUniverses(showDevice).Value = new[] { 1 };
+                    backend.Core.SynchronizationTarget.ExecuteSynchronized(() => Assert.True(new SympholightCore.ShowManagement.Persistence.SystemModel.PersistentModelReader(systemModel).LoadFromPersistentModel(file)));
+                    Assert.Equal("Running stand-in", devices.GetManagedDevice(systemModel.GetDevice(controller.ID)).LiveDevice?.Name);
                     Assert.True(SpinWait.SpinUntil(() => standIn.Frames.Count > 0, 10000));
+                    Assert.Equal(0, standIn.Frames[0].Port);
 
                     input.Closed.Set();
                     Assert.True(run.Wait(60000));
