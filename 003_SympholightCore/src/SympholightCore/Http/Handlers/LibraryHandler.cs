@@ -58,7 +58,7 @@ namespace SympholightCore.Http.Handlers
                 case @"":
                 case @"/library":
                     var mb = new HttpPageBuilder(_sympholightDataProvider.LocalName, _platformFeatures);
-                    context.SendAndClose(mb.TransformText(), HttpContextExtensions.GetMimeType(HttpContentType.Html));
+                    context.SendAndClose(mb.TransformText(), Torverex.Base.Utils.MimeTypeUtility.MimeTextHtml);
                     return;
                 case "/library/download":
                     if (_libraryDownloadHandler != null)
