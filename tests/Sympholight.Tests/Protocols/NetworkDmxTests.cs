@@ -1,10 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using Autofac;
 using SympholightCore.AppConfiguration;
+using Torverex.Base;
+using Torverex.Contracts.Internal;
 using Torverex.Devices.Configuration;
+using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Types;
+using Torverex.Devices.Interfaces.Dmx.Topology;
 using Torverex.DistributedData;
 using Torverex.Fundamentals;
 using Torverex.OldRenderEngine.Dmx;
@@ -17,6 +23,7 @@ namespace Sympholight.Tests.Protocols
     /// Art-Net and sACN: the show's DMX universes mapped to network universes are sent with every
     /// rendered frame to the address of the mapping (here this machine).
     /// </summary>
+    [Collection(Workflow.WorkflowEngineCollection.Name)]
     public class NetworkDmxTests
     {
         private sealed class BusType : IBusType
@@ -49,30 +56,51 @@ namespace Sympholight.Tests.Protocols
             return receiver.Receive(ref from);
         }
 
+        /// <summary>
+        /// The outputs as the program's container registers them with the DMX dispatcher: each
+        /// engine cycle sends every mapped universe, dark where nothing was rendered into the
+        /// frame; a universe that uses a credit is not sent (no dongle, no credit).
+        /// </summary>
         [Fact]
-        public void AnArtNetUniverseIsSentToItsUnicastAddress()
+        public void TheProgramsOutputsSendEveryMappedUniverseEachCycleAndNoneThatLacksACredit()
         {
-            var (model, second) = TwoUniverses();
-            var repository = new ArtNetUniverseRepositorySympholight(new InstanceRepositoryPool());
-            repository.CreateUniverse(0x1234, second, IPAddress.Loopback, false);
-            var configuration = new SympholightConfiguration { ArtNetEnabled = true, ArtNetDefaultInterface = "127.0.0.1" };
-            using (var receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, ArtNetOutputSympholight.ArtNetPort)))
-            using (var output = new ArtNetOutputSympholight(repository, model, configuration))
+            SympholightInitialization.Initialize();
+            var ioc = IoC.BootstrapApplication();
+            try
             {
-                var dispatcher = new DmxDispatcher();
-                dispatcher.RegisterDmxProcessors(new IDmxProcessor[] { output });
-                dispatcher.Dispatch(new Dictionary<int, byte[]> { { 0, Frame(1) }, { 1, Frame(200) } }, HighResolutionCounter.Microseconds);
+                var configuration = ioc.Resolve<ISympholightConfigurationInternal>();
+                configuration.ArtNetEnabled = true;
+                configuration.ArtNetDefaultInterface = "127.0.0.1";
+                configuration.SacnEnabled = true;
+                configuration.SacnLocalInterface = "127.0.0.1";
+                var model = ioc.Resolve<ISystemModel>();
+                var line = model.Create(DmxBus.Type, Guid.NewGuid(), -1, "Line 1").ID;
+                ioc.Resolve<ArtNetUniverseRepositorySympholight>().CreateUniverse(0x1234, line, IPAddress.Loopback, false);
+                ioc.Resolve<ArtNetUniverseRepositorySympholight>().CreateUniverse(5, line, IPAddress.Loopback, true);
+                ioc.Resolve<StreamingAcnUniverseRepositorySympholight>().CreateUniverse(7, line, IPAddress.Loopback, false);
+                using (var artNet = new UdpClient(new IPEndPoint(IPAddress.Loopback, ArtNetOutputSympholight.ArtNetPort)))
+                using (var sacn = new UdpClient(new IPEndPoint(IPAddress.Loopback, StreamingAcnOutputSympholight.AcnPort)))
+                {
+                    ioc.Resolve<DmxDispatcher>().Dispatch(new Dictionary<int, byte[]>(), HighResolutionCounter.Microseconds);
 
-                var packet = Receive(receiver);
-                Assert.Equal("Art-Net\0", System.Text.Encoding.ASCII.GetString(packet, 0, 8));
-                Assert.Equal(new byte[] { 0x00, 0x50, 0, 14 }, new[] { packet[8], packet[9], packet[10], packet[11] });
-                Assert.Equal(1, packet[12]);
-                // port address 0x1234: sub-net/universe byte 0x34, net 0x12
-                Assert.Equal(0x34, packet[14]);
-                Assert.Equal(0x12, packet[15]);
-                Assert.Equal(512, packet[16] << 8 | packet[17]);
-                Assert.Equal(200, packet[18]);
-                Assert.Equal(0x55, packet[18 + 511]);
+                    var packet = Receive(artNet);
+                    Assert.Equal("Art-Net\0", System.Text.Encoding.ASCII.GetString(packet, 0, 8));
+                    Assert.Equal(new byte[] { 0x00, 0x50, 0, 14 }, new[] { packet[8], packet[9], packet[10], packet[11] });
+                    Assert.Equal(1, packet[12]);
+                    // port address 0x1234: sub-net/universe byte 0x34, net 0x12
+                    Assert.Equal(0x34, packet[14]);
+                    Assert.Equal(0x12, packet[15]);
+                    Assert.Equal(512, packet[16] << 8 | packet[17]);
+                    Assert.All(packet.Skip(18), b => Assert.Equal(0, b));
+                    Assert.False(artNet.Client.Poll(300000, SelectMode.SelectRead), "the universe that uses a credit was sent");
+                    packet = Receive(sacn);
+                    Assert.Equal(7, packet[113] << 8 | packet[114]);
+                    Assert.All(packet.Skip(126), b => Assert.Equal(0, b));
+                }
+            }
+            finally
+            {
+                IoC.Dispose();
             }
         }
 

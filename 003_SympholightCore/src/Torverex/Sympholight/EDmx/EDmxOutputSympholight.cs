@@ -9,14 +9,16 @@ namespace Torverex.Sympholight.EDmx
 {
 	/// <summary>
 	/// Sends the show's DMX universes that are mapped to network universes (Art-Net or sACN) with
-	/// every rendered frame. A frame's universe number is the position of the show's DMX bus
-	/// among the busses of its type in the system model.
+	/// every rendered frame, dark where the frame holds nothing for the universe. A frame's universe
+	/// number is the position of the show's DMX bus among the busses of its type in the system
+	/// model. A universe that uses a credit is sent only with a credit of the licence.
 	/// </summary>
 	public abstract class EDmxOutputSympholight<TUniverse> : IDmxProcessor, IDisposable
 		where TUniverse : EDmxUniverseSympholight
 	{
 		private readonly EDmxUniverseRepositorySympholight<TUniverse> _repository;
 		private readonly ISystemModel _systemModel;
+		private static readonly byte[] Dark = new byte[512];
 		private readonly Dictionary<int, byte> _sequences = new Dictionary<int, byte>();
 		private UdpClient _client;
 		private IPAddress _boundAddress;
@@ -62,9 +64,16 @@ namespace Torverex.Sympholight.EDmx
 			var sent = false;
 			foreach (var universe in _repository.Objects)
 			{
-				var showUniverse = GetShowUniverseNumber(universe.SympholightUniverse.Value);
-				if (showUniverse < 0 || !universes.TryGetValue(showUniverse, out var data))
+				// as the authoring tool's IsCreditMissing: UseCredit without HasCredit
+				if (universe.UseCredit.Value && !universe.HasCredit)
 					continue;
+
+				var showUniverse = GetShowUniverseNumber(universe.SympholightUniverse.Value);
+				if (showUniverse < 0)
+					continue;
+
+				if (!universes.TryGetValue(showUniverse, out var data))
+					data = Dark;
 
 				var networkUniverse = universe.UniverseId.Value;
 				_sequences.TryGetValue(networkUniverse, out var sequence);
