@@ -49,6 +49,9 @@ namespace ENetControllerStandIn
 
         public int PollCount { get; private set; }
 
+        /// <summary>Raised with a line for each ArtDmx packet received.</summary>
+        public event EventHandler<string> Log;
+
         public IReadOnlyList<ReceivedArtDmx> Frames
         {
             get { lock (_sync) return _frames.ToArray(); }
@@ -114,7 +117,9 @@ namespace ENetControllerStandIn
                     var dataLength = Math.Min(length - 18, buffer[16] << 8 | buffer[17]);
                     var data = new byte[dataLength];
                     Array.Copy(buffer, 18, data, 0, dataLength);
-                    lock (_sync) _frames.Add(new ReceivedArtDmx { Universe = buffer[14] | (buffer[15] & 0x7F) << 8, Data = data });
+                    var universe = buffer[14] | (buffer[15] & 0x7F) << 8;
+                    lock (_sync) _frames.Add(new ReceivedArtDmx { Universe = universe, Data = data });
+                    Log?.Invoke(this, "Art-Net universe " + universe + " frame " + buffer[12] + ", " + dataLength + " slots");
                 }
             }
         }

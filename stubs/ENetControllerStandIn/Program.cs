@@ -33,9 +33,12 @@ namespace ENetControllerStandIn
             {
                 standIn.Log += (sender, text) => Console.WriteLine(DateTime.Now.ToString("HH:mm:ss.fff") + " " + text);
                 Console.WriteLine("ENet controller stand-in " + standIn.Name + " at " + address + " running.");
+                var node = new ArtNetNodeStandIn(IPAddress.Parse(address), standIn.Name, standIn.Name, Get("--netns", null));
+                node.Log += (sender, text) => Console.WriteLine(DateTime.Now.ToString("HH:mm:ss.fff") + " " + text);
                 var stop = new ManualResetEvent(false);
                 Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
                 stop.WaitOne();
+                node.Dispose();
             }
 
             return 0;
