@@ -7,5 +7,5 @@ namespace A;
 /// </summary>
 internal static class HVM
 {
-    public static readonly ZEM<HdrIntensity> K = HdrIntensityBlockDataType.Instance;
+    public static readonly ZEM<HdrIntensity> K = SympholightCore.Content.Workflow.HdrIntensityDataType.Instance;
 }

@@ -5,6 +5,7 @@ using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.DataTypes;
 using SympholightCore.Workflow.Model.Descriptors;
+using SympholightCore.Workflow.Model.Internal;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,7 +62,7 @@ namespace SympholightCore.Content.Workflow
         public override RuntimeBlockProperty CreateRuntimeInstance(RuntimeBlock owner, BlockPropertyDescriptor description)
         {
             BlockPropertyDescriptor<HdrIntensity, HdrIntensity> intensityBlockPropertyDescriptor = (BlockPropertyDescriptor<HdrIntensity, HdrIntensity>)description;
-            return new RuntimeHdrIntensityBlockProperty(owner, intensityBlockPropertyDescriptor, intensityBlockPropertyDescriptor.InitialValue);
+            return new HdrIntensityBlockProperty(owner, intensityBlockPropertyDescriptor, intensityBlockPropertyDescriptor.InitialValue);
         }
 
         /// <summary>
@@ -85,7 +86,7 @@ namespace SympholightCore.Content.Workflow
                                                                   newDataTypes.ToArray());
             // The source attributes are copied after construction and so override anything the
             // constructor set.
-            newDesc.CopyAttributesFrom(source.GetAttributes());
+            newDesc.SetAttributes(source.GetAttributes());
             return newDesc;
         }
     }
