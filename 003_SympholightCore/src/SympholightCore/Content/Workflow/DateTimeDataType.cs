@@ -40,7 +40,7 @@ namespace SympholightCore.Content.Workflow
         public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, BlockPropertyDescriptor description)
         {
             BlockPropertyDescriptor<DateTime, DateTime> dateTimeDescription = (BlockPropertyDescriptor<DateTime, DateTime>)description;
-            return new DateTimeDesignTimeBlockProperty(dateTimeDescription, owner, dateTimeDescription.InitialValue);
+            return new A.DateTimeDesignTimeBlockProperty(dateTimeDescription, owner, dateTimeDescription.InitialValue);
         }
 
         protected override bool CanConvertFromObjectInternal(Type type)
