@@ -30,14 +30,15 @@ namespace Sympholight.Tests.Workflow.BlocksNet
     /// <summary>
     /// The RDM command block as a workflow runs it: it builds the command of the template its
     /// properties choose from the program's template libraries and hands it to the RDM sender,
-    /// which sends it to the controllers.
+    /// which sends it to the controllers. The block's design side as CoreLifetimeManager registers
+    /// it picks the default library by an id that is a hidden string, so placing it stops there.
     /// </summary>
     [Collection(WorkflowEngineCollection.Name)]
     public class RdmCommandBlockTests : IDisposable
     {
         /// <summary>
         /// The command block as the designer holds it, with a library and command chosen (its own
-        /// design-time block stays out of the build).
+        /// design-time block stops on the hidden default library id).
         /// </summary>
         private sealed class CommandDesignBlock : DesignTimeBlock
         {
@@ -113,6 +114,7 @@ namespace Sympholight.Tests.Workflow.BlocksNet
         private readonly RuntimeWorkflowModel model;
         private readonly ControllersOnTheLine rdm = new ControllersOnTheLine();
         private readonly OneLibrary reader = new OneLibrary();
+        private readonly A.RdmCommandTemplateLibraryManager libraries;
 
         public RdmCommandBlockTests()
         {
@@ -120,7 +122,7 @@ namespace Sympholight.Tests.Workflow.BlocksNet
             IoC.BootstrapApplication();
             scheduler.Initialize();
             model = new RuntimeWorkflowModel(scheduler, null);
-            var libraries = new A.RdmCommandTemplateLibraryManager(reader);
+            libraries = new A.RdmCommandTemplateLibraryManager(reader);
             reader.Library.AddCommandTemplate(new RdmCommandTemplate { Id = Guid.NewGuid(), Pid = 0x0082, CommandClass = RdmCommandClass.Get, DisplayName = "Label", Description = "Device label" });
             libraries.LoadPersistentLibraries();
             model.RegisterBlockFactory(new RdmPersistentCommandBlockFactory(libraries));
@@ -145,6 +147,16 @@ namespace Sympholight.Tests.Workflow.BlocksNet
                 Thread.Sleep(10);
             }
             return true;
+        }
+
+        [Fact]
+        public void PlacingTheDesignBlockStopsOnTheHiddenDefaultLibraryId()
+        {
+            var design = new DesignTimeWorkflowModel();
+            design.RegisterBlockFactory(new A.RdmSenderBlockFactory(libraries));
+            var tab = design.CreateTab("Main").TabIdentifier;
+
+            Assert.Throws<FormatException>(() => design.CreateDesignTimeBlock(RdmPersistentCommandBlockDescriptors.ManufacturedBlockType, 0, 0, tab, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty));
         }
 
         [Fact]
