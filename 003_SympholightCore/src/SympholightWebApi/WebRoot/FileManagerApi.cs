@@ -1,15 +1,9 @@
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Web;
-using System.Web.Http;
 using HttpMultipartParser;
 using Newtonsoft.Json.Linq;
 using SympholightCore;
-using SympholightCore.Extensions;
-using SympholightCore.WebRoot.Repository;
-using SympholightWebApi.DTOs;
-using SympholightWebApi.Utils;
-using SympholightWebApi.WebRoot.Utils;
 
 namespace SympholightWebApi.WebRoot
 {
