@@ -121,7 +121,7 @@ namespace Sympholight.PropertyEditor.SystemModel.DataAccessors
         /// <value>
         /// The description.
         /// </value>
-        public override string Description => base.Description; // the configuration's descriptors carry no description
+        public override string Description => _descriptor.Description ?? base.Description;
 
         // Allow converters
 
@@ -179,10 +179,11 @@ namespace Sympholight.PropertyEditor.SystemModel.DataAccessors
         /// </summary>
         /// <param name="sender">The sender.</param>
         /// <param name="e">The event data holding the changed descriptor.</param>
-        private void AttributeChanged(object sender, EventArgs e)
+        private void AttributeChanged(object sender, ValueEventArgs<PropertyDescriptorBase> e)
         {
-            // The configuration's Changed event names no property, so every change refreshes
-            // this accessor's value.
+            // Reference comparison against this accessor's descriptor, so changes to other
+            // properties of the same configuration are ignored.
+            if (e.Value == _descriptor)
             {
                 Refresh(PropertyRefreshBehavior.Value);
             }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Torverex.Contracts.Internal.Common;
 using Torverex.Contracts.Internal.Devices;
 
 namespace Torverex.Base.Devices
@@ -22,7 +23,7 @@ namespace Torverex.Base.Devices
 
 		public StringPropertyDescriptor NameProperty { get; }
 
-		public event EventHandler Changed;
+		public event EventHandler<ValueEventArgs<PropertyDescriptorBase>> Changed;
 
 		public T GetPropertyValue<T>(PropertyDescriptor<T> descriptor)
 		{
@@ -51,7 +52,7 @@ namespace Torverex.Base.Devices
 				_dirty.Add(descriptor);
 			}
 
-			Changed?.Invoke(this, EventArgs.Empty);
+			Changed?.Invoke(this, new ValueEventArgs<PropertyDescriptorBase>(descriptor));
 			return true;
 		}
 
@@ -117,7 +118,7 @@ namespace Torverex.Base.Devices
 			}
 
 			if (changed)
-				Changed?.Invoke(this, EventArgs.Empty);
+				Changed?.Invoke(this, new ValueEventArgs<PropertyDescriptorBase>(descriptor));
 		}
 
 		protected void SetPropertyDirtyFlag(PropertyDescriptorBase descriptor, bool isDirty)

@@ -313,26 +313,23 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 
     private void OnDeviceConfigurationChanged(
       object sender
-      , EventArgs e
+      , ValueEventArgs<PropertyDescriptorBase> e
     )
     {
-      // The configuration raises Changed without naming the property; then every summary is
-      // recomputed.
-      var changed = (e as ValueEventArgs<PropertyDescriptorBase>)?.Value;
       if (_deviceConfiguration != null)
       {
         // Ip is recomputed on every configuration change, whichever property changed.
         Ip = GetControllersIP();
       }
 
-      if (changed == null || changed is PropertyDescriptor<Torverex.Devices.ENet.Protocol.VersionNo>)
+      if (e.Value is PropertyDescriptor<Torverex.Devices.ENet.Protocol.VersionNo>)
       {
         UpdateVersionNumbers();
       }
 
       // The runlevel identifier is compared against the legacy ENet2 property only, so other
       // runlevel properties do not trigger a state update here.
-      if (changed == null || changed.Identifier.Equals(
+      if (e.Value.Identifier.Equals(
         ENet2DeviceConfigurationLegacy.RunlevelProperty.Identifier
       ))
       {

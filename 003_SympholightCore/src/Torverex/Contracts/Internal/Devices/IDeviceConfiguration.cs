@@ -1,4 +1,5 @@
 using System;
+using Torverex.Contracts.Internal.Common;
 
 namespace Torverex.Contracts.Internal.Devices
 {
@@ -10,7 +11,10 @@ namespace Torverex.Contracts.Internal.Devices
 	{
 		StringPropertyDescriptor NameProperty { get; }
 
-		event EventHandler Changed;
+		/// <summary>
+		/// Raised with the descriptor of the property whose value changed.
+		/// </summary>
+		event EventHandler<ValueEventArgs<PropertyDescriptorBase>> Changed;
 
 		T GetPropertyValue<T>(PropertyDescriptor<T> descriptor);
 
