@@ -232,6 +232,8 @@ namespace Sympholight
 			// Bind preconstructed model to configuration
 			_selectionManager.LayoutLayerManager = _layoutLayerManager;
 			_tablevSelectionManager.LayoutLayerManager = _layoutLayerManager;
+		    _addressEditor.LayoutLayerManager = _layoutLayerManager;
+            WireModel.LayoutLayerManager = _layoutLayerManager;
 
 			WaveCanvasConfiguration.Settings.GridCellSizeChanged += HandleSettingsGridCellSizeChanged;
 
@@ -469,7 +471,11 @@ namespace Sympholight
 
 		private void SetupSceneTree()
 		{
-			SceneTreeList.SceneTreeData = new SceneTreeData(_sceneModelManager, Frontend.Backend.Models.LayoutModel, Frontend.Backend.Models.SceneModel, _commandManager);
+			_sceneTreeData = new SceneTreeData(_sceneModelManager, Frontend.Backend.Models.LayoutModel, Frontend.Backend.Models.SceneModel, _commandManager);
+			SceneTreeList.SceneTreeData = _sceneTreeData;
+			SceneTreeList.SceneEditor = _sceneModelManager;
+			SceneTreeList.SceneModel = Frontend.Backend.Models.SceneModel;
+			SceneTreeList.DataContext = new SceneTreeDataProvider(_sceneTreeData);
 		}
 
         /// <summary>

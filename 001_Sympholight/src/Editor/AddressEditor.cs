@@ -54,6 +54,8 @@ namespace Sympholight.Editor
         /// </summary>
         public Sympholight.Wave3D.Drawables.IWireRenderer WireRenderer { get; set; }
 
+        public Sympholight.Wave3D.LayoutLayers.ILayoutLayerManager LayoutLayerManager { get; set; }
+
         public SystemDeviceAccessor GetAccessor(Guid deviceId)
         {
             return WireModel.GetSystemDeviceFromId(deviceId);

@@ -65,6 +65,8 @@ namespace Sympholight.Editor.AddressMapping
 
         public bool ModifiedDuringLoad { get; set; }
 
+        public Sympholight.Wave3D.LayoutLayers.ILayoutLayerManager LayoutLayerManager { get; set; }
+
         public event EventHandler IsDirtyChanged;
 
         public void Reset()

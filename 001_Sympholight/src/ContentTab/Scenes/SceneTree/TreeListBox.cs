@@ -23,16 +23,16 @@ namespace Sympholight.ContentTab.Scenes.SceneTree
             InitializeComponent();
         }
 
-        /// <summary>The tree's data; setting it shows it.</summary>
+        /// <summary>The tree's data; the rows shown are its <see cref="SceneTreeDataProvider"/>, set as the data context.</summary>
         internal SceneTreeData SceneTreeData
         {
             get => _sceneTreeData;
-            set
-            {
-                _sceneTreeData = value;
-                DataContext = value == null ? null : new SceneTreeDataProvider(value);
-            }
+            set => _sceneTreeData = value;
         }
+
+        internal SceneModelManager SceneEditor { get; set; }
+
+        internal SympholightCore.Arrangement.SceneModel SceneModel { get; set; }
 
         private LayoutTreeItemVM SelectedElement => m_ListBox.SelectedItem as LayoutTreeItemVM;
 
