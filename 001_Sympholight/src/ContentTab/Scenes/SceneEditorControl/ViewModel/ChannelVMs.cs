@@ -126,7 +126,11 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
             Name = Type.Name;
 
             _increaseValueCommand = increaseCmd;
+            // Binds each step command to this channel. The commands read and write this channel's
+            // Value, so one command instance must not be shared between channels.
+            IncreaseValueCommand.Channel = this;
             _decreaseValueCommand = decreaseCmd;
+            DecreaseValueCommand.Channel = this;
 
             // Needs a Name of at least two characters, otherwise Substring throws.
             ShortName = Name.Substring(0, 2) + ":";
@@ -162,8 +166,8 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
         public bool UsePercentage { get { return _usePercentage; } set { if(_usePercentage != value) { _usePercentage = value; OnPropertyChanged("Value");} } }
 
         /// <summary>
-        /// One-shot flag. Set just before writing Value, it makes the Value setter report the
-        /// change as direct, and is cleared.
+        /// One-shot flag. The step commands set it just before writing Value, and the Value setter
+        /// reports it as direct and clears it.
         /// </summary>
         public bool StepValueChange { get { return _stepValueChange; } set { _stepValueChange = value; } }
 
@@ -341,20 +345,17 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
 
     public class DecreaseValueCommand
     {
-        private ChannelModel _channel;
-        private readonly Common.Utils.DelegateCommand<ChannelModel> _command;
+        private ChannelVM _channel;
+        private readonly Common.Utils.DelegateCommand<bool> _command;
 
-        /// <summary>
-        /// The command steps the channel it is executed with, in the channel's display mode.
-        /// </summary>
         public DecreaseValueCommand()
         {
-            _command = new Common.Utils.DelegateCommand<ChannelModel>(channel => { Channel = channel; ExecuteDecreaseValue(channel.UsePercentage); });
+            _command = new Common.Utils.DelegateCommand<bool>(ExecuteDecreaseValue);
         }
 
-        internal ChannelModel Channel { get { return _channel; } set { _channel = value;} }
+        public ChannelVM Channel { get { return _channel; } set { _channel = value;} }
 
-        internal Common.Utils.DelegateCommand<ChannelModel> Command { get { return _command; } }
+        public Common.Utils.DelegateCommand<bool> Command { get { return _command; } }
 
         /// <summary>
         /// Steps down by one percent, or to the previous DALI percentage, or by one raw unit. The
@@ -368,7 +369,7 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
                 if (!double.TryParse(_channel.Value, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out value))
                     value = 0;
 
-                if (_channel is DaliChannel)
+                if (_channel is DaliChannelVM)
                 {
                     value = DaliGeneric.GetPrevPercentage(value);
                 }
@@ -384,6 +385,7 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
                     value = Math.Round(value, 1);
                 }
 
+                _channel.StepValueChange = true;
                 _channel.Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
             else
@@ -391,14 +393,14 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
                 // A null nullable value stays 0, so stepping down from null writes 0.
                 byte value = 0;
 
-                var byteChannel = _channel as EnhancedValueChannel<byte>;
+                var byteChannel = _channel as ChannelVM<byte>;
                 if(byteChannel != null)
                 {
                     value = byteChannel.ValueInternal;
                     value = (byte) (value - 1);
                 }
 
-                var nullableChannel = _channel as EnhancedValueChannel<byte?>;
+                var nullableChannel = _channel as ChannelVM<byte?>;
                 if (nullableChannel != null)
                 {
                     if (nullableChannel.ValueInternal != null)
@@ -413,6 +415,7 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
                 if (value == 255)
                     value = 0;
 
+                _channel.StepValueChange = true;
                 _channel.Value = value.ToString();
             }
         }
@@ -420,16 +423,16 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
 
     public class IncreaseValueCommand
     {
-        private ChannelModel _channel;
-        private Common.Utils.DelegateCommand<ChannelModel> _command;
+        private ChannelVM _channel;
+        private Common.Utils.DelegateCommand<bool> _command;
 
         public IncreaseValueCommand()
         {
-            Command = new Common.Utils.DelegateCommand<ChannelModel>(channel => { Channel = channel; ExecuteIncreaseValue(channel.UsePercentage); });
+            Command = new Common.Utils.DelegateCommand<bool>(ExecuteIncreaseValue);
         }
 
-        internal ChannelModel Channel { get { return _channel; } set { _channel = value; } }
-        internal Common.Utils.DelegateCommand<ChannelModel> Command { get { return _command; } private set { _command = value; } }
+        public ChannelVM Channel { get { return _channel; } set { _channel = value; } }
+        public Common.Utils.DelegateCommand<bool> Command { get { return _command; } private set { _command = value; } }
 
         /// <summary>
         /// Mirrors ExecuteDecreaseValue upward. Percentage steps cap at 100, and raw steps stop at
@@ -443,7 +446,7 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
                 if (!double.TryParse(_channel.Value, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out value))
                     value = 0;
 
-                if (_channel is DaliChannel)
+                if (_channel is DaliChannelVM)
                 {
                     value = DaliGeneric.GetNextPercentage(value);
                 }
@@ -457,19 +460,20 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
                     value = 100;
                 }
 
+                _channel.StepValueChange = true;
                 _channel.Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
             else
             {
                 byte value = 0;
 
-                var byteChannel = _channel as EnhancedValueChannel<byte>;
+                var byteChannel = _channel as ChannelVM<byte>;
                 if (byteChannel != null)
                 {
                     value = byteChannel.ValueInternal;
                 }
 
-                var nullableChannel = _channel as EnhancedValueChannel<byte?>;
+                var nullableChannel = _channel as ChannelVM<byte?>;
                 if (nullableChannel != null)
                 {
                     if (nullableChannel.ValueInternal != null)
@@ -483,6 +487,7 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
                 if (value < Channel.ChannelValueConverter.Maximum)
                     value = (byte) (value + 1);
 
+                _channel.StepValueChange = true;
                 _channel.Value = value.ToString();
             }
         }
