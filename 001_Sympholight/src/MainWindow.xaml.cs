@@ -26,6 +26,61 @@ namespace Sympholight
 {
   public partial class MainWindow : RibbonWindow, INotifyPropertyChanged
   {
+    #region DependencyProperties
+
+    /// <summary>
+    /// Shown as a count in the status bar; registered as int with a default of 0.
+    /// </summary>
+    public static readonly DependencyProperty StatusBarControllersContentProperty =
+      DependencyProperty.Register(
+        nameof(StatusBarControllersContent),
+        typeof(int),
+        typeof(MainWindow),
+        new PropertyMetadata(0));
+
+    public static readonly DependencyProperty StatusBarFixturesContentProperty =
+      DependencyProperty.Register(
+        nameof(StatusBarFixturesContent),
+        typeof(int),
+        typeof(MainWindow),
+        new PropertyMetadata(0));
+
+    public static readonly DependencyProperty StatusBarSelectedFixturesContentProperty =
+      DependencyProperty.Register(
+        nameof(StatusBarSelectedFixturesContent),
+        typeof(int),
+        typeof(MainWindow),
+        new PropertyMetadata(0));
+
+    public static readonly DependencyProperty StatusBarFpsContentProperty =
+      DependencyProperty.Register(
+        nameof(StatusBarFpsContent),
+        typeof(int),
+        typeof(MainWindow),
+        new PropertyMetadata(0));
+
+    /// <summary>
+    /// The status text starts as "READY" until something sets it; the count properties below start
+    /// at 0.
+    /// </summary>
+    public static readonly DependencyProperty StatusBarMainContentProperty =
+      DependencyProperty.Register(
+        nameof(StatusBarMainContent),
+        typeof(string),
+        typeof(MainWindow),
+        new PropertyMetadata("READY"));
+
+    public int StatusBarControllersContent { get => (int)GetValue(StatusBarControllersContentProperty); set => SetValue(StatusBarControllersContentProperty, value); }
+
+    public int StatusBarFixturesContent { get => (int)GetValue(StatusBarFixturesContentProperty); set => SetValue(StatusBarFixturesContentProperty, value); }
+
+    public int StatusBarSelectedFixturesContent { get => (int)GetValue(StatusBarSelectedFixturesContentProperty); set => SetValue(StatusBarSelectedFixturesContentProperty, value); }
+
+    public int StatusBarFpsContent { get => (int)GetValue(StatusBarFpsContentProperty); set => SetValue(StatusBarFpsContentProperty, value); }
+
+    public string StatusBarMainContent { get => (string)GetValue(StatusBarMainContentProperty); set => SetValue(StatusBarMainContentProperty, value); }
+
+    #endregion DependencyProperties
 
     #region SympholightApiHelpFileName
 
@@ -54,6 +109,7 @@ namespace Sympholight
     private readonly string _clientName;
     private readonly SelectionManager _deviceSelectionManager;
     private readonly SelectionManager _sceneSelectionManager;
+    private readonly ControlLayoutLibrary _controlLayoutLibrary;
     /// <summary>
     /// DispatcherTimer ticks run on the UI thread, so their handlers may touch WPF elements
     /// directly.
