@@ -272,6 +272,9 @@ namespace Sympholight
             RdmView.Initialize(frontend.Backend.Core.SympholightRdmManager.ModelManager.RunTimeModel, _selectionManager, frontend.Backend.Core.SympholightRdmManager);
             DaliVirtualDevices.Initialize(frontend.Backend.Core.SympholightDaliManager, frontend.Backend.Models.SystemModel, _selectionManager, _commandManager);
             ((Torverex.OldRenderEngine.Dmx.DmxUniverseMerger)frontend.Backend.Core._dmxUniverseMerger).Rendered += HandleDmxRendered;
+            // Only the tick handler is attached here. The inactivity timer is started by
+            // ResetInactivityTimer, and only in the mute-on-inactivity display mode.
+            _inactivityTimer.Tick += HandleInactivityTimerElapsed;
 
             frontend.Backend.Core.Engine.Start();
         }
