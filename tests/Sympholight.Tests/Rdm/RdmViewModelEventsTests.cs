@@ -4,6 +4,7 @@ using ENetControllerStandIn;
 using Sympholight.Tests.Devices;
 using Sympholight.Tests.Protocols;
 using Torverex.Contracts.Internal.Rdm.Enum;
+using Torverex.Contracts.Internal.Rdm.NetFramework;
 using Torverex.Devices.Contracts.Internal.Interfaces.Rdm;
 using Torverex.Devices.Interfaces.Rdm;
 using Torverex.Devices.Rdm.Enum;
@@ -93,6 +94,7 @@ namespace Sympholight.Tests.Rdm
                     var error = Assert.IsType<RdmStatusMessageAttribute>(Assert.Single(element.ReadOnlyAttributes.Values));
                     Assert.Equal(RdmStatusMessageType.ESTA_SD_ERROR, error.Value.StatusMessage.StatusType);
                     Assert.Equal((ushort) 0x0001, error.Value.StatusMessage.MessageId);
+                    Assert.Equal(RdmFilterStatusType.RdmFilterStatus_Error, device.Status);
                     var occurrences = error.Value.Occurrences;
 
                     spot.StatusMessages.Add(new KeyValuePair<byte, ushort>(0x04, 0x0001));

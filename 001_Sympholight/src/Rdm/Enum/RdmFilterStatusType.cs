@@ -3,8 +3,8 @@ using System;
 namespace Sympholight.Rdm.Enum
 {
     /// <summary>
-    /// The device states of the RDM view: the Show* values are the status filters of the device
-    /// list (error, warning, ok), the others the device status shown in the topology tree.
+    /// The status filters of the RDM view: the Show* values those of the device list (error,
+    /// warning, ok), the others those of the topology tree.
     /// </summary>
     public enum RdmFilterStatusType
     {
@@ -19,11 +19,5 @@ namespace Sympholight.Rdm.Enum
         Unknown,
 
         Known,
-
-        RdmFilterStatus_Unknown,
-
-        RdmFilterStatus_Ok,
-
-        RdmFilterStatus_Error,
     }
 }

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Timers;
 using System.Windows;
-using Sympholight.Rdm.Enum;
+using Torverex.Contracts.Internal.Rdm.NetFramework;
 using Torverex.Devices.Rdm.Enum;
 using Torverex.Devices.Rdm.Model.RunTimeModel;
 using Torverex.Devices.Rdm.Model;
@@ -285,14 +285,12 @@ namespace Sympholight.Rdm.ViewModel
 
         public bool IsPatched
         {
-            // The core's RDM model links no found device to a fixture of the show.
-            get { return false; }
+            get { return TopologyElement.IsPatched; }
         }
 
         public RdmFilterStatusType Status
         {
-            // The core's RDM model keeps no device status but whether the element answers.
-            get { return TopologyElement.IsConnected ? RdmFilterStatusType.RdmFilterStatus_Unknown : RdmFilterStatusType.Disconnected; }
+            get { return TopologyElement.Status; }
         }
 
         /// <summary>
@@ -1091,7 +1089,7 @@ namespace Sympholight.Rdm.ViewModel
 
         private string GetNewStatusSring()
         {
-            var deviceStatus = Status;
+            var deviceStatus = TopologyElement.Status;
 
             var newStatusString = "";
 

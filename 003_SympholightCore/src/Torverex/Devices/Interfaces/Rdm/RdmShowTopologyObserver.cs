@@ -7,7 +7,8 @@ using Torverex.Devices.Rdm.Model;
 namespace Torverex.Devices.Interfaces.Rdm
 {
 	/// <summary>
-	/// Follows the show's topology for RDM: a controller deleted from the show takes what was
+	/// Follows the show's topology for RDM: the run-time model reads the show's devices (whether a
+	/// found device is patched), and a controller deleted from the show takes what was
 	/// discovered behind its ports out of the RDM run-time model. A new show keeps what was
 	/// discovered (the devices on the ports do not change with the show).
 	/// </summary>
@@ -19,6 +20,7 @@ namespace Torverex.Devices.Interfaces.Rdm
 			: base(systemModel)
 		{
 			_rdmManager = rdmManager ?? throw new ArgumentNullException(nameof(rdmManager));
+			_rdmManager.ModelManager.RunTimeModel.SystemModel = systemModel;
 		}
 
 		protected override void OnDevicesDeleted(ISystemDevice[] devices)

@@ -75,6 +75,7 @@ namespace Torverex.Devices.Rdm.Model.AttributeDefinitions
 			}
 
 			model.NotifyElementChanged(element, isNewElement ? RdmModelEventType.Added : RdmModelEventType.Changed);
+			device.NotifyStatusChanged();
 		}
 	}
 }

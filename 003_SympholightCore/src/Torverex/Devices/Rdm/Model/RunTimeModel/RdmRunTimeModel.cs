@@ -27,6 +27,11 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 
 		public ReadOnlyDictionary<RdmModelElementId, RdmTopologyElement> ReadOnlyTopologyElementDictionary { get; }
 
+		/// <summary>
+		/// The show's devices, which tell whether a found device is patched.
+		/// </summary>
+		public Torverex.Devices.Contracts.Internal.Configuration.ISystemModel SystemModel { get; set; }
+
 		public RdmTopologyElement GetTopologyElement(RdmModelElementId id)
 		{
 			lock (elements)

@@ -2,7 +2,10 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
+using Torverex.Contracts.Internal.Rdm.NetFramework;
+using Torverex.Devices.Interfaces.Dmx.Topology;
 using Torverex.Devices.Rdm.Enum;
+using Torverex.Devices.Rdm.Model.AttributeDefinitions;
 
 namespace Torverex.Devices.Rdm.Model.RunTimeModel
 {
@@ -67,6 +70,49 @@ namespace Torverex.Devices.Rdm.Model.RunTimeModel
 		}
 
 		private bool isCurrentlyDiscovered;
+
+		/// <summary>
+		/// Whether a fixture of the show is patched to this found device: its DMX input is on a
+		/// line fed by the controller port the device was found on, at the DMX start address the
+		/// device reports.
+		/// </summary>
+		public bool IsPatched
+		{
+			get
+			{
+				var startAddress = (GetAttribute(RdmStaticDefs.DmxStartAddress) as RdmAttribute<ushort>)?.Value;
+				var devices = RunTimeModel?.SystemModel?.Devices;
+				if (startAddress == null || devices == null || Id.ToFixtureIdentifier() == null)
+					return false;
+
+				return devices.Select(device => device.FindSoleInterface(DmxSlaveBusInterface.Type))
+					.Any(input => input != null && input.GetAttributeValue(DmxSlaveBusInterface.AttributeStartAddress) == startAddress
+						&& input.BusConnection?.Bus?.GetRole(DmxBus.MasterRole)?.Devices.Any(output => output.Device.ID == Id.ControllerGuid && output.GetDmxOutputIndex() == Id.PortId) == true);
+			}
+		}
+
+		/// <summary>
+		/// The device's status from the status messages it reported: unknown while none was read,
+		/// an error when one of them is an error, else ok.
+		/// </summary>
+		public RdmFilterStatusType Status
+		{
+			get
+			{
+				var messages = GetElement(RdmParameterId.StatusMessages)?.ReadOnlyAttributes.Values.OfType<RdmStatusMessageAttribute>().ToArray();
+				if (messages == null || messages.Length == 0)
+					return RdmFilterStatusType.RdmFilterStatus_Unknown;
+
+				return messages.Any(message => message.Value.StatusMessage.StatusType == RdmStatusMessageType.ESTA_SD_ERROR)
+					? RdmFilterStatusType.RdmFilterStatus_Error
+					: RdmFilterStatusType.RdmFilterStatus_Ok;
+			}
+		}
+
+		internal void NotifyStatusChanged()
+		{
+			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Status)));
+		}
 
 		public event PropertyChangedEventHandler PropertyChanged;
 
