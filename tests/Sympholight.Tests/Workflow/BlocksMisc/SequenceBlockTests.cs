@@ -17,34 +17,12 @@ namespace Sympholight.Tests.Workflow.BlocksMisc
     /// <summary>
     /// The sequence blocks of the workflow as CoreLifetimeManager registers them: the designer
     /// offers the show's sequences, trigger points and mutex groups as block targets, and the
-    /// running sequence-control block plays and stops the engine's sequence of its target.
+    /// sequence-control block made by the designer's factory plays and stops the engine's
+    /// sequence of its target.
     /// </summary>
     [Collection("Workflow engine")]
     public class SequenceBlockTests : IDisposable
     {
-        /// <summary>Designer side of the control block (the program registers only its runtime factory).</summary>
-        private sealed class ControlDesignBlock : TargetBasedDesignTimeBlock
-        {
-            public ControlDesignBlock(IDesignTimeWorkflowModel owner, string targetId, double x, double y, Guid tab, Guid id, WorkflowScheduleModes mode, Guid instance)
-                : base(owner, SequenceControl.Descriptor, targetId, x, y, tab, id, mode, instance)
-            {
-            }
-        }
-
-        private sealed class ControlDesignFactory : DesignTimeBlockFactory
-        {
-            public ControlDesignFactory() : base(SequenceControl.Descriptor, null)
-            {
-            }
-
-            public override bool CreatesInstanceBasedBlocks => false;
-
-            internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel owner, string targetId, double x, double y, Guid tab, Guid id, WorkflowScheduleModes mode, Guid instance)
-            {
-                return new ControlDesignBlock(owner, targetId, x, y, tab, id, mode, instance);
-            }
-        }
-
         private readonly DesignTimeContent content = new DesignTimeContent("Show");
         private readonly EngineCore engine;
         private readonly DesignTimeWorkflowModel workflow;
@@ -121,9 +99,10 @@ namespace Sympholight.Tests.Workflow.BlocksMisc
             IoC.BootstrapApplication();
             scheduler.Initialize();
             var runtime = new RuntimeWorkflowModel(scheduler, null);
+            var controlFactory = new A.SequenceControlBlockFactory(content, workflow);
             try
             {
-                workflow.RegisterBlockFactory(new ControlDesignFactory());
+                workflow.RegisterBlockFactory(controlFactory);
                 runtime.RegisterBlockFactory(new SequenceControlRuntimeBlockFactory(engine.RuntimeContent, workflow));
                 using (new EngineRuntimeAdapter(workflow, runtime, true))
                 {
@@ -146,6 +125,7 @@ namespace Sympholight.Tests.Workflow.BlocksMisc
             {
                 runtime.Clear();
                 runtime.Dispose();
+                controlFactory.Dispose();
                 scheduler.Deinitialize();
                 IoC.Dispose();
             }
