@@ -2048,8 +2048,6 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Modbus.Engine.ModbusDeviceRuntimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightModbusManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.EnOcean.Engine.EnOceanCommandReceiverRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.EnOcean.Engine.EnOceanCommandSenderRuntimeBlockFactory.Instance);
-			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.UdpIp.Engine.UdpIpSenderRuntimeBlockFactory(UdpClientManager));
-			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.UdpIp.Engine.UdpIpReceiverRuntimeBlockFactory(UdpClientManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new A.RuntimeUdpSendBlockFactory(UdpSocketPool));
 			RuntimeWorkflowModel.RegisterBlockFactory(new A.RuntimeUdpReceiveBlockFactory(UdpSocketPool));
             RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Engine.MqttSenderRuntimeBlockFactory());
