@@ -1952,7 +1952,6 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new A.MLM(m_modelLifetimeManager.DesignTimeWorkflowModel, m_modelLifetimeManager.ScriptModel));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Rdm.Model.RdmObserverDesignTimeBlockFactory(RdmObserverBlockUpdaterManager, SympholightRdmManager, m_modelLifetimeManager.LayoutModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.RdmControl.Model.RdmMeasurementCommandDesignTimeBlockFactory(SympholightRdmManager, workflowModelObserver, SynchronizationTarget));
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Rdm.Model.RdmCommandBuilderDesignTimeBlockFactory(m_rdmCommandTemplateLibraryManager));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Model.DaliTriggerSenderDesignTimeBlockFactory(m_modelLifetimeManager.LayoutModel, SympholightDaliManager, workflowModelObserver));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.SymplTrace.Model.SymplTraceControllerBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { SymplTraceDeviceTypes.SymplTraceController }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.SymplTrace.Model.SymplTraceSensorBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { SymplTraceDeviceTypes.SymplTraceSensor }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
@@ -1961,7 +1960,6 @@ namespace SympholightCore.AppConfiguration
 
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Rdm.Observer.RdmObserverBlockFactory(RdmObserverBlockUpdaterManager, m_modelLifetimeManager.LayoutModel, SympholightRdmManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new RdmSenderRuntimeBlockFactory(m_rdmCommandBuilder, m_rdm));
-			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Rdm.Engine.RdmCommandBuilderRuntimeBlockFactory(m_rdmCommandTemplateLibraryManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Rdm.PersistentCommand.RdmPersistentCommandBlockFactory(m_rdmCommandTemplateLibraryManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.JumpDestinationRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.LogNotificationRuntimeBlockFactory.Instance);
