@@ -1920,9 +1920,7 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Devices.Model.EBusDeviceDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { EBusEndpointTypes.TorverexGlasstouchT6, EBusEndpointTypes.TorverexGlasstouchT6R, EBusEndpointTypes.TorverexGlasstouchT12 }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Devices.Model.RelayDeviceDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { SymplNodeTypes.SymplRelay, LegacyENetControllerTypes.Eth2Dali, TiUsbInterfaceTypes.Lce2, TiUsbInterfaceTypes.Lce3 }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Devices.Model.AnalogIoDeviceDesignTimeBlockFactory(DevicesManager, workflowModelObserver, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Model.SequencePlayDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Model.SequenceStopDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Model.SequencePauseDesignTimeBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new A.SequenceControlBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new A.SequenceStatusBlockFactory(m_modelLifetimeManager.DesignTimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Model.DaliPushButtonDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { DaliOsmInputTypes.DaliButton, DaliStdInputTypes.DaliStdInputPushButton }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Model.DaliOccupancySensorDesignTimeBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { DaliOsmInputTypes.DaliPir, DaliStdInputTypes.DaliStdInputOccupancySensor }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
@@ -1954,7 +1952,6 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new A.MLM(m_modelLifetimeManager.DesignTimeWorkflowModel, m_modelLifetimeManager.ScriptModel));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Rdm.Model.RdmObserverDesignTimeBlockFactory(RdmObserverBlockUpdaterManager, SympholightRdmManager, m_modelLifetimeManager.LayoutModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.RdmControl.Model.RdmMeasurementCommandDesignTimeBlockFactory(SympholightRdmManager, workflowModelObserver, SynchronizationTarget));
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Rdm.Model.RdmCommandBuilderDesignTimeBlockFactory(m_rdmCommandTemplateLibraryManager));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Dali.Model.DaliTriggerSenderDesignTimeBlockFactory(m_modelLifetimeManager.LayoutModel, SympholightDaliManager, workflowModelObserver));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.SymplTrace.Model.SymplTraceControllerBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { SymplTraceDeviceTypes.SymplTraceController }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.SymplTrace.Model.SymplTraceSensorBlockFactory(DevicesManager, workflowModelObserver, new ISystemDeviceType[] { SymplTraceDeviceTypes.SymplTraceSensor }, m_modelLifetimeManager.DesignTimeWorkflowModel, SynchronizationTarget));
@@ -1963,7 +1960,6 @@ namespace SympholightCore.AppConfiguration
 
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Rdm.Observer.RdmObserverBlockFactory(RdmObserverBlockUpdaterManager, m_modelLifetimeManager.LayoutModel, SympholightRdmManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new RdmSenderRuntimeBlockFactory(m_rdmCommandBuilder, m_rdm));
-			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Rdm.Engine.RdmCommandBuilderRuntimeBlockFactory(m_rdmCommandTemplateLibraryManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Rdm.PersistentCommand.RdmPersistentCommandBlockFactory(m_rdmCommandTemplateLibraryManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.JumpDestinationRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Engine.LogNotificationRuntimeBlockFactory.Instance);
@@ -2025,8 +2021,6 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.ContentObject.OutputBlockRuntimeBlockFactory(runtimeContent));
 			RuntimeWorkflowModel.RegisterBlockFactory(A.CallContentMethodBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequence.SequenceControl.SequenceControlRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
-			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Engine.SequenceStopRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
-			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Engine.SequencePauseRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Sequencer.Engine.SequenceStatusRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Serial.Engine.SerialReceiverRuntimeBlockFactory(DevicesManager, m_modelLifetimeManager.DesignTimeWorkflowModel, FunctionalInterfaceProvider, SerialInterfaceRepository));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Commons.Engine.LoadShowFileRuntimeBlockFactory(ShowFileManager, (EngineCore)Engine));
@@ -2052,8 +2046,6 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Modbus.Engine.ModbusDeviceRuntimeBlockFactory(m_modelLifetimeManager.DesignTimeWorkflowModel, SympholightModbusManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.EnOcean.Engine.EnOceanCommandReceiverRuntimeBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.EnOcean.Engine.EnOceanCommandSenderRuntimeBlockFactory.Instance);
-			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.UdpIp.Engine.UdpIpSenderRuntimeBlockFactory(UdpClientManager));
-			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.UdpIp.Engine.UdpIpReceiverRuntimeBlockFactory(UdpClientManager));
 			RuntimeWorkflowModel.RegisterBlockFactory(new A.RuntimeUdpSendBlockFactory(UdpSocketPool));
 			RuntimeWorkflowModel.RegisterBlockFactory(new A.RuntimeUdpReceiveBlockFactory(UdpSocketPool));
             RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Engine.MqttSenderRuntimeBlockFactory());
