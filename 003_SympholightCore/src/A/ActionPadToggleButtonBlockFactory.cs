@@ -25,7 +25,7 @@ namespace A
         /// <param name="designTimeContent">The design time content.</param>
         /// <param name="workflowModel">The workflow model.</param>
         public ActionPadToggleButtonBlockFactory(DesignTimeContent designTimeContent, IDesignTimeWorkflowModel workflowModel)
-            : base(LRS.BlockType, ApToggleButton.Class, designTimeContent, workflowModel, hierarchyElementClass)
+            : base(LRS.Definition, ApToggleButton.Class, designTimeContent, workflowModel, hierarchyElementClass)
         {
         }
 

@@ -337,5 +337,14 @@ namespace Torverex.Content.ActionPad.Controls.ContentModel {
 				return ResourceManager.GetString("ApSliderBlockDescription", resourceCulture);
 			}
 		}
+
+		/// <summary>
+		///   Looks up a localized string similar to Controls an ActionPad toggle button.
+		/// </summary>
+		internal static string ApToggleButtonBlockDescription {
+			get {
+				return ResourceManager.GetString("ApToggleButtonBlockDescription", resourceCulture);
+			}
+		}
 	}
 }
