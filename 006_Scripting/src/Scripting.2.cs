@@ -1,7 +1,10 @@
 using Torverex.Content.Model;
 using Torverex.Scripting.Compatibility;
+using Torverex.Content.ActionPad.Controls.ContentModel;
+using Torverex.Content.ActionPad.Controls.Data;
 
 namespace Scripting {
+#if SCRIPTING_2_COPIES // the colour pickers are built from 005's ActionPadColorPicker{,Wheel}Control.cs
 	/// <summary>
 	/// Colour picker wrapper. It exposes the picker's colour, background, shape, HSV text, layout,
 	/// visibility and the colour action it is mapped to. Identifier, DisplayName, ParentID, ID and
@@ -327,6 +330,7 @@ namespace Scripting {
 			return _runtimeContentObject;
 		}
 	}
+#endif
 
 
 	/// <summary>
@@ -384,9 +388,9 @@ namespace Scripting {
 			_propertyMultiLine = _runtimeContentObject.FindPropertyByIdentifier("MultiLine");
 			_propertyAcceptEnterKey = _runtimeContentObject.FindPropertyByIdentifier("AcceptEnterKey");
 			_propertyFontSize = _runtimeContentObject.FindPropertyByIdentifier("FontSize");
-			_propertyActionPadParent = _runtimeContentObject.FindPropertyByIdentifier("ActionPadParent");
-			_propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentID");
-			_propertyID = _runtimeContentObject.FindPropertyByIdentifier("ID");
+			_propertyActionPadParent = _runtimeContentObject.FindPropertyByIdentifier("ApParent");
+			_propertyParentID = _runtimeContentObject.FindPropertyByIdentifier("ParentId");
+			_propertyID = _runtimeContentObject.FindPropertyByIdentifier("Id");
 			_propertyTag = _runtimeContentObject.FindPropertyByIdentifier("Tag");
 			_propertySettings = _runtimeContentObject.FindPropertyByIdentifier("Settings");
 			_propertyLastUpdated = _runtimeContentObject.FindPropertyByIdentifier("LastUpdated");
@@ -512,8 +516,8 @@ namespace Scripting {
 			set { _propertySettings.Value = value; }
 		}
 
-		public int LastUpdated {
-			get { return (int)_propertyLastUpdated.Value; }
+		public System.DateTime LastUpdated {
+			get { return (System.DateTime)_propertyLastUpdated.Value; }
 			set { _propertyLastUpdated.Value = value; }
 		}
 
