@@ -127,6 +127,30 @@ namespace Sympholight.Properties {
             }
         }
         
+        public static string FileUploadWindow_InvalidSourceFile {
+            get {
+                return ResourceManager.GetString("FileUploadWindow_InvalidSourceFile", resourceCulture);
+            }
+        }
+        
+        public static string FileUploadWindow_CantEnqueueUpload {
+            get {
+                return ResourceManager.GetString("FileUploadWindow_CantEnqueueUpload", resourceCulture);
+            }
+        }
+        
+        public static string FileUploadWindow_MustEnterName {
+            get {
+                return ResourceManager.GetString("FileUploadWindow_MustEnterName", resourceCulture);
+            }
+        }
+        
+        public static string FixtureLibrary_Enet_DlgFilter {
+            get {
+                return ResourceManager.GetString("FixtureLibrary_Enet_DlgFilter", resourceCulture);
+            }
+        }
+        
         public static string AssociateLayoutUndoString {
             get {
                 return ResourceManager.GetString("AssociateLayoutUndoString", resourceCulture);

@@ -1,4 +1,5 @@
 using System;
+using Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -7,7 +7,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using MultiSelectTreeViewLib.Controls;
 using Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel;
-using Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.View;
 using Torverex.Devices.Contracts.Internal;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Contracts.Internal.Enet.Protocol;

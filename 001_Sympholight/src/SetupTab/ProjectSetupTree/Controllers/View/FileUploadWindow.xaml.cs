@@ -5,6 +5,7 @@ using System.Windows;
 using ActiproSoftware.Windows.Controls.Ribbon;
 using Torverex.Devices.Contracts.Internal.Enet.Protocol;
 using Torverex.Devices.Contracts.Internal.Interfaces.Protocols.ENet.Management;
+using Torverex.Devices.ENet.Protocol;
 using Microsoft.Win32;
 using Sympholight.MessageBoxThemed;
 
@@ -79,7 +80,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.View
                     for (int index = 0; index < this.targetDevices.Count; index++)
                     {
                         // Spec v1.3 table 10: Just pass null as an transaction item.
-                        if (!this.targetDevices[index].EnqueueFirmwareUpload(null, "EBOOT", this.checkBoxLiveUpload.IsChecked == true, fs, false))
+                        if (!this.targetDevices[index].EnqueueFirmwareUpload(null, "EBOOT", this.checkBoxLiveUpload.IsChecked == true, fs))
                         {
                             // The first device that refuses the upload stops the loop; devices
                             // earlier in the list keep their queued upload, and the window stays
@@ -110,7 +111,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.View
                 for (int index = 0; index < this.targetDevices.Count; index++)
                 {
                     // Spec v1.3 table 9
-                    this.targetDevices[index].EnqueueFileUpload(null, name, this.textBoxName.Text, selectedRunLevel ?? ENetRunlevel.Mixed, this.checkBoxLiveUpload.IsChecked == true, data, false);
+                    this.targetDevices[index].EnqueueFileUpload(null, name, this.textBoxName.Text, selectedRunLevel ?? ENetRunlevel.Mixed, this.checkBoxLiveUpload.IsChecked == true, data);
                 }
             }
 
