@@ -1,5 +1,6 @@
 using Sympholight.KeyboardShortcutManager;
 using System.Windows.Input;
+using static Sympholight.ContentTab.Languages;
 
 namespace Sympholight.ContentTab.Scenes.SceneTree;
 
@@ -15,12 +16,12 @@ public static class SceneTreeCommands
     /// </summary>
     static SceneTreeCommands()
     {
-        CommandRegistry.RegisterCommand(item: GetMessage("MainMenu_ScenesContainer", SYMPHOLIGHT_CONTENT_UI), header: GetMessage("SceneTreeContextMenu_Create", SYMPHOLIGHT_CONTENT_UI), command: CreateScene, tooltip: GetMessage("SceneTree_Create", SYMPHOLIGHT_CONTENT_UI));
+        CommandRegistry.RegisterCommand(GetMessage("MainMenu_ScenesContainer", SYMPHOLIGHT_CONTENT_UI), GetMessage("SceneTreeContextMenu_Create", SYMPHOLIGHT_CONTENT_UI), CreateScene, GetMessage("SceneTree_Create", SYMPHOLIGHT_CONTENT_UI));
         // Delete reuses the shared ApplicationCommands.Delete rather than a scene-specific
         // command, so any handler for that command in scope will receive it.
-        CommandRegistry.RegisterCommand(item: GetMessage("MainMenu_ScenesContainer", SYMPHOLIGHT_CONTENT_UI), header: Torverex.Contracts.Properties.Resources.Delete_Label, command: ApplicationCommands.Delete, tooltip: GetMessage("SceneTree_Delete", SYMPHOLIGHT_CONTENT_UI));
+        CommandRegistry.RegisterCommand(GetMessage("MainMenu_ScenesContainer", SYMPHOLIGHT_CONTENT_UI), Torverex.Contracts.Properties.Resources.Delete_Label, ApplicationCommands.Delete, GetMessage("SceneTree_Delete", SYMPHOLIGHT_CONTENT_UI));
         // Rename passes no tooltip, unlike Create and Delete; its Ctrl+R gesture comes from the
         // command itself.
-        _ = CommandRegistry.RegisterCommand(item: GetMessage("MainMenu_ScenesContainer", SYMPHOLIGHT_CONTENT_UI), header: GetMessage("SceneTreeContextMenu_Rename", SYMPHOLIGHT_CONTENT_UI), command: RenameScene);
+        CommandRegistry.RegisterCommand(GetMessage("MainMenu_ScenesContainer", SYMPHOLIGHT_CONTENT_UI), GetMessage("SceneTreeContextMenu_Rename", SYMPHOLIGHT_CONTENT_UI), RenameScene);
     }
 }
