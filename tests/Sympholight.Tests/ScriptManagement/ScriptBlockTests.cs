@@ -10,6 +10,7 @@ using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
 using Torverex.Base;
+using Torverex.Scripting.Compatibility;
 using Xunit;
 
 namespace Sympholight.Tests.ScriptManagement
@@ -38,8 +39,11 @@ namespace Sympholight.Tests.ScriptManagement
         [Fact]
         public void TheDesignerOffersTheScriptClassesAndATriggeredBlockCallsTheChosenMethodWithItsInput()
         {
-            const string code = "public class Calc { public static long Last; public static void Store(long value) { Last = value; } }";
-            var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(new CompilerParameters { GenerateInMemory = true }, code);
+            const string code = "public class Calc { public static long Last; public static Torverex.Scripting.Compatibility.HdrIntensity Intensity; " +
+                "public static void Store(long value, Torverex.Scripting.Compatibility.HdrIntensity intensity) { Intensity = intensity; Last = value; } }";
+            var parameters = new CompilerParameters { GenerateInMemory = true };
+            parameters.ReferencedAssemblies.Add(typeof(HdrIntensity).Assembly.Location);
+            var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(parameters, code);
             Assert.False(compiled.Errors.HasErrors);
             var scriptId = Guid.NewGuid();
             var scripts = new ScriptModel();
@@ -68,12 +72,16 @@ namespace Sympholight.Tests.ScriptManagement
                         var input = block.InterchangeableInputs.Single(i => i.Identifier == "value");
                         input.CurrentContentType = InterchangeableInputType.Property;
                         ((IDesignTimeBlockProperty<long>)input.CurrentContent).Value = 42L;
+                        var intensity = block.InterchangeableInputs.Single(i => i.Identifier == "intensity");
+                        intensity.CurrentContentType = InterchangeableInputType.Property;
+                        ((IDesignTimeBlockProperty<HdrIntensity>)intensity.CurrentContent).Value = new HdrIntensity(0.5f, 0.25f);
                         var runtime = model.FindBlock(block.Id);
 
                         ((RuntimeEventInPort)runtime.FindPort(A.JNM.ExecuteReplacement.Identifier)).ReceiveEvent(null);
 
                         var last = compiled.CompiledAssembly.GetType("Calc").GetField("Last");
                         Assert.True(WaitFor(() => (long)last.GetValue(null) == 42L), "the script method was not called with the block's input");
+                        Assert.Equal(new HdrIntensity(0.5f, 0.25f), compiled.CompiledAssembly.GetType("Calc").GetField("Intensity").GetValue(null));
                     }
                 }
             }
