@@ -13,26 +13,12 @@ using Xunit;
 namespace Sympholight.Tests.Workflow.Outputs
 {
     /// <summary>
-    /// The sequence renderer block: values arriving on its inputs go to the sequence its
-    /// design-time block targets.
+    /// The sequence renderer block, made by the designer's sequence block factory: values arriving
+    /// on its inputs go to the sequence its design-time block targets.
     /// </summary>
     [Collection(WorkflowEngineCollection.Name)]
     public class SequenceRendererBlockTests
     {
-        private sealed class RendererDesignFactory : DesignTimeBlockFactory
-        {
-            public RendererDesignFactory() : base(SequenceRendererType.Type, null)
-            {
-            }
-
-            public override bool CreatesInstanceBasedBlocks => false;
-
-            internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel owner, string targetId, double x, double y, Guid tab, Guid id, WorkflowScheduleModes mode, Guid instance)
-            {
-                return new SequenceRendererBlock(owner, ManufacturedType, targetId, x, y, tab, id, mode, instance);
-            }
-        }
-
         private static bool WaitFor(Func<bool> condition)
         {
             var watch = Stopwatch.StartNew();
@@ -59,9 +45,10 @@ namespace Sympholight.Tests.Workflow.Outputs
             IoC.BootstrapApplication();
             scheduler.Initialize();
             var runtime = new RuntimeWorkflowModel(scheduler, null);
+            var designFactory = new A.SequenceBlockFactory(content, workflow);
             try
             {
-                workflow.RegisterBlockFactory(new RendererDesignFactory());
+                workflow.RegisterBlockFactory(designFactory);
                 runtime.RegisterBlockFactory(new SequenceRendererFactory(engine.RuntimeContent, workflow));
                 using (new EngineRuntimeAdapter(workflow, runtime, true))
                 {
@@ -80,6 +67,7 @@ namespace Sympholight.Tests.Workflow.Outputs
             {
                 runtime.Clear();
                 runtime.Dispose();
+                designFactory.Dispose();
                 scheduler.Deinitialize();
                 IoC.Dispose();
             }
