@@ -1,4 +1,5 @@
 using System;
+using Autofac;
 using System.Threading;
 using System.Windows;
 using Sympholight.Interfaces.Wave3D.Config;
@@ -12,8 +13,8 @@ namespace Sympholight.Wave3D
     /// Plain stand-in for the 3D layout scene (the WaveEngine scene of the layout view): the 3D
     /// engine is not part of this tree and the authoring tool is compiled only. It keeps its
     /// configuration and the wire flag; camera, view and drag-and-drop calls do nothing. When
-    /// created it gives each element of the current layout an entity with its updater (no mesh)
-    /// and adds the delete, copy and paste key behavior.
+    /// created it gives each element of the current layout an entity with its updater (no mesh),
+    /// adds the delete, copy and paste key behavior and starts the scene tools.
     /// </summary>
     public class MyScene : Scene
     {
@@ -109,6 +110,20 @@ namespace Sympholight.Wave3D
             }
 
             EntityManager.Add(new Entity("CommandBehavior" + GetID()).AddComponent(new CommandBehavior(configuration)));
+
+            // The scene tools: the tool manager sets itself as the editors' scene tool manager and
+            // resolves its wire, add-fixture and matrix tools from the layout scope.
+            var builder = new ContainerBuilder();
+            builder.RegisterInstance(configuration).As<IWaveCanvasConfiguration>();
+            builder.RegisterType<Tools.DrawWireTool>();
+            builder.RegisterType<Tools.DeleteWireTool>();
+            builder.RegisterType<Tools.AddFixtureTool>();
+            builder.RegisterType<Tools.MatrixCreateTool>();
+            configuration.Core.LayoutScope = builder.Build();
+
+            var selection3DManager = new Tools.Selection3DManager(configuration);
+            configuration.Editors.Selection3DManager = selection3DManager;
+            new Tools.SceneToolManager(configuration, EntityManager, new Grid(configuration), Camera, selection3DManager, new Tools.ControlGizmo());
         }
     }
 }

@@ -11,7 +11,13 @@ namespace Sympholight.Wave3D.Camera
         public SympholightCamera()
         {
             CameraScene = Camera3D;
+            Instance = this;
         }
+
+        /// <summary>The camera made last, the one the scene tools follow.</summary>
+        public static SympholightCamera Instance { get; private set; }
+
+        public CameraControlBehavior ControlBehavior { get; } = new CameraControlBehavior();
 
         /// <summary>
         /// The camera of the scene built last, which the picking and selection geometry use.

@@ -4,6 +4,7 @@ using Torverex.Content.Model;
 using Torverex.Content.Model.Sequencer;
 using Torverex.Scripting.Compatibility;
 using Sympholight.Interfaces.Wave3D.Config;
+using Sympholight.Interfaces.Wave3D.Tools;
 using Sympholight.Wave3D.Tools;
 using Sympholight.Wave3D.Updater;
 using WaveEngine.Common.Math;
@@ -111,10 +112,10 @@ namespace Sympholight.Wave3D.Geometrie
 		{
 			// Shows the entity only on the Sequencer tab with the rectangle setting on and an item
 			// assigned. Otherwise visibility takes a fixed value.
-			base.ToolEntity.IsVisible = (!this._configuration.Settings.SceneTab.Equals(SceneTab.Sequencer) || !this._configuration.Settings.IsSequenceEffectRectangleVisible) ? (OF.IQ(36909) != 0) : (this.sequenceItem != null);
-			if (this._configuration.Settings.SceneTab.Equals(SceneTab.Sequencer))
+			base.ToolEntity.IsVisible = (!this._configuration.Settings.SceneTab.Equals(SceneTab.Content) || !this._configuration.Settings.IsSequenceEffectRectangleVisible) ? (OF.IQ(36909) != 0) : (this.sequenceItem != null);
+			if (this._configuration.Settings.SceneTab.Equals(SceneTab.Content))
 			{
-				ISceneTool selectedTool = this._configuration?.Editors?.SceneToolManager?.SelectedTool;
+				ITool selectedTool = this._configuration?.Editors?.SceneToolManager?.SelectedTool;
 				if (selectedTool != null)
 				{
 					// Keeps the selected tool in step with visibility: it gets the entity when the
@@ -140,7 +141,7 @@ namespace Sympholight.Wave3D.Geometrie
 				base.Transform3D.LocalRotation = new Vector3(OF.iqd(36937), OF.iqd(36941), angle);
 				// In 2D move or rotate mode the tool follows the local position. The return is the
 				// last statement of this branch.
-				if (this._configuration.Settings.SceneTool.Equals(SceneTools.Move2D) || this._configuration.Settings.SceneTool.Equals(SceneTools.Rotate2D))
+				if (this._configuration.Settings.SceneTool.Equals(SceneTools.Move) || this._configuration.Settings.SceneTool.Equals(SceneTools.Rotate))
 				{
 					this._sceneToolManager.SelectedTool.Transform.Position = position;
 					return;
@@ -154,7 +155,7 @@ namespace Sympholight.Wave3D.Geometrie
 				base.Transform3D.LocalScale = EffectCube.Vector3DToVector3(propertyValue3, OF.iqd(36957));
 				// Roll, tilt and pan map to the X, Y and Z rotation components.
 				base.Transform3D.LocalRotation = new Vector3((Single)this.sequenceItem.GetPropertyValue(ChannelGroupEffect3DSequenceItem.PropertyRoll), (Single)this.sequenceItem.GetPropertyValue(ChannelGroupEffect3DSequenceItem.PropertyTilt), (Single)this.sequenceItem.GetPropertyValue(ChannelGroupEffect3DSequenceItem.PropertyPan));
-				if (this._configuration.Settings.SceneTool.Equals(SceneTools.Move3D) || this._configuration.Settings.SceneTool.Equals(SceneTools.Rotate3D))
+				if (this._configuration.Settings.SceneTool.Equals(SceneTools.Move) || this._configuration.Settings.SceneTool.Equals(SceneTools.Rotate))
 				{
 					// Unlike the 2D case, the tool takes the world position of the transform.
 					this._sceneToolManager.SelectedTool.Transform.Position = base.Transform3D.Position;

@@ -1,10 +1,9 @@
 using System;
-using Torverex.Devices.Contracts.Internal.Configuration.Stage;
 using Torverex.Devices.Contracts.Internal.Configuration.Types;
-using Torverex.Devices.Contracts.Internal.Helper;
 using Sympholight.Interfaces.Wave3D.Config;
 using Sympholight.Interfaces.Wave3D.Tools;
 using Sympholight.ShowDeviceTree;
+using Sympholight.ShowDeviceTree.DmxLibrary;
 using WaveEngine.Common.Attributes;
 using WaveEngine.Common.Math;
 using WaveEngine.Framework;
@@ -49,7 +48,7 @@ namespace Sympholight.Wave3D.Tools
 
             // The tool registers itself as a component of its own entity, so the entity and the
             // tool share one lifetime in the entity manager.
-            entity = new Entity("CameraMatrix" + this.MyScene.GetID()).AddComponent(Transform).AddComponent(this);
+            entity = new Entity("CameraMatrix" + MyScene.GetID()).AddComponent(Transform).AddComponent(this);
 
             this.configuration.Core.EntityManager.Add(Entity);
 
@@ -59,7 +58,7 @@ namespace Sympholight.Wave3D.Tools
 
             // Takes over the selection manager at once only if this tool is already the active
             // scene tool.
-            if (configuration.Settings.SceneTool.Equals(SceneTools.MatrixCreateTool))
+            if (configuration.Settings.SceneTool.Equals(SceneTools.MatrixCreate))
             {
                 configuration.Editors.Selection3DManager.Context = context;
             }
@@ -139,7 +138,7 @@ namespace Sympholight.Wave3D.Tools
         {
             // Only clears the manager's context when it still holds this tool's context, so
             // another tool that took over is left alone.
-            bool isEnabled = configuration.Settings.SceneTool.Equals(SceneTools.MatrixCreateTool);
+            bool isEnabled = configuration.Settings.SceneTool.Equals(SceneTools.MatrixCreate);
 
             if (isEnabled || isAttached)
             {

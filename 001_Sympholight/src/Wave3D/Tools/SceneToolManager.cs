@@ -6,11 +6,9 @@ using System.Linq;
 using Autofac;
 using Torverex.Base.Data.Arrangement;
 using Torverex.Devices.Arrangement;
-using Torverex.Devices.Model;
 using Sympholight.Commands;
 using Sympholight.Commands.Layouts;
 using Sympholight.Commands.Timeline;
-using Sympholight.Interfaces.IoC;
 using Sympholight.Interfaces.Wave3D.Config;
 using Sympholight.Interfaces.Wave3D.Tools;
 using Sympholight.Wave3D.Camera;
@@ -95,7 +93,7 @@ namespace Sympholight.Wave3D.Tools
 			waveCanvasManager.AddFixtureToolAllowed = globalToolsAllowed;
 			waveCanvasManager.MatrixCreateToolAllowed = globalToolsAllowed;
 
-			this.configuration.Settings.SceneTool = SceneTools.MoveTool;
+			this.configuration.Settings.SceneTool = SceneTools.Move;
 
 			// Init must run before the handlers below are attached, because those handlers use the
 			// tools and effect cubes that Init creates.
@@ -130,7 +128,7 @@ namespace Sympholight.Wave3D.Tools
 			// Set again after every handler is attached so that the scene tool changed handler
 			// sees the move tool and chooses it; the earlier assignment runs before that handler
 			// exists.
-			this.configuration.Settings.SceneTool = SceneTools.MoveTool;
+			this.configuration.Settings.SceneTool = SceneTools.Move;
 		}
 
 		public void Dispose()
@@ -359,7 +357,7 @@ namespace Sympholight.Wave3D.Tools
 
 			// Checked on the settings value rather than on SelectedTool, so it still runs when the
 			// rotate update above was skipped.
-			if (configuration.Settings.SceneTool.Equals(SceneTools.ResizeTool))
+			if (configuration.Settings.SceneTool.Equals(SceneTools.Scale))
 			{
 				if (SelectedTool?.SelectedEntity != null)
 				{
@@ -465,7 +463,7 @@ namespace Sympholight.Wave3D.Tools
 		{
 			// With no layout group, the tool gets an empty selection and lets go of the group
 			// cube.
-			var eventArgs = configuration.Settings.LayoutGroup == null ? new EntitySelectionEventArgs(null, Vector3.One, 10000d) : new EntitySelectionEventArgs(GroupEffectCube.ToolEntity, Vector3.One, 10000d);
+			var eventArgs = configuration.Settings.LayoutGroup == null ? new EntitySelectionEventArgs(null, Vector3.One, 10000f) : new EntitySelectionEventArgs(GroupEffectCube.ToolEntity, Vector3.One, 10000f);
 			GroupEffectCube.LayoutGroup = configuration.Settings.LayoutGroup;
 			UpdateEntityHighlighting(eventArgs);
 		}
@@ -508,16 +506,16 @@ namespace Sympholight.Wave3D.Tools
 					if (!(SelectedTool == moveTool || SelectedTool == rotateTool || SelectedTool == resizeTool ||
 						SelectedTool == addFixtureTool || SelectedTool == matrixCreateTool))
 					{
-						configuration.Settings.SceneTool = SceneTools.MoveTool;
+						configuration.Settings.SceneTool = SceneTools.Move;
 					}
 					break;
 
 				case SetupMode.Patch:
-					configuration.Settings.GroupEffectRectangleState = GroupEffectRectangleState.AllTools;
+					configuration.Settings.GroupEffectRectangleState = GroupEffectRectangleState.Editable;
 					if (!(SelectedTool == moveTool || SelectedTool == rotateTool || SelectedTool == resizeTool ||
 						SelectedTool == drawWireTool || SelectedTool == deleteWireTool))
 					{
-						configuration.Settings.SceneTool = SceneTools.MoveTool;
+						configuration.Settings.SceneTool = SceneTools.Move;
 					}
 					break;
 
@@ -525,7 +523,7 @@ namespace Sympholight.Wave3D.Tools
 					configuration.Settings.GroupEffectRectangleState = GroupEffectRectangleState.SequenceTools;
 					if (!(SelectedTool == moveTool || SelectedTool == rotateTool))
 					{
-						configuration.Settings.SceneTool = SceneTools.MoveTool;
+						configuration.Settings.SceneTool = SceneTools.Move;
 					}
 					break;
 
@@ -533,7 +531,7 @@ namespace Sympholight.Wave3D.Tools
 					configuration.Settings.GroupEffectRectangleState = GroupEffectRectangleState.IsMoveTool;
 					if (SelectedTool != moveTool)
 					{
-						configuration.Settings.SceneTool = SceneTools.MoveTool;
+						configuration.Settings.SceneTool = SceneTools.Move;
 					}
 					break;
 			}
@@ -543,7 +541,7 @@ namespace Sympholight.Wave3D.Tools
 		{
 			// After a restart the old entities may be gone, so the active tool lets go of its
 			// selection.
-			SelectedTool?.SelectEntity(new EntitySelectionEventArgs(null, Vector3.Zero, 10000d));
+			SelectedTool?.SelectEntity(new EntitySelectionEventArgs(null, Vector3.Zero, 10000f));
 		}
 
 		private void EbooLibraryTree_Settings_CurrentLayoutSetupChanged(object sender, EventArgs e)
@@ -589,11 +587,11 @@ namespace Sympholight.Wave3D.Tools
 						case SceneTab.Setup:
 							// While the group rectangle allows all tools, it takes the place of
 							// the fixture selection in the setup tab.
-							if (configuration.Settings.GroupEffectRectangleState == GroupEffectRectangleState.AllTools)
+							if (configuration.Settings.GroupEffectRectangleState == GroupEffectRectangleState.Editable)
 							{
 								eventArgs = configuration.Settings.LayoutGroup != null
-									? new EntitySelectionEventArgs(GroupEffectCube.ToolEntity, Vector3.One, 10000d)
-									: new EntitySelectionEventArgs(null, Vector3.One, 10000d);
+									? new EntitySelectionEventArgs(GroupEffectCube.ToolEntity, Vector3.One, 10000f)
+									: new EntitySelectionEventArgs(null, Vector3.One, 10000f);
 								break;
 							}
 
@@ -602,12 +600,12 @@ namespace Sympholight.Wave3D.Tools
 								// One element is handled directly; several are handled through the
 								// shared selection entity.
 								eventArgs = selection3DManager.SelectedCount == 1
-									? new EntitySelectionEventArgs(selection3DManager.SelectedEntities[0], Vector3.One, 10000d)
-									: new EntitySelectionEventArgs(selection3DManager.FixtureSelectionEntity, Vector3.One, 10000d);
+									? new EntitySelectionEventArgs(selection3DManager.SelectedEntities[0], Vector3.One, 10000f)
+									: new EntitySelectionEventArgs(selection3DManager.FixtureSelectionEntity, Vector3.One, 10000f);
 							}
 							else
 							{
-								eventArgs = new EntitySelectionEventArgs(null, Vector3.One, 10000d);
+								eventArgs = new EntitySelectionEventArgs(null, Vector3.One, 10000f);
 							}
 
 							break;
@@ -641,13 +639,13 @@ namespace Sympholight.Wave3D.Tools
 				{
 					if (!configuration.Settings.IsSequenceEffectRectangleVisible)
 					{
-						eventArgs = new EntitySelectionEventArgs(null, Vector3.One, 10000d);
+						eventArgs = new EntitySelectionEventArgs(null, Vector3.One, 10000f);
 					}
 				}
 				else if (eventArgs?.Entity?.FindComponent<GroupEffectCubeUpdater>(false) != null &&
 					configuration.Settings.GroupEffectRectangleState == GroupEffectRectangleState.IsResizeTool)
 				{
-					eventArgs = new EntitySelectionEventArgs(null, Vector3.One, 10000d);
+					eventArgs = new EntitySelectionEventArgs(null, Vector3.One, 10000f);
 				}
 
 				SelectedTool.SelectEntity(eventArgs);
@@ -666,8 +664,8 @@ namespace Sympholight.Wave3D.Tools
 		private void ConfigurationEditorsSequenceEditorCurrentPictureChanged(object sender, EventArgs e)
 		{
 			var eventArgs = configuration.Settings.SequenceItem == null
-				? new EntitySelectionEventArgs(null, Vector3.One, 10000d)
-				: new EntitySelectionEventArgs(SequenceEffectCube.ToolEntity, Vector3.One, 10000d);
+				? new EntitySelectionEventArgs(null, Vector3.One, 10000f)
+				: new EntitySelectionEventArgs(SequenceEffectCube.ToolEntity, Vector3.One, 10000f);
 
 			// The cube gets its item before the selection, so the tool selects a cube that already
 			// holds the current item.
@@ -697,49 +695,49 @@ namespace Sympholight.Wave3D.Tools
 					// setting, so clicks reach the right tool.
 					switch (configuration.Settings.SceneTool)
 					{
-						case SceneTools.MoveTool:
+						case SceneTools.Move:
 							if (selectionManagerContext != moveTool.Context)
 							{
 								configuration.Editors.Selection3DManager.Context = moveTool.Context;
 							}
 							break;
 
-						case SceneTools.RotateTool:
+						case SceneTools.Rotate:
 							if (selectionManagerContext != rotateTool.Context)
 							{
 								configuration.Editors.Selection3DManager.Context = rotateTool.Context;
 							}
 							break;
 
-						case SceneTools.ResizeTool:
+						case SceneTools.Scale:
 							if (selectionManagerContext != resizeTool.Context)
 							{
 								configuration.Editors.Selection3DManager.Context = resizeTool.Context;
 							}
 							break;
 
-						case SceneTools.FixtureAddTool:
+						case SceneTools.AddFixture:
 							if (selectionManagerContext != addFixtureTool.Context)
 							{
 								configuration.Editors.Selection3DManager.Context = addFixtureTool.Context;
 							}
 							break;
 
-						case SceneTools.DeleteTool:
+						case SceneTools.DeleteWire:
 							if (selectionManagerContext != deleteWireTool.Context)
 							{
 								configuration.Editors.Selection3DManager.Context = deleteWireTool.Context;
 							}
 							break;
 
-						case SceneTools.DrawTool:
+						case SceneTools.DrawWire:
 							if (selectionManagerContext != drawWireTool.Context)
 							{
 								configuration.Editors.Selection3DManager.Context = drawWireTool.Context;
 							}
 							break;
 
-						case SceneTools.MatrixCreateTool:
+						case SceneTools.MatrixCreate:
 							if (selectionManagerContext != matrixCreateTool.Context)
 							{
 								configuration.Editors.Selection3DManager.Context = matrixCreateTool.Context;
@@ -756,15 +754,15 @@ namespace Sympholight.Wave3D.Tools
 				if (selection3DManager.SelectedCount > 0 && configuration.Settings.GroupEffectRectangleState != GroupEffectRectangleState.IsMoveTool)
 				{
 					SelectedTool?.SelectEntity(selection3DManager.SelectedCount == 1
-						? new EntitySelectionEventArgs(selection3DManager.SelectedEntities[0], Vector3.One, 10000d)
-						: new EntitySelectionEventArgs(selection3DManager.FixtureSelectionEntity, Vector3.One, 10000d));
+						? new EntitySelectionEventArgs(selection3DManager.SelectedEntities[0], Vector3.One, 10000f)
+						: new EntitySelectionEventArgs(selection3DManager.FixtureSelectionEntity, Vector3.One, 10000f));
 				}
 			}
 			else if (configuration.Settings.SceneTab.Equals(SceneTab.Content))
 			{
 				if (SelectedTool?.SelectedEntity != null)
 				{
-					SelectedTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.Zero, 10000d));
+					SelectedTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.Zero, 10000f));
 				}
 			}
 		}
@@ -835,10 +833,10 @@ namespace Sympholight.Wave3D.Tools
 			// move tool.
 			switch (configuration.Settings.SceneTool)
 			{
-				case SceneTools.RotateTool: SelectedTool = RotateTool; break;
-				case SceneTools.ResizeTool: SelectedTool = ResizeTool; break;
-				case SceneTools.DrawTool: SelectedTool = DrawWireTool; break;
-				case SceneTools.DeleteTool: SelectedTool = DeleteWireTool; break;
+				case SceneTools.Rotate: SelectedTool = RotateTool; break;
+				case SceneTools.Scale: SelectedTool = ResizeTool; break;
+				case SceneTools.DrawWire: SelectedTool = DrawWireTool; break;
+				case SceneTools.DeleteWire: SelectedTool = DeleteWireTool; break;
 				default: SelectedTool = MoveTool; break;
 			}
 
@@ -850,16 +848,16 @@ namespace Sympholight.Wave3D.Tools
 			if (configuration.Settings.SequenceItem != null)
 			{
 				SequenceEffectCube.SequenceItem = configuration.Settings.SequenceItem;
-				SelectedTool.SelectEntity(new EntitySelectionEventArgs(SequenceEffectCube.ToolEntity, Vector3.One, 10000d));
+				SelectedTool.SelectEntity(new EntitySelectionEventArgs(SequenceEffectCube.ToolEntity, Vector3.One, 10000f));
 			}
 
 			GroupEffectCube = new GroupEffectCube(configuration, this, currentLayout);
 			entityManager.Add(GroupEffectCube.CreateEntity());
 
-			if (configuration.Settings.GroupEffectRectangleState == GroupEffectRectangleState.AllTools && configuration.Settings.LayoutGroup != null)
+			if (configuration.Settings.GroupEffectRectangleState == GroupEffectRectangleState.Editable && configuration.Settings.LayoutGroup != null)
 			{
 				GroupEffectCube.LayoutGroup = configuration.Settings.LayoutGroup;
-				SelectedTool.SelectEntity(new EntitySelectionEventArgs(GroupEffectCube.ToolEntity, Vector3.One, 10000d));
+				SelectedTool.SelectEntity(new EntitySelectionEventArgs(GroupEffectCube.ToolEntity, Vector3.One, 10000f));
 			}
 		}
 		#endregion Init
@@ -874,36 +872,36 @@ namespace Sympholight.Wave3D.Tools
 				args = SelectedTool.EntitySelectionEventArgs;
 
 				// Release Tool in the SelectedTool so the Model won't be highlighted in the new tool
-				SelectedTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.Zero, 10000d));
+				SelectedTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.Zero, 10000f));
 			}
 
 			switch (configuration.Settings.SceneTool)
 			{
-				case SceneTools.MoveTool:
+				case SceneTools.Move:
 					SelectedTool = MoveTool;
 					break;
 
-				case SceneTools.RotateTool:
+				case SceneTools.Rotate:
 					SelectedTool = RotateTool;
 					break;
 
-				case SceneTools.ResizeTool:
+				case SceneTools.Scale:
 					SelectedTool = ResizeTool;
 					break;
 
-				case SceneTools.DrawTool:
+				case SceneTools.DrawWire:
 					SelectedTool = DrawWireTool;
 					break;
 
-				case SceneTools.DeleteTool:
+				case SceneTools.DeleteWire:
 					SelectedTool = DeleteWireTool;
 					break;
 
-				case SceneTools.FixtureAddTool:
+				case SceneTools.AddFixture:
 					SelectedTool = AddFixtureTool;
 					break;
 
-				case SceneTools.MatrixCreateTool:
+				case SceneTools.MatrixCreate:
 					SelectedTool = MatrixCreateTool;
 					break;
 
@@ -958,7 +956,7 @@ namespace Sympholight.Wave3D.Tools
 				switch (configuration.Settings.SceneTab)
 				{
 					case SceneTab.Setup:
-						if (configuration.Settings.GroupEffectRectangleState == GroupEffectRectangleState.AllTools && GroupEffectCube.LayoutGroup != null)
+						if (configuration.Settings.GroupEffectRectangleState == GroupEffectRectangleState.Editable && GroupEffectCube.LayoutGroup != null)
 						{
 							el = GroupEffectCube.ToolEntity;
 						}
@@ -1076,74 +1074,74 @@ namespace Sympholight.Wave3D.Tools
 
 			if (!waveCanvasManager.MoveToolAllowed)
 			{
-				if (configuration.Settings.SceneTool.Equals(SceneTools.MoveTool))
+				if (configuration.Settings.SceneTool.Equals(SceneTools.Move))
 				{
 					selectedToolReset = true;
-					MoveTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000d));
+					MoveTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000f));
 				}
 			}
 
 			if (!waveCanvasManager.RotateToolAllowed)
 			{
-				if (configuration.Settings.SceneTool.Equals(SceneTools.RotateTool))
+				if (configuration.Settings.SceneTool.Equals(SceneTools.Rotate))
 				{
 					selectedToolReset = true;
-					RotateTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000d));
+					RotateTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000f));
 				}
 			}
 
 			if (!waveCanvasManager.ResizeToolAllowed)
 			{
-				if (configuration.Settings.SceneTool.Equals(SceneTools.ResizeTool))
+				if (configuration.Settings.SceneTool.Equals(SceneTools.Scale))
 				{
 					selectedToolReset = true;
-					ResizeTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000d));
+					ResizeTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000f));
 				}
 			}
 
 			if (!waveCanvasManager.DrawWireToolAllowed)
 			{
-				if (configuration.Settings.SceneTool.Equals(SceneTools.DrawTool))
+				if (configuration.Settings.SceneTool.Equals(SceneTools.DrawWire))
 				{
 					selectedToolReset = true;
-					DrawWireTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000d));
+					DrawWireTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000f));
 				}
 			}
 
 			if (!waveCanvasManager.DeleteWireToolAllowed)
 			{
-				if (configuration.Settings.SceneTool.Equals(SceneTools.DeleteTool))
+				if (configuration.Settings.SceneTool.Equals(SceneTools.DeleteWire))
 				{
 					selectedToolReset = true;
-					DeleteWireTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000d));
+					DeleteWireTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000f));
 				}
 			}
 
 			if (!waveCanvasManager.AddFixtureToolAllowed)
 			{
-				if (configuration.Settings.SceneTool.Equals(SceneTools.FixtureAddTool))
+				if (configuration.Settings.SceneTool.Equals(SceneTools.AddFixture))
 				{
 					selectedToolReset = true;
 					// Blocked add fixture or matrix tools release the move tool, which is the one
 					// selected again below.
-					MoveTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000d));
+					MoveTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000f));
 				}
 			}
 
 			if (!waveCanvasManager.MatrixCreateToolAllowed)
 			{
-				if (configuration.Settings.SceneTool.Equals(SceneTools.MatrixCreateTool))
+				if (configuration.Settings.SceneTool.Equals(SceneTools.MatrixCreate))
 				{
 					selectedToolReset = true;
-					MoveTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000d));
+					MoveTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000f));
 				}
 			}
 
 			// Runs only when enabled; it sets the move tool and gives it the highlighted entity.
 			if (selectedToolReset && isEnabled)
 			{
-				configuration.Settings.SceneTool = SceneTools.MoveTool;
-				MoveTool.SelectEntity(new EntitySelectionEventArgs(highlightedEntity, Vector3.One, 10000d));
+				configuration.Settings.SceneTool = SceneTools.Move;
+				MoveTool.SelectEntity(new EntitySelectionEventArgs(highlightedEntity, Vector3.One, 10000f));
 			}
 		}
 		#endregion

@@ -7,6 +7,10 @@ namespace Sympholight.Interfaces.Wave3D.Config
     {
         Hidden,
         Visible,
-        Editable
+        Editable,
+        // the states the scene tool manager names besides Editable; nothing in this tree sets them
+        IsResizeTool,
+        SequenceTools,
+        IsMoveTool
     }
 }

@@ -14,5 +14,9 @@ namespace Sympholight.Interfaces.Wave3D.Tools
         }
 
         bool IsEnabled { get; set; }
+
+        ITool SelectedTool { get; }
+
+        void UpdateIsEffectFrameEditable(bool isResize);
     }
 }

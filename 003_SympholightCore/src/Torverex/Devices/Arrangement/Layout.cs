@@ -486,6 +486,31 @@ namespace Torverex.Devices.Arrangement
         }
 
         /// <summary>
+        /// The box around the elements at <paramref name="items"/> as <see cref="GetFullBoundingBox2D"/>,
+        /// each element taken unturned (the resize tool's handles turn with the element).
+        /// </summary>
+        public Rect2D GetFullBoundingBox2DRotationFree(IEnumerable<int> items)
+        {
+            double left = double.MaxValue, bottom = double.MaxValue, right = double.MinValue, top = double.MinValue;
+            foreach (var index in items)
+            {
+                if (index < 0 || index >= elements.Count)
+                    continue;
+
+                var element = elements[index];
+                var descriptor = (element as LayoutItem)?.Device.Type?.LayoutDescriptor;
+                double halfX = descriptor == null ? 0 : descriptor.DeviceSizeX * element.ScaleX / 2;
+                double halfY = descriptor == null ? 0 : descriptor.DeviceSizeY * element.ScaleY / 2;
+                left = Math.Min(left, element.PosX - halfX);
+                right = Math.Max(right, element.PosX + halfX);
+                bottom = Math.Min(bottom, element.PosY - halfY);
+                top = Math.Max(top, element.PosY + halfY);
+            }
+
+            return left > right ? new Rect2D() : new Rect2D(left, bottom, right - left, top - bottom);
+        }
+
+        /// <summary>
         /// The rectangle around the elements at <paramref name="items"/> as seen in a frame turned
         /// by <paramref name="angle"/> (radians, about Z): its width and height are measured along
         /// the turned axes, and it is placed around its centre in layout coordinates. Without
