@@ -25,7 +25,7 @@ namespace A
         public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, BlockPropertyDescriptor description)
         {
             var typedDescription = (BlockPropertyDescriptor<SecureString, SecureString>)description;
-            return new KVM(typedDescription, owner, typedDescription.InitialValue);
+            return new BLX(typedDescription, owner, typedDescription.InitialValue);
         }
 
         /// <summary>
@@ -45,22 +45,22 @@ namespace A
             throw new InvalidOperationException();
         }
 
-        public override RuntimePort M(RuntimeBlock block, IPortDescriptor descriptor, IPortAttribute[] attributes)
+        public override RuntimePort CreateRuntimeInstance(RuntimeBlock block, IPortDescriptor descriptor, IPortAttribute[] attributes)
         {
             return new RuntimeDataPort<SecureString>(block, (DataPortDescriptor)descriptor, this, attributes);
         }
 
-        public override RuntimeBlockProperty M(RuntimeBlock block, BlockPropertyDescriptor descriptor)
+        public override RuntimeBlockProperty CreateRuntimeInstance(RuntimeBlock block, BlockPropertyDescriptor descriptor)
         {
             var typedDescriptor = (BlockPropertyDescriptor<SecureString, SecureString>)descriptor;
-            return new YCM(block, typedDescriptor, typedDescriptor.InitialValue);
+            return new SecureStringRuntimeBlockProperty(block, typedDescriptor, typedDescriptor.InitialValue);
         }
 
         /// <summary>
         /// Unlike the other types, the rebuilt descriptor gets no data-type list and no copied
         /// attributes, and its initial value is null.
         /// </summary>
-        public override BlockPropertyDescriptor S(BlockPropertyDescriptor description)
+        public override BlockPropertyDescriptor CreateConvertedDescriptor(BlockPropertyDescriptor description)
         {
             return new SecureStringBlockPropertyDescriptor(description.Identifier, description.DisplayName, null, description.Access, description.Description, description.Category);
         }

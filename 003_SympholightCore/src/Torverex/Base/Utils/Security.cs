@@ -59,6 +59,25 @@ namespace Torverex.Base.Utils
         }
 
         /// <summary>
+        /// Decrypts data of the newer scheme. Throws CryptographicException when the data was not
+        /// encrypted with this IV and salt.
+        /// </summary>
+        public static string DecryptNew(byte[] data, byte[] iv, byte[] salt)
+        {
+            using (var aes = Aes.Create())
+            {
+                aes.Key = salt;
+                aes.IV = iv;
+                using (var input = new MemoryStream(data))
+                using (var crypto = new CryptoStream(input, aes.CreateDecryptor(), CryptoStreamMode.Read))
+                using (var reader = new StreamReader(crypto, Encoding.UTF8))
+                {
+                    return reader.ReadToEnd();
+                }
+            }
+        }
+
+        /// <summary>
         /// The text a SecureString holds (a password shown or stored); null for null.
         /// </summary>
         public static string ConvertToUnsecureString(SecureString secureString)

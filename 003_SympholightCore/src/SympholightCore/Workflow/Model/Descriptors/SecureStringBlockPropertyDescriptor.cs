@@ -8,7 +8,7 @@ namespace SympholightCore.Workflow.Model.Descriptors;
 /// </summary>
 public static class SecureStringBlockProperty
 {
-    public static readonly IBlockDataType<SecureString, SecureString> Type = A.IBM.kw;
+    public static readonly IBlockDataType<SecureString, SecureString> Type = A.SecureStringBlockDataType.Instance;
 }
 /// <summary>
 /// Descriptor for a SecureString property; it takes no extra data types, so it cannot be converted

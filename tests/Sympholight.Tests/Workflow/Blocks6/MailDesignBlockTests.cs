@@ -1,0 +1,39 @@
+using System;
+using System.Linq;
+using A;
+using SympholightCore.ShowManagement.Persistence.WorkflowModel;
+using SympholightCore.Workflow.Model;
+using Torverex.Base;
+using Torverex.Base.Utils;
+using Xunit;
+
+namespace Sympholight.Tests.Workflow.Blocks6
+{
+    /// <summary>
+    /// The mail block's designer as CoreLifetimeManager registers it (<see cref="ZLM"/>): the
+    /// password is saved with the show encrypted, not as text, and comes back when the show loads.
+    /// </summary>
+    public class MailDesignBlockTests
+    {
+        [Fact]
+        public void ThePasswordIsSavedEncryptedAndReadBack()
+        {
+            SympholightInitialization.Initialize();
+            var design = new DesignTimeWorkflowModel();
+            design.RegisterBlockFactory(ZLM.Instance);
+            var tab = design.CreateTab("Main").TabIdentifier;
+            var mail = design.CreateDesignTimeBlock(SLM.Type, 0, 0, tab, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+            ((BLX)mail.GetProperty(SLM.EmailPasswordProperty)).Value = Security.ConvertToSecureString("s3cret");
+
+            var saved = (PersistentWorkflowModel)new PersistentModelWriter(design).SaveToPersistentModel();
+            var savedPassword = saved.Blocks.Single().Properties.Single(p => p.Identifier == SLM.EmailPasswordProperty.Identifier).Value;
+            Assert.NotEqual("s3cret", savedPassword);
+
+            var reloaded = new DesignTimeWorkflowModel();
+            reloaded.RegisterBlockFactory(ZLM.Instance);
+            Assert.True(new PersistentModelReader(reloaded).LoadFromPersistentModel(saved));
+            var password = ((BLX)reloaded.FindBlockByBlockId(mail.Id).GetProperty(SLM.EmailPasswordProperty)).Value;
+            Assert.Equal("s3cret", Security.ConvertToUnsecureString(password));
+        }
+    }
+}
