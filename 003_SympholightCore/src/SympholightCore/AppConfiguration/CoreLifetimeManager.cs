@@ -1854,6 +1854,8 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.ShellExecutionDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.ErrorHandlerDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Model.TemplateBlockFactory.Default);
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Model.SetEventBlockFactory.Default);
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Model.GetDataBlockFactory.Default);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(SharedBlocks.Misc.Model.DataTypeAnyBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.HttpClientDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Commons.Model.AdministrationQueryDesignTimeBlockFactory.Instance);

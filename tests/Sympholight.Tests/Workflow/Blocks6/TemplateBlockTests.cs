@@ -11,7 +11,7 @@ namespace Sympholight.Tests.Workflow.Blocks6
 {
     /// <summary>
     /// A template block as the program's runtime factories make it, with its inner input and output
-    /// blocks on the shared bench: the template's ports are named "innerBlockId:portId", as the
+    /// blocks as the program's designer and runtime factories make them, on the shared bench: the template's ports are named "innerBlockId:portId", as the
     /// template designer names them, and a value put into the template runs through its inner
     /// workflow and comes out of the template.
     /// </summary>
@@ -21,7 +21,11 @@ namespace Sympholight.Tests.Workflow.Blocks6
         [Fact]
         public void ValueRunsThroughTheInnerWorkflowAndOutOfTheTemplate()
         {
-            using var bench = new BlockTestBench(TemplateRuntimeBlockFactory.Instance, TemplateInputRuntimeBlockFactory.Instance, TemplateOutputRuntimeBlockFactory.Instance);
+            using var bench = new BlockTestBench(TemplateRuntimeBlockFactory.Instance);
+            bench.Design.RegisterBlockFactory(SetEventBlockFactory.Default);
+            bench.Design.RegisterBlockFactory(GetDataBlockFactory.Default);
+            bench.Runtime.RegisterBlockFactory(TemplateInputRuntimeBlockFactory.Instance);
+            bench.Runtime.RegisterBlockFactory(TemplateOutputRuntimeBlockFactory.Instance);
             var source = bench.Place(BlockTestBench.SourceType);
             var input = bench.Place(TemplateInput.Type);
             var output = bench.Place(TemplateOutput.Type);
@@ -39,6 +43,27 @@ namespace Sympholight.Tests.Workflow.Blocks6
 
             var result = (RuntimeDataPort<long>)template.FindPort(outerOut.Identifier);
             Assert.True(BlockTestBench.WaitFor(() => result.CurrentValue == 42), "the value did not come out of the template");
+        }
+
+        [Fact]
+        public void InnerBlocksSwitchedToEventsCarryAnEventThrough()
+        {
+            using var bench = new BlockTestBench();
+            bench.Design.RegisterBlockFactory(SetEventBlockFactory.Default);
+            bench.Design.RegisterBlockFactory(GetDataBlockFactory.Default);
+            bench.Runtime.RegisterBlockFactory(TemplateInputRuntimeBlockFactory.Instance);
+            bench.Runtime.RegisterBlockFactory(TemplateOutputRuntimeBlockFactory.Instance);
+            var input = bench.Place(TemplateInput.Type);
+            var output = bench.Place(TemplateOutput.Type);
+            input.SetPropertyValue(SetEventBlock.PropertyPortType, PortType.Event);
+            output.SetPropertyValue(GetEventBlock.PropertyPortType, PortType.Event);
+            Assert.Null(input.GetPort(TemplateInput.Data));
+            Assert.NotNull(input.GetPort(TemplateInput.Event).Connect(output.GetPort(TemplateOutput.Event)));
+            var events = 0;
+            bench.Running<TemplateOutputRuntimeBlock>(output).SetCallback(() => events++);
+
+            Assert.True(bench.Running<TemplateInputRuntimeBlock>(input).Trigger());
+            Assert.True(BlockTestBench.WaitFor(() => events == 1), "the event did not reach the output block");
         }
     }
 }

@@ -21,7 +21,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
             null,
             1,
             1,
-            MBM.K);
+            YAM.K);
 
         public static readonly EventInPortDescriptor EventPort;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using A;
 using Torverex.Contracts.Internal.EventArgs;
-using SympholightCore.Workflow.Blocks.Data.Model;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.DataTypes;
 using SympholightCore.Workflow.Model.Descriptors;
@@ -18,7 +17,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         /// <summary>
         /// Represents the transient indication of whether the block represents an event or a value.
         /// </summary>
-        private readonly ZNM<InputType> _inputType;
+        private readonly EnumDesignTimeBlockProperty<InputType> _inputType;
 
         /// <summary>
         /// Represents the transient persistent information used when
@@ -55,7 +54,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         {
             // Kept so that later handlers can read the current input type without looking the
             // property up again.
-            this._inputType= (ZNM<InputType>)(object)this.GetProperty<InputType, InputType>(SetEventBlock.PropertyInputType);
+            this._inputType= (EnumDesignTimeBlockProperty<InputType>)(object)this.GetProperty<InputType, InputType>(SetEventBlock.PropertyInputType);
             // Copies the initial block name into the hidden property before the change handler is
             // attached, so this first write does not run through it.
             this.SetPropertyValue<string, string>(SetEventBlock.PropertyDisplayName, this.DisplayName);
@@ -193,7 +192,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
                     property.Value = bool.FalseString;
                     // Only the first matching property is handled; the loop stops once the copy
                     // has been taken.
-                    property.ValueType = BoolBlockDataType.Default.Name;
+                    property.ValueType = BoolBlockDataType.Instance.Name;
                     break;
                 }
             }
@@ -348,7 +347,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
             // Returns null for any type other than the four listed; callers check for null.
             BlockPropertyDescriptor descriptor = null;
 
-            if (dataType == BoolBlockDataType.Default)
+            if (dataType == BoolBlockDataType.Instance)
             {
                 descriptor = new BoolBlockPropertyDescriptor(SetDataBlock.Identifier,
                     WorkflowViewModelRes.SetEventBlock_Value,
@@ -357,7 +356,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
                     WorkflowViewModelRes.SetEventBlock_Value_Description,
                     SetEventBlock.DefaultName);
             }
-            else if (dataType == DoubleBlockDataType.Default)
+            else if (dataType == DoubleBlockProperty.Type)
             {
                 descriptor = new DoubleBlockPropertyDescriptor(SetDataBlock.Identifier,
                     WorkflowViewModelRes.SetEventBlock_Value,
@@ -366,7 +365,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
                     WorkflowViewModelRes.SetEventBlock_Value_Description,
                     SetEventBlock.DefaultName);
             }
-            else if (dataType == Int64BlockDataType.Default)
+            else if (dataType == Int64BlockDataType.Instance)
             {
                 descriptor = new Int64BlockPropertyDescriptor(SetDataBlock.Identifier,
                      WorkflowViewModelRes.SetEventBlock_Value,
@@ -375,7 +374,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
                      WorkflowViewModelRes.SetEventBlock_Value_Description,
                      SetEventBlock.DefaultName);
             }
-            else if (dataType == StringBlockDataType.Default)
+            else if (dataType == StringBlockDataType.Instance)
             {
                 descriptor = new StringBlockPropertyDescriptor(SetDataBlock.Identifier,
                     WorkflowViewModelRes.SetEventBlock_Value,
@@ -398,7 +397,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
             BlockPropertyDescriptor descriptor = null;
 
             // Matches by type name as stored in persistence. A null name throws here.
-            if (dataType.Equals(BoolBlockDataType.Default.Name))
+            if (dataType.Equals(BoolBlockDataType.Instance.Name))
             {
                 descriptor = new BoolBlockPropertyDescriptor(SetDataBlock.Identifier,
                     WorkflowViewModelRes.SetEventBlock_Value,
@@ -407,7 +406,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
                     WorkflowViewModelRes.SetEventBlock_Value_Description,
                     SetEventBlock.DefaultName);
             }
-            else if (dataType.Equals(DoubleBlockDataType.Default.Name))
+            else if (dataType.Equals(DoubleBlockProperty.Type.Name))
             {
                 descriptor = new DoubleBlockPropertyDescriptor(SetDataBlock.Identifier,
                     WorkflowViewModelRes.SetEventBlock_Value,
@@ -416,7 +415,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
                     WorkflowViewModelRes.SetEventBlock_Value_Description,
                     SetEventBlock.DefaultName);
             }
-            else if (dataType.Equals(Int64BlockDataType.Default.Name))
+            else if (dataType.Equals(Int64BlockDataType.Instance.Name))
             {
                 descriptor = new Int64BlockPropertyDescriptor(SetDataBlock.Identifier,
                      WorkflowViewModelRes.SetEventBlock_Value,
@@ -425,7 +424,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
                      WorkflowViewModelRes.SetEventBlock_Value_Description,
                      SetEventBlock.DefaultName);
             }
-            else if (dataType.Equals(StringBlockDataType.Default.Name))
+            else if (dataType.Equals(StringBlockDataType.Instance.Name))
             {
                 descriptor = new StringBlockPropertyDescriptor(SetDataBlock.Identifier,
                     WorkflowViewModelRes.SetEventBlock_Value,

@@ -2,7 +2,6 @@ using System;
 using A;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
-using SympholightCore.Workflow.Blocks.Data.Model;
 using SympholightCore.Workflow.Model.DataTypes;
 
 namespace SympholightCore.Workflow.Blocks.Misc.Model
@@ -47,7 +46,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
                 SetEventBlock.DefaultName,
                 1,
                 1,
-                MBM.K);
+                YAM.K);
             SetEventBlock.EventPort = new EventOutPortDescriptor(A.FXM.kns,
                 A.FXM.knt,
                 null);
