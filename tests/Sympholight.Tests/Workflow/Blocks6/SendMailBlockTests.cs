@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Sockets;
+using SympholightCore.Workflow.Blocks.Commons.Model;
 using SympholightCore.Workflow.Blocks.Misc.Runtime;
 using SympholightCore.Workflow.Blocks.SendMail;
 using SympholightCore.Workflow.Blocks.Utility.Model;
@@ -9,7 +10,7 @@ using Xunit;
 namespace Sympholight.Tests.Workflow.Blocks6
 {
     /// <summary>
-    /// The send-mail block as the program's runtime factory makes it, on the shared bench: its
+    /// The send-mail block as the program's designer and runtime factories make it, on the shared bench: its
     /// event sends through the SMTP server set in its properties; no mail is sent here, the server
     /// is a port on this machine where nothing listens, so the block reports the failure on its
     /// Done port and the workflow goes on.
@@ -25,7 +26,9 @@ namespace Sympholight.Tests.Workflow.Blocks6
             var closedPort = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
 
-            using var bench = new BlockTestBench(SendMailRuntimeBlockFactory.Instance, PulseGeneratorBlockFactory.Instance);
+            using var bench = new BlockTestBench(PulseGeneratorBlockFactory.Instance);
+            bench.Design.RegisterBlockFactory(new SimpleMailDesignTimeBlockFactory());
+            bench.Runtime.RegisterBlockFactory(SendMailRuntimeBlockFactory.Instance);
             var pulse = bench.Place(PulseGeneratorBlock.Type);
             var mail = bench.Place(SendMail.Descriptor);
             var failed = bench.Place(BlockTestBench.SinkType);
