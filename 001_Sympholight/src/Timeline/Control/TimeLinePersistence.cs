@@ -3,6 +3,7 @@ using Torverex.Content.Model;
 using Sympholight.Timeline.Control.Model;
 using System.Collections.Generic;
 using Torverex.Base.Utils;
+using Torverex.Contracts.Internal.ShowManagement.Persistence;
 
 namespace Sympholight.Timeline.Control
 {
@@ -85,6 +86,22 @@ namespace Sympholight.Timeline.Control
 		{
 			this.LayoutDict.Clear();
 			this.Editor.Clear();
+		}
+
+		/// <summary>
+		/// The timeline layouts as the show saves them (a snapshot, for the undo of a layout change).
+		/// </summary>
+		public IPersistentModel SaveToPersistentModel()
+		{
+			return new PersistentTimelineLayoutModelWriter(this).SaveToPersistentModel();
+		}
+
+		/// <summary>
+		/// Loads timeline layouts as the show loads them, against the editor's content.
+		/// </summary>
+		public bool LoadFromPersistentModel(IPersistentModel persistentModel)
+		{
+			return new A.YC(this, editor.GetCurrentDesignTimeContent()).LoadFromPersistentModel(persistentModel);
 		}
 
 		public HashSet<Guid> GetContentElements()

@@ -1,5 +1,6 @@
 using System;
 using Sympholight.Commands;
+using Sympholight.Timeline.Control;
 using Sympholight.Timeline.Control.Model;
 using SympholightCore.ShowManagement.Persistence.TimelineLayoutModel;
 
@@ -9,11 +10,11 @@ namespace Renbevel.Timeline.Control.Undo
 	/// Snapshots the whole timeline layout on execute; undo throws the current layout away and
 	/// reloads that snapshot.
 	/// </summary>
-	public class SaveTimelineModelCommand : AbstractCommand
+	internal class SaveTimelineModelCommand : AbstractCommand
 	{
 		#region Fields
 
-		private readonly TimelineModel _model;
+		private readonly TimeLinePersistence _model;
 		private PersistentTimelineLayoutModel _oldPersistentTimelineModel;
 		private Guid _layoutRootSequenceGuid;
 
@@ -21,7 +22,7 @@ namespace Renbevel.Timeline.Control.Undo
 
 		#region Constructors
 
-		public SaveTimelineModelCommand(TimelineModel model, CommandManager.FocusDelegate focus)
+		public SaveTimelineModelCommand(TimeLinePersistence model, CommandManager.FocusDelegate focus)
 			: base(focus)
 		{
 			_model = model;
