@@ -96,6 +96,9 @@ namespace Sympholight.Wave3D
             if (layout == null)
                 return;
 
+            // The scene tools of the scene this one replaces let go of its entities and events.
+            (configuration.Editors.SceneToolManager as Tools.SceneToolManager)?.Dispose();
+
             configuration.Core.Scene = this;
             configuration.Core.EntityManager = EntityManager;
 
