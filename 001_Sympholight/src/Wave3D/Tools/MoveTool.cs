@@ -7,9 +7,10 @@ using Sympholight.Wave3D.Camera;
 namespace Sympholight.Wave3D.Tools
 {
     /// <summary>
-    /// The scene tool that moves the selection along its axes. Written here from the scene tool manager, with the members it uses: it holds the
-    /// entity handed to it and its gizmo's transform; dragging in the 3D view is the renderer's
-    /// and in no file of this tree, so it has no selection context of its own.
+    /// The scene tool that moves the selection along its axes.
+    /// Written here from the scene tool manager, with the members it uses: it holds the entity
+    /// handed to it and its gizmo's transform; dragging in the 3D view is the renderer's and in no
+    /// file of this tree, so it has no selection context of its own.
     /// </summary>
     public class MoveTool : Component, ITool
     {
@@ -51,6 +52,5 @@ namespace Sympholight.Wave3D.Tools
             ToolEntity = new Entity(nameof(MoveTool) + MyScene.GetID()).AddComponent(transform).AddComponent(this);
             return ToolEntity;
         }
-
     }
 }

@@ -9,9 +9,10 @@ using WaveEngine.Common.Math;
 namespace Sympholight.Wave3D.Tools
 {
     /// <summary>
-    /// The scene tool that resizes the selection by its handles, together with the move and rotate tools. Written here from the scene tool manager, with the members it uses: it holds the
-    /// entity handed to it and its gizmo's transform; dragging in the 3D view is the renderer's
-    /// and in no file of this tree, so it has no selection context of its own.
+    /// The scene tool that resizes the selection by its handles, together with the move and rotate tools.
+    /// Written here from the scene tool manager, with the members it uses: it holds the entity
+    /// handed to it and its gizmo's transform; dragging in the 3D view is the renderer's and in no
+    /// file of this tree, so it has no selection context of its own.
     /// </summary>
     public class ResizeTool : Component, ITool
     {

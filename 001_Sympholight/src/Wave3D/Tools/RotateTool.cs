@@ -8,9 +8,10 @@ using Torverex.Devices.Arrangement;
 namespace Sympholight.Wave3D.Tools
 {
     /// <summary>
-    /// The scene tool that rotates the selection about its axes. Written here from the scene tool manager, with the members it uses: it holds the
-    /// entity handed to it and its gizmo's transform; dragging in the 3D view is the renderer's
-    /// and in no file of this tree, so it has no selection context of its own.
+    /// The scene tool that rotates the selection about its axes.
+    /// Written here from the scene tool manager, with the members it uses: it holds the entity
+    /// handed to it and its gizmo's transform; dragging in the 3D view is the renderer's and in no
+    /// file of this tree, so it has no selection context of its own.
     /// </summary>
     public class RotateTool : Component, ITool
     {
@@ -52,6 +53,5 @@ namespace Sympholight.Wave3D.Tools
             ToolEntity = new Entity(nameof(RotateTool) + MyScene.GetID()).AddComponent(transform).AddComponent(this);
             return ToolEntity;
         }
-
     }
 }

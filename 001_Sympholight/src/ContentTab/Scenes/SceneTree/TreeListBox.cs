@@ -10,7 +10,7 @@ namespace Sympholight.ContentTab.Scenes.SceneTree
     /// The scene tree in the Content tab's library tool window: the layouts, their groups that hold
     /// scenes, and the scenes. A picked scene opens in the scene editor (a picked group is handed
     /// to it); the buttons create a scene for the picked row's group and delete the picked scenes
-    /// (also Delete); F2 or the scene tree's rename command (Ctrl+R) renames the picked scene in place, Left and Right fold and unfold a row; a picked
+    /// (also Delete); F2 or the rename command (Ctrl+R) renames the picked scene in place, Left and Right fold and unfold a row; a picked
     /// scene is dragged to the timeline.
     /// </summary>
     public partial class TreeListBox : UserControl
@@ -69,9 +69,16 @@ namespace Sympholight.ContentTab.Scenes.SceneTree
             _sceneTreeData?.CreateScene(SelectedElement);
         }
 
+        /// <summary>
+        /// Opens the picked row's name for editing, as F2 does.
+        /// </summary>
         private void RenameSceneExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            RenameSelected();
+            LayoutTreeItemVM element = SelectedElement;
+            if (element != null && !element.EditMe)
+            {
+                element.EditMe = element.IsEditable;
+            }
         }
 
         private void CanExecuteDelete(object sender, CanExecuteRoutedEventArgs e)
@@ -106,18 +113,6 @@ namespace Sympholight.ContentTab.Scenes.SceneTree
             }
 
             e.Handled = true;
-        }
-
-        /// <summary>
-        /// Opens the picked row's name for editing, when the row can be renamed and is not being renamed.
-        /// </summary>
-        private void RenameSelected()
-        {
-            LayoutTreeItemVM element = SelectedElement;
-            if (element != null && !element.EditMe)
-            {
-                element.EditMe = element.IsEditable;
-            }
         }
 
         private void BoxKeyDown(object sender, KeyEventArgs e)
