@@ -231,7 +231,7 @@ namespace ENetControllerStandIn
             var stream = new MemoryStream();
             var writer = new BinaryWriter(stream);
             WriteHeader(writer, LayerGlobal, DeviceInfoAnswer);
-            writer.Write(KindDeviceInfo);
+            writer.Write(HardwareType == 0 ? KindDeviceInfo : KindSymplDeviceInfo);
             var name = Encoding.UTF8.GetBytes(Name ?? string.Empty);
             writer.Write((ushort) name.Length);
             writer.Write(name);
@@ -251,6 +251,8 @@ namespace ENetControllerStandIn
             WriteVersion(writer, 1, 2, 3); // software
             WriteVersion(writer, 2, 0, 0); // ENet
             writer.Write(new byte[64]);
+            if (HardwareType != 0)
+                writer.Write(HardwareType);
             writer.Flush();
             try
             {

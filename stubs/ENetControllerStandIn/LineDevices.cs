@@ -197,6 +197,7 @@ namespace ENetControllerStandIn
                 var request = reader.ReadBytes(reader.ReadUInt16());
                 byte[] answer;
                 lock (_sync) answer = AnswerModbus(port, request);
+                OnLog("serial port " + port + " request " + BitConverter.ToString(request) + (answer == null ? ", no answer" : ""));
                 if (answer == null)
                     return;
                 Reply(sender, LayerSerial, SerialData, w =>

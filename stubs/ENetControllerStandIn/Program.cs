@@ -1,6 +1,7 @@
 // Command line of the ENet controller stand-in:
 //   mono ENetControllerStandIn.exe --address A.B.C.D --mask M.M.M.M [--mac 02:00:00:00:00:01]
 //        [--name Controller] [--type 6] [--netns /var/run/netns/NAME]
+//        [--hardware-type N] [--dali-line LINE:ADDRESS[,ADDRESS...]] [--modbus-slave PORT:ADDRESS]
 // It runs until stopped (Ctrl+C) and prints what it receives.
 using System;
 using System.Linq;
@@ -23,7 +24,7 @@ namespace ENetControllerStandIn
             var mask = Get("--mask", null);
             if (address == null || mask == null)
             {
-                Console.Error.WriteLine("usage: ENetControllerStandIn --address IP --mask MASK [--mac XX:XX:XX:XX:XX:XX] [--name NAME] [--type N] [--netns PATH]");
+                Console.Error.WriteLine("usage: ENetControllerStandIn --address IP --mask MASK [--mac XX:XX:XX:XX:XX:XX] [--name NAME] [--type N] [--netns PATH]" + ControllerStandIn.SymplNodeUsage);
                 return 2;
             }
 
@@ -31,6 +32,7 @@ namespace ENetControllerStandIn
             using (var standIn = new ControllerStandIn(IPAddress.Parse(address), IPAddress.Parse(mask), mac, Get("--name", "Controller"),
                        ushort.Parse(Get("--type", "6")), Get("--netns", null)))
             {
+                standIn.ApplySymplNodeOptions(args);
                 standIn.Log += (sender, text) => Console.WriteLine(DateTime.Now.ToString("HH:mm:ss.fff") + " " + text);
                 Console.WriteLine("ENet controller stand-in " + standIn.Name + " at " + address + " running.");
                 var stop = new ManualResetEvent(false);

@@ -372,6 +372,14 @@ namespace A
                 return null;
             }
 
+            // A controller of the Sympl family tells its model by its hardware type (nothing
+            // made these devices, which the ENet manager takes as Sympl interfaces).
+            var symplInfo = deviceInfo as ENetDeviceInfoSympl;
+            if (symplInfo != null)
+            {
+                return new RemoteENet2DeviceSympl(this, deviceInfo, new StringPropertyDescriptor("Server", PropertyAccess.Read, true, "Ecn://{0}", string.Empty, 32), symplInfo.HardwareType);
+            }
+
             // create a new one
             return new RemoteENet2DeviceLegacy(this, deviceInfo, new StringPropertyDescriptor("Server", PropertyAccess.Read, true, "Ecn://{0}", string.Empty, 32));
         }

@@ -13,6 +13,7 @@ namespace Torverex.Devices.ENet.Protocol
 		protected const byte KindWhoIsThere = 1;
 		protected const byte KindSympholight = 2;
 		protected const byte KindSympholightRenderEngine = 3;
+		protected const byte KindSympl = 4;
 
 		public ENetDeviceInfo()
 		{
@@ -74,6 +75,8 @@ namespace Torverex.Devices.ENet.Protocol
 					return new ENetDeviceInfoSympholight();
 				case KindSympholightRenderEngine:
 					return new ENetDeviceInfoSympholightRenderEngine();
+				case KindSympl:
+					return new ENetDeviceInfoSympl();
 				default:
 					return null;
 			}

@@ -1,4 +1,5 @@
 using System;
+using System.Net.NetworkInformation;
 using Torverex.Contracts.Internal.Devices;
 using Torverex.Dali;
 using Torverex.Devices.Contracts.Internal.Configuration;
@@ -25,11 +26,11 @@ namespace Torverex.Devices.Interfaces.Dali
 		/// </summary>
 		private const int TimeoutMilliseconds = 1000;
 
-		private readonly LiveENet2InterfaceLegacy _controller;
+		private readonly LiveENetInterface<PhysicalAddress> _controller;
 		private readonly object _sync = new object();
 		private RemoteENetDevice _remoteDevice;
 
-		public ENetDaliInterface(ISystemDevice device, LiveENet2InterfaceLegacy controller)
+		public ENetDaliInterface(ISystemDevice device, LiveENetInterface<PhysicalAddress> controller)
 		{
 			Device = device;
 			_controller = controller;
@@ -51,7 +52,7 @@ namespace Torverex.Devices.Interfaces.Dali
 		public ENetLineStatus QueryDaliCommandFrame(IDaliCommandFrame frame, out byte answer)
 		{
 			answer = 0;
-			var device = _controller.RemoteDevice;
+			var device = _controller.Device as RemoteENet2Device;
 			if (device == null || !device.Available)
 				return ENetLineStatus.NoAnswer;
 

@@ -1,4 +1,5 @@
 using System;
+using System.Net.NetworkInformation;
 using Torverex.Devices.Contracts.Internal.Configuration;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Contracts.Internal.Interfaces.Serial;
@@ -15,10 +16,10 @@ namespace Torverex.Devices.Interfaces.Serial
 	/// </summary>
 	public sealed class ENetSerialInterface : ISerialInterface, IDisposable
 	{
-		private readonly LiveENet2InterfaceLegacy _controller;
+		private readonly LiveENetInterface<PhysicalAddress> _controller;
 		private RemoteENetDevice _remoteDevice;
 
-		public ENetSerialInterface(ISystemDevice device, LiveENet2InterfaceLegacy controller)
+		public ENetSerialInterface(ISystemDevice device, LiveENetInterface<PhysicalAddress> controller)
 		{
 			Device = device;
 			_controller = controller;
@@ -34,7 +35,7 @@ namespace Torverex.Devices.Interfaces.Serial
 
 		public void SendData(int port, byte[] data, uint parameter1, uint parameter2, uint parameter3)
 		{
-			var device = _controller.RemoteDevice;
+			var device = _controller.Device as RemoteENet2Device;
 			if (device == null || !device.Available)
 				return;
 

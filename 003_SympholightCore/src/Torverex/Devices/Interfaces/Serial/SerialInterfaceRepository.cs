@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.NetworkInformation;
 using Torverex.Contracts.Internal.EventArgs;
 using Torverex.Devices.Contracts.Internal.DeviceManagement;
 using Torverex.Devices.Contracts.Internal.Interfaces.Serial;
@@ -89,10 +90,11 @@ namespace Torverex.Devices.Interfaces.Serial
 				oldInterface.Dispose();
 			}
 
-			if (!follow || !(controller.LiveDevice is LiveENet2InterfaceLegacy liveController) || controller.SystemDevice == null)
+			// The older ENet2 controllers and those of the Sympl family.
+			if (!follow || !(controller.LiveDevice is LiveENet2InterfaceLegacy || controller.LiveDevice is LiveENet2InterfaceSympl) || controller.SystemDevice == null)
 				return;
 
-			var newInterface = new ENetSerialInterface(controller.SystemDevice, liveController);
+			var newInterface = new ENetSerialInterface(controller.SystemDevice, (LiveENetInterface<PhysicalAddress>) controller.LiveDevice);
 			lock (_interfaces)
 			{
 				_interfaces[controller] = newInterface;

@@ -6,12 +6,16 @@ namespace Torverex.Devices.Interfaces.Protocols.ENet.Topology
 {
 	/// <summary>
 	/// The system device type that stands for an ENet device type in the system model (named
-	/// after the ENet device type; hardwareType tells variants of one ENet type apart).
+	/// after the ENet device type), or for a Sympl node the model of its hardware type.
 	/// </summary>
 	public static class ENetDeviceTypeMappings
 	{
 		public static ISystemDeviceType FindSystemDeviceType(ENetDeviceType deviceType, int hardwareType)
 		{
+			// A Sympl node is the model of the hardware type it reports.
+			if (hardwareType > 0 && hardwareType <= SymplModels.Length)
+				return SymplModels[hardwareType - 1];
+
 			var name = hardwareType == 0 ? deviceType.ToString() : deviceType + "." + hardwareType;
 			// One type object per name, so that the type a show names (and the system model has
 			// registered) is the one found devices get.
@@ -29,6 +33,19 @@ namespace Torverex.Devices.Interfaces.Protocols.ENet.Topology
 				.Select(deviceType => FindSystemDeviceType(deviceType, 0))
 				.ToArray();
 		}
+
+		/// <summary>
+		/// The Sympl node models by the hardware type a node reports, from 1. The product's
+		/// numbers are in no file: these are this tree's own, in the order SymplNodeTypes lists
+		/// the models.
+		/// </summary>
+		private static readonly ISystemDeviceType[] SymplModels =
+		{
+			SymplNodeTypes.SymplBridge, SymplNodeTypes.SymplDali, SymplNodeTypes.SymplDmx, SymplNodeTypes.SymplEpix,
+			SymplNodeTypes.SymplEssential, SymplNodeTypes.SymplEssential2, SymplNodeTypes.SymplFastDmx, SymplNodeTypes.SymplInput,
+			SymplNodeTypes.SymplPixel, SymplNodeTypes.SymplProDmx, SymplNodeTypes.SymplProEpix, SymplNodeTypes.SymplPure,
+			SymplNodeTypes.SymplPureSalesSample, SymplNodeTypes.SymplRelay, SymplNodeTypes.SymplSerial
+		};
 
 		private static readonly System.Collections.Concurrent.ConcurrentDictionary<string, ISystemDeviceType> KnownTypes =
 			new System.Collections.Concurrent.ConcurrentDictionary<string, ISystemDeviceType>();

@@ -1,4 +1,7 @@
 using Torverex.Devices.Configuration;
+using Torverex.Devices.Configuration.Descriptors;
+using Torverex.Devices.Interfaces.Dali.Topology;
+using Torverex.Devices.Interfaces.Serial.Topology;
 using Torverex.Devices.Interfaces.Dmx.Devices;
 
 namespace Torverex.Devices.Interfaces.Protocols.ENet.Topology
@@ -11,7 +14,10 @@ namespace Torverex.Devices.Interfaces.Protocols.ENet.Topology
 	{
 		public static readonly SystemDeviceType SymplBridge = new SymphonyBridgeNodeType();
 
-		public static readonly SystemDeviceType SymplDali = Create("SymplDali", "Sympl DALI");
+		/// <summary>
+		/// The DALI gateway: a master port of a DALI line (one; the model's real count is in no file).
+		/// </summary>
+		public static readonly SystemDeviceType SymplDali = Create("SymplDali", "Sympl DALI", new BusInterfaceDescriptor("DALI 1", DaliLineOutputBusInterface.Type));
 
 		public static readonly SystemDeviceType SymplDmx = new SymphonyDmxNodeType();
 
@@ -37,11 +43,14 @@ namespace Torverex.Devices.Interfaces.Protocols.ENet.Topology
 
 		public static readonly SystemDeviceType SymplRelay = Create("SymplRelay", "Sympl Relay");
 
-		public static readonly SystemDeviceType SymplSerial = Create("SymplSerial", "Sympl Serial");
+		/// <summary>
+		/// The serial node: the master port of an RS-485 line (one; the model's real count is in no file).
+		/// </summary>
+		public static readonly SystemDeviceType SymplSerial = Create("SymplSerial", "Sympl Serial", new BusInterfaceDescriptor("RS-485 1", SerialRs485MasterBusInterface.Type));
 
-		private static SystemDeviceType Create(string modelId, string displayName)
+		private static SystemDeviceType Create(string modelId, string displayName, params object[] descriptors)
 		{
-			return new SystemDeviceType("Torverex", null, displayName, null, modelId, false, null, null);
+			return new SystemDeviceType("Torverex", null, displayName, null, modelId, false, descriptors, null);
 		}
 	}
 }
