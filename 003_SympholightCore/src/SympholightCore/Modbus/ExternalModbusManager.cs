@@ -61,6 +61,8 @@ namespace SympholightCore.Modbus
             _devicesManager.LiveDeviceRemoved += this.OnLiveDeviceRemoved;
             _devicesManager.SympholightInstancesChanged += this.OnSympholightInstancesChanged;
 
+            _serialInterfaceRepository.InterfaceAdded += OnSerialInterfaceAdded;
+
             _systemModel.AttributeChanged += OnSystemModelAttributeChanged;
             _systemModel.DeviceConnected += OnSystemModelDeviceConnected;
             _systemModel.Cleared += OnSystemModelCleared;
@@ -103,6 +105,15 @@ namespace SympholightCore.Modbus
             }
 
             _externalModbusDevices.Clear();
+        }
+
+        /// <summary>
+        /// The live serial interface of a serial node appearing binds the Modbus devices on the
+        /// node's RS-485 line to it.
+        /// </summary>
+        private void OnSerialInterfaceAdded(object sender, ValueEventArgs<ISerialInterface> e)
+        {
+            this.SetSerialInterfaceBySerialMasterDevice(_devicesManager.GetManagedDevice(e.Value.Device));
         }
 
         private void OnSystemModelDeviceConnected(object sender, BusRoleEventArgs e)
@@ -161,6 +172,8 @@ namespace SympholightCore.Modbus
                 _devicesManager.LiveDeviceAdded         -= this.OnLiveDeviceAdded;
                 _devicesManager.LiveDeviceRemoved       -= this.OnLiveDeviceRemoved;
                 _devicesManager.SympholightInstancesChanged -= this.OnSympholightInstancesChanged;
+
+                _serialInterfaceRepository.InterfaceAdded -= this.OnSerialInterfaceAdded;
 
                 _systemModel.AttributeChanged -= this.OnSystemModelAttributeChanged;
                 _systemModel.DeviceConnected -= this.OnSystemModelDeviceConnected;

@@ -129,6 +129,9 @@ namespace Torverex.Dali
 		{
 			_lineNo = lineNo;
 			LineEngineChanged?.Invoke(this, new DaliLineEngineEventArgs(DaliLineEngineEventArgs.DaliLineEngineEventType.Connected));
+			// A line connected is scanned: the manager waits for the ballasts of a loaded show to
+			// be found on it and their values read (the mass initialization).
+			Enqueue(Scan);
 		}
 
 		public void Disconnect()

@@ -328,6 +328,10 @@ namespace Torverex.Devices.Configuration
         internal void OnConnectionChanged(IBusRole busRole, IBusInterface busInterface, bool connected)
         {
             IsDirty = true;
+            // A silent update (a show being read) tells of no connection: the devices it makes are
+            // announced only at its end, and the observers read the model then.
+            if (updateDepth > 0)
+                return;
             (connected ? DeviceConnected : DeviceDisconnected)?.Invoke(this, new BusRoleEventArgs(busRole, busInterface));
         }
 

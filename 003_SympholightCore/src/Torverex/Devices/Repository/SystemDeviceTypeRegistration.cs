@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Types;
+using Torverex.Devices.Interfaces.Dali;
 using Torverex.Devices.Interfaces.Dali.Topology;
 using Torverex.Devices.Interfaces.Dmx.Topology;
 using Torverex.Devices.Interfaces.EBus.Topology;
@@ -30,7 +31,10 @@ namespace Torverex.Devices.Repository
 			typeof(TiUsbInterfaceTypes),
 			typeof(EBusEndpointTypes),
 			typeof(LocalSerialPortType),
-			typeof(SerialRs485EndpointTypes)
+			typeof(SerialRs485EndpointTypes),
+			typeof(DaliBallastType),
+			typeof(DaliOsmInputTypes),
+			typeof(DaliStdInputTypes)
 		};
 
 		private readonly SystemModel systemModel;

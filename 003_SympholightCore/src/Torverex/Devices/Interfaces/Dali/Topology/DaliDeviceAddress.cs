@@ -7,6 +7,7 @@ namespace Torverex.Devices.Interfaces.Dali.Topology
 	/// Where a DALI device is: its line (engine), its kind, its short address (0 to 63) and, for
 	/// an instance of an input device, the instance number (255 for the device as a whole).
 	/// </summary>
+	[System.ComponentModel.TypeConverter(typeof(DaliDeviceAddressConverter))]
 	public struct DaliDeviceAddress : IEquatable<DaliDeviceAddress>
 	{
 		public DaliDeviceAddress(Guid lineEngineId, DaliProtocolType protocolType, byte shortAddress, byte instanceNo = 255)
