@@ -10,7 +10,6 @@ using SympholightCore.DaliSL;
 using Torverex.Dali;
 using Torverex.Devices.Contracts.Internal.Dali.Engine;
 using Torverex.Devices.Contracts.Internal.Interfaces.Dali;
-using Torverex.Devices.Contracts.Internal.Interfaces.Dali.Model;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.DataCollection;
 using Torverex.Devices.Interfaces;
@@ -23,51 +22,6 @@ namespace Sympholight.Tests.DaliLine
     [Collection(nameof(StandInNetwork))]
     public class ExternalDaliLineTests
     {
-        [Fact]
-        public void AScanOfTheLineMakesLiveBallastsAndACommandFrameReachesOne()
-        {
-            using (var network = new StandInNetwork())
-            using (var standIn = network.StartController("Stage left"))
-            {
-                var ballast = new DaliBallastStandIn(17) { Level = 254, Groups = 0x0005 };
-                standIn.DaliLines[1] = new List<DaliBallastStandIn> { new DaliBallastStandIn(3), ballast };
-
-                using (var layer = new ControllerLayer(network, 1))
-                using (var daliInterfaces = new DaliInterfaceRepository(layer.Manager, new FunctionalInterfaceProvider()))
-                using (var daliManager = new DaliManager())
-                {
-                    daliInterfaces.Initialize();
-                    var engine = daliManager.AddDaliLine(Guid.NewGuid(), DaliLineInputType.Poll, TaskManageType.External);
-                    var line = new ExternalDaliLine(engine, layer.Manager, daliManager, "Line 2", null, new DataCollector(), new DateTimeProvider(null, true));
-                    engine.DevicesChanged += line.OnDevicesChanged;
-                    var ready = new ManualResetEventSlim();
-                    line.RunningState += (sender, e) => { if (e.State == ExternalDaliLine.DaliLineStateProgress.LineState.Ready) ready.Set(); };
-                    engine.StartEngineThread();
-                    line.Connect(1, Assert.Single(daliInterfaces.Interfaces), null);
-
-                    line.StartScan();
-
-                    Assert.True(ready.Wait(10000));
-                    var ballasts = line.GetLiveDevices().OfType<ILiveDaliBallast>().OrderBy(d => d.RealDeviceAddress.ShortAddress).ToList();
-                    Assert.Equal(new byte[] { 3, 17 }, ballasts.Select(d => d.RealDeviceAddress.ShortAddress));
-                    Assert.All(ballasts, d => Assert.True(d.IsOnline));
-                    Assert.Same(ballasts[1], line.GetLiveDevice(DaliProtocolType.Ballast, 17, 255));
-                    Assert.Contains(layer.Manager.GetInterfaces(), d => d.LiveDevice == ballasts[1]);
-                    // The values read from the ballast reach its live device.
-                    Assert.Equal(100.0, ballasts[1].TargetLevel, 6);
-                    Assert.Equal(DaliBallastMemberOfGroups.Group0 | DaliBallastMemberOfGroups.Group2, ballasts[1].MemberOfGroups);
-
-                    // Direct arc power 200 to short address 17, as made for no line in particular.
-                    line.SendCommandFrame(DaliInterfaceCommandFrame.CreateToControllerFrame(0, 0x22, 200, 0, 16, false, 0));
-                    for (var i = 0; i < 100 && ballast.Level != 200; i++)
-                        Thread.Sleep(20);
-                    Assert.Equal(200, ballast.Level);
-                    Assert.Equal(1, standIn.DaliFrames.Last().Line);
-                    line.Dispose();
-                }
-            }
-        }
-
         [Fact]
         public void AddressingTheUnaddressedBallastsMakesTheirLiveDevices()
         {

@@ -171,7 +171,7 @@ namespace Sympholight.Tests.Start
         /// The program's paths, platform and configuration under root, as its start makes them;
         /// the core's HTTP server on a free port.
         /// </summary>
-        private static ISympholightConfigurationInternal Configure(ILifetimeScope ioc, string root)
+        internal static ISympholightConfigurationInternal Configure(ILifetimeScope ioc, string root)
         {
             var pathHelper = ioc.Resolve<IPathHelper>(new NamedParameter("LocalAppRoot", root), new NamedParameter("RoamingAppRoot", ""), new NamedParameter("CommonAppRoot", ""));
             string logs = pathHelper.GetPath(RootPathKind.UserProfile, VersionedPath.Versioned, "Logs");
@@ -201,7 +201,7 @@ namespace Sympholight.Tests.Start
             }
         }
 
-        private sealed class OpenInput : TextReader
+        internal sealed class OpenInput : TextReader
         {
             public readonly ManualResetEvent Closed = new ManualResetEvent(false);
 

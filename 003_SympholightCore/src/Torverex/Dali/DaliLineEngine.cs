@@ -129,9 +129,12 @@ namespace Torverex.Dali
 		{
 			_lineNo = lineNo;
 			LineEngineChanged?.Invoke(this, new DaliLineEngineEventArgs(DaliLineEngineEventArgs.DaliLineEngineEventType.Connected));
-			// A line connected is scanned: the manager waits for the ballasts of a loaded show to
-			// be found on it and their values read (the mass initialization).
-			Enqueue(Scan);
+			// A line with devices of the show is scanned when connected: the manager waits for the
+			// ballasts of a loaded show to be found on it and their values read (the mass
+			// initialization).
+			lock (_configs)
+				if (_configs.Count > 0)
+					Enqueue(Scan);
 		}
 
 		public void Disconnect()
