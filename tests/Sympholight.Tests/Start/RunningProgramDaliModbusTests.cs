@@ -99,10 +99,8 @@ namespace Sympholight.Tests.Start
         /// </summary>
         private static Guid Show(SystemModel show, string path, out Guid module)
         {
-            var gateway = show.Create(SymplNodeTypes.SymplDali, Guid.NewGuid());
-            gateway.Name = "Gateway";
             var line = show.Create(DaliLineBus.Type, Guid.NewGuid(), -1, "DALI 1");
-            gateway.FindSoleInterface(DaliLineOutputBusInterface.Type).BusConnection = line.GetRole(DaliLineBus.MasterRole);
+            // the ballasts first: the show's first device
             foreach (byte address in new byte[] { 3, 17 })
             {
                 var ballast = show.Create(DaliBallastType.DaliBallast, Guid.NewGuid());
@@ -111,6 +109,9 @@ namespace Sympholight.Tests.Start
                 ((BusInterface) port).SetAttributeValue(DaliLineInputBusInterface.AttributeDeviceAddress, new DaliDeviceAddress(line.ID, DaliProtocolType.Ballast, address));
             }
 
+            var gateway = show.Create(SymplNodeTypes.SymplDali, Guid.NewGuid());
+            gateway.Name = "Gateway";
+            gateway.FindSoleInterface(DaliLineOutputBusInterface.Type).BusConnection = line.GetRole(DaliLineBus.MasterRole);
             var node = show.Create(SymplNodeTypes.SymplSerial, Guid.NewGuid());
             node.Name = "Serial node";
             var rs485 = show.Create(SerialRs485Bus.Type, Guid.NewGuid(), -1, "RS-485 1");

@@ -14,7 +14,7 @@ namespace Torverex.Devices.Configuration
 {
     /// <summary>
     /// The devices and busses of the show, and the registered device and bus types they are made
-    /// from. Devices created between BeginUpdate and the last EndUpdate are announced together.
+    /// from. The end of the last EndUpdate of a BeginUpdate is announced (UpdateEnded).
     /// </summary>
     public class SystemModel : ISystemModel, IEditableModel
     {
@@ -24,7 +24,6 @@ namespace Torverex.Devices.Configuration
         private readonly List<ISystemDeviceType> deviceTypes = new List<ISystemDeviceType>();
         private readonly Dictionary<ISystemDeviceType, bool> fixtureDeviceTypes = new Dictionary<ISystemDeviceType, bool>();
         private readonly Dictionary<object, UniqueNameComponent> uniqueNameComponents = new Dictionary<object, UniqueNameComponent>();
-        private readonly List<ISystemDevice> createdDuringUpdate = new List<ISystemDevice>();
         private int updateDepth;
         private bool isDirty;
         private long lastChange;
@@ -185,13 +184,12 @@ namespace Torverex.Devices.Configuration
             devices.AddRange(created);
             IsDirty = true;
 
+            // Devices made in an update (a show being read) are told of at once, one call at a
+            // time, before their settings and connections are read: the observers take a batch
+            // as devices of one type and new ones, and connections as made between known devices.
             if (updateDepth > 0)
-            {
-                createdDuringUpdate.AddRange(created);
                 DeviceListChangedDuringSilentUpdate = true;
-            }
-            else
-                DevicesCreated?.Invoke(this, new SystemDeviceEventArgs(created));
+            DevicesCreated?.Invoke(this, new SystemDeviceEventArgs(created));
 
             return created;
         }
@@ -264,13 +262,6 @@ namespace Torverex.Devices.Configuration
             if (updateDepth == 0 || --updateDepth > 0)
                 return;
 
-            if (createdDuringUpdate.Count > 0)
-            {
-                var created = createdDuringUpdate.ToArray();
-                createdDuringUpdate.Clear();
-                DevicesCreated?.Invoke(this, new SystemDeviceEventArgs(created));
-            }
-
             UpdateEnded?.Invoke(this, new Torverex.Contracts.Internal.Common.ValueEventArgs<UpdateCallerType>(caller));
         }
 
@@ -297,7 +288,6 @@ namespace Torverex.Devices.Configuration
         {
             devices.Clear();
             busses.Clear();
-            createdDuringUpdate.Clear();
             BussesLocked = false;
             foreach (var uniqueNameComponent in uniqueNameComponents.Values)
                 uniqueNameComponent.Clear();
@@ -328,10 +318,6 @@ namespace Torverex.Devices.Configuration
         internal void OnConnectionChanged(IBusRole busRole, IBusInterface busInterface, bool connected)
         {
             IsDirty = true;
-            // A silent update (a show being read) tells of no connection: the devices it makes are
-            // announced only at its end, and the observers read the model then.
-            if (updateDepth > 0)
-                return;
             (connected ? DeviceConnected : DeviceDisconnected)?.Invoke(this, new BusRoleEventArgs(busRole, busInterface));
         }
 
