@@ -372,8 +372,8 @@ namespace A
                 return null;
             }
 
-            // A controller of the Sympl family tells its model by its hardware type (nothing
-            // made these devices, which the ENet manager takes as Sympl interfaces).
+            // A controller of the Sympl family tells its model by its hardware type; the ENet
+            // manager takes it as a Sympl interface.
             var symplInfo = deviceInfo as ENetDeviceInfoSympl;
             if (symplInfo != null)
             {
