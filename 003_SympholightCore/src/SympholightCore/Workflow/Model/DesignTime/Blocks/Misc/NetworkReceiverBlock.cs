@@ -70,7 +70,7 @@ namespace SympholightCore.Workflow.Model.DesignTime.Blocks.Misc
 
                 // The event outputs are left out so that only the listed ones come back; the stale
                 // dynamic ports are dropped by SetPorts.
-                List<IDesignTimePort> ports = new List<IDesignTimePort>(Ports.Where(x => !(x is ONM) && !(x is DesignTimeEventOutPort)));
+                List<IDesignTimePort> ports = new List<IDesignTimePort>(Ports.Where(x => !(x is JLX) && !(x is DesignTimeEventOutPort)));
                 
                 foreach (var (id, name) in idsWithNames)
                 {
@@ -89,7 +89,7 @@ namespace SympholightCore.Workflow.Model.DesignTime.Blocks.Misc
                             // are passive inputs.
                             List<IPortDescriptor> descs = new List<IPortDescriptor>
                                                         {
-                                                            new DynamicPortDescriptor(dotnetPortId, name, PortDirection.Out, AllowedPortModes.Active, null, 1, 1, Enumerable.Reverse(DBM.K).ToArray()),
+                                                            new DynamicPortDescriptor(dotnetPortId, name, PortDirection.Out, AllowedPortModes.Active, null, 1, 1, Enumerable.Reverse(YAM.K).ToArray()),
                                                         };
 
                             ports.AddRange(CreateDesignTimePorts(descs));

@@ -73,7 +73,7 @@ namespace SympholightCore.Workflow.Model.DesignTime.Blocks.Misc
                 
                 // Starts from the fixed ports and leaves out the event inputs, so that dynamic
                 // ports no longer listed disappear once SetPorts runs.
-                List<IDesignTimePort> curPorts = new List<IDesignTimePort>(Ports.Where(x => !(x is ONM) && !(x is DesignTimeEventInPort)));
+                List<IDesignTimePort> curPorts = new List<IDesignTimePort>(Ports.Where(x => !(x is JLX) && !(x is DesignTimeEventInPort)));
                 
                 foreach (var (id, desc) in idsWithNames)
                 {
@@ -93,7 +93,7 @@ namespace SympholightCore.Workflow.Model.DesignTime.Blocks.Misc
                             List<IPortDescriptor> descs = new List<IPortDescriptor> 
                                                         { 
                                                             new DynamicPortDescriptor(dotnetPortId, desc, PortDirection.In,
-                                                            AllowedPortModes.Passive, null, 1, 1, Enumerable.Reverse(DBM.K).ToArray()), 
+                                                            AllowedPortModes.Passive, null, 1, 1, Enumerable.Reverse(YAM.K).ToArray()), 
                                                         };
 
                             curPorts.AddRange(CreateDesignTimePorts(descs));
