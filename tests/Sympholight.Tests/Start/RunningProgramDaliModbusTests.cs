@@ -14,7 +14,9 @@ using SympholightServer;
 using Torverex.Base;
 using Torverex.Dali;
 using Torverex.Devices.Configuration;
+using Torverex.Devices.Contracts.Internal.Configuration.Attributes;
 using Torverex.Devices.Contracts.Internal.Interfaces.Dali;
+using Torverex.Devices.Contracts.Internal.Interfaces.Dali.Model;
 using Torverex.Devices.Interfaces.Dali;
 using Torverex.Devices.Interfaces.Dali.Topology;
 using Torverex.Devices.Interfaces.Modbus.Topology;
@@ -73,6 +75,8 @@ namespace Sympholight.Tests.Start
                     var daliManager = backend.Core.SympholightDaliManager;
                     Assert.Equal(SymplNodeTypes.SymplDali, backend.Core.DevicesManager.GetInterfaces().Single(d => d.Name == "Gateway").DeviceType);
                     Assert.Contains(gateway.DaliFrames, f => f.Line == 0 && f.Data.SequenceEqual(new byte[] { 0x23, 0x91 }));
+                    // the fade time of the show reaches ballast 17: DTR0 4, then STORE DTR AS FADE TIME
+                    Assert.True(SpinWait.SpinUntil(() => gateway.DaliFrames.Select(f => BitConverter.ToString(f.Data)).Aggregate("", (all, f) => all + " " + f).Contains("A3-04 23-2E"), 5000));
                     // the values read from the ballast reach its live device
                     Assert.Equal(100.0, daliManager.GetDaliLine(line).GetLiveDevices().OfType<ILiveDaliBallast>().Single(b => b.RealDeviceAddress.ShortAddress == 17).TargetLevel, 6);
                     daliManager.ExecuteDeviceInstantCommand(line, new DaliInstantDeviceCommand(DaliProtocolType.Ballast, DaliAddressType.Short, 17, DaliInstantDeviceCommand.InstantCommandType.Direct, 200));
@@ -104,6 +108,7 @@ namespace Sympholight.Tests.Start
             foreach (byte address in new byte[] { 3, 17 })
             {
                 var ballast = show.Create(DaliBallastType.DaliBallast, Guid.NewGuid());
+                ballast.GetAttribute(DaliBallastType.AttributeFadeTime).Value = DaliBallastFadeTime.Fade2_0s;
                 var port = ballast.FindSoleInterface(DaliLineInputBusInterface.Type);
                 port.BusConnection = line.GetRole(DaliLineBus.SlaveRole);
                 ((BusInterface) port).SetAttributeValue(DaliLineInputBusInterface.AttributeDeviceAddress, new DaliDeviceAddress(line.ID, DaliProtocolType.Ballast, address));

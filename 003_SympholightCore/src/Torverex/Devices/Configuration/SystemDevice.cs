@@ -29,7 +29,9 @@ namespace Torverex.Devices.Configuration
             Type = type;
             ID = id;
             nameAttribute = (AttributeAccessor<string>) NameAttribute.CreateAccessor(this, attribute => Model?.OnAttributeChanged(attribute));
-            Attributes = new IAttributeAccessorBase[] { nameAttribute };
+            // A device has its name and the attributes its type names among its descriptors.
+            Attributes = new IAttributeAccessorBase[] { nameAttribute }.Concat(((type as SystemDeviceType)?.Descriptors ?? new object[0])
+                .OfType<Attributes.AttributeDescriptor>().Select(descriptor => descriptor.CreateAccessor(this, attribute => Model?.OnAttributeChanged(attribute)))).ToArray();
             // A device of a described type has the bus interfaces its type names.
             var busInterfaces = type?.BusInterfaces.OfType<Descriptors.BusInterfaceDescriptor>()
                 .Select(descriptor => (IBusInterface) new BusInterface(this, descriptor)).ToList();

@@ -53,8 +53,14 @@ namespace Torverex.Devices.Interfaces.Dali
 		/// </summary>
 		public static readonly AttributeDescriptor<DaliDeviceSceneDefinition> AttributeSceneDefinition = new AttributeDescriptor<DaliDeviceSceneDefinition>("SceneDefinition", null);
 
+		/// <summary>
+		/// A ballast has the settings listed; its scenes are not among them (their value has no text
+		/// form a show could hold).
+		/// </summary>
 		public static readonly SystemDeviceType DaliBallast = new SystemDeviceType("Torverex", null, "DALI Ballast", null, nameof(DaliBallast), false,
-			new object[] { new Torverex.Devices.Configuration.Descriptors.BusInterfaceDescriptor("DALI", Topology.DaliLineInputBusInterface.Type) }, null);
+			new object[] { new Torverex.Devices.Configuration.Descriptors.BusInterfaceDescriptor("DALI", Topology.DaliLineInputBusInterface.Type), AttributeMaxLevel, AttributeMinLevel,
+				AttributePowerOnLevel, AttributeSystemFailureLevel, AttributeDimmingCurve, AttributeFadeTime, AttributeFadeRate, AttributeElectricPowerLightOff,
+				AttributeElectricPowerMin, AttributeElectricPowerMax, AttributeColorType, AttributeColorTemperatureMin, AttributeColorTemperatureMax }, null);
 
 		public static bool IsDaliBallastDeviceType(Torverex.Devices.Contracts.Internal.Configuration.Types.ISystemDeviceType type)
 		{
