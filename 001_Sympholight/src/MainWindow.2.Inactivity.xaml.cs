@@ -5,9 +5,10 @@ namespace Sympholight
     using System.Windows.Threading;
 
     /// <summary>
-    /// The inactivity handlers of part 2 (MainWindow.2.xaml.cs, which stays out of the build as a
-    /// repeat of the built parts): in the mute-on-inactivity display mode, the output is muted once
-    /// the window has seen no key press or mouse movement for a while, and any activity unmutes it.
+    /// The inactivity handlers of part 2, copied as written (MainWindow.2.xaml.cs, which keeps them,
+    /// stays out of the build as a repeat of the built parts): in the mute-on-inactivity display
+    /// mode, the output is muted once the window has seen no key press or mouse movement for a
+    /// while, and any activity unmutes it.
     /// </summary>
     public partial class MainWindow
     {

@@ -611,5 +611,41 @@ namespace Sympholight
             }
         }
         #endregion
+
+        protected override void OnPreviewMouseMove(MouseEventArgs e)
+        {
+            base.OnPreviewMouseMove(e);
+            // Mouse movement counts as activity only while this window is active. Key presses
+            // always count, because they reach this window only when it has focus.
+            if (IsActive)
+            {
+                ResetInactivityTimer();
+            }
+        }
+
+        protected override void OnPreviewKeyDown(KeyEventArgs e)
+        {
+            base.OnPreviewKeyDown(e);
+            ResetInactivityTimer();
+        }
+
+        /// <summary>
+        /// Only in the mute-on-inactivity display mode, any activity unmutes the output if it is
+        /// muted and restarts the idle countdown. Calling Stop before Start resets the elapsed
+        /// time.
+        /// </summary>
+        private void ResetInactivityTimer()
+        {
+            if (Sympholight.Properties.Settings.Default.MuteDisplayMode == MuteDisplayModes.MuteOutputDuringInactivity.ToString())
+            {
+                if (Frontend.Backend.Core.DevicesManager.MuteOutput)
+                {
+                    Frontend.Backend.Core.DevicesManager.MuteOutput = false;
+                    SetUiMuteOutputToCheckBox();
+                }
+                _inactivityTimer.Stop();
+                _inactivityTimer.Start();
+            }
+        }
     }
 }
