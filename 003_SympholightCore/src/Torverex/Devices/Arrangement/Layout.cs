@@ -461,7 +461,7 @@ namespace Torverex.Devices.Arrangement
         /// size of its type, scaled and turned with it, where the type has a layout descriptor, and
         /// its position alone otherwise. Without elements the box is empty at the origin.
         /// </summary>
-        public Rect2D GetFullBoundingBox2D(IEnumerable<int> items)
+        public Rect2D GetFullBoundingBox2D(IEnumerable<int> items, bool turned = true)
         {
             double left = double.MaxValue, bottom = double.MaxValue, right = double.MinValue, top = double.MinValue;
             foreach (var index in items)
@@ -473,7 +473,8 @@ namespace Torverex.Devices.Arrangement
                 var descriptor = (element as LayoutItem)?.Device.Type?.LayoutDescriptor;
                 double halfX = descriptor == null ? 0 : descriptor.DeviceSizeX * element.ScaleX / 2;
                 double halfY = descriptor == null ? 0 : descriptor.DeviceSizeY * element.ScaleY / 2;
-                double cos = Math.Abs(Math.Cos(element.RotZ)), sin = Math.Abs(Math.Sin(element.RotZ));
+                double rotZ = turned ? element.RotZ : 0;
+                double cos = Math.Abs(Math.Cos(rotZ)), sin = Math.Abs(Math.Sin(rotZ));
                 double extentX = cos * halfX + sin * halfY;
                 double extentY = sin * halfX + cos * halfY;
                 left = Math.Min(left, element.PosX - extentX);
@@ -491,23 +492,7 @@ namespace Torverex.Devices.Arrangement
         /// </summary>
         public Rect2D GetFullBoundingBox2DRotationFree(IEnumerable<int> items)
         {
-            double left = double.MaxValue, bottom = double.MaxValue, right = double.MinValue, top = double.MinValue;
-            foreach (var index in items)
-            {
-                if (index < 0 || index >= elements.Count)
-                    continue;
-
-                var element = elements[index];
-                var descriptor = (element as LayoutItem)?.Device.Type?.LayoutDescriptor;
-                double halfX = descriptor == null ? 0 : descriptor.DeviceSizeX * element.ScaleX / 2;
-                double halfY = descriptor == null ? 0 : descriptor.DeviceSizeY * element.ScaleY / 2;
-                left = Math.Min(left, element.PosX - halfX);
-                right = Math.Max(right, element.PosX + halfX);
-                bottom = Math.Min(bottom, element.PosY - halfY);
-                top = Math.Max(top, element.PosY + halfY);
-            }
-
-            return left > right ? new Rect2D() : new Rect2D(left, bottom, right - left, top - bottom);
+            return GetFullBoundingBox2D(items, false);
         }
 
         /// <summary>
