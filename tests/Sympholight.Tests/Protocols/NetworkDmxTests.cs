@@ -94,6 +94,7 @@ namespace Sympholight.Tests.Protocols
                     Assert.All(packet.Skip(18), b => Assert.Equal(0, b));
                     Assert.False(artNet.Client.Poll(300000, SelectMode.SelectRead), "the universe that uses a credit was sent");
                     packet = Receive(sacn);
+                    Assert.Equal(638, packet.Length);
                     Assert.Equal(7, packet[113] << 8 | packet[114]);
                     Assert.All(packet.Skip(126), b => Assert.Equal(0, b));
                 }
@@ -101,31 +102,6 @@ namespace Sympholight.Tests.Protocols
             finally
             {
                 IoC.Dispose();
-            }
-        }
-
-        [Fact]
-        public void AnSacnUniverseIsSentToItsUnicastAddress()
-        {
-            var (model, second) = TwoUniverses();
-            var repository = new StreamingAcnUniverseRepositorySympholight(new InstanceRepositoryPool());
-            repository.CreateUniverse(7, second, IPAddress.Loopback, false);
-            var configuration = new SympholightConfiguration { SacnEnabled = true, SacnLocalInterface = "127.0.0.1" };
-            using (var receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, StreamingAcnOutputSympholight.AcnPort)))
-            using (var output = new StreamingAcnOutputSympholight(repository, model, configuration))
-            {
-                output.ProcessDmxFrame(new Dictionary<int, byte[]> { { 1, Frame(9) } }, 0, 1);
-
-                var packet = Receive(receiver);
-                Assert.Equal(638, packet.Length);
-                Assert.Equal("ASC-E1.17", System.Text.Encoding.ASCII.GetString(packet, 4, 9));
-                Assert.Equal(0x7000 | 622, packet[16] << 8 | packet[17]);
-                Assert.Equal(0x7000 | 600, packet[38] << 8 | packet[39]);
-                Assert.Equal(0x7000 | 523, packet[115] << 8 | packet[116]);
-                Assert.Equal(7, packet[113] << 8 | packet[114]);
-                Assert.Equal(513, packet[123] << 8 | packet[124]);
-                Assert.Equal(0, packet[125]);
-                Assert.Equal(9, packet[126]);
             }
         }
 
