@@ -21,6 +21,11 @@ namespace Sympholight.Wave3D.Tools
             this.distance = distance;
         }
 
+        public EntitySelectionEventArgs(Entity entity, Vector3 pickingPosition, double distance)
+            : this(entity, pickingPosition, (float)distance)
+        {
+        }
+
         public Entity Entity => entity;
 
         public Vector3 PickingPosition => pickingPosition;

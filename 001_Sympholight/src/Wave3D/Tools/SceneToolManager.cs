@@ -463,7 +463,7 @@ namespace Sympholight.Wave3D.Tools
 		{
 			// With no layout group, the tool gets an empty selection and lets go of the group
 			// cube.
-			var eventArgs = configuration.Settings.LayoutGroup == null ? new EntitySelectionEventArgs(null, Vector3.One, 10000f) : new EntitySelectionEventArgs(GroupEffectCube.ToolEntity, Vector3.One, 10000f);
+			var eventArgs = configuration.Settings.LayoutGroup == null ? new EntitySelectionEventArgs(null, Vector3.One, 10000d) : new EntitySelectionEventArgs(GroupEffectCube.ToolEntity, Vector3.One, 10000d);
 			GroupEffectCube.LayoutGroup = configuration.Settings.LayoutGroup;
 			UpdateEntityHighlighting(eventArgs);
 		}
@@ -541,7 +541,7 @@ namespace Sympholight.Wave3D.Tools
 		{
 			// After a restart the old entities may be gone, so the active tool lets go of its
 			// selection.
-			SelectedTool?.SelectEntity(new EntitySelectionEventArgs(null, Vector3.Zero, 10000f));
+			SelectedTool?.SelectEntity(new EntitySelectionEventArgs(null, Vector3.Zero, 10000d));
 		}
 
 		private void EbooLibraryTree_Settings_CurrentLayoutSetupChanged(object sender, EventArgs e)
@@ -590,8 +590,8 @@ namespace Sympholight.Wave3D.Tools
 							if (configuration.Settings.GroupEffectRectangleState == GroupEffectRectangleState.Editable)
 							{
 								eventArgs = configuration.Settings.LayoutGroup != null
-									? new EntitySelectionEventArgs(GroupEffectCube.ToolEntity, Vector3.One, 10000f)
-									: new EntitySelectionEventArgs(null, Vector3.One, 10000f);
+									? new EntitySelectionEventArgs(GroupEffectCube.ToolEntity, Vector3.One, 10000d)
+									: new EntitySelectionEventArgs(null, Vector3.One, 10000d);
 								break;
 							}
 
@@ -600,12 +600,12 @@ namespace Sympholight.Wave3D.Tools
 								// One element is handled directly; several are handled through the
 								// shared selection entity.
 								eventArgs = selection3DManager.SelectedCount == 1
-									? new EntitySelectionEventArgs(selection3DManager.SelectedEntities[0], Vector3.One, 10000f)
-									: new EntitySelectionEventArgs(selection3DManager.FixtureSelectionEntity, Vector3.One, 10000f);
+									? new EntitySelectionEventArgs(selection3DManager.SelectedEntities[0], Vector3.One, 10000d)
+									: new EntitySelectionEventArgs(selection3DManager.FixtureSelectionEntity, Vector3.One, 10000d);
 							}
 							else
 							{
-								eventArgs = new EntitySelectionEventArgs(null, Vector3.One, 10000f);
+								eventArgs = new EntitySelectionEventArgs(null, Vector3.One, 10000d);
 							}
 
 							break;
@@ -639,13 +639,13 @@ namespace Sympholight.Wave3D.Tools
 				{
 					if (!configuration.Settings.IsSequenceEffectRectangleVisible)
 					{
-						eventArgs = new EntitySelectionEventArgs(null, Vector3.One, 10000f);
+						eventArgs = new EntitySelectionEventArgs(null, Vector3.One, 10000d);
 					}
 				}
 				else if (eventArgs?.Entity?.FindComponent<GroupEffectCubeUpdater>(false) != null &&
 					configuration.Settings.GroupEffectRectangleState == GroupEffectRectangleState.IsResizeTool)
 				{
-					eventArgs = new EntitySelectionEventArgs(null, Vector3.One, 10000f);
+					eventArgs = new EntitySelectionEventArgs(null, Vector3.One, 10000d);
 				}
 
 				SelectedTool.SelectEntity(eventArgs);
@@ -664,8 +664,8 @@ namespace Sympholight.Wave3D.Tools
 		private void ConfigurationEditorsSequenceEditorCurrentPictureChanged(object sender, EventArgs e)
 		{
 			var eventArgs = configuration.Settings.SequenceItem == null
-				? new EntitySelectionEventArgs(null, Vector3.One, 10000f)
-				: new EntitySelectionEventArgs(SequenceEffectCube.ToolEntity, Vector3.One, 10000f);
+				? new EntitySelectionEventArgs(null, Vector3.One, 10000d)
+				: new EntitySelectionEventArgs(SequenceEffectCube.ToolEntity, Vector3.One, 10000d);
 
 			// The cube gets its item before the selection, so the tool selects a cube that already
 			// holds the current item.
@@ -754,15 +754,15 @@ namespace Sympholight.Wave3D.Tools
 				if (selection3DManager.SelectedCount > 0 && configuration.Settings.GroupEffectRectangleState != GroupEffectRectangleState.IsMoveTool)
 				{
 					SelectedTool?.SelectEntity(selection3DManager.SelectedCount == 1
-						? new EntitySelectionEventArgs(selection3DManager.SelectedEntities[0], Vector3.One, 10000f)
-						: new EntitySelectionEventArgs(selection3DManager.FixtureSelectionEntity, Vector3.One, 10000f));
+						? new EntitySelectionEventArgs(selection3DManager.SelectedEntities[0], Vector3.One, 10000d)
+						: new EntitySelectionEventArgs(selection3DManager.FixtureSelectionEntity, Vector3.One, 10000d));
 				}
 			}
 			else if (configuration.Settings.SceneTab.Equals(SceneTab.Content))
 			{
 				if (SelectedTool?.SelectedEntity != null)
 				{
-					SelectedTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.Zero, 10000f));
+					SelectedTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.Zero, 10000d));
 				}
 			}
 		}
@@ -848,7 +848,7 @@ namespace Sympholight.Wave3D.Tools
 			if (configuration.Settings.SequenceItem != null)
 			{
 				SequenceEffectCube.SequenceItem = configuration.Settings.SequenceItem;
-				SelectedTool.SelectEntity(new EntitySelectionEventArgs(SequenceEffectCube.ToolEntity, Vector3.One, 10000f));
+				SelectedTool.SelectEntity(new EntitySelectionEventArgs(SequenceEffectCube.ToolEntity, Vector3.One, 10000d));
 			}
 
 			GroupEffectCube = new GroupEffectCube(configuration, this, currentLayout);
@@ -857,7 +857,7 @@ namespace Sympholight.Wave3D.Tools
 			if (configuration.Settings.GroupEffectRectangleState == GroupEffectRectangleState.Editable && configuration.Settings.LayoutGroup != null)
 			{
 				GroupEffectCube.LayoutGroup = configuration.Settings.LayoutGroup;
-				SelectedTool.SelectEntity(new EntitySelectionEventArgs(GroupEffectCube.ToolEntity, Vector3.One, 10000f));
+				SelectedTool.SelectEntity(new EntitySelectionEventArgs(GroupEffectCube.ToolEntity, Vector3.One, 10000d));
 			}
 		}
 		#endregion Init
@@ -872,7 +872,7 @@ namespace Sympholight.Wave3D.Tools
 				args = SelectedTool.EntitySelectionEventArgs;
 
 				// Release Tool in the SelectedTool so the Model won't be highlighted in the new tool
-				SelectedTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.Zero, 10000f));
+				SelectedTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.Zero, 10000d));
 			}
 
 			switch (configuration.Settings.SceneTool)
@@ -1077,7 +1077,7 @@ namespace Sympholight.Wave3D.Tools
 				if (configuration.Settings.SceneTool.Equals(SceneTools.Move))
 				{
 					selectedToolReset = true;
-					MoveTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000f));
+					MoveTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000d));
 				}
 			}
 
@@ -1086,7 +1086,7 @@ namespace Sympholight.Wave3D.Tools
 				if (configuration.Settings.SceneTool.Equals(SceneTools.Rotate))
 				{
 					selectedToolReset = true;
-					RotateTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000f));
+					RotateTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000d));
 				}
 			}
 
@@ -1095,7 +1095,7 @@ namespace Sympholight.Wave3D.Tools
 				if (configuration.Settings.SceneTool.Equals(SceneTools.Scale))
 				{
 					selectedToolReset = true;
-					ResizeTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000f));
+					ResizeTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000d));
 				}
 			}
 
@@ -1104,7 +1104,7 @@ namespace Sympholight.Wave3D.Tools
 				if (configuration.Settings.SceneTool.Equals(SceneTools.DrawWire))
 				{
 					selectedToolReset = true;
-					DrawWireTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000f));
+					DrawWireTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000d));
 				}
 			}
 
@@ -1113,7 +1113,7 @@ namespace Sympholight.Wave3D.Tools
 				if (configuration.Settings.SceneTool.Equals(SceneTools.DeleteWire))
 				{
 					selectedToolReset = true;
-					DeleteWireTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000f));
+					DeleteWireTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000d));
 				}
 			}
 
@@ -1124,7 +1124,7 @@ namespace Sympholight.Wave3D.Tools
 					selectedToolReset = true;
 					// Blocked add fixture or matrix tools release the move tool, which is the one
 					// selected again below.
-					MoveTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000f));
+					MoveTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000d));
 				}
 			}
 
@@ -1133,7 +1133,7 @@ namespace Sympholight.Wave3D.Tools
 				if (configuration.Settings.SceneTool.Equals(SceneTools.MatrixCreate))
 				{
 					selectedToolReset = true;
-					MoveTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000f));
+					MoveTool.SelectEntity(new EntitySelectionEventArgs(null, Vector3.One, 10000d));
 				}
 			}
 
@@ -1141,7 +1141,7 @@ namespace Sympholight.Wave3D.Tools
 			if (selectedToolReset && isEnabled)
 			{
 				configuration.Settings.SceneTool = SceneTools.Move;
-				MoveTool.SelectEntity(new EntitySelectionEventArgs(highlightedEntity, Vector3.One, 10000f));
+				MoveTool.SelectEntity(new EntitySelectionEventArgs(highlightedEntity, Vector3.One, 10000d));
 			}
 		}
 		#endregion
