@@ -1,6 +1,6 @@
 using System;
 using Sympholight.Commands;
-using Sympholight.Timeline.Control;
+using TimelineModel = Sympholight.Timeline.Control.TimeLinePersistence;
 using Sympholight.Timeline.Control.Model;
 using SympholightCore.ShowManagement.Persistence.TimelineLayoutModel;
 
@@ -14,7 +14,7 @@ namespace Renbevel.Timeline.Control.Undo
 	{
 		#region Fields
 
-		private readonly TimeLinePersistence _model;
+		private readonly TimelineModel _model;
 		private PersistentTimelineLayoutModel _oldPersistentTimelineModel;
 		private Guid _layoutRootSequenceGuid;
 
@@ -22,7 +22,7 @@ namespace Renbevel.Timeline.Control.Undo
 
 		#region Constructors
 
-		public SaveTimelineModelCommand(TimeLinePersistence model, CommandManager.FocusDelegate focus)
+		public SaveTimelineModelCommand(TimelineModel model, CommandManager.FocusDelegate focus)
 			: base(focus)
 		{
 			_model = model;
