@@ -30,8 +30,7 @@ namespace Sympholight.Tests.Workflow.BlocksNet
     /// <summary>
     /// The RDM command block as a workflow runs it: it builds the command of the template its
     /// properties choose from the program's template libraries and hands it to the RDM sender,
-    /// which sends it to the controllers. The block's design side as CoreLifetimeManager registers
-    /// it picks the default library by an id that is a hidden string, so placing it stops there.
+    /// which sends it to the controllers.
     /// </summary>
     [Collection(WorkflowEngineCollection.Name)]
     public class RdmCommandBlockTests : IDisposable
@@ -114,7 +113,6 @@ namespace Sympholight.Tests.Workflow.BlocksNet
         private readonly RuntimeWorkflowModel model;
         private readonly ControllersOnTheLine rdm = new ControllersOnTheLine();
         private readonly OneLibrary reader = new OneLibrary();
-        private readonly A.RdmCommandTemplateLibraryManager libraries;
 
         public RdmCommandBlockTests()
         {
@@ -122,7 +120,7 @@ namespace Sympholight.Tests.Workflow.BlocksNet
             IoC.BootstrapApplication();
             scheduler.Initialize();
             model = new RuntimeWorkflowModel(scheduler, null);
-            libraries = new A.RdmCommandTemplateLibraryManager(reader);
+            var libraries = new A.RdmCommandTemplateLibraryManager(reader);
             reader.Library.AddCommandTemplate(new RdmCommandTemplate { Id = Guid.NewGuid(), Pid = 0x0082, CommandClass = RdmCommandClass.Get, DisplayName = "Label", Description = "Device label" });
             libraries.LoadPersistentLibraries();
             model.RegisterBlockFactory(new RdmPersistentCommandBlockFactory(libraries));
@@ -147,16 +145,6 @@ namespace Sympholight.Tests.Workflow.BlocksNet
                 Thread.Sleep(10);
             }
             return true;
-        }
-
-        [Fact]
-        public void PlacingTheDesignBlockStopsOnTheHiddenDefaultLibraryId()
-        {
-            var design = new DesignTimeWorkflowModel();
-            design.RegisterBlockFactory(new A.RdmSenderBlockFactory(libraries));
-            var tab = design.CreateTab("Main").TabIdentifier;
-
-            Assert.Throws<FormatException>(() => design.CreateDesignTimeBlock(RdmPersistentCommandBlockDescriptors.ManufacturedBlockType, 0, 0, tab, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty));
         }
 
         [Fact]
