@@ -8,7 +8,7 @@ namespace Sympholight.Interfaces.Wave3D.Config
         Hidden,
         Visible,
         Editable,
-        // the states the scene tool manager names besides Editable; nothing in this tree sets them
+        // the states the scene tool manager names besides Editable; nothing in this tree sets IsResizeTool
         IsResizeTool,
         SequenceTools,
         IsMoveTool
