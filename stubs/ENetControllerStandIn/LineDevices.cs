@@ -3,7 +3,8 @@
 // mute, un-mute) and GET/SET of labels and DMX start address; DALI ballasts on the DALI lines
 // take arc power levels and answer queries; Modbus slaves on the serial ports answer register
 // reads (RTU, functions 3, 4 and 6). The controller answers every RDM and DALI request with what
-// its line received: an answer, nothing, or a collision when several devices answered. Input
+// its line received: an answer, nothing, or a collision when several devices answered; it counts
+// and prints the RDM requests of each DMX port. Input
 // devices on the DALI lines send event messages (SendDaliInputEvent), passed on unasked.
 using System;
 using System.Collections.Generic;
@@ -102,6 +103,7 @@ namespace ENetControllerStandIn
         private const ushort LayerDali = 6, LayerSerial = 7, RdmData = 2, DaliFrame = 1, SerialData = 1;
         private const byte StatusAnswer = 0, StatusNoAnswer = 1, StatusCollision = 2;
         private readonly List<ReceivedDaliFrame> _daliFrames = new List<ReceivedDaliFrame>();
+        private readonly Dictionary<int, int> _rdmRequests = new Dictionary<int, int>();
 
         /// <summary>The RDM fixtures by DMX port.</summary>
         public Dictionary<int, List<RdmFixtureStandIn>> RdmPorts { get; } = new Dictionary<int, List<RdmFixtureStandIn>>();
@@ -115,6 +117,12 @@ namespace ENetControllerStandIn
         public IReadOnlyList<ReceivedDaliFrame> DaliFrames
         {
             get { lock (_sync) return _daliFrames.ToArray(); }
+        }
+
+        /// <summary>The count of RDM requests received on a DMX port.</summary>
+        public int RdmRequestCount(int port)
+        {
+            lock (_sync) return _rdmRequests.TryGetValue(port, out var count) ? count : 0;
         }
 
         /// <summary>
@@ -153,7 +161,12 @@ namespace ENetControllerStandIn
                 var request = reader.ReadBytes(reader.ReadUInt16());
                 byte status;
                 byte[] answer;
-                lock (_sync) status = AnswerRdm(port, request, out answer);
+                lock (_sync)
+                {
+                    _rdmRequests[port] = RdmRequestCount(port) + 1;
+                    status = AnswerRdm(port, request, out answer);
+                }
+                OnLog("RDM port " + port + " request " + BitConverter.ToString(request));
                 Reply(sender, LayerDmx, RdmData, w =>
                 {
                     w.Write(new byte[6]);

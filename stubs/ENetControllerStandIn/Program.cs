@@ -2,6 +2,7 @@
 //   mono ENetControllerStandIn.exe --address A.B.C.D --mask M.M.M.M [--mac 02:00:00:00:00:01]
 //        [--name Controller] [--type 6] [--netns /var/run/netns/NAME]
 //        [--hardware-type N] [--dali-line LINE:ADDRESS[,ADDRESS...]] [--modbus-slave PORT:ADDRESS]
+//        [--rdm-fixture PORT:MANUFACTURER:DEVICE]
 // It runs until stopped (Ctrl+C) and prints what it receives.
 using System;
 using System.Linq;
