@@ -1,11 +1,13 @@
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using ENetControllerStandIn;
 using Sympholight.Tests.Devices;
 using Torverex.Contracts.Internal.Rdm.Enum;
 using Torverex.Contracts.Rdm;
 using Torverex.Devices.Contracts.Internal.Interfaces.Rdm;
+using Torverex.Devices.Interfaces.Dmx.Topology;
 using Torverex.Devices.Interfaces.Rdm;
 using Torverex.Devices.Rdm;
 using Torverex.Devices.Rdm.Enum;
@@ -27,7 +29,7 @@ namespace Sympholight.Tests.Protocols
         }
 
         [Fact]
-        public void DiscoveryListsTheFixturesOfAPortAndAGetReturnsTheirValue()
+        public void DiscoveryFollowsThePortsRdmSwitchOfTheShowListsItsFixturesAndAGetReturnsTheirValue()
         {
             using (var network = new StandInNetwork())
             using (var standIn = network.StartController("Stage left"))
@@ -35,19 +37,30 @@ namespace Sympholight.Tests.Protocols
                 var near = new RdmFixtureStandIn(0x4C55, 0x10) { Label = "Wash 1", StartAddress = 17 };
                 var alsoNear = new RdmFixtureStandIn(0x4C55, 0x11) { Label = "Wash 2", StartAddress = 33 };
                 var far = new RdmFixtureStandIn(0x0102, 0xCAFE0001) { Label = "Spot", StartAddress = 100 };
-                standIn.RdmPorts[1] = new List<RdmFixtureStandIn> { near, alsoNear, far };
+                standIn.RdmPorts[0] = new List<RdmFixtureStandIn> { near, alsoNear, far };
 
-                using (var layer = new ControllerLayer(network, 2))
+                using (var layer = new ControllerLayer(network, 1))
                 using (var rdm = new SympholightRdmManager(layer.DmxInterfaces, new RdmModelManager()))
                 {
+                    new RdmShowTopologyObserver(layer.SystemModel, rdm).Activate();
                     var discovered = new BlockingCollection<RdmDeviceDiscoveryEventArgs>();
                     rdm.RdmDeviceDiscoveryEvent += (sender, e) => discovered.Add(e);
+                    var showPort = layer.ShowController.FindDmxOutputs().Single();
+
+                    // RDM is off on the show's port (the attribute's default): nothing is sent to it.
+                    Assert.Equal(new bool?[] { false }, rdm.GetControllerRdmStatus(layer.ShowController.ID));
+                    Assert.Empty(rdm.Discover(layer.ShowController.ID)[0]);
+                    Assert.Equal(0, standIn.RdmRequestCount(0));
+
+                    // Switched on as the authoring tool's RDM tree does: the discovery follows the port's attribute.
+                    rdm.SetControllerRdmStatus(layer.ShowController.ID, true);
+                    Assert.True(showPort.GetAttributeValue(DmxMasterBusInterface.AttributeIsRdmEnabled));
+                    Assert.True(rdm.GetPortRdmStatus(layer.ShowController.ID, 0));
+                    Assert.True(SpinWait.SpinUntil(() => discovered.Count(e => e.EventType == RdmDeviceDiscoveryEventType.Discovered) == 3, 10000));
 
                     var found = rdm.Discover(layer.ShowController.ID);
-
-                    Assert.Empty(found[0]);
-                    Assert.Equal(new[] { far.DeviceId, near.DeviceId, alsoNear.DeviceId }.OrderBy(d => d), found[1].Select(u => u.DeviceId).OrderBy(d => d));
-                    var port = rdm.ModelManager.RunTimeModel.GetTopologyElement(new RdmModelElementId(layer.ShowController.ID, RdmModelElementTarget.Port) { PortId = 1 });
+                    Assert.Equal(new[] { far.DeviceId, near.DeviceId, alsoNear.DeviceId }.OrderBy(d => d), found[0].Select(u => u.DeviceId).OrderBy(d => d));
+                    var port = rdm.ModelManager.RunTimeModel.GetTopologyElement(new RdmModelElementId(layer.ShowController.ID, RdmModelElementTarget.Port) { PortId = 0 });
                     Assert.Equal(3, port.ReadOnlyChildrenCollection.Count);
                     var fixture = new RdmIdentifier(new RdmUniqueId(0x4C55, 0x11), null);
                     var element = Assert.Single(rdm.ModelManager.RunTimeModel.FindTopologyElements(fixture));
@@ -62,17 +75,24 @@ namespace Sympholight.Tests.Protocols
 
                     // A command of the workflow's sender block: to one device of a port, then to all devices of the controller.
                     var builder = new RdmCommandBuilder();
-                    rdm.GetPortById(layer.ShowController.ID, 1).Send(builder.Build(0x82, false, System.Text.Encoding.ASCII.GetBytes("Front")), new Target { ManufacturerId = 0x4C55, DeviceId = 0x10 });
+                    rdm.GetPortById(layer.ShowController.ID, 0).Send(builder.Build(0x82, false, System.Text.Encoding.ASCII.GetBytes("Front")), new Target { ManufacturerId = 0x4C55, DeviceId = 0x10 });
                     Assert.Equal("Front", near.Label);
-                    Assert.Null(rdm.GetPortById(layer.ShowController.ID, 2));
+                    Assert.Null(rdm.GetPortById(layer.ShowController.ID, 1));
                     rdm.GetControllerById(layer.ShowController.ID).Send(builder.Build(0xF0, false, new byte[] { 0, 200 }), null);
-                    Assert.All(standIn.RdmPorts[1], f => Assert.Equal(200, f.StartAddress));
+                    Assert.All(standIn.RdmPorts[0], f => Assert.Equal(200, f.StartAddress));
 
                     // A fixture gone from the port is lost at the next discovery; it stays listed as not connected.
-                    standIn.RdmPorts[1].Remove(far);
+                    standIn.RdmPorts[0].Remove(far);
                     rdm.Discover(layer.ShowController.ID);
                     Assert.Equal(new[] { far.DeviceId }, port.ReadOnlyChildrenCollection.Values.Where(d => !d.IsConnected).Select(d => d.Id.DeviceId.Value));
                     Assert.Contains(discovered, e => e.EventType == RdmDeviceDiscoveryEventType.DeviceRemoved && e.Element.Id.DeviceId == far.DeviceId);
+
+                    // Switched off in the show: no more RDM on the port.
+                    showPort.SetAttributeValue(DmxMasterBusInterface.AttributeIsRdmEnabled, false);
+                    Assert.False(rdm.GetPortRdmStatus(layer.ShowController.ID, 0));
+                    var sent = standIn.RdmRequestCount(0);
+                    rdm.Discover(layer.ShowController.ID);
+                    Assert.Equal(sent, standIn.RdmRequestCount(0));
                 }
             }
         }

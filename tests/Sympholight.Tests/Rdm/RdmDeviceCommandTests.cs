@@ -1,9 +1,11 @@
 using System.Collections.Generic;
+using System.Linq;
 using ENetControllerStandIn;
 using Sympholight.Tests.Devices;
 using Sympholight.Tests.Protocols;
 using Torverex.Contracts.Rdm;
 using Torverex.Devices.Contracts.Internal.Interfaces.Rdm;
+using Torverex.Devices.Interfaces.Dmx.Topology;
 using Torverex.Devices.Interfaces.Rdm;
 using Torverex.Devices.Rdm;
 using Torverex.Devices.Rdm.Enum;
@@ -32,6 +34,7 @@ namespace Sympholight.Tests.Rdm
                 using (var layer = new ControllerLayer(network, 1))
                 using (var rdm = new SympholightRdmManager(layer.DmxInterfaces, new RdmModelManager()))
                 {
+                    layer.ShowController.FindDmxOutputs().Single().SetAttributeValue(DmxMasterBusInterface.AttributeIsRdmEnabled, true);
                     rdm.Discover(layer.ShowController.ID);
                     var device = Assert.Single(rdm.ModelManager.RunTimeModel.FindTopologyElements(new RdmIdentifier(new RdmUniqueId(0x4C55, 0x10), null)));
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using ENetControllerStandIn;
 using Sympholight.Tests.Devices;
@@ -6,6 +7,7 @@ using Sympholight.Tests.Protocols;
 using Torverex.Contracts.Internal.Rdm.Enum;
 using Torverex.Contracts.Internal.Rdm.NetFramework;
 using Torverex.Devices.Contracts.Internal.Interfaces.Rdm;
+using Torverex.Devices.Interfaces.Dmx.Topology;
 using Torverex.Devices.Interfaces.Rdm;
 using Torverex.Devices.Rdm.Enum;
 using Torverex.Devices.Rdm.Model;
@@ -32,6 +34,7 @@ namespace Sympholight.Tests.Rdm
 
                 using (var layer = new ControllerLayer(network, 1))
                 {
+                    layer.ShowController.FindDmxOutputs().Single().SetAttributeValue(DmxMasterBusInterface.AttributeIsRdmEnabled, true);
                     // Listened to before the manager starts, which discovers a new controller by itself too.
                     var modelManager = new RdmModelManager();
                     var model = modelManager.RunTimeModel;
@@ -86,6 +89,7 @@ namespace Sympholight.Tests.Rdm
                 using (var layer = new ControllerLayer(network, 1))
                 using (var rdm = new SympholightRdmManager(layer.DmxInterfaces, new RdmModelManager()))
                 {
+                    layer.ShowController.FindDmxOutputs().Single().SetAttributeValue(DmxMasterBusInterface.AttributeIsRdmEnabled, true);
                     rdm.Discover(layer.ShowController.ID);
                     var device = Assert.Single(rdm.ModelManager.RunTimeModel.FindTopologyElements(new RdmIdentifier(new RdmUniqueId(0x4C55, 0x30), null)));
                     var element = device.GetElement(RdmParameterId.StatusMessages);

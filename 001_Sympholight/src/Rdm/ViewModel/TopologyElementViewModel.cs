@@ -294,13 +294,21 @@ namespace Sympholight.Rdm.ViewModel
         }
 
         /// <summary>
-        /// The core runs RDM on every port of a controller it finds and has no switch for it, so
-        /// a set keeps what the core reports and only refreshes the status shown.
+        /// A set switches RDM in the show through the core: on each port of a controller, or on
+        /// the port; the core's discovery follows, and the status shown is refreshed.
         /// </summary>
         public bool IsRdmEnabled
         {
             get { return IsRdmNodeEnabled(TopologyElement); }
-            set { OnRefreshViewModels(); }
+            set
+            {
+                var id = TopologyElement.Id;
+                if (id.TargetModelElement == RdmModelElementTarget.Controller)
+                    _sympholightRdmManager.SetControllerRdmStatus(id.ControllerGuid, value);
+                else if (id.TargetModelElement == RdmModelElementTarget.Port && id.PortId != null)
+                    _sympholightRdmManager.SetPortRdmStatus(id.ControllerGuid, (int)id.PortId.Value, value);
+                OnRefreshViewModels();
+            }
         }
 
 

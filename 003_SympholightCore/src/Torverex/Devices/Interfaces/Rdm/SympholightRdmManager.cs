@@ -10,6 +10,7 @@ using Torverex.Contracts.Rdm;
 using Torverex.Devices.Contracts.Internal.Interfaces.Dmx;
 using Torverex.Devices.Contracts.Internal.Interfaces.Rdm;
 using Torverex.Devices.ENet.Protocol;
+using Torverex.Devices.Interfaces.Dmx.Topology;
 using Torverex.Devices.Rdm;
 using Torverex.Devices.Rdm.Enum;
 using Torverex.Devices.Rdm.Logic.Args;
@@ -22,11 +23,12 @@ namespace Torverex.Devices.Interfaces.Rdm
 {
 	/// <summary>
 	/// RDM on the DMX ports of the controllers: when a controller comes, the devices on its
-	/// patched ports are discovered (binary search with DISC_UNIQUE_BRANCH, each device found is
-	/// muted) and put into the run-time model with their labels and DMX start address; devices that
-	/// no longer answer stay there, marked as not connected, until removed from the model; parameters
-	/// can then be read and written, and commands sent to a device or to all devices of a port or
-	/// controller. Each controller runs one discovery at a time.
+	/// patched ports whose RDM is on in the show (the port's IsRdmEnabled attribute) are discovered
+	/// (binary search with DISC_UNIQUE_BRANCH, each device found is muted) and put into the run-time
+	/// model with their labels and DMX start address; devices that no longer answer stay there,
+	/// marked as not connected, until removed from the model; parameters can then be read and
+	/// written, and commands sent to a device or to all devices of a port or controller. Each
+	/// controller runs one discovery at a time, and again when RDM of one of its ports changes.
 	/// </summary>
 	[SingletonService(typeof(SympholightRdmManager), typeof(IRdm))]
 	public sealed class SympholightRdmManager : IRdm, IDisposable
@@ -67,13 +69,13 @@ namespace Torverex.Devices.Interfaces.Rdm
 		}
 
 		/// <summary>
-		/// Per port of the controller whether RDM runs on it; null for a controller that is not
-		/// there.
+		/// Per port of the controller whether RDM runs on it (the port's attribute in the show);
+		/// null for a controller that is not there.
 		/// </summary>
 		public IEnumerable<bool?> GetControllerRdmStatus(Guid controllerGuid)
 		{
 			var controller = FindController(controllerGuid);
-			return controller == null ? null : Enumerable.Range(0, controller.PortCount).Select(port => (bool?) true).ToArray();
+			return controller == null ? null : Enumerable.Range(0, controller.PortCount).Select(port => (bool?) IsRdmEnabled(controller, port)).ToArray();
 		}
 
 		public bool? GetPortRdmStatus(Guid controllerGuid, int port)
@@ -81,12 +83,32 @@ namespace Torverex.Devices.Interfaces.Rdm
 			var controller = FindController(controllerGuid);
 			if (controller == null || port < 0 || port >= controller.PortCount)
 				return null;
-			return true;
+			return IsRdmEnabled(controller, port);
 		}
 
 		/// <summary>
-		/// Discovers the devices on every port of the controller and waits until it is done; the
-		/// devices found are returned per port.
+		/// Switches RDM on every port of the controller on or off in the show.
+		/// </summary>
+		public void SetControllerRdmStatus(Guid controllerGuid, bool enabled)
+		{
+			var controller = FindController(controllerGuid);
+			for (var port = 0; controller != null && port < controller.PortCount; port++)
+				SetPortRdmStatus(controllerGuid, port, enabled);
+		}
+
+		/// <summary>
+		/// Switches RDM on a port of the controller on or off: the port's attribute in the show,
+		/// which the discovery follows (RdmShowTopologyObserver).
+		/// </summary>
+		public void SetPortRdmStatus(Guid controllerGuid, int port, bool enabled)
+		{
+			FindController(controllerGuid)?.Device.FindDmxOutputs().ElementAtOrDefault(port)?.SetAttributeValue(DmxMasterBusInterface.AttributeIsRdmEnabled, enabled);
+		}
+
+		/// <summary>
+		/// Discovers the devices on every port of the controller where RDM is on and waits until it
+		/// is done; the devices found are returned per port (none on a port where RDM is off; the
+		/// devices found there before are lost).
 		/// </summary>
 		public IReadOnlyDictionary<int, RdmUniqueId[]> Discover(Guid controllerGuid)
 		{
@@ -154,6 +176,11 @@ namespace Torverex.Devices.Interfaces.Rdm
 			return _dmxInterfaces.Interfaces.OfType<ITorverexDmxRdmInterface>().FirstOrDefault(c => c.Device?.ID == controllerGuid);
 		}
 
+		private static bool IsRdmEnabled(ITorverexDmxRdmInterface controller, int port)
+		{
+			return controller.Device.FindDmxOutputs().ElementAtOrDefault(port)?.GetAttributeValue(DmxMasterBusInterface.AttributeIsRdmEnabled) == true;
+		}
+
 		private void OnInterfaceAdded(object sender, ValueEventArgs<IDmxInterface> e)
 		{
 			if (e.Value is ITorverexDmxRdmInterface controller)
@@ -184,6 +211,16 @@ namespace Torverex.Devices.Interfaces.Rdm
 					OnDeviceLost(device);
 				}
 			}
+		}
+
+		/// <summary>
+		/// Discovers the controller again in the background, when it is there.
+		/// </summary>
+		internal void StartDiscovery(Guid controllerGuid)
+		{
+			var controller = FindController(controllerGuid);
+			if (controller != null)
+				StartDiscovery(controller);
 		}
 
 		private void StartDiscovery(ITorverexDmxRdmInterface controller)
@@ -228,7 +265,7 @@ namespace Torverex.Devices.Interfaces.Rdm
 					var portElement = model.GetOrAddTopologyElement(new RdmModelElementId(controllerGuid, RdmModelElementTarget.Port) { PortId = (uint) port });
 					model.SetConnected(portElement, true);
 					portElement.IsCurrentlyDiscovered = true;
-					var found = DiscoverPort(controller, port);
+					var found = IsRdmEnabled(controller, port) ? DiscoverPort(controller, port) : new List<RdmUniqueId>();
 					portElement.IsCurrentlyDiscovered = false;
 					result[port] = found.ToArray();
 
