@@ -1,7 +1,8 @@
 // Stand-in for an ENet controller (a DMX output device on the network). It is no rebuild of a
 // device: it answers the program's ENet2 who-is-there requests with a device info, announces
 // itself every second, records the blink, reset and DMX messages addressed to its hardware
-// address, and can send DMX frames that come in on its ports.
+// address and the files and firmware uploaded to it (FileUpload.cs), and can send DMX frames that
+// come in on its ports.
 // The wire form followed is the one of the program's ENet2 messages: header "ENT2", layer 1,
 // layer 2, answer port, sequence, index, count (little endian), then the payload.
 using System;
@@ -170,6 +171,7 @@ namespace ENetControllerStandIn
                 lock (_sync) _frames.Add(frame);
                 OnLog("DMX port " + frame.Port + " frame " + frame.FrameId + ", " + frame.Data.Length + " slots");
             }
+            else if (layer1 == LayerDevice && layer2 == FileUploadPart) HandleFileUpload(buffer, length, sender);
             else
             {
                 HandleLine(layer1, layer2, reader, sender);

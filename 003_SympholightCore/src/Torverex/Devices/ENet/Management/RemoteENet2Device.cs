@@ -34,8 +34,8 @@ namespace Torverex.Devices.ENet.Management
 		public void SendMessage(IENet2Message message) => SendMessage(message, null);
 
 		/// <summary>
-		/// Sends a message to the device; responseHandler, when given, receives the device's next
-		/// message.
+		/// Sends a message to the device, with the sequence, index and count it carries (a new
+		/// message: 0, 0, 1); responseHandler, when given, receives the device's next message.
 		/// </summary>
 		public void SendMessage(IENet2Message message, EventHandler<ENet2MessageReceivedEventArgs> responseHandler)
 		{
@@ -50,7 +50,7 @@ namespace Torverex.Devices.ENet.Management
 				ENet2MessageReceived += once;
 			}
 
-			DiscoveryDevice.Port.SendMessage(message, _receiverEndPoint, 0U, 0, 1);
+			DiscoveryDevice.Port.SendMessage(message, _receiverEndPoint, message.Sequence, message.Index, message.Count);
 		}
 
 		/// <summary>

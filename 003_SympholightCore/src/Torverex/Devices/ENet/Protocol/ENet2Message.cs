@@ -25,7 +25,7 @@ namespace Torverex.Devices.ENet.Protocol
 			{ MessageLayer1ENet.Dmx, (layer2, reader) => layer2 == ENetDmxData.Layer2Value ? new ENetDmxData() : layer2 == ENetRdmData.Layer2Value ? (ENet2Message) new ENetRdmData() : null },
 			{ MessageLayer1ENet.Dali, (layer2, reader) => layer2 == ENetDaliFrame.Layer2Value ? new ENetDaliFrame() : null },
 			{ MessageLayer1ENet.Serial, (layer2, reader) => layer2 == ENetSerialData.Layer2Value ? new ENetSerialData() : null },
-			{ MessageLayer1ENet.Device, (layer2, reader) => layer2 == ENetDeviceCommand.ResetLayer2 || layer2 == ENetDeviceCommand.SetRunlevelLayer2 ? new ENetDeviceCommand(layer2) : null },
+			{ MessageLayer1ENet.Device, (layer2, reader) => layer2 == ENetDeviceCommand.ResetLayer2 || layer2 == ENetDeviceCommand.SetRunlevelLayer2 ? new ENetDeviceCommand(layer2) : layer2 == ENetFileUploadAnswer.Layer2Value ? (ENet2Message) new ENetFileUploadAnswer() : null },
 			{ MessageLayer1ENet.Sympholight, (layer2, reader) => ENetSympholightCommand.Create((MessageLayer2Sympholight) layer2) }
 		};
 
