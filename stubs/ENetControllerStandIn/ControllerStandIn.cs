@@ -170,6 +170,8 @@ namespace ENetControllerStandIn
                 lock (_sync) _frames.Add(frame);
                 OnLog("DMX port " + frame.Port + " frame " + frame.FrameId + ", " + frame.Data.Length + " slots");
             }
+            else if (layer1 == LayerConfiguration && layer2 == ConfigurationSettings && IsForMe(reader.ReadBytes(6)))
+                HandleConfiguration(reader);
             else
             {
                 HandleLine(layer1, layer2, reader, sender);

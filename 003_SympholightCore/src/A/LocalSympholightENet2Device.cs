@@ -377,11 +377,11 @@ namespace A
             var symplInfo = deviceInfo as ENetDeviceInfoSympl;
             if (symplInfo != null)
             {
-                return new RemoteENet2DeviceSympl(this, deviceInfo, new StringPropertyDescriptor("Server", PropertyAccess.Read, true, "Ecn://{0}", string.Empty, 32), symplInfo.HardwareType);
+                return new RemoteENet2DeviceSympl(this, deviceInfo, new StringPropertyDescriptor("Server", PropertyAccess.ReadWrite, true, "Ecn://{0}", string.Empty, 32), symplInfo.HardwareType);
             }
 
             // create a new one
-            return new RemoteENet2DeviceLegacy(this, deviceInfo, new StringPropertyDescriptor("Server", PropertyAccess.Read, true, "Ecn://{0}", string.Empty, 32));
+            return new RemoteENet2DeviceLegacy(this, deviceInfo, new StringPropertyDescriptor("Server", PropertyAccess.ReadWrite, true, "Ecn://{0}", string.Empty, 32));
         }
 
         #endregion

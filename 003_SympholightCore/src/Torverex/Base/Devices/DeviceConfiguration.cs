@@ -121,15 +121,23 @@ namespace Torverex.Base.Devices
 				Changed?.Invoke(this, new ValueEventArgs<PropertyDescriptorBase>(descriptor));
 		}
 
+		/// <summary>
+		/// Marks a property edited, or ends its edit; an edit that ends raises Changed, as the
+		/// value is the device's again (e.g. the name the device took with it).
+		/// </summary>
 		protected void SetPropertyDirtyFlag(PropertyDescriptorBase descriptor, bool isDirty)
 		{
+			var ended = false;
 			lock (_sync)
 			{
 				if (isDirty)
 					_dirty.Add(descriptor);
 				else
-					_dirty.Remove(descriptor);
+					ended = _dirty.Remove(descriptor);
 			}
+
+			if (ended)
+				Changed?.Invoke(this, new ValueEventArgs<PropertyDescriptorBase>(descriptor));
 		}
 	}
 }

@@ -133,7 +133,7 @@ namespace Torverex.Devices.ENet
 		/// </summary>
 		protected virtual RemoteENet2Device GetDeviceForDeviceInfo(ENetDeviceInfo deviceInfo)
 		{
-			return new RemoteENet2DeviceLegacy(this, deviceInfo, new StringPropertyDescriptor("Name", PropertyAccess.Read, true, "{0}", string.Empty, 32));
+			return new RemoteENet2DeviceLegacy(this, deviceInfo, new StringPropertyDescriptor("Name", PropertyAccess.ReadWrite, true, "{0}", string.Empty, 32));
 		}
 
 		/// <summary>

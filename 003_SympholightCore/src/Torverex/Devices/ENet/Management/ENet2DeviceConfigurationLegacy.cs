@@ -8,12 +8,13 @@ namespace Torverex.Devices.ENet.Management
 {
 	/// <summary>
 	/// Configuration of an ENet2 controller, filled from its device infos; temperature and
-	/// runlevel keep their defaults while the device reports none.
+	/// runlevel keep their defaults while the device reports none. Name, address and subnet mask
+	/// can be edited and saved to the controller.
 	/// </summary>
 	public class ENet2DeviceConfigurationLegacy : DeviceConfiguration
 	{
-		public static readonly PropertyDescriptor<IPAddress> IpAddressProperty = new PropertyDescriptor<IPAddress>("IpAddress", PropertyAccess.ReadOnly, false, "{0}", IPAddress.None);
-		public static readonly PropertyDescriptor<IPAddress> SubnetMaskProperty = new PropertyDescriptor<IPAddress>("SubnetMask", PropertyAccess.ReadOnly, false, "{0}", IPAddress.None);
+		public static readonly PropertyDescriptor<IPAddress> IpAddressProperty = new PropertyDescriptor<IPAddress>("IpAddress", PropertyAccess.Write, false, "{0}", IPAddress.None);
+		public static readonly PropertyDescriptor<IPAddress> SubnetMaskProperty = new PropertyDescriptor<IPAddress>("SubnetMask", PropertyAccess.Write, false, "{0}", IPAddress.None);
 		public static readonly PropertyDescriptor<PhysicalAddress> MacAddressProperty = new PropertyDescriptor<PhysicalAddress>("MacAddress", PropertyAccess.ReadOnly, false, "{0}", PhysicalAddress.None);
 		public static readonly PropertyDescriptor<IPAddress> ConnectedToIpAddressProperty = new PropertyDescriptor<IPAddress>("ConnectedToIpAddress", PropertyAccess.ReadOnly, false, "{0}", IPAddress.None);
 		public static readonly PropertyDescriptor<PhysicalAddress> ConnectedToMacAddressProperty = new PropertyDescriptor<PhysicalAddress>("ConnectedToMacAddress", PropertyAccess.ReadOnly, false, "{0}", PhysicalAddress.None);
@@ -31,6 +32,8 @@ namespace Torverex.Devices.ENet.Management
 		public static readonly PropertyDescriptor<string> FanTypeProperty = new PropertyDescriptor<string>("FanType", PropertyAccess.ReadOnly, false, "{0}", string.Empty);
 		public static readonly PropertyDescriptor<int> FanRpmProperty = new PropertyDescriptor<int>("FanRpm", PropertyAccess.ReadOnly, false, "{0}", 0);
 		public static readonly PropertyDescriptor<string> HardwareUniqueIdProperty = new PropertyDescriptor<string>("HardwareUniqueId", PropertyAccess.ReadOnly, false, "{0}", string.Empty);
+
+		private bool _saveSent;
 
 		public ENet2DeviceConfigurationLegacy(ENetDeviceInfo deviceInfo, StringPropertyDescriptor nameProperty)
 			: base(nameProperty)
@@ -53,8 +56,42 @@ namespace Torverex.Devices.ENet.Management
 
 		public ENetDeviceType DeviceType { get; }
 
+		/// <summary>
+		/// The controller the configuration is saved to.
+		/// </summary>
+		internal RemoteENet2Controller Controller { get; set; }
+
+		/// <summary>
+		/// Sends name, address and subnet mask to the controller when one of them was edited.
+		/// </summary>
+		public override void StartSaveConfiguration()
+		{
+			var controller = Controller;
+			if (controller == null || !IsPropertyDirty(NameProperty) && !IsPropertyDirty(IpAddressProperty) && !IsPropertyDirty(SubnetMaskProperty))
+				return;
+
+			controller.SendMessage(new ENetDeviceConfiguration
+			{
+				AddressMacTarget = new MacAddress(controller.Mac),
+				DeviceName       = GetPropertyValue(NameProperty),
+				AddressIp        = new IpAddress(GetPropertyValue(IpAddressProperty)),
+				IpSubNetMask     = new IpAddress(GetPropertyValue(SubnetMaskProperty))
+			});
+			_saveSent = true;
+		}
+
 		internal void UpdateFromDeviceInfoMessage(ENetDeviceInfo deviceInfo)
 		{
+			// The first device info after a save answers it: the edits sent end, and the values
+			// the controller reports are taken (an address it did not take reads back as its own).
+			if (_saveSent)
+			{
+				_saveSent = false;
+				SetPropertyDirtyFlag(NameProperty, false);
+				SetPropertyDirtyFlag(IpAddressProperty, false);
+				SetPropertyDirtyFlag(SubnetMaskProperty, false);
+			}
+
 			SetPropertyValueInternal(NameProperty, deviceInfo.DeviceName);
 			SetPropertyValueInternal(IpAddressProperty, deviceInfo.AddressIpSender.ManagedAddress);
 			SetPropertyValueInternal(SubnetMaskProperty, deviceInfo.IpSubNetMaskSender.ManagedAddress);

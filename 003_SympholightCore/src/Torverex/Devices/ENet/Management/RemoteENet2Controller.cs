@@ -19,6 +19,7 @@ namespace Torverex.Devices.ENet.Management
 			: base(localDevice, deviceInfo, configuration, 5)
 		{
 			_configuration = configuration;
+			configuration.Controller = this;
 		}
 
 		public override bool IsTargetOf(ENetDeviceInfo message)
