@@ -136,9 +136,9 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.View
                     // selection.
                     devices.Add(managedDevice, liveDevice);
                     // Devices with no configuration or no protocol version fall back to
-                    // VersionNo.Empty and count as older than 10.7.3000 (the firmware version is what is compared).
+                    // VersionNo.Empty and count as older than 10.7.3000.
                     if (  ( liveDevice.DeviceConfiguration != null) && 
-                          (liveDevice.DeviceConfiguration.GetPropertyValueOrDefault(ENet2DeviceConfigurationSympl.SoftwareVersionProperty, VersionNo.Empty).CompareTo(new VersionNo(10, 7, 3000)) >= 0 ))
+                          (liveDevice.DeviceConfiguration.GetPropertyValueOrDefault<IVersionNo>(ENet2DeviceConfigurationSympl.ProtocolVersionProperty, VersionNo.Empty).CompareTo(new VersionNo(10, 7, 3000)) >= 0 ))
                     {
                         atleastOneSelectedDeviceSupportsEthernetConfig = true;
                     }

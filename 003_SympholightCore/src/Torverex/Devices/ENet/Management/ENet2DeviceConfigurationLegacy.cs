@@ -80,7 +80,7 @@ namespace Torverex.Devices.ENet.Management
 			_saveSent = true;
 		}
 
-		internal void UpdateFromDeviceInfoMessage(ENetDeviceInfo deviceInfo)
+		internal virtual void UpdateFromDeviceInfoMessage(ENetDeviceInfo deviceInfo)
 		{
 			// The first device info after a save answers it: the edits sent end, and the values
 			// the controller reports are taken (an address it did not take reads back as its own).
