@@ -172,6 +172,8 @@ namespace ENetControllerStandIn
                 OnLog("DMX port " + frame.Port + " frame " + frame.FrameId + ", " + frame.Data.Length + " slots");
             }
             else if (layer1 == LayerDevice && layer2 == FileUploadPart) HandleFileUpload(buffer, length, sender);
+            else if (layer1 == LayerConfiguration && layer2 == ConfigurationSettings && IsForMe(reader.ReadBytes(6)))
+                HandleConfiguration(reader);
             else
             {
                 HandleLine(layer1, layer2, reader, sender);
