@@ -204,15 +204,15 @@ namespace ENetControllerStandIn
             return true;
         }
 
-        private static void WriteHeader(BinaryWriter writer, ushort layer1, ushort layer2)
+        private static void WriteHeader(BinaryWriter writer, ushort layer1, ushort layer2, uint sequence = 0, ushort index = 0, ushort count = 1)
         {
             writer.Write(Magic);
             writer.Write(layer1);
             writer.Write(layer2);
             writer.Write((ushort) ENetPort);
-            writer.Write(0u);
-            writer.Write((ushort) 0);
-            writer.Write((ushort) 1);
+            writer.Write(sequence);
+            writer.Write(index);
+            writer.Write(count);
         }
 
         private bool IsForMe(byte[] mac)

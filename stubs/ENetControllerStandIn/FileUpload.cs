@@ -74,21 +74,7 @@ namespace ENetControllerStandIn
                 }
             }
 
-            var stream = new MemoryStream();
-            var writer = new BinaryWriter(stream);
-            writer.Write(Magic);
-            writer.Write(LayerDevice);
-            writer.Write(FileUploadAnswer);
-            writer.Write((ushort) ENetPort);
-            writer.Write(upload);
-            writer.Write(index);
-            writer.Write(count);
-            writer.Flush();
-            try
-            {
-                _socket.SendTo(stream.ToArray(), sender);
-            }
-            catch (System.ObjectDisposedException) { }
+            Reply(sender, LayerDevice, FileUploadAnswer, writer => { }, upload, index, count);
 
             if (complete)
                 OnLog(received.IsFirmware

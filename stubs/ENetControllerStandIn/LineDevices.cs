@@ -223,11 +223,11 @@ namespace ENetControllerStandIn
             }
         }
 
-        private void Reply(IPEndPoint to, ushort layer1, ushort layer2, Action<BinaryWriter> payload)
+        private void Reply(IPEndPoint to, ushort layer1, ushort layer2, Action<BinaryWriter> payload, uint sequence = 0, ushort index = 0, ushort count = 1)
         {
             var stream = new MemoryStream();
             var writer = new BinaryWriter(stream);
-            WriteHeader(writer, layer1, layer2);
+            WriteHeader(writer, layer1, layer2, sequence, index, count);
             payload(writer);
             writer.Flush();
             try
