@@ -92,7 +92,9 @@ namespace Sympholight.Tests.Start
                 finally
                 {
                     Console.SetIn(TextReader.Null);
-                    IoC.Dispose();
+                    // After a failed check the container disposes the program, whose clean-up asks
+                    // the container being disposed: that error would hide the failed check.
+                    try { IoC.Dispose(); } catch (ObjectDisposedException) { }
                     Directory.Delete(root, true);
                 }
             }
