@@ -114,7 +114,7 @@ namespace A
 			// This must run first, because a refresh overwrites boundingBox with the untransformed
 			// base box. The position, scale and orientation steps below then apply to the new box.
 			this.RefreshBoundingBox();
-			bool positionChanged = this.positionDirty || this.lastPosition != this.Transform3D.Position;
+			bool positionChanged = this.positionDirty || this.lastPosition != this.Transform3D.Position || this.lastScale != this.Transform3D.Scale || this.lastOrientation != this.Transform3D.Orientation;
 			if (positionChanged)
 			{
 				this.positionDirty = (OF.IQ(40209) != 0);
@@ -133,9 +133,9 @@ namespace A
 				// (2,2,2) × extentScale (1,1,0.5) gives (2,4,1).
 				this.boundingBox.HalfExtent = this.baseHalfExtent * this.Transform3D.Scale * this.extentScale;
 			}
-			// Orientation has no dirty flag and is reapplied only when the quaternion differs from
-			// the last one stored.
-			bool orientationChanged = this.lastOrientation != this.Transform3D.Orientation;
+			// Orientation has no dirty flag and is reapplied when the quaternion differs from
+			// the last one stored or from the box's current orientation.
+			bool orientationChanged = this.lastOrientation != this.Transform3D.Orientation || this.boundingBox.Orientation != this.Transform3D.Orientation;
 			if (orientationChanged)
 			{
 				this.lastOrientation = this.Transform3D.Orientation;
