@@ -121,12 +121,13 @@ internal sealed class ChannelSelection {
         if (lastChannel < OF.IQ(85859))
             lastChannel = firstChannel;
 
-        // Channel bounds are checked only against the channel count of the device at OF.IQ(85863).
+        // The upfront channel bound check uses the channel count of the device at OF.IQ(85863); each
+        // device's loop below also stops at that device's own channel count.
         if (lastDevice > devices.Count || lastChannel > devices[OF.IQ(85863)].Channels.Length)
             return;
 
         for (var device = firstDevice; device <= lastDevice; device += OF.IQ(85871))
-        for (var channel = firstChannel; channel <= lastChannel; channel += OF.IQ(85867))
+        for (var channel = firstChannel; channel <= lastChannel && channel < devices[device].Channels.Length; channel += OF.IQ(85867))
             Select(devices[device].Channels[channel]);
     }
 
