@@ -48,7 +48,7 @@ namespace A
         }
 
         /// <summary>
-        /// Any failure while opening or writing the file is swallowed, so the caller gets no signal
+        /// Any failure while opening or writing the file is logged and passed on to the caller,
         /// and the file may be left partly written.
         /// </summary>
         public void Export(string path)
@@ -62,8 +62,10 @@ namespace A
                     this.Write(writer);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.log.Error(ex.Message, ex);
+                throw;
             }
         }
 
