@@ -261,8 +261,7 @@ namespace A
 		}
 
 		/// <summary>
-		/// Owns and disposes the layer manager. The layout event hooks are not removed here, so the
-		/// layouts keep their handlers after dispose.
+		/// Owns and disposes the layer manager. The layout event hooks are removed here as well.
 		/// </summary>
 		protected void Dispose(bool disposing)
 		{
@@ -276,6 +275,9 @@ namespace A
 					layerManager = null;
 					foreach (LayoutTreeEntry entry in layoutEntries.Values)
 					{
+						entry.LayoutShowElement.Layout.LayoutDeleted -= OnLayoutDeleted;
+						entry.LayoutShowElement.Layout.LayoutElementsListChanged -= OnLayoutElementsListChanged;
+						entry.LayoutShowElement.Layout.LayoutGroupsListChanged -= OnLayoutGroupsListChanged;
 						entry.Dispose();
 					}
 					layoutEntries.Clear();
