@@ -53,7 +53,8 @@ internal sealed class MC
     public TimelineLayoutItem IQ(TimelineLayoutItem source, Dictionary<DesignTimeContentObject, DesignTimeContentObject> contentMap, bool newIds)
     {
         var timelineLayoutItem = CopyItem(source, contentMap, newIds);
-        QQ(timelineLayoutItem);
+        if (timelineLayoutItem != null)
+            QQ(timelineLayoutItem);
         return timelineLayoutItem;
     }
 
@@ -189,7 +190,7 @@ internal sealed class MC
         foreach (TimelineLayoutTrack child in item.Children)
         {
             TimelineLayoutTrack timelineLayoutTrack = child;
-            if (timelineLayoutTrack.Group.ID == group.ID)
+            if (timelineLayoutTrack.Group != null && timelineLayoutTrack.Group.ID == group.ID)
                 return timelineLayoutTrack;
         }
         // Merge rule from chp: the caller gets null and must fall back to the parent track.
@@ -212,7 +213,7 @@ internal sealed class MC
         foreach (TimelineLayoutTrack child in item.Children)
         {
             TimelineLayoutTrack timelineLayoutTrack = child;
-            if (timelineLayoutTrack.Group.ID == group.ID)
+            if (timelineLayoutTrack.Group != null && timelineLayoutTrack.Group.ID == group.ID)
                 list.Add(timelineLayoutTrack);
         }
         if (list.Count == 0)
@@ -362,7 +363,7 @@ internal sealed class MC
                         return false;
                     if (objectsById.ContainsKey(designTimeContentObject.ID))
                         return false;
-                    if (IsAvailable(designTimeContentObject, id))
+                    if (!IsAvailable(designTimeContentObject, id))
                         return false;
                 }
             }

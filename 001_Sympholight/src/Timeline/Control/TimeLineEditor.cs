@@ -1714,11 +1714,11 @@ namespace Sympholight.Timeline.Control
 
         private void RemoveGroupItems(LayoutGroup group)
         {
-            // Each child of the current layout is cast to a track bound to a group; a non-track or
-            // group-less child would throw here.
+            // Each child of the current layout is cast to a track; a non-track child would throw
+            // here, and tracks built from content have no Group and are skipped.
             foreach (TimelineLayoutTrack track in CurrentSequenceLayout.Children)
             {
-                if (track.Group.ID == group.ID)
+                if (track.Group != null && track.Group.ID == group.ID)
                 {
                     var items = track.Children.ToArray();
                     for (var i = 0; i < items.Length; i++)
