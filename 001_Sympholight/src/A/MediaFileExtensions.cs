@@ -102,7 +102,7 @@ namespace A
 
         /// <summary>
         /// Returns "" unless the requested flags include the group flag; otherwise appends the
-        /// group's extensions twice, giving description|patterns|patterns.
+        /// group's extensions to the description's patterns, giving description|patterns.
         /// </summary>
         private static string GetFilter(IT a, IT b, string d)
         {
@@ -110,9 +110,7 @@ namespace A
             if (b.HasFlag(a))
             {
                 var l = GetExtensions(a);
-                e.Append(d + "|");
-                e.Append(string.Join(";", l.Select(it => "*." + it.ToLowerInvariant())));
-                e.Append("|");
+                e.Append(d + ";");
                 e.Append(string.Join(";", l.Select(it => "*." + it.ToLowerInvariant())));
             }
             return e.ToString();
@@ -121,15 +119,16 @@ namespace A
         private static List<string> GetExtensions(IT a)
         {
             var b = new List<string>();
-            // The Jpg flag picks the video extensions and Png the image ones, so the description
-            // passed to GetFilter doesn't match the patterns it gets.
+            // The Jpg flag picks the JPEG extensions and Png the PNG one, so the description
+            // passed to GetFilter matches the patterns it gets.
             if (a.HasFlag(IT.Jpg))
             {
-                b.AddRange(VideoExtensions);
+                b.Add(imageExtensions[ImageProductExtensionType.Jpg]);
+                b.Add(imageExtensions[ImageProductExtensionType.Jpeg]);
             }
             if (a.HasFlag(IT.Png))
             {
-                b.AddRange(ImageExtensions);
+                b.Add(imageExtensions[ImageProductExtensionType.Png]);
             }
             if (a.HasFlag(IT.Svg))
             {
