@@ -111,6 +111,7 @@ namespace A
 
         private readonly DesignTimeContent designTimeContent;
         private bool? canDelete;
+        private MB? canDeleteType;
         private bool? canCombineGroups;
         private readonly SelectionManager selectionManager;
 
@@ -420,15 +421,15 @@ namespace A
         /// </returns>
         internal bool IQ(MB type)
         {
-            // The result is cached until the show tree selection changes, and the cache ignores
-            // the kind that was asked for: after a query for one kind, a query for another kind
-            // returns the first answer until the selection changes.
-            if (canDelete.HasValue)
+            // The result is cached for the kind that was asked for until the show tree selection
+            // changes or another kind is asked for.
+            if (canDelete.HasValue && canDeleteType == type)
             {
                 return canDelete.Value;
             }
 
             canDelete = false;
+            canDeleteType = type;
             if (SelectionManager != null)
             {
                 for (int i = 0; i < SelectionManager.ShowTreeSelection.Count; i++)
@@ -663,10 +664,11 @@ namespace A
                 }
             }
 
+            ITransaction transaction = null;
             try
             {
                 bool commit = false;
-                ITransaction transaction =
+                transaction =
                     commandManager.CreateTransaction("Delete Layouts and Fixtures", "Layout Deletion");
 
                 // Stays null when no fixtures are deleted; DeleteLayouts then treats every element
@@ -702,7 +704,7 @@ namespace A
 
                 // The transaction is committed only if at least one step recorded a change;
                 // otherwise it is rolled back so that no empty undo step is left. An exception
-                // skips both calls and is only logged.
+                // is logged and the transaction is rolled back.
                 if (commit)
                 {
                     transaction.Commit();
@@ -715,6 +717,7 @@ namespace A
             catch (Exception exception)
             {
                 commandLog.Error("Unable to create RemoveDeletingLayoutCommand.", exception);
+                transaction?.Rollback();
             }
         }
 
