@@ -300,7 +300,7 @@ namespace A
 
 					// If removal moved the current item, it is restored unless the removed row was
 					// the current one.
-					if (currentItem == null || currentItem == this.SequenceCollectionView.CurrentItem)
+					if (currentItem == null || currentItem == view || currentItem == this.SequenceCollectionView.CurrentItem)
 					{
 						break;
 					}
