@@ -567,7 +567,7 @@ namespace A
         {
             if (this.isResizing)
             {
-                this.ReleaseMouseCapture();
+                this.resizeHandle.ReleaseMouseCapture();
                 this.isResizing = false;
 
                 this.RaiseEvent(new RoutedEventArgs(IC.SettingsChangedEvent));
