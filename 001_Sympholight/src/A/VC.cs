@@ -150,12 +150,17 @@ namespace A
         {
             if (position.Y <= 0.0)
             {
-                this.currentTarget.HighlightTop = true;
-                this.currentTarget.HighlightBottom = false;
+                this.DropIndex = 0;
+                this.currentTarget = this.TreeView.Items[0] as QC;
+                if (this.currentTarget != null)
+                {
+                    this.currentTarget.HighlightTop = true;
+                    this.currentTarget.HighlightBottom = false;
+                }
             }
             else
             {
-                this.DropIndex = this.LastTrackIndex;
+                this.DropIndex = this.LastTrackIndex + 1;
             }
         }
     }
