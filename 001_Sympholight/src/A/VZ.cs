@@ -31,8 +31,8 @@ namespace A
 		private readonly ILog log = LogManager.GetLogger("Sympholight", "ContentTab.Scenes.CopyExactPasteContext");
 		private bool disposed;
 		/// <summary>
-		/// For DALI scenes this is the stride between devices in the copied list; it starts at 16
-		/// and copy raises it by one for each selected channel on the first channel's device.
+		/// For DALI scenes this is the stride between devices in the copied list; it is 16 for a
+		/// device copy, and a channel copy counts the selected channels on the first channel's device.
 		/// </summary>
 		private int valuesPerDevice = 16;
 
@@ -131,7 +131,7 @@ namespace A
 				// selection order.
 				if (selectedChannels.Count > 1)
 				{
-					valuesPerDevice = 16;
+					valuesPerDevice = 0;
 					YE parent = selectedChannels[0].Parent;
 					foreach (VE channel in selectedChannels)
 					{
@@ -201,18 +201,18 @@ namespace A
 					for (int j = startDeviceIndex; j < scene.Devices.Count; j++)
 					{
 						YE targetDevice = scene.Devices[j];
-						// Steps by four to match the copy layout; indices of 20 or more are
+						// Steps by four to match the copy layout; indices of 16 or more are
 						// skipped, but the value index still advances.
 						for (int k = channel.Index; k < channel.Index + valuesPerDevice; k += 4)
 						{
-							if (k < 20)
+							if (k < 16)
 							{
 								list.Add(((IAttributedElement)targetDevice.SystemDevice).ID);
 								DaliSceneValue daliSceneValue = copiedDaliValues[valueIndex];
 								daliSceneValue.Index = k;
 								list2.Add(daliSceneValue);
 							}
-							valueIndex += 4;
+							valueIndex++;
 						}
 						// With 8 values, two devices are used (the index reaches 4 and then 8)
 						// before the loop stops.
