@@ -108,8 +108,8 @@ namespace Sympholight.ActionPad.Controls.StateViewModel
             {
                 foreach (var c in this.Categories)
                 {
-                    // Once a category matches, ret stays true, so the property lookup also runs
-                    // for every later category.
+                    // Once a category matches, the property lookup runs for that category only
+                    // and the loop stops.
                     if (c.RuntimeObject.ID.ToString() == oc[3])
                     {
                         this.SelectedCategory = c;
@@ -135,6 +135,7 @@ namespace Sympholight.ActionPad.Controls.StateViewModel
                                 pvm.SelectedValue = value;
                             }
                         }
+                        break;
                     }
                 }
             }
