@@ -222,6 +222,10 @@ namespace Sympholight.ActionPad.EditorLibrary.ViewModel
 
             // Rename-Document to guieditor.name.
             vm.DocWindow.Title = vm.Name;
+
+            if (vm.Control == null)
+                return;
+
             // Rename-Content to guieditor.name.
             vm.Control.Spec.SetPropertyValue<string, string>(BaseContentClass.PropertyDisplayName, vm.Name);
 
