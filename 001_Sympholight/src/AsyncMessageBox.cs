@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using System.Windows.Threading;
 
 namespace Sympholight
 {
@@ -58,7 +59,7 @@ namespace Sympholight
             }
             else
             {
-                this.owner.Dispatcher.BeginInvoke(this.asyncCallback, @delegate, callback, args);
+                this.owner.Dispatcher.BeginInvoke(DispatcherPriority.Background, this.asyncCallback, @delegate, callback, args);
             }
         }
     }
