@@ -44,9 +44,8 @@ namespace Sympholight.Bundles
         }
 
         public System.Windows.Interop.D3DImage D3DImage {
-            // Reads the cached field without creating the app, so App must have been read since
-            // the last Game change. Until then this throws a NullReferenceException.
-            get { return app.D3DImage; }
+            // Reads through App, so the app is created from the current game if it is not cached.
+            get { return App.D3DImage; }
         }
 
         FrameQueueBuffer frameQueueBuffer;
