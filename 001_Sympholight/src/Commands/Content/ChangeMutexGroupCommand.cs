@@ -47,10 +47,10 @@ namespace Sympholight.Commands.Content
                 // not through the Guid.
                 var originalContentObj = _originalContent.GetObjectByIdentifier(cloneContentObj.GetPropertyValue(BaseContentClass.PropertyIdentifier));
                 var mutexGroups = _originalContent.GetElementsByClass(MutexGroup.Class);
-                // Read the position before removal, because removing resets it to zero.
+                // Read the position before removal from the original, which is renumbered with its group.
                 if (_oldValue > 0)
                 {
-                    _oldPosInMutexGroup = cloneContentObj.GetPropertyValue(Sequence.PropertyMutexPosition);
+                    _oldPosInMutexGroup = originalContentObj.GetPropertyValue(Sequence.PropertyMutexPosition);
                     var oldMutex = GetMutexGroupObjById(_oldValue, mutexGroups);
                     RemoveSeqFromMutexGroup(originalContentObj, cloneContentObj, oldMutex);
                 }
