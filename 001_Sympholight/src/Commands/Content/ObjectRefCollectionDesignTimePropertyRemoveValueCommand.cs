@@ -70,6 +70,10 @@ namespace Sympholight.Commands.Content
 			{
 				return;
 			}
+			if (index < 0)
+			{
+				return;
+			}
 			// If the collection has shrunk so the old position is out of range, the value is
 			// appended instead.
 			if (index >= 0 && index < collection.Count())
