@@ -32,8 +32,8 @@ namespace Sympholight.Commands
             // this command.
             this.oldState = new A.WorkflowClipboardData(state);
             this.blocksIds = new List<Guid>(blocksIds);
-            // This flag is always true here, so execute only clears the state and the copying
-            // branch below never runs.
+            // This flag is always true here, so execute clears the state and then always runs
+            // the copying branch below.
             this.createTemplates = true;
         }
 
@@ -46,7 +46,7 @@ namespace Sympholight.Commands
             // First clear the state from possibly existing mix of old and new format
             state.Clear();
 
-            if (!this.createTemplates)
+            if (this.createTemplates)
             {
                 HashSet<IDesignTimeConnection> connections = new HashSet<IDesignTimeConnection>();
                 HashSet<Guid> createdInstanceIds = new HashSet<Guid>();
