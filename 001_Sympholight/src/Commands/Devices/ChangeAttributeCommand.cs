@@ -64,8 +64,12 @@ namespace Sympholight.Commands.Devices
 			for (int i = 0; i < this._elements.Count; i++)
 			{
 				IAttributedElement attributedElement = this.GetElement(i);
-				// Elements that no longer exist in the model are skipped and add no old value, so
-				// later indexes in _oldValues can shift against _elements.
+				// Elements that no longer exist in the model are skipped and add a null placeholder, so
+				// indexes in _oldValues stay aligned with _elements.
+				if (attributedElement == null)
+				{
+					this._oldValues.Add(null);
+				}
 				if (attributedElement != null)
 				{
 					object value = attributedElement.GetAttribute(this._descriptors[i]).GetValue();
