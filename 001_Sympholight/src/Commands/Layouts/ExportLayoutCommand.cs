@@ -30,12 +30,13 @@ namespace Sympholight.Commands.Layouts
             MouseWaitCursor mouseWaitCursor = null;
             try
             {
-                // Any exception from the export is swallowed, so a failed export leaves the
-                // command recorded as executed.
+                // Any exception from the export is passed on, so Execute logs the failure; the
+                // command still counts as executed.
                 _layoutImExPorter.ExportModelLayoutToFile(_layout, _fileName);
             }
             catch (Exception e)
             {
+                throw;
             }
             finally
             {
