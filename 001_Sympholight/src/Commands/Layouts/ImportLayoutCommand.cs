@@ -63,6 +63,7 @@ namespace Sympholight.Commands.Layouts
             }
             catch (Exception e)
             {
+                throw;
             }
             finally
             {
@@ -184,6 +185,7 @@ namespace Sympholight.Commands.Layouts
             }
             catch (Exception e)
             {
+                throw;
             }
             finally
             {
