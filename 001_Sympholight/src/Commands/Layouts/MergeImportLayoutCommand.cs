@@ -70,6 +70,7 @@ namespace Sympholight.Commands.Layouts
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
         }
@@ -132,6 +133,7 @@ namespace Sympholight.Commands.Layouts
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
                 finally
                 {
