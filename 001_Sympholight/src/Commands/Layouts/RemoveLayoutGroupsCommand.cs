@@ -130,12 +130,20 @@ namespace Sympholight.Commands.Layouts
 
 		/// <summary>
 		/// Any class name missing from the map, or any layout index no longer valid, ends the undo
-		/// early, with the groups rebuilt so far left in place and the undo data kept.
+		/// before any group is rebuilt, with the undo data kept.
 		/// </summary>
 		protected override void UnExecuteCore()
 		{
 			using (var w = new MouseWaitCursor())
 			{
+				for (int i = 0; i < this.undoGroups.Length; ++i)
+				{
+					if (GetClassByName(this.undoGroups[i].FunctionClass) == null || GetLayout(this.savedLayoutIndices[i]) == null)
+					{
+						return;
+					}
+				}
+
 				var layoutGroups = new List<LayoutGroup>();
 
 				for (int i = 0; i < this.undoGroups.Length; ++i)
