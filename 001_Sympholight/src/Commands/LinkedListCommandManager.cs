@@ -102,8 +102,10 @@ namespace Sympholight.Commands
 					_nextNode.PreviousCommand is CompoundCommand &&
 					_nextNode.PreviousCommand.TryToMerge(LGL.PreviousCommand))
 				{
-					_nextNode.NextCommand = action;
-					LGL.PreviousCommand = action;
+					LGL = _nextNode;
+					Length--;
+					LGL.NextCommand = action;
+					LGL.NextNode = new DoubleLinkedListNode(action, LGL);
 
 					OnCollectionChanged();
 					return true;
