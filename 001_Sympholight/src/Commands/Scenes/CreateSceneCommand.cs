@@ -152,7 +152,7 @@ namespace Sympholight.Commands.Scenes
 			Layout layout = this.layoutModel.GetLayout(this.layoutID);
 
 			// Find the group by its id.
-			for (int i = 0; i < layout.Groups.Count; i++)
+			for (int i = 0; (layout != null) && (i < layout.Groups.Count); i++)
 			{
 				if (!this.groupID.Equals(layout.Groups[i].ID))
 				{
