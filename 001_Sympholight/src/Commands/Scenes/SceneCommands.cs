@@ -131,6 +131,8 @@ namespace Sympholight.Commands.Scenes
         protected override Boolean CoreCanUnExecute()
         {
             var layout = this._layoutModel.GetLayout(this._layoutId);
+            if (layout == null)
+                return false;
             LayoutGroup targetGroup = null;
             for (Int32 k = 0; k < layout.Groups.Count; ++k)
             {
