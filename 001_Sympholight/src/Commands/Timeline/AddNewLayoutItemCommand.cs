@@ -369,12 +369,14 @@ namespace Sympholight.Commands.Timeline
                     HashSet<DesignTimeContentObject> relevantContent = clone?.GetReachableObjects() ?? new HashSet<DesignTimeContentObject>();
                     var animations = animator.GetPropertyValue(PropertyAnimator.PropertyAnimations);
 
-                    foreach (DesignTimeContentObject animation in animations)
+                    var remaining = animations;
+                    foreach (DesignTimeContentObject animation in animations.ToList())
                     {
                         if (relevantContent.Contains(animation.GetPropertyValue(PropertyKeyframing.PropertyTarget)))
                         {
                             moveToAnimator.Add(animation);
-                            animator.SetPropertyValue(PropertyAnimator.PropertyAnimations, animations.Remove(animation));
+                            remaining = remaining.Remove(animation);
+                            animator.SetPropertyValue(PropertyAnimator.PropertyAnimations, remaining);
                         }
                     }
 
