@@ -60,8 +60,8 @@ namespace Sympholight.Commands.Timeline
                     }
                     else
                     {
-                        // Removing any side drops all anchors on the effect, while only the flag
-                        // of the chosen side is cleared.
+                        // Removing both sides drops all anchors on the effect and clears both
+                        // flags.
                         trackItem.ItemViewModel.EffectItem.LoseAnchors();
                     }
                     break;
@@ -74,6 +74,11 @@ namespace Sympholight.Commands.Timeline
                     else
                     {
                         trackItem.ItemViewModel.EffectItem.LoseAnchors();
+                        if (trackItem.IsAnchoredRight)
+                        {
+                            var parentEffects = ((TimelineLayoutItem)trackItem.Parent.Parent).ItemViewModel.EffectItem;
+                            trackItem.ItemViewModel.EffectItem.AnchorRight(parentEffects);
+                        }
                     }
                     break;
                 case Side.Right:
@@ -86,6 +91,10 @@ namespace Sympholight.Commands.Timeline
                     else
                     {
                         trackItem.ItemViewModel.EffectItem.LoseAnchors();
+                        if (trackItem.IsAnchoredLeft)
+                        {
+                            trackItem.ItemViewModel.EffectItem.AnchorLeft();
+                        }
                     }
                     break;
             }
