@@ -160,6 +160,8 @@ namespace Sympholight.Commands.Timeline
                 }
             }
 
+            _editor.Model.LayoutDict.Remove(newSequence.ID);
+
             // The reference from the clone is released and the object put up for release before
             // Cleanup runs, so cleanup can drop it along with the objects it owns.
             newSequence.Release();
