@@ -75,7 +75,7 @@ namespace Sympholight.Commands.Timeline
             m_timeLineEditor.ResetSelectedCue();
 
             // Without a cue collection nothing is created, and m_newCueId stays null, so undo
-            // reaches FindCue with a null identifier.
+            // finds nothing to remove.
             var cues = (ObjectRefCollectionDesignTimeProperty) sequence.GetProperty(Sequence.PropertyCues);
             if (cues != null)
             {
@@ -145,7 +145,8 @@ namespace Sympholight.Commands.Timeline
                     // CreateObject is released here.
                     newCue.Release();
 
-                    // Read after the add, this count is one past the new cue's index.
+                    // cuesList is the list from before the add, so its count is the new cue's
+                    // index.
                     targetCue = cuesList.Count;
                 }
                 else
@@ -179,7 +180,7 @@ namespace Sympholight.Commands.Timeline
         protected override void UnExecuteCore()
         {
             var sequence = m_timeLineEditor.CurrentSequence;
-            var cue = FindCue(sequence, m_newCueId);
+            var cue = m_newCueId == null ? null : FindCue(sequence, m_newCueId);
             if (cue != null)
             {
                 m_timeLineEditor.ResetSelectedCue();
