@@ -59,6 +59,7 @@ namespace Sympholight.Commands.Workflow
                 // Each port is a direction prefix ("output" or "input") followed by the Base64 of
                 // its name; e.g. ("A", true) becomes "outputQQ==".
                 string ports = _marks.Count == 0 ? string.Empty : _marks.Select(mark => (mark.Item2 ? "output" : "input") + Convert.ToBase64String(Encoding.UTF8.GetBytes(mark.Item1))).Aggregate((current, next) => current + "," + next);
+                List<IDesignTimePort> dynamicPorts = block.Ports.Where(p => p.PortDescriptor is DynamicPortDescriptor).ToList();
 
                 // The property changes are bracketed in BeginUpdate and EndUpdate, so the dynamic
                 // ports are rebuilt once for both values rather than per property.
@@ -84,11 +85,11 @@ namespace Sympholight.Commands.Workflow
 
                 block.EndUpdate();
 
-                // The check runs after EndUpdate, against the ports the block has after the
-                // rebuild; a connection is recorded only if its port identifier is still present.
+                // The check runs after EndUpdate, against the dynamic ports the block had before the
+                // rebuild; a connection is recorded if it used one of those port identifiers.
                 foreach (IDesignTimeConnection connection in deletedConnections)
                 {
-                    foreach (IDesignTimePort port in block.Ports.Where(p => p.PortDescriptor is DynamicPortDescriptor))
+                    foreach (IDesignTimePort port in dynamicPorts)
                     {
                         if (port.Identifier == connection.InPort.Identifier || port.Identifier == connection.OutPort.Identifier)
                         {
