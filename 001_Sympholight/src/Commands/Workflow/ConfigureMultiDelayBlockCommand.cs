@@ -100,7 +100,6 @@ namespace Sympholight.Commands.Workflow
             if (this.newState == null)
             {
                 List<TriggerTimeValueViewModel> newValueTimesList = new List<TriggerTimeValueViewModel>();
-                UniqueNameComponent nameComponent = new UniqueNameComponent("Hold Time", null, true, true);
 
                 this.usedIndicesToIosMap.Clear();
                 List<int> indices = new List<int>();
@@ -109,8 +108,8 @@ namespace Sympholight.Commands.Workflow
                 for (int i = 0; i < this.newTriggerTimes.Count; i += 1)
                 {
                     // Port index 0 marks a new entry that still needs a free index; entries that
-                    // already have an index reserve their hold-time name first, so new entries
-                    // cannot take it.
+                    // already have an index reserve it in the map first, so new entries cannot
+                    // take it.
                     if (this.newTriggerTimes[i].PortIndex == 0)
                     {
                         newValueTimesList.Add(this.newTriggerTimes[i]);
@@ -118,7 +117,6 @@ namespace Sympholight.Commands.Workflow
                     }
                     else
                     {
-                        nameComponent.RegisterNameWithoutCheck(MultiDelayBlock.CreateHoldTimeInputDescriptorIdentifier(this.newTriggerTimes[i].PortIndex));
                         indices.Add(this.newTriggerTimes[i].PortIndex);
                         usedIndicesToIosMap.Add(this.newTriggerTimes[i].PortIndex, new List<object>());
                     }
@@ -126,17 +124,13 @@ namespace Sympholight.Commands.Workflow
 
                 for (int i = 0; i < newValueTimesList.Count; i += 1)
                 {
-                    // Each new entry takes the next free hold-time identifier; the base name for
-                    // index 0 is itself reserved with a trailing underscore, so an index is always
-                    // taken from a suffixed name.
-                    string identifier = nameComponent.GetUniqueName(MultiDelayBlock.CreateHoldTimeInputDescriptorIdentifier(0));
-                    if (identifier == MultiDelayBlock.CreateHoldTimeInputDescriptorIdentifier(0))
+                    // Each new entry takes the lowest index from 1 on that no entry uses yet;
+                    // index 0 stays the marker of a new entry.
+                    int currentIdx = 1;
+                    while (usedIndicesToIosMap.ContainsKey(currentIdx))
                     {
-                        identifier += "_";
-                        nameComponent.RegisterNameWithoutCheck(identifier);
+                        currentIdx += 1;
                     }
-
-                    int currentIdx = MultiDelayBlock.GetIndexFromHoldTimeInputDescriptorIdentifier(identifier);
                     // The first placeholder 0 in the index list is replaced, which keeps the
                     // indices in the same order as the trigger times.
                     for (int j = 0; j < indices.Count; j += 1)
