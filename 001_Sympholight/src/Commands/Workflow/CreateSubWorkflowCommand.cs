@@ -109,9 +109,8 @@ namespace Sympholight.Commands.Workflow
                                 pBlock.PosY += _workflowPositionY;
                             }
                         }
-                        // Templates load into _generalModel here, while the other branch loads
-                        // them into TargetModel.
-                        IDesignTimeBlock block = PersistentModelReader.LoadPersistentTemplate(_generalModel, cloneIPT);
+                        // Templates load into TargetModel here, as in the other branch.
+                        IDesignTimeBlock block = PersistentModelReader.LoadPersistentTemplate(TargetModel, cloneIPT);
                         _persistentTemplates.Add(cloneIPT);
                         blocks.Add(block);
                         blockIds.Add(block.Id);
@@ -237,7 +236,7 @@ namespace Sympholight.Commands.Workflow
 
                 foreach (IPersistentWorkflowTemplate pt in _persistentTemplates)
                 {
-                    blocks.Add(PersistentModelReader.LoadPersistentTemplate(_generalModel, pt));
+                    blocks.Add(PersistentModelReader.LoadPersistentTemplate(TargetModel, pt));
                 }
 
                 foreach (PersistentWorkflowConnection pConn in _lstPersistentWorkflowConnection)
