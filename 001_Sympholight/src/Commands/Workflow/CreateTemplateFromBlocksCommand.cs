@@ -50,6 +50,11 @@ namespace Sympholight.Commands.Workflow
         /// </summary>
         private readonly RevertableCreateTemplateFromBlock persistentDataAfterExecution;
 
+        /// <summary>
+        /// A copy of the shared data as filled by the first execute, so redo can put it back.
+        /// </summary>
+        private RevertableCreateTemplateFromBlock persistentDataOfExecution;
+
         private readonly List<Guid> blockIdsToCombine;
 
         /// <summary>
@@ -193,11 +198,15 @@ namespace Sympholight.Commands.Workflow
 
                 // This is set only after every block was saved and removed, so a failure part way
                 // through leaves the next run on the first-run path.
+                this.persistentDataOfExecution = new RevertableCreateTemplateFromBlock(this.persistentDataPriorToExecution);
                 this.hasSucceeded = true;
             }
             else
             {
                 // Perform the operation we had previously undone
+                this.persistentDataPriorToExecution.Blocks.AddRange(this.persistentDataOfExecution.Blocks);
+                this.persistentDataPriorToExecution.Templates.AddRange(this.persistentDataOfExecution.Templates);
+                this.persistentDataPriorToExecution.Connections.AddRange(this.persistentDataOfExecution.Connections);
                 for (int i = 0; i < this.persistentBlocks.Count; i++)
                 {
                     // A block that is already gone is skipped, so a redo tolerates partly removed
