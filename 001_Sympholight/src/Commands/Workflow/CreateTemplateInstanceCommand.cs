@@ -75,20 +75,24 @@ namespace Sympholight.Commands.Workflow
         protected override void ExecuteCore()
         {
             // Scheduling is paused while the block is loaded and positioned, so the scheduler
-            // never sees a half-initialised block. An exception before the resume leaves
-            // scheduling paused.
+            // never sees a half-initialised block. Scheduling is resumed even if an exception
+            // is thrown.
             this.workflowModel.PauseScheduling();
+            try
+            {
+                IDesignTimeBlock templateBlock = PersistentModelReader.LoadPersistentTemplate(this.workflowModel, this.persistentTemplate);
 
-            IDesignTimeBlock templateBlock = PersistentModelReader.LoadPersistentTemplate(this.workflowModel, this.persistentTemplate);
-
-            templateBlock.X = this.posX;
-            templateBlock.Y = this.posY;
-            templateBlock.ScheduleMode = this.scheduleMode;
-            // The block id is kept so undo can find the block again, since the loaded block object
-            // itself is not kept.
-            this.templateBlockId = templateBlock.Id;
-
-            this.workflowModel.ResumeScheduling();
+                templateBlock.X = this.posX;
+                templateBlock.Y = this.posY;
+                templateBlock.ScheduleMode = this.scheduleMode;
+                // The block id is kept so undo can find the block again, since the loaded block object
+                // itself is not kept.
+                this.templateBlockId = templateBlock.Id;
+            }
+            finally
+            {
+                this.workflowModel.ResumeScheduling();
+            }
         }
 
         /// <summary>
