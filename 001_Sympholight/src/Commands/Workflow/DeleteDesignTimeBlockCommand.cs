@@ -66,6 +66,7 @@ namespace Sympholight.Commands.Workflow
 						// reconnect it by block id and port identifier.
 						designTimeConnection.InPort.Disconnect(designTimeConnection);
 					}
+					hashSet.Clear();
 					for (int j = 0; j < designTimeBlock.Ports.Count; j++)
 					{
 						IDesignTimePort designTimePort = designTimeBlock.Ports[j];
