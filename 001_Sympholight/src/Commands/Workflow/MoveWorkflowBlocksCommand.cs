@@ -61,8 +61,8 @@ namespace Sympholight.Commands.Workflow
 					// Blocks that are not found are skipped, and their old positions stay at zero.
 					if (designTimeBlock != null)
 					{
-						this.oldValuesX[indexOfChangedBlock] = designTimeBlock.X;
-						this.oldValuesY[indexOfChangedBlock] = designTimeBlock.Y;
+						this.oldValuesX[this.indices[indexOfChangedBlock]] = designTimeBlock.X;
+						this.oldValuesY[this.indices[indexOfChangedBlock]] = designTimeBlock.Y;
 						// The new position is the given value minus a fraction of the block's
 						// size, so the given values are not top-left corners.
 						designTimeBlock.X = this.valuesX[indexOfChangedBlock] - this.widths[this.indices[indexOfChangedBlock]] / OF.iqe(92683);
