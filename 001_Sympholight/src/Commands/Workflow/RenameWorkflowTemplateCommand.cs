@@ -61,20 +61,21 @@ namespace Sympholight.Commands.Workflow
                 // The file is named after the template id, not the name, so renaming rewrites the
                 // same path, e.g. "<id>.<extension>".
                 string filePath = Path.Combine(_workFlowTemplatesPath, _templateId.ToString() + @"." + _templateFileExtension);
-                // The old file is deleted before the new one is written; if writing then fails,
-                // the error is only logged and no file remains on disk.
-                if (File.Exists(filePath))
-                {
-                    File.Delete(filePath);
-                }
-
+                // The new content is written to a temporary file first and replaces the old file
+                // only afterwards; if writing fails, the error is only logged and the old file remains.
+                string tempPath = filePath + ".tmp";
                 try
                 {
-                    using (var fs = new FileStream(filePath, FileMode.Create, FileAccess.Write, FileShare.None))
+                    using (var fs = new FileStream(tempPath, FileMode.Create, FileAccess.Write, FileShare.None))
                     {
                         XmlSerializer xml = new XmlSerializer(typeof(PersistentWorkflowTemplate));
                         xml.Serialize(fs, storedTemplate);
                     }
+                    if (File.Exists(filePath))
+                    {
+                        File.Delete(filePath);
+                    }
+                    File.Move(tempPath, filePath);
                 }
                 catch (Exception ex)
                 {
@@ -121,17 +122,19 @@ namespace Sympholight.Commands.Workflow
                 }
 
                 string filePath = Path.Combine(_workFlowTemplatesPath, _templateId.ToString() + @"." + _templateFileExtension);
-                if (File.Exists(filePath))
-                {
-                    File.Delete(filePath);
-                }
+                string tempPath = filePath + ".tmp";
                 try
                 {
-                    using (var fs = new FileStream(filePath, FileMode.Create, FileAccess.Write, FileShare.None))
+                    using (var fs = new FileStream(tempPath, FileMode.Create, FileAccess.Write, FileShare.None))
                     {
                         XmlSerializer xml = new XmlSerializer(typeof(PersistentWorkflowTemplate));
                         xml.Serialize(fs, _oldRegisteredPersistenTemplate);
                     }
+                    if (File.Exists(filePath))
+                    {
+                        File.Delete(filePath);
+                    }
+                    File.Move(tempPath, filePath);
                 }
                 catch (Exception ex)
                 {
@@ -142,11 +145,14 @@ namespace Sympholight.Commands.Workflow
 
             if (_oldOpenedPersistenTemplate != null)
             {
-                // Assumes the opened model is still registered; if the tab was closed since
-                // Execute, this lookup returns null and the next line throws.
+                // The tab may have been closed since Execute; only a still registered opened
+                // model is restored.
                 IDesignTimeWorkflowModel openedModel = _model.FindRegisteredModel(_templateId);
-                openedModel.TemplateEditList[0].TabName = _oldTemplateName;
-                openedModel.FindBlockByBlockId(openedModel.TemplateEditList[0].TabIdentifier).DisplayName = _oldTemplateName;
+                if (openedModel != null)
+                {
+                    openedModel.TemplateEditList[0].TabName = _oldTemplateName;
+                    openedModel.FindBlockByBlockId(openedModel.TemplateEditList[0].TabIdentifier).DisplayName = _oldTemplateName;
+                }
             }
 
             if (!string.IsNullOrEmpty(_oldTemplateName) && !string.IsNullOrEmpty(_newTemplateName))
