@@ -41,8 +41,8 @@ namespace Sympholight.Commands.Workflow
             IDesignTimeWorkflowModel workflowModel = _model.FindRegisteredModel(_templateId);
             if (workflowModel == null)
             {
-                // Without an opened editor there is nothing to save, and undo then takes the else
-                // branch.
+                // Without an opened editor there is nothing to save, and undo then has nothing to
+                // revert.
                 return;
             }
 
@@ -111,7 +111,7 @@ namespace Sympholight.Commands.Workflow
                     log.Error("An error occured while saving the workflow template..", ex);
                 }
             }
-            else
+            else if (_registeredTemplateId != Guid.Empty)
             {
                 _model.RemoveTemplate(_registeredTemplateId);
                 File.Delete(filePath);
