@@ -17,7 +17,7 @@ namespace Sympholight.Common.UserControls
         public CascadingComboBoxUserControl()
         {
             // Captured by the IsVisibleChanged handler so the first visibility change collapses
-            // the first list instead of widening it.
+            // the first list before the selection reset below widens it again.
             bool firstLoad = true;
             Loaded += (s, e) =>
             {
@@ -43,6 +43,12 @@ namespace Sympholight.Common.UserControls
                 }
 
                 Width2 = 0;
+                // Setting an index that is already selected raises no selection change, so the
+                // full width is restored here.
+                if (First.SelectedIndex == 0)
+                {
+                    Width1 = ActualWidth;
+                }
                 First.SelectedIndex = 0;
             };
 
