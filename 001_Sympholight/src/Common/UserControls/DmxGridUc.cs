@@ -70,8 +70,8 @@ namespace Sympholight.Common.UserControls
         private readonly object _cellsLock = new object();
 
         private int _rowHeight;
-        private bool _highlightChanges;
-		private int _columnCount;
+        private bool _highlightChanges = true;
+		private int _columnCount = 64;
 
 		private readonly double _pixelsPerDip;
 
@@ -102,7 +102,8 @@ namespace Sympholight.Common.UserControls
 		}
 
 		public static readonly DependencyProperty DmxColumnCountProperty = DependencyProperty.Register(
-			"DmxColumnCount", typeof(int), typeof(DmxGridUc), new FrameworkPropertyMetadata(64));
+			"DmxColumnCount", typeof(int), typeof(DmxGridUc), new FrameworkPropertyMetadata(64,
+				(d, e) => { ((DmxGridUc)d)._columnCount = (int)e.NewValue; ((DmxGridUc)d).InvalidateVisual(); }));
 
 		public int DmxColumnCount
 		{
@@ -112,7 +113,7 @@ namespace Sympholight.Common.UserControls
 				SetValue(DmxColumnCountProperty, value);
 				// The value is cached in a field because the render and update code read
 				// _columnCount rather than the dependency property. A value set through a binding
-				// or style skips this setter and leaves the field at zero.
+				// or style is copied into the field by the property-changed callback.
 				_columnCount = value;
 				OnPropertyChanged("DmxColumnCount");
 
@@ -121,7 +122,8 @@ namespace Sympholight.Common.UserControls
 		}
 
 		public static readonly DependencyProperty HighlightDmxChangesProperty = DependencyProperty.Register(
-			"HighlightDmxChanges", typeof(bool), typeof(DmxGridUc), new FrameworkPropertyMetadata(true));
+			"HighlightDmxChanges", typeof(bool), typeof(DmxGridUc), new FrameworkPropertyMetadata(true,
+				(d, e) => ((DmxGridUc)d)._highlightChanges = (bool)e.NewValue));
 
 		public bool HighlightDmxChanges
 		{
@@ -129,8 +131,8 @@ namespace Sympholight.Common.UserControls
 			set
 			{
 				SetValue(HighlightDmxChangesProperty, value);
-				// Cached for UpdateDmxData. Like the column count, it only changes when the CLR
-				// setter is used.
+				// Cached for UpdateDmxData. Like the column count, the property-changed callback
+				// also keeps it in step with bindings and styles.
 				_highlightChanges = value;
 				OnPropertyChanged("HighlightDmxChanges");
 			}
