@@ -55,7 +55,7 @@ namespace Sympholight.Common.UserControls
 		//Initiates a drag and drop operation if required
 		protected override void OnPreviewMouseMove(MouseEventArgs e)
 		{
-			var fe = (FrameworkElement)e.OriginalSource;
+			var fe = e.OriginalSource as FrameworkElement;
 
 			if (e.LeftButton != MouseButtonState.Pressed)
 				return;
@@ -66,7 +66,7 @@ namespace Sympholight.Common.UserControls
 			if (!IsMouseInDragRange(e))
 				return;
 
-			if (!(fe.DataContext is IDragSource dragSource))
+			if (!(fe?.DataContext is IDragSource dragSource))
 				return;
 
 			if (dragSource.GetDragEffects() == DragDropEffects.None)
@@ -82,9 +82,7 @@ namespace Sympholight.Common.UserControls
 			if (!_dragStartPosition.HasValue)
 				return false;
 
-			// The start point is taken relative to this list box, but the current position is
-			// taken relative to the main window. The distance therefore includes their offset
-			// unless both coincide.
+			// Both the start point and the current position are taken relative to the main window.
 			Vector diff = _dragStartPosition.Value - e.GetPosition(window);
 
 			if (Math.Abs(diff.X) <= SystemParameters.MinimumHorizontalDragDistance && Math.Abs(diff.Y) <= SystemParameters.MinimumVerticalDragDistance)
@@ -182,11 +180,10 @@ namespace Sympholight.Common.UserControls
 				}
 			}
 
-			_dragStartPosition = e.GetPosition(this);
+			_dragStartPosition = e.GetPosition(Application.Current.MainWindow);
 
-			// A direct cast: a non-FrameworkElement source, such as a Run, throws here instead of
-			// returning.
-			var fe = (FrameworkElement)e.OriginalSource;
+			// A non-FrameworkElement source, such as a Run, returns here.
+			var fe = e.OriginalSource as FrameworkElement;
 			if (fe == null)
 				return;
 
