@@ -425,9 +425,9 @@ namespace Sympholight.Common.UserControls
                             break;
                         }
 
-                        // An insert at or before the selected index shifts the selection. Flagging
-                        // a reset re-reads the item at the same index after the insert.
-                        if (SelectedIndex == -1 || (SelectedIndex >= e.NewStartingIndex))
+                        // An insert at or before the selected index shifts the selection. The
+                        // selected item is kept and its index is updated after the insert.
+                        if (SelectedIndex == -1)
                         {
                             resetSelectedItem = true;
                         }
@@ -436,6 +436,11 @@ namespace Sympholight.Common.UserControls
                         {
                             var position = e.NewStartingIndex + i;
                             _entireItemsSourceList.Insert(position, e.NewItems[i]);
+                        }
+
+                        if (SelectedItem != null && SelectedIndex >= e.NewStartingIndex)
+                        {
+                            SelectedIndex = _entireItemsSourceList.IndexOf(SelectedItem);
                         }
                     }
                     break;
@@ -486,7 +491,19 @@ namespace Sympholight.Common.UserControls
 
                 case NotifyCollectionChangedAction.Reset:
                     _entireItemsSourceList.Clear();
-                    resetSelectedItem = true;
+                    foreach (var item in ItemsSource)
+                    {
+                        _entireItemsSourceList.Add(item);
+                    }
+
+                    if (SelectedItem != null && _entireItemsSourceList.Contains(SelectedItem))
+                    {
+                        SelectedIndex = _entireItemsSourceList.IndexOf(SelectedItem);
+                    }
+                    else
+                    {
+                        resetSelectedItem = true;
+                    }
                     break;
             }
 
