@@ -481,9 +481,9 @@ public class VirtualizingWrapPanel : VirtualizingPanel, IScrollInfo
                             // items across 3 columns gives 4.
                             ItemsPerColumn = (int)Math.Ceiling(itemCount / (double)ItemsPerRow);
 
-                            // Only about three quarters of a viewport's height of rows is realized
-                            // per column in each pass.
-                            currentRow = (int)(availableSize.Height * .75 / maxItemHeight);
+                            // A full viewport's height of rows is realized per column in each
+                            // pass.
+                            currentRow = (int)Math.Ceiling(availableSize.Height / maxItemHeight);
                         }
                         else
                         {
@@ -509,7 +509,7 @@ public class VirtualizingWrapPanel : VirtualizingPanel, IScrollInfo
                 }
             }
         }
-        while (columnNumber < ItemsPerRow && firstRow < itemCount - 1);
+        while (columnNumber < ItemsPerRow && firstRow < itemCount);
 
         if (ItemsPerRow > 1)
         {
@@ -584,7 +584,7 @@ public class VirtualizingWrapPanel : VirtualizingPanel, IScrollInfo
             case NotifyCollectionChangedAction.Move:
                 // Containers for the removed or moved items are dropped from the children so
                 // indices stay aligned with the generator.
-                RemoveInternalChildRange(index: args.Position.Index, range: args.ItemUICount);
+                RemoveInternalChildRange(index: args.Action == NotifyCollectionChangedAction.Move ? args.OldPosition.Index : args.Position.Index, range: args.ItemUICount);
                 SetVerticalOffset(offset: 0);
                 return;
             case NotifyCollectionChangedAction.Reset:
@@ -650,9 +650,8 @@ public class VirtualizingWrapPanel : VirtualizingPanel, IScrollInfo
         {
             _scrollExtent.Height = extentHeight;
 
-            // The viewport is set equal to the extent here, so the offset setters clamp to 0 on
-            // this axis after each measure.
-            _scrollViewport.Height = extentHeight;
+            // The viewport keeps the available height on this axis.
+            _scrollViewport.Height = availableSize.Height;
 
             ScrollOwner?.InvalidateScrollInfo();
         }
@@ -683,11 +682,10 @@ public class VirtualizingWrapPanel : VirtualizingPanel, IScrollInfo
             row = index % ItemsPerColumn;
         }
 
-        // This divides a row number by the number of items that fit across the viewport, and the
-        // result is passed as an offset in units.
-        SetHorizontalOffset(offset: row / Math.Floor(d: _scrollViewport.Width / _itemSize.Width));
+        // The item's column and row are converted to offsets in units of the item size.
+        SetHorizontalOffset(offset: Math.Floor(d: index / (double)ItemsPerColumn) * _itemSize.Width);
 
-        SetVerticalOffset(offset: row / Math.Floor(d: _scrollViewport.Height / _itemSize.Height));
+        SetVerticalOffset(offset: row * _itemSize.Height);
     }
 
     /// <summary>
