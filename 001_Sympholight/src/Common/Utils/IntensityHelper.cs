@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Media;
 using Torverex.Scripting.Compatibility;
@@ -8,15 +9,20 @@ namespace Sympholight.Common.Utils
     {
         /// <summary>
         /// The intensity goes into all three channels, giving a grey with the given alpha. Values
-        /// outside 0..1 are not clamped before the byte cast.
+        /// outside 0..1 are clamped before the byte cast.
         /// </summary>
         public static Color ToColor(this HdrIntensity hdrIntensity)
         {
             return Color.FromArgb(
-                (byte)(hdrIntensity.A * 255),
-                (byte)(hdrIntensity.I * 255),
-                (byte)(hdrIntensity.I * 255),
-                (byte)(hdrIntensity.I * 255));
+                ToChannel(hdrIntensity.A),
+                ToChannel(hdrIntensity.I),
+                ToChannel(hdrIntensity.I),
+                ToChannel(hdrIntensity.I));
+        }
+
+        private static byte ToChannel(double value)
+        {
+            return (byte)(Math.Max(0.0, Math.Min(1.0, value)) * 255);
         }
 
         /// <summary>

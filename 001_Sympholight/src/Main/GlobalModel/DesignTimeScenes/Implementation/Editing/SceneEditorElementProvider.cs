@@ -384,8 +384,8 @@ namespace Sympholight.Main.GlobalModel.DesignTimeScenes.Implementation.Editing
                 {
                     virtualChannel = new VirtualChannel[]
                     {
-                        new PhysicalChannelFloatAdapter<byte?>(0, intensityCategory.IntensityChannel, (byte)(intensity.I * 255), this.alphaChannelConversion),
-                        new PhysicalChannelFloatAdapter<byte?>(1, AlphaChannelType, (byte)(intensity.A * 255), this.alphaChannelConversion),
+                        new PhysicalChannelFloatAdapter<byte?>(0, intensityCategory.IntensityChannel, (byte)(Math.Min(1.0, intensity.I) * 255), this.alphaChannelConversion),
+                        new PhysicalChannelFloatAdapter<byte?>(1, AlphaChannelType, (byte)(Math.Min(1.0, intensity.A) * 255), this.alphaChannelConversion),
                     };
                 }
                 else
@@ -402,8 +402,8 @@ namespace Sympholight.Main.GlobalModel.DesignTimeScenes.Implementation.Editing
                 HdrIntensity intensity = intensitiesProperty.Elements[targetIndices[0]];
                 virtualChannel = new VirtualChannel[]
                 {
-                    new PhysicalChannelFloatAdapter<byte>(0, intensityCategory.IntensityChannel, (byte)(intensity.I * 255), this.alphaChannelConversion),
-                    new PhysicalChannelFloatAdapter<byte>(1, AlphaChannelType, (byte)(intensity.A * 255), this.alphaChannelConversion),
+                    new PhysicalChannelFloatAdapter<byte>(0, intensityCategory.IntensityChannel, (byte)(Math.Min(1.0, intensity.I) * 255), this.alphaChannelConversion),
+                    new PhysicalChannelFloatAdapter<byte>(1, AlphaChannelType, (byte)(Math.Min(1.0, intensity.A) * 255), this.alphaChannelConversion),
                 };
             }
             else
