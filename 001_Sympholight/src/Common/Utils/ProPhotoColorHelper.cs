@@ -69,9 +69,9 @@ namespace Sympholight.Common.Utils
             }
 
             var nativeColor = color.GetNativeColorValues();
-            // Only a four-value native result is read as colour channels; anything else falls back
-            // to the 8-bit channels.
-            if (nativeColor == null || nativeColor.Length != 4)
+            // Only a native result with at least three values is read as colour channels; anything
+            // else falls back to the 8-bit channels.
+            if (nativeColor == null || nativeColor.Length < 3)
             {
                 return new ProPhotoColor(
                     (float)color.R / 255.0f, (float)color.G / 255.0f,
