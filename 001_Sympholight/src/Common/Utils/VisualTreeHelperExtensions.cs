@@ -95,8 +95,12 @@ namespace Sympholight.Common.Utils
                 }
             }
 
-            // A match anywhere under the children replaces a direct child found above, so the
-            // result is the first deepest-reached match, not the nearest one.
+            // A direct child found above is kept; otherwise the first match found under the
+            // children is returned.
+            if (result != null)
+            {
+                return result;
+            }
             for (int j = 0; j < VisualTreeHelper.GetChildrenCount(obj); j++)
             {
                 TChildItem descendant = FindVisualChild<TChildItem>(VisualTreeHelper.GetChild(obj, j));
