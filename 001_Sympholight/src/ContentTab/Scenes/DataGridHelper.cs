@@ -57,7 +57,8 @@ namespace Sympholight.ContentTab.Scenes
 				{
 					// A row whose cells are not generated is scrolled into view to build them,
 					// then the search is retried.
-					grid.ScrollIntoView(dataGridRow, grid.Columns[grid.CurrentColumn.DisplayIndex]);
+					grid.ScrollIntoView(grid.CurrentCell.Item, grid.Columns[grid.CurrentColumn.DisplayIndex]);
+					grid.UpdateLayout();
 					val = GetVisualChild<DataGridCellsPresenter>(dataGridRow);
 				}
 				return (DataGridCell)val.ItemContainerGenerator.ContainerFromIndex(grid.CurrentColumn.DisplayIndex);
@@ -82,7 +83,8 @@ namespace Sympholight.ContentTab.Scenes
 				DataGridCellsPresenter val = GetVisualChild<DataGridCellsPresenter>(dataGridRow);
 				if (val == null)
 				{
-					grid.ScrollIntoView(dataGridRow, grid.Columns[num2]);
+					grid.ScrollIntoView(grid.Items[index], grid.Columns[num2]);
+					grid.UpdateLayout();
 					val = GetVisualChild<DataGridCellsPresenter>(dataGridRow);
 				}
 				return (DataGridCell)val.ItemContainerGenerator.ContainerFromIndex(num2);
