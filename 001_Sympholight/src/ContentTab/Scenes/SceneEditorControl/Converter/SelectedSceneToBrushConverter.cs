@@ -35,11 +35,13 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.Converter
         #region IMultiValueConverter Members
 
         /// <summary>
-        /// Both values must be boxed ints. The cast throws for null or unset binding values, such
-        /// as DependencyProperty.UnsetValue while a binding is still resolving.
+        /// Both values must be boxed ints. Null or unset binding values, such as
+        /// DependencyProperty.UnsetValue while a binding is still resolving, give the default brush.
         /// </summary>
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
+            if (!(values[0] is int) || !(values[1] is int))
+                return new SolidColorBrush(DefaultColor);
             var id1 = (int)values[0];
             var id2 = (int)values[1];
             // Equal ids mark the selected scene; a new brush is created on every call, so colour
