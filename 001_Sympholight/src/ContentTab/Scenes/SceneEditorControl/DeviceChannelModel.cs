@@ -63,10 +63,10 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl
         {
             get
             {
-                // While an edit is being recorded, the getter returns empty text.
+                // While an edit is being recorded, the getter still returns the current value.
                 if (_isRecordingCommand)
                 {
-                    return string.Empty;
+                    return ChannelValueConverter.Convert(_value, UsePercentage);
                 }
 
                 return ChannelValueConverter.Convert(_value, UsePercentage);
