@@ -310,7 +310,7 @@ public partial class SceneEditorView : UserControl
         {
             // Only checks the typed fragment, not the whole resulting text. With percentages a
             // single "." is accepted; a sign or a digit outside 0 to 9 is rejected.
-            return double.TryParse(value, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out _);
+            return value == "." || double.TryParse(value, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out _);
         }
 
         // In byte mode the typed fragment must be a whole number from 0 to 255 in the current
