@@ -303,23 +303,23 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl
                     if (pPhotoColorColorsProperty != null)
                     {
                         categoryModel.UpdateColorValues<ProPhotoColor>(new List<ProPhotoColor>(pPhotoColorColorsProperty));
-                        // Returning here ends the whole handler, so categories after the first
-                        // non-DALI match are not refreshed for this change.
-                        return;
+                        // Continuing here moves on to the next category, so every category is
+                        // refreshed for this change.
+                        continue;
                     }
 
                     CollectionPropertyValue<RgbwColor> rgbwColorsProperty = output as CollectionPropertyValue<RgbwColor>;
                     if (rgbwColorsProperty != null)
                     {
                         categoryModel.UpdateColorValues<RgbwColor>(new List<RgbwColor>(rgbwColorsProperty));
-                        return;
+                        continue;
                     }
 
                     CollectionPropertyValue<HdrIntensity> monochromeColorsProperty = output as CollectionPropertyValue<HdrIntensity>;
                     if (monochromeColorsProperty != null)
                     {
                         categoryModel.UpdateColorValues<HdrIntensity>(new List<HdrIntensity>(monochromeColorsProperty));
-                        return;
+                        continue;
                     }
                 }
 
@@ -387,8 +387,8 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl
 
                 foreach (DeviceModel subDevice in deviceModel.SubDevices)
                 {
-                    // Sub-devices keep the W and A of the device being iterated, not their own.
-                    model = (RgbwDeviceModel)(object)deviceModel;
+                    // Sub-devices keep their own W and A.
+                    model = (RgbwDeviceModel)(object)subDevice;
                     color = new RgbwColor(proPhotoColor.R, proPhotoColor.G, proPhotoColor.B, model.Value.W, model.Value.A);
                     expression.Add(new Tuple<IColorTargetable<RgbwColor>, RgbwColor>((IColorTargetable<RgbwColor>)(object)subDevice, color));
                 }
