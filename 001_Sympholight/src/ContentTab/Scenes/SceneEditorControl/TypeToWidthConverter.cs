@@ -23,10 +23,10 @@ public class TypeToWidthConverter : IValueConverter
         // gets 29.
         if (value is ViewModel.DeviceCategory { IsDaliCategory: true })
         {
-            return 13;
+            return 13d;
         }
 
-        return 29;
+        return 29d;
     }
 
     /// <summary>
