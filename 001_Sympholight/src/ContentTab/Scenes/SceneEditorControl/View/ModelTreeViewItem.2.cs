@@ -146,6 +146,8 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.View
 			{
 				// A group takes the first target's value, then reports false if any other target
 				// index is -1 or differs.
+				if (ValueTargetIndices[0] < 0)
+					return false;
 				T first = values[ValueTargetIndices[0]];
 				Value = first;
 				WriteValueToChannels(_value);
