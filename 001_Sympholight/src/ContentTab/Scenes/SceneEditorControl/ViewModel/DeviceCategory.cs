@@ -270,6 +270,11 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
 
                     m.IsTouched = true;
                     Devices.Add(m);
+
+                    if (m.IsExpanded)
+                    {
+                        Devices.AddRange(m.SubDevices);
+                    }
                 }
 
                 if (m.IsExpanded)
