@@ -130,7 +130,11 @@ namespace Sympholight.ContentTab.Scenes.SceneEditorControl.ViewModel
 		{
 			RaisePropertyChanged("DisplayName");
 			// Sorting is paused around Parent.Sort so the parent raises a single Children change.
-			// Parent must be set before the group renames, or this throws.
+			// Without a parent there is nothing to sort.
+			if (Parent == null)
+			{
+				return;
+			}
 			IncreaseChangeCounter();
 			Parent.Sort();
 			DecreaseChangeCounter();
