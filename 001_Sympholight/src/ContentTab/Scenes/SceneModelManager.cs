@@ -608,8 +608,11 @@ namespace Sympholight.ContentTab.Scenes
             {
                 if (layoutEditor.CurrentLayout.ID != SceneModel.Group.Layout.ID)
                 {
-                    // Deselect the current scene
-                    CurrentScene = null;
+                    // Deselect the current scene, or the selected layout group
+                    if (SelectScene(null))
+                    {
+                        currentScene = null;
+                    }
                 }
             }
         }
