@@ -120,14 +120,11 @@ namespace Sympholight.ContentTab.Scenes.SceneTree
                 if (tree != null)
                 {
                     var s = tree as TreeElementBase;
-                    // Pressing on an editable item switches it into edit mode. LastEditedItem is
-                    // cleared here, so a later press outside a text box does not reset this
-                    // EditMe.
-                    if (s.IsEditable)
-                    {
-                        s.EditMe = true;
-                        LastEditedItem = null;
-                    }
+                    // A press outside any text box ends the rename in progress; a rename of s
+                    // starts on release instead.
+                    if (LastEditedItem != null && LastEditedItem.EditMe)
+                        LastEditedItem.EditMe = false;
+                    LastEditedItem = null;
                 }
             }
         }
@@ -149,7 +146,7 @@ namespace Sympholight.ContentTab.Scenes.SceneTree
                 }
             }
 
-            if (e.LeftButton == MouseButtonState.Pressed && !this.mouseLeftButtonDown)
+            if (e.LeftButton == MouseButtonState.Pressed && this.mouseLeftButtonDown)
             {
                 //get the current position of the mouse
                 Point currentMousePosition = e.GetPosition(this);
@@ -244,10 +241,10 @@ namespace Sympholight.ContentTab.Scenes.SceneTree
 
                         disableUpdateSelectedItems = false;
                     }
-                    //we just deselect this item, and then wait for the listbox to do the selecting itself
+                    //off then on, so the clicked end of the range is selected and a selection change is raised
                     originalMouseItem.IsSelected = false;
 
-                    originalMouseItem.IsSelected = false;
+                    originalMouseItem.IsSelected = true;
                 }
                 else if (Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl))
                 {
