@@ -127,14 +127,13 @@ namespace Sympholight.ContentTab.Tasks
                 if (rowItem != null)
                 {
                     RowItem itemToHandle = rowItem;
-                    if (itemToHandle.IsEditable)
+                    // A press outside any text box ends the pending in-place edit; a rename of
+                    // itemToHandle starts on release instead.
+                    if (LastEditedItem != null && LastEditedItem.EditMe)
                     {
-                        //Mouse selection edit
-                        itemToHandle.EditMe = true;
-                        // Cleared so the next ListBox mouse-down cannot immediately end the edit
-                        // just started.
-                        LastEditedItem = null;
+                        LastEditedItem.EditMe = false;
                     }
+                    LastEditedItem = null;
                 }
             }
         }
