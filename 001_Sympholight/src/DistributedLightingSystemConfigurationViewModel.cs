@@ -151,11 +151,11 @@ namespace Sympholight
             this._engineConfiguration?.GetPropertyValues(EngineConfigurationProperties.DisableOpenClPropertyIdentifier,
                 ref openClInstance, ref openClGlobal, ref openClDefault);
 
-            this.IsOpenClEnabledDefault = openClDefault;
+            this.IsOpenClEnabledDefault = openClDefault == null ? (bool?)null : openClDefault == false;
             // A null global or instance value stays null so the view can tell "not set" apart from
             // false.
-            this.IsOpenClEnabledGlobal = openClGlobal == null ? (bool?)null : openClGlobal == true;
-            this.IsOpenClEnabledInstance = openClInstance == null ? (bool?)null : openClInstance == true;
+            this.IsOpenClEnabledGlobal = openClGlobal == null ? (bool?)null : openClGlobal == false;
+            this.IsOpenClEnabledInstance = openClInstance == null ? (bool?)null : openClInstance == false;
 
             this._engineConfiguration?.GetPropertyValues(EngineConfigurationProperties.RenderTargetPropertyIdentifier,
                 ref renderTargetInstance, ref renderTargetGlobal, ref renderTargetDefault);
@@ -185,9 +185,9 @@ namespace Sympholight
             this._engineConfiguration?.GetPropertyValues(EngineConfigurationProperties.DisableRenderingPropertyIdentifier,
                ref renderingEnabledInstance, ref renderingEnabledGlobal, ref renderingEnabledDefault);
 
-            this.IsRenderingEnabledDefault = renderingEnabledDefault;
-            this.IsRenderingEnabledGlobal = renderingEnabledGlobal == null ? (bool?)null : renderingEnabledGlobal == true;
-            this.IsRenderingEnabledInstance = renderingEnabledInstance == null ? (bool?)null : renderingEnabledInstance == true;
+            this.IsRenderingEnabledDefault = renderingEnabledDefault == null ? (bool?)null : renderingEnabledDefault == false;
+            this.IsRenderingEnabledGlobal = renderingEnabledGlobal == null ? (bool?)null : renderingEnabledGlobal == false;
+            this.IsRenderingEnabledInstance = renderingEnabledInstance == null ? (bool?)null : renderingEnabledInstance == false;
 
             // Only the instance value of each card and IP list is shown. The other two outputs of
             // these four calls go into scratch variables that nothing reads afterwards.
@@ -228,10 +228,10 @@ namespace Sympholight
                 this._engineConfiguration?.SetProperty(EngineConfigurationProperties.MinimumLogLevelPropertyIdentifier, this.LogLevelGlobal, true);
 
             if (this.IsOpenClEnabledInstance != null)
-                this._engineConfiguration?.SetProperty(EngineConfigurationProperties.DisableOpenClPropertyIdentifier, this.IsOpenClEnabledInstance.Value == true, false);
+                this._engineConfiguration?.SetProperty(EngineConfigurationProperties.DisableOpenClPropertyIdentifier, this.IsOpenClEnabledInstance.Value == false, false);
 
             if (this.IsOpenClEnabledGlobal != null)
-                this._engineConfiguration?.SetProperty(EngineConfigurationProperties.DisableOpenClPropertyIdentifier, this.IsOpenClEnabledGlobal.Value == true, true);
+                this._engineConfiguration?.SetProperty(EngineConfigurationProperties.DisableOpenClPropertyIdentifier, this.IsOpenClEnabledGlobal.Value == false, true);
 
             // Render target and channel merge method are stored as enum member names, so the
             // display text is mapped back to the enum first. Text that is not in the mapping
@@ -254,10 +254,10 @@ namespace Sympholight
                 this._engineConfiguration?.SetProperty(EngineConfigurationProperties.FrameRatePropertyIdentifier, this.FrameRateGlobal.Value, true);
 
             if (this.IsRenderingEnabledInstance != null)
-                this._engineConfiguration?.SetProperty(EngineConfigurationProperties.DisableRenderingPropertyIdentifier, this.IsRenderingEnabledInstance.Value == true, false);
+                this._engineConfiguration?.SetProperty(EngineConfigurationProperties.DisableRenderingPropertyIdentifier, this.IsRenderingEnabledInstance.Value == false, false);
 
             if (this.IsRenderingEnabledGlobal != null)
-                this._engineConfiguration?.SetProperty(EngineConfigurationProperties.DisableRenderingPropertyIdentifier, this.IsRenderingEnabledGlobal.Value == true, true);
+                this._engineConfiguration?.SetProperty(EngineConfigurationProperties.DisableRenderingPropertyIdentifier, this.IsRenderingEnabledGlobal.Value == false, true);
 
             if (this.BlacklistCardsInstance != null)
                 this._engineConfiguration?.SetProperty(EngineConfigurationProperties.EnetMacBlacklistPropertyIdentifier, this.BlacklistCardsInstance, false);
