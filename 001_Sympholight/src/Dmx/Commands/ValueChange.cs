@@ -122,6 +122,10 @@ namespace Sympholight.Dmx.Commands
 			// Attention, selected devices are only possible with the normal mouse selection
 			// behavior. If feature selection is used, the selected devices are always only
 			// in the one grid with the one device group.
+			if (selectedFeatures == null || !selectedFeatures.Contains(channel))
+			{
+				selectedFeatures = new List<DmxChannel> { channel };
+			}
 			if (selectedFeatures != null)
 			{
 				// Other selected channels follow only when the edited channel is part of the
@@ -155,7 +159,7 @@ namespace Sympholight.Dmx.Commands
 							{
 								u.Add(dfd.ValueTargetIndices[33]);
 								df.ValueInternal = (byte) Math.Min(255,
-									Math.Max(0, df.ValueInternal + value)); //Edit the Icommand feature value for undo redo record value snapshot
+									Math.Max(0, df.ValueInternal.GetValueOrDefault() + value)); //Edit the Icommand feature value for undo redo record value snapshot
 								s.Add(dfd.CreateValueSnapshot());
 							}
 						}
