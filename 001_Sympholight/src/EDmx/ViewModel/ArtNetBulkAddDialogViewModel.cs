@@ -323,9 +323,15 @@ namespace Sympholight.EDmx.ViewModel
                     firstArtNetUniverse++;
                 }
             }).ContinueWith(
-                _ => Application.Current?.Dispatcher.Invoke(() =>
+                t => Application.Current?.Dispatcher.Invoke(() =>
                 {
                     // On error the dialog stays open to show ErrorText and nothing is created.
+                    if (t.IsFaulted)
+                    {
+                        this.ErrorText = t.Exception?.GetBaseException().Message;
+                        return;
+                    }
+
                     if (hasError)
                     {
                         hasError = false;
