@@ -262,6 +262,7 @@ public sealed class ArtNetUniverseMappingViewModel : INotifyPropertyChanged, IDi
 				{
 					if (propertyName == "UseCredit")
 					{
+						OnPropertyChanged("HasCredit");
 						OnPropertyChanged("ShowWarning");
 						OnPropertyChanged("IsCreditMissing");
 					}
