@@ -223,8 +223,7 @@ namespace Sympholight.EDmx.ViewModel
 
                 // The selected bus name must have the form "Universe-<n>"; n is where the bus
                 // counter starts. A name shorter than the prefix throws inside the task, and that
-                // exception goes unobserved, so creation then proceeds with whatever was
-                // collected.
+                // fault cancels the bulk add and is shown as the error text.
                 if (this.SelectedMapping == null || !int.TryParse(this.SelectedMapping.Name.Substring("Universe-".Length), out int firstUniverseNumber))
                 {
                     this.ErrorText = "Please select a mapping, or create a new DMX bus to use for the first universe";
@@ -298,6 +297,12 @@ namespace Sympholight.EDmx.ViewModel
                 // not cancel. The window is closed before the repository changes.
                 Application.Current?.Dispatcher.Invoke(() =>
                 {
+                    if (task.IsFaulted)
+                    {
+                        this.ErrorText = task.Exception?.GetBaseException().Message;
+                        return;
+                    }
+
                     if (cancelBulkAdd)
                     {
                         cancelBulkAdd = false;
