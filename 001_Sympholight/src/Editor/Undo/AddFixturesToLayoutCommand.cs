@@ -61,7 +61,10 @@ namespace Sympholight.Commands.Layouts
                     this._layoutElements[i] = new LayoutItem(device, modelLayout, persItem.PosX, persItem.PosY, persItem.PosZ, persItem.Pan, persItem.Tilt, persItem.Roll, persItem.ScaleX, persItem.ScaleY, persItem.ScaleZ);
                 }
                 else
+                {
+                    this._elementIndices = null;
                     return;
+                }
             }
 
             // The returned indices are what undo removes, so they must come from this add call.
@@ -73,7 +76,7 @@ namespace Sympholight.Commands.Layouts
         protected override void UnExecuteCore()
         {
             Layout modelLayout = this._layoutModel.GetLayout(this._layoutId);
-            if (modelLayout == null)
+            if (modelLayout == null || this._elementIndices == null)
                 return;
 
             modelLayout.RemoveItems(this._elementIndices);
@@ -87,7 +90,7 @@ namespace Sympholight.Commands.Layouts
 
         protected override bool CoreCanUnExecute()
         {
-            return true;
+            return this._elementIndices != null;
         }
 
         public override string GetUndoDescription()
