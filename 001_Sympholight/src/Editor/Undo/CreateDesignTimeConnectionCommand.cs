@@ -144,8 +144,8 @@ namespace Sympholight.Editor.Undo
         }
 
         /// <summary>
-        /// Creates or restores a converter block and wires it port2 -&gt; converter -&gt; port1.
-        /// _connection1 holds the port2 link and _connection2 holds the port1 link, which is the
+        /// Creates or restores a converter block and wires it port1 -&gt; converter -&gt; port2.
+        /// _connection1 holds the port1 link and _connection2 holds the port2 link, which is the
         /// order UnExecuteCore relies on.
         /// </summary>
         private void CreateConverterBlock(DesignTimeDataPort port1, DesignTimeDataPort port2)
@@ -192,9 +192,9 @@ namespace Sympholight.Editor.Undo
             //connect the port
             var portIn = converter?.GetPort(ConverterBlock.PortIn) as DesignTimeDataPort;
             DesignTimeDataPort portOut = null;
-            if (portIn != null && portIn.RequestTypeChange(port2.CurrentDataType))
+            if (portIn != null && portIn.RequestTypeChange(port1.CurrentDataType))
             {
-                var dtc = port2.Connect(portIn);
+                var dtc = port1.Connect(portIn);
 
                 _connection1 = new PersistentWorkflowConnection();
                 dtc.SavePersistentConnection(_connection1);
@@ -210,10 +210,10 @@ namespace Sympholight.Editor.Undo
 
                 if (portOut != null)
                 {
-                    // The output is set to port 1's type, so the converter delivers the type the
-                    // outbound port already has.
-                    portOut.CurrentDataType = port1.CurrentDataType;  // force to provide original type
-                    var dtc2 = portOut.Connect(port1);
+                    // The output is set to port 2's type, so the converter delivers the type the
+                    // inbound port already has.
+                    portOut.CurrentDataType = port2.CurrentDataType;  // force to provide original type
+                    var dtc2 = portOut.Connect(port2);
 
                     _connection2 = new PersistentWorkflowConnection();
                     dtc2.SavePersistentConnection(_connection2);
@@ -299,11 +299,11 @@ namespace Sympholight.Editor.Undo
                 }
             }
 
-            // From here port2 is the Out port of the last connection looked up. That port is
+            // From here port1 is the In port of the first connection. That port is
             // restored to the type it had before the connect.
             if (_originalDataType != null)
             {
-                var port2p = port2 as DesignTimeDataPort;
+                var port2p = port1 as DesignTimeDataPort;
                 if (port2p != null)
                 {
                     port2p.CurrentDataType = _originalDataType;
