@@ -62,9 +62,9 @@ namespace Sympholight.Editor.Undo
                     int addressCounter = 1;
                     foreach (var dev in devices)
                     {
-                        // Each call replaces the list, so only the buses from the last device are
+                        // Each call adds its buses to the list, so the buses from every device are
                         // kept for deletion on undo.
-                        _createdBusModels = dev.SetDefAddress(ref addressCounter);
+                        _createdBusModels.AddRange(dev.SetDefAddress(ref addressCounter));
                     }
                     break;
                 }
