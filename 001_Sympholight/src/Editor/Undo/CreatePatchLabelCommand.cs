@@ -121,8 +121,8 @@ namespace Sympholight.Commands.Layouts
 			}
 
 			layout.AddItems(false, Label);
-			// Both execute and undo set IsDirty to false on the layout's model after changing it.
-			layout.Model.IsDirty = false;
+			// Both execute and undo set IsDirty to true on the layout's model after changing it.
+			layout.Model.IsDirty = true;
 		}
 
 		protected override void UnExecuteCore()
@@ -130,16 +130,16 @@ namespace Sympholight.Commands.Layouts
 			var layout = _layoutModel.GetLayout(_layoutId);
 
 			layout.RemoveItems(layout.LayoutElementsToIndices(Label));
-			layout.Model.IsDirty = false;
+			layout.Model.IsDirty = true;
 		}
 
 		/// <summary>
-		/// Returns false, so this command reports that it cannot be undone even though
-		/// UnExecuteCore is implemented.
+		/// Returns true, so this command reports that it can be undone through
+		/// UnExecuteCore.
 		/// </summary>
 		protected override bool CoreCanUnExecute()
 		{
-			return false;
+			return true;
 		}
 	}
 }
