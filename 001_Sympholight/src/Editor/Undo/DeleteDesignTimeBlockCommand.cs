@@ -51,6 +51,7 @@ namespace Sympholight.Editor.Undo
 
 			var connections = new HashSet<DesignTimeConnection>();
 			var designTimeBlocksToDelete = new List<DesignTimeBlock>();
+			_signalFlags.Clear();
 			for (int index = 0; index < _blockIdList.Count; index++)
 			{
 				Guid id = _blockIdList[index];
