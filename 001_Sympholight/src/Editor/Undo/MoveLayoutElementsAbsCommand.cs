@@ -167,10 +167,10 @@ namespace Sympholight.Commands.Layouts
 			var moveCommand = followingCommand as MoveLayoutElementsAbsCommand;
 			if (moveCommand != null)
 			{
-				// Matches against the current static handle rather than this command's own handle.
+				// Matches against this command's own handle, and only while that handle is still current.
 				// The merged command keeps its original previous positions and takes the later
 				// command's targets, so one undo reverts the whole drag.
-				if (moveCommand.localhandle.Equals(mergehandle))
+				if (moveCommand.localhandle.Equals(localhandle) && localhandle.Equals(mergehandle))
 				{
 					newPositionsX = moveCommand.newPositionsX;
 					newPositionsY = moveCommand.newPositionsY;
