@@ -185,13 +185,16 @@ namespace Sympholight.Editor.Undo
         /// <returns>True if the command was merged; false otherwise.</returns>
         public override bool TryToMerge(ICommand followingCommand)
         {
-            // On a match the following command is absorbed without copying its angles, so this
-            // command keeps its own target angles and its original angles.
+            // On a match the following command is absorbed and its target angles are taken over,
+            // while this command keeps its original angles.
             RotateLayoutElementsAbsoluteWithCenterCommand followingRotateCommand = followingCommand as RotateLayoutElementsAbsoluteWithCenterCommand;
             if (followingRotateCommand != null)
             {
                 if (followingRotateCommand.handle.Equals(this.handle))
                 {
+                    Array.Copy(followingRotateCommand.newPan, this.newPan, this.newPan.Length);
+                    Array.Copy(followingRotateCommand.newTilt, this.newTilt, this.newTilt.Length);
+                    Array.Copy(followingRotateCommand.newRoll, this.newRoll, this.newRoll.Length);
                     return true;
                 }
             }
