@@ -63,6 +63,11 @@ namespace Sympholight.Editor.Undo
         private double originalRoll;
 
         /// <summary>
+        /// Whether the original angles have been captured by the first execution.
+        /// </summary>
+        private bool originalsCaptured;
+
+        /// <summary>
         /// Creates a new instance of the RotateSequenceItemCommand3D command.
         /// </summary>
         /// <param name="sequenceItem">The effect item to be resized.</param>
@@ -131,9 +136,14 @@ namespace Sympholight.Editor.Undo
             DesignTimeContentObject di = this.content.Find(this.sequenceItemID);
             // All three original angles are read before any is written, so none of the captured
             // values is already overwritten.
-            this.originalRoll = di.GetPropertyValue(ChannelGroupEffect3DSequenceItem.PropertyRoll);
-            this.originalTilt = di.GetPropertyValue(ChannelGroupEffect3DSequenceItem.PropertyTilt);
-            this.originalPan = di.GetPropertyValue(ChannelGroupEffect3DSequenceItem.PropertyPan);
+            if (!this.originalsCaptured)
+            {
+                this.originalRoll = di.GetPropertyValue(ChannelGroupEffect3DSequenceItem.PropertyRoll);
+                this.originalTilt = di.GetPropertyValue(ChannelGroupEffect3DSequenceItem.PropertyTilt);
+                this.originalPan = di.GetPropertyValue(ChannelGroupEffect3DSequenceItem.PropertyPan);
+                this.originalsCaptured = true;
+            }
+
             di.SetPropertyValue(ChannelGroupEffect3DSequenceItem.PropertyRoll, this.newRoll);
             di.SetPropertyValue(ChannelGroupEffect3DSequenceItem.PropertyTilt, this.newTilt);
             di.SetPropertyValue(ChannelGroupEffect3DSequenceItem.PropertyPan, this.newPan);
