@@ -169,12 +169,22 @@ namespace Sympholight.EffectTemplateLibrary.DataModel
 
                         if (kvp.Value.Type.ContentClass.IsKindOf(SceneEffect.Class))
                         {
-                            // Returning here skips the release of loaded objects and clones
-                            // further down, so the references taken so far are not returned.
+                            // Returning here first releases the loaded objects, the clones and the
+                            // root clone reference taken so far.
                             if (sceneModel == null)
                             {
                                 //we have a problem, load a scene effect but no scene instance has been created so far.
                                 //we cannot give the scene effect a scene instance then. That will destroy everything.
+                                effectClone?.Release();
+                                foreach (DesignTimeContentObject loadedObject in loadedObjects)
+                                {
+                                    loadedObject.Release();
+                                }
+                                foreach (var newAnimationClone in newAnimationClones)
+                                {
+                                    newAnimationClone.Release();
+                                }
+                                designTimeContent.Cleanup();
                                 return null;
                             }
 
