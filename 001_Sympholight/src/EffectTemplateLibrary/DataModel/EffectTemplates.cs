@@ -412,7 +412,7 @@ namespace Sympholight.EffectTemplateLibrary.DataModel
 				_TemplateIdToFileNameMap.Remove(effectTemplate.TemplateId);
 
 				// Also try to delete the templates with this name that came from patches or updates
-				var patchOrUpdatePathes = _PathHelper.GetAllVersionedPaths(RootPathKind.PatchOrUpdateData, _Kind);
+				var patchOrUpdatePathes = _PathHelper.GetAllVersionedPaths(RootPathKind.CommonPatchOrUpdate, _Kind);
 
 				for (int index = 0; index < patchOrUpdatePathes.Length - 1; index += 2)
 				{
