@@ -101,9 +101,9 @@ namespace Game.Effects.DMX
             List<ushort> list = new List<ushort>();
             int num = 0;
             int num2 = 0;
-            // Each pass adds six indices for one quad and moves the vertex base on by four, so 48
-            // indices take eight passes.
-            while (num < 48)
+            // Each pass adds six indices for one quad and moves the vertex base on by four, so 36
+            // indices take six passes.
+            while (num < 36)
             {
                 list.Add((ushort)num2);
                 list.Add((ushort)(num2 + 1));
@@ -149,8 +149,8 @@ namespace Game.Effects.DMX
         {
             ushort[] array = new ushort[6];
             // This slot is written first and is not overwritten by the later assignments, so the
-            // array ends with 6.
-            array[array.Length - 1] = 6;
+            // array ends with 7.
+            array[array.Length - 1] = 7;
             array[0] = 4;
             array[1] = 5;
             array[2] = 7;
