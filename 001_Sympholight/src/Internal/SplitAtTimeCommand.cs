@@ -51,7 +51,7 @@ namespace Sympholight.Internal
                     // The cut-off is twice the given time, so it is compared with cue lengths in
                     // the same doubled units; with time 5 the cut-off is 10.
                     long cutOff = _atTime * 2;
-                    int idx = 0;
+                    int idx = -1;
                     long actEndLength = 0;
                     foreach (var opRef in opElements)
                     {
@@ -79,9 +79,9 @@ namespace Sympholight.Internal
 
                     var name = _editor.OperationName(opElements);
                     string defaultName = designTimeContentObject.GetPropertyValue(BaseContentClass.PropertyIdentifier) + "." + SequenceCue.Type.Identifier + SuffixCount;
-                    // When no cue crosses the cut-off, idx stays 0, and the new cue is appended
+                    // When no cue crosses the cut-off, idx stays -1, and the new cue is appended
                     // with the remaining distance to the cut-off.
-                    if (idx >= opElements.Count - 1)
+                    if (idx < 0)
                     {
                         actEndLength = cutOff - actOpEndAt;
                         DesignTimeContentObject tpopEntry = _designTimeContent.CreateObject(SequenceCue.Type, Guid.NewGuid());
