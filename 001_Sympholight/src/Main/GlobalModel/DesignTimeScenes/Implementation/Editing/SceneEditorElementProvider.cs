@@ -224,7 +224,7 @@ namespace Sympholight.Main.GlobalModel.DesignTimeScenes.Implementation.Editing
                 if (Math.Abs(channel.RedPartFactor - 1) < 1e-6)
                 {
                     // This might be Red.
-                    if (Math.Abs(channel.GreenPartFactor) < 1e-6 || Math.Abs(channel.BluePartFactor) < 1e-6)
+                    if (Math.Abs(channel.GreenPartFactor) < 1e-6 && Math.Abs(channel.BluePartFactor) < 1e-6)
                     {
                         // Red.
                         return true;
@@ -583,14 +583,17 @@ namespace Sympholight.Main.GlobalModel.DesignTimeScenes.Implementation.Editing
                     new DaliVirtualChannelFloatAdapter(1, daliCategory.IntensityChannel, new DaliSceneValue(daliSceneDefinition, 1), colorType, this.daliVer3PercentageConversion),
                 };
 
-                var vm = new DaliDeviceViewModel(config, virtualChannel, deviceElement, new DistributeCommand(AlphaChannelType, model, this.commandManager));
-
-                labelElements.Add(vm);
-                // deviceElement is never assigned here, so every DALI row is created without a
-                // parent group.
                 if (config.IsGroupElement || config.IsSingleElement)
                 {
                     deviceElement = null;
+                }
+
+                var vm = new DaliDeviceViewModel(config, virtualChannel, deviceElement, new DistributeCommand(AlphaChannelType, model, this.commandManager));
+
+                labelElements.Add(vm);
+                if (config.IsGroupElement)
+                {
+                    deviceElement = vm;
                 }
             }
 
