@@ -185,6 +185,10 @@ namespace Sympholight.MediaLibrary
                     VideoBitrateKBitEditBox.IsEnabled = true;
                     VideoBitrateKBit = 5000;
                     break;
+                // Auto locks the edit box and leaves the current bitrate as it is.
+                case DefaultVideoBitrates.Auto:
+                    VideoBitrateKBitEditBox.IsEnabled = false;
+                    break;
                 // Presets lock the edit box and store the rate in kBit/s, e.g. Preset4000KBit
                 // gives 4000.
                 case DefaultVideoBitrates.Preset100KBit:
@@ -206,6 +210,22 @@ namespace Sympholight.MediaLibrary
                 case DefaultVideoBitrates.Preset8000KBit:
                     VideoBitrateKBitEditBox.IsEnabled = false;
                     VideoBitrateKBit = 8000;
+                    break;
+                case DefaultVideoBitrates.Preset3000KBit:
+                    VideoBitrateKBitEditBox.IsEnabled = false;
+                    VideoBitrateKBit = 3000;
+                    break;
+                case DefaultVideoBitrates.Preset5000KBit:
+                    VideoBitrateKBitEditBox.IsEnabled = false;
+                    VideoBitrateKBit = 5000;
+                    break;
+                case DefaultVideoBitrates.Preset6000KBit:
+                    VideoBitrateKBitEditBox.IsEnabled = false;
+                    VideoBitrateKBit = 6000;
+                    break;
+                case DefaultVideoBitrates.Preset7000KBit:
+                    VideoBitrateKBitEditBox.IsEnabled = false;
+                    VideoBitrateKBit = 7000;
                     break;
                 case DefaultVideoBitrates.Preset16000KBit:
                     VideoBitrateKBitEditBox.IsEnabled = false;
