@@ -376,7 +376,7 @@ namespace MelleVio
 
                 // The generated assembly is added only if HandleShowScriptsAssemblyChanged has not
                 // already set it, whichever of the two runs first.
-                if (generatedScriptingAssemblyRef == null)
+                if (generatedScriptingAssemblyRef == null && this.scriptModel.ShowScriptsAssembly != null)
                 {
                     generatedScriptingAssemblyRef = this.document.AssemblyReferences.Add(this.scriptModel.ShowScriptsAssembly);
                 }
@@ -479,8 +479,7 @@ namespace MelleVio
                 }
             }
 
-            CommandManager.RegisterClassCommandBinding(
-                typeof(ScriptEditor),
+            this.CommandBindings.Add(
                 new CommandBinding(EditorCommands.RequestIntelliPromptAutoComplete, this.OnRequestIntellisensePromptAutoCompleteExecuted));
         }
 
@@ -613,6 +612,8 @@ namespace MelleVio
                         // long chains like A.B.C.D.E from being walked further.
                         if (walkedBackward > 9) // .NeT method calls are long, so identifiers are meaningless beyond that
                             break;
+
+                        keyword = r.TokenText + keyword;
 
                         // At the start of the document there is no previous token, so the walk
                         // ends here.
