@@ -364,6 +364,11 @@ namespace Sympholight
 
             // This is null unless the group is 2D or 3D with an RGB or intensity function class.
             ContentObjectType contentObjectType = GetSequenceItemContentObjectType(scene.TargetGroup);
+            if (contentObjectType == null)
+            {
+                _mode = PlayMode.Sequence;
+                return;
+            }
 
             DesignTimeContentObject seqItem = PreviewDesignTimeContent.CreateObject(contentObjectType);
             DesignTimeContentObject sceneEffect = PreviewDesignTimeContent.CreateObject(scene.SceneEffectType);
@@ -539,7 +544,7 @@ namespace Sympholight
                     // The disposal is posted to the WPF dispatcher, not run inline, so the preview
                     // teardown happens on the UI thread after this handler returns. The
                     // PlayerStopped callback below runs first, on the raising thread.
-                    Application.Current.Dispatcher.BeginInvoke(new Action(DisposeSequence));
+                    Application.Current.Dispatcher.BeginInvoke(new Action(DisposeEffect));
 
                     var stopped = PlayerStopped;
                     if (stopped != null)
@@ -590,7 +595,7 @@ namespace Sympholight
 
                 SequenceScene(scene);
 
-                IsScenePlaying = true;
+                IsScenePlaying = _mode == PlayMode.Scene;
             }
         }
 
