@@ -465,7 +465,7 @@ namespace Sympholight.PropertyEditor.ContentModel
                            (ContentObjectPropertyInspectableAttribute.AttributeID))
                 {
                     if ((contentObjectProperty.Description.Type is ObjectRefPropertyType)
-                        && contentObjectProperty.Value != null && !IsContentObjectFilteredOut((DesignTimeContentObject)contentObjectProperty.Value))
+                        && contentObjectProperty.Value is DesignTimeContentObject && !IsContentObjectFilteredOut((DesignTimeContentObject)contentObjectProperty.Value))
                     {
                         return false;
                     }
