@@ -123,10 +123,9 @@ namespace Sympholight.PropertyEditor.ContentModel.DataAccessors
 				var content = prop.OwnerObject.Owner;
 				try
 				{
-					this.undoRedoManager.RecordCommand(new ChangeContentObjectPropertyCommand(content, prop.OwnerObject.ID, prop.Description.Identifier, value, this.focus));
-
-					// This reads the value after the change command has been recorded.
+					// This reads the value before the change command is recorded.
 					var valueObj = prop.Value as DesignTimeContentObject;
+					this.undoRedoManager.RecordCommand(new ChangeContentObjectPropertyCommand(content, prop.OwnerObject.ID, prop.Description.Identifier, value, this.focus));
 					if (valueObj != null)
 					{
 						// If that value is a content object, its keyframings and the object itself
@@ -154,8 +153,8 @@ namespace Sympholight.PropertyEditor.ContentModel.DataAccessors
 			{
 				if (keyframingobj.GetPropertyValue(PropertyKeyframing.PropertyTarget).ID == propertyOwner.ID)
 				{
-					// The animator is looked up once, from the first matching keyframing, and
-					// reused for all later matches.
+					// The animator is looked up for each matching keyframing.
+					parentAnimation = null;
 					if (parentAnimation == null)
 					{
 						var parentAnimations = content.GetElementsByClass(PropertyAnimator.Class);
