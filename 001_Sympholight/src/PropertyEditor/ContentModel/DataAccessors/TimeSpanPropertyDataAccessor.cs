@@ -51,9 +51,9 @@ namespace Sympholight.PropertyEditor.ContentModel.DataAccessors
                     // Negative spans are taken as their magnitude, so -2 s is handled as 2 s.
                     if (replacementValue.Ticks < 0)
                         replacementValue = replacementValue.Negate();
-                    // Converts to milliseconds, not the base class's 10 ms units; 1.5 s gives 1500
+                    // Converts to the base class's 10 ms units; 1.5 s gives 150
                     // here.
-                    newValue = replacementValue.Ticks / TimeSpan.TicksPerMillisecond;
+                    newValue = replacementValue.Ticks / (TimeSpan.TicksPerMillisecond * 10);
                 }
                 else if (value is long)
                     newValue = (long)value;
