@@ -58,10 +58,10 @@ namespace Sympholight.PropertyEditor
             var template = SelectTemplate(propertyDataAccessor, propertyEditor, item, container);
             if (propertyEditor?.ValueStyles != null && container is FrameworkElement element)
             {
-                // The container's resources must not already hold these keys, because
-                // ResourceDictionary.Add throws on a duplicate.
+                // Any entry the container's resources already hold under these keys is
+                // replaced.
                 foreach (var value in propertyEditor.ValueStyles)
-                    element.Resources.Add(value.Key, value.Style);
+                    element.Resources[value.Key] = value.Style;
             }
 
             return template;
