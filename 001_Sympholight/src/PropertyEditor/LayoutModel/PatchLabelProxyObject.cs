@@ -191,7 +191,7 @@ namespace Sympholight.PropertyEditor.LayoutModel
         {
             // The flag is taken from the new weight only.
             var boldEnabled = e.NewValue.HasFlag(FontWeight.Bold);
-            BoldChanged?.Invoke(this, new ValueChangedEventArgs<bool>(boldEnabled, boldEnabled ? false : true));
+            BoldChanged?.Invoke(this, new ValueChangedEventArgs<bool>(boldEnabled ? false : true, boldEnabled));
         }
 
         /// <summary>
@@ -201,13 +201,13 @@ namespace Sympholight.PropertyEditor.LayoutModel
         private void _onFontStyleChanged(object sender, ValueChangedEventArgs<FontStyle> e)
         {
             var italicEnabled = e.NewValue.HasFlag(FontStyle.Italic);
-            ItalicChanged?.Invoke(this, new ValueChangedEventArgs<bool>(italicEnabled, italicEnabled ? false : true));
+            ItalicChanged?.Invoke(this, new ValueChangedEventArgs<bool>(italicEnabled ? false : true, italicEnabled));
 
             var underlinedEnabled = e.NewValue.HasFlag(FontStyle.Underline);
-            UnderlineChanged?.Invoke(this, new ValueChangedEventArgs<bool>(underlinedEnabled, underlinedEnabled ? false : true));
+            UnderlineChanged?.Invoke(this, new ValueChangedEventArgs<bool>(underlinedEnabled ? false : true, underlinedEnabled));
 
             var strikeoutEnabled = e.NewValue.HasFlag(FontStyle.Strikeout);
-            StrikeoutChanged?.Invoke(this, new ValueChangedEventArgs<bool>(strikeoutEnabled, strikeoutEnabled ? false : true));
+            StrikeoutChanged?.Invoke(this, new ValueChangedEventArgs<bool>(strikeoutEnabled ? false : true, strikeoutEnabled));
         }
 
         private void _onForegroundColorChanged(ValueChangedEventArgs<Color> eventArgs)
