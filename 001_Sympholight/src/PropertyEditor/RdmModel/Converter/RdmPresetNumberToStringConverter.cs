@@ -51,7 +51,7 @@ namespace Sympholight.PropertyEditor.RdmModel.Converter
                 {
                     returnValue = (ushort)cFact;
                 }
-                else if( ushort.TryParse( text, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out ushort number ) )
+                else if( ushort.TryParse( text.TrimStart().StartsWith( "Preset", StringComparison.OrdinalIgnoreCase ) ? text.TrimStart().Substring( "Preset".Length ) : text, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out ushort number ) )
                 {
                     returnValue = number;
                 }
