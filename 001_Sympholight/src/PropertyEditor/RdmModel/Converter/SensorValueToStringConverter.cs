@@ -51,7 +51,7 @@ namespace Sympholight.PropertyEditor.RdmModel.Converter
 
         public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
         {
-            return IsSupportedType(sourceType);
+            return sourceType == typeof(string) || IsSupportedType(sourceType);
         }
 
 
@@ -172,9 +172,10 @@ namespace Sympholight.PropertyEditor.RdmModel.Converter
                 {
                     unitName = "A";
                     outputPrefix = RdmSensorPrefix.None;
-                    // Raw counts are multiplied by 1000 for display with no prefix. Parsing
-                    // divides by the same factor.
-                    valueOffset = 1000.0;
+                    // Raw counts are scaled down by a million for display with no prefix.
+                    // Parsing divides by the same factor.
+                    formattingString = "0.######";
+                    valueOffset = 0.000001;
                 }
                 else if (outputPrefix == RdmSensorPrefix.Amp)
                 {
@@ -222,12 +223,14 @@ namespace Sympholight.PropertyEditor.RdmModel.Converter
                     case RdmSensorPrefix.Milli:
                         if (mUnit != RdmSensorUnit.Celsius)
                         {
-                            valueOffset = 1000.0;
+                            formattingString = "0.###";
+                            valueOffset = 0.001;
                             outputPrefix = RdmSensorPrefix.None;
                         }
                         break;
                     case RdmSensorPrefix.Micro:
-                        valueOffset = 1000;
+                        formattingString = "0.######";
+                        valueOffset = 0.000001;
                         outputPrefix = RdmSensorPrefix.None;
                         break;
                 }
