@@ -21,9 +21,11 @@ namespace Sympholight.PropertyEditor.RdmModel.Converter
                 if (openingParenIdx != -1 && closingParenIdx != -1)
                 {
                     str = str.Substring(openingParenIdx + 1, closingParenIdx - (openingParenIdx + 1));
-                    // Convert.ToUInt32 on "0xFF" throws a FormatException, and a bare decimal
-                    // between the parentheses parses. Text without both parentheses gives null.
-                    return Convert.ToUInt32(str);
+                    // Text starting with "0x" is read as hex, and a bare decimal between the
+                    // parentheses parses. Text without both parentheses gives null.
+                    return str.StartsWith("0x", StringComparison.OrdinalIgnoreCase)
+                        ? Convert.ToUInt32(str, 16)
+                        : Convert.ToUInt32(str);
                 }
             }
             return null;
