@@ -149,7 +149,7 @@ namespace Sympholight.PropertyEditor.RdmModel.DataAccessors
          {
             // With a converter present, the grid gets the converted string form of the value
             // rather than the raw device value.
-            return _elConverter == null ? base.ValueInternal : _elConverter.ConvertTo(null, null, base.ValueInternal, typeof(string));
+            return _elConverter == null ? base.ValueInternal : _elConverter.ConvertTo(null, CultureInfo.InvariantCulture, base.ValueInternal, typeof(string));
          }
          set
          {
@@ -169,8 +169,8 @@ namespace Sympholight.PropertyEditor.RdmModel.DataAccessors
                   {
                      try
                      {
-                        // This converts the raw incoming value rather than the converter's output.
-                        convertedValue = Convert.ChangeType(value, _elRdmProp.RangeAttribute.Min.GetType());
+                        // This converts the converter's output rather than the raw incoming value.
+                        convertedValue = Convert.ChangeType(convertedValue, _elRdmProp.RangeAttribute.Min.GetType());
                      }
                      catch (Exception)
                      {
