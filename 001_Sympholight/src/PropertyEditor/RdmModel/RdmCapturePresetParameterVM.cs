@@ -216,7 +216,10 @@ namespace Sympholight.PropertyEditor.RdmModel
         [NotifyPropertyChangedInvocator]
         protected virtual void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            if(Application.Current == null)
+            {
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            }
             PropertyChangedEventHandler? handler = this.PropertyChanged;
             if(handler != null && Application.Current != null)
             {
