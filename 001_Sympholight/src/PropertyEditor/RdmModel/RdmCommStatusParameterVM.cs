@@ -89,7 +89,11 @@ namespace Sympholight.PropertyEditor.RdmModel
         [NotifyPropertyChangedInvocator]
         protected virtual void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            if (Application.Current == null)
+            {
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+                return;
+            }
             PropertyChangedEventHandler? handler = this.PropertyChanged;
             if (handler != null && Application.Current != null)
             {
