@@ -193,7 +193,10 @@ namespace Sympholight.PropertyEditor.RdmModel
                 }
 
                 var supportedParameters = topologyElement.GetElement("/supportedParameters");
-                RegisterSupportedParameters(deviceSelectionObject, supportedParameters);
+                if (supportedParameters != null)
+                {
+                    RegisterSupportedParameters(deviceSelectionObject, supportedParameters);
+                }
 
                 // A device that ends up with no properties is reported as null, not as an empty
                 // object.
