@@ -164,7 +164,6 @@ namespace Sympholight.PropertyEditor.RdmModel
         protected virtual void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
             var handler = PropertyChanged;
-            handler?.Invoke(this, new PropertyChangedEventArgs(propertyName));
             if(handler != null)
             {
                 Dispatcher dispatcher = Application.Current?.Dispatcher;
@@ -178,6 +177,10 @@ namespace Sympholight.PropertyEditor.RdmModel
                     {
                         dispatcher.BeginInvoke(new Action(()=>handler(this,new PropertyChangedEventArgs(propertyName))));
                     }
+                }
+                else
+                {
+                    handler(this,new PropertyChangedEventArgs(propertyName));
                 }
             }
         }
