@@ -70,7 +70,11 @@ namespace Sympholight.PropertyEditor.RdmModel
                 foreach (var item in collection)
                 {
                     var itemDescriptor = value.SelectionObject.GetDescriptor(item);
-                    properties.Add(CreatePropertyAccessor(item, itemDescriptor, itemDescriptor.Converter));
+                    var itemAccessor = CreatePropertyAccessor(item, itemDescriptor, itemDescriptor.Converter);
+                    if (itemAccessor != null)
+                    {
+                        properties.Add(itemAccessor);
+                    }
                 }
             }
             return properties;
