@@ -50,7 +50,8 @@ namespace Sympholight.PropertyEditor.RdmModel
             get
             {
                 var result = "Idle";
-                if (this.RdmAttribute.ValueState != RdmValueState.Valid)
+                if (this.RdmAttribute.ValueState != RdmValueState.Valid ||
+                    this.RdmAttribute.State == RdmPerformSelfTestState.InProgress)
                 {
                     result = this.RdmAttribute.ValueState == RdmValueState.Valid &&
                              this.RdmAttribute.State == RdmPerformSelfTestState.InProgress
@@ -111,7 +112,8 @@ namespace Sympholight.PropertyEditor.RdmModel
         protected virtual void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
             var handler = this.PropertyChanged;
-            if (handler != null)
+            if (handler != null &&
+                (System.Windows.Application.Current == null || System.Windows.Application.Current.Dispatcher == null))
                 handler(this, new PropertyChangedEventArgs(propertyName));
 
             // Application.Current is null outside a running WPF application, for example in tests
