@@ -158,10 +158,10 @@ namespace Sympholight.PropertyEditor.RdmModel
         protected virtual void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
             var handler = this.PropertyChanged;
-            if (handler != null)
+            var dispatcher = System.Windows.Application.Current == null ? null : System.Windows.Application.Current.Dispatcher;
+            if (handler != null && dispatcher == null)
                 handler(this, new PropertyChangedEventArgs(propertyName));
 
-            var dispatcher = System.Windows.Application.Current == null ? null : System.Windows.Application.Current.Dispatcher;
             if (handler != null && dispatcher != null)
             {
                 if (dispatcher.CheckAccess())
