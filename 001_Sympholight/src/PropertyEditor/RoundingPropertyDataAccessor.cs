@@ -14,6 +14,9 @@ namespace Sympholight.PropertyEditor
         /// <summary> The _temp is read only. </summary>
         private bool _tempIsReadOnly;
 
+        /// <summary> The read-only state requested at construction. </summary>
+        private readonly bool _isReadOnly;
+
         /// <summary> Initializes a new instance of the <see cref="RoundingPropertyDataAccessor"/> class. </summary>
         /// <param name="target"> . </param>
         /// <param name="propertyName"> . </param>
@@ -71,9 +74,8 @@ namespace Sympholight.PropertyEditor
         public RoundingPropertyDataAccessor(object target, PropertyDescriptor propertyDescriptor, bool isReadOnly)
             : base(target, propertyDescriptor)
         {
-            // This value only holds until SetPropertyReadOnly runs on the next line, which
-            // overwrites it from the target.
-            this._tempIsReadOnly = isReadOnly;
+            // The requested state is kept apart from the one SetPropertyReadOnly reads from the target.
+            this._isReadOnly = isReadOnly;
             this.SetPropertyReadOnly();
         }
 
@@ -95,7 +97,7 @@ namespace Sympholight.PropertyEditor
                     return true;
                 }
 
-                return this._tempIsReadOnly;
+                return this._tempIsReadOnly || this._isReadOnly;
             }
         }
 
