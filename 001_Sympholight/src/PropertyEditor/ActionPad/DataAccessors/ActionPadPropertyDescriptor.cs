@@ -140,7 +140,7 @@ namespace Sympholight.PropertyEditor.ActionPad.DataAccessors
         {
             // Equality and hashing follow the wrapped descriptor, so a wrapper and the descriptor
             // it wraps compare equal, and two wrappers around the same descriptor do too.
-            return this._descriptor.Equals(obj);
+            return ReferenceEquals(this, obj) || this._descriptor.Equals(obj);
         }
 
         /// <summary>

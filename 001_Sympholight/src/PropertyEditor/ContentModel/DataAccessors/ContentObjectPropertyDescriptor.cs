@@ -45,7 +45,7 @@ namespace Sympholight.PropertyEditor.ContentModel.DataAccessors
 
 		public override bool Equals(object obj)
 		{
-			return baseDescriptor.Equals(obj);
+			return ReferenceEquals(this, obj) || baseDescriptor.Equals(obj);
 		}
 
 		public PropertyDescriptorCollection GetChildProperties()

@@ -296,7 +296,7 @@ namespace Sympholight.PropertyEditor.RdmModel.DataAccessors
       {
          // Equality and the hash code both come from the wrapped descriptor, so this wrapper
          // compares equal to the descriptor it wraps.
-         return _eElementDescriptor.Equals(obj);
+         return ReferenceEquals(this, obj) || _eElementDescriptor.Equals(obj);
       }
 
       /// <inheritdoc />

@@ -88,7 +88,7 @@ namespace Sympholight.PropertyEditor.RdmModel.DataAccessors
         /// </summary>
         public override bool Equals(object obj)
         {
-            return this._baseInformation.Equals(obj);
+            return ReferenceEquals(this, obj) || this._baseInformation.Equals(obj);
         }
 
         /// <summary>

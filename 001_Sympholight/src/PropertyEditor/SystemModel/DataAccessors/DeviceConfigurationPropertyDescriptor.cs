@@ -45,7 +45,7 @@ namespace Sympholight.PropertyEditor.SystemModel.DataAccessors
         /// </summary>
         public override bool Equals(object obj)
         {
-            return _baseDescriptor.Equals(obj);
+            return ReferenceEquals(this, obj) || _baseDescriptor.Equals(obj);
         }
 
         public PropertyDescriptorCollection GetChildProperties()
