@@ -15,6 +15,18 @@ namespace Sympholight.PropertyEditor.ValueEditors.DefaultEditors
 		/// </summary>
 		private readonly System.Collections.Generic.Dictionary<object, bool> _hasBeenFocusedDictionary = new System.Collections.Generic.Dictionary<object, bool>();
 		
+		private void RemoveUnloadedEntries()
+		{
+			var keys = new System.Collections.Generic.List<object>(_hasBeenFocusedDictionary.Keys);
+			foreach (var key in keys)
+			{
+				if (key is FrameworkElement element && !element.IsLoaded)
+				{
+					_hasBeenFocusedDictionary.Remove(key);
+				}
+			}
+		}
+		
 		public ExtendedPropertyEditors()
 		{
 			_instance = this;
@@ -40,6 +52,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.DefaultEditors
 			{
 				return;
 			}
+			RemoveUnloadedEntries();
 			// The original source is usually an inner element of the template, so the code climbs
 			// to the enclosing TextBox. A click outside any TextBox ends at null and changes
 			// nothing.
@@ -119,6 +132,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.DefaultEditors
 			{
 				return;
 			}
+			RemoveUnloadedEntries();
 			var dependencyObject = e.OriginalSource as DependencyObject;
 			
 			while (dependencyObject != null)
