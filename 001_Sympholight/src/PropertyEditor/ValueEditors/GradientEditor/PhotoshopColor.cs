@@ -262,10 +262,10 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor
 
 			// FromValues takes the channels in the profile's order: cyan, magenta, yellow, black.
 			float[] values = new float[4];
-			values[0] = (float)Cyan;
-			values[1] = (float)Magenta;
-			values[2] = (float)Yellow;
-			values[3] = (float)Black;
+			values[0] = (float)(Cyan / 100.0);
+			values[1] = (float)(Magenta / 100.0);
+			values[2] = (float)(Yellow / 100.0);
+			values[3] = (float)(Black / 100.0);
 
 			System.Windows.Media.Color color = System.Windows.Media.Color.FromValues(values, profileUri);
 			return ProPhotoHelper.FromColor(color);
