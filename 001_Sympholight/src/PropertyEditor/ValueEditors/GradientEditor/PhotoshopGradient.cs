@@ -129,8 +129,8 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor
 		internal override ProPhotoGradient ToGradient()
 		{
 			// Capacity allows for one extra midpoint stop between each pair of stops. This is
-			// Count*2-1, which is -1 for an empty list and then throws.
-			var allColorStops = new System.Collections.Generic.List<ProPhotoGradientStop>(ColorStops.Count*2 - 1);
+			// Count*2-1, kept at 0 or above for an empty list.
+			var allColorStops = new System.Collections.Generic.List<ProPhotoGradientStop>(Math.Max(0, ColorStops.Count*2 - 1));
             int lastPhotoshopColorStopIndex;
 			for (int i = 0; i < ColorStops.Count; i++)
 			{
@@ -145,7 +145,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor
 				allColorStops.Add(new ProPhotoGradientStop(colorStop.Location, colorStop.Color.ToProPhotoColor()));
 			}
 
-			var allTransparencyStops = new System.Collections.Generic.List<ProPhotoGradientStop>(TransparencyStops.Count*2 - 1);
+			var allTransparencyStops = new System.Collections.Generic.List<ProPhotoGradientStop>(Math.Max(0, TransparencyStops.Count*2 - 1));
 			for (int j = 0; j < TransparencyStops.Count; j++)
 			{
 				TransparencyStop transparencyStop = TransparencyStops[j];
@@ -236,7 +236,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor
 				if (position < colorStops[colorStops.Count - 1].Location)
 				{
 					result = colorStops[colorStops.Count - 1];
-					for (int i = colorStops.Count - 1; i > 0; i--)
+					for (int i = colorStops.Count - 1; i >= 0; i--)
 					{
 						if (position >= colorStops[i].Location)
 						{
