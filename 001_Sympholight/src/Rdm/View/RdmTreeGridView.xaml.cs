@@ -261,7 +261,10 @@ namespace Sympholight.Rdm.View
         private void ButtonBase_OnClick(object sender, RoutedEventArgs e)
         {
             this._rdmTreeGridViewModel.InvokeRefreshTopologyCollectionView();
-            this.TopologyTreeGrid.ScrollIntoView(this.TopologyTreeGrid.SelectedItem);
+            if (this.TopologyTreeGrid.SelectedItem != null)
+            {
+                this.TopologyTreeGrid.ScrollIntoView(this.TopologyTreeGrid.SelectedItem);
+            }
         }
 
         public void CollapseAllChild(MultiSelector sender)
