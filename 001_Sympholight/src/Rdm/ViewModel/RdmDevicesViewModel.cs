@@ -564,7 +564,7 @@ namespace Sympholight.Rdm.ViewModel
                 case 2:
                     EntriesList2 = new ObservableCollection<object>(RdmTreeGridViewModel.GetSoftwareVersionLabels());
                     break;
-                case 6:
+                case 3:
                     EntriesList2 = new ObservableCollection<object>(RdmTreeGridViewModel.GetDmx512StartAddress());
                     break;
                 case 4:
