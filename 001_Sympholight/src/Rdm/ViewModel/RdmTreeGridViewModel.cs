@@ -1215,6 +1215,11 @@ namespace Sympholight.Rdm.ViewModel
 
             void InsertOfUi()
             {
+                if (GetObservableTopologyIndexOf(entry) >= 0)
+                {
+                    return;
+                }
+
                 lock (_observableTopologyGuardian)
                 {
                     mObtervableTopologyCollection.Insert(index, entry);
