@@ -645,7 +645,7 @@ namespace Sympholight.Rdm.ViewModel
             _parent.CollapseListExceptThis(except);
 
             if (_parent.Parent != null)
-                _parent.Parent.CollapseParentListsExcept(except.Parent);
+                _parent.CollapseParentListsExcept(except.Parent);
         }
 
         private void CollapseListExceptThis()
