@@ -338,7 +338,7 @@ namespace Renbevel.DeviceTree
                     // ignored.
                     foreach (var item in items)
                     {
-                        if (item is GroupDeviceElement)
+                        if (item is GroupDeviceElement && ((GroupDeviceElement)item).Group != destination.Group)
                             sourceGroups.Add(((GroupDeviceElement)item).Group);
                     }
 
