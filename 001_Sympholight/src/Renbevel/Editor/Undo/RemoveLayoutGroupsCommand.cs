@@ -95,9 +95,14 @@ namespace Renbevel.Editor.Undo {
             var groups = new List<LayoutGroup>();
  
             for (var i = 0; i < m_SavedLayoutGroups.Length; i++) {
+                if (GetFuncClass(m_SavedLayoutGroups[i].FunctionClass) == null || m_LayoutManager.GetLayout(m_LayoutIndices[i]) == null) {
+                    return;
+                }
+            }
+            for (var i = 0; i < m_SavedLayoutGroups.Length; i++) {
                 var funcClass = GetFuncClass(m_SavedLayoutGroups[i].FunctionClass);
-                // Returns early and leaves the saved data in place, so groups restored before this
-                // one stay and the rest are not recreated.
+                // Every entry was checked above, so an early return here leaves the saved data in
+                // place with no group recreated.
                 if (funcClass == null) {
                     return;
                 }
