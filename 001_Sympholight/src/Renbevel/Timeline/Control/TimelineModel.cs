@@ -231,9 +231,9 @@ namespace Renbevel.Timeline.Control
                                         break;
 
                                     case TimelineEffectPropertyDataContainer.GroupMatch.Valid:
-                                        // A valid group match is shown with the NotInTimeline
-                                        // state, not DragDropValid.
-                                        args.Item.ItemState = TimelineEffectItem.TimelineItemState.NotInTimeline;
+                                        // A valid group match is shown with the DragDropValid
+                                        // state.
+                                        args.Item.ItemState = TimelineEffectItem.TimelineItemState.DragDropValid;
                                         break;
 
                                     case TimelineEffectPropertyDataContainer.GroupMatch.Adaptable:
