@@ -90,6 +90,8 @@ namespace Sympholight.Commands.Timeline
                 }
             }
 
+            _editor.Model.LayoutDict.Remove(sequence.ID);
+
             sequence.Release();
             sequence.Owner.SuggestReleaseObject(sequence);
             sequence.Owner.Remove(sequence);

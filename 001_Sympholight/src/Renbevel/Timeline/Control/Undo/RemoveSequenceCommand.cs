@@ -105,7 +105,7 @@ namespace Renbevel.Timeline.Control.Undo
 			}
 
 			// The backup is taken only on the first execute; a redo reuses it, and the layout item
-			// is already gone from the map by then.
+			// is removed from the map on every execute.
 			if (_relevantObjectsBackup == null)
 			{
 				_relevantObjectsBackup = new List<PersistentContentObject>(_relevantObjects.Count);
@@ -124,6 +124,8 @@ namespace Renbevel.Timeline.Control.Undo
 					_editor.LayoutItemMap.Remove(contentObject.ID);
 				}
 			}
+
+			_editor.LayoutItemMap.Remove(contentObject.ID);
 
 			// Related objects are removed before the sequence itself is released and removed from
 			// its owner.
