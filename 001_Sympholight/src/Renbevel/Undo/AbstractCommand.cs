@@ -75,12 +75,13 @@ namespace Renbevel.Undo
 
             try
             {
-                // An exception from ExecuteCore is swallowed without logging, and the command is
-                // still marked as executed and counted.
+                // An exception from ExecuteCore is logged, and the command is still marked as
+                // executed and counted, so a failed execute can still be undone.
                 ExecuteCore();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                log.Error("Failed to execute " + this + ", reason: ", e);
             }
             AlreadyExecutedOnce = true;
             executeCount++;
