@@ -271,12 +271,12 @@ namespace Sympholight
 		private FixtureSelectionObject CreateFixtureSelectionObject(List<int> listOfSelectedIndices, Layout currentLayout, LayoutGroup selectedGroup, bool newSelectionList)
 		{
 			// The old object is disposed before the empty check. On an empty selection the
-			// property still points at the disposed object, because it is only reassigned further
-			// down.
+			// property is cleared before returning.
 			FixtureSelectionObject?.Dispose();
 			FixtureSelectionObject newObject = null;
 			if (listOfSelectedIndices.Count == 0)
 			{
+				FixtureSelectionObject = null;
 				return null;
 			}
 			LayoutElement selectedLayoutElement = currentLayout.Elements[listOfSelectedIndices[0]];
