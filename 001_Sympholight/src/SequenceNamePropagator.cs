@@ -25,9 +25,8 @@ namespace Sympholight
 				m_content.PropertyChanging += OnPropertyChanging;
 				m_content.PropertyChanged += OnPropertyChanged;
 				m_isActive = true;
-				// Set on activation so the first identifier change is propagated even if no
-				// changing event set it.
-				m_needIdentifierUpdate = true;
+				// Cleared on activation so only a recorded changing event triggers propagation.
+				m_needIdentifierUpdate = false;
 			}
 		}
 
