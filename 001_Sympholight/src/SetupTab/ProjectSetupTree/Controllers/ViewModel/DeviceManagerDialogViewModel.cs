@@ -377,6 +377,11 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
             }
 
             AvailableController.CurrentChanged -= AvailableControllers_CurrentChanged;
+            foreach (var device in pausedAvailableControllers.Keys)
+            {
+                device.LiveDeviceChanged -= this.PausedControllers;
+            }
+
             // Nulled last. A pending delayed sync then sees null and returns without doing
             // anything.
             devicesManager = null;
