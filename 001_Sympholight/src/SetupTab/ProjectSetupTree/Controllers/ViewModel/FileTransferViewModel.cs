@@ -250,11 +250,11 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                         bytesPerSecond = (int)Math.Round(args.BytesTransferred / seconds);
                     }
                     // Above 1 MiB/s the value is shown in the megabyte format, using whole-MiB
-                    // integer division: 1,500,000 / 1,048,576 = 1. Otherwise the raw
-                    // bytes-per-second value is passed to the kilobyte format unchanged.
+                    // integer division: 1,500,000 / 1,048,576 = 1. Otherwise the value in whole
+                    // KiB per second is passed to the kilobyte format.
                     FileTransferSpeed = (bytesPerSecond > 1024 * 1024)
                         ? string.Format(Resources.ProjectSetupControllers_FileTransferSpeedInMegaBytes, (bytesPerSecond / (1024 * 1024)))
-                        : string.Format(Resources.ProjectSetupControllers_FileTransferSpeedInKiloBytes, bytesPerSecond);
+                        : string.Format(Resources.ProjectSetupControllers_FileTransferSpeedInKiloBytes, (bytesPerSecond / 1024));
                 }
             }
             else
