@@ -226,11 +226,13 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 		}
 
 		/// <summary>
-		/// No null check here: this assumes a managed device exists whenever the item was
-		/// activated, which holds because the base Activate only subscribed when it was not null.
+		/// Items without a managed device were never subscribed, so there is nothing to
+		/// unsubscribe for them.
 		/// </summary>
 		protected virtual void DeactivateInternal()
 		{
+			if (ManagedDevice == null)
+				return;
 			ManagedDevice.DisplayNameChanged -= OnDisplayNameChanged;
 			ManagedDevice.IsOnlineChanged -= OnIsOnlineChanged;
 			ManagedDevice.IsAvailableChanged -= OnIsAvailableChanged;
