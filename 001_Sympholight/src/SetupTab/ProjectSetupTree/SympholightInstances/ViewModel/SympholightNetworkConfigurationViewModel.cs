@@ -801,9 +801,9 @@ namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel
             string result = string.Empty;
             for (int k = 0; k < num.Length; k += 1)
             {
-                // 255 is the marker for a differing octet, so any octet holding 255 is printed as
-                // "*".
-                if (num[k] == 255)
+                // An octet flagged as differing is printed as "*"; a shared 255 is printed as a
+                // number.
+                if (flags[k])
                 {
                     result += "*";
                 }
