@@ -120,10 +120,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel
                 var elem = mChildren[i];
                 if (elem.Children.Count > 0)
                 {
-                    for (int j = 0; j < elem.Children.Count; ++j)
-                    {
-                        elem.Children[j].ClearChildren();
-                    }
+                    elem.ClearChildren();
                 }
                 elem.Cleanup();
                 elem.Parent = null;
