@@ -207,8 +207,8 @@ namespace Sympholight.ShowDeviceTree
             {
                 TextBlock textBlock = e.OriginalSource as TextBlock;
                 var groups = data as IList<LayoutGroup>;
-                // Only drops of more than one group onto a group row start a merge.
-                if (textBlock?.DataContext is GroupShowElement target && groups != null && groups.Count > 1)
+                // Only drops of one or more groups onto a group row start a merge.
+                if (textBlock?.DataContext is GroupShowElement target && groups != null && groups.Count > 0)
                     GroupLayoutGroups(groups, target.Group);
             }
         }
@@ -316,12 +316,10 @@ namespace Sympholight.ShowDeviceTree
 
         private void OnShowDeviceTreeChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            // Only top-level rows are unhooked here; deeper rows keep their handlers while
-            // ReplaceRange drops them from the list, and AddChildNode subscribes them again when
-            // they are re-added.
+            // Every row is unhooked here before ReplaceRange drops the deeper rows from the list,
+            // and AddChildNode subscribes them again when they are re-added.
             for (int i = 0; i < AllElements.Count; i++)
-                if (AllElements[i].Level == 0)
-                    AllElements[i].PropertyChanged -= OnNodeChanged;
+                AllElements[i].PropertyChanged -= OnNodeChanged;
 
             foreach (ShowElement element in showTreeData.Elements)
                 element.PropertyChanged += OnNodeChanged;
