@@ -281,11 +281,10 @@ namespace Sympholight.ShowDeviceTree
             {
                 mChildren.Sort((a, b) =>
                 {
-                    // Null names order first, but two null names give -1 both ways, which the
-                    // comparer treats as inconsistent.
+                    // Null names order first; two null names compare as equal.
                     if (a.Name == null)
                     {
-                        return (-1);
+                        return b.Name == null ? 0 : (-1);
                     }
                     if (b.Name == null)
                     {
