@@ -303,7 +303,7 @@ namespace Sympholight.ShowDeviceTree
                             CommandManager.RecordCommand(new GroupingCommand(deviceIds.ToArray(), layout, SelectionManager, Screen.FocusSetup, false));
                         }
                     }
-                    else
+                    else if (matchingGroups.Count > 0)
                     {
                         // ...otherwise just selecting the layout is enough
                         CommandManager.RecordCommand(new LayoutSelectionCommand(LayoutEditor, SelectionManager, layout, null));
@@ -410,6 +410,11 @@ namespace Sympholight.ShowDeviceTree
                 return false;
             }
 
+            if (CommandManager.CommandIsExecuting)
+            {
+                return true;
+            }
+
             try
             {
                 Layout targetLayout = null;
@@ -439,7 +444,7 @@ namespace Sympholight.ShowDeviceTree
 
                 if (targetLayout != null)
                 {
-                    // Unlike the label and image paths, this runs even while a command is
+                    // As on the label and image paths, nothing is recorded while a command is
                     // executing.
                     var command = new GroupingCommand(LayoutLayerManager.FilterSelection(fixtureElement.Device.ID), targetLayout, SelectionManager, Screen.FocusSetup, false);
 
