@@ -836,9 +836,9 @@ namespace Sympholight.ShowDeviceTree
             if (selectedGroup != null)
             {
                 // The selected group's own editable state is kept, and every other group is
-                // switched on. Unbinding first and then binding again refreshes the bound effect
+                // switched off. Unbinding first and then binding again refreshes the bound effect
                 // rectangle.
-                SetIsEffectFrameEditable(m_ListBox.Items, selectedGroup.ID, true);
+                SetIsEffectFrameEditable(m_ListBox.Items, selectedGroup.ID, false);
                 UnbindSingleSelectedGroup();
                 BindSingleSelectedGroup(selectedGroup);
             }
