@@ -25,7 +25,7 @@ namespace Sympholight.Sidebar.PatchObjects.Groups
             {
                 // Category is compared with the current culture, so the outcome can depend on the
                 // UI culture.
-                return x.Category.Equals(y.Category, StringComparison.CurrentCulture);
+                return string.Equals(x.Category, y.Category, StringComparison.CurrentCulture);
             }
 
             return false;
