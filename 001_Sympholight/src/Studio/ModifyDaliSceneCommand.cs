@@ -76,13 +76,11 @@ namespace Sympholight.Studio
         public override Boolean TryToMerge(ICommand followingCommand)
         {
             var command = followingCommand as ModifyDaliSceneCommand;
-            // The device sets are compared as sets, while values are applied by position, so a
-            // following command that lists the same devices in another order takes over values
-            // that no longer line up with this step's ids.
+            // The device lists are compared in order, because values are applied by position.
             if (command != null
                 && command._editor == _editor
                 && command._sceneNumber == _sceneNumber
-                && new HashSet<Guid>(command._deviceIds).SetEquals(_deviceIds))
+                && command._deviceIds.SequenceEqual(_deviceIds))
             {
                 // Only the new values are taken over; undo of the merged step still restores the
                 // state from before the first edit.
@@ -110,7 +108,7 @@ namespace Sympholight.Studio
             }
 
             _editor.RefreshEffects(null);
-            // Undo leaves the dirty flag set, because the values restored by undo still differ
+            // Undo sets the dirty flag as well, because the values restored by undo may differ
             // from the saved file.
             _editor.IsDirty = true;
             _editor.Editor.ShowDaliScene(_sceneNumber);
@@ -130,6 +128,7 @@ namespace Sympholight.Studio
             }
 
             _editor.RefreshEffects(null);
+            _editor.IsDirty = true;
             _editor.Editor.ShowDaliScene(_sceneNumber);
         }
 
