@@ -219,14 +219,13 @@ namespace Sympholight.Timeline.Control.Behaviors
         #region Calculation Helper Functions
 
         /// <summary>
-        /// Computes the centre and size of the frame around the group's items. The angle used is
-        /// always group.EffectFrameRotZ; the angle argument is overwritten before it is read.
+        /// Computes the centre and size of the frame around the group's items, rotated by the
+        /// given angle in radians, as stored in the group and the effect items.
         /// </summary>
         internal static void CalculateEffectFrame2D(LayoutGroup group, out Vector2D position, double angle, out Vector2D size)
         {
             // Bounding box of the group's items in layout coordinates.
             Rect2D boundingBox = group.Layout.GetFullBoundingBox2D(group.Items);
-            angle = group.EffectFrameRotZ;
 
             // A box with zero width or height produces empty position and size.
             if (boundingBox.Width > 0 && boundingBox.Height > 0)
@@ -240,8 +239,9 @@ namespace Sympholight.Timeline.Control.Behaviors
 
                 double quarterRev = 90;
 
-                // The angle is folded into 0..360. For example, -450 becomes -90 and then 90.
-                angle %= 360.0;
+                // The angle is converted to degrees and folded into 0..360. For example, -450
+                // degrees become -90 and then 90.
+                angle = angle * 180.0 / Math.PI % 360.0;
 
                 if (angle < 0)
                     angle *= -1;
@@ -263,8 +263,8 @@ namespace Sympholight.Timeline.Control.Behaviors
                 if (angle > quarterRev)
                     angle = 180 - angle;
 
-                double m1 = Math.Tan(angle);
-                double m2 = Math.Tan(angle - quarterRev);
+                double m1 = Math.Tan(angle * Math.PI / 180.0);
+                double m2 = Math.Tan((angle - quarterRev) * Math.PI / 180.0);
 
                 double b1 = boundingBox.Top - (boundingBox.Left*m1);
                 double b2 = boundingBox.Top - (boundingBox.Right*m2);
@@ -333,8 +333,7 @@ namespace Sympholight.Timeline.Control.Behaviors
 			if (group.Layout.Dimensions == 2)
 			{
 				Vector2D position, size;
-				// An angle of 0 is passed, but the current EffectFrameRotZ is what is used. It is
-				// reset to 0 only after this call.
+				// An angle of 0 is passed, matching the rotation of 0 stored below.
 				CalculateEffectFrame2D(group, out position, 0, out size);
 				group.EffectFramePosX = position.X;
 				group.EffectFramePosY = position.Y;
