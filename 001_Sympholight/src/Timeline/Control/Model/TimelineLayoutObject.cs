@@ -66,6 +66,7 @@ namespace Sympholight.Timeline.Control.Model
 		{
 			if (child != null)
 			{
+				child.Parent?.RemoveChild(child);
 				children.Add(child);
 				child.Parent = this;
 			}
@@ -84,6 +85,7 @@ namespace Sympholight.Timeline.Control.Model
 		{
 			if (child != null)
 			{
+				child.Parent?.RemoveChild(child);
 				children.Insert(index, child);
 				child.Parent = this;
 			}
