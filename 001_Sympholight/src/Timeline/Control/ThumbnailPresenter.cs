@@ -907,7 +907,10 @@ namespace Sympholight.Timeline.Control
                 // than their runtime.
                 var length = myOwner.Length * 4; // videos can only get requested with more than their runtime -> LIVEVIDEO_THUMBNAIL_DURATION_IN_SEC = 4
                 resultHandle = item.BeginUpdate(content, length);
-                myGui.ThumbStackItems.Add(item.ImageItem);
+                if (!myGui.ThumbStackItems.Contains(item.ImageItem))
+                {
+                    myGui.ThumbStackItems.Add(item.ImageItem);
+                }
             }
 
             return resultHandle;
