@@ -101,7 +101,7 @@ namespace Sympholight.Timeline.Control
                 // Muting a solo track drops its solo state, so a track is never muted and solo at
                 // once.
                 if (mute && layer.IsSolo)
-                    layer.SetSolo(false);
+                    MarkSolo(layer, false);
 
                 layer.SetMuted(mute);
                 var trackVM = layer.Context as TrackVM;
@@ -191,7 +191,7 @@ namespace Sympholight.Timeline.Control
                 {
                     foreach (TimelineLayoutItem layerVm in subTrack.Children)
                     {
-                        if (layerVm.Content.Type.ContentClass.IsKindOf(EffectLayer.Class)) //Only move effect layers
+                        if (layerVm.Content != null && layerVm.Content.Type.ContentClass.IsKindOf(EffectLayer.Class)) //Only move effect layers
                         {
                             if (layerVm.IsAnchoredRight)
                             {
