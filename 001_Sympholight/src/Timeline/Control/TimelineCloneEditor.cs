@@ -243,7 +243,8 @@ namespace Sympholight.Timeline.Control
 					// Add throws if the same original ID shows up twice. The map it builds is kept
 					// per original sequence ID and reused as the GUID map the next time the
 					// sequence is cloned, so the same objects get the same IDs again.
-					unusedChildTriggerMap.Add(originalClone.ID, current.ID);
+					if (originalClone != null)
+						unusedChildTriggerMap.Add(originalClone.ID, current.ID);
 				}
 
 				_guidsForUndo[this.OriginalSequence.ID] = unusedChildTriggerMap;
@@ -692,8 +693,7 @@ namespace Sympholight.Timeline.Control
 
 		private void Dispose(bool disposing)
 		{
-			// Dispose can be called more than once, and later calls do nothing. The
-			// InfoControlHolder.ContentChanged handler is not removed here.
+			// Dispose can be called more than once, and later calls do nothing.
 			if (this._disposed)
 			{
 				return;
@@ -705,6 +705,7 @@ namespace Sympholight.Timeline.Control
 				this._validator.Cleanup();
 				((INotifyCollectionChanged)this.SceneModel.Scenes).CollectionChanged -= this.Scenes_CollectionChanged;
 				this.CloneContent.PropertyChanged -= this.contentDesignTimeContainer_PropertyChanged;
+				this._infoControlHolder.ContentChanged -= this.InfoControlHolder_ContentChanged;
 			}
 		}
 
