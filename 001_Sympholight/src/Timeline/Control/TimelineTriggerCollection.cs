@@ -98,11 +98,11 @@ namespace Sympholight.Timeline.Control
                 TimelineTriggerItem trigger = ttTriggers[i];
                 if (trigger.TriggerPoint.ID == dtco.ID) {
                     Triggers.Remove(trigger);
-                    return;
+                    break;
                 }
             }
-            // Reached only when no trigger matched the ID. A match returns early and records no
-            // deletion.
+            // Reached whether or not a trigger matched the ID, so the deletion is always
+            // recorded.
             _removedTriggerPoints.Add(dtco.ID);
         }
 
