@@ -410,6 +410,7 @@ namespace Sympholight.Timeline
                 {
                     case CommandScope.Default:
                     case CommandScope.One:
+                    case CommandScope.Selection:
                         // Resizing the selection needs both selected items and a selected layer.
                         if (selection.Items.Count != 0 && selection.Layer != null)
                         {
@@ -767,7 +768,7 @@ namespace Sympholight.Timeline
 
         private void EffectItemEvent(EffectItemChangedEventArgs e)
         {
-            if (e.Action == EffectItemChangedAction.PositionOrLengthChanged)
+            if (e.Action == EffectItemChangedAction.PositionOrLengthChanged && _isPreviewEffectExecutedAutomatically)
                 UpdatePreviewIfAutoPlayIsActive();
         }
 
