@@ -358,7 +358,10 @@ namespace Sympholight.Timeline.View.Animation
  private void HandleItemsCollectionChanged(object sencer, NotifyCollectionChangedEventArgs e)
  {
  // Detach the series before modifying the collection to avoid unnecessary re-rendering.
+ if (_lineSeries != null)
+ {
  _lineSeries.ItemsSource = null;
+ }
 
  // Only the first added or removed item is handled; other actions rebuild Keys from the layer.
  switch (e.Action)
