@@ -52,6 +52,7 @@ namespace Sympholight.Timeline.View
 						return;
 					}
 					num2 += item.DockOffset;
+					item.DockOffset = 0L;
 				}
 				num2 = EditUtility.DockToNextItem(item, num2);
 				EditUtility.MoveItemBy(item, num2);
@@ -70,6 +71,7 @@ namespace Sympholight.Timeline.View
 						return;
 					}
 					num2 -= item.DockOffset;
+					item.DockOffset = 0L;
 				}
 				num2 = EditUtility.DockToPreviousItem(item, num2);
 				EditUtility.MoveItemBy(item, -num2);
@@ -93,8 +95,8 @@ namespace Sympholight.Timeline.View
 
 		public static void MoveSelection(long offset, IList<long> snapPositions)
 		{
-			long num = EditUtility.LimitSelectionOffset(offset);
-			EditUtility.ShiftSelection(EditUtility.SnapSelectionOffset(snapPositions, num));
+			long num = EditUtility.SnapSelectionOffset(snapPositions, offset);
+			EditUtility.ShiftSelection(EditUtility.LimitSelectionOffset(num));
 		}
 
 		public static void ResizeEnd(TimelineEffectItem item, long position, IList<long> snapPositions)
@@ -179,7 +181,7 @@ namespace Sympholight.Timeline.View
 			long offset = item.Offset;
 			long sourceLength = item.SourceLength;
 			long num = start - EditUtility.HandleOffset;
-			long num2 = position - num;
+			long num2 = position - num - item.DockOffset;
 			if (item.FadeInLength > 0L)
 			{
 				num2 = EditUtility.SnapOffset(start + item.FadeInLength, num2, snapPositions);
