@@ -622,9 +622,9 @@ namespace Sympholight.Timeline.View
 
             if (parent != null)
             {
-                // The position ignores Offset, unlike the right-click and cursor positions, so it
-                // is relative to the visible left edge.
-                this._masterTrack.InsertMarker((long)Math.Round(e.GetPosition(this._masterTrack).X * this.TimeUnitsPerPixel), string.Empty);
+                // The position includes Offset, like the right-click and cursor positions, so it
+                // is an absolute timeline position.
+                this._masterTrack.InsertMarker(this.Offset + (long)Math.Round(e.GetPosition(this._masterTrack).X * this.TimeUnitsPerPixel), string.Empty);
             }
         }
 
@@ -673,9 +673,9 @@ namespace Sympholight.Timeline.View
 
             // The stop-position canvas is shifted left by the offset in pixels plus a fixed
             // margin, so markers line up with the track area. Example: Offset 1,670,000 at 167000
-            // units per pixel gives 10 + 195 = 205 pixels. OnOffsetChanged uses a margin of 18 for
-            // the same canvas, so the last of the two to run decides the position.
-            double newOffset = Math.Floor(this.Offset / this.TimeUnitsPerPixel) + 195;
+            // units per pixel gives 10 + 18 = 28 pixels. OnOffsetChanged uses the same margin of 18
+            // for the same canvas.
+            double newOffset = Math.Floor(this.Offset / this.TimeUnitsPerPixel) + 18;
             Canvas.SetLeft(this._masterTrackStopPositionList, -newOffset);
         }
 
@@ -1526,7 +1526,7 @@ namespace Sympholight.Timeline.View
             this.CalculateLengths();
             this.RenderMouseCursorPosition();
 
-            // Same shift as in RenderStopPositions but with a margin of 18 rather than 195.
+            // Same shift and margin of 18 as in RenderStopPositions.
             // Example: Offset 334,000 at 167000 units per pixel gives 2 + 18 = 20 pixels to the
             // left.
             double newOffset = Math.Floor(this.Offset / this.TimeUnitsPerPixel) + 18;
