@@ -50,7 +50,7 @@ namespace Sympholight.Timeline.View
 			TimelineBaseTrack.OffsetProperty = TimeLine.OffsetProperty.AddOwner(typeof(TimelineBaseTrack), new FrameworkPropertyMetadata(new PropertyChangedCallback(HandleOffsetChanged)));
 			HasEndProperty = DependencyProperty.Register("HasEnd", typeof(bool), typeof(TimelineBaseTrack));
 			ShowLengthProperty = TimeLine.ShowLengthProperty.AddOwner(typeof(TimelineBaseTrack));
-			ItemsProperty = DependencyProperty.Register("Items", typeof(ObservableCollection<TimelineBaseItem>), typeof(TimelineBaseTrack));
+			ItemsProperty = DependencyProperty.Register("Items", typeof(ObservableCollection<TimelineBaseItem>), typeof(TimelineBaseTrack), new PropertyMetadata(null, new PropertyChangedCallback(HandleItemsChanged)));
 		}
 
 		public TimelineBaseTrack(double length)
@@ -89,6 +89,7 @@ namespace Sympholight.Timeline.View
 				this.SetValue(TimelineBaseTrack.ItemsProperty, value);
 				if (value != null)
 				{
+					value.CollectionChanged -= this.HandleCollectionChanged;
 					value.CollectionChanged += this.HandleCollectionChanged;
 				}
 			}
@@ -135,6 +136,7 @@ namespace Sympholight.Timeline.View
 			base.OnApplyTemplate();
 			if (this.Items != null)
 			{
+				this.Items.CollectionChanged -= this.HandleCollectionChanged;
 				this.Items.CollectionChanged += this.HandleCollectionChanged;
 			}
 			// Parts are read after the template applies, so offset and children can only be laid
@@ -253,7 +255,7 @@ namespace Sympholight.Timeline.View
 		protected override Size ArrangeOverride(Size arrangeBounds)
 		{
 			Size result = base.ArrangeOverride(arrangeBounds);
-			if (this.Client != null)
+			if (this.Client != null && this.Items != null)
 			{
 				double actualHeight = this.Client.ActualHeight;
 				// Items take the client height so they fill the track vertically.
@@ -364,9 +366,26 @@ namespace Sympholight.Timeline.View
 			((TimelineBaseTrack)d).UpdateOffset();
 		}
 
+		private static void HandleItemsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			TimelineBaseTrack track = (TimelineBaseTrack)d;
+			ObservableCollection<TimelineBaseItem> oldItems = e.OldValue as ObservableCollection<TimelineBaseItem>;
+			if (oldItems != null)
+			{
+				oldItems.CollectionChanged -= track.HandleCollectionChanged;
+			}
+			ObservableCollection<TimelineBaseItem> newItems = e.NewValue as ObservableCollection<TimelineBaseItem>;
+			if (newItems != null)
+			{
+				newItems.CollectionChanged -= track.HandleCollectionChanged;
+				newItems.CollectionChanged += track.HandleCollectionChanged;
+				track.UpdateChildren();
+			}
+		}
+
 		private void UpdateChildren()
 		{
-			if (this.content != null)
+			if (this.content != null && this.Items != null)
 			{
 				double num = base.TimeUnitsPerPixel;
 				// Children are rebuilt from Items each time, so the canvas always mirrors the
