@@ -278,11 +278,11 @@ public class TimelineLayer : INotifyPropertyChanged
 
     public virtual void Delete()
     {
-        // Always takes the first item, because RemoveItem shrinks the list at the front. Only
+        // Always takes the first remaining effect item, because RemoveItem shrinks the list. Only
         // effect items are removed in this loop.
-        while (Items.Count != 0)
+        while (Items.OfType<TimelineEffectItem>().Any())
         {
-            if (Items[0] is TimelineEffectItem item)
+            if (Items.OfType<TimelineEffectItem>().First() is TimelineEffectItem item)
             {
                 var item2 = item;
                 item2.Delete();
