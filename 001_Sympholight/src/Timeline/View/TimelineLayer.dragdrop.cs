@@ -134,7 +134,7 @@ namespace Sympholight.Timeline.View
                 toolTip.IsOpen = false;
                 effectItem.Start = trackStart;
                 effectItem.UpdateMargin();
-                routedEventArgs.Effects = DragDropEffects.None;
+                routedEventArgs.Effects = DragDropEffects.Copy;
                 dropData.Mode = TimelineDataContainer.DropMode.Empty;
                 return true;
             }
