@@ -35,6 +35,10 @@ namespace Sympholight.Timeline.View
                     timelineTrackItem.Layer.Delete();
                     base.RemoveItem(timelineTrackItem);
                 }
+                else
+                {
+                    base.RemoveItem(base.Items[A.OF.IQ(46570)]);
+                }
             }
         }
 
