@@ -519,8 +519,8 @@ namespace Sympholight.Timeline.View
                     case TimelineDataContainer.DropMode.Push:
                         AddItem(item);
                         // Push moves the following item right by the overlap so it starts where
-                        // the dropped item ends. With no following item the method returns without
-                        // the release event or e.Handled.
+                        // the dropped item ends. With no following item the drop is reported as a
+                        // plain add.
                         if (item.NextItem != null)
                         {
                             var offset = item.End - item.NextItem.Start;
@@ -528,7 +528,8 @@ namespace Sympholight.Timeline.View
                             RaiseEvent(new EffectItemChangedEventArgs(EffectItemChangedEvent, EffectItemChangedAction.Move, item.Context, timelineLayer, Modifier.None));
                             break;
                         }
-                        return;
+                        RaiseEvent(new EffectItemChangedEventArgs(EffectItemChangedEvent, EffectItemChangedAction.Add, item.Context, timelineLayer, Modifier.None));
+                        break;
                     case TimelineDataContainer.DropMode.Squeeze:
                     {
                         long start;
@@ -602,11 +603,11 @@ namespace Sympholight.Timeline.View
         {
             var item = _mTimelineLayer.FindItemAt(start);
             // A cut inside an item, not on its start, is passed on to the item's own layers at the
-            // offset relative to the item; only every second layer index is visited.
+            // offset relative to the item; every layer index is visited.
             if (item != null && item.Start != start)
             {
                 var layerCount = item.GetRequiredLayers(1);
-                for (var i = 0; i < layerCount; i += 2)
+                for (var i = 0; i < layerCount; i++)
                 {
                     item.GetLayer(i).UpdateTrack(start - item.Start, end);
                 }
