@@ -78,20 +78,11 @@ namespace Sympholight.Timeline.View
 			{
 				return (ObservableCollection<TimelineBaseItem>)this.GetValue(TimelineBaseTrack.ItemsProperty);
 			}
-			// Moves the change handler to the new collection so only the current one triggers
-			// relayout.
+			// The Items callback moves the change handler to the new collection so only the
+			// current one triggers relayout.
 			set
 			{
-				if (this.Items != null)
-				{
-					this.Items.CollectionChanged -= this.HandleCollectionChanged;
-				}
 				this.SetValue(TimelineBaseTrack.ItemsProperty, value);
-				if (value != null)
-				{
-					value.CollectionChanged -= this.HandleCollectionChanged;
-					value.CollectionChanged += this.HandleCollectionChanged;
-				}
 			}
 		}
 
@@ -134,11 +125,6 @@ namespace Sympholight.Timeline.View
 		public override void OnApplyTemplate()
 		{
 			base.OnApplyTemplate();
-			if (this.Items != null)
-			{
-				this.Items.CollectionChanged -= this.HandleCollectionChanged;
-				this.Items.CollectionChanged += this.HandleCollectionChanged;
-			}
 			// Parts are read after the template applies, so offset and children can only be laid
 			// out from here on.
 			this.content = (Canvas)this.GetTemplateChild(TimelineBaseTrack.ContentPart);
