@@ -256,8 +256,12 @@ namespace Sympholight.Timeline.View
 
 		private void OnSelection(object sender, RoutedEventArgs e)
 		{
-			// The selected event bubbles from nested tree items too, so a header also reports
-			// selection of items below it.
+			// The selected event bubbles from nested tree items too, so only selection of this
+			// header itself is reported.
+			if (!ReferenceEquals(e.OriginalSource, this))
+			{
+				return;
+			}
 			RaiseEvent(new RoutedEventArgs(ItemSelectionEvent, this));
 		}
 		#endregion
