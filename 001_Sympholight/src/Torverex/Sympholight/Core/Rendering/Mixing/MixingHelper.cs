@@ -1067,12 +1067,12 @@ namespace Torverex.Sympholight.Core.Rendering.Mixing
         // intensity blends the two are color and RGBW, and for RGBW blends they are color and
         // intensity. Both items are checked against the target, so the order only matters if one
         // target could match both.
-        if (types.Item1 != null && to.ContentClass.IsKindOf(types.Item1.ContentClass))
+        if (types.Item1 != null && types.Item1.ContentClass.IsKindOf(to.ContentClass))
         {
           return types.Item1;
         }
 
-        if (types.Item2 != null && to.ContentClass.IsKindOf(types.Item2.ContentClass))
+        if (types.Item2 != null && types.Item2.ContentClass.IsKindOf(to.ContentClass))
         {
           return types.Item2;
         }
