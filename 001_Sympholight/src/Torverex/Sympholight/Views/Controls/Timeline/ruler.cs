@@ -467,7 +467,7 @@ namespace Torverex.Sympholight.Views.Controls.Timeline
                     {
                         if (valA >= 60)
                         {
-                            text = (valA / 60).ToString() + "s";
+                            text = (timeSpan.Minutes + valA / 60).ToString() + "m" + (valA % 60).ToString() + "s";
                         }
                         else
                         {
@@ -498,7 +498,7 @@ namespace Torverex.Sympholight.Views.Controls.Timeline
                     {
                         if (labelMinute >= 60)
                         {
-                            text = (labelMinute / 60).ToString() + "m";
+                            text = ((long)timeSpan.TotalHours + labelMinute / 60).ToString() + ":" + (labelMinute % 60).ToString() + "m";
                         }
                         else
                         {
@@ -587,6 +587,11 @@ namespace Torverex.Sympholight.Views.Controls.Timeline
                     {
                         rawShowValue -= 60;
                         minuteValue += 1;
+                    }
+                    if (minuteValue >= 60)
+                    {
+                        minuteValue %= 60;
+                        valHour += 1;
                     }
                     tempXValue += fiveSecondLength;
                 }
