@@ -398,14 +398,13 @@ namespace Sympholight.Undo.ContentModel
 
         protected override bool CoreCanExecute()
         {
-            // Both execute and undo need the object to be absent, so undo runs only when the
-            // object is no longer found.
+            // Execute needs the object to be absent, and undo needs it to be present.
             return _content.Find(_guid) == null;
         }
 
         protected override bool CoreCanUnExecute()
         {
-            return CoreCanExecute();
+            return _content.Find(_guid) != null;
         }
 
         public override string GetUndoDescription()
@@ -789,7 +788,7 @@ namespace Sympholight.Undo.ContentModel
                     {
                         // The position is remembered so undo can put the element back where it
                         // was. It stays -1 when the value is not in the collection, and then undo
-                        // appends it.
+                        // does nothing.
                         _index = collection.IndexOf(value);
                         if (_index >= 0)
                         {
@@ -815,7 +814,7 @@ namespace Sympholight.Undo.ContentModel
                 if (property?.Description.Type is ObjectRefCollectionPropertyType)
                 {
                     CollectionPropertyValue<DesignTimeContentObject> collection = property.Value;
-                    if (collection != null)
+                    if (collection != null && _index >= 0)
                     {
                         // If the collection has shrunk so the old index is out of range, the
                         // element is added at the end instead.
@@ -827,8 +826,7 @@ namespace Sympholight.Undo.ContentModel
                         {
                             property.AddCollectionValue(value);
                         }
-                        // This Release balances the AddReference from ExecuteCore. It also runs
-                        // when execute found nothing to remove.
+                        // This Release balances the AddReference from ExecuteCore.
                         value.Release();
                     }
                 }
