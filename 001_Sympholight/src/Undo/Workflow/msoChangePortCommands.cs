@@ -175,14 +175,14 @@ namespace Sympholight.Undo.Workflow
                 port.LoadPersistentPort(this.backupPort);
 
                 // Connections are rebuilt from the far end of each saved connection; on an output
-                // port the matched port comes from the connection's out fields, otherwise from its
-                // in fields.
+                // port the matched port comes from the connection's in fields, otherwise from its
+                // out fields.
                 for (int i = 0; i < this.backupPortConnections.Count; i++)
                 {
                     var bc = this.backupPortConnections[i];
                     var targetPort = port.Direction == PortDirection.Output
-                        ? this.FindPortOnTargetModel(bc.OutBlockId, bc.OutPortIdentifier)
-                        : this.FindPortOnTargetModel(bc.InBlockId, bc.InPortIdentifier);
+                        ? this.FindPortOnTargetModel(bc.InBlockId, bc.InPortIdentifier)
+                        : this.FindPortOnTargetModel(bc.OutBlockId, bc.OutPortIdentifier);
 
                     // The signal flag saved with each connection is passed again so the restored
                     // connection keeps it.
