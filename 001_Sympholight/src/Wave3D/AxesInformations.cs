@@ -221,8 +221,8 @@ namespace Sympholight.Wave3D
                 }
             }
 
-            // Z is only returned once the earlier axes have consumed the whole step.
-            if (step == 0)
+            // Z is only returned once the earlier axes have left a step of X's value.
+            if (step == (int)TorverexWaveTools.Axes.X)
             {
                 if (allAxes.HasFlag(TorverexWaveTools.Axes.Z))
                 {
