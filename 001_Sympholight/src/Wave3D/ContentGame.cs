@@ -43,6 +43,7 @@ namespace Sympholight.Wave3D
         {
             if (_scene != null)
             {
+                _configuration = configuration;
                 _scene.Choose(configuration);
                 _scene.Name = _scene.Name ?? configuration.Editors.LayoutEditor.CurrentLayout?.Name;
             }
