@@ -21,9 +21,12 @@ namespace Sympholight.Wave3D.Controls
         /// </summary>
         public static void SetInput(IList<ControlSetting> settings)
         {
-            for (int i = 0; i < settings.Count; i++)
+            lock (m_inputtingLock)
             {
-                m_InputtingQueue.Enqueue(settings[i]);
+                for (int i = 0; i < settings.Count; i++)
+                {
+                    m_InputtingQueue.Enqueue(settings[i]);
+                }
             }
         }
 
@@ -33,9 +36,12 @@ namespace Sympholight.Wave3D.Controls
         /// </summary>
         public static void UnsetInput(IList<ControlSetting> settings)
         {
-            for (int i = 0; i < settings.Count; i++)
+            lock (m_inputtingLock)
             {
-                m_UninputtingQueue.Enqueue(settings[i]);
+                for (int i = 0; i < settings.Count; i++)
+                {
+                    m_UninputtingQueue.Enqueue(settings[i]);
+                }
             }
         }
 
@@ -623,7 +629,7 @@ namespace Sympholight.Wave3D.Controls
 
                                 // The old baseline and its time are kept so other queries for the
                                 // same time can restore them.
-                                m_prev2Wheel = m_prevWheel;
+                                m_prev2Wheel = (int)prevWheel;
                                 m_prevWheel = m_mouseState.Wheel;
 
                                 m_prev2Time = m_prevTime;
@@ -649,7 +655,7 @@ namespace Sympholight.Wave3D.Controls
                             {
                                 result = prevWheel - m_mouseState.Wheel;
 
-                                m_prev2Wheel = m_prevWheel;
+                                m_prev2Wheel = (int)prevWheel;
                                 m_prevWheel = m_mouseState.Wheel;
 
                                 m_prev2Time = m_prevTime;
