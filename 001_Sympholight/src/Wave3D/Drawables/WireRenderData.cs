@@ -269,7 +269,7 @@ namespace Sympholight.Wave3D.Drawables
             {
                 highlightBackupColors[colorIndex] = Vertices[index].Color;
                 Vertices[index].Color = Color.Cyan;
-                index += 2;
+                index += 1;
                 colorIndex += 1;
                 if (index == vertexWires.Length)
                 {
@@ -296,7 +296,7 @@ namespace Sympholight.Wave3D.Drawables
             while (vertexWires[index] == wire)
             {
                 Vertices[index].Color = highlightBackupColors[colorIndex];
-                index += 2;
+                index += 1;
                 colorIndex += 1;
                 if (index == vertexWires.Length)
                 {
