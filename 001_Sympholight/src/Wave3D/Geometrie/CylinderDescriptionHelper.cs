@@ -49,9 +49,8 @@ namespace Sympholight.Wave3D.Geometrie
             };
 
 
-            // Triangle count comes from the front buffer even though the back buffer holds far
-            // fewer indices (4N against 12N).
-            Mesh backMesh = new Mesh(0, 8, 0, frontIndexBuffer.IndexCount / 3, vertexBuffer, backIndexBuffer, PrimitiveType.TriangleList, 0)
+            // Line count comes from the back buffer, which holds 4N indices (2N segments).
+            Mesh backMesh = new Mesh(0, 8, 0, backIndexBuffer.IndexCount / 2, vertexBuffer, backIndexBuffer, PrimitiveType.LineList, 0)
             {
                 Name = "Back side"
             };
@@ -200,7 +199,7 @@ namespace Sympholight.Wave3D.Geometrie
         }
         /// <summary>
         /// Pairs consecutive ring vertices (front ring, then back) into 4N indices, which describe
-        /// line segments and not triangles even though the mesh draws them as triangles.
+        /// line segments and are drawn as a line list.
         /// </summary>
         private static IndexBuffer MakeBackIndeces(int N)
         {
