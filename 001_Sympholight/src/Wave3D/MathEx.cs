@@ -26,7 +26,7 @@ namespace Sympholight.Wave3D
         public static Matrix CreateOrthogonalProjectionMatrix(float left, float right, float bottom, float top, float zNearPlane, float zFarPlane)
         {
             float width = right - left;
-            float height = bottom - top;
+            float height = top - bottom;
 
             return Matrix.CreateOrthographic(width, height, zNearPlane, zFarPlane);
         }
@@ -100,7 +100,7 @@ namespace Sympholight.Wave3D
         /// <returns>The projected vector in the plane base.</returns>
         public static Vector3 ProjectVectorToPlane(Vector3 vector, Vector3 planeU, Vector3 planeV)
         {
-            return (vector * planeU / (planeU * planeU)) * planeU + (vector * planeV / (planeV * planeV)) * planeV;
+            return (Vector3.Dot(vector, planeU) / Vector3.Dot(planeU, planeU)) * planeU + (Vector3.Dot(vector, planeV) / Vector3.Dot(planeV, planeV)) * planeV;
         }
 
         /// <summary>
@@ -112,7 +112,7 @@ namespace Sympholight.Wave3D
         /// <returns>The projected vector in the plane base.</returns>
         public static Vector3 ProjectVectorToPlaneOrthonormal(Vector3 vector, Vector3 planeU, Vector3 planeV)
         {
-            return (vector * planeU) * planeU + (vector * planeV) * planeV;
+            return Vector3.Dot(vector, planeU) * planeU + Vector3.Dot(vector, planeV) * planeV;
         }
 
         /// <summary>
@@ -157,7 +157,7 @@ namespace Sympholight.Wave3D
             // Dividing by the squared length avoids normalizing projectOn. A zero-length projectOn
             // gives a float division by zero, which produces non-finite values rather than an
             // exception.
-            return (toProject * projectOn / projectOn.LengthSquared()) * projectOn;
+            return (Vector3.Dot(toProject, projectOn) / projectOn.LengthSquared()) * projectOn;
         }
 
         /// <summary>
