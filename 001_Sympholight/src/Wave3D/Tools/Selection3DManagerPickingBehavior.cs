@@ -396,11 +396,11 @@ namespace Sympholight.Wave3D.Tools
             else
             {
                 // A move of 5 pixels or more on either axis without a click switches straight to
-                // AreaSelection. Update() runs again in the same frame so the new state takes
+                // Hover. Update() runs again in the same frame so the new state takes
                 // effect without a one-frame delay.
                 if(Math.Abs(currentMouseState.X - previousMouseState.X) >= 5 || Math.Abs(currentMouseState.Y - previousMouseState.Y) >= 5)
                 {
-                    State = PickingBehaviorState.AreaSelection;
+                    State = PickingBehaviorState.Hover;
                     Update();
                 }
             }
@@ -518,7 +518,7 @@ namespace Sympholight.Wave3D.Tools
 
         private void AreaSelection()
         {
-            if (zoomToArea || currentMouseState.X.Equals(areaLastMouseState.X) || currentMouseState.Y.Equals(areaLastMouseState.Y))
+            if (!zoomToArea && (!currentMouseState.X.Equals(areaLastMouseState.X) || !currentMouseState.Y.Equals(areaLastMouseState.Y)))
             {
                 areaSelectionChangedHandler?.Invoke(this, new AreaSelectionEventArgs(currentMouseState));
             }
@@ -605,7 +605,7 @@ namespace Sympholight.Wave3D.Tools
                 // v3 and v4 span the full viewport along the dominant axis: from the origin to
                 // either the full width or the full height.
                 var v3 = new Vector3(0, 0, 0);
-                var v5 = new Vector3(1, 0, 0); // X Axs
+                var v5 = new Vector3(0, 0, 1); // depth 1
                 var v4 = new Vector3(sameRatio ? WaveServices.GraphicsDevice.RenderState.Viewport.Width : 0, sameRatio ? 0 : WaveServices.GraphicsDevice.RenderState.Viewport.Height, 0);
                 var v6 = new Vector3(v4.X, v4.Y, 1);
 
