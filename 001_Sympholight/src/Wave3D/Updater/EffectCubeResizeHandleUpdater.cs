@@ -68,8 +68,8 @@ namespace Sympholight.Wave3D.Updater
             switch (Layout.Dimensions)
             {
                 case 2:
-                    // The new values go into the command as returned, without being scaled back up
-                    // by 2 or 4.
+                    // UpdatePositionSingle already doubles its results, which undoes the halving
+                    // of the 2D values; the quartered 3D values are doubled once more below.
                     var command2D = new ResizeAndMoveSequenceItemCommand2D(SequenceItem,
                         new Vector2D(newSize.X, newSize.Y),
                         new Vector2D(newPositionAfterResizing.X, newPositionAfterResizing.Y),
@@ -78,8 +78,8 @@ namespace Sympholight.Wave3D.Updater
                     break;
                 case 3:
                     var command3D = new ResizeAndMoveSequenceItemCommand3D(SequenceItem,
-                        new Vector3D(newSize.X, newSize.Y, newSize.Z),
-                        new Vector3D(newPositionAfterResizing.X, newPositionAfterResizing.Y, newPositionAfterResizing.Z),
+                        new Vector3D(newSize.X * 2, newSize.Y * 2, newSize.Z * 2),
+                        new Vector3D(newPositionAfterResizing.X * 2, newPositionAfterResizing.Y * 2, newPositionAfterResizing.Z * 2),
                         _configuration.Editors.TimeLineEditor);
                     CommandManager.RecordCommand(command3D);
                     break;
