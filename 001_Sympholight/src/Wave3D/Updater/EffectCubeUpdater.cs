@@ -20,7 +20,7 @@ namespace Sympholight.Wave3D.Updater
         /// <inheritdoc />
         public override void UpdatePosition(Vector3 newPosition)
         {
-            // Converts the scene position to stored units; a scene X of 1.5 becomes 6.
+            // Converts the scene position to 3D stored units; a scene X of 1.5 becomes 6.
             newPosition *= 4;
 
 
@@ -28,6 +28,8 @@ namespace Sympholight.Wave3D.Updater
             // layout dimension.
             if (SequenceItem.Type.ContentClass.IsKindOf(ChannelGroupEffect2DSequenceItem.Class))
             {
+                // 2D stored values are twice the scene units.
+                newPosition /= 2;
                 var oldPosition = SequenceItem.GetPropertyValue(ChannelGroupEffect2DSequenceItem.PropertyPosition);
                 // A command is skipped only when every axis matches exactly, so even a tiny float
                 // drift records a move.
