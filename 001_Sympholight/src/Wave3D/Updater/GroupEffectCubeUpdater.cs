@@ -34,7 +34,7 @@ namespace Sympholight.Wave3D.Updater
 
             // Small drags below the threshold on X and Y are ignored so that jitter does not flood
             // the undo history with commands. Z is not compared.
-            if (Math.Abs(oldPos.X - newPosition.X) < A.OF.iqe(21466) && Math.Abs(oldPos.Y - newPosition.Y) < A.OF.iqe(21474))
+            if (Math.Abs(oldPos.X - newPosition.X * 1000F) < A.OF.iqe(21466) && Math.Abs(oldPos.Y - newPosition.Y * 1000F) < A.OF.iqe(21474))
             {
                 return;
             }
