@@ -156,6 +156,7 @@ namespace Sympholight.Wave3D.Updater {
                 // (2,1,1) dragged to an X size of 3 gives a factor of 1.5 and an offset of
                 // (3,1.5,1.5).
                 Vector3 offsetSize = elementSizeRf * (float)newResizingFactor;
+                newElementSize = offsetSize;
 
                 // resize each axis so no axis will be smaller than the resizing axis
                 if (Math.Abs(Math.Abs(changedAxis.X) - 1.0f) < cmperr) {
