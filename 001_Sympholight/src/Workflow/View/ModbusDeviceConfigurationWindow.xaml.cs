@@ -42,8 +42,20 @@ namespace Sympholight.Workflow.View
            
             // The screen is picked by the window's top-left corner, so a window spanning two
             // monitors is sized to the one holding that corner.
-            var curentScreen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int) this.Left, (int) this.Top));
+            // The size is returned in device-independent units when the window has a presentation source.
+            var source = PresentationSource.FromVisual(this);
+            var topLeft = new System.Windows.Point(this.Left, this.Top);
+            if (source != null && source.CompositionTarget != null)
+            {
+                topLeft = source.CompositionTarget.TransformToDevice.Transform(topLeft);
+            }
+
+            var curentScreen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int) topLeft.X, (int) topLeft.Y));
             screenSize = new Size(curentScreen.WorkingArea.Width, curentScreen.WorkingArea.Height);
+            if (source != null && source.CompositionTarget != null)
+            {
+                screenSize = (Size)source.CompositionTarget.TransformFromDevice.Transform((Vector)screenSize);
+            }
         }
 
         private void HandleButtonOkClick(object sender, RoutedEventArgs e)
@@ -74,7 +86,7 @@ namespace Sympholight.Workflow.View
                 Size screenSize;
                 GetCurrentScreeDimensions(out screenSize);
                 // Height is the screen's working-area height minus 60, never below 400; e.g. a
-                // 1040-pixel working area gives 980, and a 430-pixel one gives 400.
+                // working area 1040 units high gives 980, and one 430 units high gives 400.
                 this.Height = (screenSize.Height - 60) < 400 ? 400 : (screenSize.Height - 60);
             }
 

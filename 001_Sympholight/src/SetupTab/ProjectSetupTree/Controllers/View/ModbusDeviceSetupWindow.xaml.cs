@@ -41,8 +41,20 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.View
         {
             // The screen is taken from the window's top-left corner, so a window that spans two
             // monitors is sized for the one holding that corner.
-            var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)Left, (int)Top));
+            // The size is returned in device-independent units when the window has a presentation source.
+            var source = PresentationSource.FromVisual(this);
+            var topLeft = new Point(Left, Top);
+            if (source != null && source.CompositionTarget != null)
+            {
+                topLeft = source.CompositionTarget.TransformToDevice.Transform(topLeft);
+            }
+
+            var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)topLeft.X, (int)topLeft.Y));
             screenSize = new Size(screen.WorkingArea.Width, screen.WorkingArea.Height);
+            if (source != null && source.CompositionTarget != null)
+            {
+                screenSize = (Size)source.CompositionTarget.TransformFromDevice.Transform((Vector)screenSize);
+            }
         }
 
         private void HandleButtonOkClick(object sender, RoutedEventArgs e)
@@ -71,8 +83,8 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.View
             {
                 Size screenSize;
                 GetCurrentScreeDimensions(out screenSize);
-                // Height leaves 100 pixels of the working area free, but never goes below 450; for
-                // example, a 1040-pixel working area gives 940, and a 500-pixel one gives 450.
+                // Height leaves 100 units of the working area free, but never goes below 450; for
+                // example, a working area 1040 units high gives 940, and one 500 units high gives 450.
                 Height = (screenSize.Height - 100) < 450 ? 450 : (screenSize.Height - 100);
             }
             // Width is reset to 700 on every visibility change, whether the window is shown or
