@@ -59,8 +59,13 @@ namespace Sympholight.Workflow.View
         /// </summary>
         public void GetCurrentScreeDimensions(out Size screenSize)
         {
-            var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)this.Left, (int)this.Top));
-            screenSize = new Size(screen.WorkingArea.Width, screen.WorkingArea.Height);
+            var source = PresentationSource.FromVisual(this);
+            var toDevice = source?.CompositionTarget?.TransformToDevice ?? System.Windows.Media.Matrix.Identity;
+            var fromDevice = source?.CompositionTarget?.TransformFromDevice ?? System.Windows.Media.Matrix.Identity;
+            var topLeft = toDevice.Transform(new Point(this.Left, this.Top));
+            var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)topLeft.X, (int)topLeft.Y));
+            var workingSize = fromDevice.Transform(new Vector(screen.WorkingArea.Width, screen.WorkingArea.Height));
+            screenSize = new Size(workingSize.X, workingSize.Y);
         }
 
         #region Private Methods
