@@ -59,8 +59,9 @@ namespace Sympholight.Workflow.View
         /// </summary>
         public void GetCurrentScreeDimensions(out Size screenSize)
         {
-            var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)this.Left, (int)this.Top));
-            screenSize = new Size(screen.WorkingArea.Width, screen.WorkingArea.Height);
+            var toDevice = PresentationSource.FromVisual(this)?.CompositionTarget?.TransformToDevice ?? System.Windows.Media.Matrix.Identity;
+            var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)(this.Left * toDevice.M11), (int)(this.Top * toDevice.M22)));
+            screenSize = new Size(screen.WorkingArea.Width / toDevice.M11, screen.WorkingArea.Height / toDevice.M22);
         }
         #region Private Methods
 
