@@ -15,12 +15,12 @@ namespace Sympholight.Workflow.ViewModel
       DateTime t = (DateTime)value;
 
       DateTimeFormatInfo ti = CultureInfo.CurrentCulture.DateTimeFormat;
-      // The "hh" pattern is a 12-hour clock with no AM/PM marker. For example, 14:05:30 shows as
-      // 02:05:30.
-      var formatWithSeconds = @"hh" + ti.TimeSeparator + @"mm" + ti.TimeSeparator + @"ss";
-      var formatWithoutSeconds = @"hh" + ti.TimeSeparator + @"mm";
+      // The "HH" pattern is a 24-hour clock. For example, 14:05:30 shows as
+      // 14:05:30.
+      var formatWithSeconds = @"HH" + ti.TimeSeparator + @"mm" + ti.TimeSeparator + @"ss";
+      var formatWithoutSeconds = @"HH" + ti.TimeSeparator + @"mm";
 
-      // Seconds are shown only when they are non-zero. For example, 14:05:00 shows as 02:05.
+      // Seconds are shown only when they are non-zero. For example, 14:05:00 shows as 14:05.
       if (t.Second != 0)
       {
         return t.ToString(formatWithSeconds);
@@ -52,9 +52,12 @@ namespace Sympholight.Workflow.ViewModel
       };
       DateTime date;
 
-      // If parsing fails, the result is left as DateTime.MinValue and returned anyway. A
+      // If parsing fails, no value is passed back to the source. A
       // successful parse takes today's date, because only a time is given.
-      DateTime.TryParseExact((string)value, formats, CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out date);
+      if (!DateTime.TryParseExact((string)value, formats, CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out date))
+      {
+        return System.Windows.DependencyProperty.UnsetValue;
+      }
 
       return date;
     }
