@@ -88,7 +88,7 @@ namespace Sympholight.Workflow.ViewModel
                 }
                 // Convert.ToInt32 throws OverflowException for trailing digit runs beyond the
                 // Int32 range.
-                SortName = tmp.Substring(0, startOfNumber) + string.Format("{0:sssssssssss}", Convert.ToInt32(num));
+                SortName = tmp.Substring(0, startOfNumber) + string.Format("{0:00000000000}", Convert.ToInt32(num));
 
             }
         }
