@@ -411,7 +411,7 @@ namespace Sympholight.Workflow.ViewModel
         /// <summary>
         /// "&lt;all&gt;" switches on every direction each value supports, a group of the device
         /// configuration those of its values and off those of the others; "&lt;individual&gt;"
-        /// leaves the values as they are. mUpdateEnabled is set meanwhile, so these changes do not
+        /// leaves the values as they are. mUpdateEnabled is cleared meanwhile, so these changes do not
         /// select the individual group.
         /// </summary>
         private void ApplySelectedValueGroup()
@@ -430,7 +430,7 @@ namespace Sympholight.Workflow.ViewModel
             }
 
             bool updateEnabled = mUpdateEnabled;
-            mUpdateEnabled = true;
+            mUpdateEnabled = false;
             foreach (ModbusBlockValueSetupItem item in this.ModbusValueList)
             {
                 bool inGroup = group.GroupType == ModbusPresetGroupType.All || (configGroup != null && configGroup.IsValueIdentifierInGroup(item.Identifier));
@@ -520,11 +520,11 @@ namespace Sympholight.Workflow.ViewModel
 
         /// <summary>
         /// Switching an input or output back to the individual group only happens while
-        /// mUpdateEnabled is false.
+        /// mUpdateEnabled is true.
         /// </summary>
         private void PresetValue_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (!mUpdateEnabled)
+            if (mUpdateEnabled)
             {
                 if (e.PropertyName == "IsInputActive" || e.PropertyName == "IsOutputActive")
                 {
