@@ -61,9 +61,9 @@ namespace Sympholight.Workflow.ViewModel
 			if (_portViewModels.Count == 0)
 				FillDefaultTriggerTimes();
 
-			// Filling can mark the dialog dirty (FillDefaultTriggerTimes does), so reset it here
-			// so a freshly opened dialog starts with Apply disabled.
-			IsDirty = false;
+			// Loading can mark the dialog dirty, so reset it here so a freshly opened dialog starts
+			// with Apply disabled, unless a default entry was created, which Apply must write.
+			IsDirty = _portViewModels.Count == 0;
 		}
 
 		public ICommand AddTriggerTimeCommand
