@@ -186,8 +186,8 @@ namespace Sympholight.Workflow.ViewModel
         private void Apply(object obj)
         {
             InsertValuesIntoBlockAndRecordForUndo();
-            // IsDirty stays true after applying, so Apply remains available.
-            IsDirty = true;
+            // IsDirty is cleared after applying, so Apply is unavailable until the next change.
+            IsDirty = false;
         }
 
         private void ApplyAndClose(object obj)
