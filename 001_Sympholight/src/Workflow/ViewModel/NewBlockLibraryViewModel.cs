@@ -575,9 +575,9 @@ namespace Sympholight.Workflow.ViewModel
             TreeNodeItem subCategoryNode = FindSubHeader(categoryNode, subCategoryName);
             if (subCategoryNode == null)
             {
-                // A new sub-category takes its template-only flag in a different argument position
-                // from the one ConstructFixedHierarchy uses.
-                subCategoryNode = new TreeNodeItem(subCategoryName, blockSortOrder, this, Guid.Empty, categoryNode, null, null, targetInstance.BlockType, showSubHeaderOnlyInTemplateMode, false, "");
+                // A new sub-category takes its template-only flag in the same argument position
+                // as the one ConstructFixedHierarchy uses.
+                subCategoryNode = new TreeNodeItem(subCategoryName, blockSortOrder, this, Guid.Empty, categoryNode, null, null, targetInstance.BlockType, false, showSubHeaderOnlyInTemplateMode, "");
                 categoryNode.AddChild(subCategoryNode);
             }
             
