@@ -240,7 +240,13 @@ namespace Sympholight.Workflow.ViewModel
                 {
                     for (int i = 0; i < SignalFlag.Ports.Count; i++)
                     {
-                        UnsubscribePort((IInterchangeableInputContent)SignalFlag.Ports[i]);
+                        var portContent = (IInterchangeableInputContent)SignalFlag.Ports[i];
+                        UnsubscribePort(portContent);
+                        IWorkflowTabModel portTab = portContent.Owner?.Owner?.GetTab(portContent.Owner.ShowTab);
+                        if (portTab != null)
+                        {
+                            portTab.TabNameChanged -= HandleTabNameChanged;
+                        }
                     }
                     SignalFlag.ColorChanged -= HandleColorChanged;
                     SignalFlag.NameChanged -= HandleNameChanged;
@@ -367,6 +373,24 @@ namespace Sympholight.Workflow.ViewModel
                         }
                     }
                 }
+
+                ResubscribeSharedHandlers();
+            }
+        }
+
+        private void ResubscribeSharedHandlers()
+        {
+            for (int i = 0; i < SignalFlag.Ports.Count; i++)
+            {
+                var content = (IInterchangeableInputContent)SignalFlag.Ports[i];
+                content.Owner.DisplayNameChanged -= HandleBlockDisplayNameChanged;
+                content.Owner.DisplayNameChanged += HandleBlockDisplayNameChanged;
+                IWorkflowTabModel tab = content.Owner.Owner.GetTab(content.Owner.ShowTab);
+                if (tab != null)
+                {
+                    tab.TabNameChanged -= HandleTabNameChanged;
+                    tab.TabNameChanged += HandleTabNameChanged;
+                }
             }
         }
 
@@ -412,11 +436,9 @@ namespace Sympholight.Workflow.ViewModel
             {
                 if (port == _connectedPorts[i])
                 {
-                    // The tab is taken from the owning port here, while block renames use the
-                    // connected port's own tab.
-                    var owningPort = (IInterchangeableInputContent)SignalFlag?.OwningPort;
-                    IWorkflowTabModel tab = owningPort?.Owner?.Owner?.GetTab(owningPort.Owner.ShowTab);
+                    // The tab is taken from the connected port's own block, as for block renames.
                     IDesignTimeBlock block = ((IInterchangeableInputContent)port).Owner;
+                    IWorkflowTabModel tab = block?.Owner?.GetTab(block.ShowTab);
                     _connectedPortNames[i] = FormatEntry(tab?.TabName, block?.DisplayName, port);
                     return;
                 }
