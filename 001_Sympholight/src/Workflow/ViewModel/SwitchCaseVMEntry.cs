@@ -46,9 +46,16 @@ namespace Sympholight.Workflow.ViewModel
                 if (_matchExpression != value)
                 {
                     _matchExpression = value;
-                    // Only this entry's flag is recomputed; entries that held the same old or new
-                    // expression keep their previous HasError until their own expression changes.
+                    // This entry's flag and the flags of all entries in the parent collection are
+                    // recomputed, since entries that held the same old or new expression may change state.
                     HasError = ContainsDuplicate();
+                    if (Parent != null)
+                    {
+                        foreach (var entry in Parent)
+                        {
+                            entry.HasError = entry.ContainsDuplicate();
+                        }
+                    }
 
                     OnPropertyChanged(nameof(MatchExpression));
                 }
