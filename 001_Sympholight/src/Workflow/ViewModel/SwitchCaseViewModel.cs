@@ -159,6 +159,14 @@ namespace Sympholight.Workflow.ViewModel
                             old.PropertyChanged -= LookupTableEntries_PropertyChanged;
                         }
                     }
+                    if (args.NewItems != null)
+                    {
+                        foreach (SwitchCaseVMEntry newEntry in args.NewItems)
+                        {
+                            newEntry.Parent = LookupTableEntries;
+                            newEntry.PropertyChanged += LookupTableEntries_PropertyChanged;
+                        }
+                    }
                     // Removing an entry does not clear the HasError flag of a later duplicate, so
                     // this recount can still report an error that no longer applies.
                     HasErrors = LookupTableEntries.Any(entry => entry.HasError);
