@@ -89,8 +89,7 @@ namespace Sympholight.Workflow.ViewModel
         
 
       // This looks the model up by the tab Id, not by TemplateId, and the result may be null. The
-      // check below covers null, but the copy step further down reads the model again without that
-      // check.
+      // question below and the copy step further down both check for null and an empty edit list.
       var workflowModel = Owner.WorkflowModel.FindRegisteredModel(Id);
       IPersistentWorkflowTemplate template;
 
@@ -118,7 +117,7 @@ namespace Sympholight.Workflow.ViewModel
         }
       }
 
-      if (save)
+      if (save && workflowModel != null && workflowModel.TemplateEditList.Count >= 1)
       {
         // Configure save file dialog box
         var dlg = new SaveFileDialog
@@ -139,10 +138,9 @@ namespace Sympholight.Workflow.ViewModel
             string.Format(Resources.TEMPLATE_FILE_NAME, workflowModel.TemplateEditList[0].TemplateId, _templateFileExtension));
           try
           {
-            // With no overwrite flag, File.Copy throws IOException if the chosen file already
-            // exists, even after the dialog confirms the overwrite. That case ends up in the
-            // IOException handler below.
-            System.IO.File.Copy(templateSourceFile, filename);
+            // The overwrite flag lets File.Copy replace a file that the dialog has already
+            // confirmed for overwriting.
+            System.IO.File.Copy(templateSourceFile, filename, true);
           }
           catch (ArgumentNullException ex)
           {
@@ -213,7 +211,12 @@ namespace Sympholight.Workflow.ViewModel
 
         // The template is built before the file is opened, so a failure in this step is not logged
         // by the catch below.
-        var persistentModel = PersistentModelWriter.SavePersistentTemplate(this.Owner.WorkflowModel.FindRegisteredModel(Id).TemplateEditList[0]);
+        var workflowModel = this.Owner.WorkflowModel.FindRegisteredModel(Id);
+        if (workflowModel == null || workflowModel.TemplateEditList.Count < 1)
+        {
+          return;
+        }
+        var persistentModel = PersistentModelWriter.SavePersistentTemplate(workflowModel.TemplateEditList[0]);
 
         try
         {
