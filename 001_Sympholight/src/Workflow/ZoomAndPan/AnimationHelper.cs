@@ -33,6 +33,13 @@ namespace Sympholight.Workflow.ZoomAndPan
 			// animation starts.
 			if (double.IsInfinity(currentValue) || double.IsNaN(currentValue))
 			{
+				animatableElement.SetValue(dependencyProperty, toValue);
+
+				if (completedEvent != null)
+				{
+					completedEvent(animatableElement, EventArgs.Empty);
+				}
+
 				return;
 			}
 
