@@ -65,7 +65,8 @@ namespace Torverex.Controllers.DeviceManagement
 			var configuredDevice = liveDevice.ConfiguredDevice;
 			liveDevice.SetConfiguredDevice(null);
 			
-			_liveDevices.TryRemove((liveDevice.Type, liveDevice.Identifier), out _);
+			((ICollection<KeyValuePair<(string type, string liveDeviceIdentifier), LiveDevice>>)_liveDevices).Remove(
+				new KeyValuePair<(string type, string liveDeviceIdentifier), LiveDevice>((liveDevice.Type, liveDevice.Identifier), liveDevice));
 
 			if (configuredDevice == null)
 				return;
