@@ -68,17 +68,23 @@ namespace Torverex.Controllers.Net
 		
 		public override void JoinMulticastGroup(uint multicastGroupAddress)
 		{
-			if (_multicastGroups.Add(multicastGroupAddress))
+			lock (_multicastGroups)
 			{
-				SendJoinMulticastGroupRequest(multicastGroupAddress);
+				if (_multicastGroups.Add(multicastGroupAddress))
+				{
+					SendJoinMulticastGroupRequest(multicastGroupAddress);
+				}
 			}
 		}
 
 		public override void LeaveMulticastGroup(uint multicastGroupAddress)
 		{
-			if (_multicastGroups.Remove(multicastGroupAddress))
+			lock (_multicastGroups)
 			{
-				SendLeaveMulticastGroupRequest(multicastGroupAddress);
+				if (_multicastGroups.Remove(multicastGroupAddress))
+				{
+					SendLeaveMulticastGroupRequest(multicastGroupAddress);
+				}
 			}
 		}
 		
@@ -153,9 +159,12 @@ namespace Torverex.Controllers.Net
 				}
 
 				// A new socket has no memberships, so every group joined so far is rejoined here.
-				foreach (var multicastGroup in _multicastGroups)
+				lock (_multicastGroups)
 				{
-					SendJoinMulticastGroupRequest(multicastGroup);
+					foreach (var multicastGroup in _multicastGroups)
+					{
+						SendJoinMulticastGroupRequest(multicastGroup);
+					}
 				}
 				
 				while (true)

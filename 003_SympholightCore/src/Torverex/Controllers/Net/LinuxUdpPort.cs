@@ -51,14 +51,20 @@ namespace Torverex.Controllers.Net
 
 		public override void JoinMulticastGroup(uint multicastGroupAddress)
 		{
-			if (_multicastGroups.Add(multicastGroupAddress))
-				SetMembership(SocketOptionName.AddMembership, multicastGroupAddress);
+			lock (_multicastGroups)
+			{
+				if (_multicastGroups.Add(multicastGroupAddress))
+					SetMembership(SocketOptionName.AddMembership, multicastGroupAddress);
+			}
 		}
 
 		public override void LeaveMulticastGroup(uint multicastGroupAddress)
 		{
-			if (_multicastGroups.Remove(multicastGroupAddress))
-				SetMembership(SocketOptionName.DropMembership, multicastGroupAddress);
+			lock (_multicastGroups)
+			{
+				if (_multicastGroups.Remove(multicastGroupAddress))
+					SetMembership(SocketOptionName.DropMembership, multicastGroupAddress);
+			}
 		}
 
 		public override bool SendTo(byte[] buffer, int length, uint ipAddress, ushort port)
@@ -122,8 +128,11 @@ namespace Torverex.Controllers.Net
 				}
 			}
 
-			foreach (var multicastGroup in _multicastGroups)
-				SetMembership(SocketOptionName.AddMembership, multicastGroup);
+			lock (_multicastGroups)
+			{
+				foreach (var multicastGroup in _multicastGroups)
+					SetMembership(SocketOptionName.AddMembership, multicastGroup);
+			}
 
 			var buffer = new byte[2048];
 			var readable = new List<Socket>(3);
