@@ -167,8 +167,8 @@ namespace A
             // long as the block, so it is never detached.
             outputPort.PortModeChanged += new System.EventHandler<Torverex.Contracts.Internal.EventArgs.ValueChangedEventArgs<SympholightCore.Workflow.Model.PortMode>>(OnOutputPortModeChanged);
 
-            // The inputs are built once, during construction. Nothing in this class calls the
-            // rebuild again when the selector's type changes.
+            // The inputs are built here, during construction, and rebuilt whenever the selector's
+            // type changes.
             RebuildInterchangeableInputs();
         }
 
@@ -183,9 +183,16 @@ namespace A
             // The base handling runs first, so the framework has finished its own processing of
             // the type change before the change is copied to the other ports.
             base.OnPortDataTypeChanged(port);
-            // The output port is skipped when it is the port that changed. For any other port, the
-            // output takes on that port's data type, so the output and the row and column inputs
-            // keep one shared type.
+            // A selector type change rebuilds the row and column inputs and leaves the other types alone.
+            if (ReferenceEquals(port, selectorPort))
+            {
+                RebuildInterchangeableInputs();
+                return;
+            }
+
+            // The output port is skipped when it is the port that changed. For any other port
+            // except the selector, the output takes on that port's data type, so the output and the
+            // row and column inputs keep one shared type.
             if (!ReferenceEquals(port, outputPort))
             {
 
