@@ -768,6 +768,10 @@ namespace A
                 while ((0L < num))
                 {
                     int num2 = source.Read(buffer, 0, ((int)(((buffer.Length < num) ? buffer.Length : num))));
+                    if ((num2 <= 0))
+                    {
+                        break;
+                    }
                     destination.Write(buffer, 0, num2);
                     num = (num - num2);
                 }
@@ -866,6 +870,13 @@ namespace A
                 permissions.PermitOnly();
                 try
                 {
+                    string rootPath = Path.GetFullPath(Directory).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                    string fullPath = Path.GetFullPath(systemPath);
+                    if ((!string.Equals(fullPath.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar), rootPath, StringComparison.Ordinal) 
+                                && !fullPath.StartsWith((rootPath + Path.DirectorySeparatorChar), StringComparison.Ordinal)))
+                    {
+                        throw new FileNotFoundException();
+                    }
                     this.ServePath(context, systemPath);
                 }
                 catch (Exception exn)

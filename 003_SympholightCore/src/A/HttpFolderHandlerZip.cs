@@ -132,6 +132,13 @@ namespace A
                 _permSet.PermitOnly();
                 try
                 {
+                    var rootPath = Path.GetFullPath(Directory).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                    var fullPath = Path.GetFullPath(filepath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                    if (fullPath != rootPath && !fullPath.StartsWith(rootPath + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                    {
+                        throw new FileNotFoundException();
+                    }
+
                     ProcessRequest(context, filepath);
                 }
                 catch (Exception ex)

@@ -264,6 +264,13 @@ namespace A
                 this.permissions.PermitOnly();
                 try
                 {
+                    string rootPath = System.IO.Path.GetFullPath(this.Directory).TrimEnd(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar);
+                    string fullPath = System.IO.Path.GetFullPath(text).TrimEnd(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar);
+                    if (fullPath != rootPath && !fullPath.StartsWith(rootPath + System.IO.Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                    {
+                        throw new System.IO.FileNotFoundException();
+                    }
+
                     this.ServePath(context, text);
                 }
                 catch (Exception ex)
