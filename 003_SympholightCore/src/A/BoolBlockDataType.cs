@@ -71,9 +71,9 @@ internal sealed class BoolBlockDataType : ZEM<bool>
         SympholightCore.Workflow.Model.BlockPropertyValueRangeAttribute blockPropertyValueRangeAttribute = (SympholightCore.Workflow.Model.BlockPropertyValueRangeAttribute)description.GetAttribute(SympholightCore.Workflow.Model.BlockPropertyValueRangeAttribute.AttributeID);
         if (blockPropertyValueRangeAttribute != null)
         {
-            // The range bounds are cast straight to bool, so a range on a non-bool source throws
-            // here.
-            min = Clamp(min, (bool)blockPropertyValueRangeAttribute.Min, (bool)blockPropertyValueRangeAttribute.Max);
+            // The range bounds are converted to bool, so a numeric bound becomes false for zero
+            // and true otherwise.
+            min = Clamp(min, Convert.ToBoolean(blockPropertyValueRangeAttribute.Min, CultureInfo.InvariantCulture), Convert.ToBoolean(blockPropertyValueRangeAttribute.Max, CultureInfo.InvariantCulture));
         }
         SympholightCore.Workflow.Model.Descriptors.BoolBlockPropertyDescriptor boolBlockPropertyDescriptor = new SympholightCore.Workflow.Model.Descriptors.BoolBlockPropertyDescriptor(description.Identifier, description.DisplayName, min, description.Access, description.Description, description.Category, hashSet.ToArray());
         // Copies the source's attributes after construction so the range attribute still applies

@@ -76,7 +76,7 @@ namespace A
             long initialValue = 0L;
             var range = (BlockPropertyValueRangeAttribute)description.GetAttribute(BlockPropertyValueRangeAttribute.AttributeID);
             if (range != null) {
-                initialValue = Clamp(initialValue, (long)range.Min, (long)range.Max);
+                initialValue = Clamp(initialValue, Convert.ToInt64(range.Min, System.Globalization.CultureInfo.InvariantCulture), Convert.ToInt64(range.Max, System.Globalization.CultureInfo.InvariantCulture));
             }
             var result = new Int64BlockPropertyDescriptor(description.Identifier, description.DisplayName, initialValue, description.Access, description.Description, description.Category, dataTypes.ToArray());
             // Attributes are copied onto the new descriptor after it is built.

@@ -67,7 +67,7 @@ namespace A
             if (range != null) {
                 // The default is clamped to the range bounds, so a range such as [5,10] can
                 // move it off zero.
-                initialValue = Clamp(initialValue, (double)range.Min, (double)range.Max);
+                initialValue = Clamp(initialValue, Convert.ToDouble(range.Min, System.Globalization.CultureInfo.InvariantCulture), Convert.ToDouble(range.Max, System.Globalization.CultureInfo.InvariantCulture));
             }
             var result = new NullableDoubleBlockPropertyDescriptor(description.Identifier, description.DisplayName, initialValue, description.Access, description.Description, description.Category, dataTypes.ToArray());
             result.SetAttributes(description.GetAttributes());

@@ -138,5 +138,16 @@ namespace Sympholight.Tests.Workflow
             Assert.NotNull(constant.GetPort(A.YAM.age));
             Assert.NotNull(constant.GetPort(A.YAM.agj));
         }
+
+        [Fact]
+        public void PropertyConvertedToAnotherTypeKeepsItsNumericRange()
+        {
+            var number = new DoubleBlockPropertyDescriptor("fade", "Fade", 5d, WorkflowPropertyAccess.DesignTimeRuntimeReadable, "Fade")
+                .AddAttributes(new BlockPropertyValueRangeAttribute(2d, 10d));
+
+            Assert.Equal(true, A.BoolBlockDataType.Instance.CreateConvertedDescriptor(number).GetInitialValue());
+            Assert.Equal(2L, A.Int64BlockDataType.Instance.CreateConvertedDescriptor(number).GetInitialValue());
+            Assert.Equal("2", SympholightCore.Workflow.Model.DataTypes.StringBlockDataType.Instance.CreateConvertedDescriptor(number).GetInitialValue());
+        }
     }
 }

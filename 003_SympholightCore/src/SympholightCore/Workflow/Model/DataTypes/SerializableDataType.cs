@@ -88,7 +88,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
                 propertyDescriptor.Category,
                 System.Linq.Enumerable.ToArray(dataTypes));
 
-            runtimeDescriptor.AddAttributes(propertyDescriptor.GetAttributes());
+            runtimeDescriptor.SetAttributes(propertyDescriptor.GetAttributes());
 
             return runtimeDescriptor;
         }

@@ -104,9 +104,9 @@ namespace SympholightCore.Workflow.Model.DataTypes
             var attr = (BlockPropertyValueRangeAttribute)propertyDescriptor.GetAttribute(BlockPropertyValueRangeAttribute.AttributeID);
             if (attr != null)
             {
-                // The range Min and Max are cast to string, so a range attribute with non-string
-                // bounds throws here.
-                initialValue = Clamp(initialValue, (string)attr.Min, (string)attr.Max);
+                // The range Min and Max are converted to text with the invariant culture, so a
+                // numeric range such as [0, 10] becomes ["0", "10"].
+                initialValue = Clamp(initialValue, System.Convert.ToString(attr.Min, CultureInfo.InvariantCulture), System.Convert.ToString(attr.Max, CultureInfo.InvariantCulture));
             }
 
             var runtimeDescriptor = new StringBlockPropertyDescriptor(
@@ -120,7 +120,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
 
             // All design-time attributes, including the range, carry over to the runtime
             // descriptor.
-            runtimeDescriptor.AddAttributes(propertyDescriptor.GetAttributes());
+            runtimeDescriptor.SetAttributes(propertyDescriptor.GetAttributes());
 
             return runtimeDescriptor;
         }
