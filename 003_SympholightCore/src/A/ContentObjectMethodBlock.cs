@@ -110,6 +110,10 @@ namespace A
               {
                 argumentProperties.AddRange(methodArgumentProperties);
                 argumentPorts.AddRange(methodArgumentPorts);
+                if (method.ReturnType != null)
+                {
+                  TryAddArgument(argumentProperties, argumentPorts, method.ReturnType, OPS.K(86640), ContentObjectMethodArgumentDirection.Out, OPS.K(86663));
+                }
               }
             }
           }
