@@ -357,7 +357,7 @@ namespace A
 
         private void OnSlaveBusinterfaceDisconnected(IBusRole role, IBusInterface busInterface)
         {
-            ExternalDaliLine externalLine = daliMgr.GetDaliLine(role.Bus.ID);
+            ExternalDaliLine externalLine = role?.Bus != null ? daliMgr.GetDaliLine(role.Bus.ID) : null;
             if (externalLine != null)
             {
                 DaliDeviceAddress address = busInterface.GetAttributeValue(DaliLineInputBusInterface.AttributeDeviceAddress);
