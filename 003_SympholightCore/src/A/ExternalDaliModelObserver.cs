@@ -339,7 +339,7 @@ namespace A
 
         private void DisconnectSlaveInterface(BusRole role, BusInterface busInterface)
         {
-            if (_daliManager.GetDaliLine(role.Bus.ID) != null)
+            if (role?.Bus == null || _daliManager.GetDaliLine(role.Bus.ID) != null)
             {
                 // correct line engine id
                 DaliDeviceAddress address = busInterface.GetAttributeValue<DaliDeviceAddress>(DaliLineInputBusInterface.AttributeDeviceAddress);
