@@ -511,6 +511,7 @@ namespace A
                     // another double press, and clearing the timers cancels the pending short and
                     // long push of the first press.
                     buttonCtx.LastPressTime = 0;
+                    buttonCtx.LastReleaseTime = 0;
                     buttonCtx.ShortPushTime = 0;
                     buttonCtx.LongPushTime = 0;
                     buttonCtx.IsLongPushActive = false;

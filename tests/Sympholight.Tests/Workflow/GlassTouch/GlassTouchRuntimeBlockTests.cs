@@ -43,12 +43,13 @@ namespace Sympholight.Tests.Workflow.GlassTouch
             public event EventHandler NameChanged { add { } remove { } }
             public string GetIdentifierString() => "panel-1";
             public event EventHandler<EBusEndpointEventArgs> KeyPressed;
-            public event EventHandler<EBusEndpointEventArgs> KeyReleased { add { } remove { } }
+            public event EventHandler<EBusEndpointEventArgs> KeyReleased;
             public event EventHandler<EBusEndpointEventArgs> JogModified;
             public event EventHandler<EBusEndpointEventArgs> InfraredReceived;
             public EBusLedState[] Leds;
             public void SetLedState(EBusLedState[] ledStates) => Leds = (EBusLedState[])ledStates.Clone();
             public void Press(uint keyBit) => KeyPressed?.Invoke(this, new EBusEndpointEventArgs(keyBit));
+            public void Release(uint keyBit) => KeyReleased?.Invoke(this, new EBusEndpointEventArgs(keyBit));
             public void Jog(uint data) => JogModified?.Invoke(this, new EBusEndpointEventArgs(data));
             public void Infrared(uint data) => InfraredReceived?.Invoke(this, new EBusEndpointEventArgs(data));
         }
@@ -137,6 +138,38 @@ namespace Sympholight.Tests.Workflow.GlassTouch
 
                 Assert.True(((RuntimeDataPort<bool>)running.Ports.Single(p => p.Identifier == GlassTouchBlock.GetButtonIsPressedIdentifier("2"))).CurrentValue);
                 Assert.Equal(EBusLedState.On, panel.Leds[2]);
+            });
+        }
+
+        /// <summary>
+        /// With its double-press output shown, a key pressed twice quickly (a double press) and then
+        /// let go no longer reads as pressed.
+        /// </summary>
+        [Fact]
+        public void AKeyReleasedAfterADoublePressIsNoLongerPressed()
+        {
+            Run((systemModel, devices, workflow, tab, runtime, observer) =>
+            {
+                workflow.RegisterBlockFactory(new GlasstouchT6DesignTimeBlockFactory(devices, observer, new ISystemDeviceType[] { EBusEndpointTypes.TorverexGlasstouchT6 }, workflow, null));
+                runtime.RegisterBlockFactory(new GlassTouchT6BlockFactory(devices, workflow, new FunctionalInterfaceProvider()));
+                var device = systemModel.Create(EBusEndpointTypes.TorverexGlasstouchT6, Guid.NewGuid());
+                var designed = workflow.CreateDesignTimeBlock(GlassTouchT6Block.Type, 0, 0, tab, device.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                var running = Assert.IsType<GlassTouch6ButtonRuntimeBlock>(runtime.FindBlock(designed.Id));
+                var panel = new Panel();
+                devices.AddLiveDevice(panel, EBusEndpointTypes.TorverexGlasstouchT6);
+                Assert.True(devices.MatchLiveDeviceToSystemDevice(devices.GetInterfaces().Single(d => d.LiveDevice == panel), device));
+                var isPressed = (RuntimeDataPort<bool>)running.Ports.Single(p => p.Identifier == GlassTouchBlock.GetButtonIsPressedIdentifier("2"));
+                ((PortHiddenAttribute)designed.Ports.Single(p => p.Identifier == GlassTouchBlock.GetButtonDoublePressIdentifier("2")).GetAttribute(PortHiddenAttribute.AttributeID)).Hidden = false;
+
+                foreach (var step in new Action[] { () => panel.Press(0x04), () => panel.Release(0x04), () => panel.Press(0x04) })
+                {
+                    step();
+                    System.Threading.Thread.Sleep(50);
+                }
+                Assert.True(isPressed.CurrentValue);
+                panel.Release(0x04);
+
+                Assert.False(isPressed.CurrentValue);
             });
         }
 

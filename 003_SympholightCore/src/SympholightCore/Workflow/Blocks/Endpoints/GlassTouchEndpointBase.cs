@@ -436,6 +436,7 @@ namespace SympholightCore.Workflow.Blocks.Endpoints
 				{
 					//	Reset state (single-click generates "key pressed-released" twice, even while we're handling double push), and report.
 					btn.LastPressTime = 0;
+					btn.LastReleaseTime = 0;
 					btn.ShortPushTime = 0;
 					btn.LongPushStartTime = 0;
 					btn.IsHandlingLongPush = false;
