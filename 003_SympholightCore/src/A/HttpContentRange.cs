@@ -245,6 +245,10 @@ namespace A
                 {
                     var buflen = fileStream.Read(buffer, 0, // Zwecks remainder < buffer.Length <== last part may be smaller!
                         buffer.Length < remainder ? buffer.Length : (int)remainder);
+                    if (0 == buflen) // Dateiende erreicht, keine weiteren Bytes lesbar
+                    {
+                        break;
+                    }
                     output.Write(buffer, 0, buflen); // Schreibe in den Output state die der Buffer gerade an inhalt hat
                     remainder -= buflen; // Ziehe die Anzahl der Bytes aus dem remaindingcounter zurück.
                 }
