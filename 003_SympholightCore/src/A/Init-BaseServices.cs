@@ -169,6 +169,11 @@ namespace A
                 while (0L < num)
                 {
                     int num2 = source.Read(buffer, 0, (int)((long)buffer.Length < num ? (long)buffer.Length : num));
+                    if (0 == num2)
+                    {
+                        throw new System.IO.EndOfStreamException();
+                    }
+
                     target.Write(buffer, 0, num2);
                     num -= num2;
                 }
