@@ -270,7 +270,7 @@ namespace A {
       // A stream that ended early without any error still counts as a failure; for an archive this
       // means not every listed entry was written.
       if (!st.Completed && st.Error == null) {
-        return OPS.K(316723);
+        st.Error = OPS.K(316723);
       }
       if (st.Error == null) {
         @as = 200;
