@@ -115,16 +115,16 @@ namespace A
             {
                 // The duration property is in seconds; for example 2.5 gives 2500 ms.
                 int timeInMilliseconds = (int)(displayDuration.Value * 1000.0);
-                int elapsedTime = timeInMilliseconds;
-                // For a replayed alert the value passed on is the time since the alert arrived,
-                // not the configured duration. An alert older than the duration is dropped.
+                int elapsedTime = 0;
+                // For a replayed alert the value passed on is the time remaining of the configured
+                // duration since the alert arrived. An alert older than the duration is dropped.
                 if (newValueTimeMillis > 0)
                 {
                     elapsedTime = (int)(processTimeMillis - newValueTimeMillis);
                 }
                 if (elapsedTime <= timeInMilliseconds)
                 {
-                    device.DisplayAlert(alertString, elapsedTime);
+                    device.DisplayAlert(alertString, timeInMilliseconds - elapsedTime);
                 }
 
                 // Cleared after any attempt, so a pending alert is replayed at most once.

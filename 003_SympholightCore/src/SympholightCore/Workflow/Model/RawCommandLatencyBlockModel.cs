@@ -105,12 +105,12 @@ namespace SympholightCore.Workflow.Model
             // int.
             var limit = (int)(m_timeout.Value * 1000); // Factor for seconds to milliseconds
             var leAlertTime = limit;
-            // Zero means no command is pending, so the latency defaults to the limit and the alert
-            // is still shown.
+            // Zero means no command is pending, so the alert is shown for the full limit; a pending
+            // one is shown for what remains of the limit since it arrived.
             if (m_leTimeInMS > 0)
-                leAlertTime = (int)(currentTimeInMS - m_leTimeInMS);
-            // Alerts above the limit are dropped, but the pending mark is cleared either way.
-            if (leAlertTime <= limit)
+                leAlertTime = limit - (int)(currentTimeInMS - m_leTimeInMS);
+            // Alerts older than the limit are dropped, but the pending mark is cleared either way.
+            if (leAlertTime >= 0)
                 liveLceInterface.DisplayAlert(cmDin, leAlertTime); 
             m_leTimeInMS = 0;
         }
