@@ -205,10 +205,14 @@ namespace A
         /// <param name="e">Contains event/transitional data.</param>
         private void OnDigitalInputChanged(object sender, DigitalInputChangedEventArgs e)
         {
-            // Unlike SyncInputs this casts the port without a null check, so an event for an input
-            // whose port has not been created yet throws.
+            // An input whose port has not been created yet is skipped; OnPortCreated reads its
+            // value from the bitmask once the port is added.
             string key = QXB.H(e.Index + 1);
-            ((RuntimeDataPort<bool>)this.GetPort(key)).SetValueFromOwner(this, e.Value != 0);
+            RuntimeDataPort<bool> port = (RuntimeDataPort<bool>)this.GetPort(key);
+            if (port != null)
+            {
+                port.SetValueFromOwner(this, e.Value != 0);
+            }
         }
     }
 }
