@@ -87,7 +87,7 @@ namespace A
             if (!string.IsNullOrEmpty(fileName))
             {
               var targetPath = Path.Combine(mediaManager.LibraryRootPath, fileName);
-              if (received && !File.Exists(targetPath))
+              if (received && !File.Exists(targetPath) && IsInsideFolder(mediaManager.LibraryRootPath, targetPath))
               {
                 lock (pendingItems)
                 {
@@ -238,6 +238,13 @@ namespace A
               {
                 memoryStream.Seek(0L, SeekOrigin.Begin);
                 synchronizationTarget.ExecuteSynchronized(import.Import);
+                context.Response.StatusCode = 200;
+                context.SendAndClose("Stream configuration updated.", "text/plain");
+              }
+              else
+              {
+                context.Response.StatusCode = 500;
+                context.SendAndClose("There was an issue uploading the stream configuration.", "text/plain");
               }
             }
           }
@@ -361,6 +368,7 @@ namespace A
                 break;
               case LoadShowResult.InvalidContent:
                 context.Response.StatusCode = 500;
+                statusCode = 500;
                 message = "File: " + fileName +
                           " uploaded and but could not be successfully loaded.  There was general invalid content error.";
                 break;
