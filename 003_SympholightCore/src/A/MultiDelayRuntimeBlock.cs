@@ -217,7 +217,7 @@ namespace A {
 					}
 					else {
 						ExecutionFailed = true;
-						_logbook.Error(OPS.K(106696) + Name + OPS.K(106711) + _steps[_currentStepIndex].ValueProperty.Identifier + OPS.K(106834));
+						_logbook.Error(OPS.K(106696) + Name + OPS.K(106711) + _steps[_currentStepIndex].ValueProperty?.Identifier + OPS.K(106834));
 					}
 					_nextStepTime = newNetTime;
 					
@@ -259,14 +259,14 @@ namespace A {
 					// Runs the queued LoopOnce restart; a failure is swallowed so the block stays
 					// stopped.
 					if (_restartAfterRun) {
+						// Cleared before Start, because a zero-hold chain now runs to its end inside Start.
+						_restartAfterRun = false;
 						try {
 							Start();
 						}
 						// for the case that the property value is not assigned
 						catch {//ignored
 						}
-						
-						_restartAfterRun = false;
 					}
 				}
 			}
@@ -302,8 +302,9 @@ namespace A {
 					
 					//Fix for SSOL-573: Zero ms triggers in Multi-Delay can lead to an endless loop
 					if (_steps[_currentStepIndex].HoldTime <= 0) {
-						OnTimerElapsed(HighResolutionCounter.Microseconds);
+						_nextStepTime = DateTime.MinValue;
 						_isRunning = true;
+						OnTimerElapsed(HighResolutionCounter.Microseconds);
 					}
 				}
 				else {
