@@ -183,11 +183,11 @@ namespace A
                                             break;
                                         case 4: //last
                                             // A day counts as "last" when the same weekday one
-                                            // week later is at or beyond the month's final 7 days.
-                                            // A 31-day month therefore accepts days from 17 on.
+                                            // week later falls within the month's final 7 days.
+                                            // A 31-day month therefore accepts days from 18 on.
                                             DateTime NextDate = LastDate.AddDays(7);
                                             if (GetDayOfWeek(DayOfWeek0) == LastDate.DayOfWeek &&
-                                                NextDate.Day >= DateTime.DaysInMonth(LastDate.Year,
+                                                NextDate.Day > DateTime.DaysInMonth(LastDate.Year,
                                                     LastDate.Month) - 7)
                                             {
                                                 if (
