@@ -124,7 +124,10 @@ namespace A
                             .FirstOrDefault(
                                 b => b.Id == libraryId
                             );
-                FillCommands(library);
+                if (library != null)
+                {
+                    FillCommands(library);
+                }
             }
         }
 
@@ -278,7 +281,7 @@ namespace A
                 else
                 {
                     Torverex.Base.Data.IndexDescriptionPair indexPair =
-                        new Torverex.Base.Data.IndexDescriptionPair(Convert.ToInt32(typedEntry.Value), typedEntry.Description);
+                        new Torverex.Base.Data.IndexDescriptionPair(Convert.ToInt32(typedEntry.Value), typedEntry.DisplayName);
                     if (indexPair.Index == Convert.ToInt32(combobox.Default))
                     {
                         defaultValue = indexPair;
