@@ -33,14 +33,12 @@ namespace A
 		}
 
 		/// <summary>
-		/// Clears the text by writing Data directly, bypassing the Text property. The runtime
-		/// property keeps its old value, so a later set of that same value may raise no change and
-		/// the label would stay blank.
+		/// Clears the text through the Text property, so the runtime property and Data stay in
+		/// step and OnPropertyChanged sends the update.
 		/// </summary>
 		public void BY()
 		{
-			Data.Text = "";
-			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
+			SetPropertyValue<string, string>(ApLabel.PropertyText, "");
 		}
 
 		/// <summary>
@@ -59,8 +57,9 @@ namespace A
 		protected override void OnInitializing(DesignTimeContentObject specification)
 		{
 			base.OnInitializing(specification);
-			// Position and size are not read here; the panel only learns them once a Position or
-			// Size property change arrives.
+			// Position and size are read here, so the first update already carries them.
+			Data.LeftTopPosition = specification.GetPropertyValue<Size2D, Size2D>(ApRect.PropertyPosition);
+			Data.WidthHeightSize = specification.GetPropertyValue<Size2D, Size2D>(ApRect.PropertySize);
 			Data.ID = specification.GetPropertyValue<string, string>(ApBasic.PropertyId);
 			Data.ParentID = specification.GetPropertyValue<string, string>(ApBasic.PropertyParentId);
 			// Tag starts from the content type identifier, not from the Tag property; a later Tag

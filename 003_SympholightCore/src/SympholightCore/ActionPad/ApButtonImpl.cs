@@ -289,6 +289,8 @@ namespace SympholightCore.ActionPad
             // Load the visible properties
             Data.ID = specification.GetPropertyValue(ContentModel.ApBasic.PropertyId);
             Data.ParentID = specification.GetPropertyValue(ContentModel.ApBasic.PropertyParentId);
+            Data.LeftTopPosition = specification.GetPropertyValue(ContentModel.ApRect.PropertyPosition);
+            Data.WidthHeightSize = specification.GetPropertyValue(ContentModel.ApRect.PropertySize);
             Data.Tag = specification.Type.Identifier;
             Data.ZIndex = specification.GetPropertyValue(ContentModel.ApRect.PropertyZIndex);
             Data.Text = specification.GetPropertyValue(ContentModel.ApButtonSettings.PropertyText);

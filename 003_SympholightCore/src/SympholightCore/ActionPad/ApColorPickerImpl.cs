@@ -74,6 +74,8 @@ namespace SympholightCore.ActionPad
             base.OnInitializing(specification);
             Data.ID = specification.GetPropertyValue(ApBasic.PropertyId);
             Data.ParentID = specification.GetPropertyValue(ApBasic.PropertyParentId);
+            Data.LeftTopPosition = specification.GetPropertyValue(ApRect.PropertyPosition);
+            Data.WidthHeightSize = specification.GetPropertyValue(ApRect.PropertySize);
             Data.Tag = specification.Type.Identifier;
             Data.ZIndex = specification.GetPropertyValue(ApRect.PropertyZIndex);
             Data.SetDefault(specification.GetPropertyValue(ApBasicColorPicker.PropertyColor));

@@ -79,6 +79,8 @@ namespace SympholightCore.ActionPad
             //Basic
             Data.ID = specification.GetPropertyValue(ContentModel.ApBasic.PropertyId);
             Data.ParentID = specification.GetPropertyValue(ContentModel.ApBasic.PropertyParentId);
+            Data.LeftTopPosition = specification.GetPropertyValue(ContentModel.ApRect.PropertyPosition);
+            Data.WidthHeightSize = specification.GetPropertyValue(ContentModel.ApRect.PropertySize);
             Data.Tag = specification.Type.Identifier;
 
             //Rect

@@ -195,6 +195,8 @@ class ApToggleButtonImpl : ApBaseImpl<ApToggleButtonData>
         Data.SettingsRequest = ApToggleButton.Type.ContentClass.DisplayName + OPS.K(149850) + ID.ToString() + OPS.K(149850) + ApBasic.PropertyLastUpdated.Identifier;
         Data.ID = specification.GetPropertyValue(ApBasic.PropertyId);
         Data.ParentID = specification.GetPropertyValue(ApBasic.PropertyParentId);
+        Data.LeftTopPosition = specification.GetPropertyValue(ApRect.PropertyPosition);
+        Data.WidthHeightSize = specification.GetPropertyValue(ApRect.PropertySize);
         Data.Tag = specification.Type.Identifier;
         Data.ZIndex = specification.GetPropertyValue(ApRect.PropertyZIndex);
         Data.Text = specification.GetPropertyValue(ApButtonSettings.PropertyText);

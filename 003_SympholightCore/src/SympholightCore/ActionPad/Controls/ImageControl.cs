@@ -41,8 +41,8 @@ namespace Torverex.Content.ActionPad.Controls
         }
 
         /// <summary>
-        /// At initialization, position and size are not read into Data. They are filled only when
-        /// those properties change.
+        /// At initialization, position and size are read into Data with the other values, so the
+        /// first update already carries them.
         /// </summary>
         protected override void OnInitializing(DesignTimeContentObject specification)
         {
@@ -50,6 +50,8 @@ namespace Torverex.Content.ActionPad.Controls
 
             Data.ID = specification.GetPropertyValue(ApBasic.PropertyId);
             Data.ParentID = specification.GetPropertyValue(ApBasic.PropertyParentId);
+            Data.LeftTopPosition = specification.GetPropertyValue(ApRect.PropertyPosition);
+            Data.WidthHeightSize = specification.GetPropertyValue(ApRect.PropertySize);
             // At first the tag comes from the specification's type identifier, not from
             // PropertyTag. A later PropertyTag change overwrites it.
             Data.Tag = specification.Type.Identifier;
