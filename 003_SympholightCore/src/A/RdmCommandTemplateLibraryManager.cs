@@ -576,14 +576,14 @@ namespace A
 
     private static void AddSecondSensorValueSetCommand(ref IRdmCommandTemplateLibrary library)
     {
-      // This template shares Pid 513 and the RdmSet class with the one above, and its item is
-      // identical. Only its Id, display name and description differ, so it is a separate entry in
+      // This template uses Pid 514 with the RdmSet class, and its item is identical to the one
+      // above. Its Pid, Id, display name and description differ, so it is a separate entry in
       // the library.
       IRdmCommandTemplate command = new RdmCommandTemplate
                               {
                                 Version = 1,
                                 Id = Guid.Parse(OPS.K(31875)),
-                                Pid = 513,
+                                Pid = 514,
                                 CommandClass = RdmCommandClass.RdmSet,
                                 DisplayName = OPS.K(31952),
                                 Description = OPS.K(31991)
