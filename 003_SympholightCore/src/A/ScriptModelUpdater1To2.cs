@@ -105,7 +105,7 @@ namespace A
                 try
                 {
                     string scriptName = string.Empty;
-                    foreach (var scriptElement in scriptMapping)
+                    foreach (var scriptElement in scriptMapping ?? new Dictionary<string, Guid>())
                     {
                         if (scriptElement.Value == script.Key)
                         {
