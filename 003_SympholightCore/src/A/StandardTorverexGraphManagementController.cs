@@ -339,6 +339,10 @@ namespace A
                     obj.Release();
                 }
             }
+            else
+            {
+                obj.Release();
+            }
 
             return this.ShowObject(context, baseUri, objectRef, exceptionMsg, successMessage, methodName, args);
         }
