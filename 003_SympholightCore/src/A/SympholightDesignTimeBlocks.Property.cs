@@ -13,6 +13,7 @@ namespace A
       private readonly RuntimeContent runtimeContent;
       private RuntimeContentObject contentObject;
       private RuntimeProperty contentProperty;
+      private StringDescriptionPair contentPropertyIdentifier;
 
       /// <summary>
       /// The held content object is released here, so a destroyed block holds no content object.
@@ -42,6 +43,10 @@ namespace A
 
                contentObject?.Release();
                contentObject = newContentObject;
+               contentProperty = null;
+               ContentObjectPropertyDescriptor newDescriptor = contentObject?.Type.ContentClass.GetPropertyDescriptionByIdentifier(contentPropertyIdentifier?.Id);
+               if (newDescriptor != null)
+                  contentProperty = contentObject.GetProperty(newDescriptor);
             }
             else                  // Same content object, release our extra reference...
                newContentObject?.Release();
@@ -51,6 +56,7 @@ namespace A
             // The property is looked up again from the current content object; it stays null until
             // a content object is set.
             contentProperty = null;
+            contentPropertyIdentifier = ((SCM<StringDescriptionPair>)property).Value;
             ContentObjectPropertyDescriptor propertyDescriptor = contentObject?.Type.ContentClass.GetPropertyDescriptionByIdentifier(((SCM<StringDescriptionPair>)property).Value?.Id);
             if (propertyDescriptor != null)
             {
@@ -69,6 +75,7 @@ namespace A
          if (property.Descriptor.Identifier == OPS.K(140217))
          {
             contentProperty = null;
+            contentPropertyIdentifier = ((SCM<StringDescriptionPair>)property).Value;
             if (contentObject != null)
             {
                ContentObjectPropertyDescriptor propertyDescriptor = contentObject.Type.ContentClass.GetPropertyDescriptionByIdentifier(((SCM<StringDescriptionPair>)property).Value?.Id);
@@ -84,6 +91,7 @@ namespace A
          if (property.Descriptor.Identifier == OPS.K(140217))
          {
             contentProperty = null;
+            contentPropertyIdentifier = null;
          }
       }
 
