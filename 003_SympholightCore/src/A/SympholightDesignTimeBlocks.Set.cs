@@ -28,6 +28,11 @@ namespace A
             {
                contentObject?.Release();
                contentObject = newContentObject;
+               contentProperty = null;
+               var nameProperty = GetProperty(OPS.K(140217)) as SCM<StringDescriptionPair>;
+               ContentObjectPropertyDescriptor newPropertyDescriptor = (nameProperty == null) ? null : contentObject?.Type.ContentClass.GetPropertyDescriptionByIdentifier(nameProperty.Value?.Id);
+               if (newPropertyDescriptor != null)
+                  contentProperty = contentObject.GetProperty(newPropertyDescriptor);
             }
             else                  // Same content object, release our extra reference...
                newContentObject?.Release();
@@ -100,9 +105,11 @@ namespace A
          else return;                                    // There must be a value...
 
          // Do update...
-         var targetType = (property.Value).GetType();
+         var targetType = property.Value?.GetType();
 
-         if (targetType.IsEnum)
+         if (targetType == null)
+            property.Value = newValue;                   // No current value to take a type from...
+         else if (targetType.IsEnum)
          {
             // Enum targets are converted with Enum.ToObject, which takes underlying integral
             // values. Other types go through Convert.ChangeType, which needs an IConvertible
