@@ -137,7 +137,7 @@ namespace A
                         powerMeterPort.SetValueFromOwner(this, args.Value.Value);
                         break;
                     case TorverexSensorType.AmpereValue:
-                        currentLightStatePort.SetValueFromOwner(this, args.Value.Value);
+                        ampereMeterPort.SetValueFromOwner(this, args.Value.Value);
                         break;
                     // Proximity comes from tag detection messages, not from this reading.
                     case TorverexSensorType.ProximitySensor:
