@@ -107,10 +107,11 @@ namespace A
                 for (int i = firstChannelPortIndex; i < this.Ports.Count; ++i)
                 {
                     RuntimeDataPort port = this.Ports[i] as RuntimeDataPort;
-                    // Each channel port N after the first index uses property 2N as its 1-based
-                    // DMX port index and property 2N+1 as the byte offset in the packet.
-                    RuntimeBlockProperty<long> channelIndex = this.Properties[(i - firstChannelPortIndex) * 2] as RuntimeBlockProperty<long>;
-                    RuntimeBlockProperty<long> offset = this.Properties[(i - firstChannelPortIndex) * 2 + 1] as RuntimeBlockProperty<long>;
+                    // Each channel port N after the first index uses channel property 2N as its
+                    // 1-based DMX port index and channel property 2N+1 as the byte offset in the
+                    // packet; channel properties follow the fixed ones.
+                    RuntimeBlockProperty<long> channelIndex = this.Properties[firstChannelPropertyIndex + (i - firstChannelPortIndex) * 2] as RuntimeBlockProperty<long>;
+                    RuntimeBlockProperty<long> offset = this.Properties[firstChannelPropertyIndex + (i - firstChannelPortIndex) * 2 + 1] as RuntimeBlockProperty<long>;
                     if (port != null && channelIndex != null && offset != null)
                     {
                         long currentChannelIndex = channelIndex.Value;
