@@ -75,6 +75,10 @@ namespace A
 			}
 			E.InterfaceAdded -= OnInterfaceAdded;
 			E.InterfaceRemoved -= OnInterfaceRemoved;
+			if (this.managedDevice != null)
+			{
+				this.managedDevice.LiveDeviceChanged -= OnLiveDeviceChanged;
+			}
 		}
 
 		/// <summary>
