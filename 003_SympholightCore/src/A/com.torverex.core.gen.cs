@@ -264,7 +264,7 @@ namespace A
                             // A new hierarchy element is built from the current one and assigned,
                             // rather than edited in place, so the target gets a new hierarchy
                             // object.
-                            SympholightCore.Workflow.Model.HierarchyElement treeHierarchy = new SympholightCore.Workflow.Model.HierarchyElement(targetInstance.TreeHierarchy);
+                            SympholightCore.Workflow.Model.HierarchyElement treeHierarchy = new SympholightCore.Workflow.Model.HierarchyElement(targetInstance.TreeHierarchy) { DisplayName = displayName };
                             targetInstance.DisplayName = displayName;
                             targetInstance.TreeHierarchy = treeHierarchy;
                             return;
@@ -495,7 +495,7 @@ namespace A
                         {
                             // A null name is replaced with fixed text.
                             string displayName = externalDaliLine.DisplayName ?? A.OPS.K(131381);
-                            SympholightCore.Workflow.Model.HierarchyElement treeHierarchy = new SympholightCore.Workflow.Model.HierarchyElement(targetInstance.TreeHierarchy);
+                            SympholightCore.Workflow.Model.HierarchyElement treeHierarchy = new SympholightCore.Workflow.Model.HierarchyElement(targetInstance.TreeHierarchy) { DisplayName = displayName };
                             targetInstance.DisplayName = displayName;
                             targetInstance.TreeHierarchy = treeHierarchy;
                             return;

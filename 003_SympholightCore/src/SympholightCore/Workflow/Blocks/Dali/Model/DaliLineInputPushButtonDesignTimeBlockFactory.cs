@@ -79,7 +79,10 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
                             string displayName = externalDaliLine.DisplayName ?? OPS.K(131381);
                             // A new hierarchy object is assigned, not the same one, so the change
                             // shows as a new value.
-                            var treeHierarchy = new HierarchyElement(targetInstance.TreeHierarchy);
+                            var treeHierarchy = new HierarchyElement(targetInstance.TreeHierarchy)
+                            {
+                                DisplayName = displayName
+                            };
 
                             targetInstance.DisplayName = displayName;
                             targetInstance.TreeHierarchy = treeHierarchy;
