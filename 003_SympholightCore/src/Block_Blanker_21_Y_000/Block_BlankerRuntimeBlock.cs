@@ -53,7 +53,10 @@ namespace Block_Blanker_21_Y_000
 			_showFileManager.FinishLoad += OnParameterChanged;
 			_engineCore.Started += OnParameterChanged;
 
-			Element.PropertyChanged += OnElementPropertyChanged;
+			if (Element != null)
+			{
+				Element.PropertyChanged += OnElementPropertyChanged;
+			}
 		}
 
 		protected override void OnDestroy()
@@ -227,8 +230,15 @@ namespace Block_Blanker_21_Y_000
 		{
 			base.OnSynchronize(old, current);	
 
+			if (old != null)
+			{
+				old.PropertyChanged -= OnElementPropertyChanged;
+			}
+
 			if (current != null)
 			{
+				current.PropertyChanged -= OnElementPropertyChanged;
+				current.PropertyChanged += OnElementPropertyChanged;
 				RuntimeDataPort<string> blankTextPort = (RuntimeDataPort<string>)GetPort(rPortBlankText.PortDescriptor);
 				if (blankTextPort != null)
 				{
