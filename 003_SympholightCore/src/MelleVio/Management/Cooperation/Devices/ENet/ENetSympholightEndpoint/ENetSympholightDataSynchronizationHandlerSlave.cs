@@ -259,7 +259,7 @@ namespace MelleVio.Management.Cooperation.Devices.ENet.ENetSympholightEndpoint
             }
 
             // set new target world clock time
-            this.Handler.CooperationManager.CooperationEngineModule.PrepareSchedulerForTime(currentDataSet.DataSet.ApplyTime);
+            this.Handler.CooperationManager.CooperationEngineModule.PrepareSchedulerForTime(message.ApplyTime);
 
             // back-off till apply time is agreed upon
             currentDataSet.PublishDataSetRequest = message;
