@@ -34,5 +34,13 @@ namespace Sympholight.Tests.Http
                 server.Stop();
             }
         }
+
+        [Fact]
+        public void TheGatewayDescriptionIsOneJsonObject()
+        {
+            var description = Newtonsoft.Json.Linq.JObject.Parse(new GatewayTemplate().TransformText());
+
+            Assert.Equal("_New Device", (string)description["io"][0]["nm"]);
+        }
     }
 }

@@ -821,8 +821,7 @@ internal class GatewayTemplate : ErrorPageTemplateBase
          }]
    }
    ]
-	}
-}");
+	}");
         return this.GenerationEnvironment.ToString();
     }
 }
