@@ -112,7 +112,7 @@ internal sealed class ShowDataResponse
                 Uri.EscapeDataString(runtimeContent[count].GetPropertyValue(BaseContentClass.PropertyDisplayName)),
                 count);
         }
-        return val;
+        return val + "}";
     }
 
     /// <summary>
@@ -125,10 +125,10 @@ internal sealed class ShowDataResponse
         for (var count = 0; count < items.Count; count++)
         {
             // Tab text and ID are percent-escaped for the same reason as the show names.
-            val = val + Uri.EscapeDataString(items[count].GetPropertyValue(ApTab.PropertyText)) + "\",\"id\":\"" +
+            val = val + ",{\"name\":\"" + Uri.EscapeDataString(items[count].GetPropertyValue(ApTab.PropertyText)) + "\",\"id\":\"" +
                 Uri.EscapeDataString(items[count].GetPropertyValue(ApBasic.PropertyId)) + "\"}";
         }
-        return val;
+        return val + "}";
     }
 
     /// <summary>
@@ -137,7 +137,7 @@ internal sealed class ShowDataResponse
     private string SerializeFile()
     {
         // Doubled braces are literal braces in string.Format; only {0}, {1} and {2} are filled in.
-        return string.Format("{{\"file\":{{{0}{1}{2}}}}}",
+        return string.Format("{{\"file\":{{{0},{1},{2}}}}}",
             SerializeReplaceMap(),      // replace map
             SerializeActiveContent(),   // active content
             SerializeVersion());        // version gateway
@@ -150,8 +150,8 @@ internal sealed class ShowDataResponse
     {
         var val = "\"replaceMap\":{";
         foreach (KeyValuePair<string, string> replacement in _replaceMap)
-            val += string.Format("\"{0}\":\"{1}\",", replacement.Key, replacement.Value);
-        return val;
+            val += string.Format("\"{0}\":\"{1}\",", replacement.Key, HttpUtility.JavaScriptStringEncode(replacement.Value));
+        return val.TrimEnd(',') + "}";
     }
 
     /// <summary>
