@@ -464,11 +464,11 @@ internal sealed class ShowRequestHandler : IHttpRequestHandler
         mimeType = MimeTypeUtility.GetMimeType(null);
 
         // relative path with media ID first
-        var subPath = name.Split(Path.DirectorySeparatorChar);
-        if (subPath.Length > 1)
+        var subPath = name.Split('\\');
+        if (subPath.Length > 2)
         {
             // get media from library
-            var mediaId = new Guid(subPath[1]);
+            var mediaId = new Guid(subPath[2]);
             IMediaLibraryItemInternal mediaItem = _mediaManager.FindById(mediaId);
             if (mediaItem != null)
             {
