@@ -556,9 +556,15 @@ namespace RdmManager_Support.Model
                             RdmIdentifier? id = e.ModelElementId.ToFixtureIdentifier(); //Aus modelElementId wird fixture extrahiert 
                             if (id != null)
                             {
+                                bool removed;
                                 lock (this.identifiers)
                                 {
-                                    this.identifiers.Remove((RdmIdentifier)id);
+                                    removed = this.identifiers.Remove((RdmIdentifier)id);
+                                }
+
+                                if (removed)
+                                {
+                                    this.PollMapping();
                                 }
                             }
                         }
