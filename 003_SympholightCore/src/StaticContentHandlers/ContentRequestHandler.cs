@@ -148,8 +148,8 @@ namespace StaticContentHandlers
 
             if (filename.StartsWith("/AP/light/", StringComparison.Ordinal))
             {
-                string lightPath = Path.Combine(rootPath, filename);
-                string lightBase = Path.GetFullPath(Path.Combine(rootPath, "/AP/light/"));
+                string lightPath = Path.Combine(rootPath, filename.TrimStart('/', Path.DirectorySeparatorChar));
+                string lightBase = Path.GetFullPath(Path.Combine(rootPath, "AP/light/"));
                 // Comparing the fully resolved paths rejects names whose ".." segments lead
                 // outside the light folder. Such names get the same reply as a missing icon.
                 if (!Path.GetFullPath(lightPath).StartsWith(lightBase, StringComparison.Ordinal))
