@@ -189,6 +189,7 @@ namespace Sympholight.Core.Cooperation.DataSynchronization.Handler.FeatureHandle
             {
                 changedDevices.Add(managedDevice);
                 managedDevice.CooperationDevice = null;
+                managedDevice.LiveDevice?.RemoveCooperationDevice();
             }
             else
             {
