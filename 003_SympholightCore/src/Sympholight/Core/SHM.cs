@@ -833,9 +833,9 @@ namespace Sympholight.Core
 					break;
 				case NotifyCollectionChangedAction.Remove:
                     bool flag = false;
-                    // This reads NewItems for a Remove action. Items that are not found leave the
+                    // This reads OldItems for a Remove action. Items that are not found leave the
                     // flag false, and then no rebuild is done.
-                    foreach (int current in e.NewItems)
+                    foreach (int current in e.OldItems)
                     {
                         LayoutItem layoutItem = this.CurrentGroup.Layout.Elements[current] as LayoutItem;
                         if (layoutItem != null)
