@@ -19,6 +19,12 @@ namespace SympholightCore.ActionPad
         /// </summary>
         private readonly object _lockObj = new object();
 
+        /// <summary>
+        /// Children whose ApScriptContentUpdated this tab is currently subscribed to; released
+        /// before each rebuild of the child list.
+        /// </summary>
+        private readonly List<ApImpl> _subscribedChildren = new List<ApImpl>();
+
         public ApTabImpl(RuntimeContent owner, ContentObjectType type, Guid id, object designTimeObjectIdentificator) : 
                         base(owner, type, id, null, designTimeObjectIdentificator)
         {
@@ -168,6 +174,10 @@ namespace SympholightCore.ActionPad
                 Data.Items.Clear();
                 Data.Ids.Clear();
 
+                foreach (var child in _subscribedChildren)
+                    child.ApScriptContentUpdated -= childObj_ApScriptContentUpdated;
+                _subscribedChildren.Clear();
+
                 foreach (var item in value)
                 {
                     // Only ApImpl children are kept; any other object type is skipped and never
@@ -175,9 +185,10 @@ namespace SympholightCore.ActionPad
                     var card = item as ApImpl;
                     if (card != null)
                     {
-                        // Subscribes on every rebuild without unsubscribing first, so a child
-                        // present in several rebuilds gets the handler once per rebuild.
+                        // Earlier subscriptions were released above, so each child in the
+                        // current list gets the handler once.
                         card.ApScriptContentUpdated += childObj_ApScriptContentUpdated;
+                        _subscribedChildren.Add(card);
 
                         var itemData = JsonHelper.Deserialize<ApBaseData>(card.Json);
                         // A child whose JSON does not deserialise is left out of both lists,

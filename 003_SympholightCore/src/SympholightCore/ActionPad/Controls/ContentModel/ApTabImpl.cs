@@ -21,6 +21,11 @@ namespace Torverex.Content.ActionPad.Controls.ContentModel
         /// </summary>
         private readonly object _itemsLock = new object();
 
+        /// <summary>
+        /// Children this tab is subscribed to; released before each rebuild of Data.Items.
+        /// </summary>
+        private readonly List<ApImpl> _children = new List<ApImpl>();
+
         public ApTabImpl(RuntimeContent owner, ContentObjectType type, Guid id, object designTimeObjectIdentificator)
             : base(owner, type, id, null, designTimeObjectIdentificator)
         {
@@ -228,15 +233,21 @@ namespace Torverex.Content.ActionPad.Controls.ContentModel
             lock (_itemsLock)
             {
                 Data.Items.Clear();
+                foreach (ApImpl child in _children)
+                {
+                    child.ApScriptContentUpdated -= Child_ApScriptContentUpdated;
+                }
+                _children.Clear();
                 // Null entries are skipped; the cast to ApImpl throws if an entry is not an
                 // ApImpl.
                 foreach (
                     ApImpl child in
                         from RuntimeContentObject childObject in items where childObject != null select childObject)
                 {
-                    // Subscribes again on every rebuild without unsubscribing, so a child kept
-                    // across rebuilds receives one more handler each time.
+                    // Earlier subscriptions were released above, so each child gets the handler
+                    // once.
                     child.ApScriptContentUpdated += Child_ApScriptContentUpdated;
+                    _children.Add(child);
                     Data.Items.Add(child.Json);
                 }
             }
