@@ -118,6 +118,16 @@ namespace SympholightCore.ActionPad.Blocks.Runtime {
         protected override void OnContentUpdated(ApProgressbar content, ApProgressbar previousContent) {
             base.OnContentUpdated(content, previousContent);
 
+            // The base passes the old control first and the new one second, so here "content" is
+            // the control left and "previousContent" the one now targeted.
+            if (content != null) {
+                content.PropertyChanged -= Content_PropertyChanged;
+            }
+            if (previousContent != null) {
+                previousContent.PropertyChanged -= Content_PropertyChanged;
+                previousContent.PropertyChanged += Content_PropertyChanged;
+            }
+
             if (previousContent != null) {
 
                 // These hard casts throw if the port or property exists with another generic type;
