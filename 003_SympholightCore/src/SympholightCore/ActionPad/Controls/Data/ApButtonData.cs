@@ -180,13 +180,20 @@ namespace Torverex.Content.ActionPad.Controls.Data
             }
         }
         /// <summary>
-        /// This is the serialized form of TextPadding. After deserialization _textPadding is not
+        /// This is the serialized form of TextPadding. After deserialization _textPadding is
         /// rebuilt from it, because DataContractSerializer does not run the constructor.
         /// </summary>
         [DataMember]
         private ApThickness Padding
         {
             get; set;
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            if (Padding != null)
+                _textPadding = new Thickness2D { Left = Padding.Left, Top = Padding.Top, Right = Padding.Right, Bottom = Padding.Bottom };
         }
 
         [DataMember]
