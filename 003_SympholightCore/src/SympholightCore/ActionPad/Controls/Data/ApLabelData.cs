@@ -160,7 +160,7 @@ namespace Torverex.Content.ActionPad.Controls.Data
         }
 
         /// <summary>
-        /// Private and serialized. After loading, TextPadding is not refilled from these values.
+        /// Private and serialized. After loading, TextPadding is refilled from these values.
         /// </summary>
         ApThickness padding;
         /// <summary>
@@ -171,6 +171,19 @@ namespace Torverex.Content.ActionPad.Controls.Data
         {
             get { return padding; }
             set { padding = value; }
+        }
+
+        [OnDeserialized]
+        private void RestoreTextPadding(StreamingContext context)
+        {
+            textPadding = new Thickness2D();
+            if (padding != null)
+            {
+                textPadding.Left = padding.Left;
+                textPadding.Top = padding.Top;
+                textPadding.Right = padding.Right;
+                textPadding.Bottom = padding.Bottom;
+            }
         }
 
         ApColor border;
