@@ -96,37 +96,44 @@ namespace SympholightCore
             string settings = string.Format(@"{{""CssFileCount"":{0},""CssFiles"":[", objs.Count);
             for(int i=0;i< objs.Count;i++)
             {
+                if (i > 0)
+                {
+                    settings += ",";
+                }
                 settings += string.Format(@"{{""File"":""{0}"",""Index"":{1}}}", Uri.EscapeDataString(objs[i].GetPropertyValue(BaseContentClass.PropertyDisplayName)), i);
             }
-            return settings;
+            return settings + "]}";
         }
 
         private string _prepareSettings(IList<RuntimeContentObject> objs)
         {
-            string settings = string.Format(@"{{""CssFileCount"":{0},""CssFiles"":[", objs.Count);
+            // The page script parses this as JSON, drops TabCount and splits the remaining value.
+            string settings = string.Format(@"{{""TabCount"":{0},""Tabs"":""", objs.Count);
             for (int i = 0; i < objs.Count; i++)
             {
                 // Each item is written as "text-id|", with both parts escaped, so neither '-' nor
                 // '|' inside a value breaks the split in the page script.
-                settings += Uri.EscapeDataString(objs[i].GetPropertyValue(ApTab.PropertyText)) + "-" + Uri.EscapeDataString(objs[i].GetPropertyValue(ApBasic.PropertyId)) + "|";
+                settings += Uri.EscapeDataString(objs[i].GetPropertyValue(ApTab.PropertyText)).Replace("-", "%2D") + "-" + Uri.EscapeDataString(objs[i].GetPropertyValue(ApBasic.PropertyId)).Replace("-", "%2D") + "|";
             }
-            return settings;
+            return settings + @"""}";
         }
 
         private string _prepareScript()
         {
-            // The closing brace here ends the whole object, and _prepareUi adds its own closing
+            // The closing brace here ends the js map, and _prepareUi adds the object's closing
             // brace after it.
-            return "{" + _prepareWindowJsResources() + _prepareExecuteFunc() + _prepareCallbacks() + "}";
+            return "{" + _prepareWindowJsResources() + _prepareExecuteFunc() + _prepareCallbacks() + "},";
         }
         private string _prepareWindowJsResources()
         {
             string script = @"""js"":{";
+            string separator = "";
             foreach (KeyValuePair<string, string> pair in _js)
             {
-                // The values are placed into the quoted string unescaped, so the result depends on
-                // what the builders above produce.
-                script = script + string.Format(@"""{0}"":""{1}"",", pair.Key, pair.Value);
+                // Backslashes and quotes in the values are escaped, so each value stays inside its
+                // quoted string.
+                script = script + separator + string.Format(@"""{0}"":""{1}""", pair.Key, pair.Value.Replace(@"\", @"\\").Replace(@"""", @"\"""));
+                separator = ",";
             } 
             return script;
         }
@@ -339,9 +346,9 @@ namespace SympholightCore
                 context.SendAndClose(content, Torverex.Base.Utils.MimeTypeUtility.GetMimeType(url));
                 return;
             }
-            // This prefix also takes every "js/" path, so the per-control branch further down is
-            // never reached from here.
-            if (url.StartsWith(@"js", StringComparison.Ordinal))
+            // A "js/" path is taken here only when an embedded resource matches it; otherwise it
+            // goes on to the per-control branch further down.
+            if (url.StartsWith(@"js", StringComparison.Ordinal) && (!url.StartsWith(@"js" + System.IO.Path.DirectorySeparatorChar, StringComparison.Ordinal) || _fromResources(url) != null))
             {
                 byte[] content = _fromResources(url);
                 if (content == null)
@@ -384,7 +391,7 @@ namespace SympholightCore
                 context.SendAndClose(data, Torverex.Base.Utils.MimeTypeUtility.GetMimeType(url));
                 return;
             }
-            if (url.StartsWith(@"js/", StringComparison.Ordinal))
+            if (url.StartsWith(@"js" + System.IO.Path.DirectorySeparatorChar, StringComparison.Ordinal))
             {
                 string name = System.IO.Path.GetFileNameWithoutExtension(url);
                 ContentClass cClass = null;

@@ -160,8 +160,8 @@ namespace Sympholight.Tests.Http
                 {
                     // the active pad's page, whichever order the pads stand in
                     string api = client.GetStringAsync("/webtouch/api.json").Result;
-                    Assert.StartsWith("({\"js\":{\"css\":\"{\"CssFileCount\":2,", api);
-                    Assert.Contains("{\"File\":\"Lobby\",\"Index\":1}", api);
+                    Assert.StartsWith("({\"js\":{\"css\":\"{\\\"CssFileCount\\\":2,", api);
+                    Assert.Contains("{\\\"File\\\":\\\"Lobby\\\",\\\"Index\\\":1}", api);
                     // the page of the active pad: where its settings are read, and its page
                     string page = Uri.EscapeUriString("{\"SettingsRequest\":\"ActionPad\\/" + padObject.ID + "\\/Settings\",");
                     Assert.Contains("\"ui\":\"" + page, api);
@@ -181,6 +181,38 @@ namespace Sympholight.Tests.Http
                     string escape = "/webtouch/objectmedia/..%5C..%5C" + Path.GetFileName(outside) + "%5Csecret.txt";
                     Assert.Equal(HttpStatusCode.NotFound, client.GetAsync(escape).Result.StatusCode);
                     Assert.Equal(HttpStatusCode.NotFound, client.GetAsync("/webtouch/nothing").Result.StatusCode);
+                }
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void ThePadsAnswerIsAnObjectWhoseEntriesAreJson()
+        {
+            var tab = design.CreateObject(ApTab.Type);
+            tab.SetPropertyValue(ApBasic.PropertyId, "tab-1");
+            tab.SetPropertyValue(ApTab.PropertyText, "Lights");
+            var pad = design.CreateObject(ApContent.Type);
+            pad.SetPropertyValue(BaseContentClass.PropertyDisplayName, "Lobby");
+            pad.SetPropertyValue(ApContent.PropertyActive, true);
+            pad.SetPropertyValue(ApContent.PropertyItems, new CollectionPropertyValue<DesignTimeContentObject>(new[] { tab }));
+            engine.RuntimeContent.GetInstance(pad.ID, true);
+
+            var server = HttpServerTests.StartServer(handler);
+            try
+            {
+                using (var client = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:" + server.Port) })
+                {
+                    string api = client.GetStringAsync("/webtouch/api.json").Result;
+                    var answer = Newtonsoft.Json.Linq.JObject.Parse(api.Substring(1, api.Length - 2));
+                    var css = Newtonsoft.Json.Linq.JObject.Parse((string)answer["js"]["css"]);
+                    Assert.Equal("Lobby", (string)css["CssFiles"][0]["File"]);
+                    var tabs = Newtonsoft.Json.Linq.JObject.Parse((string)answer["js"]["0"]);
+                    Assert.Equal(1, (int)tabs["TabCount"]);
+                    Assert.Equal("Lights-tab%2D1|", (string)tabs["Tabs"]);
                 }
             }
             finally
