@@ -55,7 +55,7 @@ this.Write("function remove(name){\r\n\tvar e=document.getElementById(name);\r\n
                     "nVer = mver[prop];\r\n                                        break;\r\n                    " +
                     "                }\r\n                                }\r\n                                if ((typ" +
                     "eof(minVer) == \'string\') && (minVer.length > 0)){\r\n                                    " +
-                    "window.location=\"http://\" +window.jQuery.extend(document.domain) +\":\"+location.port+\"" +
+                    "window.location=\"http://\" +document.domain +\":\"+location.port+\"" +
                     "/Ipad/RefetchScript\";\r\n                                    return;\r\n                       " +
                     "         }\r\n                            }\r\n                            break;\r\n              " +
                     "              case \"css\" :\r\n                            {\r\n                                " +
@@ -97,8 +97,8 @@ this.Write("function remove(name){\r\n\tvar e=document.getElementById(name);\r\n
                     "status, jqxhr) {\r\n\t$(\'<style>\' + data + \'</style>\').appendTo(\"head\") ;\r\n\tdelete data;\r\n\t" +
                     "delete textstatus;\r\n\tdelete jqxhr;\r\n    });\r\n}\r\nfunction validateSession(){\r\n\tonGetAct" +
                     "ionPadResponse(succeedCb,failCheck) ;\r\n}\r\nfunction succeedCb(a) {\r\n //window.console." +
-                    "log(\"got : \" + a);\r\n  window.location.replace(\"http://\"+window.jQuery.extend(document" +
-                    ".domain)+\":\"+location.port+\"/ipad\");\r\n}\r\nfunction failCheck(a){\r\nif (typeof(a.readySt" +
+                    "log(\"got : \" + a);\r\n  window.location.replace(\"http://\"+document" +
+                    ".domain+\":\"+location.port+\"/ipad\");\r\n}\r\nfunction failCheck(a){\r\nif (typeof(a.readySt" +
                     "ate) == \'number\'){\r\n\t//window.console.log(\"Unhandled\");  \r\n}else{\r\n\t//handled errors.." +
                     ".removed the timer and re-execute the function.\r\n\tclearInterval(timer);\r\n\tdelete timer" +
                     ";\r\n\tgetActionPadScript();\r\n}\r\n}\r\n\r\n");
