@@ -242,6 +242,7 @@ public sealed class SympholightInstance : IDisposable
                     Directory.CreateDirectory(showsDir);
                 }
 
+                this.Configuration.UserStorageDirectory = alternativeSettingsPath;
                 this.logger.Info("Falling back to " + alternativeSettingsPath + " as user configuration directory.");
             }
             catch (Exception ex2)
