@@ -201,19 +201,19 @@ namespace SympholightCore.AppHandler
             // and no warning is computed.
             var lastTemp1Range = _temperaturesProvider.GetTemperatureRange(_hardwareBase, TemperatureSensorLocation.Inner);
             var lastTemp2Range = _temperaturesProvider.GetTemperatureRange(_hardwareBase, TemperatureSensorLocation.Outer);
-            // Ranges and readings are both scaled by 1000 to integers, so comparisons use the same
-            // units; for example 45.3 becomes 45300.
+            // Ranges and readings are both scaled by 100 to integers, so comparisons use the same
+            // units; for example 45.3 becomes 4530.
             var lastTemp1A = new ENetTemperature
             {
-                MinValue = lastTemp1Range != null ? (int)(lastTemp1Range.Item1 * 1000) : 0,
-                MaxValue = lastTemp1Range != null ? (int)(lastTemp1Range.Item2 * 1000) : 0,
+                MinValue = lastTemp1Range != null ? (int)(lastTemp1Range.Item1 * 100) : 0,
+                MaxValue = lastTemp1Range != null ? (int)(lastTemp1Range.Item2 * 100) : 0,
                 Prefix = ENetPrefix.Centi,
                 Unit = ENetUnit.Celsius
             };
             var lastTemp2A = new ENetTemperature
             {
-                MinValue = lastTemp2Range != null ? (int)(lastTemp2Range.Item1 * 1000) : 0,
-                MaxValue = lastTemp2Range != null ? (int)(lastTemp2Range.Item2 * 1000) : 0,
+                MinValue = lastTemp2Range != null ? (int)(lastTemp2Range.Item1 * 100) : 0,
+                MaxValue = lastTemp2Range != null ? (int)(lastTemp2Range.Item2 * 100) : 0,
                 Prefix = ENetPrefix.Centi,
                 Unit = ENetUnit.Celsius
             };
@@ -226,7 +226,7 @@ namespace SympholightCore.AppHandler
             bool lastTemp2Warning = false;
             if (!double.IsNaN(lastTemp1))
             {
-                lastTemp1A.Value = (int)Math.Round(lastTemp1 * 1000);
+                lastTemp1A.Value = (int)Math.Round(lastTemp1 * 100);
                 if (lastTemp1Range != null)
                 {
                     lastTemp1String = lastTemp1A.ToString();
@@ -242,7 +242,7 @@ namespace SympholightCore.AppHandler
             }
             if (!double.IsNaN(lastTemp2))
             {
-                lastTemp2A.Value = (int)Math.Round(lastTemp2 * 1000);
+                lastTemp2A.Value = (int)Math.Round(lastTemp2 * 100);
                 if (lastTemp2Range != null)
                 {
                     lastTemp2String = lastTemp2A.ToString();
