@@ -353,6 +353,22 @@ namespace Sympholight.Tests.Shows
         }
 
         /// <summary>
+        /// A saved layout read again into the show that holds it is filled, not added a second
+        /// time.
+        /// </summary>
+        [Fact]
+        public void ALayoutReadIntoTheShowThatHoldsItIsNotAddedTwice()
+        {
+            FillShow();
+            var saved = PersistentShowFile.FromXml(new MemoryStream(Save()));
+            var layouts = saved.Models.OfType<SympholightCore.ShowManagement.Persistence.LayoutModel.PersistentLayoutModel>().Single();
+
+            Assert.True(new PersistentLayoutModelReader(layoutModel, systemModel).AddPersistentLayout(layouts.Layouts[0], out var layout));
+
+            Assert.Same(layout, Assert.Single(layoutModel.Layouts));
+        }
+
+        /// <summary>
         /// Every show loaded is kept as "&lt;name&gt;.smsa" in the auto-save directory, the copy the
         /// program restores at its next start; loaded from there it comes back (version history
         /// taken out, see above).

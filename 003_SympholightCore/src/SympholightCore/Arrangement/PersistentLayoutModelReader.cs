@@ -121,11 +121,13 @@ namespace SympholightCore.Arrangement
 
             // A layout whose ID already exists is reused, and the saved content is added onto it.
             layout = layoutModel.GetLayout(persistentLayout.ID);
+            var isNewLayout = layout == null;
             if (layout == null)
                 layout = new Layout(layoutModel, persistentLayout.Name, persistentLayout.ID,
                     Math.Max(2, Math.Min(3, persistentLayout.Dimensions)), gridCellSizeX, gridCellSizeY,
                     persistentLayout.IsVisible, persistentLayout.IsLocked, false);
             if (!AddLayoutContent(persistentLayout, layout)) return false;
+            if (!isNewLayout) return true;
             // A negative index appends the layout; zero or more inserts it at that position.
             if (index >= 0)
                 layoutModel.InsertLayout(index, layout);
@@ -208,9 +210,9 @@ namespace SympholightCore.Arrangement
             var groupList = new List<LayoutGroup>(persistentModel.Groups.Count);
             var groupIndex = 0;
             var nextRegularIndex = 0;
-            // Only non-wildcard groups take a slot from groupItemIndices, in file order. Groups
-            // skipped for an unknown function class take no slot, and neither do groups that
-            // already exist.
+            // Each non-wildcard group takes a slot from groupItemIndices, in file order, as the
+            // writer gives it a membership column; groups skipped for an unknown function class or
+            // because they already exist keep their slot but get no members.
             for (; groupIndex < persistentModel.Groups.Count; groupIndex++)
             {
                 var persistentGroup = persistentModel.Groups[groupIndex];
@@ -218,6 +220,7 @@ namespace SympholightCore.Arrangement
                 if (functionClass == null)
                 {
                     ShowFileManager.Log.Warn("Unknown function class '" + (persistentGroup.FunctionClass ?? "<null>"));
+                    if (!persistentGroup.IsWildcardGroup) nextRegularIndex++;
                     continue;
                 }
 
@@ -242,6 +245,8 @@ namespace SympholightCore.Arrangement
 
                     groupList.Add(layoutGroup);
                 }
+                else if (!persistentGroup.IsWildcardGroup)
+                    nextRegularIndex++;
             }
 
             // Groups are added in one batch after all of them have been resolved.
@@ -261,6 +266,7 @@ namespace SympholightCore.Arrangement
                 if (functionClass == null)
                 {
                     ShowFileManager.Log.Warn("Unknown function class '" + (persistentGroup.FunctionClass ?? "<null>"));
+                    if (!persistentGroup.IsWildcardGroup) nextRegularIndex++;
                     continue;
                 }
 
