@@ -226,6 +226,7 @@ namespace SympholightCore.Arrangement
 
 		public void RecreateScene(List<Guid> touchedDevices)
 		{
+			this.TouchedDevices.Clear();
 			this.UpdateTouchedSet(new HashSet<Guid>(touchedDevices));
 			this.UpdateSelection(true);
 		}
@@ -399,16 +400,16 @@ namespace SympholightCore.Arrangement
 					{
 						sizes.Add(new Size3D());
 					}
-					else if(item < this.TargetGroup.Items.Count)
+					else
 					{
-						int layoutIndex = this.TargetGroup.Items[item];
+						int layoutIndex = item;
 						if(layoutIndex >= 0 && layoutIndex < this.TargetGroup.Layout.Elements.Count)
 						{
 							// Size is the descriptor size normalised by the group bounds and
 							// multiplied by the element's own scale; e.g. size 1, width 4, scale 2
 							// gives 0.5.
-							sizes.Add(new Size3D(descriptor.FunctionSizeX * width * this.TargetGroup.Layout.Elements[this.TargetGroup.Items[item]].ScaleX,
-								descriptor.FunctionSizeY * height * this.TargetGroup.Layout.Elements[this.TargetGroup.Items[item]].ScaleY, 0));
+							sizes.Add(new Size3D(descriptor.FunctionSizeX * width * this.TargetGroup.Layout.Elements[layoutIndex].ScaleX,
+								descriptor.FunctionSizeY * height * this.TargetGroup.Layout.Elements[layoutIndex].ScaleY, 0));
 						}
 					}
 				}
