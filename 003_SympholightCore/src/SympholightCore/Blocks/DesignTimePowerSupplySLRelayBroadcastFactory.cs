@@ -91,7 +91,10 @@ namespace SympholightCore.Blocks
                                 string daliLineDisplayName = updatedExternalDaliLine.DisplayName ?? "Undefined";
                                 // A fresh hierarchy copy is assigned, presumably so that consumers
                                 // watching TreeHierarchy see a new reference.
-                                HierarchyElement daliHierarchy = new HierarchyElement(instance.TreeHierarchy);
+                                HierarchyElement daliHierarchy = new HierarchyElement(instance.TreeHierarchy)
+                                {
+                                    DisplayName = daliLineDisplayName
+                                };
 
                                 instance.DisplayName = daliLineDisplayName;
                                 instance.TreeHierarchy = daliHierarchy;
