@@ -93,7 +93,7 @@ namespace SympholightCore
             string jsonPage = string.Format("[{0}", itemData.Count);
             for (int i = 0; i < itemData.Count; i++)
             {
-                jsonPage = jsonPage + Uri.EscapeDataString(itemData[i].GetPropertyValue(ApTab.PropertyText)) + "\",\"UniqueID\":\"" + Uri.EscapeDataString(itemData[i].GetPropertyValue(ApBasic.PropertyId)) + "\"}";
+                jsonPage = jsonPage + ",{\"Text\":\"" + Uri.EscapeDataString(itemData[i].GetPropertyValue(ApTab.PropertyText)) + "\",\"UniqueID\":\"" + Uri.EscapeDataString(itemData[i].GetPropertyValue(ApBasic.PropertyId)) + "\"}";
             }
             return jsonPage;
         }
