@@ -188,6 +188,22 @@ namespace Sympholight.Tests.Content
         }
 
         [Fact]
+        public void AStoredObjectWithoutPropertiesLoads()
+        {
+            var sequence = NewSequence(1000000, 2000000);
+            var stored = (PersistentContentModel)new SympholightCore.ContentModel.PersistentModelWriter(_design).SaveToPersistentModel();
+            stored.ContentObjects.Find(o => o.ID == sequence.ID).Properties = null;
+
+            var loaded = new DesignTimeContent("Loaded");
+            var engine = new EngineCore(loaded);
+            engine.RuntimeContent.Register(new SequenceFactory());
+            engine.RuntimeContent.Register(new SequenceCueFactory());
+            Assert.True(new SympholightCore.ContentModel.PersistentModelReader(loaded, engine.RuntimeContent.RegisteredTypes).LoadFromPersistentModel(stored));
+
+            Assert.NotNull(loaded.Find(sequence.ID));
+        }
+
+        [Fact]
         public void SavedShowContentLoadsBackAndItsSequencePlays()
         {
             var sequence = NewSequence(1000000, 2000000);

@@ -225,7 +225,9 @@ namespace SympholightCore.ContentModel
                 // Register the identifiers of ActionPad controls that should be recreated...
                 UniqueNameComponent uniqueNameComponent = _parent.UniqueNameComponent;
                 // Null when the file has no identifier property for this object.
-                string logicalName = persistentContentObject.FindProperty(BaseContentClass.PropertyIdentifier.Identifier)?.Value;
+                string logicalName = persistentContentObject.Properties != null
+                    ? persistentContentObject.FindProperty(BaseContentClass.PropertyIdentifier.Identifier)?.Value
+                    : null;
                 // ActionPad control names are reserved before the object is created so later
                 // unique-name generation does not hand them out again.
                 if (persistentContentObject.Type.Equals(ApButton.Type.Identifier)
