@@ -75,9 +75,10 @@ namespace A
         {
             if (LogicGateBlocks.InvertOutputDescriptor == property.Descriptor)
             {
-                // Changing the invert flag only stores it and does not reschedule, so the output
-                // flips on the next run.
+                // Changing the invert flag stores it and schedules a run, so the output flips at
+                // once.
                 this.isInverted = (bool)property.Value;
+                base.Owner.ScheduleBlock(this);
                 return;
             }
             base.Owner.ScheduleBlock(this);

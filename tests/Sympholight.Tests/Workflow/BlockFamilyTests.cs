@@ -215,6 +215,19 @@ namespace Sympholight.Tests.Workflow
         }
 
         [Fact]
+        public void InvertingTheLogicGateFlipsItsOutputWithoutANewInput()
+        {
+            var gate = Create(LogicGateBlocks.Type);
+            var inputs = ConnectSources(gate, BoolOut);
+            inputs[0].Emit(true);
+            inputs[1].Emit(true);
+            Assert.True(WaitFor(() => Equals(Shown(gate, LogicGateBlocks.OutputPortDescriptor), true)), "A and B are true");
+
+            gate.SetPropertyValue(LogicGateBlocks.InvertOutputDescriptor, true);
+            Assert.True(WaitFor(() => Equals(Shown(gate, LogicGateBlocks.OutputPortDescriptor), false)), "the inverted gate, inputs unchanged");
+        }
+
+        [Fact]
         public void LogicGateInputsSetAsFixedValuesInTheDesignerCountToo()
         {
             var gate = Create(LogicGateBlocks.Type);

@@ -13,9 +13,9 @@ namespace SympholightCore.Control
             // Null means no upstream block is pending; a list means the output is left as it is
             // this run.
             waitingForBlocks = null;
-            bool result = false;
-            // The inputs are combined with OR: one true input that can be read makes the result
-            // true.
+            bool result = true;
+            // The inputs are combined with AND: one false input that can be read makes the result
+            // false.
             for (int i = 0; i < Ports.Count; i++)
             {
                 RuntimeDataPort<bool> dp = Ports[i] as RuntimeDataPort<bool>;
@@ -38,13 +38,13 @@ namespace SympholightCore.Control
                 }
                 else
                 {
-                    result |= current;
+                    result &= current;
                 }
             }
 
-            // Only when no port gave true are the bool properties checked, except Inverted and
-            // Enabled. The first true one decides the result.
-            if (!result)
+            // Only when no port gave false are the bool properties checked, except Inverted and
+            // Enabled. The first false one decides the result.
+            if (result)
             {
                 for (int i = 0; i < Properties.Count; i++)
                 {
@@ -52,7 +52,7 @@ namespace SympholightCore.Control
                     if(prop == null || prop.Descriptor == AndDescriptors.Inverted || prop.Descriptor == AndDescriptors.Enabled) continue;
 
                     result = prop.Value;
-                    if (result)
+                    if (!result)
                     {
                         break;
                     }
@@ -77,11 +77,12 @@ namespace SympholightCore.Control
 
         protected override void OnPropertyChanged(RuntimeBlockProperty property)
         {
-            // Changing inversion only stores the flag and does not schedule a run. Any other
+            // Changing inversion stores the flag and schedules a run. Any other
             // property change schedules one.
             if (AndDescriptors.Inverted == property.Descriptor)
             {
                 _Inverted = (bool)property.Value;
+                Owner.ScheduleBlock(this);
                 return;
             }
 

@@ -82,8 +82,9 @@ namespace SympholightCore.Workflow.Blocks.Data.Logic
         {
             if (NotDescriptor.Negate == property.Descriptor)
             {
-                // Changing Negate does not reschedule, so the output flips only on the next run.
+                // Changing Negate schedules a run, so the output flips at once.
                 _negate = (bool)property.Value;
+                Owner.ScheduleBlock(this);
             }
             else
             {
