@@ -93,7 +93,7 @@ namespace SympholightCore.Control
         {
             // The interval is rounded to one decimal before scaling. Changing it resets the grid,
             // just as re-enabling does.
-            this._TimerStepInMicros = (long)(Math.Round(diffInMs, 1) * 1e6);
+            this._TimerStepInMicros = (long)(Math.Round(diffInMs, 1) * 1e3);
             _TimerStartMin = 0L;
             _TimerNextTime = 0L;
         }
