@@ -763,7 +763,7 @@ namespace SympholightCore.Controllers.Platform
             // Initial value for case where reading the value from file system fails
             uint returnValue = 1; // in MHz !
 
-            // The single line is parsed as an integer and divided by 1000. A read or parse failure
+            // The single line is parsed as an integer and divided by 1000000. A read or parse failure
             // throws; the initial value is used only when the file is empty.
             StreamReader reader = File.OpenText("/sys/kernel/debug/clk/arm_source_clk/clk_rate");
             String line = reader.ReadLine(); // Single line text file!
@@ -771,7 +771,7 @@ namespace SympholightCore.Controllers.Platform
 
             if (line != null)
             {
-                returnValue = uint.Parse(line) / 1000;
+                returnValue = uint.Parse(line) / 1000000;
             }
 
             return returnValue;
