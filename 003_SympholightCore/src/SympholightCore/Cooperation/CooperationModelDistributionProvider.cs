@@ -92,8 +92,8 @@ namespace SympholightCore.Cooperation
                         {
                             if (item.CooperationDevice != null)
                             {
-                                // On replace, the new items' hardware ids are removed and
-                                // announced as removals, just as the old items are for a remove.
+                                // On replace, the old items' hardware ids are removed and
+                                // announced as removals, just as they are for a remove.
                                 this.RemoveDistributerdInstanceUid(item.CooperationDevice.HardwareId);
                                 this.OnDistributedInstanceUidsChanged(new ListChangedEventArgs<Guid>(new System.Collections.Generic.List<Guid>() { item.CooperationDevice.HardwareId }, null, ListAction.Remove));
                             }
@@ -101,9 +101,9 @@ namespace SympholightCore.Cooperation
                     }
                     break;
                 case ListAction.Replace:
-                    if (e.NewItems != null)
+                    if (e.OldItems != null)
                     {
-                        foreach (ManagedCooperationDevice item in e.NewItems)
+                        foreach (ManagedCooperationDevice item in e.OldItems)
                         {
                             if (item.CooperationDevice != null)
                             {
