@@ -428,10 +428,10 @@ namespace SympholightCore.Cooperation.CooperativeRendering
                 if (data.TryGetPacket(e.Request.PacketId, out byte[] buffer))
                 {
                     int checksum = Crc32.Compute(buffer);
-                    // Every packet carries the current revision, its index, the packet count and
+                    // Every packet carries the buffer's revision, its index, the packet count and
                     // the total byte count, so the receiver can rebuild and check the whole model.
                     ENetSympholightUpdateResponse message = ENet2MessageCreator.CreateENetSympholightUpdateResponse(Manager.CooperationManager.InstanceUid,
-                        e.Request.SenderInstanceId, e.Request.TransactionNumber, (int)Manager.Revision,
+                        e.Request.SenderInstanceId, e.Request.TransactionNumber, e.Request.Revision,
                         (uint)e.Request.PacketId, (uint)data.PacketCount, checksum, buffer, (ushort)Manager.FeatureHandlerType, (uint)buffer.Length, (uint)data.ByteCount);
 
                     (e.Interface.Device as SympholightENetDevice)?.SendMessage(message, null);
