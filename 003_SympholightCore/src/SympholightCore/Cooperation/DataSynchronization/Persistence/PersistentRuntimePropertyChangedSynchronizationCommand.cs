@@ -40,7 +40,7 @@ namespace SympholightCore.Cooperation.DataSynchronization.Persistence
 
         public override int GetSize()
         {
-            return base.GetSize() + RuntimePropertyIdentifier.Length + NewValue.Length + 16; // bytes
+            return base.GetSize() + RuntimePropertyIdentifier.Length + (NewValue != null ? NewValue.Length : 0) + 16; // bytes
         }
     }
 }

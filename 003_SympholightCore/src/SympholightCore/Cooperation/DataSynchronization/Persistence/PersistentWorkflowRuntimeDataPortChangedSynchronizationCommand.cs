@@ -40,7 +40,7 @@ namespace SympholightCore.Cooperation.DataSynchronization.Persistence
 
         public override int GetSize()
         {
-            return base.GetSize() + 32 + WorkflowRuntimePortIdentifier.Length + NewValue.Length; // bytes
+            return base.GetSize() + 32 + WorkflowRuntimePortIdentifier.Length + (NewValue != null ? NewValue.Length : 0); // bytes
         }
     }
 }
