@@ -103,6 +103,7 @@ namespace SympholightCore.Cooperation
                     var legacySyphonDevice = device as LiveENet2InterfaceLegacy;
                     var renderEngine = device as LiveENet2InterfaceSympl;
                     var sympholight = device as LiveENet2InterfaceSympholight;
+                    var liveRenderEngine = device as LiveENet2InterfaceRenderEngine;
                     // Only the Sympl interface has a hardware type; every other device is mapped
                     // with hardware type 0.
                     var systemDeviceType = ENetDeviceTypeMappings.FindSystemDeviceType(device.ENetDeviceType, (renderEngine == null) ? 0 : renderEngine.HardwareType);
@@ -115,6 +116,8 @@ namespace SympholightCore.Cooperation
                         _devicesManager.AddLiveDevice(legacySyphonDevice, systemDeviceType);
                     else if (renderEngine != null)
                         _devicesManager.AddLiveDevice(renderEngine, systemDeviceType);
+                    else if (liveRenderEngine != null)
+                        _distributedLightingSystem?.AddLiveRenderEngine(liveRenderEngine);
 
                     // A Sympholight peer goes to the instance manager in addition to any device
                     // manager entry, and only when both the reported type and the runtime type
@@ -140,7 +143,7 @@ namespace SympholightCore.Cooperation
                     var renderEngine = device as LiveENet2InterfaceSympl;
                     var sympholight = device as LiveENet2InterfaceSympholight;
                     var systemDeviceType = ENetDeviceTypeMappings.FindSystemDeviceType(device.ENetDeviceType, (renderEngine == null) ? 0 : renderEngine.HardwareType);
-                    // Unlike the startup scan, a render engine found here is passed to the
+                    // As in the startup scan, a render engine found here is passed to the
                     // distributed lighting system. Outside new engine mode that system is null and
                     // the engine is dropped.
                     var liveRenderEngine = device as LiveENet2InterfaceRenderEngine;
