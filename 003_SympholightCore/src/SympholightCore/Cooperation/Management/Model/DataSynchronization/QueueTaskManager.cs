@@ -158,7 +158,7 @@ namespace SympholightCore.Cooperation.Management.Model.DataSynchronization
                             task = _queueTasks.Dequeue();
                     }
 
-                    if(task == null)
+                    if(task == null && _isRunning)
                         _waitHandle.WaitOne();
 
                     // Quits waiting on Stop even when no task was dequeued.
