@@ -295,6 +295,8 @@ namespace SympholightCore.Cooperation.Management
             if (!cooperationManager.IsCooperationEnabled) return;
             // If there are no candidates, no request is sent, and after 8 s the supervision check
             // reports that sync is lost.
+            lock (this.syncRoot)
+            {
             if (this.masterClockCandidates.Count > 0)
             {
                 Tuple<ENetDeviceInfoSympholight, LiveENet2InterfaceSympholight> firstCandidate = this.masterClockCandidates.GetValueAt(0);
@@ -310,6 +312,7 @@ namespace SympholightCore.Cooperation.Management
                 {
                     this.SendSyncRequest(selectedCandidate.Item2);
                 }
+            }
             }
         }
 
