@@ -28,9 +28,18 @@ namespace SympholightCore.Cooperation.Model
 		{
 		}
 		/// <summary>
-		/// Returns a snapshot copy; each call takes a new copy without the lock.
+		/// Returns a snapshot copy; each call takes a new copy under the lock.
 		/// </summary>
-		public ReadOnlyCollection<CooperationDevice> CooperationDevices => _devices.Values.ToList().AsReadOnly();
+		public ReadOnlyCollection<CooperationDevice> CooperationDevices
+		{
+			get
+			{
+				lock (_syncRoot)
+				{
+					return _devices.Values.ToList().AsReadOnly();
+				}
+			}
+		}
 
 		public Guid InstanceUid
 		{
@@ -310,6 +319,19 @@ namespace SympholightCore.Cooperation.Model
 					foreach (var cooperationDevice in _devices.Values)
 					{
 						cooperationDevice.RemoveAffinity(((IAttributedElement)e.OldValue).ID.ToString());
+					}
+				}
+			}
+			else if (e.OldValue == null)
+			{
+				lock (_syncRoot)
+				{
+					foreach (var cooperationDevice in _devices.Values)
+					{
+						cooperationDevice.AddAffinity(new DeviceAffinity(((IAttributedElement)e.NewValue).ID)
+						{
+							Priority = 100u
+						});
 					}
 				}
 			}
