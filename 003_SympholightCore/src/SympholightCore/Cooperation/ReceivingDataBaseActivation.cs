@@ -27,7 +27,7 @@ namespace SympholightCore.Cooperation
         private double _timeout;
         private System.Timers.Timer _repetitionTimer;
         private System.Timers.Timer _responseTimer;
-        private static System.Threading.ManualResetEvent _threadAlive = new System.Threading.ManualResetEvent(false);
+        private System.Threading.ManualResetEvent _threadAlive = new System.Threading.ManualResetEvent(false);
 
         private ProcureDataBaseActivationStruct _receivedActivationSquad = null;
         Dictionary<Guid, int> _instancesWithoutResponse = new Dictionary<Guid, int>();
@@ -280,7 +280,7 @@ namespace SympholightCore.Cooperation
                     _receivedActivationSquad.InstancesWaitingForDataSetResponse.Remove(sender.Identifier);
                 }
 
-                if (_receivedActivationSquad.InstancesWaitingForDataSetResponse.Count == 0)
+                if (_receivedActivationSquad.InstancesWaitingForDataSetResponse.Count == 0 && _receivedActivationSquad.ProcureSuggestTime == null)
                 {
                     // Time since the data set was published, divided by 1000. For example, publish
                     // time 10000 and current time 12500 give 2.5. If the clock is behind the
@@ -461,7 +461,7 @@ namespace SympholightCore.Cooperation
             {
                 // Starts a new round using the offset from the last suggest time response
                 // received.
-                BeginDataBaseActivation(_receivedActivationSquad.SuggestTimeResponse.Offset, _instance.LocalInstance.DataTransactionNumberProvider.GetNextTransactionNumber());
+                BeginDataBaseActivation(_receivedActivationSquad.SuggestTimeResponse?.Offset ?? 0, _instance.LocalInstance.DataTransactionNumberProvider.GetNextTransactionNumber());
             }
         }
         private void _repetitionTimer_Elapsed(Object sender, ElapsedEventArgs e)
