@@ -1584,12 +1584,12 @@ namespace SympholightCore.DaliSL
         /// </summary>
         private static string ExportBallast(ILiveDaliDevice liveDaliDevice)
         {
+            string colorRend = GetBallastColorType(liveDaliDevice);
             string xml =
                 "<LightBall Name=\"" + RemoveInvalidXmlChars(liveDaliDevice.Name) + "\"\n" +
                 "           Addr=\"" + liveDaliDevice.RealDeviceAddress.ShortAddress.ToString() + "\"\n" +
                 "           Color=\"" + (liveDaliDevice.RealDeviceAddress.ShortAddress + 100).ToString() + "\"" +
-                GetColorRenderFlagString(liveDaliDevice) +
-                GetBallastColorType(liveDaliDevice) +
+                (string.IsNullOrEmpty(colorRend) ? GetColorRenderFlagString(liveDaliDevice) : colorRend) +
                 "          />\n";
 
             return xml;
@@ -1656,7 +1656,7 @@ namespace SympholightCore.DaliSL
             {
                 return string.Empty;
             }
-            return " ColorRend=\"" + colorType + "\" />\n";
+            return " ColorRend=\"" + colorType + "\"";
         }
 
         /// <summary>
