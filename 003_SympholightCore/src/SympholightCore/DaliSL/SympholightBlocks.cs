@@ -490,10 +490,10 @@ namespace SympholightCore.DaliSL
 
         private void SendAHSLColorCommand()
         {
-            // Saturation is scaled by SaturationFactor, and hue and level are scaled by 2.55. The
-            // casts to byte truncate the result. For example, saturation 100 gives 70.83, which is
-            // sent as 70, and hue 100 gives 255.
-            uint hslValue = Torverex.Dali.DaliGeneric.AhslToUInt(0, (byte) (_saturation * SaturationFactor), (byte) (_hue * 2.55), (byte) (_targetLevel * 2.55));
+            // Hue is scaled by SaturationFactor, and saturation and level are scaled by 2.55. The
+            // casts to byte truncate the result. For example, hue 100 gives 70.83, which is
+            // sent as 70, and saturation 100 gives 255.
+            uint hslValue = Torverex.Dali.DaliGeneric.AhslToUInt(0, (byte) (_hue * SaturationFactor), (byte) (_saturation * 2.55), (byte) (_targetLevel * 2.55));
 
             bool noColor = false;
             // Any mode other than RGB sends subfunction 1 with the same packed value.
