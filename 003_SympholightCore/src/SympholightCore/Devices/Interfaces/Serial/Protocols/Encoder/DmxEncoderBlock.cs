@@ -239,24 +239,27 @@ namespace SympholightCore.Devices.Interfaces.Serial.Protocols.Encoder
             }
 
             //Are the configured devices the same as our old device list?
-            sameDevices = (decoderNames.Count == PortDescriptorSetAsciiByNameDictionary.Count);
-            // This count compares the number of interfaces with the number of distinct type names
-            // stored, so two interfaces of one type against two stored types still passes here and
-            // relies on the per-name check below.
+            sameDevices = (deviceTypeCount.Count == PortDescriptorSetAsciiByNameDictionary.Count);
+            // This count compares the number of distinct type names on the device with the number
+            // of distinct type names stored; the per-name check below compares counts per type.
             if(sameDevices == true)
             {
                 for(Int32 i = 0; i < decoderNames.Count; i++)
                 {
                     String decoderName = decoderNames[i];
                     List<DmxPortDescriptorSet> srcList;
-                    // A name missing from the dictionary leaves sameDevices unchanged, so only
-                    // count mismatches on names present force a rebuild.
+                    // A name missing from the dictionary or a count mismatch on a name present
+                    // forces a rebuild.
                     if(PortDescriptorSetAsciiByNameDictionary.TryGetValue(decoderName, out srcList))
                     {
                         Int32 dcec = deviceTypeCount[decoderName];
                         Int32 ppCount = srcList.Count;
 
                         sameDevices = (dcec == ppCount);
+                    }
+                    else
+                    {
+                        sameDevices = false;
                     }
 
                     if(sameDevices == false)
