@@ -129,7 +129,7 @@ namespace SympholightCore.HardwareConfiguration
             // Stays 0 when the target has no matching bus interface, which removes every bulb
             // port.
             var lifxCount = 0;
-            var bulbs = m_targetProvider.GetBusInterface(targetId, RelayBusInterface.Type);
+            var bulbs = m_targetProvider.GetBusInterface(targetId, LightbulbBusInterface.Type);
             if (bulbs != null)
             {
                 foreach (var t in bulbs.Attributes)
