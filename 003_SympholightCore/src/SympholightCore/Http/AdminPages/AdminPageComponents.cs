@@ -156,9 +156,9 @@ namespace SympholightCore.Http.AdminPages
 
         private void Process(HttpContext context, bool ignoreAuthentication)
         {
-            // Key.Length - 1 keeps the leading '/'. For example, "/admin/foo" becomes "/foo", and
+            // Removing Key keeps the leading '/'. For example, "/admin/foo" becomes "/foo", and
             // "/admin" becomes an empty string.
-            string url = context.Request.RawUrl.Substring(Key.Length - 1);
+            string url = context.Request.RawUrl.Substring(Key.Length);
 
             if (url == "/")
             {
