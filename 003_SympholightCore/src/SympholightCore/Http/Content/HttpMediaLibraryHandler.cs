@@ -247,6 +247,13 @@ namespace SympholightCore.Http.Content
               {
                 stream.Seek(0, SeekOrigin.Begin);
                 _synchronizationTarget.ExecuteSynchronized(() => _showFileManager.LibraryManager.ImportFromStream(stream));
+                context.Response.StatusCode = 200;
+                context.SendAndClose("delivery received", "text/plain");
+              }
+              else
+              {
+                context.Response.StatusCode = 500;
+                context.SendAndClose("cannot update media library", "text/plain");
               }
             }
           }
