@@ -205,7 +205,7 @@ namespace SympholightCore.Http.Core
         }
 
         /// <summary>
-        /// Runs the helper with "-removeuri" and logs failures by exit code. It returns nothing, so
+        /// Runs the helper with "-adduri" and logs failures by exit code. It returns nothing, so
         /// callers cannot tell whether it worked.
         /// </summary>
         private static void EnsureValidUrlAcl(string url)
@@ -219,7 +219,7 @@ namespace SympholightCore.Http.Core
 
             if (File.Exists(helperExeFile))
             {
-                Process helperProcess = Process.Start(new ProcessStartInfo(helperExeFile, "-removeuri " + QuoteArgument(url))
+                Process helperProcess = Process.Start(new ProcessStartInfo(helperExeFile, "-adduri " + QuoteArgument(url))
                 {
                     UseShellExecute = true
                 });
