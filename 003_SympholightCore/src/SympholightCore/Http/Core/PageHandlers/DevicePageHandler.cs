@@ -70,8 +70,8 @@ namespace SympholightCore.Http.Core.PageHandlers
 			{
 				var action = query["submitdeviceaction"];										//$NON-NLS-1$
 				
-				var updateForce = action == "submitupdate";									//$NON-NLS-1$
-				var updateNormal = action == "submitforceupdate";									//$NON-NLS-1$
+				var updateForce = action == "submitforceupdate";									//$NON-NLS-1$
+				var updateNormal = action == "submitupdate";									//$NON-NLS-1$
 				var updateDeviceString = query["updatedevice"];									//$NON-NLS-1$
 				
 				// An action needs a recognised submit value and a device identifier. It is matched
