@@ -112,7 +112,7 @@ namespace SympholightCore.Http.Handlers
             this.Write(this.ToStringHelper.ToStringWithCulture(VersionString));
             this.Write("</h2>\r\n\t\t</div>\r\n\t\t<hr class=\"link_separator\" />\r\n\t\t<div class=\"textAlignCenter\">\r\n" +
                     "\t\t\t<a href=\"");
-            this.Write(this.ToStringHelper.ToStringWithCulture(VersionString));
+            this.Write("/library/download");
             this.Write("\">\r\n\t\t\t  <img class=\"permalink\" src=\"/public/icons/Icon_LibraryDownload.pn" +
                     "g\" />\r\n\t\t\t  <span>Download Library XML</span>\r\n\t\t\t</a>\r\n\t\t</div>\r\n\r\n\t\t" +
                     "<div class=\"margin_top\">\r\n            <p >\r\n                " +
