@@ -980,8 +980,12 @@ namespace SympholightCore.Http.Handlers.Pages
 		private static string GetDescriptionOrString(System.Enum value)
 		{
 			// For a combined flags value or an undefined value there is no field with that name,
-			// so GetField returns null and the next line would throw.
+			// so GetField returns null and the plain string form is returned.
 			FieldInfo fieldInfo = value.GetType().GetField(value.ToString());
+			if (fieldInfo == null)
+			{
+				return value.ToString();
+			}
 
 			DescriptionAttribute[] attributes = (DescriptionAttribute[])fieldInfo.GetCustomAttributes(
 				typeof(DescriptionAttribute), false);

@@ -164,7 +164,13 @@ namespace SympholightCore.Http.Sympholight.Controlcenter
         /// </summary>
         private static string GetDescription(Enum value)
         {
-            DescriptionAttribute[] attributes = (DescriptionAttribute[])value.GetType().GetField(value.ToString()).GetCustomAttributes(typeof(DescriptionAttribute), false);
+            // A combined flags value or an undefined value has no field of that name.
+            var field = value.GetType().GetField(value.ToString());
+            if (field == null)
+            {
+                return value.ToString();
+            }
+            DescriptionAttribute[] attributes = (DescriptionAttribute[])field.GetCustomAttributes(typeof(DescriptionAttribute), false);
             if (attributes.Length == 0)
             {
                 return value.ToString();
