@@ -102,7 +102,9 @@ namespace SympholightCore.Http.Handlers
                         if (!string.IsNullOrEmpty(filepath))
                         {
                             var relativefilepath = Path.Combine(_mediaManager.LibraryRootPath, filepath);
-                            if (writeSuccess && File.Exists(relativefilepath) == false)
+                            var libraryRoot = Path.GetFullPath(_mediaManager.LibraryRootPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                            bool isInsideLibrary = Path.GetFullPath(relativefilepath).StartsWith(libraryRoot, StringComparison.OrdinalIgnoreCase);
+                            if (writeSuccess && isInsideLibrary && File.Exists(relativefilepath) == false)
                             {
                                 lock (_partialChildren)
                                 {
@@ -241,6 +243,13 @@ namespace SympholightCore.Http.Handlers
                             {
                                 ms.Seek(0, SeekOrigin.Begin);
                                 _synchronizationTarget.ExecuteSynchronized(() => _showFileManager.LibraryManager.ImportFromStream(ms));
+                                context.Response.StatusCode = (int)HttpStatusCode.OK;
+                                context.SendAndClose("Show successfully added to library", @"text/plain");
+                            }
+                            else
+                            {
+                                context.Response.StatusCode = (int)HttpStatusCode.InternalServerError;
+                                context.SendAndClose("Show sent was not correctly formatted", @"text/plain");
                             }
                         }
                     }
