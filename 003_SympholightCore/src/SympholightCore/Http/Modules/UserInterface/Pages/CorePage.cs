@@ -113,9 +113,9 @@ namespace SympholightCore.Http.Modules.UserInterface.Pages
                 this.Write(this.ToStringHelper.ToStringWithCulture(this.GetAlternateClass()));
                 this.Write(@""">
 <td>Project File (optional)</td><td><input size=""30"" type=""text"" name=""showFile"" value=""");
-                this.Write(this.ToStringHelper.ToStringWithCulture(this.ShowFile));
+                this.Write(this.ToStringHelper.ToStringWithCulture(System.Net.WebUtility.HtmlEncode(this.ShowFile)));
                 this.Write(@""">
-<input type=""submit"" value=""Auto-select from Showfolder"" onclick=""patterns/backup/USE_LOCAL""></input></td></tr>
+<input type=""submit"" value=""Auto-select from Showfolder"" onclick=""window.location.href='/patterns/backup/USE_LOCAL'; return false;""></input></td></tr>
 ");
             }
             else
@@ -124,7 +124,7 @@ namespace SympholightCore.Http.Modules.UserInterface.Pages
                 this.Write(this.ToStringHelper.ToStringWithCulture(this.GetAlternateClass()));
                 this.Write(@""">
 <td>Project File (optional)</td><td><input size=""30"" type=""text"" name=""showFile"" value=""");
-                this.Write(this.ToStringHelper.ToStringWithCulture(this.ShowFile));
+                this.Write(this.ToStringHelper.ToStringWithCulture(System.Net.WebUtility.HtmlEncode(this.ShowFile)));
                 this.Write(@"""></td></tr>
 ");
             }
@@ -132,7 +132,7 @@ namespace SympholightCore.Http.Modules.UserInterface.Pages
             this.Write(@"<tr class=""");
             this.Write(this.ToStringHelper.ToStringWithCulture(this.GetAlternateClass()));
             this.Write(@"""><td>Partner Address</td><td><input type=""text"" name=""partnerAddress"" value=""");
-            this.Write(this.ToStringHelper.ToStringWithCulture(this.PartnerAddress));
+            this.Write(this.ToStringHelper.ToStringWithCulture(System.Net.WebUtility.HtmlEncode(this.PartnerAddress)));
             this.Write(@"""></td></tr>
 <tr class=""");
             this.Write(this.ToStringHelper.ToStringWithCulture(this.GetAlternateClass()));
@@ -152,13 +152,13 @@ namespace SympholightCore.Http.Modules.UserInterface.Pages
 <tr class=""");
             this.Write(this.ToStringHelper.ToStringWithCulture(this.GetAlternateClass()));
             this.Write(@""">
-<td>Give Backup back to master</td><td><input type=""submit"" value=""GIVE CONTROL BACK"" onClick=""'patterns/backup/GIVE_CONTROL_BACK'"" ");
+<td>Give Backup back to master</td><td><input type=""submit"" value=""GIVE CONTROL BACK"" onClick=""window.location.href='/patterns/backup/GIVE_CONTROL_BACK'; return false;"" ");
             this.Write(this.ToStringHelper.ToStringWithCulture(this.BackupGiveControlBackEnabled ? "" : "DISABLED"));
             this.Write(@"></input></td></tr>
 <tr class=""");
             this.Write(this.ToStringHelper.ToStringWithCulture(this.GetAlternateClass()));
             this.Write(@""">
-<td>Reset -Mode to AUTO</td><td>  <input type=""submit"" value=""RESET"" onClick=""'/patterns/backup/RESET'"" ");
+<td>Reset -Mode to AUTO</td><td>  <input type=""submit"" value=""RESET"" onClick=""window.location.href='/patterns/backup/RESET'; return false;"" ");
             this.Write(this.ToStringHelper.ToStringWithCulture(this.BackupResetEnabled ? "" : "DISABLED"));
             this.Write(@"></input></td></tr>
 </table>
