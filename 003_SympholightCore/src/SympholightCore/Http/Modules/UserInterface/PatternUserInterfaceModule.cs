@@ -138,7 +138,7 @@ namespace SympholightCore.Http.Modules.UserInterface
 
         private void Initialize(HttpContext context, bool isAuthenticated)
         {
-            var rawUrl = context.Request.RawUrl.Substring(Key.Length - 1);
+            var rawUrl = context.Request.RawUrl.Substring(Key.Length);
             if (rawUrl == "/icon")
             {
                 var faviconPage = new FaviconPage();
@@ -146,7 +146,7 @@ namespace SympholightCore.Http.Modules.UserInterface
                 return;
             }
 
-            if (rawUrl.StartsWith("/patterns/show_file_wav", StringComparison.Ordinal) || rawUrl.StartsWith("/patterns/get_pattern_as_list", StringComparison.Ordinal) || rawUrl.StartsWith("/patterns/validate_pattern", StringComparison.Ordinal)
+            if (rawUrl.StartsWith("/patterns/show_file_wav", StringComparison.Ordinal) || rawUrl.StartsWith("/patterns/get_patterns_as_list", StringComparison.Ordinal) || rawUrl.StartsWith("/patterns/validate_pattern", StringComparison.Ordinal)
             )
             {
                 ResolveContent(context, rawUrl);
