@@ -277,6 +277,7 @@ namespace SympholightCore.Http.Pages
                 if (argsList[i] == null)
                 {
                     callMethod = false;
+                    obj.Release();
                     break;
                 }
             }
