@@ -167,7 +167,7 @@ namespace SympholightCore.Http.Pages
                     if (handled)
                     {
                         // return success
-                        ctx.SendAndClose(Loc.Strings.RestApiApplicationJsonContentType, "{ \"Response\": \"OK\" }");
+                        ctx.SendAndClose("{ \"Response\": \"OK\" }", Loc.Strings.RestApiApplicationJsonContentType);
                     }
                     else
                     {
