@@ -171,7 +171,14 @@ namespace SympholightCore.Http.Service
                             // store values in the configuration
                             this.configuration.NtpServer = ntpServer;
                             this.configuration.NtpSynchronizationInterval = interval;
-                            statusMessage = EHC.H(283505); // "The NTP server configuration has been updated successfully.";
+                            if (this.SaveConfiguration())
+                            {
+                                statusMessage = EHC.H(283505); // "The NTP server configuration has been updated successfully.";
+                            }
+                            else
+                            {
+                                errorMessage = EHC.H(270243); // "Configuration cannot be saved"
+                            }
                         }
 
                         // sync now requested?
