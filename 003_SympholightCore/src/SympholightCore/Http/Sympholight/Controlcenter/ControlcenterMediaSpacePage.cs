@@ -110,8 +110,8 @@ namespace SympholightCore.Http.Sympholight.Controlcenter
                 // gives 75.
                 freeSpacePercentage = (int)((totalBytes - availableBytes) * 100d / totalBytes);
 
-                // The first figure is free space although the text says used.
-                totalSpaceString = GetStorageUnitString(availableBytes) + " / " + GetStorageUnitString(totalBytes) + " used";
+                // The first figure is the used space.
+                totalSpaceString = GetStorageUnitString(totalBytes - availableBytes) + " / " + GetStorageUnitString(totalBytes) + " used";
             }
             else
             {
