@@ -273,6 +273,13 @@ namespace SympholightCore.Http
                             {
                                 this.showFileManager.LibraryManager.ImportFromStream(ms);
                             });
+                            context.Response.StatusCode = 200;
+                            context.SendAndClose(string.Empty, WSW.P(302131));
+                        }
+                        else
+                        {
+                            context.Response.StatusCode = 500;
+                            context.SendAndClose(string.Empty, WSW.P(302131));
                         }
                     }
                 }
