@@ -280,10 +280,9 @@ namespace SympholightCore.Modbus
                                 {
                                     if (found_extDev.ProtocolType != ModbusProtocolType.OnSyn485)
                                     {
-                                        // This return ends the whole method, not only this
-                                        // endpoint, so endpoints listed after a non-OnSyn485
-                                        // device are not bound.
-                                        return;
+                                        // Only this endpoint is skipped; endpoints listed after a
+                                        // non-OnSyn485 device are still bound.
+                                        continue;
                                     }
 
                                     bool found = false;
