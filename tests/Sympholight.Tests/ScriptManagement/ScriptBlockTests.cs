@@ -93,5 +93,61 @@ namespace Sympholight.Tests.ScriptManagement
                 IoC.Dispose();
             }
         }
+
+        /// <summary>
+        /// A script that runs past the block's timeout is stopped, each time it is triggered, not
+        /// only every other time.
+        /// </summary>
+        [Fact]
+        public void AScriptPastItsTimeoutIsStoppedEveryTime()
+        {
+            const string code = "public class Slow { public static int Finished; " +
+                "public static void Wait(long value) { System.Threading.Thread.Sleep((int)value); Finished++; } }";
+            var parameters = new CompilerParameters { GenerateInMemory = true };
+            var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(parameters, code);
+            Assert.False(compiled.Errors.HasErrors);
+            var scriptId = Guid.NewGuid();
+            var scripts = new ScriptModel();
+
+            SympholightInitialization.Initialize();
+            IoC.BootstrapApplication();
+            var scheduler = new WorkflowScheduler();
+            scheduler.Initialize();
+            var model = new RuntimeWorkflowModel(scheduler, null);
+            var design = new DesignTimeWorkflowModel();
+            try
+            {
+                using (var designer = new A.MLM(design, scripts))
+                {
+                    design.RegisterBlockFactory(designer);
+                    model.RegisterBlockFactory(new ScriptBlockFactory(design, scripts));
+                    scripts.SetModelContent(new Dictionary<string, Guid> { { "Slow", scriptId } }, compiled.CompiledAssembly, new Dictionary<Guid, string> { { scriptId, code } });
+                    using (new EngineRuntimeAdapter(design, model))
+                    {
+                        var tab = design.CreateTab("Main").TabIdentifier;
+                        var block = (DesignTimeBlock)design.CreateDesignTimeBlock(ScriptDescriptors.Block, 0, 0, tab, "Slow", Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                        block.SetPropertyValue(ScriptDescriptors.Timeout, 200L);
+                        var input = block.InterchangeableInputs.Single(i => i.Identifier == "value");
+                        input.CurrentContentType = InterchangeableInputType.Property;
+                        ((IDesignTimeBlockProperty<long>)input.CurrentContent).Value = 1500L;
+                        var trigger = (RuntimeEventInPort)model.FindBlock(block.Id).FindPort(A.JNM.ExecuteReplacement.Identifier);
+
+                        trigger.ReceiveEvent(null);
+                        Thread.Sleep(700);
+                        trigger.ReceiveEvent(null);
+                        Thread.Sleep(2500);
+
+                        Assert.Equal(0, compiled.CompiledAssembly.GetType("Slow").GetField("Finished").GetValue(null));
+                    }
+                }
+            }
+            finally
+            {
+                model.Clear();
+                model.Dispose();
+                scheduler.Deinitialize();
+                IoC.Dispose();
+            }
+        }
     }
 }

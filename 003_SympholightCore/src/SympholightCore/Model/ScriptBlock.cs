@@ -134,6 +134,7 @@ namespace SympholightCore.Model
 
                     // Starts one worker cycle. _EndEvent is set in the worker's finally, so it
                     // comes even when the script throws.
+                    _EndEvent.Reset();
                     _ResetEvent.Set(); //Script wird (manuell) gestartet
 
                     if (_Timeout > 0)
@@ -355,8 +356,8 @@ namespace SympholightCore.Model
                                         else
                                         {
                                             // After the first conversion failure, the unconverted
-                                            // value is left in the slot and the call goes ahead.
-                                            canMatchParamters = true;
+                                            // value is put in the slot.
+                                            param[j] = v;
                                         }
                                     }
                                 }
@@ -533,7 +534,6 @@ namespace SympholightCore.Model
                 case TypeCode.Int32:
                     switch (dest)
                     {
-                        case TypeCode.Int16:
                         case TypeCode.Int64:
                         case TypeCode.Single:
                         case TypeCode.Double:
