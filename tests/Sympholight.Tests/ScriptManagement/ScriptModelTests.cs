@@ -25,5 +25,18 @@ namespace Sympholight.Tests.ScriptManagement
             Assert.Equal(new[] { script }, change.OldItems);
             Assert.Empty(change.NewItems);
         }
+
+        /// <summary>
+        /// A script whose first line is a comment still names its class (the script block offers
+        /// the classes named this way).
+        /// </summary>
+        [Fact]
+        public void ALineCommentHidesOnlyItsOwnLine()
+        {
+            var model = new ScriptModel();
+            var script = model.AddScript(Guid.NewGuid(), "// Blinks the stage lights\npublic class Blink { public static void Run() { } }");
+
+            Assert.Equal(new[] { "Blink" }, script.ClassNames);
+        }
     }
 }

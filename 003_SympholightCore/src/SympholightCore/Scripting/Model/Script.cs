@@ -276,15 +276,15 @@ namespace SympholightCore.Scripting.Model
             else
             {
                 // A line comment becomes a newline so the following code keeps its line; a block
-                // comment is removed without a space. Without Multiline, $ matches only at the
-                // very end, so "//.*?$" stretches to the end of input.
+                // comment is removed without a space. With Multiline, $ matches at each line end,
+                // so "//.*?$" stops at the end of its own line.
                 return Regex.Replace(input, @"//.*?$|/\*.*?\*/|'(?:\\.|[^\\'])*'|""(?:\\.|[^\\""])*""", m =>
                 {
                     if (m.Value.StartsWith("/*", StringComparison.Ordinal) || m.Value.StartsWith("//", StringComparison.Ordinal))
                         return m.Value.StartsWith("//", StringComparison.Ordinal) ? Environment.NewLine : String.Empty;                    
                     // Keep the literal strings
                     return m.Value;
-                },RegexOptions.Singleline);
+                },RegexOptions.Singleline | RegexOptions.Multiline);
             }
         }
 
