@@ -80,12 +80,14 @@ namespace SympholightCore.Arrangement
 
 		public void Reset()
 		{
-			// Handlers are dropped before Clear so the deletions it causes raise no dirty
-			// notification to old listeners.
+			// Handlers are set aside during Clear so the deletions it causes raise no dirty
+			// notification, and restored afterwards.
+			var isDirtyChanged = IsDirtyChanged;
 			IsDirtyChanged = null;
 			Clear();
 			// Clear marks the model dirty through OnSceneDeleted; this resets it after the fact.
 			isDirty = false;
+			IsDirtyChanged = isDirtyChanged;
 		}
 
 		public void Clear()

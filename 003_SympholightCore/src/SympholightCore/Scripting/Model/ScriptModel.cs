@@ -221,14 +221,18 @@ namespace SympholightCore.Scripting.Model
       public void Reset()
       {
             this.loading = true;
-            // Handlers are dropped before clearing so the reset raises no list or dirty
-            // notifications.
+            // Handlers are set aside while clearing and restored afterwards, so the reset raises no
+            // list or dirty notifications.
+            EventHandler isDirtyChangedHandlers = this.IsDirtyChanged;
+            EventHandler<ListChangedEventArgs<Script>> scriptListChangedHandlers = this.ScriptListChanged;
             this.IsDirtyChanged = null;
             this.ScriptListChanged = null;
             this.Clear();
             // Clear sets the model dirty, so the flag is reset directly afterwards to leave a
             // clean model without raising an event.
             this.isDirty = false;
+            this.IsDirtyChanged = isDirtyChangedHandlers;
+            this.ScriptListChanged = scriptListChangedHandlers;
             this.loading = false;
       }
 

@@ -138,9 +138,11 @@ namespace Torverex.Devices.Arrangement
 
         public void Reset()
         {
+            var isDirtyChanged = IsDirtyChanged;
             IsDirtyChanged = null;
             Clear();
             isDirty = false;
+            IsDirtyChanged = isDirtyChanged;
         }
 
         public void Clear()
