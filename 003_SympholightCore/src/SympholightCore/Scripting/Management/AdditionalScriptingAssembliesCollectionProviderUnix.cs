@@ -39,9 +39,9 @@ namespace SympholightCore.Scripting.Management
             foreach (string assemblyName in this.ReferencedAssemblyNames)
             {
                 string[] components = assemblyName.Split(',');
-                // Only comma-separated full names give a file name: "System.Xml, Version=..."
-                // becomes "System.Xml.dll"; bare names are skipped.
-                if (components.Length > 1)
+                // The part before the first comma gives the file name: "System.Xml, Version=..."
+                // and "System.Xml" both become "System.Xml.dll"; blank lines are skipped.
+                if (!string.IsNullOrWhiteSpace(components[0]))
                 {
                     runtimeAssemblyFileNames.Add(components[0] + ".dll");
                 }

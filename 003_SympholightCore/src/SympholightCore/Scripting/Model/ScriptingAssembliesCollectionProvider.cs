@@ -33,9 +33,9 @@ namespace SympholightCore.Scripting.Model
             foreach (string assemblyName in this.ReferencedAssemblyNames)
             {
                 string[] components = assemblyName.Split(',');
-                // Only entries with a comma, as in full assembly names, give a file name:
-                // "System.Xml, Version=..." becomes "System.Xml.dll". Bare names are left out.
-                if (components.Length > 1)
+                // The part before the first comma gives the file name: "System.Xml, Version=..."
+                // and "System.Xml" both become "System.Xml.dll". Blank lines are left out.
+                if (!string.IsNullOrWhiteSpace(components[0]))
                 {
                     runtimeAssemblyFileNames.Add(components[0] + ".dll");
                 }
