@@ -470,6 +470,8 @@ namespace SympholightCore.ScriptingSupport.DesignTime
 					functionalInterface1.IsConnectedChanged -= IsConnectedChangedHandler;
 				_repository.InterfaceAdded -= HandleFunctionalInterfaceAdded;
 				_repository.InterfaceRemoved -= HandleFunctionalInterfaceRemoved;
+				if(_liveDevice != null)
+					_liveDevice.LiveDeviceChanged -= ManagedDeviceLiveDeviceChanged;
 			}
 
 			/// <summary>

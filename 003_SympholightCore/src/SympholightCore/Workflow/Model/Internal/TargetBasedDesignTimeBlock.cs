@@ -142,6 +142,10 @@ internal abstract class TargetBasedDesignTimeBlock<T> : TargetBasedDesignTimeBlo
 
         FunctionalInterfaceRepository.InterfaceAdded -= FunctionalInterfaceRepositoryOnInterfaceAdded;
         FunctionalInterfaceRepository.InterfaceRemoved -= FunctionalInterfaceRepositoryOnInterfaceRemoved;
+        if (_device != null)
+        {
+            _device.LiveDeviceChanged -= DeviceOnLiveDeviceChanged;
+        }
     }
 
     /// <summary>

@@ -96,6 +96,12 @@ namespace SympholightCore.Workflow.Blocks.Devices.Common
             base.OnDestroy();
             DevicesManager.InterfacesChanged -= DevicesManager_DevicesChanged;
             DevicesManager.EndpointDevicesChanged -= DevicesManager_DevicesChanged;
+            if (_observedDevice != null)
+            {
+                _observedDevice.LiveDeviceChanged -= LiveDeviceChanged;
+                _observedDevice.IsOnlineChanged -= OnLiveDeviceStateChanged;
+                _observedDevice.IsAvailableChanged -= OnLiveDeviceStateChanged;
+            }
         }
 
         #region databinding-support
