@@ -123,5 +123,24 @@ namespace Sympholight.Tests.Shows
             Assert.Equal("All DMX RGB Fixtures", button.GetProperty("TargetName").Value);
             Assert.Equal("Stage", label.GetProperty("TargetName").Value);
         }
+
+        /// <summary>
+        /// An ActionPad control without a target (no TargetName value) is left as it is, and the
+        /// other controls are still updated.
+        /// </summary>
+        [Fact]
+        public void ContentModelVersion2KeepsActionPadControlsWithoutTarget()
+        {
+            var untargeted = ContentObject(Torverex.Content.ActionPad.Controls.ContentModel.ApLabel.Type.Identifier, ("TargetName", null));
+            var button = ContentObject(Torverex.Content.ActionPad.Controls.ContentModel.ApButton.Type.Identifier, ("TargetName", "__All DMX RGB Fixtures"));
+            var model = new PersistentContentModel { Version = 2, ContentObjects = new List<PersistentContentObject> { untargeted, button } };
+            IPersistentModelUpdater updater = new SympholightCore.ShowManagement.Persistence.ContentModelUpdater(new Torverex.Devices.Arrangement.LayoutModel(), new ContentObjectType[0]);
+
+            var updated = (PersistentContentModel)updater.UpdateModel(model, new List<IPersistentModel> { model });
+
+            Assert.Equal(3, updated.Version);
+            Assert.Null(untargeted.GetProperty("TargetName").Value);
+            Assert.Equal("All DMX RGB Fixtures", button.GetProperty("TargetName").Value);
+        }
     }
 }

@@ -101,7 +101,7 @@ namespace SympholightCore.ShowManagement.Persistence
                             // A "__" prefix is removed once, compared ordinally ignoring case, so
                             // "__Main" becomes "Main". Values without the prefix are left
                             // unchanged.
-                            if (value.StartsWith("__", StringComparison.OrdinalIgnoreCase))
+                            if (value != null && value.StartsWith("__", StringComparison.OrdinalIgnoreCase))
                             {
                                 persistentContentObjectProperty.Value = value.Remove(0, "__".Length);
                             }
@@ -860,11 +860,11 @@ namespace SympholightCore.ShowManagement.Persistence
                     }
                 }
 
-                // Items in different sequences always compare as -1. Two items that are in no
-                // sequence both have index -1 and compare as equal.
+                // Items in different sequences compare by the order of their sequences. Two items
+                // that are in no sequence both have index -1 and compare as equal.
                 if (xSeq != ySeq)
                 {
-                    return -1;
+                    return sequences.IndexOf(xSeq).CompareTo(sequences.IndexOf(ySeq));
                 }
                 return xIndex - yIndex;
             }
