@@ -570,7 +570,7 @@ namespace SympholightCore.ShowManagement.Persistence
                         // Positions are matched to the mask by index, so a scene is split only
                         // when its position count equals the layout's item count. Scenes of any
                         // other length stay unchanged and get no RGBW copy.
-                        if (oldPosProp != null && oldPosProp.Values.Count == rgbwFaderGroupTransferInfo.IsRgbwByGroupIndex.Count)
+                        if (oldPosProp?.Values != null && oldPosProp.Values.Count == rgbwFaderGroupTransferInfo.IsRgbwByGroupIndex.Count)
                         {
                             if (!string.IsNullOrEmpty(oldIdProp))
                             {

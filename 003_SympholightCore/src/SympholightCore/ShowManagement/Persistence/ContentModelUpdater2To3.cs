@@ -494,7 +494,7 @@ namespace SympholightCore.ShowManagement.Persistence
                     string oldDisplayName = PersistentContentModelHelper.GetProperty(contentObject, BaseContentClass.PropertyDisplayName.Identifier)?.Value;
                     // The level count must match the item flags, because the loops below index
                     // both in step. A scene that does not match is skipped unchanged.
-                    if (levels == null || levels.Values.Count != groupInfo.IsRgbwByGroupIndex.Count)
+                    if (levels?.Values == null || levels.Values.Count != groupInfo.IsRgbwByGroupIndex.Count)
                     {
                         continue;
                     }
