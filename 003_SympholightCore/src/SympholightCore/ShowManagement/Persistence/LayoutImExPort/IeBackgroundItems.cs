@@ -174,13 +174,13 @@ namespace SympholightCore.ShowManagement.Persistence.LayoutImExPort
       set
       {
         // The new value's parent is set before the old one's is cleared. When the same item is put
-        // back at its own index, it ends up with no parent.
+        // back at its own index, its parent is kept.
         if (value != null)
         {
           value.Parent = this;
         }
         IeBackgroundItem old = _items[index];
-        if (old != null)
+        if (old != null && !ReferenceEquals(old, value))
         {
           old.Parent = null;
         }

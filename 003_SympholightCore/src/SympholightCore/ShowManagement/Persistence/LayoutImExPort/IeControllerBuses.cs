@@ -156,7 +156,7 @@ namespace SympholightCore.ShowManagement.Persistence.LayoutImExPort
           value.Parent = this;
         }
         IeControllerBus old = _buses[index];
-        if (old != null)
+        if (old != null && !ReferenceEquals(old, value))
         {
           old.Parent = null;
         }

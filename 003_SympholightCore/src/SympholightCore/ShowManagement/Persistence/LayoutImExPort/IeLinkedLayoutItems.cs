@@ -125,7 +125,7 @@ namespace SympholightCore.ShowManagement.Persistence.LayoutImExPort
 
                 // The replaced item is detached so it no longer points at this list.
                 IeLinkedLayoutItem oldItem = this._linkedLayoutItems[index];
-                if (oldItem != null)
+                if (oldItem != null && !ReferenceEquals(oldItem, value))
                 {
                     oldItem.Parent = null;
                 }
