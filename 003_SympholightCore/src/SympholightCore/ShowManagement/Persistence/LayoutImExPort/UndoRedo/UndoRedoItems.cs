@@ -76,8 +76,8 @@ namespace SympholightCore.ShowManagement.Persistence.LayoutImExPort.UndoRedo
 
 
         /// <summary>
-        /// Returns false only for a null model or a blank file name; a failure while writing is
-        /// caught and printed but still returns true.
+        /// Returns false for a null model, a blank file name, or a failure while writing, which is
+        /// caught and printed.
         /// </summary>
         public static bool ExportToFile(UndoRedoItems exportData, string fileName)
         {
@@ -94,6 +94,7 @@ namespace SympholightCore.ShowManagement.Persistence.LayoutImExPort.UndoRedo
             catch (Exception e)
             {
                 System.Console.WriteLine(e);
+                return false;
             }
 
             return true;
@@ -133,10 +134,11 @@ namespace SympholightCore.ShowManagement.Persistence.LayoutImExPort.UndoRedo
 
             using (System.IO.FileStream fs = new System.IO.FileStream(fileName, System.IO.FileMode.Open))
             {
-                // The object created above is replaced here, but the deserialized one gets
-                // IsFileSavedModel false because the field is XmlIgnore, so Add accepts items
+                // The object created above is replaced here, and the deserialized one gets
+                // IsFileSavedModel false because the field is XmlIgnore, so the flag is set
                 // again.
                 items = (UndoRedoItems)ser.Deserialize(fs);
+                items.IsFileSavedModel = true;
                 fs.Close();
             }
             return items;
