@@ -38,19 +38,19 @@ namespace A
 
                 layout.IsVisible = (LayoutRootLayers)14;
 
-                for (int j = 0; j < layout.Items.Count; ++j)
+                for (int j = 0; layout.Items != null && j < layout.Items.Count; ++j)
                 {
                     layout.Items[j].Preview = true;
                 }
-                for (int i = 0; i < layout.Groups.Count; ++i)
+                for (int i = 0; layout.Groups != null && i < layout.Groups.Count; ++i)
                 {
                     layout.Groups[i].IsVisible = true;
                 }
-                for (int i = 0; i < layout.Images.Count; ++i)
+                for (int i = 0; layout.Images != null && i < layout.Images.Count; ++i)
                 {
                     layout.Images[i].Preview = true;
                 }
-                for (int i = 0; i < layout.Labels.Count; ++i)
+                for (int i = 0; layout.Labels != null && i < layout.Labels.Count; ++i)
                 {
                     layout.Labels[i].Preview = true;
                 }

@@ -142,5 +142,27 @@ namespace Sympholight.Tests.Shows
             Assert.Null(untargeted.GetProperty("TargetName").Value);
             Assert.Equal("All DMX RGB Fixtures", button.GetProperty("TargetName").Value);
         }
+
+        /// <summary>
+        /// A version 4 layout may have no images or labels (their lists are missing from the
+        /// file); it is made visible all the same.
+        /// </summary>
+        [Fact]
+        public void LayoutModelVersion4WithoutImagesOrLabelsIsMadeVisible()
+        {
+            var item = new SympholightCore.ShowManagement.Persistence.LayoutModel.PersistentLayoutItem();
+            var layout = new SympholightCore.ShowManagement.Persistence.LayoutModel.PersistentLayout
+            {
+                Items = new List<SympholightCore.ShowManagement.Persistence.LayoutModel.PersistentLayoutItem> { item },
+                Groups = new List<SympholightCore.ShowManagement.Persistence.LayoutModel.PersistentLayoutGroup>()
+            };
+            var model = new SympholightCore.ShowManagement.Persistence.LayoutModel.PersistentLayoutModel { Version = 4, Layouts = new List<SympholightCore.ShowManagement.Persistence.LayoutModel.PersistentLayout> { layout } };
+            IPersistentModelUpdater updater = new SympholightCore.ShowManagement.Persistence.LayoutModel.NotAllLayersVisibleByDefaultUpdater();
+
+            var updated = (SympholightCore.ShowManagement.Persistence.LayoutModel.PersistentLayoutModel)updater.UpdateModel(model, new List<IPersistentModel> { model });
+
+            Assert.Equal(5, updated.Version);
+            Assert.True(item.Preview);
+        }
     }
 }

@@ -110,24 +110,23 @@ namespace SympholightCore.ShowManagement.Persistence.LayoutModel
         var layout = model.Layouts[i];
         layout.IsVisible = Torverex.Devices.Arrangement.LayoutRootLayers.Aim | Torverex.Devices.Arrangement.LayoutRootLayers.Effect;
 
-        // Items, Groups, Images and Labels must be non-null here; unlike the previous updater
-        // there is no null check.
-        for (int j = 0; j < layout.Items.Count; j++)
+        // Items, Groups, Images and Labels may be null here; each loop skips a missing list.
+        for (int j = 0; layout.Items != null && j < layout.Items.Count; j++)
         {
           var item = layout.Items[j];
           item.Preview = true;
         }
-        for (int j = 0; j < layout.Groups.Count; j++)
+        for (int j = 0; layout.Groups != null && j < layout.Groups.Count; j++)
         {
           var item = layout.Groups[j];
           item.IsVisible = true;
         }
-        for (int j = 0; j < layout.Images.Count; j++)
+        for (int j = 0; layout.Images != null && j < layout.Images.Count; j++)
         {
           var item = layout.Images[j];
           item.Preview = true;
         }
-        for (int j = 0; j < layout.Labels.Count; j++)
+        for (int j = 0; layout.Labels != null && j < layout.Labels.Count; j++)
         {
           var item = layout.Labels[j];
           item.Preview = true;
