@@ -490,8 +490,8 @@ namespace SympholightCore.ShowManagement.Persistence
             
             // A missing or invalid grid size leaves the field at 0, because TryParse writes 0 on
             // failure.
-            Double.TryParse(layoutLine.GetAttribute("GridCellSizeX"), out layout.GridCellSizeX);
-            Double.TryParse(layoutLine.GetAttribute("GridCellSizeY"), out layout.GridCellSizeY);
+            Double.TryParse(layoutLine.GetAttribute("GridCellSizeX"), NumberStyles.Float, CultureInfo.InvariantCulture, out layout.GridCellSizeX);
+            Double.TryParse(layoutLine.GetAttribute("GridCellSizeY"), NumberStyles.Float, CultureInfo.InvariantCulture, out layout.GridCellSizeY);
 
             Boolean xLinkFixtureImages = false;
             // This flag becomes the Locked state of every image made from this layout's "Text"
@@ -617,14 +617,13 @@ namespace SympholightCore.ShowManagement.Persistence
                 return;
             }
 
-            // These values are parsed with the current culture, unlike GetReferenceRect, which
-            // uses the invariant culture.
-            Double.TryParse(refRect.GetAttribute("Left"), out left);
-            Double.TryParse(refRect.GetAttribute("Up"), out top);
-            Double.TryParse(refRect.GetAttribute("Right"), out right);
-            Double.TryParse(refRect.GetAttribute("Down"), out bottom);
-            Double.TryParse(refRect.GetAttribute("Width"), out width);
-            Double.TryParse(refRect.GetAttribute("Height"), out height);
+            // These values are parsed with the invariant culture, like GetReferenceRect.
+            Double.TryParse(refRect.GetAttribute("Left"), NumberStyles.Float, CultureInfo.InvariantCulture, out left);
+            Double.TryParse(refRect.GetAttribute("Up"), NumberStyles.Float, CultureInfo.InvariantCulture, out top);
+            Double.TryParse(refRect.GetAttribute("Right"), NumberStyles.Float, CultureInfo.InvariantCulture, out right);
+            Double.TryParse(refRect.GetAttribute("Down"), NumberStyles.Float, CultureInfo.InvariantCulture, out bottom);
+            Double.TryParse(refRect.GetAttribute("Width"), NumberStyles.Float, CultureInfo.InvariantCulture, out width);
+            Double.TryParse(refRect.GetAttribute("Height"), NumberStyles.Float, CultureInfo.InvariantCulture, out height);
         }
 
         private static void ImportLayoutLabel(
@@ -1058,7 +1057,7 @@ namespace SympholightCore.ShowManagement.Persistence
 
                             // Example: "abcd::0123" becomes "abcd0123" and then "abcd::0123"; a
                             // value shorter than 4 characters after removing "::" makes Insert
-                            // throw, which the FormatException handler does not catch.
+                            // throw, which is caught below.
                             string symplIPAddress =
                                 ethConn
                                     .GetAttribute("MacID")
@@ -1107,6 +1106,10 @@ namespace SympholightCore.ShowManagement.Persistence
                         }
                     }
                     catch(FormatException)
+                    {
+                        Log(Level.Error, "Ethernet-Connection MAC-Address is not parseable");
+                    }
+                    catch(ArgumentOutOfRangeException)
                     {
                         Log(Level.Error, "Ethernet-Connection MAC-Address is not parseable");
                     }
@@ -1446,8 +1449,11 @@ namespace SympholightCore.ShowManagement.Persistence
 
             if(devProps.LinkedTo < uint.MaxValue)
             {
-                // Add throws if two fixtures give the same LinkedTo value.
-                linkedMap.Add(devProps.LinkedTo, Patchelorid);
+                // Only the first fixture that gives a LinkedTo value is kept.
+                if(!linkedMap.ContainsKey(devProps.LinkedTo))
+                {
+                    linkedMap.Add(devProps.LinkedTo, Patchelorid);
+                }
             }
             else
             {
