@@ -123,7 +123,7 @@ namespace SympholightCore.ShowManagement.Persistence
 			{ 
 				updateCounter++;
 
-				Boolean updated = this.UpdateTemplatePersistentModel(importedTemplate);
+				Boolean updated = this.UpdateTemplatePersistentModel(ref importedTemplate);
 
 				// This means that we have updated the template.
 				if(updated == true)
@@ -153,7 +153,7 @@ namespace SympholightCore.ShowManagement.Persistence
 		/// Only the first registered updater that supports both current versions is used, so
 		/// registration order decides between overlapping updaters.
 		/// </summary>
-		private Boolean UpdateTemplatePersistentModel(IPersistentWorkflowTemplate importedTemplate)
+		private Boolean UpdateTemplatePersistentModel(ref IPersistentWorkflowTemplate importedTemplate)
 		{
 			foreach(IPersistentWorkflowTemplateUpdater templateUpdater in this.m_templateUpdaters)
 			{
