@@ -130,7 +130,7 @@ namespace SympholightCore.ShowManagement.Persistence.ScriptModel.ScriptUpdaters
                 try
                 {
                     var name = string.Empty;
-                    foreach (var item in showScripts)
+                    foreach (var item in showScripts ?? new Dictionary<string, Guid>())
                     {
                         if (item.Value == sourceScript.Key)
                         {
@@ -407,7 +407,7 @@ namespace SympholightCore.ShowManagement.Persistence.ScriptModel.ScriptUpdaters
         }
 
 
-        // returns true if the token is preceded and followed by ' ', '>' or '<'
+        // returns true if the token is preceded by a line break, ' ', '>' or '<' and followed by ' ', '>' or '<'
         private static bool NewCheckField(int startPosition, int tokenLength, String input)
         {
             var prevPos = startPosition - 1;
@@ -416,7 +416,7 @@ namespace SympholightCore.ShowManagement.Persistence.ScriptModel.ScriptUpdaters
             var validStart = startPosition == 0;
             if (!validStart && prevPos >= 0)
             {
-                if (input.Substring(prevPos, 1) == " ")
+                if (input.Substring(prevPos, 1) == " " || input.Substring(prevPos, 1) == "\n" || input.Substring(prevPos, 1) == "\r")
                 {
                     validStart = true;
                 }
