@@ -101,6 +101,7 @@ namespace Sympholight.Tests.Shows
         private readonly ShowFileManager showFileManager;
         private readonly MediaManager mediaManager;
         private readonly PathHelper pathHelper;
+        private readonly WorkflowScheduler scheduler;
 
         /// <summary>
         /// Runs the transfer's notifications on the calling thread, as the frontend's dispatcher
@@ -126,7 +127,7 @@ namespace Sympholight.Tests.Shows
             pathHelper = new PathHelper(root, root, root);
             mediaManager = new MediaManager(pathHelper);
             var platform = new PlatformFeaturesPi();
-            var scheduler = new WorkflowScheduler();
+            scheduler = new WorkflowScheduler();
             showFileManager = new ShowFileManager(models, pathHelper, models.DesignTimeContent, new PackageManager(mediaManager), mediaManager,
                 new DateTimeProvider(new SympholightConfiguration()), platform, scheduler, new RuntimeWorkflowModel(scheduler, platform), null);
 
@@ -464,6 +465,31 @@ namespace Sympholight.Tests.Shows
             Assert.Empty(artNet.Objects);
             Assert.Null(showFileManager.ShowName);
             Assert.Equal(ShowFileManager.InvalidSaveDate, showFileManager.ShowSaveTimestamp);
+        }
+
+        /// <summary>
+        /// A load that fails on a damaged file still ends as every load does: the workflow
+        /// scheduler, paused for the load, runs again, and FinishLoad is raised.
+        /// </summary>
+        [Fact]
+        public void DamagedShowStillEndsTheLoad()
+        {
+            FillShow();
+            var show = Save();
+            var finished = 0;
+            showFileManager.FinishLoad += (sender, e) => finished++;
+            scheduler.Resume();
+            try
+            {
+                Load(show.Take(show.Length / 2).ToArray());
+
+                Assert.True(scheduler.IsActive);
+                Assert.Equal(1, finished);
+            }
+            finally
+            {
+                scheduler.Pause();
+            }
         }
     }
 }

@@ -1498,9 +1498,15 @@ namespace SympholightCore.ShowManagement.Persistence
 
                     platformFeatures.VisualizeError(false);
 
+                    workflowScheduler.Resume();
+
+                    FinishLoad?.Invoke(this, null);
+
                     return LoadShowResult.FailureAccessingStream;
                 }
             }
+
+            var loadFinished = false;
 
             try
             {
@@ -1639,6 +1645,8 @@ namespace SympholightCore.ShowManagement.Persistence
 
                 // The scheduler is resumed and FinishLoad raised on every path that reaches here,
                 // so that the Pause and PrepareLoad at the top are always balanced.
+                loadFinished = true;
+
                 workflowScheduler.Resume();
 
                 FinishLoad?.Invoke(this, null);
@@ -1652,6 +1660,13 @@ namespace SympholightCore.ShowManagement.Persistence
                 if (flag)
                 {
                     fileStream.Dispose();
+                }
+
+                if (!loadFinished)
+                {
+                    workflowScheduler.Resume();
+
+                    FinishLoad?.Invoke(this, null);
                 }
             }
         }
