@@ -625,9 +625,9 @@ namespace SympholightCore.ShowManagement.Persistence.SystemModel
             IUniqueNameComponent uniqueNameComponent = m_systemModel.FindUniqueNameComponent(bus.Type);
             if (uniqueNameComponent != null)
             {
-                // Refresh releases the bus name where load registers it; the two paths leave the
-                // name component in opposite states for the same bus.
-                uniqueNameComponent.ReleaseName(bus.Name); 
+                // Refresh registers the bus name as load does; both paths leave the name
+                // component in the same state for the same bus.
+                uniqueNameComponent.RegisterNameWithoutCheck(bus.Name);
             }
             return true;
         }
