@@ -211,7 +211,7 @@ namespace SympholightCore.ShowManagement.Persistence.SystemModel
                     {
                         persistentFunctions.Add(new PersistentSystemModelBusInterfaceFunction()
                         {
-                            Name = busInterface.Descriptor.Name,
+                            Name = function.Class?.Name,
                             Attributes = SavePersistentAttributes(function)
                         });
                     }
