@@ -97,6 +97,24 @@ namespace Sympholight.Tests.ShowManagement
         }
 
         /// <summary>
+        /// A ballast level listed after the scene definition is turned into percent as well.
+        /// </summary>
+        [Fact]
+        public void ABallastLevelAfterTheSceneDefinitionIsUpdatedToo()
+        {
+            var model = Read(
+                "<PersistentSystemModel Version=\"1\"><Devices>" +
+                "<Device ID=\"" + Guid.NewGuid() + "\" Type=\"" + DaliBallastType.DaliBallast.Name + "\" Manufacturer=\"Torverex\">" +
+                "<Attributes><Attribute Name=\"SceneDefinition\" Value=\"0/254\" /><Attribute Name=\"MaxLevel\" Value=\"254\" /></Attributes><BusInterfaces />" +
+                "</Device>" +
+                "</Devices><BusConnections /></PersistentSystemModel>");
+
+            var updated = Update(model, new ShowSettingsContainer());
+
+            Assert.Equal(100, double.Parse(updated.Devices[0].Attributes[1].Value, CultureInfo.InvariantCulture), 6);
+        }
+
+        /// <summary>
         /// A version 1 system model with no project-wide DALI values (no other attributes on the
         /// model) and no devices is updated all the same.
         /// </summary>

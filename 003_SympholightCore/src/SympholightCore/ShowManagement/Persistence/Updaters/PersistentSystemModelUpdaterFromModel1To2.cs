@@ -100,9 +100,9 @@ namespace SympholightCore.ShowManagement.Persistence.Updaters
                             }
                             // The trailing "-1" makes the stored list 17 entries long.
                             setting.Value = newValue + "-1";
-                            // Stops scanning this device's attributes after the scene definition,
-                            // so any level attribute listed after it is left unconverted.
-                            break;
+                            // Moves on to this device's next attribute after the scene definition,
+                            // so any level attribute listed after it is still converted.
+                            continue;
                         }
                     }
                 }
