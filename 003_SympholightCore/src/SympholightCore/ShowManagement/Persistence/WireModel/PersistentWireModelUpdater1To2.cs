@@ -57,17 +57,25 @@ namespace SympholightCore.ShowManagement.Persistence.WireModel
             var chainsPerLayout =
                 new Dictionary<System.Guid, PersistentWire>();
 
+            var chainTargets =
+                new HashSet<System.Tuple<System.Guid, System.Guid>>();
+            foreach (PersistentWire targetWire in existingWire.Wires)
+            {
+                chainTargets.Add(System.Tuple.Create(targetWire.Chain, targetWire.Target));
+            }
+
             // The dictionary is keyed by chain id. It holds the first wire seen for each chain.
-            // That wire is swapped only for a wire that feeds into it, which is one step back per
-            // wire, so list order matters. For wires B->C then A->B, A->B ends up as the start.
-            // For the order A->B then B->C, A->B stays.
+            // That wire is swapped for a wire whose source is no target within the same chain,
+            // so the chain's head wire ends up as the start whatever the list order. For wires
+            // B->C then A->B, A->B ends up as the start. For the order A->B then B->C, A->B stays.
             foreach (PersistentWire existingWireItem in existingWire.Wires) 
             {
                 if(chainsPerLayout.TryGetValue(
                         existingWireItem.Chain,
                         out PersistentWire chainWire))
                 {
-                    if (chainWire.Source.Equals(existingWireItem.Target))
+                    if (!chainTargets.Contains(
+                            System.Tuple.Create(existingWireItem.Chain, existingWireItem.Source)))
                     {
                         chainsPerLayout[
                             existingWireItem.Chain] = existingWireItem;
