@@ -127,6 +127,40 @@ namespace Sympholight.Tests.ShowManagement
             Assert.Equal("True", renamed.Properties[0].Value);
         }
         /// <summary>
+        /// A version 4 DDS assembling block with two fields gets a type, max and min property for
+        /// each field, numbered by the field (4 to 5).
+        /// </summary>
+        [Fact]
+        public void EachFieldOfADdsAssemblingBlockGetsItsOwnProperties()
+        {
+            var dds = new PersistentWorkflowBlock
+            {
+                Id = Guid.NewGuid(),
+                Type = "DdsAssemblingBlock",
+                Ports = new List<PersistentWorkflowPort>(),
+                InterchangeableInputs = new List<PersistentWorkflowInterchangeableInput>(),
+                Properties = new List<PersistentWorkflowProperty>
+                {
+                    new PersistentWorkflowProperty { Identifier = "DdsDefaultValue1", Value = "0", ValueType = "StringType" },
+                    new PersistentWorkflowProperty { Identifier = "DdsDefaultValue2", Value = "0", ValueType = "StringType" }
+                }
+            };
+            IPersistentModel model = new PersistentWorkflowModel
+            {
+                Version = 4,
+                Tabs = new List<PersistentWorkflowTab>(),
+                SignalFlags = new List<PersistentWorkflowSignalFlag>(),
+                Blocks = new List<PersistentWorkflowBlock> { dds },
+                Connections = new List<PersistentWorkflowConnection>()
+            };
+
+            Assert.True(showFileManager.UpdatePersistentTemplateModelVersion(13, typeof(PersistentWorkflowModel), ref model));
+
+            var identifiers = dds.Properties.Select(p => p.Identifier).ToList();
+            Assert.Equal(new[] { "Ddstype1", "Ddsmax1", "Ddsmin1", "Ddstype2", "Ddsmax2", "Ddsmin2" }, identifiers.Skip(2));
+        }
+
+        /// <summary>
         /// The time/value schedule of a version 6 human-centric lighting block saved with a
         /// decimal comma is rewritten with the invariant decimal point (6 to 7), so the time/value
         /// pairs parse again.

@@ -74,27 +74,26 @@ namespace SympholightCore.ShowManagement.Persistence.WorkflowModel
                     // properties still gets one set of type, max and min properties.
                     for (var i = 1; i <= GetNumberOfDdsFields(block.Properties); i++)
                     {
-                        // The identifier is formatted with the block index rather than the field
-                        // counter i, so every pass of this loop writes the same three identifiers
-                        // for this block.
+                        // The identifier is formatted with the field counter i, so each pass of
+                        // this loop writes its own three identifiers for this block.
                         block.Properties.Add(new PersistentWorkflowProperty
                         {
                             Identifier = string.Format(DdsPropertyMigrateHelper.DdsFieldIdentifierTemplate,
-                                DdsAssemblingBlock.Ddstype.Identifier, index),
+                                DdsAssemblingBlock.Ddstype.Identifier, i),
                             Value = DdsAssemblingBlock.Ddstype.InitialValue,
                             ValueType = typeof(string).Name
                         });
                         block.Properties.Add(new PersistentWorkflowProperty
                         {
                             Identifier = string.Format(DdsPropertyMigrateHelper.DdsFieldIdentifierTemplate,
-                                DdsAssemblingBlock.Ddsmax.Identifier, index),
+                                DdsAssemblingBlock.Ddsmax.Identifier, i),
                             Value = 512.ToString(),
                             ValueType = typeof(long).Name
                         });
                         block.Properties.Add(new PersistentWorkflowProperty
                         {
                             Identifier = string.Format(DdsPropertyMigrateHelper.DdsFieldIdentifierTemplate,
-                                DdsAssemblingBlock.Ddsmin.Identifier, index),
+                                DdsAssemblingBlock.Ddsmin.Identifier, i),
                             Value = 500.ToString(),
                             ValueType = typeof(long).Name
                         });
@@ -114,8 +113,8 @@ namespace SympholightCore.ShowManagement.Persistence.WorkflowModel
                 }
 
                 // The absolute port is checked and added separately from the branches above, so a
-                // replaced movement block gets it on the old block, which is then copied into its
-                // showrail replacement.
+                // replaced movement block gets it on the old block and on its showrail
+                // replacement.
                 if (DynamicSignalUtil.NeedsAbsolutePort(block.Type))
                 {
                     var targets = new PersistentWorkflowPort
@@ -138,6 +137,12 @@ namespace SympholightCore.ShowManagement.Persistence.WorkflowModel
                         Value = resumeAttribute.ValueText
                     });
                     block.Ports.Add(targets);
+
+                    var replacement = bpf.Find(p => p.Item1 == block);
+                    if (replacement != null)
+                    {
+                        replacement.Item2.Ports.Add(targets);
+                    }
                 }
             }
 
@@ -386,13 +391,8 @@ namespace SympholightCore.ShowManagement.Persistence.WorkflowModel
                     break;
                 }
 
-                // The index stops at 0 so it never goes negative. For an all-digit string, the
-                // substring then starts at 1 and drops the first digit, and an empty input would
-                // fail on input[-1].
-                if (match > 0)
-                {
-                    match--;
-                }
+                // The index may reach -1, so an all-digit string is parsed whole.
+                match--;
             }
 
             input = input.Substring(match + 1, (input.Length - 1) - match);
