@@ -134,9 +134,9 @@ namespace SympholightCore.ShowManagement.Persistence.WorkflowModel
         #endregion
 
         /// <summary>
-        /// Only the name, the category and the three ids are carried over. The three version fields
-        /// start at 0 and HasUnsavedUpdaterChanges starts as false. Reading the copy's target model
-        /// version through the interface therefore yields 9. Blocks, Connections and SignalFlags
+        /// Only the name, the category, the three ids and the three version fields are carried over.
+        /// HasUnsavedUpdaterChanges starts as false. A stored target model version of 0 still reads
+        /// as 9 through the interface on the copy. Blocks, Connections and SignalFlags
         /// must be non-null, or the copy throws.
         /// </summary>
         public IPersistentWorkflowTemplate GetDeepCopy()
@@ -147,7 +147,10 @@ namespace SympholightCore.ShowManagement.Persistence.WorkflowModel
                 Category = Category,
                 TemplateId = TemplateId,
                 TabId = TabId,
-                TemplateBlockId = TemplateBlockId
+                TemplateBlockId = TemplateBlockId,
+                PersistentWorkflowTemplateVersion = PersistentWorkflowTemplateVersion,
+                TargetWorkflowModelVersion = TargetWorkflowModelVersion,
+                Version = Version
             };
 
             // Each element goes through its own copy constructor, so the copy shares no element
