@@ -35,7 +35,7 @@ namespace SympholightCore.SymplWeb.Master.UI.WorkflowModel.Blocks
             this.allENetDevicePorts = new List<IDesignTimePort>(this.Ports).AsReadOnly();
             // Runs from the constructor, so targetPort must already be assigned above; a null
             // targetPort here would throw, unlike the guarded call in OnTargetIdChanging.
-            this.UpdateAllENetDevicePorts(name);
+            this.UpdateAllENetDevicePorts(targetId);
         }
 
         /// <summary>
