@@ -83,7 +83,7 @@ namespace SympholightCore.Templates
 			this.Write(this.ToStringHelper.ToStringWithCulture(entry.Description));
 			this.Write("<br/>");
 		if (entry.Parameters.Count > 0) {
-			this.Write("<li>");
+			this.Write("<ul>");
 			// CurrentRowStyle does not flip the toggle, so the parameter block gets the same
 			// padding as the row it belongs to.
 			this.Write(this.ToStringHelper.ToStringWithCulture(this.CurrentRowStyle()));
