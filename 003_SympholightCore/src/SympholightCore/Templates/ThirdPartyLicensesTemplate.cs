@@ -53,7 +53,9 @@ namespace SympholightCore.Templates
             {
             this.Write("\r\n          download=\"\"\r\n          onclick=\"dl(this.href);return false\"");
             }
-            this.Write("\r\n          href=\"\">Download DJV document as PDF</a></p>\r\n\t<a name=\"top_of_page\"></a><pre><code>");
+            this.Write("\r\n          href=\"");
+            this.Write(this.ToStringHelper.ToStringWithCulture(this.DocumentPath ?? string.Empty));
+            this.Write("\">Download DJV document as PDF</a></p>\r\n\t<a name=\"top_of_page\"></a><pre><code>");
 			this.Write(this.ToStringHelper.ToStringWithCulture(this.Copyright));
 			this.Write("\r\n");
 			this.Write(this.ToStringHelper.ToStringWithCulture(this.LicenseText));
