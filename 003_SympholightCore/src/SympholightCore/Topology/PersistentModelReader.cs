@@ -177,8 +177,8 @@ namespace SympholightCore.Topology
         /// <summary>Updates the model from a persistent model on top of the current data.</summary>
         public bool UpdateFromPersistentModel(PersistentModel persistentModel)
         {
-            // This overload uses the Try loaders. They do not name devices, do not register bus
-            // names and do not set _hasUpdatedBusConnections. It makes no BeginUpdate or EndUpdate
+            // This overload uses the Try loaders. They do not name devices and do not set
+            // _hasUpdatedBusConnections. It makes no BeginUpdate or EndUpdate
             // call of its own.
             if (!(persistentModel is PersistentSystemModel) || (persistentModel.Version != 4))
             {
@@ -598,9 +598,8 @@ namespace SympholightCore.Topology
             }
 
             UniqueNameComponent nameComponent = _model.FindUniqueNameComponent(bus.Type);
-            // This path releases the bus name from the name component, where the Load path
-            // registers it.
-            nameComponent?.ReleaseName(bus.Name);
+            // This path registers the bus name with the name component, as the Load path does.
+            nameComponent?.RegisterNameWithoutCheck(bus.Name);
             return true;
         }
     }
