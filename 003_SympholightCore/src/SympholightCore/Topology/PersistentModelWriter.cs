@@ -181,7 +181,7 @@ namespace SympholightCore.Topology
                     {
                         functions.Add(new PersistentSystemModelBusInterfaceFunction
                         {
-                            Name = busInterface.Descriptor.Name,
+                            Name = function.Descriptor.Name,
 
                             Attributes = GetAttributes(function)
                         });
