@@ -321,6 +321,26 @@ namespace Sympholight.Tests.Shows
         }
 
         /// <summary>
+        /// A transfer that failed is reported once as failed and not afterwards as canceled too.
+        /// </summary>
+        [Fact]
+        public void AFailedShowTransferIsNotAlsoReportedAsCanceled()
+        {
+            FillShow();
+            var transfer = new SympholightCore.Utils.ShowFileTransferUtil(new CallingThread(), showFileManager, mediaManager);
+            var failed = new System.Threading.ManualResetEventSlim();
+            var canceled = new System.Threading.ManualResetEventSlim();
+            transfer.ShowTransferFailed += (sender, e) => failed.Set();
+            transfer.ShowTransferCanceled += (sender, e) => canceled.Set();
+
+            transfer.UploadCurrentShow(IPAddress.Loopback, 1, "admin", "secret");
+
+            Assert.True(failed.Wait(TimeSpan.FromSeconds(20)));
+            // the progress timer ticks every 200 ms
+            Assert.False(canceled.Wait(TimeSpan.FromSeconds(1)), "the failed transfer was also reported as canceled");
+        }
+
+        /// <summary>
         /// A show whose layout model was written in version 4 is carried to the current version
         /// by the registered updaters while it loads (4 to 5 makes every layer and element
         /// visible, 5 to 6 sorts the RGB and RGBW devices), and then read as a current one.

@@ -158,26 +158,31 @@ namespace SympholightCore.Utils {
 			}
 
 			// This opens the file and zip into the shared fields, which CleanupResources releases
-			// later, not this method.
-			SetupForShowFile(showFilePath, false);
-			var mediaLibraryEntry = GetEntryByName(mShowZip, A.OPS.K(147708));
-
-			if (mediaLibraryEntry is null)
-				return true;
-
-			var mediaLibraryValid = true;
+			// before this method returns.
 			try {
-				using (var mlStream = mediaLibraryEntry.OpenReader()) {
-					var ml = MediaLibraryXml.FromXml(mlStream);
-					foreach (var child in ml.Elements)
-						mediaLibraryValid &= IsMediaItemCoreSValid(child, ref errorMessage);
+				SetupForShowFile(showFilePath, false);
+				var mediaLibraryEntry = GetEntryByName(mShowZip, A.OPS.K(147708));
+
+				if (mediaLibraryEntry is null)
+					return true;
+
+				var mediaLibraryValid = true;
+				try {
+					using (var mlStream = mediaLibraryEntry.OpenReader()) {
+						var ml = MediaLibraryXml.FromXml(mlStream);
+						foreach (var child in ml.Elements)
+							mediaLibraryValid &= IsMediaItemCoreSValid(child, ref errorMessage);
+					}
 				}
+				catch (Exception) { }
+
+				_coreSVideoValidation = null;
+
+				return mediaLibraryValid;
 			}
-			catch (Exception) { }
-
-			_coreSVideoValidation = null;
-
-			return mediaLibraryValid;
+			finally {
+				CleanupResources();
+			}
 		}
 
 		#endregion Public Methods
@@ -319,8 +324,8 @@ namespace SympholightCore.Utils {
 
 		/// <summary>
 		/// This runs every 200 ms on a timer thread. A server error wins over completion, and
-		/// completion wins over cancel. After an error the timer keeps running, because neither of
-		/// those checks disposes it.
+		/// completion wins over cancel. After an error the timer is disposed, like on the other
+		/// two outcomes.
 		/// </summary>
 		private void ExecuteUpload(object state) {
 			//It is necessary to update this on the UI thread synchronously or its possible to
@@ -337,6 +342,8 @@ namespace SympholightCore.Utils {
 				var error = mImportErrorMessage;
 				mImportErrorMessage = null;
 				_synchronizationTarget.ExecuteSynchronized((() => ShowTransferFailed?.Invoke(this, new MessageEventAgrs(error))));
+				mTransferProgressTimer?.Dispose();
+				mTransferProgressTimer = null;
 				return;
 			}
 
@@ -349,8 +356,8 @@ namespace SympholightCore.Utils {
 				return;
 			}
 
-			// CleanupResources sets mCanceled on every path, including failures, so after an error
-			// has been reported the following ticks also raise ShowTransferCanceled.
+			// CleanupResources sets mCanceled on every path, including failures; the error branch
+			// above stops the timer, so a failure is not also reported as canceled.
 			if (mCanceled) {
 				_synchronizationTarget.ExecuteSynchronized(() => ShowTransferCanceled?.Invoke(this, EventArgs.Empty));
 				mTransferProgressTimer?.Dispose();
@@ -387,6 +394,8 @@ namespace SympholightCore.Utils {
 					SetupForCurrentShow(showFilePath, useSesPath);
 				else if (showFilePath.ToLowerInvariant().EndsWith(A.OPS.K(147699), StringComparison.Ordinal))
 					SetupForShowFile(showFilePath, useSesPath);
+				else
+					throw new InvalidOperationException(A.OPS.K(147934));
 
 				// Replaces the part from the last occurrence of the K(7788) text with the
 				// K(147844) ending. LastIndexOf returns -1 when that text is absent, and Substring
@@ -553,24 +562,32 @@ namespace SympholightCore.Utils {
 						}
 					}
 					else {
-						var thumbPath = Path.Combine(_mediaManager.LibraryRootPath, imageLibraryItem.ThumbnailPath);
-						var transPath = Path.Combine(_mediaManager.LibraryRootPath, imageLibraryItem.TranscodedFilePath);
+						try {
+							var thumbPath = Path.Combine(_mediaManager.LibraryRootPath, imageLibraryItem.ThumbnailPath);
+							var transPath = Path.Combine(_mediaManager.LibraryRootPath, imageLibraryItem.TranscodedFilePath);
 
-						if (File.Exists(thumbPath)) {
-							_transferringFiles[imageLibraryItem.ThumbnailPath] = new Tuple<string, object>(
-								imageLibraryItem.DisplayName, new FileStream(thumbPath, FileMode.Open, FileAccess.Read, FileShare.Read));
+							if (File.Exists(thumbPath)) {
+								_transferringFiles[imageLibraryItem.ThumbnailPath] = new Tuple<string, object>(
+									imageLibraryItem.DisplayName, new FileStream(thumbPath, FileMode.Open, FileAccess.Read, FileShare.Read));
+							}
+
+							if (File.Exists(transPath))
+								_transferringFiles[imageLibraryItem.TranscodedFilePath] = new Tuple<string, object>(
+									imageLibraryItem.DisplayName, new FileStream(transPath, FileMode.Open, FileAccess.Read, FileShare.Read));
+
+							if (imageLibraryItem is IMediaLibraryVideoItemInternal) {
+								var companionName = imageLibraryItem.TranscodedFilePath + A.OPS.K(148360);
+								var companionPath = Path.Combine(_mediaManager.LibraryRootPath, companionName);
+								if (File.Exists(companionPath))
+									_transferringFiles[companionName] = new Tuple<string, object>(
+										imageLibraryItem.DisplayName, new FileStream(companionPath, FileMode.Open, FileAccess.Read, FileShare.Read));
+							}
 						}
-
-						if (File.Exists(transPath))
-							_transferringFiles[imageLibraryItem.TranscodedFilePath] = new Tuple<string, object>(
-								imageLibraryItem.DisplayName, new FileStream(transPath, FileMode.Open, FileAccess.Read, FileShare.Read));
-
-						if (imageLibraryItem is IMediaLibraryVideoItemInternal) {
-							var companionName = imageLibraryItem.TranscodedFilePath + A.OPS.K(148360);
-							var companionPath = Path.Combine(_mediaManager.LibraryRootPath, companionName);
-							if (File.Exists(companionPath))
-								_transferringFiles[companionName] = new Tuple<string, object>(
-									imageLibraryItem.DisplayName, new FileStream(companionPath, FileMode.Open, FileAccess.Read, FileShare.Read));
+						catch (Exception ex) {
+							mImportErrorMessage = ex.Message;
+							mUploadThread = null;
+							CleanupResources();
+							return;
 						}
 					}
 				}
@@ -758,8 +775,8 @@ namespace SympholightCore.Utils {
 
 				while ((bytesRead = inputStream.Read(buffer, 0, buffer.Length)) != 0) {
 					// On cancel the request is aborted and the shared resources are released from
-					// inside the upload thread. CleanupResources then joins this same thread,
-					// taking its full 2 s timeout before Abort is called on itself.
+					// inside the upload thread. CleanupResources does not join or abort the
+					// thread it runs on.
 					if (mCanceled) {
 						if (zipEntry is not null)
 							inputStream.Dispose();
@@ -827,7 +844,7 @@ namespace SympholightCore.Utils {
 			mCanceled = true;
 
 			var fileUploadThread = mUploadThread;
-			if (fileUploadThread != null) {
+			if (fileUploadThread != null && fileUploadThread != Thread.CurrentThread) {
 				ProgressDescription = A.OPS.K(147450);
 				var fileUploadThreadStopped = fileUploadThread.Join(2000);
 				if (!fileUploadThreadStopped)
