@@ -182,7 +182,7 @@ this.Write("</td>\r\n");
             #line hidden
             
             #line 48 "BackupDeviceTablelTemplate.tt"
- // With a null Version, the whole cell is left out rather than rendered empty.
+ // With a null Version, an empty cell is rendered in its place.
  if (device.Version != null) { 
             
             #line default
@@ -220,7 +220,7 @@ this.Write("</td>\r\n");
             #line hidden
             
             #line 50 "BackupDeviceTablelTemplate.tt"
- } 
+ } else { this.Write("                <td></td>\r\n"); } 
             
             #line default
             #line hidden
@@ -232,7 +232,7 @@ this.Write("                ");
             #line hidden
             
             #line 51 "BackupDeviceTablelTemplate.tt"
- // With a null Temperature, the whole cell is left out.
+ // With a null Temperature, an empty cell is rendered in its place.
  if (device.Temperature != null) { 
             
             #line default
@@ -271,7 +271,7 @@ this.Write("</td>\r\n");
             #line hidden
             
             #line 51 "BackupDeviceTablelTemplate.tt"
- } 
+ } else { this.Write("<td></td>\r\n"); } 
             
             #line default
             #line hidden
