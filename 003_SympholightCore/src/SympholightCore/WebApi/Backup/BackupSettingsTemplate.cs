@@ -292,7 +292,7 @@ this.Write("</div>\r\n                </div>\r\n                <div class=\"row
             
             #line 50 "BackupSettingsTemplate.tt"
 this.Write("\" id=\"backupState\">\r\n                    <div class=\"left\">State</div>\r\n            " +
-        "        <div class=\"right\">");
+        "        <div class=\"right ");
             
             #line default
             #line hidden
@@ -318,7 +318,7 @@ this.Write("\" id=\"backupStatus\">");
             #line hidden
             
             #line 52 "BackupSettingsTemplate.tt"
-this.Write("</div>\r\n                    <div class=\"right\">");
+this.Write("</div>\r\n                    <div class=\"right ");
             
             #line default
             #line hidden
