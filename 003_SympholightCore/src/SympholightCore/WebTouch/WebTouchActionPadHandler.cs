@@ -153,9 +153,15 @@ namespace SympholightCore.WebTouch
             // if the plain request comes in: "/webtouch/" then serve the index.html
             if (answer == @"\")
             {
-                // The literal path "\index.html" is sent as the body, not the file content; the
-                // mime type is derived from the request path "\".
-                context.SendAndClose(@"\index.html", MimeTypeUtility.GetMimeType(answer));
+                // The content of the index.html resource is sent, with the mime type derived
+                // from "\index.html".
+                byte[] indexBuffer = this.GetResource(@"\index.html");
+                if (indexBuffer == null)
+                {
+                    context.CloseWithHttpError(HttpStatusCode.NotFound);
+                    return;
+                }
+                context.SendAndClose(indexBuffer, MimeTypeUtility.GetMimeType(@"\index.html"));
                 return;
             }
             else if (answer == @"\api.json")
@@ -416,9 +422,9 @@ namespace SympholightCore.WebTouch
         private byte[] GetResource(string relativeUri)
         {
             // Must be placed in the default namespace
-            relativeUri = htmlResourceNamespace + Path.DirectorySeparatorChar + relativeUri;
+            relativeUri = htmlResourceNamespace + "." + relativeUri.TrimStart('/', '\\');
             // No directory separators are allowed
-            string text = relativeUri.Replace(@"/", Path.DirectorySeparatorChar.ToString()).Replace(@"\", Path.DirectorySeparatorChar.ToString());
+            string text = relativeUri.Replace(@"/", ".").Replace(@"\", ".");
             // Get the content
             byte[] buffer = null;
             try
@@ -454,11 +460,11 @@ namespace SympholightCore.WebTouch
             mimeType = MimeTypeUtility.GetMimeType(null);
             string[] bits = str.Split('\\');
 
-            if (bits.Length > 1)
+            if (bits.Length > 2)
             {
-                // "\media\{guid}\..." splits into "", the guid and the rest; bits[1] must be a
+                // "\media\{guid}\..." splits into "", "media", the guid and the rest; bits[2] must be a
                 // Guid string or the constructor throws.
-                Guid mediaGuid = new Guid(bits[1]);
+                Guid mediaGuid = new Guid(bits[2]);
                 IMediaLibraryItemInternal item = this.mediaManager.FindById(mediaGuid);
                 // Only image files are served, and always from the transcoded path rather than the
                 // original.
