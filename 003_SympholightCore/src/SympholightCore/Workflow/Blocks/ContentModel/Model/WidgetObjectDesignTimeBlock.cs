@@ -235,12 +235,13 @@ namespace SympholightCore.Workflow.Blocks.ContentModel.Model
             // Runs after the widget and selection handling, for every property.
             base.OnPropertyChanged(property);
 
-            // The URI value decides whether EventInPortPrint is offered. Ports are only rebuilt in
-            // PropagateChanges, so the change shows on the next widget or selection change.
+            // The URI value decides whether EventInPortPrint is offered. Ports are rebuilt right
+            // after the value is read.
             if (property.Descriptor == WidgetBlockDescriptors.PropertyURI)
             {
                 _eventInPort = ((IDesignTimeBlockProperty<bool>)property).Value ?
                     WidgetBlockDescriptors.EventInPortPrint : null;
+                UpdatePortsAndInterchangeableInputs();
             }
         }
 
