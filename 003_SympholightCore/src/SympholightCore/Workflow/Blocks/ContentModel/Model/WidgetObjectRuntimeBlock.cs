@@ -22,6 +22,7 @@ namespace SympholightCore.Workflow.Blocks.ContentModel.Model
         /// </summary>
         private RuntimeContentObject? designTimeCache;
         private RuntimeProperty cachedParam;
+        private StringDescriptionPair? selectedParam;
 
         protected override void OnDestroy()
         {
@@ -42,6 +43,12 @@ namespace SympholightCore.Workflow.Blocks.ContentModel.Model
                 {
                     designTimeCache?.Release();
                     designTimeCache = value;
+                    this.cachedParam = null;
+                    var p = this.designTimeCache?.Type.ContentClass.GetPropertyDescriptionByIdentifier(this.selectedParam?.Id);
+                    if (p != null)
+                    {
+                        this.cachedParam = this.designTimeCache?.GetProperty(p);
+                    }
                 }
                 else
                 {
@@ -52,6 +59,7 @@ namespace SympholightCore.Workflow.Blocks.ContentModel.Model
             {
                 // Cleared first; it stays null with no widget or when the Id is not found on it.
                 this.cachedParam = null;
+                this.selectedParam = ((RuntimeBlockProperty<StringDescriptionPair?>)property).Value;
                 var p = this.designTimeCache?.Type.ContentClass.GetPropertyDescriptionByIdentifier(((RuntimeBlockProperty<StringDescriptionPair?>)property).Value?.Id);
                 if (p != null)
                 {
@@ -68,6 +76,7 @@ namespace SympholightCore.Workflow.Blocks.ContentModel.Model
                 // Same resolution as a value change, so a property restored at creation is also
                 // cached.
                 this.cachedParam = null;
+                this.selectedParam = ((RuntimeBlockProperty<StringDescriptionPair?>)property).Value;
                 var p = this.designTimeCache?.Type.ContentClass.GetPropertyDescriptionByIdentifier(((RuntimeBlockProperty<StringDescriptionPair?>)property).Value?.Id);
                 if (p != null)
                 {
@@ -84,6 +93,7 @@ namespace SympholightCore.Workflow.Blocks.ContentModel.Model
             {
                 // No cached property without its selection property.
                 this.cachedParam = null;
+                this.selectedParam = null;
             }
         }
         /// <summary>
