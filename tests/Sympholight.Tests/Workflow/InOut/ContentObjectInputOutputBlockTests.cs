@@ -73,9 +73,9 @@ namespace Sympholight.Tests.Workflow.InOut
             ContentObjectDataTypeDynamicInstanceSource.Clear();
         }
 
-        private string RuntimeName()
+        private string RuntimeName(DesignTimeContentObject item = null)
         {
-            var running = engine.RuntimeContent.GetInstance(sequence.ID);
+            var running = engine.RuntimeContent.GetInstance((item ?? sequence).ID);
             return (string)running.GetProperty(running.Type.ContentClass.FindPropertyByIdentifier(BaseContentClass.PropertyDisplayName.Identifier)).Value;
         }
 
@@ -97,6 +97,32 @@ namespace Sympholight.Tests.Workflow.InOut
             Assert.True(BlockTestBench.WaitFor(() => RuntimeName() == "Finale"), "the value did not reach the sequence's name");
         }
 
+        /// <summary>
+        /// Given another object, the input block writes into that object's chosen property, no
+        /// longer into the one of the object it held before.
+        /// </summary>
+        [Fact]
+        public void InputBlockWritesIntoTheObjectItIsGivenAfterwards()
+        {
+            var valuePort = new StringPortDescriptor(ModelConstants.ValuePortName, "Value", PortDirection.In);
+            using var bench = new BlockTestBench();
+            bench.Design.RegisterBlockFactory(new ObjectBlockDesignFactory(InputBlock.Type, valuePort));
+            bench.Runtime.RegisterBlockFactory(InputBlockFactory.Instance);
+            var sourceDesign = bench.Place(BlockTestBench.SourceType);
+            var block = bench.Place(InputBlock.Type);
+            block.SetPropertyValue(InputBlock.ContentObjectProperty, sequence);
+            block.SetPropertyValue(PropertyChoice, new StringDescriptionPair(BaseContentClass.PropertyDisplayName.Identifier, "Name"));
+            Assert.NotNull(sourceDesign.GetPort(BlockTestBench.TextOut).Connect(block.GetPort(valuePort)));
+            var other = content.CreateObject(Sequence.Type);
+            other.SetPropertyValue(BaseContentClass.PropertyDisplayName, "Outro");
+
+            block.SetPropertyValue(InputBlock.ContentObjectProperty, other);
+            bench.Running<BlockTestBench.SourceBlock>(sourceDesign).Emit("Finale");
+
+            Assert.True(BlockTestBench.WaitFor(() => RuntimeName(other) == "Finale"), "the value did not reach the other sequence's name");
+            Assert.Equal("Intro", RuntimeName());
+        }
+
         [Fact]
         public void OutputBlockSendsTheChosenPropertysValue()
         {
@@ -110,6 +136,32 @@ namespace Sympholight.Tests.Workflow.InOut
             var output = (RuntimeDataPort)bench.Runtime.FindBlock(block.Id).FindPort(valuePort.Identifier);
 
             Assert.True(BlockTestBench.WaitFor(() => Equals(output.GetCurrentValue(), "Intro")), "the sequence's name did not go out of the port");
+        }
+
+        /// <summary>
+        /// Without an execution input the output block follows the chosen property live, and
+        /// given another object it sends that object's property, no longer the old one's.
+        /// </summary>
+        [Fact]
+        public void OutputBlockFollowsTheChosenPropertyOfTheObjectItHolds()
+        {
+            var valuePort = new StringPortDescriptor(ObjectBlockConstants.InputValuePortName, "Value", PortDirection.Out);
+            using var bench = new BlockTestBench();
+            bench.Design.RegisterBlockFactory(new ObjectBlockDesignFactory(OutputBlock.Type, valuePort));
+            bench.Runtime.RegisterBlockFactory(new OutputBlockRuntimeBlockFactory(engine.RuntimeContent));
+            var block = bench.Place(OutputBlock.Type);
+            block.SetPropertyValue(OutputBlock.ContentObjectProperty, sequence);
+            block.SetPropertyValue(PropertyChoice, new StringDescriptionPair(BaseContentClass.PropertyDisplayName.Identifier, "Name"));
+            var output = (RuntimeDataPort)bench.Runtime.FindBlock(block.Id).FindPort(valuePort.Identifier);
+            Assert.True(BlockTestBench.WaitFor(() => Equals(output.GetCurrentValue(), "Intro")), "the sequence's name did not go out of the port");
+
+            sequence.SetPropertyValue(BaseContentClass.PropertyDisplayName, "Finale");
+            Assert.True(BlockTestBench.WaitFor(() => Equals(output.GetCurrentValue(), "Finale")), "the new name did not go out of the port");
+
+            var other = content.CreateObject(Sequence.Type);
+            other.SetPropertyValue(BaseContentClass.PropertyDisplayName, "Outro");
+            block.SetPropertyValue(OutputBlock.ContentObjectProperty, other);
+            Assert.True(BlockTestBench.WaitFor(() => Equals(output.GetCurrentValue(), "Outro")), "the other sequence's name did not go out of the port");
         }
     }
 }

@@ -23,7 +23,7 @@ namespace SympholightCore.Workflow.Blocks.ContentObject
             _contentObject?.Release();
             _contentObject = null;
 
-            // Unsubscribes a handler that is never attached in the code shown; this also throws if
+            // Unsubscribes the handler attached in the constructor; this also throws if
             // the content model is null.
             _daasContentModel.PropertyChanged -= this.OnPropertyChanged;
         }
@@ -39,6 +39,13 @@ namespace SympholightCore.Workflow.Blocks.ContentObject
                 {
                     _contentObject?.Release();
                     _contentObject = newContentObj;
+                    // The chosen property is looked up again on the new object.
+                    _property = null;
+                    var desc = _contentObject?.Type.ContentClass.FindPropertyByIdentifier((GetProperty(ModelConstants.InputContentObjectPropertyDescriptorPropertyName) as RuntimeBlockProperty<Torverex.Base.Data.StringDescriptionPair>)?.Value?.Id);
+                    if (desc != null)
+                    {
+                        _property = _contentObject.GetProperty(desc);
+                    }
                 }
                 else
                 {
@@ -144,6 +151,7 @@ namespace SympholightCore.Workflow.Blocks.ContentObject
             base(workflowModel, nofityInitialized, OutputBlock.Type, id, context, scheduleMode, workflowScheduleId)
         {
             _daasContentModel = daasContentModel;
+            _daasContentModel.PropertyChanged += this.OnPropertyChanged;
         }
     }
 }

@@ -46,6 +46,14 @@ namespace SympholightCore.Workflow.Blocks.Special
                     }
 
                     _contentObject = newContentObj;
+
+                    // The chosen property is looked up again on the new object.
+                    _property = null;
+                    var desc = _contentObject?.Type.ContentClass.FindPropertyByIdentifier((GetProperty(ModelConstants.InputContentObjectPropertyDescriptorPropertyName) as RuntimeBlockProperty<StringDescriptionPair>)?.Value?.Id);
+                    if (desc != null)
+                    {
+                        _property = _contentObject.GetProperty(desc);
+                    }
                 }
                 else
                 {
