@@ -79,6 +79,10 @@ namespace SympholightCore.Workflow.Blocks.Dali
                 _statusValid = true;
             }
 
+            // The ports are written first, without an event, so Update below fires once per signal.
+            var onValuePort = statusChanged || !_requestUpdate;
+            if (onValuePort) SetOutPortUint32Value(false);
+
             // With RequestUpdate on, Update fires only on a change. With it off, Update fires for
             // every accepted signal.
             if (_requestUpdate)
@@ -93,10 +97,6 @@ namespace SympholightCore.Workflow.Blocks.Dali
                 _targetUpdate?.TriggerEvent();
             }
 
-            // With RequestUpdate off, SetOutPortUint32Value fires Update a second time for the
-            // same signal.
-            var onValuePort = statusChanged || !_requestUpdate;
-            SetOutPortUint32Value(onValuePort);
         }
 
         protected override void OnPropertyChanged(RuntimeBlockProperty property)
