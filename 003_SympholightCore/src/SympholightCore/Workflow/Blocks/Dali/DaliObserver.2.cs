@@ -172,7 +172,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
             {
                 var lastValue = property.Value;
                 ((DesignTimeBlockProperty<DaliDevice>)property).SetAvailableValues( GetDaliDevices() );
-                property.Value = lastValue == DaliDevice.Empty && property.AvailableValues.Count > 0 ? property.AvailableValues[0] : null;
+                property.Value = lastValue == DaliDevice.Empty ? ( property.AvailableValues.Count > 0 ? property.AvailableValues[0] : null ) : lastValue;
             }
         }
 
@@ -278,7 +278,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
                     case NotifyCollectionChangedAction.Remove:
                         var toBeRemoved = e.OldItems.Cast<Layout>().ToList();
                         RemoveLayoutsListeners( toBeRemoved );
-                        if( toBeRemoved.FirstOrDefault( layout => itemsProperty.Value.Id.Equals( layout.ID ) ) != null )
+                        if( toBeRemoved.FirstOrDefault( layout => itemsProperty.Value != null && itemsProperty.Value.Id.Equals( layout.ID ) ) != null )
                         {
                             // The removed layout was the chosen one, so its groups can no longer
                             // be offered. Empty the group options as well.
@@ -312,7 +312,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
                     if( pair != null )
                     {
                         pair.Name = e.NewValue;
-                        if( itemsProperty.Value.Id.Equals( layout.ID ))
+                        if( itemsProperty.Value != null && itemsProperty.Value.Id.Equals( layout.ID ))
                         {
                             // Reassigning the same pair makes the property report the new name.
                             itemsProperty.Value = pair;
@@ -336,7 +336,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
                 if( pair != null )
                 {
                     pair.Name = e.NewValue;
-                    if( itemsProperty.Value.Id.Equals( group.ID ))
+                    if( itemsProperty.Value != null && itemsProperty.Value.Id.Equals( group.ID ))
                     {
                         itemsProperty.Value = pair;
                     }
