@@ -67,36 +67,34 @@ namespace SympholightCore.Workflow.Blocks.Dali
             // only by the timer.
             if (e.Value == 1) // Occupied
             {
-                var triggered = false;
-
                 // Reads the flag through ScheduleAction to stay on the block's execution context;
-                // triggered stays false unless the action runs before the check below.
+                // the check below runs inside the same action.
                 ScheduleAction(() =>
                 {
-                    triggered = _enableRetrigger;
-                });
+                    var triggered = _enableRetrigger;
 
-                if (!triggered)
-                {
-                    _resetEventFired.ExecuteImplicitly();
-                }
-                else
-                {
-                    // First occupancy starts the hold period; later occupancies while it is
-                    // running restart the timer, which extends the hold.
-                    if (!_timer.Enabled)
+                    if (!triggered)
                     {
                         _resetEventFired.ExecuteImplicitly();
-                        _timer.Start();
-                        var fixed2 = this.GetPort<bool, bool>(DigitalDaliBlock.FireOnOccupied);
-                        fixed2?.SetValueFromOwner(this, true);
                     }
                     else
                     {
-                        _timer.Stop();
-                        _timer.Start();
+                        // First occupancy starts the hold period; later occupancies while it is
+                        // running restart the timer, which extends the hold.
+                        if (!_timer.Enabled)
+                        {
+                            _resetEventFired.ExecuteImplicitly();
+                            _timer.Start();
+                            var fixed2 = this.GetPort<bool, bool>(DigitalDaliBlock.FireOnOccupied);
+                            fixed2?.SetValueFromOwner(this, true);
+                        }
+                        else
+                        {
+                            _timer.Stop();
+                            _timer.Start();
+                        }
                     }
-                }
+                });
             }
         }
 
@@ -150,9 +148,9 @@ namespace SympholightCore.Workflow.Blocks.Dali
             :
             base(workflowModel, nofityInitialized, DigitalDaliBlock.Type, devicesManager, externalDaliManager, workflowId, context, scheduleMode, workflowScheduleId, targetId)
         {
-            // AutoReset is left at the default true, so the timer keeps firing every interval
-            // until it is stopped.
+            // AutoReset is false, so the timer fires once per start.
             _timer = new Timer();
+            _timer.AutoReset = false;
             _timer.Elapsed += ResetValue;
         }
     }
