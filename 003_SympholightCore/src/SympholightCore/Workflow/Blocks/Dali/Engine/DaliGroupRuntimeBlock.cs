@@ -488,7 +488,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
                 ClearSceneNumber();
                 var property = (RuntimeBlockProperty<double>)GetProperty(DaliGroupBlock.ArcValueIn.PropertyDescriptor);
 
-                if (UpdateArcValue(property.Value))
+                if (UpdateArcValue(Math.Max(0.0, Math.Min(100.0, property.Value))))
                 {
                     actionQueue.Enqueue(DaliGroupBlockActionType.LightLevel, new DaliInstantGroupCommand(groupId, DaliInstantGroupCommand.GroupCommandType.Dapc, (uint)ConvertArcPercentToByte(arcValue, false), default(Guid), true));
                 }
@@ -1318,8 +1318,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
             }
             catch (Exception ex)
             {
-                // Only arithmetic failures return false. Any other parse exception is swallowed
-                // and the method still returns true with a result of 0.
+                // Arithmetic failures and any other parse exception are logged and return false.
                 if (ex is ArithmeticException)
                 {
                     // arithmeticException is an error with curve, eg. division by zero
@@ -1327,6 +1326,10 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine
                         DisplayName, SceneNumber, formula, ex.Message));
                     return (false);
                 }
+
+                _logbook.Error(String.Format("Invalid formula in block '{0}' scene mode {1}: '{2}'. {3}",
+                    DisplayName, SceneNumber, formula, ex.Message));
+                return (false);
             }
 
             return (true);
