@@ -88,7 +88,10 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
                             string displayName = externalDaliLine.DisplayName ?? OPS.K(131381);
                             // A fresh copy of the hierarchy is assigned, not the same object, so
                             // the change is picked up as a new value.
-                            var treeHierarchy = new HierarchyElement(targetInstance.TreeHierarchy);
+                            var treeHierarchy = new HierarchyElement(targetInstance.TreeHierarchy)
+                            {
+                                DisplayName = displayName
+                            };
 
                             targetInstance.DisplayName = displayName;
                             targetInstance.TreeHierarchy = treeHierarchy;
