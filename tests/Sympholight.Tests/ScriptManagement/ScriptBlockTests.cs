@@ -36,11 +36,12 @@ namespace Sympholight.Tests.ScriptManagement
             return true;
         }
 
-        [Fact]
-        public void TheDesignerOffersTheScriptClassesAndATriggeredBlockCallsTheChosenMethodWithItsInput()
+        /// <summary>
+        /// Compiles the script, hands it to a workflow as the show's script assembly, and runs the
+        /// test with a script block of the class on a new tab.
+        /// </summary>
+        private static void WithScriptBlock(string code, string className, Action<Type, DesignTimeWorkflowModel, RuntimeWorkflowModel, DesignTimeBlock> test)
         {
-            const string code = "public class Calc { public static long Last; public static Torverex.Scripting.Compatibility.HdrIntensity Intensity; " +
-                "public static void Store(long value, Torverex.Scripting.Compatibility.HdrIntensity intensity) { Intensity = intensity; Last = value; } }";
             var parameters = new CompilerParameters { GenerateInMemory = true };
             parameters.ReferencedAssemblies.Add(typeof(HdrIntensity).Assembly.Location);
             var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(parameters, code);
@@ -60,28 +61,12 @@ namespace Sympholight.Tests.ScriptManagement
                 {
                     design.RegisterBlockFactory(designer);
                     model.RegisterBlockFactory(new ScriptBlockFactory(design, scripts));
-                    scripts.SetModelContent(new Dictionary<string, Guid> { { "Calc", scriptId } }, compiled.CompiledAssembly, new Dictionary<Guid, string> { { scriptId, code } });
-                    Assert.Contains(design.AvailableTargetInstances[ScriptDescriptors.Block], t => t.Id == "Calc");
+                    scripts.SetModelContent(new Dictionary<string, Guid> { { className, scriptId } }, compiled.CompiledAssembly, new Dictionary<Guid, string> { { scriptId, code } });
                     using (new EngineRuntimeAdapter(design, model))
                     {
                         var tab = design.CreateTab("Main").TabIdentifier;
-                        var block = (DesignTimeBlock)design.CreateDesignTimeBlock(ScriptDescriptors.Block, 0, 0, tab, "Calc", Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
-                        Assert.Equal("Store", block.GetPropertyValue(ScriptDescriptors.MethodName));
-                        block.SetPropertyValue(ScriptDescriptors.Timeout, 5000L);
-                        // The method's parameter is an input of the block, here given as a fixed value.
-                        var input = block.InterchangeableInputs.Single(i => i.Identifier == "value");
-                        input.CurrentContentType = InterchangeableInputType.Property;
-                        ((IDesignTimeBlockProperty<long>)input.CurrentContent).Value = 42L;
-                        var intensity = block.InterchangeableInputs.Single(i => i.Identifier == "intensity");
-                        intensity.CurrentContentType = InterchangeableInputType.Property;
-                        ((IDesignTimeBlockProperty<HdrIntensity>)intensity.CurrentContent).Value = new HdrIntensity(0.5f, 0.25f);
-                        var runtime = model.FindBlock(block.Id);
-
-                        ((RuntimeEventInPort)runtime.FindPort(A.JNM.ExecuteReplacement.Identifier)).ReceiveEvent(null);
-
-                        var last = compiled.CompiledAssembly.GetType("Calc").GetField("Last");
-                        Assert.True(WaitFor(() => (long)last.GetValue(null) == 42L), "the script method was not called with the block's input");
-                        Assert.Equal(new HdrIntensity(0.5f, 0.25f), compiled.CompiledAssembly.GetType("Calc").GetField("Intensity").GetValue(null));
+                        var block = (DesignTimeBlock)design.CreateDesignTimeBlock(ScriptDescriptors.Block, 0, 0, tab, className, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                        test(compiled.CompiledAssembly.GetType(className), design, model, block);
                     }
                 }
             }
@@ -94,6 +79,33 @@ namespace Sympholight.Tests.ScriptManagement
             }
         }
 
+        [Fact]
+        public void TheDesignerOffersTheScriptClassesAndATriggeredBlockCallsTheChosenMethodWithItsInput()
+        {
+            const string code = "public class Calc { public static long Last; public static Torverex.Scripting.Compatibility.HdrIntensity Intensity; " +
+                "public static void Store(long value, Torverex.Scripting.Compatibility.HdrIntensity intensity) { Intensity = intensity; Last = value; } }";
+            WithScriptBlock(code, "Calc", (calc, design, model, block) =>
+            {
+                Assert.Contains(design.AvailableTargetInstances[ScriptDescriptors.Block], t => t.Id == "Calc");
+                Assert.Equal("Store", block.GetPropertyValue(ScriptDescriptors.MethodName));
+                block.SetPropertyValue(ScriptDescriptors.Timeout, 5000L);
+                // The method's parameter is an input of the block, here given as a fixed value.
+                var input = block.InterchangeableInputs.Single(i => i.Identifier == "value");
+                input.CurrentContentType = InterchangeableInputType.Property;
+                ((IDesignTimeBlockProperty<long>)input.CurrentContent).Value = 42L;
+                var intensity = block.InterchangeableInputs.Single(i => i.Identifier == "intensity");
+                intensity.CurrentContentType = InterchangeableInputType.Property;
+                ((IDesignTimeBlockProperty<HdrIntensity>)intensity.CurrentContent).Value = new HdrIntensity(0.5f, 0.25f);
+                var runtime = model.FindBlock(block.Id);
+
+                ((RuntimeEventInPort)runtime.FindPort(A.JNM.ExecuteReplacement.Identifier)).ReceiveEvent(null);
+
+                var last = calc.GetField("Last");
+                Assert.True(WaitFor(() => (long)last.GetValue(null) == 42L), "the script method was not called with the block's input");
+                Assert.Equal(new HdrIntensity(0.5f, 0.25f), calc.GetField("Intensity").GetValue(null));
+            });
+        }
+
         /// <summary>
         /// A script that runs past the block's timeout is stopped, each time it is triggered, not
         /// only every other time.
@@ -103,51 +115,21 @@ namespace Sympholight.Tests.ScriptManagement
         {
             const string code = "public class Slow { public static int Finished; " +
                 "public static void Wait(long value) { System.Threading.Thread.Sleep((int)value); Finished++; } }";
-            var parameters = new CompilerParameters { GenerateInMemory = true };
-            var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(parameters, code);
-            Assert.False(compiled.Errors.HasErrors);
-            var scriptId = Guid.NewGuid();
-            var scripts = new ScriptModel();
-
-            SympholightInitialization.Initialize();
-            IoC.BootstrapApplication();
-            var scheduler = new WorkflowScheduler();
-            scheduler.Initialize();
-            var model = new RuntimeWorkflowModel(scheduler, null);
-            var design = new DesignTimeWorkflowModel();
-            try
+            WithScriptBlock(code, "Slow", (slow, design, model, block) =>
             {
-                using (var designer = new A.MLM(design, scripts))
-                {
-                    design.RegisterBlockFactory(designer);
-                    model.RegisterBlockFactory(new ScriptBlockFactory(design, scripts));
-                    scripts.SetModelContent(new Dictionary<string, Guid> { { "Slow", scriptId } }, compiled.CompiledAssembly, new Dictionary<Guid, string> { { scriptId, code } });
-                    using (new EngineRuntimeAdapter(design, model))
-                    {
-                        var tab = design.CreateTab("Main").TabIdentifier;
-                        var block = (DesignTimeBlock)design.CreateDesignTimeBlock(ScriptDescriptors.Block, 0, 0, tab, "Slow", Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
-                        block.SetPropertyValue(ScriptDescriptors.Timeout, 200L);
-                        var input = block.InterchangeableInputs.Single(i => i.Identifier == "value");
-                        input.CurrentContentType = InterchangeableInputType.Property;
-                        ((IDesignTimeBlockProperty<long>)input.CurrentContent).Value = 1500L;
-                        var trigger = (RuntimeEventInPort)model.FindBlock(block.Id).FindPort(A.JNM.ExecuteReplacement.Identifier);
+                block.SetPropertyValue(ScriptDescriptors.Timeout, 200L);
+                var input = block.InterchangeableInputs.Single(i => i.Identifier == "value");
+                input.CurrentContentType = InterchangeableInputType.Property;
+                ((IDesignTimeBlockProperty<long>)input.CurrentContent).Value = 1500L;
+                var trigger = (RuntimeEventInPort)model.FindBlock(block.Id).FindPort(A.JNM.ExecuteReplacement.Identifier);
 
-                        trigger.ReceiveEvent(null);
-                        Thread.Sleep(700);
-                        trigger.ReceiveEvent(null);
-                        Thread.Sleep(2500);
+                trigger.ReceiveEvent(null);
+                Thread.Sleep(700);
+                trigger.ReceiveEvent(null);
+                Thread.Sleep(2500);
 
-                        Assert.Equal(0, compiled.CompiledAssembly.GetType("Slow").GetField("Finished").GetValue(null));
-                    }
-                }
-            }
-            finally
-            {
-                model.Clear();
-                model.Dispose();
-                scheduler.Deinitialize();
-                IoC.Dispose();
-            }
+                Assert.Equal(0, slow.GetField("Finished").GetValue(null));
+            });
         }
     }
 }

@@ -116,11 +116,9 @@ namespace Sympholight.Tests.Workflow.GlassTouch
         }
 
         /// <summary>
-        /// Once the panel is found on the bus and matched to the show's device, a key pressed on it
-        /// (key bit 0x04: button 2) sets the button's is-pressed output and lights its LED.
+        /// Runs the test with a six-button panel block whose device is matched to a found panel.
         /// </summary>
-        [Fact]
-        public void AKeyPressedOnThePanelSetsItsButtonAndLed()
+        private static void RunWithMatchedPanel(Action<IDesignTimeBlock, GlassTouch6ButtonRuntimeBlock, Panel> test)
         {
             Run((systemModel, devices, workflow, tab, runtime, observer) =>
             {
@@ -132,6 +130,19 @@ namespace Sympholight.Tests.Workflow.GlassTouch
                 var panel = new Panel();
                 devices.AddLiveDevice(panel, EBusEndpointTypes.TorverexGlasstouchT6);
                 Assert.True(devices.MatchLiveDeviceToSystemDevice(devices.GetInterfaces().Single(d => d.LiveDevice == panel), device));
+                test(designed, running, panel);
+            });
+        }
+
+        /// <summary>
+        /// Once the panel is found on the bus and matched to the show's device, a key pressed on it
+        /// (key bit 0x04: button 2) sets the button's is-pressed output and lights its LED.
+        /// </summary>
+        [Fact]
+        public void AKeyPressedOnThePanelSetsItsButtonAndLed()
+        {
+            RunWithMatchedPanel((designed, running, panel) =>
+            {
                 Assert.Same(panel, running.SourceDevice.LiveDevice);
 
                 panel.Press(0x04);
@@ -148,16 +159,8 @@ namespace Sympholight.Tests.Workflow.GlassTouch
         [Fact]
         public void AKeyReleasedAfterADoublePressIsNoLongerPressed()
         {
-            Run((systemModel, devices, workflow, tab, runtime, observer) =>
+            RunWithMatchedPanel((designed, running, panel) =>
             {
-                workflow.RegisterBlockFactory(new GlasstouchT6DesignTimeBlockFactory(devices, observer, new ISystemDeviceType[] { EBusEndpointTypes.TorverexGlasstouchT6 }, workflow, null));
-                runtime.RegisterBlockFactory(new GlassTouchT6BlockFactory(devices, workflow, new FunctionalInterfaceProvider()));
-                var device = systemModel.Create(EBusEndpointTypes.TorverexGlasstouchT6, Guid.NewGuid());
-                var designed = workflow.CreateDesignTimeBlock(GlassTouchT6Block.Type, 0, 0, tab, device.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
-                var running = Assert.IsType<GlassTouch6ButtonRuntimeBlock>(runtime.FindBlock(designed.Id));
-                var panel = new Panel();
-                devices.AddLiveDevice(panel, EBusEndpointTypes.TorverexGlasstouchT6);
-                Assert.True(devices.MatchLiveDeviceToSystemDevice(devices.GetInterfaces().Single(d => d.LiveDevice == panel), device));
                 var isPressed = (RuntimeDataPort<bool>)running.Ports.Single(p => p.Identifier == GlassTouchBlock.GetButtonIsPressedIdentifier("2"));
                 ((PortHiddenAttribute)designed.Ports.Single(p => p.Identifier == GlassTouchBlock.GetButtonDoublePressIdentifier("2")).GetAttribute(PortHiddenAttribute.AttributeID)).Hidden = false;
 

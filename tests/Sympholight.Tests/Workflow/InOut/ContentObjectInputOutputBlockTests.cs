@@ -95,47 +95,15 @@ namespace Sympholight.Tests.Workflow.InOut
             bench.Running<BlockTestBench.SourceBlock>(sourceDesign).Emit("Finale");
 
             Assert.True(BlockTestBench.WaitFor(() => RuntimeName() == "Finale"), "the value did not reach the sequence's name");
-        }
 
-        /// <summary>
-        /// Given another object, the input block writes into that object's chosen property, no
-        /// longer into the one of the object it held before.
-        /// </summary>
-        [Fact]
-        public void InputBlockWritesIntoTheObjectItIsGivenAfterwards()
-        {
-            var valuePort = new StringPortDescriptor(ModelConstants.ValuePortName, "Value", PortDirection.In);
-            using var bench = new BlockTestBench();
-            bench.Design.RegisterBlockFactory(new ObjectBlockDesignFactory(InputBlock.Type, valuePort));
-            bench.Runtime.RegisterBlockFactory(InputBlockFactory.Instance);
-            var sourceDesign = bench.Place(BlockTestBench.SourceType);
-            var block = bench.Place(InputBlock.Type);
-            block.SetPropertyValue(InputBlock.ContentObjectProperty, sequence);
-            block.SetPropertyValue(PropertyChoice, new StringDescriptionPair(BaseContentClass.PropertyDisplayName.Identifier, "Name"));
-            Assert.NotNull(sourceDesign.GetPort(BlockTestBench.TextOut).Connect(block.GetPort(valuePort)));
+            // given another object, the block writes into that one, no longer into the first
             var other = content.CreateObject(Sequence.Type);
             other.SetPropertyValue(BaseContentClass.PropertyDisplayName, "Outro");
-
             block.SetPropertyValue(InputBlock.ContentObjectProperty, other);
-            bench.Running<BlockTestBench.SourceBlock>(sourceDesign).Emit("Finale");
+            bench.Running<BlockTestBench.SourceBlock>(sourceDesign).Emit("Encore");
 
-            Assert.True(BlockTestBench.WaitFor(() => RuntimeName(other) == "Finale"), "the value did not reach the other sequence's name");
-            Assert.Equal("Intro", RuntimeName());
-        }
-
-        [Fact]
-        public void OutputBlockSendsTheChosenPropertysValue()
-        {
-            var valuePort = new StringPortDescriptor(ObjectBlockConstants.InputValuePortName, "Value", PortDirection.Out);
-            using var bench = new BlockTestBench();
-            bench.Design.RegisterBlockFactory(new ObjectBlockDesignFactory(OutputBlock.Type, valuePort));
-            bench.Runtime.RegisterBlockFactory(new OutputBlockRuntimeBlockFactory(engine.RuntimeContent));
-            var block = bench.Place(OutputBlock.Type);
-            block.SetPropertyValue(OutputBlock.ContentObjectProperty, sequence);
-            block.SetPropertyValue(PropertyChoice, new StringDescriptionPair(BaseContentClass.PropertyDisplayName.Identifier, "Name"));
-            var output = (RuntimeDataPort)bench.Runtime.FindBlock(block.Id).FindPort(valuePort.Identifier);
-
-            Assert.True(BlockTestBench.WaitFor(() => Equals(output.GetCurrentValue(), "Intro")), "the sequence's name did not go out of the port");
+            Assert.True(BlockTestBench.WaitFor(() => RuntimeName(other) == "Encore"), "the value did not reach the other sequence's name");
+            Assert.Equal("Finale", RuntimeName());
         }
 
         /// <summary>
@@ -143,7 +111,7 @@ namespace Sympholight.Tests.Workflow.InOut
         /// given another object it sends that object's property, no longer the old one's.
         /// </summary>
         [Fact]
-        public void OutputBlockFollowsTheChosenPropertyOfTheObjectItHolds()
+        public void OutputBlockSendsTheChosenPropertysValue()
         {
             var valuePort = new StringPortDescriptor(ObjectBlockConstants.InputValuePortName, "Value", PortDirection.Out);
             using var bench = new BlockTestBench();
