@@ -509,7 +509,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Modules
                 RememberAndClearScene();
                 var prop = (RuntimeBlockProperty<double>)GetProperty(DaliGroupBlock.ArcValueIn.PropertyDescriptor);
 
-                if (NewLightLevelArcHasValue(prop.Value))
+                if (NewLightLevelArcHasValue(Math.Min(Math.Max(prop.Value, 0), 100)))
                 {
                     _commandQueue.AddCommand(DaliGroupBlockActionType.LightLevel, new DaliInstantGroupCommand(_groupGuid, DaliInstantGroupCommand.GroupCommandType.DirectArcValue, GetLightLevelInArc(_currentLightLevel, false), default(Guid), true));
                 }
@@ -1249,8 +1249,8 @@ namespace SympholightCore.Workflow.Blocks.Dali.Modules
         /// <returns></returns>
         private bool CalculateScene(string formula, Dictionary<string, Tuple<RuntimeDataPort, RuntimeBlockProperty>> variables, ref List<RuntimeBlock> duringRun, out double result)
         {
-            // The result defaults to 0. Non-arithmetic parser exceptions are swallowed and still
-            // return true, so the scene is sent at 0.
+            // The result defaults to 0. Any parser exception returns false, so nothing is sent
+            // for the scene.
             result = 0;
 
             //Bind scriptable variables with parser variables
@@ -1327,6 +1327,9 @@ namespace SympholightCore.Workflow.Blocks.Dali.Modules
                     _logbook.Error($"Block '{DisplayName}' with formula selected: '{DaliSceneUiNumber}' and formula '{formula}' evaluated a math exception: {e.Message}");
                     return false;
                 }
+
+                _logbook.Error($"Block '{DisplayName}' with formula selected: '{DaliSceneUiNumber}' and formula '{formula}' could not be evaluated: {e.Message}");
+                return false;
             }
 
             return true;
