@@ -156,6 +156,14 @@ namespace SympholightCore.Workflow.Blocks.Data.Communication
         public SmtpRuntimeBlock(RuntimeWorkflowModel owner, INotifyInitialized creator, System.Guid blockId, object lastModificationToken, Workflow.Model.WorkflowScheduleModes scheduleMode, System.Guid runtimeId)
             : base(owner, creator, SmtpDescriptor.Descriptor, blockId, lastModificationToken, scheduleMode, runtimeId)
         {
+            _encryption = (RuntimeBlockProperty<Torverex.Base.Net.SendMailEncryption>)GetProperty(SmtpDescriptor.Encryption);
+            _smtpPort = (RuntimeBlockProperty<Int64>)GetProperty(SmtpDescriptor.SmtpPort);
+            _smtpServer = (RuntimeBlockProperty<string>)GetProperty(SmtpDescriptor.SmtpServer);
+            _timeoutSeconds = (RuntimeBlockProperty<string>)GetProperty(SmtpDescriptor.TimeoutSeconds);
+            _userName = (RuntimeBlockProperty<string>)GetProperty(SmtpDescriptor.UserName);
+            _password = (RuntimeBlockProperty<string>)GetProperty(SmtpDescriptor.Password);
+            _smtpDefaultProfile = (RuntimeBlockProperty<string>)GetProperty(SmtpDescriptor.SmtpDefaultProfile);
+            _authenticationMechanism = (RuntimeBlockProperty<String>)GetProperty(SmtpDescriptor.AuthenticationMechanism);
         }
     }
 }
