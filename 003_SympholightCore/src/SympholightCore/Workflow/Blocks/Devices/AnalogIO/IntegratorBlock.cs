@@ -290,8 +290,8 @@ namespace SympholightCore.Workflow.Blocks.Devices.AnalogIO
         }
         protected override void OnPortRemoved(RuntimePort port)
         {
-            // Remove events call the shared creation hook of the base class here.
-            base.OnPortCreated(port);
+            // Remove events call the removal hook of the base class here.
+            base.OnPortRemoved(port);
             if (port is RuntimeDataPort<double>)
             {
                 RemoveFromListByIdentifier(port, _portValues);
@@ -446,9 +446,12 @@ namespace SympholightCore.Workflow.Blocks.Devices.AnalogIO
             DoTimedOperation(() =>
                 antiAliasAnalogQueue.Enqueue(new Tuple<int[], bool[]>(currentValues, valuesChanged)));
             
-            // The reading stays queued either way, but scheduling only happens when the start list
-            // covers every channel, so the run is not triggered before the ranges exist.
-            if (_starts.Count >= currentValues.Length)
+            // The reading stays queued either way, but scheduling only happens when every per-channel
+            // list covers every channel, so the run is not triggered before the ranges exist.
+            if (_starts.Count >= currentValues.Length && _ends.Count >= currentValues.Length &&
+                _minValues.Count >= currentValues.Length && _maxValues.Count >= currentValues.Length &&
+                _portValues.Count >= currentValues.Length && _startOverflowEvents.Count >= currentValues.Length &&
+                _stopOverflowEvents.Count >= currentValues.Length)
                 Owner.ScheduleBlock(this);
         }
         #endregion
