@@ -202,13 +202,14 @@ internal sealed class GlassTouchT6RDesignTimeBlock : GlassTouchDesignTimeBlock
       {
         for (int i = 0; i < portList.Count; i++)
         {
+          bool inserted = false;
+
           port = portList[i];
 
           // Throws if a created port has no rank, so every descriptor added here must also be
           // ranked in InitializePortSortOrder.
           int index = _portSortOrder[port.Identifier];
-          // If no existing port has a higher rank, nothing is inserted and the port is not added
-          // to the block.
+          // If no existing port has a higher rank, the port is appended to the end of the list.
           for (int j = 0; j < Ports.Count; j++)
           {
             IDesignTimePort p = Ports[j];
@@ -219,9 +220,16 @@ internal sealed class GlassTouchT6RDesignTimeBlock : GlassTouchDesignTimeBlock
               {
                 InsertPort(j, port);
 
+                inserted = true;
+
                 break;
               }
             }
+          }
+
+          if (inserted == false)
+          {
+            AddPorts([port]);
           }
         }
       }
