@@ -27,7 +27,10 @@ internal sealed class GlassTouchT6RRuntimeBlock(ScriptEngine scriptEngine,
   {
     base.OnDestroy();
 
-    InfraredCommandReceived -= _designTimeBlock.InfraredCommandReceivedInConfigurationModeHandler;
+    if (_designTimeBlock != null)
+    {
+      InfraredCommandReceived -= _designTimeBlock.InfraredCommandReceivedInConfigurationModeHandler;
+    }
 
     UnsubscribeInfrared(_endpoint);
   }
@@ -113,7 +116,7 @@ internal sealed class GlassTouchT6RRuntimeBlock(ScriptEngine scriptEngine,
     {
       var command = new InfraredCommand(e.Data);
 
-      if (!_configurationMode.Value)
+      if (_configurationMode?.Value != true)
       {
         string irCodeReceivedIdentifier = GlassTouchInfraredBlock.GetIrCodeReceivedIdentifier(command.DeviceCode,
                                                                                               command.Command);
