@@ -373,9 +373,9 @@ public static partial class GlassTouchBlock
     /// </summary>
     internal static bool IsButtonToggleDescriptor(string descriptorIdentifier) => descriptorIdentifier.StartsWith("GlassTouchBlock.", StringComparison.Ordinal) && descriptorIdentifier.Contains(".IsToggleButton");
 
-    internal static string GetButtonNameFromDescriptorIdentifier(string descriptorIdentifier) => descriptorIdentifier.Substring(6, descriptorIdentifier.Length - 6 - 14);
+    internal static string GetButtonNameFromDescriptorIdentifier(string descriptorIdentifier) => descriptorIdentifier.Substring(16, descriptorIdentifier.Length - 16 - 15);
 
-    internal static string GetButtonNameFromLsrpDescriptorIdentifier(string descriptorIdentifier) => descriptorIdentifier.Substring(3, descriptorIdentifier.Length - 3 - ".LedOnOffRepresentsInternalButtonState".Length);
+    internal static string GetButtonNameFromLsrpDescriptorIdentifier(string descriptorIdentifier) => descriptorIdentifier.Substring(16, descriptorIdentifier.Length - 16 - ".LedOnOffRepresentsInternalButtonState".Length);
 
     /// <summary>
     /// Get property category of a descriptor.
