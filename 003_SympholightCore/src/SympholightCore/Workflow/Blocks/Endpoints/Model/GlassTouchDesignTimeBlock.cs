@@ -174,12 +174,13 @@ namespace SympholightCore.Workflow.Blocks.Endpoints.Model
 							if (sortOrder > portSortOrder)
 							{
 								// Inserts before the first ranked port that sorts later; if none
-								// does, the port is never placed, unlike in ensureOnPortPresent.
+								// does, the port is appended at the end.
 								InsertPort(i, addPort);
 								return;
 							}
 						}
 					}
+					AddPorts(new List<IDesignTimePort>() { addPort });
 				}
 			}
 		}
@@ -222,6 +223,7 @@ namespace SympholightCore.Workflow.Blocks.Endpoints.Model
 				// take part in the ordering of later ones.
 				for (int i = 0; i < addedPorts.Count; i++)
 				{
+					bool portAdded = false;
 					portToDelete = addedPorts[i];
 
 					int portSortOrder = _portSortOrder[portToDelete.Identifier];
@@ -235,9 +237,14 @@ namespace SympholightCore.Workflow.Blocks.Endpoints.Model
 							if (sortOrder > portSortOrder)
 							{
 								InsertPort(j, portToDelete);
+								portAdded = true;
 								break;
 							}
 						}
+					}
+					if (!portAdded)
+					{
+						AddPorts(new List<IDesignTimePort>() { portToDelete });
 					}
 				}
 			}
