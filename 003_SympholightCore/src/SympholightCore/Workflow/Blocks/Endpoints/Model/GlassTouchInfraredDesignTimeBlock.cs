@@ -133,7 +133,10 @@ namespace SympholightCore.Workflow.Blocks.Endpoints.Model
 
 			// Changes to the ports are not considered (incremental) changes to the model so we inform the model
 			// about this fact manually by setting the 'IsDirty' flag to true.
-			Owner.IsDirty = portsAdded || portsRemoved;
+			if (portsAdded || portsRemoved)
+			{
+				Owner.IsDirty = true;
+			}
 		}
 
 		protected override void OnPortsLoaded(IList<IPersistentWorkflowPort> persistentPorts)
