@@ -119,9 +119,8 @@ namespace SympholightCore.Workflow.Blocks.Junction
         {
             for (int i = 0; i < Ports.Count; i++)
             {
-                // The direct cast assumes every port on the block has the same data type as the
-                // source; a port of another type makes the cast throw rather than be skipped.
-                RuntimeDataPort<T> port = (RuntimeDataPort<T>)Ports[i];
+                // Ports that are not data ports of the source's data type are skipped.
+                RuntimeDataPort<T> port = Ports[i] as RuntimeDataPort<T>;
                 if (port != null && port != sourcePort)
                 {
                     port.SetValueFromOwner(this, (T)value);
