@@ -36,6 +36,8 @@ namespace SympholightCore.Workflow.Blocks.Math.Runtime
             // Any waiting list returned here is the one the method returns; the divisor path below
             // does not change it.
             double dividend = inputParseValue<double, double>(DivideBlockDescriptor.DividendInputPort, out waitingForBlocks);
+            if (waitingForBlocks != null && waitingForBlocks.Count > 0)
+                return true;
 
             //get input parameters
             double divisor = 1d;

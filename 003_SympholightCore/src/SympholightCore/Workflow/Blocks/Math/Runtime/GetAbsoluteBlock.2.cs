@@ -17,6 +17,8 @@ namespace SympholightCore.Workflow.Blocks.Math.Runtime
                 return true;
 
             double value = inputParseValue<double, double>(Model.GetAbsoluteBlock.InputPort, out waitingForBlocks);
+            if (waitingForBlocks != null && waitingForBlocks.Count > 0)
+                return true;
 
             this.GetPort<double, double>(Model.GetAbsoluteBlock.ResultOutputPort).SetValueFromOwner(this, System.Math.Abs(value));
 

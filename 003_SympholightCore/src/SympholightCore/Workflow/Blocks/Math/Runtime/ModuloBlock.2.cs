@@ -19,6 +19,8 @@ namespace SympholightCore.Workflow.Blocks.Math.Runtime
                 return true;
 
             double dividend = inputParseValue<double, double>(Model.ModuloBlock.DividendInputPort, out waitingForBlocks);
+            if (waitingForBlocks != null && waitingForBlocks.Count > 0)
+                return true;
             double divisor = operandParseValue(2, 1d);
 
             // A zero divisor fails the run and keeps the last remainder, as the divide block does.

@@ -17,6 +17,8 @@ namespace SympholightCore.Workflow.Blocks.Math.Runtime
                 return true;
 
             double value = inputParseValue<double, double>(Model.PowerBlock.BaseInputPort, out waitingForBlocks);
+            if (waitingForBlocks != null && waitingForBlocks.Count > 0)
+                return true;
             double exponent = operandParseValue(2, 1d);
 
             this.GetPort<double, double>(Model.PowerBlock.ResultOutputPort).SetValueFromOwner(this, System.Math.Pow(value, exponent));
