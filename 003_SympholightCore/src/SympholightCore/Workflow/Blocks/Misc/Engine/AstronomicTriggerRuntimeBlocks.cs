@@ -186,9 +186,9 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
                                         : string.Empty));
                blockInfo = string.Format(ProvidentiaLumenResources.NextEventInfoFormat, astronomicEvent, timeSpanInfo, hour, minutes);
 
-               // Day offset 2 on yesterday's date lands on tomorrow. For example, yesterday 10
-               // March plus 2 days, 05:30, gives 12 March 05:30.
-               this.NextEventTime = this.MergeTime(this.previous.Date, 2, hour, minutes);
+               // Day offset 1 on yesterday's date lands on today. For example, yesterday 10
+               // March plus 1 day, 05:30, gives 11 March 05:30.
+               this.NextEventTime = this.MergeTime(this.previous.Date, 1, hour, minutes);
             }
          }
 
