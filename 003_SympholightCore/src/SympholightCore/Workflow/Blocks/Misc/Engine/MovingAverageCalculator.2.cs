@@ -31,7 +31,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
 
             // While a default is set, it is returned until one full filter period has passed since
             // the first value was added.
-            if (HighResolutionCounter.Microseconds / 1000000 - _firstRecordedValueTime >= _averageFilterTime)
+            if (_firstRecordedValueTime != -1 && HighResolutionCounter.Microseconds / 1000000 - _firstRecordedValueTime >= _averageFilterTime)
             {
                 return CalculateMovingAverage();
             }
