@@ -80,7 +80,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine {
 			// Payloads are decoded as UTF-8 text before the port parses them.
 			var payloadText = Encoding.UTF8.GetString(e.Payload);
 			var success = port?.ParseTextValue(payloadText);
-			if (success ?? true) {
+			if (!(success ?? true)) {
 				_logbook.Error(OPS.K(106392) + payloadText + OPS.K(7788));
 			}
 		}
