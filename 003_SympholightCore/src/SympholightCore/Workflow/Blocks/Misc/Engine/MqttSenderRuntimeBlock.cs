@@ -168,13 +168,17 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine {
 						if (usedTopic.Value.HasMessageReceived && ((usedTopic.Value.IsNotCleared && !updatedTopic.IsNotCleared) || usedTopic.Value.Topic != updatedTopic.Topic)) {
 							topicsToClearRetain.Add(usedTopic.Value.Topic);
 						}
+						else {
+							updatedTopic.HasMessageReceived = usedTopic.Value.HasMessageReceived;
+						}
 					}
 					else if (usedTopic.Value.IsNotCleared && usedTopic.Value.HasMessageReceived) {
 						topicsToClearRetain.Add(usedTopic.Value.Topic);
 					}
 				}
 				
-				// After the swap, every HasMessageReceived flag restarts as false.
+				// After the swap, kept entries carry their HasMessageReceived flag over; cleared or new
+				// entries restart as false.
 				_usedTopics.Clear();
 				_usedTopics.AddRange(newDictionary);
 			}
