@@ -46,6 +46,15 @@ namespace Sympholight.Tests.Workflow.WfMisc
         }
 
         [Fact]
+        public void NoonComesEarlierEastOfGreenwich()
+        {
+            double NoonAt(LongitudeSign sign) => new SunriseCalculator(new Location("", "", 0, 0, LatitudeSign.North, 15, 0, sign, "UTC", "UTC", "UTC"), new DateTime(2026, 1, 10), 0.0, UtcClock()).NoonTime;
+
+            // 15° is one hour of the sun's way: noon at 15°E is two hours before noon at 15°W
+            Assert.InRange(NoonAt(LongitudeSign.West) - NoonAt(LongitudeSign.East), 1.95, 2.05);
+        }
+
+        [Fact]
         public void TriggerFiresWhenItsEventIsDue()
         {
             var clock = UtcClock();

@@ -431,9 +431,9 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
         }
 
         double lon=ConvertDegreesToDecimal(location.LongitudeDegrees,location.LongitudeMinutes);
-        // East longitude is negated so that the later -lon/15 term shifts UTC earlier for places
-        // east of Greenwich.
-        if(location.LocationLongitudeSign==LongitudeSign.East)
+        // Longitude other than east is negated so that the later -lon/15 term shifts UTC earlier
+        // for places east of Greenwich.
+        if(location.LocationLongitudeSign!=LongitudeSign.East)
         {
           lon*=-1;
         }
@@ -475,11 +475,11 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
 
         // Returns null when no provider zone matches by Id or StandardName.
         TimeZoneInfo tzi=ConvertTimeZoneToSystemTimeZone(location.TimeZoneStandardName);
-        DateTime utc_sunrise=DecodeUtcTime(12+etime/60-Hz/15-lon/15,Date);
+        DateTime utc_sunrise=DecodeUtcTime(12+etime/60-Hz/15-lon/15,Date.Date);
         DateTime converted_sunrise=TimeZoneInfo.ConvertTimeFromUtc(utc_sunrise,tzi);
-        DateTime utc_sunset=DecodeUtcTime(12+etime/60+Hz/15-lon/15,Date);
+        DateTime utc_sunset=DecodeUtcTime(12+etime/60+Hz/15-lon/15,Date.Date);
         DateTime converted_sunset=TimeZoneInfo.ConvertTimeFromUtc(utc_sunset,tzi);
-        DateTime utc_sunnoon=DecodeUtcTime(12+etime/60-lon/15,Date);
+        DateTime utc_sunnoon=DecodeUtcTime(12+etime/60-lon/15,Date.Date);
         DateTime converted_sunnoon=TimeZoneInfo.ConvertTimeFromUtc(utc_sunnoon,tzi);
         sunrise=convertTime(converted_sunrise);//sunrise
         sunset=convertTime(converted_sunset);//sunset
@@ -527,7 +527,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
 
       private double convertTime(DateTime utc)
       {
-        int dayDiff=(utc.Date-Date).Days;
+        int dayDiff=(utc.Date-Date.Date).Days;
         // Hours from midnight of Date, adding 24 per day later and subtracting 24 per day earlier,
         // so a time on the next day at 00:30 gives 24.5.
         return dayDiff*24.0+utc.Hour+0.016666666666666666*utc.Minute;
