@@ -74,13 +74,16 @@ namespace SympholightCore
             start = dateTime.Date.Add(this.startTime.Value.TimeOfDay);
             dateTime = this.dateTimeProvider.Now;
             end = dateTime.Date.Add(this.endTime.Value.TimeOfDay);
-            // A window whose end is at or before its start is taken to run past midnight into the
-            // next day. Example: 22:00 to 06:00 ends at 06:00 tomorrow.
+            // A window whose end is at or before its start is taken to run past midnight. Example:
+            // 22:00 to 06:00 ends at 06:00 tomorrow, or, before 06:00, started at 22:00 yesterday.
             if (end <= start)
-                end = end.AddDays(1);
+            {
+                if (this.dateTimeProvider.Now < end)
+                    start = start.AddDays(-1);
+                else
+                    end = end.AddDays(1);
+            }
 
-            // Both bounds are built from today's date, so after midnight the early-morning part of
-            // an overnight window falls before start and reports inactive.
             if (this.dateTimeProvider.Now < start)
                 return false;
             else if (this.dateTimeProvider.Now > end)

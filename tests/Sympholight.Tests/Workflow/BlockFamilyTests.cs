@@ -337,6 +337,19 @@ namespace Sympholight.Tests.Workflow
             Assert.Equal(1, fired);
         }
 
+        [Fact]
+        public void TimeConditionHoldsAfterMidnightInAWindowOverMidnight()
+        {
+            clock.Now = new DateTime(2026, 1, 11, 2, 0, 0);
+            var condition = Create(TimeConditionBlock.Type);
+            condition.SetPropertyValue(TimeConfigurableBlock.PropertyPeriod, Period.Daily);
+            condition.SetPropertyValue(TimeConfigurableBlock.PropertyStartTime, new DateTime(1, 1, 1, 22, 0, 0));
+            condition.SetPropertyValue(TimeConfigurableBlock.PropertyEndTime, new DateTime(1, 1, 1, 6, 0, 0));
+            ((RuntimeEventInPort)runtime.FindBlock(condition.Id).FindPort(TimeConditionBlock.Trigger.Identifier)).ReceiveEvent(null);
+
+            Assert.True(WaitFor(() => Equals(Shown(condition, TimeConditionBlock.Result), true)), "02:00 is not inside 22:00-06:00");
+        }
+
         /// <summary>
         /// A time fader as the runtime builds it: its fixed ports and properties from its type, and
         /// its minimum, maximum and fade time inputs as properties (their defaults 0, 100 and 5 s).

@@ -96,8 +96,16 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
             // gives a full 24-hour window.
             if (endTime <= startTime)
             {
-                // if time range spans another day, extend endtime to next day
-                endTime = endTime.AddDays(1);
+                if (_dateTimeProvider.Now < endTime)
+                {
+                    // now lies after midnight in a range that started the day before
+                    startTime = startTime.AddDays(-1);
+                }
+                else
+                {
+                    // if time range spans another day, extend endtime to next day
+                    endTime = endTime.AddDays(1);
+                }
             }
 
             // if current time isn't in time range, the entire condition cannot be fulfilled
