@@ -27,7 +27,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
             TargetDisplayName = valuesProperty.Value;
         }
 
-        private static readonly Regex valuesRegex = new Regex(@"^(((\d*])(\.(\d+))?)?(,(\d*])(\.(\d+))?)*$", RegexOptions.IgnoreCase);
+        private static readonly Regex valuesRegex = new Regex(@"^(((\[\d*])(\.(\d+))?)?(,(\[\d*])(\.(\d+))?)*$", RegexOptions.IgnoreCase);
         private static readonly Regex individialRegex = new Regex(@"\[(.*?]]*)", RegexOptions.IgnoreCase);
 
         /// <summary>
