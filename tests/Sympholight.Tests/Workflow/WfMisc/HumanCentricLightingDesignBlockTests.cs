@@ -39,5 +39,12 @@ namespace Sympholight.Tests.Workflow.WfMisc
             Assert.NotNull(block.FindPortByIdentifier("OutPortDynamic1"));
             Assert.Equal(40.0, block.FindPropertyByIdentifier("MaxValue2").Value);
         }
+
+        [Fact]
+        public void TheChannelIndexIsReadBackFromTheIdentifiersOfAChannel()
+        {
+            Assert.Equal(12, HumanCentricLightingBlock.ParseIndexFromDynamicIdentifier(HumanCentricLightingBlock.CreateDynamicOutPortIdentifier(12)));
+            Assert.Equal(3, HumanCentricLightingBlock.ParseIndexFromDynamicIdentifier(HumanCentricLightingBlock.CreateDynamicValuesIdentifier(3)));
+        }
     }
 }

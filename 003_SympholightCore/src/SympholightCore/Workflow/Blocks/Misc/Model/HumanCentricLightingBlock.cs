@@ -493,7 +493,8 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         }
 
         /// <summary>
-        /// Returns the integer after the last underscore, or -1 when it cannot be read. For
+        /// Returns the integer after the last underscore, or, when there is no underscore, the
+        /// trailing digits (as in "Values12"), or -1 when it cannot be read. For
         /// example, "Values_12" gives 12 and "Out_-3" gives -3, because int.TryParse accepts a
         /// leading sign. A suffix of "-1" is indistinguishable from a failure. A null identifier
         /// throws before any check.
@@ -502,10 +503,16 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
         {
             int index = -1;
             int indexStartPos = identifier.LastIndexOf("_", StringComparison.Ordinal);
+            if (indexStartPos < 0)
+            {
+                indexStartPos = identifier.Length;
+                while (indexStartPos > 0 && char.IsDigit(identifier[indexStartPos - 1])) indexStartPos--;
+                indexStartPos--;
+            }
             indexStartPos++;
-            // LastIndexOf returns -1 when there is no underscore, so after the increment a start
-            // of 0 means "not found". A start equal to the length means the underscore is the last
-            // character and nothing follows it. Both cases return -1.
+            // Without an underscore the start is the first trailing digit. A start of 0 means
+            // there is no name before the digits. A start equal to the length means nothing
+            // follows the underscore or there are no trailing digits. These cases return -1.
             if (indexStartPos <= 0 || indexStartPos >= identifier.Length) return index;
 
             string indexString = identifier.Substring(indexStartPos);
