@@ -180,10 +180,10 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 						if (layout.Groups[groupIndex].ID != Guid.Empty
 							&& layout.Groups[groupIndex].ID.ToString() == instance.Id)
 						{
-							instance.TreeHierarchy = new HierarchyElement(instance.TreeHierarchy);
-							// The new display name is built from the previous display name, not
-							// from the group name.
-							instance.DisplayName = CreateBlockTargetDisplayName(layout.Name, instance.DisplayName);
+							// The new display name combines the new layout name with the group name.
+							var displayName = CreateBlockTargetDisplayName(layout.Name, layout.Groups[groupIndex].Name);
+							instance.TreeHierarchy = new HierarchyElement(instance.TreeHierarchy) { DisplayName = displayName };
+							instance.DisplayName = displayName;
 						}
 					}
 				}
@@ -226,13 +226,19 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 					continue;
 				}
 
-				// Throws if the group's layout was never added through the layouts collection.
-				layoutGroups[group.Layout].Add(group);
+				// Creates the entry if the group's layout was never added through the layouts collection.
+				if (!layoutGroups.TryGetValue(group.Layout, out var offeredGroups))
+				{
+					offeredGroups = new List<LayoutGroup>();
+					layoutGroups.Add(group.Layout, offeredGroups);
+				}
+
+				offeredGroups.Add(group);
 
 				var displayName = CreateBlockTargetDisplayName(group.Layout.Name, group.Name);
 				var treeHierarchy = new HierarchyElement(VisualHierarchy) { DisplayName = displayName };
-				// Attached once per group, so a layout with several groups gets this handler
-				// several times and receives repeated rename callbacks.
+				// Attached at most once per layout, whatever the number of its groups.
+				group.Layout.NameChanged -= OnLayoutNameChanged;
 				group.Layout.NameChanged += OnLayoutNameChanged;
 
 				// The target is keyed by the group ID as text, which is the same key used for
@@ -267,7 +273,11 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 				// were never added are not touched.
 				if (removed != null)
 				{
-					group.Layout.NameChanged -= OnLayoutNameChanged;
+					if (layoutGroups[group.Layout].Count == 0)
+					{
+						group.Layout.NameChanged -= OnLayoutNameChanged;
+					}
+
 					group.NameChanged -= OnLayoutGroupNameChanged;
 				}
 			}
