@@ -77,6 +77,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
                         if (port != null)
                         {
                             port.DisplayName = packet.Item1;
+                            this.portMap.Add(packet, port);
                         }
                         else
                         {
@@ -131,8 +132,9 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
                 changed = true;
             }
 
-            // Assigned rather than OR'd, so a call that changes nothing clears the dirty flag.
-            this.Owner.IsDirty = changed;
+            // Only set when changed, so a call that changes nothing leaves the dirty flag as it was.
+            if (changed)
+                this.Owner.IsDirty = true;
         }
 
 		/// <summary>
