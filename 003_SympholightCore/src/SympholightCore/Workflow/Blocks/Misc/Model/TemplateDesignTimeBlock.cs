@@ -628,9 +628,9 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
             if (inputTypeProperty != null)
             {
                 inType = inputTypeProperty.Value;
-                // This is subscribed on every add. Removal unsubscribes it only in the port branch
-                // of RemovedPropertyPort, so repeated rebuilds of inputs and properties can stack
-                // handlers.
+                // Any earlier subscription is removed first, so repeated rebuilds of inputs and
+                // properties keep a single handler.
+                inputTypeProperty.PropertyChanged -= InputTypeChanged;
                 inputTypeProperty.PropertyChanged += InputTypeChanged;
             }
 
@@ -1486,7 +1486,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
             ValueChangedEventArgs<IBlockDataType> e)
         {
             if (_propertyMap.TryGetValue(
-                    ((IDesignTimeBlockProperty)sender).Owner.Id,
+                    GetPropertyBlockId(((IDesignTimeBlockProperty)sender).Identifier),
                     out var history))
             {
                 ((DynamicDesignTimeDataPort)history.DataPort).CurrentDataType = e.NewValue;
