@@ -61,6 +61,9 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
                 double minValue = Math.Min(minProperty.Value, maxProperty.Value);
                 double maxValue = Math.Max(minProperty.Value, maxProperty.Value);
 
+                IDesignTimeBlockProperty<double> propertyForProperty = FindPropertyByIdentifier(WCSBlockType.MinInputDescriptor.Identifier) as IDesignTimeBlockProperty<double>;
+                double interchangeableValue = propertyForProperty != null ? propertyForProperty.Value : 0;
+
                 // Each write may raise this handler again. By then the pair is already ordered, so
                 // the repeated pass writes the same values. For example, min 80 and max 20 become
                 // 20 and 80.
@@ -68,13 +71,12 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
                 maxProperty.SetValue(maxValue);
 
                 // If there is an interchangeable input with the same min value, move it with the input.
-                IDesignTimeBlockProperty<double> propertyForProperty = FindPropertyByIdentifier(WCSBlockType.MinInputDescriptor.Identifier) as IDesignTimeBlockProperty<double>;
                 if (propertyForProperty != null)
                 {
                     // Clamps the interchangeable value into the range; for example, 50 with a
                     // range of 60 to 100 becomes 60. The lookup returns null when the input is in
                     // Port mode, so nothing is clamped then.
-                    propertyForProperty.Value = Math.Min(Math.Max(propertyForProperty.Value, minValue), maxValue);
+                    propertyForProperty.Value = Math.Min(Math.Max(interchangeableValue, minValue), maxValue);
                 }
             }
             else if (property.Descriptor == WCSBlockType.Offset || property.Descriptor == WCSBlockType.L1 || property.Descriptor == WCSBlockType.L2 || property.Descriptor == WCSBlockType.Output1Max || property.Descriptor == WCSBlockType.Output2Start)
