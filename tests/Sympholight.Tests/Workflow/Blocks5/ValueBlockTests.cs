@@ -177,5 +177,18 @@ namespace Sympholight.Tests.Workflow.Blocks5
             Assert.True(BlockTestBench.WaitFor(() => sink.Events >= 5), "the pulse generator did not fire five times");
             Assert.True(watch.ElapsedMilliseconds >= 600, "five pulses of a 0.2 s cycle came within " + watch.ElapsedMilliseconds + " ms");
         }
+
+        [Fact]
+        public void APulseGeneratorWithACycleThatRoundsToZeroDoesNotStopTheOthers()
+        {
+            bench.Place(PulseGeneratorBlock.Type).SetPropertyValue(PulseGeneratorBlock.DutyCycleInputDescriptor, 0.01);
+            var block = bench.Place(PulseGeneratorBlock.Type);
+            var sinkDesign = bench.Place(BlockTestBench.SinkType);
+            block.SetPropertyValue(PulseGeneratorBlock.DutyCycleInputDescriptor, 0.2);
+            Assert.NotNull(block.GetPort(PulseGeneratorBlock.PulseOutput).Connect(sinkDesign.GetPort(BlockTestBench.EventIn)));
+
+            var sink = bench.Running<BlockTestBench.SinkBlock>(sinkDesign);
+            Assert.True(BlockTestBench.WaitFor(() => sink.Events >= 2), "the pulse generator with a 0.2 s cycle did not fire");
+        }
     }
 }

@@ -70,8 +70,8 @@ namespace SympholightCore.Workflow.Blocks.Misc.Runtime
         protected override void OnTimerElapsed(long eventTimeInMicros)
         {
             // beginOfOnTimeCounter holds the next pulse time in microseconds. A value of zero
-            // means the first tick starts a new oscillation.
-            if (beginOfOnTimeCounter <= eventTimeInMicros)
+            // means the first tick starts a new oscillation. A period of zero sends no pulse.
+            if (onTimeInMicros != 0 && beginOfOnTimeCounter <= eventTimeInMicros)
             {
                 if (beginOfOnTimeInMicros <= 0)
                 {
@@ -79,8 +79,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Runtime
                     beginOfOnTimeInMicros = eventTimeInMicros; // restart oscillation
                 }
                 // Aligns to the grid of periods from the start. For example, begin 0, period
-                // 1000000, event 2300000 gives n=2, and the next pulse is at 3000000. A period of
-                // zero would divide by zero here.
+                // 1000000, event 2300000 gives n=2, and the next pulse is at 3000000.
                 beginOfOnTimeCounter = CalculateNextPeriodStart(eventTimeInMicros, beginOfOnTimeInMicros, onTimeInMicros);
                 // The tick that starts an oscillation fires only when restartAtTrigger is set.
                 // Later ticks always fire.
