@@ -235,6 +235,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 
                     // This is attached to every inner input, whatever its type, so that renames
                     // are checked for uniqueness.
+                    _templateInputNames.RegisterNameWithoutCheck(nameProperty.Value);
                     nameProperty.PropertyChanging += InputNameProperty_OnPropertyChanging;
                 }
                 else if (block is TemplateOutputBlock)
@@ -243,6 +244,8 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 
                     nameProperty = (StringBlockProperty)
                         block.GetProperty(TemplateOutput.Name);
+                    _templateOutputNames.RegisterNameWithoutCheck(nameProperty.Value);
+                    nameProperty.PropertyChanging += OutputNameProperty_OnPropertyChanging;
 
                     templatePortHistory.Descriptor.DisplayName = nameProperty.Value;
 
@@ -268,11 +271,15 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
                     AddDisplayNameProperty(block);
                 }
 
-                // Output blocks attach no name uniqueness check here. Only AddBlock attaches
-                // OutputNameProperty_OnPropertyChanging.
                 if (nameProperty != null)
                 {
                     nameProperty.PropertyChanged += SyncDisplayNames;
+
+                    if (_portMap.ContainsKey(block.Id))
+                    {
+                        ((EnumBlockProperty<PortType>)block.GetProperty(block is TemplateInputBlock ? TemplateInput.PortType : TemplateOutput.PortType))
+                            .PropertyChanged += SwitchPortType;
+                    }
 
                     if (portModeProperty != null)
                     {
@@ -621,6 +628,9 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
             EnumBlockPropertyDescriptor<PortType> portTypeProperty,
             EnumBlockPropertyDescriptor<PossiblePortModes> portModesProperty)
         {
+            // A rebuild keeps the name that RemovedPropertyPort released.
+            (block.Type == TemplateInput.Type ? _templateInputNames : _templateOutputNames).RegisterNameWithoutCheck(block.DisplayName);
+
             var inputTypeProperty = (EnumBlockProperty<InputType>)
                 block.GetProperty(TemplateInput.InputType);
 
@@ -657,16 +667,15 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 
         /// <summary>
         /// Tears down the mirrored member and the handlers belonging to one inner block. The
-        /// block's name is released from both name sets because the caller does not say which set
-        /// holds it.
+        /// block's name is released from the name set of its kind; AddPropertyPort reserves it
+        /// again when the member is rebuilt.
         /// </summary>
         private void RemovedPropertyPort(
             IDesignTimeBlock block,
             StringBlockPropertyDescriptor nameProperty,
             EnumBlockPropertyDescriptor<PortType> portTypeProperty)
         {
-            _templateInputNames.ReleaseName(block.DisplayName);
-            _templateOutputNames.ReleaseName(block.DisplayName);
+            (block.Type == TemplateInput.Type ? _templateInputNames : _templateOutputNames).ReleaseName(block.DisplayName);
 
             if (_portMap.TryGetValue(block.Id, out var portHistory))
             {

@@ -230,6 +230,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.View
 
 					// Keeps input names unique by vetoing a rename before it happens; see
 					// OnBlockDisplayNameChanging.
+					_uniqueDisplayNames.SuggestName(displayNameProperty.Value, false);
 					displayNameProperty.PropertyChanging +=
 						OnBlockDisplayNameChanging;
 				}
@@ -238,6 +239,9 @@ namespace SympholightCore.Workflow.Blocks.Misc.View
 					var proxyData = _portProxyById[otherBlock.Id];
 
 					displayNameProperty = (DesignTimeBlockProperty<string>)otherBlock.GetProperty<string, string>(OutputBlock.DisplayNameDescriptor);
+					_templateUniqueDisplayNames.SuggestName(displayNameProperty.Value, false);
+					displayNameProperty.PropertyChanging +=
+						OnPortProxyDisplayNameChanging;
 					proxyData.ProxyPort.DisplayName = displayNameProperty.Value;
 
 
@@ -266,6 +270,18 @@ namespace SympholightCore.Workflow.Blocks.Misc.View
 				{
 					displayNameProperty.PropertyChanged +=
 						OnProxyDisplayNameChanged;
+
+					if (_portProxyById.ContainsKey(otherBlock.Id))
+					{
+						EnumBlockPropertyDescriptor<PortType> typeDescriptor = OutputBlock.PortTypeDescriptor;
+						if (otherBlock is InputBlockProxy)
+						{
+							typeDescriptor = InputBlock.PortTypeDescriptor;
+						}
+						var portTypeProperty = (DesignTimeBlockProperty<PortType>)otherBlock.GetProperty<PortType, PortType>(typeDescriptor);
+						portTypeProperty.PropertyChanged +=
+							OnPortTypeChanged;
+					}
 
 					if (portModesProperty != null)
 					{
@@ -771,6 +787,14 @@ namespace SympholightCore.Workflow.Blocks.Misc.View
 		{
 			var inType = (DesignTimeBlockProperty<InputType>)proxyOwner.GetProperty<InputType, InputType>(InputBlock.InputTypeDescriptor);
 
+			var names = proxyOwner.Type == InputBlock.Type ? _uniqueDisplayNames : _templateUniqueDisplayNames;
+			var reservedName = names.SuggestName(proxyOwner.DisplayName, false);
+			if (reservedName != proxyOwner.DisplayName)
+			{
+				// The name is already held, so the extra suggestion is freed again.
+				names.ReleaseName(reservedName);
+			}
+
 
 
 			// Output blocks have no InputType property and are always mirrored as ports.
@@ -778,8 +802,9 @@ namespace SympholightCore.Workflow.Blocks.Misc.View
 			if (inType != null)
 			{
 				inputType = inType.Value;
-				// The input type's handler is added on each call. The remove path takes it off
-				// again only for port proxies.
+				// The input type's handler is taken off before it is added, so it is held once.
+				inType.PropertyChanged -=
+					OnProxyInputTypeChanged;
 				inType.PropertyChanged +=
 					OnProxyInputTypeChanged;
 			}
@@ -813,10 +838,10 @@ namespace SympholightCore.Workflow.Blocks.Misc.View
 											StringBlockPropertyDescriptor displayNameDescriptor,
 											EnumBlockPropertyDescriptor<PortType> typeDescriptor)
 		{
-			// The name is released from both sets. Only one of them holds it, and releasing it
-			// from the other is expected to be harmless.
-			_uniqueDisplayNames.ReleaseName(proxyOwner.DisplayName);
-			_templateUniqueDisplayNames.ReleaseName(proxyOwner.DisplayName);
+			// The name is released from the set that holds it. A rebuild reserves it again in
+			// CreateProxyPortsAndInputs.
+			var names = proxyOwner.Type == InputBlock.Type ? _uniqueDisplayNames : _templateUniqueDisplayNames;
+			names.ReleaseName(proxyOwner.DisplayName);
 
 			if (_portProxyById.TryGetValue(proxyOwner.Id, out var proxyData))
 			{
