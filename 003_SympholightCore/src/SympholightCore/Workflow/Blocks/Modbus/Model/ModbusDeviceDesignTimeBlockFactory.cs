@@ -70,7 +70,7 @@ namespace SympholightCore.Workflow.Blocks.Modbus.Model
                         // A null device name falls back to the default block name.
                         var name = externalModbusDevice.DisplayName ?? Strings.DefaultModbusBlockName;
                         // The hierarchy element is replaced with a fresh copy.
-                        var hierarchy = new HierarchyElement(targetInstance.TreeHierarchy);
+                        var hierarchy = new HierarchyElement(targetInstance.TreeHierarchy) { DisplayName = name };
                         targetInstance.DisplayName = name;
                         targetInstance.TreeHierarchy = hierarchy;
                         // Only the first target instance with a matching id is updated.
