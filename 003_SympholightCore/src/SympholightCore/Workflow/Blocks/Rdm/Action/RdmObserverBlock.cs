@@ -1135,9 +1135,9 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Action
                 }
             }
 
-            // This reads the output count property directly, so it assumes the property is
-            // present; in Any mode it is removed from the visible list by RecombineProperties.
-            var outputValue = (int)GetProperty<long, long>(RdmObserverBlockDescriptor.OutputCountPropertyDescriptor).Value;
+            // This reads the output count property directly; in Any mode it is removed from the
+            // visible list by RecombineProperties, so no outputs are updated.
+            var outputValue = (int)(GetProperty<long, long>(RdmObserverBlockDescriptor.OutputCountPropertyDescriptor)?.Value ?? 0);
 
             for (var i = 0; i < outputValue; i++)
             {
