@@ -125,9 +125,9 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Observer
             {
                 try
                 {
-                    // Enumerating a ConcurrentQueue works on a snapshot, so items enqueued during
-                    // the loop are not visited and are lost by the Clear in the finally block.
-                    foreach (var outputValueSetParameter in _setValueList)
+                    // Items are dequeued one at a time, so items enqueued during the loop are
+                    // also handled.
+                    while (_setValueList.TryDequeue(out var outputValueSetParameter))
                     {
                         var port = (RuntimeDataPort) GetInputPort(RuntimeIdOutputValueOut
                                                                   + outputValueSetParameter.Index);
@@ -172,8 +172,11 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Observer
                 }
                 finally
                 {
-                    // clear the value list after updating the ports.
-                    ConcurrentQueueExtensions.Clear(_setValueList);
+                    // clear the value list if updating the ports failed.
+                    if (!retVal)
+                    {
+                        ConcurrentQueueExtensions.Clear(_setValueList);
+                    }
                 }
             }
 
@@ -762,7 +765,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Observer
                     // Signal a value above the maximum.
                     if (maxPort.HasValue && maxPort.Value.CompareTo(valueD) < 0)
                     {
-                        ((RuntimePulsePort) GetInputPort(RuntimeIdOutputInRange + index)).Start();
+                        ((RuntimePulsePort) GetInputPort(RuntimeIdOutputOutOfRange + index)).Start();
                     }
 
                     return true;
