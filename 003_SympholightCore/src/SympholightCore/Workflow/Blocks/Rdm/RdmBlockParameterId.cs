@@ -113,7 +113,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm
 
             // The id is shown byte-swapped, as TryParse swaps it back, so a string produced here
             // parses to the same id, e.g. "Identify Device (0x1000)".
-            return string.Format("{0} (0x{1}{2})", this.DisplayName, id.ReverseBytes(), indexIfAny);
+            return string.Format("{0} (0x{1:X4}{2})", this.DisplayName, id.ReverseBytes(), indexIfAny);
 
         }
 
