@@ -106,9 +106,10 @@ namespace SympholightCore.Workflow.Blocks.Rdm
             {
                 try
                 {
-                    // Enumerating a ConcurrentQueue walks a snapshot, so values added during this
-                    // loop are not sent and are then discarded by the Clear below.
-                    foreach ( ValueChangeEvent evt in _valueQueue )
+                    // Values are dequeued one at a time, so values added during this loop are
+                    // sent in the same run.
+                    ValueChangeEvent evt;
+                    while ( _valueQueue.TryDequeue(out evt) )
                     {
                         RuntimeDataPort valuePort = this.GetPort("ValueOutput " + evt.Index.ToString()) as RuntimeDataPort;
 
@@ -141,7 +142,8 @@ namespace SympholightCore.Workflow.Blocks.Rdm
                 }
                 finally
                 {
-                    _valueQueue.Clear();
+                    if ( valueSent == false )
+                        _valueQueue.Clear();
                 }
             }
 
