@@ -215,7 +215,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm
 					case RdmSenderBlockTarget.SinglePort:
 						var indexProp = GetProperty(RdmSenderBlockFactory.m_PortDropDown);
 						var controllerProp = GetProperty(RdmSenderBlockFactory.m_ControllerDropDown);
-						if (indexProp != null && controllerProp != null)
+						if (indexProp != null && controllerProp != null && indexProp.Value != null)
 						{
 							//check whether the element is in the filter defined by this block's dropdowns
 							ret = (newElementId.ControllerGuid == controllerProp.Value.Id &&
@@ -369,9 +369,9 @@ namespace SympholightCore.Workflow.Blocks.Rdm
 					}
 
 					prop.SetAvailableValues(availablePorts);
-					if (prop.Value == null)
+					if (prop.Value == null && availablePorts.Count > 0)
 					{
-						// With no DMX outputs the list is empty and First throws.
+						// With no DMX outputs the list is empty and no port is selected.
 						prop.Value = availablePorts.First();
 					}
 				}
@@ -473,7 +473,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm
 						case RdmSenderBlockTarget.SinglePort:
 							var indexProp = GetProperty(RdmSenderBlockFactory.m_PortDropDown);
 							var controllerProp = GetProperty(RdmSenderBlockFactory.m_ControllerDropDown);
-							if (indexProp != null && controllerProp != null)
+							if (indexProp != null && controllerProp != null && indexProp.Value != null)
 							{
 								availablePorts.AddRange(RdmSenderPortHelper.GetPortsAvailableOnController(
 									m_SympholightRdmManager.ModelManager,
