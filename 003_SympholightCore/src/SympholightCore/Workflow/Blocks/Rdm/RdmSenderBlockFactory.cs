@@ -14,7 +14,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm
     /// <summary>
     /// Design-time block factory for Rdm block.
     /// </summary>
-    internal sealed class RdmSenderBlockFactory : DesignTimeBlockFactory
+    internal sealed partial class RdmSenderBlockFactory : DesignTimeBlockFactory
     {
         /// <summary>
         /// Returns false, so each block comes from this one factory rather than from per-instance
