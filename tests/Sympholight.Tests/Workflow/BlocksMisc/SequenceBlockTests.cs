@@ -91,10 +91,10 @@ namespace Sympholight.Tests.Workflow.BlocksMisc
             }
         }
 
-        [Fact]
-        public void SequenceControlBlockPlaysAndStopsItsSequenceAndShowsItsState()
+        /// <summary>Runs the body with the sequence-control block factories registered and the
+        /// designer mirrored into a running workflow.</summary>
+        private void WithControlBlocks(Action<RuntimeWorkflowModel> body)
         {
-            var intro = content.CreateObject(Sequence.Type);
             var scheduler = new WorkflowScheduler();
             IoC.BootstrapApplication();
             scheduler.Initialize();
@@ -106,19 +106,7 @@ namespace Sympholight.Tests.Workflow.BlocksMisc
                 runtime.RegisterBlockFactory(new SequenceControlRuntimeBlockFactory(engine.RuntimeContent, workflow));
                 using (new EngineRuntimeAdapter(workflow, runtime, true))
                 {
-                    var block = workflow.CreateDesignTimeBlock(SequenceControl.Descriptor, 0, 0, tab, intro.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
-                    var running = Assert.IsType<SequenceControlRuntimeBlock>(runtime.FindBlock(block.Id));
-                    var sequence = (SequenceImpl)engine.RuntimeContent.GetInstance(intro.ID);
-                    var state = (RuntimeDataPort<long>)running.FindPort(SequenceControl.PortPlaybackState.Identifier);
-                    Assert.Equal((long)PlaybackState.NotPlaying, state.CurrentValue);
-
-                    ((RuntimeEventInPort)running.FindPort(SequenceControl.PortPlay.Identifier)).ReceiveEvent(null);
-                    Assert.True(WaitFor(() => sequence.IsPlaying), "the sequence did not start");
-                    Assert.True(WaitFor(() => state.CurrentValue == (long)PlaybackState.Playing), "the state output did not follow");
-
-                    ((RuntimeEventInPort)running.FindPort(SequenceControl.PortStop.Identifier)).ReceiveEvent(null);
-                    Assert.True(WaitFor(() => !sequence.IsActive), "the sequence did not stop");
-                    Assert.True(WaitFor(() => state.CurrentValue == (long)PlaybackState.NotPlaying));
+                    body(runtime);
                 }
             }
             finally
@@ -129,6 +117,46 @@ namespace Sympholight.Tests.Workflow.BlocksMisc
                 scheduler.Deinitialize();
                 IoC.Dispose();
             }
+        }
+
+        [Fact]
+        public void SequenceControlBlockPlaysAndStopsItsSequenceAndShowsItsState()
+        {
+            var intro = content.CreateObject(Sequence.Type);
+            WithControlBlocks(runtime =>
+            {
+                var block = workflow.CreateDesignTimeBlock(SequenceControl.Descriptor, 0, 0, tab, intro.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                var running = Assert.IsType<SequenceControlRuntimeBlock>(runtime.FindBlock(block.Id));
+                var sequence = (SequenceImpl)engine.RuntimeContent.GetInstance(intro.ID);
+                var state = (RuntimeDataPort<long>)running.FindPort(SequenceControl.PortPlaybackState.Identifier);
+                Assert.Equal((long)PlaybackState.NotPlaying, state.CurrentValue);
+
+                ((RuntimeEventInPort)running.FindPort(SequenceControl.PortPlay.Identifier)).ReceiveEvent(null);
+                Assert.True(WaitFor(() => sequence.IsPlaying), "the sequence did not start");
+                Assert.True(WaitFor(() => state.CurrentValue == (long)PlaybackState.Playing), "the state output did not follow");
+
+                ((RuntimeEventInPort)running.FindPort(SequenceControl.PortStop.Identifier)).ReceiveEvent(null);
+                Assert.True(WaitFor(() => !sequence.IsActive), "the sequence did not stop");
+                Assert.True(WaitFor(() => state.CurrentValue == (long)PlaybackState.NotPlaying));
+            });
+        }
+
+        [Fact]
+        public void SequenceControlBlockShowsTheStateOfItsNewTarget()
+        {
+            var intro = content.CreateObject(Sequence.Type);
+            var outro = content.CreateObject(Sequence.Type);
+            WithControlBlocks(runtime =>
+            {
+                var block = workflow.CreateDesignTimeBlock(SequenceControl.Descriptor, 0, 0, tab, intro.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                var running = Assert.IsType<SequenceControlRuntimeBlock>(runtime.FindBlock(block.Id));
+                var state = (RuntimeDataPort<long>)running.FindPort(SequenceControl.PortPlaybackState.Identifier);
+
+                block.TargetId = outro.ID.ToString();
+                ((RuntimeEventInPort)running.FindPort(SequenceControl.PortPlay.Identifier)).ReceiveEvent(null);
+                Assert.True(WaitFor(() => state.CurrentValue == (long)PlaybackState.Playing), "the state output did not follow the new sequence");
+                ((RuntimeEventInPort)running.FindPort(SequenceControl.PortStop.Identifier)).ReceiveEvent(null);
+            });
         }
     }
 }

@@ -148,11 +148,13 @@ namespace SympholightCore.Workflow.Blocks.Render.SequenceControl
             if (oldContentObject != null)
             {
                 UnregisterSequenceEventHandlers(oldContentObject);
+                oldContentObject.PropertyChanged -= OnContentPropertyChanged;
             }
 
             if (newContentObject != null)
             {
                 RegisterSequenceEventHandlers(newContentObject);
+                newContentObject.PropertyChanged += OnContentPropertyChanged;
 
                 _doubleOut.SetValueFromOwner(this, newContentObject.GetPropertyValue<float, float>(Torverex.Content.Model.Sequence.PropertyOpacity));
                 _longOut.SetValueFromOwner(this, newContentObject.GetPropertyValue<PlaybackState, PlaybackState>(Torverex.Content.Model.Sequence.PropertyPlaybackState));
