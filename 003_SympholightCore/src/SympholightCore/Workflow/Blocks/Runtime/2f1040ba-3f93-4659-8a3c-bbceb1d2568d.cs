@@ -136,9 +136,8 @@ namespace SympholightCore.Workflow.Blocks.Runtime
 		private void Distribute<T>(RuntimeDataPort source, object value)
 		{
 			for (int index = 0; index < Ports.Count; index++) {
-				// The direct cast throws if any port is not a data port of the same type, so every
-				// port on the junction must share the source's type.
-				var port = (RuntimeDataPort<T>)Ports[index];
+				// Any port that is not a data port of the same type is skipped.
+				var port = Ports[index] as RuntimeDataPort<T>;
 
 				if (port != null && (object)port != source)
 					port.SetValueFromOwner(this, (T)value);
