@@ -112,7 +112,7 @@ namespace SympholightCore.Workflow.Blocks.SendMail
                     try
                     {
                         // cease sending email for 5 minutes after exceeding error limit
-                        if (lastNotifiedErrorCount + 300000 < Environment.TickCount)
+                        if (unchecked((uint)(Environment.TickCount - lastNotifiedErrorCount)) > 300000)
                         {
                             this.smtpClient.SendAsync
                                 (subject,
@@ -134,7 +134,7 @@ namespace SympholightCore.Workflow.Blocks.SendMail
                     // ms of the last report only the counter grows, and the next report after the
                     // window states how many were suppressed.
                     int currentTime = Environment.TickCount;
-                    if (currentTime < lastSendErrorTime + 60000)
+                    if (unchecked((uint)(currentTime - lastSendErrorTime)) < 60000)
                     {
                         emailSendRetryTimeInternal++;
                     }
