@@ -229,10 +229,10 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace
                     .FindSoleInterface(MDnsDiscoverableBusInterface.Type)
                     ?.GetAttributeValue<string>(MDnsDiscoverableBusInterface.AttributeIdentifier);
 
-                // When the current selection contains this device's discovery identifier, the text
+                // When the current selection ends with this device's discovery identifier, the text
                 // is rewritten as "name: identifier" so a renamed device stays selected under its
                 // new name.
-                if (value is not null && _discovererProperty.Value is not null && _discovererProperty.Value.Contains(value))
+                if (!string.IsNullOrEmpty(value) && _discovererProperty.Value is not null && _discovererProperty.Value.EndsWith(": " + value, StringComparison.Ordinal))
                 {
                     _discovererProperty.Value = $"{device.Name}: {value}";
                 }

@@ -108,7 +108,8 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace.Model
             // as "name (identifier)", the same format as the list entries.
             string identifier = ((AttributedElement)device.FindSoleInterface(MDnsDiscoverableBusInterface.Type))
                 ?.GetAttributeValue<string>(MDnsDiscoverableBusInterface.AttributeIdentifier);
-            if (identifier != null && discovererProperty.Value != null && discovererProperty.Value.Contains(identifier))
+            if (!string.IsNullOrEmpty(identifier) && discovererProperty.Value != null
+                && discovererProperty.Value.EndsWith(" (" + identifier + ")", StringComparison.Ordinal))
                 discovererProperty.Value = ((IAttributedElement)device).Name + " (" + identifier + ")";
         }
 
