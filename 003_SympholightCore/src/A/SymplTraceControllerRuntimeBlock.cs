@@ -65,7 +65,14 @@ namespace A
                 // Without a controller the command would be lost, so the port is parked until a
                 // controller arrives.
                 if (controller == null)
+                {
+                    // Only the last relay command is kept, so the replay cannot undo it.
+                    if (runtimePort == closeRelayPort)
+                        pendingPorts.Remove(openRelayPort);
+                    else if (runtimePort == openRelayPort)
+                        pendingPorts.Remove(closeRelayPort);
                     pendingPorts.Add(runtimePort);
+                }
                 else
                     ApplyPort(runtimePort, controller);
             }
@@ -78,6 +85,7 @@ namespace A
             base.OnTargetIdChanged(newTargetId, oldTargetId);
             // The old controller is dropped before the new target is looked up, so commands never
             // go to the previous device.
+            DetachController();
             BA(null);
             AttachController();
             // Replays commands that arrived while the target was being switched.
@@ -93,7 +101,10 @@ namespace A
                 ApplyPendingPorts();
             }
             else
+            {
+                DetachController();
                 BA(null);
+            }
         }
 
         protected override void W(ISymplTraceController controller)
@@ -221,6 +232,14 @@ namespace A
                     break;
                 }
             }
+        }
+
+        private void DetachController()
+        {
+            if (EA == null)
+                return;
+            EA.SensorDataTransmitted -= new EventHandler<ValueEventArgs<SymplTraceSensorData>>(this.OnSensorDataTransmitted);
+            EA.TrackingTagDetectionTransmitted -= new EventHandler<ValueEventArgs<JObject>>(this.OnTrackingTagDetectionTransmitted);
         }
 
         private void ApplyPendingPorts()

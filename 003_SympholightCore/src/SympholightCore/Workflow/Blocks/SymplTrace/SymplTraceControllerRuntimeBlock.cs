@@ -110,6 +110,15 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace
             {
                 // Remembers the port rather than its value; the replay reads the port's current
                 // value at that time, so only the latest light level is sent.
+                if (port == _portCloseRelay)
+                {
+                    _repositoryLostDevice.Remove(_portOpenRelay);
+                }
+                else if (port == _portOpenRelay)
+                {
+                    _repositoryLostDevice.Remove(_portCloseRelay);
+                }
+
                 _repositoryLostDevice.Add(port);
 
                 return true;
@@ -128,6 +137,7 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace
             base.OnTargetIdChanged(newTargetId, oldTargetId);
             // The old controller no longer matches the new target, so it is dropped before looking
             // up the new one and replaying pending commands.
+            DetachTargetDevice();
             SetTargetDevice(null);
             InitializeWithRepository();
             UpdateInputValuesIfNeeded();
@@ -146,6 +156,7 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace
             }
             else
             {
+                DetachTargetDevice();
                 SetTargetDevice(null);
             }
         }
@@ -314,6 +325,21 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace
                     break;
                 }
             }
+        }
+
+
+        private void DetachTargetDevice()
+        {
+            var device = GetTargetDevice();
+
+            if (device is null)
+            {
+                return;
+            }
+
+            device.SensorDataTransmitted -= FunctionalInterface_SensorDataTransmitted;
+
+            device.TrackingTagDetectionTransmitted -= FunctionalInterface_DetectionTransmitted;
         }
 
 
