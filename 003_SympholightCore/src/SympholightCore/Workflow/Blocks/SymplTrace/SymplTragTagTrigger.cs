@@ -261,7 +261,14 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace
             {
                 var address = args.Value["data"]?.Value<string>();
 
-                if (!string.IsNullOrEmpty(address) && _tagAddresses.Add(address))
+                bool added;
+
+                lock (_tagAddresses)
+                {
+                    added = !string.IsNullOrEmpty(address) && _tagAddresses.Add(address);
+                }
+
+                if (added)
                 {
                     // Add returns false for known addresses, so the list is refreshed only when a
                     // new one appears; the refresh is marshalled through the synchronization
@@ -289,7 +296,14 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace
 
         private void UpdateTagAddressValues()
         {
-            ((DesignTimeBlockProperty<string>)_tagAddressProperty).UpdateKnownValues(_tagAddresses.ToList());
+            List<string> addresses;
+
+            lock (_tagAddresses)
+            {
+                addresses = _tagAddresses.ToList();
+            }
+
+            ((DesignTimeBlockProperty<string>)_tagAddressProperty).UpdateKnownValues(addresses);
         }
     }
 }

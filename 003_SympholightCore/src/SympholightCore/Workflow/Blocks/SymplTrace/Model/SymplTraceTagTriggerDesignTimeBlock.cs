@@ -129,7 +129,10 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace.Model
             string tag = e.Value["tag"]?.Value<string>();
             // Add returns false for a tag already known, so the list is refreshed only for new
             // tags and always on the synchronization target.
-            if (!string.IsNullOrEmpty(tag) && detectedTags.Add(tag))
+            bool added;
+            lock (detectedTags)
+                added = !string.IsNullOrEmpty(tag) && detectedTags.Add(tag);
+            if (added)
                 synchronizationTarget.ExecuteSynchronized(new Action(UpdateTagAddresses));
         }
 
@@ -150,7 +153,10 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace.Model
 
         private void UpdateTagAddresses()
         {
-            ((DesignTimeBlockProperty<string>)tagAddressProperty).SetAvailableValues(detectedTags.ToList());
+            List<string> tags;
+            lock (detectedTags)
+                tags = detectedTags.ToList();
+            ((DesignTimeBlockProperty<string>)tagAddressProperty).SetAvailableValues(tags);
         }
     }
 }
