@@ -58,13 +58,7 @@ namespace SympholightCore.Workflow.Blocks.Utility.Runtime
         public double InputValue
         {
             get { return currentValue; }
-            set
-            {
-                // Every assignment shifts the value into previousValue, so the derivative sees the
-                // change between the last two inputs, not between cycles.
-                previousValue = currentValue;
-                currentValue = value;
-            }
+            set { currentValue = value; }
         }
 
         public double SetPoint
@@ -115,6 +109,7 @@ namespace SympholightCore.Workflow.Blocks.Utility.Runtime
             }
 
             this.lastCycleTimestamp = newTimestamp;
+            this.previousValue = this.currentValue;
 
             // Example: Kp 2, error 4, integral 1, derivative 0.5 gives 8.5 before it is clamped.
             return MathHelper.Clamp(this.GainProportional * error + this.initialIntegral - initialDerivative, this.outputMin, this.outputMax);
