@@ -203,6 +203,11 @@ namespace Sympholight.Tests.Workflow.WfDevices
                     Assert.Equal("Spot 7", device.AvailableValues.Cast<DaliDevice>().Last().Name);
 
                     device.Value = device.AvailableValues.Last();
+                    // Another device joins the show and leaves it: the choice stays.
+                    var third = systemModel.Create(DaliBallastType.DaliBallast, Guid.NewGuid());
+                    manager.AddDaliDevices(new[] { third });
+                    Assert.Equal(second.ID, ((DaliDevice)device.Value).ID);
+                    manager.RemoveDaliDevices(new[] { third });
                     // The chosen device leaves the show: the choice is cleared.
                     manager.RemoveDaliDevices(new[] { second });
                     Assert.Null(device.Value);
@@ -210,5 +215,6 @@ namespace Sympholight.Tests.Workflow.WfDevices
                 }
             });
         }
+
     }
 }

@@ -162,7 +162,7 @@ namespace SympholightCore.Workflow.Designer.Behavior
                 // The previous selection is read before the available values are replaced.
                 DaliDevice selected = daliDeviceProperty.Value;
                 ((DesignTimeBlockProperty<DaliDevice>)daliDeviceProperty).SetAvailableValues(GetDaliDevicesFromBus());
-                daliDeviceProperty.Value = selected == DaliDevice.Empty && daliDeviceProperty.AvailableValues.Count > 0 ? daliDeviceProperty.AvailableValues[0] : null;
+                daliDeviceProperty.Value = selected == DaliDevice.Empty && daliDeviceProperty.AvailableValues.Count > 0 ? daliDeviceProperty.AvailableValues[0] : daliDeviceProperty.AvailableValues.FirstOrDefault(e => selected != null && e.ID == selected.ID);
             }
         }
 
@@ -438,7 +438,7 @@ namespace SympholightCore.Workflow.Designer.Behavior
 
                     if (!properties.Any(e => e.Descriptor == SensorConditionBatteryVoltageCationFactory.ValueDeviceWarningTypeProperty))
                     {
-                        properties.Insert(voltageIndex + 1, CreateDesignTimeProperties(SensorConditionBatteryVoltageCationFactory.ValueDeviceWarningTypeProperty)[0]);
+                        properties.Insert(voltageIndex, CreateDesignTimeProperties(SensorConditionBatteryVoltageCationFactory.ValueDeviceWarningTypeProperty)[0]);
                     }
                     break;
                 case DaliDeviceStateEventArgs.DeviceStateType.Error:
@@ -447,7 +447,7 @@ namespace SympholightCore.Workflow.Designer.Behavior
 
                     if (!properties.Any(e => e.Descriptor == SensorConditionBatteryVoltageCationFactory.ValueDeviceErrorTypeProperty))
                     {
-                        properties.Insert(voltageIndex + 1, CreateDesignTimeProperties(SensorConditionBatteryVoltageCationFactory.ValueDeviceErrorTypeProperty)[0]);
+                        properties.Insert(voltageIndex, CreateDesignTimeProperties(SensorConditionBatteryVoltageCationFactory.ValueDeviceErrorTypeProperty)[0]);
                     }
                     break;
             }

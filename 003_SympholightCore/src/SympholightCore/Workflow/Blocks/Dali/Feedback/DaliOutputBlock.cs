@@ -185,10 +185,9 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
             {
                 var temp = property.Value;
                 ((DesignTimeBlockProperty<DaliDevice>)property).UpdateAvailableValues(CreateDaliDeviceList());
-                // A null value or one not in the new list would be replaced; only the placeholder
-                // DaliDevice.Empty is swapped for the first device, and any other previous value
-                // becomes null, so with an empty list the value is always null afterwards.
-                property.Value = ReferenceEquals(temp, DaliDevice.Empty) && property.AvailableValues.Count > 0 ? property.AvailableValues[0] : null;
+                // Only the placeholder DaliDevice.Empty is swapped for the first device; any other
+                // previous value is taken again from the new list, or becomes null if it left it.
+                property.Value = ReferenceEquals(temp, DaliDevice.Empty) && property.AvailableValues.Count > 0 ? property.AvailableValues[0] : property.AvailableValues.FirstOrDefault(e => temp != null && e.ID == temp.ID);
             }
         }
 
