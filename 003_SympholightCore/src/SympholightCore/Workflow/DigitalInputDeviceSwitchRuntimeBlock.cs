@@ -96,6 +96,7 @@ namespace SympholightCore.Workflow
             base.OnInterfaceRemoved(targetInterface);
 
             targetInterface.DigitalInputChanged -= OnDigitalInputChanged;
+            this.m_unconfiguredPortIdentifiers.Clear();
         }
 
         protected override void OnPortCreated(RuntimePort port)
@@ -108,8 +109,8 @@ namespace SympholightCore.Workflow
                 // Set the current value immediately after creation
                 var bitIndex = int.Parse(port.Identifier.Substring("Input ".Length)) - 1;
                 var dataPort = (RuntimeDataPort<bool>)port;
-                // Interface is assumed non-null here because only CreatePorts fills the pending
-                // set.
+                // Interface is non-null here: only CreatePorts fills the pending set, and it is
+                // cleared whenever the interface is dropped.
                 dataPort.SetValueFromOwner(this, (Interface.Bitmask & 1 << bitIndex) != 0);
                 Owner.ScheduleBlock(this);
             }
@@ -125,6 +126,7 @@ namespace SympholightCore.Workflow
             {
                 Interface.DigitalInputChanged -= OnDigitalInputChanged;
                 SetInterface(null);
+                this.m_unconfiguredPortIdentifiers.Clear();
             }
 
             if (SourceDevice?.LiveDevice != null)
