@@ -97,8 +97,8 @@ namespace SympholightCore.Workflow
                     var port = Ports[i] as RuntimeDataPort;
                     // Dynamic port k uses properties 2k (channel) and 2k+1 (offset), counted after
                     // the static properties.
-                    var channelProperty = Properties[(i - this.m_staticPortCount) * 2] as RuntimeBlockProperty<long>;
-                    var offsetProperty = Properties[((i - this.m_staticPortCount) * 2) + 1] as RuntimeBlockProperty<long>;
+                    var channelProperty = Properties[this.m_staticPropertyCount + ((i - this.m_staticPortCount) * 2)] as RuntimeBlockProperty<long>;
+                    var offsetProperty = Properties[this.m_staticPropertyCount + ((i - this.m_staticPortCount) * 2) + 1] as RuntimeBlockProperty<long>;
 
                     if (port != null && channelProperty != null && offsetProperty != null)
                     {
