@@ -46,12 +46,18 @@ namespace SympholightCore.Workflow.Engine
 					Resuming(this, new Torverex.Contracts.Internal.Common.ValueEventArgs<bool>(true));
 				}
 
+				List<RuntimeBlock> pausedBlocks;
+				lock (graphLock)
+				{
+					pausedBlocks = new List<RuntimeBlock>(sinceLastPausedBlocks);
+					sinceLastPausedBlocks.Clear();
+				}
+
 				// see if any of these would like to be resumed in this Flow.
-				foreach (var p in sinceLastPausedBlocks)
+				foreach (var p in pausedBlocks)
 				{
 					p.CheckResumeAfterPauseStatus();
 				}
-				sinceLastPausedBlocks.Clear();
 			}
 		}
 
@@ -152,7 +158,7 @@ namespace SympholightCore.Workflow.Engine
 							current = promotedBlocks.Roots[0];
 						}
 					}
-					if (current == null)
+					if (current == null && running)
 					{
 						gotPromotedOp.WaitOne();
 					}
@@ -181,7 +187,11 @@ namespace SympholightCore.Workflow.Engine
 							{
 								promotedBlocks.Remove(current);
 							}
-							current = promotedBlocks.Roots[0];
+							current = null;
+							if (promotedBlocks.Roots.Count > 0)
+							{
+								current = promotedBlocks.Roots[0];
+							}
 						}
 					}
 					else if (done == false)
@@ -192,6 +202,7 @@ namespace SympholightCore.Workflow.Engine
 							if (signalSuccessors)
 							{
 								SignalSinglePromotedBlock(current.NodeObject);
+								current = null;
 							}
 							else
 							{
