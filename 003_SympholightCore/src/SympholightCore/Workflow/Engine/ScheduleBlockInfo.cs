@@ -234,9 +234,11 @@ namespace SympholightCore.Workflow.Engine
         {
             for (int i = 0; i < block.Ports.Count; i++)
             {
-                _ports.Add(block.Ports[i].Identifier, new SchedulePortInfo(block.Ports[i],
-                                                                           _cooperationManager,
-                                                                           this));
+                SchedulePortInfo portInfo = new SchedulePortInfo(block.Ports[i],
+                                                                 _cooperationManager,
+                                                                 this);
+                portInfo.NeedsScheduleRefresh += PortNeedsScheduleRefresh;
+                _ports.Add(block.Ports[i].Identifier, portInfo);
             }
         }
     }
