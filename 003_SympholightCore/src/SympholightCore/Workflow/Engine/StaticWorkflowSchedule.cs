@@ -206,6 +206,10 @@ namespace SympholightCore.Workflow.Engine
 				// Numbering restarts so that BuildGraph hands out conglomerate numbers from 1
 				// again.
 				maxConglomerateNumber = 0;
+				foreach (KeyValuePair<Guid, ScheduleBlockInfo> instanceBlock in myInstanceBlocks)
+				{
+					instanceBlock.Value.ConglomerateNumber = 0;
+				}
 
 				BuildGraph();
 				ScheduleInstanceMasterSchedule();
@@ -434,7 +438,7 @@ namespace SympholightCore.Workflow.Engine
 
 		/// <summary>
 		/// Follows both in and out connections, so the component is found whichever way the edges
-		/// point. Blocks already registered are skipped, which stops the recursion on cycles.
+		/// point. Blocks already numbered are skipped, which stops the recursion on cycles.
 		/// </summary>
 		void HandleRuntimeBlockPorts(RuntimeBlock thisBlock)
 		{
@@ -443,14 +447,14 @@ namespace SympholightCore.Workflow.Engine
 				for (int j = 0; j < thisBlock.Ports[i].Connections.Count; j++)
 				{
 					if ((thisBlock.Ports[i].PortDescriptor.Direction == PortDirection.In) && 
-						(myInstanceBlocks.ContainsKey(thisBlock.Ports[i].Connections[j].OutPort.Owner.Id) == false))
+						(IsCheckedIn(thisBlock.Ports[i].Connections[j].OutPort.Owner.Id) == false))
 					{
 						ConglomerateCheckIn(thisBlock.Ports[i].Connections[j].OutPort.Owner);
 						continue;
 					}
 
 					if ((thisBlock.Ports[i].PortDescriptor.Direction == PortDirection.Out) &&
-						(myInstanceBlocks.ContainsKey(thisBlock.Ports[i].Connections[j].InPort.Owner.Id) == false))
+						(IsCheckedIn(thisBlock.Ports[i].Connections[j].InPort.Owner.Id) == false))
 					{
 						ConglomerateCheckIn(thisBlock.Ports[i].Connections[j].InPort.Owner);
 						continue;
@@ -460,20 +464,25 @@ namespace SympholightCore.Workflow.Engine
 		}
 
 		/// <summary>
-		/// Each block that is not yet registered starts a new conglomerate. For example, two
+		/// Each block that is not yet numbered starts a new conglomerate. For example, two
 		/// unconnected chains in the model get the numbers 1 and 2.
 		/// </summary>
 		void BuildGraph()
 		{
 			foreach (KeyValuePair<Guid, RuntimeBlock> instanceBlock in model.Blocks)
 			{
-				if (myInstanceBlocks.ContainsKey(instanceBlock.Key) == false)
+				if (IsCheckedIn(instanceBlock.Key) == false)
 				{
 					// next conglomerate
 					maxConglomerateNumber++;
 					ConglomerateCheckIn(instanceBlock.Value);
 				}
 			}
+		}
+
+		private bool IsCheckedIn(Guid blockId)
+		{
+			return myInstanceBlocks.TryGetValue(blockId, out ScheduleBlockInfo info) && info.ConglomerateNumber != 0;
 		}
 	}
 
