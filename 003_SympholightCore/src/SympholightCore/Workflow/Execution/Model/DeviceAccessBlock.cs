@@ -270,7 +270,7 @@ namespace SympholightCore.Workflow.Execution.Model
 
     protected override void OnPortRemoved(RuntimePort port)
     {
-      base.OnPortCreated(port);
+      base.OnPortRemoved(port);
 
       RuntimeDataPort<double> outputPort = port as RuntimeDataPort<double>;
 
@@ -524,13 +524,27 @@ namespace SympholightCore.Workflow.Execution.Model
     private void AnalogIo_DigitalSlotValueChanged(object sender, DigitalSlotValueChangedEventArgs args)
     {
       Tuple<int, int> bitsetValues = new Tuple<int, int>(args.Slot, args.CurrentBitfield);
+      Tuple<int[], bool[]> analogValues = null;
       this.Owner.RunInSynchronizationContext(
         () =>
         {
           this.m_BitsetQueue.Enqueue(bitsetValues);
+          if (this.m_AnalogQueue.Count > 0)
+          {
+            analogValues = this.m_AnalogQueue.Peek();
+          }
         });
 
       // Check if the block can be scheduled.
+      if (analogValues != null &&
+        (analogValues.Item1.Length > this.m_AnalogLowerIntegerThresholdProperties.Count ||
+        analogValues.Item1.Length > this.m_AnalogUpperIntegerThresholdProperties.Count ||
+        analogValues.Item1.Length > this.m_AnalogLowerFloatThresholdProperties.Count ||
+        analogValues.Item1.Length > this.m_AnalogUpperFloatThresholdProperties.Count))
+      {
+        return;
+      }
+
       this.Owner.ScheduleBlock(this);
     }
 
@@ -558,7 +572,10 @@ namespace SympholightCore.Workflow.Execution.Model
         });
 
       // Check if the block can be scheduled.
-      if (this.m_AnalogLowerIntegerThresholdProperties.Count >= analogValues.Length)
+      if (this.m_AnalogLowerIntegerThresholdProperties.Count >= analogValues.Length &&
+        this.m_AnalogUpperIntegerThresholdProperties.Count >= analogValues.Length &&
+        this.m_AnalogLowerFloatThresholdProperties.Count >= analogValues.Length &&
+        this.m_AnalogUpperFloatThresholdProperties.Count >= analogValues.Length)
       {
         this.Owner.ScheduleBlock(this);
       }

@@ -422,8 +422,19 @@ namespace SympholightCore.Workflow.Blocks.Devices.AnalogIO
         private void DigitalInput_ValuesChanged(object sender, DigitalSlotValueChangedEventArgs e)
         {
             // Every change is queued, with no merging of values; the run publishes them in order.
-            DoTimedOperation(() => _antiAliasDigitalQueue.Enqueue(new Tuple<int, int>(e.Slot, e.CurrentBitfield)));
-            
+            Tuple<int[], bool[]> values = null;
+            DoTimedOperation(() =>
+            {
+                _antiAliasDigitalQueue.Enqueue(new Tuple<int, int>(e.Slot, e.CurrentBitfield));
+                values = antiAliasAnalogQueue.Count > 0 ? antiAliasAnalogQueue.Peek() : null;
+            });
+            // A queued reading not yet covered by every per-channel list would make the run index
+            // past them, so the block then waits for the lists as in AnalogInput_ValuesChanged.
+            var channels = values?.Item1.Length ?? 0;
+            if (_starts.Count < channels || _ends.Count < channels || _minValues.Count < channels || _maxValues.Count < channels ||
+                _portValues.Count < channels || _startOverflowEvents.Count < channels || _stopOverflowEvents.Count < channels)
+                return;
+
             Owner.ScheduleBlock(this);
         }
         /// <summary>
