@@ -10,8 +10,8 @@ namespace SympholightCore.Workflow.FactoryImpl
 		/// </summary>
 		public static DateTime GetCurrentDayTime()
 		{
-			// DateTime.Today is midnight, so hour and minute are always 0 here.
-			DateTime today = DateTime.Today;
+			// DateTime.Now carries the current hour and minute.
+			DateTime today = DateTime.Now;
 			return new DateTime(1, 1, 1, today.Hour, today.Minute, 0);
 		}
 	}
