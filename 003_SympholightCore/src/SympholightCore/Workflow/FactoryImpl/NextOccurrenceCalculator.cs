@@ -166,9 +166,9 @@ namespace SympholightCore.Workflow.FactoryImpl
 					{
 						int month = monthIndex + 1;
 						int dayIndex = 0;
-						// Compares only the month, not the year, so the starting day applies in
-						// any year's matching month.
-						if (today.Month == monthIndex + 1)
+						// The scan starts at today only in the current month of the starting
+						// year.
+						if (today.Month == monthIndex + 1 && year == startYear)
 						{
 							dayIndex = today.Day - 1;
 						}
