@@ -283,7 +283,7 @@ namespace SympholightCore.Workflow
             {
                 for (var i = 0; i < e.NewItems.Count; i++)
                 {
-                    if (e.NewItems[i].IsShowElement)
+                    if (e.NewItems[i].IsShowElement && e.NewItems[i].SystemDevice != null)
                     {
                         // Compares with TargetId as a string, so the match depends on both sides
                         // using the same Guid text format.
