@@ -33,9 +33,9 @@ namespace SympholightCore.Workflow.Model.DataTypes
 		public override string ToString()
 		{
 			// The value is written with the invariant culture so TryParse can read it back
-			// anywhere. The time is written with ToLongTimeString, so only the time of day
+			// anywhere. The time is written as an invariant long time, so only the time of day
 			// survives a round trip and the date is lost.
-			return this.Time.ToLongTimeString() + "#" + this.Value.ToString(CultureInfo.InvariantCulture);
+			return this.Time.ToString("T", CultureInfo.InvariantCulture) + "#" + this.Value.ToString(CultureInfo.InvariantCulture);
 		}
 
 		public static bool TryParse(string valueString, out TimeValuePair timeValuePair)
@@ -53,8 +53,8 @@ namespace SympholightCore.Workflow.Model.DataTypes
 				double val;
 
 				// Without AllowLeadingWhite or AllowTrailingWhite, padding around the parts is
-				// rejected. The date part is parsed with invariant formats, which may differ from
-				// what the current culture's ToLongTimeString produced.
+				// rejected. The date part is parsed with invariant formats, matching the invariant
+				// long time that ToString produces.
 				if (DateTime.TryParse(parts[0], CultureInfo.InvariantCulture.DateTimeFormat, DateTimeStyles.None, out time) &&
 					double.TryParse(parts[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val))
 				{
