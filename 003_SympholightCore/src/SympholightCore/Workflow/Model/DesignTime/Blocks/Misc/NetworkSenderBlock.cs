@@ -65,7 +65,7 @@ namespace SympholightCore.Workflow.Model.DesignTime.Blocks.Misc
                                 string groupName = Base64.Decode(groupId, Encoding.UTF8);
                                 string portName = Base64.Decode(deviceConnectorPortId.Substring(2), Encoding.UTF8);
 
-                                idsWithNames.Add(new Tuple<string, string>($"{deviceConnectorPortId.Substring(0, 2)}{groupId}-{deviceConnectorPortId.Substring(2)}", $"{groupName}.{portName}"));
+                                idsWithNames.Add(new Tuple<string, string>($"{deviceConnectorPortId.Substring(0, 3)}{groupId}-{deviceConnectorPortId.Substring(2)}", $"{groupName}.{portName}"));
                             }
                         }
                     }
