@@ -84,9 +84,9 @@ namespace SympholightCore.Workflow.Model
         /// </summary>
         private DesignTimeWorkflowModel(DesignTimeWorkflowModel parent)
         {
-            // This copy does not pass the parent's BlockTypeEqualityComparer, so keys here are
-            // matched with IBlockType's own equality rather than by Identifier.
-            blockFactoryCollection = new Dictionary<IBlockType, DesignTimeBlockFactory>(parent.blockFactoryCollection);
+            // This copy keeps the parent's BlockTypeEqualityComparer, so keys here are matched by
+            // Identifier.
+            blockFactoryCollection = new Dictionary<IBlockType, DesignTimeBlockFactory>(parent.blockFactoryCollection, parent.blockFactoryCollection.Comparer);
             blockDictionaryReadOnly = new ReadOnlyDictionary<IBlockType, DesignTimeBlockFactory>(blockFactoryCollection);
             tabListReadOnly = new ReadOnlyCollection<IWorkflowTabModel>(tabList);
             templateEditListReadOnly = new ReadOnlyCollection<WorkflowTemplateModel>(templateEditList);
@@ -1346,10 +1346,9 @@ namespace SympholightCore.Workflow.Model
                     var port = (IDesignTimePort)interchangeableInput.CurrentContent;
                     if (port.Direction == PortDirection.Out)
                     {
-                        // This loop walks forwards, so if RemoveSignalFlag shrinks
-                        // port.SignalFlags every other flag is skipped. Example: with flags A, B
-                        // and C, removing A shifts B to index 0 and the next step reads C.
-                        for (var j = 0; j < port.SignalFlags.Count; j++)
+                        // Walks backwards because RemoveSignalFlag can shrink port.SignalFlags
+                        // during iteration.
+                        for (var j = port.SignalFlags.Count - 1; j >= 0; j--)
                         {
                             RemoveSignalFlag(port.SignalFlags[j]);
                         }
