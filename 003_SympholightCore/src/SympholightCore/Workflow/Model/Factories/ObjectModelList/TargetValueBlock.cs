@@ -115,6 +115,9 @@ namespace SympholightCore.Workflow.Model.Factories.ObjectModelList
 				{
 					// Find current value.
 					var value = GetSelectedBlockPropertyDescriptorId();
+					valueBlockPropertyDescriptor = null;
+					valuePortDescriptor = null;
+					isNumeric = false;
 
 					// Create the picker property options
 					var stringDescriptionPairs = new List<StringDescriptionPair>();
@@ -154,8 +157,8 @@ namespace SympholightCore.Workflow.Model.Factories.ObjectModelList
 								// Check if type is the same type as current
 								var type = blockProperty != null ? blockProperty.Type : port.DataType;
 								// A previous pick is restored only when its identifier still
-								// exists in the new class; otherwise the value descriptors stay as
-								// before.
+								// exists in the new class; otherwise the value descriptors stay
+								// cleared.
 								if (value != null && propertyDescriptor.Identifier == value.Id)
 								{
 									valueBlockPropertyDescriptor = blockProperty;
