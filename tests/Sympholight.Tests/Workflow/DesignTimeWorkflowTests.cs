@@ -100,6 +100,22 @@ namespace Sympholight.Tests.Workflow
         }
 
         [Fact]
+        public void ConnectionWithAnUnreadableColourKeepsTheConnectionsAfterIt()
+        {
+            var model = CreateModel(out var first, out var second);
+            first.GetPort(Out).Connect(second.GetPort(In));
+            second.GetPort(Out).Connect(first.GetPort(In));
+            var saved = (PersistentWorkflowModel)new PersistentModelWriter(model).SaveToPersistentModel();
+            saved.Connections[0].Color = "#FFF";
+
+            var reloaded = new DesignTimeWorkflowModel();
+            reloaded.RegisterBlockFactory(new PassFactory());
+            Assert.True(new PersistentModelReader(reloaded).LoadFromPersistentModel(saved));
+            Assert.Single(reloaded.FindBlockByBlockId(first.Id).GetPort(In).Connections);
+            Assert.Single(reloaded.FindBlockByBlockId(second.Id).GetPort(In).Connections);
+        }
+
+        [Fact]
         public void RemovedBlockTakesItsConnectionsAlong()
         {
             var model = CreateModel(out var first, out var second);

@@ -655,14 +655,15 @@ namespace SympholightCore.Workflow.Model
                 {
                     try
                     {
-                        // When the color cannot be parsed, the loop ends here, so the connections
-                        // after it in the list are not loaded.
+                        // When the color cannot be parsed, the error is logged and the remaining
+                        // connections are still loaded.
                         designTimeConnection.Color = new ProPhotoColor(persistentConnection.Color);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        ShowFileManager.Log.Error($"Couldn't read color '{persistentConnection.Color}' of connection from {outPort.Identifier} to {inPort.Identifier}", ex);
                         success = false;
-                        break;
+                        continue;
                     }
                 }
             }
