@@ -13,7 +13,7 @@ namespace SympholightCore.Workflow.Model
     /// <summary>
     /// The persistent model version of <see cref="PersistentWorkflowModel"/>.
     /// </summary>
-    public static int PersistentModelVersion;
+    public static int PersistentModelVersion = 13;
 
     private readonly IDesignTimeWorkflowModel model;
 
