@@ -172,7 +172,7 @@ namespace SympholightCore.Workflow.Model
                         var iRelayInterface = fInterfaces[i] as IRelayInterface;
                         if (iRelayInterface != null)
                         {
-                            UnsubscribeTargetDeviceInterface(iRelayInterface);
+                            SubscribeTargetDeviceInterface(iRelayInterface);
                             return;
                         }
                     }
