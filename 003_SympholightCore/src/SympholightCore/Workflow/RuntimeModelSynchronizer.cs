@@ -605,6 +605,7 @@ namespace SympholightCore.Workflow
 				{
 					InitializationNotifier notifier = new InitializationNotifier();
 					CreateRuntimeBlock(designTimeModel.Blocks[i], notifier);
+					SubscribeBlock(designTimeModel.Blocks[i]);
 					notifier.Notify();
 				}
 				IsActive = true;
@@ -640,8 +641,13 @@ namespace SympholightCore.Workflow
 
 		private void OnSilentUpdateEnded(object sender, EventArgs e)
 		{
-			// The runtime model is cleared first and then rebuilt from the full design-time block
-			// list as one Add event. Forwarders from before the clear are not released here.
+			// The runtime blocks and their forwarders are released and the model is cleared first,
+			// then rebuilt from the full design-time block list as one Add event.
+			Dictionary<Guid, RuntimeBlock> oldBlocks = new Dictionary<Guid, RuntimeBlock>((IDictionary<Guid, RuntimeBlock>)runtimeModel.Blocks);
+			foreach (RuntimeBlock rtBlock in oldBlocks.Values)
+			{
+				RemoveRuntimeBlock(rtBlock);
+			}
 			runtimeModel.Clear();
 			isReloading = true;
 			// Reloads with isReloading set, so AddRuntimePort skips per-port connection wiring;
