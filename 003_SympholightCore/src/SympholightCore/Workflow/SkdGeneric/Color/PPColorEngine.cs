@@ -47,10 +47,10 @@ namespace SympholightCore.Workflow.SkdGeneric.Color
     {
       // These port fields are cached here but not read elsewhere in this class.
       this.mPPColorPort = (RuntimeDataPort<ProPhotoColor>)this.GetPort(ProPhotoColorBlockDescriptor.PPColorIn);
-      this.mRedInPort = this.GetPort(ProPhotoColorBlockDescriptor.RedIn);
-      this.mGreenInPort = this.GetPort(ProPhotoColorBlockDescriptor.GreenIn);
-      this.mBlueInPort = this.GetPort(ProPhotoColorBlockDescriptor.BlueIn);
-      this.mAlphaInPort = this.GetPort(ProPhotoColorBlockDescriptor.AlphaIn);
+      this.mRedInPort = (RuntimeDataPort<long>)this.GetPort(ProPhotoColorBlockDescriptor.RedIn);
+      this.mGreenInPort = (RuntimeDataPort<long>)this.GetPort(ProPhotoColorBlockDescriptor.GreenIn);
+      this.mBlueInPort = (RuntimeDataPort<long>)this.GetPort(ProPhotoColorBlockDescriptor.BlueIn);
+      this.mAlphaInPort = (RuntimeDataPort<long>)this.GetPort(ProPhotoColorBlockDescriptor.AlphaIn);
 
       // Both buffers start black so the first timer comparison has a defined baseline.
       this.mLastColor.ProPhotoColor = ProPhotoColors.Black;
