@@ -87,6 +87,10 @@ namespace SympholightDotNet.Workflow
             }
             // When the target becomes invalid, the interface is dropped and queued messages are
             // cleared under the lock, so stale text is never delivered later.
+            if (SerialInterface != null)
+            {
+                SerialInterface.DataReceived -= OnDataReceived;
+            }
             SerialInterface = null;
             ExecuteLocked(ClearReceivedMessages);
         }
