@@ -351,9 +351,8 @@ namespace SympholightEngine.BlockTypes
                     synchronizationTarget.ExecuteSynchronized(() => RemoveDevices(e.OldItems));
                     break;
                 case ListAction.Replace:
-                    // Replace in the system model only removes the old items; re-adding is left to
-                    // the other change notifications.
-                    synchronizationTarget.ExecuteSynchronized(() => { if (e.OldItems != null) RemoveDevices(e.OldItems); });
+                    // Replace in the system model removes the old items and then adds the new ones.
+                    synchronizationTarget.ExecuteSynchronized(() => { if (e.OldItems != null) RemoveDevices(e.OldItems); AddDevices(e.NewItems); });
                     break;
                 case ListAction.Clear:
                     synchronizationTarget.ExecuteSynchronized(() => ClearDevices());
