@@ -73,14 +73,15 @@ public LicenseOverview(string deviceName, string model, string version, string l
 /// </summary>
 public virtual string TransformText()
 {
-	// When a failure message is set, its object is written first and the success object still
-	// follows in the same output.
+	// When a failure message is set, only its object is written and the success object is
+	// left out.
 	if (!string.IsNullOrEmpty(FailureMessage)) {
 		Write("{ \"Success\": false, \"Message\": ");
 		// The message is written without surrounding quotes, so the caller supplies it already in
 		// the form it must appear in the answer.
 		Write(this.ToStringHelper.ToStringWithCulture(FailureMessage));
 		Write(" }");
+		return this.GenerationEnvironment.ToString();
 	}
 	
 	Write("{ \"Success\": true");
@@ -938,12 +939,12 @@ public virtual string TransformText()
 		Write("{ \"Success\": false, \"Message\": ");
 		Write(this.ToStringHelper.ToStringWithCulture(FailureMessage));
 		Write(" }");
+		return this.GenerationEnvironment.ToString();
 	}
 	Write("{ \"Success\": true");
 	if (!string.IsNullOrEmpty(SuccessMessage)) {
 		Write(", \"Message\": ");
 		Write(this.ToStringHelper.ToStringWithCulture(SuccessMessage));
-		Write(" }");
 	}
 	Write(", \"CanSetDateTime\": ");
 	if (CanSetDateTime) {
@@ -973,9 +974,9 @@ public virtual string TransformText()
 		// The int goes through ToString(IFormatProvider) with the invariant culture, so index 12
 		// is written as "12".
 		this.Write(this.ToStringHelper.ToStringWithCulture(i));
-		Write("\"");
+		Write("\", \"DisplayName\": \"");
 		this.Write(this.ToStringHelper.ToStringWithCulture(TimeZones[i]));
-		Write(" }");
+		Write("\" }");
 	}
 	Write("] }");
 	// Date, time and NTP entries are written only when setting the date and time is allowed;
