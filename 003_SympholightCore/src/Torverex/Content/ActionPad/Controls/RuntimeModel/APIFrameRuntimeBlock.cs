@@ -36,7 +36,11 @@ namespace Torverex.Content.ActionPad.Controls.RuntimeModel
             GetPort<bool, bool>(DO.ContentVisible.Descriptor)?.SetValueFromOwner(this, true);
             // The handler is attached here and detached in OnDestroy; without the detach, a frame
             // that outlives this block would keep it alive and keep writing to its ports.
-            RuntimeObject.PropertyChanged += RuntimeObject_PropertyChanged;
+            if (RuntimeObject != null)
+            {
+                RuntimeObject.PropertyChanged -= RuntimeObject_PropertyChanged;
+                RuntimeObject.PropertyChanged += RuntimeObject_PropertyChanged;
+            }
         }
 
         #endregion Constructors
@@ -188,8 +192,14 @@ namespace Torverex.Content.ActionPad.Controls.RuntimeModel
                                                         APIFrameRuntimeContentObject newObject)
         {
             base.OnChangingRuntimeObject(oldObject, newObject);
+            if (oldObject != null)
+            {
+                oldObject.PropertyChanged -= RuntimeObject_PropertyChanged;
+            }
             if (newObject != null)
             {
+                newObject.PropertyChanged -= RuntimeObject_PropertyChanged;
+                newObject.PropertyChanged += RuntimeObject_PropertyChanged;
                 RuntimeDataPort<string> port = GetPort(PD.Url.PortDescriptor) as RuntimeDataPort<string>;
                 if (port != null)
                 {
