@@ -40,7 +40,11 @@ namespace Torverex.Content.ActionPad.Controls.RuntimeModel
             GetPort<bool, bool>(DO.ContentVisible.Descriptor)?.SetValueFromOwner(this, true);
             // Detached in OnDestroy; keep the two in step so a destroyed block never receives
             // element events.
-            RuntimeObject.PropertyChanged += RuntimeObject_PropertyChanged;
+            if (RuntimeObject != null)
+            {
+                RuntimeObject.PropertyChanged -= RuntimeObject_PropertyChanged;
+                RuntimeObject.PropertyChanged += RuntimeObject_PropertyChanged;
+            }
         }
 
         protected override void OnDestroy()
@@ -247,8 +251,15 @@ namespace Torverex.Content.ActionPad.Controls.RuntimeModel
                                                         APImageRuntimeContentObject newObject)
         {
             base.OnChangingRuntimeObject(oldObject, newObject);
+            if (oldObject != null)
+            {
+                oldObject.PropertyChanged -= RuntimeObject_PropertyChanged;
+            }
+
             if (newObject != null)
             {
+                newObject.PropertyChanged -= RuntimeObject_PropertyChanged;
+                newObject.PropertyChanged += RuntimeObject_PropertyChanged;
                 var port = (RuntimeDataPort<string>)GetPort(PD.Path.PortDescriptor);
                 if (port != null)
                 {
