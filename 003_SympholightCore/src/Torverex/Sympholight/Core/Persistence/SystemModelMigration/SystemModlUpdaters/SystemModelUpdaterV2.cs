@@ -113,10 +113,10 @@ namespace Torverex.Sympholight.Core.Persistence.SystemModelMigration.SystemModlU
                             }
 
                             attr.Value = percentString + "-1";
-                            // Stops scanning this device's attributes once the scene definition
-                            // has been converted, so any level attributes listed after it are left
-                            // unconverted.
-                            break;
+                            // Moves on to this device's next attribute once the scene definition
+                            // has been converted, so level attributes listed after it are still
+                            // converted.
+                            continue;
                         }
                     }
                 }
