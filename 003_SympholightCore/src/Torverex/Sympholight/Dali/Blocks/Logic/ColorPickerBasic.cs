@@ -95,7 +95,10 @@ namespace Torverex.Sympholight.Dali.Blocks.Logic
 
 
             // Update UI every time workflow gets initialized
-            this.LabelObject.PropertyChanged += OnLabelPropertyChanged;
+            if (this.LabelObject != null)
+            {
+                this.LabelObject.PropertyChanged += OnLabelPropertyChanged;
+            }
         }
 
         #endregion
