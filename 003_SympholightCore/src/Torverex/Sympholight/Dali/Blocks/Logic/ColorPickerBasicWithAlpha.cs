@@ -75,7 +75,10 @@ namespace Torverex.Sympholight.Dali.Blocks.Logic
             _labelInternalColorModel.Color = ProPhotoColors.Black;
 
             // Update UI every time workflow gets initialized
-            this.LabelObject.PropertyChanged += OnLabelPropertyChanged;
+            if (this.LabelObject != null)
+            {
+                this.LabelObject.PropertyChanged += OnLabelPropertyChanged;
+            }
         }
 
         #endregion
