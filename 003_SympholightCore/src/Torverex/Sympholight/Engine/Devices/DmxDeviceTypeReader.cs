@@ -494,7 +494,7 @@ namespace Torverex.Sympholight.Engine.Devices
                 double power = GetAttributeDouble(reader, "WATT");
                 string modelId = GetAttributeString(reader, "ECUEID");
                 string displayName = GetAttributeString(reader, "NAME");
-                // The MANUFACTURERNAME attribute is parsed as a yyyMMdd date further down and
+                // The MANUFACTURERNAME attribute is parsed as a yyyyMMdd date further down and
                 // serves only to pick the newest of duplicate definitions.
                 string dateString = GetAttributeString(reader, "MANUFACTURERNAME", true);
                 int? autoDetectable = GetAttributeInt(reader, "AUTODETECTABLE", true);
@@ -728,11 +728,11 @@ namespace Torverex.Sympholight.Engine.Devices
                 numChannels = channelCount;
 
                 DateTime date;
-                // The pattern "yyy" with "MMdd" is applied to the MANUFACTURERNAME value. A null
+                // The pattern "yyyy" with "MMdd" is applied to the MANUFACTURERNAME value. A null
                 // or non-matching value gives MinValue, which marks the entry as undated.
                 if (!DateTime.TryParseExact
                 (
-                    dateString, "yyyMMdd",
+                    dateString, "yyyyMMdd",
                         CultureInfo.InvariantCulture, DateTimeStyles.None, out date
                 ))
                 {
