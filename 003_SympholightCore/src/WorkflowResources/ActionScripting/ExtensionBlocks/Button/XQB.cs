@@ -197,7 +197,7 @@ namespace WorkflowResources.ActionScripting.ExtensionBlocks.Button
                             RuntimeDataPort dp = GetPort<bool, bool>(UTB.bgg);
                             // The cast assumes the bound content data is ApButtonData; any other
                             // type throws.
-                            dp?.SetValueFromOwner(this, ((ApButtonData)data.Data).IsPressed);
+                            dp?.SetValueFromOwner(this, ((ApButtonData)data.Data).IsEnabled);
                         }
                     }
                     else if (UTB.F.PortDescriptor == initiatorDescriptor)
