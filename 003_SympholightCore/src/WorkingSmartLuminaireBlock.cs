@@ -304,12 +304,11 @@ internal class WorkingSmartLuminaireBlock : RuntimeBlock
         }
         else if (initiatorDescriptor == DaliBallastBlockType.DimmingCurve.PropertyDescriptor)
         {
-            RuntimeBlockProperty<long> property = (RuntimeBlockProperty<long>)this.GetProperty(DaliBallastBlockType.DimmingCurve.PropertyDescriptor);
+            RuntimeBlockProperty<DaliBallastDimmingCurveType> property = (RuntimeBlockProperty<DaliBallastDimmingCurveType>)this.GetProperty(DaliBallastBlockType.DimmingCurve.PropertyDescriptor);
             if (property != null)
             {
-                long curve = property.Value;
-                // The property path applies the same rule as the port path: only 1 means linear.
-                this.curveType = curve == 1 ? DaliBallastDimmingCurveType.Linear : DaliBallastDimmingCurveType.Logarithmic;
+                // The property holds the curve type directly.
+                this.curveType = property.Value;
             }
         }
         else if (initiatorDescriptor == DaliBallastBlockType.ArcLevelPortDescriptor)
@@ -429,8 +428,7 @@ internal class WorkingSmartLuminaireBlock : RuntimeBlock
     /// <inheritdoc/>
     protected override void OnPropertyChanged(RuntimeBlockProperty property)
     {
-        // The dimming curve is read here as a DimmingCurveType property, while in the run path the
-        // same descriptor is read as a long property.
+        // The dimming curve is read here as a DimmingCurveType property, as it is in the run path.
         if (property.Descriptor.Identifier == DaliBallastBlockType.AddressType.PropertyDescriptor.Identifier)
         {
             this.addressType = MapDaliBallastAddressType(((RuntimeBlockProperty<DaliBallastAddressType>)property).Value);
