@@ -102,7 +102,7 @@ namespace Scripting
                         // type identifier. A type whose name does not match, or which has no
                         // constructor taking one runtime object, gives a null entry or an
                         // exception from Activator.
-                        String itemClassName = "Torverex.Content.Model." + list[i].Type.Identifier;
+                        String itemClassName = typeof(ActionPad).Namespace + "." + list[i].Type.Identifier;
                         // The false argument makes an unknown name return null instead of
                         // throwing.
                         Type itemClassType = Type.GetType(itemClassName, false);
