@@ -146,9 +146,9 @@ namespace Scripting
 				for (var i = 0; i < rco.Count; i++)
 				{
 					var runtimeContentObject = rco[i];
-					if (!ScriptClassesInfo.BaseClasses.Contains(runtimeContentObject.Type.ContentClass.Identifier))
+					if (runtimeContentObject == null || !ScriptClassesInfo.BaseClasses.Contains(runtimeContentObject.Type.ContentClass.Identifier))
 						continue;
-					var type = Type.GetType("Torverex.Content.Model." + runtimeContentObject.Type.Identifier, false);
+					var type = Type.GetType("Scripting." + runtimeContentObject.Type.Identifier, false);
 					if (type == null)
 						continue;
 					items[i] = Activator.CreateInstance(type, runtimeContentObject) as IPropertyKeyframing;

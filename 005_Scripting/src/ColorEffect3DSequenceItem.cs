@@ -158,8 +158,8 @@ namespace Scripting {
 					var item = list[i];
 					// Only items whose content class is listed in ScriptClassesInfo.BaseClasses
 					// get a wrapper; others are left as null.
-					if (ScriptClassesInfo.BaseClasses.Contains(item.Type.ContentClass.Identifier)) {
-						var itemTypeFullName = "Torverex.Content.Model." + item.Type.Identifier;
+					if (item != null && ScriptClassesInfo.BaseClasses.Contains(item.Type.ContentClass.Identifier)) {
+						var itemTypeFullName = "Scripting." + item.Type.Identifier;
 						// With false, a name that does not resolve returns null instead of
 						// throwing. Without an assembly-qualified name, the lookup covers only the
 						// calling assembly and mscorlib.
@@ -168,7 +168,7 @@ namespace Scripting {
 						if(itemType != null) {
 							// The "as" cast leaves a null entry if the created object does not
 							// implement IPropertyKeyframing.
-							result[i] = Activator.CreateInstance(itemType, new object[] { list }) as IPropertyKeyframing;
+							result[i] = Activator.CreateInstance(itemType, new object[] { item }) as IPropertyKeyframing;
 						}
 					}
 				}
