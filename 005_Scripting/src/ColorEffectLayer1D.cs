@@ -95,12 +95,14 @@ namespace Scripting
                 for (var i = 0; i < rco.Count; i++)
                 {
                     var runtimeContentObject = rco[i];
+                    if (runtimeContentObject == null)
+                        continue;
                     
                     var scriptClassType = runtimeContentObject.Type;
                     if (!ScriptClassesInfo.BaseClasses.Contains(scriptClassType.ContentClass.Identifier))
                         continue;
 
-                    var assemblyReference = "Torverex.Content.Model." + scriptClassType.Identifier;
+                    var assemblyReference = "Scripting." + scriptClassType.Identifier;
                     // A type name without an assembly is only resolved against the executing
                     // assembly and mscorlib. false turns a failed lookup into null.
                     var typeOfObject = Type.GetType(assemblyReference, false);
