@@ -95,12 +95,13 @@ namespace Scripting
                 for (var i = 0; i < rco.Count; i++)
                 {
                     var runtimeContentObject = rco[i];
-                    
+                    if (runtimeContentObject == null)
+                        continue;
                     var scriptClassType = runtimeContentObject.Type;
                     if (!ScriptClassesInfo.BaseClasses.Contains(scriptClassType.ContentClass.Identifier))
                         continue;
 
-                    var assemblyReference = "Torverex.Content.Model." + scriptClassType.Identifier;
+                    var assemblyReference = "Scripting." + scriptClassType.Identifier;
                     // Type.GetType without an assembly name looks only in the executing assembly
                     // and mscorlib. false returns null on failure rather than throwing.
                     var typeOfObject = Type.GetType(assemblyReference, false);
