@@ -95,12 +95,14 @@ namespace Scripting
                 for (var i = 0; i < rco.Count; i++)
                 {
                     var runtimeContentObject = rco[i];
+                    if (runtimeContentObject == null)
+                        continue;
                     
                     var scriptClassType = runtimeContentObject.Type;
                     if (!ScriptClassesInfo.BaseClasses.Contains(scriptClassType.ContentClass.Identifier))
                         continue;
 
-                    var assemblyReference = "Torverex.Content.Model." + scriptClassType.Identifier;
+                    var assemblyReference = "Scripting." + scriptClassType.Identifier;
                     // Only the executing assembly and mscorlib are searched when the name carries
                     // no assembly. false makes a miss return null.
                     var typeOfObject = Type.GetType(assemblyReference, false);
