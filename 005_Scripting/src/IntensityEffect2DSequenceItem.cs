@@ -141,14 +141,14 @@ namespace Scripting {
 					var item = list[i];
 					// Wrapping happens only for items whose content class appears in
 					// ScriptClassesInfo.BaseClasses.
-					if (ScriptClassesInfo.BaseClasses.Contains(item.Type.ContentClass.Identifier)) {
-						var itemTypeFullName = "Torverex.Content.Model." + item.Type.Identifier;
+					if (item != null && ScriptClassesInfo.BaseClasses.Contains(item.Type.ContentClass.Identifier)) {
+						var itemTypeFullName = "Scripting." + item.Type.Identifier;
 						// Returns null for an unresolved name rather than throwing; a plain type
 						// name resolves only in the calling assembly and mscorlib.
 						var itemType = Type.GetType(itemTypeFullName, false);
 						
 						if(itemType != null) {
-							result[i] = Activator.CreateInstance(itemType, new object[] { list }) as IPropertyKeyframing;
+							result[i] = Activator.CreateInstance(itemType, new object[] { item }) as IPropertyKeyframing;
 						}
 					}
 				}
