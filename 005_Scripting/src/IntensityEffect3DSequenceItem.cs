@@ -152,14 +152,14 @@ namespace Scripting {
 					var item = list[i];
 					// Only content classes listed in ScriptClassesInfo.BaseClasses are considered
 					// for wrapping.
-					if (ScriptClassesInfo.BaseClasses.Contains(item.Type.ContentClass.Identifier)) {
-						var itemTypeFullName = "Torverex.Content.Model." + item.Type.Identifier;
+					if (item != null && ScriptClassesInfo.BaseClasses.Contains(item.Type.ContentClass.Identifier)) {
+						var itemTypeFullName = "Scripting." + item.Type.Identifier;
 						// Passing false gives null for an unknown name instead of an exception.
 						var itemType = Type.GetType(itemTypeFullName, false);
 						
 						if(itemType != null) {
 							// If the instance is not an IPropertyKeyframing, the slot stays null.
-							result[i] = Activator.CreateInstance(itemType, new object[] { list }) as IPropertyKeyframing;
+							result[i] = Activator.CreateInstance(itemType, new object[] { item }) as IPropertyKeyframing;
 						}
 					}
 				}
