@@ -78,14 +78,14 @@ public IPostRenderEffect[] PostRenderSteps
 		    // as null slots rather than removed, so indexes stay in line with the stored list.
 		    if (objects[i] == (Torverex.Content.Model.RuntimeContentObject)null || !ScriptClassesInfo.BaseClasses.Contains(objects[i].Type.ContentClass.Identifier))
 		        continue;
-		    // The type is resolved by name under Torverex.Content.Model, and passing false makes an
+		    // The type is resolved by name under Scripting, and passing false makes an
 		    // unknown name return null instead of throwing.
-		    System.Type objectType = System.Type.GetType("Torverex.Content.Model." + objects[i].Type.Identifier, false);
+		    System.Type objectType = System.Type.GetType("Scripting." + objects[i].Type.Identifier, false);
 		    if (objectType == (System.Type)null)
 		        continue;
 		    // The as cast leaves the slot null when the created object does not implement
 		    // IPostRenderEffect.
-		    itemArray[i] = System.Activator.CreateInstance(objectType, new object[] { objects }) as IPostRenderEffect;
+		    itemArray[i] = System.Activator.CreateInstance(objectType, new object[] { objects[i] }) as IPostRenderEffect;
 		}
 		return itemArray;
 	}
