@@ -153,9 +153,9 @@ namespace Scripting
                     // Only objects whose content class is listed in ScriptClassesInfo.BaseClasses
                     // are wrapped. Any other entry stays null at its index, so the result keeps
                     // the stored length and order but may hold nulls.
-                    if (ScriptClassesInfo.BaseClasses.Contains(runtimeContentObject.Type.ContentClass.Identifier))
+                    if (runtimeContentObject != null && ScriptClassesInfo.BaseClasses.Contains(runtimeContentObject.Type.ContentClass.Identifier))
                     {
-                        string name = "Torverex.Content.Model." + runtimeContentObject.Type.Identifier;
+                        string name = "Scripting." + runtimeContentObject.Type.Identifier;
                         // Type.GetType with a name that has no assembly part only searches the
                         // calling assembly and mscorlib. If the type is not found there, the slot
                         // stays null.
