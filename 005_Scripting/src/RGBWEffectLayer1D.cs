@@ -95,12 +95,14 @@ namespace Scripting
                 for (var i = 0; i < rco.Count; i++)
                 {
                     var runtimeContentObject = rco[i];
+                    if (runtimeContentObject == null)
+                        continue;
                     
                     var scriptClassType = runtimeContentObject.Type;
                     if (!ScriptClassesInfo.BaseClasses.Contains(scriptClassType.ContentClass.Identifier))
                         continue;
 
-                    var assemblyReference = "Torverex.Content.Model." + scriptClassType.Identifier;
+                    var assemblyReference = "Scripting." + scriptClassType.Identifier;
                     // Without an assembly name, the lookup covers only the executing assembly and
                     // mscorlib. false returns null instead of throwing.
                     var typeOfObject = Type.GetType(assemblyReference, false);
