@@ -127,7 +127,7 @@ namespace Scripting
 		/// <summary>
 		/// The returned array keeps the source length and index positions. An entry stays null when
 		/// its content class is not in ScriptClassesInfo.BaseClasses, when no type named
-		/// "Torverex.Content.Model." plus the type identifier resolves, or when the created instance
+		/// "Scripting." plus the type identifier resolves, or when the created instance
 		/// does not implement ISequenceItem. For example, three items with the middle one unknown
 		/// give [a, null, c].
 		/// </summary>
@@ -145,11 +145,11 @@ namespace Scripting
 					// Items are only wrapped for classes that scripts are allowed to see. Skipping
 					// here leaves a null slot, so index alignment with the underlying list is
 					// kept.
-					if (!ScriptClassesInfo.BaseClasses.Contains(runtimeContentObject.Type.ContentClass.Identifier))
+					if (runtimeContentObject == null || !ScriptClassesInfo.BaseClasses.Contains(runtimeContentObject.Type.ContentClass.Identifier))
 						continue;
 					// Passing false makes an unresolved name yield null instead of throwing, so
 					// one unknown type does not break the whole read.
-					var type = Type.GetType("Torverex.Content.Model." + runtimeContentObject.Type.Identifier, false);
+					var type = Type.GetType("Scripting." + runtimeContentObject.Type.Identifier, false);
 					if (type == null)
 						continue;
 					// Activator needs a public constructor that takes a RuntimeContentObject. "as"
@@ -190,9 +190,9 @@ namespace Scripting
 				for (var i = 0; i < rco.Count; i++)
 				{
 					var runtimeContentObject = rco[i];
-					if (!ScriptClassesInfo.BaseClasses.Contains(runtimeContentObject.Type.ContentClass.Identifier))
+					if (runtimeContentObject == null || !ScriptClassesInfo.BaseClasses.Contains(runtimeContentObject.Type.ContentClass.Identifier))
 						continue;
-					var type = Type.GetType("Torverex.Content.Model." + runtimeContentObject.Type.Identifier, false);
+					var type = Type.GetType("Scripting." + runtimeContentObject.Type.Identifier, false);
 					if (type == null)
 						continue;
 					items[i] = Activator.CreateInstance(type, runtimeContentObject) as ISequenceCue;
@@ -228,9 +228,9 @@ namespace Scripting
 				for (var i = 0; i < rco.Count; i++)
 				{
 					var runtimeContentObject = rco[i];
-					if (!ScriptClassesInfo.BaseClasses.Contains(runtimeContentObject.Type.ContentClass.Identifier))
+					if (runtimeContentObject == null || !ScriptClassesInfo.BaseClasses.Contains(runtimeContentObject.Type.ContentClass.Identifier))
 						continue;
-					var type = Type.GetType("Torverex.Content.Model." + runtimeContentObject.Type.Identifier, false);
+					var type = Type.GetType("Scripting." + runtimeContentObject.Type.Identifier, false);
 					if (type == null)
 						continue;
 					items[i] = Activator.CreateInstance(type, runtimeContentObject) as ISequenceTriggerPoint;
@@ -340,9 +340,9 @@ namespace Scripting
 				for (var i = 0; i < rco.Count; i++)
 				{
 					var runtimeContentObject = rco[i];
-					if (!ScriptClassesInfo.BaseClasses.Contains(runtimeContentObject.Type.ContentClass.Identifier))
+					if (runtimeContentObject == null || !ScriptClassesInfo.BaseClasses.Contains(runtimeContentObject.Type.ContentClass.Identifier))
 						continue;
-					var type = Type.GetType("Torverex.Content.Model." + runtimeContentObject.Type.Identifier, false);
+					var type = Type.GetType("Scripting." + runtimeContentObject.Type.Identifier, false);
 					if (type == null)
 						continue;
 					items[i] = Activator.CreateInstance(type, runtimeContentObject) as IPropertyKeyframing;

@@ -133,6 +133,19 @@ namespace Sympholight.Tests.Content
         }
 
         [Fact]
+        public void SequenceWrapperReadsACueSetToNullAsANullSlot()
+        {
+            var sequence = NewSequence(1000000);
+            var wrapper = (Scripting.Sequence)Scripting.ContentObjectAccessor.GetObject(sequence.GetPropertyValue(BaseContentClass.PropertyIdentifier));
+
+            wrapper.Cues = new[] { wrapper.Cues[0], null };
+
+            var cues = wrapper.Cues;
+            Assert.IsType<Scripting.Cue>(cues[0]);
+            Assert.Null(cues[1]);
+        }
+
+        [Fact]
         public void MutexGroupMethodIsCalledByItsNameAndAnUnknownNameIsRefused()
         {
             var first = NewSequence(1000000);
