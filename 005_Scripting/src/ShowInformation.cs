@@ -79,15 +79,15 @@ namespace Scripting
 				{
 					RuntimeContentObject po = runtimeContentObjects[i];
 
-					if (ScriptClassesInfo.BaseClasses.Contains(po.Type.ContentClass.Identifier))
+					if (po != null && ScriptClassesInfo.BaseClasses.Contains(po.Type.ContentClass.Identifier))
 					{
-						// An identifier "Foo" becomes "Torverex.Content.Model.Foo". Type.GetType with
+						// An identifier "Foo" becomes "Scripting.Foo". Type.GetType with
 						// a name that has no assembly qualifier searches only the calling assembly
 						// and mscorlib.
-						var name = "Torverex.Content.Model." + po.Type.Identifier;
+						var name = "Scripting." + po.Type.Identifier;
 						var t = Type.GetType(name);
 
-						if (t != null) postRenderEffects[i] = Activator.CreateInstance(t, new object[] {runtimeContentObjects}) as IPostRenderEffect;
+						if (t != null) postRenderEffects[i] = Activator.CreateInstance(t, new object[] {po}) as IPostRenderEffect;
 					}
 				}
 
