@@ -143,7 +143,7 @@ namespace Scripting
 		/// <summary>
 		/// Builds a new array on every read. It has one slot per stored entry, and the slot indices
 		/// match the entry indices. A slot stays null in three cases: the entry's content class is
-		/// not in ScriptClassesInfo.BaseClasses; no type named "Torverex.Content.Model." plus the type
+		/// not in ScriptClassesInfo.BaseClasses; no type named "Scripting." plus the type
 		/// identifier is found; or the created object does not implement IPropertyKeyframing. For
 		/// example, three entries whose second has an unlisted class give [a, null, c]. Editing the
 		/// returned array changes nothing stored, so assign it back through the setter.
@@ -159,16 +159,16 @@ namespace Scripting
 				for(int i = 0; i < rtcos.Count; i++)
 				{
 					Torverex.Content.Model.RuntimeContentObject rtco = rtcos[i];
-					if(ScriptClassesInfo.BaseClasses.Contains(rtco.Type.ContentClass.Identifier))
+					if(rtco != null && ScriptClassesInfo.BaseClasses.Contains(rtco.Type.ContentClass.Identifier))
 					{
-						string typeFullName = "Torverex.Content.Model." + rtco.Type.Identifier;
+						string typeFullName = "Scripting." + rtco.Type.Identifier;
 						// With throwOnError false, GetType returns null instead of throwing.
 						// Without an assembly-qualified name, it searches only the calling
 						// assembly and mscorlib.
 						System.Type type = System.Type.GetType(typeFullName, false);
 						if(type != null)
 						{
-							result[i] = Activator.CreateInstance(type, new object[] { rtcos }) as IPropertyKeyframing;
+							result[i] = Activator.CreateInstance(type, new object[] { rtco }) as IPropertyKeyframing;
 						}
 					}
 				}
@@ -255,13 +255,13 @@ namespace Scripting
 				for(int i = 0; i < rtcos.Count; i++)
 				{
 					Torverex.Content.Model.RuntimeContentObject rtco = rtcos[i];
-					if(ScriptClassesInfo.BaseClasses.Contains(rtco.Type.ContentClass.Identifier))
+					if(rtco != null && ScriptClassesInfo.BaseClasses.Contains(rtco.Type.ContentClass.Identifier))
 					{
-						string typeFullName = "Torverex.Content.Model." + rtco.Type.Identifier;
+						string typeFullName = "Scripting." + rtco.Type.Identifier;
 						System.Type type = System.Type.GetType(typeFullName, false);
 						if(type != null)
 						{
-							result[i] = Activator.CreateInstance(type, new object[] { rtcos }) as ISequence;
+							result[i] = Activator.CreateInstance(type, new object[] { rtco }) as ISequence;
 						}
 					}
 				}
@@ -451,13 +451,13 @@ namespace Scripting
 				for(int i = 0; i < rtcos.Count; i++)
 				{
 					Torverex.Content.Model.RuntimeContentObject rtco = rtcos[i];
-					if(ScriptClassesInfo.BaseClasses.Contains(rtco.Type.ContentClass.Identifier))
+					if(rtco != null && ScriptClassesInfo.BaseClasses.Contains(rtco.Type.ContentClass.Identifier))
 					{
-						string typeFullName = "Torverex.Content.Model." + rtco.Type.Identifier;
+						string typeFullName = "Scripting." + rtco.Type.Identifier;
 						System.Type type = System.Type.GetType(typeFullName, false);
 						if(type != null)
 						{
-							result[i] = Activator.CreateInstance(type, new object[] { rtcos }) as IPropertyKeyframing;
+							result[i] = Activator.CreateInstance(type, new object[] { rtco }) as IPropertyKeyframing;
 						}
 					}
 				}

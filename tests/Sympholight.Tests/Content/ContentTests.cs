@@ -120,6 +120,7 @@ namespace Sympholight.Tests.Content
             ((ObjectRefCollectionDesignTimeProperty)group.GetProperty(MutexGroup.PropertySequences)).ReplaceCollection(new[] { first, second });
 
             var wrapper = (Scripting.MutexGroup)Scripting.ContentObjectAccessor.GetObject(group.GetPropertyValue(BaseContentClass.PropertyIdentifier));
+            Assert.Equal(new object[] { Runtime(first), Runtime(second) }, wrapper.Sequences.Select(s => s.GetRuntimeContentObject()));
             wrapper.Start();
             Assert.True(Runtime(first).IsPlaying);
 
