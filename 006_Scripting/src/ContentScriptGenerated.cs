@@ -80,18 +80,18 @@ namespace Scripting {
                     // Only entries whose content class identifier is listed in
                     // ScriptClassesInfo.BaseClasses get a wrapper. All others leave their slot
                     // null, so a non-null list can still yield an array of nulls.
-                    if (ScriptClassesInfo.BaseClasses.Contains(obj.Type.ContentClass.Identifier))
+                    if (obj != null && ScriptClassesInfo.BaseClasses.Contains(obj.Type.ContentClass.Identifier))
                     {
                         // The class name is the namespace prefix plus the content type identifier,
                         // so the type identifier must match a class name under
-                        // Torverex.Content.Model exactly. Because throwOnError is false, a missing
+                        // Scripting exactly. Because throwOnError is false, a missing
                         // class yields null instead of an exception. A name without an assembly
                         // qualifier is looked up only in the calling assembly and mscorlib.
-                        var type = Type.GetType("Torverex.Content.Model." + obj.Type.Identifier, false);
+                        var type = Type.GetType("Scripting." + obj.Type.Identifier, false);
                         // The as cast below leaves the slot null, instead of throwing, when the
                         // created instance does not implement IIntensityEffectLayer3D.
                         if (type != null)
-                            ret[i] = Activator.CreateInstance(type, new object[] { value }) as IIntensityEffectLayer3D;
+                            ret[i] = Activator.CreateInstance(type, new object[] { obj }) as IIntensityEffectLayer3D;
                     }
                 }
                 return ret;
@@ -202,11 +202,11 @@ namespace Scripting {
                 for (var i = 0; i < value.Count; i++)
                 {
                     var obj = value[i];
-                    if (ScriptClassesInfo.BaseClasses.Contains(obj.Type.ContentClass.Identifier))
+                    if (obj != null && ScriptClassesInfo.BaseClasses.Contains(obj.Type.ContentClass.Identifier))
                     {
-                        var type = Type.GetType("Torverex.Content.Model." + obj.Type.Identifier, false);
+                        var type = Type.GetType("Scripting." + obj.Type.Identifier, false);
                         if (type != null)
-                            ret[i] = Activator.CreateInstance(type, new object[] { value }) as IColorEffectLayer1D;
+                            ret[i] = Activator.CreateInstance(type, new object[] { obj }) as IColorEffectLayer1D;
                     }
                 }
                 return ret;
@@ -307,11 +307,11 @@ namespace Scripting {
                 for (var i = 0; i < value.Count; i++)
                 {
                     var obj = value[i];
-                    if (ScriptClassesInfo.BaseClasses.Contains(obj.Type.ContentClass.Identifier))
+                    if (obj != null && ScriptClassesInfo.BaseClasses.Contains(obj.Type.ContentClass.Identifier))
                     {
-                        var type = Type.GetType("Torverex.Content.Model." + obj.Type.Identifier, false);
+                        var type = Type.GetType("Scripting." + obj.Type.Identifier, false);
                         if (type != null)
-                            ret[i] = Activator.CreateInstance(type, new object[] { value }) as IColorEffectLayer2D;
+                            ret[i] = Activator.CreateInstance(type, new object[] { obj }) as IColorEffectLayer2D;
                     }
                 }
                 return ret;
@@ -412,11 +412,11 @@ namespace Scripting {
                 for (var i = 0; i < value.Count; i++)
                 {
                     var obj = value[i];
-                    if (ScriptClassesInfo.BaseClasses.Contains(obj.Type.ContentClass.Identifier))
+                    if (obj != null && ScriptClassesInfo.BaseClasses.Contains(obj.Type.ContentClass.Identifier))
                     {
-                        var type = Type.GetType("Torverex.Content.Model." + obj.Type.Identifier, false);
+                        var type = Type.GetType("Scripting." + obj.Type.Identifier, false);
                         if (type != null)
-                            ret[i] = Activator.CreateInstance(type, new object[] { value }) as IColorEffectLayer3D;
+                            ret[i] = Activator.CreateInstance(type, new object[] { obj }) as IColorEffectLayer3D;
                     }
                 }
                 return ret;
@@ -517,11 +517,11 @@ namespace Scripting {
                 for (var i = 0; i < value.Count; i++)
                 {
                     var obj = value[i];
-                    if (ScriptClassesInfo.BaseClasses.Contains(obj.Type.ContentClass.Identifier))
+                    if (obj != null && ScriptClassesInfo.BaseClasses.Contains(obj.Type.ContentClass.Identifier))
                     {
-                        var type = Type.GetType("Torverex.Content.Model." + obj.Type.Identifier, false);
+                        var type = Type.GetType("Scripting." + obj.Type.Identifier, false);
                         if (type != null)
-                            ret[i] = Activator.CreateInstance(type, new object[] { value }) as IRGBWEffectLayer1D;
+                            ret[i] = Activator.CreateInstance(type, new object[] { obj }) as IRGBWEffectLayer1D;
                     }
                 }
                 return ret;
@@ -622,11 +622,11 @@ namespace Scripting {
                 for (var i = 0; i < value.Count; i++)
                 {
                     var obj = value[i];
-                    if (ScriptClassesInfo.BaseClasses.Contains(obj.Type.ContentClass.Identifier))
+                    if (obj != null && ScriptClassesInfo.BaseClasses.Contains(obj.Type.ContentClass.Identifier))
                     {
-                        var type = Type.GetType("Torverex.Content.Model." + obj.Type.Identifier, false);
+                        var type = Type.GetType("Scripting." + obj.Type.Identifier, false);
                         if (type != null)
-                            ret[i] = Activator.CreateInstance(type, new object[] { value }) as IRGBWEffectLayer2D;
+                            ret[i] = Activator.CreateInstance(type, new object[] { obj }) as IRGBWEffectLayer2D;
                     }
                 }
                 return ret;
@@ -727,11 +727,11 @@ namespace Scripting {
                 for (var i = 0; i < value.Count; i++)
                 {
                     var obj = value[i];
-                    if (ScriptClassesInfo.BaseClasses.Contains(obj.Type.ContentClass.Identifier))
+                    if (obj != null && ScriptClassesInfo.BaseClasses.Contains(obj.Type.ContentClass.Identifier))
                     {
-                        var type = Type.GetType("Torverex.Content.Model." + obj.Type.Identifier, false);
+                        var type = Type.GetType("Scripting." + obj.Type.Identifier, false);
                         if (type != null)
-                            ret[i] = Activator.CreateInstance(type, new object[] { value }) as IRGBWEffectLayer3D;
+                            ret[i] = Activator.CreateInstance(type, new object[] { obj }) as IRGBWEffectLayer3D;
                     }
                 }
                 return ret;
