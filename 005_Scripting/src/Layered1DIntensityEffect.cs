@@ -69,9 +69,9 @@ public class Layered1DIntensityEffect : ILayered1DIntensityEffect
 				for (var i = 0; i < list.Count; i++)
 				{
 					var currentObject = list[i];
-					if (ScriptClassesInfo.BaseClasses.Contains(currentObject.Type.ContentClass.Identifier))
+					if (currentObject != null && ScriptClassesInfo.BaseClasses.Contains(currentObject.Type.ContentClass.Identifier))
 					{
-						var typeIdentifier = "Torverex.Content.Model." + currentObject.Type.Identifier;
+						var typeIdentifier = "Scripting." + currentObject.Type.Identifier;
 						// With throwOnError false, an unknown name gives null rather than an
 						// exception.
 						var contentObjectType = Type.GetType(typeIdentifier, false);

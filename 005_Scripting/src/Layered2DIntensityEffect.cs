@@ -70,11 +70,10 @@ public class Layered2DIntensityEffect : ILayered2DIntensityEffect
 				for (var i = 0; i < list.Count; i++)
 				{
 					var currentObject = list[i];
-					if (ScriptClassesInfo.BaseClasses.Contains(currentObject.Type.ContentClass.Identifier))
+					if (currentObject != null && ScriptClassesInfo.BaseClasses.Contains(currentObject.Type.ContentClass.Identifier))
 					{
-						// For type identifier "Foo", the name resolved is
-						// "Torverex.Content.Model.Foo".
-						var typeIdentifier = "Torverex.Content.Model." + currentObject.Type.Identifier;
+						// For type identifier "Foo", the name resolved is "Scripting.Foo".
+						var typeIdentifier = "Scripting." + currentObject.Type.Identifier;
 						var contentObjectType = Type.GetType(typeIdentifier, false);
 						if (contentObjectType != null)
 							returnValues[i] = Activator.CreateInstance(contentObjectType, new object[] { currentObject }) as IIntensityEffectLayer2D;
