@@ -91,15 +91,15 @@ namespace Scripting
 					// Entries whose content class is not in BaseClasses, or whose type name does
 					// not resolve, stay null, so the array always has the list's length and keeps
 					// each effect at its list position.
-					if (ScriptClassesInfo.BaseClasses.Contains(runtimeContentObject.Type.ContentClass.Identifier))
+					if (runtimeContentObject != null && ScriptClassesInfo.BaseClasses.Contains(runtimeContentObject.Type.ContentClass.Identifier))
 					{
 						// Without an assembly-qualified name, Type.GetType searches only the
 						// calling assembly and mscorlib, and returns null rather than throwing
 						// when nothing matches.
-						Type type = Type.GetType("Torverex.Content.Model." + runtimeContentObject.Type.Identifier);
+						Type type = Type.GetType(typeof(ProjectInformation).Namespace + "." + runtimeContentObject.Type.Identifier);
 						if (type != null)
 						{
-							postRenderEffects[i] = Activator.CreateInstance(type, affectList) as IPostRenderEffect;
+							postRenderEffects[i] = Activator.CreateInstance(type, runtimeContentObject) as IPostRenderEffect;
 						}
 					}
 				}
