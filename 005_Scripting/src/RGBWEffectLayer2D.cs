@@ -95,12 +95,14 @@ namespace Scripting
                 for (var i = 0; i < rco.Count; i++)
                 {
                     var runtimeContentObject = rco[i];
+                    if (runtimeContentObject == null)
+                        continue;
                     
                     var scriptClassType = runtimeContentObject.Type;
                     if (!ScriptClassesInfo.BaseClasses.Contains(scriptClassType.ContentClass.Identifier))
                         continue;
 
-                    var assemblyReference = "Torverex.Content.Model." + scriptClassType.Identifier;
+                    var assemblyReference = "Scripting." + scriptClassType.Identifier;
                     // Type.GetType with no assembly name searches only the executing assembly and
                     // mscorlib. Passing false makes a miss return null.
                     var typeOfObject = Type.GetType(assemblyReference, false);
