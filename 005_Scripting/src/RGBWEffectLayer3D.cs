@@ -94,12 +94,11 @@ public class RGBWEffectLayer3D : IRGBWEffectLayer3D
 				for (var i = 0; i < list.Count; i++)
 				{
 					var currentObject = list[i];
-					if (ScriptClassesInfo.BaseClasses.Contains(currentObject.Type.ContentClass.Identifier))
+					if (currentObject != null && ScriptClassesInfo.BaseClasses.Contains(currentObject.Type.ContentClass.Identifier))
 					{
-						var typeIdentifier = "Torverex.Content.Model." + currentObject.Type.Identifier;
+						var typeIdentifier = "Scripting." + currentObject.Type.Identifier;
 						// Passing false makes an unresolved name return null instead of throwing.
-						// For type identifier "Foo", the name looked up is
-						// "Torverex.Content.Model.Foo".
+						// For type identifier "Foo", the name looked up is "Scripting.Foo".
 						var contentObjectType = Type.GetType(typeIdentifier, false);
 						if (contentObjectType != null)
 							returnValues[i] = Activator.CreateInstance(contentObjectType, new object[] { currentObject }) as IPropertyKeyframing;

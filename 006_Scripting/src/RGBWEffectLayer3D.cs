@@ -101,11 +101,11 @@ namespace Scripting
                 {
                     RuntimeContentObject item = runtimeContentObjects[i];
 
-                    if (ScriptClassesInfo.BaseClasses.Contains(item.Type.ContentClass.Identifier))
+                    if (item != null && ScriptClassesInfo.BaseClasses.Contains(item.Type.ContentClass.Identifier))
                     {
                         // Without an assembly-qualified name, only the calling assembly and
                         // mscorlib are searched. Passing false returns null instead of throwing.
-                        Type type = Type.GetType("Torverex.Content.Model." + item.Type.Identifier, false);
+                        Type type = Type.GetType(typeof(RGBWEffectLayer3D).Namespace + "." + item.Type.Identifier, false);
                         if (type != null)
                             items[i] = Activator.CreateInstance(type, new object[] {item}) as IPropertyKeyframing;
                     }
