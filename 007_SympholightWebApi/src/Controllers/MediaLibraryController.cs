@@ -72,7 +72,7 @@ public class MediaLibraryController : ControllerBase
     [HttpGet]
     public ActionResult<MediaLibraryItem[]> GetAll(string view = "tree")
     {
-        if (view != "flat")
+        if (view == "flat")
         {
             return Ok(_mediaLibrary.Items.Select(MediaLibraryItem.CreateMediaLibraryItem).OrderBy(item => item.DisplayName));
         }
@@ -173,8 +173,9 @@ public class MediaLibraryController : ControllerBase
             {
                 return new ApiBadRequest(CommonLocalizationStrings.SourceFilenameMustNotBeNullOrEmpty);
             }
-            string path = Path.Combine(this._storage.GetPath(importVideoArguments.Source), importVideoArguments.SourceFilename);
-            if (!System.IO.File.Exists(path))
+            string root = Path.GetFullPath(this._storage.GetPath(importVideoArguments.Source)).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            string path = Path.GetFullPath(Path.Combine(root, importVideoArguments.SourceFilename));
+            if (!path.StartsWith(root, StringComparison.Ordinal) || !System.IO.File.Exists(path))
             {
                 return new ApiNotFound(CommonLocalizationStrings.SourceFileNotFoundInSourceLocation);
             }
