@@ -14,7 +14,7 @@ namespace SympholightWebApi {
                             builder.AllowAnyOrigin()
                                 .AllowAnyHeader()
                                 .AllowAnyMethod()
-                                .AllowCredentials()
+                                .DisallowCredentials()
                                 .WithExposedHeaders(tusdotnet.Helpers.CorsHelper.GetExposedHeaders()).Build());
                     });
         }
@@ -24,7 +24,7 @@ namespace SympholightWebApi {
                 builder.AllowAnyOrigin()
                     .AllowAnyHeader()
                     .AllowAnyMethod()
-                    .AllowCredentials()
+                    .DisallowCredentials()
                     .WithExposedHeaders(tusdotnet.Helpers.CorsHelper.GetExposedHeaders()));
             return application;
         }
