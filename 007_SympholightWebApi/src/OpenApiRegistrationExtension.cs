@@ -42,8 +42,8 @@ namespace SympholightWebApi
 
         public static IApplicationBuilder UseOpenApi(this IApplicationBuilder app)
         {
-            // Only the UI is added here; the document itself is generated from the registration in
-            // RegisterOpenApi.
+            // Serves the document generated from the registration in RegisterOpenApi, then the UI.
+            NSwagApplicationBuilderExtensions.UseOpenApi(app);
             app.UseSwaggerUi3();
 
             return app;
