@@ -87,11 +87,18 @@ namespace SympholightWebApi
                                 // Get the uploaded file and its metadata
                                 ITusFile file = await store.GetFileAsync(eventContext.FileId, default);
                                 var metadata = await file.GetMetadataAsync(default);
+                                if (!metadata.ContainsKey("name"))
+                                {
+                                    // Partial uploads carry no name; they are kept for concatenation.
+                                    return;
+                                }
+
                                 // tus metadata values are carried base64 encoded; GetBytes yields
                                 // the raw bytes, read here as UTF-8.
                                 var fileName = System.Text.Encoding.UTF8.GetString(metadata["name"].GetBytes());
 
                                 logger.Info("Processing file " + fileName + " ...");
+                                var moved = false;
 
                                 try
                                 {
@@ -114,6 +121,7 @@ namespace SympholightWebApi
                                     }
 
                                     File.Move(sourcePath, destinationPath);
+                                    moved = true;
                                 }
                                 catch (IOException e)
                                 {
@@ -123,9 +131,9 @@ namespace SympholightWebApi
                                 }
                                 finally
                                 {
-                                    // Runs whether or not the move succeeded, so the upload entry
-                                    // is removed from the store either way.
-                                    if (eventContext.Store is ITusTerminationStore terminationStore)
+                                    // The upload entry is removed from the store only once the
+                                    // move succeeded, so a failed move keeps the uploaded data.
+                                    if (moved && eventContext.Store is ITusTerminationStore terminationStore)
                                     {
                                         await terminationStore.DeleteFileAsync(file.Id, default);
                                     }
