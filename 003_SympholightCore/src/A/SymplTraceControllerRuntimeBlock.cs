@@ -85,8 +85,6 @@ namespace A
             base.OnTargetIdChanged(newTargetId, oldTargetId);
             // The old controller is dropped before the new target is looked up, so commands never
             // go to the previous device.
-            DetachController();
-            BA(null);
             AttachController();
             // Replays commands that arrived while the target was being switched.
             ApplyPendingPorts();
@@ -101,10 +99,7 @@ namespace A
                 ApplyPendingPorts();
             }
             else
-            {
                 DetachController();
-                BA(null);
-            }
         }
 
         protected override void W(ISymplTraceController controller)
@@ -208,12 +203,7 @@ namespace A
         private void AttachController()
         {
             // Detach from any earlier controller first so handlers are never doubled.
-            if (EA != null)
-            {
-                EA.SensorDataTransmitted -= new EventHandler<ValueEventArgs<SymplTraceSensorData>>(this.OnSensorDataTransmitted);
-                EA.TrackingTagDetectionTransmitted -= new EventHandler<ValueEventArgs<JObject>>(this.OnTrackingTagDetectionTransmitted);
-                BA(null);
-            }
+            DetachController();
             // No live device means no controller; the block stays detached and inputs keep being
             // parked.
             if (((FFB)this).EA?.LiveDevice == null)
@@ -240,6 +230,7 @@ namespace A
                 return;
             EA.SensorDataTransmitted -= new EventHandler<ValueEventArgs<SymplTraceSensorData>>(this.OnSensorDataTransmitted);
             EA.TrackingTagDetectionTransmitted -= new EventHandler<ValueEventArgs<JObject>>(this.OnTrackingTagDetectionTransmitted);
+            BA(null);
         }
 
         private void ApplyPendingPorts()

@@ -137,8 +137,6 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace
             base.OnTargetIdChanged(newTargetId, oldTargetId);
             // The old controller no longer matches the new target, so it is dropped before looking
             // up the new one and replaying pending commands.
-            DetachTargetDevice();
-            SetTargetDevice(null);
             InitializeWithRepository();
             UpdateInputValuesIfNeeded();
         }
@@ -157,7 +155,6 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace
             else
             {
                 DetachTargetDevice();
-                SetTargetDevice(null);
             }
         }
 
@@ -284,16 +281,9 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace
 
         private void InitializeWithRepository()
         {
-            if (GetTargetDevice() is not null)
-            {
-                // Detaches from the previous controller before rebinding, so handlers are never
-                // attached twice to the same device.
-                GetTargetDevice()!.SensorDataTransmitted -= FunctionalInterface_SensorDataTransmitted;
-
-                GetTargetDevice()!.TrackingTagDetectionTransmitted -= FunctionalInterface_DetectionTransmitted;
-
-                SetTargetDevice(null);
-            }
+            // Detaches from the previous controller before rebinding, so handlers are never
+            // attached twice to the same device.
+            DetachTargetDevice();
 
             var liveDevice = SourceDevice?.LiveDevice;
 
@@ -340,6 +330,8 @@ namespace SympholightCore.Workflow.Blocks.SymplTrace
             device.SensorDataTransmitted -= FunctionalInterface_SensorDataTransmitted;
 
             device.TrackingTagDetectionTransmitted -= FunctionalInterface_DetectionTransmitted;
+
+            SetTargetDevice(null);
         }
 
 

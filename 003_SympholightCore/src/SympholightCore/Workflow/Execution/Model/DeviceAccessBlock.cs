@@ -536,16 +536,10 @@ namespace SympholightCore.Workflow.Execution.Model
         });
 
       // Check if the block can be scheduled.
-      if (analogValues != null &&
-        (analogValues.Item1.Length > this.m_AnalogLowerIntegerThresholdProperties.Count ||
-        analogValues.Item1.Length > this.m_AnalogUpperIntegerThresholdProperties.Count ||
-        analogValues.Item1.Length > this.m_AnalogLowerFloatThresholdProperties.Count ||
-        analogValues.Item1.Length > this.m_AnalogUpperFloatThresholdProperties.Count))
+      if (analogValues == null || this.ThresholdsCover(analogValues.Item1.Length))
       {
-        return;
+        this.Owner.ScheduleBlock(this);
       }
-
-      this.Owner.ScheduleBlock(this);
     }
 
     /// <summary>
@@ -572,13 +566,18 @@ namespace SympholightCore.Workflow.Execution.Model
         });
 
       // Check if the block can be scheduled.
-      if (this.m_AnalogLowerIntegerThresholdProperties.Count >= analogValues.Length &&
-        this.m_AnalogUpperIntegerThresholdProperties.Count >= analogValues.Length &&
-        this.m_AnalogLowerFloatThresholdProperties.Count >= analogValues.Length &&
-        this.m_AnalogUpperFloatThresholdProperties.Count >= analogValues.Length)
+      if (this.ThresholdsCover(analogValues.Length))
       {
         this.Owner.ScheduleBlock(this);
       }
+    }
+
+    private bool ThresholdsCover(int channels)
+    {
+      return this.m_AnalogLowerIntegerThresholdProperties.Count >= channels &&
+        this.m_AnalogUpperIntegerThresholdProperties.Count >= channels &&
+        this.m_AnalogLowerFloatThresholdProperties.Count >= channels &&
+        this.m_AnalogUpperFloatThresholdProperties.Count >= channels;
     }
   }
 }

@@ -430,12 +430,8 @@ namespace SympholightCore.Workflow.Blocks.Devices.AnalogIO
             });
             // A queued reading not yet covered by every per-channel list would make the run index
             // past them, so the block then waits for the lists as in AnalogInput_ValuesChanged.
-            var channels = values?.Item1.Length ?? 0;
-            if (_starts.Count < channels || _ends.Count < channels || _minValues.Count < channels || _maxValues.Count < channels ||
-                _portValues.Count < channels || _startOverflowEvents.Count < channels || _stopOverflowEvents.Count < channels)
-                return;
-
-            Owner.ScheduleBlock(this);
+            if (ListsCover(values?.Item1.Length ?? 0))
+                Owner.ScheduleBlock(this);
         }
         /// <summary>
         /// Called when analog input event arrives.
@@ -459,11 +455,14 @@ namespace SympholightCore.Workflow.Blocks.Devices.AnalogIO
             
             // The reading stays queued either way, but scheduling only happens when every per-channel
             // list covers every channel, so the run is not triggered before the ranges exist.
-            if (_starts.Count >= currentValues.Length && _ends.Count >= currentValues.Length &&
-                _minValues.Count >= currentValues.Length && _maxValues.Count >= currentValues.Length &&
-                _portValues.Count >= currentValues.Length && _startOverflowEvents.Count >= currentValues.Length &&
-                _stopOverflowEvents.Count >= currentValues.Length)
+            if (ListsCover(currentValues.Length))
                 Owner.ScheduleBlock(this);
+        }
+
+        private bool ListsCover(int channels)
+        {
+            return _starts.Count >= channels && _ends.Count >= channels && _minValues.Count >= channels && _maxValues.Count >= channels &&
+                _portValues.Count >= channels && _startOverflowEvents.Count >= channels && _stopOverflowEvents.Count >= channels;
         }
         #endregion
         #region FunctionalInterface-Handling

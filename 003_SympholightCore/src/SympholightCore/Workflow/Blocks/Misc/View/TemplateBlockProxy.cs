@@ -230,7 +230,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.View
 
 					// Keeps input names unique by vetoing a rename before it happens; see
 					// OnBlockDisplayNameChanging.
-					_uniqueDisplayNames.SuggestName(displayNameProperty.Value, false);
+					_uniqueDisplayNames.RegisterNameWithoutCheck(displayNameProperty.Value);
 					displayNameProperty.PropertyChanging +=
 						OnBlockDisplayNameChanging;
 				}
@@ -239,7 +239,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.View
 					var proxyData = _portProxyById[otherBlock.Id];
 
 					displayNameProperty = (DesignTimeBlockProperty<string>)otherBlock.GetProperty<string, string>(OutputBlock.DisplayNameDescriptor);
-					_templateUniqueDisplayNames.SuggestName(displayNameProperty.Value, false);
+					_templateUniqueDisplayNames.RegisterNameWithoutCheck(displayNameProperty.Value);
 					displayNameProperty.PropertyChanging +=
 						OnPortProxyDisplayNameChanging;
 					proxyData.ProxyPort.DisplayName = displayNameProperty.Value;
@@ -787,13 +787,8 @@ namespace SympholightCore.Workflow.Blocks.Misc.View
 		{
 			var inType = (DesignTimeBlockProperty<InputType>)proxyOwner.GetProperty<InputType, InputType>(InputBlock.InputTypeDescriptor);
 
-			var names = proxyOwner.Type == InputBlock.Type ? _uniqueDisplayNames : _templateUniqueDisplayNames;
-			var reservedName = names.SuggestName(proxyOwner.DisplayName, false);
-			if (reservedName != proxyOwner.DisplayName)
-			{
-				// The name is already held, so the extra suggestion is freed again.
-				names.ReleaseName(reservedName);
-			}
+			// A rebuild keeps the name that RemoveProxyPortsAndInputs released.
+			(proxyOwner.Type == InputBlock.Type ? _uniqueDisplayNames : _templateUniqueDisplayNames).RegisterNameWithoutCheck(proxyOwner.DisplayName);
 
 
 
