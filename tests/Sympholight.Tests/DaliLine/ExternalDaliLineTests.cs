@@ -87,6 +87,13 @@ namespace Sympholight.Tests.DaliLine
                     var store = frames.FindIndex(d => d.SequenceEqual(new byte[] { 0x23, 0x2A }));
                     Assert.True(store > 0);
                     Assert.Equal(new byte[] { 0xA3, 254 }, frames[store - 1]);
+
+                    // The line goes off and on again: the kept setting is written once more, as what
+                    // was sent just before may not have reached it.
+                    var stores = frames.Count(d => d.SequenceEqual(new byte[] { 0x23, 0x2A }));
+                    engine.Disconnect();
+                    engine.Connect(1);
+                    Assert.True(SpinWait.SpinUntil(() => standIn.DaliFrames.Count(f => f.Data.SequenceEqual(new byte[] { 0x23, 0x2A })) > stores, 5000));
                     line.Dispose();
                 }
             }

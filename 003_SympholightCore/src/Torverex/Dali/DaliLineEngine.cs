@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Threading;
 using log4net;
 using Torverex.Contracts.Internal.Devices;
@@ -131,10 +132,23 @@ namespace Torverex.Dali
 			LineEngineChanged?.Invoke(this, new DaliLineEngineEventArgs(DaliLineEngineEventArgs.DaliLineEngineEventType.Connected));
 			// A line with devices of the show is scanned when connected: the manager waits for the
 			// ballasts of a loaded show to be found on it and their values read (the mass
-			// initialization).
+			// initialization). The kept settings of its ballasts are written first, also when the
+			// line connects again: what was sent just before a reconnect may not have reached it.
 			lock (_configs)
+			{
+				foreach (var entry in _configs)
+				{
+					var shortAddress = (byte) (entry.Key >> 8);
+					if (entry.Key >> 16 == (uint) DaliProtocolType.Ballast && shortAddress < 64 && entry.Value.Values.Count > 0)
+					{
+						var keyValues = entry.Value.Values.Select(value => new DaliKeyValuePair(value.Key, value.Value)).ToList();
+						Enqueue(() => WriteBallastConfig(shortAddress, keyValues));
+					}
+				}
+
 				if (_configs.Count > 0)
 					Enqueue(Scan);
+			}
 		}
 
 		public void Disconnect()
