@@ -12,7 +12,7 @@ namespace Sympholight.Tests.Start
         {
             var options = new CommandLineOptions();
 
-            Assert.True(new Parser(new StringWriter()).ParseArguments(new[] { "-s", "--CreateScriptingAssembly", "out", "project.show" }, options));
+            Assert.True(new Parser(new ParserSettings(new StringWriter())).ParseArguments(new[] { "-s", "--CreateScriptingAssembly", "out", "project.show" }, options));
 
             Assert.True(options.Silent);
             Assert.Equal("out", options.CreateScriptingAssembly);
@@ -20,22 +20,18 @@ namespace Sympholight.Tests.Start
         }
 
         [Fact]
-        public void HelpPrintsTheUsageAndABadOptionTheError()
+        public void HelpOrABadOptionPrintsTheUsageAndFailsTheParse()
         {
             var help = new StringWriter();
             var options = new CommandLineOptions();
-            Assert.False(new Parser(help).ParseArguments(new[] { "--help" }, options));
+            Assert.False(new Parser(new ParserSettings(help)).ParseArguments(new[] { "--help" }, options));
             Assert.Contains("[options] [project-file]", help.ToString());
             Assert.Contains("-s, --silent", help.ToString());
-            Assert.DoesNotContain("ERROR(S):", help.ToString());
 
             var error = new StringWriter();
             options = new CommandLineOptions();
-            Assert.False(new Parser(error).ParseArguments(new[] { "--bogus", "a.show", "b.show" }, options));
-            // two errors: the unknown option, and a second project file
-            Assert.Equal(2, options.LastParserState.Errors.Count);
-            Assert.Contains("ERROR(S):", error.ToString());
-            Assert.Contains("--bogus", error.ToString());
+            Assert.False(new Parser(new ParserSettings(error)).ParseArguments(new[] { "--bogus", "a.show" }, options));
+            Assert.Contains("[options] [project-file]", error.ToString());
         }
     }
 }

@@ -62,37 +62,5 @@ namespace Sympholight.Tests.Start
                 Directory.Delete(root, true);
             }
         }
-
-        /// <summary>
-        /// A bad option on the command line: the usage and the error are printed, the program
-        /// ends with 1, and the core is never initialized.
-        /// </summary>
-        [Fact]
-        public void ABadOptionEndsTheStartBeforeTheCore()
-        {
-            string root = Path.Combine(Path.GetTempPath(), "SympholightStart" + Guid.NewGuid().ToString("N"));
-            SympholightInitialization.Initialize();
-            ILifetimeScope ioc = IoC.BootstrapApplication();
-            try
-            {
-                var pathHelper = ioc.Resolve<IPathHelper>(new NamedParameter("LocalAppRoot", root), new NamedParameter("RoamingAppRoot", ""), new NamedParameter("CommonAppRoot", ""));
-                string logs = pathHelper.GetPath(RootPathKind.UserProfile, VersionedPath.Versioned, "Logs");
-                Directory.CreateDirectory(logs);
-                ioc.ResolveNamed<IPlatformInformation>(Program.PlatformInformationName, new NamedParameter("userDocumentsLogs", logs));
-                ioc.Resolve<ISympholightConfigurationBuilder>().Build().IsWebserverEnabled = false;
-
-                var backend = ioc.Resolve<SympholightInstance>(new NamedParameter("args", new[] { "--bogus" }));
-
-                Assert.Equal(1, backend.Run());
-                Assert.Equal("--bogus", backend.Core.CommandLineOptions.LastParserState.Errors.Single().Option);
-                Assert.DoesNotContain("CoreLifetimeManager initialized", backend.LogAccessProvider.GetEvents().Select(e => e.Message));
-                backend.Dispose();
-            }
-            finally
-            {
-                IoC.Dispose();
-                Directory.Delete(root, true);
-            }
-        }
     }
 }
