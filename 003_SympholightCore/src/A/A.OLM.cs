@@ -25,7 +25,7 @@ namespace A
 			base.OverrideSavedPropertyValue(property, ref savedValue);
 			if (SLM.EmailPasswordProperty == property.Descriptor)
 			{
-				BLX passwordProperty = (BLX)property;
+				SecureStringDesignTimeBlockProperty passwordProperty = (SecureStringDesignTimeBlockProperty)property;
 				if (passwordProperty.Value != null)
 				{
 					byte[] inputBuffer = Security.EncryptNew(Security.ConvertToUnsecureString(passwordProperty.Value), OLM.DefaultIV, OLM.ValidationSequence);
@@ -39,7 +39,7 @@ namespace A
 			base.OnPropertyLoaded(property, persistentProperty);
 			if (SLM.EmailPasswordProperty == property.Descriptor && persistentProperty.Value != null)
 			{
-				BLX passwordProperty = (BLX)property;
+				SecureStringDesignTimeBlockProperty passwordProperty = (SecureStringDesignTimeBlockProperty)property;
 				string password = Security.DecryptNew(Convert.FromBase64String(persistentProperty.Value), OLM.DefaultIV, OLM.ValidationSequence);
 				passwordProperty.Value = Security.ConvertToSecureString(password);
 			}

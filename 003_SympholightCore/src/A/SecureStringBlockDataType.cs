@@ -25,7 +25,7 @@ namespace A
         public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, BlockPropertyDescriptor description)
         {
             var typedDescription = (BlockPropertyDescriptor<SecureString, SecureString>)description;
-            return new BLX(typedDescription, owner, typedDescription.InitialValue);
+            return new SecureStringDesignTimeBlockProperty(typedDescription, owner, typedDescription.InitialValue);
         }
 
         /// <summary>

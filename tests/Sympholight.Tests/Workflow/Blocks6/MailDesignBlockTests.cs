@@ -23,7 +23,7 @@ namespace Sympholight.Tests.Workflow.Blocks6
             design.RegisterBlockFactory(ZLM.Instance);
             var tab = design.CreateTab("Main").TabIdentifier;
             var mail = design.CreateDesignTimeBlock(SLM.Type, 0, 0, tab, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
-            ((BLX)mail.GetProperty(SLM.EmailPasswordProperty)).Value = Security.ConvertToSecureString("s3cret");
+            ((SecureStringDesignTimeBlockProperty)mail.GetProperty(SLM.EmailPasswordProperty)).Value = Security.ConvertToSecureString("s3cret");
 
             var saved = (PersistentWorkflowModel)new PersistentModelWriter(design).SaveToPersistentModel();
             var savedPassword = saved.Blocks.Single().Properties.Single(p => p.Identifier == SLM.EmailPasswordProperty.Identifier).Value;
@@ -32,7 +32,7 @@ namespace Sympholight.Tests.Workflow.Blocks6
             var reloaded = new DesignTimeWorkflowModel();
             reloaded.RegisterBlockFactory(ZLM.Instance);
             Assert.True(new PersistentModelReader(reloaded).LoadFromPersistentModel(saved));
-            var password = ((BLX)reloaded.FindBlockByBlockId(mail.Id).GetProperty(SLM.EmailPasswordProperty)).Value;
+            var password = ((SecureStringDesignTimeBlockProperty)reloaded.FindBlockByBlockId(mail.Id).GetProperty(SLM.EmailPasswordProperty)).Value;
             Assert.Equal("s3cret", Security.ConvertToUnsecureString(password));
         }
     }

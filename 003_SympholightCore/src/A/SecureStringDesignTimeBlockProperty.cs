@@ -8,9 +8,9 @@ namespace A
 	/// Design-time property holding a SecureString, with the same type on the design and runtime
 	/// sides of the descriptor.
 	/// </summary>
-	internal sealed class BLX : DesignTimeBlockProperty<SecureString>
+	internal sealed class SecureStringDesignTimeBlockProperty : DesignTimeBlockProperty<SecureString>
 	{
-		public BLX(BlockPropertyDescriptor<SecureString, SecureString> descriptor, IDesignTimeBlock owner, SecureString initialValue)
+		public SecureStringDesignTimeBlockProperty(BlockPropertyDescriptor<SecureString, SecureString> descriptor, IDesignTimeBlock owner, SecureString initialValue)
 			: base(descriptor, owner, initialValue)
 		{
 		}
