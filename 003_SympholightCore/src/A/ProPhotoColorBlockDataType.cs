@@ -27,7 +27,7 @@ namespace A
         public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, BlockPropertyDescriptor description)
         {
             global::SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor<ProPhotoColor, ProPhotoColor> typedDescription = (global::SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor<ProPhotoColor, ProPhotoColor>)description;
-            return new NLX(typedDescription, owner, typedDescription.InitialValue);
+            return new ProPhotoColorDesignTimeBlockProperty(typedDescription, owner, typedDescription.InitialValue);
         }
 
         /// <summary>

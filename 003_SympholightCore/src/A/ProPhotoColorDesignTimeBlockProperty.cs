@@ -8,9 +8,9 @@ namespace A
 	/// Design-time property holding a ProPhotoColor, with the same type on the design and runtime
 	/// sides.
 	/// </summary>
-	internal sealed class NLX : DesignTimeBlockProperty<ProPhotoColor>
+	internal sealed class ProPhotoColorDesignTimeBlockProperty : DesignTimeBlockProperty<ProPhotoColor>
 	{
-		public NLX(BlockPropertyDescriptor<ProPhotoColor, ProPhotoColor> descriptor, IDesignTimeBlock owner, ProPhotoColor initialValue)
+		public ProPhotoColorDesignTimeBlockProperty(BlockPropertyDescriptor<ProPhotoColor, ProPhotoColor> descriptor, IDesignTimeBlock owner, ProPhotoColor initialValue)
 			: base(descriptor, owner, initialValue)
 		{
 		}
