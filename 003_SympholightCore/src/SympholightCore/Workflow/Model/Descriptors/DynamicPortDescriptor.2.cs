@@ -54,7 +54,7 @@ namespace SympholightCore.Workflow.Model.Descriptors
         /// <returns>An <see cref="T:SympholightCore.Workflow.Model.IDesignTimePort" /> instance for this descriptor.</returns>
         public override IDesignTimePort CreateDesignTimePort(IDesignTimeBlock owner)
         {
-            return new JLX(this, owner);
+            return new DesignTimeDynamicDataPort(this, owner);
         }
 
         /// <summary>

@@ -70,7 +70,7 @@ namespace SympholightCore.Workflow.Model.DesignTime.Blocks.Misc
 
                 // The event outputs are left out so that only the listed ones come back; the stale
                 // dynamic ports are dropped by SetPorts.
-                List<IDesignTimePort> ports = new List<IDesignTimePort>(Ports.Where(x => !(x is JLX) && !(x is DesignTimeEventOutPort)));
+                List<IDesignTimePort> ports = new List<IDesignTimePort>(Ports.Where(x => !(x is DesignTimeDynamicDataPort) && !(x is DesignTimeEventOutPort)));
                 
                 foreach (var (id, name) in idsWithNames)
                 {

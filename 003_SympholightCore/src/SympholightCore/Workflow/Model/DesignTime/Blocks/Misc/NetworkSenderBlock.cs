@@ -73,7 +73,7 @@ namespace SympholightCore.Workflow.Model.DesignTime.Blocks.Misc
                 
                 // Starts from the fixed ports and leaves out the event inputs, so that dynamic
                 // ports no longer listed disappear once SetPorts runs.
-                List<IDesignTimePort> curPorts = new List<IDesignTimePort>(Ports.Where(x => !(x is JLX) && !(x is DesignTimeEventInPort)));
+                List<IDesignTimePort> curPorts = new List<IDesignTimePort>(Ports.Where(x => !(x is DesignTimeDynamicDataPort) && !(x is DesignTimeEventInPort)));
                 
                 foreach (var (id, desc) in idsWithNames)
                 {

@@ -7,11 +7,11 @@ namespace A
     /// Design-time port for a DynamicPortDescriptor; it keeps the typed descriptor so callers need
     /// not cast the base descriptor.
     /// </summary>
-    internal sealed class JLX : DesignTimeDataPort, IDesignTimeDataPort, IDesignTimePort, IInterchangeableInputContent, IDesignTimeDataTypeChangable
+    internal sealed class DesignTimeDynamicDataPort : DesignTimeDataPort, IDesignTimeDataPort, IDesignTimePort, IInterchangeableInputContent, IDesignTimeDataTypeChangable
     {
         private readonly DynamicPortDescriptor descriptor;
 
-        public JLX(DynamicPortDescriptor descriptor, IDesignTimeBlock owner)
+        public DesignTimeDynamicDataPort(DynamicPortDescriptor descriptor, IDesignTimeBlock owner)
             : base(descriptor, owner)
         {
             // Kept separately so PortDescriptor can return the dynamic type without a downcast.
