@@ -8,7 +8,7 @@ namespace A
 
         string Uri { get; }
 
-        ALK[] M(HttpContext context, VLK source, string path, bool flag, System.Collections.Specialized.NameValueCollection parameters);
+        AdminModuleResult[] M(HttpContext context, VLK source, string path, bool flag, System.Collections.Specialized.NameValueCollection parameters);
     }
 
     internal interface JZK

@@ -65,7 +65,7 @@ namespace A
             this.modules.Remove(module);
         }
 
-        public ALK E(HttpContext context, string url, bool isAuthenticated, bool requiresAuthentication)
+        public AdminModuleResult E(HttpContext context, string url, bool isAuthenticated, bool requiresAuthentication)
         {
             List<Action> postSendActionsList = new List<Action>();
 
@@ -115,19 +115,19 @@ namespace A
             for (int i = 0; i < this.modules.Count; i++)
             {
                 QLK module = this.modules[i];
-                ALK[] array = module.M(context, this, url, requiresAuthentication, nameValueCollection);
+                AdminModuleResult[] array = module.M(context, this, url, requiresAuthentication, nameValueCollection);
                 if (array != null)
                 {
                     for (int j = 0; j < array.Length; j++)
                     {
-                        // A CLK from any module ends handling right away, and sections collected
+                        // A AdminHandledResult from any module ends handling right away, and sections collected
                         // so far are dropped.
-                        if (array[j] is CLK)
+                        if (array[j] is AdminHandledResult)
                         {
-                            return (CLK)array[j];
+                            return (AdminHandledResult)array[j];
                         }
 
-                        if (array[j] is SLK htmlResult)
+                        if (array[j] is AdminPageResult htmlResult)
                         {
                             SMJ section = new SMJ { byh = htmlResult.Title, M = htmlResult.HtmlCode };
                             section.F(UPJ.E(174784));
@@ -170,7 +170,7 @@ namespace A
                 return A.WLK.M(context, HttpStatusCode.NotFound, UPJ.E(175795));
             }
 
-            return new SLK(this.Title, text, popupHtmlCode, httpStatusCode.Value, postSendAction);
+            return new AdminPageResult(this.Title, text, popupHtmlCode, httpStatusCode.Value, postSendAction);
         }
     }
 }

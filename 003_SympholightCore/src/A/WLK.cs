@@ -36,7 +36,7 @@ namespace A
 
         private static string storedText3;
 
-        public static readonly ALK[] bmy = new ALK[] { new CLK() };
+        public static readonly AdminModuleResult[] bmy = new AdminModuleResult[] { new AdminHandledResult() };
 
         /// <summary>
         /// Any URL starting with one of these prefixes never needs a login, whether or not the
@@ -137,7 +137,7 @@ namespace A
         /// Builds an error page from the status code, falling back to the status name when message
         /// is null. With asSection set, the HTML is wrapped in an indented section first.
         /// </summary>
-        public static SLK M(HttpContext context, HttpStatusCode statusCode, string message, bool asSection = true)
+        public static AdminPageResult M(HttpContext context, HttpStatusCode statusCode, string message, bool asSection = true)
         {
             var statusText = System.Text.RegularExpressions.Regex.Replace(statusCode.ToString(), UPJ.E(174443), UPJ.E(174472));
             var html = UPJ.E(174483) + Environment.NewLine + (message ?? statusText) + UPJ.E(174526) + Environment.NewLine
@@ -151,10 +151,10 @@ namespace A
                 SMJ section = new SMJ { byh = UPJ.E(84974), M = html };
                 section.F(UPJ.E(174784));
 
-                return new SLK(UPJ.E(84974), section.E(), statusCode, null);
+                return new AdminPageResult(UPJ.E(84974), section.E(), statusCode, null);
             }
 
-            return new SLK(UPJ.E(84974), html, statusCode, null);
+            return new AdminPageResult(UPJ.E(84974), html, statusCode, null);
         }
 
         private void HandleRequest(HttpContext context, bool isAuthenticated)
@@ -204,10 +204,10 @@ namespace A
                 {
                     activeMenu = item;
 
-                    ALK result = item.E(context, uri, isAuthenticated, hasUsers);
+                    AdminModuleResult result = item.E(context, uri, isAuthenticated, hasUsers);
                     if (result != null)
                     {
-                        if (result is SLK htmlResult)
+                        if (result is AdminPageResult htmlResult)
                         {
                             page.P = htmlResult.HtmlCode;
                             context.Response.StatusCode = (int)htmlResult.HttpResponseCode;
@@ -215,10 +215,10 @@ namespace A
                             break;
                         }
 
-                        // A CLK result means the menu already wrote the response, so nothing more
+                        // A AdminHandledResult result means the menu already wrote the response, so nothing more
                         // is sent here. Any other non-HTML result stops the search and still
                         // renders the page.
-                        if (!(result is CLK))
+                        if (!(result is AdminHandledResult))
                         {
                             break;
                         }

@@ -3,9 +3,9 @@ namespace A
     /// <summary>
     /// Result that marks the response as already handled, so no page is rendered.
     /// </summary>
-    internal class CLK : ALK
+    internal class AdminHandledResult : AdminModuleResult
     {
-        public CLK()
+        public AdminHandledResult()
         {
         }
     }

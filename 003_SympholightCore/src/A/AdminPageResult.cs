@@ -7,7 +7,7 @@ namespace A
     /// HTML result of a menu or module: a section title and body, an optional popup, the status
     /// code, and an action to run after sending.
     /// </summary>
-    internal class SLK : ALK
+    internal class AdminPageResult : AdminModuleResult
     {
         private readonly string title;
 
@@ -19,7 +19,7 @@ namespace A
 
         private readonly Action postSendAction;
 
-        public SLK(string title, string htmlCode, HttpStatusCode httpResponseCode = HttpStatusCode.OK, Action postSendAction = null)
+        public AdminPageResult(string title, string htmlCode, HttpStatusCode httpResponseCode = HttpStatusCode.OK, Action postSendAction = null)
         {
             this.title = title;
             this.htmlCode = htmlCode;
@@ -29,7 +29,7 @@ namespace A
             this.postSendAction = postSendAction;
         }
 
-        public SLK(string title, string htmlCode, string popupHtmlCode, HttpStatusCode httpResponseCode = HttpStatusCode.OK, Action postSendAction = null)
+        public AdminPageResult(string title, string htmlCode, string popupHtmlCode, HttpStatusCode httpResponseCode = HttpStatusCode.OK, Action postSendAction = null)
         {
             this.title = title;
             this.htmlCode = htmlCode;
