@@ -11,7 +11,7 @@ using System.Text;
 /// Class to produce the template output
 /// </summary>
 [GeneratedCode("Microsoft.VisualStudio.TextTemplating", "16.0.0.0")]
-internal class RLK : YLK
+internal class ArtNetSettingsTemplate : ArtNetSettingsTemplateBase
 {
     private bool toggleState;
 
@@ -25,7 +25,7 @@ internal class RLK : YLK
 
     private readonly bool artNetUseOptimizedTiming;
 
-    public RLK(string failureMessage, string successMessage, bool artnetEnabled, bool artNetsync, bool artnetOptimizedTiming)
+    public ArtNetSettingsTemplate(string failureMessage, string successMessage, bool artnetEnabled, bool artNetsync, bool artnetOptimizedTiming)
     {
         this.failureMessage = failureMessage;
         this.successMessage = successMessage;
@@ -90,7 +90,7 @@ internal class RLK : YLK
 /// Base class for this transformation
 /// </summary>
 [GeneratedCode("Microsoft.VisualStudio.TextTemplating", "16.0.0.0")]
-internal class YLK
+internal class ArtNetSettingsTemplateBase
 {
     private global::System.Text.StringBuilder generationEnvironment;
 
@@ -102,11 +102,11 @@ internal class YLK
 
     private global::System.Collections.Generic.IDictionary<string, object> session;
 
-    private global::A.YLK.HLK toStringHelper = new global::A.YLK.HLK();
+    private global::A.ArtNetSettingsTemplateBase.ToStringInstanceHelper toStringHelper = new global::A.ArtNetSettingsTemplateBase.ToStringInstanceHelper();
 
     private string currentIndent = "";
 
-    public YLK()
+    public ArtNetSettingsTemplateBase()
     {
     }
     
@@ -303,7 +303,7 @@ internal class YLK
     /// <summary>
     /// Utility class to produce culture-oriented representation of an object as a string.
     /// </summary>
-    public HLK ToStringHelper
+    public ToStringInstanceHelper ToStringHelper
     {
         get
         {
@@ -311,11 +311,11 @@ internal class YLK
         }
     }
     
-    public class HLK
+    public class ToStringInstanceHelper
     {
         private global::System.IFormatProvider formatProvider = global::System.Globalization.CultureInfo.InvariantCulture;
 
-        public HLK()
+        public ToStringInstanceHelper()
         {
         }
 
