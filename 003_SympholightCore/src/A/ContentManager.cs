@@ -151,9 +151,9 @@ namespace A {
 					 EHC.H(176216);
 			// Without the shell the bare markup is returned, for callers that wrap it themselves.
 			if (wrapInShell) {
-				WLB shell = new WLB() { byx = EHC.H(108026), E = html };
+				SectionShellTemplate shell = new SectionShellTemplate() { Heading = EHC.H(108026), Content = html };
 				shell.Q(EHC.H(176233));
-				return new PageResult(EHC.H(108026), shell.H(), statusCode, null);
+				return new PageResult(EHC.H(108026), shell.TransformText(), statusCode, null);
 			}
 
 			return new PageResult(EHC.H(108026), html, statusCode, null);
@@ -165,8 +165,8 @@ namespace A {
 			string url = context.Request.RawUrl.Substring(Key.Length - 1);
 
 			if (url == EHC.H(176242)) {
-				QLB page = new QLB();
-				context.SendAndClose(page.H(), EHC.H(176263));
+				IndexRedirectTemplate page = new IndexRedirectTemplate();
+				context.SendAndClose(page.TransformText(), EHC.H(176263));
 				return;
 			}
 
@@ -177,7 +177,7 @@ namespace A {
 				return;
 			}
 
-			KLB layout = new KLB(platformFeatures);
+			PageLayoutTemplate layout = new PageLayoutTemplate(platformFeatures);
 			Menu currentMenu = null;
 			Action postSendAction = null;
 			bool hasUsers = context.Server.HasUsers;
@@ -203,7 +203,7 @@ namespace A {
 						HandledResult handled = result as HandledResult;
 
 						if (page != null) {
-							layout.U = page.HtmlCode;
+							layout.Content = page.HtmlCode;
 							context.Response.StatusCode = (int)page.HttpResponseCode;
 							postSendAction = page.PostSendAction;
 							break;
@@ -227,19 +227,19 @@ namespace A {
 			// While users exist every menu is listed; otherwise only the menus that allow
 			// anonymous access.
 			navigation.bxa = hasUsers ? menus : anonymousMenus;
-			layout.T = navigation.H();
+			layout.Navigation = navigation.H();
 
 			if (currentMenu != null) {
-				layout.Q += @" - " + currentMenu.Title;
+				layout.Title += @" - " + currentMenu.Title;
 			}
 			else {
 				// No menu matched the URL, so a 404 page is rendered inside the normal layout.
 				PageResult errorPage = CreateErrorPage(context, HttpStatusCode.NotFound, EHC.H(176348));
-				layout.U = errorPage.HtmlCode;
+				layout.Content = errorPage.HtmlCode;
 				context.Response.StatusCode = (int)errorPage.HttpResponseCode;
 			}
 
-			context.SendAndClose(layout.H(), EHC.H(176449));
+			context.SendAndClose(layout.TransformText(), EHC.H(176449));
 
 			// Runs only after the response has been sent and closed, so work such as restarts
 			// cannot cut off the page.

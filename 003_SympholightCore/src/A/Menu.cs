@@ -134,9 +134,9 @@ namespace A {
 
 						PageResult page = results[j] as PageResult;
 						if (page != null) {
-							WLB shell = new WLB() { byx = page.Title, E = page.HtmlCode };
+							SectionShellTemplate shell = new SectionShellTemplate() { Heading = page.Title, Content = page.HtmlCode };
 							shell.Q(EHC.H(176233));
-							html += shell.H();
+							html += shell.TransformText();
 
 							if (!string.IsNullOrEmpty(page.PopupHtmlCode)) {
 								// When several pages supply a popup, the last one wins.

@@ -4,21 +4,21 @@ namespace A {
 	/// <summary>
 	/// Template of one section of a UI page: a heading and the section's markup.
 	/// </summary>
-	internal class WLB : SympholightCore.Templates.TextTemplateBase {
+	internal class SectionShellTemplate : SympholightCore.Templates.TextTemplateBase {
 		/// <summary>The section heading.</summary>
-		public string byx;
+		public string Heading;
 
 		/// <summary>The section's markup.</summary>
-		public string E;
+		public string Content;
 
 		public void Q(string indent) {
 			this.PushIndent(indent);
 		}
 
-		public string H() {
+		public string TransformText() {
 			this.Write("<section>\r\n");
-			this.Write("<h2>" + HttpUtility.HtmlEncode(this.byx) + "</h2>\r\n");
-			this.Write(this.E ?? string.Empty);
+			this.Write("<h2>" + HttpUtility.HtmlEncode(this.Heading) + "</h2>\r\n");
+			this.Write(this.Content ?? string.Empty);
 			this.Write("\r\n</section>\r\n");
 			return this.GenerationEnvironment.ToString();
 		}

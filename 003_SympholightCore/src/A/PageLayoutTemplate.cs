@@ -6,28 +6,28 @@ namespace A {
 	/// <summary>
 	/// Template of a whole UI page: title, navigation and content.
 	/// </summary>
-	internal class KLB : SympholightCore.Templates.TextTemplateBase {
+	internal class PageLayoutTemplate : SympholightCore.Templates.TextTemplateBase {
 		private readonly IPlatformFeatures platformFeatures;
 
 		/// <summary>The page title.</summary>
-		public string Q = "SympholightCore";
+		public string Title = "SympholightCore";
 
 		/// <summary>The navigation markup.</summary>
-		public string T;
+		public string Navigation;
 
 		/// <summary>The content markup.</summary>
-		public string U;
+		public string Content;
 
-		public KLB(IPlatformFeatures platformFeatures) {
+		public PageLayoutTemplate(IPlatformFeatures platformFeatures) {
 			this.platformFeatures = platformFeatures;
 		}
 
-		public string H() {
+		public string TransformText() {
 			this.Write("<!DOCTYPE html>\r\n<html>\r\n<head>\r\n<meta charset=\"utf-8\"/>\r\n");
-			this.Write("<title>" + HttpUtility.HtmlEncode(this.Q) + "</title>\r\n</head>\r\n<body>\r\n");
-			this.Write("<h1>" + HttpUtility.HtmlEncode(this.Q) + "</h1>\r\n");
-			this.Write("<nav>\r\n" + (this.T ?? string.Empty) + "</nav>\r\n");
-			this.Write("<main>\r\n" + (this.U ?? string.Empty) + "</main>\r\n");
+			this.Write("<title>" + HttpUtility.HtmlEncode(this.Title) + "</title>\r\n</head>\r\n<body>\r\n");
+			this.Write("<h1>" + HttpUtility.HtmlEncode(this.Title) + "</h1>\r\n");
+			this.Write("<nav>\r\n" + (this.Navigation ?? string.Empty) + "</nav>\r\n");
+			this.Write("<main>\r\n" + (this.Content ?? string.Empty) + "</main>\r\n");
 			this.Write("<footer>SympholightCore " + HttpUtility.HtmlEncode(ContentManager.VersionString) + "</footer>\r\n");
 			this.Write("</body>\r\n</html>\r\n");
 			return this.GenerationEnvironment.ToString();
