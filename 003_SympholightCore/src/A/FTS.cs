@@ -36,7 +36,7 @@ namespace A {
       if (!string.IsNullOrEmpty(requestUri) && requestUri != OPS.K(149850)) {
         return null;
       }
-      var au = new UES();
+      var au = new NetworkAdaptersSectionTemplate();
       try {
         foreach (var networkInterface in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces()) {
           // Only Ethernet and Wi-Fi adapters are listed; loopback, tunnel and other adapter types
@@ -76,12 +76,12 @@ namespace A {
             if (string.IsNullOrEmpty(masks)) {
               masks = OPS.K(1566);
             }
-            au.bzv.Add(new UES.CES(networkInterface.Name, networkInterface.Description, hwaddr, networkInterface.OperationalStatus.ToString(), addresses, masks));
+            au.Rows.Add(new NetworkAdaptersSectionTemplate.NetworkAdapterRow(networkInterface.Name, networkInterface.Description, hwaddr, networkInterface.OperationalStatus.ToString(), addresses, masks));
           }
         }
 
         au.N(OPS.K(307920));
-        string content = au.K();
+        string content = au.TransformText();
         var responseInfo = new PageResult(OPS.K(317449), content, HttpStatusCode.OK, null);
         return new YDB[] { responseInfo };
       } catch (Exception) {

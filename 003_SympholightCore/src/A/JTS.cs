@@ -181,9 +181,9 @@ namespace A {
       // The web update page takes precedence, so when both update kinds are supported only one
       // update page is shown.
       if (this.platform.CanTriggerWebUpdate) {
-        var webUpdatePage = new PES(updateError, updateConfirmation);
+        var webUpdatePage = new SoftwareUpdateSectionTemplate(updateError, updateConfirmation);
         webUpdatePage.N(OPS.K(307920));
-        result.Add(new PageResult(OPS.K(315886), webUpdatePage.K(), HttpStatusCode.OK, updateImplementation));
+        result.Add(new PageResult(OPS.K(315886), webUpdatePage.TransformText(), HttpStatusCode.OK, updateImplementation));
       } else if (this.platform.CanTriggerUpdate) {
         var updatePage = new TaskModule(OPS.K(313606), OPS.K(315939),
           OPS.K(315964), updateError, updateConfirmation);
@@ -197,11 +197,11 @@ namespace A {
         result.Add(new PageResult(OPS.K(316082), resetPage.TransformText(), HttpStatusCode.OK, resetImplementation));
       }
       if (this.platform.CanCaptureNetworkPackets) {
-        var packetCapPage = new VES(captureError, captureConfirmation);
+        var packetCapPage = new PacketCaptureSectionTemplate(captureError, captureConfirmation);
         packetCapPage.N(OPS.K(307920));
         // Capture has no deferred action because it was already started or stopped while the
         // request was handled.
-        result.Add(new PageResult(OPS.K(316453), packetCapPage.K(), HttpStatusCode.OK, null));
+        result.Add(new PageResult(OPS.K(316453), packetCapPage.TransformText(), HttpStatusCode.OK, null));
       }
       var networkPage = new TaskModule(OPS.K(313665), OPS.K(316500),
         OPS.K(316537), null, networkConfirmation);

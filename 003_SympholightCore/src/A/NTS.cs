@@ -120,15 +120,15 @@ namespace A {
             if (!knownSettings.TryGetValue(directory.Name, out var value)) {
               value = new NetworkPortSettings(directory.Name == OPS.K(318229) ? NetworkPortConfiguration.DHCP : NetworkPortConfiguration.Unconfigured, null, null, null);
             }
-            var rc = new XES(directory.Name, value.Configuration, value.IpAddress?.ManagedAddress.ToString() ?? OPS.K(318238),
+            var rc = new NetworkAdapterSettingsSectionTemplate(directory.Name, value.Configuration, value.IpAddress?.ManagedAddress.ToString() ?? OPS.K(318238),
               value.SubnetMask?.ManagedAddress.ToString() ?? OPS.K(318238), value.Gateway?.ManagedAddress.ToString() ?? OPS.K(318238),
               selectAdapter == directory.Name ? configError : null, selectAdapter == directory.Name ? configConfirmation : null);
             rc.N(OPS.K(307920));
             // Adapters whose names start with the given prefix are listed before all others.
             if (directory.Name.StartsWith(OPS.K(318253), StringComparison.Ordinal)) {
-              auU.Add(new PageResult(OPS.K(318260) + directory.Name + OPS.K(19077), rc.K(), HttpStatusCode.OK, null));
+              auU.Add(new PageResult(OPS.K(318260) + directory.Name + OPS.K(19077), rc.TransformText(), HttpStatusCode.OK, null));
             } else {
-              auW.Add(new PageResult(OPS.K(318325) + directory.Name + OPS.K(19077), rc.K(), HttpStatusCode.OK, null));
+              auW.Add(new PageResult(OPS.K(318325) + directory.Name + OPS.K(19077), rc.TransformText(), HttpStatusCode.OK, null));
             }
           }
         } catch (Exception) {

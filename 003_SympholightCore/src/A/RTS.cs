@@ -112,9 +112,9 @@ namespace A {
       if (configuration.ArtNetIpDenyList != null) {
         ignore = string.Join(OPS.K(53059), configuration.ArtNetIpDenyList);
       }
-      var au = new RES(disabled, ignore, configuration.SacnLocalInterface ?? string.Empty, changeError, changeConfirm);
+      var au = new InterfaceSettingsSectionTemplate(disabled, ignore, configuration.SacnLocalInterface ?? string.Empty, changeError, changeConfirm);
       au.N(OPS.K(307920));
-      var hvs = new PageResult(Title, au.K(), HttpStatusCode.OK, null);
+      var hvs = new PageResult(Title, au.TransformText(), HttpStatusCode.OK, null);
       return new YDB[] { hvs };
     }
 

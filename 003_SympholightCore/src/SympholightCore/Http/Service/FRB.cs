@@ -66,7 +66,7 @@ namespace SympholightCore.Http.Service
             }
 
             // add the interfaces
-            var interfaceList = new UES();
+            var interfaceList = new NetworkAdaptersSectionTemplate();
             foreach (NetworkInterface nic in NetworkInterface.GetAllNetworkInterfaces())
             {
                 // ignore nics which we don't need to bother with
@@ -117,13 +117,13 @@ namespace SympholightCore.Http.Service
                 }
 
                 // add the interface
-                interfaceList.bzv.Add(new UES.CES(nic.Name, nic.Description, mac, nic.OperationalStatus.ToString(), ipString, maskString));
+                interfaceList.Rows.Add(new NetworkAdaptersSectionTemplate.NetworkAdapterRow(nic.Name, nic.Description, mac, nic.OperationalStatus.ToString(), ipString, maskString));
             }
 
             interfaceList.N(EHC.H(270633)); // "\r\n"
 
             // generate text and return the result
-            var text = interfaceList.K();
+            var text = interfaceList.TransformText();
             return new YDB[] { new PageResult(EHC.H(283963), text, HttpStatusCode.OK, null) }; // Network device summary
         }
     }

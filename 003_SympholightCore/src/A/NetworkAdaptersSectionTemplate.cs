@@ -4,25 +4,25 @@ namespace A {
 	/// <summary>
 	/// Template of a UI page section showing the network adapters.
 	/// </summary>
-	internal class UES : PageSectionTemplate {
+	internal class NetworkAdaptersSectionTemplate : PageSectionTemplate {
 
 		/// <summary>The rows of the list.</summary>
-		public readonly List<CES> bzv = new List<CES>();
-		public UES() {
+		public readonly List<NetworkAdapterRow> Rows = new List<NetworkAdapterRow>();
+		public NetworkAdaptersSectionTemplate() {
 		}
 
 		public void N(string indent) {
 			this.PushIndent(indent);
 		}
 
-		public string K() {
-			this.WriteRows(this.bzv);
+		public string TransformText() {
+			this.WriteRows(this.Rows);
 			return this.GenerationEnvironment.ToString();
 		}
 
 		/// <summary>A row of the list.</summary>
-		internal sealed class CES : IRow {
-			public CES(object name, object description, object hardwareAddress, object status, object addresses, object masks) {
+		internal sealed class NetworkAdapterRow : IRow {
+			public NetworkAdapterRow(object name, object description, object hardwareAddress, object status, object addresses, object masks) {
 				this.Cells = new[] { name, description, hardwareAddress, status, addresses, masks };
 			}
 

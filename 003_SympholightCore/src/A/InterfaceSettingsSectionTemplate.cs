@@ -2,14 +2,14 @@ namespace A {
 	/// <summary>
 	/// Template of a UI page section showing the dimming and sACN interface settings.
 	/// </summary>
-	internal class RES : PageSectionTemplate {
+	internal class InterfaceSettingsSectionTemplate : PageSectionTemplate {
 		private readonly object disabled;
 		private readonly object ignore;
 		private readonly object sacnLocalInterface;
 		private readonly object error;
 		private readonly object info;
 
-		public RES(object disabled, object ignore, object sacnLocalInterface, object error, object info) {
+		public InterfaceSettingsSectionTemplate(object disabled, object ignore, object sacnLocalInterface, object error, object info) {
 			this.disabled = disabled;
 			this.ignore = ignore;
 			this.sacnLocalInterface = sacnLocalInterface;
@@ -21,7 +21,7 @@ namespace A {
 			this.PushIndent(indent);
 		}
 
-		public string K() {
+		public string TransformText() {
 			this.WriteMessage("error", this.error);
 			this.WriteMessage("info", this.info);
 			this.WriteValues("disabled", this.disabled, "ignore", this.ignore, "sacnLocalInterface", this.sacnLocalInterface);

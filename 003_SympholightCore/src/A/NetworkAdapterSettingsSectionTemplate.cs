@@ -2,7 +2,7 @@ namespace A {
 	/// <summary>
 	/// Template of a UI page section showing a network adapter's settings.
 	/// </summary>
-	internal class XES : PageSectionTemplate {
+	internal class NetworkAdapterSettingsSectionTemplate : PageSectionTemplate {
 		private readonly object adapter;
 		private readonly object configuration;
 		private readonly object ipAddress;
@@ -11,7 +11,7 @@ namespace A {
 		private readonly object error;
 		private readonly object info;
 
-		public XES(object adapter, object configuration, object ipAddress, object subnetMask, object gateway, object error, object info) {
+		public NetworkAdapterSettingsSectionTemplate(object adapter, object configuration, object ipAddress, object subnetMask, object gateway, object error, object info) {
 			this.adapter = adapter;
 			this.configuration = configuration;
 			this.ipAddress = ipAddress;
@@ -25,7 +25,7 @@ namespace A {
 			this.PushIndent(indent);
 		}
 
-		public string K() {
+		public string TransformText() {
 			this.WriteMessage("error", this.error);
 			this.WriteMessage("info", this.info);
 			this.WriteValues("adapter", this.adapter, "configuration", this.configuration, "ipAddress", this.ipAddress, "subnetMask", this.subnetMask, "gateway", this.gateway);

@@ -2,11 +2,11 @@ namespace A {
 	/// <summary>
 	/// Template of a UI page section showing a capture.
 	/// </summary>
-	internal class VES : PageSectionTemplate {
+	internal class PacketCaptureSectionTemplate : PageSectionTemplate {
 		private readonly object error;
 		private readonly object info;
 
-		public VES(object error, object info) {
+		public PacketCaptureSectionTemplate(object error, object info) {
 			this.error = error;
 			this.info = info;
 		}
@@ -15,7 +15,7 @@ namespace A {
 			this.PushIndent(indent);
 		}
 
-		public string K() {
+		public string TransformText() {
 			this.WriteMessage("error", this.error);
 			this.WriteMessage("info", this.info);
 			return this.GenerationEnvironment.ToString();
