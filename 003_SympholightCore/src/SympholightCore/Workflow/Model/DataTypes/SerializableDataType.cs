@@ -41,7 +41,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
             // The descriptor must be a SerializableBlockPropertyDescriptor<T> for the same T, or
             // the cast throws.
             var typedDescription = (SerializableBlockPropertyDescriptor<T>)description;
-            return new A.ENX<T>(typedDescription, owner, typedDescription.InitialValue);
+            return new A.SerializableDesignTimeBlockProperty<T>(typedDescription, owner, typedDescription.InitialValue);
         }
 
         /// <summary>

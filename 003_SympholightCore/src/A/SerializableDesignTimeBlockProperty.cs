@@ -8,9 +8,9 @@ namespace A
 	/// Design-time property for any ISerializableData value, which requires a descriptor
 	/// specialised for serializable data.
 	/// </summary>
-	internal sealed class ENX<TData> : DesignTimeBlockProperty<TData> where TData : ISerializableData
+	internal sealed class SerializableDesignTimeBlockProperty<TData> : DesignTimeBlockProperty<TData> where TData : ISerializableData
 	{
-		public ENX(SerializableBlockPropertyDescriptor<TData> descriptor, IDesignTimeBlock owner, TData initialValue)
+		public SerializableDesignTimeBlockProperty(SerializableBlockPropertyDescriptor<TData> descriptor, IDesignTimeBlock owner, TData initialValue)
 			: base(descriptor, owner, initialValue)
 		{
 		}
