@@ -43,14 +43,14 @@ namespace A
             if (property.Descriptor == SympholightCore.Workflow.Blocks.Rdm.PersistentCommand.RdmPersistentCommandBlockDescriptors.CommandLibraryDescriptor)
             {
                 OnLibraryChanged(
-                    (JNX<Torverex.Base.Data.GuidDescriptionPair>)(object)property);
+                    (ValueDescriptionPairDesignTimeBlockProperty<Torverex.Base.Data.GuidDescriptionPair>)(object)property);
             }
             else
             {
                 if (property.Descriptor == SympholightCore.Workflow.Blocks.Rdm.PersistentCommand.RdmPersistentCommandBlockDescriptors.CommandDescriptor)
                 {
                     OnCommandChanged(
-                        (JNX<
+                        (ValueDescriptionPairDesignTimeBlockProperty<
                             Torverex.Base.Data.GuidDescriptionPair>)(object)property);
                 }
             }
@@ -73,7 +73,7 @@ namespace A
                     // The descriptor decides which of the two pair types the content is. Ushort
                     // and byte comboboxes give index pairs, and string comboboxes give string
                     // pairs, so the matching cast of the stored values succeeds.
-                    JNX<Torverex.Base.Data.IndexDescriptionPair> indexProperty = property as JNX<Torverex.Base.Data.IndexDescriptionPair>;
+                    ValueDescriptionPairDesignTimeBlockProperty<Torverex.Base.Data.IndexDescriptionPair> indexProperty = property as ValueDescriptionPairDesignTimeBlockProperty<Torverex.Base.Data.IndexDescriptionPair>;
                     if (indexProperty != null)
                     {
                         indexProperty.UpdateAvailableValues(
@@ -82,8 +82,8 @@ namespace A
                     }
                     else
                     {
-                        JNX<Torverex.Base.Data.StringDescriptionPair> stringProperty = property
-                            as JNX<Torverex.Base.Data.StringDescriptionPair>;
+                        ValueDescriptionPairDesignTimeBlockProperty<Torverex.Base.Data.StringDescriptionPair> stringProperty = property
+                            as ValueDescriptionPairDesignTimeBlockProperty<Torverex.Base.Data.StringDescriptionPair>;
                         if (stringProperty != null)
                         {
                             stringProperty.UpdateAvailableValues(
@@ -101,7 +101,7 @@ namespace A
         }
 
         private void OnLibraryChanged(
-            JNX<Torverex.Base.Data.GuidDescriptionPair> libraryProperty)
+            ValueDescriptionPairDesignTimeBlockProperty<Torverex.Base.Data.GuidDescriptionPair> libraryProperty)
         {
             // A cleared selection is replaced with the first available entry. Setting Value raises
             // this handler again, this time with a value, which then runs the else branch. An
@@ -132,7 +132,7 @@ namespace A
         }
 
         private void OnCommandChanged(
-            JNX<Torverex.Base.Data.GuidDescriptionPair> commandProperty)
+            ValueDescriptionPairDesignTimeBlockProperty<Torverex.Base.Data.GuidDescriptionPair> commandProperty)
         {
             // As with the library, a cleared command falls back to the first entry, and the change
             // comes back through OnPropertyChanged.
@@ -215,8 +215,8 @@ namespace A
                         {
                             property.CanEditText = false;
                             property.CanUnsetValue = false;
-                            JNX<Torverex.Base.Data.IndexDescriptionPair> indexProperty = property
-                                as JNX<Torverex.Base.Data.IndexDescriptionPair>;
+                            ValueDescriptionPairDesignTimeBlockProperty<Torverex.Base.Data.IndexDescriptionPair> indexProperty = property
+                                as ValueDescriptionPairDesignTimeBlockProperty<Torverex.Base.Data.IndexDescriptionPair>;
                             if (indexProperty != null)
                             {
                                 indexProperty.UpdateAvailableValues(
@@ -225,8 +225,8 @@ namespace A
                             }
                             else
                             {
-                                JNX<Torverex.Base.Data.StringDescriptionPair> stringProperty = property
-                                    as JNX<Torverex.Base.Data.StringDescriptionPair>;
+                                ValueDescriptionPairDesignTimeBlockProperty<Torverex.Base.Data.StringDescriptionPair> stringProperty = property
+                                    as ValueDescriptionPairDesignTimeBlockProperty<Torverex.Base.Data.StringDescriptionPair>;
                                 if (stringProperty != null)
                                 {
                                     stringProperty.UpdateAvailableValues(
@@ -596,9 +596,9 @@ namespace A
                 libraries.Add(new Torverex.Base.Data.GuidDescriptionPair(library.Id, library.DisplayName));
             }
 
-            JNX<Torverex.Base.Data.GuidDescriptionPair> libraryProperty =
+            ValueDescriptionPairDesignTimeBlockProperty<Torverex.Base.Data.GuidDescriptionPair> libraryProperty =
                 GetProperty<Torverex.Base.Data.GuidDescriptionPair, Torverex.Base.Data.GuidDescriptionPair>(
-                    SympholightCore.Workflow.Blocks.Rdm.PersistentCommand.RdmPersistentCommandBlockDescriptors.CommandLibraryDescriptor) as JNX<Torverex.Base.Data.GuidDescriptionPair>;
+                    SympholightCore.Workflow.Blocks.Rdm.PersistentCommand.RdmPersistentCommandBlockDescriptors.CommandLibraryDescriptor) as ValueDescriptionPairDesignTimeBlockProperty<Torverex.Base.Data.GuidDescriptionPair>;
             if (libraryProperty != null)
             {
                 libraryProperty.CanUnsetValue = false;
@@ -625,9 +625,9 @@ namespace A
                 commands.Add(new Torverex.Base.Data.GuidDescriptionPair(command.Id, command.DisplayName));
             }
 
-            JNX<Torverex.Base.Data.GuidDescriptionPair> commandProperty =
+            ValueDescriptionPairDesignTimeBlockProperty<Torverex.Base.Data.GuidDescriptionPair> commandProperty =
                 GetProperty<Torverex.Base.Data.GuidDescriptionPair, Torverex.Base.Data.GuidDescriptionPair>(
-                    SympholightCore.Workflow.Blocks.Rdm.PersistentCommand.RdmPersistentCommandBlockDescriptors.CommandDescriptor) as JNX<Torverex.Base.Data.GuidDescriptionPair>;
+                    SympholightCore.Workflow.Blocks.Rdm.PersistentCommand.RdmPersistentCommandBlockDescriptors.CommandDescriptor) as ValueDescriptionPairDesignTimeBlockProperty<Torverex.Base.Data.GuidDescriptionPair>;
             if (commandProperty != null)
             {
                 commandProperty.CanUnsetValue = false;

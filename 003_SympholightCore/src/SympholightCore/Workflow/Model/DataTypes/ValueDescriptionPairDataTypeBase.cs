@@ -29,7 +29,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
         {
             // The cast throws unless the descriptor's design and runtime types are both exactly T.
             var typedDescription = (BlockPropertyDescriptor<T, T>)description;
-            return new A.JNX<T>(typedDescription, owner, typedDescription.InitialValue);
+            return new A.ValueDescriptionPairDesignTimeBlockProperty<T>(typedDescription, owner, typedDescription.InitialValue);
         }
 
         public override RuntimePort CreateRuntimeInstance(RuntimeBlock owner, IPortDescriptor portDescriptor, IPortAttribute[] portAttributes)

@@ -8,9 +8,9 @@ namespace A
 	/// Design-time property for value-description pairs. The class is not sealed, so it can be
 	/// specialised per pair type.
 	/// </summary>
-	internal class JNX<TPair> : DesignTimeBlockProperty<TPair> where TPair : ValueDescriptionPair
+	internal class ValueDescriptionPairDesignTimeBlockProperty<TPair> : DesignTimeBlockProperty<TPair> where TPair : ValueDescriptionPair
 	{
-		public JNX(BlockPropertyDescriptor descriptor, IDesignTimeBlock owner, TPair initialValue)
+		public ValueDescriptionPairDesignTimeBlockProperty(BlockPropertyDescriptor descriptor, IDesignTimeBlock owner, TPair initialValue)
 			: base(descriptor, owner, initialValue)
 		{
 		}
