@@ -18,7 +18,7 @@ namespace A
 	internal sealed class ContentObjectMethodBlock : DesignTimeBlock
   {
     private DesignTimeContentObject contentObject;
-    private KNX methodProperty;
+    private StringDesignTimeBlockProperty methodProperty;
     private readonly List<BlockPropertyDescriptor> argumentProperties = new List<BlockPropertyDescriptor>(); 
     private readonly List<DataPortDescriptor> argumentPorts = new List<DataPortDescriptor>();
     
@@ -79,7 +79,7 @@ namespace A
 					// the properties are rebuilt.
 					if (Properties.Count > 1)
 					{
-						selectedMethod = ((KNX) Properties[1]).Value;
+						selectedMethod = ((StringDesignTimeBlockProperty) Properties[1]).Value;
 					}
 					var methodNames = new List<string>();
           var methodArgumentProperties = new List<BlockPropertyDescriptor>();
@@ -121,7 +121,7 @@ namespace A
             Properties[0]
           });
           var methodDescriptor = new StringBlockPropertyDescriptor(OPS.K(141347), OPS.K(141372), selectedMethod, WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(141399), OPS.K(139972), Array.Empty<IBlockDataType>());
-          methodProperty = (KNX) CreateDesignTimeProperties(new BlockPropertyDescriptor[] { methodDescriptor })[0];
+          methodProperty = (StringDesignTimeBlockProperty) CreateDesignTimeProperties(new BlockPropertyDescriptor[] { methodDescriptor })[0];
           methodProperty.UpdateAvailableValues(methodNames);
           properties.Add(methodProperty);
           SetProperties(properties);

@@ -42,14 +42,14 @@ namespace A
             _availableClasses = _scriptModel.GetExecutableScriptClasses();
 
             // Update available classes property options
-            KNX classSelector = GetProperty(ScriptDescriptors.ClassName) as KNX;
+            StringDesignTimeBlockProperty classSelector = GetProperty(ScriptDescriptors.ClassName) as StringDesignTimeBlockProperty;
             if (classSelector != null)
-                classSelector.D(new List<string>(_availableClasses));
+                classSelector.SetAvailableValues(new List<string>(_availableClasses));
 
             // Update available functions property options
-            KNX functionSelector = GetProperty(ScriptDescriptors.MethodName) as KNX;
+            StringDesignTimeBlockProperty functionSelector = GetProperty(ScriptDescriptors.MethodName) as StringDesignTimeBlockProperty;
             if (functionSelector != null)
-                functionSelector.D(new List<string>());
+                functionSelector.SetAvailableValues(new List<string>());
             
             // Monitor script model for changes
             _scriptModel.ShowScriptsAssemblyChanged += OnShowScriptsAssemblyChanged;
@@ -147,7 +147,7 @@ namespace A
 
             // Update available functions
             _availableFunctions = new List<string>();
-            KNX functionSelector = GetProperty(ScriptDescriptors.MethodName) as KNX;
+            StringDesignTimeBlockProperty functionSelector = GetProperty(ScriptDescriptors.MethodName) as StringDesignTimeBlockProperty;
             if (functionSelector != null)
             {
                 if (classShouldExist)
@@ -192,13 +192,13 @@ namespace A
                         // checks against, so an overloaded function counts as missing even when
                         // the script still defines it.
                         _availableFunctions = methodNames;
-                        functionSelector.D(new List<string>(methodNames));
+                        functionSelector.SetAvailableValues(new List<string>(methodNames));
                     }
                     else
-                        functionSelector.D(new List<string>());
+                        functionSelector.SetAvailableValues(new List<string>());
                 }
                 else
-                    functionSelector.D(new List<string>());
+                    functionSelector.SetAvailableValues(new List<string>());
             }
 
             // Update selected function
@@ -261,10 +261,10 @@ namespace A
         private void OnShowScriptsAssemblyChanged(object sender, EventArgs e)
         {
             _availableClasses = _scriptModel.GetExecutableScriptClasses();
-            KNX classSelector = GetProperty(ScriptDescriptors.ClassName) as KNX;
+            StringDesignTimeBlockProperty classSelector = GetProperty(ScriptDescriptors.ClassName) as StringDesignTimeBlockProperty;
 
             if (classSelector != null)
-                classSelector.D(new List<string>(_availableClasses));
+                classSelector.SetAvailableValues(new List<string>(_availableClasses));
 
             // Only a notification raised with EventArgs.Empty re-resolves the target; other
             // arguments refresh just the class options and leave the ports as they are.

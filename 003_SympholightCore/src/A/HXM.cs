@@ -20,7 +20,7 @@ namespace A
             : base(workflowModel, IndexedPropertyBlockDescriptors.Definition, x, y, blockId, parentId, scheduleMode, instanceId, 80d){
 basePorts = new List<IDesignTimePort>(Ports);
 baseProperties = new List<IDesignTimeBlockProperty>(Properties);
-KNX valueTypeProperty = (KNX)GetProperty<string, string>(IndexedPropertyBlockDescriptors.TypeProperty);
+StringDesignTimeBlockProperty valueTypeProperty = (StringDesignTimeBlockProperty)GetProperty<string, string>(IndexedPropertyBlockDescriptors.TypeProperty);
 valueTypeProperty.UpdateAvailableValues(new[] { BoolBlockDataType.Instance.Name, StringBlockDataType.Instance.Name, SympholightCore.Content.Workflow.DoubleDataType.Instance.Name });
 valueTypeProperty.CanUnsetValue = false;
 ApplyValueType(valueTypeProperty);
@@ -30,7 +30,7 @@ ApplyValueType(valueTypeProperty);
             IDesignTimeBlockProperty property){
 base.OnPropertyChanged(property);
 if(property.Descriptor == IndexedPropertyBlockDescriptors.TypeProperty){
-ApplyValueType(property as KNX);
+ApplyValueType(property as StringDesignTimeBlockProperty);
 return;
 }
 if(property.Descriptor == IndexedPropertyBlockDescriptors.CountProperty){
@@ -136,7 +136,7 @@ port.DisplayName = GetPortDisplayName(property);
             }
             return properties;
         }
-        private void ApplyValueType(KNX valueTypeProperty){
+        private void ApplyValueType(StringDesignTimeBlockProperty valueTypeProperty){
             if (valueTypeProperty == null){
                 throw new ArgumentNullException(OPS.K(66080));
             }

@@ -45,7 +45,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
         public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, BlockPropertyDescriptor description)
         {
             var typedDescription = (BlockPropertyDescriptor<string, string>)description;
-            return new A.KNX(typedDescription, owner, typedDescription.InitialValue);
+            return new A.StringDesignTimeBlockProperty(typedDescription, owner, typedDescription.InitialValue);
         }
 
         /// <summary>

@@ -7,9 +7,9 @@ namespace A
 	/// <summary>
 	/// Design-time property holding a string, and null is passed through as the initial value.
 	/// </summary>
-	internal sealed class KNX : DesignTimeBlockProperty<string>
+	internal sealed class StringDesignTimeBlockProperty : DesignTimeBlockProperty<string>
 	{
-		public KNX(BlockPropertyDescriptor<string, string> descriptor, IDesignTimeBlock owner, string initialValue)
+		public StringDesignTimeBlockProperty(BlockPropertyDescriptor<string, string> descriptor, IDesignTimeBlock owner, string initialValue)
 			: base(descriptor, owner, initialValue)
 		{
 		}
@@ -17,7 +17,7 @@ namespace A
 		/// <summary>
 		/// Sets the values the property offers for choice.
 		/// </summary>
-		internal void D(IList<string> values)
+		internal void SetAvailableValues(IList<string> values)
 		{
 			UpdateAvailableValues(values);
 		}
