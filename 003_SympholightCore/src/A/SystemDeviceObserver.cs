@@ -22,9 +22,9 @@ namespace A
 
         public event EventHandler<ListChangedEventArgs<ISystemDevice>> DevicesChanged;
 
-        public event EventHandler<BXM> DeviceNameChanged;
+        public event EventHandler<SystemDeviceNameChangedEventArgs> DeviceNameChanged;
 
-        public event EventHandler<NXM> DeviceAttributeChanged;
+        public event EventHandler<SystemDeviceAttributeChangedEventArgs> DeviceAttributeChanged;
 
         public event EventHandler ShowLoaded;
 
@@ -100,20 +100,20 @@ namespace A
             // DeviceAttributeChanged.
             if (attribute.Descriptor == attribute.Owner.NameAttributeDescriptor)
             {
-                EventHandler<BXM> eventHandler = this.DeviceNameChanged;
+                EventHandler<SystemDeviceNameChangedEventArgs> eventHandler = this.DeviceNameChanged;
                 if (eventHandler != null)
                 {
-                    eventHandler(this, new BXM(attribute.Owner.ID, attribute.TextValue));
+                    eventHandler(this, new SystemDeviceNameChangedEventArgs(attribute.Owner.ID, attribute.TextValue));
                 }
             }
             else
             {
-                EventHandler<NXM> eventHandler2 = this.DeviceAttributeChanged;
+                EventHandler<SystemDeviceAttributeChangedEventArgs> eventHandler2 = this.DeviceAttributeChanged;
                 if (eventHandler2 == null)
                 {
                     return;
                 }
-                eventHandler2(this, new NXM(attribute));
+                eventHandler2(this, new SystemDeviceAttributeChangedEventArgs(attribute));
             }
         }
 

@@ -6,9 +6,9 @@ namespace A
     /// <summary>
     /// An attribute of a device of the show other than its name changed.
     /// </summary>
-    internal sealed class NXM : EventArgs
+    internal sealed class SystemDeviceAttributeChangedEventArgs : EventArgs
     {
-        public NXM(IAttributeAccessorBase attribute)
+        public SystemDeviceAttributeChangedEventArgs(IAttributeAccessorBase attribute)
         {
             this.Attribute = attribute;
         }

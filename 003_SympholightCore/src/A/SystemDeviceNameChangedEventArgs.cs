@@ -5,9 +5,9 @@ namespace A
     /// <summary>
     /// A device of the show was renamed: its ID and its new name.
     /// </summary>
-    internal sealed class BXM : EventArgs
+    internal sealed class SystemDeviceNameChangedEventArgs : EventArgs
     {
-        public BXM(Guid id, string name)
+        public SystemDeviceNameChangedEventArgs(Guid id, string name)
         {
             this.Id = id;
             this.Name = name;
