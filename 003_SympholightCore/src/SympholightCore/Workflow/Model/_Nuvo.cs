@@ -59,7 +59,7 @@ namespace A
         {
             // The Execute port is always first, ahead of the caller's ports. A null list yields a
             // block type with only Execute.
-            var res = new List<IPortDescriptor> { VXM.Execute };
+            var res = new List<IPortDescriptor> { InnerBlockPortDescriptors.Execute };
             if (ports != null)
             {
                 res.AddRange(ports);

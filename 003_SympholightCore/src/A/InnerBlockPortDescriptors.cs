@@ -5,7 +5,7 @@ namespace A
     /// <summary>
     /// The event input that starts an inner block; it comes first on every such block.
     /// </summary>
-    internal static class VXM
+    internal static class InnerBlockPortDescriptors
     {
         public static readonly EventInPortDescriptor Execute = new EventInPortDescriptor("Execute", "Execute");
     }
