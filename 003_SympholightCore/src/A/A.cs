@@ -6,17 +6,17 @@ namespace A
     sealed class DataDesignTimeBlock : DesignTimeBlock
     {
         /// <summary>
-        /// The block type is MXM.K rather than a descriptor class, and every instance gets the
+        /// The block type is ValueChangedBlockDescriptors.Definition rather than a descriptor class, and every instance gets the
         /// fixed value 80.0.
         /// </summary>
-        public DataDesignTimeBlock(IDesignTimeWorkflowModel model, double x, double y, Guid firstId, Guid secondId, WorkflowScheduleModes scheduleMode, Guid thirdId) : base(model, MXM.K, x, y, firstId, secondId, scheduleMode, thirdId, 80.0) { }
+        public DataDesignTimeBlock(IDesignTimeWorkflowModel model, double x, double y, Guid firstId, Guid secondId, WorkflowScheduleModes scheduleMode, Guid thirdId) : base(model, ValueChangedBlockDescriptors.Definition, x, y, firstId, secondId, scheduleMode, thirdId, 80.0) { }
     }
     sealed class DataDesignTimeBlockFactory : DesignTimeBlockFactory
     {
         /// <summary>
         /// The constructor is private, so Instance is the only factory that can exist.
         /// </summary>
-        private DataDesignTimeBlockFactory() : base(MXM.K, Hierarchy) { }
+        private DataDesignTimeBlockFactory() : base(ValueChangedBlockDescriptors.Definition, Hierarchy) { }
         private static readonly HierarchyElement Hierarchy = new HierarchyElement(OPS.K(57564), OPS.K(63358), 10, 10, string.Empty, OPS.K(63399), true, true, false);
         public static DataDesignTimeBlockFactory Instance = new DataDesignTimeBlockFactory();
         /// <summary>

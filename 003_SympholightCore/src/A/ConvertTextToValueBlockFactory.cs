@@ -18,15 +18,15 @@ namespace A
     private object lastValue;
 
     public ValueChangedBlock(RuntimeWorkflowModel model, INotifyInitialized initializedNotifier, Guid id, object data, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid instanceId)
-      : base(model, initializedNotifier, MXM.K, id, data, scheduleMode, instanceId, null)
+      : base(model, initializedNotifier, ValueChangedBlockDescriptors.Definition, id, data, scheduleMode, instanceId, null)
     {
-      this.valuePort = this.GetPort<object, object>(MXM.xb);
-      this.changedPort = (IEM)this.GetPort(MXM.xc);
+      this.valuePort = this.GetPort<object, object>(ValueChangedBlockDescriptors.ValuePort);
+      this.changedPort = (IEM)this.GetPort(ValueChangedBlockDescriptors.ChangedPort);
     }
 
     protected override void OnPortDisconnected(RuntimePort ownPort, RuntimePort targetPort)
     {
-      if (ownPort.PortDescriptor == MXM.xb)
+      if (ownPort.PortDescriptor == ValueChangedBlockDescriptors.ValuePort)
       {
         // Forgetting the last value on disconnect means the first value after reconnecting counts
         // as a change.
@@ -87,7 +87,7 @@ namespace A
   internal sealed class ValueChangedBlockFactory : RuntimeBlockFactory
   {
     private ValueChangedBlockFactory()
-      : base(MXM.K)
+      : base(ValueChangedBlockDescriptors.Definition)
     {
     }
 

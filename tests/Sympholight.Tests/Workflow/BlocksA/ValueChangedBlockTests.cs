@@ -18,10 +18,10 @@ namespace Sympholight.Tests.Workflow.BlocksA
             bench.Design.RegisterBlockFactory(DataDesignTimeBlockFactory.Instance);
             bench.Runtime.RegisterBlockFactory(ValueChangedBlockFactory.Instance);
             var sourceDesign = bench.Place(BlockTestBench.SourceType);
-            var block = bench.Place(MXM.K);
+            var block = bench.Place(ValueChangedBlockDescriptors.Definition);
             var sinkDesign = bench.Place(BlockTestBench.SinkType);
-            Assert.NotNull(sourceDesign.GetPort(BlockTestBench.ValueOut).Connect(block.GetPort(MXM.xb)));
-            Assert.NotNull(block.GetPort(MXM.xc).Connect(sinkDesign.GetPort(BlockTestBench.EventIn)));
+            Assert.NotNull(sourceDesign.GetPort(BlockTestBench.ValueOut).Connect(block.GetPort(ValueChangedBlockDescriptors.ValuePort)));
+            Assert.NotNull(block.GetPort(ValueChangedBlockDescriptors.ChangedPort).Connect(sinkDesign.GetPort(BlockTestBench.EventIn)));
             var source = bench.Running<BlockTestBench.SourceBlock>(sourceDesign);
             var sink = bench.Running<BlockTestBench.SinkBlock>(sinkDesign);
 
