@@ -1872,7 +1872,7 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.ToggleBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.DataDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.DynamicEventBlockFactory.Instance);
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.XXM.yf);
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.ValueSelectorDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.UdpSenderBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.UdpReceiverBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Dali.Model.DaliCommandSenderDesignTimeBlockFactory.Instance);

@@ -16,7 +16,7 @@ namespace Sympholight.Tests.Workflow.ValueSelector
         public void AnEventAtTheTrueInputSendsTrueOut()
         {
             using var bench = new BlockTestBench();
-            bench.Design.RegisterBlockFactory(XXM.yf);
+            bench.Design.RegisterBlockFactory(ValueSelectorDesignTimeBlockFactory.Instance);
             bench.Runtime.RegisterBlockFactory(GlobalPropertyBlockFactory.Instance);
             var block = bench.Place(IndexedPropertyBlockDescriptors.Definition);
             var trueInput = block.FindPortByIdentifier(IndexedPropertyBlockDescriptors.GetSecondaryKey(0));

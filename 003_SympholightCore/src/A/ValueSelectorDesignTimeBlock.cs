@@ -8,13 +8,13 @@ using SympholightCore.Workflow.Model.Descriptors;
 
 namespace A
 {
-    internal class HXM : DesignTimeBlock
+    internal class ValueSelectorDesignTimeBlock : DesignTimeBlock
     {
         readonly List<IDesignTimePort> basePorts;
         readonly List<IDesignTimeBlockProperty> baseProperties;
         readonly List<IDesignTimePort> valuePorts = new List<IDesignTimePort>();
         readonly List<IDesignTimeBlockProperty> valueProperties = new List<IDesignTimeBlockProperty>();
-        public HXM
+        public ValueSelectorDesignTimeBlock
         (
             IDesignTimeWorkflowModel workflowModel, double x, double y, Guid blockId, Guid parentId, WorkflowScheduleModes scheduleMode, Guid instanceId)
             : base(workflowModel, IndexedPropertyBlockDescriptors.Definition, x, y, blockId, parentId, scheduleMode, instanceId, 80d){
@@ -290,13 +290,13 @@ port.AddSignalFlag(savedPort.SignalFlags[0]);
 return Owner.GetSignalFlag(signalFlag.Id) == null;
         }
     }
-    internal sealed class XXM : DesignTimeBlockFactory
+    internal sealed class ValueSelectorDesignTimeBlockFactory : DesignTimeBlockFactory
     {
-        private XXM() :base(
+        private ValueSelectorDesignTimeBlockFactory() :base(
 IndexedPropertyBlockDescriptors.Definition,hierarchyElement){
         }
         private static readonly HierarchyElement hierarchyElement= new HierarchyElement(OPS.K(58658),OPS.K(66027),30,6,string.Empty,OPS.K(66110),true,true,false);
-        public static XXM yf=new XXM();
+        public static ValueSelectorDesignTimeBlockFactory Instance=new ValueSelectorDesignTimeBlockFactory();
         public override bool CreatesInstanceBasedBlocks {
             get{
                 return false;
@@ -305,7 +305,7 @@ IndexedPropertyBlockDescriptors.Definition,hierarchyElement){
         internal override IDesignTimeBlock CreateBlockCore(
             IDesignTimeWorkflowModel workflowModel,string name,double x,double y,Guid blockId,Guid parentId,WorkflowScheduleModes scheduleMode,Guid instanceId)
         {
-            return new HXM(workflowModel, x, y, blockId, parentId, scheduleMode, instanceId);
+            return new ValueSelectorDesignTimeBlock(workflowModel, x, y, blockId, parentId, scheduleMode, instanceId);
         }
     }
 }
