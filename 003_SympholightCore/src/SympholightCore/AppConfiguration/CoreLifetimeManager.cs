@@ -1827,7 +1827,7 @@ namespace SympholightCore.AppConfiguration
 			var workflowModelObserver = new WorkflowModelReferenceObserver(m_modelLifetimeManager.SystemModel, ShowFileManager);
 			workflowModelObserver.Activate();
 
-			var showTrigger = new A.UNX(m_modelLifetimeManager.DesignTimeWorkflowModel, WorkflowScheduler);
+			var showTrigger = new A.ShowLoadingModelObserver(m_modelLifetimeManager.DesignTimeWorkflowModel, WorkflowScheduler);
 			ShowFileManager.RegisterModelObserver(showTrigger);
 
 			// Template updaters are registered in consecutive version order, 9To10 through 12To13.

@@ -8,17 +8,17 @@ namespace A
 	/// <summary>
 	/// Model observer that flags show loading and makes sure a reloaded show has at least one tab.
 	/// </summary>
-	internal class UNX : IModelObserver
+	internal class ShowLoadingModelObserver : IModelObserver
 	{
 		private readonly IDesignTimeWorkflowModel model;
 
 		private readonly WorkflowScheduler scheduler;
 
-		public event EventHandler W;
+		public event EventHandler ShowLoading;
 
-		public event EventHandler Q;
+		public event EventHandler ShowLoaded;
 
-		public UNX(IDesignTimeWorkflowModel model, WorkflowScheduler scheduler)
+		public ShowLoadingModelObserver(IDesignTimeWorkflowModel model, WorkflowScheduler scheduler)
 		{
 			this.model = model;
 			this.scheduler = scheduler;
@@ -29,17 +29,17 @@ namespace A
 		}
 
 		/// <summary>
-		/// The loading flag is set before subscribers are notified, so handlers of W already see it
+		/// The loading flag is set before subscribers are notified, so handlers of ShowLoading already see it
 		/// as true.
 		/// </summary>
 		public void PrepareModelChange()
 		{
 			model.NewShowIsLoading = true;
-			W?.Invoke(this, EventArgs.Empty);
+			ShowLoading?.Invoke(this, EventArgs.Empty);
 		}
 
 		/// <summary>
-		/// After a reload with no tabs, one default tab is created and selected before Q is raised.
+		/// After a reload with no tabs, one default tab is created and selected before ShowLoaded is raised.
 		/// The return value is always true.
 		/// </summary>
 		public bool Resynchronize()
@@ -50,7 +50,7 @@ namespace A
 				model.CreateTab(UPJ.E(5057));
 				model.CurrentTab = model.GetTab(UPJ.E(5057));
 			}
-			Q?.Invoke(this, EventArgs.Empty);
+			ShowLoaded?.Invoke(this, EventArgs.Empty);
 			return true;
 		}
 
