@@ -9,7 +9,7 @@ using Xunit;
 namespace Sympholight.Tests.Workflow.WfModel
 {
     /// <summary>
-    /// The junction block as the program's design factory (CLM) and runtime factory make it, on the
+    /// The junction block as the program's design factory (JunctionDesignTimeBlock) and runtime factory make it, on the
     /// shared bench: in event mode an event on its input fires every one of its outputs.
     /// </summary>
     [Collection(WorkflowEngineCollection.Name)]
@@ -22,9 +22,9 @@ namespace Sympholight.Tests.Workflow.WfModel
             bench.Design.RegisterBlockFactory(JunctionDesignTimeBlockFactory.Instance);
             bench.Runtime.RegisterBlockFactory(JunctionRuntimeBlockFactory.Instance);
             var pulse = bench.Place(PulseGeneratorBlock.Type);
-            var junction = bench.Place(ELM.Type);
-            junction.SetPropertyValue(ELM.InOutModePropertyDescriptor, PortClass.EventPort);
-            junction.SetPropertyValue(ELM.OutCountPropertyDescriptor, 3L);
+            var junction = bench.Place(JunctionBlockDescriptors.Type);
+            junction.SetPropertyValue(JunctionBlockDescriptors.InOutModePropertyDescriptor, PortClass.EventPort);
+            junction.SetPropertyValue(JunctionBlockDescriptors.OutCountPropertyDescriptor, 3L);
             var outputs = junction.Ports.Where(p => p.Direction == PortDirection.Out).ToList();
             Assert.Equal(3, outputs.Count);
             var sinks = outputs.Select(o =>

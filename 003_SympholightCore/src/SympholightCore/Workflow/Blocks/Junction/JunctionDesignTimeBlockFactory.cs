@@ -5,7 +5,7 @@ using SympholightCore.Workflow.Model;
 namespace SympholightCore.Workflow.Blocks.Junction
 {
     /// <summary>
-    /// Designer factory of the junction block (<see cref="CLM"/>, type <see cref="ELM.Type"/>): the
+    /// Designer factory of the junction block (<see cref="JunctionDesignTimeBlock"/>, type <see cref="JunctionBlockDescriptors.Type"/>): the
     /// block is not tied to a target; its in/out mode and output count make its ports.
     /// </summary>
     internal sealed class JunctionDesignTimeBlockFactory : DesignTimeBlockFactory
@@ -14,12 +14,12 @@ namespace SympholightCore.Workflow.Blocks.Junction
         /// The junction's texts are hidden strings, so the type's own name stands for category,
         /// sub-category and tool tip.
         /// </summary>
-        private static readonly HierarchyElement _hierarchyElement = new HierarchyElement(ELM.Type.DisplayName, ELM.Type.DisplayName, 10, 3, string.Empty, ELM.Type.DisplayName, true, true, false);
+        private static readonly HierarchyElement _hierarchyElement = new HierarchyElement(JunctionBlockDescriptors.Type.DisplayName, JunctionBlockDescriptors.Type.DisplayName, 10, 3, string.Empty, JunctionBlockDescriptors.Type.DisplayName, true, true, false);
 
         public static JunctionDesignTimeBlockFactory Instance = new JunctionDesignTimeBlockFactory();
 
         private JunctionDesignTimeBlockFactory()
-            : base(ELM.Type, _hierarchyElement)
+            : base(JunctionBlockDescriptors.Type, _hierarchyElement)
         {
         }
 
@@ -30,7 +30,7 @@ namespace SympholightCore.Workflow.Blocks.Junction
 
         internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string targetId, double x, double y, Guid id, Guid lineId, WorkflowScheduleModes scheduleMode, Guid collectionId)
         {
-            return new CLM(model, x, y, id, lineId, scheduleMode, collectionId);
+            return new JunctionDesignTimeBlock(model, x, y, id, lineId, scheduleMode, collectionId);
         }
     }
 }

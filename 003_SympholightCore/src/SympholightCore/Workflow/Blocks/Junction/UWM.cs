@@ -29,7 +29,7 @@ namespace SympholightCore.Workflow.Blocks.Junction
                                     Guid scheduleModeGroupId)
             : base(owner,
                    notifier,
-                   ELM.Type,
+                   JunctionBlockDescriptors.Type,
                    blockID,
                    blockDescriptorInstance,
                    scheduleMode,
@@ -131,7 +131,7 @@ namespace SympholightCore.Workflow.Blocks.Junction
 
     internal sealed class JunctionRuntimeBlockFactory : RuntimeBlockFactory
     {
-        private JunctionRuntimeBlockFactory() : base(ELM.Type)
+        private JunctionRuntimeBlockFactory() : base(JunctionBlockDescriptors.Type)
         {
         }
 

@@ -7,7 +7,7 @@ using SympholightCore.Workflow.Model.Descriptors;
 
 namespace A
 {
-	internal static class ELM
+	internal static class JunctionBlockDescriptors
 	{
 		public static string DisplayName;
 
@@ -21,7 +21,7 @@ namespace A
 
 		public static readonly Int64BlockPropertyDescriptor OutCountPropertyDescriptor;
 
-		static ELM()
+		static JunctionBlockDescriptors()
 		{
 			InOutModePropertyDescriptor = new EnumBlockPropertyDescriptor<PortClass>(OPS.K(72088), OPS.K(72105), PortClass.DataPort, WorkflowPropertyAccess.DesignTimeOnly, OPS.K(72124), null, Array.Empty<IBlockDataType>());
 			OutCountPropertyDescriptor = new Int64BlockPropertyDescriptor(OPS.K(89275), OPS.K(89330), 2L, WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(89375), null, Array.Empty<IBlockDataType>());

@@ -6,13 +6,13 @@ using SympholightCore.Workflow.Model.Descriptors;
 
 namespace A
 {
-	internal sealed class CLM : DesignTimeBlock
+	internal sealed class JunctionDesignTimeBlock : DesignTimeBlock
 	{
 		private bool _updatingDataType;
 
-		public CLM(IDesignTimeWorkflowModel workflowModel, double x, double y, Guid id, Guid hyperlinkBlockId, WorkflowScheduleModes scheduleMode, Guid semanticBlockId) : base(workflowModel, ELM.Type, x, y, id, hyperlinkBlockId, scheduleMode, semanticBlockId, 80.0)
+		public JunctionDesignTimeBlock(IDesignTimeWorkflowModel workflowModel, double x, double y, Guid id, Guid hyperlinkBlockId, WorkflowScheduleModes scheduleMode, Guid semanticBlockId) : base(workflowModel, JunctionBlockDescriptors.Type, x, y, id, hyperlinkBlockId, scheduleMode, semanticBlockId, 80.0)
 		{
-			int num = (int)this.GetPropertyValue<long, long>(ELM.OutCountPropertyDescriptor);
+			int num = (int)this.GetPropertyValue<long, long>(JunctionBlockDescriptors.OutCountPropertyDescriptor);
 			this._updatingDataType = false;
 			this.CreatePortList();
 			this.CreateOutPortList(num);
@@ -20,22 +20,22 @@ namespace A
 
 		protected override void OnPropertyChanged(IDesignTimeBlockProperty property)
 		{
-			if (property.Descriptor == ELM.OutCountPropertyDescriptor)
+			if (property.Descriptor == JunctionBlockDescriptors.OutCountPropertyDescriptor)
 			{
-				int num = (int)this.GetPropertyValue<long, long>(ELM.OutCountPropertyDescriptor);
+				int num = (int)this.GetPropertyValue<long, long>(JunctionBlockDescriptors.OutCountPropertyDescriptor);
 				if (num < 2)
 				{
-					this.SetPropertyValue<long, long>(ELM.OutCountPropertyDescriptor, (long)2);
+					this.SetPropertyValue<long, long>(JunctionBlockDescriptors.OutCountPropertyDescriptor, (long)2);
 					return;
 				}
 				this.CreateOutPortList(num);
 				return;
 			}
-			else if (property.Descriptor == ELM.InOutModePropertyDescriptor)
+			else if (property.Descriptor == JunctionBlockDescriptors.InOutModePropertyDescriptor)
 			{
 				this.CreateOutPortList(0);
 				this.CreatePortList();
-				this.CreateOutPortList((int)this.GetPropertyValue<long, long>(ELM.OutCountPropertyDescriptor));
+				this.CreateOutPortList((int)this.GetPropertyValue<long, long>(JunctionBlockDescriptors.OutCountPropertyDescriptor));
 			}
 		}
 
@@ -59,7 +59,7 @@ namespace A
 
 		private void CreatePortList()
 		{
-			PortClass propertyValue = this.GetPropertyValue<PortClass, PortClass>(ELM.InOutModePropertyDescriptor);
+			PortClass propertyValue = this.GetPropertyValue<PortClass, PortClass>(JunctionBlockDescriptors.InOutModePropertyDescriptor);
 			if (propertyValue == PortClass.DataPort)
 			{
 				base.RemovePorts(new IDesignTimePort[]
@@ -108,7 +108,7 @@ namespace A
 				return;
 			}
 			List<IPortDescriptor> list2 = new List<IPortDescriptor>();
-			PortClass propertyValue = this.GetPropertyValue<PortClass, PortClass>(ELM.InOutModePropertyDescriptor);
+			PortClass propertyValue = this.GetPropertyValue<PortClass, PortClass>(JunctionBlockDescriptors.InOutModePropertyDescriptor);
 			if (propertyValue == PortClass.DataPort)
 			{
 				for (int i = list.Count; i < outPortCount; i++)
