@@ -57,7 +57,7 @@ namespace Sympholight.Tests.ScriptManagement
             var design = new DesignTimeWorkflowModel();
             try
             {
-                using (var designer = new A.MLM(design, scripts))
+                using (var designer = new A.ScriptDesignTimeBlockFactory(design, scripts))
                 {
                     design.RegisterBlockFactory(designer);
                     model.RegisterBlockFactory(new ScriptBlockFactory(design, scripts));

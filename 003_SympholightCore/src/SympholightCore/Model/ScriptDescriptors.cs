@@ -4,7 +4,7 @@ using SympholightCore.Workflow.Model.Descriptors;
 namespace SympholightCore.Model
 {
     /// <summary>
-    /// The script block's type: its execute port (A.JNM, which the designer A.DLM switches on), the
+    /// The script block's type: its execute port (A.JNM, which the designer A.ScriptDesignTimeBlock switches on), the
     /// script class and static method it calls, and how long a call may take. Its inputs follow the
     /// method's parameters (named as they are); the runtime writes out and ref results to ports
     /// "<name>_out" and the return value to "Return".

@@ -13,7 +13,7 @@ using System.Linq;
 
 namespace A
 {
-    internal sealed class DLM : FNM
+    internal sealed class ScriptDesignTimeBlock : FNM
     {
         // Script model
         private readonly ScriptModel _scriptModel;
@@ -31,7 +31,7 @@ namespace A
         private readonly List<BlockPropertyDescriptor> _propertyDescriptors = new List<BlockPropertyDescriptor>();
         private readonly List<DataPortDescriptor> _portDescriptors = new List<DataPortDescriptor>();
 
-        public DLM(IDesignTimeWorkflowModel model, string identifier, double x, double y, Guid iconId, Guid layoutId,
+        public ScriptDesignTimeBlock(IDesignTimeWorkflowModel model, string identifier, double x, double y, Guid iconId, Guid layoutId,
             ScriptModel scriptModel, WorkflowScheduleModes schedule, Guid secondaryIconSetId)
             : base(model, ScriptDescriptors.Block, x, y, iconId, layoutId, schedule, secondaryIconSetId, OPS.K(87093))
         {

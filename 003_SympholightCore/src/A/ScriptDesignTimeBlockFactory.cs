@@ -9,7 +9,7 @@ using SympholightCore.Scripting.Model;
 
 namespace A
 {
-    internal sealed class MLM : DesignTimeBlockFactory, IDisposable
+    internal sealed class ScriptDesignTimeBlockFactory : DesignTimeBlockFactory, IDisposable
     {
         private static readonly HierarchyElement HierarchyElement = new HierarchyElement(OPS.K(87246), OPS.K(84544), 110, 12, string.Empty, OPS.K(87265), true, false, false);
 
@@ -19,7 +19,7 @@ namespace A
 
         private readonly ILog logger = LogManager.GetLogger(OPS.K(4360), OPS.K(87246));
 
-        public MLM(IDesignTimeWorkflowModel workflowModel, ScriptModel scriptsModel) : base(ScriptDescriptors.Block, A.MLM.HierarchyElement)
+        public ScriptDesignTimeBlockFactory(IDesignTimeWorkflowModel workflowModel, ScriptModel scriptsModel) : base(ScriptDescriptors.Block, A.ScriptDesignTimeBlockFactory.HierarchyElement)
         {
             if (workflowModel == null)
             {
@@ -48,7 +48,7 @@ namespace A
 
         internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string name, double x, double y, Guid id, Guid hyperlinkBlockId, WorkflowScheduleModes scheduleMode, Guid semanticBlockId)
         {
-            return new DLM(workflowModel, name, x, y, id, hyperlinkBlockId, this.scriptsModel, scheduleMode, semanticBlockId);
+            return new ScriptDesignTimeBlock(workflowModel, name, x, y, id, hyperlinkBlockId, this.scriptsModel, scheduleMode, semanticBlockId);
         }
 
         private void OnShowScriptsAssemblyChanged(object sender, EventArgs e)
