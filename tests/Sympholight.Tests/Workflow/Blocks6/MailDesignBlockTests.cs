@@ -10,7 +10,7 @@ using Xunit;
 namespace Sympholight.Tests.Workflow.Blocks6
 {
     /// <summary>
-    /// The mail block's designer as CoreLifetimeManager registers it (<see cref="ZLM"/>): the
+    /// The mail block's designer as CoreLifetimeManager registers it (<see cref="SendMailDesignTimeBlockFactory"/>): the
     /// password is saved with the show encrypted, not as text, and comes back when the show loads.
     /// </summary>
     public class MailDesignBlockTests
@@ -20,19 +20,19 @@ namespace Sympholight.Tests.Workflow.Blocks6
         {
             SympholightInitialization.Initialize();
             var design = new DesignTimeWorkflowModel();
-            design.RegisterBlockFactory(ZLM.Instance);
+            design.RegisterBlockFactory(SendMailDesignTimeBlockFactory.Instance);
             var tab = design.CreateTab("Main").TabIdentifier;
-            var mail = design.CreateDesignTimeBlock(SLM.Type, 0, 0, tab, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
-            ((SecureStringDesignTimeBlockProperty)mail.GetProperty(SLM.EmailPasswordProperty)).Value = Security.ConvertToSecureString("s3cret");
+            var mail = design.CreateDesignTimeBlock(SendMailBlockDescriptors.Type, 0, 0, tab, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+            ((SecureStringDesignTimeBlockProperty)mail.GetProperty(SendMailBlockDescriptors.EmailPasswordProperty)).Value = Security.ConvertToSecureString("s3cret");
 
             var saved = (PersistentWorkflowModel)new PersistentModelWriter(design).SaveToPersistentModel();
-            var savedPassword = saved.Blocks.Single().Properties.Single(p => p.Identifier == SLM.EmailPasswordProperty.Identifier).Value;
+            var savedPassword = saved.Blocks.Single().Properties.Single(p => p.Identifier == SendMailBlockDescriptors.EmailPasswordProperty.Identifier).Value;
             Assert.NotEqual("s3cret", savedPassword);
 
             var reloaded = new DesignTimeWorkflowModel();
-            reloaded.RegisterBlockFactory(ZLM.Instance);
+            reloaded.RegisterBlockFactory(SendMailDesignTimeBlockFactory.Instance);
             Assert.True(new PersistentModelReader(reloaded).LoadFromPersistentModel(saved));
-            var password = ((SecureStringDesignTimeBlockProperty)reloaded.FindBlockByBlockId(mail.Id).GetProperty(SLM.EmailPasswordProperty)).Value;
+            var password = ((SecureStringDesignTimeBlockProperty)reloaded.FindBlockByBlockId(mail.Id).GetProperty(SendMailBlockDescriptors.EmailPasswordProperty)).Value;
             Assert.Equal("s3cret", Security.ConvertToUnsecureString(password));
         }
     }

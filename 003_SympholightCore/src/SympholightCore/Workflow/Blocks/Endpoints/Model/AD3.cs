@@ -4,7 +4,7 @@ namespace SympholightCore.Workflow.Blocks.Endpoints.Model;
 /// Key material of the Kaa hive client ID: the old key PersistentWorkflowModelUpdater2To3 decrypts
 /// the stored value with, and the IV and salt of the newer scheme it encrypts it with again. The
 /// product's values are not in the repository; like the key material of the other blocks
-/// (A.OLM) they are all zero here.
+/// (A.SendMailDesignTimeBlock) they are all zero here.
 /// </summary>
 internal static class AD3
 {

@@ -7,7 +7,7 @@ using SympholightCore.Workflow.Persistence;
 
 namespace A
 {
-	internal sealed class OLM : FNM
+	internal sealed class SendMailDesignTimeBlock : FNM
 	{
 		internal static readonly byte[] DefaultEncryptionKey = new byte[32];
 
@@ -15,7 +15,7 @@ namespace A
 
 		internal static readonly byte[] ValidationSequence = new byte[16];
 
-		public OLM(IDesignTimeWorkflowModel workflowModel, double x, double y, Guid id, Guid hyperlinkBlockId, WorkflowScheduleModes scheduleMode, Guid semanticBlockId) : base(workflowModel, SLM.Type, x, y, id, hyperlinkBlockId, scheduleMode, semanticBlockId, OPS.K(51997))
+		public SendMailDesignTimeBlock(IDesignTimeWorkflowModel workflowModel, double x, double y, Guid id, Guid hyperlinkBlockId, WorkflowScheduleModes scheduleMode, Guid semanticBlockId) : base(workflowModel, SendMailBlockDescriptors.Type, x, y, id, hyperlinkBlockId, scheduleMode, semanticBlockId, OPS.K(51997))
 		{
 			this.SetPropertyValue<bool, bool>(JNM.UseOuterPort, true);
 		}
@@ -23,12 +23,12 @@ namespace A
 		public override void OverrideSavedPropertyValue(IDesignTimeBlockProperty property, ref string savedValue)
 		{
 			base.OverrideSavedPropertyValue(property, ref savedValue);
-			if (SLM.EmailPasswordProperty == property.Descriptor)
+			if (SendMailBlockDescriptors.EmailPasswordProperty == property.Descriptor)
 			{
 				SecureStringDesignTimeBlockProperty passwordProperty = (SecureStringDesignTimeBlockProperty)property;
 				if (passwordProperty.Value != null)
 				{
-					byte[] inputBuffer = Security.EncryptNew(Security.ConvertToUnsecureString(passwordProperty.Value), OLM.DefaultIV, OLM.ValidationSequence);
+					byte[] inputBuffer = Security.EncryptNew(Security.ConvertToUnsecureString(passwordProperty.Value), SendMailDesignTimeBlock.DefaultIV, SendMailDesignTimeBlock.ValidationSequence);
 					savedValue = Convert.ToBase64String(inputBuffer);
 				}
 			}
@@ -37,19 +37,19 @@ namespace A
 		protected override void OnPropertyLoaded(IDesignTimeBlockProperty property, IPersistentWorkflowProperty persistentProperty)
 		{
 			base.OnPropertyLoaded(property, persistentProperty);
-			if (SLM.EmailPasswordProperty == property.Descriptor && persistentProperty.Value != null)
+			if (SendMailBlockDescriptors.EmailPasswordProperty == property.Descriptor && persistentProperty.Value != null)
 			{
 				SecureStringDesignTimeBlockProperty passwordProperty = (SecureStringDesignTimeBlockProperty)property;
-				string password = Security.DecryptNew(Convert.FromBase64String(persistentProperty.Value), OLM.DefaultIV, OLM.ValidationSequence);
+				string password = Security.DecryptNew(Convert.FromBase64String(persistentProperty.Value), SendMailDesignTimeBlock.DefaultIV, SendMailDesignTimeBlock.ValidationSequence);
 				passwordProperty.Value = Security.ConvertToSecureString(password);
 			}
 		}
 
 		protected override void OnPropertyChanged(IDesignTimeBlockProperty property)
 		{
-			if (SLM.EmailServerEncryptionProperty == property.Descriptor)
+			if (SendMailBlockDescriptors.EmailServerEncryptionProperty == property.Descriptor)
 			{
-				IDesignTimeBlockProperty<long> property2 = base.GetProperty<long, long>(SLM.EmailServerPortProperty);
+				IDesignTimeBlockProperty<long> property2 = base.GetProperty<long, long>(SendMailBlockDescriptors.EmailServerPortProperty);
 				SendMailEncryption sendMailEncryption = (SendMailEncryption)property.Value;
 				int num = (int)property2.Value;
 				switch (sendMailEncryption)
@@ -74,9 +74,9 @@ namespace A
 					break;
 				}
 			}
-			else if (property.Descriptor == SLM.EmailToAddressProperty)
+			else if (property.Descriptor == SendMailBlockDescriptors.EmailToAddressProperty)
 			{
-				TargetDisplayName = OPS.K(88289) + this.GetPropertyValue<string, string>(SLM.EmailToAddressProperty);
+				TargetDisplayName = OPS.K(88289) + this.GetPropertyValue<string, string>(SendMailBlockDescriptors.EmailToAddressProperty);
 			}
 			base.OnPropertyChanged(property);
 		}

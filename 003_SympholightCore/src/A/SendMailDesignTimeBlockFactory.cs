@@ -4,13 +4,13 @@ using SympholightCore.Workflow.Model;
 
 namespace A
 {
-	internal sealed class ZLM : DesignTimeBlockFactory
+	internal sealed class SendMailDesignTimeBlockFactory : DesignTimeBlockFactory
 	{
 		private static readonly HierarchyElement HierarchyElement = new HierarchyElement(OPS.K(71954), OPS.K(88266), 110, 2, string.Empty, OPS.K(88298), true, true, false);
 
-		public static ZLM Instance = new ZLM();
+		public static SendMailDesignTimeBlockFactory Instance = new SendMailDesignTimeBlockFactory();
 
-		private ZLM() : base(SLM.Type, ZLM.HierarchyElement)
+		private SendMailDesignTimeBlockFactory() : base(SendMailBlockDescriptors.Type, SendMailDesignTimeBlockFactory.HierarchyElement)
 		{
 		}
 
@@ -24,7 +24,7 @@ namespace A
 
 		internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string name, double x, double y, Guid id, Guid hyperlinkBlockId, WorkflowScheduleModes scheduleMode, Guid semanticBlockId)
 		{
-			return new OLM(workflowModel, x, y, id, hyperlinkBlockId, scheduleMode, semanticBlockId);
+			return new SendMailDesignTimeBlock(workflowModel, x, y, id, hyperlinkBlockId, scheduleMode, semanticBlockId);
 		}
 	}
 }

@@ -8,7 +8,7 @@ using SympholightCore.Workflow.Model.Descriptors;
 
 namespace A
 {
-	internal static class SLM
+	internal static class SendMailBlockDescriptors
 	{
 		public static readonly IBlockType Type;
 
@@ -38,7 +38,7 @@ namespace A
 
 		public static readonly SecureStringBlockPropertyDescriptor EmailPasswordProperty;
 
-		static SLM()
+		static SendMailBlockDescriptors()
 		{
 			EmailSentPort = new EventOutPortDescriptor(OPS.K(87517), OPS.K(87544), null);
 			EmailFailedPort = new EventOutPortDescriptor(OPS.K(87559), OPS.K(87580), null);
