@@ -6,7 +6,7 @@ using OPS=A.OPS;
 
 namespace A
 {
-    internal sealed class YTS : XDB
+    internal sealed class YTS : IMenuModule
     {
         private readonly Torverex.Devices.IDirectXCapsUi directXCaps;
         private readonly Torverex.Base.Protection.IHaspExtendedAccess haspAccess;
@@ -60,13 +60,13 @@ namespace A
             get { return uri; }
         }
 
-        public bool H
+        public bool ReadsFormData
         {
             get { return false; }
         }
 
         // ReSharper disable once FunctionComplexityOverflow
-        public YDB[] E(SympholightCore.Http.Core.HttpContext context, Menu captures, string requestUri, bool isFromEws,
+        public MenuResult[] GetPages(SympholightCore.Http.Core.HttpContext context, Menu captures, string requestUri, bool isFromEws,
             System.Collections.Specialized.NameValueCollection paramsFields)
         {
             // ReSharper disable IdentifierTypo
@@ -172,14 +172,14 @@ namespace A
             sectionViewModel.N(OPS.K(307920));
 
             // ReSharper disable once AssignNullToNotNullAttribute
-            YDB pageViewModel =
+            MenuResult pageViewModel =
                 new PageResult(Title, sectionViewModel.K(), HttpStatusCode.OK, null);
 
             return new[] { pageViewModel };
         }
     }
 
-    internal sealed class DTS : XDB
+    internal sealed class DTS : IMenuModule
     {
         private readonly Torverex.Base.Protection.IHaspExtendedAccess haspAccess;
         private readonly Torverex.Base.Protection.Pic.IPicExtendedAccess picAccess;
@@ -226,13 +226,13 @@ namespace A
             get { return uri; }
         }
 
-        public bool H
+        public bool ReadsFormData
         {
             get { return true; }
         }
 
         // ReSharper disable once FunctionComplexityOverflow
-        public YDB[] E(SympholightCore.Http.Core.HttpContext context, Menu captures, string requestUri, bool isFromEws,
+        public MenuResult[] GetPages(SympholightCore.Http.Core.HttpContext context, Menu captures, string requestUri, bool isFromEws,
             // ReSharper disable once InconsistentNaming
             System.Collections.Specialized.NameValueCollection paramsFields)
         {
@@ -385,14 +385,14 @@ namespace A
 
             var sectionViewModel = new QBS(newSecurityDongleId, currentFeatures, errorMessage, null);
             // ReSharper disable once AssignNullToNotNullAttribute
-            YDB pageViewModel =
+            MenuResult pageViewModel =
                 new PageResult(Title, sectionViewModel.K(), HttpStatusCode.OK, null);
 
             return new[] { pageViewModel };
         }
     }
 
-    internal sealed class MTS : XDB
+    internal sealed class MTS : IMenuModule
     {
         private readonly Torverex.Base.Protection.IHaspExtendedAccess haspAccess;
         private readonly Torverex.Base.Protection.Pic.IPicExtendedAccess picAccess;
@@ -439,13 +439,13 @@ namespace A
             get { return uri; }
         }
 
-        public bool H
+        public bool ReadsFormData
         {
             get { return true; }
         }
 
         // ReSharper disable once FunctionComplexityOverflow
-        public YDB[] E(SympholightCore.Http.Core.HttpContext context, Menu captures, string requestUri, bool isFromEws,
+        public MenuResult[] GetPages(SympholightCore.Http.Core.HttpContext context, Menu captures, string requestUri, bool isFromEws,
             // ReSharper disable once InconsistentNaming
             System.Collections.Specialized.NameValueCollection paramsFields)
         {
@@ -510,14 +510,14 @@ namespace A
 
             var sectionViewModel = new SympholightCore.Templates.LicenseUpdateTemplate(errorMessage, info);
             // ReSharper disable once AssignNullToNotNullAttribute
-            YDB pageViewModel =
+            MenuResult pageViewModel =
                 new PageResult(Title, sectionViewModel.TransformText(), HttpStatusCode.OK, null);
 
             return new[] { pageViewModel };
         }
     }
 
-    internal sealed class STS : XDB
+    internal sealed class STS : IMenuModule
     {
 		// ReSharper disable once InconsistentNaming
         private readonly log4net.ILog log = log4net.LogManager.GetLogger(OPS.K(5983), OPS.K(308035));
@@ -568,12 +568,12 @@ namespace A
             get { return uri; }
         }
 
-        public bool H
+        public bool ReadsFormData
         {
             get { return true; }
         }
 
-        public YDB[] E(SympholightCore.Http.Core.HttpContext context, Menu captures, string requestUri, bool isFromEws,
+        public MenuResult[] GetPages(SympholightCore.Http.Core.HttpContext context, Menu captures, string requestUri, bool isFromEws,
             // ReSharper disable once InconsistentNaming
             System.Collections.Specialized.NameValueCollection paramsFields)
         {
@@ -745,7 +745,7 @@ namespace A
                 configuration.MaximumLogFileAge.ToString(), configuration.LogDebugToFile, configuration.IsEbusDebuggingEnabled, errorMessage, info);
             sectionViewModel.N(OPS.K(307920));
             // ReSharper disable once AssignNullToNotNullAttribute
-            YDB pageViewModel =
+            MenuResult pageViewModel =
                 new PageResult(Title, sectionViewModel.K(), HttpStatusCode.OK, null);
 
             return new[] { pageViewModel };

@@ -6,7 +6,7 @@ namespace A {
     using Torverex.Contracts.Internal;
 
 
-    internal class ArtNetSettingsPage : XDB {
+    internal class ArtNetSettingsPage : IMenuModule {
         private readonly ISympholightConfigurationInternal configuration;
 
         private readonly IPathHelper pathHelper;
@@ -38,13 +38,13 @@ namespace A {
             }
         }
 
-        public bool H {
+        public bool ReadsFormData {
             get {
                 return true;
             }
         }
 
-        public YDB[] E(HttpContext context, Menu state, string subPath,
+        public MenuResult[] GetPages(HttpContext context, Menu state, string subPath,
                 bool flag, NameValueCollection formData) {
             string failureMessage = null;
             string successMessage = null;
@@ -71,7 +71,7 @@ namespace A {
             template.PushIndent(OPS.K(307920));
             PageResult page = new PageResult(Title, template.Generate(),
                     HttpStatusCode.OK, null);
-            return new YDB[] { page };
+            return new MenuResult[] { page };
         }
 
         private bool SaveConfiguration() {

@@ -11,7 +11,7 @@ namespace A {
 
 
 
-    internal class BackupSettingsPage : XDB {
+    internal class BackupSettingsPage : IMenuModule {
         private readonly ISympholightConfigurationInternal configuration;
 
         private readonly ISynchronizationTarget synchronizationTarget;
@@ -52,13 +52,13 @@ namespace A {
             }
         }
 
-        public bool H {
+        public bool ReadsFormData {
             get {
                 return true;
             }
         }
 
-        public YDB[] E(HttpContext context, Menu state, string subPath,
+        public MenuResult[] GetPages(HttpContext context, Menu state, string subPath,
                 bool flag, NameValueCollection formData) {
             string failureMessage = null;
             string successMessage = null;
@@ -129,7 +129,7 @@ namespace A {
             template.PushIndent(OPS.K(307920));
             PageResult page = new PageResult(Title, template.TransformText(),
                     HttpStatusCode.OK, null);
-            return new YDB[] { page };
+            return new MenuResult[] { page };
         }
 
         private bool SaveConfiguration() {

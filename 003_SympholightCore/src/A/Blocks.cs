@@ -126,7 +126,7 @@ namespace A
         /// Builds the page items for a request. The authenticated flag lets a provider vary its
         /// output for signed-in users.
         /// </summary>
-        YDB[] GetItems(SympholightCore.Http.Core.HttpContext context, Menu session, string path, bool authenticated, System.Collections.Specialized.NameValueCollection query);
+        MenuResult[] GetItems(SympholightCore.Http.Core.HttpContext context, Menu session, string path, bool authenticated, System.Collections.Specialized.NameValueCollection query);
     }
 
     internal interface IHttpContextProcessor

@@ -32,7 +32,7 @@ namespace A {
 		public static readonly string VersionString = Assembly.GetExecutingAssembly().GetName().Version
 				.ToVersionString(((ApplicationServiceReleaseVersionNumberAttribute)Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(ApplicationServiceReleaseVersionNumberAttribute), false)[0]).ServiceReleaseNumber);
 
-		public static readonly YDB[] HandledResults = new YDB[] { new HandledResult() };
+		public static readonly MenuResult[] HandledResults = new MenuResult[] { new HandledResult() };
 
 		private static readonly string[] anonymousUrls = new[] {
 			"/ui/scripts/app.ports.json.js" ,
@@ -196,7 +196,7 @@ namespace A {
 				if ((url.Length <= 1 && menu.Uri.Length == 0) || (url.Length > 1 && menu.Uri.Length > 0 && url.StartsWith("/" + menu.Uri, StringComparison.Ordinal))) {
 					currentMenu = menu;
 
-					YDB result = menu.Handle(context, url, authenticated, hasUsers);
+					MenuResult result = menu.Handle(context, url, authenticated, hasUsers);
 
 					if (result != null) {
 						PageResult page = result as PageResult;

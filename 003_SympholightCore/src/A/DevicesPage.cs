@@ -13,7 +13,7 @@ namespace A {
   /// Lists every managed interface with its status, version, temperature and addresses, and accepts
   /// reset and firmware-update requests for ENet devices.
   /// </summary>
-  internal sealed class DevicesPage : XDB {
+  internal sealed class DevicesPage : IMenuModule {
     private readonly IDevicesManager devicesManager;
 
     private readonly string title;
@@ -38,13 +38,13 @@ namespace A {
       }
     }
 
-    public bool H {
+    public bool ReadsFormData {
       get {
         return true;
       }
     }
 
-    public YDB[] E(HttpContext context, Menu state, string subPath,
+    public MenuResult[] GetPages(HttpContext context, Menu state, string subPath,
         bool flag, NameValueCollection formData) {
       // Only the root and one specific sub-path are served. Any other sub-path is declined with
       // null.
@@ -209,7 +209,7 @@ namespace A {
       template.PushIndent(OPS.K(307920));
       PageResult page = new PageResult(Title, template.TransformText(),
           HttpStatusCode.OK, action);
-      return new YDB[] { page };
+      return new MenuResult[] { page };
     }
   }
 }

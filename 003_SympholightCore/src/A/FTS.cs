@@ -7,7 +7,7 @@ namespace A {
   /// <summary>
   /// Displays network interface settings.
   /// </summary>
-  internal sealed class FTS : XDB {
+  internal sealed class FTS : IMenuModule {
     /// <summary>
     /// The human-readable name of this section.
     /// </summary>
@@ -28,10 +28,10 @@ namespace A {
     /// <inheritdoc/>
     public string Uri { get { return uri; } }
     /// <inheritdoc/>
-    public bool H { get { return false; } }
+    public bool ReadsFormData { get { return false; } }
 
     /// <inheritdoc/>
-    public YDB[] E(SympholightCore.Http.Core.HttpContext context, Menu io, string requestUri, bool isPartialRequest, NameValueCollection queryParams) {
+    public MenuResult[] GetPages(SympholightCore.Http.Core.HttpContext context, Menu io, string requestUri, bool isPartialRequest, NameValueCollection queryParams) {
       // Serves only the section root; any other sub-path returns null.
       if (!string.IsNullOrEmpty(requestUri) && requestUri != OPS.K(149850)) {
         return null;
@@ -83,7 +83,7 @@ namespace A {
         au.N(OPS.K(307920));
         string content = au.TransformText();
         var responseInfo = new PageResult(OPS.K(317449), content, HttpStatusCode.OK, null);
-        return new YDB[] { responseInfo };
+        return new MenuResult[] { responseInfo };
       } catch (Exception) {
         // Any failure while listing adapters gives the same result as an unknown sub-path.
         return null;

@@ -13,7 +13,7 @@ namespace A {
   /// <summary>
   /// The management section: restart, power off, updates, reset and packet capture.
   /// </summary>
-  internal sealed class JTS : XDB {
+  internal sealed class JTS : IMenuModule {
     /// <summary>
     /// The platform features handler.
     /// </summary>
@@ -46,10 +46,10 @@ namespace A {
     /// <inheritdoc/>
     public string Uri => this.uri;
     /// <inheritdoc/>
-    public bool H => true;
+    public bool ReadsFormData => true;
 
     /// <inheritdoc/>
-    public YDB[] E(SympholightCore.Http.Core.HttpContext context, Menu io, string requestUri, bool isPartialRequest, NameValueCollection queryParams) {
+    public MenuResult[] GetPages(SympholightCore.Http.Core.HttpContext context, Menu io, string requestUri, bool isPartialRequest, NameValueCollection queryParams) {
       // Both upload routes share the receiving code below; only the web route answers on its own
       // and then restarts instead of building the normal section pages.
       bool performUpdate = requestUri == OPS.K(313436);
@@ -167,7 +167,7 @@ namespace A {
 
       // Each page is listed only when the platform supports its feature; the network and access
       // pages are always listed.
-      List<YDB> result = new List<YDB>();
+      List<MenuResult> result = new List<MenuResult>();
       if (this.platform.CanRestart) {
         var rebootPage = new TaskModule(OPS.K(313574), OPS.K(314844), OPS.K(314881), restartError, restartConfirmation);
         rebootPage.PushIndent(OPS.K(307920));

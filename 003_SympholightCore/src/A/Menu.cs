@@ -12,7 +12,7 @@ namespace A {
 	// A menu for the UI.
 	internal sealed class Menu {
 		// A list of all the modules of the menu.
-		private readonly List<XDB> moduleList;
+		private readonly List<IMenuModule> moduleList;
 		private readonly string title;
 		private readonly string uri;
 		private readonly bool requiresAuthentication;
@@ -25,11 +25,11 @@ namespace A {
 			this.title = title;
 			this.uri = uri;
 			this.requiresAuthentication = requiresAuthentication;
-			moduleList = new List<XDB>();
-			readOnlyModules = new System.Collections.ObjectModel.ReadOnlyCollection<XDB>(moduleList);
+			moduleList = new List<IMenuModule>();
+			readOnlyModules = new System.Collections.ObjectModel.ReadOnlyCollection<IMenuModule>(moduleList);
 		}
 
-		private readonly IReadOnlyList<XDB> readOnlyModules;
+		private readonly IReadOnlyList<IMenuModule> readOnlyModules;
 
 		/// <summary>
 		///   Gets the title of the menu.
@@ -57,7 +57,7 @@ namespace A {
 		/// <summary>
 		///   Gets the modules available in this menu.
 		/// </summary>
-		public IReadOnlyList<XDB> Modules {
+		public IReadOnlyList<IMenuModule> Modules {
 			get { return readOnlyModules; }
 		}
 
@@ -65,7 +65,7 @@ namespace A {
 		/// Adds a new module to the menu.
 		/// </summary>
 		/// <param name="module">The module.</param>
-		public void AddModule(XDB module) {
+		public void AddModule(IMenuModule module) {
 			if (!moduleList.Contains(module)) {
 				moduleList.Add(module);
 			}
@@ -75,7 +75,7 @@ namespace A {
 		/// Removes a module from the menu.
 		/// </summary>
 		/// <param name="module">The module.</param>
-		public void RemoveModule(XDB module) {
+		public void RemoveModule(IMenuModule module) {
 			moduleList.Remove(module);
 		}
 
@@ -83,7 +83,7 @@ namespace A {
 		/// Runs every module of the menu against the URL relative to this menu and joins their
 		/// pages into one result.
 		/// </summary>
-		public YDB Handle(HttpContext context, string url, bool authenticated, bool hasUsers) {
+		public MenuResult Handle(HttpContext context, string url, bool authenticated, bool hasUsers) {
 			ReaderWriterObject postSend = new ReaderWriterObject();
 			// Strips "/" plus the menu Uri, so "/setup/Edit" on menu "setup" becomes "/Edit".
 			url = url.Substring(Uri.Length + 1);
@@ -111,7 +111,7 @@ namespace A {
 				if (!url.EndsWith("/LanguageChanged", true, System.Globalization.CultureInfo.InvariantCulture)
 						&& !url.EndsWith("/Create", true, System.Globalization.CultureInfo.InvariantCulture)) {
 					for (int i = 0; i < moduleList.Count; i++) {
-						if (moduleList[i].H) {
+						if (moduleList[i].ReadsFormData) {
 							using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) {
 								formData = System.Web.HttpUtility.ParseQueryString(reader.ReadToEnd());
 							}
@@ -121,7 +121,7 @@ namespace A {
 				}
 			}
 			for (int i = 0; i < moduleList.Count; i++) {
-				YDB[] results = moduleList[i].E(context, this, url, hasUsers, formData);
+				MenuResult[] results = moduleList[i].GetPages(context, this, url, hasUsers, formData);
 
 				if (results != null) {
 					for (int j = 0; j < results.Length; j++) {

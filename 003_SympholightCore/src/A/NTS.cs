@@ -13,7 +13,7 @@ namespace A {
   /// <summary>
   /// Displays interface settings.
   /// </summary>
-  internal sealed class NTS : XDB {
+  internal sealed class NTS : IMenuModule {
     /// <summary>
     /// The logger.
     /// </summary>
@@ -44,10 +44,10 @@ namespace A {
     /// <inheritdoc/>
     public string Uri => this.uri;
     /// <inheritdoc/>
-    public bool H => true;
+    public bool ReadsFormData => true;
 
     /// <inheritdoc/>
-    public YDB[] E(SympholightCore.Http.Core.HttpContext context, Menu io, string requestUri, bool isPartialRequest, NameValueCollection queryParams) {
+    public MenuResult[] GetPages(SympholightCore.Http.Core.HttpContext context, Menu io, string requestUri, bool isPartialRequest, NameValueCollection queryParams) {
 
       if (!string.IsNullOrEmpty(requestUri) && requestUri != OPS.K(149850)) {
         return null;
@@ -102,9 +102,9 @@ namespace A {
         }
       }
 
-      var auY = new List<YDB>();
-      var auU = new List<YDB>();
-      var auW = new List<YDB>();
+      var auY = new List<MenuResult>();
+      var auU = new List<MenuResult>();
+      var auW = new List<MenuResult>();
 
       // Adapters are read from a directory on Unix only; on other systems this section returns an
       // empty list.

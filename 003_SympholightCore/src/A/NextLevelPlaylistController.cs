@@ -12,7 +12,7 @@ using SympholightCore.Http.Core;
 
 namespace A
 {
-    internal sealed class NextLevelPlaylistController: XDB
+    internal sealed class NextLevelPlaylistController: IMenuModule
     {
         public NextLevelPlaylistController(RuntimeContent content, Sequencer sequencer)
         {
@@ -31,9 +31,9 @@ namespace A
 
         public string Uri => _uri;
 
-        public bool H => false;
+        public bool ReadsFormData => false;
 
-        public YDB[] E(HttpContext context, Menu parent, string path, bool flag, NameValueCollection query)
+        public MenuResult[] GetPages(HttpContext context, Menu parent, string path, bool flag, NameValueCollection query)
         {
             path = path.Replace(@"/" + Uri, String.Empty);
 
@@ -178,7 +178,7 @@ namespace A
                     html.Q(EHC.H(270633));
                     var htmlTextRaw = html.H();
 
-                    return new YDB[]
+                    return new MenuResult[]
                     {
                         new PageResult(@"Playlists", htmlTextRaw, HttpStatusCode.OK, null),
                     };

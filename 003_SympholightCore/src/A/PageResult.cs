@@ -2,7 +2,7 @@ namespace A {
 	using System.Net;
 
 	// A possible result of a request handler.
-	internal class PageResult : YDB {
+	internal class PageResult : MenuResult {
 		private readonly string title;
 		private readonly string htmlCode;
 		private readonly string popupHtmlCode;

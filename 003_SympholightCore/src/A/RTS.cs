@@ -12,7 +12,7 @@ namespace A {
   /// <summary>
   /// Manages the interface settings.
   /// </summary>
-  internal class RTS : XDB {
+  internal class RTS : IMenuModule {
     /// <summary>
     /// The logger.
     /// </summary>
@@ -56,9 +56,9 @@ namespace A {
     /// <inheritdoc/>
     public string Uri { get { return uri; } }
     /// <inheritdoc/>
-    public bool H { get { return true; } }
+    public bool ReadsFormData { get { return true; } }
     /// <inheritdoc/>
-    public YDB[] E(SympholightCore.Http.Core.HttpContext context, Menu io, string requestUri, bool isPartialRequest, NameValueCollection queryParams) {
+    public MenuResult[] GetPages(SympholightCore.Http.Core.HttpContext context, Menu io, string requestUri, bool isPartialRequest, NameValueCollection queryParams) {
       string changeConfirm = null;
       string changeError = null;
       // Settings change only on a POST that carries the expected action value; a GET just shows
@@ -115,7 +115,7 @@ namespace A {
       var au = new InterfaceSettingsSectionTemplate(disabled, ignore, configuration.SacnLocalInterface ?? string.Empty, changeError, changeConfirm);
       au.N(OPS.K(307920));
       var hvs = new PageResult(Title, au.TransformText(), HttpStatusCode.OK, null);
-      return new YDB[] { hvs };
+      return new MenuResult[] { hvs };
     }
 
     /// <summary>

@@ -11,7 +11,7 @@ using SympholightCore.Http.Core;
 
 namespace A
 {
-    internal sealed class StandardTorverexGraphManagementController: XDB
+    internal sealed class StandardTorverexGraphManagementController: IMenuModule
     {
         public StandardTorverexGraphManagementController(RuntimeContent content)
         {
@@ -25,9 +25,9 @@ namespace A
 
         public string Uri => _uri;
 
-        public bool H => false;
+        public bool ReadsFormData => false;
 
-        public YDB[] E(HttpContext context, Menu parent, string path, bool flag, NameValueCollection query)
+        public MenuResult[] GetPages(HttpContext context, Menu parent, string path, bool flag, NameValueCollection query)
         {
             var baseUri = EHC.H(175801) + parent.Uri + @"/";
 
@@ -37,7 +37,7 @@ namespace A
 
             var parts = customUri.Split(new[] { '/' });
             
-            var result = new System.Collections.Generic.List<YDB>();
+            var result = new System.Collections.Generic.List<MenuResult>();
 
             if (parts.Length == 2 && !String.IsNullOrWhiteSpace(parts[1]))
             {
@@ -72,7 +72,7 @@ namespace A
             return result.ToArray();
         }
 
-        private YDB ShowOverview(String baseUri)
+        private MenuResult ShowOverview(String baseUri)
         {
             var aw = new SympholightCore.Templates.ObjectListTemplate();
 
@@ -117,7 +117,7 @@ namespace A
             return new PageResult(EHC.H(277880), aw.TransformText(), HttpStatusCode.OK, null);
         }
 
-        private YDB ShowObject(HttpContext context, string baseUri, string objectRef, String errorMessage, string successMessage, String methodName, System.Collections.Generic.Dictionary<string, string> arguments)
+        private MenuResult ShowObject(HttpContext context, string baseUri, string objectRef, String errorMessage, string successMessage, String methodName, System.Collections.Generic.Dictionary<string, string> arguments)
         {
             Guid id;
             var obj = Guid.TryParse(objectRef, out id) ? _content.GetInstance(id, true) : _content.GetObjectByIdentifier(objectRef);
@@ -187,7 +187,7 @@ namespace A
             return new PageResult(EHC.H(278042) + t.Name + EHC.H(25023) + objectRef, ay.TransformText(), HttpStatusCode.OK, null);
         }
 
-        private YDB InvokeMethod(HttpContext context, string baseUri, string objectRef, String methodName, string argumentText)
+        private MenuResult InvokeMethod(HttpContext context, string baseUri, string objectRef, String methodName, string argumentText)
         {
             Guid id;
             var obj = Guid.TryParse(objectRef, out id) ? _content.GetInstance(id, true) : _content.GetObjectByIdentifier(objectRef);

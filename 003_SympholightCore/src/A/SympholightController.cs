@@ -15,7 +15,7 @@ using SympholightCore.Http.Core;
 
 namespace A
 {
-    internal sealed class SympholightController: XDB
+    internal sealed class SympholightController: IMenuModule
     {
         public SympholightController(SympholightHardwareBase hardware, IPlatformFeatures platform, CPB propfingExportManager)
         {
@@ -30,9 +30,9 @@ namespace A
 
         public string Uri => _uri;
 
-        public bool H => true;
+        public bool ReadsFormData => true;
 
-        public YDB[] E(HttpContext context, Menu parent, string path, bool flag, NameValueCollection query)
+        public MenuResult[] GetPages(HttpContext context, Menu parent, string path, bool flag, NameValueCollection query)
         {
             if (!String.IsNullOrEmpty(path) && path != @"/")
             {
@@ -102,7 +102,7 @@ namespace A
                 }
             }
 
-            var result = new List<YDB>();
+            var result = new List<MenuResult>();
 
             if (_platform.CanRestart)
             {

@@ -33,7 +33,7 @@ namespace A
 		/// Takes the request context, path and parameters, so items are built per request; GET and
 		/// POST share this method and differ only in isPost.
 		/// </summary>
-		YDB[] CreateItems(SympholightCore.Http.Core.HttpContext httpContext, Menu owner, string path, bool isPost, System.Collections.Specialized.NameValueCollection parameters);
+		MenuResult[] CreateItems(SympholightCore.Http.Core.HttpContext httpContext, Menu owner, string path, bool isPost, System.Collections.Specialized.NameValueCollection parameters);
 	}
 }
 namespace A

@@ -4,8 +4,8 @@ using System.Net;
 using Torverex.Contracts.Internal;
 using log4net;
 using SympholightCore.Http.Core;
-using SettingsPage = A.XDB;
-using EPage = A.YDB;
+using SettingsPage = A.IMenuModule;
+using EPage = A.MenuResult;
 using UPage = A.Menu;
 using HttpPage = A.PageResult;
 
@@ -42,8 +42,8 @@ namespace SympholightCore.Http.Pages
         public bool IsTopLevelPage => true;
 
 		// The menu asks H whether the page reads posted form fields, and calls E for its pages.
-		bool SettingsPage.H => IsTopLevelPage;
-		EPage[] SettingsPage.E(HttpContext ctx, UPage cur, string path, bool isRest, NameValueCollection query) => GetPages(ctx, cur, path, isRest, query);
+		bool SettingsPage.ReadsFormData => IsTopLevelPage;
+		EPage[] SettingsPage.GetPages(HttpContext ctx, UPage cur, string path, bool isRest, NameValueCollection query) => GetPages(ctx, cur, path, isRest, query);
 
 		/// <summary>
 		/// 

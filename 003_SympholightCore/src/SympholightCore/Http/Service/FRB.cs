@@ -13,7 +13,7 @@ namespace SympholightCore.Http.Service
     /// <summary>
     /// Status page for TCP/IP configuration
     /// </summary>
-    internal sealed class FRB : XDB
+    internal sealed class FRB : IMenuModule
     {
         //------------------------------------------------------------------------
         // constants and fields
@@ -44,7 +44,7 @@ namespace SympholightCore.Http.Service
         }
 
         /// <summary>Gets a value indicating whether the menu parses a POST body as form fields for this service.</summary>
-        public bool H
+        public bool ReadsFormData
         {
             get { return false; }
         }
@@ -58,7 +58,7 @@ namespace SympholightCore.Http.Service
         /// <param name="isAuthenticated">if set to <c>true</c> [the client has a valid authentication token].</param>
         /// <param name="queryKeyValues">The query key values.</param>
         /// <returns>The page to serve.</returns>
-        public YDB[] E(HttpContext httpContext, Menu sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
+        public MenuResult[] GetPages(HttpContext httpContext, Menu sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
         {
             if (!string.IsNullOrEmpty(lastSegment) && lastSegment != EHC.H(140743)) // "/"
             {
@@ -124,7 +124,7 @@ namespace SympholightCore.Http.Service
 
             // generate text and return the result
             var text = interfaceList.TransformText();
-            return new YDB[] { new PageResult(EHC.H(283963), text, HttpStatusCode.OK, null) }; // Network device summary
+            return new MenuResult[] { new PageResult(EHC.H(283963), text, HttpStatusCode.OK, null) }; // Network device summary
         }
     }
 }

@@ -16,7 +16,7 @@ namespace SympholightCore.Http.Service
     /// <summary>
     /// Represents the time sync page
     /// </summary>
-    internal sealed class KRB : XDB
+    internal sealed class KRB : IMenuModule
     {
         //------------------------------------------------------------------------
         // constants and fields
@@ -61,7 +61,7 @@ namespace SympholightCore.Http.Service
         }
 
         /// <summary>Gets a value indicating whether the menu parses a POST body as form fields for this service.</summary>
-        public bool H
+        public bool ReadsFormData
         {
             get { return true; }
         }
@@ -75,7 +75,7 @@ namespace SympholightCore.Http.Service
         /// <param name="isAuthenticated">if set to <c>true</c> [the client has a valid authentication token].</param>
         /// <param name="queryKeyValues">The query key values.</param>
         /// <returns>The pages to serve.</returns>
-        public YDB[] E(HttpContext httpContext, Menu sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
+        public MenuResult[] GetPages(HttpContext httpContext, Menu sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
         {
             string errorMessage = null;
             string statusMessage = null;
@@ -207,7 +207,7 @@ namespace SympholightCore.Http.Service
             // create the page
             var result = new PageResult(this.Title, pageContent.TransformText(), HttpStatusCode.OK, null);
 
-            return new YDB[] { result };
+            return new MenuResult[] { result };
         }
 
         //------------------------------------------------------------------------

@@ -16,7 +16,7 @@ namespace SympholightCore.Http.Service
     /// <summary>
     /// Status page for loading show serialization data
     /// </summary>
-    internal class TRB : XDB
+    internal class TRB : IMenuModule
     {
         //------------------------------------------------------------------------
         // constants and fields
@@ -62,7 +62,7 @@ namespace SympholightCore.Http.Service
         }
 
         /// <summary>Gets a value indicating whether the menu parses a POST body as form fields for this service.</summary>
-        public bool H
+        public bool ReadsFormData
         {
             get { return false; }
         }
@@ -76,7 +76,7 @@ namespace SympholightCore.Http.Service
         /// <param name="isAuthenticated">if set to <c>true</c> [the client has a valid authentication token].</param>
         /// <param name="queryKeyValues">The query key values.</param>
         /// <returns>The pages to serve.</returns>
-        public YDB[] E(HttpContext httpContext, Menu sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
+        public MenuResult[] GetPages(HttpContext httpContext, Menu sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
         {
             string errorMessage = null;
             string statusMessage = null;
@@ -122,7 +122,7 @@ namespace SympholightCore.Http.Service
             // add it
             var result = new PageResult(this.Title, status.K(), HttpStatusCode.OK, null);
 
-            return new YDB[] { result };
+            return new MenuResult[] { result };
         }
     }
 }

@@ -13,7 +13,7 @@ namespace SympholightCore.Http.Service
     /// <summary>
     /// Status page for show serialization
     /// </summary>
-    internal sealed class URB : XDB
+    internal sealed class URB : IMenuModule
     {
         //------------------------------------------------------------------------
         // constants and fields
@@ -54,7 +54,7 @@ namespace SympholightCore.Http.Service
         }
 
         /// <summary>Gets a value indicating whether the menu parses a POST body as form fields for this service.</summary>
-        public bool H
+        public bool ReadsFormData
         {
             get { return false; }
         }
@@ -68,7 +68,7 @@ namespace SympholightCore.Http.Service
         /// <param name="isAuthenticated">if set to <c>true</c> [the client has a valid authentication token].</param>
         /// <param name="queryKeyValues">The query key values.</param>
         /// <returns>The pages to serve.</returns>
-        public YDB[] E(HttpContext httpContext, Menu sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
+        public MenuResult[] GetPages(HttpContext httpContext, Menu sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
         {
             lastSegment = lastSegment.Replace(EHC.H(140743) + this.Uri, string.Empty);
             var questionMarkIndex = lastSegment.IndexOf('?');
@@ -100,7 +100,7 @@ namespace SympholightCore.Http.Service
             // add it
             var result = new PageResult(this.Title, status.K(), HttpStatusCode.OK, null);
 
-            return new YDB[] { result };
+            return new MenuResult[] { result };
         }
     }
 }

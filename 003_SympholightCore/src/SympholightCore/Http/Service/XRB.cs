@@ -23,7 +23,7 @@ namespace SympholightCore.Http.Service
     /// <summary>
     /// Represents the status page
     /// </summary>
-    internal sealed class XRB : XDB
+    internal sealed class XRB : IMenuModule
     {
         //------------------------------------------------------------------------
         // constants and fields
@@ -81,7 +81,7 @@ namespace SympholightCore.Http.Service
         }
 
         /// <summary>Gets a value indicating whether the menu parses a POST body as form fields for this service.</summary>
-        public bool H
+        public bool ReadsFormData
         {
             get { return false; }
         }
@@ -95,7 +95,7 @@ namespace SympholightCore.Http.Service
         /// <param name="isAuthenticated">if set to <c>true</c> [the client has a valid authentication token].</param>
         /// <param name="queryKeyValues">The query key values.</param>
         /// <returns>The pages to serve.</returns>
-        public YDB[] E(HttpContext httpContext, Menu sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
+        public MenuResult[] GetPages(HttpContext httpContext, Menu sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
         {
             if (!string.IsNullOrEmpty(lastSegment) && lastSegment != EHC.H(140743)) // "/"
             {
@@ -315,7 +315,7 @@ namespace SympholightCore.Http.Service
 
             var result = new PageResult(this.Title, status.TransformText(), HttpStatusCode.OK, null);
 
-            return new YDB[] { result };
+            return new MenuResult[] { result };
         }
     }
 }

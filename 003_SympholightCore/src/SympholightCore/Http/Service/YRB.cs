@@ -18,7 +18,7 @@ namespace SympholightCore.Http.Service
     /// <summary>
     /// Status page for TCP/IP configuration
     /// </summary>
-    internal sealed class YRB : XDB
+    internal sealed class YRB : IMenuModule
     {
         //------------------------------------------------------------------------
         // constants and fields
@@ -51,7 +51,7 @@ namespace SympholightCore.Http.Service
         }
 
         /// <summary>Gets a value indicating whether the menu parses a POST body as form fields for this service.</summary>
-        public bool H
+        public bool ReadsFormData
         {
             get { return true; }
         }
@@ -65,7 +65,7 @@ namespace SympholightCore.Http.Service
         /// <param name="isAuthenticated">if set to <c>true</c> [the client has a valid authentication token].</param>
         /// <param name="queryKeyValues">The query key values.</param>
         /// <returns>The page to serve.</returns>
-        public YDB[] E(HttpContext httpContext, Menu sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
+        public MenuResult[] GetPages(HttpContext httpContext, Menu sessionManager, string lastSegment, bool isAuthenticated, NameValueCollection queryKeyValues)
         {
             if (!string.IsNullOrEmpty(lastSegment) && lastSegment != EHC.H(140743)) // "/"
             {
@@ -163,7 +163,7 @@ namespace SympholightCore.Http.Service
             }
 
             // generate response
-            var pages = new List<YDB>();
+            var pages = new List<MenuResult>();
 
             // add port 1, always present
             if (this.platformFeatures.NetworkPort1Settings != null)

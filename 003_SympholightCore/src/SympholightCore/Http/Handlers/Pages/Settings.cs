@@ -40,7 +40,7 @@ using System.Threading;
 
 namespace SympholightCore.Http.Handlers.Pages
 {
-	internal sealed class TTS : XDB
+	internal sealed class TTS : IMenuModule
 	{
 		private readonly ISympholightConfigurationInternal configuration;
 		private readonly IPathHelper pathHelper;
@@ -80,7 +80,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public bool H
+		public bool ReadsFormData
 		{
 			get
 			{
@@ -88,7 +88,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public YDB[] E(HttpContext context, Menu flags, string relativePath,
+		public MenuResult[] GetPages(HttpContext context, Menu flags, string relativePath,
 			bool isPartOfService, NameValueCollection queryParameters)
 		{
 			string validationFailureCause = null;
@@ -192,7 +192,7 @@ namespace SympholightCore.Http.Handlers.Pages
 
 			editController.N(OPS.K(307920));
 
-			YDB result = new PageResult(
+			MenuResult result = new PageResult(
 				Title,
 				editController.K(),
 				HttpStatusCode.OK,
@@ -223,7 +223,7 @@ namespace SympholightCore.Http.Handlers.Pages
 		}
 	}
 
-	internal sealed class XTS : XDB
+	internal sealed class XTS : IMenuModule
 	{
 		private readonly IShowFileManager showFileManager;
 		private readonly ISynchronizationTarget synchronizationTarget;
@@ -261,7 +261,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public bool H
+		public bool ReadsFormData
 		{
 			get
 			{
@@ -269,7 +269,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public YDB[] E(HttpContext context, Menu flags, string relativePath,
+		public MenuResult[] GetPages(HttpContext context, Menu flags, string relativePath,
 			bool isPartOfService, NameValueCollection queryParameters)
 		{
 			// The request path arrives with the page's own prefix; stripping it and any query
@@ -315,13 +315,13 @@ namespace SympholightCore.Http.Handlers.Pages
 				// Either the local model or the distributed data hub having unsaved changes counts
 				// as unsaved.
 				var controller = new PCS(modelLifetimeManager.IsDirty || ((IEditableModel)dataHubClient).IsDirty);
-				YDB result = new PageResult(Title, controller.K(), HttpStatusCode.OK, null);
+				MenuResult result = new PageResult(Title, controller.K(), HttpStatusCode.OK, null);
 				return new[] { result };
 			}
 		}
 	}
 
-	internal sealed class QTS : XDB
+	internal sealed class QTS : IMenuModule
 	{
 		private readonly IShowFileManager showFileManager;
 		private readonly ISystemModel systemModel;
@@ -365,7 +365,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public bool H
+		public bool ReadsFormData
 		{
 			get
 			{
@@ -373,7 +373,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public YDB[] E(HttpContext context, Menu flags, string relativePath,
+		public MenuResult[] GetPages(HttpContext context, Menu flags, string relativePath,
 			bool isPartOfService, NameValueCollection queryParameters)
 		{
 			// Only the page root is handled here; a null result for any other sub-path leaves the
@@ -497,7 +497,7 @@ namespace SympholightCore.Http.Handlers.Pages
 
 			edit.N(OPS.K(307920));
 
-			YDB result = new PageResult(
+			MenuResult result = new PageResult(
 				Title,
 				edit.K(),
 				HttpStatusCode.OK,
@@ -511,7 +511,7 @@ namespace SympholightCore.Http.Handlers.Pages
 		}
 	}
 
-	internal class LTS : XDB
+	internal class LTS : IMenuModule
 	{
 		private readonly IShowFileManager showFileManager;
 		private readonly ISynchronizationTarget synchronizationTarget;
@@ -555,7 +555,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public bool H
+		public bool ReadsFormData
 		{
 			get
 			{
@@ -563,7 +563,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public YDB[] E(HttpContext context, Menu flags, string relativePath,
+		public MenuResult[] GetPages(HttpContext context, Menu flags, string relativePath,
 			bool isPartOfService, NameValueCollection queryParameters)
 		{
 			string showActionStatus = null;
@@ -601,14 +601,14 @@ namespace SympholightCore.Http.Handlers.Pages
 
 			bool needsSaving = modelLifetimeManager.IsDirty || ((IEditableModel)dataHubClient).IsDirty;
 			var viewData = new YUS(needsSaving, showActionErrors, showActionStatus);
-			return new YDB[]
+			return new MenuResult[]
 			{
 				new PageResult(Title, viewData.K(), HttpStatusCode.OK, null),
 			};
 		}
 	}
 
-	internal sealed class PTS : XDB
+	internal sealed class PTS : IMenuModule
 	{
 		private readonly IShowFileManager showFileManager;
 		private readonly ISynchronizationTarget synchronizationTarget;
@@ -657,7 +657,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public bool H
+		public bool ReadsFormData
 		{
 			get
 			{
@@ -665,7 +665,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public YDB[] E(HttpContext context, Menu flags, string relativePath,
+		public MenuResult[] GetPages(HttpContext context, Menu flags, string relativePath,
 			bool isPartOfService, NameValueCollection queryParameters)
 		{
 			if ((!String.IsNullOrEmpty(relativePath)) &&
@@ -736,7 +736,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 
 			var storage = new SympholightCore.Templates.DiskSpaceTemplate(percentUsed, spaceInfo, migrateStatus);
-			YDB result = new PageResult(Title, storage.TransformText(), HttpStatusCode.OK, null);
+			MenuResult result = new PageResult(Title, storage.TransformText(), HttpStatusCode.OK, null);
 			return new[] { result };
 		}
 
@@ -776,7 +776,7 @@ namespace SympholightCore.Http.Handlers.Pages
 		}
 	}
 
-	internal sealed class ATS : XDB
+	internal sealed class ATS : IMenuModule
 	{
 		private readonly IDevicesManager devicesManager;
 		private readonly string title;
@@ -806,7 +806,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public bool H
+		public bool ReadsFormData
 		{
 			get
 			{
@@ -814,7 +814,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public YDB[] E(HttpContext context, Menu flags, string relativePath,
+		public MenuResult[] GetPages(HttpContext context, Menu flags, string relativePath,
 			bool isPartOfService, NameValueCollection queryParameters)
 		{
 			if ((!String.IsNullOrEmpty(relativePath)) &&
@@ -936,7 +936,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 			editor.PushIndent(OPS.K(307920));
 
-			YDB result = new PageResult(Title, editor.TransformText(), HttpStatusCode.OK, null);
+			MenuResult result = new PageResult(Title, editor.TransformText(), HttpStatusCode.OK, null);
 			return new[] { result };
 		}
 

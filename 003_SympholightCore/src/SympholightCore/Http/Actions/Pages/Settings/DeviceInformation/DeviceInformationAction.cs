@@ -18,7 +18,7 @@ namespace SympholightCore.Http.Actions.Pages.Settings.DeviceInformation
     /// Device overview page. Lists every interface with status, version, temperature and addresses,
     /// and on POST can queue a firmware reset or update for one device.
     /// </summary>
-    internal sealed class DeviceInformationAction : XDB
+    internal sealed class DeviceInformationAction : IMenuModule
     {
         private readonly DevicesManager devicesManager;
         private readonly string title;
@@ -47,7 +47,7 @@ namespace SympholightCore.Http.Actions.Pages.Settings.DeviceInformation
             }
         }
 
-        public bool H
+        public bool ReadsFormData
         {
             get
             {
@@ -55,7 +55,7 @@ namespace SympholightCore.Http.Actions.Pages.Settings.DeviceInformation
             }
         }
 
-        public YDB[] E(HttpContext context, Menu query, string controllerName, bool endsWithSlash, NameValueCollection requestParams)
+        public MenuResult[] GetPages(HttpContext context, Menu query, string controllerName, bool endsWithSlash, NameValueCollection requestParams)
         {
             // Answers only the base route or one specific controller name. Any other sub-path
             // returns null so that it is not handled here.
@@ -224,7 +224,7 @@ namespace SympholightCore.Http.Actions.Pages.Settings.DeviceInformation
 
             // The queued reset/update operation, or null, travels with the response so it runs
             // after the page is served.
-            YDB response = new PageResult(Title, body.TransformText(), HttpStatusCode.OK, operation);
+            MenuResult response = new PageResult(Title, body.TransformText(), HttpStatusCode.OK, operation);
 
             return new[] { response };
         }

@@ -23,7 +23,7 @@ namespace SympholightCore.Http.Actions.Pages.Settings.General
     /// General settings page. Handles node name, engine frame rate, log options, and upload or
     /// reset of the data-collection configuration.
     /// </summary>
-    internal sealed class GeneralSettingsAction : XDB {
+    internal sealed class GeneralSettingsAction : IMenuModule {
         
         private readonly ISympholightConfigurationInternal configuration;
         
@@ -67,13 +67,13 @@ namespace SympholightCore.Http.Actions.Pages.Settings.General
             }
         }
         
-        public bool H {
+        public bool ReadsFormData {
             get {
                 return true;
             }
         }
         
-        public YDB[] E(HttpContext context, Menu query, string controllerName, bool endsWithSlash, NameValueCollection requestParams) {
+        public MenuResult[] GetPages(HttpContext context, Menu query, string controllerName, bool endsWithSlash, NameValueCollection requestParams) {
             string failureMessage = null;
             string successMessage = null;
 
@@ -207,7 +207,7 @@ namespace SympholightCore.Http.Actions.Pages.Settings.General
 
             body.PushIndent(EHC.H(270633));
 
-            YDB response = new PageResult(Title, body.TransformText(), HttpStatusCode.OK, null);
+            MenuResult response = new PageResult(Title, body.TransformText(), HttpStatusCode.OK, null);
 
             return new[] { response };
         }

@@ -18,7 +18,7 @@ namespace SympholightCore.Http.Actions.Pages.Settings.Network
     /// Network settings page for REST over HTTP/HTTPS and the SSL certificate. Values arrive as
     /// multipart form data because a certificate file may be uploaded.
     /// </summary>
-    internal sealed class NetworkSettingsAction : XDB
+    internal sealed class NetworkSettingsAction : IMenuModule
     {
         private readonly ILog log = LogManager.GetLogger(EHC.H(1108), EHC.H(270638));
         private readonly SympholightHardwareBase hardwareBase;
@@ -52,7 +52,7 @@ namespace SympholightCore.Http.Actions.Pages.Settings.Network
             }
         }
 
-        public bool H
+        public bool ReadsFormData
         {
             get
             {
@@ -60,7 +60,7 @@ namespace SympholightCore.Http.Actions.Pages.Settings.Network
             }
         }
 
-        public YDB[] E(HttpContext context, Menu query, string controllerName, bool endsWithSlash, NameValueCollection requestParams)
+        public MenuResult[] GetPages(HttpContext context, Menu query, string controllerName, bool endsWithSlash, NameValueCollection requestParams)
         {
             string failureMessage = null;
             string successMessage = null;
@@ -135,7 +135,7 @@ namespace SympholightCore.Http.Actions.Pages.Settings.Network
 
             body.PushIndent(EHC.H(270633));
 
-            YDB response = new PageResult(Title, body.TransformText(), HttpStatusCode.OK, null);
+            MenuResult response = new PageResult(Title, body.TransformText(), HttpStatusCode.OK, null);
 
             return new[] { response };
         }

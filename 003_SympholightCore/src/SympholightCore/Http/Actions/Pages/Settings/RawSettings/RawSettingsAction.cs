@@ -17,7 +17,7 @@ namespace SympholightCore.Http.Actions.Pages.Settings.RawSettings {
     /// settings or sends a command to the backup manager, and the page is always rendered
     /// afterwards.
     /// </summary>
-    internal class RawSettingsAction : XDB {
+    internal class RawSettingsAction : IMenuModule {
         
         private readonly ILog log = LogManager.GetLogger(EHC.H(1108), EHC.H(270638));
         
@@ -55,7 +55,7 @@ namespace SympholightCore.Http.Actions.Pages.Settings.RawSettings {
             }
         }
         
-        public bool H {
+        public bool ReadsFormData {
             get {
                 return true;
             }
@@ -65,7 +65,7 @@ namespace SympholightCore.Http.Actions.Pages.Settings.RawSettings {
         /// Without a recognised POST action, both messages stay null and the page just shows the
         /// current configuration.
         /// </summary>
-        public YDB[] E(HttpContext context, Menu query, string controllerName, bool endsWithSlash, NameValueCollection requestParams) {
+        public MenuResult[] GetPages(HttpContext context, Menu query, string controllerName, bool endsWithSlash, NameValueCollection requestParams) {
             string failureMessage = null;
             string successMessage = null;
 
@@ -145,7 +145,7 @@ namespace SympholightCore.Http.Actions.Pages.Settings.RawSettings {
             
             body.PushIndent(EHC.H(270633));
 
-            YDB response = new PageResult(Title, body.TransformText(), HttpStatusCode.OK, null);
+            MenuResult response = new PageResult(Title, body.TransformText(), HttpStatusCode.OK, null);
             
             return new[] { response };
         }

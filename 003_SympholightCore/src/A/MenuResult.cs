@@ -3,5 +3,5 @@ namespace A {
 	/// A result of a menu module: a page (<see cref="PageResult" />) or a response the module
 	/// already sent (<see cref="HandledResult" />).
 	/// </summary>
-	internal abstract class YDB { }
+	internal abstract class MenuResult { }
 }

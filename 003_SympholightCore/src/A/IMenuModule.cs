@@ -6,7 +6,7 @@ namespace A {
 	/// <summary>
 	/// A module of a <see cref="Menu" />: answers the URLs below the menu with its pages.
 	/// </summary>
-	internal interface XDB {
+	internal interface IMenuModule {
 		string Title { get; }
 
 		string Uri { get; }
@@ -15,11 +15,11 @@ namespace A {
 		/// True when the module reads a POST body as form fields; the menu then parses the body once
 		/// for all its modules.
 		/// </summary>
-		bool H { get; }
+		bool ReadsFormData { get; }
 
 		/// <summary>
 		/// The module's pages for the URL relative to the menu, or null when it has none.
 		/// </summary>
-		YDB[] E(HttpContext context, Menu menu, string url, bool hasUsers, NameValueCollection formData);
+		MenuResult[] GetPages(HttpContext context, Menu menu, string url, bool hasUsers, NameValueCollection formData);
 	}
 }
