@@ -1289,13 +1289,13 @@ namespace SympholightCore.AppConfiguration
 
 			var networkConfiguration = new A.Menu("Network Configuration", string.Empty, false);
 			networkConfiguration.AddModule(new Http.Service.XRB(m_hardwareBase, ENetSympholightDataProvider, DevicesManager, (EngineCore)Engine, ControllerTemperatureProvider, PlatformFeatures, BackupManager, DataCollector));
-			networkConfiguration.AddModule(new Http.Handlers.Pages.QTS(ShowFileManager, m_modelLifetimeManager.SystemModel, m_modelLifetimeManager.LayoutModel, DevicesManager, ((EngineCore)Engine).RuntimeContent));
+			networkConfiguration.AddModule(new Http.Handlers.Pages.ShowOverviewPage(ShowFileManager, m_modelLifetimeManager.SystemModel, m_modelLifetimeManager.LayoutModel, DevicesManager, ((EngineCore)Engine).RuntimeContent));
 			networkConfiguration.AddModule(new A.FTS());
 
 			var projectManagement = new A.Menu("Project Management", "Manage your project (show file) from a remote managment system", true);
-			projectManagement.AddModule(new Http.Handlers.Pages.LTS(ShowFileManager, SynchronizationTarget, PathHelper, m_modelLifetimeManager, BackupManager));
-			projectManagement.AddModule(new Http.Handlers.Pages.XTS(ShowFileManager, SynchronizationTarget, m_modelLifetimeManager));
-			projectManagement.AddModule(new Http.Handlers.Pages.PTS(ShowFileManager, SynchronizationTarget, MediaManager));
+			projectManagement.AddModule(new Http.Handlers.Pages.ShowImportExportPage(ShowFileManager, SynchronizationTarget, PathHelper, m_modelLifetimeManager, BackupManager));
+			projectManagement.AddModule(new Http.Handlers.Pages.ShowDownloadPage(ShowFileManager, SynchronizationTarget, m_modelLifetimeManager));
+			projectManagement.AddModule(new Http.Handlers.Pages.StoragePage(ShowFileManager, SynchronizationTarget, MediaManager));
 
 			var sceneConfiguration = new A.Menu("Engine Configuration", "Configures render engine", true);
 			sceneConfiguration.AddModule(new A.StandardTorverexGraphManagementController(((EngineCore)Engine).RuntimeContent));
@@ -1305,12 +1305,12 @@ namespace SympholightCore.AppConfiguration
 
 			var devicesFunctions = new A.Menu("Devices governance", "Device related function", true);
 			devicesFunctions.AddModule(new A.DevicesPage(DevicesManager));
-			devicesFunctions.AddModule(new Http.Handlers.Pages.ATS(DevicesManager));
+			devicesFunctions.AddModule(new Http.Handlers.Pages.ConnectedDevicesPage(DevicesManager));
 
 			var systemConfiguration = new A.Menu("System Functions", "Controls base OS", false);
 			systemConfiguration.AddModule(new A.STS(m_configuration, PathHelper, Engine, DataCollector, m_modelLifetimeManager.LayoutModel));
 			systemConfiguration.AddModule(new Http.Service.KRB(m_configuration, PathHelper, PlatformFeatures, DateTimeProvider));
-			systemConfiguration.AddModule(new Http.Handlers.Pages.TTS(m_configuration, PathHelper, m_userAuthorization));
+			systemConfiguration.AddModule(new Http.Handlers.Pages.WebServerSettingsPage(m_configuration, PathHelper, m_userAuthorization));
 			systemConfiguration.AddModule(new Http.Actions.Pages.Settings.Network.NetworkSettingsAction(m_hardwareBase, m_configuration, PathHelper));
 			systemConfiguration.AddModule(new A.BackupSettingsPage(m_configuration, SynchronizationTarget, PathHelper, BackupManager));
 

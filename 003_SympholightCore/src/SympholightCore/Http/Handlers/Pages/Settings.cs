@@ -40,7 +40,7 @@ using System.Threading;
 
 namespace SympholightCore.Http.Handlers.Pages
 {
-	internal sealed class TTS : IMenuModule
+	internal sealed class WebServerSettingsPage : IMenuModule
 	{
 		private readonly ISympholightConfigurationInternal configuration;
 		private readonly IPathHelper pathHelper;
@@ -52,7 +52,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			OPS.K(5983),
 			OPS.K(308035));
 
-		public TTS(
+		public WebServerSettingsPage(
 			ISympholightConfigurationInternal configuration,
 			IPathHelper pathHelper,
 			IUserAuthorization userAuthorization)
@@ -223,7 +223,7 @@ namespace SympholightCore.Http.Handlers.Pages
 		}
 	}
 
-	internal sealed class XTS : IMenuModule
+	internal sealed class ShowDownloadPage : IMenuModule
 	{
 		private readonly IShowFileManager showFileManager;
 		private readonly ISynchronizationTarget synchronizationTarget;
@@ -232,7 +232,7 @@ namespace SympholightCore.Http.Handlers.Pages
 		private readonly string title;
 		private readonly string uri;
 
-		public XTS(
+		public ShowDownloadPage(
 			IShowFileManager showFileManager,
 			ISynchronizationTarget synchronizationTarget,
 			ModelLifetimeManager modelLifetimeManager)
@@ -321,7 +321,7 @@ namespace SympholightCore.Http.Handlers.Pages
 		}
 	}
 
-	internal sealed class QTS : IMenuModule
+	internal sealed class ShowOverviewPage : IMenuModule
 	{
 		private readonly IShowFileManager showFileManager;
 		private readonly ISystemModel systemModel;
@@ -332,7 +332,7 @@ namespace SympholightCore.Http.Handlers.Pages
 		private readonly string uri;
 		private readonly CreditManager creditManager = IoC.Get<CreditManager>();
 
-		public QTS(
+		public ShowOverviewPage(
 			IShowFileManager showFileManager,
 			ISystemModel systemModel,
 			LayoutModel layoutModel,
@@ -511,7 +511,7 @@ namespace SympholightCore.Http.Handlers.Pages
 		}
 	}
 
-	internal class LTS : IMenuModule
+	internal class ShowImportExportPage : IMenuModule
 	{
 		private readonly IShowFileManager showFileManager;
 		private readonly ISynchronizationTarget synchronizationTarget;
@@ -522,7 +522,7 @@ namespace SympholightCore.Http.Handlers.Pages
 		private readonly string title;
 		private readonly string uri;
 
-		public LTS(
+		public ShowImportExportPage(
 			IShowFileManager showFileManager,
 			ISynchronizationTarget synchronizationTarget,
 			IPathHelper pathHelper,
@@ -608,7 +608,7 @@ namespace SympholightCore.Http.Handlers.Pages
 		}
 	}
 
-	internal sealed class PTS : IMenuModule
+	internal sealed class StoragePage : IMenuModule
 	{
 		private readonly IShowFileManager showFileManager;
 		private readonly ISynchronizationTarget synchronizationTarget;
@@ -629,7 +629,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			OPS.K(1670)
 		};
 
-		public PTS(
+		public StoragePage(
 			IShowFileManager showFileManager,
 			ISynchronizationTarget synchronizationTarget,
 			MediaManager mediaManager)
@@ -776,13 +776,13 @@ namespace SympholightCore.Http.Handlers.Pages
 		}
 	}
 
-	internal sealed class ATS : IMenuModule
+	internal sealed class ConnectedDevicesPage : IMenuModule
 	{
 		private readonly IDevicesManager devicesManager;
 		private readonly string title;
 		private readonly string uri;
 
-		public ATS(
+		public ConnectedDevicesPage(
 			IDevicesManager devicesManager)
 		{
 			this.devicesManager = devicesManager;
