@@ -1288,7 +1288,7 @@ namespace SympholightCore.AppConfiguration
 			AdministrativeWebUi = new A.ContentManager(PlatformFeatures);
 
 			var networkConfiguration = new A.Menu("Network Configuration", string.Empty, false);
-			networkConfiguration.AddModule(new Http.Service.XRB(m_hardwareBase, ENetSympholightDataProvider, DevicesManager, (EngineCore)Engine, ControllerTemperatureProvider, PlatformFeatures, BackupManager, DataCollector));
+			networkConfiguration.AddModule(new Http.Service.StatusPage(m_hardwareBase, ENetSympholightDataProvider, DevicesManager, (EngineCore)Engine, ControllerTemperatureProvider, PlatformFeatures, BackupManager, DataCollector));
 			networkConfiguration.AddModule(new Http.Handlers.Pages.ShowOverviewPage(ShowFileManager, m_modelLifetimeManager.SystemModel, m_modelLifetimeManager.LayoutModel, DevicesManager, ((EngineCore)Engine).RuntimeContent));
 			networkConfiguration.AddModule(new A.FTS());
 
@@ -1309,7 +1309,7 @@ namespace SympholightCore.AppConfiguration
 
 			var systemConfiguration = new A.Menu("System Functions", "Controls base OS", false);
 			systemConfiguration.AddModule(new A.STS(m_configuration, PathHelper, Engine, DataCollector, m_modelLifetimeManager.LayoutModel));
-			systemConfiguration.AddModule(new Http.Service.KRB(m_configuration, PathHelper, PlatformFeatures, DateTimeProvider));
+			systemConfiguration.AddModule(new Http.Service.DateTimeSettingsPage(m_configuration, PathHelper, PlatformFeatures, DateTimeProvider));
 			systemConfiguration.AddModule(new Http.Handlers.Pages.WebServerSettingsPage(m_configuration, PathHelper, m_userAuthorization));
 			systemConfiguration.AddModule(new Http.Actions.Pages.Settings.Network.NetworkSettingsAction(m_hardwareBase, m_configuration, PathHelper));
 			systemConfiguration.AddModule(new A.BackupSettingsPage(m_configuration, SynchronizationTarget, PathHelper, BackupManager));

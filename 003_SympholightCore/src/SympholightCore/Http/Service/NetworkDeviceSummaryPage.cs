@@ -13,7 +13,7 @@ namespace SympholightCore.Http.Service
     /// <summary>
     /// Status page for TCP/IP configuration
     /// </summary>
-    internal sealed class FRB : IMenuModule
+    internal sealed class NetworkDeviceSummaryPage : IMenuModule
     {
         //------------------------------------------------------------------------
         // constants and fields
@@ -22,8 +22,8 @@ namespace SympholightCore.Http.Service
 
         //------------------------------------------------------------------------
         // construction
-        /// <summary>Initializes a new instance of the <see cref="FRB"/> class.</summary>
-        public FRB()
+        /// <summary>Initializes a new instance of the <see cref="NetworkDeviceSummaryPage"/> class.</summary>
+        public NetworkDeviceSummaryPage()
         {
             this.title = EHC.H(283963); // Network device summary
             this.uri = EHC.H(284002); // /netInfo

@@ -18,7 +18,7 @@ namespace SympholightCore.Http.Service
     /// <summary>
     /// Status page for TCP/IP configuration
     /// </summary>
-    internal sealed class YRB : IMenuModule
+    internal sealed class NetworkConfigurationPage : IMenuModule
     {
         //------------------------------------------------------------------------
         // constants and fields
@@ -28,8 +28,8 @@ namespace SympholightCore.Http.Service
         private readonly string uri;
 
         //------------------------------------------------------------------------
-        /// <summary>Initializes a new instance of the <see cref="YRB"/> class.</summary>
-        public YRB(IPlatformFeatures platformFeatures)
+        /// <summary>Initializes a new instance of the <see cref="NetworkConfigurationPage"/> class.</summary>
+        public NetworkConfigurationPage(IPlatformFeatures platformFeatures)
         {
             this.platformFeatures = platformFeatures;
             this.title = EHC.H(284706); // Network configuration

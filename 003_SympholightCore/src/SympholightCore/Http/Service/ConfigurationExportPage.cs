@@ -13,7 +13,7 @@ namespace SympholightCore.Http.Service
     /// <summary>
     /// Status page for show serialization
     /// </summary>
-    internal sealed class URB : IMenuModule
+    internal sealed class ConfigurationExportPage : IMenuModule
     {
         //------------------------------------------------------------------------
         // constants and fields
@@ -25,11 +25,11 @@ namespace SympholightCore.Http.Service
 
         //------------------------------------------------------------------------
         // construction
-        /// <summary>Initializes a new instance of the <see cref="URB"/> class.</summary>
+        /// <summary>Initializes a new instance of the <see cref="ConfigurationExportPage"/> class.</summary>
         /// <param name="fileManager">The file manager</param>
         /// <param name="targetProvider">The synchronization target provider</param>
         /// <param name="lifetimeManager">The lifetime manager</param>
-        public URB(ShowFileManager fileManager, ISynchronizationTarget targetProvider, ModelLifetimeManager lifetimeManager)
+        public ConfigurationExportPage(ShowFileManager fileManager, ISynchronizationTarget targetProvider, ModelLifetimeManager lifetimeManager)
         {
             this.fileManager = fileManager;
             this.synchronizationTarget = targetProvider;

@@ -16,7 +16,7 @@ namespace SympholightCore.Http.Service
     /// <summary>
     /// Represents the time sync page
     /// </summary>
-    internal sealed class KRB : IMenuModule
+    internal sealed class DateTimeSettingsPage : IMenuModule
     {
         //------------------------------------------------------------------------
         // constants and fields
@@ -30,12 +30,12 @@ namespace SympholightCore.Http.Service
 
         //------------------------------------------------------------------------
         // construction
-        /// <summary>Initializes a new instance of the <see cref="KRB"/> class.</summary>
+        /// <summary>Initializes a new instance of the <see cref="DateTimeSettingsPage"/> class.</summary>
         /// <param name="configuration">The configuration object.</param>
         /// <param name="path">The path helper object.</param>
         /// <param name="platformFeatures">The platform features information provider.</param>
         /// <param name="dateTimeProvider">The date time provider.</param>
-        public KRB(ISympholightConfigurationInternal configuration, IPathHelper path, IPlatformFeatures platformFeatures, DateTimeProvider dateTimeProvider)
+        public DateTimeSettingsPage(ISympholightConfigurationInternal configuration, IPathHelper path, IPlatformFeatures platformFeatures, DateTimeProvider dateTimeProvider)
         {
             this.configuration = configuration;
             this.pathHelper = path;

@@ -23,7 +23,7 @@ namespace SympholightCore.Http.Service
     /// <summary>
     /// Represents the status page
     /// </summary>
-    internal sealed class XRB : IMenuModule
+    internal sealed class StatusPage : IMenuModule
     {
         //------------------------------------------------------------------------
         // constants and fields
@@ -41,7 +41,7 @@ namespace SympholightCore.Http.Service
 
         //------------------------------------------------------------------------
         // construction
-        /// <summary>Initializes a new instance of the <see cref="XRB"/> class.</summary>
+        /// <summary>Initializes a new instance of the <see cref="StatusPage"/> class.</summary>
         /// <param name="hardware">The sympholight hardware</param>
         /// <param name="dataProvider">The ENet data provider</param>
         /// <param name="devicesManager">The devices manager</param>
@@ -50,7 +50,7 @@ namespace SympholightCore.Http.Service
         /// <param name="platformFeatures">The platform features information provider</param>
         /// <param name="backupManager">The backup manager</param>
         /// <param name="dataCollector">The data collector</param>
-        public XRB(SympholightHardwareBase hardware, IENetSympholightDataProvider dataProvider, IDevicesManager devicesManager, EngineCore engineCore, IControllerTemperatureProvider statusPageManager,
+        public StatusPage(SympholightHardwareBase hardware, IENetSympholightDataProvider dataProvider, IDevicesManager devicesManager, EngineCore engineCore, IControllerTemperatureProvider statusPageManager,
                    IPlatformFeatures platformFeatures, IBackupManager backupManager, IDataCollector dataCollector)
         {
             this.hardware = hardware;

@@ -16,7 +16,7 @@ namespace SympholightCore.Http.Service
     /// <summary>
     /// Status page for loading show serialization data
     /// </summary>
-    internal class TRB : IMenuModule
+    internal class ConfigurationImportPage : IMenuModule
     {
         //------------------------------------------------------------------------
         // constants and fields
@@ -30,13 +30,13 @@ namespace SympholightCore.Http.Service
 
         //------------------------------------------------------------------------
         // construction
-        /// <summary>Initializes a new instance of the <see cref="TRB"/> class.</summary>
+        /// <summary>Initializes a new instance of the <see cref="ConfigurationImportPage"/> class.</summary>
         /// <param name="fileManager">The file manager object</param>
         /// <param name="targetProvider">The synchronization target provider</param>
         /// <param name="pathHelper">The path helper object</param>
         /// <param name="lifetimeManager">The lifetime manager</param>
         /// <param name="backupManager">The backup manager object</param>
-        public TRB(ShowFileManager fileManager, ISynchronizationTarget targetProvider, IPathHelper pathHelper, ModelLifetimeManager lifetimeManager, IBackupManager backupManager)
+        public ConfigurationImportPage(ShowFileManager fileManager, ISynchronizationTarget targetProvider, IPathHelper pathHelper, ModelLifetimeManager lifetimeManager, IBackupManager backupManager)
         {
             this.fileManager = fileManager;
             this.synchronizationTarget = targetProvider;
