@@ -26,7 +26,7 @@ namespace A
         /// <param name="designTimeContent">The design time content.</param>
         /// <param name="workflowModel">The workflow model.</param>
         public ActionPadIFrameBlockFactory(DesignTimeContent designTimeContent, IDesignTimeWorkflowModel workflowModel)
-            : base(ORS.K, ApIFrame.Class, designTimeContent, workflowModel, hierarchyElementClass)
+            : base(ImageBlockType.BlockType, ApIFrame.Class, designTimeContent, workflowModel, hierarchyElementClass)
         {
         }
 

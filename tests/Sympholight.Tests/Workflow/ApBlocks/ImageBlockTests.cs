@@ -21,11 +21,11 @@ namespace Sympholight.Tests.Workflow.ApBlocks
             {
                 var running = Assert.IsType<ImageBlock>(runningBlock);
                 var control = Assert.IsType<IFrameControl>(instance);
-                ActionPadBlockBench.SetProperty(block, ORS.biy.Identifier, "http://frame.test/a");
+                ActionPadBlockBench.SetProperty(block, ImageBlockType.UrlInput.Identifier, "http://frame.test/a");
 
                 Assert.True(BlockTestBench.WaitFor(() => control.GetPropertyValue(ApIFrame.PropertyUrl) == "http://frame.test/a"), "the address did not reach the frame");
 
-                var current = (RuntimeDataPort<string>)running.FindPort(ORS.biz.Identifier);
+                var current = (RuntimeDataPort<string>)running.FindPort(ImageBlockType.CurrentUrlPort.Identifier);
                 control.UpdatedSource("http://frame.test/b");
                 Assert.True(BlockTestBench.WaitFor(() => current.CurrentValue == "http://frame.test/b"), "the address output did not follow the frame");
             });

@@ -56,7 +56,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
             : base(
                 model,
                 notify,
-                ORS.K,
+                ImageBlockType.BlockType,
                 content,
                 identifier,
                 data,
@@ -66,7 +66,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
         {
             // The visibility output starts true; OnInitialized overwrites it only when the control
             // has a visible property.
-            RuntimeDataPort<bool> visiblePort = this.GetPort(ORS.bja);
+            RuntimeDataPort<bool> visiblePort = this.GetPort(ImageBlockType.IsVisiblePort);
             visiblePort?.SetValueFromOwner(this, true);
 
             // Removed again in OnDestroy; until then the content object's event keeps this block
@@ -106,10 +106,10 @@ namespace SympholightCore.Workflow.Blocks.Basic
 
             // When the visibility property is created, its value is copied to the visibility
             // output.
-            if (property.Descriptor.Identifier == ORS.D.PropertyDescriptor.Identifier)
+            if (property.Descriptor.Identifier == ImageBlockType.VisibleInput.PropertyDescriptor.Identifier)
             {
                 RuntimeBlockProperty<bool> p = (RuntimeBlockProperty<bool>)property;
-                RuntimeDataPort port = this.GetPort(ORS.bja);
+                RuntimeDataPort port = this.GetPort(ImageBlockType.IsVisiblePort);
                 port?.SetValueFromOwner(this, p.Value);
             }
         }
@@ -126,12 +126,12 @@ namespace SympholightCore.Workflow.Blocks.Basic
 
             // When the visibility input port is created, its current value is copied to the
             // visibility output.
-            if (port.PortDescriptor == ORS.D.PortDescriptor)
+            if (port.PortDescriptor == ImageBlockType.VisibleInput.PortDescriptor)
             {
                 RuntimeDataPort data = port as RuntimeDataPort;
                 if (data != null)
                 {
-                    RuntimeDataPort p = this.GetPort(ORS.bja);
+                    RuntimeDataPort p = this.GetPort(ImageBlockType.IsVisiblePort);
                     p?.SetValueFromOwner(this, data.CurrentValue);
                 }
             }
@@ -149,7 +149,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
             RuntimeProperty property = this.Content?.GetProperty(ApRect.PropertyVisible);
             if (property != null)
             {
-                RuntimeDataPort port = this.GetPort(ORS.bja);
+                RuntimeDataPort port = this.GetPort(ImageBlockType.IsVisiblePort);
                 port?.SetValueFromOwner(this, property.Value);
             }
         }
@@ -169,7 +169,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
             {
                 // The visibility and address properties go straight to the control; other
                 // properties are ignored here.
-                if (property.Descriptor.Identifier == ORS.D.PropertyDescriptor.Identifier)
+                if (property.Descriptor.Identifier == ImageBlockType.VisibleInput.PropertyDescriptor.Identifier)
                 {
                     var p = property as RuntimeBlockProperty<bool>;
                     if (p != null)
@@ -177,7 +177,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
                         controlData.UpdatedVisible(p.Value);
                     }
                 }
-                else if (property.Descriptor.Identifier == ORS.biy.PropertyDescriptor.Identifier)
+                else if (property.Descriptor.Identifier == ImageBlockType.UrlInput.PropertyDescriptor.Identifier)
                 {
                     var p = property as RuntimeBlockProperty<string>;
                     if (p != null)
@@ -227,17 +227,17 @@ namespace SympholightCore.Workflow.Blocks.Basic
                 result = true;
                 if (initiator != null && initiatorDescriptor != null)
                 {
-                    if (initiatorDescriptor == ORS.biy.PortDescriptor)
+                    if (initiatorDescriptor == ImageBlockType.UrlInput.PortDescriptor)
                     {
-                        RuntimeDataPort<string> port = this.GetPort(ORS.biy.PortDescriptor) as RuntimeDataPort<string>;
+                        RuntimeDataPort<string> port = this.GetPort(ImageBlockType.UrlInput.PortDescriptor) as RuntimeDataPort<string>;
                         if (port != null)
                         {
                             controlData.UpdatedSource(port.CurrentValue);
                         }
                     }
-                    else if (initiatorDescriptor == ORS.D.PortDescriptor)
+                    else if (initiatorDescriptor == ImageBlockType.VisibleInput.PortDescriptor)
                     {
-                        var outport = (RuntimeDataPort<bool>)this.GetPort(ORS.D.PortDescriptor);
+                        var outport = (RuntimeDataPort<bool>)this.GetPort(ImageBlockType.VisibleInput.PortDescriptor);
                         // The value is pulled from upstream; while other blocks are still pending,
                         // waitingForBlocks is set and the control is left unchanged.
                         result = outport.GetValue(outport, out bool tempValue, out waitingForBlocks);
@@ -246,21 +246,21 @@ namespace SympholightCore.Workflow.Blocks.Basic
                             controlData.UpdatedVisible(tempValue);
                         }
                     }
-                    else if (initiatorDescriptor == ORS.bja)
+                    else if (initiatorDescriptor == ImageBlockType.IsVisiblePort)
                     {
                         // The visibility and address outputs are refreshed from the control only
                         // during a reschedule.
                         if (this._isRescheduling)
                         {
-                            RuntimeDataPort<bool> visiblePort = this.GetPort(ORS.bja);
+                            RuntimeDataPort<bool> visiblePort = this.GetPort(ImageBlockType.IsVisiblePort);
                             visiblePort?.SetValueFromOwner(this, controlData.Data.IsVisible);
                         }
                     }
-                    else if (initiatorDescriptor == ORS.biz)
+                    else if (initiatorDescriptor == ImageBlockType.CurrentUrlPort)
                     {
                         if (this._isRescheduling)
                         {
-                            RuntimeDataPort<string> urlPort = this.GetPort(ORS.biz);
+                            RuntimeDataPort<string> urlPort = this.GetPort(ImageBlockType.CurrentUrlPort);
                             urlPort?.SetValueFromOwner(this, controlData.Data.Url);
                         }
                     }
@@ -288,7 +288,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
             {
                 // Pushes the value of every connected address source to the new control; with
                 // several sources, the last one applied stands until the pass below.
-                var port = this.GetPort(ORS.biy.PortDescriptor) as RuntimeDataPort<string>;
+                var port = this.GetPort(ImageBlockType.UrlInput.PortDescriptor) as RuntimeDataPort<string>;
                 if (port != null)
                 {
                     for (int index = 0; index < port.Connections.Count; index++)
@@ -302,7 +302,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
                     }
                 }
 
-                port = (RuntimeDataPort<string>)this.GetPort(ORS.biy.PortDescriptor);
+                port = (RuntimeDataPort<string>)this.GetPort(ImageBlockType.UrlInput.PortDescriptor);
                 if (port != null)
                 {
                     // Applies the first connected address source; with none connected, the address
@@ -322,7 +322,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
 
                     if (fromProperty)
                     {
-                        var urlPort = this.GetPort(ORS.biz);
+                        var urlPort = this.GetPort(ImageBlockType.CurrentUrlPort);
                         urlPort?.SetValueFromOwner(this, newControlData.Data.Url);
                     }
                 }
@@ -330,13 +330,13 @@ namespace SympholightCore.Workflow.Blocks.Basic
                 // Applied after the port values, so an address property, when present, is what the
                 // control ends up with.
                 RuntimeBlockProperty<string> property =
-                    (RuntimeBlockProperty<string>)this.GetProperty(ORS.biy.PropertyDescriptor);
+                    (RuntimeBlockProperty<string>)this.GetProperty(ImageBlockType.UrlInput.PropertyDescriptor);
                 if (property != null)
                 {
                     newControlData.UpdatedSource(property.Value);
                 }
 
-                var portVisible = (RuntimeDataPort<bool>)this.GetPort(ORS.D.PortDescriptor);
+                var portVisible = (RuntimeDataPort<bool>)this.GetPort(ImageBlockType.VisibleInput.PortDescriptor);
                 if (portVisible != null)
                 {
                     // The same rule holds for visibility: the first connected source wins,
@@ -356,14 +356,14 @@ namespace SympholightCore.Workflow.Blocks.Basic
 
                     if (fromProperty)
                     {
-                        var visiblePort = this.GetPort(ORS.bja);
+                        var visiblePort = this.GetPort(ImageBlockType.IsVisiblePort);
                         visiblePort?.SetValueFromOwner(this, newControlData.Data.IsVisible);
                     }
                 }
 
                 // Applied last, so the visibility property overrides any connected source.
                 var visibleProperty =
-                    (RuntimeBlockProperty<bool>)this.GetProperty(ORS.D.PropertyDescriptor);
+                    (RuntimeBlockProperty<bool>)this.GetProperty(ImageBlockType.VisibleInput.PropertyDescriptor);
                 if (visibleProperty != null)
                 {
                     newControlData.UpdatedVisible(visibleProperty.Value);
@@ -384,12 +384,12 @@ namespace SympholightCore.Workflow.Blocks.Basic
             var controlData = this.Content;
             if (controlData != null)
             {
-                if (connection.InPort.PortDescriptor == ORS.biy.PortDescriptor)
+                if (connection.InPort.PortDescriptor == ImageBlockType.UrlInput.PortDescriptor)
                 {
                     // The address property takes precedence over the port; see ResolveUrl.
                     controlData.UpdatedSource(this.ResolveUrl());
                 }
-                else if (connection.InPort.PortDescriptor == ORS.D.PortDescriptor)
+                else if (connection.InPort.PortDescriptor == ImageBlockType.VisibleInput.PortDescriptor)
                 {
                     controlData.UpdatedVisible(this.ShouldRender());
                 }
@@ -415,7 +415,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
                 // Address changes on the control are mirrored to the address output.
                 if (e.Value.Description == ApIFrame.PropertyUrl)
                 {
-                    var port = this.GetPort(ORS.biz);
+                    var port = this.GetPort(ImageBlockType.CurrentUrlPort);
                     if (port != null)
                     {
                         RuntimeProperty p = e.Value;
@@ -424,7 +424,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
                 }
                 else if (e.Value.Description == ApRect.PropertyVisible)
                 {
-                    var p = this.GetPort(ORS.bja);
+                    var p = this.GetPort(ImageBlockType.IsVisiblePort);
                     if (p != null)
                     {
                         RuntimeProperty property = e.Value;
@@ -445,14 +445,14 @@ namespace SympholightCore.Workflow.Blocks.Basic
             // The visibility property takes precedence over the port; with neither, the block
             // renders.
             bool shouldRender = true;
-            var p = this.GetProperty(ORS.D.PropertyDescriptor) as RuntimeBlockProperty<bool>;
+            var p = this.GetProperty(ImageBlockType.VisibleInput.PropertyDescriptor) as RuntimeBlockProperty<bool>;
             if (p != null)
             {
                 shouldRender = p.Value;
             }
             else
             {
-                RuntimeDataPort<bool> port = (RuntimeDataPort<bool>)this.GetPort(ORS.D.PortDescriptor);
+                RuntimeDataPort<bool> port = (RuntimeDataPort<bool>)this.GetPort(ImageBlockType.VisibleInput.PortDescriptor);
                 if (port != null)
                 {
                     shouldRender = port.CurrentValue;
@@ -473,14 +473,14 @@ namespace SympholightCore.Workflow.Blocks.Basic
             // Empty when neither the property nor the port exists.
             string result = "";
 
-            var p = this.GetProperty(ORS.biy.PropertyDescriptor) as RuntimeBlockProperty<string>;
+            var p = this.GetProperty(ImageBlockType.UrlInput.PropertyDescriptor) as RuntimeBlockProperty<string>;
             if (p != null)
             {
                 result = p.Value;
             }
             else
             {
-                RuntimeDataPort<string> port = (RuntimeDataPort<string>)this.GetPort(ORS.biy.PortDescriptor);
+                RuntimeDataPort<string> port = (RuntimeDataPort<string>)this.GetPort(ImageBlockType.UrlInput.PortDescriptor);
                 if (port != null)
                 {
                     result = port.CurrentValue;

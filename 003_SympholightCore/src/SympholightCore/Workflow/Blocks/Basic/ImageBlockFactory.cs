@@ -30,7 +30,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
         /// Design time model.
         /// </param>
         public ImageBlockFactory(RuntimeContent content, Model.IDesignTimeWorkflowModel designTime)
-            : base(ORS.K)
+            : base(ImageBlockType.BlockType)
         {
             this.content = content;
             this.designTimeModel = designTime;

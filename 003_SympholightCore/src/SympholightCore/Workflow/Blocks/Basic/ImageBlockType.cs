@@ -9,40 +9,40 @@ namespace SympholightCore.Workflow.Blocks.Basic
     /// visibility and address outputs follow the control. The type, port and property ids are
     /// this tree's own.
     /// </summary>
-    internal static class ORS
+    internal static class ImageBlockType
     {
         /// <summary>The block type.</summary>
-        public static readonly IBlockType K;
+        public static readonly IBlockType BlockType;
 
         /// <summary>The visibility input.</summary>
-        public static readonly InterchangeableInputDescriptor D;
+        public static readonly InterchangeableInputDescriptor VisibleInput;
 
         /// <summary>The address input.</summary>
-        public static readonly InterchangeableInputDescriptor biy;
+        public static readonly InterchangeableInputDescriptor UrlInput;
 
         /// <summary>The visibility output.</summary>
-        public static readonly BoolPortDescriptor bja;
+        public static readonly BoolPortDescriptor IsVisiblePort;
 
         /// <summary>The address output.</summary>
-        public static readonly StringPortDescriptor biz;
+        public static readonly StringPortDescriptor CurrentUrlPort;
 
-        static ORS()
+        static ImageBlockType()
         {
-            D = new InterchangeableInputDescriptor(
+            VisibleInput = new InterchangeableInputDescriptor(
                 new BoolPortDescriptor("Visible", "Visible", PortDirection.In, AllowedPortModes.Passive),
                 new BoolBlockPropertyDescriptor("Visible", "Visible", true, WorkflowPropertyAccess.DesignTimeRuntimeReadable, "Visible"),
                 InterchangeableInputType.Port);
-            biy = new InterchangeableInputDescriptor(
+            UrlInput = new InterchangeableInputDescriptor(
                 new StringPortDescriptor("Url", "Url", PortDirection.In, AllowedPortModes.Passive),
                 new StringBlockPropertyDescriptor("Url", "Url", string.Empty, WorkflowPropertyAccess.DesignTimeRuntimeReadable, "Url"),
                 InterchangeableInputType.Port);
-            bja = new BoolPortDescriptor("IsVisible", "Is visible", PortDirection.Out, AllowedPortModes.Active);
-            biz = new StringPortDescriptor("CurrentUrl", "Current url", PortDirection.Out, AllowedPortModes.Active);
+            IsVisiblePort = new BoolPortDescriptor("IsVisible", "Is visible", PortDirection.Out, AllowedPortModes.Active);
+            CurrentUrlPort = new StringPortDescriptor("CurrentUrl", "Current url", PortDirection.Out, AllowedPortModes.Active);
 
-            K = new BlockType("ApImageBlock", "Image", true,
-                new IPortDescriptor[] { bja, biz },
+            BlockType = new BlockType("ApImageBlock", "Image", true,
+                new IPortDescriptor[] { IsVisiblePort, CurrentUrlPort },
                 new BlockPropertyDescriptor[0],
-                new[] { D, biy });
+                new[] { VisibleInput, UrlInput });
         }
     }
 }
