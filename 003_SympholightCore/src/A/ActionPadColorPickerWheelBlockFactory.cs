@@ -26,7 +26,7 @@ namespace A
         /// <param name="designTimeContent">The design time content.</param>
         /// <param name="workflowModel">The workflow model.</param>
         public ActionPadColorPickerWheelBlockFactory(DesignTimeContent designTimeContent, IDesignTimeWorkflowModel workflowModel)
-            : base(DRS.K, ApColorPickerWheel.Class, designTimeContent, workflowModel, hierarchyElementClass)
+            : base(RectBlockType.BlockType, ApColorPickerWheel.Class, designTimeContent, workflowModel, hierarchyElementClass)
         {
         }
 

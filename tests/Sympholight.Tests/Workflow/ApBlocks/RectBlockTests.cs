@@ -23,11 +23,11 @@ namespace Sympholight.Tests.Workflow.ApBlocks
             {
                 var running = Assert.IsType<RectBlock>(runningBlock);
                 var control = Assert.IsType<ApColorPickerWheelImpl>(instance);
-                ActionPadBlockBench.SetProperty(block, DRS.biv.Identifier, false);
+                ActionPadBlockBench.SetProperty(block, RectBlockType.VisibleInput.Identifier, false);
 
                 Assert.True(BlockTestBench.WaitFor(() => !control.GetPropertyValue(ApRect.PropertyVisible)), "the picker was not hidden");
 
-                var red = (RuntimeDataPort<long>)running.FindPort(DRS.O.Identifier);
+                var red = (RuntimeDataPort<long>)running.FindPort(RectBlockType.CurrentRedPort.Identifier);
                 Assert.True(BlockTestBench.WaitFor(() =>
                 {
                     // the block takes no colour from its picker in its first 200 ms: the picker changes until one comes through

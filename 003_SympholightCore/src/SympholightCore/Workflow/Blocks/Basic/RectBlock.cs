@@ -66,12 +66,12 @@ namespace SympholightCore.Workflow.Blocks.Basic
         /// <summary>
         /// Current color.
         /// </summary>
-        private UFS currentColor;
+        private RectBlockColor currentColor;
 
         /// <summary>
         /// Pending color.
         /// </summary>
-        private UFS pendingColor;
+        private RectBlockColor pendingColor;
 
         #endregion
 
@@ -116,7 +116,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
             : base(
                 model,
                 notify,
-                DRS.K,
+                RectBlockType.BlockType,
                 content,
                 identifier,
                 data,
@@ -126,16 +126,16 @@ namespace SympholightCore.Workflow.Blocks.Basic
         {
             // Input ports are resolved once at construction; the color input carries a
             // ProPhotoColor and the four component inputs carry long values.
-            this.colorInPort = (RuntimeDataPort<ProPhotoColor>)this.GetPort(DRS.biq);
-            this.redInPort = this.GetPort(DRS.bit);
-            this.greenInPort = this.GetPort(DRS.biu);
-            this.blueInPort = this.GetPort(DRS.M);
-            this.alphaInPort = this.GetPort(DRS.S);
+            this.colorInPort = (RuntimeDataPort<ProPhotoColor>)this.GetPort(RectBlockType.ColorPort);
+            this.redInPort = this.GetPort(RectBlockType.RedPort);
+            this.greenInPort = this.GetPort(RectBlockType.GreenPort);
+            this.blueInPort = this.GetPort(RectBlockType.BluePort);
+            this.alphaInPort = this.GetPort(RectBlockType.AlphaPort);
 
             // Current and pending color start equal, so the timer sends nothing until the control
             // reports a color or a full send is forced.
-            this.currentColor.bln = ProPhotoColors.Black;
-            this.pendingColor.bln = ProPhotoColors.Black;
+            this.currentColor.Color = ProPhotoColors.Black;
+            this.pendingColor.Color = ProPhotoColors.Black;
 
             // The handler is removed in OnDestroy; until then the content object's event keeps
             // this block reachable.
@@ -175,10 +175,10 @@ namespace SympholightCore.Workflow.Blocks.Basic
 
             // When the visibility property is created, its value is copied to the visibility
             // output so the output is correct before any change event.
-            if (property.Descriptor.Identifier == DRS.biv.PropertyDescriptor.Identifier)
+            if (property.Descriptor.Identifier == RectBlockType.VisibleInput.PropertyDescriptor.Identifier)
             {
                 RuntimeBlockProperty<bool> p = (RuntimeBlockProperty<bool>)property;
-                RuntimeDataPort port = this.GetPort(DRS.biw);
+                RuntimeDataPort port = this.GetPort(RectBlockType.IsVisiblePort);
                 port?.SetValueFromOwner(this, p.Value);
             }
         }
@@ -195,12 +195,12 @@ namespace SympholightCore.Workflow.Blocks.Basic
 
             // When the visibility input port is created, its current value is copied to the
             // visibility output.
-            if (port.PortDescriptor == DRS.biv.PortDescriptor)
+            if (port.PortDescriptor == RectBlockType.VisibleInput.PortDescriptor)
             {
                 RuntimeDataPort data = port as RuntimeDataPort;
                 if (data != null)
                 {
-                    RuntimeDataPort p = this.GetPort(DRS.biw);
+                    RuntimeDataPort p = this.GetPort(RectBlockType.IsVisiblePort);
                     p?.SetValueFromOwner(this, data.CurrentValue);
                 }
             }
@@ -221,7 +221,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
             // changes are not.
             this.DelayCommandProcessing();
 
-            RuntimeDataPort port = this.GetPort(DRS.biw);
+            RuntimeDataPort port = this.GetPort(RectBlockType.IsVisiblePort);
             RuntimeProperty property = this.Content?.GetProperty(ApRect.PropertyVisible);
 
             // Without a visible property on the control, the port re-sends its own current value.
@@ -248,52 +248,52 @@ namespace SympholightCore.Workflow.Blocks.Basic
                     // Copying keeps a component's change flag only if that component moved by more
                     // than ColorTolerance, so the flags below select which outputs are sent.
                     RectBlock.CopyColor(ref this.currentColor, this.pendingColor);
-                    controlData.SetColor(this.currentColor.bln);
+                    controlData.SetColor(this.currentColor.Color);
 
                     RuntimeDataPort port;
 
                     // The color output is sent when any component changed.
-                    if (this.currentColor.blo || this.currentColor.blp || this.currentColor.M || this.currentColor.S || this.forceUpdate)
+                    if (this.currentColor.RedChanged || this.currentColor.GreenChanged || this.currentColor.BlueChanged || this.currentColor.AlphaChanged || this.forceUpdate)
                     {
-                        port = this.GetPort(DRS.D) as RuntimeDataPort;
-                        port?.SetValueFromOwner(this, this.currentColor.bln);
+                        port = this.GetPort(RectBlockType.CurrentColorPort) as RuntimeDataPort;
+                        port?.SetValueFromOwner(this, this.currentColor.Color);
                     }
 
                     long tempValue;
 
-                    if (this.currentColor.blo || this.forceUpdate)
+                    if (this.currentColor.RedChanged || this.forceUpdate)
                     {
                         // The component is scaled by 255 and truncated, e.g. 0.5 gives 127 and 1.0
                         // gives 255.
-                        tempValue = (byte)(this.currentColor.bln.R * 255);
+                        tempValue = (byte)(this.currentColor.Color.R * 255);
                         // The flag is cleared once sent, so an unchanged component is not sent
                         // again on the next tick.
-                        this.currentColor.blo = false;
-                        port = this.GetPort(DRS.O);
+                        this.currentColor.RedChanged = false;
+                        port = this.GetPort(RectBlockType.CurrentRedPort);
                         port?.SetValueFromOwner(this, tempValue);
                     }
 
-                    if (this.currentColor.blp || this.forceUpdate)
+                    if (this.currentColor.GreenChanged || this.forceUpdate)
                     {
-                        tempValue = (byte)(this.currentColor.bln.G * 255);
-                        this.currentColor.blp = false;
-                        port = this.GetPort(DRS.J);
+                        tempValue = (byte)(this.currentColor.Color.G * 255);
+                        this.currentColor.GreenChanged = false;
+                        port = this.GetPort(RectBlockType.CurrentGreenPort);
                         port?.SetValueFromOwner(this, tempValue);
                     }
 
-                    if (this.currentColor.M || this.forceUpdate)
+                    if (this.currentColor.BlueChanged || this.forceUpdate)
                     {
-                        tempValue = (byte)(this.currentColor.bln.B * 255);
-                        this.currentColor.M = false;
-                        port = this.GetPort(DRS.F);
+                        tempValue = (byte)(this.currentColor.Color.B * 255);
+                        this.currentColor.BlueChanged = false;
+                        port = this.GetPort(RectBlockType.CurrentBluePort);
                         port?.SetValueFromOwner(this, tempValue);
                     }
 
-                    if (this.currentColor.S || this.forceUpdate)
+                    if (this.currentColor.AlphaChanged || this.forceUpdate)
                     {
-                        tempValue = (byte)(this.currentColor.bln.A * 255);
-                        this.currentColor.S = false;
-                        port = this.GetPort(DRS.N);
+                        tempValue = (byte)(this.currentColor.Color.A * 255);
+                        this.currentColor.AlphaChanged = false;
+                        port = this.GetPort(RectBlockType.CurrentAlphaPort);
                         port?.SetValueFromOwner(this, tempValue);
                     }
 
@@ -318,57 +318,57 @@ namespace SympholightCore.Workflow.Blocks.Basic
             if (controlData != null)
             {
                 // Connecting a source applies its current value to the control at once.
-                if (connection.InPort.PortDescriptor == DRS.biq)
+                if (connection.InPort.PortDescriptor == RectBlockType.ColorPort)
                 {
                     RuntimeDataPort<ProPhotoColor> data = connection.OutPort as RuntimeDataPort<ProPhotoColor>;
                     if (data != null)
                     {
-                        this.currentColor.bln.R = data.CurrentValue.R;
-                        this.currentColor.bln.G = data.CurrentValue.G;
-                        this.currentColor.bln.B = data.CurrentValue.B;
-                        this.currentColor.bln.A = data.CurrentValue.A;
-                        controlData.SetColor(this.currentColor.bln);
+                        this.currentColor.Color.R = data.CurrentValue.R;
+                        this.currentColor.Color.G = data.CurrentValue.G;
+                        this.currentColor.Color.B = data.CurrentValue.B;
+                        this.currentColor.Color.A = data.CurrentValue.A;
+                        controlData.SetColor(this.currentColor.Color);
                     }
                 }
-                else if (connection.InPort.PortDescriptor == DRS.bit)
+                else if (connection.InPort.PortDescriptor == RectBlockType.RedPort)
                 {
                     RuntimeDataPort<long> data = connection.OutPort as RuntimeDataPort<long>;
                     if (data != null)
                     {
                         // The byte is clamped to 0 to 255 and scaled to 0 to 1, e.g. 128 gives
                         // about 0.502, 300 gives 1.0 and -5 gives 0.
-                        this.currentColor.bln.R = OneOverBYTE * RectBlock.ClampToByte(data.CurrentValue);
-                        controlData.SetColor(this.currentColor.bln);
+                        this.currentColor.Color.R = OneOverBYTE * RectBlock.ClampToByte(data.CurrentValue);
+                        controlData.SetColor(this.currentColor.Color);
                     }
                 }
-                else if (connection.InPort.PortDescriptor == DRS.biu)
+                else if (connection.InPort.PortDescriptor == RectBlockType.GreenPort)
                 {
                     RuntimeDataPort<long> data = connection.OutPort as RuntimeDataPort<long>;
                     if (data != null)
                     {
-                        this.currentColor.bln.G = OneOverBYTE * RectBlock.ClampToByte(data.CurrentValue);
-                        controlData.SetColor(this.currentColor.bln);
+                        this.currentColor.Color.G = OneOverBYTE * RectBlock.ClampToByte(data.CurrentValue);
+                        controlData.SetColor(this.currentColor.Color);
                     }
                 }
-                else if (connection.InPort.PortDescriptor == DRS.M)
+                else if (connection.InPort.PortDescriptor == RectBlockType.BluePort)
                 {
                     RuntimeDataPort<long> data = connection.OutPort as RuntimeDataPort<long>;
                     if (data != null)
                     {
-                        this.currentColor.bln.B = OneOverBYTE * RectBlock.ClampToByte(data.CurrentValue);
-                        controlData.SetColor(this.currentColor.bln);
+                        this.currentColor.Color.B = OneOverBYTE * RectBlock.ClampToByte(data.CurrentValue);
+                        controlData.SetColor(this.currentColor.Color);
                     }
                 }
-                else if (connection.InPort.PortDescriptor == DRS.S)
+                else if (connection.InPort.PortDescriptor == RectBlockType.AlphaPort)
                 {
                     RuntimeDataPort<long> data = connection.OutPort as RuntimeDataPort<long>;
                     if (data != null)
                     {
-                        this.currentColor.bln.A = OneOverBYTE * RectBlock.ClampToByte(data.CurrentValue);
-                        controlData.SetColor(this.currentColor.bln);
+                        this.currentColor.Color.A = OneOverBYTE * RectBlock.ClampToByte(data.CurrentValue);
+                        controlData.SetColor(this.currentColor.Color);
                     }
                 }
-                else if (connection.InPort.PortDescriptor == DRS.biv.PortDescriptor)
+                else if (connection.InPort.PortDescriptor == RectBlockType.VisibleInput.PortDescriptor)
                 {
                     // The visibility property, when present, takes precedence over the port value.
                     controlData.SetVisible(this.ShouldRender());
@@ -388,7 +388,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
 
             ApColorPickerWheelImpl controlData = this.Content;
             // Only the visibility property is forwarded to the control.
-            if (controlData != null && property.Descriptor.Identifier == DRS.biv.PropertyDescriptor.Identifier)
+            if (controlData != null && property.Descriptor.Identifier == RectBlockType.VisibleInput.PropertyDescriptor.Identifier)
             {
                 RuntimeBlockProperty<bool> p = property as RuntimeBlockProperty<bool>;
                 if (p != null)
@@ -407,21 +407,21 @@ namespace SympholightCore.Workflow.Blocks.Basic
         /// <param name="source">
         /// Right.
         /// </param>
-        private static void CopyColor(ref UFS target, UFS source)
+        private static void CopyColor(ref RectBlockColor target, RectBlockColor source)
         {
             // Flags are computed before the values are overwritten, since afterwards every
             // difference would be zero. A flag survives only if the source set it and the
             // component moved more than 0.001, about a quarter of one byte step (1/255 is about
             // 0.0039).
-            target.blo = source.blo && Math.Abs(target.bln.R - source.bln.R) > ColorTolerance;
-            target.blp = source.blp && Math.Abs(target.bln.G - source.bln.G) > ColorTolerance;
-            target.M = source.M && Math.Abs(target.bln.B - source.bln.B) > ColorTolerance;
-            target.S = source.S && Math.Abs(target.bln.A - source.bln.A) > ColorTolerance;
+            target.RedChanged = source.RedChanged && Math.Abs(target.Color.R - source.Color.R) > ColorTolerance;
+            target.GreenChanged = source.GreenChanged && Math.Abs(target.Color.G - source.Color.G) > ColorTolerance;
+            target.BlueChanged = source.BlueChanged && Math.Abs(target.Color.B - source.Color.B) > ColorTolerance;
+            target.AlphaChanged = source.AlphaChanged && Math.Abs(target.Color.A - source.Color.A) > ColorTolerance;
 
-            target.bln.R = source.bln.R;
-            target.bln.G = source.bln.G;
-            target.bln.B = source.bln.B;
-            target.bln.A = source.bln.A;
+            target.Color.R = source.Color.R;
+            target.Color.G = source.Color.G;
+            target.Color.B = source.Color.B;
+            target.Color.A = source.Color.A;
         }
 
         /// <summary>
@@ -464,7 +464,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
             {
                 if (e.Value.Description == ApRect.PropertyVisible)
                 {
-                    RuntimeDataPort port = this.GetPort(DRS.biw);
+                    RuntimeDataPort port = this.GetPort(RectBlockType.IsVisiblePort);
                     if (port != null)
                     {
                         object tempValue = e.Value.Value;
@@ -479,12 +479,12 @@ namespace SympholightCore.Workflow.Blocks.Basic
                     {
                         // All four flags start set; CopyColor then drops those whose component
                         // differs from the previous pending color by no more than ColorTolerance.
-                        UFS temp = default(UFS);
-                        temp.bln = tempValue;
-                        temp.blo = true;
-                        temp.blp = true;
-                        temp.M = true;
-                        temp.S = true;
+                        RectBlockColor temp = default(RectBlockColor);
+                        temp.Color = tempValue;
+                        temp.RedChanged = true;
+                        temp.GreenChanged = true;
+                        temp.BlueChanged = true;
+                        temp.AlphaChanged = true;
 
                         RectBlock.CopyColor(ref this.pendingColor, temp);
                     }
@@ -503,14 +503,14 @@ namespace SympholightCore.Workflow.Blocks.Basic
             bool shouldRender = true;
             // The visibility property takes precedence over the port; with neither, the block
             // renders.
-            RuntimeBlockProperty<bool> p = this.GetProperty(DRS.biv.PropertyDescriptor) as RuntimeBlockProperty<bool>;
+            RuntimeBlockProperty<bool> p = this.GetProperty(RectBlockType.VisibleInput.PropertyDescriptor) as RuntimeBlockProperty<bool>;
             if (p != null)
             {
                 shouldRender = p.Value;
             }
             else
             {
-                RuntimeDataPort<bool> port = (RuntimeDataPort<bool>)this.GetPort(DRS.biv.PortDescriptor);
+                RuntimeDataPort<bool> port = (RuntimeDataPort<bool>)this.GetPort(RectBlockType.VisibleInput.PortDescriptor);
                 if (port != null)
                 {
                     shouldRender = port.CurrentValue;

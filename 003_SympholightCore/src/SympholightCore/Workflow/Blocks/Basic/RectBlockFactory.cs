@@ -30,7 +30,7 @@ namespace SympholightCore.Workflow.Blocks.Basic
         /// Design time model.
         /// </param>
         public RectBlockFactory(RuntimeContent content, Model.IDesignTimeWorkflowModel designTime)
-            : base(DRS.K)
+            : base(RectBlockType.BlockType)
         {
             this.content = content;
             this.designTimeModel = designTime;

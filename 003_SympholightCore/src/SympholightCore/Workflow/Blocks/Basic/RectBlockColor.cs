@@ -6,21 +6,21 @@ namespace SympholightCore.Workflow.Blocks.Basic
     /// A colour of the rectangle block (RectBlock) with a flag per component (red, green, blue,
     /// alpha) telling whether that component changed and is still to be sent.
     /// </summary>
-    internal struct UFS
+    internal struct RectBlockColor
     {
         /// <summary>The colour.</summary>
-        public ProPhotoColor bln;
+        public ProPhotoColor Color;
 
         /// <summary>Red changed.</summary>
-        public bool blo;
+        public bool RedChanged;
 
         /// <summary>Green changed.</summary>
-        public bool blp;
+        public bool GreenChanged;
 
         /// <summary>Blue changed.</summary>
-        public bool M;
+        public bool BlueChanged;
 
         /// <summary>Alpha changed.</summary>
-        public bool S;
+        public bool AlphaChanged;
     }
 }
