@@ -150,8 +150,8 @@ namespace Sympholight.Tests.DaliEngine
                     design.RegisterBlockFactory(new DaliPushButtonDesignTimeBlockFactory(layer.Manager, observer, new ISystemDeviceType[] { DaliStdInputTypes.DaliStdInputPushButton }, design, new CallingThread()));
                     model.RegisterBlockFactory(new DaliPushButtonBlockFactory(layer.Manager, design, manager));
                     var tab = design.CreateTab("Main").TabIdentifier;
-                    var button = design.CreateDesignTimeBlock(BSS.BlockType, 0, 0, tab, device.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
-                    var onValue = (RuntimeDataPort<bool>) model.FindBlock(button.Id).Ports.Single(p => p.PortDescriptor == BSS.FromOnValuePort);
+                    var button = design.CreateDesignTimeBlock(DaliPushButtonBlockType.BlockType, 0, 0, tab, device.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                    var onValue = (RuntimeDataPort<bool>) model.FindBlock(button.Id).Ports.Single(p => p.PortDescriptor == DaliPushButtonBlockType.OnValuePort);
 
                     Assert.False(onValue.CurrentValue);
 

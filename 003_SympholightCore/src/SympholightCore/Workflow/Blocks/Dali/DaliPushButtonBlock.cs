@@ -20,7 +20,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
         public DaliPushButtonBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized blockInitialization, IDevicesManager devicesManager,
             ExternalDaliManager externalDaliTransport, Guid blockId, object propertyScopeId,
             WorkflowScheduleModes scheduleMode, Guid codeModuleId, Guid targetId)
-            : base(workflowModel, blockInitialization, BSS.BlockType, devicesManager, externalDaliTransport, blockId, propertyScopeId,
+            : base(workflowModel, blockInitialization, DaliPushButtonBlockType.BlockType, devicesManager, externalDaliTransport, blockId, propertyScopeId,
              scheduleMode, codeModuleId, targetId)
         {
         }
@@ -119,7 +119,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
         /// </summary>
         private void HandleButtonPressEvent(bool value)
         {
-            var targetOnPort = GetPort<bool, bool>(BSS.FromOnValuePort);
+            var targetOnPort = GetPort<bool, bool>(DaliPushButtonBlockType.OnValuePort);
             if (targetOnPort.CurrentValue != value)
             {
                 targetOnPort?.SetValueFromOwner(this, value);
@@ -143,7 +143,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
         private void HandleButtonPressEvent()
         {
             HandleButtonPressEvent(true);
-            var pressPort = GetPort(BSS.ResultPort) as IRuntimeEventPort;
+            var pressPort = GetPort(DaliPushButtonBlockType.PressPort) as IRuntimeEventPort;
             pressPort?.TriggerEvent();
 
             HandleButtonPressEvent(false);
@@ -154,7 +154,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
         private void HandleButtonReleaseEvent()
         {
             HandleButtonPressEvent(true);
-            var releasePort = GetPort(BSS.ErrorPort) as IRuntimeEventPort;
+            var releasePort = GetPort(DaliPushButtonBlockType.ReleasePort) as IRuntimeEventPort;
             releasePort?.TriggerEvent();
         }
         /// <summary>
@@ -163,7 +163,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
         private void HandleButtonShortPressEvent()
         {
             HandleButtonPressEvent(false);
-            var shortPressPort = GetPort(BSS.ShortButtonPressPort) as IRuntimeEventPort;
+            var shortPressPort = GetPort(DaliPushButtonBlockType.ShortPressPort) as IRuntimeEventPort;
             shortPressPort?.TriggerEvent();
         }
         /// <summary>
@@ -172,18 +172,18 @@ namespace SympholightCore.Workflow.Blocks.Dali
         private void HandleButtonPressReleasedEvent()
         {
             HandleButtonPressEvent(true);
-            var pressReleasedPort = GetPort(BSS.TimeoutPort) as IRuntimeEventPort;
+            var pressReleasedPort = GetPort(DaliPushButtonBlockType.PressReleasedPort) as IRuntimeEventPort;
             pressReleasedPort?.TriggerEvent();
             HandleButtonPressEvent(false);
         }
         private void HandleButtonStopHoldEvent()
         {
-            var stopHoldPort = GetPort(BSS.StopHoldPort) as IRuntimeEventPort;
+            var stopHoldPort = GetPort(DaliPushButtonBlockType.StopHoldPort) as IRuntimeEventPort;
             stopHoldPort?.TriggerEvent();
         }
         private void HandleButtonHoldEvent()
         {
-            var holdPort = GetPort(BSS.HoldPort) as IRuntimeEventPort;
+            var holdPort = GetPort(DaliPushButtonBlockType.HoldPort) as IRuntimeEventPort;
             holdPort?.TriggerEvent();
         }
     }

@@ -18,7 +18,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
         private readonly ExternalDaliManager _externalDaliTransport;
 
         public DaliPushButtonBlockFactory(IDevicesManager devicesManager, IDesignTimeWorkflowModel designTimeWorkflowModel, ExternalDaliManager externalDaliTransport)
-            : base(BSS.BlockType)
+            : base(DaliPushButtonBlockType.BlockType)
         {
             // All three dependencies are required and are checked in parameter order.
             if (devicesManager == null)
@@ -42,8 +42,8 @@ namespace SympholightCore.Workflow.Blocks.Dali
         internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized blockInitialization, Guid blockId, object propertyScopeId, WorkflowScheduleModes scheduleMode, Guid codeModuleId)
         {
             DaliPushButtonBlock ossTargetBlock = null;
-            // Returns null when no block has this id or the block is not an ESS.
-            ESS targetBlock = _designTimeWorkflowModel.FindBlockByBlockId(blockId) as ESS;
+            // Returns null when no block has this id or the block is not a DaliPushButtonDesignTimeBlock.
+            DaliPushButtonDesignTimeBlock targetBlock = _designTimeWorkflowModel.FindBlockByBlockId(blockId) as DaliPushButtonDesignTimeBlock;
 
             if (targetBlock != null)
             {

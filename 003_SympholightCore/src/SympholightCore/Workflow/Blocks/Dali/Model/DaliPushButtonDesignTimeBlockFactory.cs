@@ -27,14 +27,14 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
             IEnumerable<ISystemDeviceType> deviceTypes,
             IDesignTimeWorkflowModel model,
             ISynchronizationTarget synchronizationTarget)
-            : base(BSS.BlockType, devicesManager, deviceModelProvider, deviceTypes, model, synchronizationTarget, hierarchy)
+            : base(DaliPushButtonBlockType.BlockType, devicesManager, deviceModelProvider, deviceTypes, model, synchronizationTarget, hierarchy)
         {
         }
 
         protected override IDesignTimeBlock CreateTargetBlock(IDesignTimeWorkflowModel model, string target, double modelX, double modelY,
             Guid registrationModelIdentifier, Guid cloningToken, WorkflowScheduleModes scheduleMode, Guid id)
         {
-            return new ESS(model, target, modelX, modelY, registrationModelIdentifier, cloningToken, scheduleMode, id);
+            return new DaliPushButtonDesignTimeBlock(model, target, modelX, modelY, registrationModelIdentifier, cloningToken, scheduleMode, id);
         }
     }
 }
