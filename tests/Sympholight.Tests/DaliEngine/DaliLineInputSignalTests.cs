@@ -174,7 +174,7 @@ namespace Sympholight.Tests.DaliEngine
                     design.RegisterBlockFactory(new DaliAbsoluteInputDesignTimeBlockFactory(layer.Manager, observer, new ISystemDeviceType[] { DaliStdInputTypes.DaliStdInputAbsolute }, design, new CallingThread()));
                     model.RegisterBlockFactory(new DaliAbsoluteInputBlockFactory(layer.Manager, design, manager));
                     var tab = design.CreateTab("Main").TabIdentifier;
-                    var input = design.CreateDesignTimeBlock(FSS.BlockType, 0, 0, tab, device.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                    var input = design.CreateDesignTimeBlock(DaliAbsoluteInputBlockType.BlockType, 0, 0, tab, device.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
                     var value = (RuntimeDataPort<double>) model.FindBlock(input.Id).Ports.Single(p => p.PortDescriptor == USS.ValuePort);
 
                     // Instance type 2 (absolute input), event information 512 of at most 1023.

@@ -10,14 +10,14 @@ namespace SympholightCore.Workflow.Blocks.Dali
 {
     /// <summary>
     /// Generic input block limited to the absolute input type. It keeps the base signal handling
-    /// but uses FSS.BlockType.
+    /// but uses DaliAbsoluteInputBlockType.BlockType.
     /// </summary>
     internal sealed class DaliAbsoluteInputBlock : DaliGenericInputBlock
     {
         internal DaliAbsoluteInputBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized blockInitialization, IDevicesManager devicesManager,
             ExternalDaliManager externalDaliTransport, Guid blockId, object propertyScopeId,
             WorkflowScheduleModes scheduleMode, Guid codeModuleId, Guid targetId)
-            : base(FSS.BlockType, workflowModel, blockInitialization, devicesManager, externalDaliTransport, blockId, propertyScopeId,
+            : base(DaliAbsoluteInputBlockType.BlockType, workflowModel, blockInitialization, devicesManager, externalDaliTransport, blockId, propertyScopeId,
              scheduleMode, codeModuleId, targetId)
         {
         }

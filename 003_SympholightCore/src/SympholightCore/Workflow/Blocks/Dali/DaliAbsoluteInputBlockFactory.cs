@@ -18,7 +18,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
         private readonly ExternalDaliManager _externalDaliTransport;
 
         public DaliAbsoluteInputBlockFactory(IDevicesManager devicesManager, IDesignTimeWorkflowModel designTimeWorkflowModel, ExternalDaliManager externalDaliTransport)
-            : base(FSS.BlockType)
+            : base(DaliAbsoluteInputBlockType.BlockType)
         {
             // All three dependencies are required and are checked in parameter order.
             if (devicesManager == null)
@@ -42,8 +42,8 @@ namespace SympholightCore.Workflow.Blocks.Dali
         internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized blockInitialization, Guid blockId, object propertyScopeId, WorkflowScheduleModes scheduleMode, Guid codeModuleId)
         {
             DaliAbsoluteInputBlock ossTargetBlock = null;
-            // Returns null when no block has this id or the block is not an NSS.
-            NSS targetBlock = _designTimeWorkflowModel.FindBlockByBlockId(blockId) as NSS;
+            // Returns null when no block has this id or the block is not a DaliAbsoluteInputDesignTimeBlock.
+            DaliAbsoluteInputDesignTimeBlock targetBlock = _designTimeWorkflowModel.FindBlockByBlockId(blockId) as DaliAbsoluteInputDesignTimeBlock;
 
             if (targetBlock != null)
             {

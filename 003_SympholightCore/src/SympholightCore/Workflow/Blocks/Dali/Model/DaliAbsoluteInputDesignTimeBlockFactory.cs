@@ -26,14 +26,14 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
             IEnumerable<ISystemDeviceType> deviceTypes,
             IDesignTimeWorkflowModel model,
             ISynchronizationTarget synchronizationTarget)
-            : base(FSS.BlockType, devicesManager, deviceModelProvider, deviceTypes, model, synchronizationTarget, hierarchy)
+            : base(DaliAbsoluteInputBlockType.BlockType, devicesManager, deviceModelProvider, deviceTypes, model, synchronizationTarget, hierarchy)
         {
         }
 
         protected override IDesignTimeBlock CreateTargetBlock(IDesignTimeWorkflowModel model, string target, double modelX, double modelY,
             Guid registrationModelIdentifier, Guid cloningToken, WorkflowScheduleModes scheduleMode, Guid id)
         {
-            return new NSS(model, target, modelX, modelY, registrationModelIdentifier, cloningToken, scheduleMode, id);
+            return new DaliAbsoluteInputDesignTimeBlock(model, target, modelX, modelY, registrationModelIdentifier, cloningToken, scheduleMode, id);
         }
     }
 }
