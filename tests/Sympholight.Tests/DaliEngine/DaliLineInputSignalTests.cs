@@ -175,7 +175,7 @@ namespace Sympholight.Tests.DaliEngine
                     model.RegisterBlockFactory(new DaliAbsoluteInputBlockFactory(layer.Manager, design, manager));
                     var tab = design.CreateTab("Main").TabIdentifier;
                     var input = design.CreateDesignTimeBlock(DaliAbsoluteInputBlockType.BlockType, 0, 0, tab, device.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
-                    var value = (RuntimeDataPort<double>) model.FindBlock(input.Id).Ports.Single(p => p.PortDescriptor == USS.ValuePort);
+                    var value = (RuntimeDataPort<double>) model.FindBlock(input.Id).Ports.Single(p => p.PortDescriptor == DaliValueInputBlockDescriptors.ValuePort);
 
                     // Instance type 2 (absolute input), event information 512 of at most 1023.
                     Assert.True(SendUntil(() => standIn.SendDaliInputEvent(1, 4, 2, 512), () => value.CurrentValue == 512.0), "the value did not reach the block");
@@ -198,7 +198,7 @@ namespace Sympholight.Tests.DaliEngine
                     model.RegisterBlockFactory(new DaliGenericInputBlockFactory(layer.Manager, design, manager));
                     var tab = design.CreateTab("Main").TabIdentifier;
                     var input = design.CreateDesignTimeBlock(DaliGenericInputBlockType.BlockType, 0, 0, tab, device.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
-                    var raw = (RuntimeDataPort<long>) model.FindBlock(input.Id).Ports.Single(p => p.PortDescriptor == USS.RawValuePort);
+                    var raw = (RuntimeDataPort<long>) model.FindBlock(input.Id).Ports.Single(p => p.PortDescriptor == DaliValueInputBlockDescriptors.RawValuePort);
 
                     // Instance type 0 (generic input), event information 300.
                     Assert.True(SendUntil(() => standIn.SendDaliInputEvent(1, 7, 0, 300), () => raw.CurrentValue == 300), "the value did not reach the block");

@@ -35,7 +35,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
         {
             // The status starts invalid, so nothing is published before the first accepted signal.
             InitialiseStatusValue();
-            _targetUpdate = GetPort(USS.UpdatePort) as IRuntimeEventPort;
+            _targetUpdate = GetPort(DaliValueInputBlockDescriptors.UpdatePort) as IRuntimeEventPort;
         }
 
         public override bool IsTargetType(ISystemDeviceType instanceType)
@@ -105,12 +105,12 @@ namespace SympholightCore.Workflow.Blocks.Dali
 
             // Switching percent mode republishes the cached values immediately and fires Update,
             // but only once the status is valid.
-            if (property.Descriptor.Identifier == USS.PercentModeProperty.Identifier)
+            if (property.Descriptor.Identifier == DaliValueInputBlockDescriptors.PercentModeProperty.Identifier)
             {
                 _percentModeProperty = ((RuntimeBlockProperty<bool>)property).Value;
                 SetOutPortUint32Value(true);
             }
-            else if (property.Descriptor.Identifier == GSS.RequestUpdateProperty.Identifier)
+            else if (property.Descriptor.Identifier == DaliValueInputRequestUpdate.RequestUpdateProperty.Identifier)
             {
                 _requestUpdate = ((RuntimeBlockProperty<bool>)property).Value;
             }
@@ -133,30 +133,30 @@ namespace SympholightCore.Workflow.Blocks.Dali
             // Nothing is written until a valid status exists.
             if (!_statusValid) return;
 
-            SetPort(USS.RawValuePort, (long)_rawEventValueCurrent);
-            SetPort(USS.ResolutionPort, (long)_resolutionCurrent);
+            SetPort(DaliValueInputBlockDescriptors.RawValuePort, (long)_rawEventValueCurrent);
+            SetPort(DaliValueInputBlockDescriptors.ResolutionPort, (long)_resolutionCurrent);
 
             if (_percentModeProperty)
             {
                 // A max of 0 publishes 0 instead of dividing by zero.
                 if (_valueMax == 0)
                 {
-                    SetPort(USS.ValuePort, 0.0);
+                    SetPort(DaliValueInputBlockDescriptors.ValuePort, 0.0);
                 }
                 else
                 {
                     // The minimum plays no part here. Example: value 150 with max 200 gives 75.0,
                     // and min and max are then published as 0 and 100.
-                    SetPort(USS.ValuePort, ((_valueCurrent / (double)_valueMax) * 100.0));
+                    SetPort(DaliValueInputBlockDescriptors.ValuePort, ((_valueCurrent / (double)_valueMax) * 100.0));
                 }
-                SetPort(USS.ValueMinPort, 0.0);
-                SetPort(USS.ValueMaxPort, 100.0);
+                SetPort(DaliValueInputBlockDescriptors.ValueMinPort, 0.0);
+                SetPort(DaliValueInputBlockDescriptors.ValueMaxPort, 100.0);
             }
             else
             {
-                SetPort(USS.ValuePort, (double)_valueCurrent);
-                SetPort(USS.ValueMinPort, (double)_valueMin);
-                SetPort(USS.ValueMaxPort, (double)_valueMax);
+                SetPort(DaliValueInputBlockDescriptors.ValuePort, (double)_valueCurrent);
+                SetPort(DaliValueInputBlockDescriptors.ValueMinPort, (double)_valueMin);
+                SetPort(DaliValueInputBlockDescriptors.ValueMaxPort, (double)_valueMax);
             }
 
             if (updateEvent)

@@ -11,7 +11,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
     internal static class DaliGenericInputBlockType
     {
         public static readonly IBlockType BlockType = new BlockType("DaliGenericInput", "DaliGenericInput", false,
-            new IPortDescriptor[] { USS.ValuePort, USS.ValueMinPort, USS.ValueMaxPort, USS.RawValuePort, USS.ResolutionPort, USS.UpdatePort },
-            new BlockPropertyDescriptor[] { USS.PercentModeProperty, GSS.RequestUpdateProperty });
+            new IPortDescriptor[] { DaliValueInputBlockDescriptors.ValuePort, DaliValueInputBlockDescriptors.ValueMinPort, DaliValueInputBlockDescriptors.ValueMaxPort, DaliValueInputBlockDescriptors.RawValuePort, DaliValueInputBlockDescriptors.ResolutionPort, DaliValueInputBlockDescriptors.UpdatePort },
+            new BlockPropertyDescriptor[] { DaliValueInputBlockDescriptors.PercentModeProperty, DaliValueInputRequestUpdate.RequestUpdateProperty });
     }
 }

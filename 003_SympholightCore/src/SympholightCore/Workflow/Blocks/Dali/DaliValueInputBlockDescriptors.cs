@@ -8,7 +8,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
     /// and absolute input): the value with its range, the raw event value and resolution, and an
     /// event on each update; the value as a percentage of its maximum on request.
     /// </summary>
-    internal static class USS
+    internal static class DaliValueInputBlockDescriptors
     {
         public static readonly DoublePortDescriptor ValuePort = new DoublePortDescriptor("Value", "Value", PortDirection.Out);
         public static readonly DoublePortDescriptor ValueMinPort = new DoublePortDescriptor("ValueMin", "ValueMin", PortDirection.Out);

@@ -6,7 +6,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
     /// <summary>
     /// Property of the value input blocks: whether only a changed value fires the update event.
     /// </summary>
-    internal static class GSS
+    internal static class DaliValueInputRequestUpdate
     {
         public static readonly BoolBlockPropertyDescriptor RequestUpdateProperty =
             new BoolBlockPropertyDescriptor("RequestUpdate", "RequestUpdate", true, WorkflowPropertyAccess.DesignTimeRuntimeReadable, string.Empty);
