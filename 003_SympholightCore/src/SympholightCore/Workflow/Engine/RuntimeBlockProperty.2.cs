@@ -85,14 +85,14 @@ namespace SympholightCore.Workflow.Engine
                         {
                             if (!Owner.Compare(_securityToken))
                             {
-                                throw new UnauthorizedAccessException(SR.block_CannotChangeStateDuring);
+                                throw new UnauthorizedAccessException(WorkflowEngineStrings.block_CannotChangeStateDuring);
                             }
                         }
                         else
                         {
                             if (!Owner.IsSecurityToken(_securityToken))
                             {
-                                throw new UnauthorizedAccessException(SR.block_CannotChangeStateDuringNoDesign);
+                                throw new UnauthorizedAccessException(WorkflowEngineStrings.block_CannotChangeStateDuringNoDesign);
                             }
                         }
                     }
