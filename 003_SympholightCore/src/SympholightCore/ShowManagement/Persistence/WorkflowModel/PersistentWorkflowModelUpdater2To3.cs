@@ -58,8 +58,8 @@ namespace SympholightCore.ShowManagement.Persistence.WorkflowModel
                             {
                                 // The old value is Base64 text; it is decrypted with the old key,
                                 // then encrypted again with the newer scheme and stored as Base64.
-                                var unencriptedValue = Security.Decrypt(Convert.FromBase64String(property.Value), AD3.Key);
-                                property.Value = Convert.ToBase64String(Security.EncryptNew(unencriptedValue, AD3.IV, AD3.Salt));
+                                var unencriptedValue = Security.Decrypt(Convert.FromBase64String(property.Value), KaaHiveClientIdKeys.Key);
+                                property.Value = Convert.ToBase64String(Security.EncryptNew(unencriptedValue, KaaHiveClientIdKeys.IV, KaaHiveClientIdKeys.Salt));
                             }
                             catch (Exception)
                             {

@@ -6,7 +6,7 @@ namespace SympholightCore.Workflow.Blocks.Endpoints.Model;
 /// product's values are not in the repository; like the key material of the other blocks
 /// (A.SendMailDesignTimeBlock) they are all zero here.
 /// </summary>
-internal static class AD3
+internal static class KaaHiveClientIdKeys
 {
     internal static readonly byte[] Key = new byte[32];
 
