@@ -25,15 +25,15 @@ namespace A
     using System.Collections.Generic;
     using System.Linq;
 
-    internal class DNM : BlockType
+    internal class InnerBlockType : BlockType
     {
         /// <summary>
-        /// This set is shared by all DNM instances and only grows. Registering the same identifier
-        /// twice has no effect, and IsInner answers for any DNM type ever constructed.
+        /// This set is shared by all InnerBlockType instances and only grows. Registering the same identifier
+        /// twice has no effect, and IsInner answers for any InnerBlockType type ever constructed.
         /// </summary>
         private static readonly HashSet<string> m_innerBlocks = new HashSet<string>();
 
-        public DNM(string id, string name, bool hasVisibleIcon,
+        public InnerBlockType(string id, string name, bool hasVisibleIcon,
             IList<IPortDescriptor> ports = null, IList<BlockPropertyDescriptor> properties = null,
             IList<InterchangeableInputDescriptor> interchangeableInputs = null) :
             base(id, name, hasVisibleIcon, Ensure(ports), properties, interchangeableInputs)
@@ -41,7 +41,7 @@ namespace A
             m_innerBlocks.Add(Identifier);
         }
 
-        public DNM(string id, string name, bool hasVisibleIcon, bool hasVisibleFrame,
+        public InnerBlockType(string id, string name, bool hasVisibleIcon, bool hasVisibleFrame,
             IList<IPortDescriptor> ports = null, IList<BlockPropertyDescriptor> properties = null,
             IList<InterchangeableInputDescriptor> interchangeableInputs = null) :
             base(id, name, hasVisibleIcon, hasVisibleFrame,
