@@ -146,8 +146,8 @@ namespace A
                 {
                     YAM.agn
                 };
-            // The type is built with RNM, not BlockType as in the other definitions.
-            agb = new RNM(OPS.K(104342), OPS.K(23394), false, (IList<IPortDescriptor>)descriptors, (IList<BlockPropertyDescriptor>)propertyDescriptors, (IList<InterchangeableInputDescriptor>)null);
+            // The type is built with TriggerPortBlockType, not BlockType as in the other definitions.
+            agb = new TriggerPortBlockType(OPS.K(104342), OPS.K(23394), false, (IList<IPortDescriptor>)descriptors, (IList<BlockPropertyDescriptor>)propertyDescriptors, (IList<InterchangeableInputDescriptor>)null);
         }
     }
 }

@@ -10,7 +10,7 @@ namespace A
 	/// <summary>
 	/// AverageCalculator function block
 	/// </summary>
-	internal sealed class AverageCalculatorDesignTimeBlock: FNM
+	internal sealed class AverageCalculatorDesignTimeBlock: TriggerPortDesignTimeBlock
 	{
 		/// <summary>
 		/// The leading properties that stay in every configuration; UpdateProperties adds the

@@ -14,7 +14,7 @@ namespace A
     /// Design-time constant block: the current data type of the "Value" property decides which
     /// typed input/output port pair the block carries.
     /// </summary>
-    internal sealed class ConstantDesignTimeBlock : FNM
+    internal sealed class ConstantDesignTimeBlock : TriggerPortDesignTimeBlock
     {
         public ConstantDesignTimeBlock(IDesignTimeWorkflowModel workflowModel, double positionX, double positionY, Guid initialSize, Guid relativePosition, WorkflowScheduleModes scheduling, Guid id)
             : base(workflowModel, YAM.agb, positionX, positionY, initialSize, relativePosition, scheduling, id, null)
@@ -91,9 +91,9 @@ namespace A
                 YAM.ags
             };
             List<IDesignTimePort> list2 = base.CreateDesignTimePorts(ports);
-            // The optional ports go just before port JNM.ExecuteReplacement when it exists, so they keep a fixed
+            // The optional ports go just before port TriggerPortDescriptors.ExecuteReplacement when it exists, so they keep a fixed
             // place in the port order; otherwise they are appended.
-            IDesignTimePort port = base.GetPort(JNM.ExecuteReplacement);
+            IDesignTimePort port = base.GetPort(TriggerPortDescriptors.ExecuteReplacement);
             int num = -1;
             if (port != null)
             {

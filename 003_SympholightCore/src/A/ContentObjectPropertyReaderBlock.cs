@@ -16,7 +16,7 @@ namespace A
   /// Reads one runtime property of a chosen content object and exposes its value on a single output
   /// port, with an optional event input port toggled by a boolean property.
   /// </summary>
-  internal sealed class ContentObjectPropertyReaderBlock : FNM
+  internal sealed class ContentObjectPropertyReaderBlock : TriggerPortDesignTimeBlock
   {
     private DesignTimeContentObject contentObject;
     private OVM<StringDescriptionPair> propertySelection;
@@ -156,9 +156,9 @@ namespace A
       }
       // The event port toggle is handled after the base call, independently of the branches above.
       base.OnPropertyChanged(property);
-      if (property.Descriptor == JNM.UseOuterPort)
+      if (property.Descriptor == TriggerPortDescriptors.UseOuterPort)
       {
-        eventPort = ((IDesignTimeBlockProperty<bool>) property).Value ? JNM.ExecuteReplacement : null;
+        eventPort = ((IDesignTimeBlockProperty<bool>) property).Value ? TriggerPortDescriptors.ExecuteReplacement : null;
         UpdatePorts();
       }
     }
@@ -209,7 +209,7 @@ namespace A
     private List<IDesignTimeBlockProperty> GetBaseProperties()
     {
       var properties = new List<IDesignTimeBlockProperty>();
-      var property = FindProperty(JNM.UseOuterPort.Identifier);
+      var property = FindProperty(TriggerPortDescriptors.UseOuterPort.Identifier);
       if (property != null)
       {
         properties.Add(property);

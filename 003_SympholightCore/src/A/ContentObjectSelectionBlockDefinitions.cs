@@ -24,7 +24,7 @@ namespace A
 				ContentObjectProperty
 			};
 			// The third argument is true here, unlike the method block type, which passes false.
-			BlockTypeDefinition = new RNM(OPS.K(141638), OPS.K(141673), true, ports, properties, null);
+			BlockTypeDefinition = new TriggerPortBlockType(OPS.K(141638), OPS.K(141673), true, ports, properties, null);
 		}
 	}
 }

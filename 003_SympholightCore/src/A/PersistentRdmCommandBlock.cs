@@ -14,7 +14,7 @@ namespace A
     /// interchangeable inputs, each having a property, a port, an optional range and an optional
     /// pick list.
     /// </summary>
-    internal sealed class PersistentRdmCommandBlock : FNM
+    internal sealed class PersistentRdmCommandBlock : TriggerPortDesignTimeBlock
     {
         private readonly Torverex.Contracts.Internal.RdmCommand.IRdmCommandTemplateLibraryManager _libraryManager;
         /// <summary>
@@ -28,7 +28,7 @@ namespace A
             _libraryManager = libraryManager;
             // The flag is set before the libraries are loaded so that it is already in place when
             // the property changes raised during initialization run.
-            SetPropertyValue(JNM.UseOuterPort, true);
+            SetPropertyValue(TriggerPortDescriptors.UseOuterPort, true);
             // Selecting the initial library here runs through OnPropertyChanged, which fills the
             // commands and then builds the inputs.
             InitializeLibraries();

@@ -186,7 +186,7 @@ namespace A
                 ControllerProperty,
                 DeviceProperty
             };
-            BlockType = new RNM(EHC.H(55387), EHC.H(55432), true, portDescriptors, blockPropertyDescriptors, null);
+            BlockType = new TriggerPortBlockType(EHC.H(55387), EHC.H(55432), true, portDescriptors, blockPropertyDescriptors, null);
         }
 
         /// <summary>

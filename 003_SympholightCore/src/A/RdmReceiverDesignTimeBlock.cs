@@ -20,7 +20,7 @@ using System.Linq;
 
 namespace A
 {
-  internal sealed class RdmReceiverDesignTimeBlock : FNM
+  internal sealed class RdmReceiverDesignTimeBlock : TriggerPortDesignTimeBlock
   {
     /// <summary>
     /// Live blocks share one controller cache. The first entry in this set is the only block that
@@ -65,7 +65,7 @@ namespace A
       this.rdmManager.RdmDeviceDiscoveryEvent += new EventHandler<RdmDeviceDiscoveryEventArgs>(this.OnRdmDeviceDiscovery);
       systemModelProvider.DevicesChanged += new EventHandler<ListChangedEventArgs<ISystemDevice>>(this.OnDevicesChanged);
       systemModelProvider.DeviceDetailsChanged += new EventHandler<AssetNameChangedEventArgs>(this.OnDeviceRenamed);
-      this.SetPropertyValue<bool, bool>(JNM.UseOuterPort, true);
+      this.SetPropertyValue<bool, bool>(TriggerPortDescriptors.UseOuterPort, true);
       // Only the first live block seeds the cache from the system model. Later blocks reuse the
       // controllers already collected.
       if (Instances.First<RdmReceiverDesignTimeBlock>() == this)

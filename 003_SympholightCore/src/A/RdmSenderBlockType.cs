@@ -56,7 +56,7 @@ namespace A
                 TargetProperty,
                 DeviceIdProperty
             };
-            BlockType = new RNM(EHC.H(56496), EHC.H(56525), true, portDescriptors, blockPropertyDescriptors, null);
+            BlockType = new TriggerPortBlockType(EHC.H(56496), EHC.H(56525), true, portDescriptors, blockPropertyDescriptors, null);
         }
     }
 }

@@ -13,7 +13,7 @@ using System.Linq;
 
 namespace A
 {
-    internal sealed class ScriptDesignTimeBlock : FNM
+    internal sealed class ScriptDesignTimeBlock : TriggerPortDesignTimeBlock
     {
         // Script model
         private readonly ScriptModel _scriptModel;
@@ -36,7 +36,7 @@ namespace A
             : base(model, ScriptDescriptors.Block, x, y, iconId, layoutId, schedule, secondaryIconSetId, OPS.K(87093))
         {
             _scriptModel = scriptModel;
-            SetPropertyValue(JNM.UseOuterPort, true);
+            SetPropertyValue(TriggerPortDescriptors.UseOuterPort, true);
 
             // Fetch currently known script classes
             _availableClasses = _scriptModel.GetExecutableScriptClasses();
@@ -421,7 +421,7 @@ namespace A
                 = new List<IDesignTimePort>();
             
             // Re-add global port
-            IDesignTimePort globalSwitchPort = GetPort(JNM.ExecuteReplacement);
+            IDesignTimePort globalSwitchPort = GetPort(TriggerPortDescriptors.ExecuteReplacement);
             if (globalSwitchPort != null)
                 portList.Add(globalSwitchPort);
 

@@ -77,7 +77,7 @@ namespace A
 				EmailSubjectPortInterchangeableInputDescriptor,
 				EmailMessagePortInterchangeableInputDescriptor
 			};
-			Type = new RNM(OPS.K(88239), OPS.K(88266), false, (IList<IPortDescriptor>)ports, (IList<BlockPropertyDescriptor>)properties, (IList<InterchangeableInputDescriptor>)inputs);
+			Type = new TriggerPortBlockType(OPS.K(88239), OPS.K(88266), false, (IList<IPortDescriptor>)ports, (IList<BlockPropertyDescriptor>)properties, (IList<InterchangeableInputDescriptor>)inputs);
 		}
 	}
 }

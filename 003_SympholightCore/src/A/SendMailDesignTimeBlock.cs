@@ -7,7 +7,7 @@ using SympholightCore.Workflow.Persistence;
 
 namespace A
 {
-	internal sealed class SendMailDesignTimeBlock : FNM
+	internal sealed class SendMailDesignTimeBlock : TriggerPortDesignTimeBlock
 	{
 		internal static readonly byte[] DefaultEncryptionKey = new byte[32];
 
@@ -17,7 +17,7 @@ namespace A
 
 		public SendMailDesignTimeBlock(IDesignTimeWorkflowModel workflowModel, double x, double y, Guid id, Guid hyperlinkBlockId, WorkflowScheduleModes scheduleMode, Guid semanticBlockId) : base(workflowModel, SendMailBlockDescriptors.Type, x, y, id, hyperlinkBlockId, scheduleMode, semanticBlockId, OPS.K(51997))
 		{
-			this.SetPropertyValue<bool, bool>(JNM.UseOuterPort, true);
+			this.SetPropertyValue<bool, bool>(TriggerPortDescriptors.UseOuterPort, true);
 		}
 
 		public override void OverrideSavedPropertyValue(IDesignTimeBlockProperty property, ref string savedValue)

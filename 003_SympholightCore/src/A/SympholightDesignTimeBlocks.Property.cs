@@ -126,7 +126,7 @@ namespace A
       /// </summary>
       private void OnContentPropertyChanged(object sender, ValueEventArgs<RuntimeProperty> eventArgs)
       {
-         if (eventArgs.Value != contentProperty || GetPort(JNM.ExecuteReplacement) != null)
+         if (eventArgs.Value != contentProperty || GetPort(TriggerPortDescriptors.ExecuteReplacement) != null)
             return;
 
          UpdateOutput();

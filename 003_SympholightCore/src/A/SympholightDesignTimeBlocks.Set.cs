@@ -77,8 +77,8 @@ namespace A
          var eventPort = initiator as AEM;
          // With a trigger port the value is written only on that port's event. Without one, any
          // data port input writes it.
-         bool hasTriggerPort = GetPort(JNM.ExecuteReplacement) != null;
-         if ((hasTriggerPort && eventPort != null && eventPort.PortDescriptor == JNM.ExecuteReplacement) || (!hasTriggerPort && initiator is RuntimeDataPort))
+         bool hasTriggerPort = GetPort(TriggerPortDescriptors.ExecuteReplacement) != null;
+         if ((hasTriggerPort && eventPort != null && eventPort.PortDescriptor == TriggerPortDescriptors.ExecuteReplacement) || (!hasTriggerPort && initiator is RuntimeDataPort))
          {
             ApplyValue();
          }

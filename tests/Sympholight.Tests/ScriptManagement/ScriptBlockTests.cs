@@ -98,7 +98,7 @@ namespace Sympholight.Tests.ScriptManagement
                 ((IDesignTimeBlockProperty<HdrIntensity>)intensity.CurrentContent).Value = new HdrIntensity(0.5f, 0.25f);
                 var runtime = model.FindBlock(block.Id);
 
-                ((RuntimeEventInPort)runtime.FindPort(A.JNM.ExecuteReplacement.Identifier)).ReceiveEvent(null);
+                ((RuntimeEventInPort)runtime.FindPort(A.TriggerPortDescriptors.ExecuteReplacement.Identifier)).ReceiveEvent(null);
 
                 var last = calc.GetField("Last");
                 Assert.True(WaitFor(() => (long)last.GetValue(null) == 42L), "the script method was not called with the block's input");
@@ -121,7 +121,7 @@ namespace Sympholight.Tests.ScriptManagement
                 var input = block.InterchangeableInputs.Single(i => i.Identifier == "value");
                 input.CurrentContentType = InterchangeableInputType.Property;
                 ((IDesignTimeBlockProperty<long>)input.CurrentContent).Value = 1500L;
-                var trigger = (RuntimeEventInPort)model.FindBlock(block.Id).FindPort(A.JNM.ExecuteReplacement.Identifier);
+                var trigger = (RuntimeEventInPort)model.FindBlock(block.Id).FindPort(A.TriggerPortDescriptors.ExecuteReplacement.Identifier);
 
                 trigger.ReceiveEvent(null);
                 Thread.Sleep(700);

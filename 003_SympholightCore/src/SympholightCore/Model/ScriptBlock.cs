@@ -105,7 +105,7 @@ namespace SympholightCore.Model
                 var initInterp = initiator as IScriptInterpretation;
                 // The script runs only for a trigger event or a passive read of one of its data
                 // ports. Other initiators just return.
-                bool callScript = initInterp != null && initInterp.PortDescriptor == A.JNM.ExecuteReplacement;
+                bool callScript = initInterp != null && initInterp.PortDescriptor == A.TriggerPortDescriptors.ExecuteReplacement;
                 if (!callScript)
                 {
                     var data = initiator as RuntimeDataPort;

@@ -4,7 +4,7 @@ using SympholightCore.Workflow.Model.Descriptors;
 namespace SympholightCore.Model
 {
     /// <summary>
-    /// The script block's type: its execute port (A.JNM, which the designer A.ScriptDesignTimeBlock switches on), the
+    /// The script block's type: its execute port (A.TriggerPortDescriptors, which the designer A.ScriptDesignTimeBlock switches on), the
     /// script class and static method it calls, and how long a call may take. Its inputs follow the
     /// method's parameters (named as they are); the runtime writes out and ref results to ports
     /// "<name>_out" and the return value to "Return".
@@ -23,7 +23,7 @@ namespace SympholightCore.Model
         public static readonly Int64BlockPropertyDescriptor Timeout = new Int64BlockPropertyDescriptor("Timeout", "Timeout",
             0, WorkflowPropertyAccess.DesignTimeRuntimeReadable, "How long the block waits for the script call, in milliseconds (0: no limit).");
 
-        public static readonly IBlockType Block = new A.RNM("Script", "Script", false,
+        public static readonly IBlockType Block = new A.TriggerPortBlockType("Script", "Script", false,
             new IPortDescriptor[] { CommonDescriptors.EnablePort },
             new BlockPropertyDescriptor[] { ClassName, MethodName, Timeout });
     }

@@ -85,7 +85,7 @@ namespace A
         }
     }
 
-    internal static class JNM
+    internal static class TriggerPortDescriptors
     {
         public static int Reserved1;
         public static int Reserved2;
@@ -105,7 +105,7 @@ namespace A
         /// The replacement port is built in the static constructor so the attribute is attached
         /// before any block can use the descriptor.
         /// </summary>
-        static JNM()
+        static TriggerPortDescriptors()
         {
             ExecuteReplacement = new EventInPortDescriptor(OPS.K(6163), OPS.K(6180));
             // Values arriving on the replacement trigger port are marked as unqueued.
@@ -113,35 +113,35 @@ namespace A
         }
     }
 
-    internal sealed class RNM : BlockType
+    internal sealed class TriggerPortBlockType : BlockType
     {
-        public RNM(string id, string name, bool hasVisibleIcon,
+        public TriggerPortBlockType(string id, string name, bool hasVisibleIcon,
             IList<IPortDescriptor> ports = null, IList<BlockPropertyDescriptor> properties = null,
             IList<InterchangeableInputDescriptor> interchangeableInputs = null) :
             base(id, name, hasVisibleIcon, ports,
-                new List<BlockPropertyDescriptor>(new BlockPropertyDescriptor[] { JNM.UseOuterPort }.Union(properties ?? new BlockPropertyDescriptor[] { })),
+                new List<BlockPropertyDescriptor>(new BlockPropertyDescriptor[] { TriggerPortDescriptors.UseOuterPort }.Union(properties ?? new BlockPropertyDescriptor[] { })),
                 interchangeableInputs)
         {
         }
 
-        public RNM(string id, string name, bool hasVisibleIcon, bool hasVisibleFrame,
+        public TriggerPortBlockType(string id, string name, bool hasVisibleIcon, bool hasVisibleFrame,
             IList<IPortDescriptor> ports = null, IList<BlockPropertyDescriptor> properties = null,
             IList<InterchangeableInputDescriptor> interchangeableInputs = null) :
             base(id, name, hasVisibleIcon, hasVisibleFrame, ports,
-                new List<BlockPropertyDescriptor>(new BlockPropertyDescriptor[] { JNM.UseOuterPort }.Union(properties ?? new BlockPropertyDescriptor[] { })),
+                new List<BlockPropertyDescriptor>(new BlockPropertyDescriptor[] { TriggerPortDescriptors.UseOuterPort }.Union(properties ?? new BlockPropertyDescriptor[] { })),
                 interchangeableInputs)
         {
         }
     }
 
-    internal class FNM : DesignTimeBlock
+    internal class TriggerPortDesignTimeBlock : DesignTimeBlock
     {
         private readonly string m_replacementExecutePortName;
 
         // stores on workflow creation or s*nip port changing mode
         private readonly Dictionary<IDesignTimeDataPort, PortMode> m_originalPortsModes = new Dictionary<IDesignTimeDataPort, PortMode>();
 
-        public FNM(IDesignTimeWorkflowModel ownerWorkflow, IBlockType blockType, double x, double y, Guid targetId,
+        public TriggerPortDesignTimeBlock(IDesignTimeWorkflowModel ownerWorkflow, IBlockType blockType, double x, double y, Guid targetId,
             Guid mainId, WorkflowScheduleModes scheduleMode,
             Guid revisionId, string replacementExecutePortName = null) :
             base(ownerWorkflow, blockType, x, y, targetId, mainId, scheduleMode, revisionId, 80.0)
@@ -153,7 +153,7 @@ namespace A
             InterchangeableInputsChanged += OnInterchangeableInputsChanged;
         }
 
-        public FNM(IDesignTimeWorkflowModel ownerWorkflow, IBlockType blockType,
+        public TriggerPortDesignTimeBlock(IDesignTimeWorkflowModel ownerWorkflow, IBlockType blockType,
             string id, double x, double y, Guid targetId, Guid mainId, WorkflowScheduleModes scheduleMode,
             Guid revisionId, string replacementExecutePortName = null) : base(ownerWorkflow, blockType,
                 id, x, y, targetId, mainId, scheduleMode, revisionId, 80.0)
@@ -177,9 +177,9 @@ namespace A
 
         protected override void OnPropertyChanged(IDesignTimeBlockProperty property)
         {
-            // The descriptor is matched by reference, so only the shared JNM.UseOuterPort instance
+            // The descriptor is matched by reference, so only the shared TriggerPortDescriptors.UseOuterPort instance
             // triggers the port switch.
-            if (ReferenceEquals(property.Descriptor, JNM.UseOuterPort))
+            if (ReferenceEquals(property.Descriptor, TriggerPortDescriptors.UseOuterPort))
             {
                 // The cast assumes the UseOuterPort property is a bool property; this holds
                 // because that descriptor is a BoolBlockPropertyDescriptor.
@@ -187,9 +187,9 @@ namespace A
                 if (v)
                 {
                     // on property change add additional port                    
-                    if (GetPort(JNM.ExecuteReplacement) == null)
+                    if (GetPort(TriggerPortDescriptors.ExecuteReplacement) == null)
                     {
-                        var portsToAdd = CreateDesignTimePorts(new List<IPortDescriptor> { JNM.ExecuteReplacement });
+                        var portsToAdd = CreateDesignTimePorts(new List<IPortDescriptor> { TriggerPortDescriptors.ExecuteReplacement });
                         if (portsToAdd != null)
                         {
                             // CreateDesignTimePorts was given the single replacement descriptor,
@@ -197,7 +197,7 @@ namespace A
                             // renamed before AddPorts so that it joins the block already carrying
                             // its final display name.
                             var port = portsToAdd[0];
-                            port.DisplayName = m_replacementExecutePortName ?? JNM.ExecuteReplacement.DisplayName;
+                            port.DisplayName = m_replacementExecutePortName ?? TriggerPortDescriptors.ExecuteReplacement.DisplayName;
                             // block replacement should by active to ignore triggering others
                             AddPorts(portsToAdd);
                             // This runs after AddPorts. By then OnPortsChanged has already
@@ -237,7 +237,7 @@ namespace A
                 else
                 {
                     // on property change remove additional port
-                    RemovePorts(new IDesignTimePort[] { GetPort(JNM.ExecuteReplacement) });
+                    RemovePorts(new IDesignTimePort[] { GetPort(TriggerPortDescriptors.ExecuteReplacement) });
                     // Each input data port gets back the mode saved when the option was switched
                     // on, or when the port was added or swapped in. A port with no saved entry
                     // falls back to Passive.
@@ -309,7 +309,7 @@ namespace A
                 if (p != null)
                 {
                     m_originalPortsModes[p] = p.CurrentPortMode;
-                    p.CurrentPortMode = (GetPropertyValue(JNM.UseOuterPort) ? PortMode.Active : PortMode.Passive);
+                    p.CurrentPortMode = (GetPropertyValue(TriggerPortDescriptors.UseOuterPort) ? PortMode.Active : PortMode.Passive);
                 }
             }
         }
@@ -426,14 +426,14 @@ namespace A
         }
     }
 
-    internal class NNM : TargetBasedDesignTimeBlock
+    internal class TriggerPortTargetBasedDesignTimeBlock : TargetBasedDesignTimeBlock
     {
         private readonly string m_replacementExecutePortName;
 
         // stores on workflow creation or s*nip port changing mode
         private readonly Dictionary<IDesignTimeDataPort, PortMode> m_originalPortsModes = new Dictionary<IDesignTimeDataPort, PortMode>();
 
-        public NNM(IDesignTimeWorkflowModel ownerWorkflow, IBlockType blockType, string script, double x, double y,
+        public TriggerPortTargetBasedDesignTimeBlock(IDesignTimeWorkflowModel ownerWorkflow, IBlockType blockType, string script, double x, double y,
             Guid targetId, Guid mainId, WorkflowScheduleModes scheduleMode,
             Guid revisionId, string replacementExecutePortName = null) :
             base(ownerWorkflow, blockType, script, x, y, targetId, mainId, scheduleMode, revisionId, 80.0)
@@ -443,7 +443,7 @@ namespace A
             InterchangeableInputsChanged += OnInterchangeableInputsChanged;
         }
 
-        public NNM(IDesignTimeWorkflowModel ownerWorkflow, IBlockType blockType, string script, string name, double x, double y,
+        public TriggerPortTargetBasedDesignTimeBlock(IDesignTimeWorkflowModel ownerWorkflow, IBlockType blockType, string script, string name, double x, double y,
             Guid targetId, Guid mainId, WorkflowScheduleModes scheduleMode,
             Guid revisionId, string replacementExecutePortName = null) :
                 base(ownerWorkflow, blockType, script, name, x, y, targetId, mainId, scheduleMode, revisionId, 80.0)
@@ -468,19 +468,19 @@ namespace A
             // before ports are added or removed.
             base.OnPropertyChanged(property);
 
-            if (ReferenceEquals(property.Descriptor, JNM.UseOuterPort))
+            if (ReferenceEquals(property.Descriptor, TriggerPortDescriptors.UseOuterPort))
             {
                 var v = ((DesignTimeBlockProperty<bool>)property).Value;
                 if (v)
                 {
                     // on property change add additional port                    
-                    if (GetPort(JNM.ExecuteReplacement) == null)
+                    if (GetPort(TriggerPortDescriptors.ExecuteReplacement) == null)
                     {
-                        var portsToAdd = CreateDesignTimePorts(new List<IPortDescriptor> { JNM.ExecuteReplacement });
+                        var portsToAdd = CreateDesignTimePorts(new List<IPortDescriptor> { TriggerPortDescriptors.ExecuteReplacement });
                         if (portsToAdd != null)
                         {
                             var port = portsToAdd[0];
-                            port.DisplayName = m_replacementExecutePortName ?? JNM.ExecuteReplacement.DisplayName;
+                            port.DisplayName = m_replacementExecutePortName ?? TriggerPortDescriptors.ExecuteReplacement.DisplayName;
                             // block replacement should by active to ignore triggering others
                             AddPorts(portsToAdd);
                             // After the new trigger port is added, every input data port is saved
@@ -513,7 +513,7 @@ namespace A
                 else
                 {
                     // on property change remove additional port
-                    RemovePorts(new IDesignTimePort[] { GetPort(JNM.ExecuteReplacement) });
+                    RemovePorts(new IDesignTimePort[] { GetPort(TriggerPortDescriptors.ExecuteReplacement) });
                     // This restores saved modes, with Passive for any input port that has no
                     // entry.
                     for (int i2 = 0; i2 < Ports.Count; i2++)
@@ -570,7 +570,7 @@ namespace A
         protected override void OnInterchangeableInputTypeChanged(IDesignTimeInterchangeableInput interchangeableInput, IInterchangeableInputContent oldContent)
         {
             // The base runs first, then the new port is recorded and set according to
-            // UseOuterPort, as in FNM.
+            // UseOuterPort, as in TriggerPortDesignTimeBlock.
             base.OnInterchangeableInputTypeChanged(interchangeableInput, oldContent);
 
             if (interchangeableInput.CurrentContentType == InterchangeableInputType.Port)
@@ -580,7 +580,7 @@ namespace A
                 if (p != null)
                 {
                     m_originalPortsModes[p] = p.CurrentPortMode;
-                    p.CurrentPortMode = (GetPropertyValue(JNM.UseOuterPort) ? PortMode.Active : PortMode.Passive);
+                    p.CurrentPortMode = (GetPropertyValue(TriggerPortDescriptors.UseOuterPort) ? PortMode.Active : PortMode.Passive);
                 }
             }
         }

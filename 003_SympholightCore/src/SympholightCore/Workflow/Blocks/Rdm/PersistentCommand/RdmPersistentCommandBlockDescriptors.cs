@@ -25,7 +25,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm.PersistentCommand
         public static readonly ObjectPortDescriptor ResponseDescriptor =
             new ObjectPortDescriptor("Response", "Response", PortDirection.Out);
 
-        public static readonly IBlockType ManufacturedBlockType = new A.RNM("RdmPersistentCommand", "RdmPersistentCommand", true,
+        public static readonly IBlockType ManufacturedBlockType = new A.TriggerPortBlockType("RdmPersistentCommand", "RdmPersistentCommand", true,
             new IPortDescriptor[] { ResponseDescriptor }, new BlockPropertyDescriptor[] { CommandLibraryDescriptor, CommandDescriptor });
 
         /// <summary>
