@@ -16,7 +16,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Engine
     /// </summary>
     internal sealed class RdmObserverBlockUpdaterManager : IDisposable
     {
-        private readonly Dictionary<LayoutGroup, KeyValuePair<SHM, int>> _groupManagers = new Dictionary<LayoutGroup, KeyValuePair<SHM, int>>();
+        private readonly Dictionary<LayoutGroup, KeyValuePair<RdmLayoutGroupManager, int>> _groupManagers = new Dictionary<LayoutGroup, KeyValuePair<RdmLayoutGroupManager, int>>();
 
         public RdmObserverBlockUpdaterManager(ISystemModel systemModel, RdmModelManager rdmModelManager)
         {
@@ -34,7 +34,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Engine
         /// Hands out the manager of <paramref name="layoutGroup"/>'s fixtures, made on first use;
         /// null for no group or after Dispose.
         /// </summary>
-        public void InitializeInteractiveCollection(LayoutGroup layoutGroup, out SHM groupManager)
+        public void InitializeInteractiveCollection(LayoutGroup layoutGroup, out RdmLayoutGroupManager groupManager)
         {
             groupManager = null;
             if (layoutGroup == null)
@@ -48,12 +48,12 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Engine
                 if (_groupManagers.TryGetValue(layoutGroup, out var entry))
                 {
                     groupManager = entry.Key;
-                    _groupManagers[layoutGroup] = new KeyValuePair<SHM, int>(entry.Key, entry.Value + 1);
+                    _groupManagers[layoutGroup] = new KeyValuePair<RdmLayoutGroupManager, int>(entry.Key, entry.Value + 1);
                     return;
                 }
 
-                groupManager = new SHM(layoutGroup, SystemModel, RdmModelManager);
-                _groupManagers[layoutGroup] = new KeyValuePair<SHM, int>(groupManager, 1);
+                groupManager = new RdmLayoutGroupManager(layoutGroup, SystemModel, RdmModelManager);
+                _groupManagers[layoutGroup] = new KeyValuePair<RdmLayoutGroupManager, int>(groupManager, 1);
             }
         }
 
@@ -61,7 +61,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Engine
         /// Gives a group manager back (and clears the caller's reference); the last one to give it
         /// back disposes it.
         /// </summary>
-        public void DisposeInteractiveCollection(ref SHM groupManager)
+        public void DisposeInteractiveCollection(ref RdmLayoutGroupManager groupManager)
         {
             if (groupManager == null)
                 return;
@@ -75,7 +75,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Engine
 
                 if (entry.Value > 1)
                 {
-                    _groupManagers[manager.CurrentGroup] = new KeyValuePair<SHM, int>(manager, entry.Value - 1);
+                    _groupManagers[manager.CurrentGroup] = new KeyValuePair<RdmLayoutGroupManager, int>(manager, entry.Value - 1);
                     return;
                 }
 
@@ -87,11 +87,11 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Engine
 
         public void Dispose()
         {
-            SHM[] managers;
+            RdmLayoutGroupManager[] managers;
             lock (_groupManagers)
             {
                 IsDisposed = true;
-                managers = new SHM[_groupManagers.Count];
+                managers = new RdmLayoutGroupManager[_groupManagers.Count];
                 var i = 0;
                 foreach (var entry in _groupManagers.Values)
                     managers[i++] = entry.Key;

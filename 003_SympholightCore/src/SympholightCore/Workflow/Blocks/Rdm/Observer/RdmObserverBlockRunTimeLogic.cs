@@ -841,7 +841,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Observer
         /// <summary>
         /// The layout group manager that is used by the RDM observer block.
         /// </summary>
-        private SHM _selectedLayoutGroupManager;
+        private RdmLayoutGroupManager _selectedLayoutGroupManager;
 
         /// <summary>
         /// A concurrent collection that enqueues input RDM sensor events.
@@ -907,7 +907,7 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Observer
             if (_selectedLayoutGroupManager != null)
             {
                 _selectedLayoutGroupManager.Identifiers.CollectionChanged += IdentifierCollection_CollectionChanged;
-                _selectedLayoutGroupManager.K();
+                _selectedLayoutGroupManager.Reset();
             }
         }
 

@@ -23,7 +23,7 @@ namespace Sympholight.Core
 	/// <summary>
 	///     Helper class for mapping system model items to their respective RDM models.
 	/// </summary>
-	internal sealed class SHM : IDisposable
+	internal sealed class RdmLayoutGroupManager : IDisposable
 	{
         /// <summary>
         /// This hellper class is used to check which DMX paths are effective for outputs / controllers.
@@ -92,13 +92,13 @@ namespace Sympholight.Core
 		private readonly Timer resetTimer = new Timer();
 
 		/// <summary>
-		///     Initializes a new instance of the <see cref="SHM"/> class.
+		///     Initializes a new instance of the <see cref="RdmLayoutGroupManager"/> class.
 		/// </summary>
 		/// <param name="group">The <see cref="LayoutGroup"/> to manage.</param>
 		/// <param name="systemModel">The model of the system to manage.</param>
 		/// <param name="rdmModelManager">The manager that maintains the RDM model.</param>
 		/// <exception cref="ArgumentNullException">The <paramref name="group"/>, <paramref name="systemModel"/> or <paramref name="rdmModelManager"/> parameter is <b>null</b>.</exception>
-		public SHM(LayoutGroup group, ISystemModel systemModel, RdmModelManager rdmModelManager)
+		public RdmLayoutGroupManager(LayoutGroup group, ISystemModel systemModel, RdmModelManager rdmModelManager)
 		{
 			if (group == null)
 				throw new ArgumentNullException(OPS.K(52721));
@@ -140,7 +140,7 @@ namespace Sympholight.Core
         /// <summary>
 		///     Resets the group.
 		/// </summary>
-		public void K()
+		public void Reset()
 		{
             // MapGroup is built outside any lock, and itemPaths is then swapped under its lock.
             // The port map is rebuilt from the same snapshot before Remap reads itemPaths.
@@ -223,7 +223,7 @@ namespace Sympholight.Core
 				{
 					// MapDevice throws on a null Device, so a layout item without a device stops
 					// the whole mapping.
-					ICollection<DmxPath> value = SHM.MapDevice(layoutItem.Device);
+					ICollection<DmxPath> value = RdmLayoutGroupManager.MapDevice(layoutItem.Device);
 					if (value != null)
 					{
 						result[layoutItem.Id] = value;
@@ -248,7 +248,7 @@ namespace Sympholight.Core
 			foreach (LayoutItem current in items)
 			{
 				ICollection<DmxPath> system;
-				if ((system = SHM.MapDevice(current.Device)) != null)
+				if ((system = RdmLayoutGroupManager.MapDevice(current.Device)) != null)
 				{
 					result[current.Id] = system;
 				}
@@ -423,7 +423,7 @@ namespace Sympholight.Core
 				throw new ArgumentNullException(OPS.K(52849));
 
             IBusInterface busInterface = item.Device.FindSoleInterface(DmxSlaveBusInterface.Type);
-            return SHM.GetStartAddress(busInterface);
+            return RdmLayoutGroupManager.GetStartAddress(busInterface);
 		}
 
 		/// <summary>
@@ -464,7 +464,7 @@ namespace Sympholight.Core
                     LayoutItem layoutItem = layout.Elements[current] as LayoutItem;
 					if (layoutItem != null)
 					{
-                        idColl.UnionWith(SHM.CollectItemIdentifiers(map, layoutItem, rm));
+                        idColl.UnionWith(RdmLayoutGroupManager.CollectItemIdentifiers(map, layoutItem, rm));
 					}
 				}
             }
@@ -477,7 +477,7 @@ namespace Sympholight.Core
 		private void RestartResetTimer()
 		{
 			// Each call pushes the rebuild back by a full 1500 ms. A burst of events therefore
-			// causes one K call, 1500 ms after the last event in the burst.
+			// causes one Reset call, 1500 ms after the last event in the burst.
 			lock (this.resetTimer)
 			{
 				this.resetTimer.Enabled = false;
@@ -505,7 +505,7 @@ namespace Sympholight.Core
 			{
 				// Run under the itemPaths lock so a concurrent group change cannot alter the map
 				// while it is being enumerated.
-				c = SHM.CollectGroupIdentifiers(this.itemPaths, this.CurrentGroup, this.rdmModelManager.RunTimeModel);
+				c = RdmLayoutGroupManager.CollectGroupIdentifiers(this.itemPaths, this.CurrentGroup, this.rdmModelManager.RunTimeModel);
 			}
             if (c != null)
             {
@@ -789,9 +789,9 @@ namespace Sympholight.Core
 		/// <param name="e">The event data.</param>
 		private void OnResetTimerElapsed(object sender, ElapsedEventArgs e)
 		{
-			// This runs on a thread-pool thread, so K may run at the same time as event handlers.
+			// This runs on a thread-pool thread, so Reset may run at the same time as event handlers.
 			// The locks on itemPaths, controllerPortMap and identifiers are what coordinate them.
-			this.K();
+			this.Reset();
 		}
 
 		/// <summary>
@@ -822,7 +822,7 @@ namespace Sympholight.Core
                             this.itemPaths.AddRange(dictionary);
                         }
                         // BuildPortMapping takes the controllerPortMap lock while itemPaths is
-                        // locked. In K and Remove that same call runs without the itemPaths lock.
+                        // locked. In Reset and Remove that same call runs without the itemPaths lock.
                         lock (this.itemPaths)
                         {
                             this.BuildPortMapping(this.itemPaths);
