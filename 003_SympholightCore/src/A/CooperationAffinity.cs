@@ -1,33 +1,35 @@
+using SympholightCore.ShowManagement.Persistence.CooperationModel;
+
 namespace A
 {
 	/// <summary>
-	/// Priority starts at 1 unless the caller raises it.
+	/// Base affinity with a priority, a string form of its identifier, matching and conversion to a
+	/// persistent form.
 	/// </summary>
-	internal abstract class CooperationAffinity<TIdentifier> : CooperationAffinity
+	internal abstract class CooperationAffinity
 	{
-		private TIdentifier _identifier;
-		public delegate bool IdentifierParser(string stringIdentifier, out TIdentifier identifier);
+		private uint _priority;
+		internal abstract string GetIdentifierString();
 
-		protected CooperationAffinity(TIdentifier identifier)
+		internal abstract bool Matches(string identifier);
+
+		/// <summary>
+		/// The identifier as text: the key under which a cooperation device keeps the affinity.
+		/// </summary>
+		internal string GetIdentifier() => GetIdentifierString();
+
+		/// <summary>
+		/// Takes another identifier given as text; false when the text is no valid identifier of
+		/// this affinity (the identifier then stays).
+		/// </summary>
+		internal abstract bool ReplaceIdentifier(string identifier);
+
+		internal uint Priority
 		{
-			Priority = 1u;
-			Identifier = identifier;
+			get => _priority;
+			set => _priority = value;
 		}
 
-		protected CooperationAffinity(string stringIdentifier, IdentifierParser parseFunction)
-		{
-			Priority = 1u;
-			// If parsing fails, Identifier keeps the default value of TIdentifier.
-			if (parseFunction(stringIdentifier, out var identifier))
-			{
-				Identifier = identifier;
-			}
-		}
-
-		public TIdentifier Identifier
-		{
-			get => _identifier;
-			set => _identifier = value;
-		}
+		internal abstract PersistentCooperationAffinity ToPersistent();
 	}
 }
