@@ -4,7 +4,7 @@ using Torverex.Content.ActionPad.Controls.ContentModel;
 using Torverex.Content.ActionPad.Controls.Data;
 
 namespace Scripting {
-#if SCRIPTING_2_COPIES // the colour pickers are built from 005's ActionPadColorPicker{,Wheel}Control.cs
+#if COLOR_PICKER_COPIES // the colour pickers are built from 005's ActionPadColorPicker{,Wheel}Control.cs
 	/// <summary>
 	/// Colour picker wrapper. It exposes the picker's colour, background, shape, HSV text, layout,
 	/// visibility and the colour action it is mapped to. Identifier, DisplayName, ParentID, ID and
