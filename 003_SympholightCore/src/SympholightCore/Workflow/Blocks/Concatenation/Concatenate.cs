@@ -8,7 +8,7 @@ namespace SympholightCore.Workflow.Blocks.Concatenation
     /// (<c>&lt;token N/&gt;</c>) replaced by the value of the input port of token N. With value
     /// prepending the values are only collected and the result is given when the trigger port
     /// fires; without it every change of an input gives the result. Its runtime is
-    /// ConcatenateRuntimeBlock (HWM.cs). The type, port and property ids are this tree's own.
+    /// ConcatenateRuntimeBlock (ConcatenateRuntimeBlock.cs). The type, port and property ids are this tree's own.
     /// </summary>
     internal static class Concatenate
     {

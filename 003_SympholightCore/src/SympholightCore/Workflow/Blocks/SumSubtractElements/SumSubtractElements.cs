@@ -8,7 +8,7 @@ namespace SympholightCore.Workflow.Blocks.SumSubtractElements
     /// a property, identified by <see cref="DynamicArgumentBlock.PortNamePrefix"/> and its 1-based
     /// number) is added or subtracted by its character of Operations ('+' adds, any other
     /// subtracts); the result port carries the outcome. Its runtime is
-    /// SumSubtractElementsRuntimeBlock (QWM.cs). The type and port ids are this tree's own.
+    /// SumSubtractElementsRuntimeBlock (SumSubtractElementsRuntimeBlock.cs). The type and port ids are this tree's own.
     /// </summary>
     internal static class SumSubtractElements
     {

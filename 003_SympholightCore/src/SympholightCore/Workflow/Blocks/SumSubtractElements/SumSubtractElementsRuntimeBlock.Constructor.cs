@@ -7,7 +7,7 @@ namespace SympholightCore.Workflow.Blocks.SumSubtractElements
 {
     /// <summary>
     /// The half of the sum/subtract runtime block that was in no file: its constructor, and the
-    /// names under which QWM.cs reads the workflow's long and double data types.
+    /// names under which SumSubtractElementsRuntimeBlock.cs reads the workflow's long and double data types.
     /// </summary>
     internal sealed partial class SumSubtractElementsRuntimeBlock
     {
