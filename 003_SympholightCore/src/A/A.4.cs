@@ -517,7 +517,7 @@ namespace A
         }
     }
 
-    internal sealed class STS : IMenuModule
+    internal sealed class SystemSettingsPage : IMenuModule
     {
 		// ReSharper disable once InconsistentNaming
         private readonly log4net.ILog log = log4net.LogManager.GetLogger(OPS.K(5983), OPS.K(308035));
@@ -541,7 +541,7 @@ namespace A
         /// data-collection configuration. All changes go through the shared configuration object
         /// and are persisted by SaveConfiguration.
         /// </summary>
-        public STS(Torverex.Contracts.Internal.ISympholightConfigurationInternal sympholightConfigurationStore,
+        public SystemSettingsPage(Torverex.Contracts.Internal.ISympholightConfigurationInternal sympholightConfigurationStore,
 			// ReSharper disable once InconsistentNaming
             Torverex.Contracts.Internal.IPathHelper pathHelper, Torverex.Contracts.Internal.Engine.IEngineCoreInternal engineCore,
             Torverex.Devices.DataCollection.IDataCollector dataCollector, Torverex.Devices.Arrangement.LayoutModel layoutModel)

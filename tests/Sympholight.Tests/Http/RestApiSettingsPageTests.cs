@@ -40,7 +40,7 @@ namespace Sympholight.Tests.Http
             // settings page, and the REST API page then reads the same body as multipart
             var ui = new ContentManager(null);
             var systemConfiguration = new Menu("System Functions", "system", true);
-            systemConfiguration.AddModule(new STS(configuration, paths, null, null, null));
+            systemConfiguration.AddModule(new SystemSettingsPage(configuration, paths, null, null, null));
             systemConfiguration.AddModule(new NetworkSettingsAction(SympholightHardwareBase.Master, configuration, paths));
             ui.AddMenu(systemConfiguration);
             var server = HttpServerTests.StartServer(ui);

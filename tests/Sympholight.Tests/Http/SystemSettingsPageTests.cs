@@ -35,7 +35,7 @@ namespace Sympholight.Tests.Http
             // as SetupAdministrativeWebUI joins them: the admin UI, the system group, the settings page
             var ui = new ContentManager(null);
             var systemConfiguration = new Menu("System Functions", "system", true);
-            systemConfiguration.AddModule(new STS(configuration, new PathHelper(root, root, root), null, null, null));
+            systemConfiguration.AddModule(new SystemSettingsPage(configuration, new PathHelper(root, root, root), null, null, null));
             ui.AddMenu(systemConfiguration);
             var server = HttpServerTests.StartServer(ui);
             try

@@ -1308,7 +1308,7 @@ namespace SympholightCore.AppConfiguration
 			devicesFunctions.AddModule(new Http.Handlers.Pages.ConnectedDevicesPage(DevicesManager));
 
 			var systemConfiguration = new A.Menu("System Functions", "Controls base OS", false);
-			systemConfiguration.AddModule(new A.STS(m_configuration, PathHelper, Engine, DataCollector, m_modelLifetimeManager.LayoutModel));
+			systemConfiguration.AddModule(new A.SystemSettingsPage(m_configuration, PathHelper, Engine, DataCollector, m_modelLifetimeManager.LayoutModel));
 			systemConfiguration.AddModule(new Http.Service.DateTimeSettingsPage(m_configuration, PathHelper, PlatformFeatures, DateTimeProvider));
 			systemConfiguration.AddModule(new Http.Handlers.Pages.WebServerSettingsPage(m_configuration, PathHelper, m_userAuthorization));
 			systemConfiguration.AddModule(new Http.Actions.Pages.Settings.Network.NetworkSettingsAction(m_hardwareBase, m_configuration, PathHelper));
