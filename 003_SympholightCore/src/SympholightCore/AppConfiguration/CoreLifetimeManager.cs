@@ -1290,7 +1290,7 @@ namespace SympholightCore.AppConfiguration
 			var networkConfiguration = new A.Menu("Network Configuration", string.Empty, false);
 			networkConfiguration.AddModule(new Http.Service.StatusPage(m_hardwareBase, ENetSympholightDataProvider, DevicesManager, (EngineCore)Engine, ControllerTemperatureProvider, PlatformFeatures, BackupManager, DataCollector));
 			networkConfiguration.AddModule(new Http.Handlers.Pages.ShowOverviewPage(ShowFileManager, m_modelLifetimeManager.SystemModel, m_modelLifetimeManager.LayoutModel, DevicesManager, ((EngineCore)Engine).RuntimeContent));
-			networkConfiguration.AddModule(new A.FTS());
+			networkConfiguration.AddModule(new A.NetworkInterfacesPage());
 
 			var projectManagement = new A.Menu("Project Management", "Manage your project (show file) from a remote managment system", true);
 			projectManagement.AddModule(new Http.Handlers.Pages.ShowImportExportPage(ShowFileManager, SynchronizationTarget, PathHelper, m_modelLifetimeManager, BackupManager));
@@ -1319,7 +1319,7 @@ namespace SympholightCore.AppConfiguration
 			dmxFunctions.AddModule(new A.ArtNetSettingsPage(m_configuration, PathHelper));
 			dmxFunctions.AddModule(new Http.Pages.SacnSettingsPage(m_configuration, PathHelper));
 			dmxFunctions.AddModule(new A.RTS(m_configuration, PathHelper, ENetManager));
-			dmxFunctions.AddModule(new A.FTS());
+			dmxFunctions.AddModule(new A.NetworkInterfacesPage());
 
 			var videoManagement = new A.Menu("Direct Output Configuration", "Manages direct output to monitor via DirectX", true);
 			videoManagement.AddModule(new A.YTS(DirectXCapsUi));

@@ -7,7 +7,7 @@ namespace A {
   /// <summary>
   /// Displays network interface settings.
   /// </summary>
-  internal sealed class FTS : IMenuModule {
+  internal sealed class NetworkInterfacesPage : IMenuModule {
     /// <summary>
     /// The human-readable name of this section.
     /// </summary>
@@ -17,9 +17,9 @@ namespace A {
     /// </summary>
     private readonly string uri;
     /// <summary>
-    /// Initializes a new instance of the <see cref="FTS"/> class.
+    /// Initializes a new instance of the <see cref="NetworkInterfacesPage"/> class.
     /// </summary>
-    public FTS() {
+    public NetworkInterfacesPage() {
       title = OPS.K(317449);
       uri = OPS.K(317488);
     }
