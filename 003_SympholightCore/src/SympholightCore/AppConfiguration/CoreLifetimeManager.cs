@@ -1315,7 +1315,7 @@ namespace SympholightCore.AppConfiguration
 			systemConfiguration.AddModule(new A.BackupSettingsPage(m_configuration, SynchronizationTarget, PathHelper, BackupManager));
 
 			var dmxFunctions = new A.Menu("DMX Control Functions", "Controls Symplight compatible lighting equipment", true);
-			dmxFunctions.AddModule(new A.NTS(PlatformFeatures));
+			dmxFunctions.AddModule(new A.NetworkPortSettingsPage(PlatformFeatures));
 			dmxFunctions.AddModule(new A.ArtNetSettingsPage(m_configuration, PathHelper));
 			dmxFunctions.AddModule(new Http.Pages.SacnSettingsPage(m_configuration, PathHelper));
 			dmxFunctions.AddModule(new A.RTS(m_configuration, PathHelper, ENetManager));

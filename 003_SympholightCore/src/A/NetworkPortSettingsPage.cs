@@ -13,7 +13,7 @@ namespace A {
   /// <summary>
   /// Displays interface settings.
   /// </summary>
-  internal sealed class NTS : IMenuModule {
+  internal sealed class NetworkPortSettingsPage : IMenuModule {
     /// <summary>
     /// The logger.
     /// </summary>
@@ -31,10 +31,10 @@ namespace A {
     /// </summary>
     private readonly string uri;
     /// <summary>
-    /// Initializes a new instance of the <see cref="NTS"/> class.
+    /// Initializes a new instance of the <see cref="NetworkPortSettingsPage"/> class.
     /// </summary>
     /// <param name="platform">The platform provider object to use for configuration.</param>
-    public NTS(IPlatformFeatures platform) {
+    public NetworkPortSettingsPage(IPlatformFeatures platform) {
       this.platform = platform;
       this.title = OPS.K(318390);
       this.uri = OPS.K(318423);
