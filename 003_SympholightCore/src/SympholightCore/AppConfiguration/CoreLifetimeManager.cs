@@ -1318,7 +1318,7 @@ namespace SympholightCore.AppConfiguration
 			dmxFunctions.AddModule(new A.NetworkPortSettingsPage(PlatformFeatures));
 			dmxFunctions.AddModule(new A.ArtNetSettingsPage(m_configuration, PathHelper));
 			dmxFunctions.AddModule(new Http.Pages.SacnSettingsPage(m_configuration, PathHelper));
-			dmxFunctions.AddModule(new A.RTS(m_configuration, PathHelper, ENetManager));
+			dmxFunctions.AddModule(new A.InterfaceFilterSettingsPage(m_configuration, PathHelper, ENetManager));
 			dmxFunctions.AddModule(new A.NetworkInterfacesPage());
 
 			var videoManagement = new A.Menu("Direct Output Configuration", "Manages direct output to monitor via DirectX", true);

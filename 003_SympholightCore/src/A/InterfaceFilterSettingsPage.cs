@@ -12,7 +12,7 @@ namespace A {
   /// <summary>
   /// Manages the interface settings.
   /// </summary>
-  internal class RTS : IMenuModule {
+  internal class InterfaceFilterSettingsPage : IMenuModule {
     /// <summary>
     /// The logger.
     /// </summary>
@@ -38,12 +38,12 @@ namespace A {
     /// </summary>
     private readonly string uri;
     /// <summary>
-    /// Initializes a new instance of the <see cref="RTS"/> class.
+    /// Initializes a new instance of the <see cref="InterfaceFilterSettingsPage"/> class.
     /// </summary>
     /// <param name="cfg">The configuration.</param>
     /// <param name="pathHelper">The path helper.</param>
     /// <param name="enetManager">The eNet device manager.</param>
-    public RTS(ISympholightConfigurationInternal cfg, IPathHelper pathHelper, IENetManager enetManager) 
+    public InterfaceFilterSettingsPage(ISympholightConfigurationInternal cfg, IPathHelper pathHelper, IENetManager enetManager) 
     {
       configuration = cfg;
       this.pathHelper = pathHelper;
