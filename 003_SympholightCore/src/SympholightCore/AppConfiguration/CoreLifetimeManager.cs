@@ -1327,7 +1327,7 @@ namespace SympholightCore.AppConfiguration
 			videoManagement.AddModule(new A.MTS());
 
 			var videoManagementExperimental = new A.Menu("Direct Output Experimental", "Tweaks direct output to monitor via DirectX", true);
-			videoManagementExperimental.AddModule(new A.JTS(PlatformFeatures, docsWebUiFilesHandler));
+			videoManagementExperimental.AddModule(new A.ManagementPage(PlatformFeatures, docsWebUiFilesHandler));
 
 			AdministrativeWebUi.AddMenu(networkConfiguration);
 			AdministrativeWebUi.AddMenu(projectManagement);

@@ -13,7 +13,7 @@ namespace A {
   /// <summary>
   /// The management section: restart, power off, updates, reset and packet capture.
   /// </summary>
-  internal sealed class JTS : IMenuModule {
+  internal sealed class ManagementPage : IMenuModule {
     /// <summary>
     /// The platform features handler.
     /// </summary>
@@ -31,11 +31,11 @@ namespace A {
     /// </summary>
     private readonly string uri;
     /// <summary>
-    /// Initializes a new instance of the <see cref="JTS"/> class.
+    /// Initializes a new instance of the <see cref="ManagementPage"/> class.
     /// </summary>
     /// <param name="platform">The platform provider object to use for configuration.</param>
     /// <param name="hostHandler">The host platform HTTP GET handler.</param>
-    public JTS(IPlatformFeatures platform, DirectoryRequestHandler hostHandler) {
+    public ManagementPage(IPlatformFeatures platform, DirectoryRequestHandler hostHandler) {
       this.platform = platform;
       this.hostHandler = hostHandler;
       this.title = OPS.K(317121);
@@ -294,7 +294,7 @@ namespace A {
     /// <param name="data">Data to persist.</param>
     /// <param name="unpackingList">The list of archived paths to keep.</param>
     /// <returns>An error string, or null.</returns>
-    private static string WriteArchiveChunk(JTS.UnpackState unpackState, Stream data, List<string> unpackingList) {
+    private static string WriteArchiveChunk(ManagementPage.UnpackState unpackState, Stream data, List<string> unpackingList) {
       try {
         // The archive starts with an 8-byte header holding a 32-bit marker and a 32-bit entry
         // count, followed by 128-byte records, one per entry.
@@ -321,7 +321,7 @@ namespace A {
             string fileName = Encoding.UTF8.GetString(scratchBuffer, 0, 120).TrimEnd((char)0);
             // A name that resolves outside the target directory rejects the whole archive before
             // anything is written.
-            if (JTS.ResolveInTarget(unpackState.TargetPath, fileName) == null) {
+            if (ManagementPage.ResolveInTarget(unpackState.TargetPath, fileName) == null) {
               return OPS.K(317038);
             }
             long fileSize = BitConverter.ToInt64(scratchBuffer, 120);
@@ -466,7 +466,7 @@ namespace A {
       public List<string> CreatedFiles;
       public FileStream OutputFile;
       public string TargetPath;
-      public JTS.UnpackState Unpack;
+      public ManagementPage.UnpackState Unpack;
       public long BufferedLength;
       public MemoryStream Buffer;
       public bool Completed;
@@ -483,7 +483,7 @@ namespace A {
             // Only the last part of the file name is kept, so any directories in the client's name
             // are dropped.
             string plainName = Path.GetFileName(filename);
-            string outputPath = JTS.ResolveInTarget(this.TargetPath, plainName);
+            string outputPath = ManagementPage.ResolveInTarget(this.TargetPath, plainName);
             if (outputPath == null) {
               this.Error = "Invalid file name.";
               return;
@@ -491,7 +491,7 @@ namespace A {
             this.CreatedFiles.Add(plainName);
             this.OutputFile = new FileStream(outputPath, FileMode.Create, FileAccess.Write);
           } else {
-            this.Unpack = new JTS.UnpackState { TargetPath = this.TargetPath };
+            this.Unpack = new ManagementPage.UnpackState { TargetPath = this.TargetPath };
           }
         }
         // The buffer is flushed before a chunk would push it over one mebibyte, so each batch
@@ -507,7 +507,7 @@ namespace A {
           } else if (this.Unpack != null) {
             // The result replaces any earlier error; a null result marks this batch as written
             // successfully.
-            this.Error = JTS.WriteArchiveChunk(this.Unpack, this.Buffer, this.CreatedFiles);
+            this.Error = ManagementPage.WriteArchiveChunk(this.Unpack, this.Buffer, this.CreatedFiles);
           }
           this.Buffer.Position = 0;
           this.Buffer.SetLength(0);
@@ -534,7 +534,7 @@ namespace A {
           this.OutputFile = null;
           this.Completed = true;
         } else if (this.Unpack != null) {
-          this.Error = JTS.WriteArchiveChunk(this.Unpack, this.Buffer, this.CreatedFiles);
+          this.Error = ManagementPage.WriteArchiveChunk(this.Unpack, this.Buffer, this.CreatedFiles);
           // An archive only counts as complete if its header was read and every listed entry was
           // fully written.
           this.Completed = this.Unpack.HeaderParsed && this.Unpack.Entries.Count == 0;
