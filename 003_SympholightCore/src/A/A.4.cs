@@ -740,7 +740,7 @@ namespace A
 
             // The view is always rebuilt from the stored configuration, not from the submitted
             // form. After a rejected submit it therefore shows the previous values.
-            var sectionViewModel = new GBS(configuration.Name, configuration.EngineFps.ToString(), configuration.IsAutoRestoreProjectEnabled,
+            var sectionViewModel = new GeneralSettingsTemplate(configuration.Name, configuration.EngineFps.ToString(), configuration.IsAutoRestoreProjectEnabled,
                 configuration.AutoSaveInterval, configuration.IsAutomaticNodeReplacementEnabled,
                 configuration.MaximumLogFileAge.ToString(), configuration.LogDebugToFile, configuration.IsEbusDebuggingEnabled, errorMessage, info);
             sectionViewModel.N(OPS.K(307920));

@@ -5,7 +5,7 @@ namespace A {
 	/// Template of the general settings section: a form with the current values, posted back to
 	/// the page, and the reset and push buttons of the data-collection configuration.
 	/// </summary>
-	internal class GBS : PageSectionTemplate {
+	internal class GeneralSettingsTemplate : PageSectionTemplate {
 		private readonly string name;
 		private readonly string engineFps;
 		private readonly bool autoRestoreProject;
@@ -17,7 +17,7 @@ namespace A {
 		private readonly string errorMessage;
 		private readonly string infoMessage;
 
-		public GBS(string name, string engineFps, bool autoRestoreProject, int autoSaveInterval, bool automaticNodeReplacement, string maximumLogFileAge, bool logDebugToFile, bool ebusDebugging, string errorMessage, string infoMessage) {
+		public GeneralSettingsTemplate(string name, string engineFps, bool autoRestoreProject, int autoSaveInterval, bool automaticNodeReplacement, string maximumLogFileAge, bool logDebugToFile, bool ebusDebugging, string errorMessage, string infoMessage) {
 			this.name = name;
 			this.engineFps = engineFps;
 			this.autoRestoreProject = autoRestoreProject;
