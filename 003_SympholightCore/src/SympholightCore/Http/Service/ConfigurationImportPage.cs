@@ -108,7 +108,7 @@ namespace SympholightCore.Http.Service
                 {
                     // return raw status value
                     var data = !loadedSuccessfully
-                        ? new OBS(responseString, errorMessage).K()
+                        ? new ActionFailedTemplate(responseString, errorMessage).K()
                         : new RBS(responseString, statusMessage).K();
 
                     httpContext.SendAndClose(data, EHC.H(285015));

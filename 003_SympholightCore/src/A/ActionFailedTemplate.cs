@@ -2,11 +2,11 @@ namespace A {
 	/// <summary>
 	/// Template of a UI page section showing a failed action.
 	/// </summary>
-	internal class OBS : PageSectionTemplate {
+	internal class ActionFailedTemplate : PageSectionTemplate {
 		private readonly object detail;
 		private readonly object error;
 
-		public OBS(object detail, object error) {
+		public ActionFailedTemplate(object detail, object error) {
 			this.detail = detail;
 			this.error = error;
 		}
