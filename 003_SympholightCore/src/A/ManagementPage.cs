@@ -84,7 +84,7 @@ namespace A {
           }
           if (performWebUpdate) {
             var htmlResponse = htmlCode.Equals((int)HttpStatusCode.OK)
-              ? new RBS(errorDetail, updateConfirmation).K()
+              ? new ActionCompletedTemplate(errorDetail, updateConfirmation).K()
               : new ActionFailedTemplate(errorDetail, updateError).K();
             // The response is sent and closed before the restart, because the restart would
             // otherwise cut the client off without an answer.

@@ -109,7 +109,7 @@ namespace SympholightCore.Http.Service
                     // return raw status value
                     var data = !loadedSuccessfully
                         ? new ActionFailedTemplate(responseString, errorMessage).K()
-                        : new RBS(responseString, statusMessage).K();
+                        : new ActionCompletedTemplate(responseString, statusMessage).K();
 
                     httpContext.SendAndClose(data, EHC.H(285015));
                     return ContentManager.HandledResults;

@@ -593,7 +593,7 @@ namespace SympholightCore.Http.Handlers.Pages
 				// an export falls through to show the normal page with its status.
 				if (isImportShow)
 				{
-					var result = !success ? new ActionFailedTemplate(statusString, showActionErrors).K() : new RBS(statusString, showActionStatus).K();
+					var result = !success ? new ActionFailedTemplate(statusString, showActionErrors).K() : new ActionCompletedTemplate(statusString, showActionStatus).K();
 					context.SendAndClose(result, OPS.K(313542));
 					return ContentManager.HandledResults;
 				}

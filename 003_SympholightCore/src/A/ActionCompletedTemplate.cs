@@ -2,11 +2,11 @@ namespace A {
 	/// <summary>
 	/// Template of a UI page section showing a completed action.
 	/// </summary>
-	internal class RBS : PageSectionTemplate {
+	internal class ActionCompletedTemplate : PageSectionTemplate {
 		private readonly object detail;
 		private readonly object info;
 
-		public RBS(object detail, object info) {
+		public ActionCompletedTemplate(object detail, object info) {
 			this.detail = detail;
 			this.info = info;
 		}
