@@ -95,7 +95,7 @@ namespace SympholightCore.Http.Service
             }
 
             // generate the actual status page
-            var status = new PCS(this.lifetimeManager.IsDirty);
+            var status = new UnsavedChangesTemplate(this.lifetimeManager.IsDirty);
 
             // add it
             var result = new PageResult(this.Title, status.K(), HttpStatusCode.OK, null);

@@ -314,7 +314,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			{
 				// Either the local model or the distributed data hub having unsaved changes counts
 				// as unsaved.
-				var controller = new PCS(modelLifetimeManager.IsDirty || ((IEditableModel)dataHubClient).IsDirty);
+				var controller = new UnsavedChangesTemplate(modelLifetimeManager.IsDirty || ((IEditableModel)dataHubClient).IsDirty);
 				MenuResult result = new PageResult(Title, controller.K(), HttpStatusCode.OK, null);
 				return new[] { result };
 			}

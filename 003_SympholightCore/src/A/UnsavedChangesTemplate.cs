@@ -2,10 +2,10 @@ namespace A {
 	/// <summary>
 	/// Template of a UI page section showing whether the show has unsaved changes.
 	/// </summary>
-	internal class PCS : PageSectionTemplate {
+	internal class UnsavedChangesTemplate : PageSectionTemplate {
 		private readonly object isDirty;
 
-		public PCS(object isDirty) {
+		public UnsavedChangesTemplate(object isDirty) {
 			this.isDirty = isDirty;
 		}
 
