@@ -485,7 +485,7 @@ namespace SympholightCore.Http.Handlers.Pages
 					creditManager.AdditionalCreditsNeeded);
 			}
 
-			var edit = new WCS(
+			var edit = new ShowOverviewTemplate(
 				name,
 				saveTimestampString,
 				layoutInfo,

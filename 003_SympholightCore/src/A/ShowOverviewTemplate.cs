@@ -2,7 +2,7 @@ namespace A {
 	/// <summary>
 	/// Template of a UI page section showing the show overview.
 	/// </summary>
-	internal class WCS : PageSectionTemplate {
+	internal class ShowOverviewTemplate : PageSectionTemplate {
 		private readonly object name;
 		private readonly object saveTimestamp;
 		private readonly object layoutInfo;
@@ -12,7 +12,7 @@ namespace A {
 		private readonly object creditsNeeded;
 		private readonly object contentInfo;
 
-		public WCS(object name, object saveTimestamp, object layoutInfo, object deviceInfo, object creditsInfo, object devicesOffline, object creditsNeeded, object contentInfo) {
+		public ShowOverviewTemplate(object name, object saveTimestamp, object layoutInfo, object deviceInfo, object creditsInfo, object devicesOffline, object creditsNeeded, object contentInfo) {
 			this.name = name;
 			this.saveTimestamp = saveTimestamp;
 			this.layoutInfo = layoutInfo;
