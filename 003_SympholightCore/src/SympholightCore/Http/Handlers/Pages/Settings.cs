@@ -183,7 +183,7 @@ namespace SympholightCore.Http.Handlers.Pages
 
 			// The form is filled from the configuration as it is after any update, so a successful
 			// post shows the new port and username.
-			var editController = new XCS(
+			var editController = new WebServerLoginTemplate(
 				configuration.WebserverPort.ToString(),
 				configuration.Username,
 				validationFailureCause,

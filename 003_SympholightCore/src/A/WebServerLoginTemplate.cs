@@ -2,14 +2,14 @@ namespace A {
 	/// <summary>
 	/// Template of a UI page section showing the web server login settings.
 	/// </summary>
-	internal class XCS : PageSectionTemplate {
+	internal class WebServerLoginTemplate : PageSectionTemplate {
 		private readonly object webserverPort;
 		private readonly object username;
 		private readonly object validationFailure;
 		private readonly object info;
 		private readonly object error;
 
-		public XCS(object webserverPort, object username, object validationFailure, object info, object error) {
+		public WebServerLoginTemplate(object webserverPort, object username, object validationFailure, object info, object error) {
 			this.webserverPort = webserverPort;
 			this.username = username;
 			this.validationFailure = validationFailure;
