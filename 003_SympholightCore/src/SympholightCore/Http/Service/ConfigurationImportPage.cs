@@ -117,7 +117,7 @@ namespace SympholightCore.Http.Service
             }
 
             // generate the actual status page
-            var status = new YUS(this.lifetimeManager.IsDirty, errorMessage, statusMessage);
+            var status = new ShowFileStateTemplate(this.lifetimeManager.IsDirty, errorMessage, statusMessage);
 
             // add it
             var result = new PageResult(this.Title, status.K(), HttpStatusCode.OK, null);

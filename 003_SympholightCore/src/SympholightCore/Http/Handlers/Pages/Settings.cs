@@ -600,7 +600,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 
 			bool needsSaving = modelLifetimeManager.IsDirty || ((IEditableModel)dataHubClient).IsDirty;
-			var viewData = new YUS(needsSaving, showActionErrors, showActionStatus);
+			var viewData = new ShowFileStateTemplate(needsSaving, showActionErrors, showActionStatus);
 			return new MenuResult[]
 			{
 				new PageResult(Title, viewData.K(), HttpStatusCode.OK, null),

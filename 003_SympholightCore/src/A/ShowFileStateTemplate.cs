@@ -2,12 +2,12 @@ namespace A {
 	/// <summary>
 	/// Template of a UI page section showing the show file state.
 	/// </summary>
-	internal class YUS : PageSectionTemplate {
+	internal class ShowFileStateTemplate : PageSectionTemplate {
 		private readonly object needsSaving;
 		private readonly object error;
 		private readonly object info;
 
-		public YUS(object needsSaving, object error, object info) {
+		public ShowFileStateTemplate(object needsSaving, object error, object info) {
 			this.needsSaving = needsSaving;
 			this.error = error;
 			this.info = info;
