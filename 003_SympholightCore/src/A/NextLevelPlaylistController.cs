@@ -174,7 +174,7 @@ namespace A
                 }
                 else
                 {
-                    var html = new QWB();
+                    var html = new PlaylistViewTemplate();
                     html.Q(EHC.H(270633));
                     var htmlTextRaw = html.H();
 

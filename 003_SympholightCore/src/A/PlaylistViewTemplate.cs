@@ -2,8 +2,8 @@ namespace A {
 	/// <summary>
 	/// Template of a UI page section showing the playlist view.
 	/// </summary>
-	internal class QWB : PageSectionTemplate {
-		public QWB() {
+	internal class PlaylistViewTemplate : PageSectionTemplate {
+		public PlaylistViewTemplate() {
 		}
 
 		public void Q(string indent) {
