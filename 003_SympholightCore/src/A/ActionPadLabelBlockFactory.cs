@@ -25,7 +25,7 @@ namespace A
         /// <param name="designTimeContent">The design time content.</param>
         /// <param name="workflowModel">The workflow model.</param>
         public ActionPadLabelBlockFactory(DesignTimeContent designTimeContent, IDesignTimeWorkflowModel workflowModel)
-            : base(VRS.Definition, ApLabel.Class, designTimeContent, workflowModel, hierarchyElementClass)
+            : base(ActionPadLabelBlockDescriptors.Definition, ApLabel.Class, designTimeContent, workflowModel, hierarchyElementClass)
         {
         }
 
@@ -66,7 +66,7 @@ namespace A
         {
             // A new block on every call. The factory adds only its ManufacturedType to the
             // caller's arguments.
-            return new BRS(workflowModel, ManufacturedType, xamlTag, left, top, blockId, previousBlockId, scheduleMode, spawnId);
+            return new ActionPadLabelDesignTimeBlock(workflowModel, ManufacturedType, xamlTag, left, top, blockId, previousBlockId, scheduleMode, spawnId);
         }
     }
 }

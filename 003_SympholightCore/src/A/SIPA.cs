@@ -4,7 +4,7 @@ namespace A {
     using SympholightCore.Workflow.Model.Descriptors;
     using System;
 
-    internal static partial class VRS {
+    internal static partial class ActionPadLabelBlockDescriptors {
 
         public static readonly IBlockType Definition;
 
@@ -12,34 +12,34 @@ namespace A {
 
         public static readonly InterchangeableInputDescriptor EnableInput;
 
-        public static readonly StringPortDescriptor bjh;
+        public static readonly StringPortDescriptor TextOutput;
 
-        public static readonly BoolPortDescriptor bji;
+        public static readonly BoolPortDescriptor EnableOutput;
 
-        static VRS() {
+        static ActionPadLabelBlockDescriptors() {
             // The port and the property share the same name and label keys, so the input can
             // switch between the two forms. It starts as a port, and when used as a property it
             // defaults to an empty string.
-            VRS.TextInput = new InterchangeableInputDescriptor(new StringPortDescriptor(OPS.K(142236), OPS.K(145127), PortDirection.In, AllowedPortModes.Both), new StringBlockPropertyDescriptor(OPS.K(142236), OPS.K(145127), "", WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
-            VRS.bjh = new StringPortDescriptor(OPS.K(145142), OPS.K(145157), PortDirection.Out, AllowedPortModes.Both, null);
+            ActionPadLabelBlockDescriptors.TextInput = new InterchangeableInputDescriptor(new StringPortDescriptor(OPS.K(142236), OPS.K(145127), PortDirection.In, AllowedPortModes.Both), new StringBlockPropertyDescriptor(OPS.K(142236), OPS.K(145127), "", WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
+            ActionPadLabelBlockDescriptors.TextOutput = new StringPortDescriptor(OPS.K(145142), OPS.K(145157), PortDirection.Out, AllowedPortModes.Both, null);
             // Enable defaults to true, so an unconnected block stays active. The same keys and
             // default are repeated in HRS and LRS, so a change here should be made there too.
-            VRS.EnableInput = new InterchangeableInputDescriptor(new BoolPortDescriptor(OPS.K(142504), OPS.K(142523), PortDirection.In, AllowedPortModes.Both), new BoolBlockPropertyDescriptor(OPS.K(142504), OPS.K(142523), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
-            VRS.bji = new BoolPortDescriptor(OPS.K(142538), OPS.K(142563), PortDirection.Out, AllowedPortModes.Both, null);
-            IPortDescriptor[] ports = new IPortDescriptor[] {VRS.bjh, VRS.bji};
-            InterchangeableInputDescriptor[] interchangeableInputs = new InterchangeableInputDescriptor[] {VRS.TextInput, VRS.EnableInput};
+            ActionPadLabelBlockDescriptors.EnableInput = new InterchangeableInputDescriptor(new BoolPortDescriptor(OPS.K(142504), OPS.K(142523), PortDirection.In, AllowedPortModes.Both), new BoolBlockPropertyDescriptor(OPS.K(142504), OPS.K(142523), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
+            ActionPadLabelBlockDescriptors.EnableOutput = new BoolPortDescriptor(OPS.K(142538), OPS.K(142563), PortDirection.Out, AllowedPortModes.Both, null);
+            IPortDescriptor[] ports = new IPortDescriptor[] {ActionPadLabelBlockDescriptors.TextOutput, ActionPadLabelBlockDescriptors.EnableOutput};
+            InterchangeableInputDescriptor[] interchangeableInputs = new InterchangeableInputDescriptor[] {ActionPadLabelBlockDescriptors.TextInput, ActionPadLabelBlockDescriptors.EnableInput};
             // The attributes are added after the arrays are filled. This works because the arrays
             // hold references to the same descriptor objects, not copies taken at that point.
-            VRS.TextInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
-            VRS.EnableInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            ActionPadLabelBlockDescriptors.TextInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            ActionPadLabelBlockDescriptors.EnableInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
             // Only the two outputs get ScheduleBlock on resume. The inputs are left with whatever
             // default the framework applies.
-            VRS.bjh.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
-            VRS.bji.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
+            ActionPadLabelBlockDescriptors.TextOutput.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
+            ActionPadLabelBlockDescriptors.EnableOutput.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
             // Definition is built last so the BlockType receives descriptors that already carry
             // every attribute added above. Moving this line earlier would hand it ports that have
             // not been tagged yet.
-            VRS.Definition = new BlockType(OPS.K(145174), OPS.K(145199), true, ports, null, interchangeableInputs);
+            ActionPadLabelBlockDescriptors.Definition = new BlockType(OPS.K(145174), OPS.K(145199), true, ports, null, interchangeableInputs);
         }
     }
 
@@ -47,13 +47,13 @@ namespace A {
     /// This is the design-time block that places this kind of block on the editing surface. It adds
     /// nothing to TargetBasedDesignTimeBlock beyond the fixed constant.
     /// </summary>
-    internal class BRS : TargetBasedDesignTimeBlock {
+    internal class ActionPadLabelDesignTimeBlock : TargetBasedDesignTimeBlock {
 
         /// <summary>
         /// Every design-time block in this file passes the same constant 80.0 to the base. Change
         /// them together if they are meant to match.
         /// </summary>
-        public BRS(IDesignTimeWorkflowModel model, IBlockType blockType, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleModes, Guid targetId)
+        public ActionPadLabelDesignTimeBlock(IDesignTimeWorkflowModel model, IBlockType blockType, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleModes, Guid targetId)
             : 
                 base(model, blockType, name, x, y, id, parentId, scheduleModes, targetId, 80.0) {
         }
@@ -85,7 +85,7 @@ namespace A {
             // The four event inputs are listed in declaration order. This array order is the order
             // the block type receives them.
             IPortDescriptor[] ports = new IPortDescriptor[] {CRS.FirstEventInput, CRS.SecondEventInput, CRS.ThirdEventInput, CRS.FourthEventInput};
-            // An empty array is passed here, where VRS passes null for the properties. Keep
+            // An empty array is passed here, where ActionPadLabelBlockDescriptors passes null for the properties. Keep
             // whichever form BlockType expects for a block with no settings.
             BlockPropertyDescriptor[] properties = new BlockPropertyDescriptor[0];
             InterchangeableInputDescriptor[] interchangeableInputs = new InterchangeableInputDescriptor[] {CRS.TextInput};

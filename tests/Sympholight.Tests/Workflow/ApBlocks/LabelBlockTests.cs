@@ -25,11 +25,11 @@ namespace Sympholight.Tests.Workflow.ApBlocks
             {
                 var running = Assert.IsType<WfbApLabelConfiguration>(runningBlock);
                 var control = Assert.IsType<A.RLS>(instance);
-                ActionPadBlockBench.SetProperty(block, A.VRS.TextInput.Identifier, "Open");
+                ActionPadBlockBench.SetProperty(block, A.ActionPadLabelBlockDescriptors.TextInput.Identifier, "Open");
 
                 Assert.True(BlockTestBench.WaitFor(() => control.GetPropertyValue(ApLabel.PropertyText) == "Open"), "the text did not reach the label");
 
-                var current = (RuntimeDataPort<string>)running.FindPort(A.VRS.bjh.Identifier);
+                var current = (RuntimeDataPort<string>)running.FindPort(A.ActionPadLabelBlockDescriptors.TextOutput.Identifier);
                 control.SetPropertyValue(ApLabel.PropertyText, "Closed");
                 Assert.True(BlockTestBench.WaitFor(() => current.CurrentValue == "Closed"), "the text output did not follow the label");
             });
@@ -49,13 +49,13 @@ namespace Sympholight.Tests.Workflow.ApBlocks
                 design.RegisterBlockFactory(factory);
                 reloaded.RegisterBlockFactory(again);
                 var block = (DesignTimeBlock)design.CreateDesignTimeBlock(factory.ManufacturedType, 0, 0, design.CreateTab("Main").TabIdentifier, label.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
-                ActionPadBlockBench.SetProperty(block, A.VRS.TextInput.Identifier, "Open");
+                ActionPadBlockBench.SetProperty(block, A.ActionPadLabelBlockDescriptors.TextInput.Identifier, "Open");
 
                 Assert.True(new PersistentModelReader(reloaded).LoadFromPersistentModel(new PersistentModelWriter(design).SaveToPersistentModel()));
 
                 var loaded = reloaded.FindBlockByBlockId(block.Id);
                 Assert.Equal(label.ID.ToString(), loaded.TargetId);
-                Assert.Equal("Open", ((IDesignTimeBlockProperty)loaded.InterchangeableInputs.Single(x => x.Identifier == A.VRS.TextInput.Identifier).CurrentContent).Value);
+                Assert.Equal("Open", ((IDesignTimeBlockProperty)loaded.InterchangeableInputs.Single(x => x.Identifier == A.ActionPadLabelBlockDescriptors.TextInput.Identifier).CurrentContent).Value);
             }
         }
     }

@@ -35,14 +35,14 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
             IEngineCoreInternal engine,
             string targetId,
             WorkflowScheduleModes scheduleMode,
-            Guid guid) : base(workflowModel, owner, VRS.Definition, content, blockId, blockConfigurationDescriptor, scheduleMode, guid, targetId)
+            Guid guid) : base(workflowModel, owner, ActionPadLabelBlockDescriptors.Definition, content, blockId, blockConfigurationDescriptor, scheduleMode, guid, targetId)
         {
             _sfm = sfm;
             _engine = engine;
             
             // The VisibleOutput port starts out true before any property, port or content value is
             // known; later steps overwrite it.
-            RuntimeDataPort<bool> dp = GetPort<bool, bool>(VRS.bji);
+            RuntimeDataPort<bool> dp = GetPort<bool, bool>(ActionPadLabelBlockDescriptors.EnableOutput);
             dp?.SetValueFromOwner(this, true);
 
             // Both events re-apply connected Enabled and Text inputs to the label, once after a
@@ -84,13 +84,13 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
                 return;
 
             // when the show has been loaded -> write output with property or port values
-            RuntimePort port = GetPort(VRS.EnableInput.PortDescriptor);
+            RuntimePort port = GetPort(ActionPadLabelBlockDescriptors.EnableInput.PortDescriptor);
             if (port != null && port.Connections.Count > 0)
             {
                 contentObject.BY(GetEnabledState());
             }
 
-            port = GetPort(VRS.TextInput.PortDescriptor);
+            port = GetPort(ActionPadLabelBlockDescriptors.TextInput.PortDescriptor);
             if(port != null && port.Connections.Count > 0)
             {
                 contentObject.BY(GetDynamicLabelText());
@@ -105,12 +105,12 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
         {
             base.OnPropertyCreated(property);
 
-            if (property.Descriptor.Identifier == VRS.EnableInput.PropertyDescriptor.Identifier)
+            if (property.Descriptor.Identifier == ActionPadLabelBlockDescriptors.EnableInput.PropertyDescriptor.Identifier)
             {
                 // when the "value" property has been create -> write value to the output port
                 RuntimeBlockProperty<bool> enabled = (RuntimeBlockProperty<bool>) property;
 
-                RuntimeDataPort<bool> port = GetPort<bool, bool>(VRS.bji);
+                RuntimeDataPort<bool> port = GetPort<bool, bool>(ActionPadLabelBlockDescriptors.EnableOutput);
                 port?.SetValueFromOwner(this, enabled.Value);
             }
         }
@@ -124,25 +124,25 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
             base.OnPortCreated(port);
 
             // when the "value" port has been created (reset) -> write to the output port
-            if (port.PortDescriptor == VRS.EnableInput.PortDescriptor)
+            if (port.PortDescriptor == ActionPadLabelBlockDescriptors.EnableInput.PortDescriptor)
             {
                 RuntimeDataPort valuePort = port as RuntimeDataPort;
                 if (valuePort != null)
                 {
-                    RuntimeDataPort enablePort = GetPort<bool, bool>(VRS.bji);
+                    RuntimeDataPort enablePort = GetPort<bool, bool>(ActionPadLabelBlockDescriptors.EnableOutput);
                     if (enablePort != null)
                     {
                         enablePort.SetValueFromOwner(this, valuePort.CurrentValue);
                     }
                 }
             }
-            else if (port.PortDescriptor == VRS.TextInput.PortDescriptor)
+            else if (port.PortDescriptor == ActionPadLabelBlockDescriptors.TextInput.PortDescriptor)
             {
                 // when the "text" port has been created -> write to the text output port
                 RuntimeDataPort valuePort = port as RuntimeDataPort;
                 if (valuePort != null)
                 {
-                    RuntimeDataPort writeValuePort = GetPort<string, string>(VRS.bjh);
+                    RuntimeDataPort writeValuePort = GetPort<string, string>(ActionPadLabelBlockDescriptors.TextOutput);
                     if (writeValuePort != null)
                     {
                         writeValuePort.SetValueFromOwner(this, valuePort.CurrentValue);
@@ -164,7 +164,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
             RuntimeProperty prop = Content?.GetProperty(ApRect.PropertyVisible);
             if (prop != null)
             {
-                RuntimeDataPort<bool> isVisibleDataPort = GetPort<bool, bool>(VRS.bji);
+                RuntimeDataPort<bool> isVisibleDataPort = GetPort<bool, bool>(ActionPadLabelBlockDescriptors.EnableOutput);
                 if (isVisibleDataPort != null)
                 {
                     isVisibleDataPort.SetValueFromOwner(this, prop.Value);
@@ -187,14 +187,14 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
                 hasSucceeded = true;
                 if (initiator != null && initiatorDescriptor != null)
                 {
-                    if (initiatorDescriptor == VRS.TextInput.PortDescriptor) // text has changed whilst running
+                    if (initiatorDescriptor == ActionPadLabelBlockDescriptors.TextInput.PortDescriptor) // text has changed whilst running
                     {
                         // The flag stays set across SetText so the resulting property change is
                         // not written back to TextOutput; an exception from GetValue or SetText
                         // would leave it set.
                         _isSettingDynamicLabel = true;
 
-                        RuntimeDataPort<string> outputPort = (RuntimeDataPort<string>)GetPort(VRS.TextInput.PortDescriptor);
+                        RuntimeDataPort<string> outputPort = (RuntimeDataPort<string>)GetPort(ActionPadLabelBlockDescriptors.TextInput.PortDescriptor);
                         hasSucceeded = outputPort.GetValue(outputPort, out string text, out waitingForBlocks);
                         // If upstream blocks are still pending, waitingForBlocks is passed back to
                         // the scheduler and the label keeps its old text until a later run.
@@ -205,30 +205,30 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
 
                         _isSettingDynamicLabel = false;
                     }
-                    else if (initiatorDescriptor == VRS.EnableInput.PortDescriptor) // enabled port has beed changed whilst running
+                    else if (initiatorDescriptor == ActionPadLabelBlockDescriptors.EnableInput.PortDescriptor) // enabled port has beed changed whilst running
                     {
-                        RuntimeDataPort<bool> outputPort = (RuntimeDataPort<bool>)GetPort(VRS.EnableInput.PortDescriptor);
+                        RuntimeDataPort<bool> outputPort = (RuntimeDataPort<bool>)GetPort(ActionPadLabelBlockDescriptors.EnableInput.PortDescriptor);
                         hasSucceeded = outputPort.GetValue(outputPort, out bool enabled, out waitingForBlocks);
                         if ((hasSucceeded) && (waitingForBlocks == null))
                         {
                             contentObject.BY(enabled);
                         }
                     }
-                    else if (initiatorDescriptor == VRS.bji)
+                    else if (initiatorDescriptor == ActionPadLabelBlockDescriptors.EnableOutput)
                     {
                         // when the content object has been changed programmatically -> write back to the original data ports
                         if (_isRescheduling)
                         {
-                            RuntimeDataPort <bool> prtVisible = GetPort<bool, bool>(VRS.bji);
+                            RuntimeDataPort <bool> prtVisible = GetPort<bool, bool>(ActionPadLabelBlockDescriptors.EnableOutput);
                             prtVisible?.SetValueFromOwner(this, contentObject.Data.IsVisible);
                         }
                     }
-                    else if (initiatorDescriptor == VRS.bjh)
+                    else if (initiatorDescriptor == ActionPadLabelBlockDescriptors.TextOutput)
                     {
                         // when the content object has been changed programmatically -> write back to the original data ports
                         if (_isRescheduling)
                         {
-                            RuntimeDataPort<string> portText = GetPort<string, string>(VRS.bjh);
+                            RuntimeDataPort<string> portText = GetPort<string, string>(ActionPadLabelBlockDescriptors.TextOutput);
                             portText?.SetValueFromOwner(this, contentObject.Data.Text);
                         }
                     }
@@ -248,7 +248,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
             if (newRuntimeContentObject != null)
             {
                 // # update dynamic label with output port:
-                RuntimeDataPort<string> textDataPort = (RuntimeDataPort<string>)GetPort(VRS.TextInput.PortDescriptor);
+                RuntimeDataPort<string> textDataPort = (RuntimeDataPort<string>)GetPort(ActionPadLabelBlockDescriptors.TextInput.PortDescriptor);
                 bool textSetByPort = false;
                 if (textDataPort != null)
                 {
@@ -268,20 +268,20 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
                     // downstream blocks see what is actually shown.
                     if (!textSetByPort)
                     {
-                        RuntimeDataPort<string> writeTextDataPort = GetPort<string, string>(VRS.bjh);
+                        RuntimeDataPort<string> writeTextDataPort = GetPort<string, string>(ActionPadLabelBlockDescriptors.TextOutput);
                         writeTextDataPort?.SetValueFromOwner(this, newRuntimeContentObject.Data.Text);
                     }
                 }
 
                 // # update text offset by ports:
-                var propText = GetProperty(VRS.TextInput.PropertyDescriptor);
+                var propText = GetProperty(ActionPadLabelBlockDescriptors.TextInput.PropertyDescriptor);
                 if (propText is RuntimeBlockProperty<string> strProp)
                 {
                     newRuntimeContentObject.BY((string) strProp.Value);
                 }
 
                 // # update visibility with output port:
-                RuntimeDataPort<bool> isVisibleDataPort = (RuntimeDataPort<bool>) GetPort(VRS.EnableInput.PortDescriptor);
+                RuntimeDataPort<bool> isVisibleDataPort = (RuntimeDataPort<bool>) GetPort(ActionPadLabelBlockDescriptors.EnableInput.PortDescriptor);
                 bool isVisibleSetByPort = false;
                 if (isVisibleDataPort != null)
                 {
@@ -300,13 +300,13 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
 
                     if (!isVisibleSetByPort)
                     {
-                        RuntimeDataPort enablePort = GetPort<bool, bool>(VRS.bji);
+                        RuntimeDataPort enablePort = GetPort<bool, bool>(ActionPadLabelBlockDescriptors.EnableOutput);
                         enablePort?.SetValueFromOwner(this, newRuntimeContentObject.Data.IsVisible);
                     }
                 }
                 
                 // # update visible offset by ports:
-                var propIsVisible = GetProperty(VRS.EnableInput.PropertyDescriptor);
+                var propIsVisible = GetProperty(ActionPadLabelBlockDescriptors.EnableInput.PropertyDescriptor);
                 if (propIsVisible is RuntimeBlockProperty<bool> boolProp)
                 {
                     newRuntimeContentObject.BY((bool) boolProp.Value);
@@ -324,11 +324,11 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
 
             if (Content != null)
             {
-                if (connection.InPort.PortDescriptor == VRS.EnableInput.PortDescriptor)
+                if (connection.InPort.PortDescriptor == ActionPadLabelBlockDescriptors.EnableInput.PortDescriptor)
                 {
                     Content.BY(GetEnabledState());
                 }
-                else if (connection.InPort.PortDescriptor == VRS.TextInput.PortDescriptor)
+                else if (connection.InPort.PortDescriptor == ActionPadLabelBlockDescriptors.TextInput.PortDescriptor)
                 {
                     Content.BY(GetDynamicLabelText());
                 }
@@ -345,7 +345,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
 
             if (Content != null)
             {
-                if (property.Descriptor.Identifier == VRS.EnableInput.PropertyDescriptor.Identifier)
+                if (property.Descriptor.Identifier == ActionPadLabelBlockDescriptors.EnableInput.PropertyDescriptor.Identifier)
                 {
                     RuntimeBlockProperty<bool> isEnabledProperty = property as RuntimeBlockProperty<bool>;
                     if (isEnabledProperty != null)
@@ -353,7 +353,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
                         Content.BY(isEnabledProperty.Value);
                     }
                 }
-                else if(property.Descriptor.Identifier == VRS.TextInput.PropertyDescriptor.Identifier)
+                else if(property.Descriptor.Identifier == ActionPadLabelBlockDescriptors.TextInput.PropertyDescriptor.Identifier)
                 {
                     RuntimeBlockProperty<string> stringProperty = property as RuntimeBlockProperty<string>;
                     if(stringProperty != null)
@@ -375,7 +375,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
                     // do not set the "real label" property and the "real label" port!
                     if (!_isSettingDynamicLabel) 
                     {
-                        RuntimeDataPort<string> textPort = GetPort<string, string>(VRS.bjh);
+                        RuntimeDataPort<string> textPort = GetPort<string, string>(ActionPadLabelBlockDescriptors.TextOutput);
                         if (textPort != null)
                         {
                             RuntimeProperty property = e.Value;
@@ -386,7 +386,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
                 }
                 else if (e.Value.Description == ApRect.PropertyVisible)
                 {
-                    RuntimeDataPort<bool> isVisibleDataPort = GetPort<bool, bool>(VRS.bji);
+                    RuntimeDataPort<bool> isVisibleDataPort = GetPort<bool, bool>(ActionPadLabelBlockDescriptors.EnableOutput);
                     if (isVisibleDataPort != null)
                     {
                         RuntimeProperty property = e.Value;
@@ -403,14 +403,14 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
         private bool GetEnabledState()
         {
             bool enabled = true;
-            RuntimeBlockProperty<bool> prop = GetProperty(VRS.EnableInput.PropertyDescriptor) as RuntimeBlockProperty<bool>;
+            RuntimeBlockProperty<bool> prop = GetProperty(ActionPadLabelBlockDescriptors.EnableInput.PropertyDescriptor) as RuntimeBlockProperty<bool>;
             if (prop != null)
             {
                 enabled = prop.Value;
             }
             else
             {
-                RuntimeDataPort<bool> enabledPort = (RuntimeDataPort<bool>)GetPort(VRS.EnableInput.PortDescriptor);
+                RuntimeDataPort<bool> enabledPort = (RuntimeDataPort<bool>)GetPort(ActionPadLabelBlockDescriptors.EnableInput.PortDescriptor);
                 if (enabledPort != null)
                 {
                     enabled = enabledPort.CurrentValue;
@@ -427,14 +427,14 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
         private string GetDynamicLabelText()
         {
             string text = "";
-            RuntimeBlockProperty<string> prop = GetProperty(VRS.TextInput.PropertyDescriptor) as RuntimeBlockProperty<string>;
+            RuntimeBlockProperty<string> prop = GetProperty(ActionPadLabelBlockDescriptors.TextInput.PropertyDescriptor) as RuntimeBlockProperty<string>;
             if (prop != null)
             {
                 text = prop.Value;
             }
             else
             {
-                RuntimeDataPort<string> textPort = (RuntimeDataPort<string>)GetPort(VRS.TextInput.PortDescriptor);
+                RuntimeDataPort<string> textPort = (RuntimeDataPort<string>)GetPort(ActionPadLabelBlockDescriptors.TextInput.PortDescriptor);
                 if (textPort != null)
                 {
                     text = textPort.CurrentValue;

@@ -22,7 +22,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
 
         /// <param name="content">Runtime content.</param>
         /// <param name="designTimeWorkflowModel">Design time work flow.</param>
-        public WfbApLabelConfigurationFactory(RuntimeContent content, IDesignTimeWorkflowModel designTimeWorkflowModel, IShowFileManager sfm, IEngineCoreInternal engine) : base(VRS.Definition)
+        public WfbApLabelConfigurationFactory(RuntimeContent content, IDesignTimeWorkflowModel designTimeWorkflowModel, IShowFileManager sfm, IEngineCoreInternal engine) : base(ActionPadLabelBlockDescriptors.Definition)
         {
             // Shared by every block this factory creates; each block subscribes to show file loads
             // and engine starts through these.
