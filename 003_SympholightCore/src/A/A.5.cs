@@ -582,7 +582,7 @@ namespace A
 		{
 			bfy = new HierarchyElement(EHC.H(132723), EHC.H(134559), 20, 18, string.Empty, EHC.H(134590), true, true, false);
 		}
-		public KTB(DesignTimeContent designTimeContent, IDesignTimeWorkflowModel optionalWorkflow): base(CRS.Definition, ApContent.Class, designTimeContent, optionalWorkflow, bfy)
+		public KTB(DesignTimeContent designTimeContent, IDesignTimeWorkflowModel optionalWorkflow): base(ActionPadContentBlockDescriptors.Definition, ApContent.Class, designTimeContent, optionalWorkflow, bfy)
 		{
 		}
 		internal override IDesignTimeBlock H(IDesignTimeWorkflowModel designTimeWorkflowModel, string title, double x, double y, Guid id, Guid linkId, WorkflowScheduleModes scheduleMode, Guid optionalSiblingDesignTimeBlockId)

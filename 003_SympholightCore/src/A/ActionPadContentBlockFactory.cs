@@ -25,7 +25,7 @@ namespace A
         /// <param name="designTimeContent">The design time content.</param>
         /// <param name="workflowModel">The workflow model.</param>
         public ActionPadContentBlockFactory(DesignTimeContent designTimeContent, IDesignTimeWorkflowModel workflowModel)
-            : base(CRS.Definition, ApContent.Class, designTimeContent, workflowModel, hierarchyElementClass)
+            : base(ActionPadContentBlockDescriptors.Definition, ApContent.Class, designTimeContent, workflowModel, hierarchyElementClass)
         {
         }
 
@@ -67,7 +67,7 @@ namespace A
         {
             // A new block on every call. The factory adds only its ManufacturedType to the
             // caller's arguments.
-            return new URS(workflowModel, ManufacturedType, xamlTag, left, top, blockId, previousBlockId, scheduleMode, spawnId);
+            return new ActionPadContentDesignTimeBlock(workflowModel, ManufacturedType, xamlTag, left, top, blockId, previousBlockId, scheduleMode, spawnId);
         }
     }
 }

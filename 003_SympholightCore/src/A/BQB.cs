@@ -7,12 +7,12 @@ using Torverex.Scripting.Compatibility;
 
 namespace A {
     /// <summary>
-    /// Creates EQB blocks for CRS.Definition definitions.
+    /// Creates EQB blocks for ActionPadContentBlockDescriptors.Definition definitions.
     /// </summary>
     internal sealed class BQB : RuntimeBlockFactory {
         private readonly RuntimeContent runtimeContent;
         private readonly IDesignTimeWorkflowModel designTimeWorkflowModel;
-        public BQB(RuntimeContent runtimeContent, IDesignTimeWorkflowModel designTimeWorkflowModel) : base(CRS.Definition) {
+        public BQB(RuntimeContent runtimeContent, IDesignTimeWorkflowModel designTimeWorkflowModel) : base(ActionPadContentBlockDescriptors.Definition) {
             this.runtimeContent = runtimeContent;
             this.designTimeWorkflowModel = designTimeWorkflowModel;
         }

@@ -59,7 +59,7 @@ namespace A {
         }
     }
 
-    internal static class CRS {
+    internal static class ActionPadContentBlockDescriptors {
 
         public static readonly IBlockType Definition;
 
@@ -73,29 +73,29 @@ namespace A {
 
         internal static readonly InterchangeableInputDescriptor TextInput;
 
-        static CRS() {
-            CRS.FirstEventInput = new EventInPortDescriptor(OPS.K(145592), OPS.K(145611), null);
-            CRS.SecondEventInput = new EventInPortDescriptor(OPS.K(145632), OPS.K(145657), null);
-            CRS.ThirdEventInput = new EventInPortDescriptor(OPS.K(145684), OPS.K(145701), null);
-            CRS.FourthEventInput = new EventInPortDescriptor(OPS.K(145720), OPS.K(145737), null);
+        static ActionPadContentBlockDescriptors() {
+            ActionPadContentBlockDescriptors.FirstEventInput = new EventInPortDescriptor(OPS.K(145592), OPS.K(145611), null);
+            ActionPadContentBlockDescriptors.SecondEventInput = new EventInPortDescriptor(OPS.K(145632), OPS.K(145657), null);
+            ActionPadContentBlockDescriptors.ThirdEventInput = new EventInPortDescriptor(OPS.K(145684), OPS.K(145701), null);
+            ActionPadContentBlockDescriptors.FourthEventInput = new EventInPortDescriptor(OPS.K(145720), OPS.K(145737), null);
             // Unlike the other blocks, this text input starts in Property mode and its port is
             // Passive only. Its value therefore comes from the setting unless the user switches it
             // to a port.
-            CRS.TextInput = new InterchangeableInputDescriptor(new StringPortDescriptor(OPS.K(145756), OPS.K(145769), PortDirection.In, AllowedPortModes.Passive, null), new StringBlockPropertyDescriptor(OPS.K(145756), OPS.K(145769), "", WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(145800)), InterchangeableInputType.Property);
+            ActionPadContentBlockDescriptors.TextInput = new InterchangeableInputDescriptor(new StringPortDescriptor(OPS.K(145756), OPS.K(145769), PortDirection.In, AllowedPortModes.Passive, null), new StringBlockPropertyDescriptor(OPS.K(145756), OPS.K(145769), "", WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(145800)), InterchangeableInputType.Property);
             // The four event inputs are listed in declaration order. This array order is the order
             // the block type receives them.
-            IPortDescriptor[] ports = new IPortDescriptor[] {CRS.FirstEventInput, CRS.SecondEventInput, CRS.ThirdEventInput, CRS.FourthEventInput};
+            IPortDescriptor[] ports = new IPortDescriptor[] {ActionPadContentBlockDescriptors.FirstEventInput, ActionPadContentBlockDescriptors.SecondEventInput, ActionPadContentBlockDescriptors.ThirdEventInput, ActionPadContentBlockDescriptors.FourthEventInput};
             // An empty array is passed here, where ActionPadLabelBlockDescriptors passes null for the properties. Keep
             // whichever form BlockType expects for a block with no settings.
             BlockPropertyDescriptor[] properties = new BlockPropertyDescriptor[0];
-            InterchangeableInputDescriptor[] interchangeableInputs = new InterchangeableInputDescriptor[] {CRS.TextInput};
-            CRS.TextInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
-            CRS.Definition = new BlockType(OPS.K(145885), OPS.K(145914), true, ports, properties, interchangeableInputs);
+            InterchangeableInputDescriptor[] interchangeableInputs = new InterchangeableInputDescriptor[] {ActionPadContentBlockDescriptors.TextInput};
+            ActionPadContentBlockDescriptors.TextInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            ActionPadContentBlockDescriptors.Definition = new BlockType(OPS.K(145885), OPS.K(145914), true, ports, properties, interchangeableInputs);
         }
     }
 
-    internal class URS : TargetBasedDesignTimeBlock {
-        public URS(IDesignTimeWorkflowModel model, IBlockType blockType, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleModes, Guid targetId)
+    internal class ActionPadContentDesignTimeBlock : TargetBasedDesignTimeBlock {
+        public ActionPadContentDesignTimeBlock(IDesignTimeWorkflowModel model, IBlockType blockType, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleModes, Guid targetId)
             : 
                 base(model, blockType, name, x, y, id, parentId, scheduleModes, targetId, 80.0) {
         }
