@@ -15,7 +15,7 @@ namespace A {
         protected override void OnPropertyCreated(RuntimeBlockProperty property) {
             base.OnPropertyCreated(property);
             ApContentImpl nSB = this.Content;
-            if (nSB != null && property.Descriptor == ActionPadContentBlockDescriptors.TextInput.PropertyDescriptor) {
+            if (nSB != null && property.Descriptor == ActionPadContentBlockDescriptors.PageIdInput.PropertyDescriptor) {
                 nSB.SelectPageByPageId(((RuntimeBlockProperty<string>)property).Value);
             }
         }
@@ -31,19 +31,19 @@ namespace A {
             if (nSB != null) {
                 flag = true;
                 if (initiator != null && initiatorDescriptor != null) {
-                    if (initiatorDescriptor == ActionPadContentBlockDescriptors.TextInput.PortDescriptor) {
-                        RuntimeDataPort<string> port = (RuntimeDataPort<string>)this.GetPort(ActionPadContentBlockDescriptors.TextInput.PortDescriptor);
+                    if (initiatorDescriptor == ActionPadContentBlockDescriptors.PageIdInput.PortDescriptor) {
+                        RuntimeDataPort<string> port = (RuntimeDataPort<string>)this.GetPort(ActionPadContentBlockDescriptors.PageIdInput.PortDescriptor);
                         flag = port.GetValue(port, out string str, out waitingForBlocks);
                         if (flag && waitingForBlocks == null) {
                             nSB.SelectPageByPageId(str);
                         }
-                    } else if (initiatorDescriptor == ActionPadContentBlockDescriptors.FirstEventInput) {
+                    } else if (initiatorDescriptor == ActionPadContentBlockDescriptors.FirstPageInput) {
                         nSB.GotoFirstPage();
-                    } else if (initiatorDescriptor == ActionPadContentBlockDescriptors.SecondEventInput) {
+                    } else if (initiatorDescriptor == ActionPadContentBlockDescriptors.PreviousPageInput) {
                         nSB.GotoPreviousPage();
-                    } else if (initiatorDescriptor == ActionPadContentBlockDescriptors.ThirdEventInput) {
+                    } else if (initiatorDescriptor == ActionPadContentBlockDescriptors.NextPageInput) {
                         nSB.GotoNextPage();
-                    } else if (initiatorDescriptor == ActionPadContentBlockDescriptors.FourthEventInput) {
+                    } else if (initiatorDescriptor == ActionPadContentBlockDescriptors.LastPageInput) {
                         nSB.GotoLastPage();
                     }
                 }
@@ -54,7 +54,7 @@ namespace A {
         protected override void OnPortConnected(WorkflowConnection<RuntimePort> connection) {
             base.OnPortConnected(connection);
             ApContentImpl nSB = this.Content;
-            if (nSB != null && connection.InPort.PortDescriptor == ActionPadContentBlockDescriptors.TextInput.PortDescriptor) {
+            if (nSB != null && connection.InPort.PortDescriptor == ActionPadContentBlockDescriptors.PageIdInput.PortDescriptor) {
                 nSB.SelectPageByPageId(this.GetTextInputValue());
             }
         }
@@ -62,7 +62,7 @@ namespace A {
         protected override void OnPropertyChanged(RuntimeBlockProperty property) {
             base.OnPropertyChanged(property);
             ApContentImpl nSB = this.Content;
-            if (nSB != null && property.Descriptor == ActionPadContentBlockDescriptors.TextInput.PropertyDescriptor && property is RuntimeBlockProperty<string> runtimeBlockProperty) {
+            if (nSB != null && property.Descriptor == ActionPadContentBlockDescriptors.PageIdInput.PropertyDescriptor && property is RuntimeBlockProperty<string> runtimeBlockProperty) {
                 nSB.SelectPageByPageId(runtimeBlockProperty.Value);
             }
         }
@@ -73,7 +73,7 @@ namespace A {
         protected override void OnContentUpdated(ApContentImpl oldObject, ApContentImpl newObject) {
             base.OnContentUpdated(oldObject, newObject);
             if (newObject != null) {
-                RuntimeDataPort<string> runtimeDataPort = (RuntimeDataPort<string>)this.GetPort(ActionPadContentBlockDescriptors.TextInput.PortDescriptor);
+                RuntimeDataPort<string> runtimeDataPort = (RuntimeDataPort<string>)this.GetPort(ActionPadContentBlockDescriptors.PageIdInput.PortDescriptor);
                 if (runtimeDataPort != null) {
                     for (int i = 0; i < runtimeDataPort.Connections.Count; i++) {
                         if (runtimeDataPort.Connections[i].OutPort is RuntimeDataPort<string> outPort) {
@@ -89,11 +89,11 @@ namespace A {
         /// </summary>
         private string GetTextInputValue() {
             string item = "";
-            RuntimeBlockProperty<string> runtimeBlockProperty = this.GetProperty(ActionPadContentBlockDescriptors.TextInput.PropertyDescriptor) as RuntimeBlockProperty<string>;
+            RuntimeBlockProperty<string> runtimeBlockProperty = this.GetProperty(ActionPadContentBlockDescriptors.PageIdInput.PropertyDescriptor) as RuntimeBlockProperty<string>;
             if (runtimeBlockProperty != null) {
                 item = runtimeBlockProperty.Value;
             } else {
-                RuntimeDataPort<string> port = (RuntimeDataPort<string>)this.GetPort(ActionPadContentBlockDescriptors.TextInput.PortDescriptor);
+                RuntimeDataPort<string> port = (RuntimeDataPort<string>)this.GetPort(ActionPadContentBlockDescriptors.PageIdInput.PortDescriptor);
                 if (port != null) {
                     item = port.CurrentValue;
                 }

@@ -63,33 +63,33 @@ namespace A {
 
         public static readonly IBlockType Definition;
 
-        public static readonly EventInPortDescriptor FirstEventInput;
+        public static readonly EventInPortDescriptor FirstPageInput;
 
-        public static readonly EventInPortDescriptor SecondEventInput;
+        public static readonly EventInPortDescriptor PreviousPageInput;
 
-        public static readonly EventInPortDescriptor ThirdEventInput;
+        public static readonly EventInPortDescriptor NextPageInput;
 
-        public static readonly EventInPortDescriptor FourthEventInput;
+        public static readonly EventInPortDescriptor LastPageInput;
 
-        internal static readonly InterchangeableInputDescriptor TextInput;
+        internal static readonly InterchangeableInputDescriptor PageIdInput;
 
         static ActionPadContentBlockDescriptors() {
-            ActionPadContentBlockDescriptors.FirstEventInput = new EventInPortDescriptor(OPS.K(145592), OPS.K(145611), null);
-            ActionPadContentBlockDescriptors.SecondEventInput = new EventInPortDescriptor(OPS.K(145632), OPS.K(145657), null);
-            ActionPadContentBlockDescriptors.ThirdEventInput = new EventInPortDescriptor(OPS.K(145684), OPS.K(145701), null);
-            ActionPadContentBlockDescriptors.FourthEventInput = new EventInPortDescriptor(OPS.K(145720), OPS.K(145737), null);
+            ActionPadContentBlockDescriptors.FirstPageInput = new EventInPortDescriptor(OPS.K(145592), OPS.K(145611), null);
+            ActionPadContentBlockDescriptors.PreviousPageInput = new EventInPortDescriptor(OPS.K(145632), OPS.K(145657), null);
+            ActionPadContentBlockDescriptors.NextPageInput = new EventInPortDescriptor(OPS.K(145684), OPS.K(145701), null);
+            ActionPadContentBlockDescriptors.LastPageInput = new EventInPortDescriptor(OPS.K(145720), OPS.K(145737), null);
             // Unlike the other blocks, this text input starts in Property mode and its port is
             // Passive only. Its value therefore comes from the setting unless the user switches it
             // to a port.
-            ActionPadContentBlockDescriptors.TextInput = new InterchangeableInputDescriptor(new StringPortDescriptor(OPS.K(145756), OPS.K(145769), PortDirection.In, AllowedPortModes.Passive, null), new StringBlockPropertyDescriptor(OPS.K(145756), OPS.K(145769), "", WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(145800)), InterchangeableInputType.Property);
+            ActionPadContentBlockDescriptors.PageIdInput = new InterchangeableInputDescriptor(new StringPortDescriptor(OPS.K(145756), OPS.K(145769), PortDirection.In, AllowedPortModes.Passive, null), new StringBlockPropertyDescriptor(OPS.K(145756), OPS.K(145769), "", WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(145800)), InterchangeableInputType.Property);
             // The four event inputs are listed in declaration order. This array order is the order
             // the block type receives them.
-            IPortDescriptor[] ports = new IPortDescriptor[] {ActionPadContentBlockDescriptors.FirstEventInput, ActionPadContentBlockDescriptors.SecondEventInput, ActionPadContentBlockDescriptors.ThirdEventInput, ActionPadContentBlockDescriptors.FourthEventInput};
+            IPortDescriptor[] ports = new IPortDescriptor[] {ActionPadContentBlockDescriptors.FirstPageInput, ActionPadContentBlockDescriptors.PreviousPageInput, ActionPadContentBlockDescriptors.NextPageInput, ActionPadContentBlockDescriptors.LastPageInput};
             // An empty array is passed here, where ActionPadLabelBlockDescriptors passes null for the properties. Keep
             // whichever form BlockType expects for a block with no settings.
             BlockPropertyDescriptor[] properties = new BlockPropertyDescriptor[0];
-            InterchangeableInputDescriptor[] interchangeableInputs = new InterchangeableInputDescriptor[] {ActionPadContentBlockDescriptors.TextInput};
-            ActionPadContentBlockDescriptors.TextInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            InterchangeableInputDescriptor[] interchangeableInputs = new InterchangeableInputDescriptor[] {ActionPadContentBlockDescriptors.PageIdInput};
+            ActionPadContentBlockDescriptors.PageIdInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
             ActionPadContentBlockDescriptors.Definition = new BlockType(OPS.K(145885), OPS.K(145914), true, ports, properties, interchangeableInputs);
         }
     }

@@ -23,7 +23,7 @@ namespace Sympholight.Tests.Workflow.ApBlocks
             {
                 Assert.IsType<A.EQB>(runningBlock);
                 var pad = Assert.IsType<ApContentImpl>(instance);
-                ActionPadBlockBench.SetProperty(block, A.ActionPadContentBlockDescriptors.TextInput.Identifier, "page2");
+                ActionPadBlockBench.SetProperty(block, A.ActionPadContentBlockDescriptors.PageIdInput.Identifier, "page2");
 
                 Assert.True(BlockTestBench.WaitFor(() => pad.GetPropertyValue(ApContent.PropertyPageId) == "page2"), "the page was not selected");
             });
@@ -44,10 +44,10 @@ namespace Sympholight.Tests.Workflow.ApBlocks
                     Assert.True(BlockTestBench.WaitFor(() => pad.GetPropertyValue(ApContent.PropertyPageId) == pages[page].GetPropertyValue(BaseContentClass.PropertyIdentifier)), port.Identifier + " did not select page " + page);
                 };
 
-                expect(A.ActionPadContentBlockDescriptors.FirstEventInput, 0);
-                expect(A.ActionPadContentBlockDescriptors.ThirdEventInput, 1);
-                expect(A.ActionPadContentBlockDescriptors.FourthEventInput, 2);
-                expect(A.ActionPadContentBlockDescriptors.SecondEventInput, 1);
+                expect(A.ActionPadContentBlockDescriptors.FirstPageInput, 0);
+                expect(A.ActionPadContentBlockDescriptors.NextPageInput, 1);
+                expect(A.ActionPadContentBlockDescriptors.LastPageInput, 2);
+                expect(A.ActionPadContentBlockDescriptors.PreviousPageInput, 1);
             });
         }
     }
