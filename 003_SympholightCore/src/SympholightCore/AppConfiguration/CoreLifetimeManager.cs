@@ -2019,7 +2019,7 @@ namespace SympholightCore.AppConfiguration
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.RectVisibilityControlBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			RuntimeWorkflowModel.RegisterBlockFactory(new ContentEditing.Workflow.Engine.Blocks.ActionPad.Controls.ApLabel.WfbApLabelConfigurationFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel, ShowFileManager, Engine));
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflows.Blocks.ImageAP.ImageAPBlockDescriptorBase(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel, MediaManager));
-			RuntimeWorkflowModel.RegisterBlockFactory(new A.BQB(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
+			RuntimeWorkflowModel.RegisterBlockFactory(new A.ActionPadContentRuntimeBlockFactory(runtimeContent, m_modelLifetimeManager.DesignTimeWorkflowModel));
 			Content.Workflow.ContentObjectDataTypeDynamicInstanceSource.Init(m_modelLifetimeManager.DesignTimeContent, runtimeContent);
 			RuntimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Special.InputBlockFactory.Instance);
 			RuntimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.ContentObject.OutputBlockRuntimeBlockFactory(runtimeContent));

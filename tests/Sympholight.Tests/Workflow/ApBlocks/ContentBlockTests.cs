@@ -19,9 +19,9 @@ namespace Sympholight.Tests.Workflow.ApBlocks
         [Fact]
         public void ContentBlockSelectsThePageOfItsPad()
         {
-            ActionPadBlockBench.Run(ApContent.Type, (content, workflow) => new A.ActionPadContentBlockFactory(content, workflow), (engine, workflow) => new A.BQB(engine.RuntimeContent, workflow), (block, runningBlock, instance) =>
+            ActionPadBlockBench.Run(ApContent.Type, (content, workflow) => new A.ActionPadContentBlockFactory(content, workflow), (engine, workflow) => new A.ActionPadContentRuntimeBlockFactory(engine.RuntimeContent, workflow), (block, runningBlock, instance) =>
             {
-                Assert.IsType<A.EQB>(runningBlock);
+                Assert.IsType<A.ActionPadContentRuntimeBlock>(runningBlock);
                 var pad = Assert.IsType<ApContentImpl>(instance);
                 ActionPadBlockBench.SetProperty(block, A.ActionPadContentBlockDescriptors.PageIdInput.Identifier, "page2");
 
@@ -32,7 +32,7 @@ namespace Sympholight.Tests.Workflow.ApBlocks
         [Fact]
         public void ContentBlockEventsGoToTheFirstPreviousNextAndLastPage()
         {
-            ActionPadBlockBench.Run(ApContent.Type, (content, workflow) => new A.ActionPadContentBlockFactory(content, workflow), (engine, workflow) => new A.BQB(engine.RuntimeContent, workflow), (block, runningBlock, instance) =>
+            ActionPadBlockBench.Run(ApContent.Type, (content, workflow) => new A.ActionPadContentBlockFactory(content, workflow), (engine, workflow) => new A.ActionPadContentRuntimeBlockFactory(engine.RuntimeContent, workflow), (block, runningBlock, instance) =>
             {
                 var pad = (ApContentImpl)instance;
                 var spec = (DesignTimeContentObject)pad.DesignTimeObjectIdentificator;

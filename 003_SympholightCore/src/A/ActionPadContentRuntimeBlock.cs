@@ -8,8 +8,8 @@ using Torverex.Scripting.Compatibility;
 using SympholightCore.ActionPad;
 
 namespace A {
-    internal sealed class EQB : ContentRuntimeBlock<ApContentImpl> {
-        public EQB(RuntimeWorkflowModel runtimeWorkflowModel, INotifyInitialized notifyDesignBlockInitialized, RuntimeContent runtimeContent, Guid blockId, object designBlock, string friendlyIdentifier, WorkflowScheduleModes scheduleMode, Guid targetId) : base(runtimeWorkflowModel, notifyDesignBlockInitialized, ActionPadContentBlockDescriptors.Definition, runtimeContent, blockId, designBlock, scheduleMode, targetId, friendlyIdentifier) {
+    internal sealed class ActionPadContentRuntimeBlock : ContentRuntimeBlock<ApContentImpl> {
+        public ActionPadContentRuntimeBlock(RuntimeWorkflowModel runtimeWorkflowModel, INotifyInitialized notifyDesignBlockInitialized, RuntimeContent runtimeContent, Guid blockId, object designBlock, string friendlyIdentifier, WorkflowScheduleModes scheduleMode, Guid targetId) : base(runtimeWorkflowModel, notifyDesignBlockInitialized, ActionPadContentBlockDescriptors.Definition, runtimeContent, blockId, designBlock, scheduleMode, targetId, friendlyIdentifier) {
         }
 
         protected override void OnPropertyCreated(RuntimeBlockProperty property) {
