@@ -25,7 +25,7 @@ namespace A
         /// <param name="designTimeContent">The design time content.</param>
         /// <param name="workflowModel">The workflow model.</param>
         public ActionPadSliderBlockFactory(DesignTimeContent designTimeContent, IDesignTimeWorkflowModel workflowModel)
-            : base(HRS.Definition, ApSlider.Class, designTimeContent, workflowModel, hierarchyElementClass)
+            : base(ActionPadSliderBlockDescriptors.Definition, ApSlider.Class, designTimeContent, workflowModel, hierarchyElementClass)
         {
         }
 
@@ -66,7 +66,7 @@ namespace A
         {
             // A new block on every call. The factory adds only its ManufacturedType to the
             // caller's arguments.
-            return new XRS(workflowModel, ManufacturedType, xamlTag, left, top, blockId, previousBlockId, scheduleMode, spawnId);
+            return new ActionPadSliderDesignTimeBlock(workflowModel, ManufacturedType, xamlTag, left, top, blockId, previousBlockId, scheduleMode, spawnId);
         }
     }
 }

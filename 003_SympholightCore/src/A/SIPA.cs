@@ -23,7 +23,7 @@ namespace A {
             ActionPadLabelBlockDescriptors.TextInput = new InterchangeableInputDescriptor(new StringPortDescriptor(OPS.K(142236), OPS.K(145127), PortDirection.In, AllowedPortModes.Both), new StringBlockPropertyDescriptor(OPS.K(142236), OPS.K(145127), "", WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
             ActionPadLabelBlockDescriptors.TextOutput = new StringPortDescriptor(OPS.K(145142), OPS.K(145157), PortDirection.Out, AllowedPortModes.Both, null);
             // Enable defaults to true, so an unconnected block stays active. The same keys and
-            // default are repeated in HRS and LRS, so a change here should be made there too.
+            // default are repeated in ActionPadSliderBlockDescriptors and LRS, so a change here should be made there too.
             ActionPadLabelBlockDescriptors.EnableInput = new InterchangeableInputDescriptor(new BoolPortDescriptor(OPS.K(142504), OPS.K(142523), PortDirection.In, AllowedPortModes.Both), new BoolBlockPropertyDescriptor(OPS.K(142504), OPS.K(142523), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
             ActionPadLabelBlockDescriptors.EnableOutput = new BoolPortDescriptor(OPS.K(142538), OPS.K(142563), PortDirection.Out, AllowedPortModes.Both, null);
             IPortDescriptor[] ports = new IPortDescriptor[] {ActionPadLabelBlockDescriptors.TextOutput, ActionPadLabelBlockDescriptors.EnableOutput};
@@ -101,7 +101,7 @@ namespace A {
         }
     }
 
-    internal static partial class HRS {
+    internal static partial class ActionPadSliderBlockDescriptors {
 
         public static readonly IBlockType Definition;
 
@@ -111,42 +111,42 @@ namespace A {
 
         public static readonly InterchangeableInputDescriptor EnableInput;
 
-        public static readonly DynamicPortDescriptor bjn;
+        public static readonly DynamicPortDescriptor FaderInput;
 
-        public static readonly DynamicPortDescriptor D;
+        public static readonly DynamicPortDescriptor FaderOutput;
 
-        public static readonly BoolPortDescriptor bjr;
+        public static readonly BoolPortDescriptor EnableOutput;
 
-        static HRS() {
+        static ActionPadSliderBlockDescriptors() {
             // This dynamic port accepts either a double or the Int64BlockDataType.Instance type. The matching output
             // below takes the same two types.
-            HRS.bjn = new DynamicPortDescriptor(OPS.K(146375), OPS.K(146396), PortDirection.In, AllowedPortModes.Passive, null, new IBlockDataType[] {DoubleBlockProperty.Type, Int64BlockDataType.Instance});
+            ActionPadSliderBlockDescriptors.FaderInput = new DynamicPortDescriptor(OPS.K(146375), OPS.K(146396), PortDirection.In, AllowedPortModes.Passive, null, new IBlockDataType[] {DoubleBlockProperty.Type, Int64BlockDataType.Instance});
             // The output is Active-only, while the input above is Passive-only.
-            HRS.D = new DynamicPortDescriptor(OPS.K(146419), OPS.K(146436), PortDirection.Out, AllowedPortModes.Active, null, new IBlockDataType[] {DoubleBlockProperty.Type, Int64BlockDataType.Instance});
+            ActionPadSliderBlockDescriptors.FaderOutput = new DynamicPortDescriptor(OPS.K(146419), OPS.K(146436), PortDirection.Out, AllowedPortModes.Active, null, new IBlockDataType[] {DoubleBlockProperty.Type, Int64BlockDataType.Instance});
             // Both flag settings default to true. The third key passed to each is an extra text
             // key, separate from the name and label.
-            HRS.FirstFlagProperty = new BoolBlockPropertyDescriptor(OPS.K(142584), OPS.K(142651), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(142706));
-            HRS.SecondFlagProperty = new BoolBlockPropertyDescriptor(OPS.K(142920), OPS.K(142971), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(143026));
-            HRS.EnableInput = new InterchangeableInputDescriptor(new BoolPortDescriptor(OPS.K(142504), OPS.K(142523), PortDirection.In, AllowedPortModes.Both), new BoolBlockPropertyDescriptor(OPS.K(142504), OPS.K(142523), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
-            HRS.bjr = new BoolPortDescriptor(OPS.K(142538), OPS.K(142563), PortDirection.Out, AllowedPortModes.Both, null);
-            IPortDescriptor[] ports = new IPortDescriptor[] {HRS.bjn, HRS.D, HRS.bjr};
-            BlockPropertyDescriptor[] properties = new BlockPropertyDescriptor[] {HRS.FirstFlagProperty, HRS.SecondFlagProperty};
-            InterchangeableInputDescriptor[] interchangeableInputs = new InterchangeableInputDescriptor[] {HRS.EnableInput};
-            HRS.EnableInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            ActionPadSliderBlockDescriptors.FirstFlagProperty = new BoolBlockPropertyDescriptor(OPS.K(142584), OPS.K(142651), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(142706));
+            ActionPadSliderBlockDescriptors.SecondFlagProperty = new BoolBlockPropertyDescriptor(OPS.K(142920), OPS.K(142971), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(143026));
+            ActionPadSliderBlockDescriptors.EnableInput = new InterchangeableInputDescriptor(new BoolPortDescriptor(OPS.K(142504), OPS.K(142523), PortDirection.In, AllowedPortModes.Both), new BoolBlockPropertyDescriptor(OPS.K(142504), OPS.K(142523), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
+            ActionPadSliderBlockDescriptors.EnableOutput = new BoolPortDescriptor(OPS.K(142538), OPS.K(142563), PortDirection.Out, AllowedPortModes.Both, null);
+            IPortDescriptor[] ports = new IPortDescriptor[] {ActionPadSliderBlockDescriptors.FaderInput, ActionPadSliderBlockDescriptors.FaderOutput, ActionPadSliderBlockDescriptors.EnableOutput};
+            BlockPropertyDescriptor[] properties = new BlockPropertyDescriptor[] {ActionPadSliderBlockDescriptors.FirstFlagProperty, ActionPadSliderBlockDescriptors.SecondFlagProperty};
+            InterchangeableInputDescriptor[] interchangeableInputs = new InterchangeableInputDescriptor[] {ActionPadSliderBlockDescriptors.EnableInput};
+            ActionPadSliderBlockDescriptors.EnableInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
             // Here the plain ports are also marked unqueued, not just the interchangeable input.
-            HRS.bjn.AddAttributes(new PortInputValuesUnqueuedAttribute());
-            HRS.D.AddAttributes(new PortInputValuesUnqueuedAttribute());
-            HRS.bjr.AddAttributes(new PortInputValuesUnqueuedAttribute());
-            // Of the two outputs, only D and bjr get the resume attribute. The input bjn does not.
-            HRS.D.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
-            HRS.bjr.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
-            HRS.Definition = new BlockType(OPS.K(146461), OPS.K(146488), true, ports, properties, interchangeableInputs);
+            ActionPadSliderBlockDescriptors.FaderInput.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            ActionPadSliderBlockDescriptors.FaderOutput.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            ActionPadSliderBlockDescriptors.EnableOutput.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            // Of the two outputs, only FaderOutput and EnableOutput get the resume attribute. The input FaderInput does not.
+            ActionPadSliderBlockDescriptors.FaderOutput.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
+            ActionPadSliderBlockDescriptors.EnableOutput.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
+            ActionPadSliderBlockDescriptors.Definition = new BlockType(OPS.K(146461), OPS.K(146488), true, ports, properties, interchangeableInputs);
         }
     }
 
-    internal class XRS : TargetBasedDesignTimeBlock {
+    internal class ActionPadSliderDesignTimeBlock : TargetBasedDesignTimeBlock {
 
-        public XRS(IDesignTimeWorkflowModel model, IBlockType blockType, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleModes, Guid targetId)
+        public ActionPadSliderDesignTimeBlock(IDesignTimeWorkflowModel model, IBlockType blockType, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleModes, Guid targetId)
             : 
                 base(model, blockType, name, x, y, id, parentId, scheduleModes, targetId, 80.0) {
         }
@@ -190,7 +190,7 @@ namespace A {
             LRS.bjw = new BoolPortDescriptor(OPS.K(142479), OPS.K(122697), PortDirection.Out, AllowedPortModes.Both, null);
             LRS.EnableInput = new InterchangeableInputDescriptor(new BoolPortDescriptor(OPS.K(142504), OPS.K(142523), PortDirection.In, AllowedPortModes.Both), new BoolBlockPropertyDescriptor(OPS.K(142504), OPS.K(142523), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
             LRS.bjx = new BoolPortDescriptor(OPS.K(142538), OPS.K(142563), PortDirection.Out, AllowedPortModes.Both, null);
-            // This shares its name and label keys with HRS.FirstFlagProperty but uses a different
+            // This shares its name and label keys with ActionPadSliderBlockDescriptors.FirstFlagProperty but uses a different
             // extra key (143645 instead of 142706). SecondFlagProperty keeps the same extra key in
             // both blocks.
             LRS.FirstFlagProperty = new BoolBlockPropertyDescriptor(OPS.K(142584), OPS.K(142651), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(143645));

@@ -22,11 +22,11 @@ namespace Sympholight.Tests.Workflow.ApBlocks
             {
                 var running = Assert.IsType<RectVisibilityControlBlock>(runningBlock);
                 var control = Assert.IsType<ApSliderImpl>(instance);
-                ActionPadBlockBench.SetProperty(block, A.HRS.EnableInput.Identifier, false);
+                ActionPadBlockBench.SetProperty(block, A.ActionPadSliderBlockDescriptors.EnableInput.Identifier, false);
 
                 Assert.True(BlockTestBench.WaitFor(() => !control.GetPropertyValue(ApRect.PropertyVisible)), "the fader was not hidden");
 
-                var value = (RuntimeDataPort<double>)running.FindPort(A.HRS.D.Identifier);
+                var value = (RuntimeDataPort<double>)running.FindPort(A.ActionPadSliderBlockDescriptors.D.Identifier);
                 control.SetPropertyValue(ApSlider.PropertyFaderValue, 42d);
                 Assert.True(BlockTestBench.WaitFor(() => value.CurrentValue == 42d), "the value output did not follow the fader");
             });

@@ -35,7 +35,7 @@ namespace SympholightCore.Workflow.Blocks
 
             if (e.Value.Description == ApRect.PropertyVisible)
             {
-                GetPort<bool, bool>(A.HRS.bjr)?.SetValueFromOwner(this, (bool)e.Value.Value);
+                GetPort<bool, bool>(A.ActionPadSliderBlockDescriptors.EnableOutput)?.SetValueFromOwner(this, (bool)e.Value.Value);
             }
             else if (e.Value.Description == ApSlider.PropertyFaderValue)
             {

@@ -30,7 +30,7 @@ namespace SympholightCore.Workflow.Blocks
 		/// same Content to release the handler.
 		/// </summary>
 		public RectVisibilityControlBlock(RuntimeWorkflowModel model, INotifyInitialized parentNotifyInitialized, RuntimeContent runtimeContent, Guid id, object parentId, WorkflowScheduleModes workflowScheduleMode, Guid blockKind, string name)
-			: base(model, parentNotifyInitialized, A.HRS.Definition, runtimeContent, id, parentId, workflowScheduleMode, blockKind, name)
+			: base(model, parentNotifyInitialized, A.ActionPadSliderBlockDescriptors.Definition, runtimeContent, id, parentId, workflowScheduleMode, blockKind, name)
 		{
 			_isUpdating = false;
 
@@ -71,11 +71,11 @@ namespace SympholightCore.Workflow.Blocks
 		{
 			base.OnPropertyCreated(property);
 		
-			if (property.Descriptor.Identifier == A.HRS.EnableInput.PropertyDescriptor.Identifier)
+			if (property.Descriptor.Identifier == A.ActionPadSliderBlockDescriptors.EnableInput.PropertyDescriptor.Identifier)
 			{
 				RuntimeBlockProperty<bool> visibleProp = (RuntimeBlockProperty<bool>)property;
 
-				RuntimeDataPort outPort = GetPort<bool, bool>(A.HRS.bjr);
+				RuntimeDataPort outPort = GetPort<bool, bool>(A.ActionPadSliderBlockDescriptors.EnableOutput);
 
 				// Mirrors the initial visible property value onto the visible output port as soon
 				// as the property exists, so the output is never left unset.
@@ -91,23 +91,23 @@ namespace SympholightCore.Workflow.Blocks
 		{
 			base.OnPortCreated(port);
 
-			if (port.PortDescriptor == A.HRS.EnableInput.PortDescriptor)
+			if (port.PortDescriptor == A.ActionPadSliderBlockDescriptors.EnableInput.PortDescriptor)
 			{
 				// fet boolean visible property
 				RuntimeDataPort visibleProp = port as RuntimeDataPort;
 				if (visibleProp != null)
 				{
-					RuntimeDataPort outPort = GetPort<bool, bool>(A.HRS.bjr);
+					RuntimeDataPort outPort = GetPort<bool, bool>(A.ActionPadSliderBlockDescriptors.EnableOutput);
 
 					outPort?.SetValueFromOwner(this, visibleProp.CurrentValue);
 				}
 			}
-			else if (port.PortDescriptor == A.HRS.bjn)
+			else if (port.PortDescriptor == A.ActionPadSliderBlockDescriptors.FaderInput)
 			{
 				RuntimeDataPort faderProp = port as RuntimeDataPort;
 				if (faderProp != null)
 				{
-					RuntimeDataPort outPort = GetPort(A.HRS.D) as RuntimeDataPort;
+					RuntimeDataPort outPort = GetPort(A.ActionPadSliderBlockDescriptors.FaderOutput) as RuntimeDataPort;
 					if (outPort != null)
 					{
 						// Converts with the invariant culture so a string value is parsed the same
@@ -139,15 +139,15 @@ namespace SympholightCore.Workflow.Blocks
 			ApSliderImpl owner = Content;
 			if (owner != null)
 			{
-				if (connection.InPort.PortDescriptor == A.HRS.EnableInput.PortDescriptor)
+				if (connection.InPort.PortDescriptor == A.ActionPadSliderBlockDescriptors.EnableInput.PortDescriptor)
 				{
 					// A new connection on the visible input pushes the resolved value to the
 					// panel; the block property wins over the port value.
 					owner.SetIsVisible(_calcVisible());
 				}
-				else if (connection.InPort.PortDescriptor == A.HRS.bjn)
+				else if (connection.InPort.PortDescriptor == A.ActionPadSliderBlockDescriptors.FaderInput)
 				{
-					RuntimeDataPort faderPort = GetPort(A.HRS.bjn) as RuntimeDataPort;
+					RuntimeDataPort faderPort = GetPort(A.ActionPadSliderBlockDescriptors.FaderInput) as RuntimeDataPort;
 					if (faderPort != null)
 					{
 						double value = Convert.ToDouble(faderPort.CurrentValue, CultureInfo.InvariantCulture);
@@ -164,7 +164,7 @@ namespace SympholightCore.Workflow.Blocks
 			ApSliderImpl owner = Content;
 			if (owner != null)
 			{
-				if (property.Descriptor.Identifier == A.HRS.EnableInput.PropertyDescriptor.Identifier)
+				if (property.Descriptor.Identifier == A.ActionPadSliderBlockDescriptors.EnableInput.PropertyDescriptor.Identifier)
 				{
 					RuntimeBlockProperty<bool> visibleProp = property as RuntimeBlockProperty<bool>;
 					if (visibleProp != null)
@@ -181,7 +181,7 @@ namespace SympholightCore.Workflow.Blocks
 
 			if (block != null)
 			{
-				RuntimeDataPort<bool> visiblePort = (RuntimeDataPort<bool>)GetPort(A.HRS.EnableInput.PortDescriptor);
+				RuntimeDataPort<bool> visiblePort = (RuntimeDataPort<bool>)GetPort(A.ActionPadSliderBlockDescriptors.EnableInput.PortDescriptor);
 				if (visiblePort != null)
 				{
 					// Stays true when no connected source is a bool data port; the panel's own
@@ -203,7 +203,7 @@ namespace SympholightCore.Workflow.Blocks
 
 					if (cWatch)
 					{
-						RuntimeDataPort outPort = GetPort<bool, bool>(A.HRS.bjr);
+						RuntimeDataPort outPort = GetPort<bool, bool>(A.ActionPadSliderBlockDescriptors.EnableOutput);
 
 						outPort?.SetValueFromOwner(this, ((ApRectData)block.Data).IsVisible);
 					}
@@ -211,13 +211,13 @@ namespace SympholightCore.Workflow.Blocks
 
 				// Runs after the port loop, so a visible block property overrides any value taken
 				// from a connected port.
-				RuntimeBlockProperty<bool> visibleProp = (RuntimeBlockProperty<bool>)GetProperty(A.HRS.EnableInput.PropertyDescriptor);
+				RuntimeBlockProperty<bool> visibleProp = (RuntimeBlockProperty<bool>)GetProperty(A.ActionPadSliderBlockDescriptors.EnableInput.PropertyDescriptor);
 				if (visibleProp != null)
 				{
 					block.SetIsVisible(visibleProp.Value);
 				}
 
-				RuntimeDataPort faderPort = (RuntimeDataPort)GetPort(A.HRS.bjn);
+				RuntimeDataPort faderPort = (RuntimeDataPort)GetPort(A.ActionPadSliderBlockDescriptors.FaderInput);
 				if (faderPort != null)
 				{
 					bool noSource = true;
@@ -247,7 +247,7 @@ namespace SympholightCore.Workflow.Blocks
 
 					if (noSource)
 					{
-						RuntimeDataPort outPort = GetPort(A.HRS.D) as RuntimeDataPort;
+						RuntimeDataPort outPort = GetPort(A.ActionPadSliderBlockDescriptors.FaderOutput) as RuntimeDataPort;
 						if (outPort != null)
 						{
 							// Before the model update has ended the slider keeps its value and
@@ -275,7 +275,7 @@ namespace SympholightCore.Workflow.Blocks
 					}
 				}
 
-				RuntimeBlockProperty faderProp = GetProperty(A.HRS.bjn.Identifier);
+				RuntimeBlockProperty faderProp = GetProperty(A.ActionPadSliderBlockDescriptors.FaderInput.Identifier);
 				// Needs both the property and the port, because the port's data type decides
 				// whether the property holds a double or a long.
 				if (faderProp != null && faderPort != null)
@@ -298,12 +298,12 @@ namespace SympholightCore.Workflow.Blocks
 		{
 			base.OnInitialized();
 
-			RuntimeDataPort visiblePort = GetPort<bool, bool>(A.HRS.bjr);
+			RuntimeDataPort visiblePort = GetPort<bool, bool>(A.ActionPadSliderBlockDescriptors.EnableOutput);
 
 			// Outputs start at false and 0 until OnExecute or a property change sets real values.
 			visiblePort?.SetValueFromOwner(this, false);
 
-			RuntimeDataPort faderPort = (RuntimeDataPort)GetPort(A.HRS.D.Identifier);
+			RuntimeDataPort faderPort = (RuntimeDataPort)GetPort(A.ActionPadSliderBlockDescriptors.FaderOutput.Identifier);
 			if (faderPort != null)
 			{
 				if (faderPort.DataType == DoubleDataType.Instance)
@@ -329,7 +329,7 @@ namespace SympholightCore.Workflow.Blocks
 
 		internal override void UpdateOutputPorts()
 		{
-			RuntimeDataPort outPort = GetPort(A.HRS.D) as RuntimeDataPort;
+			RuntimeDataPort outPort = GetPort(A.ActionPadSliderBlockDescriptors.FaderOutput) as RuntimeDataPort;
 			// Reads the slider's current fader value so the output port reflects the panel, for
 			// example after the user moved it.
 			RuntimeProperty faderProp = Content?.GetProperty(ApSlider.PropertyFaderValue);
@@ -359,14 +359,14 @@ namespace SympholightCore.Workflow.Blocks
 		{
 			bool result = true;
 
-			RuntimeBlockProperty<bool> visibleProp = GetProperty(A.HRS.EnableInput.PropertyDescriptor) as RuntimeBlockProperty<bool>;
+			RuntimeBlockProperty<bool> visibleProp = GetProperty(A.ActionPadSliderBlockDescriptors.EnableInput.PropertyDescriptor) as RuntimeBlockProperty<bool>;
 			if (visibleProp != null)
 			{
 				result = visibleProp.Value;
 			}
 			else
 			{
-				RuntimeDataPort<bool> visiblePort = (RuntimeDataPort<bool>)GetPort(A.HRS.EnableInput.PortDescriptor);
+				RuntimeDataPort<bool> visiblePort = (RuntimeDataPort<bool>)GetPort(A.ActionPadSliderBlockDescriptors.EnableInput.PortDescriptor);
 				if (visiblePort != null)
 				{
 					result = visiblePort.CurrentValue;

@@ -12,7 +12,7 @@ namespace SympholightCore.Workflow.Blocks
 		private readonly IDesignTimeWorkflowModel _workflowModel;
 
 		public RectVisibilityControlBlockFactory(RuntimeContent runtimeContent, IDesignTimeWorkflowModel workflowModel)
-			: base(A.HRS.Definition)
+			: base(A.ActionPadSliderBlockDescriptors.Definition)
 		{
 			_runtimeContent = runtimeContent;
 			_workflowModel = workflowModel;
