@@ -25,7 +25,7 @@ namespace A
         /// <param name="designTimeContent">The design time content.</param>
         /// <param name="workflowModel">The workflow model.</param>
         public ActionPadToggleButtonBlockFactory(DesignTimeContent designTimeContent, IDesignTimeWorkflowModel workflowModel)
-            : base(LRS.Definition, ApToggleButton.Class, designTimeContent, workflowModel, hierarchyElementClass)
+            : base(ActionPadToggleButtonBlockDescriptors.Definition, ApToggleButton.Class, designTimeContent, workflowModel, hierarchyElementClass)
         {
         }
 
@@ -67,7 +67,7 @@ namespace A
         {
             // A new block on every call. The factory adds only its ManufacturedType to the
             // caller's arguments.
-            return new PRS(workflowModel, ManufacturedType, xamlTag, left, top, blockId, previousBlockId, scheduleMode, spawnId);
+            return new ActionPadToggleButtonDesignTimeBlock(workflowModel, ManufacturedType, xamlTag, left, top, blockId, previousBlockId, scheduleMode, spawnId);
         }
     }
 }

@@ -23,7 +23,7 @@ namespace A {
             ActionPadLabelBlockDescriptors.TextInput = new InterchangeableInputDescriptor(new StringPortDescriptor(OPS.K(142236), OPS.K(145127), PortDirection.In, AllowedPortModes.Both), new StringBlockPropertyDescriptor(OPS.K(142236), OPS.K(145127), "", WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
             ActionPadLabelBlockDescriptors.TextOutput = new StringPortDescriptor(OPS.K(145142), OPS.K(145157), PortDirection.Out, AllowedPortModes.Both, null);
             // Enable defaults to true, so an unconnected block stays active. The same keys and
-            // default are repeated in ActionPadSliderBlockDescriptors and LRS, so a change here should be made there too.
+            // default are repeated in ActionPadSliderBlockDescriptors and ActionPadToggleButtonBlockDescriptors, so a change here should be made there too.
             ActionPadLabelBlockDescriptors.EnableInput = new InterchangeableInputDescriptor(new BoolPortDescriptor(OPS.K(142504), OPS.K(142523), PortDirection.In, AllowedPortModes.Both), new BoolBlockPropertyDescriptor(OPS.K(142504), OPS.K(142523), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
             ActionPadLabelBlockDescriptors.EnableOutput = new BoolPortDescriptor(OPS.K(142538), OPS.K(142563), PortDirection.Out, AllowedPortModes.Both, null);
             IPortDescriptor[] ports = new IPortDescriptor[] {ActionPadLabelBlockDescriptors.TextOutput, ActionPadLabelBlockDescriptors.EnableOutput};
@@ -152,7 +152,7 @@ namespace A {
         }
     }
 
-    internal static partial class LRS {
+    internal static partial class ActionPadToggleButtonBlockDescriptors {
 
         public static readonly IBlockType Definition;
 
@@ -176,45 +176,45 @@ namespace A {
 
         public static readonly BoolPortDescriptor bjw;
 
-        public static readonly BoolPortDescriptor bjx;
+        public static readonly BoolPortDescriptor EnableOutput;
 
-        static LRS() {
-            LRS.FirstTextInput = new InterchangeableInputDescriptor(new StringPortDescriptor(OPS.K(142215), OPS.K(142236), PortDirection.In, AllowedPortModes.Both), new StringBlockPropertyDescriptor(OPS.K(142215), OPS.K(142236), "", WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
-            LRS.SecondTextInput = new InterchangeableInputDescriptor(new StringPortDescriptor(OPS.K(142245), OPS.K(142278), PortDirection.In, AllowedPortModes.Both), new StringBlockPropertyDescriptor(OPS.K(142245), OPS.K(142278), "", WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
-            LRS.ThirdTextInput = new InterchangeableInputDescriptor(new StringPortDescriptor(OPS.K(142309), OPS.K(142332), PortDirection.In, AllowedPortModes.Both), new StringBlockPropertyDescriptor(OPS.K(142309), OPS.K(142332), "", WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
-            LRS.FirstEventOutput = new EventOutPortDescriptor(OPS.K(146807), OPS.K(146838), null);
-            LRS.SecondEventOutput = new EventOutPortDescriptor(OPS.K(146859), OPS.K(146888), null);
+        static ActionPadToggleButtonBlockDescriptors() {
+            ActionPadToggleButtonBlockDescriptors.FirstTextInput = new InterchangeableInputDescriptor(new StringPortDescriptor(OPS.K(142215), OPS.K(142236), PortDirection.In, AllowedPortModes.Both), new StringBlockPropertyDescriptor(OPS.K(142215), OPS.K(142236), "", WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
+            ActionPadToggleButtonBlockDescriptors.SecondTextInput = new InterchangeableInputDescriptor(new StringPortDescriptor(OPS.K(142245), OPS.K(142278), PortDirection.In, AllowedPortModes.Both), new StringBlockPropertyDescriptor(OPS.K(142245), OPS.K(142278), "", WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
+            ActionPadToggleButtonBlockDescriptors.ThirdTextInput = new InterchangeableInputDescriptor(new StringPortDescriptor(OPS.K(142309), OPS.K(142332), PortDirection.In, AllowedPortModes.Both), new StringBlockPropertyDescriptor(OPS.K(142309), OPS.K(142332), "", WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
+            ActionPadToggleButtonBlockDescriptors.FirstEventOutput = new EventOutPortDescriptor(OPS.K(146807), OPS.K(146838), null);
+            ActionPadToggleButtonBlockDescriptors.SecondEventOutput = new EventOutPortDescriptor(OPS.K(146859), OPS.K(146888), null);
             // The condition defaults to true, the same as Enable.
-            LRS.ConditionInput = new InterchangeableInputDescriptor(new BoolPortDescriptor(OPS.K(142453), OPS.K(142468), PortDirection.In, AllowedPortModes.Both), new BoolBlockPropertyDescriptor(OPS.K(142453), OPS.K(142468), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
+            ActionPadToggleButtonBlockDescriptors.ConditionInput = new InterchangeableInputDescriptor(new BoolPortDescriptor(OPS.K(142453), OPS.K(142468), PortDirection.In, AllowedPortModes.Both), new BoolBlockPropertyDescriptor(OPS.K(142453), OPS.K(142468), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
             // The label key 122697 lies outside the range used by the surrounding descriptors.
-            LRS.bjw = new BoolPortDescriptor(OPS.K(142479), OPS.K(122697), PortDirection.Out, AllowedPortModes.Both, null);
-            LRS.EnableInput = new InterchangeableInputDescriptor(new BoolPortDescriptor(OPS.K(142504), OPS.K(142523), PortDirection.In, AllowedPortModes.Both), new BoolBlockPropertyDescriptor(OPS.K(142504), OPS.K(142523), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
-            LRS.bjx = new BoolPortDescriptor(OPS.K(142538), OPS.K(142563), PortDirection.Out, AllowedPortModes.Both, null);
+            ActionPadToggleButtonBlockDescriptors.bjw = new BoolPortDescriptor(OPS.K(142479), OPS.K(122697), PortDirection.Out, AllowedPortModes.Both, null);
+            ActionPadToggleButtonBlockDescriptors.EnableInput = new InterchangeableInputDescriptor(new BoolPortDescriptor(OPS.K(142504), OPS.K(142523), PortDirection.In, AllowedPortModes.Both), new BoolBlockPropertyDescriptor(OPS.K(142504), OPS.K(142523), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable), InterchangeableInputType.Port);
+            ActionPadToggleButtonBlockDescriptors.EnableOutput = new BoolPortDescriptor(OPS.K(142538), OPS.K(142563), PortDirection.Out, AllowedPortModes.Both, null);
             // This shares its name and label keys with ActionPadSliderBlockDescriptors.FirstFlagProperty but uses a different
             // extra key (143645 instead of 142706). SecondFlagProperty keeps the same extra key in
             // both blocks.
-            LRS.FirstFlagProperty = new BoolBlockPropertyDescriptor(OPS.K(142584), OPS.K(142651), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(143645));
-            LRS.SecondFlagProperty = new BoolBlockPropertyDescriptor(OPS.K(142920), OPS.K(142971), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(143026));
-            // Port order here is bjw, then SecondEventOutput before FirstEventOutput, then bjx.
+            ActionPadToggleButtonBlockDescriptors.FirstFlagProperty = new BoolBlockPropertyDescriptor(OPS.K(142584), OPS.K(142651), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(143645));
+            ActionPadToggleButtonBlockDescriptors.SecondFlagProperty = new BoolBlockPropertyDescriptor(OPS.K(142920), OPS.K(142971), true, WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(143026));
+            // Port order here is bjw, then SecondEventOutput before FirstEventOutput, then EnableOutput.
             // This is not declaration order, and whatever reads this array sees this order.
-            IPortDescriptor[] ports = new IPortDescriptor[] {LRS.bjw, LRS.SecondEventOutput, LRS.FirstEventOutput, LRS.bjx};
-            BlockPropertyDescriptor[] properties = new BlockPropertyDescriptor[] {LRS.FirstFlagProperty, LRS.SecondFlagProperty};
+            IPortDescriptor[] ports = new IPortDescriptor[] {ActionPadToggleButtonBlockDescriptors.bjw, ActionPadToggleButtonBlockDescriptors.SecondEventOutput, ActionPadToggleButtonBlockDescriptors.FirstEventOutput, ActionPadToggleButtonBlockDescriptors.EnableOutput};
+            BlockPropertyDescriptor[] properties = new BlockPropertyDescriptor[] {ActionPadToggleButtonBlockDescriptors.FirstFlagProperty, ActionPadToggleButtonBlockDescriptors.SecondFlagProperty};
             // ConditionInput is listed first, ahead of the three text inputs and Enable.
-            InterchangeableInputDescriptor[] interchangeableInputs = new InterchangeableInputDescriptor[] {LRS.ConditionInput, LRS.FirstTextInput, LRS.SecondTextInput, LRS.ThirdTextInput, LRS.EnableInput};
-            LRS.ConditionInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
-            LRS.FirstTextInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
-            LRS.SecondTextInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
-            LRS.ThirdTextInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
-            LRS.EnableInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
-            LRS.bjx.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
-            LRS.bjw.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
-            LRS.Definition = new BlockType(OPS.K(146907), OPS.K(146946), true, ports, properties, interchangeableInputs);
+            InterchangeableInputDescriptor[] interchangeableInputs = new InterchangeableInputDescriptor[] {ActionPadToggleButtonBlockDescriptors.ConditionInput, ActionPadToggleButtonBlockDescriptors.FirstTextInput, ActionPadToggleButtonBlockDescriptors.SecondTextInput, ActionPadToggleButtonBlockDescriptors.ThirdTextInput, ActionPadToggleButtonBlockDescriptors.EnableInput};
+            ActionPadToggleButtonBlockDescriptors.ConditionInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            ActionPadToggleButtonBlockDescriptors.FirstTextInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            ActionPadToggleButtonBlockDescriptors.SecondTextInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            ActionPadToggleButtonBlockDescriptors.ThirdTextInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            ActionPadToggleButtonBlockDescriptors.EnableInput.PortDescriptor.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            ActionPadToggleButtonBlockDescriptors.EnableOutput.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
+            ActionPadToggleButtonBlockDescriptors.bjw.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
+            ActionPadToggleButtonBlockDescriptors.Definition = new BlockType(OPS.K(146907), OPS.K(146946), true, ports, properties, interchangeableInputs);
         }
     }
 
-    internal class PRS : TargetBasedDesignTimeBlock {
+    internal class ActionPadToggleButtonDesignTimeBlock : TargetBasedDesignTimeBlock {
 
-        public PRS(IDesignTimeWorkflowModel model, IBlockType blockType, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleModes, Guid targetId)
+        public ActionPadToggleButtonDesignTimeBlock(IDesignTimeWorkflowModel model, IBlockType blockType, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleModes, Guid targetId)
             : 
                 base(model, blockType, name, x, y, id, parentId, scheduleModes, targetId, 80.0) {
         }

@@ -31,15 +31,15 @@ namespace Sympholight.Tests.Workflow.ApBlocks
             using (var factory = new ActionPadToggleButtonBlockFactory(content, workflow))
             {
                 workflow.RegisterBlockFactory(factory);
-                Assert.Contains(workflow.AvailableTargetInstances[LRS.Definition], t => t.Id == toggle.ID.ToString());
+                Assert.Contains(workflow.AvailableTargetInstances[ActionPadToggleButtonBlockDescriptors.Definition], t => t.Id == toggle.ID.ToString());
 
                 var tab = workflow.CreateTab("Main").TabIdentifier;
                 var block = workflow.CreateDesignTimeBlock(factory.ManufacturedType, 0, 0, tab, toggle.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
 
-                Assert.IsType<PRS>(block);
+                Assert.IsType<ActionPadToggleButtonDesignTimeBlock>(block);
                 Assert.Equal(toggle.ID.ToString(), block.TargetId);
-                Assert.NotNull(block.GetPort(LRS.FirstEventOutput));
-                Assert.NotNull(block.GetPort(LRS.SecondEventOutput));
+                Assert.NotNull(block.GetPort(ActionPadToggleButtonBlockDescriptors.FirstEventOutput));
+                Assert.NotNull(block.GetPort(ActionPadToggleButtonBlockDescriptors.SecondEventOutput));
             }
         }
     }
