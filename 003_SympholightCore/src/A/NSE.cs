@@ -8,7 +8,7 @@ namespace A
     internal sealed class NSE : DesignTimeBlockFactory
     {
         private NSE()
-            : base(VSE.H, Hierarchy)
+            : base(TimeDelayBlockDescriptors.Definition, Hierarchy)
         {
         }
 

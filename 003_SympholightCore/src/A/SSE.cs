@@ -10,7 +10,7 @@ namespace A
         /// </summary>
         public SSE(IDesignTimeWorkflowModel V,
             double Left, double Top, Guid TypeMajorVersion, Guid TypeId, WorkflowScheduleModes ScheduleMode, Guid BlockId)
-            : base(V, VSE.H, Left, Top, TypeMajorVersion, TypeId, ScheduleMode, BlockId)
+            : base(V, TimeDelayBlockDescriptors.Definition, Left, Top, TypeMajorVersion, TypeId, ScheduleMode, BlockId)
         {
         }
     }

@@ -66,15 +66,15 @@ namespace Sympholight.Tests.Workflow.Blocks5
         {
             using var bench = new BlockTestBench(WaitUntilRuntimeBlockFactory.Instance, PulseGeneratorBlockFactory.Instance);
             var pulse = bench.Place(PulseGeneratorBlock.Type);
-            var block = bench.Place(VSE.H);
+            var block = bench.Place(TimeDelayBlockDescriptors.Definition);
             var sinkDesign = bench.Place(BlockTestBench.SinkType);
             pulse.SetPropertyValue(PulseGeneratorBlock.DutyCycleInputDescriptor, 1.0);
-            SetInput(block, VSE.acm, 0.3);
-            Assert.NotNull(pulse.GetPort(PulseGeneratorBlock.PulseOutput).Connect(block.GetPort(VSE.acj)));
-            Assert.NotNull(block.GetPort(VSE.E).Connect(sinkDesign.GetPort(BlockTestBench.EventIn)));
+            SetInput(block, TimeDelayBlockDescriptors.DelayTimeInput, 0.3);
+            Assert.NotNull(pulse.GetPort(PulseGeneratorBlock.PulseOutput).Connect(block.GetPort(TimeDelayBlockDescriptors.TriggerInput)));
+            Assert.NotNull(block.GetPort(TimeDelayBlockDescriptors.FinishedOutput).Connect(sinkDesign.GetPort(BlockTestBench.EventIn)));
 
             var sink = bench.Running<BlockTestBench.SinkBlock>(sinkDesign);
-            var isOn = (RuntimeDataPort<bool>)bench.Running<RuntimeBlock>(block).FindPort(VSE.aci.Identifier);
+            var isOn = (RuntimeDataPort<bool>)bench.Running<RuntimeBlock>(block).FindPort(TimeDelayBlockDescriptors.IsOnOutput.Identifier);
 
             Assert.True(BlockTestBench.WaitFor(() => isOn.CurrentValue), "Do did not switch the block on");
             var watch = Stopwatch.StartNew();
@@ -88,16 +88,16 @@ namespace Sympholight.Tests.Workflow.Blocks5
         {
             using var bench = new BlockTestBench(WaitUntilRuntimeBlockFactory.Instance);
             var sourceDesign = bench.Place(BlockTestBench.SourceType);
-            var block = bench.Place(VSE.H);
-            var input = System.Linq.Enumerable.Single(block.InterchangeableInputs, x => x.InputDescriptor == VSE.acm);
+            var block = bench.Place(TimeDelayBlockDescriptors.Definition);
+            var input = System.Linq.Enumerable.Single(block.InterchangeableInputs, x => x.InputDescriptor == TimeDelayBlockDescriptors.DelayTimeInput);
             input.CurrentContentType = InterchangeableInputType.Port;
-            Assert.NotNull(sourceDesign.GetPort(BlockTestBench.ValueOut).Connect(block.GetPort(VSE.acm.PortDescriptor)));
+            Assert.NotNull(sourceDesign.GetPort(BlockTestBench.ValueOut).Connect(block.GetPort(TimeDelayBlockDescriptors.DelayTimeInput.PortDescriptor)));
             var running = bench.Running<RuntimeBlock>(block);
-            var isOn = (RuntimeDataPort<bool>)running.FindPort(VSE.aci.Identifier);
+            var isOn = (RuntimeDataPort<bool>)running.FindPort(TimeDelayBlockDescriptors.IsOnOutput.Identifier);
 
             bench.Running<BlockTestBench.SourceBlock>(sourceDesign).Emit(2.0);
             Thread.Sleep(300);
-            ((RuntimeEventInPort)running.FindPort(VSE.acj.Identifier)).ReceiveEvent(null);
+            ((RuntimeEventInPort)running.FindPort(TimeDelayBlockDescriptors.TriggerInput.Identifier)).ReceiveEvent(null);
 
             Assert.True(BlockTestBench.WaitFor(() => isOn.CurrentValue), "the block did not start");
             Thread.Sleep(700);

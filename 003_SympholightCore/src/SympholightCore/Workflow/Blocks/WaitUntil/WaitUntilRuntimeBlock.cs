@@ -32,21 +32,21 @@ namespace SympholightCore.Workflow.Blocks.WaitUntil
                                     )
             : base(owner,
                    notifier,
-                   VSE.H,
+                   TimeDelayBlockDescriptors.Definition,
                    blockID,
                    blockDescriptorInstance,
                    scheduleMode,
                    scheduleModeGroupId,
                    identifier)
         {
-            this.isOn = this.GetPort<bool, bool>(VSE.aci);
-            this.startedPort = (IRuntimeEventPort)GetPort(VSE.ack);
-            this.donePort = (IRuntimeEventPort)GetPort(VSE.E);
+            this.isOn = this.GetPort<bool, bool>(TimeDelayBlockDescriptors.IsOnOutput);
+            this.startedPort = (IRuntimeEventPort)GetPort(TimeDelayBlockDescriptors.StartedOutput);
+            this.donePort = (IRuntimeEventPort)GetPort(TimeDelayBlockDescriptors.FinishedOutput);
 
             // The default one-second delay stays in effect until a delay property or port supplies
             // a value.
             this.delay = 1.0;
-            this.delayProp = (BlockPropertyValueRangeAttribute)VSE.acm.
+            this.delayProp = (BlockPropertyValueRangeAttribute)TimeDelayBlockDescriptors.DelayTimeInput.
                 PropertyDescriptor.GetAttribute(BlockPropertyValueRangeAttribute.AttributeID);
         }
 
@@ -60,7 +60,7 @@ namespace SympholightCore.Workflow.Blocks.WaitUntil
         {
             waitingForBlocks = null;
 
-            if (initiatorDescriptor == VSE.acj)
+            if (initiatorDescriptor == TimeDelayBlockDescriptors.TriggerInput)
             {
                 // The deadline is absolute, in microseconds. With a delay of 2.5 s and a counter
                 // reading of 10000000, waitForMicroseconds becomes 12500000. Re-triggering Do
@@ -70,7 +70,7 @@ namespace SympholightCore.Workflow.Blocks.WaitUntil
                 this.isOn.SetValueFromOwner(this, true);
                 this.startedPort.TriggerEvent();
             }
-            else if (initiatorDescriptor == VSE.acm.PortDescriptor)
+            else if (initiatorDescriptor == TimeDelayBlockDescriptors.DelayTimeInput.PortDescriptor)
             {
                 double value = ((RuntimeDataPort<double>)initiator).CurrentValue;
 
@@ -109,7 +109,7 @@ namespace SympholightCore.Workflow.Blocks.WaitUntil
         {
             base.OnPortCreated(port);
 
-            if (port.PortDescriptor == VSE.acm.PortDescriptor)
+            if (port.PortDescriptor == TimeDelayBlockDescriptors.DelayTimeInput.PortDescriptor)
             {
                 // Once the delay becomes a port, 0.1 s is used until the port delivers its first
                 // value.
@@ -120,7 +120,7 @@ namespace SympholightCore.Workflow.Blocks.WaitUntil
         protected override void OnPropertyChanged(RuntimeBlockProperty property)
         {
             base.OnPropertyChanged(property);
-            if (VSE.acm.PropertyDescriptor == property.Descriptor)
+            if (TimeDelayBlockDescriptors.DelayTimeInput.PropertyDescriptor == property.Descriptor)
             {
                 OnDelayChanged((double)property.Value);
             }
@@ -130,7 +130,7 @@ namespace SympholightCore.Workflow.Blocks.WaitUntil
         protected override void OnPropertyCreated(RuntimeBlockProperty property)
         {
             base.OnPropertyCreated(property);
-            if (VSE.acm.PropertyDescriptor == property.Descriptor)
+            if (TimeDelayBlockDescriptors.DelayTimeInput.PropertyDescriptor == property.Descriptor)
             {
                 OnDelayChanged((double)property.Value);
             }
@@ -151,7 +151,7 @@ namespace SympholightCore.Workflow.Blocks.WaitUntil
 
     internal sealed class WaitUntilRuntimeBlockFactory : RuntimeBlockFactory
     {
-        private WaitUntilRuntimeBlockFactory() : base(VSE.H)
+        private WaitUntilRuntimeBlockFactory() : base(TimeDelayBlockDescriptors.Definition)
         {
         }
 

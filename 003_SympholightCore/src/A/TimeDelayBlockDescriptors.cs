@@ -4,57 +4,57 @@ using SympholightCore.Workflow.Model.DataTypes;
 
 namespace A
 {
-    internal static partial class VSE
+    internal static partial class TimeDelayBlockDescriptors
     {
-        public static readonly IBlockType H;
-        public static readonly BoolPortDescriptor aci;
-        public static readonly EventInPortDescriptor acj;
-        public static readonly EventOutPortDescriptor ack;
-        public static readonly EventOutPortDescriptor E;
+        public static readonly IBlockType Definition;
+        public static readonly BoolPortDescriptor IsOnOutput;
+        public static readonly EventInPortDescriptor TriggerInput;
+        public static readonly EventOutPortDescriptor StartedOutput;
+        public static readonly EventOutPortDescriptor FinishedOutput;
         /// <summary>
         /// The delay in seconds.
         /// </summary>
-        public static double acl; //[s]
-        public static readonly InterchangeableInputDescriptor acm;
+        public static double DelayInSeconds; //[s]
+        public static readonly InterchangeableInputDescriptor DelayTimeInput;
 
         /// <summary>
         /// Declares the Time Delay block's ports and its delay setting.
         /// </summary>
-        static VSE()
+        static TimeDelayBlockDescriptors()
         {
-            aci =
+            IsOnOutput =
                 new BoolPortDescriptor(@"Output Port", @"Output Port", PortDirection.Out,
                     AllowedPortModes.Active, null, 1, 1);
 
-            acj =
+            TriggerInput =
                 new EventInPortDescriptor(@"Input Port",
                     @"Input Port", null);
 
-            ack =
+            StartedOutput =
                 new EventOutPortDescriptor(@"Started",
                     @"The Starting Event Port", null);
 
-            E =
+            FinishedOutput =
                 new EventOutPortDescriptor(@"Finished",
                     @"The Finishing Event Port", null);
 
             //the properties
-            acm = new InterchangeableInputDescriptor(
+            DelayTimeInput = new InterchangeableInputDescriptor(
                 new DoublePortDescriptor(@"Delay Time", @"Delay Time", PortDirection.In,
                     AllowedPortModes.Passive, null, 1, 1),
                 new DoubleBlockPropertyDescriptor(@"Delay Time", @"Delay Time", 1,
                     WorkflowPropertyAccess.DesignTimeRuntimeReadable, @"[s]", null),
                 InterchangeableInputType.Property);
 
-            IPortDescriptor[] Ports = {aci, acj, ack, E};
+            IPortDescriptor[] Ports = {IsOnOutput, TriggerInput, StartedOutput, FinishedOutput};
             // Limits the delay to 0.1 s through just under one day (86399.999 s).
-            acm.PropertyDescriptor.AddAttributes(new BlockPropertyValueRangeAttribute(0.1, 86399.999));
+            DelayTimeInput.PropertyDescriptor.AddAttributes(new BlockPropertyValueRangeAttribute(0.1, 86399.999));
             InterchangeableInputDescriptor[] Configs =
             {
-                acm
+                DelayTimeInput
             };
 
-            H = new BlockType(@"Time Delay",
+            Definition = new BlockType(@"Time Delay",
                 @"Time Delay", true, Ports, null, Configs);
         }
     }
