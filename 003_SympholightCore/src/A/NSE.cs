@@ -35,7 +35,7 @@ namespace A
                 ScheduleMode, Guid
                 BlockId)
         {
-            return new SSE(V, Left, Top, TypeMajorVersion, TypeId, ScheduleMode, BlockId);
+            return new TimeDelayDesignTimeBlock(V, Left, Top, TypeMajorVersion, TypeId, ScheduleMode, BlockId);
         }
     }
 }
