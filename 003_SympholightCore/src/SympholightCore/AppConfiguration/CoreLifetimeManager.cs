@@ -1894,7 +1894,7 @@ namespace SympholightCore.AppConfiguration
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Math.Model.CustomMathBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(new Workflow.Blocks.Misc.Model.TimeFadeBlockFactory());
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Model.MultiDelayBlockModelFactory.Default);
-			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.NSE.aco);
+			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.TimeDelayDesignTimeBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(Workflow.Blocks.Misc.Model.GlintRandomPulseGenWorkflowBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.AverageCalculatorBlockFactory.Instance);
 			m_modelLifetimeManager.DesignTimeWorkflowModel.RegisterBlockFactory(A.ConverterBlockFactory.Instance);

@@ -5,15 +5,15 @@ using System;
 
 namespace A
 {
-    internal sealed class NSE : DesignTimeBlockFactory
+    internal sealed class TimeDelayDesignTimeBlockFactory : DesignTimeBlockFactory
     {
-        private NSE()
+        private TimeDelayDesignTimeBlockFactory()
             : base(TimeDelayBlockDescriptors.Definition, Hierarchy)
         {
         }
 
         /// <summary>
-        /// Static initialisers run in textual order, so this must stay above aco. Otherwise the
+        /// Static initialisers run in textual order, so this must stay above Instance. Otherwise the
         /// base constructor would receive a null hierarchy.
         /// </summary>
         private static readonly HierarchyElement Hierarchy =
@@ -22,7 +22,7 @@ namespace A
         /// <summary>
         /// A single shared factory, because the constructor is private.
         /// </summary>
-        public static NSE aco = new NSE();
+        public static TimeDelayDesignTimeBlockFactory Instance = new TimeDelayDesignTimeBlockFactory();
 
         public override bool CreatesInstanceBasedBlocks
         {
