@@ -4,9 +4,9 @@ using SympholightCore.Workflow.Blocks.Data;
 
 namespace A
 {
-    internal static class OSE
+    internal static class NextRunDateCalculator
     {
-        public static string H(Period Period,
+        public static string GetNextRunDate(Period Period,
             DateTime StartContinuousPeriod,
             int RepeatOccurrencesContinuous,
             int RepeatOccurrencesWeekdays,
