@@ -6,118 +6,118 @@ using SympholightCore.Workflow.Model.Descriptors;
 
 namespace A
 {
-    internal static class QSS
+    internal static class DaliLightSensorBlockDescriptor
     {
-        public static readonly IBlockType K;
+        public static readonly IBlockType Definition;
 
-        internal static readonly String axt;
-        internal static readonly String D;
+        internal static readonly String ValueTypePropertyId;
+        internal static readonly String ContinuousReadingPropertyId;
 
-        internal static readonly String M;
-        internal static readonly String S;
-        internal static readonly String O;
-        internal static readonly String J;
-        internal static readonly String F;
+        internal static readonly String ValuePortId;
+        internal static readonly String MinimumPortId;
+        internal static readonly String MaximumPortId;
+        internal static readonly String ResolutionPortId;
+        internal static readonly String ReadingEventPortId;
 
-        public static readonly EnumBlockPropertyDescriptor<DaliLightSensorValueType> axu;
-        public static readonly BoolBlockPropertyDescriptor axv;
+        public static readonly EnumBlockPropertyDescriptor<DaliLightSensorValueType> ValueTypeProperty;
+        public static readonly BoolBlockPropertyDescriptor ContinuousReadingProperty;
 
-        public static readonly DoublePortDescriptor axw;
-        public static readonly DoublePortDescriptor axx;
-        public static readonly DoublePortDescriptor axy;
-        public static readonly Int64PortDescriptor axz;
-        internal static readonly EventOutPortDescriptor aya;
+        public static readonly DoublePortDescriptor ValueOutput;
+        public static readonly DoublePortDescriptor MinimumOutput;
+        public static readonly DoublePortDescriptor MaximumOutput;
+        public static readonly Int64PortDescriptor ResolutionOutput;
+        internal static readonly EventOutPortDescriptor ReadingEventOutput;
 
-        static QSS()
+        static DaliLightSensorBlockDescriptor()
         {
             // Property and port identifiers are kept in fields so LSS can match them in
             // OnPropertyChanged.
-            axt = OPS.K(129146); D = OPS.K(123398);
+            ValueTypePropertyId = OPS.K(129146); ContinuousReadingPropertyId = OPS.K(123398);
 
-            M = OPS.K(129171); S = OPS.K(123526); O = OPS.K(123549); J = OPS.K(123572); F = OPS.K(123599);
+            ValuePortId = OPS.K(129171); MinimumPortId = OPS.K(123526); MaximumPortId = OPS.K(123549); ResolutionPortId = OPS.K(123572); ReadingEventPortId = OPS.K(123599);
    
-            axu = new EnumBlockPropertyDescriptor<DaliLightSensorValueType>(
-                identifier: axt,
+            ValueTypeProperty = new EnumBlockPropertyDescriptor<DaliLightSensorValueType>(
+                identifier: ValueTypePropertyId,
                 displayName: OPS.K(23394),
                 value: DaliLightSensorValueType.Percent,
                 access: WorkflowPropertyAccess.DesignTimeRuntimeReadable,
                 description: OPS.K(55902));
-            axv = new BoolBlockPropertyDescriptor(
-                identifier: D,
+            ContinuousReadingProperty = new BoolBlockPropertyDescriptor(
+                identifier: ContinuousReadingPropertyId,
                 displayName: OPS.K(123756),
                 value: true,
                 access: WorkflowPropertyAccess.DesignTimeRuntimeReadable,
                 description: OPS.K(129192));
             
-            axw = new DoublePortDescriptor(
-                identifier: M,
+            ValueOutput = new DoublePortDescriptor(
+                identifier: ValuePortId,
                 displayName: OPS.K(23394),
                 direction: PortDirection.Out,
                 portModes: AllowedPortModes.Active,
                 category: null,
                 minimumVectorSize: 1,
                 maximumVectorSize: 1);
-            axx = new DoublePortDescriptor(
-                identifier: S,
+            MinimumOutput = new DoublePortDescriptor(
+                identifier: MinimumPortId,
                 displayName: OPS.K(124071),
                 direction: PortDirection.Out,
                 portModes: AllowedPortModes.Active,
                 category: null,
                 minimumVectorSize: 1,
                 maximumVectorSize: 1);
-            axy = new DoublePortDescriptor(
-                identifier: O,
+            MaximumOutput = new DoublePortDescriptor(
+                identifier: MaximumPortId,
                 displayName: OPS.K(124090),
                 direction: PortDirection.Out,
                 portModes: AllowedPortModes.Active,
                 category: null,
                 minimumVectorSize: 1,
                 maximumVectorSize: 1);
-            axz = new Int64PortDescriptor(
-                identifier: J,
+            ResolutionOutput = new Int64PortDescriptor(
+                identifier: ResolutionPortId,
                 displayName: OPS.K(124109),
                 direction: PortDirection.Out,
                 portModes: AllowedPortModes.Active,
                 category: null,
                 minimumVectorSize: 1,
                 maximumVectorSize: 1);
-            aya = new EventOutPortDescriptor(
-                identifier: F,
+            ReadingEventOutput = new EventOutPortDescriptor(
+                identifier: ReadingEventPortId,
                 displayName: OPS.K(124130),
                 category: null);
 
-            axw.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
-            axw.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            ValueOutput.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
+            ValueOutput.AddAttributes(new PortInputValuesUnqueuedAttribute());
             
-            axx.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
-            axx.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            MinimumOutput.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
+            MinimumOutput.AddAttributes(new PortInputValuesUnqueuedAttribute());
             
-            axy.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
-            axy.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            MaximumOutput.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
+            MaximumOutput.AddAttributes(new PortInputValuesUnqueuedAttribute());
 
-            axz.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
-            axz.AddAttributes(new PortInputValuesUnqueuedAttribute());
-            // axz starts hidden; LSS shows it only while the value type is Absolute.
-            axz.AddAttributes(new PortHiddenAttribute(true));
+            ResolutionOutput.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
+            ResolutionOutput.AddAttributes(new PortInputValuesUnqueuedAttribute());
+            // ResolutionOutput starts hidden; LSS shows it only while the value type is Absolute.
+            ResolutionOutput.AddAttributes(new PortHiddenAttribute(true));
 
 
             // The order of these arrays is the order the block type is built with.
             BlockPropertyDescriptor[] blockProperties = {
-                axu,
-                axv
+                ValueTypeProperty,
+                ContinuousReadingProperty
             };
 
             IPortDescriptor[] ports =
             {
-                axw,
-                axx,
-                axy,
-                axz,
-                aya
+                ValueOutput,
+                MinimumOutput,
+                MaximumOutput,
+                ResolutionOutput,
+                ReadingEventOutput
             };
 
             // canWorkWithoutInputs is false although every port is an output.
-            K = new BlockType(
+            Definition = new BlockType(
                 identifier: OPS.K(129606),
                 displayName: OPS.K(129637),
                 fetchAndPropagatePortValuesOnConnect: false,
@@ -128,8 +128,8 @@ namespace A
     }
 
     /// <summary>
-    /// Design-time block of type QSS.K bound to one target; the only behaviour added is toggling
-    /// axz.
+    /// Design-time block of type DaliLightSensorBlockDescriptor.Definition bound to one target; the only behaviour added is toggling
+    /// ResolutionOutput.
     /// </summary>
     internal sealed class LSS : TargetBasedDesignTimeBlock
     {
@@ -143,7 +143,7 @@ namespace A
             Guid associatedScript)
             : base(
                   workflowModel,
-                  QSS.K,
+                  DaliLightSensorBlockDescriptor.Definition,
                   target,
                   displayName,
                   positionX, positionY,
@@ -159,14 +159,14 @@ namespace A
         {
             base.OnPropertyChanged(property);
 
-            // Compared by identifier, so any property sharing axt's identifier also toggles the
+            // Compared by identifier, so any property sharing ValueTypePropertyId's identifier also toggles the
             // port.
-            if (property.Identifier == QSS.axt)
+            if (property.Identifier == DaliLightSensorBlockDescriptor.ValueTypePropertyId)
             {
                 // A missing value counts as not Absolute, so the port is hidden.
                 DaliLightSensorValueType? valueType = (DaliLightSensorValueType?)property?.Value;
                 var visible = valueType == DaliLightSensorValueType.Absolute;
-                var portAttribute = GetPort(QSS.axz).GetAttribute(PortHiddenAttribute.AttributeID);
+                var portAttribute = GetPort(DaliLightSensorBlockDescriptor.ResolutionOutput).GetAttribute(PortHiddenAttribute.AttributeID);
                 ((PortHiddenAttribute)portAttribute).Hidden = !visible;
             }
         }
@@ -196,7 +196,7 @@ namespace A
             IDesignTimeWorkflowModel workflowModel,
             Torverex.Contracts.Internal.Threading.ISynchronizationTarget synchronizationTarget)
             : base(
-                QSS.K,
+                DaliLightSensorBlockDescriptor.Definition,
                 devicesManager,
                 cfg,
                 supportedDevices,

@@ -13,7 +13,7 @@ using Xunit;
 namespace Sympholight.Tests.DaliEngine
 {
     /// <summary>
-    /// The DALI light sensor block of the designer (factory A.PSS, block A.LSS, type A.QSS.K): each
+    /// The DALI light sensor block of the designer (factory A.PSS, block A.LSS, type A.DaliLightSensorBlockDescriptor.Definition): each
     /// DALI light sensor of the system model is offered as its target, and the absolute value output
     /// shows only while the block reports absolute values.
     /// </summary>
@@ -38,18 +38,18 @@ namespace Sympholight.Tests.DaliEngine
                     workflow.RegisterBlockFactory(factory);
 
                     List<TargetInstance> targets;
-                    Assert.True(workflow.AvailableTargetInstances.TryGetValue(QSS.K, out targets));
+                    Assert.True(workflow.AvailableTargetInstances.TryGetValue(DaliLightSensorBlockDescriptor.Definition, out targets));
                     var target = Assert.Single(targets);
                     Assert.Equal(sensor.ID.ToString(), target.Id);
                     Assert.Equal("Window", target.DisplayName);
 
-                    var block = workflow.CreateDesignTimeBlock(QSS.K, 0, 0, tab, sensor.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                    var block = workflow.CreateDesignTimeBlock(DaliLightSensorBlockDescriptor.Definition, 0, 0, tab, sensor.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
                     Assert.IsType<LSS>(block);
-                    var absolute = (PortHiddenAttribute)block.GetPort(QSS.axz).GetAttribute(PortHiddenAttribute.AttributeID);
+                    var absolute = (PortHiddenAttribute)block.GetPort(DaliLightSensorBlockDescriptor.ResolutionOutput).GetAttribute(PortHiddenAttribute.AttributeID);
 
-                    block.GetProperty(QSS.axu).Value = DaliLightSensorValueType.Absolute;
+                    block.GetProperty(DaliLightSensorBlockDescriptor.ValueTypeProperty).Value = DaliLightSensorValueType.Absolute;
                     Assert.False(absolute.Hidden);
-                    block.GetProperty(QSS.axu).Value = DaliLightSensorValueType.Percent;
+                    block.GetProperty(DaliLightSensorBlockDescriptor.ValueTypeProperty).Value = DaliLightSensorValueType.Percent;
                     Assert.True(absolute.Hidden);
                 }
                 finally

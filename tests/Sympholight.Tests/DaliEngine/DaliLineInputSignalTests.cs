@@ -249,7 +249,7 @@ namespace Sympholight.Tests.DaliEngine
                     design.RegisterBlockFactory(factory);
                     model.RegisterBlockFactory(new SympholightCore.Workflow.Blocks.DaliGroup.Model.DaliLightSensorDaliGroupRuntimeBlockFactory(layer.SystemModel, layer.Manager, design, manager));
                     var tab = design.CreateTab("Main").TabIdentifier;
-                    var sensor = design.CreateDesignTimeBlock(A.QSS.K, 0, 0, tab, device.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                    var sensor = design.CreateDesignTimeBlock(A.DaliLightSensorBlockDescriptor.Definition, 0, 0, tab, device.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
                     test(standIn, sensor, model.FindBlock(sensor.Id));
                 }
             });
@@ -265,12 +265,12 @@ namespace Sympholight.Tests.DaliEngine
         {
             WithLightSensorBlock((standIn, sensor, block) =>
             {
-                var actual = Output(block, A.QSS.axw);
+                var actual = Output(block, A.DaliLightSensorBlockDescriptor.ValueOutput);
 
                 // Instance type 4 (light sensor), event information 512 of at most 1023.
                 Assert.True(SendUntil(() => standIn.SendDaliInputEvent(1, 5, 4, 512), () => actual.CurrentValue > 0), "the reading did not reach the block");
                 Assert.Equal(512 * 100 / 1023.0, actual.CurrentValue, 9);
-                Assert.Equal(100.0, Output(block, A.QSS.axy).CurrentValue);
+                Assert.Equal(100.0, Output(block, A.DaliLightSensorBlockDescriptor.MaximumOutput).CurrentValue);
             });
         }
 
@@ -279,11 +279,11 @@ namespace Sympholight.Tests.DaliEngine
         {
             WithLightSensorBlock((standIn, sensor, block) =>
             {
-                sensor.GetProperty(A.QSS.axu).Value = DaliLightSensorValueType.Lux;
-                var actual = Output(block, A.QSS.axw);
+                sensor.GetProperty(A.DaliLightSensorBlockDescriptor.ValueTypeProperty).Value = DaliLightSensorValueType.Lux;
+                var actual = Output(block, A.DaliLightSensorBlockDescriptor.ValueOutput);
 
                 // Before a reading the lux minimum stands; the sensor's range is 0 to 1000 lux.
-                Assert.Equal(1000.0, Output(block, A.QSS.axy).CurrentValue);
+                Assert.Equal(1000.0, Output(block, A.DaliLightSensorBlockDescriptor.MaximumOutput).CurrentValue);
                 Assert.True(SendUntil(() => standIn.SendDaliInputEvent(1, 5, 4, 256), () => actual.CurrentValue > 0), "the reading did not reach the block");
                 Assert.Equal(256 * 1000 / 1023.0, actual.CurrentValue, 9);
             });

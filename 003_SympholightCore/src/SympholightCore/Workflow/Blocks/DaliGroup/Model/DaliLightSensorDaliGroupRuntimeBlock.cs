@@ -56,7 +56,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
                                 ExternalDaliManager externalDaliManager,
                                 Guid aCreatingBlockInstanceRef, object aState,
                                 WorkflowScheduleModes aMode, Guid aOriginalBlockInstanceRef, Guid aTargetId)
-            : base(aRuntimeWorkflowModel, aNotifyScheduleParentInitialized, QSS.K, devicesManager, externalDaliManager,
+            : base(aRuntimeWorkflowModel, aNotifyScheduleParentInitialized, DaliLightSensorBlockDescriptor.Definition, devicesManager, externalDaliManager,
                         aCreatingBlockInstanceRef, aState, aMode, aOriginalBlockInstanceRef, aTargetId)
         {
             m_systemModel = systemModel;
@@ -72,7 +72,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
 
             // The port is fetched after the target is handled; until then m_del is null, which the
             // null-conditional raises tolerate.
-            m_del = GetPort( QSS.aya ) as IRuntimeEventPort;
+            m_del = GetPort( DaliLightSensorBlockDescriptor.ReadingEventOutput ) as IRuntimeEventPort;
         }
 
         #endregion
@@ -130,7 +130,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
             base.OnPropertyChanged( property );
 
             // Check, if the valuetype property changed
-            if ( property.Descriptor.Identifier == QSS.axu.Identifier )
+            if ( property.Descriptor.Identifier == DaliLightSensorBlockDescriptor.ValueTypeProperty.Identifier )
             {
                 // update the live value
                 m_valueType = ((RuntimeBlockProperty<DaliLightSensorValueType>)property).Value;
@@ -140,7 +140,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
                 return;
             }
             // Check, if the continuous reading property changed
-            if ( property.Descriptor.Identifier == QSS.axv.Identifier )
+            if ( property.Descriptor.Identifier == DaliLightSensorBlockDescriptor.ContinuousReadingProperty.Identifier )
             {
                 // update the live value
                 m_continous = ((RuntimeBlockProperty<bool>)property).Value;
@@ -286,7 +286,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
         private void HandleLightSensorValue( bool aUpdateActual )
         {
             // Resolution is reported whatever the value type.
-            SetPort( QSS.axz, (long)m_luxSensorValueResolution );
+            SetPort( DaliLightSensorBlockDescriptor.ResolutionOutput, (long)m_luxSensorValueResolution );
 
             switch( m_valueType )
             {
@@ -295,7 +295,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
                 // Without a received maximum the percentage would divide by zero, so 0 is output.
                 if (m_luxMax2 == 0)
                 {
-                    SetPort( QSS.axw, 0d );
+                    SetPort( DaliLightSensorBlockDescriptor.ValueOutput, 0d );
                 }
                 else
                 { 
@@ -303,10 +303,10 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
                     // is capped at 100.
                     double value = m_eventValue * 100 / (double)m_luxMax2;
                     if (value > 100) value = 100;
-                    SetPort( QSS.axw, value );
+                    SetPort( DaliLightSensorBlockDescriptor.ValueOutput, value );
                 }
-                SetPort( QSS.axx, 0d );
-                SetPort( QSS.axy, 100d );
+                SetPort( DaliLightSensorBlockDescriptor.MinimumOutput, 0d );
+                SetPort( DaliLightSensorBlockDescriptor.MaximumOutput, 100d );
                 break;
             }
             case DaliLightSensorValueType.Absolute:
@@ -314,9 +314,9 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
                     // The raw value is capped at the signal's maximum but not raised to its
                     // minimum.
                     var luxValue = m_eventValue > m_luxMax2 ? m_luxMax2 : m_eventValue;
-                    SetPort(QSS.axw, (double)luxValue);
-                    SetPort(QSS.axx, (double)m_luxMin2);
-                    SetPort(QSS.axy, (double)m_luxMax2);
+                    SetPort(DaliLightSensorBlockDescriptor.ValueOutput, (double)luxValue);
+                    SetPort(DaliLightSensorBlockDescriptor.MinimumOutput, (double)m_luxMin2);
+                    SetPort(DaliLightSensorBlockDescriptor.MaximumOutput, (double)m_luxMax2);
                     break;
                 }
             case DaliLightSensorValueType.Lux:
@@ -325,7 +325,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
                     // minimum.
                     if (m_luxMax2 == 0)
                     {
-                        SetPort(QSS.axw, (double)m_luxMinimum);
+                        SetPort(DaliLightSensorBlockDescriptor.ValueOutput, (double)m_luxMinimum);
                     }
                     else
                     {
@@ -337,10 +337,10 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
                         double luxValue = m_eventValue * luxFactor;
                         double luxActual = m_luxMinimum + luxValue;
                         if (luxActual > m_luxMaximum) luxActual = m_luxMaximum;
-                        SetPort(QSS.axw, luxActual);
+                        SetPort(DaliLightSensorBlockDescriptor.ValueOutput, luxActual);
                     }
-                    SetPort(QSS.axx, (double)m_luxMinimum);
-                    SetPort(QSS.axy, (double)m_luxMaximum);
+                    SetPort(DaliLightSensorBlockDescriptor.MinimumOutput, (double)m_luxMinimum);
+                    SetPort(DaliLightSensorBlockDescriptor.MaximumOutput, (double)m_luxMaximum);
                     break;
                 }
             }

@@ -27,7 +27,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
         #region Constructor(s)
 
         public DaliLightSensorDaliGroupRuntimeBlockFactory(ISystemModel systemModel, IDevicesManager devicesManager, IDesignTimeWorkflowModel designTimeWorkflowModel, ExternalDaliManager externalDaliManager)
-            : base(A.QSS.K)
+            : base(A.DaliLightSensorBlockDescriptor.Definition)
         {
             // All four dependencies are required; the block uses the system model and manager
             // without null checks.
