@@ -30,7 +30,7 @@ namespace A
 
         static DaliLightSensorBlockDescriptor()
         {
-            // Property and port identifiers are kept in fields so LSS can match them in
+            // Property and port identifiers are kept in fields so DaliLightSensorDesignTimeBlock can match them in
             // OnPropertyChanged.
             ValueTypePropertyId = OPS.K(129146); ContinuousReadingPropertyId = OPS.K(123398);
 
@@ -97,7 +97,7 @@ namespace A
 
             ResolutionOutput.AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
             ResolutionOutput.AddAttributes(new PortInputValuesUnqueuedAttribute());
-            // ResolutionOutput starts hidden; LSS shows it only while the value type is Absolute.
+            // ResolutionOutput starts hidden; DaliLightSensorDesignTimeBlock shows it only while the value type is Absolute.
             ResolutionOutput.AddAttributes(new PortHiddenAttribute(true));
 
 
@@ -131,9 +131,9 @@ namespace A
     /// Design-time block of type DaliLightSensorBlockDescriptor.Definition bound to one target; the only behaviour added is toggling
     /// ResolutionOutput.
     /// </summary>
-    internal sealed class LSS : TargetBasedDesignTimeBlock
+    internal sealed class DaliLightSensorDesignTimeBlock : TargetBasedDesignTimeBlock
     {
-        public LSS(IDesignTimeWorkflowModel workflowModel,
+        public DaliLightSensorDesignTimeBlock(IDesignTimeWorkflowModel workflowModel,
             string target,
             string displayName,
             double positionX, double positionY,
@@ -207,8 +207,8 @@ namespace A
         }
 
         /// <summary>
-        /// Creates an LSS for the given target, taking its display name from N(target).
+        /// Creates an DaliLightSensorDesignTimeBlock for the given target, taking its display name from N(target).
         /// </summary>
-        protected override IDesignTimeBlock CreateTargetBlock(IDesignTimeWorkflowModel workflowModel, string target, double positionX, double positionY, Guid id, Guid parentId, WorkflowScheduleModes scheduleModes, Guid associatedScript) => new LSS(workflowModel, target, this.GetTargetDisplayName(target), positionX, positionY, id, parentId, scheduleModes, associatedScript);
+        protected override IDesignTimeBlock CreateTargetBlock(IDesignTimeWorkflowModel workflowModel, string target, double positionX, double positionY, Guid id, Guid parentId, WorkflowScheduleModes scheduleModes, Guid associatedScript) => new DaliLightSensorDesignTimeBlock(workflowModel, target, this.GetTargetDisplayName(target), positionX, positionY, id, parentId, scheduleModes, associatedScript);
     }
 }

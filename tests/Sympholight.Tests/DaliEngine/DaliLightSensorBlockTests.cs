@@ -13,7 +13,7 @@ using Xunit;
 namespace Sympholight.Tests.DaliEngine
 {
     /// <summary>
-    /// The DALI light sensor block of the designer (factory A.PSS, block A.LSS, type A.DaliLightSensorBlockDescriptor.Definition): each
+    /// The DALI light sensor block of the designer (factory A.PSS, block A.DaliLightSensorDesignTimeBlock, type A.DaliLightSensorBlockDescriptor.Definition): each
     /// DALI light sensor of the system model is offered as its target, and the absolute value output
     /// shows only while the block reports absolute values.
     /// </summary>
@@ -44,7 +44,7 @@ namespace Sympholight.Tests.DaliEngine
                     Assert.Equal("Window", target.DisplayName);
 
                     var block = workflow.CreateDesignTimeBlock(DaliLightSensorBlockDescriptor.Definition, 0, 0, tab, sensor.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
-                    Assert.IsType<LSS>(block);
+                    Assert.IsType<DaliLightSensorDesignTimeBlock>(block);
                     var absolute = (PortHiddenAttribute)block.GetPort(DaliLightSensorBlockDescriptor.ResolutionOutput).GetAttribute(PortHiddenAttribute.AttributeID);
 
                     block.GetProperty(DaliLightSensorBlockDescriptor.ValueTypeProperty).Value = DaliLightSensorValueType.Absolute;

@@ -51,7 +51,7 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
         {
             DaliLightSensorDaliGroupRuntimeBlock daliAnalogBlock = null;
 
-            var dmb = m_designTimeWorkflowModel.FindBlockByBlockId( creatingBlockInstanceRef ) as A.LSS;
+            var dmb = m_designTimeWorkflowModel.FindBlockByBlockId( creatingBlockInstanceRef ) as A.DaliLightSensorDesignTimeBlock;
             if (dmb != null)
             {
                 // Empty target id means no sensor; a malformed non-empty id throws from the Guid
