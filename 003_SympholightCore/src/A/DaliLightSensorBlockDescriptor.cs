@@ -173,7 +173,7 @@ namespace A
     }
 
 
-    internal sealed class PSS : DeviceTargetBlockFactory
+    internal sealed class DaliLightSensorDesignTimeBlockFactory : DeviceTargetBlockFactory
     {
         /// <summary>
         /// Shared by all instances and passed to the base constructor.
@@ -189,7 +189,7 @@ namespace A
              true,
              false);
 
-        public PSS(
+        public DaliLightSensorDesignTimeBlockFactory(
             Torverex.Devices.Contracts.Internal.DeviceManagement.IDevicesManager devicesManager,
             SympholightCore.ShowManagement.Persistence.WorkflowModel.WorkflowModelReferenceObserver cfg,
             System.Collections.Generic.IEnumerable<Torverex.Devices.Contracts.Internal.Configuration.Types.ISystemDeviceType> supportedDevices,
@@ -207,7 +207,7 @@ namespace A
         }
 
         /// <summary>
-        /// Creates an DaliLightSensorDesignTimeBlock for the given target, taking its display name from N(target).
+        /// Creates a DaliLightSensorDesignTimeBlock for the given target, taking its display name from N(target).
         /// </summary>
         protected override IDesignTimeBlock CreateTargetBlock(IDesignTimeWorkflowModel workflowModel, string target, double positionX, double positionY, Guid id, Guid parentId, WorkflowScheduleModes scheduleModes, Guid associatedScript) => new DaliLightSensorDesignTimeBlock(workflowModel, target, this.GetTargetDisplayName(target), positionX, positionY, id, parentId, scheduleModes, associatedScript);
     }

@@ -13,7 +13,7 @@ using Xunit;
 namespace Sympholight.Tests.DaliEngine
 {
     /// <summary>
-    /// The DALI light sensor block of the designer (factory A.PSS, block A.DaliLightSensorDesignTimeBlock, type A.DaliLightSensorBlockDescriptor.Definition): each
+    /// The DALI light sensor block of the designer (factory A.DaliLightSensorDesignTimeBlockFactory, block A.DaliLightSensorDesignTimeBlock, type A.DaliLightSensorBlockDescriptor.Definition): each
     /// DALI light sensor of the system model is offered as its target, and the absolute value output
     /// shows only while the block reports absolute values.
     /// </summary>
@@ -32,7 +32,7 @@ namespace Sympholight.Tests.DaliEngine
                 observer.Activate();
                 var sensor = systemModel.Create(DaliOsmInputTypes.DaliLightSensor, Guid.NewGuid());
                 sensor.Name = "Window";
-                var factory = new PSS(null, observer, new ISystemDeviceType[] { DaliOsmInputTypes.DaliLightSensor }, workflow, null);
+                var factory = new DaliLightSensorDesignTimeBlockFactory(null, observer, new ISystemDeviceType[] { DaliOsmInputTypes.DaliLightSensor }, workflow, null);
                 try
                 {
                     workflow.RegisterBlockFactory(factory);

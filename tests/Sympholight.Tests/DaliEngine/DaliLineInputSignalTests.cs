@@ -233,7 +233,7 @@ namespace Sympholight.Tests.DaliEngine
         }
         /// <summary>
         /// A DALI-2 light sensor of the show at short address 5 on the line, with its designer block
-        /// (A.PSS) and the runtime factory CoreLifetimeManager registers for it.
+        /// (A.DaliLightSensorDesignTimeBlockFactory) and the runtime factory CoreLifetimeManager registers for it.
         /// </summary>
         private static void WithLightSensorBlock(Action<ControllerStandIn, IDesignTimeBlock, RuntimeBlock> test)
         {
@@ -244,7 +244,7 @@ namespace Sympholight.Tests.DaliEngine
                     new DaliDeviceAddress(line.LineId, DaliProtocolType.Input, 5, 0));
                 line.AddDevice(device);
                 using (var observer = new WorkflowModelReferenceObserver(layer.SystemModel, null))
-                using (var factory = new A.PSS(layer.Manager, observer, new ISystemDeviceType[] { DaliStdInputTypes.DaliStdInputLightSensor }, design, new CallingThread()))
+                using (var factory = new A.DaliLightSensorDesignTimeBlockFactory(layer.Manager, observer, new ISystemDeviceType[] { DaliStdInputTypes.DaliStdInputLightSensor }, design, new CallingThread()))
                 {
                     design.RegisterBlockFactory(factory);
                     model.RegisterBlockFactory(new SympholightCore.Workflow.Blocks.DaliGroup.Model.DaliLightSensorDaliGroupRuntimeBlockFactory(layer.SystemModel, layer.Manager, design, manager));
