@@ -1,8 +1,8 @@
 namespace A
 {
-    internal sealed class HGJ
+    internal sealed class StringHash
     {
-        internal static uint E(string input)
+        internal static uint Compute(string input)
         {
             if (input == null)
             {
