@@ -2,13 +2,13 @@ namespace A
 {
     using SympholightCore.AppConfiguration;
 
-    internal interface WUJ
+    internal interface IRuntimeControlTask
     {
         /// <summary>
         /// Returns a control result and also provides an integer code through the out parameter.
         /// </summary>
-        RuntimeControlResult F(out int code);
-        void O(ISympholightFrontend frontend);
+        RuntimeControlResult Execute(out int code);
+        void AttachFrontend(ISympholightFrontend frontend);
     }
 
     internal enum QUJ
