@@ -11,7 +11,7 @@ namespace A
         void AttachFrontend(ISympholightFrontend frontend);
     }
 
-    internal enum QUJ
+    internal enum ProcessingStage
     {
         E,
         M,
