@@ -2,7 +2,7 @@ namespace A
 {
     using Torverex.Content.Model;
 
-    internal interface DUJ
+    internal interface IContentEffectEvaluator
     {
 
         ContentObjectType EffectType { get; }
@@ -10,8 +10,8 @@ namespace A
         /// <summary>
         /// The values and flags arrays are passed together for one content object.
         /// </summary>
-        void E(DesignTimeContentObject contentObject, int[] values, bool[] flags);
+        void Evaluate(DesignTimeContentObject contentObject, int[] values, bool[] flags);
 
-        bool M(DesignTimeContentObject contentObject, int index);
+        bool IsActive(DesignTimeContentObject contentObject, int index);
     }
 }
