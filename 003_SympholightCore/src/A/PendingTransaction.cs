@@ -8,7 +8,7 @@ namespace A
     /// Pending-transaction record: the data set or the time suggestion and the command waiting to
     /// be applied.
     /// </summary>
-    internal class COB
+    internal class PendingTransaction
     {
         internal ENetSympholightPublishDataSet             PublishDataSet;
         internal ENetSympholightSuggestTime                SuggestTime;
