@@ -7,7 +7,7 @@ namespace A
     /// <summary>
     /// An update request that may still be waiting, with the interface it came from.
     /// </summary>
-    internal class FOB
+    internal class PendingUpdateRequest
     {
         #region Values
 
@@ -17,6 +17,6 @@ namespace A
 
         #endregion
 
-        public FOB() { }
+        public PendingUpdateRequest() { }
     }
 }
