@@ -6,7 +6,7 @@ namespace A
     /// <summary>
     /// Pairs an instance id with the interface it is reached through.
     /// </summary>
-    internal class IOB
+    internal class InstanceInterface
     {
         #region Values
 
@@ -15,6 +15,6 @@ namespace A
 
         #endregion
 
-        public IOB() { }
+        public InstanceInterface() { }
     }
 }
