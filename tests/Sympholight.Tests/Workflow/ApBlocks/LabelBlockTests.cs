@@ -24,7 +24,7 @@ namespace Sympholight.Tests.Workflow.ApBlocks
             ActionPadBlockBench.Run(ApLabel.Type, (content, workflow) => new A.ActionPadLabelBlockFactory(content, workflow), (engine, workflow) => new WfbApLabelConfigurationFactory(engine.RuntimeContent, workflow, new NoShows(), engine), (block, runningBlock, instance) =>
             {
                 var running = Assert.IsType<WfbApLabelConfiguration>(runningBlock);
-                var control = Assert.IsType<A.RLS>(instance);
+                var control = Assert.IsType<A.ApLabelImpl>(instance);
                 ActionPadBlockBench.SetProperty(block, A.ActionPadLabelBlockDescriptors.TextInput.Identifier, "Open");
 
                 Assert.True(BlockTestBench.WaitFor(() => control.GetPropertyValue(ApLabel.PropertyText) == "Open"), "the text did not reach the label");

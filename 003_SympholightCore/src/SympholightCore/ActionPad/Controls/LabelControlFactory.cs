@@ -41,7 +41,7 @@ namespace Torverex.Content.ActionPad.Controls
         /// </summary>
         public override RuntimeContentObject CreateInstance(RuntimeContent owner, Guid id, object designTimeObjectIdentificator)
         {
-            return new RLS(owner, ManufacturedType, id, _actionPadHandlerInterface, designTimeObjectIdentificator);
+            return new ApLabelImpl(owner, ManufacturedType, id, _actionPadHandlerInterface, designTimeObjectIdentificator);
         }
     }
 }

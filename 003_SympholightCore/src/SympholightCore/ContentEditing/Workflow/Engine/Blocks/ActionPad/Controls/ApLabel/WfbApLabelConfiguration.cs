@@ -15,7 +15,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
     /// <summary>
     /// Represents a workflow block that provides the configuration capabilities of an action pad label control.
     /// </summary>
-    internal sealed class WfbApLabelConfiguration : ContentRuntimeBlock<A.RLS>
+    internal sealed class WfbApLabelConfiguration : ContentRuntimeBlock<A.ApLabelImpl>
     {
         /// <summary>
         /// Set only while RunInternal pushes text from the Text port into the label, so
@@ -79,7 +79,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
         /// </summary>
         private void OnContentChanged(object sender, EventArgs e)
         {
-            A.RLS contentObject = Content;
+            A.ApLabelImpl contentObject = Content;
             if (contentObject == null)
                 return;
 
@@ -87,13 +87,13 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
             RuntimePort port = GetPort(ActionPadLabelBlockDescriptors.EnableInput.PortDescriptor);
             if (port != null && port.Connections.Count > 0)
             {
-                contentObject.BY(GetEnabledState());
+                contentObject.SetVisible(GetEnabledState());
             }
 
             port = GetPort(ActionPadLabelBlockDescriptors.TextInput.PortDescriptor);
             if(port != null && port.Connections.Count > 0)
             {
-                contentObject.BY(GetDynamicLabelText());
+                contentObject.SetText(GetDynamicLabelText());
             }
         }
 
@@ -181,7 +181,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
             waitingForBlocks = null;
             bool hasSucceeded = false;
 
-            A.RLS contentObject = Content;
+            A.ApLabelImpl contentObject = Content;
             if (contentObject != null)
             {
                 hasSucceeded = true;
@@ -200,7 +200,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
                         // the scheduler and the label keeps its old text until a later run.
                         if ((hasSucceeded) && (waitingForBlocks == null))
                         {
-                            contentObject.BY(text);
+                            contentObject.SetText(text);
                         }
 
                         _isSettingDynamicLabel = false;
@@ -211,7 +211,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
                         hasSucceeded = outputPort.GetValue(outputPort, out bool enabled, out waitingForBlocks);
                         if ((hasSucceeded) && (waitingForBlocks == null))
                         {
-                            contentObject.BY(enabled);
+                            contentObject.SetVisible(enabled);
                         }
                     }
                     else if (initiatorDescriptor == ActionPadLabelBlockDescriptors.EnableOutput)
@@ -241,7 +241,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
         /// Order matters: connected ports are applied first and a property configured for port
         /// usage is applied after them, so the property value wins.
         /// </summary>
-        protected override void OnContentUpdated(A.RLS runtimeContentObject, A.RLS newRuntimeContentObject)
+        protected override void OnContentUpdated(A.ApLabelImpl runtimeContentObject, A.ApLabelImpl newRuntimeContentObject)
         {
             base.OnContentUpdated(runtimeContentObject, newRuntimeContentObject);
 
@@ -259,7 +259,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
                         WorkflowConnection<RuntimePort> connection = textDataPort.Connections[i];
                         if (connection.OutPort is RuntimeDataPort<string> outDataPort)
                         {
-                            newRuntimeContentObject.BY(outDataPort.CurrentValue);
+                            newRuntimeContentObject.SetText(outDataPort.CurrentValue);
                             textSetByPort = true;
                         }
                     }
@@ -277,7 +277,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
                 var propText = GetProperty(ActionPadLabelBlockDescriptors.TextInput.PropertyDescriptor);
                 if (propText is RuntimeBlockProperty<string> strProp)
                 {
-                    newRuntimeContentObject.BY((string) strProp.Value);
+                    newRuntimeContentObject.SetText((string) strProp.Value);
                 }
 
                 // # update visibility with output port:
@@ -292,7 +292,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
                         WorkflowConnection<RuntimePort> connection = isVisibleDataPort.Connections[i];
                         if (connection.OutPort is RuntimeDataPort<bool> outDataPort)
                         {
-                            newRuntimeContentObject.BY(outDataPort.CurrentValue);
+                            newRuntimeContentObject.SetVisible(outDataPort.CurrentValue);
                             isVisibleSetByPort = true;
                             break; // nur der Wert des ersten Ports soll gesetzt werden auch wenn mehrere davon angeschlossen sind (weiterer ID 3816)
                         }
@@ -309,7 +309,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
                 var propIsVisible = GetProperty(ActionPadLabelBlockDescriptors.EnableInput.PropertyDescriptor);
                 if (propIsVisible is RuntimeBlockProperty<bool> boolProp)
                 {
-                    newRuntimeContentObject.BY((bool) boolProp.Value);
+                    newRuntimeContentObject.SetVisible((bool) boolProp.Value);
                 }
             }
         }
@@ -326,11 +326,11 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
             {
                 if (connection.InPort.PortDescriptor == ActionPadLabelBlockDescriptors.EnableInput.PortDescriptor)
                 {
-                    Content.BY(GetEnabledState());
+                    Content.SetVisible(GetEnabledState());
                 }
                 else if (connection.InPort.PortDescriptor == ActionPadLabelBlockDescriptors.TextInput.PortDescriptor)
                 {
-                    Content.BY(GetDynamicLabelText());
+                    Content.SetText(GetDynamicLabelText());
                 }
             }
         }
@@ -350,7 +350,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
                     RuntimeBlockProperty<bool> isEnabledProperty = property as RuntimeBlockProperty<bool>;
                     if (isEnabledProperty != null)
                     {
-                        Content.BY(isEnabledProperty.Value);
+                        Content.SetVisible(isEnabledProperty.Value);
                     }
                 }
                 else if(property.Descriptor.Identifier == ActionPadLabelBlockDescriptors.TextInput.PropertyDescriptor.Identifier)
@@ -358,7 +358,7 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
                     RuntimeBlockProperty<string> stringProperty = property as RuntimeBlockProperty<string>;
                     if(stringProperty != null)
                     {
-                        Content.BY(stringProperty.Value);
+                        Content.SetText(stringProperty.Value);
                     }
                 }
             }

@@ -13,13 +13,13 @@ namespace A
 	/// ApLabelData to the panel under Data.ID and Data.ParentID, so the panel always receives a
 	/// full snapshot rather than a delta.
 	/// </summary>
-	internal class RLS : ApBaseImpl<ApLabelData>
+	internal class ApLabelImpl : ApBaseImpl<ApLabelData>
 	{
 		/// <summary>
 		/// All arguments go straight to the base class; no label state is read here, because Data
 		/// is filled later in OnInitializing.
 		/// </summary>
-		public RLS(RuntimeContent e, ContentObjectType x, Guid y, IActionPadHandler @as, object by) : base(e, x, y, @as, by)
+		public ApLabelImpl(RuntimeContent e, ContentObjectType x, Guid y, IActionPadHandler @as, object by) : base(e, x, y, @as, by)
 		{
 		}
 
@@ -27,7 +27,7 @@ namespace A
 		/// Goes through the property system rather than writing Data directly, so OnPropertyChanged
 		/// runs UpdateText, which stores the text and sends the update.
 		/// </summary>
-		public void BY(string e)
+		public void SetText(string e)
 		{
 			SetPropertyValue<string, string>(ApLabel.PropertyText, e);
 		}
@@ -36,7 +36,7 @@ namespace A
 		/// Clears the text through the Text property, so the runtime property and Data stay in
 		/// step and OnPropertyChanged sends the update.
 		/// </summary>
-		public void BY()
+		public void ClearText()
 		{
 			SetPropertyValue<string, string>(ApLabel.PropertyText, "");
 		}
@@ -45,7 +45,7 @@ namespace A
 		/// Routed through the Visible property so OnPropertyChanged reaches UpdateVisible and the
 		/// panel is notified.
 		/// </summary>
-		public void BY(bool e)
+		public void SetVisible(bool e)
 		{
 			SetPropertyValue<bool, bool>(ApRect.PropertyVisible, e);
 		}
