@@ -34,7 +34,7 @@ namespace SympholightCore.ActionPad
 			runTimeContent.Register(Torverex.Content.ActionPad.Controls.ImageControlFactory.Instance);
 			runTimeContent.Register(ApIFrameFactory.Default);
 			runTimeContent.Register(A.NLS.K);
-			runTimeContent.Register(A.FLS.K);
+			runTimeContent.Register(A.ApPageInformationFactory.Instance);
 			runTimeContent.Register(ApColorPickerFactory.K);
 			runTimeContent.Register(ApColorPickerWheelFactory.K);
 			// The label's runtime object resolves no tab pages, so it needs no handler.

@@ -8,9 +8,9 @@ namespace A
 	/// <summary>
 	/// Factory for page-information objects, keyed to ApPageInformation.Type.
 	/// </summary>
-	internal class FLS : ContentObjectFactory
+	internal class ApPageInformationFactory : ContentObjectFactory
 	{
-		public FLS() : base(ApPageInformation.Type)
+		public ApPageInformationFactory() : base(ApPageInformation.Type)
 		{
 		}
 
@@ -25,6 +25,6 @@ namespace A
 		/// <summary>
 		/// Shared instance, created when the type is first used.
 		/// </summary>
-		public static FLS K = new FLS();
+		public static ApPageInformationFactory Instance = new ApPageInformationFactory();
 	}
 }
