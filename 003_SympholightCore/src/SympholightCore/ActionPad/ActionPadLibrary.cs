@@ -33,7 +33,7 @@ namespace SympholightCore.ActionPad
 			runTimeContent.Register(BLTabImpl.Factory);
 			runTimeContent.Register(Torverex.Content.ActionPad.Controls.ImageControlFactory.Instance);
 			runTimeContent.Register(ApIFrameFactory.Default);
-			runTimeContent.Register(A.NLS.K);
+			runTimeContent.Register(A.ApSliderFactory.Instance);
 			runTimeContent.Register(A.ApPageInformationFactory.Instance);
 			runTimeContent.Register(ApColorPickerFactory.K);
 			runTimeContent.Register(ApColorPickerWheelFactory.K);

@@ -7,9 +7,9 @@ namespace A
 	/// <summary>
 	/// Factory for slider objects, keyed to ApSlider.Type.
 	/// </summary>
-	internal class NLS : ContentObjectFactory
+	internal class ApSliderFactory : ContentObjectFactory
 	{
-		public NLS() : base(ApSlider.Type)
+		public ApSliderFactory() : base(ApSlider.Type)
 		{
 		}
 
@@ -22,6 +22,6 @@ namespace A
 		/// <summary>
 		/// Shared instance, created when the type is first used.
 		/// </summary>
-		public static NLS K = new NLS();
+		public static ApSliderFactory Instance = new ApSliderFactory();
 	}
 }
