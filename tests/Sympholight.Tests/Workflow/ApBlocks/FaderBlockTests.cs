@@ -26,7 +26,7 @@ namespace Sympholight.Tests.Workflow.ApBlocks
 
                 Assert.True(BlockTestBench.WaitFor(() => !control.GetPropertyValue(ApRect.PropertyVisible)), "the fader was not hidden");
 
-                var value = (RuntimeDataPort<double>)running.FindPort(A.ActionPadSliderBlockDescriptors.D.Identifier);
+                var value = (RuntimeDataPort<double>)running.FindPort(A.ActionPadSliderBlockDescriptors.FaderOutput.Identifier);
                 control.SetPropertyValue(ApSlider.PropertyFaderValue, 42d);
                 Assert.True(BlockTestBench.WaitFor(() => value.CurrentValue == 42d), "the value output did not follow the fader");
             });
