@@ -28,7 +28,7 @@ internal sealed class BitArrayBlockDataType : ZEM<BitArray>
 
     public override IDesignTimePort CreateDesignTimeInstance(IDesignTimeBlock owner, IPortDescriptor description)
     {
-        return new MVM((SympholightCore.Workflow.Model.Descriptors.DataPortDescriptor)description, owner);
+        return new ValueDesignTimeDataPort((SympholightCore.Workflow.Model.Descriptors.DataPortDescriptor)description, owner);
     }
 
     public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor description)

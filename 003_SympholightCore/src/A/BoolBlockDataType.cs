@@ -24,7 +24,7 @@ internal sealed class BoolBlockDataType : ZEM<bool>
 
     public override IDesignTimePort CreateDesignTimeInstance(IDesignTimeBlock owner, IPortDescriptor description)
     {
-        return new MVM((SympholightCore.Workflow.Model.Descriptors.DataPortDescriptor)description, owner);
+        return new ValueDesignTimeDataPort((SympholightCore.Workflow.Model.Descriptors.DataPortDescriptor)description, owner);
     }
 
     public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor description)

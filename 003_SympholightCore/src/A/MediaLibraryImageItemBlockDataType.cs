@@ -22,7 +22,7 @@ namespace A
         public static MediaLibraryImageItemBlockDataType Instance = new MediaLibraryImageItemBlockDataType();
         public override IDesignTimePort CreateDesignTimeInstance(IDesignTimeBlock owner, IPortDescriptor description)
         {
-            return new MVM((DataPortDescriptor)description, owner);
+            return new ValueDesignTimeDataPort((DataPortDescriptor)description, owner);
         }
 
         public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, BlockPropertyDescriptor description)

@@ -21,7 +21,7 @@ namespace A
         public static ProPhotoColorBlockDataType Instance = new ProPhotoColorBlockDataType();
         public override IDesignTimePort CreateDesignTimeInstance(IDesignTimeBlock owner, IPortDescriptor description)
         {
-            return new MVM((DataPortDescriptor)description, owner);
+            return new ValueDesignTimeDataPort((DataPortDescriptor)description, owner);
         }
 
         public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, BlockPropertyDescriptor description)

@@ -23,7 +23,7 @@ namespace SympholightCore.Workflow.DataTypes
 
         public override IDesignTimePort CreateDesignTimeInstance(IDesignTimeBlock owner, IPortDescriptor description)
         {
-            return new MVM((DataPortDescriptor)description, owner);
+            return new ValueDesignTimeDataPort((DataPortDescriptor)description, owner);
         }
 
         public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, BlockPropertyDescriptor description)

@@ -19,7 +19,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
 
         public override IDesignTimePort CreateDesignTimeInstance(IDesignTimeBlock owner, IPortDescriptor description)
         {
-            return new MVM((DataPortDescriptor)description, owner);
+            return new ValueDesignTimeDataPort((DataPortDescriptor)description, owner);
         }
 
         public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, BlockPropertyDescriptor description)

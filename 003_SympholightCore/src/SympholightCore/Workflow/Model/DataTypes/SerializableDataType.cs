@@ -33,7 +33,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
 
         public override IDesignTimePort CreateDesignTimeInstance(IDesignTimeBlock owner, IPortDescriptor description)
         {
-            return new A.MVM((DataPortDescriptor)description, owner);
+            return new A.ValueDesignTimeDataPort((DataPortDescriptor)description, owner);
         }
 
         public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, BlockPropertyDescriptor description)

@@ -56,7 +56,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
         /// <returns>A design time data port</returns>
         public override IDesignTimePort CreateDesignTimeInstance(IDesignTimeBlock owner, IPortDescriptor description)
         {
-            return new A.MVM((DataPortDescriptor)description, owner);
+            return new A.ValueDesignTimeDataPort((DataPortDescriptor)description, owner);
         }
 
         /// <summary>

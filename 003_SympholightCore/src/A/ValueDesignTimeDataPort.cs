@@ -6,9 +6,9 @@ namespace A
 	/// <summary>
 	/// Design-time data port of a value data type.
 	/// </summary>
-	internal sealed class MVM : DesignTimeDataPort
+	internal sealed class ValueDesignTimeDataPort : DesignTimeDataPort
 	{
-		public MVM(DataPortDescriptor descriptor, IDesignTimeBlock owner)
+		public ValueDesignTimeDataPort(DataPortDescriptor descriptor, IDesignTimeBlock owner)
 			: base(descriptor, owner)
 		{
 		}
