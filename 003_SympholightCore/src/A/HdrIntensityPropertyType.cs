@@ -1,0 +1,11 @@
+using Torverex.Scripting.Compatibility;
+
+namespace A;
+
+/// <summary>
+/// Holds the shared data type used by intensity properties.
+/// </summary>
+internal static class HdrIntensityPropertyType
+{
+    public static readonly ZEM<HdrIntensity> DataType = SympholightCore.Content.Workflow.HdrIntensityDataType.Instance;
+}
