@@ -11,7 +11,7 @@ namespace A
   /// </summary>
   internal sealed class ValueChangedBlock : RuntimeBlock
   {
-    private readonly IEM changedPort;
+    private readonly IRuntimeEventOutPort changedPort;
 
     private readonly RuntimeDataPort valuePort;
 
@@ -21,7 +21,7 @@ namespace A
       : base(model, initializedNotifier, ValueChangedBlockDescriptors.Definition, id, data, scheduleMode, instanceId, null)
     {
       this.valuePort = this.GetPort<object, object>(ValueChangedBlockDescriptors.ValuePort);
-      this.changedPort = (IEM)this.GetPort(ValueChangedBlockDescriptors.ChangedPort);
+      this.changedPort = (IRuntimeEventOutPort)this.GetPort(ValueChangedBlockDescriptors.ChangedPort);
     }
 
     protected override void OnPortDisconnected(RuntimePort ownPort, RuntimePort targetPort)
@@ -78,7 +78,7 @@ namespace A
 
       if (!unchanged)
       {
-        this.changedPort.K();
+        this.changedPort.Trigger();
       }
     }
   }

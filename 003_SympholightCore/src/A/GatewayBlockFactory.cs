@@ -24,9 +24,9 @@ namespace A
       // The descriptor is compared by reference, not by value.
       if (this.Initialized && this.Enabled && initiatorDescriptor == (object)DynamicEventBlockDescriptors.EventIn)
       {
-        IEM outputPort = this.GetPort(DynamicEventBlockDescriptors.EventOut) as IEM;
-        // Does nothing if the port is missing or is not an IEM.
-        outputPort?.K();
+        IRuntimeEventOutPort outputPort = this.GetPort(DynamicEventBlockDescriptors.EventOut) as IRuntimeEventOutPort;
+        // Does nothing if the port is missing or is not an IRuntimeEventOutPort.
+        outputPort?.Trigger();
       }
 
       return true;

@@ -58,12 +58,12 @@ namespace A
                     new ButtonContext
                         {
                             IsPressedPort = (RuntimeDataPort<bool>)GetPort(GlassTouchBlock.GetButtonIsPressedIdentifier(index)), 
-                            ShortPushPort = (IEM)GetPort(GlassTouchBlock.GetButtonShortPushIdentifier(index)), 
-                            LongPushStartPort = (IEM)GetPort(GlassTouchBlock.GetButtonLongPushStartIdentifier(index)), 
-                            LongPushStopPort = (IEM)GetPort(GlassTouchBlock.GetButtonLongPushStopIdentifier(index)), 
-                            DoublePressPort = (IEM)GetPort(GlassTouchBlock.GetButtonDoublePressIdentifier(index)), 
-                            ToggleOnPort = (IEM)GetPort(GlassTouchBlock.GetButtonToggleOnIdentifier(index)), 
-                            ToggleOffPort = (IEM)GetPort(GlassTouchBlock.GetButtonToggleOffIdentifier(index)), 
+                            ShortPushPort = (IRuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonShortPushIdentifier(index)), 
+                            LongPushStartPort = (IRuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonLongPushStartIdentifier(index)), 
+                            LongPushStopPort = (IRuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonLongPushStopIdentifier(index)), 
+                            DoublePressPort = (IRuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonDoublePressIdentifier(index)), 
+                            ToggleOnPort = (IRuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonToggleOnIdentifier(index)), 
+                            ToggleOffPort = (IRuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonToggleOffIdentifier(index)), 
                             IsToggleButton = (RuntimeBlockProperty<bool>)GetProperty(GlassTouchBlock.GetIsToggleButtonIdentifier(index)), 
                             LedRepresentsInternalState = (RuntimeBlockProperty<bool>)GetProperty(GlassTouchBlock.GetLedRepresentsInternalButtonStateIdentifier(index))
                         });

@@ -17,7 +17,7 @@ namespace A
         private readonly RuntimeDataPort<double> _mJogValuePort;
         private readonly RuntimeDataPort<double> _mJogAbsoluteOffsetPort;
         private readonly RuntimeDataPort<double> _mJogIncrementPort;
-        private readonly IEM _mJogEnterPort;
+        private readonly IRuntimeEventOutPort _mJogEnterPort;
         private readonly RuntimeBlockProperty<double> _mMinimumValueProperty;
         private readonly RuntimeBlockProperty<double> _mMaximumValueProperty;
 
@@ -69,15 +69,15 @@ namespace A
                         buttonCtx.LongPushStartPort = null;
                         buttonCtx.LongPushStopPort = null;
                         buttonCtx.DoublePressPort = null;
-                        buttonCtx.ToggleOnPort = (IEM)GetPort(GlassTouchT6RBlock.ButtonPlayPauseToggleOn);
-                        buttonCtx.ToggleOffPort = (IEM)GetPort(GlassTouchT6RBlock.ButtonPlayPauseToggleOff);
+                        buttonCtx.ToggleOnPort = (IRuntimeEventOutPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseToggleOn);
+                        buttonCtx.ToggleOffPort = (IRuntimeEventOutPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseToggleOff);
                     }
                     else
                     {
-                        buttonCtx.ShortPushPort = (IEM)GetPort(GlassTouchT6RBlock.ButtonPlayPauseShortPush);
-                        buttonCtx.LongPushStartPort = (IEM)GetPort(GlassTouchT6RBlock.ButtonPlayPauseLongPushStart);
-                        buttonCtx.LongPushStopPort = (IEM)GetPort(GlassTouchT6RBlock.ButtonPlayPauseLongPushStop);
-                        buttonCtx.DoublePressPort = (IEM)GetPort(GlassTouchT6RBlock.ButtonPlayPauseDoublePress);
+                        buttonCtx.ShortPushPort = (IRuntimeEventOutPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseShortPush);
+                        buttonCtx.LongPushStartPort = (IRuntimeEventOutPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseLongPushStart);
+                        buttonCtx.LongPushStopPort = (IRuntimeEventOutPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseLongPushStop);
+                        buttonCtx.DoublePressPort = (IRuntimeEventOutPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseDoublePress);
                         buttonCtx.ToggleOnPort = null;
                         buttonCtx.ToggleOffPort = null;
                     }
@@ -197,7 +197,7 @@ namespace A
 
                 // send events
                 if (mode)
-                    _mJogEnterPort.K(); // => send jog enter event
+                    _mJogEnterPort.Trigger(); // => send jog enter event
             }
             else
             {

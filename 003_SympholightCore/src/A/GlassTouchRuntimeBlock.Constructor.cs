@@ -49,8 +49,8 @@ namespace A
             Buttons.Add(new ButtonContext
                 {
                     IsPressedPort = (RuntimeDataPort<bool>)GetPort(GlassTouchBlock.ButtonOnOffIsPressed.Identifier),
-                    ToggleOnPort = (IEM)GetPort(GlassTouchBlock.ButtonOnOffToggleOn.Identifier),
-                    ToggleOffPort = (IEM)GetPort(GlassTouchBlock.ButtonOnOffToggleOff.Identifier),
+                    ToggleOnPort = (IRuntimeEventOutPort)GetPort(GlassTouchBlock.ButtonOnOffToggleOn.Identifier),
+                    ToggleOffPort = (IRuntimeEventOutPort)GetPort(GlassTouchBlock.ButtonOnOffToggleOff.Identifier),
                     IsToggleButton = (RuntimeBlockProperty<bool>)ButtonOnOffIsToggleButton.CreateRuntimeInstance(this),
                     LedRepresentsInternalState = (RuntimeBlockProperty<bool>)GetProperty(GlassTouchBlock.LedOnOffRepresentsInternalButtonState.Identifier)
                 });

@@ -220,17 +220,17 @@ namespace A
                             buttonCtx.LongPushStartPort = null;
                             buttonCtx.LongPushStopPort = null;
                             buttonCtx.DoublePressPort = null;
-                            buttonCtx.ToggleOnPort = (IEM)GetPort(GlassTouchBlock.GetButtonToggleOnIdentifier(index));
-                            buttonCtx.ToggleOffPort = (IEM)GetPort(GlassTouchBlock.GetButtonToggleOffIdentifier(index));
+                            buttonCtx.ToggleOnPort = (IRuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonToggleOnIdentifier(index));
+                            buttonCtx.ToggleOffPort = (IRuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonToggleOffIdentifier(index));
                             // The LED is left as it was in toggle mode; only push mode forces it
                             // off below.
                             break;
                         }
 
-                        buttonCtx.ShortPushPort = (IEM)GetPort(GlassTouchBlock.GetButtonShortPushIdentifier(index));
-                        buttonCtx.LongPushStartPort = (IEM)GetPort(GlassTouchBlock.GetButtonLongPushStartIdentifier(index));
-                        buttonCtx.LongPushStopPort = (IEM)GetPort(GlassTouchBlock.GetButtonLongPushStopIdentifier(index));
-                        buttonCtx.DoublePressPort = (IEM)GetPort(GlassTouchBlock.GetButtonDoublePressIdentifier(index));
+                        buttonCtx.ShortPushPort = (IRuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonShortPushIdentifier(index));
+                        buttonCtx.LongPushStartPort = (IRuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonLongPushStartIdentifier(index));
+                        buttonCtx.LongPushStopPort = (IRuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonLongPushStopIdentifier(index));
+                        buttonCtx.DoublePressPort = (IRuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonDoublePressIdentifier(index));
                         buttonCtx.ToggleOnPort = null;
                         buttonCtx.ToggleOffPort = null;
 
@@ -363,14 +363,14 @@ namespace A
                     buttonCtx.LongPushTime = 0;
                     // Only set when long push is enabled, and toggle mode clears LongPushTime, so
                     // this port is expected to be non-null here.
-                    buttonCtx.LongPushStartPort.K();
+                    buttonCtx.LongPushStartPort.Trigger();
                     buttonCtx.IsLongPushActive = true;
                 }
                 // Short pushed: Send OnShortPush event after button release.
                 else if (buttonCtx.LastPressTime < buttonCtx.LastReleaseTime && buttonCtx.ShortPushTime > 0 && buttonCtx.ShortPushTime < pEventTimeInMicros)
                 {
                     buttonCtx.ShortPushTime = 0;
-                    buttonCtx.ShortPushPort?.K();
+                    buttonCtx.ShortPushPort?.Trigger();
                 }
 
                 // Switch the LED off again
@@ -477,21 +477,21 @@ namespace A
                         SetLedState(buttonIndex, EBusLedState.On, _mBeepOnChange);
 
                     // Toggle mode sets these ports, so they are expected to be non-null here.
-                    buttonCtx.ToggleOnPort.K();
+                    buttonCtx.ToggleOnPort.Trigger();
                 }
                 else
                 {
                     if (ledFollowsState)
                         SetLedState(buttonIndex, EBusLedState.Off, _mBeepOnChange);
 
-                    buttonCtx.ToggleOffPort.K();
+                    buttonCtx.ToggleOffPort.Trigger();
                 }
             }
             else
             {
                 // A hidden double-press port disables double-press detection; a missing attribute
                 // counts as enabled.
-                var doublePressHidden = buttonCtx.DoublePressPort?.dxp(PortHiddenAttribute.AttributeID) as PortHiddenAttribute;
+                var doublePressHidden = buttonCtx.DoublePressPort?.GetAttribute(PortHiddenAttribute.AttributeID) as PortHiddenAttribute;
                 bool doublePressEnabled = doublePressHidden == null || !doublePressHidden.Hidden;
                 // Two presses less than 500 ms apart form a double press; for example, presses at
                 // 1000000 µs and 1300000 µs give 300000, which is under the limit.
@@ -515,32 +515,32 @@ namespace A
                     buttonCtx.ShortPushTime = 0;
                     buttonCtx.LongPushTime = 0;
                     buttonCtx.IsLongPushActive = false;
-                    buttonCtx.DoublePressPort?.K();
+                    buttonCtx.DoublePressPort?.Trigger();
                     buttonCtx.LedOffTime = ledFollowsState ? now + DoublePressMicros : 0L;
                 }
                 else
                 {
-                    var longPushHidden = buttonCtx.LongPushStartPort?.dxp(PortHiddenAttribute.AttributeID) as PortHiddenAttribute;
+                    var longPushHidden = buttonCtx.LongPushStartPort?.GetAttribute(PortHiddenAttribute.AttributeID) as PortHiddenAttribute;
                     bool longPushEnabled = longPushHidden == null || !longPushHidden.Hidden;
-                    var shortPushHidden = buttonCtx.ShortPushPort?.dxp(PortHiddenAttribute.AttributeID) as PortHiddenAttribute;
+                    var shortPushHidden = buttonCtx.ShortPushPort?.GetAttribute(PortHiddenAttribute.AttributeID) as PortHiddenAttribute;
                     bool shortPushEnabled = shortPushHidden == null || !shortPushHidden.Hidden;
 
                     buttonCtx.IsLongPushActive = false;
 
                     // A pending short push is sent before the new push is handled
                     if (shortPushEnabled && buttonCtx.ShortPushTime != 0)
-                        buttonCtx.ShortPushPort?.K();
+                        buttonCtx.ShortPushPort?.Trigger();
 
                     // With neither long push nor double press there is nothing to wait for, so the
                     // short push fires on the press itself.
                     if (!longPushEnabled && !doublePressEnabled)
                     {
                         buttonCtx.LedOffTime = ledFollowsState ? now + DoublePressMicros : 0L;
-                        buttonCtx.ShortPushPort?.K();
+                        buttonCtx.ShortPushPort?.Trigger();
                     }
                     else if (!shortPushEnabled && !doublePressEnabled)
                     {
-                        buttonCtx.LongPushStartPort?.K();
+                        buttonCtx.LongPushStartPort?.Trigger();
                         buttonCtx.IsLongPushActive = true;
                     }
                     else
@@ -598,7 +598,7 @@ namespace A
                     buttonCtx.LongPushTime = 0;
                     buttonCtx.LedOffTime = 0;
                     buttonCtx.IsLongPushActive = false;
-                    buttonCtx.LongPushStopPort?.K();
+                    buttonCtx.LongPushStopPort?.Trigger();
                 }
             }
 
@@ -661,12 +661,12 @@ namespace A
         {
             public RuntimeDataPort<long> LedStatePort;
             public RuntimeDataPort<bool> IsPressedPort;
-            public IEM ShortPushPort;
-            public IEM LongPushStartPort;
-            public IEM LongPushStopPort;
-            public IEM DoublePressPort;
-            public IEM ToggleOnPort;
-            public IEM ToggleOffPort;
+            public IRuntimeEventOutPort ShortPushPort;
+            public IRuntimeEventOutPort LongPushStartPort;
+            public IRuntimeEventOutPort LongPushStopPort;
+            public IRuntimeEventOutPort DoublePressPort;
+            public IRuntimeEventOutPort ToggleOnPort;
+            public IRuntimeEventOutPort ToggleOffPort;
             public RuntimeBlockProperty<bool> IsToggleButton;
             public RuntimeBlockProperty<bool> LedRepresentsInternalState;
             public long LastPressTime;

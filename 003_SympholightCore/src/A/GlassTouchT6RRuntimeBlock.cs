@@ -40,12 +40,12 @@ namespace A
                     new ButtonContext
                         {
                             IsPressedPort = (RuntimeDataPort<bool>)GetPort(GlassTouchBlock.GetButtonIsPressedIdentifier(index)),
-                            ShortPushPort = (IEM)GetPort(GlassTouchBlock.GetButtonShortPushIdentifier(index)),
-                            LongPushStartPort = (IEM)GetPort(GlassTouchBlock.GetButtonLongPushStartIdentifier(index)),
-                            LongPushStopPort = (IEM)GetPort(GlassTouchBlock.GetButtonLongPushStopIdentifier(index)),
-                            DoublePressPort = (IEM)GetPort(GlassTouchBlock.GetButtonDoublePressIdentifier(index)),
-                            ToggleOnPort = (IEM)GetPort(GlassTouchBlock.GetButtonToggleOnIdentifier(index)),
-                            ToggleOffPort = (IEM)GetPort(GlassTouchBlock.GetButtonToggleOffIdentifier(index)),
+                            ShortPushPort = (IRuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonShortPushIdentifier(index)),
+                            LongPushStartPort = (IRuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonLongPushStartIdentifier(index)),
+                            LongPushStopPort = (IRuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonLongPushStopIdentifier(index)),
+                            DoublePressPort = (IRuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonDoublePressIdentifier(index)),
+                            ToggleOnPort = (IRuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonToggleOnIdentifier(index)),
+                            ToggleOffPort = (IRuntimeEventOutPort)GetPort(GlassTouchBlock.GetButtonToggleOffIdentifier(index)),
                             IsToggleButton = (RuntimeBlockProperty<bool>)GetProperty(GlassTouchBlock.GetIsToggleButtonIdentifier(index)),
                             LedRepresentsInternalState = (RuntimeBlockProperty<bool>)GetProperty(GlassTouchBlock.GetLedRepresentsInternalButtonStateIdentifier(index))
                         });
@@ -57,12 +57,12 @@ namespace A
                 new ButtonContext
                     {
                         IsPressedPort = (RuntimeDataPort<bool>)GetPort(GlassTouchT6RBlock.ButtonPlayPauseIsPressed.Identifier),
-                        ShortPushPort = toggles ? null : (IEM)GetPort(GlassTouchT6RBlock.ButtonPlayPauseShortPush.Identifier),
-                        LongPushStartPort = toggles ? null : (IEM)GetPort(GlassTouchT6RBlock.ButtonPlayPauseLongPushStart.Identifier),
-                        LongPushStopPort = toggles ? null : (IEM)GetPort(GlassTouchT6RBlock.ButtonPlayPauseLongPushStop.Identifier),
-                        DoublePressPort = toggles ? null : (IEM)GetPort(GlassTouchT6RBlock.ButtonPlayPauseDoublePress.Identifier),
-                        ToggleOnPort = toggles ? (IEM)GetPort(GlassTouchT6RBlock.ButtonPlayPauseToggleOn.Identifier) : null,
-                        ToggleOffPort = toggles ? (IEM)GetPort(GlassTouchT6RBlock.ButtonPlayPauseToggleOff.Identifier) : null,
+                        ShortPushPort = toggles ? null : (IRuntimeEventOutPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseShortPush.Identifier),
+                        LongPushStartPort = toggles ? null : (IRuntimeEventOutPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseLongPushStart.Identifier),
+                        LongPushStopPort = toggles ? null : (IRuntimeEventOutPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseLongPushStop.Identifier),
+                        DoublePressPort = toggles ? null : (IRuntimeEventOutPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseDoublePress.Identifier),
+                        ToggleOnPort = toggles ? (IRuntimeEventOutPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseToggleOn.Identifier) : null,
+                        ToggleOffPort = toggles ? (IRuntimeEventOutPort)GetPort(GlassTouchT6RBlock.ButtonPlayPauseToggleOff.Identifier) : null,
                         IsToggleButton = playPauseIsToggle,
                         LedRepresentsInternalState = (RuntimeBlockProperty<bool>)PlayPauseLedRepresentsInternalButtonState.CreateRuntimeInstance(this)
                     });
@@ -70,7 +70,7 @@ namespace A
             _mJogValuePort = (RuntimeDataPort<double>)GetPort(GlassTouchT6RBlock.PortJogPosition.Identifier);
             _mJogAbsoluteOffsetPort = (RuntimeDataPort<double>)GetPort(GlassTouchT6RBlock.PortJogIncrementAbsolute.Identifier);
             _mJogIncrementPort = (RuntimeDataPort<double>)GetPort(GlassTouchT6RBlock.PortJogIncrementRelative.Identifier);
-            _mJogEnterPort = (IEM)GetPort(GlassTouchT6RBlock.PortJogPush.Identifier);
+            _mJogEnterPort = (IRuntimeEventOutPort)GetPort(GlassTouchT6RBlock.PortJogPush.Identifier);
             _mMinimumValueProperty = (RuntimeBlockProperty<double>)GetProperty(GlassTouchT6RBlock.PropertyJogIncrementMinValue.Identifier);
             _mMaximumValueProperty = (RuntimeBlockProperty<double>)GetProperty(GlassTouchT6RBlock.PropertyJogIncrementMaxValue.Identifier);
             // No jog reference yet: the first jog event takes the offset from the bound absolute

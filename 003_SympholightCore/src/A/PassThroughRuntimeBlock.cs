@@ -25,10 +25,10 @@ namespace A {
 				outputPort.SetValueFromOwner(this, inputPort.CurrentValue);
 			}
 			else {
-				IEM eventPort = GetPort (OPS.K (65261)) as IEM;
+				IRuntimeEventOutPort eventPort = GetPort (OPS.K (65261)) as IRuntimeEventOutPort;
 				if (eventPort != null) {
 					handled = true;
-					eventPort.K();
+					eventPort.Trigger();
 				}
 			}
 				

@@ -6,11 +6,11 @@ namespace SympholightCore.Workflow.Engine
     /// <summary>
     /// Describes an event sending port, which may only be connected to <see cref="RuntimeEventInPort" />.
     /// </summary>
-    internal sealed class RuntimeEventOutPort : RuntimePort, IRuntimeEventPort, Torverex.Utils.IEngineStartable, A.IEM
+    internal sealed class RuntimeEventOutPort : RuntimePort, IRuntimeEventPort, Torverex.Utils.IEngineStartable, A.IRuntimeEventOutPort
     {
-        bool A.IEM.K() => Trigger();
+        bool A.IRuntimeEventOutPort.Trigger() => Trigger();
 
-        IPortAttribute A.IEM.dxp(int attributeId) => GetAttribute(attributeId);
+        IPortAttribute A.IRuntimeEventOutPort.GetAttribute(int attributeId) => GetAttribute(attributeId);
 
         /// <summary>
         /// Serializes concurrent Fire calls on this port so that one send over all connections
