@@ -401,7 +401,7 @@ namespace A
 
     internal sealed class UdpSocketPool : IDisposable
     {
-        private sealed class SharedSocket : JIM
+        private sealed class SharedSocket : ISharedUdpSocket
         {
             private readonly ILog log = LogManager.GetLogger(OPS.K(5983), OPS.K(4373));
             public readonly IPAddress Address;
@@ -452,7 +452,7 @@ namespace A
                 }
             }
 
-            public int K(byte[] data, int length, IPEndPoint endPoint)
+            public int Send(byte[] data, int length, IPEndPoint endPoint)
             {
                 if (this.running)
                 {
@@ -545,7 +545,7 @@ namespace A
         /// adding the listener, when the socket cannot be created, for example if the port is
         /// already bound elsewhere.
         /// </summary>
-        public JIM Subscribe(ZIM listener, IPAddress address, int port)
+        public ISharedUdpSocket Subscribe(ZIM listener, IPAddress address, int port)
         {
             SharedSocket found = null;
             lock (this.syncRoot)
@@ -767,7 +767,7 @@ namespace A
         private readonly UdpSocketPool socketPool;
         private readonly UdpClient client;
         private readonly RuntimeEventOutPort sentPort;
-        private JIM sharedSocket;
+        private ISharedUdpSocket sharedSocket;
         private StringEncoding encoding;
         private IPAddress address;
         private int port;
@@ -853,12 +853,12 @@ namespace A
                     byte[] data = BinUtils.StringToBin(text, this.encoding);
                     if (data != null)
                     {
-                        JIM socket = this.sharedSocket;
+                        ISharedUdpSocket socket = this.sharedSocket;
                         if (socket != null)
                         {
                             // A send counts as successful only if every byte was sent. A closed
                             // shared socket returns 0, which counts as failure.
-                            if (socket.K(data, data.Length, target) == data.Length)
+                            if (socket.Send(data, data.Length, target) == data.Length)
                             {
                                 this.sentPort.Trigger();
                                 success = true;
