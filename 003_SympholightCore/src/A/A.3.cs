@@ -406,7 +406,7 @@ namespace A
             private readonly ILog log = LogManager.GetLogger(OPS.K(5983), OPS.K(4373));
             public readonly IPAddress Address;
             public readonly int Port;
-            public readonly List<ZIM> Listeners;
+            public readonly List<IUdpSocketListener> Listeners;
             private UdpClient client;
             private bool running;
 
@@ -418,7 +418,7 @@ namespace A
                 // rather than dropped while listeners run. Broadcast is enabled for sends from
                 // this shared socket.
                 this.client = new UdpClient(new IPEndPoint(address, port)) { Client = { ReceiveBufferSize = 33554432 }, EnableBroadcast = true };
-                this.Listeners = new List<ZIM>();
+                this.Listeners = new List<IUdpSocketListener>();
                 this.running = true;
                 // Each shared socket has one receive thread. If the thread fails to start, the
                 // error is logged and the socket can still send but receives nothing.
@@ -482,7 +482,7 @@ namespace A
                             {
                                 for (int i = 0; i < this.Listeners.Count; i++)
                                 {
-                                    this.Listeners[i].T(data, remoteEndPoint);
+                                    this.Listeners[i].HandleDatagram(data, remoteEndPoint);
                                 }
                             }
                         }
@@ -545,7 +545,7 @@ namespace A
         /// adding the listener, when the socket cannot be created, for example if the port is
         /// already bound elsewhere.
         /// </summary>
-        public ISharedUdpSocket Subscribe(ZIM listener, IPAddress address, int port)
+        public ISharedUdpSocket Subscribe(IUdpSocketListener listener, IPAddress address, int port)
         {
             SharedSocket found = null;
             lock (this.syncRoot)
@@ -588,7 +588,7 @@ namespace A
         /// Only the first socket holding the listener is affected. The socket is closed and removed
         /// when its last listener leaves, which frees the port for a later Subscribe.
         /// </summary>
-        public void Unsubscribe(ZIM listener)
+        public void Unsubscribe(IUdpSocketListener listener)
         {
             lock (this.syncRoot)
             {
@@ -613,7 +613,7 @@ namespace A
         }
     }
 
-    internal sealed partial class RuntimeUdpReceiveBlock : RuntimeBlock, ZIM
+    internal sealed partial class RuntimeUdpReceiveBlock : RuntimeBlock, IUdpSocketListener
     {
         private readonly UdpSocketPool socketPool;
         private readonly RuntimeDataPort<string> messagePort;
@@ -684,7 +684,7 @@ namespace A
             return true;
         }
 
-        void ZIM.T(byte[] data, IPEndPoint sender)
+        void IUdpSocketListener.HandleDatagram(byte[] data, IPEndPoint sender)
         {
             // Datagrams that arrive while the block is disabled are dropped and not buffered.
             if (!this.Enabled)
@@ -762,7 +762,7 @@ namespace A
         }
     }
 
-    internal sealed partial class RuntimeUdpSendBlock : RuntimeBlock, ZIM
+    internal sealed partial class RuntimeUdpSendBlock : RuntimeBlock, IUdpSocketListener
     {
         private readonly UdpSocketPool socketPool;
         private readonly UdpClient client;
@@ -779,7 +779,7 @@ namespace A
         /// A send block subscribes only to share a bound local socket. Data received on that socket
         /// is ignored.
         /// </summary>
-        public void T(byte[] data, IPEndPoint sender)
+        public void HandleDatagram(byte[] data, IPEndPoint sender)
         {
         }
 

@@ -6,8 +6,8 @@ namespace A
     /// A block listening on a socket of the UDP socket pool: it is handed every datagram that
     /// arrives there, with the sender's end point.
     /// </summary>
-    internal interface ZIM
+    internal interface IUdpSocketListener
     {
-        void T(byte[] data, IPEndPoint sender);
+        void HandleDatagram(byte[] data, IPEndPoint sender);
     }
 }
