@@ -13,7 +13,7 @@ namespace A;
 /// <summary>
 /// Data type for BitArray values; no other type can be converted into it.
 /// </summary>
-internal sealed class BitArrayBlockDataType : ZEM<BitArray>
+internal sealed class BitArrayBlockDataType : ValueTypeBlockDataType<BitArray>
 {
     private BitArrayBlockDataType()
         : base(OPS.K(11196), isNumeric: false, BitArraySerializer.Instance)
@@ -41,12 +41,12 @@ internal sealed class BitArrayBlockDataType : ZEM<BitArray>
     /// Returns false, so no other type counts as convertible and D below is never reached through
     /// the checked conversion path.
     /// </summary>
-    protected override bool K(Type type)
+    protected override bool CheckCanConvert(Type type)
     {
         return false;
     }
 
-    protected override BitArray D<T0>(T0 value)
+    protected override BitArray DoConvert<T0>(T0 value)
     {
         throw new InvalidOperationException();
     }

@@ -13,7 +13,7 @@ namespace A;
 /// <summary>
 /// Data type for bool values, convertible only from strings.
 /// </summary>
-internal sealed class BoolBlockDataType : ZEM<bool>
+internal sealed class BoolBlockDataType : ValueTypeBlockDataType<bool>
 {
     private BoolBlockDataType()
         : base(OPS.K(11288), isNumeric: false, BoolSerializer.Instance)
@@ -33,13 +33,13 @@ internal sealed class BoolBlockDataType : ZEM<bool>
         return new XFM(value, owner, value.InitialValue);
     }
 
-    protected override bool K(Type type)
+    protected override bool CheckCanConvert(Type type)
     {
         // Only string is accepted, so D is called only with strings such as "true" or "False".
         return type == typeof(string);
     }
 
-    protected override bool D<T0>(T0 value)
+    protected override bool DoConvert<T0>(T0 value)
     {
         // InvariantCulture keeps parsing the same whatever the current locale; a string that is
         // not a boolean word throws FormatException.

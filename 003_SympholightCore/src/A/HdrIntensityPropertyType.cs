@@ -7,5 +7,5 @@ namespace A;
 /// </summary>
 internal static class HdrIntensityPropertyType
 {
-    public static readonly ZEM<HdrIntensity> DataType = SympholightCore.Content.Workflow.HdrIntensityDataType.Instance;
+    public static readonly ValueTypeBlockDataType<HdrIntensity> DataType = SympholightCore.Content.Workflow.HdrIntensityDataType.Instance;
 }

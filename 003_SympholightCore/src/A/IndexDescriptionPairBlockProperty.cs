@@ -7,5 +7,5 @@ namespace A;
 /// </summary>
 internal static class IndexDescriptionPairBlockProperty
 {
-    public static readonly ZEM<IndexDescriptionPair> DataType = MEM.lb;
+    public static readonly ValueTypeBlockDataType<IndexDescriptionPair> DataType = MEM.lb;
 }

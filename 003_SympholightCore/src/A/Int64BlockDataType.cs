@@ -11,7 +11,7 @@ namespace A
     /// <summary>
     /// Block data type for 64-bit integers, shared through the single Instance field.
     /// </summary>
-    internal sealed class Int64BlockDataType : ZEM<long>
+    internal sealed class Int64BlockDataType : ValueTypeBlockDataType<long>
     {
         private Int64BlockDataType() : base(OPS.K(11867), true, Torverex.Base.Data.Serialization.LongSerializer.Instance)
         {
@@ -32,12 +32,12 @@ namespace A
         /// <summary>
         /// Source types that D can convert to long; every other type is turned away by this check.
         /// </summary>
-        protected override bool K(Type type)
+        protected override bool CheckCanConvert(Type type)
         {
             return type == typeof(int) || type == typeof(float) || type == typeof(double) || type == typeof(DateTime) || type.BaseType == typeof(Enum) || type == typeof(string);
         }
 
-        protected override long D<TValue>(TValue value)
+        protected override long DoConvert<TValue>(TValue value)
         {
             // DateTime is boxed so it can be cast inside the generic method, and it is converted
             // to milliseconds by dividing ticks by 10000. For example, 25,000,000 ticks becomes

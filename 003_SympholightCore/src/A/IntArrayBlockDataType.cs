@@ -13,7 +13,7 @@ namespace A
     /// Integer-array type for block properties only. Port creation and value conversion throw, so
     /// it cannot be used for ports.
     /// </summary>
-    internal class IntArrayBlockDataType : ZEM<int[]>, IDesignTimeBlockArrayDataType<int[]>
+    internal class IntArrayBlockDataType : ValueTypeBlockDataType<int[]>, IDesignTimeBlockArrayDataType<int[]>
     {
         private IntArrayBlockDataType() : base(OPS.K(11881), false, IntArraySerializer.Instance)
         {
@@ -58,12 +58,12 @@ namespace A
         /// <summary>
         /// No other type converts to int[], so D is never reached through a conversion.
         /// </summary>
-        protected override bool K(Type type)
+        protected override bool CheckCanConvert(Type type)
         {
             return false;
         }
 
-        protected override int[] D<TValue>(TValue value)
+        protected override int[] DoConvert<TValue>(TValue value)
         {
             throw new NotSupportedException();
         }

@@ -5,5 +5,5 @@ namespace A;
 /// </summary>
 internal static class IntArrayBlockProperty
 {
-    public static readonly ZEM<int[]> DataType = IntArrayBlockDataType.Instance;
+    public static readonly ValueTypeBlockDataType<int[]> DataType = IntArrayBlockDataType.Instance;
 }

@@ -13,7 +13,7 @@ namespace A
     /// <summary>
     /// Block data type for image items from the media library, usable on ports and properties.
     /// </summary>
-    internal sealed class MediaLibraryImageItemBlockDataType : ZEM<MediaLibraryImageItem>
+    internal sealed class MediaLibraryImageItemBlockDataType : ValueTypeBlockDataType<MediaLibraryImageItem>
     {
         private MediaLibraryImageItemBlockDataType() : base(OPS.K(11906), false, Torverex.Content.MediaLibrary.MediaLibraryImageItemSerializer.Instance)
         {
@@ -59,12 +59,12 @@ namespace A
         /// <summary>
         /// No source type counts as convertible, so conversions are not offered for this type.
         /// </summary>
-        protected override bool K(Type type)
+        protected override bool CheckCanConvert(Type type)
         {
             return false;
         }
 
-        protected override MediaLibraryImageItem D<TValue>(TValue value)
+        protected override MediaLibraryImageItem DoConvert<TValue>(TValue value)
         {
             // A value of another type gives null here instead of throwing.
             return (object)value as MediaLibraryImageItem;

@@ -7,5 +7,5 @@ namespace A;
 /// </summary>
 internal static class MediaLibraryImageItemBlockProperty
 {
-    public static readonly ZEM<MediaLibraryImageItem> DataType = QBM.ks;
+    public static readonly ValueTypeBlockDataType<MediaLibraryImageItem> DataType = QBM.ks;
 }

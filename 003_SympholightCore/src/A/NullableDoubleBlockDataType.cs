@@ -11,7 +11,7 @@ namespace A
     /// <summary>
     /// Block data type for optional doubles, accepting long, int and float as inputs.
     /// </summary>
-    internal sealed class NullableDoubleBlockDataType : ZEM<double?>
+    internal sealed class NullableDoubleBlockDataType : ValueTypeBlockDataType<double?>
     {
         private NullableDoubleBlockDataType() : base(OPS.K(11949), true, Torverex.Base.Data.Serialization.NullableDoubleSerializer.Instance)
         {
@@ -33,12 +33,12 @@ namespace A
         /// Conversions from long, int and float widen to double. Large long values can lose
         /// precision.
         /// </summary>
-        protected override bool K(Type type)
+        protected override bool CheckCanConvert(Type type)
         {
             return type == typeof(long) || type == typeof(int) || type == typeof(float);
         }
 
-        protected override double? D<TValue>(TValue value)
+        protected override double? DoConvert<TValue>(TValue value)
         {
             // The result is never null, because a successful conversion always yields a value.
             return new double?(Convert.ToDouble((object)value));

@@ -5,5 +5,5 @@ namespace A;
 /// </summary>
 internal static class NullableDoubleBlockProperty
 {
-    public static readonly ZEM<double?> DataType = NullableDoubleBlockDataType.Instance;
+    public static readonly ValueTypeBlockDataType<double?> DataType = NullableDoubleBlockDataType.Instance;
 }

@@ -10,7 +10,7 @@ namespace A
     /// <summary>
     /// Type for arbitrary objects, usable only on ports. Property creation throws.
     /// </summary>
-    internal sealed class ObjectBlockDataType : ZEM<object>
+    internal sealed class ObjectBlockDataType : ValueTypeBlockDataType<object>
     {
         private ObjectBlockDataType() : base(OPS.K(12075), false, Torverex.Base.Data.Serialization.ObjectSerializer.Instance)
         {
@@ -30,7 +30,7 @@ namespace A
         /// <summary>
         /// IsSubclassOf(object) is true for every type except object itself.
         /// </summary>
-        protected override bool K(Type type)
+        protected override bool CheckCanConvert(Type type)
         {
             return type.IsSubclassOf(typeof(object));
         }
@@ -38,7 +38,7 @@ namespace A
         /// <summary>
         /// The value is returned unchanged, so value types are boxed.
         /// </summary>
-        protected override object D<TValue>(TValue value)
+        protected override object DoConvert<TValue>(TValue value)
         {
             return value;
         }

@@ -12,7 +12,7 @@ namespace A
     /// <summary>
     /// Colour block data type, whose values are parsed from text.
     /// </summary>
-    internal sealed class ProPhotoColorBlockDataType : ZEM<ProPhotoColor>
+    internal sealed class ProPhotoColorBlockDataType : ValueTypeBlockDataType<ProPhotoColor>
     {
         private ProPhotoColorBlockDataType() : base(OPS.K(12090), false, Torverex.Base.Data.Serialization.ProPhotoColorSerializer.Instance)
         {
@@ -33,12 +33,12 @@ namespace A
         /// <summary>
         /// No type is reported as convertible, so D below is reached only through another path.
         /// </summary>
-        protected override bool K(Type type)
+        protected override bool CheckCanConvert(Type type)
         {
             return false;
         }
 
-        protected override ProPhotoColor D<TValue>(TValue value)
+        protected override ProPhotoColor DoConvert<TValue>(TValue value)
         {
             // The value's ToString output is parsed, so a null value throws before Parse is
             // reached.

@@ -7,5 +7,5 @@ namespace A;
 /// </summary>
 internal static class ProPhotoColorBlockProperty
 {
-    public static readonly ZEM<ProPhotoColor> DataType = ProPhotoColorBlockDataType.Instance;
+    public static readonly ValueTypeBlockDataType<ProPhotoColor> DataType = ProPhotoColorBlockDataType.Instance;
 }

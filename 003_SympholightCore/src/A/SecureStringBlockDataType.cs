@@ -10,7 +10,7 @@ namespace A
     /// <summary>
     /// Type for protected text. Values are never converted from other types.
     /// </summary>
-    internal sealed class SecureStringBlockDataType : ZEM<SecureString>
+    internal sealed class SecureStringBlockDataType : ValueTypeBlockDataType<SecureString>
     {
         private SecureStringBlockDataType() : base(OPS.K(12117), false, Torverex.Base.Data.Serialization.SecureStringSerializer.Instance)
         {
@@ -31,7 +31,7 @@ namespace A
         /// <summary>
         /// No source type counts as convertible, which matches D throwing.
         /// </summary>
-        protected override bool K(Type type)
+        protected override bool CheckCanConvert(Type type)
         {
             return false;
         }
@@ -40,7 +40,7 @@ namespace A
         /// Conversion is always refused. A SecureString cannot be produced from an arbitrary value
         /// here.
         /// </summary>
-        protected override SecureString D<TValue>(TValue value)
+        protected override SecureString DoConvert<TValue>(TValue value)
         {
             throw new InvalidOperationException();
         }

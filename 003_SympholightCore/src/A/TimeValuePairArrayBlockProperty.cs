@@ -7,5 +7,5 @@ namespace A;
 /// </summary>
 internal static class TimeValuePairArrayBlockProperty
 {
-    public static readonly ZEM<TimeValuePair[]> DataType = YEM.la;
+    public static readonly ValueTypeBlockDataType<TimeValuePair[]> DataType = YEM.la;
 }

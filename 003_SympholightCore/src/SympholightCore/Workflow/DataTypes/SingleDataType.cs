@@ -13,7 +13,7 @@ namespace SympholightCore.Workflow.DataTypes
     /// Block data type of float values on ports, shared through the single Instance field. No block
     /// of the program declares a float property, so no property of this type is made.
     /// </summary>
-    internal sealed class SingleDataType : ZEM<float>
+    internal sealed class SingleDataType : ValueTypeBlockDataType<float>
     {
         public static readonly SingleDataType Instance = new SingleDataType();
 
@@ -32,12 +32,12 @@ namespace SympholightCore.Workflow.DataTypes
             return new FloatDesignTimeBlockProperty(typedDescription, owner, typedDescription.InitialValue);
         }
 
-        protected override bool K(Type type)
+        protected override bool CheckCanConvert(Type type)
         {
             return type == typeof(long) || type == typeof(int) || type == typeof(double) || type == typeof(string);
         }
 
-        protected override float D<TValue>(TValue value)
+        protected override float DoConvert<TValue>(TValue value)
         {
             return Convert.ToSingle(value, CultureInfo.InvariantCulture);
         }

@@ -9,7 +9,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
     /// <summary>
     /// Data type of a colour given as bytes; it may be connected to a hex-based colour.
     /// </summary>
-    internal sealed class ByteBasedColor : ZEM<object>
+    internal sealed class ByteBasedColor : ValueTypeBlockDataType<object>
     {
         public static readonly ByteBasedColor Instance = new ByteBasedColor();
 
@@ -27,12 +27,12 @@ namespace SympholightCore.Workflow.Model.DataTypes
             throw new InvalidOperationException();
         }
 
-        protected override bool K(Type type)
+        protected override bool CheckCanConvert(Type type)
         {
             return false;
         }
 
-        protected override object D<TValue>(TValue value)
+        protected override object DoConvert<TValue>(TValue value)
         {
             throw new InvalidOperationException();
         }

@@ -9,7 +9,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
     /// <summary>
     /// Data type of a port that takes values of any type; a connection to it is always allowed.
     /// </summary>
-    internal sealed class IgnoreType : ZEM<object>
+    internal sealed class IgnoreType : ValueTypeBlockDataType<object>
     {
         public static readonly IgnoreType Instance = new IgnoreType();
 
@@ -27,12 +27,12 @@ namespace SympholightCore.Workflow.Model.DataTypes
             throw new InvalidOperationException();
         }
 
-        protected override bool K(Type type)
+        protected override bool CheckCanConvert(Type type)
         {
             return false;
         }
 
-        protected override object D<TValue>(TValue value)
+        protected override object DoConvert<TValue>(TValue value)
         {
             throw new InvalidOperationException();
         }

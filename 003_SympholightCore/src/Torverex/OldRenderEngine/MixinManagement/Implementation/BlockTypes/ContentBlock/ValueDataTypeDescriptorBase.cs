@@ -8,7 +8,7 @@ namespace Torverex.OldRenderEngine.MixinManagement.Implementation.BlockTypes.Con
     /// Data type whose design-time and runtime values have the same type; text goes through one
     /// serializer. Derived types say which other value types they take and how.
     /// </summary>
-    internal abstract class ValueDataTypeDescriptorBase<T> : A.ZEM<T>
+    internal abstract class ValueDataTypeDescriptorBase<T> : A.ValueTypeBlockDataType<T>
     {
         protected ValueDataTypeDescriptorBase(string name, bool isNumeric, IValueTypeSerializer<T> serializer)
             : base(name, isNumeric, serializer)
@@ -30,12 +30,12 @@ namespace Torverex.OldRenderEngine.MixinManagement.Implementation.BlockTypes.Con
         /// </summary>
         public abstract BlockPropertyDescriptor ConvertToPropertyCapableDataType(BlockPropertyDescriptor source);
 
-        protected sealed override bool K(Type type)
+        protected sealed override bool CheckCanConvert(Type type)
         {
             return CanConvertFromObjectInternal(type);
         }
 
-        protected sealed override T D<TValue>(TValue value)
+        protected sealed override T DoConvert<TValue>(TValue value)
         {
             return ConvertFromObjectInternal(value);
         }

@@ -6,13 +6,13 @@ namespace A;
 
 /// <summary>
 /// Data type whose design-time and runtime values have the same type; text goes through one
-/// serializer, and conversions from other types are decided by K and done by D.
+/// serializer, and conversions from other types are decided by CheckCanConvert and done by DoConvert.
 /// </summary>
-internal abstract class ZEM<T> : BlockDataType<T, T>
+internal abstract class ValueTypeBlockDataType<T> : BlockDataType<T, T>
 {
     private readonly IValueTypeSerializer<T> _serializer;
 
-    protected ZEM(string name, bool isNumeric, IValueTypeSerializer<T> serializer)
+    protected ValueTypeBlockDataType(string name, bool isNumeric, IValueTypeSerializer<T> serializer)
         : base(name, isNumeric)
     {
         _serializer = serializer;
@@ -21,12 +21,12 @@ internal abstract class ZEM<T> : BlockDataType<T, T>
     /// <summary>
     /// Tells whether a value of the type can be converted to T.
     /// </summary>
-    protected abstract bool K(Type type);
+    protected abstract bool CheckCanConvert(Type type);
 
     /// <summary>
-    /// Converts a value whose type K accepted.
+    /// Converts a value whose type CheckCanConvert accepted.
     /// </summary>
-    protected abstract T D<T0>(T0 value);
+    protected abstract T DoConvert<T0>(T0 value);
 
     public override string GetTextValueForDesignTime(T value)
     {
@@ -50,22 +50,22 @@ internal abstract class ZEM<T> : BlockDataType<T, T>
 
     protected override bool CanConvertFromDesignTime(Type type)
     {
-        return K(type);
+        return CheckCanConvert(type);
     }
 
     protected override bool CanConvertFromRuntime(Type type)
     {
-        return K(type);
+        return CheckCanConvert(type);
     }
 
     protected override object ConvertFromDesignTime<TValue>(TValue value)
     {
-        return D(value);
+        return DoConvert(value);
     }
 
     protected override object ConvertFromRuntime<TValue>(TValue value)
     {
-        return D(value);
+        return DoConvert(value);
     }
 
     /// <summary>
