@@ -15,7 +15,7 @@ namespace A
 	/// Base for block data types. It holds the design and runtime value types and routes
 	/// conversions to the subclass hooks.
 	/// </summary>
-	internal abstract class JBX : IBX, IBlockDataType
+	internal abstract class JBX : IRuntimeBlockDataType, IBlockDataType
 	{
 		private readonly bool isNumericType;
 

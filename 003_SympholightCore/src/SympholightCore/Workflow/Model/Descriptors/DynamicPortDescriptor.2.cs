@@ -30,7 +30,7 @@ namespace SympholightCore.Workflow.Model.Descriptors
             }
 
             // A dynamic port needs at least one candidate data type, because E casts the DataType
-            // of this descriptor to IBX to build its runtime port.
+            // of this descriptor to IRuntimeBlockDataType to build its runtime port.
             if (dataTypes.Length == 0)
             {
                 throw new ArgumentException(UPJ.E(10439), UPJ.E(10420));
@@ -59,14 +59,14 @@ namespace SympholightCore.Workflow.Model.Descriptors
 
         /// <summary>
         /// Builds the runtime port for an explicitly chosen data type. Passing null falls back to
-        /// the descriptor's own DataType. Every data type used here must implement IBX, or the cast
+        /// the descriptor's own DataType. Every data type used here must implement IRuntimeBlockDataType, or the cast
         /// throws InvalidCastException.
         /// </summary>
         internal RuntimePort E(RuntimeBlock block, IBlockDataType dataType, IPortAttribute[] attributes)
         {
             if (dataType != null)
             {
-                return ((IBX)dataType).K(block, (IPortDescriptor)this, attributes);
+                return ((IRuntimeBlockDataType)dataType).K(block, (IPortDescriptor)this, attributes);
             }
 
             return this.CreateRuntimePortInstance(block, attributes);

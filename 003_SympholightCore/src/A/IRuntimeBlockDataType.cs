@@ -9,7 +9,7 @@ namespace A
     /// Non-generic counterpart used when the concrete data type is only known at run time, as for
     /// dynamic ports.
     /// </summary>
-    internal interface IBX : IBlockDataType
+    internal interface IRuntimeBlockDataType : IBlockDataType
     {
         /// <summary>
         /// Called by DynamicPortDescriptor to create a runtime port of this data type.
