@@ -5,7 +5,7 @@ namespace A
     using SympholightCore.Workflow.Model.DataTypes;
     using SympholightCore.Workflow.Model.Descriptors;
 
-    internal interface ABX<A, T1> : IBlockDataType<A, T1>
+    internal interface IRuntimeBlockDataType<TValue, TPersistent> : IBlockDataType<TValue, TPersistent>
     {
         /// <summary>
         /// Builds the runtime port for a block from a port descriptor and its attributes.
