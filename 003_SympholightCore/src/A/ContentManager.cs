@@ -222,11 +222,11 @@ namespace A {
 				}
 			}
 
-			VZB navigation = new VZB(currentMenu);
+			NavigationTemplate navigation = new NavigationTemplate(currentMenu);
 			navigation.Q(EHC.H(176337));
 			// While users exist every menu is listed; otherwise only the menus that allow
 			// anonymous access.
-			navigation.bxa = hasUsers ? menus : anonymousMenus;
+			navigation.Menus = hasUsers ? menus : anonymousMenus;
 			layout.Navigation = navigation.H();
 
 			if (currentMenu != null) {

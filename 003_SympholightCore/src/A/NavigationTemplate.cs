@@ -5,13 +5,13 @@ namespace A {
 	/// <summary>
 	/// Template of the UI navigation: a link to each menu, the current one marked.
 	/// </summary>
-	internal class VZB : SympholightCore.Templates.TextTemplateBase {
+	internal class NavigationTemplate : SympholightCore.Templates.TextTemplateBase {
 		private readonly Menu currentMenu;
 
 		/// <summary>The menus to list.</summary>
-		public IList<Menu> bxa;
+		public IList<Menu> Menus;
 
-		public VZB(Menu currentMenu) {
+		public NavigationTemplate(Menu currentMenu) {
 			this.currentMenu = currentMenu;
 		}
 
@@ -21,8 +21,8 @@ namespace A {
 
 		public string H() {
 			this.Write("<ul>\r\n");
-			if (this.bxa != null) {
-				foreach (Menu menu in this.bxa) {
+			if (this.Menus != null) {
+				foreach (Menu menu in this.Menus) {
 					string current = menu == this.currentMenu ? " class=\"current\"" : string.Empty;
 					this.Write("<li" + current + "><a href=\"/ui/" + HttpUtility.HtmlAttributeEncode(menu.Uri) + "\">" + HttpUtility.HtmlEncode(menu.Title) + "</a></li>\r\n");
 				}
