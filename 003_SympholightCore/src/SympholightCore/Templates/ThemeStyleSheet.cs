@@ -65,12 +65,12 @@ namespace SympholightCore.Templates
 
         public void UpdateGradients()
         {
-            DYA primary = new DYA { boh = PrimaryColor, K = PrimaryColorEnd };
-            PrimaryGradient = primary.P();
-            DYA secondary = new DYA { boh = SecondaryColor, K = SecondaryColorEnd };
-            SecondaryGradient = secondary.P();
-            DYA tertiary = new DYA { boh = TertiaryColor, K = TertiaryColorEnd };
-            TertiaryGradient = tertiary.P();
+            ThemeGradient primary = new ThemeGradient { StartColor = PrimaryColor, EndColor = PrimaryColorEnd };
+            PrimaryGradient = primary.ToCssValue();
+            ThemeGradient secondary = new ThemeGradient { StartColor = SecondaryColor, EndColor = SecondaryColorEnd };
+            SecondaryGradient = secondary.ToCssValue();
+            ThemeGradient tertiary = new ThemeGradient { StartColor = TertiaryColor, EndColor = TertiaryColorEnd };
+            TertiaryGradient = tertiary.ToCssValue();
         }
     }
 }
