@@ -26,7 +26,7 @@ namespace A
         public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, BlockPropertyDescriptor description)
         {
             global::SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor<long, long> typedDescription = (global::SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor<long, long>)description;
-            return new CNM(typedDescription, owner, typedDescription.InitialValue);
+            return new Int64DesignTimeBlockProperty(typedDescription, owner, typedDescription.InitialValue);
         }
 
         /// <summary>

@@ -26,8 +26,8 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
         private readonly IDesignTimeBlockProperty<DaliDevice> referenceBallast;
         private readonly IDesignTimeBlockProperty<DaliBallastColorType> refBallastColorType;
         private readonly IDesignTimeBlockProperty<DaliBallastDimmingCurveType> refBallastDimmingCurve;
-        private readonly CNM refBallastTemperatureMin;
-        private readonly CNM refBallastTemperatureMax;
+        private readonly Int64DesignTimeBlockProperty refBallastTemperatureMin;
+        private readonly Int64DesignTimeBlockProperty refBallastTemperatureMax;
 
         private readonly HashSet<string> addedVariables = new HashSet<string>();
         private readonly HashSet<string> removedVariables = new HashSet<string>();
@@ -78,8 +78,8 @@ namespace SympholightCore.Workflow.Blocks.Dali.Model
             this.referenceBallast.CanUnsetValue = false;
             this.refBallastColorType = this.GetProperty<DaliBallastColorType, DaliBallastColorType>(DaliGroupBlock.RefBallastColorType);
             this.refBallastDimmingCurve = this.GetProperty<DaliBallastDimmingCurveType, DaliBallastDimmingCurveType>(DaliGroupBlock.RefBallastDimmingCurve);
-            this.refBallastTemperatureMin = (CNM)this.GetProperty<long, long>(DaliGroupBlock.RefBallastTemperatureMin);
-            this.refBallastTemperatureMax = (CNM)this.GetProperty<long, long>(DaliGroupBlock.RefBallastTemperatureMax);
+            this.refBallastTemperatureMin = (Int64DesignTimeBlockProperty)this.GetProperty<long, long>(DaliGroupBlock.RefBallastTemperatureMin);
+            this.refBallastTemperatureMax = (Int64DesignTimeBlockProperty)this.GetProperty<long, long>(DaliGroupBlock.RefBallastTemperatureMax);
 
             SetPropertyValue(DaliGroupBlock.DaliSceneSetups, DaliSceneSetupList.CreateDefaultList());
             

@@ -6,9 +6,9 @@ namespace A
 	/// <summary>
 	/// Design-time block property holding a 64-bit integer.
 	/// </summary>
-	internal sealed class CNM : DesignTimeBlockProperty<long>
+	internal sealed class Int64DesignTimeBlockProperty : DesignTimeBlockProperty<long>
 	{
-		public CNM(BlockPropertyDescriptor<long, long> descriptor, IDesignTimeBlock owner, long initialValue)
+		public Int64DesignTimeBlockProperty(BlockPropertyDescriptor<long, long> descriptor, IDesignTimeBlock owner, long initialValue)
 			: base(descriptor, owner, initialValue)
 		{
 		}
