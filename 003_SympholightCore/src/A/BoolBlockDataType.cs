@@ -30,7 +30,7 @@ internal sealed class BoolBlockDataType : ValueTypeBlockDataType<bool>
     public override IDesignTimeBlockProperty CreateDesignTimeInstance(IDesignTimeBlock owner, SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor description)
     {
         SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor<bool, bool> value = (SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor<bool, bool>)description;
-        return new XFM(value, owner, value.InitialValue);
+        return new BoolDesignTimeBlockProperty(value, owner, value.InitialValue);
     }
 
     protected override bool CheckCanConvert(Type type)

@@ -56,8 +56,8 @@ namespace A
         {
             if (property.Descriptor == YAM.agn)
             {
-                XFM xfm = (XFM)property;
-                if (xfm.Value)
+                BoolDesignTimeBlockProperty boolProperty = (BoolDesignTimeBlockProperty)property;
+                if (boolProperty.Value)
                 {
                     // A true flag adds property YAM.ago and four ports; a false flag removes the
                     // same set by identifier.

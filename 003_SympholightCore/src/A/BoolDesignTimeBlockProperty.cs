@@ -6,9 +6,9 @@ namespace A
 	/// <summary>
 	/// Design-time block property holding a boolean.
 	/// </summary>
-	internal sealed class XFM : DesignTimeBlockProperty<bool>
+	internal sealed class BoolDesignTimeBlockProperty : DesignTimeBlockProperty<bool>
 	{
-		public XFM(BlockPropertyDescriptor<bool, bool> descriptor, IDesignTimeBlock owner, bool initialValue)
+		public BoolDesignTimeBlockProperty(BlockPropertyDescriptor<bool, bool> descriptor, IDesignTimeBlock owner, bool initialValue)
 			: base(descriptor, owner, initialValue)
 		{
 		}
