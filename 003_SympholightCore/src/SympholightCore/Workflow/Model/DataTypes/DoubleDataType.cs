@@ -24,7 +24,7 @@ namespace SympholightCore.Workflow.Model.DataTypes
         public override DesignTimeBlockProperty CreateDesignTimeInstance(DesignTimeBlock owner, BlockPropertyDescriptor description)
         {
             var propertyDescriptor = (BlockPropertyDescriptor<double, double>)description;
-            return new A.ao(propertyDescriptor, owner, propertyDescriptor.InitialValue);
+            return new A.DoubleDesignTimeBlockProperty(propertyDescriptor, owner, propertyDescriptor.InitialValue);
         }
 
         protected override bool CheckCanConvert(Type from)

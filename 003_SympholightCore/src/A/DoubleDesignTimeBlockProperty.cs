@@ -6,9 +6,9 @@ namespace A
 	/// <summary>
 	/// Design-time block property holding a double.
 	/// </summary>
-	internal sealed class ao : DesignTimeBlockProperty<double>
+	internal sealed class DoubleDesignTimeBlockProperty : DesignTimeBlockProperty<double>
 	{
-		public ao(BlockPropertyDescriptor<double, double> descriptor, IDesignTimeBlock owner, double initialValue)
+		public DoubleDesignTimeBlockProperty(BlockPropertyDescriptor<double, double> descriptor, IDesignTimeBlock owner, double initialValue)
 			: base(descriptor, owner, initialValue)
 		{
 		}
