@@ -11,7 +11,7 @@ namespace A
     /// <summary>
     /// Factory for the action pad button block.
     /// </summary>
-    internal sealed class ActionPadButtonBlockFactory : KJS
+    internal sealed class ActionPadButtonBlockFactory : ActionPadControlBlockFactory
     {
         /// <summary>
         /// Shared by every instance. The static constructor sets it before any instance constructor

@@ -11,7 +11,7 @@ namespace A
     /// <summary>
     /// Factory for the action pad color picker block.
     /// </summary>
-    internal sealed class ActionPadColorPickerBlockFactory : KJS
+    internal sealed class ActionPadColorPickerBlockFactory : ActionPadControlBlockFactory
     {
         /// <summary>
         /// Shared by every instance. The static constructor sets it before any instance constructor

@@ -12,7 +12,7 @@ namespace A
     /// <summary>
     /// Factory for the action pad color picker wheel block.
     /// </summary>
-    internal sealed class ActionPadColorPickerWheelBlockFactory : KJS
+    internal sealed class ActionPadColorPickerWheelBlockFactory : ActionPadControlBlockFactory
     {
         /// <summary>
         /// Shared by every instance. The static constructor sets it before any instance constructor

@@ -11,7 +11,7 @@ namespace A
     /// <summary>
     /// Factory for the action pad content block.
     /// </summary>
-    internal sealed class ActionPadContentBlockFactory : KJS
+    internal sealed class ActionPadContentBlockFactory : ActionPadControlBlockFactory
     {
         /// <summary>
         /// Shared by every instance. The static constructor sets it before any instance constructor

@@ -12,7 +12,7 @@ namespace A
     /// <summary>
     /// Factory for the action pad iframe block.
     /// </summary>
-    internal sealed class ActionPadIFrameBlockFactory : KJS
+    internal sealed class ActionPadIFrameBlockFactory : ActionPadControlBlockFactory
     {
         /// <summary>
         /// Shared by every instance. The static constructor sets it before any instance constructor

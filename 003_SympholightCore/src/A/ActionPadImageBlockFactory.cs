@@ -12,7 +12,7 @@ namespace A
     /// <summary>
     /// Factory for the action pad image block.
     /// </summary>
-    internal sealed class ActionPadImageBlockFactory : KJS
+    internal sealed class ActionPadImageBlockFactory : ActionPadControlBlockFactory
     {
         /// <summary>
         /// Shared by every instance. The static constructor sets it before any instance constructor

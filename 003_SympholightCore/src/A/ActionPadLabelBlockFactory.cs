@@ -11,7 +11,7 @@ namespace A
     /// <summary>
     /// Factory for the action pad label block.
     /// </summary>
-    internal sealed class ActionPadLabelBlockFactory : KJS
+    internal sealed class ActionPadLabelBlockFactory : ActionPadControlBlockFactory
     {
         /// <summary>
         /// Shared by every instance. The static constructor sets it before any instance constructor

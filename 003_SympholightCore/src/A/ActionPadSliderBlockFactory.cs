@@ -11,7 +11,7 @@ namespace A
     /// <summary>
     /// Factory for the action pad slider block.
     /// </summary>
-    internal sealed class ActionPadSliderBlockFactory : KJS
+    internal sealed class ActionPadSliderBlockFactory : ActionPadControlBlockFactory
     {
         /// <summary>
         /// Shared by every instance. The static constructor sets it before any instance constructor

@@ -11,7 +11,7 @@ namespace A
     /// <summary>
     /// Factory for the action pad toggle button block.
     /// </summary>
-    internal sealed class ActionPadToggleButtonBlockFactory : KJS
+    internal sealed class ActionPadToggleButtonBlockFactory : ActionPadControlBlockFactory
     {
         /// <summary>
         /// Shared by every instance. The static constructor sets it before any instance constructor

@@ -9,9 +9,9 @@ namespace A
     /// control of its content class in the show's content; each factory makes its block in
     /// <see cref="CreateXDesignTimeBlock"/>.
     /// </summary>
-    internal abstract class KJS : DesignTimeContentObjectBlockFactory
+    internal abstract class ActionPadControlBlockFactory : DesignTimeContentObjectBlockFactory
     {
-        protected KJS(IBlockType blockType, ContentClass contentClass, DesignTimeContent designTimeContent, IDesignTimeWorkflowModel workflowModel, HierarchyElement hierarchyElement)
+        protected ActionPadControlBlockFactory(IBlockType blockType, ContentClass contentClass, DesignTimeContent designTimeContent, IDesignTimeWorkflowModel workflowModel, HierarchyElement hierarchyElement)
             : base(blockType, contentClass, designTimeContent, workflowModel, hierarchyElement)
         {
         }
