@@ -17,7 +17,7 @@ namespace A {
 	///   Content manager for content pages.
 	///   Including themes, images, js, css
 	/// </summary>
-	internal class ContentManager : SympholightCore.Http.Core.IHttpRequestHandler, FPB {
+	internal class ContentManager : SympholightCore.Http.Core.IHttpRequestHandler, IUnauthenticatedRequestHandler {
 		/// <summary>
 		/// Root folder of the UI on disk; it is public, static and mutable, and nothing in this
 		/// class sets or reads it.

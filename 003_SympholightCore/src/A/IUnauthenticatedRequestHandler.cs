@@ -4,7 +4,7 @@ namespace A {
 	/// <summary>
 	/// A request handler that can also answer a request as not logged in.
 	/// </summary>
-	internal interface FPB {
+	internal interface IUnauthenticatedRequestHandler {
 		void HandleUnauthenticated(HttpContext context);
 	}
 }
