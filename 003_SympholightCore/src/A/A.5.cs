@@ -395,7 +395,7 @@ namespace A
 				string delimiter = connectedSerialPort.drf != null ? connectedSerialPort.drf.Value : string.Empty;
 				int maxLength = connectedSerialPort.drh != null ? (int)connectedSerialPort.drh.Value : 512;
 				int timeout = connectedSerialPort.drg != null ? (int)connectedSerialPort.drg.Value : 500;
-				string receivedText = MKB.H(data, encoding);
+				string receivedText = TextBufferList.H(data, encoding);
 				axl.H(write.drm, receivedText);
 				// Splits the accumulated text on the delimiter, capped at maxLength characters
 				// (512 by default). A null result means no complete line is available yet.

@@ -12,7 +12,7 @@ using System.Text;
 /// DoesBufferExist, because the other members index the list directly and throw when it is out of
 /// range.
 /// </summary>
-internal class MKB
+internal class TextBufferList
     {
         /// <summary>
         /// Contains one string buffer per index.
@@ -22,7 +22,7 @@ internal class MKB
         /// <summary>
         /// Default constructor.
         /// </summary>
-        public MKB()
+        public TextBufferList()
         {
         }
 
