@@ -82,7 +82,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
                         else
                         {
                             // Otherwise go ahead and create the port
-                            var descriptor = SwitchCaseBlock.GetEventPortDescriptors(packet.Item1, packet.Item2, packet.Item1 + OEI.unique);
+                            var descriptor = SwitchCaseBlock.GetEventPortDescriptors(packet.Item1, packet.Item2, packet.Item1 + SwitchCaseSuffix.unique);
                             List<IDesignTimePort> newPortList = this.CreateDesignTimePorts(new List<IPortDescriptor>() { descriptor });
                             newPortList[0].DisplayName = packet.Item1;
                             this.portMap.Add(packet, newPortList[0]);
@@ -304,7 +304,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 					persistentPort.Identifier != DesignTimeFilteringDataBlock.TriggerInput.Identifier )
                 {
                     if (this.FindPortByIdentifier(persistentPort.Identifier) == null)
-                        newPorts.Add(SwitchCaseBlock.GetEventPortDescriptors(persistentPort.Identifier, persistentPort.DisplayName + OEI.unique));
+                        newPorts.Add(SwitchCaseBlock.GetEventPortDescriptors(persistentPort.Identifier, persistentPort.DisplayName + SwitchCaseSuffix.unique));
                 }
             }
 
@@ -313,7 +313,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
 
             foreach (IDesignTimePort port in newDesignPorts)
             {
-                // OEI.unique is appended when the descriptor is built. Trailing underscores are
+                // SwitchCaseSuffix.unique is appended when the descriptor is built. Trailing underscores are
                 // trimmed so the shown name matches the case text.
                 port.DisplayName = port.DisplayName.TrimEnd('_');
                 string expressionText = SwitchCaseBlock.GetEventNameFromIdentifier(port.Identifier);

@@ -4,7 +4,7 @@ namespace A
     /// Suffix appended to the description of a switch/case output port when it is built; the
     /// design-time block trims the trailing underscores again to show the case text.
     /// </summary>
-    internal static class OEI
+    internal static class SwitchCaseSuffix
     {
         public const string unique = "_";
     }
