@@ -17,13 +17,13 @@ namespace A
     internal sealed class ConstantDesignTimeBlock : TriggerPortDesignTimeBlock
     {
         public ConstantDesignTimeBlock(IDesignTimeWorkflowModel workflowModel, double positionX, double positionY, Guid initialSize, Guid relativePosition, WorkflowScheduleModes scheduling, Guid id)
-            : base(workflowModel, YAM.agb, positionX, positionY, initialSize, relativePosition, scheduling, id, null)
+            : base(workflowModel, ConstantBlockDescriptors.Definition, positionX, positionY, initialSize, relativePosition, scheduling, id, null)
         {
-            this.inputPort = (IDesignTimeDataPort)this.GetPort(YAM.agd);
-            this.outputPort = (IDesignTimeDataPort)this.GetPort(YAM.agi);
-            // The value descriptor lists every data type from YAM.K except string (its own type), so the user can
+            this.inputPort = (IDesignTimeDataPort)this.GetPort(ConstantBlockDescriptors.DoubleInput);
+            this.outputPort = (IDesignTimeDataPort)this.GetPort(ConstantBlockDescriptors.DoubleOutput);
+            // The value descriptor lists every data type from ConstantBlockDescriptors.DataTypes except string (its own type), so the user can
             // switch the constant's type among those only.
-            StringBlockPropertyDescriptor blockPropertyDescriptor = new StringBlockPropertyDescriptor("Value", "$LocText.Strings.ConstantValue.Value.Name", string.Empty, WorkflowPropertyAccess.DesignTimeRuntimeReadable, "$LocText.Strings.ConstantValue.Value.Description", "$LocText.Strings.ConstantValue.Value.Help", (from dataType in YAM.K
+            StringBlockPropertyDescriptor blockPropertyDescriptor = new StringBlockPropertyDescriptor("Value", "$LocText.Strings.ConstantValue.Value.Name", string.Empty, WorkflowPropertyAccess.DesignTimeRuntimeReadable, "$LocText.Strings.ConstantValue.Value.Description", "$LocText.Strings.ConstantValue.Value.Help", (from dataType in ConstantBlockDescriptors.DataTypes
                                                                                                                                                                                                                                                                                                                                                     where dataType != StringBlockDataType.Instance
                                                                                                                                                                                                                                                                                                                                                     select dataType).ToArray<IBlockDataType>());
             this.valuePropertyDescriptor = blockPropertyDescriptor;
@@ -54,12 +54,12 @@ namespace A
 
         protected override void OnPropertyChanged(IDesignTimeBlockProperty property)
         {
-            if (property.Descriptor == YAM.agn)
+            if (property.Descriptor == ConstantBlockDescriptors.agn)
             {
                 BoolDesignTimeBlockProperty boolProperty = (BoolDesignTimeBlockProperty)property;
                 if (boolProperty.Value)
                 {
-                    // A true flag adds property YAM.ago and four ports; a false flag removes the
+                    // A true flag adds property ConstantBlockDescriptors.ago and four ports; a false flag removes the
                     // same set by identifier.
                     this.AddOptionalElements();
                 }
@@ -80,15 +80,15 @@ namespace A
             List<IDesignTimeBlockProperty> list = new List<IDesignTimeBlockProperty>();
             list.AddRange(base.CreateDesignTimeProperties(new BlockPropertyDescriptor[]
             {
-                YAM.ago
+                ConstantBlockDescriptors.ago
             }));
             base.AddProperties(list);
             List<IPortDescriptor> ports = new List<IPortDescriptor>
             {
-                YAM.agp,
-                YAM.agq,
-                YAM.agr,
-                YAM.ags
+                ConstantBlockDescriptors.agp,
+                ConstantBlockDescriptors.agq,
+                ConstantBlockDescriptors.agr,
+                ConstantBlockDescriptors.ags
             };
             List<IDesignTimePort> list2 = base.CreateDesignTimePorts(ports);
             // The optional ports go just before port TriggerPortDescriptors.ExecuteReplacement when it exists, so they keep a fixed
@@ -114,7 +114,7 @@ namespace A
             // it is being enumerated.
             foreach (IDesignTimePort designTimePort in base.Ports)
             {
-                if (designTimePort.Identifier == YAM.agp.Identifier || designTimePort.Identifier == YAM.agq.Identifier || designTimePort.Identifier == YAM.agr.Identifier || designTimePort.Identifier == YAM.ags.Identifier)
+                if (designTimePort.Identifier == ConstantBlockDescriptors.agp.Identifier || designTimePort.Identifier == ConstantBlockDescriptors.agq.Identifier || designTimePort.Identifier == ConstantBlockDescriptors.agr.Identifier || designTimePort.Identifier == ConstantBlockDescriptors.ags.Identifier)
                 {
                     list.Add(designTimePort);
                 }
@@ -123,7 +123,7 @@ namespace A
             List<IDesignTimeBlockProperty> list2 = new List<IDesignTimeBlockProperty>();
             foreach (IDesignTimeBlockProperty designTimeBlockProperty in base.Properties)
             {
-                if (designTimeBlockProperty.Identifier == YAM.ago.Identifier)
+                if (designTimeBlockProperty.Identifier == ConstantBlockDescriptors.ago.Identifier)
                 {
                     list2.Add(designTimeBlockProperty);
                 }
@@ -148,32 +148,32 @@ namespace A
                 {
                     list = base.CreateDesignTimePorts(new List<IPortDescriptor>
                     {
-                        YAM.agd,
-                        YAM.agi
+                        ConstantBlockDescriptors.DoubleInput,
+                        ConstantBlockDescriptors.DoubleOutput
                     });
                 }
                 else if (property.CurrentDataType == Int64BlockDataType.Instance)
                 {
                     list = base.CreateDesignTimePorts(new List<IPortDescriptor>
                     {
-                        YAM.age,
-                        YAM.agj
+                        ConstantBlockDescriptors.Int64Input,
+                        ConstantBlockDescriptors.Int64Output
                     });
                 }
                 else if (property.CurrentDataType == BoolBlockDataType.Instance)
                 {
                     list = base.CreateDesignTimePorts(new List<IPortDescriptor>
                     {
-                        YAM.agf,
-                        YAM.agk
+                        ConstantBlockDescriptors.BoolInput,
+                        ConstantBlockDescriptors.BoolOutput
                     });
                 }
                 else if (property.CurrentDataType == StringBlockDataType.Instance)
                 {
                     list = base.CreateDesignTimePorts(new List<IPortDescriptor>
                     {
-                        YAM.agg,
-                        YAM.agl
+                        ConstantBlockDescriptors.StringInput,
+                        ConstantBlockDescriptors.StringOutput
                     });
                 }
                 else
@@ -186,8 +186,8 @@ namespace A
                     }
                     list = base.CreateDesignTimePorts(new List<IPortDescriptor>
                     {
-                        YAM.agh,
-                        YAM.agm
+                        ConstantBlockDescriptors.ObjectInput,
+                        ConstantBlockDescriptors.ObjectOutput
                     });
                 }
                 if (list != null)

@@ -9,7 +9,7 @@ namespace A
     /// </summary>
     internal sealed class ConstantDesignTimeBlockFactory : DesignTimeBlockFactory
     {
-        private ConstantDesignTimeBlockFactory() : base(YAM.agb, hierarchyElement)
+        private ConstantDesignTimeBlockFactory() : base(ConstantBlockDescriptors.Definition, hierarchyElement)
         {
         }
 

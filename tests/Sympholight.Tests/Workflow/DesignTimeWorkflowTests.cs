@@ -144,15 +144,15 @@ namespace Sympholight.Tests.Workflow
             var model = new DesignTimeWorkflowModel();
             model.RegisterBlockFactory(A.ConstantDesignTimeBlockFactory.Instance);
             var tab = model.CreateTab("Main");
-            var constant = model.CreateDesignTimeBlock(A.YAM.agb, 0, 0, tab.TabIdentifier, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
-            Assert.NotNull(constant.GetPort(A.YAM.agi));
+            var constant = model.CreateDesignTimeBlock(A.ConstantBlockDescriptors.Definition, 0, 0, tab.TabIdentifier, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+            Assert.NotNull(constant.GetPort(A.ConstantBlockDescriptors.DoubleOutput));
 
             var value = (IDesignTimeDataTypeChangable)constant.Properties.Single(p => p.Identifier == "Value");
             value.CurrentDataType = A.Int64BlockDataType.Instance;
 
-            Assert.Null(constant.GetPort(A.YAM.agi));
-            Assert.NotNull(constant.GetPort(A.YAM.age));
-            Assert.NotNull(constant.GetPort(A.YAM.agj));
+            Assert.Null(constant.GetPort(A.ConstantBlockDescriptors.DoubleOutput));
+            Assert.NotNull(constant.GetPort(A.ConstantBlockDescriptors.Int64Input));
+            Assert.NotNull(constant.GetPort(A.ConstantBlockDescriptors.Int64Output));
         }
 
         [Fact]

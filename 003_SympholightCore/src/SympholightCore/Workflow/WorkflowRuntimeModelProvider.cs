@@ -114,7 +114,7 @@ namespace SympholightCore.Workflow
             // branch here, or it will always give an empty result.
             if (type == WorkflowBlockType.FetchContent)
             {
-                return A.YAM.agb;
+                return A.ConstantBlockDescriptors.Definition;
             }
             return null;
         }

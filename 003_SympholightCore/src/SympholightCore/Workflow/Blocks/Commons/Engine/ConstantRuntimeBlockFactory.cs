@@ -1,5 +1,5 @@
 // Stand-in: the Constant block's runtime side is not in this source tree; this factory registers a
-// runtime block for the constant's design-time type (A.YAM.agb) so shows holding constants load and
+// runtime block for the constant's design-time type (A.ConstantBlockDescriptors.Definition) so shows holding constants load and
 // run; the runtime block does nothing (its outputs keep their defaults).
 namespace SympholightCore.Workflow.Blocks.Commons.Engine
 {
@@ -8,7 +8,7 @@ namespace SympholightCore.Workflow.Blocks.Commons.Engine
         public static readonly ConstantRuntimeBlockFactory Instance = new ConstantRuntimeBlockFactory();
 
         private ConstantRuntimeBlockFactory()
-            : base(global::A.YAM.agb)
+            : base(global::A.ConstantBlockDescriptors.Definition)
         {
         }
     }

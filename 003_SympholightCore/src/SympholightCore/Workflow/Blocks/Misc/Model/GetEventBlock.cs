@@ -21,7 +21,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
             null,
             1,
             1,
-            YAM.K);
+            ConstantBlockDescriptors.DataTypes);
 
         public static readonly EventInPortDescriptor EventPort;
 

@@ -46,7 +46,7 @@ namespace SympholightCore.Workflow.Blocks.Misc.Model
                 SetEventBlock.DefaultName,
                 1,
                 1,
-                YAM.K);
+                ConstantBlockDescriptors.DataTypes);
             SetEventBlock.EventPort = new EventOutPortDescriptor(A.FXM.kns,
                 A.FXM.knt,
                 null);

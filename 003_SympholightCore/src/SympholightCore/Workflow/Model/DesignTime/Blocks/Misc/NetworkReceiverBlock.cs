@@ -89,7 +89,7 @@ namespace SympholightCore.Workflow.Model.DesignTime.Blocks.Misc
                             // are passive inputs.
                             List<IPortDescriptor> descs = new List<IPortDescriptor>
                                                         {
-                                                            new DynamicPortDescriptor(dotnetPortId, name, PortDirection.Out, AllowedPortModes.Active, null, 1, 1, Enumerable.Reverse(YAM.K).ToArray()),
+                                                            new DynamicPortDescriptor(dotnetPortId, name, PortDirection.Out, AllowedPortModes.Active, null, 1, 1, Enumerable.Reverse(ConstantBlockDescriptors.DataTypes).ToArray()),
                                                         };
 
                             ports.AddRange(CreateDesignTimePorts(descs));

@@ -93,7 +93,7 @@ namespace SympholightCore.Workflow.Model.DesignTime.Blocks.Misc
                             List<IPortDescriptor> descs = new List<IPortDescriptor> 
                                                         { 
                                                             new DynamicPortDescriptor(dotnetPortId, desc, PortDirection.In,
-                                                            AllowedPortModes.Passive, null, 1, 1, Enumerable.Reverse(YAM.K).ToArray()), 
+                                                            AllowedPortModes.Passive, null, 1, 1, Enumerable.Reverse(ConstantBlockDescriptors.DataTypes).ToArray()), 
                                                         };
 
                             curPorts.AddRange(CreateDesignTimePorts(descs));

@@ -7,13 +7,13 @@ using SympholightCore.Workflow.Model.Descriptors;
 
 namespace A
 {
-    internal static partial class YAM
+    internal static partial class ConstantBlockDescriptors
     {
         /// <summary>
         /// Five data types: Int64, double, bool, string and object.
         /// </summary>
-        public static readonly IBlockDataType[] K;
-        public static readonly IBlockType agb;
+        public static readonly IBlockDataType[] DataTypes;
+        public static readonly IBlockType Definition;
         public static string Text1 = OPS.K(104748);
         public static string Text2 = OPS.K(104769);
         public static string Text3 = OPS.K(104784);
@@ -24,16 +24,16 @@ namespace A
         private static string Text8 = OPS.K(104989);
         public static readonly BoolBlockPropertyDescriptor agn;
         public static readonly BoolBlockPropertyDescriptor ago;
-        internal static readonly DoublePortDescriptor agd;
-        internal static readonly Int64PortDescriptor age;
-        internal static readonly BoolPortDescriptor agf;
-        internal static readonly StringPortDescriptor agg;
-        internal static readonly ObjectPortDescriptor agh;
-        internal static readonly DoublePortDescriptor agi;
-        internal static readonly Int64PortDescriptor agj;
-        internal static readonly BoolPortDescriptor agk;
-        internal static readonly StringPortDescriptor agl;
-        internal static readonly ObjectPortDescriptor agm;
+        internal static readonly DoublePortDescriptor DoubleInput;
+        internal static readonly Int64PortDescriptor Int64Input;
+        internal static readonly BoolPortDescriptor BoolInput;
+        internal static readonly StringPortDescriptor StringInput;
+        internal static readonly ObjectPortDescriptor ObjectInput;
+        internal static readonly DoublePortDescriptor DoubleOutput;
+        internal static readonly Int64PortDescriptor Int64Output;
+        internal static readonly BoolPortDescriptor BoolOutput;
+        internal static readonly StringPortDescriptor StringOutput;
+        internal static readonly ObjectPortDescriptor ObjectOutput;
         /// <summary>
         /// These event inputs are set by field initialisers, which run before the static
         /// constructor body.
@@ -46,9 +46,9 @@ namespace A
         /// Builds ten ports, an input and an output per value kind, but only the double pair goes
         /// into the block type.
         /// </summary>
-        static YAM()
+        static ConstantBlockDescriptors()
         {
-            K = new IBlockDataType[]
+            DataTypes = new IBlockDataType[]
 			{
                 Int64BlockDataType.Instance,
 				DoubleBlockProperty.Type,
@@ -57,80 +57,80 @@ namespace A
                 ObjectBlockDataType.Instance
 			};
             // Inputs accept both port modes and take at most one connection.
-            agd = new DoublePortDescriptor(OPS.K(103080), OPS.K(61700), PortDirection.In, AllowedPortModes.Both, OPS.K(61705), 1, 1);
-            age = new Int64PortDescriptor(OPS.K(103107), OPS.K(61700), PortDirection.In, AllowedPortModes.Both, OPS.K(61705), 1, 1);
-            agf = new BoolPortDescriptor(OPS.K(103132), OPS.K(61700), PortDirection.In, AllowedPortModes.Both, OPS.K(61705), 1, 1);
-            agg = new StringPortDescriptor(OPS.K(103155), OPS.K(61700), PortDirection.In, AllowedPortModes.Both, OPS.K(61705), 1, 1);
-            agh = new ObjectPortDescriptor(OPS.K(103182), OPS.K(61700), PortDirection.In, AllowedPortModes.Both, OPS.K(61705), 1, 1);
+            DoubleInput = new DoublePortDescriptor(OPS.K(103080), OPS.K(61700), PortDirection.In, AllowedPortModes.Both, OPS.K(61705), 1, 1);
+            Int64Input = new Int64PortDescriptor(OPS.K(103107), OPS.K(61700), PortDirection.In, AllowedPortModes.Both, OPS.K(61705), 1, 1);
+            BoolInput = new BoolPortDescriptor(OPS.K(103132), OPS.K(61700), PortDirection.In, AllowedPortModes.Both, OPS.K(61705), 1, 1);
+            StringInput = new StringPortDescriptor(OPS.K(103155), OPS.K(61700), PortDirection.In, AllowedPortModes.Both, OPS.K(61705), 1, 1);
+            ObjectInput = new ObjectPortDescriptor(OPS.K(103182), OPS.K(61700), PortDirection.In, AllowedPortModes.Both, OPS.K(61705), 1, 1);
             // Outputs mirror the inputs one for one, double through object.
-            agi = new DoublePortDescriptor(OPS.K(103209), OPS.K(61847), PortDirection.Out, AllowedPortModes.Both, OPS.K(61854), 1, 1);
-            agj = new Int64PortDescriptor(OPS.K(103232), OPS.K(61847), PortDirection.Out, AllowedPortModes.Both, OPS.K(61854), 1, 1);
-            agk = new BoolPortDescriptor(OPS.K(103253), OPS.K(61847), PortDirection.Out, AllowedPortModes.Both, OPS.K(61854), 1, 1);
-            agl = new StringPortDescriptor(OPS.K(103272), OPS.K(61847), PortDirection.Out, AllowedPortModes.Both, OPS.K(61854), 1, 1);
-            agm = new ObjectPortDescriptor(OPS.K(103295), OPS.K(61847), PortDirection.Out, AllowedPortModes.Both, OPS.K(61854), 1, 1);
+            DoubleOutput = new DoublePortDescriptor(OPS.K(103209), OPS.K(61847), PortDirection.Out, AllowedPortModes.Both, OPS.K(61854), 1, 1);
+            Int64Output = new Int64PortDescriptor(OPS.K(103232), OPS.K(61847), PortDirection.Out, AllowedPortModes.Both, OPS.K(61854), 1, 1);
+            BoolOutput = new BoolPortDescriptor(OPS.K(103253), OPS.K(61847), PortDirection.Out, AllowedPortModes.Both, OPS.K(61854), 1, 1);
+            StringOutput = new StringPortDescriptor(OPS.K(103272), OPS.K(61847), PortDirection.Out, AllowedPortModes.Both, OPS.K(61854), 1, 1);
+            ObjectOutput = new ObjectPortDescriptor(OPS.K(103295), OPS.K(61847), PortDirection.Out, AllowedPortModes.Both, OPS.K(61854), 1, 1);
             agn = new BoolBlockPropertyDescriptor(OPS.K(103318), OPS.K(103357), false, global::SympholightCore.Workflow.Model.WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(103396), OPS.K(65921), Array.Empty<IBlockDataType>());
             ago = new BoolBlockPropertyDescriptor(OPS.K(103638), OPS.K(103683), false, global::SympholightCore.Workflow.Model.WorkflowPropertyAccess.DesignTimeRuntimeReadable, OPS.K(103732), OPS.K(65921), Array.Empty<IBlockDataType>());
             // Every input and output is marked unqueued, so an input holds only its current value
             // instead of a queue.
-            agd.AddAttributes(new IPortAttribute[]
+            DoubleInput.AddAttributes(new IPortAttribute[]
             {
                 new PortInputValuesUnqueuedAttribute()
             });
-            age.AddAttributes(new IPortAttribute[]
+            Int64Input.AddAttributes(new IPortAttribute[]
             {
                 new PortInputValuesUnqueuedAttribute()
             });
-            agf.AddAttributes(new IPortAttribute[]
+            BoolInput.AddAttributes(new IPortAttribute[]
             {
                 new PortInputValuesUnqueuedAttribute()
             });
-            agg.AddAttributes(new IPortAttribute[]
+            StringInput.AddAttributes(new IPortAttribute[]
             {
                 new PortInputValuesUnqueuedAttribute()
             });
-            agh.AddAttributes(new IPortAttribute[]
+            ObjectInput.AddAttributes(new IPortAttribute[]
             {
                 new PortInputValuesUnqueuedAttribute()
             });
-            agi.AddAttributes(new IPortAttribute[]
+            DoubleOutput.AddAttributes(new IPortAttribute[]
             {
                 new PortInputValuesUnqueuedAttribute()
             });
-            agj.AddAttributes(new IPortAttribute[]
+            Int64Output.AddAttributes(new IPortAttribute[]
             {
                 new PortInputValuesUnqueuedAttribute()
             });
-            agk.AddAttributes(new IPortAttribute[]
+            BoolOutput.AddAttributes(new IPortAttribute[]
             {
                 new PortInputValuesUnqueuedAttribute()
             });
-            agl.AddAttributes(new IPortAttribute[]
+            StringOutput.AddAttributes(new IPortAttribute[]
             {
                 new PortInputValuesUnqueuedAttribute()
             });
-            agm.AddAttributes(new IPortAttribute[]
+            ObjectOutput.AddAttributes(new IPortAttribute[]
             {
                 new PortInputValuesUnqueuedAttribute()
             });
             // Only outputs get a resume-after-pause rule: on resume the block is scheduled again
             // to re-emit its value.
-            agi.AddAttributes(new IPortAttribute[]
+            DoubleOutput.AddAttributes(new IPortAttribute[]
             {
                 new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock)
             });
-            agj.AddAttributes(new IPortAttribute[]
+            Int64Output.AddAttributes(new IPortAttribute[]
             {
                 new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock)
             });
-            agk.AddAttributes(new IPortAttribute[]
+            BoolOutput.AddAttributes(new IPortAttribute[]
             {
                 new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock)
             });
-            agl.AddAttributes(new IPortAttribute[]
+            StringOutput.AddAttributes(new IPortAttribute[]
             {
                 new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock)
             });
-            agm.AddAttributes(new IPortAttribute[]
+            ObjectOutput.AddAttributes(new IPortAttribute[]
             {
                 new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock)
             });
@@ -138,16 +138,16 @@ namespace A
             // but not attached here.
             var descriptors = new IPortDescriptor[]
               {
-                YAM.agd, YAM.agi
+                ConstantBlockDescriptors.DoubleInput, ConstantBlockDescriptors.DoubleOutput
             };
             // agn is the only property listed; ago is added by the design-time block while agn is
             // set.
             var propertyDescriptors = new BlockPropertyDescriptor[]
                 {
-                    YAM.agn
+                    ConstantBlockDescriptors.agn
                 };
             // The type is built with TriggerPortBlockType, not BlockType as in the other definitions.
-            agb = new TriggerPortBlockType(OPS.K(104342), OPS.K(23394), false, (IList<IPortDescriptor>)descriptors, (IList<BlockPropertyDescriptor>)propertyDescriptors, (IList<InterchangeableInputDescriptor>)null);
+            Definition = new TriggerPortBlockType(OPS.K(104342), OPS.K(23394), false, (IList<IPortDescriptor>)descriptors, (IList<BlockPropertyDescriptor>)propertyDescriptors, (IList<InterchangeableInputDescriptor>)null);
         }
     }
 }
