@@ -17,7 +17,7 @@ namespace A
     /// Base for timeline tree items that pair a layer with a track; changes to height, visible
     /// length and stop positions are passed down through the child items.
     /// </summary>
-    internal abstract class DC : IC
+    internal abstract class TimeTreeViewItemBase : IC
     {
         /// <summary>
         /// Registered with a change callback so that any height change, whether from binding,
@@ -25,7 +25,7 @@ namespace A
         /// </summary>
         public static readonly DependencyProperty TrackHeightProperty =
             DependencyProperty.Register(MF.IQ(94556),
-                typeof(double), typeof(DC), new FrameworkPropertyMetadata(OF.iqe(47710), HandleTrackHeightChanged));
+                typeof(double), typeof(TimeTreeViewItemBase), new FrameworkPropertyMetadata(OF.iqe(47710), HandleTrackHeightChanged));
 
         private TimelineLayer layer;
         private TimelineBaseTrack track;
@@ -34,7 +34,7 @@ namespace A
         /// The layer may be null, as it is for sub-tracks; the icon and name then stay null while
         /// Layer and DataContext are set to null.
         /// </summary>
-        protected DC(TimelineLayer layer)
+        protected TimeTreeViewItemBase(TimelineLayer layer)
         {
             Layer = layer;
             this.DataContext = layer;
@@ -67,7 +67,7 @@ namespace A
         }
 
         /// <summary>
-        /// Recurses through Items, so every item in Items must be a DC or the foreach cast throws.
+        /// Recurses through Items, so every item in Items must be a TimeTreeViewItemBase or the foreach cast throws.
         /// </summary>
         public void SetVisibleLength(double value)
         {
@@ -78,7 +78,7 @@ namespace A
 
             // Sub-tracks get the same visible length as their parent, which keeps their tracks
             // horizontally aligned.
-            foreach (DC child in this.Items)
+            foreach (TimeTreeViewItemBase child in this.Items)
             {
                 child.SetVisibleLength(value);
             }
@@ -120,13 +120,13 @@ namespace A
         }
 
         /// <summary>
-        /// Every child in Items is cast to QC here, so only QC items may be added below a DC.
+        /// Every child in Items is cast to TimeTreeViewItem here, so only TimeTreeViewItem items may be added below a TimeTreeViewItemBase.
         /// </summary>
         internal void SetStopPositions(System.Collections.Generic.IList<StopPosition> list)
         {
             this.Track?.UpdateStopPositions(list);
 
-            foreach (QC child in this.Items)
+            foreach (TimeTreeViewItem child in this.Items)
             {
                 child.SetStopPositions(list);
             }
@@ -134,30 +134,30 @@ namespace A
 
         /// <summary>
         /// Static bridge from the dependency property callback to the instance override; senders
-        /// that are not QC are ignored.
+        /// that are not TimeTreeViewItem are ignored.
         /// </summary>
         private static void HandleTrackHeightChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            (sender as QC)?.HandleTrackHeightChanged((double)e.NewValue);
+            (sender as TimeTreeViewItem)?.HandleTrackHeightChanged((double)e.NewValue);
         }
     }
 
     [TemplatePart(Type = typeof(TimelineTrack), Name = "PART_Track")]
     [TemplatePart(Type = typeof(Thumb), Name = "PART_ResizeHandle")]
     [TemplatePart(Type = typeof(SK), Name = "PART_SubTrack")]
-    internal sealed partial class QC : DC
+    internal sealed partial class TimeTreeViewItem : TimeTreeViewItemBase
     {
         /// <summary>
         /// Set while a track is dragged over this item to show where the dropped track would go,
         /// below or above.
         /// </summary>
-        public static readonly DependencyProperty HighlightBottomProperty = DependencyProperty.Register(MF.IQ(95883), typeof(bool), typeof(QC));
+        public static readonly DependencyProperty HighlightBottomProperty = DependencyProperty.Register(MF.IQ(95883), typeof(bool), typeof(TimeTreeViewItem));
 
-        public static readonly DependencyProperty HighlightTopProperty = DependencyProperty.Register(MF.IQ(95858), typeof(bool), typeof(QC));
+        public static readonly DependencyProperty HighlightTopProperty = DependencyProperty.Register(MF.IQ(95858), typeof(bool), typeof(TimeTreeViewItem));
 
-        public static readonly DependencyProperty IsSubTrackProperty = DependencyProperty.Register(MF.IQ(95837), typeof(bool), typeof(QC), new FrameworkPropertyMetadata(OF.IQ(47678) != 0));
+        public static readonly DependencyProperty IsSubTrackProperty = DependencyProperty.Register(MF.IQ(95837), typeof(bool), typeof(TimeTreeViewItem), new FrameworkPropertyMetadata(OF.IQ(47678) != 0));
 
-        public static readonly DependencyProperty ShowDisabledProperty = DependencyProperty.Register(MF.IQ(95914), typeof(bool), typeof(QC));
+        public static readonly DependencyProperty ShowDisabledProperty = DependencyProperty.Register(MF.IQ(95914), typeof(bool), typeof(TimeTreeViewItem));
         private static string TimeTrackPart;
         private static string TimeSubTrackPart;
         private static string ResizeHandlePart;
@@ -169,20 +169,20 @@ namespace A
         private TimelineTrack timeTrack;
         private bool isHeadSelected;
         private double dragStartY;
-        private Action<QC> dragTrack;
+        private Action<TimeTreeViewItem> dragTrack;
         private double resizeLastY;
         private bool isResizing;
 
-        static QC()
+        static TimeTreeViewItem()
         {
-            DefaultStyleKeyProperty.OverrideMetadata(typeof(QC), new FrameworkPropertyMetadata(typeof(QC)));
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(TimeTreeViewItem), new FrameworkPropertyMetadata(typeof(TimeTreeViewItem)));
         }
 
         /// <summary>
         /// Sub-tracks take subTrackHeight in place of the layer height and never accept drops; only
         /// top-level tracks act as drop targets.
         /// </summary>
-        public QC(TimelineLayer layer, bool subTrack = false, double subTrackHeight = 50.0)
+        public TimeTreeViewItem(TimelineLayer layer, bool subTrack = false, double subTrackHeight = 50.0)
         : base(layer)
         {
             // Starts dirty so that the first UpdateItems call always builds the sub-tracks.
@@ -251,16 +251,16 @@ namespace A
         /// Lock-free add and remove: the delegate is swapped with CompareExchange and retried until
         /// no other thread has replaced it in between.
         /// </summary>
-        public event Action<QC> DragTrack
+        public event Action<TimeTreeViewItem> DragTrack
         {
             add
             {
                 var oldValue = this.dragTrack;
-                Action<QC> comparand;
+                Action<TimeTreeViewItem> comparand;
                 do
                 {
                     comparand = oldValue;
-                    Action<QC> newValue = comparand + value;
+                    Action<TimeTreeViewItem> newValue = comparand + value;
                     oldValue = System.Threading.Interlocked.CompareExchange(ref this.dragTrack, newValue, comparand);
                 }
                 while (oldValue != comparand);
@@ -269,11 +269,11 @@ namespace A
             remove
             {
                 var oldValue = this.dragTrack;
-                Action<QC> comparand;
+                Action<TimeTreeViewItem> comparand;
                 do
                 {
                     comparand = oldValue;
-                    Action<QC> newValue = comparand - value;
+                    Action<TimeTreeViewItem> newValue = comparand - value;
                     oldValue = System.Threading.Interlocked.CompareExchange(ref this.dragTrack, newValue, comparand);
                 }
                 while (oldValue != comparand);
@@ -315,7 +315,7 @@ namespace A
                 }
                 else
                 {
-                    foreach (QC item in this.Items)
+                    foreach (TimeTreeViewItem item in this.Items)
                     {
                         item.UpdateItems(true);
                     }
@@ -331,7 +331,7 @@ namespace A
         public void UpdateItems()
         {
             this.Items.Clear();
-            int level = this.iuu();
+            int level = this.GetLevel();
             int layerCount = 1;
             double trackHeight = this.TrackHeight;
 
@@ -352,7 +352,7 @@ namespace A
             {
                 // Each sub-track's level is its position in Items, for example 0, 1, 2 for three
                 // layers, and each sub-track takes this track's current height.
-                var item = new QC(null, true, trackHeight)
+                var item = new TimeTreeViewItem(null, true, trackHeight)
                 {
                     level = this.Items.Count
                 };
@@ -446,7 +446,7 @@ namespace A
         /// </summary>
         protected override void OnMouseMove(MouseEventArgs e)
         {
-            Action<QC> dragAction = this.dragTrack;
+            Action<TimeTreeViewItem> dragAction = this.dragTrack;
             if (this.isHeadSelected && dragAction != null)
             {
                 Point position = e.GetPosition(this.timeTrack);
@@ -516,7 +516,7 @@ namespace A
         /// </summary>
         protected override void OnDragOver(DragEventArgs e)
         {
-            if ((QC)e.Data.GetData(MF.IQ(90635)) == null)
+            if ((TimeTreeViewItem)e.Data.GetData(MF.IQ(90635)) == null)
             {
                 e.Effects = DragDropEffects.None;
                 e.Handled = true;
@@ -525,7 +525,7 @@ namespace A
 
         protected override void OnDragEnter(DragEventArgs e)
         {
-            if ((QC)e.Data.GetData(MF.IQ(90635)) == null)
+            if ((TimeTreeViewItem)e.Data.GetData(MF.IQ(90635)) == null)
             {
                 e.Effects = DragDropEffects.Move;
             }

@@ -13,7 +13,7 @@ namespace A
     /// </summary>
     internal sealed class VC
     {
-        private readonly QC SourceItem;
+        private readonly TimeTreeViewItem SourceItem;
 
         private readonly TreeView TreeView;
 
@@ -21,9 +21,9 @@ namespace A
 
         private readonly int LastTrackIndex;
 
-        private QC currentTarget;
+        private TimeTreeViewItem currentTarget;
 
-        private QC previousTarget;
+        private TimeTreeViewItem previousTarget;
 
         private int dropIndex;
 
@@ -32,7 +32,7 @@ namespace A
         /// </summary>
         /// <param name="item">The track to drag.</param>
         /// <param name="treeView">The tree view that contains the track.</param>
-        public VC(QC item, TreeView treeView)
+        public VC(TimeTreeViewItem item, TreeView treeView)
         {
             SourceItem = item;
             TreeView = treeView;
@@ -86,7 +86,7 @@ namespace A
             while (currentElement != null)
             {
                 currentElement = VisualTreeHelper.GetParent(currentElement) as FrameworkElement;
-                QC target = currentElement as QC;
+                TimeTreeViewItem target = currentElement as TimeTreeViewItem;
                 if (target != null && target.IsSubTrack == false)
                 {
                     this.currentTarget = target;
@@ -151,7 +151,7 @@ namespace A
             if (position.Y <= 0.0)
             {
                 this.DropIndex = 0;
-                this.currentTarget = this.TreeView.Items[0] as QC;
+                this.currentTarget = this.TreeView.Items[0] as TimeTreeViewItem;
                 if (this.currentTarget != null)
                 {
                     this.currentTarget.HighlightTop = true;

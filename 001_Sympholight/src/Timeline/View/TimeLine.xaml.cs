@@ -14,8 +14,8 @@ namespace Sympholight.Timeline.View
     using Torverex.Devices.Arrangement;
     using Sympholight.Properties;
     using Sympholight.Common.Utils;
-    using TimeTreeViewItem = global::A.QC;
-    using TimeTreeViewItemBase = global::A.DC;
+    using TimeTreeViewItem = global::A.TimeTreeViewItem;
+    using TimeTreeViewItemBase = global::A.TimeTreeViewItemBase;
     using TimelineTrackDropContainer = global::A.VC;
     using TrackHeaderItem = TimelineTrackHeader;
     using TrackReorderEventArgs = global::A.HC;

@@ -7,11 +7,11 @@ using SK = Sympholight.Timeline.View.SubTimelineTrack;
 namespace A
 {
     /// <summary>
-    /// The half of the timeline's track tree item (QC, in SubTrack.cs) that was in no file: it
+    /// The half of the timeline's track tree item (TimeTreeViewItem, in SubTrack.cs) that was in no file: it
     /// takes the template parts named by the class's TemplatePart attributes, adds the layer to its
     /// track and wires the header, resize handle, track-change and selection handlers of the other half.
     /// </summary>
-    internal sealed partial class QC
+    internal sealed partial class TimeTreeViewItem
     {
         public override void OnApplyTemplate()
         {
@@ -46,7 +46,7 @@ namespace A
         /// <summary>
         /// The level of this item in the track tree (set with its caption).
         /// </summary>
-        private int iuu()
+        private int GetLevel()
         {
             return this.level;
         }
