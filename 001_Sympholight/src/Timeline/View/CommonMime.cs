@@ -2,7 +2,7 @@ namespace Sympholight.Timeline.View
 {
     /// <summary>
     /// Data formats of what is dragged in the timeline: timeline items, and whole tracks (the
-    /// format the track drag of <see cref="global::A.VC"/> puts its track item under).
+    /// format the track drag of <see cref="global::A.TimelineTrackDropContainer"/> puts its track item under).
     /// </summary>
     internal static class CommonMime
     {

@@ -16,7 +16,7 @@ namespace Sympholight.Timeline.View
     using Sympholight.Common.Utils;
     using TimeTreeViewItem = global::A.TimeTreeViewItem;
     using TimeTreeViewItemBase = global::A.TimeTreeViewItemBase;
-    using TimelineTrackDropContainer = global::A.VC;
+    using TimelineTrackDropContainer = global::A.TimelineTrackDropContainer;
     using TrackHeaderItem = TimelineTrackHeader;
     using TrackReorderEventArgs = global::A.HC;
     using AnimationTrack = Animation.TimelineChart;

@@ -11,7 +11,7 @@ namespace A
     /// <summary>
     /// Implements the drag and drop behavior for the tracks.
     /// </summary>
-    internal sealed class VC
+    internal sealed class TimelineTrackDropContainer
     {
         private readonly TimeTreeViewItem SourceItem;
 
@@ -28,11 +28,11 @@ namespace A
         private int dropIndex;
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="VC"/> class.
+        /// Initializes a new instance of the <see cref="TimelineTrackDropContainer"/> class.
         /// </summary>
         /// <param name="item">The track to drag.</param>
         /// <param name="treeView">The tree view that contains the track.</param>
-        public VC(TimeTreeViewItem item, TreeView treeView)
+        public TimelineTrackDropContainer(TimeTreeViewItem item, TreeView treeView)
         {
             SourceItem = item;
             TreeView = treeView;
