@@ -589,7 +589,7 @@ namespace Sympholight.Timeline.Control
             }
         }
 
-        private void TimelineView_TrackIndexChanged(object sender, global::A.HC e)
+        private void TimelineView_TrackIndexChanged(object sender, global::A.TrackReorderEventArgs e)
         {
             var track = e.Layer as TrackVM;
             if (track != null)

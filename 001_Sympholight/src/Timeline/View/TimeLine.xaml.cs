@@ -18,7 +18,7 @@ namespace Sympholight.Timeline.View
     using TimeTreeViewItemBase = global::A.TimeTreeViewItemBase;
     using TimelineTrackDropContainer = global::A.TimelineTrackDropContainer;
     using TrackHeaderItem = TimelineTrackHeader;
-    using TrackReorderEventArgs = global::A.HC;
+    using TrackReorderEventArgs = global::A.TrackReorderEventArgs;
     using AnimationTrack = Animation.TimelineChart;
     using SubTrackControl = SubTimelineTrack;
     using TimelineEffectControl = TimelineEffectItem;

@@ -6,12 +6,12 @@ namespace A
     /// <summary>
     /// Immutable event data that carries a layer content and an index.
     /// </summary>
-    internal sealed class HC : EventArgs
+    internal sealed class TrackReorderEventArgs : EventArgs
     {
         private readonly ILayerContent layer;
         private readonly int index;
 
-        public HC(ILayerContent layer, int index)
+        public TrackReorderEventArgs(ILayerContent layer, int index)
         {
             this.layer = layer;
             this.index = index;
