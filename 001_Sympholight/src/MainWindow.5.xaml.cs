@@ -291,7 +291,7 @@ namespace Sympholight
             var previewContent = new Torverex.Content.Model.DesignTimeContent("Preview");
             var player = new PreviewPlayer(_contentRenderPipeline.Sequencer, previewContent, runtimeContent);
             _sceneModelManager = new SceneModelManager(_layoutEditor, models.SceneModel, models.LayoutModel, models.DesignTimeContent, previewContent, runtimeContent, core.SympholightDaliManager, _commandManager, A.RibbonTabSwitcher.FocusContent);
-            var viewModel = new A.KC(null, TimeLineView._timeline);
+            var viewModel = new A.TimelineViewModel(null, TimeLineView._timeline);
             var editor = new TimeLineEditor(viewModel, _layoutEditor, _sceneModelManager, _commandManager, A.RibbonTabSwitcher.FocusContent, models.LayoutModel,
                 previewContent, runtimeContent, _renderManager, core.ShowFileManager, (int)TimeLineView.ActualWidth, TimeLineView.AreThumbnailsEnabled);
             var persistence = new TimeLinePersistence(editor, TimeLineView);

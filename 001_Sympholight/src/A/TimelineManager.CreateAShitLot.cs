@@ -23,7 +23,7 @@ namespace A
     internal sealed class TimelineManager
     {
         private readonly TimeLineEditor             editor;
-        private readonly KC                         viewHost;
+        private readonly TimelineViewModel                         viewHost;
         private readonly DesignTimeContent          designTimeContent;
         private readonly RuntimeContent             runtimeContent;
 
@@ -43,7 +43,7 @@ namespace A
         /// </summary>
         private bool _invalidOnInitialization = false;
 
-        public TimelineManager(TimeLineEditor editor, KC viewHost, DesignTimeContent designTimeContent, RuntimeContent runtimeContent)
+        public TimelineManager(TimeLineEditor editor, TimelineViewModel viewHost, DesignTimeContent designTimeContent, RuntimeContent runtimeContent)
         {
             this.editor = editor;   this.viewHost = viewHost;   this.designTimeContent = designTimeContent;   this.runtimeContent = runtimeContent;
         }

@@ -194,7 +194,7 @@ namespace Sympholight.Timeline
         /// <param name="mediaLibraryDataProvider">MediaLibrary mit allen Medieninfos</param>
         /// <param name="sequenceCollection">Alle Sequenzen</param>
         /// <param name="commandManager">Referenz auf das Command-Manager-Objekt</param>
-        internal void Init(TimeLinePersistence tabViewModel, TimelineCloneEditor editor, A.KC timeLineViewModel, LayoutEditor layoutEditor, SelectionManager layoutSelectionManager, A.SequenceListController sequenceCollection, MediaManager mediaLibraryDataProvider, ICommandManager commandManager, Sympholight.Commands.CommandManager.FocusDelegate tabSelector)
+        internal void Init(TimeLinePersistence tabViewModel, TimelineCloneEditor editor, A.TimelineViewModel timeLineViewModel, LayoutEditor layoutEditor, SelectionManager layoutSelectionManager, A.SequenceListController sequenceCollection, MediaManager mediaLibraryDataProvider, ICommandManager commandManager, Sympholight.Commands.CommandManager.FocusDelegate tabSelector)
         {
             _editor = editor;
             _layoutEditor = layoutEditor;

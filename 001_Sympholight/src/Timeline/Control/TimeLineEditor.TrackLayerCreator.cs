@@ -24,18 +24,18 @@ namespace Sympholight.Timeline.Control
         /// </summary>
         private sealed class TrackLayerCreator
         {
-            private readonly A.KC _viewModel;
+            private readonly A.TimelineViewModel _viewModel;
             private readonly TimelineLayoutItem _content;
             private readonly ThumbnailClipper _observer;
 
-            public TrackLayerCreator(A.KC viewModel, TimelineLayoutItem content, ThumbnailClipper observer)
+            public TrackLayerCreator(A.TimelineViewModel viewModel, TimelineLayoutItem content, ThumbnailClipper observer)
             {
                 _viewModel = viewModel;
                 _content = content;
                 _observer = observer;
             }
 
-            public TrackLayerCreator(A.KC viewModel, TimelineLayoutItem content, CommandRecorder recorder, ThumbnailClipper observer, Sympholight.Commands.CommandManager.FocusDelegate focus)
+            public TrackLayerCreator(A.TimelineViewModel viewModel, TimelineLayoutItem content, CommandRecorder recorder, ThumbnailClipper observer, Sympholight.Commands.CommandManager.FocusDelegate focus)
                 : this(viewModel, content, observer)
             {
             }
@@ -48,7 +48,7 @@ namespace Sympholight.Timeline.Control
             /// group is still in its layout are added; tracks of removed groups are dropped from the
             /// sequence layout.
             /// </summary>
-            public void CreateTrackLayers(Editor.LayoutEditor layoutEditor, A.KC viewState)
+            public void CreateTrackLayers(Editor.LayoutEditor layoutEditor, A.TimelineViewModel viewState)
             {
                 View.DataContext = viewState;
                 if (viewState.SelectedLayout != null && layoutEditor.Layouts.Contains(viewState.SelectedLayout))

@@ -58,7 +58,7 @@ namespace Sympholight.Timeline.Control
         private readonly Sympholight.ContentTab.Scenes.SceneModelManager m_sna;
         private readonly IShowFileManager m_showFileManager;
         private readonly RenderManager m_sr;
-        private readonly A.KC m_viewModel;
+        private readonly A.TimelineViewModel m_viewModel;
         private readonly ILog m_logger = LogManager.GetLogger(MethodBase.GetCurrentMethod()?.DeclaringType);
         private readonly ThumbnailClipper m_observer = new ThumbnailClipper();
         private readonly Dictionary<Guid, TimelineViewState> m_timelineViewStates = new Dictionary<Guid, TimelineViewState>();
@@ -99,7 +99,7 @@ namespace Sympholight.Timeline.Control
         private IList<MenuItem> m_createTrackForGroupMenuItems;
 
         internal TimeLineEditor(
-            A.KC viewModel,
+            A.TimelineViewModel viewModel,
             Editor.LayoutEditor layoutEditor,
             Sympholight.ContentTab.Scenes.SceneModelManager model,
             ICommandManager commandManager,
@@ -931,9 +931,9 @@ namespace Sympholight.Timeline.Control
             Model.IsDirty = true;
         }
 
-        internal A.KC MakeObjectCurrentTimeline(Guid id, Torverex.Content.Model.DesignTimeContentObject item, Dictionary<Torverex.Content.Model.DesignTimeContentObject, Torverex.Content.Model.DesignTimeContentObject> mapping)
+        internal A.TimelineViewModel MakeObjectCurrentTimeline(Guid id, Torverex.Content.Model.DesignTimeContentObject item, Dictionary<Torverex.Content.Model.DesignTimeContentObject, Torverex.Content.Model.DesignTimeContentObject> mapping)
         {
-            A.KC keyframeManager = null;
+            A.TimelineViewModel keyframeManager = null;
 
             // if item is the sequence that user is editing in lower timeline, do not trigger event actions
             if (item != CurrentSequence)
@@ -971,7 +971,7 @@ namespace Sympholight.Timeline.Control
                     m_timelineViewStates.Add(id, m_currentSequenceTempView);
                 }
 
-                keyframeManager = new A.KC(m_currentSequenceTempView, m_viewModel.TimelineView);
+                keyframeManager = new A.TimelineViewModel(m_currentSequenceTempView, m_viewModel.TimelineView);
                 new TrackLayerCreator(m_viewModel, currentLayout, UndoRedoManager, m_observer, SetFocus).CreateTrackLayers(LayoutEditor, keyframeManager);
                 CurrentSequenceLayout = currentLayout;
                 if (HideTracksForOtherLayouts)

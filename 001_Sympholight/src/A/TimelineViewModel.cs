@@ -14,7 +14,7 @@ namespace A
     /// <summary>
     /// The state data of the timeline view.
     /// </summary>
-    internal sealed class KC : INotifyPropertyChanged
+    internal sealed class TimelineViewModel : INotifyPropertyChanged
     {
         private long offset = 0;
         private double scale = 1.0;
@@ -22,11 +22,11 @@ namespace A
         private TimeLine timelineView;
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="KC"/> class.
+        /// Initializes a new instance of the <see cref="TimelineViewModel"/> class.
         /// </summary>
         /// <param name="stateData">設定を保持するステートデータです。nullを指定した場合、既定値で初期化されます。</param>
         /// <param name="timelineView">The underlying TimelineView instance.</param>
-        public KC(TimelineViewState stateData, TimeLine timelineView)
+        public TimelineViewModel(TimelineViewState stateData, TimeLine timelineView)
         {
             this.TimelineView = timelineView;
 
