@@ -298,7 +298,7 @@ namespace Sympholight
             editor.Model = persistence;
             // The timeline layouts are saved and loaded with the show.
             core.ShowFileManager.RegisterModel(persistence);
-            core.ShowFileManager.RegisterModelReader(new A.YC(persistence, models.DesignTimeContent));
+            core.ShowFileManager.RegisterModelReader(new A.PersistentTimelineLayoutModelReader(persistence, models.DesignTimeContent));
             core.ShowFileManager.RegisterModelWriter(new PersistentTimelineLayoutModelWriter(persistence));
             _timelineCloneEditor = new TimelineCloneEditor(editor, persistence, models.DesignTimeContent, previewContent, runtimeContent, player, _commandManager, models.SceneModel, new InfoControlHolder(models.DesignTimeContent));
             var sequenceList = new A.SequenceListController(models.DesignTimeContent);

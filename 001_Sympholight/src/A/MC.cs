@@ -71,7 +71,7 @@ internal sealed class MC
     public TimelineLayoutItem IQ(PersistentTimelineLayoutItem persistentItem, DesignTimeContent content, TimeLineEditor timeLineEditor)
     {
         TimelineLayoutItem timelineLayoutItem;
-        YC.IQ(persistentItem, content, editor, (HashSet<Guid>)null, out timelineLayoutItem);
+        PersistentTimelineLayoutModelReader.IQ(persistentItem, content, editor, (HashSet<Guid>)null, out timelineLayoutItem);
         if (timelineLayoutItem != null)
             Register(timelineLayoutItem);
         return timelineLayoutItem;
@@ -115,7 +115,7 @@ internal sealed class MC
     {
         if (objectsById.ContainsKey(persistentTrack.ID))
             persistentTrack.ID = Guid.NewGuid();
-        var timelineLayoutTrack = YC.IQ(persistentTrack, content, editor, null);
+        var timelineLayoutTrack = PersistentTimelineLayoutModelReader.IQ(persistentTrack, content, editor, null);
         Register(timelineLayoutTrack);
         return timelineLayoutTrack;
     }

@@ -122,7 +122,7 @@ namespace Sympholight.ContentModel.Commands
 			// Must come after all objects are read, so references between restored objects can
 			// resolve.
 			this.PersistentModelReader.ResolvePendingProperties();
-			A.YC timelineCloneModel = new A.YC(timelineControlModel, this.designContent);
+			A.PersistentTimelineLayoutModelReader timelineCloneModel = new A.PersistentTimelineLayoutModelReader(timelineControlModel, this.designContent);
 			timelineCloneModel.LoadFromPersistentModel(this.afterModel);
 
 			//Update TimeLineEditor

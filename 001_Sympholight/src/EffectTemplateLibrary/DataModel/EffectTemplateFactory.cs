@@ -101,7 +101,7 @@ namespace Sympholight.EffectTemplateLibrary.DataModel
             {
                 // Only the first stored layout is used and any others are ignored. It produces the
                 // layout item that is later replaced by a clone.
-                A.YC.IQ(persistentTimelineLayoutModel.Layouts[0], designTimeContent, timelineEditor, null, out layoutItem);
+                A.PersistentTimelineLayoutModelReader.IQ(persistentTimelineLayoutModel.Layouts[0], designTimeContent, timelineEditor, null, out layoutItem);
             }
 
             if (loadedObjects != null && loadedObjects.Count > 0)

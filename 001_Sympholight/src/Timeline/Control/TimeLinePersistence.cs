@@ -101,7 +101,7 @@ namespace Sympholight.Timeline.Control
 		/// </summary>
 		public bool LoadFromPersistentModel(IPersistentModel persistentModel)
 		{
-			return new A.YC(this, editor.GetCurrentDesignTimeContent()).LoadFromPersistentModel(persistentModel);
+			return new A.PersistentTimelineLayoutModelReader(this, editor.GetCurrentDesignTimeContent()).LoadFromPersistentModel(persistentModel);
 		}
 
 		public HashSet<Guid> GetContentElements()

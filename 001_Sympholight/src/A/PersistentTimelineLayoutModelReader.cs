@@ -17,7 +17,7 @@ namespace A;
 /// Loads the saved timeline layout into the model given at construction, using the content given at
 /// construction.
 /// </summary>
-internal sealed class YC : IPersistentModelReader
+internal sealed class PersistentTimelineLayoutModelReader : IPersistentModelReader
 {
     public static int cht;
 
@@ -27,7 +27,7 @@ internal sealed class YC : IPersistentModelReader
 
     private readonly log4net.ILog log = log4net.LogManager.GetLogger("TimelineLayoutModelIo");
 
-    public YC(TimeLinePersistence timelineModel, DesignTimeContent designTimeContent)
+    public PersistentTimelineLayoutModelReader(TimeLinePersistence timelineModel, DesignTimeContent designTimeContent)
     {
         model = timelineModel;
         content = designTimeContent;
