@@ -91,7 +91,7 @@ namespace Sympholight.Timeline.Control
         private bool m_defaultFadingEnabledForEffects;
         private bool m_defaultFadingEnabledForMedia;
         private readonly Editor.LayoutEditor m_layoutEditor;
-        private readonly A.MC m_layoutMap;
+        private readonly A.TimelineLayoutMap m_layoutMap;
         private TimeLinePersistence m_model;
         private readonly Sympholight.Commands.CommandManager.FocusDelegate m_focusDelegate;
         private readonly TimelineCollisionPreventer m_trackEditor;
@@ -126,7 +126,7 @@ namespace Sympholight.Timeline.Control
             // units-per-pixel value; it is shared by every editor instance.
             TimeLineEditor.m_observer_TimeUnitsPerPixel = actualWidth;
 
-            m_layoutMap = new A.MC();
+            m_layoutMap = new A.TimelineLayoutMap();
             m_animationManager = new A.AC(this, m_viewModel.TimelineView, rtc);
             m_integrityManager = new TimelineControler(this, m_viewModel.TimelineView, rtc);
             m_sequenceManager = new A.TimelineManager(this, viewModel, dtc, rtc);
@@ -200,7 +200,7 @@ namespace Sympholight.Timeline.Control
         }
 
         internal Editor.LayoutEditor LayoutEditor => m_layoutEditor;
-        internal A.MC LayoutMap => m_layoutMap;
+        internal A.TimelineLayoutMap LayoutMap => m_layoutMap;
 
         internal TimeLinePersistence Model
         {

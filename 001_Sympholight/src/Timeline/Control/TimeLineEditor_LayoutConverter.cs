@@ -17,7 +17,7 @@ namespace Sympholight.Timeline.Control
         {
             private readonly DesignTimeContentObject m_sequence;
             private readonly TimeLineEditor m_editor;
-            private readonly A.MC m_layoutMap;
+            private readonly A.TimelineLayoutMap m_layoutMap;
 
             public LayoutConverter(TimeLineEditor editor)
             {
@@ -100,7 +100,7 @@ namespace Sympholight.Timeline.Control
                     {
                         // Groups whose function class is in NonTimelineFunctionClasses get no
                         // timeline track.
-                        if (!A.MC.chp.Contains(group.FunctionClass))
+                        if (!A.TimelineLayoutMap.chp.Contains(group.FunctionClass))
                         {
                             var track = m_layoutMap.IQ(group);
                             sequenceItem.AddChild(track);

@@ -17,7 +17,7 @@ namespace A;
 /// Holds the track-creating and copying helpers and a by-id index of every timeline object they
 /// create or register, so later lookups and id collision checks see one shared set.
 /// </summary>
-internal sealed class MC
+internal sealed class TimelineLayoutMap
 {
     /// @description A list of device function classes that prohibit tracks for child nodes. 
     /// For such device, the children track should be merged to the parent track.
