@@ -53,59 +53,59 @@ namespace A
             this.localContent = new DesignTimeContent("DesignTimeObjectPool");
         }
 
-        private EventHandler<HX> ownerChangedHandlers;
-        private EventHandler<HX> objectChangedHandlers;
+        private EventHandler<ContentObjectIdEventArgs> ownerChangedHandlers;
+        private EventHandler<ContentObjectIdEventArgs> objectChangedHandlers;
 
-        public event EventHandler<HX> OwnerChanged
+        public event EventHandler<ContentObjectIdEventArgs> OwnerChanged
         {
             add
             {
                 // Lock-free add: the handler list is rebuilt and swapped in, with a retry if
                 // another thread changed it in between.
-                EventHandler<HX> currentHandler = this.ownerChangedHandlers;
-                EventHandler<HX> expectedHandler;
+                EventHandler<ContentObjectIdEventArgs> currentHandler = this.ownerChangedHandlers;
+                EventHandler<ContentObjectIdEventArgs> expectedHandler;
                 do
                 {
                     expectedHandler = currentHandler;
-                    EventHandler<HX> newHandler = (EventHandler<HX>)Delegate.Combine(expectedHandler, value);
+                    EventHandler<ContentObjectIdEventArgs> newHandler = (EventHandler<ContentObjectIdEventArgs>)Delegate.Combine(expectedHandler, value);
                     currentHandler = Interlocked.CompareExchange(ref this.ownerChangedHandlers, newHandler, expectedHandler);
                 } while (!ReferenceEquals(currentHandler, expectedHandler));
             }
             remove
             {
                 // Lock-free remove, using the same retry loop as add.
-                EventHandler<HX> currentHandler = this.ownerChangedHandlers;
-                EventHandler<HX> expectedHandler;
+                EventHandler<ContentObjectIdEventArgs> currentHandler = this.ownerChangedHandlers;
+                EventHandler<ContentObjectIdEventArgs> expectedHandler;
                 do
                 {
                     expectedHandler = currentHandler;
-                    EventHandler<HX> newHandler = (EventHandler<HX>)Delegate.Remove(expectedHandler, value);
+                    EventHandler<ContentObjectIdEventArgs> newHandler = (EventHandler<ContentObjectIdEventArgs>)Delegate.Remove(expectedHandler, value);
                     currentHandler = Interlocked.CompareExchange(ref this.ownerChangedHandlers, newHandler, expectedHandler);
                 } while (!ReferenceEquals(currentHandler, expectedHandler));
             }
         }
 
-        public event EventHandler<HX> ObjectChanged
+        public event EventHandler<ContentObjectIdEventArgs> ObjectChanged
         {
             add
             {
-                EventHandler<HX> currentHandler = this.objectChangedHandlers;
-                EventHandler<HX> expectedHandler;
+                EventHandler<ContentObjectIdEventArgs> currentHandler = this.objectChangedHandlers;
+                EventHandler<ContentObjectIdEventArgs> expectedHandler;
                 do
                 {
                     expectedHandler = currentHandler;
-                    EventHandler<HX> newHandler = (EventHandler<HX>)Delegate.Combine(expectedHandler, value);
+                    EventHandler<ContentObjectIdEventArgs> newHandler = (EventHandler<ContentObjectIdEventArgs>)Delegate.Combine(expectedHandler, value);
                     currentHandler = Interlocked.CompareExchange(ref this.objectChangedHandlers, newHandler, expectedHandler);
                 } while (!ReferenceEquals(currentHandler, expectedHandler));
             }
             remove
             {
-                EventHandler<HX> currentHandler = this.objectChangedHandlers;
-                EventHandler<HX> expectedHandler;
+                EventHandler<ContentObjectIdEventArgs> currentHandler = this.objectChangedHandlers;
+                EventHandler<ContentObjectIdEventArgs> expectedHandler;
                 do
                 {
                     expectedHandler = currentHandler;
-                    EventHandler<HX> newHandler = (EventHandler<HX>)Delegate.Remove(expectedHandler, value);
+                    EventHandler<ContentObjectIdEventArgs> newHandler = (EventHandler<ContentObjectIdEventArgs>)Delegate.Remove(expectedHandler, value);
                     currentHandler = Interlocked.CompareExchange(ref this.objectChangedHandlers, newHandler, expectedHandler);
                 } while (!ReferenceEquals(currentHandler, expectedHandler));
             }
@@ -324,12 +324,12 @@ namespace A
 
         private void OnOwnerChanged(Guid owner)
         {
-            this.ownerChangedHandlers?.Invoke(this, new HX(owner));
+            this.ownerChangedHandlers?.Invoke(this, new ContentObjectIdEventArgs(owner));
         }
 
         private void OnObjectChanged(Guid changedObject)
         {
-            this.objectChangedHandlers?.Invoke(this, new HX(changedObject));
+            this.objectChangedHandlers?.Invoke(this, new ContentObjectIdEventArgs(changedObject));
         }
 
         private IEnumerable<Guid> GetReferencedClones(DesignTimeContentObject original)

@@ -250,7 +250,7 @@ namespace Sympholight.ContentTab.Thumbnails
         /// A released effect drops its cached renderer, and listeners are told so the preview is
         /// drawn again.
         /// </summary>
-        private void OnEffectReleased(object sender, HX e)
+        private void OnEffectReleased(object sender, ContentObjectIdEventArgs e)
         {
             rendererManager.Invalidate(e.ID);
             RaiseEffectChanged(e.ID);
@@ -265,7 +265,7 @@ namespace Sympholight.ContentTab.Thumbnails
         /// <summary>
         /// A newly created runtime effect makes any cached renderer for that ID outdated.
         /// </summary>
-        private void OnEffectCreated(object sender, HX e)
+        private void OnEffectCreated(object sender, ContentObjectIdEventArgs e)
         {
             rendererManager.Remove(e.ID);
         }
@@ -274,7 +274,7 @@ namespace Sympholight.ContentTab.Thumbnails
         /// Removing a renderer also releases the runtime effect, which in turn raises
         /// EffectReleased.
         /// </summary>
-        private void OnEffectRemoved(object sender, HX e)
+        private void OnEffectRemoved(object sender, ContentObjectIdEventArgs e)
         {
             effectManager.Release(e.ID);
         }

@@ -18,7 +18,7 @@ namespace Sympholight.ContentTab.Thumbnails
        /// <summary>
        /// Raised whenever a stored <see cref="IEffectRenderer"/> has been removed and disposed.
        /// </summary>
-       public event EventHandler<HX> RendererRemoved;
+       public event EventHandler<ContentObjectIdEventArgs> RendererRemoved;
 
        /// <summary>
        /// Adds a new <see cref="IEffectRenderer"/> to the pool.
@@ -99,8 +99,8 @@ namespace Sympholight.ContentTab.Thumbnails
        {
            // The handler is copied to a local so it cannot become null between the check and the
            // invoke.
-           EventHandler<HX> eventHandler = RendererRemoved;
-           eventHandler?.Invoke(this, new HX(effectID));
+           EventHandler<ContentObjectIdEventArgs> eventHandler = RendererRemoved;
+           eventHandler?.Invoke(this, new ContentObjectIdEventArgs(effectID));
        }
    }
 }

@@ -6,9 +6,9 @@ namespace A
 	/// Event data naming one content object by its ID: the effect whose thumbnail renderer the
 	/// renderer pool has removed, or the owner/object the design-time object pool reports changed.
 	/// </summary>
-	internal sealed class HX : EventArgs
+	internal sealed class ContentObjectIdEventArgs : EventArgs
 	{
-		internal HX(Guid id)
+		internal ContentObjectIdEventArgs(Guid id)
 		{
 			ID = id;
 		}
