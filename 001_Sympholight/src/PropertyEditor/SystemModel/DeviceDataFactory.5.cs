@@ -314,7 +314,7 @@ namespace Sympholight.PropertyEditor.SystemModel
                     // Row labels run Group 1, Group 2 and on in hash set order, so a group's
                     // number is not tied to the group and can differ between builds of the list.
                     id += 1;
-                    var value = new A.VO { Value = o };
+                    var value = new A.GroupNameRow { Value = o };
                     AddDescriptor(value, "Value", string.Format("Group {0}", id), CategoryGroupMembership, data, null, false, null, null);
                 }
             }

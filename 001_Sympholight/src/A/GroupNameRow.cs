@@ -4,7 +4,7 @@ namespace A
     /// One text shown as a row of the device property grid (the name of a group a selected
     /// fixture belongs to).
     /// </summary>
-    internal sealed class VO
+    internal sealed class GroupNameRow
     {
         public string Value { get; set; }
     }
