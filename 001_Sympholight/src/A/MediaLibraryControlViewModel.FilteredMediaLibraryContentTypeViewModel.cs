@@ -12,7 +12,7 @@ namespace A
     /// A video entry in the media library; changes to size, duration, frame rate or state also
     /// raise Detail.
     /// </summary>
-    internal sealed class VideoItemViewModel : QT
+    internal sealed class VideoItemViewModel : MediaLibraryRowViewModel
     {
         private readonly MediaLibraryLBViewModel mediaLibraryViewModel;
         private double frameRate;

@@ -29,7 +29,7 @@ namespace A
 
         public MediaManager MediaManager { get; }
 
-        public ObservableCollection<QT> Rows { get; } = new ObservableCollection<QT>();
+        public ObservableCollection<MediaLibraryRowViewModel> Rows { get; } = new ObservableCollection<MediaLibraryRowViewModel>();
 
         public void Refill()
         {
@@ -37,7 +37,7 @@ namespace A
             AddRows(MediaManager.Library.Elements, 0);
         }
 
-        public void ToggleExpanded(QT row)
+        public void ToggleExpanded(MediaLibraryRowViewModel row)
         {
             var id = Guid.Parse(row.ID);
             if (!_expanded.Remove(id))
@@ -51,7 +51,7 @@ namespace A
         /// Adds the image and video files (known by their extension) into the selected folder, or
         /// beside the selected medium, else at the top.
         /// </summary>
-        public void AddMedia(IEnumerable<string> fileNames, QT selected)
+        public void AddMedia(IEnumerable<string> fileNames, MediaLibraryRowViewModel selected)
         {
             var parentId = GetParentId(selected);
             foreach (var fileName in fileNames)
@@ -69,7 +69,7 @@ namespace A
         /// <summary>
         /// Adds a folder where <see cref="AddMedia"/> adds media, of its parent's category.
         /// </summary>
-        public void AddFolder(string name, QT selected)
+        public void AddFolder(string name, MediaLibraryRowViewModel selected)
         {
             var parentId = GetParentId(selected);
             var parent = MediaManager.FindById(parentId);
@@ -77,7 +77,7 @@ namespace A
             MediaManager.Add(this, name, null, parentId, MediaTopologyType.Node, parent?.Category ?? MediaFileType.None);
         }
 
-        public void Remove(IEnumerable<QT> rows)
+        public void Remove(IEnumerable<MediaLibraryRowViewModel> rows)
         {
             foreach (var row in rows.ToList())
             {
@@ -88,14 +88,14 @@ namespace A
         /// <summary>
         /// The library item of the row and the full path of its file (null for a folder).
         /// </summary>
-        public IMediaLibraryItemInternal GetItem(QT row, out string filePath)
+        public IMediaLibraryItemInternal GetItem(MediaLibraryRowViewModel row, out string filePath)
         {
             var item = MediaManager.FindById(Guid.Parse(row.ID));
             filePath = item is IMediaLibraryImageItemInternal medium ? Path.Combine(MediaManager.LibraryRootPath, medium.TranscodedFilePath) : null;
             return item;
         }
 
-        private Guid GetParentId(QT selected)
+        private Guid GetParentId(MediaLibraryRowViewModel selected)
         {
             if (selected == null)
             {
@@ -119,9 +119,9 @@ namespace A
             }
         }
 
-        private QT CreateRow(IMediaLibraryItemInternal item, int level)
+        private MediaLibraryRowViewModel CreateRow(IMediaLibraryItemInternal item, int level)
         {
-            QT row;
+            MediaLibraryRowViewModel row;
             if (item is IMediaLibraryVideoItemInternal video)
             {
                 var videoRow = new VideoItemViewModel(this);
@@ -130,7 +130,7 @@ namespace A
             }
             else
             {
-                row = new QT { Name = item.DisplayName, ID = item.Id.ToString() };
+                row = new MediaLibraryRowViewModel { Name = item.DisplayName, ID = item.Id.ToString() };
                 if (item is IMediaLibraryImageItemInternal image)
                 {
                     row.Width = image.Width;

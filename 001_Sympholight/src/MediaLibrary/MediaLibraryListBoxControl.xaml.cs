@@ -44,7 +44,7 @@ namespace Sympholight.MediaLibrary
             }
         }
 
-        private IEnumerable<QT> SelectedRows => List.SelectedItems.Cast<QT>();
+        private IEnumerable<MediaLibraryRowViewModel> SelectedRows => List.SelectedItems.Cast<MediaLibraryRowViewModel>();
 
         private void HandleLibraryChanged(object sender, ValueEventArgs<IMediaLibraryItemInternal> e)
         {
@@ -58,13 +58,13 @@ namespace Sympholight.MediaLibrary
 
             if (_viewModel != null && dialog.ShowDialog() == true)
             {
-                _viewModel.AddMedia(dialog.FileNames, List.SelectedItem as QT);
+                _viewModel.AddMedia(dialog.FileNames, List.SelectedItem as MediaLibraryRowViewModel);
             }
         }
 
         private void AddNewFolderClick(object sender, RoutedEventArgs e)
         {
-            _viewModel?.AddFolder("New Folder", List.SelectedItem as QT);
+            _viewModel?.AddFolder("New Folder", List.SelectedItem as MediaLibraryRowViewModel);
         }
 
         private void CanExecuteDelete(object sender, CanExecuteRoutedEventArgs e)
@@ -79,7 +79,7 @@ namespace Sympholight.MediaLibrary
 
         private void ExpandClick(object sender, RoutedEventArgs e)
         {
-            if (List.SelectedItem is QT row && row.Type == ListElementType.Folder)
+            if (List.SelectedItem is MediaLibraryRowViewModel row && row.Type == ListElementType.Folder)
             {
                 _viewModel.ToggleExpanded(row);
             }
@@ -87,7 +87,7 @@ namespace Sympholight.MediaLibrary
 
         private void OpenMediaClick(object sender, RoutedEventArgs e)
         {
-            if (List.SelectedItem is QT row && _viewModel.GetItem(row, out var filePath) != null && filePath != null)
+            if (List.SelectedItem is MediaLibraryRowViewModel row && _viewModel.GetItem(row, out var filePath) != null && filePath != null)
             {
                 Process.Start(filePath);
             }
@@ -102,7 +102,7 @@ namespace Sympholight.MediaLibrary
         {
             var distance = e.GetPosition(List) - _dragStart;
 
-            if (e.LeftButton == MouseButtonState.Pressed && List.SelectedItem is QT row && row.Type != ListElementType.Folder &&
+            if (e.LeftButton == MouseButtonState.Pressed && List.SelectedItem is MediaLibraryRowViewModel row && row.Type != ListElementType.Folder &&
                 (Math.Abs(distance.X) > SystemParameters.MinimumHorizontalDragDistance ||
                  Math.Abs(distance.Y) > SystemParameters.MinimumVerticalDragDistance) &&
                 _viewModel.GetItem(row, out var filePath) != null)

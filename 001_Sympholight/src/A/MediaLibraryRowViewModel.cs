@@ -7,7 +7,7 @@ namespace A
     /// A row of the media library list: a folder or an image (videos are <see cref="VideoItemViewModel"/>),
     /// with its indent level and, for folders, whether its content is shown below it.
     /// </summary>
-    internal class QT : INotifyPropertyChanged
+    internal class MediaLibraryRowViewModel : INotifyPropertyChanged
     {
         public string Name { get; set; }
 
