@@ -9,7 +9,7 @@ namespace A
 	/// A scene placeholder for a paste preview, built from a layout group instead of a stored
 	/// scene.
 	/// </summary>
-	internal sealed class KZ : Sympholight.ContentTab.Scenes.SceneModelBase
+	internal sealed class PasteSceneModel : Sympholight.ContentTab.Scenes.SceneModelBase
 	{
 		public override string Name
 		{
@@ -34,7 +34,7 @@ namespace A
 			}
 		}
 
-		public KZ(SceneModel a, Torverex.Devices.Arrangement.LayoutGroup b, Sympholight.ContentTab.Scenes.SceneModelManager d)
+		public PasteSceneModel(SceneModel a, Torverex.Devices.Arrangement.LayoutGroup b, Sympholight.ContentTab.Scenes.SceneModelManager d)
 			: base(a)
         {
 			Group = b;
