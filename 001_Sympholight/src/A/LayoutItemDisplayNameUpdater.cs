@@ -6,7 +6,7 @@ using Sympholight.Timeline.Control.Model;
 
 namespace A;
 
-internal static class OC
+internal static class LayoutItemDisplayNameUpdater
 {
     /// <summary>
     /// Content classes whose display name is copied up to the item's own content.
@@ -26,7 +26,7 @@ internal static class OC
     /// every child of an item is a track and every child of a track is an item. Any other child
     /// type makes the cast throw.
     /// </summary>
-    public static void IQ(TimelineLayoutItem item){
+    public static void UpdateItem(TimelineLayoutItem item){
         if (item.Content != null) {
 			var designTimeContentObject = FindDisplayNameSource(item.Content);
 			if (designTimeContentObject != null)
@@ -42,7 +42,7 @@ internal static class OC
 	{
 		foreach (TimelineLayoutObject child in track.Children)
 		{
-			IQ((TimelineLayoutItem)child);
+			UpdateItem((TimelineLayoutItem)child);
 		}
 	}
 
