@@ -4,7 +4,7 @@ using Torverex.Scripting.Compatibility;
 
 namespace A
 {
-    internal sealed class VM
+    internal sealed class HdrIntensityViewModel
         : INotifyPropertyChanged
     {
         private double alpha;
@@ -15,7 +15,7 @@ namespace A
         /// Both scaled fields are derived from the setting here, so the first read matches it
         /// before any edit.
         /// </summary>
-        internal VM(HdrIntensity HDRIntensity)
+        internal HdrIntensityViewModel(HdrIntensity HDRIntensity)
         {
             intensity = HDRIntensity.I * OF.iqd(64263);
             alpha = HDRIntensity.A * OF.iqd(64267);
