@@ -7,10 +7,10 @@ namespace A
     /// </summary>
     internal struct KeyPair
     {
-        internal SM First;
-        internal SM Second;
+        internal DescriptorKey First;
+        internal DescriptorKey Second;
 
-        internal KeyPair(SM first, SM second)
+        internal KeyPair(DescriptorKey first, DescriptorKey second)
         {
             this.First = first;
             this.Second = second;

@@ -97,10 +97,10 @@ namespace A
 
             if (OF.IQ(66875) == count)
             {
-                Dictionary<SM, object> values = new Dictionary<SM, object>();
+                Dictionary<DescriptorKey, object> values = new Dictionary<DescriptorKey, object>();
                 for (int i = OF.IQ(66879); i < count; i += OF.IQ(66883))
                 {
-                    SM key = YM.ixm(reader);
+                    DescriptorKey key = YM.ixm(reader);
                     Object value = YM.QQ(reader);
 
                     // Dictionary.Add throws on a repeated key, so a descriptor naming the same key
@@ -117,19 +117,19 @@ namespace A
 
                 // All three keys must be present; checks run in order, so only the first missing
                 // key is reported.
-                if (!values.ContainsKey(SM.QQ))
+                if (!values.ContainsKey(DescriptorKey.QQ))
                 {
                     throw new FileFormatException(String.Format(MF.IQ(150073), offset));
                 }
                 else
                 {
-                    if (!values.ContainsKey(SM.EE))
+                    if (!values.ContainsKey(DescriptorKey.EE))
                     {
                         throw new FileFormatException(String.Format(MF.IQ(150205), offset));
                     }
                     else
                     {
-                        if (!values.ContainsKey(SM.BR))
+                        if (!values.ContainsKey(DescriptorKey.BR))
                         {
                             throw new FileFormatException(String.Format(MF.IQ(150332), offset));
                         }
@@ -138,9 +138,9 @@ namespace A
                             // The casts assume each value was read as a double; a value of another
                             // type throws InvalidCastException here.
                             result = new LabColor(
-                                (Double)values[SM.QQ],
-                                (Double)values[SM.EE],
-                                (Double)values[SM.BR]);
+                                (Double)values[DescriptorKey.QQ],
+                                (Double)values[DescriptorKey.EE],
+                                (Double)values[DescriptorKey.BR]);
                         }
                     }
                 }

@@ -14,14 +14,14 @@ namespace A
         private Boolean hasTransparency;
         private Boolean hasRestrictedColors;
         private Int32 smoothness;
-        private SM colorSpace;
+        private DescriptorKey colorSpace;
         private Int32[] minimumValues;
         private Int32[] maximumValues;
 
         /// <summary>
         /// Values are stored as given, with no range checks, and the arrays are kept by reference.
         /// </summary>
-        public NoiseGradient(String name, Int32 seed, Boolean hasTransparency, Boolean hasRestrictedColors, Int32 smoothness, SM colorSpace, Int32[] minimumValues, Int32[] maximumValues)
+        public NoiseGradient(String name, Int32 seed, Boolean hasTransparency, Boolean hasRestrictedColors, Int32 smoothness, DescriptorKey colorSpace, Int32[] minimumValues, Int32[] maximumValues)
         {
             this.name = name;
             this.Seed = seed;
@@ -59,7 +59,7 @@ namespace A
             get { return smoothness; }
             private set { smoothness = value; }
         }
-        public SM ColorSpace
+        public DescriptorKey ColorSpace
         {
             get { return colorSpace; }
             private set { colorSpace = value; }

@@ -68,10 +68,10 @@ namespace A
 
             if (OF.IQ(67291) == count)
             {
-                Dictionary<SM, object> values = new Dictionary<SM, object>();
+                Dictionary<DescriptorKey, object> values = new Dictionary<DescriptorKey, object>();
                 for (int i = OF.IQ(67295); i < count; i += OF.IQ(67299))
                 {
-                    SM key = YM.ixm(reader);
+                    DescriptorKey key = YM.ixm(reader);
                     Object value = YM.QQ(reader);
 
                     // A repeated key makes Add throw; this is reported as a format error at the
@@ -87,28 +87,28 @@ namespace A
                 }
 
                 // Missing keys are checked in order, so only the first one missing is reported.
-                if (!values.ContainsKey(SM.GE))
+                if (!values.ContainsKey(DescriptorKey.GE))
                 {
                     throw new FileFormatException(String.Format(MF.IQ(151103), offset));
                 }
                 else
                 {
-                    if (!values.ContainsKey(SM.OE))
+                    if (!values.ContainsKey(DescriptorKey.OE))
                     {
                         throw new FileFormatException(String.Format(MF.IQ(151239), offset));
                     }
                     else
                     {
-                        if (!values.ContainsKey(SM.UE))
+                        if (!values.ContainsKey(DescriptorKey.UE))
                         {
                             throw new FileFormatException(String.Format(MF.IQ(151379), offset));
                         }
                         else
                         {
                             result = new RgbColor(
-                                (Double)values[SM.GE],
-                                (Double)values[SM.OE],
-                                (Double)values[SM.UE]);
+                                (Double)values[DescriptorKey.GE],
+                                (Double)values[DescriptorKey.OE],
+                                (Double)values[DescriptorKey.UE]);
                         }
                     }
                 }

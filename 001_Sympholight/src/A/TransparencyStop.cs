@@ -79,10 +79,10 @@ namespace A
             // a format error.
             if (OF.IQ(67379) == count)
             {
-                Dictionary<SM, object> values = new Dictionary<SM, object>();
+                Dictionary<DescriptorKey, object> values = new Dictionary<DescriptorKey, object>();
                 for (int i = OF.IQ(67383); i < count; i += OF.IQ(67387))
                 {
-                    SM key = YM.ixm(reader);
+                    DescriptorKey key = YM.ixm(reader);
                     Object value = YM.QQ(reader);
 
                     try
@@ -95,28 +95,28 @@ namespace A
                     }
                 }
 
-                if (!values.ContainsKey(SM.WE))
+                if (!values.ContainsKey(DescriptorKey.WE))
                 {
                     throw new FileFormatException(String.Format(MF.IQ(143893), offset));
                 }
                 else
                 {
-                    if (!values.ContainsKey(SM.DS))
+                    if (!values.ContainsKey(DescriptorKey.DS))
                     {
                         throw new FileFormatException(String.Format(MF.IQ(144025), offset));
                     }
                     else
                     {
-                        if (!values.ContainsKey(SM.NS))
+                        if (!values.ContainsKey(DescriptorKey.NS))
                         {
                             throw new FileFormatException(String.Format(MF.IQ(151957), offset));
                         }
                         else
                         {
                             result = new TransparencyStop(
-                                (Int32)values[SM.WE],
-                                (Int32)values[SM.DS],
-                                (Double)values[SM.NS]);
+                                (Int32)values[DescriptorKey.WE],
+                                (Int32)values[DescriptorKey.DS],
+                                (Double)values[DescriptorKey.NS]);
                         }
                     }
                 }

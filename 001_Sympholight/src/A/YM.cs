@@ -14,7 +14,7 @@ namespace A
         internal static Int32 ixj(BinaryReader reader) => GrdFile.ReadInt32(reader);
 
         /// <summary>A descriptor key (<see cref="GrdFile.ReadTypeKey"/>).</summary>
-        internal static SM ixm(BinaryReader reader) => GrdFile.ReadTypeKey(reader);
+        internal static DescriptorKey ixm(BinaryReader reader) => GrdFile.ReadTypeKey(reader);
 
         /// <summary>A typed descriptor value (<see cref="GrdFile.ReadValue"/>).</summary>
         internal static Object QQ(BinaryReader reader) => GrdFile.ReadValue(reader);

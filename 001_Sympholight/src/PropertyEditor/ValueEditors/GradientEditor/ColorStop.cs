@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using A;
 using Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop;
-using DescriptorKey = Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop.SM;
+using DescriptorKey = Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop.DescriptorKey;
 
 namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor
 {

@@ -4,7 +4,7 @@ using System.Windows.Media;
 using Torverex.Scripting.Compatibility;
 using Sympholight.Common.Utils;
 using Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop;
-using DescriptorKey = Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop.SM;
+using DescriptorKey = Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop.DescriptorKey;
 
 namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor
 {

@@ -27,13 +27,13 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
             var item = GrdFile.ReadInt32(reader);
             var entryAt = reader.BaseStream.Position - 4;
 
-            var attributes = new Dictionary<SM, Object>();
+            var attributes = new Dictionary<DescriptorKey, Object>();
             for (var i = 0; i < item; i++)
             {
                 var key = GrdFile.ReadTypeKey(reader);
                 // A Grad key means the real gradient is nested one level deeper; the loop stops
                 // there and the nested value is read in place of the rest.
-                if (SM.Grad == key)
+                if (DescriptorKey.Grad == key)
                 {
                     isWrapped = true;
                     break;
@@ -58,16 +58,16 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
                 // null.
                 gradient = GrdFile.ReadValue(reader) as AGradient;
             }
-            else if (attributes.ContainsKey(SM.GradientForm) && attributes[SM.GradientForm] is KeyPair)
+            else if (attributes.ContainsKey(DescriptorKey.GradientForm) && attributes[DescriptorKey.GradientForm] is KeyPair)
             {
-                var form = (KeyPair)attributes[SM.GradientForm];
+                var form = (KeyPair)attributes[DescriptorKey.GradientForm];
                 // The form is an enumerated value; both its type and its value must match a
                 // supported form.
-                if (SM.GradientForm == form.First && SM.CustomStops == form.Second)
+                if (DescriptorKey.GradientForm == form.First && DescriptorKey.CustomStops == form.Second)
                 {
                     gradient = CreateCustomStopsGradient(attributes, entryAt);
                 }
-                else if (SM.GradientForm == form.First && SM.ColorNoise == form.Second)
+                else if (DescriptorKey.GradientForm == form.First && DescriptorKey.ColorNoise == form.Second)
                 {
                     gradient = CreateNoiseGradient(attributes, entryAt);
                 }
@@ -84,38 +84,38 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
             return gradient;
         }
 
-        private static PhotoshopGradient CreateCustomStopsGradient(Dictionary<SM, Object> attributes, Int64 entryAt)
+        private static PhotoshopGradient CreateCustomStopsGradient(Dictionary<DescriptorKey, Object> attributes, Int64 entryAt)
         {
-            if (!attributes.ContainsKey(SM.Name))
+            if (!attributes.ContainsKey(DescriptorKey.Name))
             {
                 throw new FileFormatException(string.Format("No name descriptor found at {0}", entryAt));
             }
 
-            if (!attributes.ContainsKey(SM.Interpolation))
+            if (!attributes.ContainsKey(DescriptorKey.Interpolation))
             {
                 throw new FileFormatException(string.Format("No interpolation descriptor found at {0}", entryAt));
             }
 
-            if (!attributes.ContainsKey(SM.Colors))
+            if (!attributes.ContainsKey(DescriptorKey.Colors))
             {
                 throw new FileFormatException(string.Format("No colors descriptor found at {0}", entryAt));
             }
 
-            if (!attributes.ContainsKey(SM.Transparency))
+            if (!attributes.ContainsKey(DescriptorKey.Transparency))
             {
                 throw new FileFormatException(string.Format("No transparency descriptor found at {0}", entryAt));
             }
 
             // Entries that are not color stops become null through the "as" cast instead of
             // throwing.
-            var colorList = (List<Object>)attributes[SM.Colors];
+            var colorList = (List<Object>)attributes[DescriptorKey.Colors];
             var colorStops = new List<ColorStop>(colorList.Count);
             for (var i = 0; i < colorList.Count; i++)
             {
                 colorStops.Add(colorList[i] as ColorStop);
             }
 
-            var transparencyList = (List<Object>)attributes[SM.Transparency];
+            var transparencyList = (List<Object>)attributes[DescriptorKey.Transparency];
             var transparencyStops = new List<TransparencyStop>(transparencyList.Count);
             for (var i = 0; i < transparencyList.Count; i++)
             {
@@ -124,74 +124,74 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
 
             // Interpolation is stored on a 0..4096 scale and becomes a percentage, for example
             // 2048 gives 50.
-            var interpolation = (Double)attributes[SM.Interpolation] / 4096.0 * 100.0;
+            var interpolation = (Double)attributes[DescriptorKey.Interpolation] / 4096.0 * 100.0;
 
-            return new PhotoshopGradient((String)attributes[SM.Name], interpolation, colorStops, transparencyStops);
+            return new PhotoshopGradient((String)attributes[DescriptorKey.Name], interpolation, colorStops, transparencyStops);
         }
 
-        private static NoiseGradient CreateNoiseGradient(Dictionary<SM, Object> attributes, Int64 entryAt)
+        private static NoiseGradient CreateNoiseGradient(Dictionary<DescriptorKey, Object> attributes, Int64 entryAt)
         {
-            if (!attributes.ContainsKey(SM.Name))
+            if (!attributes.ContainsKey(DescriptorKey.Name))
             {
                 throw new FileFormatException(string.Format("No name descriptor found at {0}", entryAt));
             }
 
-            if (!attributes.ContainsKey(SM.RandomSeed))
+            if (!attributes.ContainsKey(DescriptorKey.RandomSeed))
             {
                 throw new FileFormatException(string.Format("No random seed descriptor found at {0}", entryAt));
             }
 
-            if (!attributes.ContainsKey(SM.ShowTransparency))
+            if (!attributes.ContainsKey(DescriptorKey.ShowTransparency))
             {
                 throw new FileFormatException(string.Format("No show transparency descriptor found at {0}", entryAt));
             }
 
-            if (!attributes.ContainsKey(SM.VectorColor))
+            if (!attributes.ContainsKey(DescriptorKey.VectorColor))
             {
                 throw new FileFormatException(string.Format("No vector color descriptor found at {0}", entryAt));
             }
 
-            if (!attributes.ContainsKey(SM.Smoothness))
+            if (!attributes.ContainsKey(DescriptorKey.Smoothness))
             {
                 throw new FileFormatException(string.Format("No smoothness descriptor found at {0}", entryAt));
             }
 
-            if (!attributes.ContainsKey(SM.ColorModel))
+            if (!attributes.ContainsKey(DescriptorKey.ColorModel))
             {
                 throw new FileFormatException(string.Format("No color model descriptor found at {0}", entryAt));
             }
 
-            if (!attributes.ContainsKey(SM.Minimum))
+            if (!attributes.ContainsKey(DescriptorKey.Minimum))
             {
                 throw new FileFormatException(string.Format("No minimum descriptor found at {0}", entryAt));
             }
 
-            if (!attributes.ContainsKey(SM.Maximum))
+            if (!attributes.ContainsKey(DescriptorKey.Maximum))
             {
                 throw new FileFormatException(string.Format("No maximum descriptor found at {0}", entryAt));
             }
 
             // Noise bounds must have exactly four channels, whatever the color model.
-            var minimumList = (List<Object>)attributes[SM.Minimum];
+            var minimumList = (List<Object>)attributes[DescriptorKey.Minimum];
             if (4 != minimumList.Count)
             {
                 throw new FileFormatException(string.Format("Unexpected item count in minimum descriptor at {0}", entryAt));
             }
 
-            var maximumList = (List<Object>)attributes[SM.Maximum];
+            var maximumList = (List<Object>)attributes[DescriptorKey.Maximum];
             if (4 != maximumList.Count)
             {
                 throw new FileFormatException(string.Format("Unexpected item count in maximum descriptor at {0}", entryAt));
             }
 
-            var name = (String)attributes[SM.Name];
+            var name = (String)attributes[DescriptorKey.Name];
             // The casts require the exact stored types; for example a seed stored as Double would
             // throw InvalidCastException.
-            var randomSeed = (Int32)attributes[SM.RandomSeed];
-            var showTransparency = (Boolean)attributes[SM.ShowTransparency];
-            var vectorColor = (Boolean)attributes[SM.VectorColor];
-            var smoothness = (Int32)attributes[SM.Smoothness];
-            var colorModel = ((KeyPair)attributes[SM.ColorModel]).Second;
+            var randomSeed = (Int32)attributes[DescriptorKey.RandomSeed];
+            var showTransparency = (Boolean)attributes[DescriptorKey.ShowTransparency];
+            var vectorColor = (Boolean)attributes[DescriptorKey.VectorColor];
+            var smoothness = (Int32)attributes[DescriptorKey.Smoothness];
+            var colorModel = ((KeyPair)attributes[DescriptorKey.ColorModel]).Second;
 
             var minimum = new Int32[4];
             minimum[0] = (Int32)minimumList[0];

@@ -37,7 +37,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
                 var key = GrdFile.ReadTypeKey(reader);
                 var obj = GrdFile.ReadValue(reader);
 
-                if (SM.Gray != key)
+                if (DescriptorKey.Gray != key)
                 {
                     throw new FileFormatException(String.Format("No gray descriptor found at {0}", entryAt));
                 }

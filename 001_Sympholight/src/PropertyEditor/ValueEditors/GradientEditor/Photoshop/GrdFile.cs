@@ -161,46 +161,46 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
 
             // Each known class key maps to one parser; the parser consumes the descriptor body, so
             // the stream ends up just past this descriptor.
-            SM classKey = ReadTypeKey(reader);
+            DescriptorKey classKey = ReadTypeKey(reader);
             switch (classKey)
             {
-                case SM.Null:
+                case DescriptorKey.Null:
                     value = ReadPhotoshopDescriptorAsGradients(reader);
                     break;
 
-                case SM.Gradient:
+                case DescriptorKey.Gradient:
                     value = AGradient.Open(reader);
                     break;
 
-                case SM.ColorStop:
+                case DescriptorKey.ColorStop:
                     value = ColorStop.ReadFromStream(reader);
                     break;
 
-                case SM.RgbColor:
+                case DescriptorKey.RgbColor:
                     value = RgbColor.Read(reader);
                     break;
 
-                case SM.TransparencyStop:
+                case DescriptorKey.TransparencyStop:
                     value = TransparencyStop.Read(reader);
                     break;
 
-                case SM.CmykColor:
+                case DescriptorKey.CmykColor:
                     value = CMYKNamedColor.ReadFromStream(reader);
                     break;
 
-                case SM.HsbColor:
+                case DescriptorKey.HsbColor:
                     value = HsbColor.Open(reader);
                     break;
 
-                case SM.Grayscale:
+                case DescriptorKey.Grayscale:
                     value = GrayColor.Open(reader);
                     break;
 
-                case SM.LabColor:
+                case DescriptorKey.LabColor:
                     value = LabColor.Read(reader);
                     break;
 
-                case SM.BookColor:
+                case DescriptorKey.BookColor:
                     value = KnownNamedColor.ReadFromStream(reader);
                     break;
 
@@ -271,7 +271,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
         /// </summary>
         /// <param name="reader">The binary reader.</param>
         /// <returns>Type key readed.</returns>
-        internal static SM ReadTypeKey(BinaryReader reader)
+        internal static DescriptorKey ReadTypeKey(BinaryReader reader)
         {
             // A zero length means a four-byte predefined key follows; any other length is the byte
             // count of a string key.
@@ -431,8 +431,8 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
         {
             // An enumerated value is two keys in a row: the enumeration type, then the chosen
             // value.
-            SM typeKey = ReadTypeKey(reader);
-            SM valueKey = ReadTypeKey(reader);
+            DescriptorKey typeKey = ReadTypeKey(reader);
+            DescriptorKey valueKey = ReadTypeKey(reader);
 
             return new KeyPair(typeKey, valueKey);
         }
@@ -468,7 +468,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
             }
 
             var typeKey = ReadTypeKey(reader);
-            if (SM.GradientList != typeKey)
+            if (DescriptorKey.GradientList != typeKey)
             {
                 throw new FileFormatException(string.Format("Required key (customes) with type {0}The required key is missing at {1}", typeKey, reader.BaseStream.Position - 4));
             }
@@ -519,12 +519,12 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
             return reader.ReadBytes((Int32)count);
         }
 
-        private static SM ReadPredefinedTypeKey(BinaryReader reader)
+        private static DescriptorKey ReadPredefinedTypeKey(BinaryReader reader)
         {
-            var keyValue = (SM)reader.ReadInt32();
-            // Only keys listed in SM are accepted, so an unknown key fails here instead of passing
+            var keyValue = (DescriptorKey)reader.ReadInt32();
+            // Only keys listed in DescriptorKey are accepted, so an unknown key fails here instead of passing
             // on as a raw number.
-            if (!Enum.IsDefined(typeof(SM), keyValue))
+            if (!Enum.IsDefined(typeof(DescriptorKey), keyValue))
             {
                 Byte[] bytes = BitConverter.GetBytes((Int64)keyValue);
                 Array.Reverse(bytes);
@@ -537,12 +537,12 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
             return keyValue;
         }
 
-        private static SM ReadDynamicTypeKey(BinaryReader reader, Int32 itemKeyLength)
+        private static DescriptorKey ReadDynamicTypeKey(BinaryReader reader, Int32 itemKeyLength)
         {
             var bytes = ReadCountedBytes(reader, itemKeyLength);
             var keyString = Encoding.ASCII.GetString(bytes);
 
-            var typeKey = default(SM?);
+            var typeKey = default(DescriptorKey?);
             switch (itemKeyLength)
             {
                 // Only the string keys "C" and "obj " are recognized; any other length or text
@@ -550,14 +550,14 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
                 case 1:
                     if (String.Compare(keyString, "C", StringComparison.Ordinal) == 0)
                     {
-                        typeKey = SM.Class;
+                        typeKey = DescriptorKey.Class;
                     }
                     break;
 
                 case 4:
                     if (String.Compare(keyString, "obj ", StringComparison.Ordinal) == 0)
                     {
-                        typeKey = SM.Object;
+                        typeKey = DescriptorKey.Object;
                     }
                     break;
             }

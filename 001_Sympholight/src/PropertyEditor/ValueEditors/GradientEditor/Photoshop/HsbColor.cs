@@ -60,7 +60,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
 
             if (item == 3)
             {
-                var attributes = new Dictionary<SM, Object>();
+                var attributes = new Dictionary<DescriptorKey, Object>();
                 for (var i = 0; i < item; i++)
                 {
                     var key = GrdFile.ReadTypeKey(reader);
@@ -75,23 +75,23 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
                     }
                 }
 
-                if (!attributes.ContainsKey(SM.H))
+                if (!attributes.ContainsKey(DescriptorKey.H))
                 {
                     throw new FileFormatException(string.Format("No hue descriptor found at {0}", entryAt));
                 }
 
-                if (!attributes.ContainsKey(SM.Saturation))
+                if (!attributes.ContainsKey(DescriptorKey.Saturation))
                 {
                     throw new FileFormatException(string.Format("No saturation descriptor found at {0}", entryAt));
                 }
 
-                if (!attributes.ContainsKey(SM.Brightness))
+                if (!attributes.ContainsKey(DescriptorKey.Brightness))
                 {
                     throw new FileFormatException(string.Format("No brightness descriptor found at {0}", entryAt));
                 }
                 // Values outside the constructor ranges throw ArgumentOutOfRangeException, not
                 // FileFormatException.
-                hsb = new HsbColor((Double)attributes[SM.H], (Double)attributes[SM.Saturation], (Double)attributes[SM.Brightness]);
+                hsb = new HsbColor((Double)attributes[DescriptorKey.H], (Double)attributes[DescriptorKey.Saturation], (Double)attributes[DescriptorKey.Brightness]);
             }
             else
             {

@@ -5,7 +5,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
     /// the key as the file holds them, read as a little-endian integer. Class and Object stand for
     /// the two string keys ("C", "obj ") that GrdFile reads by length.
     /// </summary>
-    internal enum SM
+    internal enum DescriptorKey
     {
         Class = 1,
 
