@@ -90,7 +90,7 @@ namespace A
         {
             LabColor result = null;
 
-            int count = YM.ixj(reader);
+            int count = GrdDescriptorReader.ReadInt32(reader);
             // Offset is taken back from the current position so error messages point near the
             // start of this descriptor.
             Int64 offset = reader.BaseStream.Position - OF.IQ(66871);
@@ -100,8 +100,8 @@ namespace A
                 Dictionary<DescriptorKey, object> values = new Dictionary<DescriptorKey, object>();
                 for (int i = OF.IQ(66879); i < count; i += OF.IQ(66883))
                 {
-                    DescriptorKey key = YM.ixm(reader);
-                    Object value = YM.QQ(reader);
+                    DescriptorKey key = GrdDescriptorReader.ReadTypeKey(reader);
+                    Object value = GrdDescriptorReader.ReadValue(reader);
 
                     // Dictionary.Add throws on a repeated key, so a descriptor naming the same key
                     // twice is reported as malformed.

@@ -63,7 +63,7 @@ namespace A
         {
             RgbColor result = null;
 
-            int count = YM.ixj(reader);
+            int count = GrdDescriptorReader.ReadInt32(reader);
             Int64 offset = reader.BaseStream.Position - OF.IQ(67287);
 
             if (OF.IQ(67291) == count)
@@ -71,8 +71,8 @@ namespace A
                 Dictionary<DescriptorKey, object> values = new Dictionary<DescriptorKey, object>();
                 for (int i = OF.IQ(67295); i < count; i += OF.IQ(67299))
                 {
-                    DescriptorKey key = YM.ixm(reader);
-                    Object value = YM.QQ(reader);
+                    DescriptorKey key = GrdDescriptorReader.ReadTypeKey(reader);
+                    Object value = GrdDescriptorReader.ReadValue(reader);
 
                     // A repeated key makes Add throw; this is reported as a format error at the
                     // descriptor offset.

@@ -72,7 +72,7 @@ namespace A
         {
             TransparencyStop result = null;
 
-            int count = YM.ixj(reader);
+            int count = GrdDescriptorReader.ReadInt32(reader);
             Int64 offset = reader.BaseStream.Position - OF.IQ(67375);
 
             // The descriptor must hold exactly the expected number of entries; any other count is
@@ -82,8 +82,8 @@ namespace A
                 Dictionary<DescriptorKey, object> values = new Dictionary<DescriptorKey, object>();
                 for (int i = OF.IQ(67383); i < count; i += OF.IQ(67387))
                 {
-                    DescriptorKey key = YM.ixm(reader);
-                    Object value = YM.QQ(reader);
+                    DescriptorKey key = GrdDescriptorReader.ReadTypeKey(reader);
+                    Object value = GrdDescriptorReader.ReadValue(reader);
 
                     try
                     {
