@@ -7,7 +7,7 @@ namespace A
     /// <summary>
     /// Stop colour taken from the foreground or background colour instead of a stored value.
     /// </summary>
-    internal sealed class ContextColor : BM
+    internal sealed class ContextColor : DescriptorColor
     {
         internal enum ColorKind
         {

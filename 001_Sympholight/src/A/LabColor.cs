@@ -12,7 +12,7 @@ namespace A
     /// Lab colour stop read from a preset; its range checks run once at construction, so every
     /// instance holds in-range components.
     /// </summary>
-    internal sealed class LabColor : BM
+    internal sealed class LabColor : DescriptorColor
     {
         private struct XyzColor
         {

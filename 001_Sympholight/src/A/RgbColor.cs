@@ -11,7 +11,7 @@ namespace A
     /// <summary>
     /// RGB colour stop; each channel is range-checked on construction.
     /// </summary>
-    internal sealed class RgbColor : BM
+    internal sealed class RgbColor : DescriptorColor
     {
         private readonly double red;
         private readonly double green;

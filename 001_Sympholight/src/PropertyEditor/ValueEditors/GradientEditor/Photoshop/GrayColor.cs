@@ -7,7 +7,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
     /// Grayscale stop color; gray is a percentage from 0 to 100 and is range-checked on
     /// construction.
     /// </summary>
-    internal sealed class GrayColor : BM
+    internal sealed class GrayColor : DescriptorColor
     {
         private readonly Double _gray;
         internal GrayColor(Double gray)

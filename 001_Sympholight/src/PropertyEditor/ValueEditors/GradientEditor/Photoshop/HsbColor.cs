@@ -4,7 +4,7 @@ using System.IO;
 
 namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
 {
-    internal sealed class HsbColor : BM
+    internal sealed class HsbColor : DescriptorColor
     {
         private readonly Double _hue;
         private readonly Double _saturation;

@@ -7,7 +7,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
     /// <see cref="IQ"/>; each name hands on to the other, so a colour overrides one of them. As a
     /// <see cref="Color"/> of the gradient file it converts by <see cref="ToColor"/>.
     /// </summary>
-    internal abstract class BM : Color
+    internal abstract class DescriptorColor : Color
     {
         internal override Torverex.Scripting.Compatibility.ProPhotoColor ToProPhotoColor() => ToColor();
 
