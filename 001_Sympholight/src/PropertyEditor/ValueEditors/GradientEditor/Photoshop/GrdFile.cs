@@ -401,14 +401,14 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
         /// <exception cref="FeatureNotSupportedException">Unsupported units type.</exception>
         internal static Double ReadFraction(BinaryReader reader)
         {
-            var unitsType = (GM)reader.ReadInt32();
+            var unitsType = (UnitsType)reader.ReadInt32();
             Int64 entryAt = reader.BaseStream.Position - 4;
             switch (unitsType)
             {
                 // Only percent and angle units are accepted; any other unit throws before its
                 // eight-byte value is read.
-                case GM.Percent:
-                case GM.Angle:
+                case UnitsType.Percent:
+                case UnitsType.Angle:
                     break;
 
                 default:

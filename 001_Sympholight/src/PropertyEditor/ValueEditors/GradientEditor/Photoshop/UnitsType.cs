@@ -4,7 +4,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
     /// Units of a unit float value of a Photoshop descriptor, as their four-character codes read
     /// by BinaryReader.ReadInt32 (little endian).
     /// </summary>
-    internal enum GM
+    internal enum UnitsType
     {
         /// <summary>'#Prc'</summary>
         Percent = 0x63725023,
