@@ -290,23 +290,23 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
         /// <param name="reader">The binary reader.</param>
         /// <returns>The value type read.</returns>
         /// <exception cref="FileFormatException">Unsupported value type.</exception>
-        internal static JM ReadValueType(BinaryReader reader)
+        internal static DescriptorValueType ReadValueType(BinaryReader reader)
         {
             // The four-character type code is read little endian and compared with the enum values
             // as stored; it is not converted with ReadInt32.
-            var valueType = (JM)reader.ReadInt32();
+            var valueType = (DescriptorValueType)reader.ReadInt32();
 
             switch (valueType)
             {
-                case JM.Descriptor:
-                case JM.List:
-                case JM.UnicodeString:
-                case JM.Enumerated:
-                case JM.Double:
-                case JM.Long:
-                case JM.UnitFloat:
-                case JM.Boolean:
-                case JM.RawData:
+                case DescriptorValueType.Descriptor:
+                case DescriptorValueType.List:
+                case DescriptorValueType.UnicodeString:
+                case DescriptorValueType.Enumerated:
+                case DescriptorValueType.Double:
+                case DescriptorValueType.Long:
+                case DescriptorValueType.UnitFloat:
+                case DescriptorValueType.Boolean:
+                case DescriptorValueType.RawData:
                     break;
                 default:
                     {
@@ -335,47 +335,47 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
         {
             Object value = null;
 
-            JM keyType = ReadValueType(reader);
+            DescriptorValueType keyType = ReadValueType(reader);
             // Records the offset of the type code for the error message before the value moves the
             // stream on.
             Int64 entryAt = reader.BaseStream.Position - 4;
             switch (keyType)
             {
-                case JM.Descriptor:
+                case DescriptorValueType.Descriptor:
                     value = ReadPhotoshopDescriptor(reader);
                     break;
 
-                case JM.List:
+                case DescriptorValueType.List:
                     value = ReadPhotoshopList(reader);
                     break;
 
-                case JM.UnicodeString:
+                case DescriptorValueType.UnicodeString:
                     value = ReadUnicode(reader);
                     break;
 
-                case JM.Enumerated:
+                case DescriptorValueType.Enumerated:
                     value = ReadEnumerated(reader);
                     break;
 
-                case JM.Double:
+                case DescriptorValueType.Double:
                     value = ReadDouble(reader);
                     break;
 
-                case JM.Long:
+                case DescriptorValueType.Long:
                     value = ReadInt32(reader);
                     break;
 
-                case JM.UnitFloat:
+                case DescriptorValueType.UnitFloat:
                     // Unit floats are returned as a bare Double; the unit code is checked and then
                     // dropped.
                     value = ReadFraction(reader);
                     break;
 
-                case JM.Boolean:
+                case DescriptorValueType.Boolean:
                     value = ReadBoolean(reader);
                     break;
 
-                case JM.RawData:
+                case DescriptorValueType.RawData:
                     value = ReadString(reader);
                     break;
 

@@ -4,7 +4,7 @@ namespace Sympholight.PropertyEditor.ValueEditors.GradientEditor.Photoshop
     /// Types of the values in a Photoshop descriptor, as their four-character codes read from the
     /// file by BinaryReader.ReadInt32 (little endian).
     /// </summary>
-    internal enum JM
+    internal enum DescriptorValueType
     {
         /// <summary>'Objc'</summary>
         Descriptor = 0x636A624F,
