@@ -54,28 +54,28 @@ namespace Sympholight.PropertyEditor.SystemModel
             {
                 case LiveDeviceType.ENet1:
                     {
-                        AddProperty(config, ENet1DeviceConfiguration.IpAddressProperty, PR.PropertyGrid_Network, dataAccessors);
+                        AddProperty(config, ENet1DeviceConfiguration.IpAddressProperty, DevicePropertyGridStrings.PropertyGrid_Network, dataAccessors);
                         // MAC address rows go through MacToStringConverter so they are shown in a
                         // readable form instead of as the raw value.
-                        AddProperty(config, ENet1DeviceConfiguration.MacAddressProperty, PR.PropertyGrid_Network, dataAccessors, MacToStringConverter);
-                        AddProperty(config, ENet1DeviceConfiguration.SoftwareVersionProperty, PR.PropertyGrid_DeviceInfo, dataAccessors);
+                        AddProperty(config, ENet1DeviceConfiguration.MacAddressProperty, DevicePropertyGridStrings.PropertyGrid_Network, dataAccessors, MacToStringConverter);
+                        AddProperty(config, ENet1DeviceConfiguration.SoftwareVersionProperty, DevicePropertyGridStrings.PropertyGrid_DeviceInfo, dataAccessors);
                     }
                     break;
                 case LiveDeviceType.ENet2Legacy:
                     {
-                        AddProperty(config, ENet2DeviceConfigurationLegacy.IpAddressProperty, PR.PropertyGrid_Network, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationLegacy.SubnetMaskProperty, PR.PropertyGrid_Network, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationLegacy.PortProperty, PR.PropertyGrid_Network, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationLegacy.MacAddressProperty, PR.PropertyGrid_Network, dataAccessors, MacToStringConverter);
-                        AddProperty(config, ENet2DeviceConfigurationLegacy.ConnectedToIpAddressProperty, PR.PropertyGrid_Network, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationLegacy.ConnectedToMacAddressProperty, PR.PropertyGrid_Network, dataAccessors, MacToStringConverter);
-                        AddProperty(config, ENet2DeviceConfigurationLegacy.SoftwareVersionProperty, PR.PropertyGrid_DeviceInfo, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationLegacy.HardwareVersionProperty, PR.PropertyGrid_DeviceInfo, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationLegacy.DateTimeProperty, PR.PropertyGrid_DeviceInfo, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationLegacy.RunlevelProperty, PR.PropertyGrid_Status, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationLegacy.TemperatureProperty, PR.PropertyGrid_Status, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationLegacy.FanTypeProperty, PR.PropertyGrid_Status, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationLegacy.FanRpmProperty, PR.PropertyGrid_Status, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationLegacy.IpAddressProperty, DevicePropertyGridStrings.PropertyGrid_Network, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationLegacy.SubnetMaskProperty, DevicePropertyGridStrings.PropertyGrid_Network, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationLegacy.PortProperty, DevicePropertyGridStrings.PropertyGrid_Network, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationLegacy.MacAddressProperty, DevicePropertyGridStrings.PropertyGrid_Network, dataAccessors, MacToStringConverter);
+                        AddProperty(config, ENet2DeviceConfigurationLegacy.ConnectedToIpAddressProperty, DevicePropertyGridStrings.PropertyGrid_Network, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationLegacy.ConnectedToMacAddressProperty, DevicePropertyGridStrings.PropertyGrid_Network, dataAccessors, MacToStringConverter);
+                        AddProperty(config, ENet2DeviceConfigurationLegacy.SoftwareVersionProperty, DevicePropertyGridStrings.PropertyGrid_DeviceInfo, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationLegacy.HardwareVersionProperty, DevicePropertyGridStrings.PropertyGrid_DeviceInfo, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationLegacy.DateTimeProperty, DevicePropertyGridStrings.PropertyGrid_DeviceInfo, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationLegacy.RunlevelProperty, DevicePropertyGridStrings.PropertyGrid_Status, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationLegacy.TemperatureProperty, DevicePropertyGridStrings.PropertyGrid_Status, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationLegacy.FanTypeProperty, DevicePropertyGridStrings.PropertyGrid_Status, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationLegacy.FanRpmProperty, DevicePropertyGridStrings.PropertyGrid_Status, dataAccessors);
                     }
                     break;
 
@@ -83,39 +83,39 @@ namespace Sympholight.PropertyEditor.SystemModel
                     {
                         // The trailing true is passed only for the IP address and subnet mask of
                         // this device type; the other network rows use the default.
-                        AddProperty(config, ENet2DeviceConfigurationSympl.IpAddressProperty, PR.PropertyGrid_Network, dataAccessors, null, true);
-                        AddProperty(config, ENet2DeviceConfigurationSympl.SubnetMaskProperty, PR.PropertyGrid_Network, dataAccessors, null, true);
-                        AddProperty(config, ENet2DeviceConfigurationSympl.PortProperty, PR.PropertyGrid_Network, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationSympl.MacAddressProperty, PR.PropertyGrid_Network, dataAccessors, MacToStringConverter);
-                        AddProperty(config, ENet2DeviceConfigurationSympl.ConnectedToIpAddressProperty, PR.PropertyGrid_Network, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationSympl.ConnectedToMacAddressProperty, PR.PropertyGrid_Network, dataAccessors, MacToStringConverter);
-                        AddProperty(config, ENet2DeviceConfigurationSympl.HardwareUniqueIdProperty, PR.PropertyGrid_DeviceInfo, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationSympl.SoftwareVersionProperty, PR.PropertyGrid_DeviceInfo, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationSympl.HardwareVersionProperty, PR.PropertyGrid_DeviceInfo, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationSympl.DeviceGroupIdProperty, PR.PropertyGrid_DeviceInfo, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationSympl.RunlevelProperty, PR.PropertyGrid_Status, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationSympl.IpAddressProperty, DevicePropertyGridStrings.PropertyGrid_Network, dataAccessors, null, true);
+                        AddProperty(config, ENet2DeviceConfigurationSympl.SubnetMaskProperty, DevicePropertyGridStrings.PropertyGrid_Network, dataAccessors, null, true);
+                        AddProperty(config, ENet2DeviceConfigurationSympl.PortProperty, DevicePropertyGridStrings.PropertyGrid_Network, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationSympl.MacAddressProperty, DevicePropertyGridStrings.PropertyGrid_Network, dataAccessors, MacToStringConverter);
+                        AddProperty(config, ENet2DeviceConfigurationSympl.ConnectedToIpAddressProperty, DevicePropertyGridStrings.PropertyGrid_Network, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationSympl.ConnectedToMacAddressProperty, DevicePropertyGridStrings.PropertyGrid_Network, dataAccessors, MacToStringConverter);
+                        AddProperty(config, ENet2DeviceConfigurationSympl.HardwareUniqueIdProperty, DevicePropertyGridStrings.PropertyGrid_DeviceInfo, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationSympl.SoftwareVersionProperty, DevicePropertyGridStrings.PropertyGrid_DeviceInfo, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationSympl.HardwareVersionProperty, DevicePropertyGridStrings.PropertyGrid_DeviceInfo, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationSympl.DeviceGroupIdProperty, DevicePropertyGridStrings.PropertyGrid_DeviceInfo, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationSympl.RunlevelProperty, DevicePropertyGridStrings.PropertyGrid_Status, dataAccessors);
                         // The board temperature row is left out for node types that
                         // SymplProNodeTypes.IsPure reports as pure; the chassis humidity and
                         // temperature rows below are added for every node of this type.
                         if (!SymplProNodeTypes.IsPure(device.Type))
                         {
-                            AddProperty(config, ENet2DeviceConfigurationSympl.TemperatureProperty, PR.PropertyGrid_Status, dataAccessors);
+                            AddProperty(config, ENet2DeviceConfigurationSympl.TemperatureProperty, DevicePropertyGridStrings.PropertyGrid_Status, dataAccessors);
                         }
-                        AddProperty(config, ENet2DeviceConfigurationSymplPro.HumidityChassisProperty, PR.PropertyGrid_Status, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationSymplPro.TemperatureChassisProperty, PR.PropertyGrid_Status, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationSymplRelayProperties.Relay1Property, PR.PropertyGrid_Relays, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationSymplRelayProperties.Relay2Property, PR.PropertyGrid_Relays, dataAccessors);
-                        AddProperty(config, ENet2DeviceConfigurationSymplRelayProperties.Relay3Property, PR.PropertyGrid_Relays, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationSymplPro.HumidityChassisProperty, DevicePropertyGridStrings.PropertyGrid_Status, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationSymplPro.TemperatureChassisProperty, DevicePropertyGridStrings.PropertyGrid_Status, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationSymplRelayProperties.Relay1Property, DevicePropertyGridStrings.PropertyGrid_Relays, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationSymplRelayProperties.Relay2Property, DevicePropertyGridStrings.PropertyGrid_Relays, dataAccessors);
+                        AddProperty(config, ENet2DeviceConfigurationSymplRelayProperties.Relay3Property, DevicePropertyGridStrings.PropertyGrid_Relays, dataAccessors);
                     }
                     break;
                 case LiveDeviceType.TiUsb:
                     {
-                        AddProperty(config, LceDeviceConfiguration.SerialNoProperty, PR.PropertyGrid_DeviceInfo, dataAccessors);
+                        AddProperty(config, LceDeviceConfiguration.SerialNoProperty, DevicePropertyGridStrings.PropertyGrid_DeviceInfo, dataAccessors);
                     }
                     break;
                 case LiveDeviceType.SymplTraceController:
                     {
-                        AddProperty(config, SymplTraceControllerDeviceConfiguration.ReachableAddressProperty, PR.PropertyGrid_DeviceInfo, dataAccessors);
+                        AddProperty(config, SymplTraceControllerDeviceConfiguration.ReachableAddressProperty, DevicePropertyGridStrings.PropertyGrid_DeviceInfo, dataAccessors);
                         // Only a controller with full access gets its settings read from the
                         // device and listed; otherwise only the reachable address is shown. The
                         // casts assume that this device type always carries a
@@ -124,27 +124,27 @@ namespace Sympholight.PropertyEditor.SystemModel
                         if (((SymplTraceControllerDeviceConfiguration)config).HasFullAccessToDevice)
                         {
                             ((SymplTraceControllerDeviceConfiguration)config).RefreshFromDevice();
-                            AddProperty(config, SymplTraceControllerDeviceConfiguration.VersionProperty, PR.PropertyGrid_DeviceInfo, dataAccessors);
-                            AddProperty(config, SymplTraceControllerDeviceConfiguration.EthernetEnableDhcpClientProperty, PR.PropertyGrid_Ethernet, dataAccessors);
-                            AddProperty(config, SymplTraceControllerDeviceConfiguration.EthernetIpAddressProperty, PR.PropertyGrid_Ethernet, dataAccessors);
-                            AddProperty(config, SymplTraceControllerDeviceConfiguration.EthernetSubnetMaskProperty, PR.PropertyGrid_Ethernet, dataAccessors);
-                            AddProperty(config, SymplTraceControllerDeviceConfiguration.EthernetGatewayIpAddressProperty, PR.PropertyGrid_Ethernet, dataAccessors);
-                            AddProperty(config, SymplTraceControllerDeviceConfiguration.WifiEnableDhcpClientProperty, PR.PropertyGrid_Wifi, dataAccessors);
-                            AddProperty(config, SymplTraceControllerDeviceConfiguration.WifiIpAddressProperty, PR.PropertyGrid_Wifi, dataAccessors);
-                            AddProperty(config, SymplTraceControllerDeviceConfiguration.WifiSubnetMaskProperty, PR.PropertyGrid_Wifi, dataAccessors);
-                            AddProperty(config, SymplTraceControllerDeviceConfiguration.WifiGatewayIpAddressProperty, PR.PropertyGrid_Wifi, dataAccessors);
-                            AddProperty(config, SymplTraceControllerDeviceConfiguration.WifiSsidProperty, PR.PropertyGrid_Wifi, dataAccessors);
-                            AddProperty(config, SymplTraceControllerDeviceConfiguration.WifiPasswordProperty, PR.PropertyGrid_Wifi, dataAccessors);
-                            AddProperty(config, SymplTraceControllerDeviceConfiguration.SystemTimeProperty, PR.PropertyGraph_General, dataAccessors);
-                            AddProperty(config, SymplTraceControllerDeviceConfiguration.EnableAssetTrackingProperty, PR.PropertyGraph_General, dataAccessors);
-                            AddProperty(config, SymplTraceControllerDeviceConfiguration.DaliDimmingCurveProperty, PR.PropertyGraph_General, dataAccessors);
-                            AddProperty(config, SymplTraceControllerDeviceConfiguration.DaliMinLevelProperty, PR.PropertyGraph_General, dataAccessors);
-                            AddProperty(config, SymplTraceControllerDeviceConfiguration.EnableLightControlProperty, PR.PropertyGrid_RelayControl, dataAccessors);
-                            AddProperty(config, SymplTraceControllerDeviceConfiguration.RelayBehaviorProperty, PR.PropertyGrid_RelayControl, dataAccessors);
-                            AddProperty(config, SymplTraceControllerDeviceConfiguration.LightControlIntensityOnProperty, PR.PropertyGrid_RelayControl, dataAccessors);
-                            AddProperty(config, SymplTraceControllerDeviceConfiguration.LightControlIntensityOffProperty, PR.PropertyGrid_RelayControl, dataAccessors);
-                            AddProperty(config, SymplTraceControllerDeviceConfiguration.LightControlMotionDelayProperty, PR.PropertyGrid_RelayControl, dataAccessors);
-                            AddProperty(config, SymplTraceControllerDeviceConfiguration.EnableIPv6Property, PR.PropertyGraph_General, dataAccessors);
+                            AddProperty(config, SymplTraceControllerDeviceConfiguration.VersionProperty, DevicePropertyGridStrings.PropertyGrid_DeviceInfo, dataAccessors);
+                            AddProperty(config, SymplTraceControllerDeviceConfiguration.EthernetEnableDhcpClientProperty, DevicePropertyGridStrings.PropertyGrid_Ethernet, dataAccessors);
+                            AddProperty(config, SymplTraceControllerDeviceConfiguration.EthernetIpAddressProperty, DevicePropertyGridStrings.PropertyGrid_Ethernet, dataAccessors);
+                            AddProperty(config, SymplTraceControllerDeviceConfiguration.EthernetSubnetMaskProperty, DevicePropertyGridStrings.PropertyGrid_Ethernet, dataAccessors);
+                            AddProperty(config, SymplTraceControllerDeviceConfiguration.EthernetGatewayIpAddressProperty, DevicePropertyGridStrings.PropertyGrid_Ethernet, dataAccessors);
+                            AddProperty(config, SymplTraceControllerDeviceConfiguration.WifiEnableDhcpClientProperty, DevicePropertyGridStrings.PropertyGrid_Wifi, dataAccessors);
+                            AddProperty(config, SymplTraceControllerDeviceConfiguration.WifiIpAddressProperty, DevicePropertyGridStrings.PropertyGrid_Wifi, dataAccessors);
+                            AddProperty(config, SymplTraceControllerDeviceConfiguration.WifiSubnetMaskProperty, DevicePropertyGridStrings.PropertyGrid_Wifi, dataAccessors);
+                            AddProperty(config, SymplTraceControllerDeviceConfiguration.WifiGatewayIpAddressProperty, DevicePropertyGridStrings.PropertyGrid_Wifi, dataAccessors);
+                            AddProperty(config, SymplTraceControllerDeviceConfiguration.WifiSsidProperty, DevicePropertyGridStrings.PropertyGrid_Wifi, dataAccessors);
+                            AddProperty(config, SymplTraceControllerDeviceConfiguration.WifiPasswordProperty, DevicePropertyGridStrings.PropertyGrid_Wifi, dataAccessors);
+                            AddProperty(config, SymplTraceControllerDeviceConfiguration.SystemTimeProperty, DevicePropertyGridStrings.PropertyGraph_General, dataAccessors);
+                            AddProperty(config, SymplTraceControllerDeviceConfiguration.EnableAssetTrackingProperty, DevicePropertyGridStrings.PropertyGraph_General, dataAccessors);
+                            AddProperty(config, SymplTraceControllerDeviceConfiguration.DaliDimmingCurveProperty, DevicePropertyGridStrings.PropertyGraph_General, dataAccessors);
+                            AddProperty(config, SymplTraceControllerDeviceConfiguration.DaliMinLevelProperty, DevicePropertyGridStrings.PropertyGraph_General, dataAccessors);
+                            AddProperty(config, SymplTraceControllerDeviceConfiguration.EnableLightControlProperty, DevicePropertyGridStrings.PropertyGrid_RelayControl, dataAccessors);
+                            AddProperty(config, SymplTraceControllerDeviceConfiguration.RelayBehaviorProperty, DevicePropertyGridStrings.PropertyGrid_RelayControl, dataAccessors);
+                            AddProperty(config, SymplTraceControllerDeviceConfiguration.LightControlIntensityOnProperty, DevicePropertyGridStrings.PropertyGrid_RelayControl, dataAccessors);
+                            AddProperty(config, SymplTraceControllerDeviceConfiguration.LightControlIntensityOffProperty, DevicePropertyGridStrings.PropertyGrid_RelayControl, dataAccessors);
+                            AddProperty(config, SymplTraceControllerDeviceConfiguration.LightControlMotionDelayProperty, DevicePropertyGridStrings.PropertyGrid_RelayControl, dataAccessors);
+                            AddProperty(config, SymplTraceControllerDeviceConfiguration.EnableIPv6Property, DevicePropertyGridStrings.PropertyGraph_General, dataAccessors);
                         }
                     }
                     break;
@@ -152,14 +152,14 @@ namespace Sympholight.PropertyEditor.SystemModel
                     {
                         // The name row is cast to PropertyDescriptor<string>, so a configuration
                         // whose NameProperty has another value type throws here.
-                        AddProperty(config, (PropertyDescriptor<string>)config.NameProperty, PR.PropertyGrid_General, dataAccessors);
+                        AddProperty(config, (PropertyDescriptor<string>)config.NameProperty, DevicePropertyGridStrings.PropertyGrid_General, dataAccessors);
 
                         // Every double-typed property in the sensor configuration becomes a status
                         // row, in the order GetProperties returns them; a sensor that exposes no
                         // double properties shows only its name.
                         foreach (PropertyDescriptor<double> deviceProp in config.GetProperties().OfType<PropertyDescriptor<double>>())
                         {
-                            AddProperty(config, deviceProp, PR.PropertyGrid_Status, dataAccessors);
+                            AddProperty(config, deviceProp, DevicePropertyGridStrings.PropertyGrid_Status, dataAccessors);
                         }
                     }
                     break;
@@ -177,22 +177,22 @@ namespace Sympholight.PropertyEditor.SystemModel
             {
                 if (busI.Type == EthernetBusInterface.Type)
                 {
-                    AddAccessor(EthernetBusInterface.AttributeMac, PR.PropertyName_Mac, busI, PR.PropertyGrid_Network, dataAccessors, EthernetBusInterface.AttributeMac.Description, MacToStringConverter, readOnly: true);
+                    AddAccessor(EthernetBusInterface.AttributeMac, DevicePropertyGridStrings.PropertyName_Mac, busI, DevicePropertyGridStrings.PropertyGrid_Network, dataAccessors, EthernetBusInterface.AttributeMac.Description, MacToStringConverter, readOnly: true);
                 }
                 else if(busI.Type == SymplBusInterface.Type)
                 {
                     // The description for the unique ID row is borrowed from the hardware type
                     // property of the configuration, not from the attribute itself.
-                    AddAccessor(SymplBusInterface.AttributeUniqueId, PR.PropertyName_UniqueId, busI, PR.PropertyGrid_DeviceInfo, dataAccessors, ENet2DeviceConfigurationSympl.HardwareTypeProperty.Description, readOnly: true);
+                    AddAccessor(SymplBusInterface.AttributeUniqueId, DevicePropertyGridStrings.PropertyName_UniqueId, busI, DevicePropertyGridStrings.PropertyGrid_DeviceInfo, dataAccessors, ENet2DeviceConfigurationSympl.HardwareTypeProperty.Description, readOnly: true);
                 }
                 else if (busI.Type == TiUsbBusInterface.Type)
                 {
-                    AddAccessor(TiUsbBusInterface.AttributeSerialNo, busI, PR.PropertyGrid_DeviceInfo, dataAccessors, PR.PropertyDescription_SerialNo, true);
+                    AddAccessor(TiUsbBusInterface.AttributeSerialNo, busI, DevicePropertyGridStrings.PropertyGrid_DeviceInfo, dataAccessors, DevicePropertyGridStrings.PropertyDescription_SerialNo, true);
                 } else if(busI.Type == MDnsDiscoverableBusInterface.Type)
                 {
                     // PropertyName_UniqueId is passed in the position that the other overloads use
                     // for a description.
-                    AddAccessor(MDnsDiscoverableBusInterface.AttributeIdentifier, busI, PR.PropertyGrid_DeviceInfo, dataAccessors, PR.PropertyName_UniqueId, true);
+                    AddAccessor(MDnsDiscoverableBusInterface.AttributeIdentifier, busI, DevicePropertyGridStrings.PropertyGrid_DeviceInfo, dataAccessors, DevicePropertyGridStrings.PropertyName_UniqueId, true);
                 }
             }
         }
@@ -212,11 +212,11 @@ namespace Sympholight.PropertyEditor.SystemModel
                 {
                     // The EBus module UID row is editable, unlike the sensor address row below,
                     // which is read-only.
-                    AddAccessor(EBusEndpointBusInterface.AttributeUid, PR.PropertyName_EDmxEBusModuleUID, busI, PR.PropertyGrid_General, dataAccessors, EBusEndpointBusInterface.AttributeUid.Description);
+                    AddAccessor(EBusEndpointBusInterface.AttributeUid, DevicePropertyGridStrings.PropertyName_EDmxEBusModuleUID, busI, DevicePropertyGridStrings.PropertyGrid_General, dataAccessors, EBusEndpointBusInterface.AttributeUid.Description);
                 }
                 if(busI.Type == SymplTraceSensorBus.SlaveBusInterfaceType)
                 {
-                    AddAccessor(SymplTraceSensorBus.AttributeIdentifier, PR.PropertyName_Address, busI, PR.PropertyGrid_General, dataAccessors, SymplTraceSensorBus.AttributeIdentifier.Description, readOnly: true);
+                    AddAccessor(SymplTraceSensorBus.AttributeIdentifier, DevicePropertyGridStrings.PropertyName_Address, busI, DevicePropertyGridStrings.PropertyGrid_General, dataAccessors, SymplTraceSensorBus.AttributeIdentifier.Description, readOnly: true);
                 }
             }
         }
@@ -239,12 +239,12 @@ namespace Sympholight.PropertyEditor.SystemModel
                         // The ENet Ember address is listed under the EBus module UID name and
                         // passed true, while the sensor address below keeps its own name and is
                         // passed false.
-                        AddDescriptor(liveDevice, PR.PropertyName_Address, PR.PropertyName_EDmxEBusModuleUID, PR.PropertyGrid_General, dataAccessors, null, true, null, PR.PropertyDescription_LiveDeviceAddress);
+                        AddDescriptor(liveDevice, DevicePropertyGridStrings.PropertyName_Address, DevicePropertyGridStrings.PropertyName_EDmxEBusModuleUID, DevicePropertyGridStrings.PropertyGrid_General, dataAccessors, null, true, null, DevicePropertyGridStrings.PropertyDescription_LiveDeviceAddress);
                     }
                     break;
                 case LiveDeviceType.SymplTraceSensor:
                     {
-                        AddDescriptor(liveDevice, PR.PropertyName_Address, PR.PropertyName_Address, PR.PropertyGrid_General, dataAccessors, null, false, null, PR.PropertyDescription_LiveDeviceAddress);
+                        AddDescriptor(liveDevice, DevicePropertyGridStrings.PropertyName_Address, DevicePropertyGridStrings.PropertyName_Address, DevicePropertyGridStrings.PropertyGrid_General, dataAccessors, null, false, null, DevicePropertyGridStrings.PropertyDescription_LiveDeviceAddress);
                     }
                     break;
             }
@@ -265,7 +265,7 @@ namespace Sympholight.PropertyEditor.SystemModel
             // The bus interface definition comes from the main Autofac scope on each call; Resolve
             // throws if no IVideoSourceCaptureDeviceBusInterface is registered.
             IVideoSourceCaptureDeviceBusInterface iface = Torverex.Base.IoC.MainLifetimeScope.Resolve<IVideoSourceCaptureDeviceBusInterface>();
-            AddAccessor(iface.AttributeIdentifier, busI, PR.PropertyGrid_Settings, dataAccessors, iface.AttributeIdentifier.Description, readOnly: true);
+            AddAccessor(iface.AttributeIdentifier, busI, DevicePropertyGridStrings.PropertyGrid_Settings, dataAccessors, iface.AttributeIdentifier.Description, readOnly: true);
             if (null != ifc)
             {
                 var fmt = busI.GetAttribute(iface.AttributeCaptureFormat);
@@ -279,7 +279,7 @@ namespace Sympholight.PropertyEditor.SystemModel
                     // "as" cast yields null for a remote device of another kind, and reading
                     // SupportedCaptureFormats then throws NullReferenceException.
                     var availableFormats = (ifc.RemoteVideoSourceDevice as IRemoteVideoSourceCaptureDevice).SupportedCaptureFormats;
-                    dataAccessors.Add(new DataAccessors.VideoCaptureFormatDataAccessor(fmt, captureProp, PR.PropertyGrid_Settings,
+                    dataAccessors.Add(new DataAccessors.VideoCaptureFormatDataAccessor(fmt, captureProp, DevicePropertyGridStrings.PropertyGrid_Settings,
                         _commandManager, iface.AttributeCaptureFormat.Identifier, availableFormats, iface.AttributeCaptureFormat.Description));
                 }
             }

@@ -4,7 +4,7 @@ namespace Sympholight.PropertyEditor.SystemModel
     /// Category, property name and description texts of the device property grid.
     /// The table with the texts is not in this tree: each entry gives back its own key.
     /// </summary>
-    internal static class PR
+    internal static class DevicePropertyGridStrings
     {
         public static string PropertyDescription_LiveDeviceAddress => nameof(PropertyDescription_LiveDeviceAddress);
         public static string PropertyDescription_SerialNo => nameof(PropertyDescription_SerialNo);
