@@ -2515,7 +2515,7 @@ namespace Sympholight
         }
 
         /// <summary>
-        /// Aligns and spaces the layout elements selected in the setup tab (part 3 makes it).
+        /// Aligns and spaces the layout elements selected in the setup tab (SetupLayoutElementAlignmentEditor makes it).
         /// </summary>
         internal LayoutElementAlignmentEditor LayoutElementAlignmentEditor { get; private set; }
 
