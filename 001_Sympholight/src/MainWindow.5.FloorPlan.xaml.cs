@@ -1,6 +1,6 @@
 // Part 5's handlers and helpers as the first commit wrote them, against a floor-plan editor of
 // another product whose types are in no file (Global, GlobalControl, FloorPlan, PatchLayout, ISelectService, ...).
-// Kept aside, out of the build (excluded.txt); the built MainWindow.5.xaml.cs holds this program's versions.
+// Kept aside, out of the build (excluded.txt); the built MainWindow.Commands.xaml.cs holds this program's versions.
 using System;
 using System.Web;
 using System.Windows;
