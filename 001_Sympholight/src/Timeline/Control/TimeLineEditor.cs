@@ -48,7 +48,7 @@ namespace Sympholight.Timeline.Control
         internal static double m_observer_TimeUnitsPerPixel;
         private static readonly DelayedActionCall s_propertyInspectorUpdateCall = new DelayedActionCall();
         public Action<object> UpdatePropertyInspector;
-        private readonly A.AC m_animationManager;
+        private readonly A.SequenceCueManager m_sequenceCueManager;
         private readonly DesignTimeContent m_dtc;
         private readonly A.TimelineManager m_sequenceManager;
         private readonly TimelineControler m_integrityManager;
@@ -127,7 +127,7 @@ namespace Sympholight.Timeline.Control
             TimeLineEditor.m_observer_TimeUnitsPerPixel = actualWidth;
 
             m_layoutMap = new A.TimelineLayoutMap();
-            m_animationManager = new A.AC(this, m_viewModel.TimelineView, rtc);
+            m_sequenceCueManager = new A.SequenceCueManager(this, m_viewModel.TimelineView, rtc);
             m_integrityManager = new TimelineControler(this, m_viewModel.TimelineView, rtc);
             m_sequenceManager = new A.TimelineManager(this, viewModel, dtc, rtc);
             m_layoutManager = new TimelineSolomuteManager(this, m_viewModel.TimelineView);
@@ -668,7 +668,7 @@ namespace Sympholight.Timeline.Control
             // work while detached.
             if (!m_isEventsAdded)
             {
-                m_animationManager.IQ();
+                m_sequenceCueManager.Attach();
                 m_layoutManager.Initialize();
                 m_integrityManager.Connect();
                 m_sequenceManager.Subscribe();
@@ -749,7 +749,7 @@ namespace Sympholight.Timeline.Control
         internal void AddObjectCue(Torverex.Content.Model.DesignTimeContentObject targetItem)
         {
             TimelineTriggerCollection.Instance.AddTrigger(targetItem);
-            m_animationManager.VQ();
+            m_sequenceCueManager.RedrawSectionsAndMarkers();
         }
 
         /// <summary>
@@ -774,7 +774,7 @@ namespace Sympholight.Timeline.Control
         {
             if (m_isEventsAdded)
             {
-                m_animationManager.HQ();
+                m_sequenceCueManager.Detach();
                 m_layoutManager.Dispose();
                 m_integrityManager.Disconnect();
                 m_sequenceManager.Unsubscribe();
@@ -803,13 +803,13 @@ namespace Sympholight.Timeline.Control
         internal void DisableModifiedFlagMonitoring()
         {
             m_disableFlagMonitoring = true;
-            m_animationManager.QQ();
+            m_sequenceCueManager.Suspend();
         }
 
         internal void EnableModifiedFlagMonitoring()
         {
             m_disableFlagMonitoring = false;
-            m_animationManager.DQ();
+            m_sequenceCueManager.Resume();
         }
 
         internal TimelineLayoutObject FindTreeItemFromDesignTimeId(Guid designTimeId)
@@ -982,7 +982,7 @@ namespace Sympholight.Timeline.Control
                 m_disableFlagMonitoring = false;
             }
 
-            m_animationManager.DQ(CurrentSequence);
+            m_sequenceCueManager.LoadSequence(CurrentSequence);
             m_observer.RenderThumbnails(null);
 
             return keyframeManager;
@@ -1065,7 +1065,7 @@ namespace Sympholight.Timeline.Control
         internal void RemoveObjectCue(Torverex.Content.Model.DesignTimeContentObject targetItem)
         {
             TimelineTriggerCollection.Instance.RemoveTrigger(targetItem);
-            m_animationManager.VQ();
+            m_sequenceCueManager.RedrawSectionsAndMarkers();
         }
 
         internal void SetKeyFrameSelectionState(KeyFrameVM keyFrame)

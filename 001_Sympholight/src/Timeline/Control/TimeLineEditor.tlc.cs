@@ -16,7 +16,7 @@ namespace Sympholight.Timeline.Control
         /// </summary>
         internal void RefreshTimedCue()
         {
-            m_animationManager.VQ();
+            m_sequenceCueManager.RedrawSectionsAndMarkers();
         }
 
         /// <summary>
@@ -24,7 +24,7 @@ namespace Sympholight.Timeline.Control
         /// </summary>
         internal void RefreshCueView(int index)
         {
-            m_animationManager.VQ();
+            m_sequenceCueManager.RedrawSectionsAndMarkers();
             m_viewModel.SelectSection(index);
         }
 

@@ -15,7 +15,7 @@ using log4net;
 
 namespace A
 {
-	internal sealed class AC
+	internal sealed class SequenceCueManager
 	{
 		private readonly ILog log;
 		private readonly TimeLineEditor timeLineEditor;
@@ -75,7 +75,7 @@ namespace A
 				}
 			}
 		}
-		public AC(TimeLineEditor editor, TimeLine timeline, RuntimeContent runtimeContent)
+		public SequenceCueManager(TimeLineEditor editor, TimeLine timeline, RuntimeContent runtimeContent)
 		{
 			log = LogManager.GetLogger(MF.IQ(4123), MF.IQ(88557));
 			refreshProperties = new HashSet<ContentObjectPropertyDescriptor>
@@ -92,9 +92,9 @@ namespace A
 			timeLineView = timeline;
 			nameComponent = new UniqueNameComponent(MF.IQ(64750), null, OF.IQ(49558) != 0, OF.IQ(49562) != 0);
 		}
-		public void IQ()
+		public void Attach()
 		{
-			// Attaching twice is ignored, so handlers are never subscribed more than once; HQ
+			// Attaching twice is ignored, so handlers are never subscribed more than once; Detach
 			// undoes this symmetrically.
 			if (!isAttached)
 			{
@@ -108,11 +108,11 @@ namespace A
 				timeLineEditor.GetCurrentDesignTimeContent().PropertyChanged += OnDesignTimePropertyChanged;
 			}
 		}
-		internal void QQ()
+		internal void Suspend()
 		{
 			isSuspended = true;
 		}
-		internal void DQ()
+		internal void Resume()
 		{
 			isSuspended = false;
 		}
@@ -135,7 +135,7 @@ namespace A
 			// segments and markers.
 			if (refreshProperties.Contains(description))
 			{
-				VQ();
+				RedrawSectionsAndMarkers();
 			}
 			// An explicit fade time edit turns off the shared sequence fade times for that cue, so
 			// the edited value takes effect.
@@ -145,7 +145,7 @@ namespace A
 			}
 			ownerObject.SetPropertyValue<bool, bool>(SequenceCue.PropertyUseSequenceFadeTimes, value: false);
 		}
-		internal string IQ(IEnumerable<DesignTimeContentObject> elements)
+		internal string SuggestName(IEnumerable<DesignTimeContentObject> elements)
 		{
 			// Names are rebuilt from the given elements each call, so a suggestion is unique only
 			// within that set.
@@ -156,11 +156,11 @@ namespace A
 			}
 			return nameComponent.SuggestName(MF.IQ(97815), OF.IQ(49470) != 0);
 		}
-		internal void QQ(DesignTimeContentObject groupElement)
+		internal void ReleaseName(DesignTimeContentObject groupElement)
 		{
 			nameComponent.ReleaseName(groupElement.GetPropertyValue<string, string>(BaseContentClass.PropertyDisplayName));
 		}
-		public void HQ()
+		public void Detach()
 		{
 			if (isAttached)
 			{
@@ -174,7 +174,7 @@ namespace A
 				timeLineEditor.GetCurrentDesignTimeContent().PropertyChanged -= OnDesignTimePropertyChanged;
 			}
 		}
-		public void DQ(DesignTimeContentObject seqeuncObject)
+		public void LoadSequence(DesignTimeContentObject seqeuncObject)
 		{
 			// Loading another sequence clears registered names and reloads the shared trigger
 			// collection before drawing.
@@ -187,9 +187,9 @@ namespace A
 			{
 				TimelineTriggerCollection.Instance.Load(propertyValue.ToArray(), seqeuncObject);
 			}
-			VQ();
+			RedrawSectionsAndMarkers();
 		}
-		internal void VQ()
+		internal void RedrawSectionsAndMarkers()
 		{
 			timeLineView.ClearSectionsAndMarkers();
 			CollectionPropertyValue<DesignTimeContentObject> property = sequenceObject.GetPropertyValue<CollectionPropertyValue<DesignTimeContentObject>, IList<RuntimeContentObject>>(Sequence.PropertyCues);
@@ -215,7 +215,7 @@ namespace A
 			}
 			// Loop markers are inserted after the segments because ClearSectionsAndMarkers removed
 			// them along with everything else.
-			KQ();
+			InsertLoopMarkers();
 			foreach (TimelineTriggerItem trigger in TimelineTriggerCollection.Instance.Triggers)
 			{
 				// Each trigger gets a fresh marker on every redraw, and the stored Marker
@@ -225,7 +225,7 @@ namespace A
 				trigger.Marker = exclusiveStopPosition;
 			}
 		}
-		internal void KQ()
+		internal void InsertLoopMarkers()
 		{
 			long propertyValue = sequenceObject.GetPropertyValue<long, long>(Sequence.PropertyLoopSegmentBegin);
 			long propertyValue2 = sequenceObject.GetPropertyValue<long, long>(Sequence.PropertyLoopSegmentEnd);
@@ -347,7 +347,7 @@ namespace A
 			}
 			timeLineEditor.UndoRedoManager.RecordCommand(new MoveCueCommand(designTimeContentObject, newLength * 100, timeLineEditor, timeLineEditor.SetFocus));
 		}
-		internal TimelineTriggerItem IQ(DesignTimeContentObject dto)
+		internal TimelineTriggerItem GetTrigger(DesignTimeContentObject dto)
 		{
 			return TimelineTriggerCollection.Instance.GetTrigger(dto);
 		}
@@ -365,7 +365,7 @@ namespace A
 			}
 			timeLineEditor.UndoRedoManager.RecordCommand(new MoveTriggerPointCommand(triggerPoint.TriggerPoint, positionMarker.Position * 100, new TriggerPointEditor(timeLineView), timeLineEditor.SetFocus));
 		}
-		public void IQ(int b)
+		public void SelectSection(int b)
 		{
 			timeLineEditor.SelectSection(b);
 		}
