@@ -52,10 +52,10 @@ internal sealed class PersistentTimelineLayoutModelReader : IPersistentModelRead
 
     public bool LoadFromPersistentModel(IPersistentModel persistentModel)
     {
-        return IQ(persistentModel, content);
+        return LoadFromPersistentModel(persistentModel, content);
     }
 
-    public bool IQ(IPersistentModel persistentModel, DesignTimeContent designTimeContent)
+    public bool LoadFromPersistentModel(IPersistentModel persistentModel, DesignTimeContent designTimeContent)
     {
         // A wrong model type or version logs a warning and loads nothing. The return value of
         // false is the only signal the caller gets.
@@ -73,7 +73,7 @@ internal sealed class PersistentTimelineLayoutModelReader : IPersistentModelRead
         {
             foreach (var persistentTimelineLayoutItem in layoutModel.Layouts)
             {
-                IQ(persistentTimelineLayoutItem, designTimeContent, model.Editor, hashSet, out var timelineLayoutItem2);
+                ReadItem(persistentTimelineLayoutItem, designTimeContent, model.Editor, hashSet, out var timelineLayoutItem2);
                 // Items that could not be built are skipped and the remaining ones still load. The
                 // method returns true even then.
                 if (timelineLayoutItem2 != null) model.AddLayoutToLayoutDict(timelineLayoutItem2);
@@ -92,7 +92,7 @@ internal sealed class PersistentTimelineLayoutModelReader : IPersistentModelRead
     /// Returns false when the item's content is missing or anything throws. In both cases the item
     /// stays null and its tracks are lost.
     /// </summary>
-    public static bool IQ(PersistentTimelineLayoutItem persistentItem, DesignTimeContent designTimeContent, TimeLineEditor editor, HashSet<Guid> usedTrackIds,
+    public static bool ReadItem(PersistentTimelineLayoutItem persistentItem, DesignTimeContent designTimeContent, TimeLineEditor editor, HashSet<Guid> usedTrackIds,
         out TimelineLayoutItem item)
     {
         item = null;
@@ -167,7 +167,7 @@ internal sealed class PersistentTimelineLayoutModelReader : IPersistentModelRead
                             }
                         }
 
-                        TimelineLayoutTrack timelineLayoutTrack = IQ(persistentTimelineLayoutTrack, designTimeContent, editor, usedTrackIds);
+                        TimelineLayoutTrack timelineLayoutTrack = ReadTrack(persistentTimelineLayoutTrack, designTimeContent, editor, usedTrackIds);
                         if (timelineLayoutTrack != null)
                         {
                             timelineLayoutItem.AddChild(timelineLayoutTrack);
@@ -191,7 +191,7 @@ internal sealed class PersistentTimelineLayoutModelReader : IPersistentModelRead
         return result;
     }
 
-    public static TimelineLayoutTrack IQ(PersistentTimelineLayoutTrack persistentTrack, DesignTimeContent designTimeContent, TimeLineEditor editor,
+    public static TimelineLayoutTrack ReadTrack(PersistentTimelineLayoutTrack persistentTrack, DesignTimeContent designTimeContent, TimeLineEditor editor,
         HashSet<Guid> usedTrackIds)
     {
         TimelineLayoutTrack track = null;
@@ -223,7 +223,7 @@ internal sealed class PersistentTimelineLayoutModelReader : IPersistentModelRead
                 foreach (var persistentItem in persistentTrack.Items)
                 {
                     TimelineLayoutItem item;
-                    IQ(persistentItem, designTimeContent, editor, usedTrackIds, out item);
+                    ReadItem(persistentItem, designTimeContent, editor, usedTrackIds, out item);
                     if (item != null)
                     {
                         track.AddChild(item);

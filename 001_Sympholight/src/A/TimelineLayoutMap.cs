@@ -21,7 +21,7 @@ internal sealed class TimelineLayoutMap
 {
     /// @description A list of device function classes that prohibit tracks for child nodes. 
     /// For such device, the children track should be merged to the parent track.
-    internal static List<DeviceFunctionClass> chp = new(
+    internal static List<DeviceFunctionClass> ClassesWithoutChildTracks = new(
     [
         DaliBallastFuncSpec.Class,
         DaliOsmInputFuncSpec.Class,
@@ -40,7 +40,7 @@ internal sealed class TimelineLayoutMap
     /// Binds the editor used for every object created afterwards and empties the index, so ids from
     /// a previously bound editor no longer count as taken.
     /// </summary>
-    public void IQ(TimeLineEditor timeLineEditor)
+    public void Initialize(TimeLineEditor timeLineEditor)
     {
         editor = timeLineEditor;
         objectsById.Clear();
@@ -50,11 +50,11 @@ internal sealed class TimelineLayoutMap
     /// Copies the item tree and then registers it recursively, including animation tracks and
     /// nested tracks and items. Returns null when the source content has no entry in contentMap.
     /// </summary>
-    public TimelineLayoutItem IQ(TimelineLayoutItem source, Dictionary<DesignTimeContentObject, DesignTimeContentObject> contentMap, bool newIds)
+    public TimelineLayoutItem CopyAndRegisterItem(TimelineLayoutItem source, Dictionary<DesignTimeContentObject, DesignTimeContentObject> contentMap, bool newIds)
     {
         var timelineLayoutItem = CopyItem(source, contentMap, newIds);
         if (timelineLayoutItem != null)
-            QQ(timelineLayoutItem);
+            RegisterRecursive(timelineLayoutItem);
         return timelineLayoutItem;
     }
 
@@ -62,29 +62,29 @@ internal sealed class TimelineLayoutMap
     /// Same copy as above but nothing is registered and ids are kept, so the result does not take
     /// part in collision checks until it is registered.
     /// </summary>
-    public TimelineLayoutItem IQ(TimelineLayoutItem source, Dictionary<DesignTimeContentObject, DesignTimeContentObject> contentMap) => CopyItem(source, contentMap, newIds: false);
+    public TimelineLayoutItem CopyItem(TimelineLayoutItem source, Dictionary<DesignTimeContentObject, DesignTimeContentObject> contentMap) => CopyItem(source, contentMap, newIds: false);
 
     /// <summary>
     /// Passes a null id set, so duplicate track ids inside this one item are not renumbered here.
     /// Only the top item is registered, not its tracks or nested items.
     /// </summary>
-    public TimelineLayoutItem IQ(PersistentTimelineLayoutItem persistentItem, DesignTimeContent content, TimeLineEditor timeLineEditor)
+    public TimelineLayoutItem Persistent2LayoutObject(PersistentTimelineLayoutItem persistentItem, DesignTimeContent content, TimeLineEditor timeLineEditor)
     {
         TimelineLayoutItem timelineLayoutItem;
-        PersistentTimelineLayoutModelReader.IQ(persistentItem, content, editor, (HashSet<Guid>)null, out timelineLayoutItem);
+        PersistentTimelineLayoutModelReader.ReadItem(persistentItem, content, editor, null, out timelineLayoutItem);
         if (timelineLayoutItem != null)
             Register(timelineLayoutItem);
         return timelineLayoutItem;
     }
 
-    public TimelineLayoutItem IQ(DesignTimeContentObject content)
+    public TimelineLayoutItem CreateItem(DesignTimeContentObject content)
     {
         var timelineLayoutItem = new TimelineLayoutItem(content, Guid.NewGuid(), editor);
         Register(timelineLayoutItem);
         return timelineLayoutItem;
     }
 
-    public TimelineLayoutItem QQ(DesignTimeContentObject content, long start, long length)
+    public TimelineLayoutItem CreateItem(DesignTimeContentObject content, long start, long length)
     {
         // Offset, angle, pan, tilt and roll all start at zero. Start and length are taken as
         // given.
@@ -93,14 +93,14 @@ internal sealed class TimelineLayoutMap
         return timelineLayoutItem;
     }
 
-    public TimelineLayoutTrack IQ(LayoutGroup group, Guid id)
+    public TimelineLayoutTrack DuplicateLayoutObject(LayoutGroup group, Guid id)
     {
         var timelineLayoutTrack = new TimelineLayoutTrack(group, 70.0, mute: false, solo: false, isExpanded: false, id, editor);
         Register(timelineLayoutTrack);
         return timelineLayoutTrack;
     }
 
-    public TimelineLayoutTrack IQ(DesignTimeContentObject content, Guid id)
+    public TimelineLayoutTrack DuplicateLayoutObject(DesignTimeContentObject content, Guid id)
     {
         var timelineLayoutTrack = new TimelineLayoutTrack(content, 70.0, mute: false, isExpanded: false, id, editor);
         Register(timelineLayoutTrack);
@@ -111,11 +111,11 @@ internal sealed class TimelineLayoutMap
     /// The saved ID is overwritten on the persistent object itself when it collides, so the new
     /// Guid is kept if that object is saved again.
     /// </summary>
-    public TimelineLayoutTrack IQ(PersistentTimelineLayoutTrack persistentTrack, DesignTimeContent content)
+    public TimelineLayoutTrack Persistent2LayoutObject(PersistentTimelineLayoutTrack persistentTrack, DesignTimeContent content)
     {
         if (objectsById.ContainsKey(persistentTrack.ID))
             persistentTrack.ID = Guid.NewGuid();
-        var timelineLayoutTrack = PersistentTimelineLayoutModelReader.IQ(persistentTrack, content, editor, null);
+        var timelineLayoutTrack = PersistentTimelineLayoutModelReader.ReadTrack(persistentTrack, content, editor, null);
         Register(timelineLayoutTrack);
         return timelineLayoutTrack;
     }
@@ -123,7 +123,7 @@ internal sealed class TimelineLayoutMap
     /// <summary>
     /// Only unregisters the object. Null is ignored, and an ID that is not registered is a no-op.
     /// </summary>
-    public void IQ(TimelineLayoutObject layoutObject)
+    public void Unregister(TimelineLayoutObject layoutObject)
     {
         if (layoutObject == null) return;
         objectsById.Remove(layoutObject.ID);
@@ -133,7 +133,7 @@ internal sealed class TimelineLayoutMap
     /// Reuses the group's ID as the track ID unless it is already registered. For example, a second
     /// track for the same group gets a new Guid instead of replacing the first one in the index.
     /// </summary>
-    public TimelineLayoutTrack IQ(LayoutGroup group)
+    public TimelineLayoutTrack CreateTrack(LayoutGroup group)
     {
         var id = objectsById.ContainsKey(group.ID) ? Guid.NewGuid() : group.ID;
         var timelineLayoutTrack = new TimelineLayoutTrack(group, 70.0, mute: false, solo: false, isExpanded: false, id, editor);
@@ -141,14 +141,14 @@ internal sealed class TimelineLayoutMap
         return timelineLayoutTrack;
     }
 
-    public TimelineLayoutTrack iuz(DesignTimeContentObject content)
+    public TimelineLayoutTrack CreateTrack(DesignTimeContentObject content)
     {
         var timelineLayoutTrack = new TimelineLayoutTrack(content, 70.0, mute: false, isExpanded: false, Guid.NewGuid(), editor);
         Register(timelineLayoutTrack);
         return timelineLayoutTrack;
     }
 
-    public TimelineLayoutAnimationTrack IQ(DesignTimeContentObject content, DesignTimeContentObject animationParent)
+    public TimelineLayoutAnimationTrack CreateAnimationTrack(DesignTimeContentObject content, DesignTimeContentObject animationParent)
     {
         var animationTrack = new TimelineLayoutAnimationTrack(content, animationParent, 40.0, editor);
         Register(animationTrack);
@@ -160,7 +160,7 @@ internal sealed class TimelineLayoutMap
     /// every registered item that passes IsAvailable for the id. The result is a lazy query over
     /// the live dictionary, so enumerate it before changing registrations.
     /// </summary>
-    public IEnumerable<TimelineLayoutItem> IQ(Guid id)
+    public IEnumerable<TimelineLayoutItem> FindItems(Guid id)
     {
         bool canbecontained(TimelineLayoutItem item)
         {
@@ -185,7 +185,7 @@ internal sealed class TimelineLayoutMap
     /// Returns the first existing child track for the group, even for a blocked function class. A
     /// new track is created and attached only when none exists and the class is not blocked.
     /// </summary>
-    internal TimelineLayoutTrack IQ(TimelineLayoutItem item, LayoutGroup group)
+    internal TimelineLayoutTrack GetOrCreateTrack(TimelineLayoutItem item, LayoutGroup group)
     {
         foreach (TimelineLayoutTrack child in item.Children)
         {
@@ -193,10 +193,10 @@ internal sealed class TimelineLayoutMap
             if (timelineLayoutTrack.Group != null && timelineLayoutTrack.Group.ID == group.ID)
                 return timelineLayoutTrack;
         }
-        // Merge rule from chp: the caller gets null and must fall back to the parent track.
-        if (chp.Contains<IDeviceFunctionClass>(group.FunctionClass))
+        // Merge rule from ClassesWithoutChildTracks: the caller gets null and must fall back to the parent track.
+        if (ClassesWithoutChildTracks.Contains<IDeviceFunctionClass>(group.FunctionClass))
             return null;
-        var timelineLayoutTrack2 = IQ(group);
+        var timelineLayoutTrack2 = CreateTrack(group);
         item.AddChild(timelineLayoutTrack2);
         return timelineLayoutTrack2;
     }
@@ -205,9 +205,9 @@ internal sealed class TimelineLayoutMap
     /// Unlike the method above, a blocked function class returns null before existing tracks are
     /// checked. Otherwise it returns every matching track, never an empty list.
     /// </summary>
-    internal IList<TimelineLayoutTrack> ivb(TimelineLayoutItem item, LayoutGroup group)
+    internal IList<TimelineLayoutTrack> GetOrCreateTracks(TimelineLayoutItem item, LayoutGroup group)
     {
-        if (chp.Contains<IDeviceFunctionClass>(group.FunctionClass))
+        if (ClassesWithoutChildTracks.Contains<IDeviceFunctionClass>(group.FunctionClass))
             return null;
         var list = new List<TimelineLayoutTrack>();
         foreach (TimelineLayoutTrack child in item.Children)
@@ -218,14 +218,14 @@ internal sealed class TimelineLayoutMap
         }
         if (list.Count == 0)
         {
-            var timelineLayoutTrack2 = IQ(group);
+            var timelineLayoutTrack2 = CreateTrack(group);
             item.AddChild(timelineLayoutTrack2);
             list.Add(timelineLayoutTrack2);
         }
         return list;
     }
 
-    internal void ivc(TimelineLayoutItem item, LayoutGroup group)
+    internal void RemoveTracks(TimelineLayoutItem item, LayoutGroup group)
     {
         // The array is a snapshot, because removing children while iterating item.Children
         // directly would change the collection under the loop.
@@ -238,7 +238,7 @@ internal sealed class TimelineLayoutMap
             {
                 item.RemoveChild(timelineLayoutTrack);
                 // Detached tracks are also dropped from the index so their ids can be reused.
-                IQ(timelineLayoutTrack);
+                Unregister(timelineLayoutTrack);
             }
         }
     }
@@ -247,7 +247,7 @@ internal sealed class TimelineLayoutMap
     /// Registration order is the object, then its animation tracks, then its children recursively,
     /// so the whole subtree becomes findable by id.
     /// </summary>
-    internal void QQ(TimelineLayoutObject layoutObject)
+    internal void RegisterRecursive(TimelineLayoutObject layoutObject)
     {
         Register(layoutObject);
         if (layoutObject is TimelineLayoutItem timelineLayoutItem)
@@ -259,7 +259,7 @@ internal sealed class TimelineLayoutMap
         }
         foreach (TimelineLayoutObject child in layoutObject.Children)
         {
-            QQ(child);
+            RegisterRecursive(child);
         }
     }
 

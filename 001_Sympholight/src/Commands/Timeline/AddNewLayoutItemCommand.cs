@@ -387,7 +387,7 @@ namespace Sympholight.Commands.Timeline
                         {
                             if (!TimeLineEditor.ContainsAnimation(animation, itemView.AnimationTracks))
                             {
-                                TimelineLayoutAnimationTrack newTrack = editor.LayoutMap.IQ(animation, obj);
+                                TimelineLayoutAnimationTrack newTrack = editor.LayoutMap.CreateAnimationTrack(animation, obj);
                                 itemView.AddAnimationTrack(newTrack);
                             }
                         }

@@ -161,7 +161,7 @@ namespace Sympholight.Commands.Timeline
                 // The content must exist before the layout item is created from it; the temporary
                 // reference is released once the item holds its own.
                 var op = ReadPersistentContentItems(persistentItem.ContentID);
-                TimelineLayoutItem layout = _editor.LayoutMap.IQ(persistentItem, _designTimeContent, _editor);
+                TimelineLayoutItem layout = _editor.LayoutMap.Persistent2LayoutObject(persistentItem, _designTimeContent, _editor);
                 op?.Release();
                 _editor.AddGroupToTimeline(layout, track);
                 _editor.UpdateScrollRange();

@@ -158,7 +158,7 @@ namespace Sympholight.Commands.Timeline
                 }
                 else
                 {
-                    newTrack = _editor.LayoutMap.IQ(_trackContent, _designTimeContent);
+                    newTrack = _editor.LayoutMap.Persistent2LayoutObject(_trackContent, _designTimeContent);
 
                     if (newTrack == null)
                     {
@@ -201,12 +201,12 @@ namespace Sympholight.Commands.Timeline
             if (_groupId != Guid.Empty)
             {
                 var group = _editor.LayoutEditor.FindGroupInLayout(_groupLayoutId, _groupId);
-                newTrack = _editor.LayoutMap.IQ(group, _newTrackGuid);
+                newTrack = _editor.LayoutMap.DuplicateLayoutObject(group, _newTrackGuid);
             }
 
             else if (_groupContent != null)
             {
-                newTrack = _editor.LayoutMap.IQ(_groupContent, _newTrackGuid);
+                newTrack = _editor.LayoutMap.DuplicateLayoutObject(_groupContent, _newTrackGuid);
             }
 
             if (newTrack != null)

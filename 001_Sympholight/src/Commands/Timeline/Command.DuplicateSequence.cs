@@ -98,7 +98,7 @@ namespace Sympholight.Commands.Timeline
 
                 // also restore the layout item of the duplicated sequence
                 if (_persistentNewLayoutItem != null &&
-                    A.PersistentTimelineLayoutModelReader.IQ(_persistentNewLayoutItem, _designTimeContentModel, _editor, null, out var layoutItem))
+                    A.PersistentTimelineLayoutModelReader.ReadItem(_persistentNewLayoutItem, _designTimeContentModel, _editor, null, out var layoutItem))
                 {
                     // The restored layout item is registered under its content ID so the timeline
                     // shows the duplicate again.

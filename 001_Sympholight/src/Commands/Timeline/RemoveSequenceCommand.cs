@@ -113,7 +113,7 @@ namespace Sympholight.Commands.Timeline
                 }
                 reader.ResolvePendingProperties();
 
-                if (_layoutItemData != null && A.PersistentTimelineLayoutModelReader.IQ(_layoutItemData, _designTimeContent, _editor, null, out TimelineLayoutItem layoutItem))
+                if (_layoutItemData != null && A.PersistentTimelineLayoutModelReader.ReadItem(_layoutItemData, _designTimeContent, _editor, null, out TimelineLayoutItem layoutItem))
                 {
                     _editor.Model.LayoutDict[layoutItem.ContentID] = layoutItem;
                 }

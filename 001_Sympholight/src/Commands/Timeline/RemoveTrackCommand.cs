@@ -67,7 +67,7 @@ namespace Sympholight.Commands.Timeline
             if (_index >= 0 && _trackData != null)
             {
                 TimelineLayoutItem parent = _editor.FindTreeItemFromTimeline(m_layoutParentId) as TimelineLayoutItem;
-                TimelineLayoutTrack track = A.PersistentTimelineLayoutModelReader.IQ(_trackData, m_designTimeContext, _editor, null);
+                TimelineLayoutTrack track = A.PersistentTimelineLayoutModelReader.ReadTrack(_trackData, m_designTimeContext, _editor, null);
                 if (parent != null && track != null)
                 {
                     _editor.InsertTrackInTimeline(parent, track, _index);

@@ -101,7 +101,7 @@ namespace Sympholight.EffectTemplateLibrary.DataModel
             {
                 // Only the first stored layout is used and any others are ignored. It produces the
                 // layout item that is later replaced by a clone.
-                A.PersistentTimelineLayoutModelReader.IQ(persistentTimelineLayoutModel.Layouts[0], designTimeContent, timelineEditor, null, out layoutItem);
+                A.PersistentTimelineLayoutModelReader.ReadItem(persistentTimelineLayoutModel.Layouts[0], designTimeContent, timelineEditor, null, out layoutItem);
             }
 
             if (loadedObjects != null && loadedObjects.Count > 0)
@@ -394,7 +394,7 @@ namespace Sympholight.EffectTemplateLibrary.DataModel
 
             // The new item is anchored to both ends so that it stretches to the length of the
             // placed template.
-            TimelineLayoutItem newItem = layoutItem.Editor.LayoutMap.IQ(layoutItem, replacementMap);
+            TimelineLayoutItem newItem = layoutItem.Editor.LayoutMap.CopyItem(layoutItem, replacementMap);
 
             newItem.Content = effectClone;
             newItem.IsAnchoredLeft = true;

@@ -17,7 +17,7 @@ namespace Sympholight.Timeline.Control
 
         internal TimelineLayoutItem Create()
         {
-            return _editor.LayoutMap.IQ(_editor.CurrentSequence);
+            return _editor.LayoutMap.CreateItem(_editor.CurrentSequence);
         }
     }
 }

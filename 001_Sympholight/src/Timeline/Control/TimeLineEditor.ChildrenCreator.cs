@@ -37,7 +37,7 @@ namespace Sympholight.Timeline.Control
                 {
                     if (!ContainsAnimation(animation, item.AnimationTracks))
                     {
-                        item.AddAnimationTrack(_editor.LayoutMap.IQ(animation, content));
+                        item.AddAnimationTrack(_editor.LayoutMap.CreateAnimationTrack(animation, content));
                     }
                 }
             }
@@ -52,10 +52,10 @@ namespace Sympholight.Timeline.Control
                 {
                     foreach (var child in oldTrack.Children.ToArray())
                     {
-                        _editor.LayoutMap.IQ(child);
+                        _editor.LayoutMap.Unregister(child);
                     }
 
-                    _editor.LayoutMap.IQ(oldTrack);
+                    _editor.LayoutMap.Unregister(oldTrack);
                     item.RemoveChild(oldTrack);
                 }
 
@@ -77,14 +77,14 @@ namespace Sympholight.Timeline.Control
 
             private TimelineLayoutItem AddTrack(TimelineLayoutItem item, DesignTimeContentObject layeredEffect, DesignTimeContentObject content)
             {
-                var track = _editor.LayoutMap.iuz(layeredEffect);
+                var track = _editor.LayoutMap.CreateTrack(layeredEffect);
                 item.AddChild(track);
                 if (content == null)
                 {
                     return null;
                 }
 
-                var child = _editor.LayoutMap.IQ(content);
+                var child = _editor.LayoutMap.CreateItem(content);
                 track.AddChild(child);
                 child.RestoreFromContent();
                 Execute(child);

@@ -24,7 +24,7 @@ namespace Sympholight.Timeline.Control
                 {
                     foreach (var group in layout.Groups)
                     {
-                        _editor.LayoutMap.IQ(sequenceLayout, group);
+                        _editor.LayoutMap.GetOrCreateTrack(sequenceLayout, group);
                     }
                 }
             }

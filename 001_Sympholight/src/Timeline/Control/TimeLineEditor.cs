@@ -229,7 +229,7 @@ namespace Sympholight.Timeline.Control
 
         public void AddAnimationToItem(DesignTimeContentObject animation, TimelineLayoutItem item)
         {
-            var animationLayoutTrack = LayoutMap.IQ(animation, item.Content);
+            var animationLayoutTrack = LayoutMap.CreateAnimationTrack(animation, item.Content);
             item.AddAnimationTrack(animationLayoutTrack);
         }
 
@@ -387,7 +387,7 @@ namespace Sympholight.Timeline.Control
 
         public TimelineLayoutItem CreateLayoutItem(Torverex.Content.Model.DesignTimeContentObject effect, long length)
         {
-            var item = m_layoutMap.QQ(effect, Constants.DefaultStartPosition, length);
+            var item = m_layoutMap.CreateItem(effect, Constants.DefaultStartPosition, length);
 
             if (effect.Type.ContentClass.IsKindOf(LayeredEffect.Class))
             {
@@ -403,7 +403,7 @@ namespace Sympholight.Timeline.Control
 
         public TimelineLayoutItem GetClone(TimelineLayoutItem layoutItem, Dictionary<Torverex.Content.Model.DesignTimeContentObject, Torverex.Content.Model.DesignTimeContentObject> mapping)
         {
-            var cloneItem = LayoutMap.IQ(layoutItem, mapping, Constants.WithChildren);
+            var cloneItem = LayoutMap.CopyAndRegisterItem(layoutItem, mapping, Constants.WithChildren);
             // Fade configs the layout clone did not carry over are looked up in the mapping; if
             // absent they end up null.
             if (layoutItem.FadeInConfig != null && cloneItem.FadeInConfig == null)
@@ -587,7 +587,7 @@ namespace Sympholight.Timeline.Control
             {
                 // remember current layout
 
-                var clone = m_layoutMap.IQ(CurrentSequenceLayout, mapping);
+                var clone = m_layoutMap.CopyItem(CurrentSequenceLayout, mapping);
 
                 if (clone != null)
                 {
@@ -690,7 +690,7 @@ namespace Sympholight.Timeline.Control
             DisableModifiedFlagMonitoring();
             layoutItem.ValidateExternalReferences();
             trackItem.AddChild(layoutItem);
-            LayoutMap.QQ(trackItem);
+            LayoutMap.RegisterRecursive(trackItem);
             new TrackLayerCreator(m_viewModel, CurrentSequenceLayout, m_observer).CreateTrackLayers(HideTracksForOtherLayouts, LayoutModel);
 
             // Three destinations: group sequence items rewrite the sequence item list, background
@@ -847,7 +847,7 @@ namespace Sympholight.Timeline.Control
 
         internal TimelineLayoutItem GetItemClone(TimelineLayoutItem item, Dictionary<Torverex.Content.Model.DesignTimeContentObject, Torverex.Content.Model.DesignTimeContentObject> mapping)
         {
-            return m_layoutMap.IQ(item, mapping);
+            return m_layoutMap.CopyItem(item, mapping);
         }
 
         internal void UpdateCurrentSelectedItems(bool forceTrackRecreation = false)
@@ -955,7 +955,7 @@ namespace Sympholight.Timeline.Control
                 // assign the item to current sequence and build Timeline layer items
                 CurrentSequence = item;
                 UpdateReachableObjects();
-                LayoutMap.IQ(this);
+                LayoutMap.Initialize(this);
                 // The layout is cleared while the view is reset and rebuilt so handlers that check
                 // it skip the half-built state; it is assigned again only after the layers exist.
                 CurrentSequenceLayout = null;
@@ -1054,7 +1054,7 @@ namespace Sympholight.Timeline.Control
 
             if (removed)
             {
-                LayoutMap.IQ(track);
+                LayoutMap.Unregister(track);
                 ApplyTrackVisibility();
                 Model.IsDirty = true;
             }
@@ -1394,12 +1394,12 @@ namespace Sympholight.Timeline.Control
         {
             foreach (var pair in Model.LayoutDict)
             {
-                LayoutMap.IQ(pair.Value, group);
+                LayoutMap.GetOrCreateTrack(pair.Value, group);
             }
 
             if (CurrentSequenceLayout != null)
             {
-                LayoutMap.IQ(CurrentSequenceLayout, group);
+                LayoutMap.GetOrCreateTrack(CurrentSequenceLayout, group);
             }
 
             group.NameChanged += HandleLayoutNameChange;
@@ -1412,7 +1412,7 @@ namespace Sympholight.Timeline.Control
         /// </summary>
         private TimelineEffectItem CreateTrackLayerEffectItem(Torverex.Content.Model.DesignTimeContentObject effect, long length)
         {
-            var item = LayoutMap.QQ(effect, Constants.DefaultStartPosition, length);
+            var item = LayoutMap.CreateItem(effect, Constants.DefaultStartPosition, length);
             item.FadeInConfig = effect.Owner.CreateObject(FadeConfiguration.Type);
             item.FadeOutConfig = effect.Owner.CreateObject(FadeConfiguration.Type);
 
@@ -1705,10 +1705,10 @@ namespace Sympholight.Timeline.Control
                 }
 
                 // Called for every child, including non-track children where the cast yields null.
-                LayoutMap.IQ(track);
+                LayoutMap.Unregister(track);
             }
 
-            LayoutMap.IQ(layoutItem);
+            LayoutMap.Unregister(layoutItem);
             layoutItem.ReleaseItemReferences();
         }
 
@@ -1737,12 +1737,12 @@ namespace Sympholight.Timeline.Control
         {
             foreach (var pair in Model.LayoutDict)
             {
-                LayoutMap.ivc(pair.Value, group);
+                LayoutMap.RemoveTracks(pair.Value, group);
             }
 
             if (CurrentSequenceLayout != null)
             {
-                LayoutMap.ivc(CurrentSequenceLayout, group);
+                LayoutMap.RemoveTracks(CurrentSequenceLayout, group);
             }
 
             group.NameChanged -= HandleLayoutNameChange;
@@ -1779,7 +1779,7 @@ namespace Sympholight.Timeline.Control
                 var updatedCount = 0;
                 if (sender is Guid id)
                 {
-                    foreach (var item in LayoutMap.IQ(id))
+                    foreach (var item in LayoutMap.FindItems(id))
                     {
                         m_observer.InvalidateThumbnails(item?.ItemViewModel);
                         m_observer.RenderVisibleClipItemThumbnails(item?.ItemViewModel);
@@ -1808,7 +1808,7 @@ namespace Sympholight.Timeline.Control
                 {
                     if (!ContainsAnimation(animation, layoutItem.AnimationTracks))
                     {
-                        var animationTrack = LayoutMap.IQ(animation, animator);
+                        var animationTrack = LayoutMap.CreateAnimationTrack(animation, animator);
                         layoutItem.AddAnimationTrack(animationTrack);
                     }
                 }

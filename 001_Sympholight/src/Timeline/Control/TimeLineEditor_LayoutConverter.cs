@@ -35,7 +35,7 @@ namespace Sympholight.Timeline.Control
             /// </summary>
             public TimelineLayoutItem ConvertFromSktx()
             {
-                var sequence = m_layoutMap.IQ(m_sequence);
+                var sequence = m_layoutMap.CreateItem(m_sequence);
                 AddLayoutsFromLayoutEditor(sequence);
                 AddForEachSequence(sequence);
                 return sequence;
@@ -100,9 +100,9 @@ namespace Sympholight.Timeline.Control
                     {
                         // Groups whose function class is in NonTimelineFunctionClasses get no
                         // timeline track.
-                        if (!A.TimelineLayoutMap.chp.Contains(group.FunctionClass))
+                        if (!A.TimelineLayoutMap.ClassesWithoutChildTracks.Contains(group.FunctionClass))
                         {
-                            var track = m_layoutMap.IQ(group);
+                            var track = m_layoutMap.CreateTrack(group);
                             sequenceItem.AddChild(track);
                         }
                     }
@@ -142,11 +142,11 @@ namespace Sympholight.Timeline.Control
 
                 if (track == null)
                 {
-                    track = m_layoutMap.iuz(sequenceContained);
+                    track = m_layoutMap.CreateTrack(sequenceContained);
                     sequenceItem.AddChild(track);
                 }
 
-                var item = m_layoutMap.IQ(sequenceContained);
+                var item = m_layoutMap.CreateItem(sequenceContained);
                 track.AddChild(item);
                 if (sequenceContained.Type.ContentClass.IsKindOf(PropertyAnimator.Class))
                 {
@@ -161,7 +161,7 @@ namespace Sympholight.Timeline.Control
                 foreach (var effect in sequenceContained.GetPropertyValue<CollectionPropertyValue<DesignTimeContentObject>, IList<RuntimeContentObject>>(
                    PropertyAnimator.PropertyAnimations))
                 {
-                    var track = m_layoutMap.IQ(effect, sequenceContained);
+                    var track = m_layoutMap.CreateAnimationTrack(effect, sequenceContained);
                     sequenceItem.AddAnimationTrack(track);
                 }
             }
@@ -185,7 +185,7 @@ namespace Sympholight.Timeline.Control
 
                 if (effectTrack == null)
                 {
-                    effectTrack = m_layoutMap.iuz(layeredEffect);
+                    effectTrack = m_layoutMap.CreateTrack(layeredEffect);
                     sequenceItem.AddChild(effectTrack);
                 }
 
@@ -215,7 +215,7 @@ namespace Sympholight.Timeline.Control
 
                     // The item spans the whole sequence, from 0 to its length, and both anchors
                     // are cleared.
-                    var effectItem = m_layoutMap.QQ(layeredEffect, 0, sequenceItem.Length);
+                    var effectItem = m_layoutMap.CreateItem(layeredEffect, 0, sequenceItem.Length);
 
                     effectItem.IsAnchoredLeft = false;
                     effectItem.IsAnchoredRight = false;

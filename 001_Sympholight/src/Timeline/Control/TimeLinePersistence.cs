@@ -126,7 +126,7 @@ namespace Sympholight.Timeline.Control
 
 			if (LayoutDict.TryGetValue(itemID, out TimelineLayoutItem layoutItem))
 			{
-				result = Editor.LayoutMap.IQ(layoutItem, designTimeMapping, true);
+				result = Editor.LayoutMap.CopyAndRegisterItem(layoutItem, designTimeMapping, true);
 			}
 
 			//if nothing has been found, use an empty layoutItem
