@@ -61,7 +61,7 @@ internal sealed class PersistentTimelineLayoutModelReader : IPersistentModelRead
         // false is the only signal the caller gets.
         if (!(persistentModel is PersistentTimelineLayoutModel) || persistentModel.Version != 1608)
         {
-            log.Warn((object)"Timeline model load error because of wrong version!");
+            log.Warn("Timeline model load error because of wrong version!");
             return false;
         }
 
@@ -179,7 +179,7 @@ internal sealed class PersistentTimelineLayoutModelReader : IPersistentModelRead
             }
             else
             {
-                ShowFileManager.Log.Warn((object)"Load timeline layout model failed because related content is missing.");
+                ShowFileManager.Log.Warn("Load timeline layout model failed because related content is missing.");
                 result = false;
             }
         }
@@ -211,7 +211,7 @@ internal sealed class PersistentTimelineLayoutModelReader : IPersistentModelRead
                 // the track is skipped with a warning.
                 if (persistentTrack.GroupID == Guid.Empty || persistentTrack.GroupLayout == null)
                 {
-                    ShowFileManager.Log.Warn((object)"Timeline layout model error: invalid track configuration.");
+                    ShowFileManager.Log.Warn("Timeline layout model error: invalid track configuration.");
                     return null;
                 }
 
@@ -233,7 +233,7 @@ internal sealed class PersistentTimelineLayoutModelReader : IPersistentModelRead
         }
         catch
         {
-            ShowFileManager.Log.Warn((object)"Timeline layout model error: invalid track configuration.");
+            ShowFileManager.Log.Warn("Timeline layout model error: invalid track configuration.");
         }
 
         return track;
@@ -268,7 +268,7 @@ internal sealed class PersistentTimelineLayoutModelReader : IPersistentModelRead
             }
         }
 
-        ShowFileManager.Log.Warn((object)"Sympholight group load error: LayoutGroup not found.");
+        ShowFileManager.Log.Warn("Sympholight group load error: LayoutGroup not found.");
         return null;
     }
 }
