@@ -26,7 +26,7 @@ public partial class DeviceDataFactory : SpecificTypeDataFactory
         List<IPropertyDataAccessor> list = new List<IPropertyDataAccessor>();
         if ((object)config != null)
         {
-            if ((object)config is ENet1DeviceConfiguration)
+            if (config is ENet1DeviceConfiguration)
             {
                 AddPropertyAccessor(config, ENet1DeviceConfiguration.SoftwareVersionProperty, A.MF.IQ(160769), list, null, null);
                 AddPropertyAccessor(config, ENet1DeviceConfiguration.IpAddressProperty, A.MF.IQ(160820), list, null, null);
@@ -34,7 +34,7 @@ public partial class DeviceDataFactory : SpecificTypeDataFactory
                 // matching the same pattern in every device branch below.
                 AddPropertyAccessor(config, ENet1DeviceConfiguration.MacAddressProperty, A.MF.IQ(160820), list, MacToStringConverter, null);
             }
-            else if ((object)config is ENet2DeviceConfigurationLegacy)
+            else if (config is ENet2DeviceConfigurationLegacy)
             {
                 AddPropertyAccessor(config, ENet2DeviceConfigurationLegacy.SoftwareVersionProperty, A.MF.IQ(160769), list, null, null);
                 AddPropertyAccessor(config, ENet2DeviceConfigurationLegacy.HardwareVersionProperty, A.MF.IQ(160769), list, null, null);
@@ -42,7 +42,7 @@ public partial class DeviceDataFactory : SpecificTypeDataFactory
                 AddPropertyAccessor(config, ENet2DeviceConfigurationLegacy.SubnetMaskProperty, A.MF.IQ(160820), list, null, null);
                 AddPropertyAccessor(config, ENet2DeviceConfigurationLegacy.MacAddressProperty, A.MF.IQ(160820), list, MacToStringConverter, null);
             }
-            else if ((object)config is ENet2DeviceConfigurationSympl)
+            else if (config is ENet2DeviceConfigurationSympl)
             {
                 AddPropertyAccessor(config, ENet2DeviceConfigurationSympl.SoftwareVersionProperty, A.MF.IQ(160769), list, null, null);
                 AddPropertyAccessor(config, ENet2DeviceConfigurationSympl.HardwareVersionProperty, A.MF.IQ(160769), list, null, null);
@@ -51,7 +51,7 @@ public partial class DeviceDataFactory : SpecificTypeDataFactory
                 AddPropertyAccessor(config, ENet2DeviceConfigurationSympl.SubnetMaskProperty, A.MF.IQ(160820), list, null, null);
                 AddPropertyAccessor(config, ENet2DeviceConfigurationSympl.MacAddressProperty, A.MF.IQ(160820), list, MacToStringConverter, null);
             }
-            else if ((object)config is ENet2DeviceConfigurationSympholight || (object)config is LocalDeviceConfigurationSympholight)
+            else if (config is ENet2DeviceConfigurationSympholight || config is LocalDeviceConfigurationSympholight)
             {
                 // Both values are read once up front because they decide which of the rows below
                 // are added; the hardware base is tested both as a bit mask and as exact values.
@@ -117,7 +117,7 @@ public partial class DeviceDataFactory : SpecificTypeDataFactory
                 AddPropertyAccessor(config, ENet2DeviceConfigurationSympholight.SubnetMaskProperty, A.MF.IQ(160820), list, null, null);
                 AddPropertyAccessor(config, ENet2DeviceConfigurationSympholight.MacAddressProperty, A.MF.IQ(160820), list, MacToStringConverter, null);
             }
-            else if ((object)config is DaliDeviceConfiguration)
+            else if (config is DaliDeviceConfiguration)
             {
                 AddPropertyAccessor(config, (PropertyDescriptor<string>)config.NameProperty, A.MF.IQ(160968), list, null, null);
                 AddPropertyAccessor(config, DaliDeviceConfiguration.DeviceType, A.MF.IQ(160968), list, null, null);
