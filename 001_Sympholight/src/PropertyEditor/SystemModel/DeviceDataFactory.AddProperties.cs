@@ -62,7 +62,7 @@ namespace Sympholight.PropertyEditor.SystemModel
             if (system != null)
             {
                 // Add the observable data.
-                data.AddRange(IQ(system));
+                data.AddRange(AddAddressProperties(system));
             }
 
             // Depending on whether we're online,
@@ -73,7 +73,7 @@ namespace Sympholight.PropertyEditor.SystemModel
                 EnumerateLiveDeviceProperties(managedDevice.LiveDevice, data);
 
                 // Get the managed device's data.
-                IQ(managedDevice, data);
+                AddManagementProperties(managedDevice, data);
 
                 // System device data overrides managed data.
                 if (managedDevice.LiveDevice != null)
@@ -250,7 +250,7 @@ namespace Sympholight.PropertyEditor.SystemModel
         }
 
         /// <summary>
-        /// The IQ.
+        /// The AddProperties.
         /// </summary>
         /// <param name="fixtureSelectionObject">The <see cref="FixtureSelectionObject"/>.</param>
         /// <returns>The <see cref="IEnumerable{IPropertyDataAccessor}"/>.</returns>
@@ -323,11 +323,11 @@ namespace Sympholight.PropertyEditor.SystemModel
         }
 
         /// <summary>
-        /// The IQ.
+        /// The AddAddressProperties.
         /// </summary>
         /// <param name="systemDevice">The <see cref="ISystemDevice"/>.</param>
         /// <returns>The <see cref="IEnumerable{IPropertyDataAccessor}"/>.</returns>
-        private IEnumerable<IPropertyDataAccessor> IQ(ISystemDevice systemDevice)
+        private IEnumerable<IPropertyDataAccessor> AddAddressProperties(ISystemDevice systemDevice)
         {
             var data = new List<IPropertyDataAccessor>();
             foreach (IBusInterface bus in systemDevice.BusInterfaces)
@@ -417,13 +417,13 @@ namespace Sympholight.PropertyEditor.SystemModel
         }
 
         /// <summary>
-        /// The IQ.
+        /// The AddManagementProperties.
         /// </summary>
         /// <param name="managedDevice">The <see cref="IManagedDevice"/>.</param>
         /// <param name="data">The <see cref="List{IPropertyDataAccessor}"/>.</param>
         [SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "0", Justification = "Portable Source File")]
         [SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "1", Justification = "Portable Source File")]
-        private void IQ(IManagedDevice managedDevice, List<IPropertyDataAccessor> data)
+        private void AddManagementProperties(IManagedDevice managedDevice, List<IPropertyDataAccessor> data)
         {
             // Add the rows.
             AddDescriptor(managedDevice, "Identifier", "Identifier", "Management", data, null, false, null, "Unique device identifier.");
