@@ -117,19 +117,19 @@ namespace A
 
                 // All three keys must be present; checks run in order, so only the first missing
                 // key is reported.
-                if (!values.ContainsKey(DescriptorKey.QQ))
+                if (!values.ContainsKey(DescriptorKey.Luminance))
                 {
                     throw new FileFormatException(String.Format(MF.IQ(150073), offset));
                 }
                 else
                 {
-                    if (!values.ContainsKey(DescriptorKey.EE))
+                    if (!values.ContainsKey(DescriptorKey.A))
                     {
                         throw new FileFormatException(String.Format(MF.IQ(150205), offset));
                     }
                     else
                     {
-                        if (!values.ContainsKey(DescriptorKey.BR))
+                        if (!values.ContainsKey(DescriptorKey.B))
                         {
                             throw new FileFormatException(String.Format(MF.IQ(150332), offset));
                         }
@@ -138,9 +138,9 @@ namespace A
                             // The casts assume each value was read as a double; a value of another
                             // type throws InvalidCastException here.
                             result = new LabColor(
-                                (Double)values[DescriptorKey.QQ],
-                                (Double)values[DescriptorKey.EE],
-                                (Double)values[DescriptorKey.BR]);
+                                (Double)values[DescriptorKey.Luminance],
+                                (Double)values[DescriptorKey.A],
+                                (Double)values[DescriptorKey.B]);
                         }
                     }
                 }

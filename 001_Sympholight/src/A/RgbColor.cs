@@ -87,28 +87,28 @@ namespace A
                 }
 
                 // Missing keys are checked in order, so only the first one missing is reported.
-                if (!values.ContainsKey(DescriptorKey.GE))
+                if (!values.ContainsKey(DescriptorKey.Red))
                 {
                     throw new FileFormatException(String.Format(MF.IQ(151103), offset));
                 }
                 else
                 {
-                    if (!values.ContainsKey(DescriptorKey.OE))
+                    if (!values.ContainsKey(DescriptorKey.Green))
                     {
                         throw new FileFormatException(String.Format(MF.IQ(151239), offset));
                     }
                     else
                     {
-                        if (!values.ContainsKey(DescriptorKey.UE))
+                        if (!values.ContainsKey(DescriptorKey.Blue))
                         {
                             throw new FileFormatException(String.Format(MF.IQ(151379), offset));
                         }
                         else
                         {
                             result = new RgbColor(
-                                (Double)values[DescriptorKey.GE],
-                                (Double)values[DescriptorKey.OE],
-                                (Double)values[DescriptorKey.UE]);
+                                (Double)values[DescriptorKey.Red],
+                                (Double)values[DescriptorKey.Green],
+                                (Double)values[DescriptorKey.Blue]);
                         }
                     }
                 }

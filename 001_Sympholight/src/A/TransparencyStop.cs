@@ -95,28 +95,28 @@ namespace A
                     }
                 }
 
-                if (!values.ContainsKey(DescriptorKey.WE))
+                if (!values.ContainsKey(DescriptorKey.Location))
                 {
                     throw new FileFormatException(String.Format(MF.IQ(143893), offset));
                 }
                 else
                 {
-                    if (!values.ContainsKey(DescriptorKey.DS))
+                    if (!values.ContainsKey(DescriptorKey.Midpoint))
                     {
                         throw new FileFormatException(String.Format(MF.IQ(144025), offset));
                     }
                     else
                     {
-                        if (!values.ContainsKey(DescriptorKey.NS))
+                        if (!values.ContainsKey(DescriptorKey.Opacity))
                         {
                             throw new FileFormatException(String.Format(MF.IQ(151957), offset));
                         }
                         else
                         {
                             result = new TransparencyStop(
-                                (Int32)values[DescriptorKey.WE],
-                                (Int32)values[DescriptorKey.DS],
-                                (Double)values[DescriptorKey.NS]);
+                                (Int32)values[DescriptorKey.Location],
+                                (Int32)values[DescriptorKey.Midpoint],
+                                (Double)values[DescriptorKey.Opacity]);
                         }
                     }
                 }
