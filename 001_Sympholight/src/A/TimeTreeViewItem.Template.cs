@@ -7,7 +7,7 @@ using SK = Sympholight.Timeline.View.SubTimelineTrack;
 namespace A
 {
     /// <summary>
-    /// The half of the timeline's track tree item (TimeTreeViewItem, in SubTrack.cs) that was in no file: it
+    /// The half of the timeline's track tree item (TimeTreeViewItem, in TimeTreeViewItem.cs) that was in no file: it
     /// takes the template parts named by the class's TemplatePart attributes, adds the layer to its
     /// track and wires the header, resize handle, track-change and selection handlers of the other half.
     /// </summary>
