@@ -34,11 +34,11 @@ namespace A
 			}
 		}
 
-		public PasteSceneModel(SceneModel a, Torverex.Devices.Arrangement.LayoutGroup b, Sympholight.ContentTab.Scenes.SceneModelManager d)
-			: base(a)
+		public PasteSceneModel(SceneModel sceneModel, Torverex.Devices.Arrangement.LayoutGroup group, Sympholight.ContentTab.Scenes.SceneModelManager editor)
+			: base(sceneModel)
         {
-			Group = b;
-			Editor = d;
+			Group = group;
+			Editor = editor;
 			IList<IDeviceFunction> list = new List<IDeviceFunction>();
 			Group.Layout.GetFunctionsForItems(Group.Items, Group.FunctionClass, list);
 			ObservableRangeCollection<IDeviceFunction> items = new ObservableRangeCollection<IDeviceFunction>(list);
