@@ -365,9 +365,9 @@ namespace A
 			}
 			timeLineEditor.UndoRedoManager.RecordCommand(new MoveTriggerPointCommand(triggerPoint.TriggerPoint, positionMarker.Position * 100, new TriggerPointEditor(timeLineView), timeLineEditor.SetFocus));
 		}
-		public void SelectSection(int b)
+		public void SelectSection(int index)
 		{
-			timeLineEditor.SelectSection(b);
+			timeLineEditor.SelectSection(index);
 		}
 	}
 }
