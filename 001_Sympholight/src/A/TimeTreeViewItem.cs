@@ -97,9 +97,9 @@ namespace A
             }
         }
 
-        protected virtual void HandleTrackHeightChanged(double d)
+        protected virtual void HandleTrackHeightChanged(double height)
         {
-            this.TrackHeight = d;
+            this.TrackHeight = height;
         }
 
         /// <summary>
@@ -400,13 +400,13 @@ namespace A
         /// Heights below the minimum are replaced by a fallback value, which triggers this callback
         /// again; only accepted heights are written to the layer.
         /// </summary>
-        protected override void HandleTrackHeightChanged(double d)
+        protected override void HandleTrackHeightChanged(double height)
         {
-            if (d >= OF.iqe(47586))
+            if (height >= OF.iqe(47586))
             {
                 if (this.Layer != null)
                 {
-                    this.Layer.TrackHeight = d;
+                    this.Layer.TrackHeight = height;
                 }
             }
             else
