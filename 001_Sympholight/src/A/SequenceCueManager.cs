@@ -299,8 +299,8 @@ namespace A
 				timeLineEditor.UndoRedoManager.RecordCommand(new ChangeContentObjectPropertyCommand(sequenceObject.Owner, sequenceObject.ID, Sequence.PropertyLoopSegmentEnd.Identifier, 0L, timeLineEditor.SetFocus));
 				return;
 			}
-			TimelineTriggerItem qB = positionMarker.Content as TimelineTriggerItem;
-			if (qB == null)
+			TimelineTriggerItem triggerItem = positionMarker.Content as TimelineTriggerItem;
+			if (triggerItem == null)
 			{
 				return;
 			}
@@ -309,8 +309,8 @@ namespace A
 			try
 			{
 				ITransaction transaction = timeLineEditor.UndoRedoManager.StartTransaction();
-				timeLineEditor.UndoRedoManager.RecordCommand(new RemoveTriggerPointCommand(qB.TriggerPoint, timeLineEditor, timeLineEditor.SetFocus));
-				timeLineEditor.UndoRedoManager.RecordCommand(new ReleaseDesignTimeObjectCommand(sequenceObject.Owner, content, qB.TriggerPoint.ID, timeLineEditor.SetFocus));
+				timeLineEditor.UndoRedoManager.RecordCommand(new RemoveTriggerPointCommand(triggerItem.TriggerPoint, timeLineEditor, timeLineEditor.SetFocus));
+				timeLineEditor.UndoRedoManager.RecordCommand(new ReleaseDesignTimeObjectCommand(sequenceObject.Owner, content, triggerItem.TriggerPoint.ID, timeLineEditor.SetFocus));
 				timeLineEditor.UndoRedoManager.CommitTransaction(transaction);
 			}
 			catch (Exception ex)
