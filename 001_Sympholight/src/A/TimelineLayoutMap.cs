@@ -189,9 +189,8 @@ internal sealed class TimelineLayoutMap
     {
         foreach (TimelineLayoutTrack child in item.Children)
         {
-            TimelineLayoutTrack timelineLayoutTrack = child;
-            if (timelineLayoutTrack.Group != null && timelineLayoutTrack.Group.ID == group.ID)
-                return timelineLayoutTrack;
+            if (child.Group != null && child.Group.ID == group.ID)
+                return child;
         }
         // Merge rule from ClassesWithoutChildTracks: the caller gets null and must fall back to the parent track.
         if (ClassesWithoutChildTracks.Contains<IDeviceFunctionClass>(group.FunctionClass))
@@ -212,9 +211,8 @@ internal sealed class TimelineLayoutMap
         var list = new List<TimelineLayoutTrack>();
         foreach (TimelineLayoutTrack child in item.Children)
         {
-            TimelineLayoutTrack timelineLayoutTrack = child;
-            if (timelineLayoutTrack.Group != null && timelineLayoutTrack.Group.ID == group.ID)
-                list.Add(timelineLayoutTrack);
+            if (child.Group != null && child.Group.ID == group.ID)
+                list.Add(child);
         }
         if (list.Count == 0)
         {
