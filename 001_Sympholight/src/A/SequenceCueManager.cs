@@ -221,8 +221,7 @@ namespace A
 				// Each trigger gets a fresh marker on every redraw, and the stored Marker
 				// reference is replaced with the newly inserted one.
 				trigger.Refresh();
-				ExclusiveStopPosition exclusiveStopPosition = timeLineView.InsertMarker(trigger.PositionInMs / 100, trigger.Name);
-				trigger.Marker = exclusiveStopPosition;
+				trigger.Marker = timeLineView.InsertMarker(trigger.PositionInMs / 100, trigger.Name);
 			}
 		}
 		internal void InsertLoopMarkers()
