@@ -746,7 +746,7 @@ namespace A
             sectionViewModel.N(OPS.K(307920));
             // ReSharper disable once AssignNullToNotNullAttribute
             MenuResult pageViewModel =
-                new PageResult(Title, sectionViewModel.K(), HttpStatusCode.OK, null);
+                new PageResult(Title, sectionViewModel.TransformText(), HttpStatusCode.OK, null);
 
             return new[] { pageViewModel };
         }

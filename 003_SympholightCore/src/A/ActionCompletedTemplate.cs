@@ -11,7 +11,7 @@ namespace A {
 			this.info = info;
 		}
 
-		public string K() {
+		public string TransformText() {
 			this.WriteMessage("info", this.info);
 			this.WriteValues("detail", this.detail);
 			return this.GenerationEnvironment.ToString();

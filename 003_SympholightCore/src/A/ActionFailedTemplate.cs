@@ -11,7 +11,7 @@ namespace A {
 			this.error = error;
 		}
 
-		public string K() {
+		public string TransformText() {
 			this.WriteMessage("error", this.error);
 			this.WriteValues("detail", this.detail);
 			return this.GenerationEnvironment.ToString();

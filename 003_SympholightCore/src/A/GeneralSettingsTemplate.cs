@@ -34,7 +34,7 @@ namespace A {
 			this.PushIndent(indent);
 		}
 
-		public string K() {
+		public string TransformText() {
 			this.WriteMessage("error", this.errorMessage);
 			this.WriteMessage("info", this.infoMessage);
 			this.Write("<form method=\"post\">\r\n");

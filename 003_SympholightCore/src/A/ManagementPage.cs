@@ -84,8 +84,8 @@ namespace A {
           }
           if (performWebUpdate) {
             var htmlResponse = htmlCode.Equals((int)HttpStatusCode.OK)
-              ? new ActionCompletedTemplate(errorDetail, updateConfirmation).K()
-              : new ActionFailedTemplate(errorDetail, updateError).K();
+              ? new ActionCompletedTemplate(errorDetail, updateConfirmation).TransformText()
+              : new ActionFailedTemplate(errorDetail, updateError).TransformText();
             // The response is sent and closed before the restart, because the restart would
             // otherwise cut the client off without an answer.
             context.SendAndClose(htmlResponse, OPS.K(313542));

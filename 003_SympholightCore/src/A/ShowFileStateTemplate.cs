@@ -13,7 +13,7 @@ namespace A {
 			this.info = info;
 		}
 
-		public string K() {
+		public string TransformText() {
 			this.WriteMessage("error", this.error);
 			this.WriteMessage("info", this.info);
 			this.WriteValues("needsSaving", this.needsSaving);

@@ -27,7 +27,7 @@ namespace A {
 			this.PushIndent(indent);
 		}
 
-		public string K() {
+		public string TransformText() {
 			this.WriteValues("name", this.name, "saveTimestamp", this.saveTimestamp, "layoutInfo", this.layoutInfo, "deviceInfo", this.deviceInfo, "creditsInfo", this.creditsInfo, "devicesOffline", this.devicesOffline, "creditsNeeded", this.creditsNeeded, "contentInfo", this.contentInfo);
 			return this.GenerationEnvironment.ToString();
 		}

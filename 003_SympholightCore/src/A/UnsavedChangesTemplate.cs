@@ -9,7 +9,7 @@ namespace A {
 			this.isDirty = isDirty;
 		}
 
-		public string K() {
+		public string TransformText() {
 			this.WriteValues("isDirty", this.isDirty);
 			return this.GenerationEnvironment.ToString();
 		}

@@ -21,7 +21,7 @@ namespace A {
 			this.PushIndent(indent);
 		}
 
-		public string K() {
+		public string TransformText() {
 			this.WriteMessage("error", this.error);
 			this.WriteMessage("info", this.info);
 			this.WriteValues("webserverPort", this.webserverPort, "username", this.username, "validationFailure", this.validationFailure);

@@ -98,7 +98,7 @@ namespace SympholightCore.Http.Service
             var status = new UnsavedChangesTemplate(this.lifetimeManager.IsDirty);
 
             // add it
-            var result = new PageResult(this.Title, status.K(), HttpStatusCode.OK, null);
+            var result = new PageResult(this.Title, status.TransformText(), HttpStatusCode.OK, null);
 
             return new MenuResult[] { result };
         }

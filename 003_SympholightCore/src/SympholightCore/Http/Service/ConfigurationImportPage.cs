@@ -108,8 +108,8 @@ namespace SympholightCore.Http.Service
                 {
                     // return raw status value
                     var data = !loadedSuccessfully
-                        ? new ActionFailedTemplate(responseString, errorMessage).K()
-                        : new ActionCompletedTemplate(responseString, statusMessage).K();
+                        ? new ActionFailedTemplate(responseString, errorMessage).TransformText()
+                        : new ActionCompletedTemplate(responseString, statusMessage).TransformText();
 
                     httpContext.SendAndClose(data, EHC.H(285015));
                     return ContentManager.HandledResults;
@@ -120,7 +120,7 @@ namespace SympholightCore.Http.Service
             var status = new ShowFileStateTemplate(this.lifetimeManager.IsDirty, errorMessage, statusMessage);
 
             // add it
-            var result = new PageResult(this.Title, status.K(), HttpStatusCode.OK, null);
+            var result = new PageResult(this.Title, status.TransformText(), HttpStatusCode.OK, null);
 
             return new MenuResult[] { result };
         }

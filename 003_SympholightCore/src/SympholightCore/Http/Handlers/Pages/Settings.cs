@@ -194,7 +194,7 @@ namespace SympholightCore.Http.Handlers.Pages
 
 			MenuResult result = new PageResult(
 				Title,
-				editController.K(),
+				editController.TransformText(),
 				HttpStatusCode.OK,
 				onResponseSent);
 			return new[] { result };
@@ -315,7 +315,7 @@ namespace SympholightCore.Http.Handlers.Pages
 				// Either the local model or the distributed data hub having unsaved changes counts
 				// as unsaved.
 				var controller = new UnsavedChangesTemplate(modelLifetimeManager.IsDirty || ((IEditableModel)dataHubClient).IsDirty);
-				MenuResult result = new PageResult(Title, controller.K(), HttpStatusCode.OK, null);
+				MenuResult result = new PageResult(Title, controller.TransformText(), HttpStatusCode.OK, null);
 				return new[] { result };
 			}
 		}
@@ -499,7 +499,7 @@ namespace SympholightCore.Http.Handlers.Pages
 
 			MenuResult result = new PageResult(
 				Title,
-				edit.K(),
+				edit.TransformText(),
 				HttpStatusCode.OK,
 				null);
 			return new[] { result };
@@ -593,7 +593,7 @@ namespace SympholightCore.Http.Handlers.Pages
 				// an export falls through to show the normal page with its status.
 				if (isImportShow)
 				{
-					var result = !success ? new ActionFailedTemplate(statusString, showActionErrors).K() : new ActionCompletedTemplate(statusString, showActionStatus).K();
+					var result = !success ? new ActionFailedTemplate(statusString, showActionErrors).TransformText() : new ActionCompletedTemplate(statusString, showActionStatus).TransformText();
 					context.SendAndClose(result, OPS.K(313542));
 					return ContentManager.HandledResults;
 				}
@@ -603,7 +603,7 @@ namespace SympholightCore.Http.Handlers.Pages
 			var viewData = new ShowFileStateTemplate(needsSaving, showActionErrors, showActionStatus);
 			return new MenuResult[]
 			{
-				new PageResult(Title, viewData.K(), HttpStatusCode.OK, null),
+				new PageResult(Title, viewData.TransformText(), HttpStatusCode.OK, null),
 			};
 		}
 	}
