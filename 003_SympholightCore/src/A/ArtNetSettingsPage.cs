@@ -44,8 +44,8 @@ namespace A {
             }
         }
 
-        public MenuResult[] GetPages(HttpContext context, Menu state, string subPath,
-                bool flag, NameValueCollection formData) {
+        public MenuResult[] GetPages(HttpContext context, Menu menu, string url,
+                bool hasUsers, NameValueCollection formData) {
             string failureMessage = null;
             string successMessage = null;
             // Settings change only on a POST whose form field carries this page's own uri value;

@@ -58,8 +58,8 @@ namespace A {
             }
         }
 
-        public MenuResult[] GetPages(HttpContext context, Menu state, string subPath,
-                bool flag, NameValueCollection formData) {
+        public MenuResult[] GetPages(HttpContext context, Menu menu, string url,
+                bool hasUsers, NameValueCollection formData) {
             string failureMessage = null;
             string successMessage = null;
             if (context.Request.HttpMethod == HttpMethod.Post) {

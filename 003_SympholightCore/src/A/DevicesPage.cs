@@ -44,11 +44,11 @@ namespace A {
       }
     }
 
-    public MenuResult[] GetPages(HttpContext context, Menu state, string subPath,
-        bool flag, NameValueCollection formData) {
+    public MenuResult[] GetPages(HttpContext context, Menu menu, string url,
+        bool hasUsers, NameValueCollection formData) {
       // Only the root and one specific sub-path are served. Any other sub-path is declined with
       // null.
-      if (!string.IsNullOrEmpty(subPath) && subPath != OPS.K(149850)) {
+      if (!string.IsNullOrEmpty(url) && url != OPS.K(149850)) {
         return null;
       }
       // Fetched once, so the action lookup and the listing work on the same set of interfaces.

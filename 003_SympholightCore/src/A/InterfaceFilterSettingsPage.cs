@@ -58,17 +58,17 @@ namespace A {
     /// <inheritdoc/>
     public bool ReadsFormData { get { return true; } }
     /// <inheritdoc/>
-    public MenuResult[] GetPages(SympholightCore.Http.Core.HttpContext context, Menu io, string requestUri, bool isPartialRequest, NameValueCollection queryParams) {
+    public MenuResult[] GetPages(SympholightCore.Http.Core.HttpContext context, Menu menu, string url, bool hasUsers, NameValueCollection formData) {
       string changeConfirm = null;
       string changeError = null;
       // Settings change only on a POST that carries the expected action value; a GET just shows
       // the current values.
-      if (queryParams != null && queryParams[OPS.K(307668)] == OPS.K(317167) && context.Request.HttpMethod == HttpMethod.Post) {
+      if (formData != null && formData[OPS.K(307668)] == OPS.K(317167) && context.Request.HttpMethod == HttpMethod.Post) {
         // Lists may be separated by commas, spaces or both, and empty items are dropped; a missing
         // field becomes an empty list, which clears that setting.
-        var ipsE = queryParams[OPS.K(317200)]?.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries) ?? new string[0];
-        var ipsA = queryParams[OPS.K(317221)]?.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries) ?? new string[0];
-        var ip = queryParams[OPS.K(317246)] ?? string.Empty;
+        var ipsE = formData[OPS.K(317200)]?.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries) ?? new string[0];
+        var ipsA = formData[OPS.K(317221)]?.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries) ?? new string[0];
+        var ip = formData[OPS.K(317246)] ?? string.Empty;
         foreach (var ad in ipsE) {
           // One bad address rejects the whole change, and the error names the first invalid entry
           // found.

@@ -49,11 +49,11 @@ namespace A {
     public bool ReadsFormData => true;
 
     /// <inheritdoc/>
-    public MenuResult[] GetPages(SympholightCore.Http.Core.HttpContext context, Menu io, string requestUri, bool isPartialRequest, NameValueCollection queryParams) {
+    public MenuResult[] GetPages(SympholightCore.Http.Core.HttpContext context, Menu menu, string url, bool hasUsers, NameValueCollection formData) {
       // Both upload routes share the receiving code below; only the web route answers on its own
       // and then restarts instead of building the normal section pages.
-      bool performUpdate = requestUri == OPS.K(313436);
-      bool performWebUpdate = requestUri == OPS.K(313485);
+      bool performUpdate = url == OPS.K(313436);
+      bool performWebUpdate = url == OPS.K(313485);
       string restartError = null;
       string restartConfirmation = null;
       string poweroffError = null;
@@ -99,7 +99,7 @@ namespace A {
           }
         }
         // Perform any actual behaviors.
-        string requestedOp = queryParams[OPS.K(313561)];
+        string requestedOp = formData[OPS.K(313561)];
         if (requestedOp == OPS.K(313574)) {
           if (this.platform.CanRestart) {
             restartConfirmation = OPS.K(313715);
@@ -131,7 +131,7 @@ namespace A {
           }
         } else if (requestedOp == OPS.K(313619)) {
           if (this.platform.CanCaptureNetworkPackets) {
-            string captureAction = queryParams[OPS.K(313619)];
+            string captureAction = formData[OPS.K(313619)];
             if (captureAction == OPS.K(314228)) {
               captureConfirmation = OPS.K(314276);
               // Packet capture starts and stops immediately, unlike restart, power off, update and

@@ -31,9 +31,9 @@ namespace A {
     public bool ReadsFormData { get { return false; } }
 
     /// <inheritdoc/>
-    public MenuResult[] GetPages(SympholightCore.Http.Core.HttpContext context, Menu io, string requestUri, bool isPartialRequest, NameValueCollection queryParams) {
+    public MenuResult[] GetPages(SympholightCore.Http.Core.HttpContext context, Menu menu, string url, bool hasUsers, NameValueCollection formData) {
       // Serves only the section root; any other sub-path returns null.
-      if (!string.IsNullOrEmpty(requestUri) && requestUri != OPS.K(149850)) {
+      if (!string.IsNullOrEmpty(url) && url != OPS.K(149850)) {
         return null;
       }
       var au = new NetworkAdaptersSectionTemplate();

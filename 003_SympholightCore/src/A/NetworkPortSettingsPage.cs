@@ -47,9 +47,9 @@ namespace A {
     public bool ReadsFormData => true;
 
     /// <inheritdoc/>
-    public MenuResult[] GetPages(SympholightCore.Http.Core.HttpContext context, Menu io, string requestUri, bool isPartialRequest, NameValueCollection queryParams) {
+    public MenuResult[] GetPages(SympholightCore.Http.Core.HttpContext context, Menu menu, string url, bool hasUsers, NameValueCollection formData) {
 
-      if (!string.IsNullOrEmpty(requestUri) && requestUri != OPS.K(149850)) {
+      if (!string.IsNullOrEmpty(url) && url != OPS.K(149850)) {
         return null;
       }
 
@@ -59,7 +59,7 @@ namespace A {
       if (context.Request.HttpMethod == HttpMethod.Post) {
         // DHCP is the fallback, but an unknown mode still sets an error, so nothing is applied.
         NetworkPortConfiguration config = NetworkPortConfiguration.DHCP;
-        string requestedConfig = queryParams[OPS.K(317511)];
+        string requestedConfig = formData[OPS.K(317511)];
         if (requestedConfig == OPS.K(317530)) {
           config = NetworkPortConfiguration.Unconfigured;
         } else if (requestedConfig == OPS.K(317553)) {
@@ -72,21 +72,21 @@ namespace A {
 
         // The address and mask must parse for every mode, including DHCP and unconfigured; each
         // failed check replaces the previous error, so only the last one is shown.
-        if (!IPAddress.TryParse(queryParams[OPS.K(317690)], out var ipa)) {
+        if (!IPAddress.TryParse(formData[OPS.K(317690)], out var ipa)) {
           configError = OPS.K(317709);
         }
 
-        if (!IPAddress.TryParse(queryParams[OPS.K(317772)], out var submask)) {
+        if (!IPAddress.TryParse(formData[OPS.K(317772)], out var submask)) {
           configError = OPS.K(317793);
         }
 
-        if (!IPAddress.TryParse(queryParams[OPS.K(317858)], out var gateway)) {
+        if (!IPAddress.TryParse(formData[OPS.K(317858)], out var gateway)) {
           // A missing or unreadable gateway falls back to IPAddress.Any rather than causing an
           // error.
           gateway = IPAddress.Any;
         }
 
-        selectAdapter = queryParams[OPS.K(317873)];
+        selectAdapter = formData[OPS.K(317873)];
         if (string.IsNullOrWhiteSpace(selectAdapter)) {
           configError = OPS.K(317892);
         }

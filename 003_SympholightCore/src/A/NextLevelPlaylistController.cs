@@ -33,19 +33,19 @@ namespace A
 
         public bool ReadsFormData => false;
 
-        public MenuResult[] GetPages(HttpContext context, Menu parent, string path, bool flag, NameValueCollection query)
+        public MenuResult[] GetPages(HttpContext context, Menu menu, string url, bool hasUsers, NameValueCollection formData)
         {
-            path = path.Replace(@"/" + Uri, String.Empty);
+            url = url.Replace(@"/" + Uri, String.Empty);
 
-            int sepIdx = path.IndexOf('?');
+            int sepIdx = url.IndexOf('?');
             if (sepIdx > -1)
             {
-                path = path.Substring(0, sepIdx);
+                url = url.Substring(0, sepIdx);
             }
 
             if (context.Request.HttpMethod == HttpMethod.Post)
             {
-                var parts = path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+                var parts = url.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
 
                 var success = false;
 
@@ -167,7 +167,7 @@ namespace A
             }
             else
             {
-                if (path == @"changes")
+                if (url == @"changes")
                 {
                     context.Response.AddHeader(@"Server-Sent-Events", @"a");
                     this.SendChanges(context);

@@ -27,9 +27,9 @@ namespace A
 
         public bool ReadsFormData => false;
 
-        public MenuResult[] GetPages(HttpContext context, Menu parent, string path, bool flag, NameValueCollection query)
+        public MenuResult[] GetPages(HttpContext context, Menu menu, string url, bool hasUsers, NameValueCollection formData)
         {
-            var baseUri = EHC.H(175801) + parent.Uri + @"/";
+            var baseUri = EHC.H(175801) + menu.Uri + @"/";
 
             var customUri = System.Uri.UnescapeDataString(context.Request.Url.AbsolutePath).Length > baseUri.Length ? System.Uri.UnescapeDataString(context.Request.Url.AbsolutePath).Remove(0, baseUri.Length) : String.Empty;
             var extraArgs = context.Request.Url.Query.StartsWith(@"?", StringComparison.Ordinal) ? System.Uri.UnescapeDataString(context.Request.Url.Query.Substring(1)) : null;

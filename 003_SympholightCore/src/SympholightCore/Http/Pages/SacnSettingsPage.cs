@@ -48,22 +48,22 @@ namespace SympholightCore.Http.Pages
 		/// <summary>
 		/// 
 		/// </summary>
-		/// <param name="ctx"></param>
-		/// <param name="cur"></param>
-		/// <param name="path"></param>
-		/// <param name="isRest"></param>
-		/// <param name="query"></param>
+		/// <param name="context"></param>
+		/// <param name="menu"></param>
+		/// <param name="url"></param>
+		/// <param name="hasUsers"></param>
+		/// <param name="formData"></param>
 		/// <returns></returns>
-		public EPage[] GetPages(HttpContext ctx, UPage cur, string path, bool isRest, NameValueCollection query)
+		public EPage[] GetPages(HttpContext context, UPage menu, string url, bool hasUsers, NameValueCollection formData)
 		{
 			string message = null;
 			string response = null;
 
-			var reqUri = query?[Loc.Strings.BrowserUiRequestedUri];
-			if (reqUri == Loc.Strings.BrowserUiSacnUrl && ctx.Request.HttpMethod == HttpMethod.Post)
+			var reqUri = formData?[Loc.Strings.BrowserUiRequestedUri];
+			if (reqUri == Loc.Strings.BrowserUiSacnUrl && context.Request.HttpMethod == HttpMethod.Post)
 			{
-				var sacn = query[Loc.Strings.BrowserUiSacnEnable];
-				var sacnNo = query[Loc.Strings.BrowserUiSacnNoOptimize];
+				var sacn = formData[Loc.Strings.BrowserUiSacnEnable];
+				var sacnNo = formData[Loc.Strings.BrowserUiSacnNoOptimize];
 				m_config.SacnEnabled = !string.IsNullOrEmpty(sacn) && sacn == Loc.Strings.BrowserUiOnValueText;
 				m_config.SacnUseOptimizedTiming = !string.IsNullOrEmpty(sacnNo) && sacnNo == Loc.Strings.BrowserUiOnValueText;
 				response = Loc.Strings.BrowserUiSacnResponseOk;

@@ -88,8 +88,8 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public MenuResult[] GetPages(HttpContext context, Menu flags, string relativePath,
-			bool isPartOfService, NameValueCollection queryParameters)
+		public MenuResult[] GetPages(HttpContext context, Menu menu, string url,
+			bool hasUsers, NameValueCollection formData)
 		{
 			string validationFailureCause = null;
 
@@ -97,19 +97,19 @@ namespace SympholightCore.Http.Handlers.Pages
 			string errorMessage = null;
 			Action onResponseSent = null;
 
-			if (!isPartOfService)
+			if (!hasUsers)
 			{
 				errorMessage = OPS.K(320954);
 			}
 
 			if (context.Request.HttpMethod == HttpMethod.Post)
 			{
-				if (queryParameters?[OPS.K(307668)] == OPS.K(321136))
+				if (formData?[OPS.K(307668)] == OPS.K(321136))
 				{
-					string portString = queryParameters[OPS.K(321165)];
-					string username = queryParameters[OPS.K(321192)];
-					string password = queryParameters[OPS.K(321213)];
-					string passwordCheck = queryParameters[OPS.K(321242)];
+					string portString = formData[OPS.K(321165)];
+					string username = formData[OPS.K(321192)];
+					string password = formData[OPS.K(321213)];
+					string passwordCheck = formData[OPS.K(321242)];
 
 					int port;
 					// Ports must lie between 1 and 65535 (0xFFFF); a missing or non-numeric value
@@ -269,19 +269,19 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public MenuResult[] GetPages(HttpContext context, Menu flags, string relativePath,
-			bool isPartOfService, NameValueCollection queryParameters)
+		public MenuResult[] GetPages(HttpContext context, Menu menu, string url,
+			bool hasUsers, NameValueCollection formData)
 		{
 			// The request path arrives with the page's own prefix; stripping it and any query
 			// string leaves only the sub-path that picks the download.
-			relativePath = relativePath.Replace(OPS.K(149850) + Uri, String.Empty);
-			int queryIndex = relativePath.IndexOf('?');
+			url = url.Replace(OPS.K(149850) + Uri, String.Empty);
+			int queryIndex = url.IndexOf('?');
 			if (queryIndex > -1)
 			{
-				relativePath = relativePath.Substring(0, queryIndex);
+				url = url.Substring(0, queryIndex);
 			}
 
-			if (relativePath == OPS.K(321717))
+			if (url == OPS.K(321717))
 			{
 				context.Response.AddHeader(OPS.K(321757), OPS.K(321796));
 				context.Response.ContentType = OPS.K(321817);
@@ -297,7 +297,7 @@ namespace SympholightCore.Http.Handlers.Pages
 				context.Response.Close();
 				return ContentManager.HandledResults;
 			}
-			else if (relativePath == OPS.K(321738))
+			else if (url == OPS.K(321738))
 			{
 				context.Response.AddHeader(OPS.K(321757), OPS.K(321796));
 				context.Response.ContentType = OPS.K(148522);
@@ -373,13 +373,13 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public MenuResult[] GetPages(HttpContext context, Menu flags, string relativePath,
-			bool isPartOfService, NameValueCollection queryParameters)
+		public MenuResult[] GetPages(HttpContext context, Menu menu, string url,
+			bool hasUsers, NameValueCollection formData)
 		{
 			// Only the page root is handled here; a null result for any other sub-path leaves the
 			// request to other handlers.
-			if ((!String.IsNullOrEmpty(relativePath)) &&
-				(relativePath != OPS.K(149850)))
+			if ((!String.IsNullOrEmpty(url)) &&
+				(url != OPS.K(149850)))
 			{
 				return null;
 			}
@@ -563,14 +563,14 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public MenuResult[] GetPages(HttpContext context, Menu flags, string relativePath,
-			bool isPartOfService, NameValueCollection queryParameters)
+		public MenuResult[] GetPages(HttpContext context, Menu menu, string url,
+			bool hasUsers, NameValueCollection formData)
 		{
 			string showActionStatus = null;
 			string showActionErrors = null;
 
-			bool isExportShow = relativePath == OPS.K(149850) + Uri + OPS.K(322522);
-			bool isImportShow = relativePath == OPS.K(149850) + Uri + OPS.K(322557);
+			bool isExportShow = url == OPS.K(149850) + Uri + OPS.K(322522);
+			bool isImportShow = url == OPS.K(149850) + Uri + OPS.K(322557);
 
 			if (context.Request.HttpMethod == HttpMethod.Post && (isExportShow || isImportShow))
 			{
@@ -665,11 +665,11 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public MenuResult[] GetPages(HttpContext context, Menu flags, string relativePath,
-			bool isPartOfService, NameValueCollection queryParameters)
+		public MenuResult[] GetPages(HttpContext context, Menu menu, string url,
+			bool hasUsers, NameValueCollection formData)
 		{
-			if ((!String.IsNullOrEmpty(relativePath)) &&
-				(relativePath != OPS.K(149850)))
+			if ((!String.IsNullOrEmpty(url)) &&
+				(url != OPS.K(149850)))
 			{
 				return null;
 			}
@@ -814,11 +814,11 @@ namespace SympholightCore.Http.Handlers.Pages
 			}
 		}
 
-		public MenuResult[] GetPages(HttpContext context, Menu flags, string relativePath,
-			bool isPartOfService, NameValueCollection queryParameters)
+		public MenuResult[] GetPages(HttpContext context, Menu menu, string url,
+			bool hasUsers, NameValueCollection formData)
 		{
-			if ((!String.IsNullOrEmpty(relativePath)) &&
-				(relativePath != OPS.K(149850)))
+			if ((!String.IsNullOrEmpty(url)) &&
+				(url != OPS.K(149850)))
 			{
 				return null;
 			}

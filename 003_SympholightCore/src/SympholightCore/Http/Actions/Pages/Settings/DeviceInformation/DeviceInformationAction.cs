@@ -55,11 +55,11 @@ namespace SympholightCore.Http.Actions.Pages.Settings.DeviceInformation
             }
         }
 
-        public MenuResult[] GetPages(HttpContext context, Menu query, string controllerName, bool endsWithSlash, NameValueCollection requestParams)
+        public MenuResult[] GetPages(HttpContext context, Menu menu, string url, bool hasUsers, NameValueCollection formData)
         {
             // Answers only the base route or one specific controller name. Any other sub-path
             // returns null so that it is not handled here.
-            if (!string.IsNullOrEmpty(controllerName) && controllerName != EHC.H(140743))
+            if (!string.IsNullOrEmpty(url) && url != EHC.H(140743))
             {
                 return null;
             }
@@ -70,9 +70,9 @@ namespace SympholightCore.Http.Actions.Pages.Settings.DeviceInformation
             Action operation = null;
 
             if (context.Request.HttpMethod == HttpMethod.Post) {
-                bool isResetFirmware = requestParams[EHC.H(270682)] == EHC.H(270699);
-                bool isForceFirmware = requestParams[EHC.H(270682)] == EHC.H(270710);
-                var deviceKey = requestParams[EHC.H(270739)];
+                bool isResetFirmware = formData[EHC.H(270682)] == EHC.H(270699);
+                bool isForceFirmware = formData[EHC.H(270682)] == EHC.H(270710);
+                var deviceKey = formData[EHC.H(270739)];
 
                 // Both a reset/update command and a non-empty device key are required. Otherwise
                 // the POST only re-renders the list.

@@ -73,12 +73,12 @@ namespace SympholightCore.Http.Actions.Pages.Settings.General
             }
         }
         
-        public MenuResult[] GetPages(HttpContext context, Menu query, string controllerName, bool endsWithSlash, NameValueCollection requestParams) {
+        public MenuResult[] GetPages(HttpContext context, Menu menu, string url, bool hasUsers, NameValueCollection formData) {
             string failureMessage = null;
             string successMessage = null;
 
-            var endsWithBinary = controllerName.EndsWith(EHC.H(272202), true, System.Globalization.CultureInfo.InvariantCulture);
-            var endsWithParams = controllerName.EndsWith(EHC.H(177209), true, System.Globalization.CultureInfo.InvariantCulture);
+            var endsWithBinary = url.EndsWith(EHC.H(272202), true, System.Globalization.CultureInfo.InvariantCulture);
+            var endsWithParams = url.EndsWith(EHC.H(177209), true, System.Globalization.CultureInfo.InvariantCulture);
 
             #region POST
 
@@ -117,14 +117,14 @@ namespace SympholightCore.Http.Actions.Pages.Settings.General
                 }
             }
             else if (context.Request.HttpMethod == HttpMethod.Post && !endsWithParams) {
-                if (requestParams[EHC.H(269943)] == EHC.H(272558)) {
-                    var configName = requestParams[EHC.H(272583)] ?? string.Empty;
-                    var configEngineFps = requestParams[EHC.H(272604)];
-                    var configProjectAutoRestore = requestParams[EHC.H(272623)];
-                    var configEnableIdentification = requestParams[EHC.H(272654)];
-                    var configLogRetention = requestParams[EHC.H(272711)];
-                    var debugLogging = requestParams[EHC.H(272746)];
-                    var debugEbus = requestParams[EHC.H(272775)];
+                if (formData[EHC.H(269943)] == EHC.H(272558)) {
+                    var configName = formData[EHC.H(272583)] ?? string.Empty;
+                    var configEngineFps = formData[EHC.H(272604)];
+                    var configProjectAutoRestore = formData[EHC.H(272623)];
+                    var configEnableIdentification = formData[EHC.H(272654)];
+                    var configLogRetention = formData[EHC.H(272711)];
+                    var debugLogging = formData[EHC.H(272746)];
+                    var debugEbus = formData[EHC.H(272775)];
 
                     // Frames per second must be an integer from 1 to 60. Anything else rejects the
                     // whole form before any value is changed.
@@ -178,8 +178,8 @@ namespace SympholightCore.Http.Actions.Pages.Settings.General
 
                 // This is a separate if, not an else, so one request can apply both form actions
                 // when they match.
-                if (requestParams[EHC.H(269943)] == EHC.H(273163)) {
-                    if (requestParams[EHC.H(273204)] == EHC.H(273217)) {
+                if (formData[EHC.H(269943)] == EHC.H(273163)) {
+                    if (formData[EHC.H(273204)] == EHC.H(273217)) {
                         // Clearing sets the configuration to null and saves. It is not pushed to
                         // the collector here.
                         configuration.DataCollectionConfiguration = null;
@@ -191,7 +191,7 @@ namespace SympholightCore.Http.Actions.Pages.Settings.General
                             failureMessage = EHC.H(273329);
                         }
                     }
-                    else if (requestParams[EHC.H(273204)] == EHC.H(273513)) {
+                    else if (formData[EHC.H(273204)] == EHC.H(273513)) {
                         // Sends the current layouts to the data collector without saving any
                         // settings.
                         dataCollector.PushConfiguration(layoutModel.Layouts);

@@ -60,12 +60,12 @@ namespace SympholightCore.Http.Actions.Pages.Settings.Network
             }
         }
 
-        public MenuResult[] GetPages(HttpContext context, Menu query, string controllerName, bool endsWithSlash, NameValueCollection requestParams)
+        public MenuResult[] GetPages(HttpContext context, Menu menu, string url, bool hasUsers, NameValueCollection formData)
         {
             string failureMessage = null;
             string successMessage = null;
 
-            var endsWithParams = controllerName.EndsWith(EHC.H(177209), true, CultureInfo.InvariantCulture);
+            var endsWithParams = url.EndsWith(EHC.H(177209), true, CultureInfo.InvariantCulture);
             // HTTPS and certificate options are marked unavailable on every hardware base except
             // the two master variants.
             var isNotMaster = hardwareBase != SympholightHardwareBase.MasterSussex && hardwareBase != SympholightHardwareBase.Master;

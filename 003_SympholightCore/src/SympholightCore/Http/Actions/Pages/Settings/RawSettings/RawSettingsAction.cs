@@ -65,20 +65,20 @@ namespace SympholightCore.Http.Actions.Pages.Settings.RawSettings {
         /// Without a recognised POST action, both messages stay null and the page just shows the
         /// current configuration.
         /// </summary>
-        public MenuResult[] GetPages(HttpContext context, Menu query, string controllerName, bool endsWithSlash, NameValueCollection requestParams) {
+        public MenuResult[] GetPages(HttpContext context, Menu menu, string url, bool hasUsers, NameValueCollection formData) {
             string failureMessage = null;
             string successMessage = null;
 
             if (context.Request.HttpMethod == HttpMethod.Post) {
-                if ((requestParams?[EHC.H(269943)]) == EHC.H(269964)) {
+                if ((formData?[EHC.H(269943)]) == EHC.H(269964)) {
                     // Starts out empty so validation errors can be appended. An empty string is
                     // turned back into null below, meaning "no error".
                     failureMessage = string.Empty;
 
-                    var configBackupEnabled = requestParams[EHC.H(269993)];
-                    var configProjectFilePath = requestParams[EHC.H(270020)];
-                    var configPartnerAddress = requestParams[EHC.H(270049)];
-                    var configIsMaster = requestParams[EHC.H(270080)];
+                    var configBackupEnabled = formData[EHC.H(269993)];
+                    var configProjectFilePath = formData[EHC.H(270020)];
+                    var configPartnerAddress = formData[EHC.H(270049)];
+                    var configIsMaster = formData[EHC.H(270080)];
 
                     // Checkbox fields are sent only when checked, so presence alone means true and
                     // the value is never read.
@@ -124,15 +124,15 @@ namespace SympholightCore.Http.Actions.Pages.Settings.RawSettings {
                         log.Info(string.Format(EHC.H(270413), context.Request.RemoteEndPoint.Address));
                     }
                 }
-                else if ((requestParams?[EHC.H(269943)]) == EHC.H(270514)) {
+                else if ((formData?[EHC.H(269943)]) == EHC.H(270514)) {
                     // The command is chosen by which submit key is present, not by its value. If
                     // both keys are sent, only the first one runs.
-                    if (requestParams.AllKeys.Contains(EHC.H(270543))) {
+                    if (formData.AllKeys.Contains(EHC.H(270543))) {
                         // Runs through the synchronization target so the backup manager state
                         // changes in step with the rest of the driver.
                         synchronizationTarget.ExecuteSynchronized(() => backupManager.GiveControlBack());
                     }
-                    else if (requestParams.AllKeys.Contains(EHC.H(270598))) {
+                    else if (formData.AllKeys.Contains(EHC.H(270598))) {
                         synchronizationTarget.ExecuteSynchronized(() => backupManager.Reset());
                     }
                 }
