@@ -112,10 +112,10 @@ namespace A {
       if (configuration.ArtNetIpDenyList != null) {
         ignore = string.Join(OPS.K(53059), configuration.ArtNetIpDenyList);
       }
-      var au = new InterfaceSettingsSectionTemplate(disabled, ignore, configuration.SacnLocalInterface ?? string.Empty, changeError, changeConfirm);
-      au.N(OPS.K(307920));
-      var hvs = new PageResult(Title, au.TransformText(), HttpStatusCode.OK, null);
-      return new MenuResult[] { hvs };
+      var section = new InterfaceSettingsSectionTemplate(disabled, ignore, configuration.SacnLocalInterface ?? string.Empty, changeError, changeConfirm);
+      section.N(OPS.K(307920));
+      var page = new PageResult(Title, section.TransformText(), HttpStatusCode.OK, null);
+      return new MenuResult[] { page };
     }
 
     /// <summary>

@@ -36,7 +36,7 @@ namespace A {
       if (!string.IsNullOrEmpty(url) && url != OPS.K(149850)) {
         return null;
       }
-      var au = new NetworkAdaptersSectionTemplate();
+      var section = new NetworkAdaptersSectionTemplate();
       try {
         foreach (var networkInterface in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces()) {
           // Only Ethernet and Wi-Fi adapters are listed; loopback, tunnel and other adapter types
@@ -76,12 +76,12 @@ namespace A {
             if (string.IsNullOrEmpty(masks)) {
               masks = OPS.K(1566);
             }
-            au.Rows.Add(new NetworkAdaptersSectionTemplate.NetworkAdapterRow(networkInterface.Name, networkInterface.Description, hwaddr, networkInterface.OperationalStatus.ToString(), addresses, masks));
+            section.Rows.Add(new NetworkAdaptersSectionTemplate.NetworkAdapterRow(networkInterface.Name, networkInterface.Description, hwaddr, networkInterface.OperationalStatus.ToString(), addresses, masks));
           }
         }
 
-        au.N(OPS.K(307920));
-        string content = au.TransformText();
+        section.N(OPS.K(307920));
+        string content = section.TransformText();
         var responseInfo = new PageResult(OPS.K(317449), content, HttpStatusCode.OK, null);
         return new MenuResult[] { responseInfo };
       } catch (Exception) {

@@ -41,11 +41,11 @@ namespace A
 
             if (parts.Length == 2 && !String.IsNullOrWhiteSpace(parts[1]))
             {
-                var nd = this.InvokeMethod(context, baseUri, parts[0], parts[1], extraArgs);
+                var page = this.InvokeMethod(context, baseUri, parts[0], parts[1], extraArgs);
 
-                if (nd != null)
+                if (page != null)
                 {
-                    result.Add(nd);
+                    result.Add(page);
                 }
 
                 result.Add(this.ShowOverview(baseUri));
@@ -54,11 +54,11 @@ namespace A
             {
                 if (!String.IsNullOrWhiteSpace(parts[0]))
                 {
-                    var nd = this.ShowObject(context, baseUri, parts[0], null, null, null, null);
+                    var page = this.ShowObject(context, baseUri, parts[0], null, null, null, null);
 
-                    if (nd != null)
+                    if (page != null)
                     {
-                        result.Add(nd);
+                        result.Add(page);
                     }
                 }
 
@@ -74,7 +74,7 @@ namespace A
 
         private MenuResult ShowOverview(String baseUri)
         {
-            var aw = new SympholightCore.Templates.ObjectListTemplate();
+            var objectList = new SympholightCore.Templates.ObjectListTemplate();
 
             foreach (var i in _content.GetAllInstances(null))
             {
@@ -101,7 +101,7 @@ namespace A
                         link = baseUri + ident;
                     }
 
-                    aw.Entries.Add(new SympholightCore.Templates.ObjectListTemplate.ObjectEntry(
+                    objectList.Entries.Add(new SympholightCore.Templates.ObjectListTemplate.ObjectEntry(
                         ident,
                         i.Type.Name,
                         i.ID.ToString(),
@@ -113,8 +113,8 @@ namespace A
                 i.Release();
             }
 
-            aw.PushIndent(EHC.H(270633));
-            return new PageResult(EHC.H(277880), aw.TransformText(), HttpStatusCode.OK, null);
+            objectList.PushIndent(EHC.H(270633));
+            return new PageResult(EHC.H(277880), objectList.TransformText(), HttpStatusCode.OK, null);
         }
 
         private MenuResult ShowObject(HttpContext context, string baseUri, string objectRef, String errorMessage, string successMessage, String methodName, System.Collections.Generic.Dictionary<string, string> arguments)
@@ -130,7 +130,7 @@ namespace A
             var cls = obj.Type.ContentClass;
             obj.Release();
 
-            var ay = new SympholightCore.Templates.HttpApiTemplate(errorMessage, successMessage);
+            var apiTemplate = new SympholightCore.Templates.HttpApiTemplate(errorMessage, successMessage);
 
             foreach (var i in cls.InheritedMethods)
             {
@@ -180,11 +180,11 @@ namespace A
                         }
                     }
 
-                    ay.Methods.Add(link);
+                    apiTemplate.Methods.Add(link);
                 }
             }
 
-            return new PageResult(EHC.H(278042) + t.Name + EHC.H(25023) + objectRef, ay.TransformText(), HttpStatusCode.OK, null);
+            return new PageResult(EHC.H(278042) + t.Name + EHC.H(25023) + objectRef, apiTemplate.TransformText(), HttpStatusCode.OK, null);
         }
 
         private MenuResult InvokeMethod(HttpContext context, string baseUri, string objectRef, String methodName, string argumentText)
