@@ -34,36 +34,36 @@ internal class ArtNetSettingsTemplate : ArtNetSettingsTemplateBase
         this.artNetUseOptimizedTiming = artnetOptimizedTiming;
     }
 
-    public virtual string E()
+    public virtual string TransformText()
     {
         if (!string.IsNullOrEmpty(FailureMessage))
         {
-            J(UPJ.E(175896));
-            J(this.ToStringHelper.E(FailureMessage));
-            J(UPJ.E(175941));
+            Write(UPJ.E(175896));
+            Write(this.ToStringHelper.ToStringWithCulture(FailureMessage));
+            Write(UPJ.E(175941));
         }
 
-        J(UPJ.E(139784));
+        Write(UPJ.E(139784));
         if (!string.IsNullOrEmpty(SuccessMessage))
         {
-            J(UPJ.E(175974));
-            J(this.ToStringHelper.E(SuccessMessage));
-            J(UPJ.E(175941));
+            Write(UPJ.E(175974));
+            Write(this.ToStringHelper.ToStringWithCulture(SuccessMessage));
+            Write(UPJ.E(175941));
         }
 
-        J(UPJ.E(176023));
-        J(this.ToStringHelper.E(this.K()));
-        J(UPJ.E(176327));
-        J(this.ToStringHelper.E(ArtNetEnabled ? UPJ.E(176707) : ""));
-        J(UPJ.E(176724));
-        J(this.ToStringHelper.E(this.K()));
-        J(UPJ.E(177046));
-        J(this.ToStringHelper.E(ArtNetSync ? UPJ.E(176707) : ""));
-        J(UPJ.E(177424));
-        J(this.ToStringHelper.E(this.K()));
-        J(UPJ.E(178020));
-        J(this.ToStringHelper.E(ArtNetUseOptimizedTiming ? UPJ.E(176707) : ""));
-        J(UPJ.E(178468));
+        Write(UPJ.E(176023));
+        Write(this.ToStringHelper.ToStringWithCulture(this.NextRowClass()));
+        Write(UPJ.E(176327));
+        Write(this.ToStringHelper.ToStringWithCulture(ArtNetEnabled ? UPJ.E(176707) : ""));
+        Write(UPJ.E(176724));
+        Write(this.ToStringHelper.ToStringWithCulture(this.NextRowClass()));
+        Write(UPJ.E(177046));
+        Write(this.ToStringHelper.ToStringWithCulture(ArtNetSync ? UPJ.E(176707) : ""));
+        Write(UPJ.E(177424));
+        Write(this.ToStringHelper.ToStringWithCulture(this.NextRowClass()));
+        Write(UPJ.E(178020));
+        Write(this.ToStringHelper.ToStringWithCulture(ArtNetUseOptimizedTiming ? UPJ.E(176707) : ""));
+        Write(UPJ.E(178468));
 
         return this.GenerationEnvironment.ToString();
     }
@@ -78,7 +78,7 @@ internal class ArtNetSettingsTemplate : ArtNetSettingsTemplateBase
 
     public bool ArtNetUseOptimizedTiming { get { return this.artNetUseOptimizedTiming; }  } 
 
-    public string K()
+    public string NextRowClass()
     {
         var result = this.toggleState ? A.UPJ.E(179471) : A.UPJ.E(179464);
         this.toggleState = !this.toggleState;
@@ -170,7 +170,7 @@ internal class ArtNetSettingsTemplateBase
     /// <summary>
     /// A dictionary of arbitrary values generation-time code can use to pass data around
     /// </summary>
-    public virtual System.Collections.Generic.IDictionary<string, object> M
+    public virtual System.Collections.Generic.IDictionary<string, object> Session
     {
         get
         {
@@ -182,7 +182,7 @@ internal class ArtNetSettingsTemplateBase
         }
     }
 
-    public void J(string textToAppend)
+    public void Write(string textToAppend)
     {
         if (string.IsNullOrEmpty(textToAppend))
         {
@@ -215,9 +215,9 @@ internal class ArtNetSettingsTemplateBase
     /// <summary>
     /// Write text directly into the generated output
     /// </summary>
-    public void U(string textToAppend)
+    public void WriteLine(string textToAppend)
     {
-        this.J(textToAppend);
+        this.Write(textToAppend);
         this.GenerationEnvironment.AppendLine();
         this.endsWithNewline = true;
     }
@@ -225,23 +225,23 @@ internal class ArtNetSettingsTemplateBase
     /// <summary>
     /// Write formatted text directly into the generated output
     /// </summary>
-    public void K(string format, params object[] textToAppend)
+    public void Write(string format, params object[] textToAppend)
     {
-        this.J(string.Format(global::System.Globalization.CultureInfo.CurrentCulture, format, textToAppend));
+        this.Write(string.Format(global::System.Globalization.CultureInfo.CurrentCulture, format, textToAppend));
     }
     
     /// <summary>
     /// Write formatted text directly into the generated output
     /// </summary>
-    public void J(string format, params object[] textToAppend)
+    public void WriteLine(string format, params object[] textToAppend)
     {
-        this.U(string.Format(global::System.Globalization.CultureInfo.CurrentCulture, format, textToAppend));
+        this.WriteLine(string.Format(global::System.Globalization.CultureInfo.CurrentCulture, format, textToAppend));
     }
     
     /// <summary>
     /// Raise an error
     /// </summary>
-    public void P(string message)
+    public void Error(string message)
     {
         global::System.CodeDom.Compiler.CompilerError error = new global::System.CodeDom.Compiler.CompilerError();
         error.ErrorText = message;
@@ -251,7 +251,7 @@ internal class ArtNetSettingsTemplateBase
     /// <summary>
     /// Raise a warning
     /// </summary>
-    public void D(string message)
+    public void Warning(string message)
     {
         global::System.CodeDom.Compiler.CompilerError error = new global::System.CodeDom.Compiler.CompilerError();
         error.ErrorText = message;
@@ -262,7 +262,7 @@ internal class ArtNetSettingsTemplateBase
     /// <summary>
     /// Increase the indent level
     /// </summary>
-    public void F(string indent)
+    public void PushIndent(string indent)
     {
         if ((indent == null))
         {
@@ -275,7 +275,7 @@ internal class ArtNetSettingsTemplateBase
     /// <summary>
     /// Remove the last indent that was added
     /// </summary>
-    public string J()
+    public string PopIndent()
     {
         string lastIndent = "";
         if ((this.IndentLengths.Count > 0))
@@ -294,7 +294,7 @@ internal class ArtNetSettingsTemplateBase
     /// <summary>
     /// Clear the indent
     /// </summary>
-    public void K()
+    public void ClearIndent()
     {
         this.IndentLengths.Clear();
         this.currentIndent = "";
@@ -334,7 +334,7 @@ internal class ArtNetSettingsTemplateBase
             }
         }
         
-        public string E(object value)
+        public string ToStringWithCulture(object value)
         {
             if ((value == null))
             {

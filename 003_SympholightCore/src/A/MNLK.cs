@@ -54,69 +54,69 @@ internal class TLK : NLK
         this.isCorePlatform = infoSvc.IsCorePlatform;
     }
 
-    public virtual string E()
+    public virtual string TransformText()
     {
         if (!string.IsNullOrEmpty(FailureMessage))
         {
-            J(UPJ.E(175896));
-            J(this.ToStringHelper.E(FailureMessage));
-            J(UPJ.E(175941));
+            Write(UPJ.E(175896));
+            Write(this.ToStringHelper.ToStringWithCulture(FailureMessage));
+            Write(UPJ.E(175941));
         }
 
-        J(UPJ.E(139784));
+        Write(UPJ.E(139784));
         if (!string.IsNullOrEmpty(SuccessMessage))
         {
-            J(UPJ.E(175974));
-            J(this.ToStringHelper.E(SuccessMessage));
-            J(UPJ.E(175941));
+            Write(UPJ.E(175974));
+            Write(this.ToStringHelper.ToStringWithCulture(SuccessMessage));
+            Write(UPJ.E(175941));
         }
 
-        J(UPJ.E(179493));
-        J(this.ToStringHelper.E(K()));
-        J(UPJ.E(179799));
-        J(this.ToStringHelper.E(Enabled ? UPJ.E(176707) : ""));
-        J(UPJ.E(180159));
+        Write(UPJ.E(179493));
+        Write(this.ToStringHelper.ToStringWithCulture(NextRowClass()));
+        Write(UPJ.E(179799));
+        Write(this.ToStringHelper.ToStringWithCulture(Enabled ? UPJ.E(176707) : ""));
+        Write(UPJ.E(180159));
         
         if (IsCorePlattform)
         {
-            J(UPJ.E(180445));
-            J(this.ToStringHelper.E(K()));
-            J(UPJ.E(180472));
-            J(this.ToStringHelper.E(ShowFile));
-            J(UPJ.E(180920));
+            Write(UPJ.E(180445));
+            Write(this.ToStringHelper.ToStringWithCulture(NextRowClass()));
+            Write(UPJ.E(180472));
+            Write(this.ToStringHelper.ToStringWithCulture(ShowFile));
+            Write(UPJ.E(180920));
         }
         else
         {
-            J(UPJ.E(180445));
-            J(this.ToStringHelper.E(K()));
-            J(UPJ.E(180472));
-            J(this.ToStringHelper.E(ShowFile));
-            J(UPJ.E(181240));
+            Write(UPJ.E(180445));
+            Write(this.ToStringHelper.ToStringWithCulture(NextRowClass()));
+            Write(UPJ.E(180472));
+            Write(this.ToStringHelper.ToStringWithCulture(ShowFile));
+            Write(UPJ.E(181240));
         }
         
-        J(UPJ.E(181554));
-        J(this.ToStringHelper.E(K()));
-        J(UPJ.E(181585));
-        J(this.ToStringHelper.E(PartnerAddress));
-        J(UPJ.E(182061));
-        J(this.ToStringHelper.E(K()));
-        J(UPJ.E(182327));
-        J(this.ToStringHelper.E(IsMaster ? UPJ.E(176707) : ""));
-        J(UPJ.E(182709));
-        J(this.ToStringHelper.E(K()));
-        J(UPJ.E(183023));
-        J(this.ToStringHelper.E(K()));
-        J(UPJ.E(183989));
-        J(this.ToStringHelper.E(BackupStatus));
-        J(UPJ.E(184261));
-        J(this.ToStringHelper.E(K()));
-        J(UPJ.E(184320));
-        J(this.ToStringHelper.E(BackupGiveControlBackEnabled ? "" : UPJ.E(184748)));
-        J(UPJ.E(184765));
-        J(this.ToStringHelper.E(K()));
-        J(UPJ.E(185127));
-        J(this.ToStringHelper.E(BackupResetEnabled ? "" : UPJ.E(184748)));
-        J(UPJ.E(185529));
+        Write(UPJ.E(181554));
+        Write(this.ToStringHelper.ToStringWithCulture(NextRowClass()));
+        Write(UPJ.E(181585));
+        Write(this.ToStringHelper.ToStringWithCulture(PartnerAddress));
+        Write(UPJ.E(182061));
+        Write(this.ToStringHelper.ToStringWithCulture(NextRowClass()));
+        Write(UPJ.E(182327));
+        Write(this.ToStringHelper.ToStringWithCulture(IsMaster ? UPJ.E(176707) : ""));
+        Write(UPJ.E(182709));
+        Write(this.ToStringHelper.ToStringWithCulture(NextRowClass()));
+        Write(UPJ.E(183023));
+        Write(this.ToStringHelper.ToStringWithCulture(NextRowClass()));
+        Write(UPJ.E(183989));
+        Write(this.ToStringHelper.ToStringWithCulture(BackupStatus));
+        Write(UPJ.E(184261));
+        Write(this.ToStringHelper.ToStringWithCulture(NextRowClass()));
+        Write(UPJ.E(184320));
+        Write(this.ToStringHelper.ToStringWithCulture(BackupGiveControlBackEnabled ? "" : UPJ.E(184748)));
+        Write(UPJ.E(184765));
+        Write(this.ToStringHelper.ToStringWithCulture(NextRowClass()));
+        Write(UPJ.E(185127));
+        Write(this.ToStringHelper.ToStringWithCulture(BackupResetEnabled ? "" : UPJ.E(184748)));
+        Write(UPJ.E(185529));
         
         return this.GenerationEnvironment.ToString();
     }
@@ -187,7 +187,7 @@ internal class TLK : NLK
         }
     }
 
-    public string K()
+    public string NextRowClass()
     {
         var result = this.toggleState ? UPJ.E(179471) : UPJ.E(179464);
         this.toggleState = !this.toggleState;
@@ -277,7 +277,7 @@ internal class NLK
     /// <summary>
     /// A dictionary of arbitrary values generation-time code can use to pass data around
     /// </summary>
-    public virtual System.Collections.Generic.IDictionary<string, object> M
+    public virtual System.Collections.Generic.IDictionary<string, object> Session
     {
         get
         {
@@ -289,7 +289,7 @@ internal class NLK
         }
     }
 
-    public void J(string textToAppend)
+    public void Write(string textToAppend)
     {
         if (string.IsNullOrEmpty(textToAppend))
         {
@@ -322,9 +322,9 @@ internal class NLK
     /// <summary>
     /// Write text directly into the generated output
     /// </summary>
-    public void U(string textToAppend)
+    public void WriteLine(string textToAppend)
     {
-        this.J(textToAppend);
+        this.Write(textToAppend);
         this.GenerationEnvironment.AppendLine();
         this.endsWithNewline = true;
     }
@@ -332,23 +332,23 @@ internal class NLK
     /// <summary>
     /// Write formatted text directly into the generated output
     /// </summary>
-    public void K(string format, params object[] textToAppend)
+    public void Write(string format, params object[] textToAppend)
     {
-        this.J(string.Format(global::System.Globalization.CultureInfo.CurrentCulture, format, textToAppend));
+        this.Write(string.Format(global::System.Globalization.CultureInfo.CurrentCulture, format, textToAppend));
     }
     
     /// <summary>
     /// Write formatted text directly into the generated output
     /// </summary>
-    public void J(string format, params object[] textToAppend)
+    public void WriteLine(string format, params object[] textToAppend)
     {
-        this.U(string.Format(global::System.Globalization.CultureInfo.CurrentCulture, format, textToAppend));
+        this.WriteLine(string.Format(global::System.Globalization.CultureInfo.CurrentCulture, format, textToAppend));
     }
     
     /// <summary>
     /// Raise an error
     /// </summary>
-    public void P(string message)
+    public void Error(string message)
     {
         global::System.CodeDom.Compiler.CompilerError error = new global::System.CodeDom.Compiler.CompilerError();
         error.ErrorText = message;
@@ -358,7 +358,7 @@ internal class NLK
     /// <summary>
     /// Raise a warning
     /// </summary>
-    public void D(string message)
+    public void Warning(string message)
     {
         global::System.CodeDom.Compiler.CompilerError error = new global::System.CodeDom.Compiler.CompilerError();
         error.ErrorText = message;
@@ -369,7 +369,7 @@ internal class NLK
     /// <summary>
     /// Increase the indent level
     /// </summary>
-    public void F(string indent)
+    public void PushIndent(string indent)
     {
         if ((indent == null))
         {
@@ -382,7 +382,7 @@ internal class NLK
     /// <summary>
     /// Remove the last indent that was added
     /// </summary>
-    public string J()
+    public string PopIndent()
     {
         string lastIndent = "";
         if ((this.IndentLengths.Count > 0))
@@ -401,7 +401,7 @@ internal class NLK
     /// <summary>
     /// Clear the indent
     /// </summary>
-    public void K()
+    public void ClearIndent()
     {
         this.IndentLengths.Clear();
         this.currentIndent = "";
@@ -441,7 +441,7 @@ internal class NLK
             }
         }
         
-        public string E(object value)
+        public string ToStringWithCulture(object value)
         {
             if ((value == null))
             {
