@@ -19,7 +19,7 @@ namespace A
 		/// All arguments go straight to the base class; no label state is read here, because Data
 		/// is filled later in OnInitializing.
 		/// </summary>
-		public ApLabelImpl(RuntimeContent e, ContentObjectType x, Guid y, IActionPadHandler @as, object by) : base(e, x, y, @as, by)
+		public ApLabelImpl(RuntimeContent owner, ContentObjectType type, Guid id, IActionPadHandler actionPadHandler, object designTimeObjectIdentificator) : base(owner, type, id, actionPadHandler, designTimeObjectIdentificator)
 		{
 		}
 
@@ -27,9 +27,9 @@ namespace A
 		/// Goes through the property system rather than writing Data directly, so OnPropertyChanged
 		/// runs UpdateText, which stores the text and sends the update.
 		/// </summary>
-		public void SetText(string e)
+		public void SetText(string text)
 		{
-			SetPropertyValue<string, string>(ApLabel.PropertyText, e);
+			SetPropertyValue<string, string>(ApLabel.PropertyText, text);
 		}
 
 		/// <summary>
@@ -45,9 +45,9 @@ namespace A
 		/// Routed through the Visible property so OnPropertyChanged reaches UpdateVisible and the
 		/// panel is notified.
 		/// </summary>
-		public void SetVisible(bool e)
+		public void SetVisible(bool visible)
 		{
-			SetPropertyValue<bool, bool>(ApRect.PropertyVisible, e);
+			SetPropertyValue<bool, bool>(ApRect.PropertyVisible, visible);
 		}
 
 		/// <summary>
@@ -232,144 +232,144 @@ namespace A
 		/// passed along are read after the assignment, so a change to either is sent under the new
 		/// values.
 		/// </summary>
-		private void UpdateId(string e)
+		private void UpdateId(string value)
 		{
-			Data.ID = e;
+			Data.ID = value;
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 
-		private void UpdateTag(string e)
+		private void UpdateTag(string value)
 		{
-			Data.Tag = e;
+			Data.Tag = value;
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 
-		private void UpdateParentId(string e)
+		private void UpdateParentId(string value)
 		{
-			Data.ParentID = e;
+			Data.ParentID = value;
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 
-		private void UpdateActionPadId(string e)
+		private void UpdateActionPadId(string value)
 		{
-			Data.ActionPadID = e;
+			Data.ActionPadID = value;
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 
-		private void UpdateActionPadDisplayName(string e)
+		private void UpdateActionPadDisplayName(string value)
 		{
-			Data.ActionPadDisplayName = e;
+			Data.ActionPadDisplayName = value;
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 
 		/// <summary>
 		/// The incoming value is a Size2D but is stored as the top-left corner position.
 		/// </summary>
-		private void UpdatePosition(Size2D e)
+		private void UpdatePosition(Size2D value)
 		{
-			Data.LeftTopPosition = e;
+			Data.LeftTopPosition = value;
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 
-		private void UpdateSize(Size2D e)
+		private void UpdateSize(Size2D value)
 		{
-			Data.WidthHeightSize = e;
+			Data.WidthHeightSize = value;
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 
-		private void UpdateZIndex(int e)
+		private void UpdateZIndex(int value)
 		{
-			Data.ZIndex = e;
+			Data.ZIndex = value;
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 
-		private void UpdateVisible(bool e)
+		private void UpdateVisible(bool value)
 		{
-			Data.IsVisible = e;
+			Data.IsVisible = value;
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 
-		private void UpdateText(string e)
+		private void UpdateText(string value)
 		{
-			Data.Text = e;
+			Data.Text = value;
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 
-		private void UpdateTextColor(ProPhotoColor e)
+		private void UpdateTextColor(ProPhotoColor value)
 		{
-			Data.SetTextColor(e);
+			Data.SetTextColor(value);
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 
-		private void UpdateBold(bool e)
+		private void UpdateBold(bool value)
 		{
-			Data.BoldText = e;
+			Data.BoldText = value;
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 
-		private void UpdateItalic(bool e)
+		private void UpdateItalic(bool value)
 		{
-			Data.Italic = e;
+			Data.Italic = value;
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 
-		private void UpdateBackground(ProPhotoGradient e)
+		private void UpdateBackground(ProPhotoGradient value)
 		{
-			Data.SetBackground(e);
+			Data.SetBackground(value);
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 
-		private void UpdateFontFamily(string e)
+		private void UpdateFontFamily(string value)
 		{
-			Data.FontFamily = e;
+			Data.FontFamily = value;
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 
-		private void UpdateFontSize(int e)
+		private void UpdateFontSize(int value)
 		{
-			Data.FontSize = e;
+			Data.FontSize = value;
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 
-		private void UpdateShape(ApShapeMode e)
+		private void UpdateShape(ApShapeMode value)
 		{
-			Data.ShapeMode = e;
+			Data.ShapeMode = value;
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 
-		private void UpdateHorizontalAlignment(ApHorizontalAlignmentMode e)
+		private void UpdateHorizontalAlignment(ApHorizontalAlignmentMode value)
 		{
-			Data.TextHAlignMode = e;
+			Data.TextHAlignMode = value;
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 
-		private void UpdateVerticalAlignment(ApVerticalAlignmentMode e)
+		private void UpdateVerticalAlignment(ApVerticalAlignmentMode value)
 		{
-			Data.TextVAlignMode = e;
+			Data.TextVAlignMode = value;
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 
-		private void UpdateLineFormat(ApLineFormatMode e)
+		private void UpdateLineFormat(ApLineFormatMode value)
 		{
-			Data.TextLineFormatMode = e;
+			Data.TextLineFormatMode = value;
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 
-		private void UpdateEllipsis(bool e)
+		private void UpdateEllipsis(bool value)
 		{
-			Data.IsEllipsis = e;
+			Data.IsEllipsis = value;
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 
-		private void UpdateTextPadding(Thickness2D e)
+		private void UpdateTextPadding(Thickness2D value)
 		{
-			Data.TextPadding = e;
+			Data.TextPadding = value;
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 
-		private void UpdateBorderColor(ProPhotoColor e)
+		private void UpdateBorderColor(ProPhotoColor value)
 		{
-			Data.SetBorder(e);
+			Data.SetBorder(value);
 			base.FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize<ApLabelData>(Data), Data.ParentID);
 		}
 	}
