@@ -55,9 +55,9 @@ namespace SympholightCore.ActionPad
                 SetColor(id);
             }
         }
-        public void SetVisible(bool id)
+        public void SetVisible(bool visible)
         {
-            SetPropertyValue(ApRect.PropertyVisible, id);
+            SetPropertyValue(ApRect.PropertyVisible, visible);
         }
 
         public bool IsMapped()

@@ -41,9 +41,9 @@ namespace SympholightCore.ActionPad
 			}
 		}
 
-		public void SetVisible(bool isColorizable)
+		public void SetVisible(bool visible)
 		{
-			SetPropertyValue(ApRect.PropertyVisible, isColorizable);
+			SetPropertyValue(ApRect.PropertyVisible, visible);
 		}
 
 		/// <summary>
