@@ -44,15 +44,15 @@ namespace SympholightCore.ActionPad
         /// Only a color that differs from the last one given here is applied, so repeated calls
         /// with the same color send nothing to scripts or to the linked action.
         /// </summary>
-        public void UpdateColor(ProPhotoColor id)
+        public void UpdateColor(ProPhotoColor value)
         {
-            if (_DefaultColor != id)
+            if (_DefaultColor != value)
             {
-                _DefaultColor = id;
+                _DefaultColor = value;
                 // The default is stored and published before the color goes to the linked action,
                 // so the JSON already shows the new color when the action gets it.
-                SetDefault(id);
-                SetColor(id);
+                SetDefault(value);
+                SetColor(value);
             }
         }
         public void SetVisible(bool visible)
@@ -134,55 +134,55 @@ namespace SympholightCore.ActionPad
                 SetIsVisible(((RuntimeProperty<bool>)property).Value);
         }
 
-        private void SetID(string id)
+        private void SetID(string value)
         {
-            Data.ID = id;
+            Data.ID = value;
             FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize(Data), Data.ParentID);
         }
 
-        private void SetParentId(string id)
+        private void SetParentId(string value)
         {
-            Data.ParentID = id;
+            Data.ParentID = value;
             FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize(Data), Data.ParentID);
         }
 
-        private void SetZIndex(int id)
+        private void SetZIndex(int value)
         {
-            Data.ZIndex = id;
+            Data.ZIndex = value;
             FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize(Data), Data.ParentID);
         }
 
-        private void SetIsVisible(bool id)
+        private void SetIsVisible(bool value)
         {
-            Data.IsVisible = id;
+            Data.IsVisible = value;
             FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize(Data), Data.ParentID);
         }
 
-        private void SetTag(string id)
+        private void SetTag(string value)
         {
-            Data.Tag = id;
+            Data.Tag = value;
             FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize(Data), Data.ParentID);
         }
 
-        private void SetActionPadId(string id)
+        private void SetActionPadId(string value)
         {
-            Data.ActionPadID = id;
+            Data.ActionPadID = value;
             FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize(Data), Data.ParentID);
         }
 
-        private void SetActionPadDisplayName(string id)
+        private void SetActionPadDisplayName(string value)
         {
-            Data.ActionPadDisplayName = id;
+            Data.ActionPadDisplayName = value;
             FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize(Data), Data.ParentID);
         }
-        private void SetPosition(Size2D id)
+        private void SetPosition(Size2D value)
         {
-            Data.LeftTopPosition = id;
+            Data.LeftTopPosition = value;
             FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize(Data), Data.ParentID);
         }
-        private void SetSize(Size2D id)
+        private void SetSize(Size2D value)
         {
-            Data.WidthHeightSize = id;
+            Data.WidthHeightSize = value;
             FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize(Data), Data.ParentID);
         }
 
@@ -190,30 +190,30 @@ namespace SympholightCore.ActionPad
         /// Only the stored default is changed here. The linked color action is not touched; that
         /// happens only through UpdateColor.
         /// </summary>
-        private void SetDefault(ProPhotoColor id)
+        private void SetDefault(ProPhotoColor value)
         {
-            Data.SetDefault(id);
+            Data.SetDefault(value);
             FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize(Data), Data.ParentID);
         }
-        private void SetHsv(string id)
+        private void SetHsv(string value)
         {
-            Data.HsvColor = id;
+            Data.HsvColor = value;
             FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize(Data), Data.ParentID);
         }
         /// <summary>
         /// Both link fields are cleared first, so a null link or one without a Spec leaves them
         /// empty. SetColor then skips sending.
         /// </summary>
-        private void SetMapToRgb(ApActionObject id)
+        private void SetMapToRgb(ApActionObject value)
         {
             Data.ActionGuidRgb = "";
             Data.ActionKeyRgb = "";
-            if (id?.Spec != null)
+            if (value?.Spec != null)
             {
-                Data.ActionGuidRgb = id.Spec.ID.ToString();
+                Data.ActionGuidRgb = value.Spec.ID.ToString();
                 // The key has the form "<type name>,<guid>,actionColor". The type name and guid
                 // come from the linked Spec.
-                Data.ActionKeyRgb = id.Spec.Type.Name + "," + Data.ActionGuidRgb + ",actionColor";
+                Data.ActionKeyRgb = value.Spec.Type.Name + "," + Data.ActionGuidRgb + ",actionColor";
             }
 
             FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize(Data), Data.ParentID);
@@ -221,14 +221,14 @@ namespace SympholightCore.ActionPad
             // picks up the changed link.
             SubscribeChildOfApTab();
         }
-        private void SetBackground(ProPhotoGradient id)
+        private void SetBackground(ProPhotoGradient value)
         {
-            Data.SetBackground(id);
+            Data.SetBackground(value);
             FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize(Data), Data.ParentID);
         }
-        private void SetShapeMode(ApColorPickerShapeMode id)
+        private void SetShapeMode(ApColorPickerShapeMode value)
         {
-            Data.ShapeMode = id;
+            Data.ShapeMode = value;
             FireApScriptContentUpdated(Data.ID, JsonHelper.Serialize(Data), Data.ParentID);
         }
         /// <summary>
