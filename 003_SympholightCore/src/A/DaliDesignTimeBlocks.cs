@@ -167,7 +167,7 @@ namespace A
         /// Passes 80.0 as the last base argument; the generic input block below uses the same
         /// value.
         /// </summary>
-        internal DaliBallastConfigurationDesignTimeBlock(SympholightCore.Workflow.Model.IDesignTimeWorkflowModel multicastHandler, SympholightCore.Workflow.Model.IBlockType initBlockType, string id, double i, double name, System.Guid dPreProcessingService, System.Guid type, SympholightCore.Workflow.Model.WorkflowScheduleModes workflowScheduleModes, System.Guid blockType) : base(multicastHandler, initBlockType, id, i, name, dPreProcessingService, type, workflowScheduleModes, blockType, 80.0)
+        internal DaliBallastConfigurationDesignTimeBlock(SympholightCore.Workflow.Model.IDesignTimeWorkflowModel owner, SympholightCore.Workflow.Model.IBlockType type, string targetId, double posX, double posY, System.Guid tabView, System.Guid blockId, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, System.Guid scheduleInstance) : base(owner, type, targetId, posX, posY, tabView, blockId, scheduleMode, scheduleInstance, 80.0)
         {
         }
     }
@@ -408,7 +408,7 @@ namespace A
 
     class DaliLineInputGenericDesignTimeBlock : SympholightCore.Workflow.Model.TargetBasedDesignTimeBlock
     {
-        internal DaliLineInputGenericDesignTimeBlock(SympholightCore.Workflow.Model.IDesignTimeWorkflowModel multicastHandler, SympholightCore.Workflow.Model.IBlockType initBlockType, string id, double i, double name, System.Guid dPreProcessingService, System.Guid type, SympholightCore.Workflow.Model.WorkflowScheduleModes workflowScheduleModes, System.Guid blockType) : base(multicastHandler, initBlockType, id, i, name, dPreProcessingService, type, workflowScheduleModes, blockType, 80.0)
+        internal DaliLineInputGenericDesignTimeBlock(SympholightCore.Workflow.Model.IDesignTimeWorkflowModel owner, SympholightCore.Workflow.Model.IBlockType type, string targetId, double posX, double posY, System.Guid tabView, System.Guid blockId, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, System.Guid scheduleInstance) : base(owner, type, targetId, posX, posY, tabView, blockId, scheduleMode, scheduleInstance, 80.0)
         {
         }
     }
