@@ -218,26 +218,26 @@ namespace A {
     /// <summary>
     /// Receives an uploaded update file from a multipart request and stores it in the target path.
     /// </summary>
-    /// <param name="e">The context.</param>
-    /// <param name="x">The target path.</param>
-    /// <param name="y">Receives the paths of the files that were written.</param>
-    /// <param name="as">The resulting HTTP status code.</param>
-    /// <param name="by">The uploaded file name.</param>
+    /// <param name="context">The context.</param>
+    /// <param name="targetPath">The target path.</param>
+    /// <param name="createdFiles">Receives the paths of the files that were written.</param>
+    /// <param name="statusCode">The resulting HTTP status code.</param>
+    /// <param name="fileName">The uploaded file name.</param>
     /// <returns>A message describing the result.</returns>
-    private static string ReceiveUpload(SympholightCore.Http.Core.HttpContext e, string x, List<string> y, out int @as, out string by) {
+    private static string ReceiveUpload(SympholightCore.Http.Core.HttpContext context, string targetPath, List<string> createdFiles, out int statusCode, out string fileName) {
       #region Local stuff
       // The caller's list is shared with the state, so the file names recorded during parsing are
       // visible to the caller afterwards.
       var st = new UploadState {
-        CreatedFiles = y,
-        TargetPath = x
+        CreatedFiles = createdFiles,
+        TargetPath = targetPath
       };
 
       // The status stays 500 unless the upload completes without error.
-      @as = 500;
-      by = null;
+      statusCode = 500;
+      fileName = null;
 
-      var stream = e.Request.InputStream;
+      var stream = context.Request.InputStream;
       var parser = new StreamingMultipartFormDataParser(stream, Encoding.UTF8);
       st.FileName = null;
       st.Completed = false;
@@ -266,14 +266,14 @@ namespace A {
       // the time Run returns.
       parser.Run();
       st.Buffer.Close();
-      by = st.FileName;
+      fileName = st.FileName;
       // A stream that ended early without any error still counts as a failure; for an archive this
       // means not every listed entry was written.
       if (!st.Completed && st.Error == null) {
         st.Error = OPS.K(316723);
       }
       if (st.Error == null) {
-        @as = 200;
+        statusCode = 200;
         return OPS.K(316776);
       }
       // After a failure, every file recorded for this upload is removed; delete errors are ignored
