@@ -11,11 +11,11 @@ namespace A
 	/// </summary>
 	internal sealed class DeleteWorkflowConnectionCommand : Sympholight.Commands.AbstractCommand
 	{
-		public DeleteWorkflowConnectionCommand(IDesignTimeWorkflowModel a, Guid b, IDesignTimeConnection d, Sympholight.Commands.CommandManager.FocusDelegate e) : base(e)
+		public DeleteWorkflowConnectionCommand(IDesignTimeWorkflowModel model, Guid modelId, IDesignTimeConnection connection, Sympholight.Commands.CommandManager.FocusDelegate focus) : base(focus)
 		{
-			this.model = a;
-			this.modelId = b;
-			this.connection = PersistentModelWriter.SavePersistentConnection(d);
+			this.model = model;
+			this.modelId = modelId;
+			this.connection = PersistentModelWriter.SavePersistentConnection(connection);
 		}
 
 		public override string GetUndoDescription()
@@ -53,7 +53,7 @@ namespace A
 		/// Does nothing when either port can no longer be found, so undo and redo tolerate blocks
 		/// that no longer exist.
 		/// </summary>
-		private void ApplyToPorts(Action<IDesignTimePort, IDesignTimePort> a)
+		private void ApplyToPorts(Action<IDesignTimePort, IDesignTimePort> action)
 		{
 			IDesignTimePort designTimePort = this.FindPort(this.connection.InBlockId, this.connection.InPortIdentifier);
 			if (designTimePort != null)
@@ -61,12 +61,12 @@ namespace A
 				IDesignTimePort designTimePort2 = this.FindPort(this.connection.OutBlockId, this.connection.OutPortIdentifier);
 				if (designTimePort2 != null)
 				{
-					a(designTimePort, designTimePort2);
+					action(designTimePort, designTimePort2);
 				}
 			}
 		}
 
-		private IDesignTimePort FindPort(Guid a, string b)
+		private IDesignTimePort FindPort(Guid blockId, string portIdentifier)
 		{
 			// Ports are looked up by block id and identifier at each call, so they are found again
 			// on blocks that were rebuilt.
@@ -76,17 +76,17 @@ namespace A
 				designTimeWorkflowModel = this.model;
 			}
 			IDesignTimePort result = null;
-			IDesignTimeBlock designTimeBlock = designTimeWorkflowModel.FindBlockByBlockId(a);
+			IDesignTimeBlock designTimeBlock = designTimeWorkflowModel.FindBlockByBlockId(blockId);
 			if (designTimeBlock != null)
 			{
-				result = designTimeBlock.FindPortByIdentifier(b);
+				result = designTimeBlock.FindPortByIdentifier(portIdentifier);
 			}
 			return result;
 		}
 
-		private void Reconnect(IDesignTimePort a, IDesignTimePort b)
+		private void Reconnect(IDesignTimePort inPort, IDesignTimePort outPort)
 		{
-			IDesignTimeConnection designTimeConnection = a.Connect(b);
+			IDesignTimeConnection designTimeConnection = inPort.Connect(outPort);
 			// Restores the saved colour only when one was recorded.
 			if (this.connection.Color != null)
 			{
