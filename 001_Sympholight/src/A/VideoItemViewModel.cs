@@ -24,9 +24,9 @@ namespace A
         private bool hasStandardResolution = true;
         private object host;
 
-        public VideoItemViewModel(MediaLibraryLBViewModel a)
+        public VideoItemViewModel(MediaLibraryLBViewModel libraryViewModel)
         {
-            mediaLibraryViewModel = a;
+            mediaLibraryViewModel = libraryViewModel;
         }
 
         public object Host
@@ -112,18 +112,18 @@ namespace A
             return mediaLibraryViewModel;
         }
 
-        public void Load(IMediaLibraryVideoItemInternal a)
+        public void Load(IMediaLibraryVideoItemInternal video)
         {
-            Name = a.DisplayName;
-            ID = a.Id.ToString();
-            SourceFilePath = a.OriginalFilePath;
-            ImageThumbnailFilePath = a.ThumbnailPath;
-            Width = a.Width;
-            Height = a.Height;
-            FrameRate = a.Framerate;
-            Duration = a.Duration;
+            Name = video.DisplayName;
+            ID = video.Id.ToString();
+            SourceFilePath = video.OriginalFilePath;
+            ImageThumbnailFilePath = video.ThumbnailPath;
+            Width = video.Width;
+            Height = video.Height;
+            FrameRate = video.Framerate;
+            Duration = video.Duration;
             // Found only if the transcoded file exists, not the original.
-            IsFound = File.Exists(a.TranscodedFilePath);
+            IsFound = File.Exists(video.TranscodedFilePath);
             State = VideoState.Normal;
             // Must run after Width and Height are set, since it reads them.
             HasStandardResolution = IsStandardResolution(Width, Height);
@@ -132,17 +132,17 @@ namespace A
         /// <summary>
         /// Only 1024x576, 2560x1440 and 3840x2160 count; the order of width and height matters.
         /// </summary>
-        public bool IsStandardResolution(int a, int b)
+        public bool IsStandardResolution(int width, int height)
         {
-            if (a == 1024 && b == 576)
+            if (width == 1024 && height == 576)
             {
                 return true;
             }
-            if (a == 2560 && b == 1440)
+            if (width == 2560 && height == 1440)
             {
                 return true;
             }
-            if (a == 3840 && b == 2160)
+            if (width == 3840 && height == 2160)
             {
                 return true;
             }
