@@ -25,11 +25,11 @@ namespace A
 		/// Copies only the three lists, not their items, so both instances share the same block,
 		/// template and connection objects.
 		/// </summary>
-		public WorkflowClipboardData(WorkflowClipboardData a)
+		public WorkflowClipboardData(WorkflowClipboardData source)
 		{
-			this.blocks = new List<PersistentWorkflowBlock>(a.Blocks);
-			this.templates = new List<IPersistentWorkflowTemplate>(a.Templates);
-			this.connections = new List<PersistentWorkflowConnection>(a.Connections);
+			this.blocks = new List<PersistentWorkflowBlock>(source.Blocks);
+			this.templates = new List<IPersistentWorkflowTemplate>(source.Templates);
+			this.connections = new List<PersistentWorkflowConnection>(source.Connections);
 		}
 
 		public List<PersistentWorkflowBlock> Blocks
