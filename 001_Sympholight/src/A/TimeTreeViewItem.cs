@@ -103,19 +103,19 @@ namespace A
         }
 
         /// <summary>
-        /// When isMoved is true and the layer is soloed, solo is cleared before the mute change is
+        /// When isMuted is true and the layer is soloed, solo is cleared before the mute change is
         /// raised, so the item is not left both soloed and muted.
         /// </summary>
-        protected override void HandleIsMuteChanged(bool isMoved)
+        protected override void HandleIsMuteChanged(bool isMuted)
         {
             if (this.Layer != null)
             {
-                if (isMoved && this.Layer.IsSolo)
+                if (isMuted && this.Layer.IsSolo)
                 {
                     this.IsSolo = false;
                 }
 
-                this.RaiseEvent(new TimeTreeViewItemModeEventArgs(IC.IsModeChangedEvent, TrackModeChange.Mute, this.Layer, isMoved));
+                this.RaiseEvent(new TimeTreeViewItemModeEventArgs(IC.IsModeChangedEvent, TrackModeChange.Mute, this.Layer, isMuted));
             }
         }
 
