@@ -81,8 +81,8 @@ namespace A
         {
             // Uses ParentalLocked rather than Locked so the lock inherited from the parent layer
             // reaches the layer manager, not just this entry's own setting.
-            bool a = (int)ParentalLocked == OF.IQ(30165);
-            layerManager.SetLockedState(elementId, a);
+            bool isLocked = (int)ParentalLocked == OF.IQ(30165);
+            layerManager.SetLockedState(elementId, isLocked);
 
             OnUpdatedLocked();
         }
@@ -104,18 +104,18 @@ namespace A
             // entries belonging to another screen change nothing here.
             if (screenId != canvasConfiguration.Editors.LayoutEditor.CurrentLayout.ID)
                 return;
-            WaveEngine.Framework.Entity a;
+            WaveEngine.Framework.Entity entity;
 
             // An element with no entity in the scene lookup is skipped, and OnUpdatedVisible is
             // then not raised either.
-            if (!canvasConfiguration.Core.Scene.EntitiesLookupDictionary.TryGetValue(elementId, out a))
+            if (!canvasConfiguration.Core.Scene.EntitiesLookupDictionary.TryGetValue(elementId, out entity))
                 return;
 
             // Uses ParentalVisible so a hidden parent also hides this element's entity in the 3D
             // scene.
-            bool v = (int)ParentalVisible == OF.IQ(30173);
+            bool isVisible = (int)ParentalVisible == OF.IQ(30173);
 
-            a.IsVisible = v;
+            entity.IsVisible = isVisible;
 
             OnUpdatedVisible();
         }
