@@ -38,20 +38,20 @@ internal class TLK : NLK
 
     private readonly bool isCorePlatform;
 
-    public TLK(ISympholightConfigurationInternal isympholightConfigurationInternal, IBackupManager infoSvc)
+    public TLK(ISympholightConfigurationInternal configuration, IBackupManager backupManager)
     {
-        this.enabled = isympholightConfigurationInternal.IsBackupEnabled;
-        this.isMaster = isympholightConfigurationInternal.IsBackupMaster;
-        this.partnerAddress = ((isympholightConfigurationInternal.BackupPartnerAddress != null)
-                        ? isympholightConfigurationInternal.BackupPartnerAddress
+        this.enabled = configuration.IsBackupEnabled;
+        this.isMaster = configuration.IsBackupMaster;
+        this.partnerAddress = ((configuration.BackupPartnerAddress != null)
+                        ? configuration.BackupPartnerAddress
                         : IPAddress.Any.ToString());
-        this.showFile = ((isympholightConfigurationInternal.BackupProjectFilePath != null)
-                        ? isympholightConfigurationInternal.BackupProjectFilePath
+        this.showFile = ((configuration.BackupProjectFilePath != null)
+                        ? configuration.BackupProjectFilePath
                         : string.Empty);
-        this.backupStatus = infoSvc.GetStatusString();
-        this.backupResetEnabled = infoSvc.Enabled && infoSvc.Status == SympholightCore.Backup.BackupStatus.Error;
-        this.backupGiveControlBackEnabled = infoSvc.Enabled && !infoSvc.IsMaster && infoSvc.Status.Equals(SympholightCore.Backup.BackupStatus.Backup);
-        this.isCorePlatform = infoSvc.IsCorePlatform;
+        this.backupStatus = backupManager.GetStatusString();
+        this.backupResetEnabled = backupManager.Enabled && backupManager.Status == SympholightCore.Backup.BackupStatus.Error;
+        this.backupGiveControlBackEnabled = backupManager.Enabled && !backupManager.IsMaster && backupManager.Status.Equals(SympholightCore.Backup.BackupStatus.Backup);
+        this.isCorePlatform = backupManager.IsCorePlatform;
     }
 
     public virtual string TransformText()
