@@ -8,8 +8,8 @@ namespace A
     /// </summary>
     internal class PlainTargetBasedDesignTimeBlock : TargetBasedDesignTimeBlock
     {
-        public PlainTargetBasedDesignTimeBlock(IDesignTimeWorkflowModel workflowModel, IBlockType blockType, string target, double x, double y, Guid blockId, Guid parentId, WorkflowScheduleModes scheduleModes, Guid instanceId) :
-            base(workflowModel, blockType, target, x, y, blockId, parentId, scheduleModes, instanceId)
+        public PlainTargetBasedDesignTimeBlock(IDesignTimeWorkflowModel owner, IBlockType type, string targetId, double posX, double posY, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) :
+            base(owner, type, targetId, posX, posY, tabView, blockId, scheduleMode, scheduleInstance)
         {
         }
     }
