@@ -23,7 +23,7 @@ namespace A
         /// </summary>
         private readonly Dictionary<SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor, List<Torverex.Base.Data.ValueDescriptionPair>> _comboboxValues = new Dictionary<SympholightCore.Workflow.Model.Descriptors.BlockPropertyDescriptor, List<Torverex.Base.Data.ValueDescriptionPair>>();
 
-        public PersistentRdmCommandBlock(SympholightCore.Workflow.Model.IDesignTimeWorkflowModel model, double x, double y, Guid parentId, Guid pageId, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid id, Torverex.Contracts.Internal.RdmCommand.IRdmCommandTemplateLibraryManager libraryManager) : base(model, SympholightCore.Workflow.Blocks.Rdm.PersistentCommand.RdmPersistentCommandBlockDescriptors.ManufacturedBlockType, x, y, parentId, pageId, scheduleMode, id, OPS.K(46550))
+        public PersistentRdmCommandBlock(SympholightCore.Workflow.Model.IDesignTimeWorkflowModel owner, double posX, double posY, Guid tabView, Guid blockId, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, Guid scheduleInstance, Torverex.Contracts.Internal.RdmCommand.IRdmCommandTemplateLibraryManager libraryManager) : base(owner, SympholightCore.Workflow.Blocks.Rdm.PersistentCommand.RdmPersistentCommandBlockDescriptors.ManufacturedBlockType, posX, posY, tabView, blockId, scheduleMode, scheduleInstance, OPS.K(46550))
         {
             _libraryManager = libraryManager;
             // The flag is set before the libraries are loaded so that it is already in place when

@@ -40,17 +40,17 @@ namespace A
     private static readonly Dictionary<Guid, GuidDescriptionPair> RdmControllers = new Dictionary<Guid, GuidDescriptionPair>();
 
     public RdmReceiverDesignTimeBlock(
-      IDesignTimeWorkflowModel workflowModel,
-      double x,
-      double y,
-      Guid id,
-      Guid parentId,
+      IDesignTimeWorkflowModel owner,
+      double posX,
+      double posY,
+      Guid tabView,
+      Guid blockId,
       WorkflowScheduleModes scheduleMode,
-      Guid groupId,
+      Guid scheduleInstance,
       SympholightRdmManager rdmManager,
       WorkflowModelReferenceObserver systemModelProvider,
       ISynchronizationTarget synchronizationTarget)
-      : base(workflowModel, RdmSenderBlockType.BlockType, x, y, id, parentId, scheduleMode, groupId, "RdmSenderBlock")
+      : base(owner, RdmSenderBlockType.BlockType, posX, posY, tabView, blockId, scheduleMode, scheduleInstance, "RdmSenderBlock")
     {
       Instances.Add(this);
       this.rdmManager = rdmManager;

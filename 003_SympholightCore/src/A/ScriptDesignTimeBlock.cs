@@ -31,9 +31,9 @@ namespace A
         private readonly List<BlockPropertyDescriptor> _propertyDescriptors = new List<BlockPropertyDescriptor>();
         private readonly List<DataPortDescriptor> _portDescriptors = new List<DataPortDescriptor>();
 
-        public ScriptDesignTimeBlock(IDesignTimeWorkflowModel model, string identifier, double x, double y, Guid iconId, Guid layoutId,
-            ScriptModel scriptModel, WorkflowScheduleModes schedule, Guid secondaryIconSetId)
-            : base(model, ScriptDescriptors.Block, x, y, iconId, layoutId, schedule, secondaryIconSetId, OPS.K(87093))
+        public ScriptDesignTimeBlock(IDesignTimeWorkflowModel owner, string identifier, double posX, double posY, Guid tabView, Guid blockId,
+            ScriptModel scriptModel, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
+            : base(owner, ScriptDescriptors.Block, posX, posY, tabView, blockId, scheduleMode, scheduleInstance, OPS.K(87093))
         {
             _scriptModel = scriptModel;
             SetPropertyValue(TriggerPortDescriptors.UseOuterPort, true);

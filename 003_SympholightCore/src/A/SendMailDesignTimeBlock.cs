@@ -15,7 +15,7 @@ namespace A
 
 		internal static readonly byte[] ValidationSequence = new byte[16];
 
-		public SendMailDesignTimeBlock(IDesignTimeWorkflowModel workflowModel, double x, double y, Guid id, Guid hyperlinkBlockId, WorkflowScheduleModes scheduleMode, Guid semanticBlockId) : base(workflowModel, SendMailBlockDescriptors.Type, x, y, id, hyperlinkBlockId, scheduleMode, semanticBlockId, OPS.K(51997))
+		public SendMailDesignTimeBlock(IDesignTimeWorkflowModel owner, double posX, double posY, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) : base(owner, SendMailBlockDescriptors.Type, posX, posY, tabView, blockId, scheduleMode, scheduleInstance, OPS.K(51997))
 		{
 			this.SetPropertyValue<bool, bool>(TriggerPortDescriptors.UseOuterPort, true);
 		}

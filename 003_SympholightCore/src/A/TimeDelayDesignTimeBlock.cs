@@ -8,9 +8,9 @@ namespace A
         /// <summary>
         /// A design-time instance of the Time Delay block type.
         /// </summary>
-        public TimeDelayDesignTimeBlock(IDesignTimeWorkflowModel V,
-            double Left, double Top, Guid TypeMajorVersion, Guid TypeId, WorkflowScheduleModes ScheduleMode, Guid BlockId)
-            : base(V, TimeDelayBlockDescriptors.Definition, Left, Top, TypeMajorVersion, TypeId, ScheduleMode, BlockId)
+        public TimeDelayDesignTimeBlock(IDesignTimeWorkflowModel owner,
+            double posX, double posY, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
+            : base(owner, TimeDelayBlockDescriptors.Definition, posX, posY, tabView, blockId, scheduleMode, scheduleInstance)
         {
         }
     }

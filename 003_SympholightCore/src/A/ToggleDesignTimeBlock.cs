@@ -9,8 +9,8 @@ namespace A
     /// </summary>
     internal sealed class ToggleDesignTimeBlock : DesignTimeBlock
     {
-        public ToggleDesignTimeBlock(IDesignTimeWorkflowModel model, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleMode, Guid instanceId)
-            : base(model, ToggleBlockDefinition.Type, x, y, id, parentId, scheduleMode, instanceId, 80d)
+        public ToggleDesignTimeBlock(IDesignTimeWorkflowModel owner, double posX, double posY, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
+            : base(owner, ToggleBlockDefinition.Type, posX, posY, tabView, blockId, scheduleMode, scheduleInstance, 80d)
         {
         }
     }

@@ -12,8 +12,8 @@ namespace A
     /// </summary>
     internal sealed class UdpReceiverDesignTimeBlock : DesignTimeBlock
     {
-        public UdpReceiverDesignTimeBlock(IDesignTimeWorkflowModel model, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleMode, Guid instanceId)
-            : base(model, UdpReceiverBlockDefinition.Type, x, y, id, parentId, scheduleMode, instanceId, 80d)
+        public UdpReceiverDesignTimeBlock(IDesignTimeWorkflowModel owner, double posX, double posY, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
+            : base(owner, UdpReceiverBlockDefinition.Type, posX, posY, tabView, blockId, scheduleMode, scheduleInstance, 80d)
         {
             // Set once at construction so the caption is right before any property changes.
             this.TargetDisplayName = BuildTargetDisplayName();

@@ -10,8 +10,8 @@ namespace A
     /// </summary>
     internal sealed class UdpSenderDesignTimeBlock : DesignTimeBlock
     {
-        public UdpSenderDesignTimeBlock(IDesignTimeWorkflowModel model, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleMode, Guid instanceId)
-            : base(model, UdpSenderBlockDefinition.Type, x, y, id, parentId, scheduleMode, instanceId, 80d)
+        public UdpSenderDesignTimeBlock(IDesignTimeWorkflowModel owner, double posX, double posY, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
+            : base(owner, UdpSenderBlockDefinition.Type, posX, posY, tabView, blockId, scheduleMode, scheduleInstance, 80d)
         {
             // Initial caption built from default property values.
             this.TargetDisplayName = BuildTargetDisplayName();
