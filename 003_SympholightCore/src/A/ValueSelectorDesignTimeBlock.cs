@@ -16,8 +16,8 @@ namespace A
         readonly List<IDesignTimeBlockProperty> valueProperties = new List<IDesignTimeBlockProperty>();
         public ValueSelectorDesignTimeBlock
         (
-            IDesignTimeWorkflowModel workflowModel, double x, double y, Guid blockId, Guid parentId, WorkflowScheduleModes scheduleMode, Guid instanceId)
-            : base(workflowModel, IndexedPropertyBlockDescriptors.Definition, x, y, blockId, parentId, scheduleMode, instanceId, 80d){
+            IDesignTimeWorkflowModel owner, double posX, double posY, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
+            : base(owner, IndexedPropertyBlockDescriptors.Definition, posX, posY, tabView, blockId, scheduleMode, scheduleInstance, 80d){
 basePorts = new List<IDesignTimePort>(Ports);
 baseProperties = new List<IDesignTimeBlockProperty>(Properties);
 StringDesignTimeBlockProperty valueTypeProperty = (StringDesignTimeBlockProperty)GetProperty<string, string>(IndexedPropertyBlockDescriptors.TypeProperty);
@@ -303,9 +303,9 @@ IndexedPropertyBlockDescriptors.Definition,hierarchyElement){
             }
         }
         internal override IDesignTimeBlock CreateBlockCore(
-            IDesignTimeWorkflowModel workflowModel,string name,double x,double y,Guid blockId,Guid parentId,WorkflowScheduleModes scheduleMode,Guid instanceId)
+            IDesignTimeWorkflowModel workflowModel,string name,double x,double y,Guid tabView,Guid blockId,WorkflowScheduleModes scheduleMode,Guid scheduleInstance)
         {
-            return new ValueSelectorDesignTimeBlock(workflowModel, x, y, blockId, parentId, scheduleMode, instanceId);
+            return new ValueSelectorDesignTimeBlock(workflowModel, x, y, tabView, blockId, scheduleMode, scheduleInstance);
         }
     }
 }
