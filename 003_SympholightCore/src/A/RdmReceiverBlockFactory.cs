@@ -31,14 +31,14 @@ namespace A
       string name,
       double x,
       double y,
-      Guid id,
-      Guid parentId,
+      Guid tabView,
+      Guid blockId,
       WorkflowScheduleModes scheduleMode,
-      Guid groupId)
+      Guid scheduleInstance)
     {
       // The name argument is not used. Every receiver gets the same manager, provider and
       // synchronization target, which keeps the shared controller cache consistent across blocks.
-      return new RdmReceiverDesignTimeBlock(workflowModel, x, y, id, parentId, scheduleMode, groupId, this.rdmManager, this.systemModelProvider, this.synchronizationTarget);
+      return new RdmReceiverDesignTimeBlock(workflowModel, x, y, tabView, blockId, scheduleMode, scheduleInstance, this.rdmManager, this.systemModelProvider, this.synchronizationTarget);
     }
   }
 }

@@ -28,12 +28,12 @@ namespace A
       string name,
       double x,
       double y,
-      Guid id,
-      Guid parentId,
+      Guid tabView,
+      Guid blockId,
       WorkflowScheduleModes scheduleMode,
-      Guid groupId)
+      Guid scheduleInstance)
     {
-      return new PersistentRdmCommandBlock(workflowModel, x, y, id, parentId, scheduleMode, groupId, this.templateLibraryManager);
+      return new PersistentRdmCommandBlock(workflowModel, x, y, tabView, blockId, scheduleMode, scheduleInstance, this.templateLibraryManager);
     }
   }
 }

@@ -46,9 +46,9 @@ namespace A
             }
         }
 
-        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string name, double x, double y, Guid id, Guid hyperlinkBlockId, WorkflowScheduleModes scheduleMode, Guid semanticBlockId)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string name, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
         {
-            return new ScriptDesignTimeBlock(workflowModel, name, x, y, id, hyperlinkBlockId, this.scriptsModel, scheduleMode, semanticBlockId);
+            return new ScriptDesignTimeBlock(workflowModel, name, x, y, tabView, blockId, this.scriptsModel, scheduleMode, scheduleInstance);
         }
 
         private void OnShowScriptsAssemblyChanged(object sender, EventArgs e)

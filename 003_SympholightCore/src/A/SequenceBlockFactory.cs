@@ -13,9 +13,9 @@ namespace A
 		{
 		}
 
-		internal override SympholightCore.Workflow.Model.IDesignTimeBlock CreateBlockCore(SympholightCore.Workflow.Model.IDesignTimeWorkflowModel designTimeWorkflowModel, string name, double left, double top, System.Guid blockId, System.Guid referenceId, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleModes, System.Guid instanceId)
+		internal override SympholightCore.Workflow.Model.IDesignTimeBlock CreateBlockCore(SympholightCore.Workflow.Model.IDesignTimeWorkflowModel designTimeWorkflowModel, string name, double left, double top, System.Guid tabView, System.Guid blockId, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleModes, System.Guid scheduleInstance)
 		{
-			return new SympholightCore.Workflow.Blocks.Outputs.SequenceRendererBlock(designTimeWorkflowModel, this.ManufacturedType, name, left, top, blockId, referenceId, scheduleModes, instanceId);
+			return new SympholightCore.Workflow.Blocks.Outputs.SequenceRendererBlock(designTimeWorkflowModel, this.ManufacturedType, name, left, top, tabView, blockId, scheduleModes, scheduleInstance);
 		}
 
 		static SequenceBlockFactory()

@@ -29,13 +29,13 @@ namespace A
             get { return false; }
         }
 
-        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel V,
-            string Name, double Left, double Top, Guid TypeMajorVersion, Guid TypeId,
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel designTimeModel,
+            string name, double x, double y, Guid tabView, Guid blockId,
             WorkflowScheduleModes
-                ScheduleMode, Guid
-                BlockId)
+                scheduleMode, Guid
+                scheduleInstance)
         {
-            return new TimeDelayDesignTimeBlock(V, Left, Top, TypeMajorVersion, TypeId, ScheduleMode, BlockId);
+            return new TimeDelayDesignTimeBlock(designTimeModel, x, y, tabView, blockId, scheduleMode, scheduleInstance);
         }
     }
 }

@@ -32,9 +32,9 @@ namespace A
         /// <summary>
         /// Every created block gets the factory's provider; typeName is not used.
         /// </summary>
-        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string typeName, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleMode, Guid instanceId)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string typeName, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
         {
-            return new TimeTriggerDesignTimeBlock(model, x, y, id, parentId, scheduleMode, instanceId, dateTimeProvider);
+            return new TimeTriggerDesignTimeBlock(model, x, y, tabView, blockId, scheduleMode, scheduleInstance, dateTimeProvider);
         }
     }
 }

@@ -29,9 +29,9 @@ namespace A
         /// <summary>
         /// typeName is ignored; every call builds a toggle block.
         /// </summary>
-        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string typeName, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleMode, Guid instanceId)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string typeName, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
         {
-            return new ToggleDesignTimeBlock(model, x, y, id, parentId, scheduleMode, instanceId);
+            return new ToggleDesignTimeBlock(model, x, y, tabView, blockId, scheduleMode, scheduleInstance);
         }
     }
 }

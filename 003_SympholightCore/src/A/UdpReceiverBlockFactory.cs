@@ -28,9 +28,9 @@ namespace A
         /// <summary>
         /// typeName is ignored; each call returns a new receiver block.
         /// </summary>
-        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string typeName, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleMode, Guid instanceId)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string typeName, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
         {
-            return new UdpReceiverDesignTimeBlock(model, x, y, id, parentId, scheduleMode, instanceId);
+            return new UdpReceiverDesignTimeBlock(model, x, y, tabView, blockId, scheduleMode, scheduleInstance);
         }
     }
 }
