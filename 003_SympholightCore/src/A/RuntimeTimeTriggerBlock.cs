@@ -11,8 +11,8 @@ namespace A
         /// <summary>
         /// Takes its trigger port and the schedule properties of the time trigger block type.
         /// </summary>
-        public RuntimeTimeTriggerBlock(RuntimeWorkflowModel model, INotifyInitialized initializer, Guid id, object data, WorkflowScheduleModes scheduleMode, Guid parentId, Torverex.Base.Utils.IDateTimeProvider dateTimeProvider)
-            : base(model, initializer, TimeTriggerBlock.Type, id, data, scheduleMode, parentId)
+        public RuntimeTimeTriggerBlock(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, WorkflowScheduleModes scheduleMode, Guid scheduleInstance, Torverex.Base.Utils.IDateTimeProvider dateTimeProvider)
+            : base(owner, notifyInitialized, TimeTriggerBlock.Type, blockId, designTimeBlockIdentifier, scheduleMode, scheduleInstance)
         {
             this.dateTimeProvider = dateTimeProvider;
             this.triggerPort = (RuntimeEventOutPort)this.GetPort(TimeTriggerBlock.Trigger);

@@ -9,8 +9,8 @@ namespace A
         /// <summary>
         /// The block binds to the pool once its address and port properties are set.
         /// </summary>
-        public RuntimeUdpReceiveBlock(RuntimeWorkflowModel model, INotifyInitialized initializer, Guid id, object data, UdpSocketPool socketPool, WorkflowScheduleModes scheduleMode, Guid parentId)
-            : base(model, initializer, UdpReceiverBlockDefinition.Type, id, data, scheduleMode, parentId)
+        public RuntimeUdpReceiveBlock(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, UdpSocketPool socketPool, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
+            : base(owner, notifyInitialized, UdpReceiverBlockDefinition.Type, blockId, designTimeBlockIdentifier, scheduleMode, scheduleInstance)
         {
             this.socketPool = socketPool;
             this.messagePort = this.GetPort<string, string>(UdpReceiverBlockDefinition.afl);

@@ -10,8 +10,8 @@ namespace A
         /// <summary>
         /// The block's own client sends while no local port is set.
         /// </summary>
-        public RuntimeUdpSendBlock(RuntimeWorkflowModel model, INotifyInitialized initializer, Guid id, object data, UdpSocketPool socketPool, WorkflowScheduleModes scheduleMode, Guid parentId)
-            : base(model, initializer, UdpSenderBlockDefinition.Type, id, data, scheduleMode, parentId)
+        public RuntimeUdpSendBlock(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, UdpSocketPool socketPool, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
+            : base(owner, notifyInitialized, UdpSenderBlockDefinition.Type, blockId, designTimeBlockIdentifier, scheduleMode, scheduleInstance)
         {
             this.socketPool = socketPool;
             this.client = new UdpClient();
