@@ -11,8 +11,8 @@ namespace A
       private RuntimeContentObject contentObject;
       private ContentObjectMethodDescriptor methodDescriptor;
 
-      public CallContentMethodBlock(RuntimeWorkflowModel model, INotifyInitialized initializedNotifier, Guid id, WorkflowScheduleModes scheduleMode, Guid instanceId, object data)
-         : base(model, initializedNotifier, ContentObjectMethodBlockDefinitions.BlockTypeDefinition, id, data, scheduleMode, instanceId, null)
+      public CallContentMethodBlock(RuntimeWorkflowModel owner, INotifyInitialized notifyInitialized, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance, object designTimeBlockIdentifier)
+         : base(owner, notifyInitialized, ContentObjectMethodBlockDefinitions.BlockTypeDefinition, blockId, designTimeBlockIdentifier, scheduleMode, scheduleInstance, null)
       {
       }
 
@@ -171,13 +171,13 @@ namespace A
 
       internal override RuntimeBlock CreateRuntimeBlock(
          RuntimeWorkflowModel workflowModel,
-         INotifyInitialized initializationNotifier,
-         Guid id,
-         object state,
-         WorkflowScheduleModes scheduleModes,
+         INotifyInitialized initializationTarget,
+         Guid blockId,
+         object configuration,
+         WorkflowScheduleModes scheduleMode,
          Guid parentId)
       {
-         return new CallContentMethodBlock(workflowModel, initializationNotifier, id, scheduleModes, parentId, state);
+         return new CallContentMethodBlock(workflowModel, initializationTarget, blockId, scheduleMode, parentId, configuration);
       }
 
    }
