@@ -31,16 +31,16 @@ namespace A
         /// Passing false clears all three references; true only sets the flag and leaves them as
         /// they are.
         /// </summary>
-        internal void SetDataSetPending( Boolean _HasNethingPending )
+        internal void SetDataSetPending( Boolean isDataSetPending )
         {
-            if( !_HasNethingPending )
+            if( !isDataSetPending )
             {
                 this.PublishDataSet = null;
                 SuggestTime         = null;
                 Command             = null;
             }
 
-            IsDataSetPending = _HasNethingPending;
+            IsDataSetPending = isDataSetPending;
         }
 
         /// <summary>
