@@ -332,17 +332,17 @@ internal class NLK
     /// <summary>
     /// Write formatted text directly into the generated output
     /// </summary>
-    public void Write(string format, params object[] textToAppend)
+    public void Write(string format, params object[] args)
     {
-        this.Write(string.Format(global::System.Globalization.CultureInfo.CurrentCulture, format, textToAppend));
+        this.Write(string.Format(global::System.Globalization.CultureInfo.CurrentCulture, format, args));
     }
     
     /// <summary>
     /// Write formatted text directly into the generated output
     /// </summary>
-    public void WriteLine(string format, params object[] textToAppend)
+    public void WriteLine(string format, params object[] args)
     {
-        this.WriteLine(string.Format(global::System.Globalization.CultureInfo.CurrentCulture, format, textToAppend));
+        this.WriteLine(string.Format(global::System.Globalization.CultureInfo.CurrentCulture, format, args));
     }
     
     /// <summary>
