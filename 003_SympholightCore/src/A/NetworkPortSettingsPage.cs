@@ -102,9 +102,9 @@ namespace A {
         }
       }
 
-      var auY = new List<MenuResult>();
-      var auU = new List<MenuResult>();
-      var auW = new List<MenuResult>();
+      var result = new List<MenuResult>();
+      var prefixedPages = new List<MenuResult>();
+      var otherPages = new List<MenuResult>();
 
       // Adapters are read from a directory on Unix only; on other systems this section returns an
       // empty list.
@@ -126,17 +126,17 @@ namespace A {
             rc.N(OPS.K(307920));
             // Adapters whose names start with the given prefix are listed before all others.
             if (directory.Name.StartsWith(OPS.K(318253), StringComparison.Ordinal)) {
-              auU.Add(new PageResult(OPS.K(318260) + directory.Name + OPS.K(19077), rc.TransformText(), HttpStatusCode.OK, null));
+              prefixedPages.Add(new PageResult(OPS.K(318260) + directory.Name + OPS.K(19077), rc.TransformText(), HttpStatusCode.OK, null));
             } else {
-              auW.Add(new PageResult(OPS.K(318325) + directory.Name + OPS.K(19077), rc.TransformText(), HttpStatusCode.OK, null));
+              otherPages.Add(new PageResult(OPS.K(318325) + directory.Name + OPS.K(19077), rc.TransformText(), HttpStatusCode.OK, null));
             }
           }
         } catch (Exception) {
         }
       }
-      auY.AddRange(auU);
-      auY.AddRange(auW);
-      return auY.ToArray();
+      result.AddRange(prefixedPages);
+      result.AddRange(otherPages);
+      return result.ToArray();
     }
   }
 }
