@@ -41,8 +41,8 @@ namespace A {
         }
 
         public bool Equals(NTB other) {
-            NTB vTB = this;
-            return vTB.bhm.Equals(other.bhm) && vTB.bhn == other.bhn && vTB.bho == other.bho && vTB.I == other.I && vTB.K == other.K;
+            NTB self = this;
+            return self.bhm.Equals(other.bhm) && self.bhn == other.bhn && self.bho == other.bho && self.I == other.I && self.K == other.K;
         }
 
         /// <summary>
