@@ -22,9 +22,9 @@ namespace A
 			}
 		}
 
-		internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string name, double x, double y, Guid id, Guid hyperlinkBlockId, WorkflowScheduleModes scheduleMode, Guid semanticBlockId)
+		internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string name, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
 		{
-			return new RLM(workflowModel, x, y, id, hyperlinkBlockId, scheduleMode, semanticBlockId);
+			return new RLM(workflowModel, x, y, tabView, blockId, scheduleMode, scheduleInstance);
 		}
 	}
 }

@@ -6,7 +6,7 @@ namespace A
 {
 	internal sealed class RLM : DesignTimeBlock
 	{
-		public RLM(IDesignTimeWorkflowModel workflowModel, double x, double y, Guid id, Guid hyperlinkBlockId, WorkflowScheduleModes scheduleMode, Guid semanticBlockId) : base(workflowModel, JLM.Type, x, y, id, hyperlinkBlockId, scheduleMode, semanticBlockId, 80.0)
+		public RLM(IDesignTimeWorkflowModel workflowModel, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) : base(workflowModel, JLM.Type, x, y, tabView, blockId, scheduleMode, scheduleInstance, 80.0)
 		{
 		}
 	}

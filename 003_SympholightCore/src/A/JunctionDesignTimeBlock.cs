@@ -10,7 +10,7 @@ namespace A
 	{
 		private bool _updatingDataType;
 
-		public JunctionDesignTimeBlock(IDesignTimeWorkflowModel workflowModel, double x, double y, Guid id, Guid hyperlinkBlockId, WorkflowScheduleModes scheduleMode, Guid semanticBlockId) : base(workflowModel, JunctionBlockDescriptors.Type, x, y, id, hyperlinkBlockId, scheduleMode, semanticBlockId, 80.0)
+		public JunctionDesignTimeBlock(IDesignTimeWorkflowModel workflowModel, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) : base(workflowModel, JunctionBlockDescriptors.Type, x, y, tabView, blockId, scheduleMode, scheduleInstance, 80.0)
 		{
 			int num = (int)this.GetPropertyValue<long, long>(JunctionBlockDescriptors.OutCountPropertyDescriptor);
 			this._updatingDataType = false;
