@@ -43,9 +43,9 @@ namespace A
 		/// Uses the constructor without a name, so blockName is dropped even though that block has
 		/// an overload that takes one.
 		/// </summary>
-		internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string blockName, double x, double y, Guid moduleId, Guid uniqueId, WorkflowScheduleModes scheduleMode, Guid instanceId)
+		internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string blockName, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
 		{
-			return new AverageCalculatorDesignTimeBlock(workflowModel, x, y, moduleId, uniqueId, scheduleMode, instanceId);
+			return new AverageCalculatorDesignTimeBlock(workflowModel, x, y, tabView, blockId, scheduleMode, scheduleInstance);
 		}
 	}
 }

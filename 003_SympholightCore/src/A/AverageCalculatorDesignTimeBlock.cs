@@ -19,8 +19,8 @@ namespace A
 		private readonly List<IDesignTimeBlockProperty> _baseProperties;
 
 		/// <inheritdoc />
-		public AverageCalculatorDesignTimeBlock(IDesignTimeWorkflowModel workflowModel, double x, double y, Guid moduleId, Guid uniqueId, WorkflowScheduleModes scheduleMode, Guid instanceID)
-			: base(workflowModel, AverageCalculatorBlock.Type, x, y, moduleId, uniqueId, scheduleMode, instanceID, null)
+		public AverageCalculatorDesignTimeBlock(IDesignTimeWorkflowModel workflowModel, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
+			: base(workflowModel, AverageCalculatorBlock.Type, x, y, tabView, blockId, scheduleMode, scheduleInstance, null)
 		{
 			// Keeps only the first three properties the base created. GetRange throws if fewer
 			// than three exist.
@@ -29,8 +29,8 @@ namespace A
 		}
 
 		/// <inheritdoc />
-		public AverageCalculatorDesignTimeBlock(IDesignTimeWorkflowModel workflowModel, string blockName, double x, double y, Guid moduleId, Guid uniqueId, WorkflowScheduleModes scheduleMode, Guid instanceId)
-			: base(workflowModel, AverageCalculatorBlock.Type, blockName, x, y, moduleId, uniqueId, scheduleMode, instanceId, null)
+		public AverageCalculatorDesignTimeBlock(IDesignTimeWorkflowModel workflowModel, string blockName, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
+			: base(workflowModel, AverageCalculatorBlock.Type, blockName, x, y, tabView, blockId, scheduleMode, scheduleInstance, null)
 		{
 			_baseProperties = new List<IDesignTimeBlockProperty>(Properties);
 			_baseProperties = new List<IDesignTimeBlockProperty>(_baseProperties.GetRange(0, 3));
