@@ -16,8 +16,8 @@ namespace A
     /// </summary>
     internal sealed class ConstantDesignTimeBlock : TriggerPortDesignTimeBlock
     {
-        public ConstantDesignTimeBlock(IDesignTimeWorkflowModel workflowModel, double positionX, double positionY, Guid initialSize, Guid relativePosition, WorkflowScheduleModes scheduling, Guid id)
-            : base(workflowModel, ConstantBlockDescriptors.Definition, positionX, positionY, initialSize, relativePosition, scheduling, id, null)
+        public ConstantDesignTimeBlock(IDesignTimeWorkflowModel workflowModel, double positionX, double positionY, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
+            : base(workflowModel, ConstantBlockDescriptors.Definition, positionX, positionY, tabView, blockId, scheduleMode, scheduleInstance, null)
         {
             this.inputPort = (IDesignTimeDataPort)this.GetPort(ConstantBlockDescriptors.DoubleInput);
             this.outputPort = (IDesignTimeDataPort)this.GetPort(ConstantBlockDescriptors.DoubleOutput);

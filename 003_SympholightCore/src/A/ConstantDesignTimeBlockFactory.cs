@@ -21,9 +21,9 @@ namespace A
             }
         }
 
-        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string typeIdentifier, double positionX, double positionY, Guid initialSize, Guid relativePosition, WorkflowScheduleModes scheduling, Guid id)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string typeIdentifier, double positionX, double positionY, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
         {
-            return new ConstantDesignTimeBlock(workflowModel, positionX, positionY, initialSize, relativePosition, scheduling, id);
+            return new ConstantDesignTimeBlock(workflowModel, positionX, positionY, tabView, blockId, scheduleMode, scheduleInstance);
         }
 
         /// <summary>
