@@ -22,7 +22,7 @@ namespace A
     private readonly List<BlockPropertyDescriptor> argumentProperties = new List<BlockPropertyDescriptor>(); 
     private readonly List<DataPortDescriptor> argumentPorts = new List<DataPortDescriptor>();
     
-    public ContentObjectMethodBlock(IDesignTimeWorkflowModel model, double x, double y, Guid id, Guid ownerId, WorkflowScheduleModes scheduleMode, Guid sourceId) : base(model, ContentObjectMethodBlockDefinitions.BlockTypeDefinition, x, y, id, ownerId, scheduleMode, sourceId, 80.0)
+    public ContentObjectMethodBlock(IDesignTimeWorkflowModel model, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) : base(model, ContentObjectMethodBlockDefinitions.BlockTypeDefinition, x, y, tabView, blockId, scheduleMode, scheduleInstance, 80.0)
     {
     }
     

@@ -30,9 +30,9 @@ namespace A
     /// <summary>
     /// The name argument is ignored; every block gets the shared method block type.
     /// </summary>
-    internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double x, double y, Guid id, Guid ownerId, WorkflowScheduleModes scheduleMode, Guid sourceId)
+    internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
     {
-      return new ContentObjectMethodBlock(model, x, y, id, ownerId, scheduleMode, sourceId);
+      return new ContentObjectMethodBlock(model, x, y, tabView, blockId, scheduleMode, scheduleInstance);
     }
   }
 }
