@@ -9,7 +9,7 @@ namespace A
         /// The block type is ValueChangedBlockDescriptors.Definition rather than a descriptor class, and every instance gets the
         /// fixed value 80.0.
         /// </summary>
-        public DataDesignTimeBlock(IDesignTimeWorkflowModel model, double x, double y, Guid firstId, Guid secondId, WorkflowScheduleModes scheduleMode, Guid thirdId) : base(model, ValueChangedBlockDescriptors.Definition, x, y, firstId, secondId, scheduleMode, thirdId, 80.0) { }
+        public DataDesignTimeBlock(IDesignTimeWorkflowModel model, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) : base(model, ValueChangedBlockDescriptors.Definition, x, y, tabView, blockId, scheduleMode, scheduleInstance, 80.0) { }
     }
     sealed class DataDesignTimeBlockFactory : DesignTimeBlockFactory
     {
@@ -27,6 +27,6 @@ namespace A
         /// <summary>
         /// The name argument is ignored. The block gets the name that comes from its type.
         /// </summary>
-        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double x, double y, Guid firstId, Guid secondId, WorkflowScheduleModes scheduleMode, Guid thirdId) => new DataDesignTimeBlock(model, x, y, firstId, secondId, scheduleMode, thirdId);
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) => new DataDesignTimeBlock(model, x, y, tabView, blockId, scheduleMode, scheduleInstance);
     }
 }

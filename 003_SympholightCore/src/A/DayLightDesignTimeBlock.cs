@@ -70,7 +70,7 @@ namespace A
         /// Every block this class creates uses the single shared daylight Definition and a fixed
         /// value of 80.0.
         /// </summary>
-        public DayLightDesignTimeBlock(IDesignTimeWorkflowModel model, double x, double y, Guid firstId, Guid secondId, WorkflowScheduleModes scheduleMode, Guid thirdId) : base(model, DayLightBlockDescriptors.Definition, x, y, firstId, secondId, scheduleMode, thirdId, 80.0) { }
+        public DayLightDesignTimeBlock(IDesignTimeWorkflowModel model, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) : base(model, DayLightBlockDescriptors.Definition, x, y, tabView, blockId, scheduleMode, scheduleInstance, 80.0) { }
     }
     class DayLightBlockFactory : DesignTimeBlockFactory
     {
@@ -81,6 +81,6 @@ namespace A
         private static readonly HierarchyElement Hierarchy = new HierarchyElement(OPS.K(64815), OPS.K(64796), 70, 2, string.Empty, OPS.K(64830), true, true, false);
         public static DayLightBlockFactory Instance = new DayLightBlockFactory();
         public override bool CreatesInstanceBasedBlocks { get { return false; } }
-        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double x, double y, Guid firstId, Guid secondId, WorkflowScheduleModes scheduleMode, Guid thirdId) => new DayLightDesignTimeBlock(model, x, y, firstId, secondId, scheduleMode, thirdId);
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) => new DayLightDesignTimeBlock(model, x, y, tabView, blockId, scheduleMode, scheduleInstance);
     }
 }

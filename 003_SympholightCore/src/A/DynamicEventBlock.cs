@@ -14,9 +14,9 @@ namespace A
         /// A block type is passed in, so callers can build these blocks from types other than the
         /// static Definition.
         /// </summary>
-        public DynamicEventBlock(IDesignTimeWorkflowModel model, IBlockType blockType, double x, double y, Guid firstId, Guid secondId, WorkflowScheduleModes scheduleMode, Guid thirdId) : base(model, blockType, x, y, firstId, secondId, scheduleMode, thirdId, 80.0) { }
-        public DynamicEventBlock(IDesignTimeWorkflowModel model, IBlockType blockType, string name, double x, double y, Guid firstId, Guid secondId, WorkflowScheduleModes scheduleMode, Guid thirdId) : base(model, blockType, name, x, y, firstId, secondId, scheduleMode, thirdId, 80.0) { }
-        public DynamicEventBlock(IDesignTimeWorkflowModel model, IBlockType blockType, string name, string description, double x, double y, Guid firstId, Guid secondId, WorkflowScheduleModes scheduleMode, Guid thirdId) : base(model, blockType, name, description, x, y, firstId, secondId, scheduleMode, thirdId, 80.0) { }
+        public DynamicEventBlock(IDesignTimeWorkflowModel model, IBlockType blockType, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) : base(model, blockType, x, y, tabView, blockId, scheduleMode, scheduleInstance, 80.0) { }
+        public DynamicEventBlock(IDesignTimeWorkflowModel model, IBlockType blockType, string name, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) : base(model, blockType, name, x, y, tabView, blockId, scheduleMode, scheduleInstance, 80.0) { }
+        public DynamicEventBlock(IDesignTimeWorkflowModel model, IBlockType blockType, string name, string description, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) : base(model, blockType, name, description, x, y, tabView, blockId, scheduleMode, scheduleInstance, 80.0) { }
     }
     sealed class DynamicEventBlockFactory : DesignTimeBlockFactory
     {
@@ -31,6 +31,6 @@ namespace A
         /// <summary>
         /// Only the constructor that names no block is used here, so the name argument is dropped.
         /// </summary>
-        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double x, double y, Guid firstId, Guid secondId, WorkflowScheduleModes scheduleMode, Guid thirdId) => new DynamicEventBlock(model, DynamicEventBlockDescriptors.Definition, x, y, firstId, secondId, scheduleMode, thirdId);
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel model, string name, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) => new DynamicEventBlock(model, DynamicEventBlockDescriptors.Definition, x, y, tabView, blockId, scheduleMode, scheduleInstance);
     }
 }
