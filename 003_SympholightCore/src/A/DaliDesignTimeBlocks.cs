@@ -202,9 +202,9 @@ namespace A
             }
         }
 
-        internal override SympholightCore.Workflow.Model.IDesignTimeBlock CreateBlockCore(SympholightCore.Workflow.Model.IDesignTimeWorkflowModel model, string id, double x, double y, System.Guid firstId, System.Guid secondId, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleModes, System.Guid thirdId)
+        internal override SympholightCore.Workflow.Model.IDesignTimeBlock CreateBlockCore(SympholightCore.Workflow.Model.IDesignTimeWorkflowModel model, string targetId, double x, double y, System.Guid tabView, System.Guid blockId, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, System.Guid scheduleInstance)
         {
-            return new DaliBallastConfigurationDesignTimeBlock(model, DaliBallastConfigurationBlockDefinition.BlockDefinition, id, x, y, firstId, secondId, scheduleModes, thirdId);
+            return new DaliBallastConfigurationDesignTimeBlock(model, DaliBallastConfigurationBlockDefinition.BlockDefinition, targetId, x, y, tabView, blockId, scheduleMode, scheduleInstance);
         }
 
         void OnLineAdded(object sender, ExternalDaliLineEventArgs e)
@@ -449,9 +449,9 @@ namespace A
             }
         }
 
-        internal override SympholightCore.Workflow.Model.IDesignTimeBlock CreateBlockCore(SympholightCore.Workflow.Model.IDesignTimeWorkflowModel model, string id, double x, double y, System.Guid firstId, System.Guid secondId, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleModes, System.Guid thirdId)
+        internal override SympholightCore.Workflow.Model.IDesignTimeBlock CreateBlockCore(SympholightCore.Workflow.Model.IDesignTimeWorkflowModel model, string targetId, double x, double y, System.Guid tabView, System.Guid blockId, SympholightCore.Workflow.Model.WorkflowScheduleModes scheduleMode, System.Guid scheduleInstance)
         {
-            return new A.DaliLineInputGenericDesignTimeBlock(model, A.DaliLineInputGenericBlockDefinition.BlockDefinition, id, x, y, firstId, secondId, scheduleModes, thirdId);
+            return new A.DaliLineInputGenericDesignTimeBlock(model, A.DaliLineInputGenericBlockDefinition.BlockDefinition, targetId, x, y, tabView, blockId, scheduleMode, scheduleInstance);
         }
 
         void OnLineAdded(object sender, A.ExternalDaliLineEventArgs e)
