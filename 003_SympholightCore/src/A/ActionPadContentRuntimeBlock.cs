@@ -9,14 +9,14 @@ using SympholightCore.ActionPad;
 
 namespace A {
     internal sealed class ActionPadContentRuntimeBlock : ContentRuntimeBlock<ApContentImpl> {
-        public ActionPadContentRuntimeBlock(RuntimeWorkflowModel runtimeWorkflowModel, INotifyInitialized notifyDesignBlockInitialized, RuntimeContent runtimeContent, Guid blockId, object designBlock, string friendlyIdentifier, WorkflowScheduleModes scheduleMode, Guid targetId) : base(runtimeWorkflowModel, notifyDesignBlockInitialized, ActionPadContentBlockDescriptors.Definition, runtimeContent, blockId, designBlock, scheduleMode, targetId, friendlyIdentifier) {
+        public ActionPadContentRuntimeBlock(RuntimeWorkflowModel runtimeWorkflowModel, INotifyInitialized notifyInitialized, RuntimeContent runtimeContent, Guid blockId, object designTimeBlockIdentifier, string targetId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) : base(runtimeWorkflowModel, notifyInitialized, ActionPadContentBlockDescriptors.Definition, runtimeContent, blockId, designTimeBlockIdentifier, scheduleMode, scheduleInstance, targetId) {
         }
 
         protected override void OnPropertyCreated(RuntimeBlockProperty property) {
             base.OnPropertyCreated(property);
-            ApContentImpl nSB = this.Content;
-            if (nSB != null && property.Descriptor == ActionPadContentBlockDescriptors.PageIdInput.PropertyDescriptor) {
-                nSB.SelectPageByPageId(((RuntimeBlockProperty<string>)property).Value);
+            ApContentImpl content = this.Content;
+            if (content != null && property.Descriptor == ActionPadContentBlockDescriptors.PageIdInput.PropertyDescriptor) {
+                content.SelectPageByPageId(((RuntimeBlockProperty<string>)property).Value);
             }
         }
 
@@ -27,24 +27,24 @@ namespace A {
         protected override bool RunInternal(object initiator, object initiatorDescriptor, RuntimePort remoteInitiator, out List<RuntimeBlock> waitingForBlocks, ref bool blockRequestedReschedule) {
             waitingForBlocks = null;
             bool flag = false;
-            ApContentImpl nSB = this.Content;
-            if (nSB != null) {
+            ApContentImpl content = this.Content;
+            if (content != null) {
                 flag = true;
                 if (initiator != null && initiatorDescriptor != null) {
                     if (initiatorDescriptor == ActionPadContentBlockDescriptors.PageIdInput.PortDescriptor) {
                         RuntimeDataPort<string> port = (RuntimeDataPort<string>)this.GetPort(ActionPadContentBlockDescriptors.PageIdInput.PortDescriptor);
                         flag = port.GetValue(port, out string str, out waitingForBlocks);
                         if (flag && waitingForBlocks == null) {
-                            nSB.SelectPageByPageId(str);
+                            content.SelectPageByPageId(str);
                         }
                     } else if (initiatorDescriptor == ActionPadContentBlockDescriptors.FirstPageInput) {
-                        nSB.GotoFirstPage();
+                        content.GotoFirstPage();
                     } else if (initiatorDescriptor == ActionPadContentBlockDescriptors.PreviousPageInput) {
-                        nSB.GotoPreviousPage();
+                        content.GotoPreviousPage();
                     } else if (initiatorDescriptor == ActionPadContentBlockDescriptors.NextPageInput) {
-                        nSB.GotoNextPage();
+                        content.GotoNextPage();
                     } else if (initiatorDescriptor == ActionPadContentBlockDescriptors.LastPageInput) {
-                        nSB.GotoLastPage();
+                        content.GotoLastPage();
                     }
                 }
             }
@@ -53,17 +53,17 @@ namespace A {
 
         protected override void OnPortConnected(WorkflowConnection<RuntimePort> connection) {
             base.OnPortConnected(connection);
-            ApContentImpl nSB = this.Content;
-            if (nSB != null && connection.InPort.PortDescriptor == ActionPadContentBlockDescriptors.PageIdInput.PortDescriptor) {
-                nSB.SelectPageByPageId(this.GetTextInputValue());
+            ApContentImpl content = this.Content;
+            if (content != null && connection.InPort.PortDescriptor == ActionPadContentBlockDescriptors.PageIdInput.PortDescriptor) {
+                content.SelectPageByPageId(this.GetTextInputValue());
             }
         }
 
         protected override void OnPropertyChanged(RuntimeBlockProperty property) {
             base.OnPropertyChanged(property);
-            ApContentImpl nSB = this.Content;
-            if (nSB != null && property.Descriptor == ActionPadContentBlockDescriptors.PageIdInput.PropertyDescriptor && property is RuntimeBlockProperty<string> runtimeBlockProperty) {
-                nSB.SelectPageByPageId(runtimeBlockProperty.Value);
+            ApContentImpl content = this.Content;
+            if (content != null && property.Descriptor == ActionPadContentBlockDescriptors.PageIdInput.PropertyDescriptor && property is RuntimeBlockProperty<string> runtimeBlockProperty) {
+                content.SelectPageByPageId(runtimeBlockProperty.Value);
             }
         }
 

@@ -20,13 +20,13 @@ namespace A {
         /// <summary>
         /// Null when no design-time block matches blockId.
         /// </summary>
-        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel runtimeWorkflowModel, INotifyInitialized notifyDesignBlockInitialized, Guid blockId, object designBlock, WorkflowScheduleModes scheduleMode, Guid targetId) {
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel runtimeWorkflowModel, INotifyInitialized initializationTarget, Guid blockId, object configuration, WorkflowScheduleModes scheduleMode, Guid parentId) {
             ActionPadContentRuntimeBlock runtimeBlock = null;
             IDesignTimeBlock idesignTimeBlock = this.designTimeWorkflowModel.FindBlockByBlockId(blockId);
             if (idesignTimeBlock != null) {
-                // TargetId fills ActionPadContentRuntimeBlock's friendly identifier slot, which comes before scheduleMode
+                // TargetId fills ActionPadContentRuntimeBlock's targetId slot, which comes before scheduleMode
                 // in its signature.
-                runtimeBlock = new ActionPadContentRuntimeBlock(runtimeWorkflowModel, notifyDesignBlockInitialized, this.runtimeContent, blockId, designBlock, idesignTimeBlock.TargetId, scheduleMode, targetId);
+                runtimeBlock = new ActionPadContentRuntimeBlock(runtimeWorkflowModel, initializationTarget, this.runtimeContent, blockId, configuration, idesignTimeBlock.TargetId, scheduleMode, parentId);
             }
             return runtimeBlock;
         }
