@@ -13,9 +13,9 @@ namespace A
         {
         }
 
-        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized notifyInitialized, Guid constantId, object processIdentifier, WorkflowScheduleModes scheduling, Guid scriptId)
+        internal override RuntimeBlock CreateRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized notifyInitialized, Guid blockId, object configuration, WorkflowScheduleModes scheduleMode, Guid parentId)
         {
-            return new AndGateRuntimeBlock(workflowModel, notifyInitialized, constantId, processIdentifier, scheduling, scriptId);
+            return new AndGateRuntimeBlock(workflowModel, notifyInitialized, blockId, configuration, scheduleMode, parentId);
         }
 
         public static AndGateRuntimeBlockFactory Instance = new AndGateRuntimeBlockFactory();
