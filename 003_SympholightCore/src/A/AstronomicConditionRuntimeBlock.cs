@@ -16,7 +16,7 @@ namespace A
     /// </summary>
     internal sealed class AstronomicConditionRuntimeBlock : AstronomicRuntimeBlock
     {
-        public AstronomicConditionRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized notifyInitialized, Guid id, object processIdentifier, DateTimeProvider synchronizedDateTimeProvider, WorkflowScheduleModes scheduling, Guid scriptId) : base(workflowModel, notifyInitialized, AstronomicConditionBlock.Type, id, processIdentifier, scheduling, scriptId, synchronizedDateTimeProvider)
+        public AstronomicConditionRuntimeBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized notifyInitialized, Guid blockId, object designTimeBlockIdentifier, DateTimeProvider synchronizedDateTimeProvider, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) : base(workflowModel, notifyInitialized, AstronomicConditionBlock.Type, blockId, designTimeBlockIdentifier, scheduleMode, scheduleInstance, synchronizedDateTimeProvider)
         {
             this.resultPort = base.GetPort(AstronomicConditionBlock.Result);
         }
