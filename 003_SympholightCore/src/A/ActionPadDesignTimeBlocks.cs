@@ -53,9 +53,9 @@ namespace A {
         /// Every design-time block in this file passes the same constant 80.0 to the base. Change
         /// them together if they are meant to match.
         /// </summary>
-        public ActionPadLabelDesignTimeBlock(IDesignTimeWorkflowModel model, IBlockType blockType, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleModes, Guid targetId)
+        public ActionPadLabelDesignTimeBlock(IDesignTimeWorkflowModel model, IBlockType blockType, string targetId, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
             : 
-                base(model, blockType, name, x, y, id, parentId, scheduleModes, targetId, 80.0) {
+                base(model, blockType, targetId, x, y, tabView, blockId, scheduleMode, scheduleInstance, 80.0) {
         }
     }
 
@@ -95,9 +95,9 @@ namespace A {
     }
 
     internal class ActionPadContentDesignTimeBlock : TargetBasedDesignTimeBlock {
-        public ActionPadContentDesignTimeBlock(IDesignTimeWorkflowModel model, IBlockType blockType, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleModes, Guid targetId)
+        public ActionPadContentDesignTimeBlock(IDesignTimeWorkflowModel model, IBlockType blockType, string targetId, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
             : 
-                base(model, blockType, name, x, y, id, parentId, scheduleModes, targetId, 80.0) {
+                base(model, blockType, targetId, x, y, tabView, blockId, scheduleMode, scheduleInstance, 80.0) {
         }
     }
 
@@ -146,9 +146,9 @@ namespace A {
 
     internal class ActionPadSliderDesignTimeBlock : TargetBasedDesignTimeBlock {
 
-        public ActionPadSliderDesignTimeBlock(IDesignTimeWorkflowModel model, IBlockType blockType, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleModes, Guid targetId)
+        public ActionPadSliderDesignTimeBlock(IDesignTimeWorkflowModel model, IBlockType blockType, string targetId, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
             : 
-                base(model, blockType, name, x, y, id, parentId, scheduleModes, targetId, 80.0) {
+                base(model, blockType, targetId, x, y, tabView, blockId, scheduleMode, scheduleInstance, 80.0) {
         }
     }
 
@@ -214,9 +214,9 @@ namespace A {
 
     internal class ActionPadToggleButtonDesignTimeBlock : TargetBasedDesignTimeBlock {
 
-        public ActionPadToggleButtonDesignTimeBlock(IDesignTimeWorkflowModel model, IBlockType blockType, string name, double x, double y, Guid id, Guid parentId, WorkflowScheduleModes scheduleModes, Guid targetId)
+        public ActionPadToggleButtonDesignTimeBlock(IDesignTimeWorkflowModel model, IBlockType blockType, string targetId, double x, double y, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
             : 
-                base(model, blockType, name, x, y, id, parentId, scheduleModes, targetId, 80.0) {
+                base(model, blockType, targetId, x, y, tabView, blockId, scheduleMode, scheduleInstance, 80.0) {
         }
     }
 }
