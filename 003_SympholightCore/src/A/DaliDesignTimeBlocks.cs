@@ -178,9 +178,9 @@ namespace A
         /// The factory subscribes to line add and remove events for its lifetime; Dispose must be
         /// called to detach it from the manager, or the manager keeps the factory alive.
         /// </summary>
-        internal DaliBallastConfigurationDesignTimeBlockFactory(SympholightCore.Workflow.Model.IDesignTimeWorkflowModel multicastHandler, SympholightCore.DaliSL.ExternalDaliManager externalDaliManager) : base(DaliBallastConfigurationBlockDefinition.BlockDefinition, HierarchyTemplate)
+        internal DaliBallastConfigurationDesignTimeBlockFactory(SympholightCore.Workflow.Model.IDesignTimeWorkflowModel designTimeWorkflowModel, SympholightCore.DaliSL.ExternalDaliManager externalDaliManager) : base(DaliBallastConfigurationBlockDefinition.BlockDefinition, HierarchyTemplate)
         {
-            workflowModel = multicastHandler;
+            workflowModel = designTimeWorkflowModel;
             daliManager = externalDaliManager;
             daliManager.ExternalLineRemoved += new System.EventHandler<ExternalDaliLineEventArgs>(OnLineRemoved);
             daliManager.ExternalLineAdded += new System.EventHandler<ExternalDaliLineEventArgs>(OnLineAdded);
@@ -421,24 +421,24 @@ namespace A
         /// <summary>
         /// Same pattern as the ballast factory: subscribe on construction, unsubscribe in Dispose.
         /// </summary>
-        internal DaliLineInputGenericDesignTimeBlockFactory(SympholightCore.Workflow.Model.IDesignTimeWorkflowModel multicastHandler, SympholightCore.DaliSL.ExternalDaliManager dsipService) : base(A.DaliLineInputGenericBlockDefinition.BlockDefinition, HierarchyTemplate)
+        internal DaliLineInputGenericDesignTimeBlockFactory(SympholightCore.Workflow.Model.IDesignTimeWorkflowModel designTimeWorkflowModel, SympholightCore.DaliSL.ExternalDaliManager externalDaliManager) : base(A.DaliLineInputGenericBlockDefinition.BlockDefinition, HierarchyTemplate)
         {
-            epsionHandler = multicastHandler;
-            this.dsipService = dsipService;
-            this.dsipService.ExternalLineRemoved += new System.EventHandler<A.ExternalDaliLineEventArgs>(OnLineRemoved);
-            this.dsipService.ExternalLineAdded += new System.EventHandler<A.ExternalDaliLineEventArgs>(OnLineAdded);
+            workflowModel = designTimeWorkflowModel;
+            this.daliManager = externalDaliManager;
+            this.daliManager.ExternalLineRemoved += new System.EventHandler<A.ExternalDaliLineEventArgs>(OnLineRemoved);
+            this.daliManager.ExternalLineAdded += new System.EventHandler<A.ExternalDaliLineEventArgs>(OnLineAdded);
         }
 
-        readonly SympholightCore.Workflow.Model.IDesignTimeWorkflowModel epsionHandler;
+        readonly SympholightCore.Workflow.Model.IDesignTimeWorkflowModel workflowModel;
 
-        readonly SympholightCore.DaliSL.ExternalDaliManager dsipService;
+        readonly SympholightCore.DaliSL.ExternalDaliManager daliManager;
 
         static readonly SympholightCore.Workflow.Model.HierarchyElement HierarchyTemplate = new SympholightCore.Workflow.Model.HierarchyElement(A.OPS.K(122427), A.OPS.K(133112), 90, 6, string.Empty, A.OPS.K(133149), true, true, false);
 
         public void Dispose()
         {
-            dsipService.ExternalLineRemoved -= new System.EventHandler<A.ExternalDaliLineEventArgs>(OnLineRemoved);
-            dsipService.ExternalLineAdded -= new System.EventHandler<A.ExternalDaliLineEventArgs>(OnLineAdded);
+            daliManager.ExternalLineRemoved -= new System.EventHandler<A.ExternalDaliLineEventArgs>(OnLineRemoved);
+            daliManager.ExternalLineAdded -= new System.EventHandler<A.ExternalDaliLineEventArgs>(OnLineAdded);
         }
 
         public override bool CreatesInstanceBasedBlocks
@@ -473,7 +473,7 @@ namespace A
             functionBlockType = default;
             line = new SympholightCore.Workflow.Model.TargetInstance(id, displayName, description, manufacturedType, treeHierarchy, functionBlockType);
 
-            epsionHandler.AddTargetInstance(ManufacturedType, line);
+            workflowModel.AddTargetInstance(ManufacturedType, line);
             // Attached per line and detached in OnLineRemoved.
             e.ExternalLineEngine.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(OnLinePropertyChanged);
         }
@@ -485,7 +485,7 @@ namespace A
                 // A sender of another type makes this cast throw.
                 SympholightCore.DaliSL.ExternalDaliLine externalDaliLine = (SympholightCore.DaliSL.ExternalDaliLine)sender;
                 System.Collections.Generic.List<SympholightCore.Workflow.Model.TargetInstance> list;
-                if (externalDaliLine != null && epsionHandler.AvailableTargetInstances.TryGetValue(ManufacturedType, out list))
+                if (externalDaliLine != null && workflowModel.AvailableTargetInstances.TryGetValue(ManufacturedType, out list))
                 {
                     for (int i = 0; i < list.Count; i++)
                     {
@@ -509,7 +509,7 @@ namespace A
         {
             // Detach before removing so that later renames of this line are no longer handled.
             e.ExternalLineEngine.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(OnLinePropertyChanged);
-            epsionHandler.RemoveTargetInstance(ManufacturedType, e.ExternalLineEngine.LineId.ToString());
+            workflowModel.RemoveTargetInstance(ManufacturedType, e.ExternalLineEngine.LineId.ToString());
         }
     }
 }
