@@ -280,35 +280,35 @@ namespace A
                 if (null != range)
                 {
                     // zerhacken aus dem Range Header
-                    var bytheuser = range.Split(new[] { '=' }, StringSplitOptions.RemoveEmptyEntries);
+                    var hdrParts = range.Split(new[] { '=' }, StringSplitOptions.RemoveEmptyEntries);
                     List<HttpContentRange> parts = null;
                     var segments = true; // Gibt an ob alle Bereiche erfüllbar sind
                     var success = true; // Falls Parse Fehler dann natürlich false
                     
-                    if (2 != bytheuser.Length) // es gibt enur 2 Varianten range -> start - range -> *
+                    if (2 != hdrParts.Length) // es gibt enur 2 Varianten range -> start - range -> *
                     {
                         success = false;
                     }
-                    else if (WSW.P(318396) == bytheuser[0]) // Standart Byte Range
+                    else if (WSW.P(318396) == hdrParts[0]) // Standart Byte Range
                     {
-                        var aux = bytheuser[1].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries); // Multipart Byte Ranges
+                        var composites = hdrParts[1].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries); // Multipart Byte Ranges
                         parts = new List<HttpContentRange>();
-                        for (var i = 0; i < aux.Length; i++)
+                        for (var i = 0; i < composites.Length; i++)
                         {
-                            context.Server.Log.DebugFormat(WSW.P(318685), aux[i]);
+                            context.Server.Log.DebugFormat(WSW.P(318685), composites[i]);
 
-                            var fpart = HttpContentRange.Parse(aux[i], file);
+                            var part = HttpContentRange.Parse(composites[i], file);
 
-                            if (null != fpart)
+                            if (null != part)
                             {
-                                if (fpart.IsSatifisfiable)
+                                if (part.IsSatifisfiable)
                                 {
-                                    parts.Add(fpart);
+                                    parts.Add(part);
                                 }
                                 else
                                 {
-                                    context.Server.Log.DebugFormat(WSW.P(318794), fpart.ContentRange,
-                                        fpart.Offset, fpart.Count);
+                                    context.Server.Log.DebugFormat(WSW.P(318794), part.ContentRange,
+                                        part.Offset, part.Count);
                                     segments = false;
                                     break;
                                 }
