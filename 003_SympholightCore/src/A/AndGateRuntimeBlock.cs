@@ -52,10 +52,10 @@ namespace A
             }
             for (int j = 0; j < base.Properties.Count; j++)
             {
-                RuntimeBlockProperty<bool> rem = base.Properties[j] as RuntimeBlockProperty<bool>;
-                if (rem != null && rem.Descriptor != LogicGateBlocks.InvertOutputDescriptor && rem.Descriptor != LogicGateBlocks.InputCountDescriptor)
+                RuntimeBlockProperty<bool> boolProperty = base.Properties[j] as RuntimeBlockProperty<bool>;
+                if (boolProperty != null && boolProperty.Descriptor != LogicGateBlocks.InvertOutputDescriptor && boolProperty.Descriptor != LogicGateBlocks.InputCountDescriptor)
                 {
-                    flag = (flag && rem.Value);
+                    flag = (flag && boolProperty.Value);
                 }
             }
             // The result is written only when no input is waiting; otherwise the previous output
