@@ -236,9 +236,9 @@ namespace A
         private void HandleInstanceSelectedEvent(object sender, EventArgs eventArgs)
         {
             var deviceSelect = ENet2MessageCreator.CreateENetConnectionSelect(this);
-            var fsd = deviceSelect.Prepare(31772, 0, 0, 1);
+            var message = deviceSelect.Prepare(31772, 0, 0, 1);
             
-            Port.SendMessage(fsd, ENetPort.GlobalBroadcast, 0, 0, 1);
+            Port.SendMessage(message, ENetPort.GlobalBroadcast, 0, 0, 1);
         }
 
         /// <summary>
