@@ -21,7 +21,7 @@ namespace A
             }
         }
 
-        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string typeIdentifier, double positionX, double positionY, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
+        internal override IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel workflowModel, string name, double positionX, double positionY, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance)
         {
             return new ConstantDesignTimeBlock(workflowModel, positionX, positionY, tabView, blockId, scheduleMode, scheduleInstance);
         }
