@@ -573,15 +573,15 @@ namespace A
             get { return true; }
         }
 
-        public MenuResult[] GetPages(SympholightCore.Http.Core.HttpContext context, Menu captures, string requestUri, bool isFromEws,
+        public MenuResult[] GetPages(SympholightCore.Http.Core.HttpContext context, Menu menu, string url, bool hasUsers,
             // ReSharper disable once InconsistentNaming
-            System.Collections.Specialized.NameValueCollection paramsFields)
+            System.Collections.Specialized.NameValueCollection formData)
         {
             string errorMessage = null;
             string info = null;
 
-            var devicesPath = requestUri.EndsWith(OPS.K(309971), true, System.Globalization.CultureInfo.InvariantCulture);
-            var dataPath = requestUri.EndsWith(OPS.K(187598), true, System.Globalization.CultureInfo.InvariantCulture);
+            var devicesPath = url.EndsWith(OPS.K(309971), true, System.Globalization.CultureInfo.InvariantCulture);
+            var dataPath = url.EndsWith(OPS.K(187598), true, System.Globalization.CultureInfo.InvariantCulture);
             if (context.Request.HttpMethod == SympholightCore.Http.Core.HttpMethod.Post && devicesPath && !dataPath)
             {
                 byte[] dataStreamBytes = null;
@@ -625,16 +625,16 @@ namespace A
             }
             else if (context.Request.HttpMethod == SympholightCore.Http.Core.HttpMethod.Post && !dataPath)
             {
-                if (paramsFields[OPS.K(307668)] == OPS.K(312015))
+                if (formData[OPS.K(307668)] == OPS.K(312015))
                 {
-                    var serializedSystemName = paramsFields[OPS.K(312040)] ?? string.Empty;
-                    var serializedEngineFps = paramsFields[OPS.K(312061)];
-                    var serializedAutoLoadProjectEnabled = paramsFields[OPS.K(312080)];
-                    var serializedAutoSaveInterval = paramsFields[OPS.K(312111)];
-                    var serializedAutomaticNodeReplacementEnabled = paramsFields[OPS.K(312144)];
-                    var serializedMaximumLogFileAge = paramsFields[OPS.K(312201)];
-                    var serializedLogDebugToFileEnabled = paramsFields[OPS.K(312236)];
-                    var serializedEbusDebuggingEnabled = paramsFields[OPS.K(312265)];
+                    var serializedSystemName = formData[OPS.K(312040)] ?? string.Empty;
+                    var serializedEngineFps = formData[OPS.K(312061)];
+                    var serializedAutoLoadProjectEnabled = formData[OPS.K(312080)];
+                    var serializedAutoSaveInterval = formData[OPS.K(312111)];
+                    var serializedAutomaticNodeReplacementEnabled = formData[OPS.K(312144)];
+                    var serializedMaximumLogFileAge = formData[OPS.K(312201)];
+                    var serializedLogDebugToFileEnabled = formData[OPS.K(312236)];
+                    var serializedEbusDebuggingEnabled = formData[OPS.K(312265)];
 
                     int engineFps;
                     // The frame rate must be 1 to 60. This keeps the byte cast and the interval
@@ -714,7 +714,7 @@ namespace A
                 // Reset and push share one action field and are distinguished by a second field.
                 // Both can be handled in the same request as a settings change, and the later
                 // message overwrites the earlier one.
-                if (paramsFields[OPS.K(307668)] == OPS.K(312793) && paramsFields[OPS.K(312834)] == OPS.K(312847))
+                if (formData[OPS.K(307668)] == OPS.K(312793) && formData[OPS.K(312834)] == OPS.K(312847))
                 {
                     // Setting the value to null clears the stored data-collection configuration,
                     // and the cleared state is then saved.
@@ -729,7 +729,7 @@ namespace A
                     }
                 }
 
-                if (paramsFields[OPS.K(307668)] == OPS.K(312793) && paramsFields[OPS.K(312834)] == OPS.K(313143))
+                if (formData[OPS.K(307668)] == OPS.K(312793) && formData[OPS.K(312834)] == OPS.K(313143))
                 {
                     // Pushing sends the current layouts to the devices without saving the
                     // configuration, so it always reports success.
