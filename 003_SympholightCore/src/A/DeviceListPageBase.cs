@@ -67,8 +67,8 @@ namespace A {
 			}
 		}
 
-		public void Write(string x) {
-			if (string.IsNullOrEmpty(x)) {
+		public void Write(string text) {
+			if (string.IsNullOrEmpty(text)) {
 				return;
 			}
 
@@ -77,75 +77,75 @@ namespace A {
 				this.endsWithNewline = false;
 			}
 
-			if (x.EndsWith(Environment.NewLine, StringComparison.CurrentCulture)) {
+			if (text.EndsWith(Environment.NewLine, StringComparison.CurrentCulture)) {
 				this.endsWithNewline = true;
 			}
 
 			if (this.currentIndent.Length == 0) {
-				this.GenerationEnvironment.Append(x);
+				this.GenerationEnvironment.Append(text);
 				return;
 			}
 
-			x = x.Replace(Environment.NewLine, Environment.NewLine + this.currentIndent);
+			text = text.Replace(Environment.NewLine, Environment.NewLine + this.currentIndent);
 
 			if (this.endsWithNewline) {
-				this.GenerationEnvironment.Append(x, 0, (x.Length - this.currentIndent.Length));
+				this.GenerationEnvironment.Append(text, 0, (text.Length - this.currentIndent.Length));
 			}
 			else {
-				this.GenerationEnvironment.Append(x);
+				this.GenerationEnvironment.Append(text);
 			}
 		}
 
-		public void WriteLine(string x) {
-			this.Write(x);
+		public void WriteLine(string text) {
+			this.Write(text);
 			this.GenerationEnvironment.AppendLine();
 			this.endsWithNewline = true;
 		}
 
-		public void Write(string x, params object[] x0) {
-			this.Write(string.Format(CultureInfo.CurrentCulture, x, x0));
+		public void Write(string format, params object[] args) {
+			this.Write(string.Format(CultureInfo.CurrentCulture, format, args));
 		}
 
-		public void WriteLine(string x, params object[] x0) {
-			this.WriteLine(string.Format(CultureInfo.CurrentCulture, x, x0));
+		public void WriteLine(string format, params object[] args) {
+			this.WriteLine(string.Format(CultureInfo.CurrentCulture, format, args));
 		}
 
-		public void Error(string x) {
-			CompilerError x0 = new CompilerError();
-			x0.ErrorText = x;
-			this.Errors.Add(x0);
+		public void Error(string message) {
+			CompilerError error = new CompilerError();
+			error.ErrorText = message;
+			this.Errors.Add(error);
 		}
 
-		public void Warning(string x) {
-			CompilerError x0 = new CompilerError();
-			x0.ErrorText = x;
-			x0.IsWarning = true;
-			this.Errors.Add(x0);
+		public void Warning(string message) {
+			CompilerError error = new CompilerError();
+			error.ErrorText = message;
+			error.IsWarning = true;
+			this.Errors.Add(error);
 		}
 
-		public void PushIndent(string x) {
-			if ((x == null)) {
+		public void PushIndent(string indent) {
+			if ((indent == null)) {
 				throw new ArgumentNullException("indent");
 			}
 
-			this.currentIndent = (this.currentIndent + x);
-			this.IndentLengths.Add(x.Length);
+			this.currentIndent = (this.currentIndent + indent);
+			this.IndentLengths.Add(indent.Length);
 		}
 
 		public string PopIndent() {
-			string x = "";
+			string removedIndent = "";
 
 			if ((this.IndentLengths.Count > 0)) {
-				int x0 = this.IndentLengths[(this.IndentLengths.Count - 1)];
+				int indentLength = this.IndentLengths[(this.IndentLengths.Count - 1)];
 				this.IndentLengths.RemoveAt((this.IndentLengths.Count - 1));
 
-				if ((x0 > 0)) {
-					x = this.currentIndent.Substring((this.currentIndent.Length - x0));
-					this.currentIndent = this.currentIndent.Remove((this.currentIndent.Length - x0));
+				if ((indentLength > 0)) {
+					removedIndent = this.currentIndent.Substring((this.currentIndent.Length - indentLength));
+					this.currentIndent = this.currentIndent.Remove((this.currentIndent.Length - indentLength));
 				}
 			}
 
-			return x;
+			return removedIndent;
 		}
 
 		public void ClearIndent() {
@@ -175,18 +175,18 @@ namespace A {
 				}
 			}
 
-			public string ToStringWithCulture(object x) {
-				if ((x == null)) {
+			public string ToStringWithCulture(object objectToConvert) {
+				if ((objectToConvert == null)) {
 					throw new System.ArgumentNullException("objectToConvert");
 				}
 
-				MethodInfo x0 = x.GetType().GetMethod("ToString", new Type[] { typeof(IFormatProvider) });
+				MethodInfo method = objectToConvert.GetType().GetMethod("ToString", new Type[] { typeof(IFormatProvider) });
 
-				if ((x0 == null)) {
-					return x.ToString();
+				if ((method == null)) {
+					return objectToConvert.ToString();
 				}
 
-				return ((string)(x0.Invoke(x, new object[] { this.formatProvider })));
+				return ((string)(method.Invoke(objectToConvert, new object[] { this.formatProvider })));
 			}
 		}
 	}
