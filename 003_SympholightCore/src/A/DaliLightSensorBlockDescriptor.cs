@@ -137,20 +137,20 @@ namespace A
             string target,
             string displayName,
             double positionX, double positionY,
-            Guid id,
-            Guid parentId,
-            WorkflowScheduleModes scheduleModes,
-            Guid associatedScript)
+            Guid tabView,
+            Guid blockId,
+            WorkflowScheduleModes scheduleMode,
+            Guid scheduleInstance)
             : base(
                   workflowModel,
                   DaliLightSensorBlockDescriptor.Definition,
                   target,
                   displayName,
                   positionX, positionY,
-                  id,
-                  parentId,
-                  scheduleModes,
-                  associatedScript,
+                  tabView,
+                  blockId,
+                  scheduleMode,
+                  scheduleInstance,
                   80)
         {
         }
@@ -191,14 +191,14 @@ namespace A
 
         public DaliLightSensorDesignTimeBlockFactory(
             Torverex.Devices.Contracts.Internal.DeviceManagement.IDevicesManager devicesManager,
-            SympholightCore.ShowManagement.Persistence.WorkflowModel.WorkflowModelReferenceObserver cfg,
+            SympholightCore.ShowManagement.Persistence.WorkflowModel.WorkflowModelReferenceObserver deviceModelProvider,
             System.Collections.Generic.IEnumerable<Torverex.Devices.Contracts.Internal.Configuration.Types.ISystemDeviceType> supportedDevices,
             IDesignTimeWorkflowModel workflowModel,
             Torverex.Contracts.Internal.Threading.ISynchronizationTarget synchronizationTarget)
             : base(
                 DaliLightSensorBlockDescriptor.Definition,
                 devicesManager,
-                cfg,
+                deviceModelProvider,
                 supportedDevices,
                 workflowModel,
                 synchronizationTarget,
@@ -209,6 +209,6 @@ namespace A
         /// <summary>
         /// Creates a DaliLightSensorDesignTimeBlock for the given target, taking its display name from N(target).
         /// </summary>
-        protected override IDesignTimeBlock CreateTargetBlock(IDesignTimeWorkflowModel workflowModel, string target, double positionX, double positionY, Guid id, Guid parentId, WorkflowScheduleModes scheduleModes, Guid associatedScript) => new DaliLightSensorDesignTimeBlock(workflowModel, target, this.GetTargetDisplayName(target), positionX, positionY, id, parentId, scheduleModes, associatedScript);
+        protected override IDesignTimeBlock CreateTargetBlock(IDesignTimeWorkflowModel workflowModel, string target, double positionX, double positionY, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance) => new DaliLightSensorDesignTimeBlock(workflowModel, target, this.GetTargetDisplayName(target), positionX, positionY, tabView, blockId, scheduleMode, scheduleInstance);
     }
 }
