@@ -30,7 +30,7 @@ namespace A
         /// Unlike the other two dependencies, this one is not null-checked, so a null value is
         /// stored and handed to every new design-time block.
         /// </summary>
-        private readonly WorkflowModelReferenceObserver sapphireLedspecAxisBridge;
+        private readonly WorkflowModelReferenceObserver workflowModelObserver;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="DaliGroupBlockFactory"/> class.
@@ -39,15 +39,15 @@ namespace A
         /// <param name="systemModel">The system model.</param>
         /// <param name="daliManager">The dali manager.</param>
         /// <param name="workflowModel">The workflow model.</param>
-        /// <param name="sapphireLedspecAxisBridge">The sapphire ledspec axis bridge.</param>
-        public DaliGroupBlockFactory(LayoutModel layoutModel, ISystemModel systemModel, ExternalDaliManager daliManager, IDesignTimeWorkflowModel workflowModel, WorkflowModelReferenceObserver sapphireLedspecAxisBridge)
+        /// <param name="workflowModelObserver">The workflow model observer.</param>
+        public DaliGroupBlockFactory(LayoutModel layoutModel, ISystemModel systemModel, ExternalDaliManager daliManager, IDesignTimeWorkflowModel workflowModel, WorkflowModelReferenceObserver workflowModelObserver)
             : base(DaliGroupBlock.Type, DaliBallastFuncSpec.Class, layoutModel, workflowModel, hierarchyElementClass)
         {
             // Fails fast at construction rather than when the first block is created.
             this.systemModel = systemModel ?? throw new ArgumentNullException(nameof(systemModel));
             this.daliManager = daliManager ?? throw new ArgumentNullException(nameof(daliManager));
             // May be null; see the field.
-            this.sapphireLedspecAxisBridge = sapphireLedspecAxisBridge;
+            this.workflowModelObserver = workflowModelObserver;
         }
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace A
         {
             // The block is created before the tag is checked, so a tag that is not a Guid still
             // yields a block, only without a layout-based display name.
-            DaliGroupDesignTimeBlock block = new DaliGroupDesignTimeBlock(workflowModel, ManufacturedType, xamlTag, left, top, blockId, previousBlockId, sapphireLedspecAxisBridge, systemModel, daliManager, scheduleMode, spawnId);
+            DaliGroupDesignTimeBlock block = new DaliGroupDesignTimeBlock(workflowModel, ManufacturedType, xamlTag, left, top, blockId, previousBlockId, workflowModelObserver, systemModel, daliManager, scheduleMode, spawnId);
 
             // Only a tag that parses as a Guid is looked up as a target. Any other tag, including
             // null or empty, skips the lookup without an exception.
