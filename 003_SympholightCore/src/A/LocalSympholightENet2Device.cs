@@ -398,10 +398,10 @@ namespace A
         /// <param name="dataProvider">The data provider.</param>
         /// <param name="hardwareStatisticsProvider">The hardware statistics provider.</param>
         /// <param name="instanceSelectedEventSource">The instance selected event source.</param>
-        /// <param name="sender">The sender.</param>
+        /// <param name="deviceType">The device type.</param>
         public LocalSympholightENet2Device(ENetPort port, bool isSympholight, VersionNo versionHardware, VersionNo versionSoftware, IENetSympholightDataProvider dataProvider,
-                   IControllerTemperatureProvider hardwareStatisticsProvider, IInstanceSelectedEventSource instanceSelectedEventSource, ENetDeviceType sender = ENetDeviceType.Agent)
-            : base(sender, port, versionHardware, versionSoftware)
+                   IControllerTemperatureProvider hardwareStatisticsProvider, IInstanceSelectedEventSource instanceSelectedEventSource, ENetDeviceType deviceType = ENetDeviceType.Agent)
+            : base(deviceType, port, versionHardware, versionSoftware)
         {
             this._isSympholight = isSympholight;
             this._dataProvider = dataProvider;
