@@ -12,23 +12,23 @@ namespace A
       public ContentTargetDesignTimeBlock(
          IDesignTimeWorkflowModel workflowModel, 
          IBlockType blockType, 
-         string caption, 
+         string targetId, 
          double x, 
          double y, 
-         Guid id, 
-         Guid targetId, 
-         WorkflowScheduleModes scheduleModes, 
-         Guid parentId) 
+         Guid tabView, 
+         Guid blockId, 
+         WorkflowScheduleModes scheduleMode, 
+         Guid scheduleInstance) 
             : base(
                workflowModel, 
                blockType, 
-               caption, 
+               targetId, 
                x, 
                y, 
-               id, 
-               targetId, 
-               scheduleModes, 
-               parentId, 
+               tabView, 
+               blockId, 
+               scheduleMode, 
+               scheduleInstance, 
                80)
       {
       }
