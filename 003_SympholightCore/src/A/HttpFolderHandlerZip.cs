@@ -475,25 +475,25 @@ namespace A
         /// <summary>
         ///     Redirectied einen Pfad wenn sich der Ordner entspricht
         /// </summary>
-        /// <param name="message">gekapselter context</param>
-        private static void RedirectTo(HttpContext message)
+        /// <param name="context">gekapselter context</param>
+        private static void RedirectTo(HttpContext context)
         {
             // Ich lass mir hier einfach im Respond eine url bilden die dir jeweilige Ressource bezeichnet}
             // Die Url wird aber hier dann nicht mehr geändert sondern nur redirecteted
 
-            var newUrlPath = message.Request.Url.GetComponents(
+            var newUrlPath = context.Request.Url.GetComponents(
                                  UriComponents.Scheme | UriComponents.Host | UriComponents.Port | UriComponents.Path,
                                  UriFormat.Unescaped)
                              + WSW.P(140397)
-                             + message.Request.Url.GetComponents(UriComponents.Query | UriComponents.KeepDelimiter, UriFormat.UriEscaped); // URL reforming
+                             + context.Request.Url.GetComponents(UriComponents.Query | UriComponents.KeepDelimiter, UriFormat.UriEscaped); // URL reforming
 
-            message.Response.StatusCode = (int)HttpStatusCode.MovedPermanently;
-            message.Response.AddHeader(WSW.P(319537), newUrlPath);
+            context.Response.StatusCode = (int)HttpStatusCode.MovedPermanently;
+            context.Response.AddHeader(WSW.P(319537), newUrlPath);
             // auf einen abschlussslashnase redirecten!
 
-            var page = new HttpFolderHandlerMP(newUrlPath, message.Server.H());
+            var page = new HttpFolderHandlerMP(newUrlPath, context.Server.H());
 
-            message.SendAndClose(page.Render(), WSW.P(175000));
+            context.SendAndClose(page.Render(), WSW.P(175000));
         }
 
         /// <summary>
