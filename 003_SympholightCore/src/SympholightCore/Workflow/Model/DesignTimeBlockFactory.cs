@@ -22,7 +22,7 @@ public abstract class DesignTimeBlockFactory
 	/// Subclasses build the concrete block here. CreatesInstanceBasedBlocks tells callers whether
 	/// the result is an instance-based block.
 	/// </summary>
-	internal abstract IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel designTimeModel, string name, double x, double y, Guid symphonyId, Guid backEndId, WorkflowScheduleModes scheduleMode, Guid signalFlagId);
+	internal abstract IDesignTimeBlock CreateBlockCore(IDesignTimeWorkflowModel designTimeModel, string targetId, double posX, double posY, Guid tabView, Guid blockId, WorkflowScheduleModes scheduleMode, Guid scheduleInstance);
 
 	/// <summary>
 	///   Initializes the new DesignTimeBlockFactory object
