@@ -743,7 +743,7 @@ namespace A
             var sectionViewModel = new GeneralSettingsTemplate(configuration.Name, configuration.EngineFps.ToString(), configuration.IsAutoRestoreProjectEnabled,
                 configuration.AutoSaveInterval, configuration.IsAutomaticNodeReplacementEnabled,
                 configuration.MaximumLogFileAge.ToString(), configuration.LogDebugToFile, configuration.IsEbusDebuggingEnabled, errorMessage, info);
-            sectionViewModel.N(OPS.K(307920));
+            sectionViewModel.PushIndent(OPS.K(307920));
             // ReSharper disable once AssignNullToNotNullAttribute
             MenuResult pageViewModel =
                 new PageResult(Title, sectionViewModel.TransformText(), HttpStatusCode.OK, null);

@@ -30,10 +30,6 @@ namespace A {
 			this.infoMessage = infoMessage;
 		}
 
-		public void N(string indent) {
-			this.PushIndent(indent);
-		}
-
 		public string TransformText() {
 			this.WriteMessage("error", this.errorMessage);
 			this.WriteMessage("info", this.infoMessage);

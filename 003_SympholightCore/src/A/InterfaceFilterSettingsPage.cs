@@ -113,7 +113,7 @@ namespace A {
         ignore = string.Join(OPS.K(53059), configuration.ArtNetIpDenyList);
       }
       var section = new InterfaceSettingsSectionTemplate(disabled, ignore, configuration.SacnLocalInterface ?? string.Empty, changeError, changeConfirm);
-      section.N(OPS.K(307920));
+      section.PushIndent(OPS.K(307920));
       var page = new PageResult(Title, section.TransformText(), HttpStatusCode.OK, null);
       return new MenuResult[] { page };
     }

@@ -182,7 +182,7 @@ namespace A {
       // update page is shown.
       if (this.platform.CanTriggerWebUpdate) {
         var webUpdatePage = new SoftwareUpdateSectionTemplate(updateError, updateConfirmation);
-        webUpdatePage.N(OPS.K(307920));
+        webUpdatePage.PushIndent(OPS.K(307920));
         result.Add(new PageResult(OPS.K(315886), webUpdatePage.TransformText(), HttpStatusCode.OK, updateImplementation));
       } else if (this.platform.CanTriggerUpdate) {
         var updatePage = new TaskModule(OPS.K(313606), OPS.K(315939),
@@ -198,7 +198,7 @@ namespace A {
       }
       if (this.platform.CanCaptureNetworkPackets) {
         var packetCapPage = new PacketCaptureSectionTemplate(captureError, captureConfirmation);
-        packetCapPage.N(OPS.K(307920));
+        packetCapPage.PushIndent(OPS.K(307920));
         // Capture has no deferred action because it was already started or stopped while the
         // request was handled.
         result.Add(new PageResult(OPS.K(316453), packetCapPage.TransformText(), HttpStatusCode.OK, null));

@@ -11,10 +11,6 @@ namespace A {
 		public NetworkAdaptersSectionTemplate() {
 		}
 
-		public void N(string indent) {
-			this.PushIndent(indent);
-		}
-
 		public string TransformText() {
 			this.WriteRows(this.Rows);
 			return this.GenerationEnvironment.ToString();

@@ -80,7 +80,7 @@ namespace A {
           }
         }
 
-        section.N(OPS.K(307920));
+        section.PushIndent(OPS.K(307920));
         string content = section.TransformText();
         var responseInfo = new PageResult(OPS.K(317449), content, HttpStatusCode.OK, null);
         return new MenuResult[] { responseInfo };

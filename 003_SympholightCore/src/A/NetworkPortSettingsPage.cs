@@ -123,7 +123,7 @@ namespace A {
             var rc = new NetworkAdapterSettingsSectionTemplate(directory.Name, value.Configuration, value.IpAddress?.ManagedAddress.ToString() ?? OPS.K(318238),
               value.SubnetMask?.ManagedAddress.ToString() ?? OPS.K(318238), value.Gateway?.ManagedAddress.ToString() ?? OPS.K(318238),
               selectAdapter == directory.Name ? configError : null, selectAdapter == directory.Name ? configConfirmation : null);
-            rc.N(OPS.K(307920));
+            rc.PushIndent(OPS.K(307920));
             // Adapters whose names start with the given prefix are listed before all others.
             if (directory.Name.StartsWith(OPS.K(318253), StringComparison.Ordinal)) {
               prefixedPages.Add(new PageResult(OPS.K(318260) + directory.Name + OPS.K(19077), rc.TransformText(), HttpStatusCode.OK, null));

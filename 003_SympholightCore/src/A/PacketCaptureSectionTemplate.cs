@@ -11,10 +11,6 @@ namespace A {
 			this.info = info;
 		}
 
-		public void N(string indent) {
-			this.PushIndent(indent);
-		}
-
 		public string TransformText() {
 			this.WriteMessage("error", this.error);
 			this.WriteMessage("info", this.info);

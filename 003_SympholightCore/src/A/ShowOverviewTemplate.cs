@@ -23,10 +23,6 @@ namespace A {
 			this.contentInfo = contentInfo;
 		}
 
-		public void N(string indent) {
-			this.PushIndent(indent);
-		}
-
 		public string TransformText() {
 			this.WriteValues("name", this.name, "saveTimestamp", this.saveTimestamp, "layoutInfo", this.layoutInfo, "deviceInfo", this.deviceInfo, "creditsInfo", this.creditsInfo, "devicesOffline", this.devicesOffline, "creditsNeeded", this.creditsNeeded, "contentInfo", this.contentInfo);
 			return this.GenerationEnvironment.ToString();

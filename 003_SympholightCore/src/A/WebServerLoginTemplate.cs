@@ -17,10 +17,6 @@ namespace A {
 			this.error = error;
 		}
 
-		public void N(string indent) {
-			this.PushIndent(indent);
-		}
-
 		public string TransformText() {
 			this.WriteMessage("error", this.error);
 			this.WriteMessage("info", this.info);

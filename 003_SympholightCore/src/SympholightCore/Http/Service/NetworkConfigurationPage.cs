@@ -169,7 +169,7 @@ namespace SympholightCore.Http.Service
             if (this.platformFeatures.NetworkPort1Settings != null)
             {
                 var port1PageContents = new NetworkAdapterSettingsSectionTemplate(EHC.H(284406), this.platformFeatures.NetworkPort1Settings.Configuration, this.platformFeatures.NetworkPort1Settings.IpAddress.ManagedAddress.ToString(), this.platformFeatures.NetworkPort1Settings.SubnetMask.ManagedAddress.ToString(), this.platformFeatures.NetworkPort1Settings.Gateway.ManagedAddress.ToString(), port1Error, port1Status); // Port 1
-                port1PageContents.N(EHC.H(270633)); // "\r\n"
+                port1PageContents.PushIndent(EHC.H(270633)); // "\r\n"
 
                 pages.Add(new PageResult(EHC.H(284648), port1PageContents.TransformText(), HttpStatusCode.OK, null)); // Port 1
             }
@@ -178,7 +178,7 @@ namespace SympholightCore.Http.Service
             if (this.platformFeatures.NetworkPort2Settings != null)
             {
                 var port2PageContents = new NetworkAdapterSettingsSectionTemplate(EHC.H(284415), this.platformFeatures.NetworkPort2Settings.Configuration, this.platformFeatures.NetworkPort2Settings.IpAddress.ManagedAddress.ToString(), this.platformFeatures.NetworkPort2Settings.SubnetMask.ManagedAddress.ToString(), this.platformFeatures.NetworkPort2Settings.Gateway.ManagedAddress.ToString(), port2Error, port2Status); // Port 2
-                port2PageContents.N(EHC.H(270633)); // "\r\n"
+                port2PageContents.PushIndent(EHC.H(270633)); // "\r\n"
                 
                 pages.Add(new PageResult(EHC.H(284677), port2PageContents.TransformText(), HttpStatusCode.OK, null)); // Port 2
             }

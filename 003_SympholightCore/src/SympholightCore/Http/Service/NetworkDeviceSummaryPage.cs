@@ -120,7 +120,7 @@ namespace SympholightCore.Http.Service
                 interfaceList.Rows.Add(new NetworkAdaptersSectionTemplate.NetworkAdapterRow(nic.Name, nic.Description, mac, nic.OperationalStatus.ToString(), ipString, maskString));
             }
 
-            interfaceList.N(EHC.H(270633)); // "\r\n"
+            interfaceList.PushIndent(EHC.H(270633)); // "\r\n"
 
             // generate text and return the result
             var text = interfaceList.TransformText();

@@ -190,7 +190,7 @@ namespace SympholightCore.Http.Handlers.Pages
 				statusMessage,
 				errorMessage);
 
-			editController.N(OPS.K(307920));
+			editController.PushIndent(OPS.K(307920));
 
 			MenuResult result = new PageResult(
 				Title,
@@ -495,7 +495,7 @@ namespace SympholightCore.Http.Handlers.Pages
 				creditManager.AdditionalCreditsNeeded > 0,
 				contentInfo);
 
-			edit.N(OPS.K(307920));
+			edit.PushIndent(OPS.K(307920));
 
 			MenuResult result = new PageResult(
 				Title,
