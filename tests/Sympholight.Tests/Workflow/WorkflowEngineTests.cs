@@ -59,10 +59,38 @@ namespace Sympholight.Tests.Workflow
                 GetPort<double, double>(ValueOut).SetValueFromOwner(this, value);
             }
 
+            /// <summary>Writes one of the block's settings as its owner.</summary>
+            public void Write(RuntimeBlockProperty<double> property, double value)
+            {
+                property.UpdatePropertyFromOwner(_securityToken, value);
+            }
+
             protected override bool RunInternal(object initiator, object initiatorDescriptor, RuntimePort remoteInitiator, out System.Collections.Generic.List<RuntimeBlock> waitingForBlocks, ref bool blockRequestedReschedule)
             {
                 waitingForBlocks = null;
                 return true;
+            }
+        }
+
+        private static readonly DoubleBlockPropertyDescriptor Limit = new DoubleBlockPropertyDescriptor("limit", "limit", 0.0, WorkflowPropertyAccess.DesignTimeRuntimeReadable, string.Empty);
+
+        /// <summary>A setting that takes no value below zero, as a block refuses a write its state does not allow.</summary>
+        private sealed class LimitProperty : RuntimeBlockProperty<double>
+        {
+            public LimitProperty(RuntimeBlock owner)
+                : base(owner, Limit, 0.0)
+            {
+            }
+
+            public override double Value
+            {
+                get { return base.Value; }
+                set
+                {
+                    if (value < 0)
+                        throw new ArgumentOutOfRangeException(nameof(value));
+                    base.Value = value;
+                }
             }
         }
 
@@ -264,6 +292,20 @@ namespace Sympholight.Tests.Workflow
                 trigger.ReceiveEvent(null);
                 Assert.True(WaitFor(() => Equals(result.CurrentRuntimeValue, false)), "the inverted condition still reports true");
             }
+        }
+
+        [Fact]
+        public void SettingRefusedToItsOwnerStaysClosedToOtherWriters()
+        {
+            var source = (SourceBlock)model.Create(new Initializer(), SourceType, Guid.NewGuid(), null, WorkflowScheduleModes.Unspecified, Guid.Empty);
+            var limit = new LimitProperty(source);
+            source.Write(limit, 5.0);
+            Assert.Throws<ArgumentOutOfRangeException>(() => source.Write(limit, -1.0));
+
+            Assert.Throws<UnauthorizedAccessException>(() => limit.Value = 7.0);
+            Assert.Equal(5.0, limit.Value);
+            source.Write(limit, 6.0);
+            Assert.Equal(6.0, limit.Value);
         }
 
         [Fact]

@@ -131,8 +131,14 @@ namespace SympholightCore.Workflow.Engine
                 // cannot be authorised with it. The lock is re-entrant, so the Value setter below
                 // can take it again.
                 _securityToken = securityToken;
-                Value = valueToWrite;
-                _securityToken = null;
+                try
+                {
+                    Value = valueToWrite;
+                }
+                finally
+                {
+                    _securityToken = null;
+                }
             }
 
             // Runs whether or not the value actually changed, because the setter does not pass its
@@ -156,9 +162,15 @@ namespace SympholightCore.Workflow.Engine
                 // AllowPropertyWriting. It is instance state, so the write has to happen on this
                 // thread inside the lock.
                 _changeComingFromDesignTime = true;
-                Descriptor.Type.ApplyValue(designTimeBlockProperty, this,
-                    designTimeBlockProperty.Owner.SecurityToken);
-                _changeComingFromDesignTime = false;
+                try
+                {
+                    Descriptor.Type.ApplyValue(designTimeBlockProperty, this,
+                        designTimeBlockProperty.Owner.SecurityToken);
+                }
+                finally
+                {
+                    _changeComingFromDesignTime = false;
+                }
             }
 
             if (!_disposing && !Monitor.IsEntered(_thisLock))
