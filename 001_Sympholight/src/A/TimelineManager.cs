@@ -439,11 +439,11 @@ namespace A
                 {
                     if (itemModel.IsAnchoredRight)
                     {
-                        // Anchored on both sides, the child is given the same start and length
-                        // values as the parent item.
+                        // Anchored on both sides, the child is given the parent item's length,
+                        // starting at 0.
                         if (itemModel.IsAnchoredLeft)
                         {
-                            editor.UndoRedoManager.RecordCommand(new MoveItemCommand(itemModel, insertStart, insertDuration, 0, editor, editor.SetFocus, OF.IQ(50038) != 0));
+                            editor.UndoRedoManager.RecordCommand(new MoveItemCommand(itemModel, 0, insertDuration, 0, editor, editor.SetFocus, OF.IQ(50038) != 0));
                         }
                         else // fixed Duration
                         {
