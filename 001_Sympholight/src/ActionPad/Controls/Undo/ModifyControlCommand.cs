@@ -41,8 +41,8 @@ namespace Sympholight.ActionPad.Controls.Undo
 
         protected override void ExecuteCore()
         {
-            // The value is written only on the first run. On later runs only ValueChanged is
-            // raised, and the property keeps whatever value it holds then.
+            // The property is looked up again only on the first run; the new value is written
+            // on every run, so a redo sets it again.
             if (_isFirstCommandDo)
             {
                 // If the owner of this property is no longer in the design time content,
@@ -51,8 +51,8 @@ namespace Sympholight.ActionPad.Controls.Undo
                 {
                     RebindProperty();
                 }
-                _property.Value = _newValue;
             }
+            _property.Value = _newValue;
 
             _controlManager.ValueChanged();
             _isFirstCommandDo = false;
