@@ -107,9 +107,8 @@ namespace Sympholight.Commands.Layouts
 					this.undoLayoutIndices[i] = new int[_group.Items.Count];
 					_group.Items.CopyTo(this.undoLayoutIndices[i], 0);
 
-					// Effect frame position, size and rotation are not copied into the snapshot,
-					// so on undo they come back with the snapshot's values rather than the group's
-					// own.
+					// Effect frame auto size, position, size and rotation are copied into the
+					// snapshot, so on undo they come back with the group's own values.
 					this.undoGroups[i] = new PersistentLayoutGroup()
 					{
 						Name = _group.Name,
@@ -118,6 +117,16 @@ namespace Sympholight.Commands.Layouts
 						IsWildcardGroup = _group.IsWildcardGroup,
 						IsVisible = _group.IsVisible,
 						IsLocked = _group.IsLocked,
+						IsEffectFrameAutoSize = _group.IsEffectFrameAutoSize,
+						EffectFramePosX = _group.EffectFramePosX,
+						EffectFramePosY = _group.EffectFramePosY,
+						EffectFramePosZ = _group.EffectFramePosZ,
+						EffectFrameSizeX = _group.EffectFrameSizeX,
+						EffectFrameSizeY = _group.EffectFrameSizeY,
+						EffectFrameSizeZ = _group.EffectFrameSizeZ,
+						EffectFrameRotX = _group.EffectFrameRotX,
+						EffectFrameRotY = _group.EffectFrameRotY,
+						EffectFrameRotZ = _group.EffectFrameRotZ,
 					};
 				}
 
@@ -177,6 +186,7 @@ namespace Sympholight.Commands.Layouts
 						this.undoGroups[i].EffectFrameRotZ,
 						this.undoLayoutIndices[i]
 					);
+					_layoutGroup.IsEffectFrameAutoSize = this.undoGroups[i].IsEffectFrameAutoSize;
 
 					layoutGroups.Add(_layoutGroup);
 				}
