@@ -62,9 +62,9 @@ namespace Renbevel.Undo.Transaction
 
         public void Execute()
         {
-            // The first Execute call only sets the flag and does nothing else. Commands are
-            // actually run from the second call on, for example by a later redo. This assumes they
-            // already took effect when they were recorded.
+            // Unless delayed, the first Execute call only sets the flag and does nothing else.
+            // Commands are actually run from the second call on, for example by a later redo. This
+            // assumes they already took effect when they were recorded.
             if (!this.IsDelayed)
             {
                 this.IsDelayed = true;

@@ -9,11 +9,12 @@ namespace Renbevel.Undo.Transaction
 
         /// <summary>
         /// Every transaction starts out not aborted, with an empty MultiCommand that holds the
-        /// given descriptions.
+        /// given descriptions. Its commands are only collected until the commit, so it is delayed
+        /// and the commit's Execute runs them.
         /// </summary>
         public Transaction(string undoDescription, string redoDescription)
         {
-            this.accumulatingCommand = new MultiCommand(undoDescription, redoDescription);
+            this.accumulatingCommand = new MultiCommand(undoDescription, redoDescription) { IsDelayed = true };
             this.Aborted = false;
         }
 
