@@ -48,9 +48,9 @@ namespace Sympholight.Internal
                     ReadOnlyCollection<DesignTimeContentObject> opElements = cues.Value.Elements;
 
                     long actOpEndAt = 0;
-                    // The cut-off is twice the given time, so it is compared with cue lengths in
-                    // the same doubled units; with time 5 the cut-off is 10.
-                    long cutOff = _atTime * 2;
+                    // The cut-off is the given time, compared with the summed cue lengths in the
+                    // same units; with time 10 the cut-off is 10.
+                    long cutOff = _atTime;
                     int idx = -1;
                     long actEndLength = 0;
                     foreach (var opRef in opElements)
