@@ -187,6 +187,8 @@ namespace Sympholight.Commands.Layouts
 						this.undoLayoutIndices[i]
 					);
 					_layoutGroup.IsEffectFrameAutoSize = this.undoGroups[i].IsEffectFrameAutoSize;
+					_layoutGroup.IsVisible = this.undoGroups[i].IsVisible;
+					_layoutGroup.IsLocked = this.undoGroups[i].IsLocked;
 
 					layoutGroups.Add(_layoutGroup);
 				}
