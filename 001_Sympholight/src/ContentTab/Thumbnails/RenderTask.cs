@@ -82,18 +82,26 @@ namespace Sympholight.ContentTab.Thumbnails
                 }
 
                 // Published last, after Render has written into the bitmap, so a reader that sees
-                // Finished also sees the pixels.
-                Interlocked.Exchange(ref state, nextState);
+                // Finished also sees the pixels. A task canceled while running stays Canceled and
+                // gives its bitmap back here.
+                if (Interlocked.CompareExchange(ref state, nextState, (int) State.Running) == (int) State.Canceled)
+                {
+                    result.Dispose();
+                }
             }
         }
 
         /// <summary>
-        /// Gives the bitmap back to the pool without changing state, so IsCanceled stays false
-        /// here.
+        /// Marks the task Canceled, so it no longer runs and its Result is null, and gives the
+        /// bitmap back to the pool; a running task gives it back when Render returns.
         /// </summary>
         public void Cancel()
         {
-            result.Dispose();
+            int previous = Interlocked.Exchange(ref state, (int) State.Canceled);
+            if (previous != (int) State.Running && previous != (int) State.Canceled)
+            {
+                result.Dispose();
+            }
         }
     }
 }
