@@ -37,9 +37,9 @@ namespace Sympholight.Editor.Configuration.LayoutLayer.Layers
 
       protected override void StoreLock()
       {
-         // Uses the effective lock including parents, so locking an enclosing layer also sets the
-         // model flag.
-         var value = ParentalLocked == Sympholight.Wave3D.LayoutLayers.LayoutLayerAccess.Locked;
+         // Stores only this layer's own lock, not the inherited one, so the busses keep their own
+         // setting.
+         var value = Locked == Sympholight.Wave3D.LayoutLayers.LayoutLayerAccess.Locked;
          model.BussesLocked = value;
       }
 
