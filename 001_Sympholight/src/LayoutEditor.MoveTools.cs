@@ -42,12 +42,12 @@ namespace Sympholight
 
                 switch (dir)
                 {
-                case AlignmentType.VerticalCenter:
+                case AlignmentType.HorizontalCenter:
                     newPosX[i] = boundingBox.CenterX;
                     newPosY[i] = element.PosY;
                     newPosZ[i] = element.PosZ;
                     break;
-                case AlignmentType.HorizontalCenter:
+                case AlignmentType.VerticalCenter:
                     newPosX[i] = element.PosX;
                     newPosY[i] = boundingBox.CenterY;
                     newPosZ[i] = element.PosZ;
