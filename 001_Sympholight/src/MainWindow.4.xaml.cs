@@ -169,16 +169,16 @@ namespace Sympholight
                             _emDesignTimeDataUpdated = false;
                         }
 
+                        _configurationManager.LoadConfiguration(_syncConfiguration.ID);
+                        _configurationManager.DefaultConfiguration.Core.FrameQueueBuffer.IsActive = true;
+                        _configurationManager.DefaultConfiguration.Settings.SceneTab = SceneTab.Sync;
                         _configurationManager.DefaultConfiguration.Settings.SnapToGrid = _snapshotSyncCurrentSnapshot;
+
+                        _configurationManager.ActivateTab(EditorTab.Sync);
 
                         // The DMX preview is restored from the remembered state; leaving the sync
                         // tab only turned the preview off without changing that state.
                         SetDmxPreviewActive(_dmxPreviewIsActive);
-                        _configurationManager.LoadConfiguration(_syncConfiguration.ID);
-                        _configurationManager.DefaultConfiguration.Core.FrameQueueBuffer.IsActive = true;
-                        _configurationManager.DefaultConfiguration.Settings.SceneTab = SceneTab.Sync;
-
-                        _configurationManager.ActivateTab(EditorTab.Sync);
 
                         _configurationManager.DefaultConfiguration.Settings.SequenceItem = _syncEditor.GetSelectedSequenceItem();
                     }
