@@ -1058,10 +1058,7 @@ namespace Sympholight
         /// </summary>
         private void ResetViewCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            if (Global.GetService<IActualviewService>().Carrier == null)
-            {
-                e.CanExecute = false;
-            }
+            e.CanExecute = Global.GetService<IActualviewService>().Carrier != null;
             e.Handled = true;
         }
 
