@@ -583,7 +583,7 @@ namespace Sympholight
 
         private void BackupReuploadShowCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            this._backupReuploadShowButton.IsEnabled = !DeviceLib.IsWaveOnlyMode;
+            e.CanExecute = this._backupReuploadShowButton.IsEnabled = !DeviceLib.IsWaveOnlyMode;
             e.Handled = true;
         }
 
@@ -595,7 +595,7 @@ namespace Sympholight
 
         private void BackupGiveControlBackCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            this._backupGiveControlBack.IsEnabled = !DeviceLib.IsWaveOnlyMode && DeviceLib.IsAnyPhysicalDeviceUsed;
+            e.CanExecute = this._backupGiveControlBack.IsEnabled = !DeviceLib.IsWaveOnlyMode && DeviceLib.IsAnyPhysicalDeviceUsed;
             e.Handled = true;
         }
 
@@ -607,7 +607,7 @@ namespace Sympholight
 
         private void BackupResetCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            this._backupResetButton.IsEnabled = !DeviceLib.IsWaveOnlyMode && DeviceLib.IsAnyPhysicalDeviceUsed;
+            e.CanExecute = this._backupResetButton.IsEnabled = !DeviceLib.IsWaveOnlyMode && DeviceLib.IsAnyPhysicalDeviceUsed;
             e.Handled = true;
         }
 
