@@ -126,10 +126,10 @@ namespace Sympholight.PropertyEditor.SystemModel.DataAccessors
         public override IEnumerable StandardValues => _guidDescriptionPairCollection;
 
         /// <summary> 
-        /// Always returns false since the value is not limited to standard values or values in the collection. 
+        /// Always returns true since the value can only be chosen from the collection; typed text is not accepted. 
         /// </summary> 
         /// <value></value> 
-        public override bool IsLimitedToStandardValues => false;
+        public override bool IsLimitedToStandardValues => true;
 
         /// <summary> 
         /// Gets or sets the value as a string.
