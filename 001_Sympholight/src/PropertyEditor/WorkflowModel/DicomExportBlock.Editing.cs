@@ -2,6 +2,7 @@ using SympholightCore.Workflow.Model;
 using Sympholight.PropertyEditor.WorkflowModel;
 using Sympholight.PropertyEditor.WorkflowModel.Schemas;
 using Sympholight.Commands;
+using Sympholight.Commands.Workflow;
 
 namespace Sympholight.PropertyEditor.WorkflowModel
 {
@@ -11,13 +12,17 @@ namespace Sympholight.PropertyEditor.WorkflowModel
     internal sealed class InterchangeableContentDataProxy : WorkflowDesignTimeDataProxy       {
         public InterchangeableContentDataProxy(IDesignTimeDataTypeChangable target,
             ICommandManager undoRedoManager, CommandManager.FocusDelegate focus)
-            : base(target, undoRedoManager, focus)      {      }
+            : base(target, undoRedoManager, focus)      { content = (IInterchangeableInputContent)target; this.undoRedoManager = undoRedoManager; this.focus = focus; }
 
-        private InterchangeableInputType currentContentType;
+        private readonly IInterchangeableInputContent content;
+        private readonly ICommandManager undoRedoManager;
+        private readonly CommandManager.FocusDelegate focus;
         /// <summary>
-        /// The setter only stores the chosen type in a field. It raises no change notification and
-        /// records no undo step.
+        /// Reads the type of the block input that holds the target. A new type is recorded as a
+        /// command on the block, so it can be undone.
         /// </summary>
-        public override InterchangeableInputType CurrentContentType { get { return currentContentType; } set { currentContentType = value; } } 
+        public override InterchangeableInputType CurrentContentType { get { return Input.CurrentContentType; } set { if (value != Input.CurrentContentType) undoRedoManager.RecordCommand(new ChangeWorkflowInputTypeCommand(content.Owner.Owner, Input, value, focus)); } } 
+
+        private IDesignTimeInterchangeableInput Input => content.Owner.FindInputByIdentifier(content.Identifier);
     }
 }
