@@ -112,13 +112,6 @@ namespace Renbevel.Timeline.Control
                     // and returns a wrapper; its owner keeps the inner object.
                     converted = ConvertColorIntensity(converted);
                 }
-                else
-                {
-                    // Drops the extra reference from GetNestedRenderEffect while keeping the
-                    // object for the steps below. The object is still referenced by the effect it
-                    // was found in.
-                    converted.Release();
-                }
             }
 
             // Steps run in a fixed order: colour/intensity swap, then 1D to 2D, then 2D to 3D. A
@@ -132,19 +125,14 @@ namespace Renbevel.Timeline.Control
                     targetRenderEffectClass.IsKindOf(IntensityEffectContentClasses.RenderEffect3D)) &&
                     cc.IsKindOf(IntensityEffectContentClasses.RenderEffect1D))
                 {
-                    DesignTimeContentObject oldConverted = converted;
+                    // The wrap helper hands the reference to the old object over to the wrapper.
                     converted = WrapInSpan1DTo2D(converted, Span1DTo2DIntensityEffect.Type);
-                    // The wrapper holds the inner effect, so the local reference to the old object
-                    // is dropped.
-                    oldConverted.Release();
                 }
                 else if ((targetRenderEffectClass.IsKindOf(ColorEffectContentClasses.RenderEffect2D) ||
                         targetRenderEffectClass.IsKindOf(ColorEffectContentClasses.RenderEffect3D)) &&
                     cc.IsKindOf(ColorEffectContentClasses.RenderEffect1D))
                 {
-                    DesignTimeContentObject oldConverted = converted;
                     converted = WrapInSpan1DTo2D(converted, Span1DTo2DColorEffect.Type);
-                    oldConverted.Release();
                 }
             }
 
@@ -156,28 +144,24 @@ namespace Renbevel.Timeline.Control
                 if (targetRenderEffectClass.IsKindOf(IntensityEffectContentClasses.RenderEffect3D) &&
                     cc.IsKindOf(IntensityEffectContentClasses.RenderEffect2D))
                 {
-                    DesignTimeContentObject oldConverted = converted;
                     converted = WrapInSpan2DTo3D(converted, Span2DTo3DIntensityEffect.Type);
-                    oldConverted.Release();
                 }
                 else if (targetRenderEffectClass.IsKindOf(ColorEffectContentClasses.RenderEffect3D) &&
                          cc.IsKindOf(ColorEffectContentClasses.RenderEffect2D))
                 {
-                    DesignTimeContentObject oldConverted = converted;
                     converted = WrapInSpan2DTo3D(converted, Span2DTo3DColorEffect.Type);
-                    oldConverted.Release();
                 }
             }
 
 
-            // A result of the wrong kind is returned as null; the intermediate object is not
-            // released on that path.
+            // A result of the wrong kind is released and returned as null.
             if ((converted != null) &&
                 (converted.Type.ContentClass.IsKindOf(targetRenderEffectClass)))
             {
                 return converted;
             }
 
+            converted?.Release();
             return null;
         }
 
