@@ -56,6 +56,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
     ) : base(device, null, dispatcherWrapper, null != device.LiveDevice)
     {
       ParentViewModel = parenTreeViewModel;
+      _fileTransferViewModel = new FileTransferViewModel(dispatcherWrapper);
       AddDeviceToShowCmd = new RelayCommand(AddDummyDeviceToShow);
     SelectDeviceInSelectionManagerCmd = new RelayCommand(OnSelectDeviceInSelectionManager);
 
