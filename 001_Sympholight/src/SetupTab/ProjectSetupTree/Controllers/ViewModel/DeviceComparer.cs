@@ -14,11 +14,11 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 
     public int Compare(object x, object y)
     { 
-      // SelectController (the unassigned endpoints group) always sorts first; when both sides are one, -1 is returned
-      // either way.
+      // SelectController (the unassigned endpoints group) always sorts first; when both sides are one, they are
+      // equal.
       if (x is UnassignedEndpointsVm)
       {
-        return -1;
+        return y is UnassignedEndpointsVm ? 0 : -1;
       }
       else if (y is UnassignedEndpointsVm)
       {
