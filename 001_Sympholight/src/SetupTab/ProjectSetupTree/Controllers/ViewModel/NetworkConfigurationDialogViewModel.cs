@@ -64,7 +64,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                 for (int i = 0; i < notConfigurableDevices.Count; i++)
                 {
                     // Builds one bulleted line per device, with no newline after the last one, and
-                    // logs the result as an error instead of showing it.
+                    // logs the result as an error and shows it to the user.
                     notConfigurableList += "\u00B7 " + notConfigurableDevices[i];
                     if (i < notConfigurableDevices.Count - 1)
                     {
@@ -72,6 +72,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
                     }
                 }
                 _logger.Error(notConfigurableList);
+                MessageBoxThemed.MessageBox.Show(notConfigurableList);
             }
             // Subscribed after the visibility was set above, so that initial assignment cannot
             // raise CloseRequested during construction.
