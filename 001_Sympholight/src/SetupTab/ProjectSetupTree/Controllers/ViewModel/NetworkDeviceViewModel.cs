@@ -315,8 +315,8 @@ namespace Sympholight.SetupTab.ProjectSetupTree.Controllers.ViewModel
 				var liveDevice = ManagedDevice.LiveDevice;
 				if (liveDevice == null) return;
 
-				var devices = new List<IManagedInterface>();
-				if (devices.Count == 0)
+				var devices = ParentViewModel.DevicesManager.GetInterfaces().Where(d => d.IsShowElement && d.LiveDevice == null && d.DeviceType == ManagedDevice.DeviceType).ToList();
+				if (devices.Count == 1)
 				{
 					if (liveDevice is ILiveENetInterface<PhysicalAddress> liveDeviceENet)
 						((IManagedDevice)devices[0]).SystemDevice.FindSoleInterface(EthernetBusInterface.Type)?.SetAttributeValue(EthernetBusInterface.AttributeMac, liveDeviceENet.Identifier);
