@@ -121,7 +121,7 @@ namespace Sympholight.Timeline
 
         internal void UpdateTimelineTrackItem(long start, long end)
         {
-            this.trackItem?.Track.UpdateLayerItems(start, end);
+            this.trackItem?.Track?.UpdateLayerItems(start, end);
         }
 
         /// <summary>

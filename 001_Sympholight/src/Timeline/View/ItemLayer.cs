@@ -168,11 +168,11 @@ namespace Sympholight.Timeline.View
 		}
 
 		/// <summary>
-		/// Does nothing when no track item exists, but a track item without a Track is not guarded.
+		/// Does nothing when no track item exists or the track item is not yet on a Track.
 		/// </summary>
 		internal void UpdateTrack(long start, long end)
 		{
-			this.trackItem?.Track.InsertTimeAt(start, end);
+			this.trackItem?.Track?.InsertTimeAt(start, end);
 		}
 	}
 }
