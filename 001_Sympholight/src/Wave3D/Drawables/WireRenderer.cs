@@ -108,9 +108,9 @@ namespace Sympholight.Wave3D.Drawables
                     workSignal.Dispose();
                     currentRenderData?.Dispose();
                     currentRenderData = null;
-                    // Reset(true) here clears the maps and removes entities, but it also re-adds
+                    // Reset(false) here clears the maps and removes entities without re-adding
                     // the chains of the wire model.
-                    Reset(true);
+                    Reset(false);
                 }
 
                 disposed = true;
