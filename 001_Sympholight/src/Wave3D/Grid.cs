@@ -590,8 +590,8 @@ namespace Sympholight.Wave3D
             ushort bound1 = (ushort)FieldsCount.X;
             ushort bound2 = (ushort)FieldsCount.Y;
             ushort centerPoint = (ushort)((bound1 * 2) + bound2);
-            ushort triVerts = (ushort)(bound1 * 4 + bound2 * 2);
-            ushort[] indices = new ushort[(bound1 + bound2 + 1) * 2];
+            ushort triVerts = (ushort)(bound1 * 2 + bound2 * 2);
+            ushort[] indices = new ushort[(bound1 + bound2 + 2) * 2];
             for (ushort i = 0; i <= bound1; i += 1)
             {
                 indices[2 * i + 0] = i;
@@ -605,8 +605,8 @@ namespace Sympholight.Wave3D
                 {
                     indi = 0;
                 }
-                indices[4 * (i + bound1 + 1) + 0] = (ushort)(bound1 + i);
-                indices[4 * (i + bound1 + 1) + 2] = indi;
+                indices[2 * (i + bound1 + 1) + 0] = (ushort)(bound1 + i);
+                indices[2 * (i + bound1 + 1) + 1] = indi;
             }
             return indices;
         }
