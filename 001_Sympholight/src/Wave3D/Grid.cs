@@ -452,7 +452,7 @@ namespace Sympholight.Wave3D
 
             // Line list: each pair of indices forms one line, so the primitive count is half the
             // index count.
-            _gridLines = new Mesh(0, vertexData.Length, 4, indexes.Length / 2, vertexBuffer,
+            _gridLines = new Mesh(0, vertexData.Length, 0, indexes.Length / 2, vertexBuffer,
                 indexBuffer, PrimitiveType.LineList, 0);
 
             _mat = new LineMaterial(DefaultLayers.Opaque);
@@ -520,9 +520,9 @@ namespace Sympholight.Wave3D
             }
 
             Vector3 gridPosition = _configuration.Settings.GridPosition;
-            // For 4 cells of size 1, rightDown is 2 (the border) and leftUp starts at 1, one cell
-            // inside it.
-            Vector3 leftUp = (FieldsCount / 2f * GridCellSize) - GridCellSize;
+            // For 4 cells of size 1, rightDown is 2 (the border) and leftUp starts there too, then
+            // steps one cell inward per line.
+            Vector3 leftUp = FieldsCount / 2f * GridCellSize;
             Vector3 rightDown = FieldsCount / 2f * GridCellSize;
             for (int i = 0; i < FieldsCount.X; i++)
             {
