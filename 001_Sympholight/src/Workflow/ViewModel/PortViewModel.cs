@@ -751,9 +751,9 @@ namespace Sympholight.Workflow.ViewModel
             if (connection != null)
             {
                 ConnectionViewModel newConnection = new ConnectionViewModel(Owner.Owner, connection);
-                // An output port is the destination here and the connection's OutPort is the other
-                // end. For an input port the roles swap.
-                if (Port.Direction == PortDirection.Out)
+                // An input port is the destination here and the connection's OutPort is the other
+                // end. For an output port the roles swap.
+                if (Port.Direction == PortDirection.In)
                 {
                     BlockViewModel ownerBlock = FindBlock(connection.OutPort.Owner.Id);
                     if (ownerBlock != null)
