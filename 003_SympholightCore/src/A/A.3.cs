@@ -595,18 +595,21 @@ namespace A
                 for (int i = 0; i < this.sockets.Count; i++)
                 {
                     SharedSocket socket = this.sockets[i];
-                    int index = socket.Listeners.IndexOf(listener);
-                    if (index > -1)
+                    lock (socket.Listeners)
                     {
-                        socket.Listeners.RemoveAt(index);
-                        if (socket.Listeners.Count == 0)
+                        int index = socket.Listeners.IndexOf(listener);
+                        if (index > -1)
                         {
-                            socket.Close();
-                            this.sockets.RemoveAt(i);
-                            return;
-                        }
+                            socket.Listeners.RemoveAt(index);
+                            if (socket.Listeners.Count == 0)
+                            {
+                                socket.Close();
+                                this.sockets.RemoveAt(i);
+                                return;
+                            }
 
-                        break;
+                            break;
+                        }
                     }
                 }
             }

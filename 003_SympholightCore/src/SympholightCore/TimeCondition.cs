@@ -375,16 +375,19 @@ namespace SympholightCore
                 for (int socketIndex = 0; socketIndex < this.sockets.Count; ++socketIndex)
                 {
                     UdpSocketPool.SharedUdpSocket socket = this.sockets[socketIndex];
-                    int listenerIndex = socket.dod.IndexOf(listener);
-                    if (listenerIndex > -1)
+                    lock (socket.dod)
                     {
-                        socket.dod.RemoveAt(listenerIndex);
-                        if (socket.dod.Count == 0)
+                        int listenerIndex = socket.dod.IndexOf(listener);
+                        if (listenerIndex > -1)
                         {
-                            socket.E();
-                            this.sockets.RemoveAt(socketIndex);
+                            socket.dod.RemoveAt(listenerIndex);
+                            if (socket.dod.Count == 0)
+                            {
+                                socket.E();
+                                this.sockets.RemoveAt(socketIndex);
+                            }
+                            break;
                         }
-                        break;
                     }
                 }
             }
