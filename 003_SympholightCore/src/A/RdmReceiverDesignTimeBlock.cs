@@ -187,7 +187,9 @@ namespace A
                   {
                     portDropDown.CanUnsetValue = false;
                     this.UpdatePortValues(portDropDown);
-                    designTimeBlockPropertyList.Add(portDropDown);
+                    // Without a selected port the drop-down is left out, as there is nothing to offer.
+                    if (portDropDown.Value != null)
+                      designTimeBlockPropertyList.Add(portDropDown);
                   }
                 }
                 finally
@@ -224,9 +226,9 @@ namespace A
         }
       }
       portProperty.UpdateAvailableValues(values);
-      if (portProperty.Value != null)
+      if (portProperty.Value != null || values.Count == 0)
         return;
-      // If the controller has no usable outputs, the list is empty and First throws.
+      // If the controller has no usable outputs, the list is empty and no port is selected.
       portProperty.Value = values.First<IndexDescriptionPair>();
     }
 
