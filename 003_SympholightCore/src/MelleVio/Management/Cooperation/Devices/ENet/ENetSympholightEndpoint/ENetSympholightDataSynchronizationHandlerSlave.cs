@@ -300,9 +300,9 @@ namespace MelleVio.Management.Cooperation.Devices.ENet.ENetSympholightEndpoint
         /// </summary>
         private void ProcessMessage(LiveENet2InterfaceSympholight receivedOn, ENetSympholightPublishDataSet message)
         {
-            // A positive value means the publish time is ahead of the local global clock. For
+            // A positive value means the publish time is behind the local global clock. For
             // example, 7000 - 4000 = 3000 ticks, which reaches the 2000 limit below.
-            var masterLatencyTicks = (long)message.PublishTime - this.Handler.CooperationManager.GlobalClockTime;
+            var masterLatencyTicks = this.Handler.CooperationManager.GlobalClockTime - (long)message.PublishTime;
             // A repeated transaction is dropped without any reply, so a retransmit never resets
             // the pending state.
             if (message.TransactionNumber == this.currentDataSet?.DataSet?.TransactionNumber)
