@@ -104,5 +104,35 @@ namespace Sympholight.Tests.Cooperation
             Assert.True(instance.IsShowElement);
             Assert.Null(instance.LiveDevice);
         }
+
+        [Fact]
+        public void LoadingAnotherShowWithCooperationDisabledDropsTheInstancesOfTheFormerShow()
+        {
+            var saving = CreateShowFileManager(out var model, out var manager, out _);
+            model.Add(new CooperationDevice(model, Guid.NewGuid(), manager) { HardwareId = Guid.NewGuid(), Name = "Stage right" });
+            var withDevice = SaveWithoutHistory(saving);
+            var empty = SaveWithoutHistory(CreateShowFileManager(out _, out _, out _));
+            var loading = CreateShowFileManager(out _, out var loadingManager, out var instances);
+            Assert.False(loadingManager.IsCooperationEnabled);
+            using (var stream = new MemoryStream(withDevice))
+                Assert.Equal(LoadShowResult.Success, loading.LoadFromStream(stream, false, false, Path.Combine(root, "Show.smse")));
+            Assert.Single(instances.GetSympholightInstances());
+
+            using (var stream = new MemoryStream(empty))
+                Assert.Equal(LoadShowResult.Success, loading.LoadFromStream(stream, false, false, Path.Combine(root, "Other.smse")));
+
+            Assert.Empty(instances.GetSympholightInstances());
+        }
+
+        private static byte[] SaveWithoutHistory(ShowFileManager showFileManager)
+        {
+            using (var stream = new MemoryStream())
+            {
+                Assert.True(showFileManager.SaveToStream(stream, false, true));
+                var withoutHistory = XDocument.Load(new MemoryStream(stream.ToArray()));
+                withoutHistory.Root.Element("Versions").Remove();
+                return Encoding.UTF8.GetBytes(withoutHistory.ToString());
+            }
+        }
     }
 }

@@ -27,14 +27,13 @@ internal sealed class CooperationModelObserver : IModelObserver
   public void PrepareModelChange()
   {
 
-    // Nothing is removed or reset while cooperation is disabled, so the device list survives the
-    // model change untouched in that case.
+    // Devices are removed before the model is reset, because removal reads the model's current
+    // CooperationDevices list.
+    _instancesManager.RemoveShowDeviceSympholight(_model.CooperationDevices);
+    _model.Reset();
+    // The cooperation manager is reset only while cooperation is enabled.
     if (_instancesManager.cooperationManager.IsCooperationEnabled)
     {
-      // Devices are removed before the model is reset, because removal reads the model's current
-      // CooperationDevices list.
-      _instancesManager.RemoveShowDeviceSympholight(_model.CooperationDevices);
-      _model.Reset();
       _instancesManager.cooperationManager.Reset();
     }
   }
