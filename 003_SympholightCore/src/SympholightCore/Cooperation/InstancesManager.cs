@@ -87,19 +87,22 @@ namespace SympholightCore.Cooperation
 		}
 
 		/// <summary>
-		/// Reads instances without syncRoot and returns the first match on hardware id. It returns
-		/// null when nothing matches or the match has no live device.
+		/// Returns the first match on hardware id. It returns null when nothing matches or the
+		/// match has no live device.
 		/// </summary>
 		public LiveENet2InterfaceSympholight GetLiveDevice(Guid guid)
 		{
-			foreach (ManagedCooperationDevice current in instances)
+			lock (syncRoot)
 			{
-				if (current.CooperationDevice != null && current.CooperationDevice.HardwareId == guid)
+				foreach (ManagedCooperationDevice current in instances)
 				{
-					return current.LiveDevice;
+					if (current.CooperationDevice != null && current.CooperationDevice.HardwareId == guid)
+					{
+						return current.LiveDevice;
+					}
 				}
+				return null;
 			}
-			return null;
 		}
 
 		/// <summary>
@@ -139,24 +142,29 @@ namespace SympholightCore.Cooperation
 
 		public bool BreakMatchLiveDeviceToCooperationDevice(ManagedCooperationDevice managedCooperationDevice)
 		{
-			return matcher.BreakMatch(managedCooperationDevice);
+			lock (syncRoot)
+			{
+				return matcher.BreakMatch(managedCooperationDevice);
+			}
 		}
 
 		/// <summary>
-		/// Registers show devices and hooks their command events. Unlike the other entry points,
-		/// the matcher is called here without taking syncRoot. The matcher fills the first list
+		/// Registers show devices and hooks their command events. The matcher fills the first list
 		/// with new instances and the second with existing instances that were replaced.
 		/// </summary>
 		public void AddSystemDevices(ICollection<CooperationDevice> devices)
 		{
 			List<ManagedCooperationDevice> list = new List<ManagedCooperationDevice>();
 			List<ManagedCooperationDevice> list2 = new List<ManagedCooperationDevice>();
-			foreach (CooperationDevice device in devices)
+			lock (syncRoot)
 			{
-				device.SetManager(cooperationManager);
-				device.DeviceConnectedFirst += DeviceOnNewCommand;
-				device.DeviceConnected += ReceivedNewCommand;
-				matcher.AddSystemDevice(device, list, list2);
+				foreach (CooperationDevice device in devices)
+				{
+					device.SetManager(cooperationManager);
+					device.DeviceConnectedFirst += DeviceOnNewCommand;
+					device.DeviceConnected += ReceivedNewCommand;
+					matcher.AddSystemDevice(device, list, list2);
+				}
 			}
 			if (list.Count > 0)
 			{
@@ -342,13 +350,16 @@ namespace SympholightCore.Cooperation
 			}
 			managedCooperationDevice.CooperationDevice = cooperationDevice;
 			// The show entry is created and assigned even when the instance is not tracked. In
-			// that case the map and the events are skipped. This runs without syncRoot.
-			if (!instances.Contains(managedCooperationDevice))
+			// that case the map and the events are skipped.
+			lock (syncRoot)
 			{
-				return;
+				if (!instances.Contains(managedCooperationDevice))
+				{
+					return;
+				}
+				// Dictionary.Add throws if this cooperation device is already mapped.
+				instancesByCooperationDevice.Add(cooperationDevice, managedCooperationDevice);
 			}
-			// Dictionary.Add throws if this cooperation device is already mapped.
-			instancesByCooperationDevice.Add(cooperationDevice, managedCooperationDevice);
 			List<Tuple<ManagedCooperationDevice, CooperationDevice>> list = new List<Tuple<ManagedCooperationDevice, CooperationDevice>>
 			{
 				new Tuple<ManagedCooperationDevice, CooperationDevice>(managedCooperationDevice, cooperationDevice)
