@@ -680,29 +680,29 @@ namespace SympholightCore.DaliSL {
 
         /// <summary>
         /// Brings the buffer writers currently target up to date with the current array after a
-        /// resize; count must not exceed src.Length or Array.Copy throws.
+        /// resize; count must not exceed src.Length or Array.Copy throws. Runs under valuesLock, so
+        /// UpdateStage cannot flip the buffers in between.
         /// </summary>
         private void EnsurePreviewSize(ref bool dirty, ref DaliColor[] src,
             ref DaliColor[] backup, ref DaliColor[] result, int count) {
-            if (!dirty) {
-                return;
-            }
-
-            // Reallocates only when the length differs; otherwise the existing array is
-            // overwritten in place.
-            var num = (useResultBuffer ? result : backup).Length;
-            if (num != count) {
-                if (useResultBuffer) {
-                    result = new DaliColor[count];
-                } else {
-                    backup = new DaliColor[count];
-                }
-            }
-
-            Array.Copy(src, useResultBuffer ? result : backup, count);
             lock (valuesLock) {
+                if (!dirty) {
+                    return;
+                }
+
+                // Reallocates only when the length differs; otherwise the existing array is
+                // overwritten in place.
+                var num = (useResultBuffer ? result : backup).Length;
+                if (num != count) {
+                    if (useResultBuffer) {
+                        result = new DaliColor[count];
+                    } else {
+                        backup = new DaliColor[count];
+                    }
+                }
+
+                Array.Copy(src, useResultBuffer ? result : backup, count);
                 dirty = false;
-                return;
             }
         }
 
