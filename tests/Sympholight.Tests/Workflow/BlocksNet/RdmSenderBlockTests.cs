@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using SympholightCore.ShowManagement.Persistence.WorkflowModel;
 using SympholightCore.Workflow.Blocks.Rdm.Engine;
+using SympholightCore.Workflow.Blocks.Rdm.Model;
 using SympholightCore.Workflow.Engine;
 using SympholightCore.Workflow.Model;
 using SympholightCore.Workflow.Model.Descriptors;
@@ -164,6 +165,15 @@ namespace Sympholight.Tests.Workflow.BlocksNet
                 Thread.Sleep(10);
             }
             return true;
+        }
+
+        [Fact]
+        public void DeviceIdTextKeepsItsWholeDisplayName()
+        {
+            Assert.True(RdmDeviceIdWrapper.TryParse("Dimmer 3 {0001-00000002/0} ", out var named));
+            Assert.Equal("Dimmer 3", named.DisplayName);
+            Assert.True(RdmDeviceIdWrapper.TryParse(" {0001-00000002/0} ", out var unnamed));
+            Assert.Equal(named, unnamed);
         }
 
         [Fact]

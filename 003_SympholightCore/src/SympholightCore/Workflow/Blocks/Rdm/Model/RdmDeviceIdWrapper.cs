@@ -59,10 +59,9 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Model
             // Character on the left is a blank space
             if (index != -1)
             {
-                // Substring(0, index - 1) also drops the character just before the space; for
-                // "Dimmer 3 {…}" the display name is "Dimmer", not "Dimmer 3". If the identifier
-                // is at position 0, index - 1 is -1 and Substring throws.
-                displayName = input.Substring(0, index - 1).Trim();
+                // Everything before the space is the display name: "Dimmer 3 {…} " gives
+                // "Dimmer 3", and an identifier at position 0 gives an empty name.
+                displayName = input.Substring(0, index).Trim();
             }
             result = new RdmDeviceIdWrapper(id, displayName);
             return true;
