@@ -30,5 +30,21 @@ namespace Sympholight.Tests.Workflow.ApBlocks
                 Assert.True(BlockTestBench.WaitFor(() => current.CurrentValue == "http://frame.test/b"), "the address output did not follow the frame");
             });
         }
+
+        [Fact]
+        public void ImageBlockFollowsANewFrameItIsPointedAt()
+        {
+            ActionPadBlockBench.Run(ApIFrame.Type, (content, workflow) => new A.ActionPadIFrameBlockFactory(content, workflow), (engine, workflow) => new ImageBlockFactory(engine.RuntimeContent, workflow), (block, runningBlock, instance) =>
+            {
+                var first = Assert.IsType<IFrameControl>(instance);
+                var second = first.Owner.DesignTimeContent.CreateObject(ApIFrame.Type);
+                block.TargetId = second.ID.ToString();
+                var control = Assert.IsType<IFrameControl>(first.Owner.GetInstance(second.ID));
+
+                var current = (RuntimeDataPort<string>)runningBlock.FindPort(ImageBlockType.CurrentUrlPort.Identifier);
+                control.UpdatedSource("http://frame.test/c");
+                Assert.True(BlockTestBench.WaitFor(() => current.CurrentValue == "http://frame.test/c"), "the address output did not follow the new frame");
+            });
+        }
     }
 }

@@ -179,8 +179,17 @@ namespace SympholightCore.Workflow.Blocks
 		{
 			base.OnContentUpdated(replacedBlock, block);
 
+			// The handler follows the slider: it leaves the old one and is on the new one once.
+			if (replacedBlock != null)
+			{
+				replacedBlock.PropertyChanged -= OwnerContentObject_PropertyChanged;
+			}
+
 			if (block != null)
 			{
+				block.PropertyChanged -= OwnerContentObject_PropertyChanged;
+				block.PropertyChanged += OwnerContentObject_PropertyChanged;
+
 				RuntimeDataPort<bool> visiblePort = (RuntimeDataPort<bool>)GetPort(A.ActionPadSliderBlockDescriptors.EnableInput.PortDescriptor);
 				if (visiblePort != null)
 				{

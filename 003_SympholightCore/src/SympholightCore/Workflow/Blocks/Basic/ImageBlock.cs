@@ -69,8 +69,8 @@ namespace SympholightCore.Workflow.Blocks.Basic
             RuntimeDataPort<bool> visiblePort = this.GetPort(ImageBlockType.IsVisiblePort);
             visiblePort?.SetValueFromOwner(this, true);
 
-            // Removed again in OnDestroy; until then the content object's event keeps this block
-            // reachable.
+            // Moved to a new control in OnContentUpdated and removed again in OnDestroy; until then
+            // the content object's event keeps this block reachable.
             if (this.Content != null)
             {
                 this.Content.PropertyChanged += this.OnContentPropertyChanged;
@@ -283,9 +283,18 @@ namespace SympholightCore.Workflow.Blocks.Basic
         {
             base.OnContentUpdated(oldControlData, newControlData);
 
+            // The handler follows the control: it leaves the old one and is on the new one once.
+            if (oldControlData != null)
+            {
+                oldControlData.PropertyChanged -= this.OnContentPropertyChanged;
+            }
+
             // Changed control data
             if (newControlData != null)
             {
+                newControlData.PropertyChanged -= this.OnContentPropertyChanged;
+                newControlData.PropertyChanged += this.OnContentPropertyChanged;
+
                 // Pushes the value of every connected address source to the new control; with
                 // several sources, the last one applied stands until the pass below.
                 var port = this.GetPort(ImageBlockType.UrlInput.PortDescriptor) as RuntimeDataPort<string>;

@@ -137,8 +137,8 @@ namespace SympholightCore.Workflow.Blocks.Basic
             this.currentColor.Color = ProPhotoColors.Black;
             this.pendingColor.Color = ProPhotoColors.Black;
 
-            // The handler is removed in OnDestroy; until then the content object's event keeps
-            // this block reachable.
+            // The handler is moved to a new control in OnContentUpdated and removed in OnDestroy;
+            // until then the content object's event keeps this block reachable.
             if (this.Content != null)
             {
                 this.Content.PropertyChanged += this.OnContentPropertyChanged;
@@ -161,6 +161,31 @@ namespace SympholightCore.Workflow.Blocks.Basic
             }
 
             base.OnDestroy();
+        }
+
+        /// <summary>
+        /// On content updated: the handler leaves the old control and is on the new one once.
+        /// </summary>
+        /// <param name="oldControlData">
+        /// Old data.
+        /// </param>
+        /// <param name="newControlData">
+        /// New data.
+        /// </param>
+        protected override void OnContentUpdated(ApColorPickerWheelImpl oldControlData, ApColorPickerWheelImpl newControlData)
+        {
+            base.OnContentUpdated(oldControlData, newControlData);
+
+            if (oldControlData != null)
+            {
+                oldControlData.PropertyChanged -= this.OnContentPropertyChanged;
+            }
+
+            if (newControlData != null)
+            {
+                newControlData.PropertyChanged -= this.OnContentPropertyChanged;
+                newControlData.PropertyChanged += this.OnContentPropertyChanged;
+            }
         }
 
         /// <summary>

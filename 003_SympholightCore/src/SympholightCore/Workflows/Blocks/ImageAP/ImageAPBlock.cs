@@ -274,8 +274,17 @@ namespace SympholightCore.Workflows.Blocks.ImageAP
             // so the properties win when both exist.
             base.OnContentUpdated(oldOwner, value);
 
+            // The handler follows the element: it leaves the old one and is on the new one once.
+            if (oldOwner != null)
+            {
+                oldOwner.PropertyChanged -= OnPropertyChanged;
+            }
+
             if (value != null)
             {
+                value.PropertyChanged -= OnPropertyChanged;
+                value.PropertyChanged += OnPropertyChanged;
+
                 //update ap_image.image from image port
                 RuntimeDataPort portIAP = (RuntimeDataPort<String>)GetPort(BlockDescriptors.ImageAPImage.PortDescriptor);
                 if (portIAP != null)

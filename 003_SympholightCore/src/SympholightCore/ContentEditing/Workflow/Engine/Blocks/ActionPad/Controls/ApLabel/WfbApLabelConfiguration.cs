@@ -245,8 +245,17 @@ namespace SympholightCore.ContentEditing.Workflow.Engine.Blocks.ActionPad.Contro
         {
             base.OnContentUpdated(runtimeContentObject, newRuntimeContentObject);
 
+            // The handler follows the label: it leaves the old one and is on the new one once.
+            if (runtimeContentObject != null)
+            {
+                runtimeContentObject.PropertyChanged -= OnContentObjectPropertyChanged;
+            }
+
             if (newRuntimeContentObject != null)
             {
+                newRuntimeContentObject.PropertyChanged -= OnContentObjectPropertyChanged;
+                newRuntimeContentObject.PropertyChanged += OnContentObjectPropertyChanged;
+
                 // # update dynamic label with output port:
                 RuntimeDataPort<string> textDataPort = (RuntimeDataPort<string>)GetPort(ActionPadLabelBlockDescriptors.TextInput.PortDescriptor);
                 bool textSetByPort = false;
