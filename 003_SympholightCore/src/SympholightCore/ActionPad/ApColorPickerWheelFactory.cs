@@ -5,7 +5,7 @@ using Torverex.Content.Model;
 namespace SympholightCore.ActionPad
 {
     /// <summary>
-    /// Registers the color picker wheel type so the runtime creates ApWheelImpl objects for it.
+    /// Registers the color picker wheel type so the runtime creates ApColorPickerWheelImpl objects for it.
     /// </summary>
     class ApColorPickerWheelFactory : ContentObjectFactory
     {
