@@ -54,7 +54,8 @@ namespace SympholightCore.WebTouch
             // if the plain request comes in: "/portal/" then serve the index.html
             if (answer == @"\")
             {
-                // As with the ActionPad handler, the literal text "\index.html" is the body sent.
+                // No portal page is embedded, so unlike the ActionPad handler, which sends its
+                // index.html resource, the literal text "\index.html" is the body sent.
                 context.SendAndClose(@"\index.html", MimeTypeUtility.GetMimeType(answer));
                 return;
             }
