@@ -66,16 +66,15 @@ namespace SympholightCore.Workflow.Blocks.Dali
 
         protected override void OnInputSignal(DaliInputSignalEventArgs e)
         {
-            // The block is scheduled before the percentage is computed; the run may read the
-            // previous value if it executes first.
-            Owner.ScheduleBlock(this);
-
             // Example: Value 30 with range 10..60 gives |30-10| * 100 / 50 = 40. Equal ValueMin
             // and ValueMax divide by zero in floating point and give NaN or infinity, not an
             // exception.
             var delta = Math.Abs(e.Value - e.ValueMin);
             var interval = e.ValueMax - e.ValueMin;
             _percentage = ((delta * 100.0) / (interval));
+
+            // The block is scheduled after the percentage is computed, so the run publishes it.
+            Owner.ScheduleBlock(this);
         }
     }
 }
