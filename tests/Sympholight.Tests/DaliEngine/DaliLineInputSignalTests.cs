@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using ENetControllerStandIn;
 using SympholightCore.AppConfiguration;
@@ -19,15 +20,20 @@ using Sympholight.Tests.Workflow;
 using Torverex.Base;
 using Torverex.Content.Model;
 using Torverex.Contracts.Internal.Threading;
+using Torverex.Controllers.DeviceManagement;
+using Torverex.Dali;
 using Torverex.Devices.Arrangement;
 using Torverex.Devices.Configuration;
 using Torverex.Devices.Contracts.Internal.Configuration.Types;
+using Torverex.Devices.Contracts.Internal.Dali.Engine;
 using Torverex.Devices.Contracts.Internal.Interfaces.Dali;
 using Torverex.Devices.DataCollection;
+using Torverex.Devices.DeviceManagement;
 using Torverex.Devices.Interfaces;
 using Torverex.Devices.Interfaces.Dali;
 using Torverex.Devices.Interfaces.Dali.Faders;
 using Torverex.Devices.Interfaces.Dali.Topology;
+using Torverex.DistributedData;
 using Torverex.OldRenderEngine.Engine;
 using Torverex.OldRenderEngine.Engine.Channels.Specification;
 using Torverex.OldRenderEngine.Engine.Core;
@@ -286,6 +292,65 @@ namespace Sympholight.Tests.DaliEngine
                 Assert.Equal(1000.0, Output(block, A.DaliLightSensorBlockDescriptor.MaximumOutput).CurrentValue);
                 Assert.True(SendUntil(() => standIn.SendDaliInputEvent(1, 5, 4, 256), () => actual.CurrentValue > 0), "the reading did not reach the block");
                 Assert.Equal(256 * 1000 / 1023.0, actual.CurrentValue, 9);
+            });
+        }
+
+        /// <summary>
+        /// Line 2 run by the DALI manager of a show with no controller, and a running workflow (the
+        /// test bench): the test hands the blocks the event messages of the line's input devices
+        /// (Signal).
+        /// </summary>
+        private static void WithLineEngine(Action<SystemModel, DevicesManager, ExternalDaliManager, ExternalDaliLine, BlockTestBench> test)
+        {
+            SympholightInitialization.Initialize();
+            var pool = new InstanceRepositoryPool();
+            var configured = new ConfiguredDeviceRepository(pool, new FunctionRepository[0]);
+            var systemModel = new SystemModel();
+            var devices = new DevicesManager(systemModel, configured, new ManagedLiveDeviceRepository(pool, configured, new FunctionRepository[0]));
+            using (var daliInterfaces = new DaliInterfaceRepository(devices, new FunctionalInterfaceProvider()))
+            using (var groups = new ChannelGroupSpecsManager(new LayoutModel()))
+            {
+                var engine = new EngineCore(new DesignTimeContent("Content"));
+                var daliEngine = new DaliEngineModule(new ContentRenderPipeline("Setup", engine), new ContentRenderPipeline("Output", engine), systemModel,
+                    new ChannelSpecsManager(systemModel, DaliBallastFuncSpec.Class), new ChannelSpecsManager(systemModel, DaliOsmInputFuncSpec.Class));
+                var manager = new ExternalDaliManager(systemModel, new LayoutModel(), daliInterfaces, devices, groups, daliEngine, new NoShows(), new DataCollector(), new DateTimeProvider(null, true));
+                daliEngine.ExternalDaliManager = manager;
+                var bus = systemModel.Create(DaliLineBus.Type, Guid.NewGuid(), -1, "Line 2");
+                manager.CreateLineEngine(bus, false);
+                using (var bench = new BlockTestBench())
+                {
+                    test(systemModel, devices, manager, manager.GetDaliLine(bus.ID), bench);
+                }
+                manager.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// An event message of instance 0 of the input device at the short address, of at most 1023,
+        /// raised as the line engine raises it.
+        /// </summary>
+        private static void Signal(ExternalDaliLine line, Guid deviceId, byte shortAddress, byte instanceType, ushort value)
+        {
+            var raise = (EventHandler<DaliInputSignalEventArgs>) typeof(DaliLineEngine).GetField("DeviceInputSignal", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(line.LineEngine);
+            raise(line.LineEngine, new DaliStdInputSignalEventArgs(line.LineId, deviceId, DaliProtocolType.Input, shortAddress, 0, instanceType, Guid.Empty,
+                value, value, 0, 0x3FF, 10, DaliInputSignalEventArgs.PushValueType.None));
+        }
+
+        [Fact]
+        public void SwitchingTheGenericLineInputBlockToPercentRepublishesItsLastValueInPercent()
+        {
+            WithLineEngine((systemModel, devices, manager, line, bench) =>
+            {
+                bench.Design.RegisterBlockFactory(new A.DaliLineInputGenericDesignTimeBlockFactory(bench.Design, manager));
+                bench.Runtime.RegisterBlockFactory(new DaliLineInputGenericRuntimeBlockFactory(bench.Design, manager));
+                var input = bench.Design.CreateDesignTimeBlock(A.DaliLineInputGenericBlockDefinition.BlockDefinition, 0, 0, bench.Design.CreateTab("Line").TabIdentifier, line.LineId.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                var value = Output(bench.Running<RuntimeBlock>(input), A.DaliLineInputGenericBlockDefinition.DoubleOutput1);
+                input.GetProperty(A.DaliLineInputGenericBlockDefinition.FirstOption).Value = false;
+
+                Signal(line, Guid.Empty, 7, 0, 512);
+                Assert.Equal(512.0, value.CurrentValue);
+                input.GetProperty(A.DaliLineInputGenericBlockDefinition.FirstOption).Value = true;
+                Assert.Equal(512 * 100 / 1023.0, value.CurrentValue, 9);
             });
         }
     }

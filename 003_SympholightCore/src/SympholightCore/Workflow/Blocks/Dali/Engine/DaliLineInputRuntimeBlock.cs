@@ -177,6 +177,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Engine {
             }
             else if (property.Descriptor.Identifier == DaliLineInputGenericBlockDefinition.FirstOption.Identifier) {
                 _scaleToPercent = ((RuntimeBlockProperty < bool >)(object)property).Value;
+                PublishValues(true);
             }
             else if (property.Descriptor.Identifier == DaliLineInputGenericBlockDefinition.SecondOption.Identifier) {
                 _sendOnlyOnChange = ((RuntimeBlockProperty < bool >)(object)property).Value;
