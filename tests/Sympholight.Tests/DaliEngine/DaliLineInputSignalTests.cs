@@ -353,5 +353,30 @@ namespace Sympholight.Tests.DaliEngine
                 Assert.Equal(512 * 100 / 1023.0, value.CurrentValue, 9);
             });
         }
+
+        [Fact]
+        public void ALightSensorReadingRaisesTheReadingEventOnce()
+        {
+            WithLineEngine((systemModel, devices, manager, line, bench) =>
+            {
+                var device = systemModel.Create(DaliStdInputTypes.DaliStdInputLightSensor, Guid.NewGuid());
+                using (var observer = new WorkflowModelReferenceObserver(systemModel, null))
+                using (var factory = new A.DaliLightSensorDesignTimeBlockFactory(devices, observer, new ISystemDeviceType[] { DaliStdInputTypes.DaliStdInputLightSensor }, bench.Design, new CallingThread()))
+                {
+                    bench.Design.RegisterBlockFactory(factory);
+                    bench.Runtime.RegisterBlockFactory(new SympholightCore.Workflow.Blocks.DaliGroup.Model.DaliLightSensorDaliGroupRuntimeBlockFactory(systemModel, devices, bench.Design, manager));
+                    var sinkDesign = bench.Place(BlockTestBench.SinkType);
+                    var sensor = bench.Design.CreateDesignTimeBlock(A.DaliLightSensorBlockDescriptor.Definition, 0, 100, bench.Design.CreateTab("Sensor").TabIdentifier, device.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                    Assert.NotNull(sensor.GetPort(A.DaliLightSensorBlockDescriptor.ReadingEventOutput).Connect(sinkDesign.GetPort(BlockTestBench.EventIn)));
+                    var sink = bench.Running<BlockTestBench.SinkBlock>(sinkDesign);
+
+                    // Instance type 4 (light sensor), event information 512.
+                    Signal(line, device.ID, 5, 4, 512);
+                    Assert.True(BlockTestBench.WaitFor(() => sink.Events >= 1), "the reading raised no event");
+                    Thread.Sleep(300);
+                    Assert.Equal(1, sink.Events);
+                }
+            });
+        }
     }
 }

@@ -264,21 +264,9 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
                 m_luxSensorValueResolution = e.Resolution;
             }
 
-            // Continuous mode raises only on change; otherwise every signal raises. Unchanged
-            // signals in non-continuous mode then raise a second time below.
-            if (m_continous)
-            {
-                if (propertyChanged)
-                {
-                    m_del?.TriggerEvent();
-                }
-            }
-            else
-            {
-                m_del?.TriggerEvent();
-            }
-
-            // Non-short-circuit OR; both operands are plain bools, so the result equals ||.
+            // Continuous mode raises only on change; otherwise every signal raises, once the
+            // outputs are set. Non-short-circuit OR; both operands are plain bools, so the result
+            // equals ||.
             bool updateActual = !m_continous | propertyChanged;
             HandleLightSensorValue(updateActual);
         }
