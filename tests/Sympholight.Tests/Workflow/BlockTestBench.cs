@@ -51,6 +51,9 @@ namespace Sympholight.Tests.Workflow
         {
             public int Events;
 
+            /// <summary>Called as each event reaches the sink, before the sink runs.</summary>
+            public Action Reached;
+
             public SinkBlock(RuntimeWorkflowModel owner, INotifyInitialized notify, Guid id, object designBlock, WorkflowScheduleModes mode, Guid instance)
                 : base(owner, notify, SinkType, id, designBlock, mode, instance)
             {
@@ -61,6 +64,12 @@ namespace Sympholight.Tests.Workflow
                 waitingForBlocks = null;
                 if (initiatorDescriptor == EventIn)
                     Interlocked.Increment(ref Events);
+                return true;
+            }
+
+            protected override bool OnEventOccured(IncomingEvents evt, Queue<IncomingEvents> incommingEventQueue)
+            {
+                Reached?.Invoke();
                 return true;
             }
         }
@@ -142,6 +151,19 @@ namespace Sympholight.Tests.Workflow
 
         /// <summary>The running block of a designer block.</summary>
         public T Running<T>(IDesignTimeBlock block) where T : RuntimeBlock => (T)Runtime.FindBlock(block.Id);
+
+        /// <summary>
+        /// A sink on one of the block's event outputs, made by the factory alone (no designer block,
+        /// not kept in the model): the callback runs as the block fires the event, so what it reads
+        /// is what the block shows at that moment.
+        /// </summary>
+        public static SinkBlock Listen(RuntimeBlock block, string eventOut, Action reached)
+        {
+            var sink = (SinkBlock)new BenchFactory(SinkType).CreateRuntimeBlock(block.Owner, null, Guid.NewGuid(), null, WorkflowScheduleModes.Unspecified, Guid.Empty);
+            sink.Reached = reached;
+            sink.Connect(EventIn.Identifier, block, eventOut);
+            return sink;
+        }
 
         /// <summary>Waits at most five seconds for the condition.</summary>
         public static bool WaitFor(Func<bool> condition)

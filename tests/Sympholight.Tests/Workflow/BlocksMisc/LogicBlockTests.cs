@@ -177,6 +177,27 @@ namespace Sympholight.Tests.Workflow.BlocksMisc
         }
 
         [Fact]
+        public void SwitchCaseClearsThePreviousCaseBeforeItFiresTheNewCasesEvent()
+        {
+            var sourceDesign = design.CreateDesignTimeBlock(SourceType, 0, 0, tab, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+            var block = (SwitchCaseDesignTimeBlock)design.CreateDesignTimeBlock(SwitchCaseBlock.Type, 100, 0, tab, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+            block.SetNewPortList(new List<Tuple<string, SwitchCaseOutputTypes>> { Tuple.Create("Red", SwitchCaseOutputTypes.BoolOut), Tuple.Create("Blue", SwitchCaseOutputTypes.EventOut) });
+            Assert.NotNull(sourceDesign.GetPort(TextOut).Connect(block.GetPort(SwitchCaseBlock.InputPort)));
+
+            var source = (SourceBlock)runtime.FindBlock(sourceDesign.Id);
+            var running = runtime.FindBlock(block.Id);
+            var red = (RuntimeDataPort<bool>)running.FindPort(SwitchCaseBlock.GetPortIdentifier("Red", SwitchCaseOutputTypes.BoolOut));
+            bool? redAtBlue = null;
+            BlockTestBench.Listen(running, SwitchCaseBlock.GetPortIdentifier("Blue", SwitchCaseOutputTypes.EventOut), () => redAtBlue = red.CurrentValue);
+
+            source.Emit("Red");
+            Assert.True(WaitFor(() => red.CurrentValue), "Red did not set its case");
+            source.Emit("Blue");
+            Assert.True(WaitFor(() => redAtBlue != null), "Blue did not fire its event");
+            Assert.False(redAtBlue, "Blue's event fired while Red was still set");
+        }
+
+        [Fact]
         public void SwitchCasePortsComeBackWithTheirCasesWhenTheShowIsLoaded()
         {
             var block = (SwitchCaseDesignTimeBlock)design.CreateDesignTimeBlock(SwitchCaseBlock.Type, 0, 0, tab, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);

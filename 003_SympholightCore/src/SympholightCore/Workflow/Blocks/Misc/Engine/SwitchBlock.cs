@@ -139,15 +139,16 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
               unsetPorts.Remove(booleanPort);
               booleanPort.SetValueFromOwner(this,true);
             }
-            else
-            {
-              (item as IRuntimeEventPort)?.TriggerEvent();
-            }
           }
 
           foreach(RuntimeDataPort<bool> item2 in unsetPorts)
           {
             item2.SetValueFromOwner(this,false);
+          }
+
+          foreach(RuntimePort item in list)
+          {
+            (item as IRuntimeEventPort)?.TriggerEvent();
           }
         }
         else
