@@ -384,6 +384,8 @@ namespace Sympholight.Tests.Workflow
             var designed = Create(TimeFadeBlock.Type);
             FaderInput(designed, TimeFadeBlock.FadeTimeInterchangeableInput).Value = 0.5;
             var fader = runtime.FindBlock(designed.Id);
+            double? valueAtStop = null;
+            BlockTestBench.Listen(fader, TimeFadeBlock.FadeUpStoppedEventPort.Identifier, () => valueAtStop = Value(fader, "ResultValue"));
             ((RuntimeEventInPort)fader.FindPort(TimeFadeBlock.FadeUpEventPort.Identifier)).ReceiveEvent(null);
 
             Assert.True(WaitFor(() => Value(fader, "ResultValue") > 0 && Value(fader, "ResultValue") < 100), "no intermediate step");
@@ -391,6 +393,8 @@ namespace Sympholight.Tests.Workflow
             Assert.True(WaitFor(() => Equals(Shown(designed, TimeFadeBlock.ResultValuePort), 100.0)), "the fade did not reach the maximum");
             Assert.Equal(0.0, Value(fader, "InvertedResultValue"));
             Assert.True(WaitFor(() => !((RuntimeDataPort<bool>)fader.FindPort("IsFadingUp")).CurrentValue));
+            Assert.True(WaitFor(() => valueAtStop != null), "the fade did not report its stop");
+            Assert.Equal(100.0, valueAtStop);
         }
 
         [Fact]

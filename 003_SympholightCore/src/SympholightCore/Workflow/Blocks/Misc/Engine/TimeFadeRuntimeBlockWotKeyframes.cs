@@ -266,8 +266,8 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
                     case FadeMode.UP:
                         if (_currentValue + _stepSize >= _maxValue)
                         {
-                            this.StopFadeInternal();
                             this.SetValueInternal(_maxValue);
+                            this.StopFadeInternal();
                         }
                         else
                         {
@@ -277,8 +277,8 @@ namespace SympholightCore.Workflow.Blocks.Misc.Engine
                     case FadeMode.DOWN:
                         if (_currentValue - _stepSize <= _minValue)
                         {
-                            this.StopFadeInternal();
                             this.SetValueInternal(_minValue);
+                            this.StopFadeInternal();
                         }
                         else
                         {
