@@ -88,6 +88,13 @@ namespace Sympholight.Tests.Workflow.SequenceCues
                     var running = Assert.IsType<SequenceControlRuntimeBlock>(runtime.FindBlock(block.Id));
                     var sequence = (SequenceImpl)engine.RuntimeContent.GetInstance(intro.ID);
                     var cue = (RuntimeDataPort<long>)running.FindPort(SequenceControl.PortSequenceCueOut.Identifier);
+                    int changes = 0, staleChanges = 0;
+                    BlockTestBench.Listen(running, SequenceControl.EventSequenceCueChanged.Identifier, () =>
+                    {
+                        if (cue.CurrentValue != sequence.CurrentCueIndex + 1)
+                            Interlocked.Increment(ref staleChanges);
+                        Interlocked.Increment(ref changes);
+                    });
                     sequence.Play();
                     Assert.True(WaitFor(() => cue.CurrentValue == 1L), "the cue output does not show the first cue");
 
@@ -98,6 +105,8 @@ namespace Sympholight.Tests.Workflow.SequenceCues
 
                     ((RuntimeEventInPort)running.FindPort(SequenceControl.PortPreviousCue.Identifier)).ReceiveEvent(null);
                     Assert.True(WaitFor(() => sequence.CurrentCueIndex == 1 && cue.CurrentValue == 2L), "the sequence did not go back one cue");
+                    Assert.True(changes > 0, "no cue-changed event");
+                    Assert.Equal(0, staleChanges);
                 }
             }
             finally

@@ -137,10 +137,10 @@ namespace SympholightCore.Workflow.Blocks.Sequence.SequenceControl
 
         private void OnCueChanged(object sender, ValueEventArgs<int> e)
         {
-            _evtChanged.TriggerEvent();
             // The event reports a 0-based index; adding one keeps the output in the same 1-based
             // numbering as the cue input, so 0 shows as cue 1.
             _longOut.SetValueFromOwner(this, (long)(e.Value + 1));
+            _evtChanged.TriggerEvent();
         }
 
         private void OnCueCompleted(object sender, EventArgs e)
