@@ -78,19 +78,9 @@ namespace Sympholight.Tests.Cooperation
             var device = new CooperationDevice(model, Guid.NewGuid(), manager) { HardwareId = other, Name = "Stage right" };
             device.AddAffinity(new FeatureAffinity("RuntimeProperty") { Priority = 250u });
             model.Add(device);
-            byte[] show;
-            using (var stream = new MemoryStream())
-            {
-                Assert.True(saving.SaveToStream(stream, false, true));
-                show = stream.ToArray();
-            }
-
-            // The version history names the writing program through a hidden format string
-            // (OPS.K), so the program refuses its own show with it (see Shows/ShowFileManagerTests).
-            var withoutHistory = XDocument.Load(new MemoryStream(show));
-            withoutHistory.Root.Element("Versions").Remove();
+            var show = SaveWithoutHistory(saving);
             var loading = CreateShowFileManager(out var loadedModel, out _, out var instances);
-            using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(withoutHistory.ToString())))
+            using (var stream = new MemoryStream(show))
                 Assert.Equal(LoadShowResult.Success, loading.LoadFromStream(stream, false, false, Path.Combine(root, "Show.smse")));
 
             var restored = Assert.Single(loadedModel.CooperationDevices);
@@ -124,6 +114,10 @@ namespace Sympholight.Tests.Cooperation
             Assert.Empty(instances.GetSympholightInstances());
         }
 
+        /// <summary>
+        /// The version history names the writing program through a hidden format string (OPS.K),
+        /// so the program refuses its own show with it (see Shows/ShowFileManagerTests).
+        /// </summary>
         private static byte[] SaveWithoutHistory(ShowFileManager showFileManager)
         {
             using (var stream = new MemoryStream())
