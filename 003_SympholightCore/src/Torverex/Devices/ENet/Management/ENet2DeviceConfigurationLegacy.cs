@@ -84,12 +84,14 @@ namespace Torverex.Devices.ENet.Management
 		{
 			// The first device info after a save answers it: the edits sent end, and the values
 			// the controller reports are taken (an address it did not take reads back as its own).
+			// The name's edit ends last: its Changed shows the live name, and an edit made after
+			// that must not be ended too.
 			if (_saveSent)
 			{
 				_saveSent = false;
-				SetPropertyDirtyFlag(NameProperty, false);
 				SetPropertyDirtyFlag(IpAddressProperty, false);
 				SetPropertyDirtyFlag(SubnetMaskProperty, false);
+				SetPropertyDirtyFlag(NameProperty, false);
 			}
 
 			SetPropertyValueInternal(NameProperty, deviceInfo.DeviceName);
