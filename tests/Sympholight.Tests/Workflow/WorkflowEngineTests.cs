@@ -45,6 +45,7 @@ namespace Sympholight.Tests.Workflow
         private static readonly DoublePortDescriptor DoubleOut = new DoublePortDescriptor("out", "out", PortDirection.Out);
         private static readonly IBlockType SourceType = new BlockType("test.source", "Source", false, new IPortDescriptor[] { ValueOut });
         private static readonly IBlockType DoublerType = new BlockType("test.doubler", "Doubler", false, new IPortDescriptor[] { DoubleIn, DoubleOut });
+        private static readonly IBlockType SelfWaitingType = new BlockType("test.selfwaiting", "Self-waiting", false, new IPortDescriptor[] { DoubleIn, DoubleOut });
 
         /// <summary>A block whose output the test sets, as a sensor block would.</summary>
         private sealed class SourceBlock : RuntimeBlock
@@ -110,6 +111,35 @@ namespace Sympholight.Tests.Workflow
             protected override bool RunInternal(object initiator, object initiatorDescriptor, RuntimePort remoteInitiator, out System.Collections.Generic.List<RuntimeBlock> waitingForBlocks, ref bool blockRequestedReschedule)
             {
                 waitingForBlocks = null;
+                GetPort<double, double>(DoubleOut).SetValueFromOwner(this, 2 * GetPort<double, double>(DoubleIn).CurrentValue);
+                return true;
+            }
+        }
+
+        /// <summary>A doubler that, on its first run, asks to wait for itself, a predecessor the scheduler cannot add.</summary>
+        private sealed class SelfWaitingBlock : RuntimeBlock
+        {
+            public SelfWaitingBlock(RuntimeWorkflowModel owner, INotifyInitialized notify, Guid id)
+                : base(owner, notify, SelfWaitingType, id, null, WorkflowScheduleModes.Unspecified, Guid.Empty)
+            {
+            }
+
+            public volatile bool Waited;
+
+            public double Output
+            {
+                get { return GetPort<double, double>(DoubleOut).CurrentValue; }
+            }
+
+            protected override bool RunInternal(object initiator, object initiatorDescriptor, RuntimePort remoteInitiator, out System.Collections.Generic.List<RuntimeBlock> waitingForBlocks, ref bool blockRequestedReschedule)
+            {
+                waitingForBlocks = null;
+                if (!Waited)
+                {
+                    waitingForBlocks = new System.Collections.Generic.List<RuntimeBlock> { this };
+                    Waited = true;
+                    return true;
+                }
                 GetPort<double, double>(DoubleOut).SetValueFromOwner(this, 2 * GetPort<double, double>(DoubleIn).CurrentValue);
                 return true;
             }
@@ -222,6 +252,23 @@ namespace Sympholight.Tests.Workflow
 
             Assert.True(WaitFor(() => doubler.Output == 42.0), "the doubler did not run on the new value");
             Assert.Same(doubler, model.FindBlock(doubler.Id));
+        }
+
+        [Fact]
+        public void BlockWaitingOnlyForItselfLeavesTheSchedulerRunning()
+        {
+            model.RegisterBlockFactory(new Factory(SelfWaitingType, (m, n, id) => new SelfWaitingBlock(m, n, id)));
+            var initializer = new Initializer();
+            var source = (SourceBlock)model.Create(initializer, SourceType, Guid.NewGuid(), null, WorkflowScheduleModes.Unspecified, Guid.Empty);
+            var block = (SelfWaitingBlock)model.Create(initializer, SelfWaitingType, Guid.NewGuid(), null, WorkflowScheduleModes.Unspecified, Guid.Empty);
+            Assert.True(source.Connect("value", block, "in"));
+            initializer.Complete();
+
+            source.Emit(1.0);
+            Assert.True(WaitFor(() => block.Waited));
+            source.Emit(21.0);
+
+            Assert.True(WaitFor(() => block.Output == 42.0), "the scheduler stopped after the block asked to wait for itself");
         }
 
         [Fact]

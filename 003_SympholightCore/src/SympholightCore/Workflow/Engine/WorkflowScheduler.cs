@@ -225,9 +225,9 @@ namespace SympholightCore.Workflow.Engine
               {
                 _workQueue.Remove(nextNode);
               }
-              // Roots is assumed non-empty here because the block or its new predecessors were
-              // just added.
-              nextNode = _workQueue.Roots[0];
+              // Roots is empty when the block was removed and nothing else is queued; the loop then
+              // goes back to the outer wait.
+              nextNode = _workQueue.Roots.Count > 0 ? _workQueue.Roots[0] : null;
             }
           }
           else if (currentBlockSucceeded == false)
