@@ -314,6 +314,31 @@ namespace Sympholight.Tests.Workflow
         }
 
         [Fact]
+        public void DesignedWorkflowIsRebuiltAtTheEndOfASilentUpdateAndRuns()
+        {
+            var design = new DesignTimeWorkflowModel();
+            design.RegisterBlockFactory(new DesignFactory(SourceType));
+            design.RegisterBlockFactory(new DesignFactory(DoublerType));
+            using (new EngineRuntimeAdapter(design, model))
+            {
+                var tab = design.CreateTab("Main").TabIdentifier;
+                var sourceDesign = design.CreateDesignTimeBlock(SourceType, 0, 0, tab, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                var doublerDesign = design.CreateDesignTimeBlock(DoublerType, 100, 0, tab, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                Assert.NotNull(sourceDesign.GetPort(ValueOut).Connect(doublerDesign.GetPort(DoubleIn)));
+
+                design.BeginSilentUpdate();
+                Assert.True(design.EndSilentUpdate());
+
+                var source = (SourceBlock)model.FindBlock(sourceDesign.Id);
+                var doubler = (DoublerBlock)model.FindBlock(doublerDesign.Id);
+                source.Emit(21.0);
+                Assert.True(WaitFor(() => doubler.Output == 42.0), "the rebuilt connection does not carry the value");
+                var shown = (IDesignTimeDataPort)doublerDesign.GetPort(DoubleOut);
+                Assert.True(WaitFor(() => Equals(shown.CurrentRuntimeValue, 42.0)), "the designer does not show the rebuilt block's value");
+            }
+        }
+
+        [Fact]
         public void TimeConditionTellsWhetherNowLiesInItsDailyWindow()
         {
             var clock = new FixedClock { Now = new DateTime(2026, 1, 10, 12, 0, 0) };

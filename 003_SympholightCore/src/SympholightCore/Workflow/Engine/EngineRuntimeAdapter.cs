@@ -54,7 +54,10 @@ namespace SympholightCore.Workflow.Engine {
 		private void ProcessDesignTimeModel(object sender, EventArgs e) {
 			// Both the block-list change and the end of a silent update rebuild the whole runtime
 			// model from scratch. Edits made while silent therefore never have to be replayed one
-			// by one.
+			// by one. The blocks are removed with their helpers first, so the rebuild adds them anew.
+			foreach (RuntimeBlock block in new List<RuntimeBlock>(runtimeModel.Blocks.Values)) {
+				RuntimeBlockRemoved(block);
+			}
 			runtimeModel.Clear();
 
 			// Force update of runtime model to reflect quick updates during silent mode
