@@ -272,6 +272,23 @@ namespace Sympholight.Tests.Workflow
         }
 
         [Fact]
+        public void RemovedBlockLeavesNoConnectionAtTheBlocksItFed()
+        {
+            var initializer = new Initializer();
+            var source = (SourceBlock)model.Create(initializer, SourceType, Guid.NewGuid(), null, WorkflowScheduleModes.Unspecified, Guid.Empty);
+            var first = (DoublerBlock)model.Create(initializer, DoublerType, Guid.NewGuid(), null, WorkflowScheduleModes.Unspecified, Guid.Empty);
+            var second = (DoublerBlock)model.Create(initializer, DoublerType, Guid.NewGuid(), null, WorkflowScheduleModes.Unspecified, Guid.Empty);
+            Assert.True(source.Connect("value", first, "in"));
+            Assert.True(source.Connect("value", second, "in"));
+            initializer.Complete();
+
+            model.Remove(source);
+
+            Assert.Empty(first.FindPort("in").Connections);
+            Assert.Empty(second.FindPort("in").Connections);
+        }
+
+        [Fact]
         public void PausedWorkflowPassesNothingOnUntilResumed()
         {
             var (source, doubler) = CreateConnectedBlocks();

@@ -695,10 +695,9 @@ namespace SympholightCore.Workflow.Engine
 
                 for (int i = 0; i < this.Ports.Count; ++i)
                 {
-                    // Connections are read back by index while disconnecting. If RemoveConnection
-                    // removes entries from the same Connections list, some connections can be
-                    // skipped.
-                    for (int j = 0; j < this.Ports[i].Connections.Count; j++)
+                    // Iterates backwards because RemoveConnection removes entries from this same
+                    // Connections list during the loop.
+                    for (int j = this.Ports[i].Connections.Count - 1; j >= 0; j--)
                     {
                         this.Ports[i].RemoveConnection(this.Ports[i].Connections[j]);
                     }
