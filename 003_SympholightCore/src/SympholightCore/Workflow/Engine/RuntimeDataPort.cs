@@ -323,7 +323,9 @@ namespace SympholightCore.Workflow.Engine
                         this.CurrentPortMode == PortMode.Passive &&
                         this.Owner.Initialized)
                 {
-                    this.valueQueue.Enqueue(value);
+                    // Locked against Dequeue, which the block's engine thread calls meanwhile.
+                    lock (this.syncRoot)
+                        this.valueQueue.Enqueue(value);
                 }
                 else
                 {
@@ -348,7 +350,8 @@ namespace SympholightCore.Workflow.Engine
             if (this.PortDescriptor.Direction == PortDirection.In && this.valueQueue.Count > 0)
             {
                 TRuntimeValueType oldValue = this.currentValue;
-                this.currentValue = this.valueQueue.Dequeue();
+                lock (this.syncRoot)
+                    this.currentValue = this.valueQueue.Dequeue();
                 this.FireValueChanged(oldValue, this.currentValue);
             }
         }
@@ -412,7 +415,8 @@ namespace SympholightCore.Workflow.Engine
             // held before the flush and the last queued value.
             do
             {
-                this.currentValue = this.valueQueue.Dequeue();
+                lock (this.syncRoot)
+                    this.currentValue = this.valueQueue.Dequeue();
             }
             while (this.valueQueue.Count > 0);
 
