@@ -174,12 +174,12 @@ namespace SympholightCore.Workflow.Engine
         {
             for (int i = 0; i < e.Devices.Length; i++)
             {
-                StaticWorkflowScheduleDevice device = new StaticWorkflowScheduleDevice(e.Devices[i]);
                 if (!_devices.ContainsKey(e.Devices[i].Guid))
                 {
+                    StaticWorkflowScheduleDevice device = new StaticWorkflowScheduleDevice(e.Devices[i]);
                     _devices.Add(e.Devices[i].Guid, device);
+                    device.DeviceLoadOkEvent += DeviceLoadOk;
                 }
-                device.DeviceLoadOkEvent += DeviceLoadOk;
             }
             if (SympholightInstancesChanged != null)
             {
