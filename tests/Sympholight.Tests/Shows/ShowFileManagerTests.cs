@@ -245,6 +245,20 @@ namespace Sympholight.Tests.Shows
         }
 
         /// <summary>
+        /// A script that cannot be packed (here one without code) fails the save, so it is not
+        /// silently left out of the saved show.
+        /// </summary>
+        [Fact]
+        public void AScriptThatCannotBePackedFailsTheSave()
+        {
+            FillShow();
+            scriptModel.AddScript(Guid.NewGuid(), null);
+
+            using (var stream = new MemoryStream())
+                Assert.False(showFileManager.SaveToStream(stream, false, true));
+        }
+
+        /// <summary>
         /// A show exported with its media is a package (media library, effect templates, fixture
         /// library and the show) written beside the target first and moved over it once saved;
         /// loaded again as a show with media, its effect templates go to the template directory

@@ -82,11 +82,11 @@ namespace SympholightCore.Scripting.Model
         /// <returns> The <see cref="IPersistentModel" />. </returns>
         public IPersistentModel SaveToPersistentModel()
         {
-            // Each part is built independently: a script that fails to pack is left out of the
-            // list, and a failed library pack leaves ScriptAssembly null rather than failing the
-            // whole save.
+            // Each part is built independently: a script that fails to pack leaves no script list,
+            // and null is returned so that the show file manager fails the save; a failed library
+            // pack leaves ScriptAssembly null rather than failing the whole save.
             PersistentScriptModel model = new PersistentScriptModel { Version = this.GetPersistentModelVersion(), Scripts = this.GetScriptList(), ScriptAssembly = this.GetScriptingAssemblyString() };
-            return model;
+            return model.Scripts != null ? model : null;
         }
 
         #endregion
@@ -95,14 +95,14 @@ namespace SympholightCore.Scripting.Model
         /// <summary>
         ///   Gets a list of scripts to write to a persistent model.
         /// </summary>
-        /// <returns> The list of persistent scripts. </returns>
+        /// <returns> The list of persistent scripts, or null if a script could not be packed. </returns>
         private List<PersistentScriptModelScript> GetScriptList()
         {
             List<PersistentScriptModelScript> scripts = new List<PersistentScriptModelScript>();
             foreach (Script script in scriptModel.Scripts)
             {
-                // Any failure for one script drops only that script from the result; the loop
-                // continues with the next one.
+                // Any failure for one script ends the list with null, so the script is not lost
+                // from the saved show without an error.
                 try
                 {
                     PersistentScriptModelScript persistentScriptModelScript = new PersistentScriptModelScript();
@@ -120,8 +120,8 @@ namespace SympholightCore.Scripting.Model
                             // Add a file from memory
                             MemoryStream mem = new MemoryStream();
                             streams.Add(mem);
-                            // Code is stored as UTF-8 text; a null Code would throw here and drop
-                            // the script.
+                            // Code is stored as UTF-8 text; a null Code would throw here and fail
+                            // the save.
                             var bytes = Encoding.UTF8.GetBytes(data);
                             mem.Write(bytes, 0, bytes.Length);
                             // Rewind so the zip reads the entry from the start; without it the
@@ -149,7 +149,7 @@ namespace SympholightCore.Scripting.Model
                 }
                 catch (Exception)
                 {
-
+                    return null;
                 }
             }
 
