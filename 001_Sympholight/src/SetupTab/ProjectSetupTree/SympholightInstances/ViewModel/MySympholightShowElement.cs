@@ -47,7 +47,7 @@ namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel
             OpenSwaggerCmd = new RelayCommand(ExecuteOpenSwaggerCmd);
             OpenSchedulerCmd = new RelayCommand(ExecuteOpenSchedulerCmd);
 
-            UpdateStatus();
+            DevicesManagerInterfacesChanged(null, null);
         }
 
         public ICommand MuteCmd { get; }
@@ -102,7 +102,13 @@ namespace Sympholight.SetupTab.ProjectSetupTree.SympholightInstances.ViewModel
         public override void Cleanup()
         {
             // Cleanup handlers for external objects
-            DevicesManagerInterfacesChanged(null, null);
+            if (_managedInterfaces != null)
+            {
+                foreach (var managedInterface in _managedInterfaces)
+                {
+                    managedInterface.IsOnlineChanged -= OnIsOnlineChanged;
+                }
+            }
 
             // Cleanup handler for internal objects
             if (SympholightConfiguration != null)
