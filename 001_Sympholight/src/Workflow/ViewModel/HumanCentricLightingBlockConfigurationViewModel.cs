@@ -679,11 +679,12 @@ namespace Sympholight.Workflow.ViewModel
             catch (Exception exception)
             {
                 log.Error($"9rAuj2GlHeYLEjwgtSatc44ixu", exception);
+                return;
             }
 
             // The snapshot is refreshed after the commands are recorded, so a later Cancel only
-            // rolls back edits made after this Apply. It is refreshed even when recording threw
-            // and the error was logged.
+            // rolls back edits made after this Apply. When recording threw, the error is logged
+            // and the snapshot and dirty flag are kept.
             persistentBlock = PersistentModelWriter.SavePersistentBlock(designTimeBlock, new HashSet<IDesignTimeConnection>());
             IsDirty = false;
         }
@@ -727,7 +728,8 @@ namespace Sympholight.Workflow.ViewModel
         private void ApplyAndCloseDialogCommand_OnExecute(object parameter)
         {
             ApplyChanges();
-            CloseDialog((RibbonWindow)parameter);
+            if (!IsDirty)
+                CloseDialog((RibbonWindow)parameter);
         }
 
         private void AddTabCommand_OnExecute(object parameter)
