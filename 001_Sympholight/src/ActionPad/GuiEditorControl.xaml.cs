@@ -398,7 +398,7 @@ namespace Sympholight.ActionPad
             // page as a Zoom call.
             this.guiEditorSlider.Value = 70;
 
-            foreach (var apControl in this.Spec.GetPropertyValue<CollectionPropertyValue<DesignTimeContentObject>, IList<RuntimeContentObject>>(ApContent.PropertyItems))
+            foreach (var apControl in this.Spec.GetPropertyValue<CollectionPropertyValue<DesignTimeContentObject>, IList<RuntimeContentObject>>(ApContent.PropertyItems) ?? new CollectionPropertyValue<DesignTimeContentObject>())
             {
                 // Items that do not resolve to an ApImpl instance are skipped.
                 var innerControl = this.ControlManager.ControlRuntimeContent.GetInstance(apControl.ID, false) as ApImpl;
