@@ -237,13 +237,13 @@ namespace Sympholight.Main.GlobalModel.DesignTimeScenes.Implementation.Editing
                     return true;
                 }
 
-                if (Math.Abs(channel.RedPartFactor) < 1e-6 && Math.Abs(channel.RedPartFactor - 1) < 1e-6)
+                if (Math.Abs(channel.RedPartFactor) < 1e-6 && Math.Abs(channel.GreenPartFactor) < 1e-6 && Math.Abs(channel.BluePartFactor - 1) < 1e-6)
                 {
                     // Blue.
                     return true;
                 }
 
-                if (Math.Abs(channel.GreenPartFactor) < 1e-6 && Math.Abs(channel.GreenPartFactor - 1) < 1e-6)
+                if (Math.Abs(channel.RedPartFactor - 1) < 1e-6 && Math.Abs(channel.GreenPartFactor - 1) < 1e-6 && Math.Abs(channel.BluePartFactor - 1) < 1e-6)
                 {
                     // White.
                     return true;
