@@ -273,6 +273,12 @@ namespace Sympholight.Wave3D.Drawables
                                 currentRenderData = renderQueue.Dequeue();
                                 currentRenderData.Status = WireRenderStatus.Updating;
                             }
+                            else
+                            {
+                                // The signal is reset only after a full drain, under the lock that
+                                // saw the queue empty, so a refresh queued after that sets it again.
+                                workSignal.Reset();
+                            }
                         }
                         if (flag)
                         {
@@ -282,9 +288,6 @@ namespace Sympholight.Wave3D.Drawables
                         }
                         break;
                     }
-                    // The signal is reset only after a full drain, so the worker waits again only
-                    // once the queue was seen empty.
-                    workSignal.Reset();
                 }
                 catch
                 {
