@@ -213,6 +213,9 @@ namespace SympholightCore.Workflow.Engine
         while (_isActive == true && nextNode != null)
         {
           _currentExecutingBlock = nextNode.NodeObject;
+          // A block queued again from here on, while its node is still held, runs once more after
+          // this run instead of being dropped with the node.
+          nextNode.AddedAgain = false;
           var currentBlockSucceeded = nextNode.NodeObject.RunInternal(out List<RuntimeBlock> predecessors, out var resumeAfterCurrentUpdate);
           _currentExecutingBlock = null;
           // The block asked for predecessors to run first: they become roots ahead of it, and if
@@ -237,7 +240,7 @@ namespace SympholightCore.Workflow.Engine
               _workQueue.Remove(nextNode);
               // A failed block asking to resume is queued again and the inner loop goes on with
               // the same node.
-              if (resumeAfterCurrentUpdate)
+              if (resumeAfterCurrentUpdate || nextNode.AddedAgain)
               {
                 Execute(nextNode.NodeObject);
                 continue;
@@ -251,7 +254,7 @@ namespace SympholightCore.Workflow.Engine
             lock (_guard)
             {
               _workQueue.Remove(nextNode);
-              if (resumeAfterCurrentUpdate) { Execute(nextNode.NodeObject); }
+              if (resumeAfterCurrentUpdate || nextNode.AddedAgain) { Execute(nextNode.NodeObject); }
             }
             // After a success the loop goes back to the outer wait so the next root is fetched
             // under a fresh Reset.

@@ -32,7 +32,7 @@ namespace Torverex.Base.Collections
         }
 
         /// <summary>
-        /// Adds the object, or returns its node when it is already held.
+        /// Adds the object, or returns its node, marked as added again, when it is already held.
         /// </summary>
         public GraphNode Add(T nodeObject)
         {
@@ -42,6 +42,10 @@ namespace Torverex.Base.Collections
                 node = new GraphNode(nodeObject);
                 _nodes.Add(nodeObject, node);
                 _roots.Add(node);
+            }
+            else
+            {
+                node.AddedAgain = true;
             }
             return node;
         }
@@ -133,6 +137,11 @@ namespace Torverex.Base.Collections
             }
 
             public T NodeObject { get; }
+
+            /// <summary>
+            /// Set when the object is added while its node is already held; the graph never clears it.
+            /// </summary>
+            public bool AddedAgain { get; set; }
 
             internal List<GraphNode> Predecessors { get; } = new List<GraphNode>();
 
