@@ -52,8 +52,7 @@ namespace SympholightCore.Workflow.Engine {
 		/// <param name="sender">The source of the event.</param>
 		/// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
 		private void ProcessDesignTimeModel(object sender, EventArgs e) {
-			// Both the block-list change and the end of a silent update rebuild the whole runtime
-			// model from scratch. Edits made while silent therefore never have to be replayed one
+			// The end of a silent update rebuilds the whole runtime model from scratch. Edits made while silent therefore never have to be replayed one
 			// by one. The blocks are removed with their helpers first, so the rebuild adds them anew.
 			foreach (RuntimeBlock block in new List<RuntimeBlock>(runtimeModel.Blocks.Values)) {
 				RuntimeBlockRemoved(block);
