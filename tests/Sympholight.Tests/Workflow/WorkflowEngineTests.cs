@@ -325,33 +325,16 @@ namespace Sympholight.Tests.Workflow
                 var shown = (IDesignTimeDataPort)doublerDesign.GetPort(DoubleOut);
                 Assert.True(WaitFor(() => Equals(shown.CurrentRuntimeValue, 42.0)), "the designer does not show the runtime value");
 
-                Assert.True(design.RemoveDesignTimeBlock(doublerDesign));
-                Assert.Null(model.FindBlock(doublerDesign.Id));
-            }
-        }
-
-        [Fact]
-        public void DesignedWorkflowIsRebuiltAtTheEndOfASilentUpdateAndRuns()
-        {
-            var design = new DesignTimeWorkflowModel();
-            design.RegisterBlockFactory(new DesignFactory(SourceType));
-            design.RegisterBlockFactory(new DesignFactory(DoublerType));
-            using (new EngineRuntimeAdapter(design, model))
-            {
-                var tab = design.CreateTab("Main").TabIdentifier;
-                var sourceDesign = design.CreateDesignTimeBlock(SourceType, 0, 0, tab, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
-                var doublerDesign = design.CreateDesignTimeBlock(DoublerType, 100, 0, tab, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
-                Assert.NotNull(sourceDesign.GetPort(ValueOut).Connect(doublerDesign.GetPort(DoubleIn)));
-
+                // The end of a silent update (a show reload) builds the same blocks anew.
                 design.BeginSilentUpdate();
                 Assert.True(design.EndSilentUpdate());
+                source = (SourceBlock)model.FindBlock(sourceDesign.Id);
+                doubler = (DoublerBlock)model.FindBlock(doublerDesign.Id);
+                source.Emit(10.0);
+                Assert.True(WaitFor(() => Equals(shown.CurrentRuntimeValue, 20.0)), "the rebuilt workflow does not carry and show the value");
 
-                var source = (SourceBlock)model.FindBlock(sourceDesign.Id);
-                var doubler = (DoublerBlock)model.FindBlock(doublerDesign.Id);
-                source.Emit(21.0);
-                Assert.True(WaitFor(() => doubler.Output == 42.0), "the rebuilt connection does not carry the value");
-                var shown = (IDesignTimeDataPort)doublerDesign.GetPort(DoubleOut);
-                Assert.True(WaitFor(() => Equals(shown.CurrentRuntimeValue, 42.0)), "the designer does not show the rebuilt block's value");
+                Assert.True(design.RemoveDesignTimeBlock(doublerDesign));
+                Assert.Null(model.FindBlock(doublerDesign.Id));
             }
         }
 
