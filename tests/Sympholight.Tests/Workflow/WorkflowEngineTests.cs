@@ -46,6 +46,7 @@ namespace Sympholight.Tests.Workflow
         private static readonly IBlockType SourceType = new BlockType("test.source", "Source", false, new IPortDescriptor[] { ValueOut });
         private static readonly IBlockType DoublerType = new BlockType("test.doubler", "Doubler", false, new IPortDescriptor[] { DoubleIn, DoubleOut });
         private static readonly IBlockType SelfWaitingType = new BlockType("test.selfwaiting", "Self-waiting", false, new IPortDescriptor[] { DoubleIn, DoubleOut });
+        private static readonly IBlockType RetryingType = new BlockType("test.retrying", "Retrying", false, new IPortDescriptor[] { DoubleIn });
 
         /// <summary>A block whose output the test sets, as a sensor block would.</summary>
         private sealed class SourceBlock : RuntimeBlock
@@ -142,6 +143,26 @@ namespace Sympholight.Tests.Workflow
                 }
                 GetPort<double, double>(DoubleOut).SetValueFromOwner(this, 2 * GetPort<double, double>(DoubleIn).CurrentValue);
                 return true;
+            }
+        }
+
+        /// <summary>A block whose first run fails and asks to run again after the current update.</summary>
+        private sealed class RetryingBlock : RuntimeBlock
+        {
+            public RetryingBlock(RuntimeWorkflowModel owner, INotifyInitialized notify, Guid id)
+                : base(owner, notify, RetryingType, id, null, WorkflowScheduleModes.Unspecified, Guid.Empty)
+            {
+            }
+
+            public int Runs;
+
+            protected override bool RunInternal(object initiator, object initiatorDescriptor, RuntimePort remoteInitiator, out System.Collections.Generic.List<RuntimeBlock> waitingForBlocks, ref bool blockRequestedReschedule)
+            {
+                waitingForBlocks = null;
+                if (Interlocked.Increment(ref Runs) > 1)
+                    return true;
+                blockRequestedReschedule = true;
+                return false;
             }
         }
 
@@ -269,6 +290,23 @@ namespace Sympholight.Tests.Workflow
             source.Emit(21.0);
 
             Assert.True(WaitFor(() => block.Output == 42.0), "the scheduler stopped after the block asked to wait for itself");
+        }
+
+        [Fact]
+        public void FailedBlockAskingToResumeRunsOnceMore()
+        {
+            model.RegisterBlockFactory(new Factory(RetryingType, (m, n, id) => new RetryingBlock(m, n, id)));
+            var initializer = new Initializer();
+            var source = (SourceBlock)model.Create(initializer, SourceType, Guid.NewGuid(), null, WorkflowScheduleModes.Unspecified, Guid.Empty);
+            var block = (RetryingBlock)model.Create(initializer, RetryingType, Guid.NewGuid(), null, WorkflowScheduleModes.Unspecified, Guid.Empty);
+            Assert.True(source.Connect("value", block, "in"));
+            initializer.Complete();
+
+            source.Emit(1.0);
+
+            Assert.True(WaitFor(() => Volatile.Read(ref block.Runs) >= 2), "the failed block did not run again");
+            Thread.Sleep(200);
+            Assert.Equal(2, Volatile.Read(ref block.Runs));
         }
 
         [Fact]

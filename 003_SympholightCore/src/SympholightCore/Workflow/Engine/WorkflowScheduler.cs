@@ -239,10 +239,10 @@ namespace SympholightCore.Workflow.Engine
             {
               _workQueue.Remove(nextNode);
               // A failed block asking to resume is queued again and the inner loop goes on with
-              // the same node.
+              // the node it is queued under now, not the removed one.
               if (resumeAfterCurrentUpdate || nextNode.AddedAgain)
               {
-                Execute(nextNode.NodeObject);
+                if (Execute(nextNode.NodeObject)) { nextNode = _workQueue.Add(nextNode.NodeObject); }
                 continue;
               }
               nextNode = null;
