@@ -46,6 +46,15 @@ namespace Sympholight.Tests.Workflow
         private static readonly IBlockType SourceType = new BlockType("test.source", "Source", false, new IPortDescriptor[] { ValueOut });
         private static readonly IBlockType DoublerType = new BlockType("test.doubler", "Doubler", false, new IPortDescriptor[] { DoubleIn, DoubleOut });
         private static readonly IBlockType SelfWaitingType = new BlockType("test.selfwaiting", "Self-waiting", false, new IPortDescriptor[] { DoubleIn, DoubleOut });
+        /// <summary>
+        /// An input the designer offers first as a whole number, on a block whose runtime form is
+        /// the doubler with its input fixed to double.
+        /// </summary>
+        private static readonly InterchangeableInputDescriptor WholeNumberIn = new InterchangeableInputDescriptor(
+            new DynamicPortDescriptor("in", "in", PortDirection.In, AllowedPortModes.Both, null, 1, 1, A.Int64BlockDataType.Instance, DoubleIn.DataType),
+            new DoubleBlockPropertyDescriptor("in", "in", 0.0, WorkflowPropertyAccess.DesignTimeRuntimeReadable, string.Empty),
+            InterchangeableInputType.Port);
+        private static readonly IBlockType WholeNumberDoublerType = new BlockType("test.wholenumberdoubler", "Doubler", false, null, null, new[] { WholeNumberIn });
         private static readonly IBlockType RetryingType = new BlockType("test.retrying", "Retrying", false, new IPortDescriptor[] { DoubleIn });
 
         /// <summary>A block whose output the test sets, as a sensor block would.</summary>
@@ -362,6 +371,13 @@ namespace Sympholight.Tests.Workflow
                 Assert.True(WaitFor(() => doubler.Output == 42.0), "the designed connection does not carry the value");
                 var shown = (IDesignTimeDataPort)doublerDesign.GetPort(DoubleOut);
                 Assert.True(WaitFor(() => Equals(shown.CurrentRuntimeValue, 42.0)), "the designer does not show the runtime value");
+
+                // A block whose designer input is typed otherwise than its fixed runtime port is
+                // built with that port as it is.
+                design.RegisterBlockFactory(new DesignFactory(WholeNumberDoublerType));
+                model.RegisterBlockFactory(new Factory(WholeNumberDoublerType, (m, n, id) => new DoublerBlock(m, n, id)));
+                var wholeNumberDesign = design.CreateDesignTimeBlock(WholeNumberDoublerType, 200, 0, tab, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                Assert.Same(DoubleIn, model.FindBlock(wholeNumberDesign.Id).FindPort("in").PortDescriptor);
 
                 // The end of a silent update (a show reload) builds the same blocks anew.
                 design.BeginSilentUpdate();

@@ -437,8 +437,11 @@ namespace SympholightCore.Workflow.Engine {
 											dtDataPort = (IDesignTimeDataPort)dtInterchangePort.CurrentContent;
 										}
 
-										if (dtDataPort.CurrentDataType != rtDataPort.DataType) {
-											block.SwapPortInternal(dtDataPort.CurrentDataType, (DynamicPortDescriptor)rtPort.PortDescriptor);
+										// Only a dynamic port takes the design-time type; a fixed one keeps the type
+										// its block was made with, as in BlockAddedToDesignTimeModel.
+										DynamicPortDescriptor dynamicPort = rtPort.PortDescriptor as DynamicPortDescriptor;
+										if (dynamicPort != null && dtDataPort.CurrentDataType != rtDataPort.DataType) {
+											block.SwapPortInternal(dtDataPort.CurrentDataType, dynamicPort);
 										}
 									}
 								}
