@@ -104,6 +104,13 @@ namespace Sympholight.Tests.Workflow.InOut
 
             Assert.True(BlockTestBench.WaitFor(() => RuntimeName(other) == "Encore"), "the value did not reach the other sequence's name");
             Assert.Equal("Finale", RuntimeName());
+
+            // an object whose property holds no value yet takes the value too
+            var unnamed = content.CreateObject(Sequence.Type);
+            block.SetPropertyValue(InputBlock.ContentObjectProperty, unnamed);
+            bench.Running<BlockTestBench.SourceBlock>(sourceDesign).Emit("Prelude");
+
+            Assert.True(BlockTestBench.WaitFor(() => RuntimeName(unnamed) == "Prelude"), "the value did not reach the unnamed sequence's name");
         }
 
         /// <summary>

@@ -156,16 +156,17 @@ namespace SympholightCore.Workflow.Blocks.Special
                 return;
             }
 
-            var desiredValue = propRef.Value;
+            // A property that holds no value yet takes the value in its declared runtime type.
+            var desiredType = propRef.Value?.GetType() ?? propRef.Description.Type.RuntimeValueType;
             // Enums need Enum.ToObject because Convert.ChangeType cannot convert into an enum
-            // type. A null current value or a null input throws here.
-            if (desiredValue.GetType().IsEnum)
+            // type. A null input throws here.
+            if (desiredType.IsEnum)
             {
-                propRef.Value = Enum.ToObject(desiredValue.GetType(), value);
+                propRef.Value = Enum.ToObject(desiredType, value);
             }
             else
             {
-                propRef.Value = desiredValue.GetType() != value.GetType() ? System.Convert.ChangeType(value, desiredValue.GetType()) : value;
+                propRef.Value = desiredType != value.GetType() ? System.Convert.ChangeType(value, desiredType) : value;
             }
         }
     }
