@@ -55,6 +55,11 @@ namespace Sympholight.Tests.Workflow
             new DoubleBlockPropertyDescriptor("in", "in", 0.0, WorkflowPropertyAccess.DesignTimeRuntimeReadable, string.Empty),
             InterchangeableInputType.Port);
         private static readonly IBlockType WholeNumberDoublerType = new BlockType("test.wholenumberdoubler", "Doubler", false, null, null, new[] { WholeNumberIn });
+        private static readonly EventInPortDescriptor Tick = new EventInPortDescriptor("tick", "tick");
+        /// <summary>An output that, as a constant's outputs do, asks for its block to run again when the workflow resumes.</summary>
+        private static readonly DoublePortDescriptor CountOut = (DoublePortDescriptor)new DoublePortDescriptor("count", "count", PortDirection.Out)
+            .AddAttributes(new ResumeAfterPauseBehaviorPortAttribute(ResumeAfterPauseBehavior.ScheduleBlock));
+        private static readonly IBlockType CounterType = new BlockType("test.counter", "Counter", false, new IPortDescriptor[] { Tick, CountOut });
         private static readonly IBlockType RetryingType = new BlockType("test.retrying", "Retrying", false, new IPortDescriptor[] { DoubleIn });
 
         /// <summary>A block whose output the test sets, as a sensor block would.</summary>
@@ -151,6 +156,27 @@ namespace Sympholight.Tests.Workflow
                     return true;
                 }
                 GetPort<double, double>(DoubleOut).SetValueFromOwner(this, 2 * GetPort<double, double>(DoubleIn).CurrentValue);
+                return true;
+            }
+        }
+
+        /// <summary>A block that counts its runs at its output.</summary>
+        private sealed class CounterBlock : RuntimeBlock
+        {
+            public CounterBlock(RuntimeWorkflowModel owner, INotifyInitialized notify, Guid id)
+                : base(owner, notify, CounterType, id, null, WorkflowScheduleModes.Unspecified, Guid.Empty)
+            {
+            }
+
+            public double Output
+            {
+                get { return GetPort<double, double>(CountOut).CurrentValue; }
+            }
+
+            protected override bool RunInternal(object initiator, object initiatorDescriptor, RuntimePort remoteInitiator, out System.Collections.Generic.List<RuntimeBlock> waitingForBlocks, ref bool blockRequestedReschedule)
+            {
+                waitingForBlocks = null;
+                GetPort<double, double>(CountOut).SetValueFromOwner(this, Output + 1);
                 return true;
             }
         }
@@ -339,14 +365,23 @@ namespace Sympholight.Tests.Workflow
         public void PausedWorkflowPassesNothingOnUntilResumed()
         {
             var (source, doubler) = CreateConnectedBlocks();
+            model.RegisterBlockFactory(new Factory(CounterType, (m, n, id) => new CounterBlock(m, n, id)));
+            var initializer = new Initializer();
+            var counter = (CounterBlock)model.Create(initializer, CounterType, Guid.NewGuid(), null, WorkflowScheduleModes.Unspecified, Guid.Empty);
+            initializer.Complete();
             scheduler.Pause();
             Assert.True(WaitFor(() => model.WorkflowPaused));
 
             source.Emit(5.0);
+            ((RuntimeEventInPort)counter.FindPort("tick")).ReceiveEvent(null);
             Thread.Sleep(200);
             Assert.Equal(0.0, doubler.Output);
+            Assert.Equal(0.0, counter.Output);
 
             scheduler.Resume();
+            // The counter's output asks for the block to run on resume, so the event that came
+            // while paused is taken then.
+            Assert.True(WaitFor(() => counter.Output == 1.0), "the counter did not run on resume");
             source.Emit(6.0);
             Assert.True(WaitFor(() => doubler.Output == 12.0));
         }

@@ -1505,7 +1505,7 @@ namespace SympholightCore.Workflow.Engine
 
         /// <summary>
         /// Ports that request PushPortValue re-publish their current value. Other ports with the
-        /// attribute whose behavior lacks the ScheduleBlock flag cause one scheduling request for
+        /// attribute whose behavior has the ScheduleBlock flag cause one scheduling request for
         /// the whole block.
         /// </summary>
         internal virtual void OnSleepMode()
@@ -1527,7 +1527,7 @@ namespace SympholightCore.Workflow.Engine
                     }
                     else
                     {
-                        if ((attribute.ResumeAfterPauseBehavior & ResumeAfterPauseBehavior.ScheduleBlock) == 0)
+                        if ((attribute.ResumeAfterPauseBehavior & ResumeAfterPauseBehavior.ScheduleBlock) != 0)
                         {
                             needsRescheduling = true;
                         }
