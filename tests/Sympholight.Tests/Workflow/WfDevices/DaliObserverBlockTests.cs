@@ -216,5 +216,28 @@ namespace Sympholight.Tests.Workflow.WfDevices
             });
         }
 
+        [Fact]
+        public void TheObserversStateDetailChoiceInTheDesignerComesRightAfterItsStateKind()
+        {
+            WithDaliManager((systemModel, layoutModel, manager, line) =>
+            {
+                using (var bench = new BlockTestBench())
+                using (var factory = new DaliObserverDesignTimeBlockFactory(layoutModel, systemModel, manager))
+                {
+                    bench.Design.RegisterBlockFactory(factory);
+                    var observer = bench.Place(DaliObserverBlockType.BlockDefinition);
+                    var kind = observer.GetProperty(DaliObserverBlockType.DeviceStateProperty);
+                    foreach (var (state, detail) in new (DaliDeviceStateEventArgs.DeviceStateType, object)[] {
+                        (DaliDeviceStateEventArgs.DeviceStateType.Info, DaliObserverBlockType.ConnectionStateProperty),
+                        (DaliDeviceStateEventArgs.DeviceStateType.Warning, DaliObserverBlockType.WarningStateProperty),
+                        (DaliDeviceStateEventArgs.DeviceStateType.Error, DaliObserverBlockType.ErrorStateProperty) })
+                    {
+                        kind.Value = state;
+                        Assert.Same(detail, observer.Properties[observer.Properties.IndexOf(kind) + 1].Descriptor);
+                    }
+                }
+            });
+        }
+
     }
 }

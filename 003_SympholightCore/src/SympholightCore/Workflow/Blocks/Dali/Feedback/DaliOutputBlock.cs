@@ -456,7 +456,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
                     properties.Remove(GetProperty(DaliObserverBlockType.ErrorStateProperty));
 
                     if (!properties.Any(p => p.Descriptor == DaliObserverBlockType.WarningStateProperty))
-                        properties.Insert(idx + 1, CreateDesignTimeProperties(new BlockPropertyDescriptor[] { DaliObserverBlockType.WarningStateProperty })[0]);
+                        properties.Insert(idx, CreateDesignTimeProperties(new BlockPropertyDescriptor[] { DaliObserverBlockType.WarningStateProperty })[0]);
                     break;
 
                 case DaliDeviceStateEventArgs.DeviceStateType.Error:
@@ -464,7 +464,7 @@ namespace SympholightCore.Workflow.Blocks.Dali.Feedback
                     properties.Remove(GetProperty(DaliObserverBlockType.WarningStateProperty));
 
                     if (!properties.Any(p => p.Descriptor == DaliObserverBlockType.ErrorStateProperty))
-                        properties.Insert(idx + 1, CreateDesignTimeProperties(new BlockPropertyDescriptor[] { DaliObserverBlockType.ErrorStateProperty })[0]);
+                        properties.Insert(idx, CreateDesignTimeProperties(new BlockPropertyDescriptor[] { DaliObserverBlockType.ErrorStateProperty })[0]);
                     break;
             }
 
