@@ -378,5 +378,29 @@ namespace Sympholight.Tests.DaliEngine
                 }
             });
         }
+
+        [Fact]
+        public void ALightSensorBlockInLuxModeStaysInLuxWhenItsTargetChanges()
+        {
+            WithLineEngine((systemModel, devices, manager, line, bench) =>
+            {
+                var first = systemModel.Create(DaliStdInputTypes.DaliStdInputLightSensor, Guid.NewGuid());
+                var second = systemModel.Create(DaliStdInputTypes.DaliStdInputLightSensor, Guid.NewGuid());
+                using (var observer = new WorkflowModelReferenceObserver(systemModel, null))
+                using (var factory = new A.DaliLightSensorDesignTimeBlockFactory(devices, observer, new ISystemDeviceType[] { DaliStdInputTypes.DaliStdInputLightSensor }, bench.Design, new CallingThread()))
+                {
+                    bench.Design.RegisterBlockFactory(factory);
+                    bench.Runtime.RegisterBlockFactory(new SympholightCore.Workflow.Blocks.DaliGroup.Model.DaliLightSensorDaliGroupRuntimeBlockFactory(systemModel, devices, bench.Design, manager));
+                    var sensor = bench.Design.CreateDesignTimeBlock(A.DaliLightSensorBlockDescriptor.Definition, 0, 0, bench.Design.CreateTab("Sensor").TabIdentifier, first.ID.ToString(), Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                    sensor.GetProperty(A.DaliLightSensorBlockDescriptor.ValueTypeProperty).Value = DaliLightSensorValueType.Lux;
+                    var block = bench.Running<RuntimeBlock>(sensor);
+
+                    sensor.TargetId = second.ID.ToString();
+
+                    // The second sensor's range is 0 to 1000 lux (in percent the maximum would be 100).
+                    Assert.Equal(1000.0, Output(block, A.DaliLightSensorBlockDescriptor.MaximumOutput).CurrentValue);
+                }
+            });
+        }
     }
 }

@@ -340,12 +340,12 @@ namespace SympholightCore.Workflow.Blocks.DaliGroup.Model
         }
 
         /// <summary>
-        /// Percent is the default unit; the 0–800 lux range matches the no-sensor fallback in
-        /// RefreshSensorLux.
+        /// The unit is taken from the value type property (Percent by default); the 0–800 lux
+        /// range matches the no-sensor fallback in RefreshSensorLux.
         /// </summary>
         private void ResetValues()
         {
-            m_valueType = DaliLightSensorValueType.Percent;
+            m_valueType = ((RuntimeBlockProperty<DaliLightSensorValueType>)GetProperty( DaliLightSensorBlockDescriptor.ValueTypeProperty.Identifier )).Value;
             m_luxMinimum = 0;
             m_luxMaximum = 800;
             m_luxPropertyChangedGroup = 0;
