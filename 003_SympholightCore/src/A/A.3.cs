@@ -791,6 +791,7 @@ namespace A
             if (!this.destroyed)
             {
                 base.OnDestroy();
+                this.socketPool.Unsubscribe(this);
                 this.client.Dispose();
                 this.destroyed = true;
             }

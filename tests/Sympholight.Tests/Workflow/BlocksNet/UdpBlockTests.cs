@@ -121,6 +121,25 @@ namespace Sympholight.Tests.Workflow.BlocksNet
             return port;
         }
 
+        /// <summary>
+        /// Binds exclusively, as Mono's UDP sockets allow a second plain bind to a port in use.
+        /// </summary>
+        private static bool CanBind(int port)
+        {
+            using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp) { ExclusiveAddressUse = true })
+            {
+                try
+                {
+                    socket.Bind(new IPEndPoint(IPAddress.Any, port));
+                    return true;
+                }
+                catch (SocketException)
+                {
+                    return false;
+                }
+            }
+        }
+
         [Fact]
         public void TextSentByTheSenderArrivesAtTheReceiver()
         {
@@ -148,6 +167,24 @@ namespace Sympholight.Tests.Workflow.BlocksNet
                 source.Emit("lights on");
 
                 Assert.True(WaitFor(() => Equals(received.CurrentRuntimeValue, "lights on")), "the receiver did not put out the text the sender sent");
+            }
+        }
+
+        [Fact]
+        public void ASenderWithALocalPortFreesItWhenRemoved()
+        {
+            var port = FreePort();
+            var design = new DesignTimeWorkflowModel();
+            design.RegisterBlockFactory(UdpSenderBlockFactory.Instance);
+            using (new EngineRuntimeAdapter(design, model))
+            {
+                var tab = design.CreateTab("Main").TabIdentifier;
+                var sender = (DesignTimeBlock)design.CreateDesignTimeBlock(UdpSenderBlockDefinition.Type, 100, 0, tab, null, Guid.Empty, WorkflowScheduleModes.Unspecified, Guid.Empty);
+                sender.SetPropertyValue(UdpSenderBlockDefinition.LocalPortProperty, (long)port);
+                Assert.False(CanBind(port), "the sender did not bind its local port");
+
+                Assert.True(design.RemoveDesignTimeBlock(sender));
+                Assert.True(WaitFor(() => CanBind(port)), "the removed sender still holds its local port");
             }
         }
     }
