@@ -666,6 +666,7 @@ namespace SympholightCore
             if (this.destroyed)
                 return;
             base.OnDestroy();
+            this.socketPool.H((SBB)this);
             ((IDisposable)this.udpClient).Dispose();
             this.destroyed = true;
         }
