@@ -174,6 +174,8 @@ namespace Sympholight.Tests.Workflow.BlocksNet
             Assert.Equal("Dimmer 3", named.DisplayName);
             Assert.True(RdmDeviceIdWrapper.TryParse(" {0001-00000002/0} ", out var unnamed));
             Assert.Equal(named, unnamed);
+            Assert.True(RdmDeviceIdWrapper.TryParse(named.ToString(), out var again));
+            Assert.Equal("Dimmer 3", again.DisplayName);
         }
 
         [Fact]

@@ -53,13 +53,12 @@ namespace SympholightCore.Workflow.Blocks.Rdm.Model
             if (!match.Success) return false;
             if (!RdmIdentifier.TryParse(match.Value, out RdmIdentifier id)) return false;
             string displayName = null;
-            // The match is looked up again with a space on each side, so a display name is only
-            // taken when the identifier stands apart from the text before it.
-            var index = input.IndexOf(" " + match.Value + " ", StringComparison.InvariantCulture);
-            // Character on the left is a blank space
+            // The display name is taken from where the match starts, with or without a space
+            // before it, so the text ToString writes ("Dimmer 3{…}") gives its name back.
+            var index = match.Index;
             if (index != -1)
             {
-                // Everything before the space is the display name: "Dimmer 3 {…} " gives
+                // Everything before the identifier is the display name: "Dimmer 3 {…} " gives
                 // "Dimmer 3", and an identifier at position 0 gives an empty name.
                 displayName = input.Substring(0, index).Trim();
             }
