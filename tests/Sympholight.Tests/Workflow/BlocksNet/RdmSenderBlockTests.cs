@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using SympholightCore.ShowManagement.Persistence.WorkflowModel;
+using SympholightCore.Workflow.Blocks.Rdm;
 using SympholightCore.Workflow.Blocks.Rdm.Engine;
 using SympholightCore.Workflow.Blocks.Rdm.Model;
 using SympholightCore.Workflow.Engine;
@@ -20,6 +21,7 @@ using Torverex.Devices.DeviceManagement;
 using Torverex.Devices.Interfaces;
 using Torverex.Devices.Interfaces.Dmx;
 using Torverex.Devices.Interfaces.Rdm;
+using Torverex.Devices.Rdm.Enum;
 using Torverex.Devices.Rdm.Model;
 using Torverex.DistributedData;
 using Xunit;
@@ -176,6 +178,15 @@ namespace Sympholight.Tests.Workflow.BlocksNet
             Assert.Equal(named, unnamed);
             Assert.True(RdmDeviceIdWrapper.TryParse(named.ToString(), out var again));
             Assert.Equal("Dimmer 3", again.DisplayName);
+        }
+
+        [Fact]
+        public void ParameterIdTextKeepsItsIndex()
+        {
+            var sensor = new RdmBlockParameterId(RdmParameterId.SensorValue, "Sensor Value", 3);
+            Assert.True(RdmBlockParameterId.TryParse(sensor.ToString(), out var parsed));
+            Assert.Equal(3, parsed.Index);
+            Assert.Equal(sensor, parsed);
         }
 
         [Fact]

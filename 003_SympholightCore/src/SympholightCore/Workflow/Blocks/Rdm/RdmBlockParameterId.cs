@@ -108,11 +108,12 @@ namespace SympholightCore.Workflow.Blocks.Rdm
             var id = (ushort)RdmParameterId;
 
             var indexIfAny = (Index >= 0
-                ? string.Format("[{0}]", Index)
+                ? string.Format(":{0}", Index)
                 : string.Empty);
 
-            // The id is shown byte-swapped, as TryParse swaps it back, so a string produced here
-            // parses to the same id, e.g. "Identify Device (0x1000)".
+            // The id is shown byte-swapped, as TryParse swaps it back, and an index follows it
+            // after a colon, the form TryParse reads, so a string produced here parses to the same
+            // id and index, e.g. "Identify Device (0x0010)" or "Sensor Value (0x0102:3)".
             return string.Format("{0} (0x{1:X4}{2})", this.DisplayName, id.ReverseBytes(), indexIfAny);
 
         }
