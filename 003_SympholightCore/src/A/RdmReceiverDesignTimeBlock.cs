@@ -346,13 +346,17 @@ namespace A
           }));
           break;
         case ListAction.Reset:
-          // Reset keeps only controllers that are still in the new item list. New devices in that
-          // list are not added to the cache.
+          // Reset keeps only controllers that are still in the new item list, and adds the RDM
+          // controllers of that list to the cache.
           if (args.NewItems != null)
           {
             HashSet<Guid> guidsToRemove = new HashSet<Guid>(RdmControllers.Keys);
             guidsToRemove.ExceptWith(args.NewItems.Select<ISystemDevice, Guid>(device => device.ID));
-            this.synchronizationTarget.ExecuteSynchronized((Action) (() => isModified |= RemoveControllerIds(guidsToRemove)));
+            this.synchronizationTarget.ExecuteSynchronized((Action) (() =>
+            {
+              isModified |= RemoveControllerIds(guidsToRemove);
+              isModified |= AddControllers(args.NewItems);
+            }));
           }
           break;
       }
