@@ -579,8 +579,13 @@ namespace Sympholight.Rdm.ViewModel
         {
             lock (_dictionaryLock)
             {
-                // Unlike TryRemoveChild, clearing does not dispose the children, so they stay
+                // Like TryRemoveChild, clearing disposes the children, so they no longer stay
                 // subscribed to the model events.
+                foreach (var child in _childs.Values)
+                {
+                    child.Dispose();
+                }
+
                 _childs?.Clear();
 
                 this.HasChildren = _childs?.Count > 0;
