@@ -127,10 +127,11 @@ namespace Sympholight.Commands.Workflow
                     for (var i = 0; i < b.Ports.Count; i++)
                     {
                         var port = b.Ports[i];
-                        // Only output ports are checked, and only their first flag id is saved.
-                        if (port.Direction == PortDirection.Out && port.SignalFlags.Count > 0)
+                        // Only output ports are checked; every flag they own is saved, since
+                        // removing the tab removes them all.
+                        for (var j = 0; port.Direction == PortDirection.Out && j < port.SignalFlags.Count; j++)
                         {
-                            var sf = _glm.GetSignalFlag(port.SignalFlags[0]);
+                            var sf = _glm.GetSignalFlag(port.SignalFlags[j]);
                             _persistentWorkflowModel.SignalFlags.Add(PersistentModelWriter.SavePersistentSignalFlag(sf));
                         }
                     }
