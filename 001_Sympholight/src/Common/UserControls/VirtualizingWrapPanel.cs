@@ -699,14 +699,14 @@ public class VirtualizingWrapPanel : VirtualizingPanel, IScrollInfo
         // to enforce this
         if (Math.Abs(value: _scrollViewport.Width) > 0.1)
         {
-            // The cached layout is cleared and a synchronous re-measure is run at the current
-            // viewport size. Setting ItemsPerRow to 0 also ends the generation loop in
+            // The cached layout is cleared and a synchronous re-measure is run at the panel's
+            // new size. Setting ItemsPerRow to 0 also ends the generation loop in
             // MeasureOverride after its first pass.
             _itemSize = Size.Empty;
             ItemsPerRow = 0;
             ItemsPerColumn = 0;
 
-            MeasureOverride(availableSize: _scrollViewport);
+            MeasureOverride(availableSize: RenderSize);
             BringIndexIntoView(index: 0);
         }
     }
