@@ -292,13 +292,15 @@ namespace Sympholight.Wave3D.Drawables
                 catch
                 {
                     // An item that failed or was cancelled mid-build goes back on the queue so a
-                    // later wake-up retries it.
+                    // later wake-up retries it. The signal is reset with it, so the worker waits
+                    // for that wake-up instead of retrying at once.
                     if (currentRenderData != null)
                     {
                         lock (syncRoot)
                         {
                             renderQueue.Enqueue(currentRenderData);
                             currentRenderData = null;
+                            workSignal.Reset();
                         }
                     }
                 }
