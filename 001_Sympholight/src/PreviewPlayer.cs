@@ -305,10 +305,8 @@ namespace Sympholight
                     return;
 
                 ContentClass targetClass = ((ObjectRefPropertyType)sequenceItem.FindPropertyByIdentifier(ChannelGroupEffectSequenceItem.PropertyEffect).Description.Type).ContentClass;
+                // The conversion takes over the reference to the nested render effect.
                 DesignTimeContentObject transformEffect = AdapterInserter.ConvertToTransformEffect(renderEffect, targetClass);
-                // The nested render effect is only needed for the conversion, so it is released
-                // straight away.
-                renderEffect.Release();
 
                 if (transformEffect == null)
                     return;

@@ -166,7 +166,7 @@ namespace Renbevel.Timeline.Control
         }
 
         ///<summary>Converts a RenderEffect or TransformEffect to another TransformEffect (perhaps with conversions) to match the replacement effect</summary>
-        ///<remarks>Caller should release result when done with it</remarks>
+        ///<remarks>Takes over the caller's reference to effect. Caller should release result when done with it</remarks>
         public static DesignTimeContentObject ConvertToTransformEffect(DesignTimeContentObject effect, ContentClass targetTransformEffectClass)
         {
             // Converts any colour or intensity effect into a transform effect of the target class,
@@ -179,10 +179,15 @@ namespace Renbevel.Timeline.Control
             {
                 if (effect.Type.ContentClass.IsKindOf(Span2DTo3DEffect.Class))
                 {
+                    // The inner effect takes over the reference held on the span effect.
+                    DesignTimeContentObject span = effect;
                     effect = effect.FindPropertyByIdentifier(Span2DTo3DEffect.PropertyNameEffect).Value as DesignTimeContentObject;
+                    effect?.AddReference();
+                    span.Release();
                 }
                 else
                 {
+                    effect.Release();
                     return null; // Can't convert to that target from a general spatial mapping effect
                 }
             }
@@ -192,10 +197,14 @@ namespace Renbevel.Timeline.Control
             {
                 if (effect.Type.ContentClass.IsKindOf(Span1DTo2DEffect.Class))
                 {
+                    DesignTimeContentObject span = effect;
                     effect = effect.FindPropertyByIdentifier(Span1DTo2DEffect.PropertyNameEffect).Value as DesignTimeContentObject;
+                    effect?.AddReference();
+                    span.Release();
                 }
                 else
                 {
+                    effect.Release();
                     return null; // Can't convert to that target from a general spatial mapping effect
                 }
             }
