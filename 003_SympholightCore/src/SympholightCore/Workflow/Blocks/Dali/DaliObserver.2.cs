@@ -377,9 +377,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
                     newProperties.Remove( GetProperty( DaliObserverBlockDescriptor.ErrorStateProperty ) );
                     if( newProperties.Any( property => property.Descriptor == DaliObserverBlockDescriptor.WarningStateProperty ) == false )
                     {
-                        // Warning and error states are inserted one slot further than connection
-                        // state.
-                        newProperties.Insert( position + 1, CreateDesignTimeProperties( DaliObserverBlockDescriptor.WarningStateProperty )[0] );
+                        newProperties.Insert( position, CreateDesignTimeProperties( DaliObserverBlockDescriptor.WarningStateProperty )[0] );
                     }
                     break;
                 case DaliDeviceStateEventArgs.DeviceStateType.Error:
@@ -387,7 +385,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
                     newProperties.Remove( GetProperty( DaliObserverBlockDescriptor.WarningStateProperty ) );
                     if( newProperties.Any( property => property.Descriptor == DaliObserverBlockDescriptor.ErrorStateProperty ) == false )
                     {
-                        newProperties.Insert( position + 1, CreateDesignTimeProperties( DaliObserverBlockDescriptor.ErrorStateProperty )[0] );
+                        newProperties.Insert( position, CreateDesignTimeProperties( DaliObserverBlockDescriptor.ErrorStateProperty )[0] );
                     }
                     break;
             }
