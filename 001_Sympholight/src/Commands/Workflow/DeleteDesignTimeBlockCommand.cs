@@ -70,10 +70,11 @@ namespace Sympholight.Commands.Workflow
 					for (int j = 0; j < designTimeBlock.Ports.Count; j++)
 					{
 						IDesignTimePort designTimePort = designTimeBlock.Ports[j];
-						if (designTimePort.Direction == PortDirection.Out && designTimePort.SignalFlags.Count > 0)
+						// Every signal flag of each output port is saved, since removing the block
+						// removes them all.
+						for (int k = 0; designTimePort.Direction == PortDirection.Out && k < designTimePort.SignalFlags.Count; k++)
 						{
-							// Only the first signal flag of each output port is saved.
-							ISignalFlag signalFlag = designModel.GetSignalFlag(designTimePort.SignalFlags[0]);
+							ISignalFlag signalFlag = designModel.GetSignalFlag(designTimePort.SignalFlags[k]);
 							this.signalFlags.Add(PersistentModelWriter.SavePersistentSignalFlag(signalFlag));
 						}
 					}
