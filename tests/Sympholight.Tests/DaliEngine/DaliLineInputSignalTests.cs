@@ -399,6 +399,9 @@ namespace Sympholight.Tests.DaliEngine
 
                     // The second sensor's range is 0 to 1000 lux (in percent the maximum would be 100).
                     Assert.Equal(1000.0, Output(block, A.DaliLightSensorBlockDescriptor.MaximumOutput).CurrentValue);
+                    // The block now takes the second sensor's readings.
+                    Signal(line, second.ID, 5, 4, 512);
+                    Assert.True(BlockTestBench.WaitFor(() => Output(block, A.DaliLightSensorBlockDescriptor.ValueOutput).CurrentValue is double lux && lux > 0), "the new target's reading did not reach the block");
                 }
             });
         }

@@ -20,7 +20,7 @@ namespace SympholightCore.Workflow.Blocks.Dali
     {
         private readonly IDevicesManager _devicesManager;
         private readonly ExternalDaliManager _externalDaliTransport;
-        private readonly Guid _targetId;
+        private Guid _targetId;
         private IManagedDevice _targetDescriptor;
 
         protected AbstractTargetBlock(RuntimeWorkflowModel workflowModel, INotifyInitialized blockInitialization, IBlockType blockType, IDevicesManager devicesManager,
@@ -67,6 +67,16 @@ namespace SympholightCore.Workflow.Blocks.Dali
 
         protected virtual void HandleDaliStdInputSignal(DaliStdInputSignalEventArgs e)
         {
+        }
+
+        /// <summary>
+        /// The block follows a new target: from now on the signals of that device reach it.
+        /// </summary>
+        protected override void OnTargetIdChanged(string newTargetId, string oldTargetId)
+        {
+            base.OnTargetIdChanged(newTargetId, oldTargetId);
+            Guid.TryParse(newTargetId, out _targetId);
+            _targetDescriptor = null;
         }
 
         protected override void OnDestroy()
