@@ -279,7 +279,7 @@ namespace SympholightCore.Workflow
 						// Walks backwards because RemovePort may shrink runtimeBlock.Ports while
 						// the loop runs. Ports that the block type creates but the design-time
 						// block no longer has, either as a plain port or as interchangeable-input
-						// content, are dropped. Data ports whose type differs are retyped.
+						// content, are dropped. Dynamic data ports whose type differs are retyped.
 						for (int num = runtimeBlock.Ports.Count - 1; num >= 0; num--)
 						{
 							RuntimePort item = runtimeBlock.Ports[num];
@@ -298,9 +298,12 @@ namespace SympholightCore.Workflow
 								// interchangeable input, so its current content is used as the
 								// data port.
 								IDesignTimeDataPort iDesignTimeDataPort = ((designTimePort == null) ? ((IDesignTimeDataPort)(object)input.CurrentContent) : ((IDesignTimeDataPort)(object)designTimePort));
-								if ((object)iDesignTimeDataPort.CurrentDataType != runtimeDataPort.DataType)
+								// Only a dynamic port takes the design-time type; a fixed one keeps
+								// the type its block was made with.
+								DynamicPortDescriptor dynamicPort = item.PortDescriptor as DynamicPortDescriptor;
+								if (dynamicPort != null && (object)iDesignTimeDataPort.CurrentDataType != runtimeDataPort.DataType)
 								{
-									runtimeBlock.UpdatePort(iDesignTimeDataPort.CurrentDataType, (DynamicPortDescriptor)item.PortDescriptor);
+									runtimeBlock.UpdatePort(iDesignTimeDataPort.CurrentDataType, dynamicPort);
 								}
 							}
 						}
