@@ -418,7 +418,6 @@ namespace Sympholight.Tests.Workflow
                 design.BeginSilentUpdate();
                 Assert.True(design.EndSilentUpdate());
                 source = (SourceBlock)model.FindBlock(sourceDesign.Id);
-                doubler = (DoublerBlock)model.FindBlock(doublerDesign.Id);
                 source.Emit(10.0);
                 Assert.True(WaitFor(() => Equals(shown.CurrentRuntimeValue, 20.0)), "the rebuilt workflow does not carry and show the value");
 
